@@ -1,0 +1,58 @@
+namespace zaldaNia.Layout
+{
+    using System.Collections.Generic;
+
+    using zaldaNia.Algorithms.Geometry;
+    using zaldaNia.Geometry;
+
+    /// <summary>
+    /// Converts the interactive geometry types to the algorithm types; null input always returns
+    /// null rather than throwing.
+    /// </summary>
+    internal static class GeometryConversions
+    {
+        public static YRectangle ToYRectangle(IRectangle _this)
+        {
+            if (_this == null)
+            {
+                return null;
+            }
+            return new YRectangle(_this.X, _this.Y, _this.Width, _this.Height);
+        }
+
+        public static YPoint ToYPoint(IPoint _this)
+        {
+            if (_this == null)
+            {
+                return null;
+            }
+            return new YPoint(_this.X, _this.Y);
+        }
+
+        public static YDimension ToYDimension(ISize _this)
+        {
+            if (_this == null)
+            {
+                return null;
+            }
+            return new YDimension(_this.Width, _this.Height);
+        }
+
+        public static YPointPath ToYPointPath(IEnumerable<IPoint> _this)
+        {
+            if (_this == null)
+            {
+                return null;
+            }
+            var result = new YPointPath();
+            // Points are appended to the path's internal list in enumeration order; an empty
+            // sequence gives an empty path, and a null point in the sequence throws.
+            var yPointPath = result.ylist_0;
+            foreach (IPoint p in _this)
+            {
+                yPointPath.Add(new YPoint(p.X, p.Y));
+            }
+            return result;
+        }
+    }
+}

@@ -1,0 +1,514 @@
+namespace zaldaNia.Layout
+{
+  using zaldaNia.Algorithms;
+  using zaldaNia.Annotations;
+  using zaldaNia.Graph;
+
+  using mscorlib = System.Collections.Generic;
+
+  #region —  class ComponentLayoutData  —
+
+  /// <summary>
+  /// Provider of data for component based layout algorithms
+  /// </summary>
+  /// <seealso cref="zaldaNia.Layout.ComponentLayout"/>
+  public class ComponentLayoutData : LayoutData
+  {
+    private ItemCollection<INode> affectedComponents;
+    private ItemMapping<INode, System.IComparable> componentIds;
+    private ItemMapping<INode, NodeHalo> nodeHalos;
+    private AbortHandler abortHandler;
+
+    /// <summary>
+    /// Provide a collection of special items which represent components that should be laid out
+    /// </summary>
+    [NotNull]
+    public ItemCollection<INode> AffectedComponents
+    {
+      get { return affectedComponents ?? (affectedComponents = new ItemCollection<INode>()); }
+      set { affectedComponents = value; }
+    }
+
+    /// <summary>
+    /// A provider for custom component ids.
+    /// </summary>
+    /// <remarks>
+    /// A component id is the same value for all nodes within a
+    /// component. The id can either be provided by an <see cref="ItemMapping{INode,T}.Mapper"/>
+    /// instance or by a <see cref="MapperDelegate{INode,T}"/> directly.
+    /// </remarks>
+    [NotNull]
+    public ItemMapping<INode, System.IComparable> ComponentIds
+    {
+      get { return componentIds ?? (componentIds = new ItemMapping<INode, System.IComparable>()); }
+      set { componentIds = value; }
+    }
+
+    /// <summary>
+    /// A provider of node halo instances which describe a the 'protection area' around the node.
+    /// </summary>
+    /// <remarks>A <see cref="NodeHalo"/> instance can either be assigned to all nodes simultaneously
+    /// as a constant value or it can supplied individually by an <see cref="ItemMapping{INode,T}.Mapper"/>
+    /// instance or by a <see cref="MapperDelegate{INode,T}"/>.
+    /// </remarks>
+    [NotNull]
+    public ItemMapping<INode, NodeHalo> NodeHalos
+    {
+      get { return nodeHalos ?? (nodeHalos = new ItemMapping<INode, NodeHalo>()); }
+      set { nodeHalos = value; }
+    }
+
+    /// <summary>
+    /// Provide an abort handler that will be called whenever the layout algorithm
+    /// should be aborted.
+    /// <see cref="AbortHandler.AbortHandlerDpKey"/>
+    /// </summary>
+    [CanBeNull]
+    public AbortHandler AbortHandler
+    {
+      get { return abortHandler ?? (abortHandler = new AbortHandler()); }
+      set { abortHandler = value; }
+    }
+
+    /// <summary>
+    /// <see cref="LayoutData.Apply"/>
+    /// </summary>
+    protected internal override void Apply(LayoutGraphAdapter adapter, ILayoutAlgorithm layout, CopiedLayoutGraph layoutGraph)
+    {
+      // Fields are read directly so that mappings never touched through their getters register no
+      // provider.
+      SetupItemMapping(adapter, layout, ComponentLayout.AffectedComponentsDpKey, affectedComponents);
+      SetupItemMapping(adapter, layout, ComponentLayout.ComponentIdDpKey, componentIds);
+      SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, nodeHalos);
+      // The abort handler getter creates a default instance on access, but Apply reads the field,
+      // so a handler is registered only if one was set or the getter was read.
+      SetupConstant(adapter, zaldaNia.Algorithms.AbortHandler.AbortHandlerDpKey, abortHandler);
+    }
+  }
+
+  #endregion
+
+  #region —  class CompositeLayoutData  —
+
+  /// <summary>
+  ///	Layout data that is a composite of an array of other <see cref="LayoutData"/>
+  /// </summary>
+  public class CompositeLayoutData : LayoutData
+  {
+    private mscorlib.ICollection<LayoutData> items;
+
+    /// <summary>
+    /// Create a new <see cref="LayoutData"/> instance that will apply all given items.
+    /// </summary>
+    public CompositeLayoutData([NotNull] params LayoutData[] items)
+    {
+      if (items == null) throw new System.ArgumentNullException("items");
+      // The array is copied, so later changes to the passed array are not seen.
+      this.items = new mscorlib.List<LayoutData>(items);
+    }
+
+    /// <summary>
+    /// Provides the sub layout data instances.
+    /// </summary>
+    /// <remarks>
+    /// One can also add additional layout data instances to this collection.
+    /// </remarks>
+    [NotNull]
+    public mscorlib.ICollection<LayoutData> Items
+    {
+      get { return items ?? (items = new mscorlib.List<LayoutData>()); }
+      set { items = value; }
+    }
+
+    /// <summary>
+    /// <see cref="LayoutData.Apply"/>
+    /// </summary>
+    protected internal override void Apply(LayoutGraphAdapter adapter, ILayoutAlgorithm layout, CopiedLayoutGraph layoutGraph)
+    {
+      // Items are applied in order; a later item that registers a provider under the same key as
+      // an earlier one may replace it, depending on AddDataProvider.
+      if (items != null)
+        foreach (var data in items)
+          data.Apply(adapter, layout, layoutGraph);
+    }
+  }
+
+  #endregion
+
+  #region —  class ItemMapping<TItem,TValue>  —
+
+  /// <summary>
+  /// Provider of data for a specific <typeparamref name="TItem"/> - its an association of an item to
+  /// a value using a <see cref="IMapper{TKey,TValue}"/>
+  /// </summary>
+  /// <remarks>
+  /// One can associate exactly one of a mapper, a delegate or a constant value.
+  /// </remarks>
+  public class ItemMapping<TItem, TValue>
+  {
+    private TValue constantValue;
+    private IMapper<TItem, TValue> mapper;
+    [CanBeNull]
+    private MapperDelegate<TItem, TValue> mapperDelegate;
+    /// <summary>
+    /// Tracks whether a constant was assigned, since a default value such as null or zero is itself
+    /// a valid constant.
+    /// </summary>
+    private bool isValueSet;
+    private TValue defaultValue;
+
+    internal TValue DefaultValue
+    {
+      get
+      {
+        return this.defaultValue;
+      }
+      set
+      {
+        this.defaultValue = value;
+      }
+    }
+
+    internal bool ConstantIsSet
+    {
+      get { return isValueSet; }
+      private set { isValueSet = value; }
+    }
+
+    internal bool MapperIsSet { get { return mapper != null; } }
+
+    /// <summary>
+    /// Every setter calls this first, so only the last of mapper, delegate or constant assigned
+    /// stays active.
+    /// </summary>
+    internal virtual void Reset()
+    {
+      constantValue = default(TValue);
+      ConstantIsSet = false;
+      mapper = null;
+      mapperDelegate = null;
+    }
+
+    /// <summary>
+    /// The dynamic function delegate which is called by the layout algorithm
+    /// to find out the value for an <typeparamref name="TItem"/>.
+    /// </summary>
+    [CanBeNull]
+    public MapperDelegate<TItem, TValue> Delegate
+    {
+      get
+      {
+        return mapperDelegate;
+      }
+      set
+      {
+        Reset();
+        mapperDelegate = value;
+      }
+    }
+
+    /// <summary>
+    /// The mapper instance which provides a value for a given <typeparamref name="TItem"/>.
+    /// </summary>
+    /// <remarks>
+    /// By default, this is a <see cref="DictionaryMapper{TKey,TValue}"/> instance which contains
+    /// the defined <typeparamref name="TItem"/>s.
+    /// </remarks>
+    [NotNull]
+    public IMapper<TItem, TValue> Mapper
+    {
+      get
+      {
+        // Reading Mapper creates the dictionary and makes it the active source, discarding nothing
+        // but outranking a later delegate check; a DefaultValue set afterwards does not reach an
+        // already created dictionary.
+        return mapper ?? (mapper = new DictionaryMapper<TItem, TValue> { DefaultValue = defaultValue });
+      }
+      set
+      {
+        Reset();
+        mapper = value;
+      }
+    }
+
+    /// <summary>
+    /// A constant value for all <typeparamref name="TItem"/> items 
+    /// </summary>
+    [CanBeNull]
+    public TValue Constant
+    {
+      get
+      {
+        return constantValue;
+      }
+      set
+      {
+        Reset();
+        constantValue = value;
+        ConstantIsSet = true;
+      }
+    }
+
+    /// <summary>
+    /// Provides a mapper for the <see cref="Mapper"/>, <see cref="Delegate"/> or <see cref="Constant"/>
+    /// that has been set, or null if none has been set.
+    /// </summary>
+    [CanBeNull]
+    public virtual IMapper<TItem, TValue> ProvideMapper([NotNull] LayoutGraphAdapter adapter, [NotNull] ILayoutAlgorithm layout)
+    {
+      return BaseProvideMapper();
+    }
+
+    internal IMapper<TItem, TValue> BaseProvideMapper()
+    {
+      // Priority is mapper, then delegate, then constant; since setters reset the others, normally
+      // only one is set.
+      if (MapperIsSet) return mapper;
+
+      if (Delegate != null)
+        return Mappers.FromDelegate(Delegate);
+
+      if (ConstantIsSet)
+        return Mappers.FromConstant(Constant);
+
+      return null;
+    }
+  }
+
+  #endregion
+
+  #region —  class ContextItemMapping<TItem,TValue,TContext>  —
+
+  /// <summary>
+  /// Provider of data for a specific <typeparamref name="TItem"/> - its an association of an item to
+  /// a value using a <see cref="IMapper{TKey,TValue}"/>. 
+  /// </summary>
+  /// <remarks>
+  /// This will internally wrap the given <see cref="ContextDelegate"/> so that it can provide a context.
+  /// The actual context is set up in the <see cref="ProvideMapper(LayoutGraphAdapter,ILayoutAlgorithm,TContext)"/>
+  /// method.
+  /// </remarks>
+  public class ContextItemMapping<TItem, TValue, TContext> : ItemMapping<TItem, TValue>
+  {
+    [CanBeNull]
+    private System.Func<TItem, TContext, TValue> contextDelegate;
+
+    /// <summary>
+    /// An alternative, context aware delegate instance which will be called with an additional context. 
+    /// </summary>
+    /// <remarks>
+    /// The context will be specified in 
+    /// <see cref="ProvideMapper(LayoutGraphAdapter,ILayoutAlgorithm,TContext)"/>
+    /// </remarks>
+    [CanBeNull]
+    public System.Func<TItem, TContext, TValue> ContextDelegate
+    {
+      get
+      {
+        return contextDelegate;
+      }
+      set
+      {
+        Reset();
+        contextDelegate = value;
+      }
+    }
+
+    /// <summary>
+    /// Provides a mapper which calls the <see cref="ContextDelegate"/> with the given context.
+    /// </summary>
+    /// <remarks>
+    /// If no <see cref="ContextDelegate"/> is set, the mapper of
+    /// <see cref="ItemMapping{TItem,TValue}.ProvideMapper"/> is returned.
+    /// </remarks>
+    [CanBeNull]
+    public virtual IMapper<TItem, TValue> ProvideMapper(
+      [NotNull] LayoutGraphAdapter adapter, [NotNull] ILayoutAlgorithm layout, [NotNull] TContext context)
+    {
+      // The context is bound into the closure at call time; the delegate is read again on each
+      // lookup, so a later reassignment takes effect.
+      if (ContextDelegate != null)
+        return Mappers.FromDelegate<TItem, TValue>(item => ContextDelegate(item, context));
+      return base.ProvideMapper(adapter, layout);
+    }
+
+    /// <summary>
+    /// Clears the context delegate too, so setting Mapper, Delegate or Constant disables it.
+    /// </summary>
+    internal override void Reset()
+    {
+      base.Reset();
+      contextDelegate = null;
+    }
+  }
+
+  #endregion
+
+  #region —  class DataProviderAdapter<K,V> : IDataProvider  —
+
+  /// <summary>
+  /// Adapter implementing the <see cref="IDataProvider"/> interface for <see cref="IMapper{TKey,TValue}"/>.
+  /// </summary>
+  public class DataProviderAdapter<TKey, TValue> : IDataProvider where TKey : class
+  {
+    [NotNull]
+    internal readonly IMapper<TKey, TValue> mapper;
+
+    /// <summary>
+    ///	Initializes a new instance of the <see cref="DataProviderAdapter{TKey,TValue}"/> class.
+    /// </summary>
+    public DataProviderAdapter([NotNull] IMapper<TKey, TValue> mapper)
+    {
+      if (mapper == null) throw new System.ArgumentNullException("mapper");
+      this.mapper = mapper;
+    }
+
+    #region IDataProvider Members
+
+    /// <summary>
+    /// <see cref="zaldaNia.Algorithms.IDataProvider.Get"/>
+    /// </summary>
+    public object Get(object dataHolder)
+    {
+      // Layout graph holders are unwrapped to the item they stand for before the type test.
+      dataHolder = GetItem(dataHolder);
+      if (dataHolder is TKey)
+      {
+        TKey key = (TKey)dataHolder;
+        return mapper[key];
+      }
+      // Holders of another type yield null rather than an error.
+      return null;
+    }
+
+    /// <summary>
+    /// <see cref="zaldaNia.Algorithms.IDataProvider.GetInt"/>
+    /// </summary>
+    public int GetInt(object dataHolder)
+    {
+      dataHolder = GetItem(dataHolder);
+      if (dataHolder is TKey)
+      {
+        TKey key = (TKey)dataHolder;
+        TValue val = mapper[key];        
+        // Values that are not IConvertible, including null, give 0; convertible values that cannot
+        // convert, such as a non-numeric string, throw.
+        if (!(val is System.IConvertible)) return default(int);
+        return System.Convert.ToInt32(val);
+      }
+      return default(int);
+    }
+
+    /// <summary>
+    /// <see cref="zaldaNia.Algorithms.IDataProvider.GetDouble"/>
+    /// </summary>
+    public double GetDouble(object dataHolder)
+    {
+      dataHolder = GetItem(dataHolder);
+      if (dataHolder is TKey)
+      {
+        TKey key = (TKey)dataHolder;
+        TValue val = mapper[key];
+        // Non-convertible values give 0.0; a failing conversion throws.
+        if (!(val is System.IConvertible)) return default(double);
+        return System.Convert.ToDouble(val);
+      }
+      return default(double);
+    }
+
+    /// <summary>
+    /// <see cref="zaldaNia.Algorithms.IDataProvider.GetBool"/>
+    /// </summary>
+    public bool GetBool(object dataHolder)
+    {
+      dataHolder = GetItem(dataHolder);
+      if (dataHolder is TKey)
+      {
+        TKey key = (TKey)dataHolder;
+        TValue val = mapper[key];
+        // Non-convertible values give false; a failing conversion throws.
+        if (!(val is System.IConvertible)) return default(bool);
+        return System.Convert.ToBoolean(val);
+      }
+      return default(bool);
+    }
+
+    private static object GetItem(object dataHolder)
+    {
+      if (dataHolder is LayoutGraphAdapter.NodeHolder)
+        dataHolder = ((LayoutGraphAdapter.NodeHolder)dataHolder).Item;
+      else if (dataHolder is LayoutGraphAdapter.EdgeHolder)
+        dataHolder = ((LayoutGraphAdapter.EdgeHolder)dataHolder).Item;
+      return dataHolder;
+    }
+
+    #endregion
+  }
+
+  #endregion
+
+  #region —  class DataMapAdapter<K,V> : DataProviderAdapter<K,V>, IDataMap  —
+
+  /// <summary>
+  ///	Adapter implementing the <see cref="IDataMap"/> interface for <see cref="IMapper{TKey,TValue}"/>.
+  /// </summary>
+  public class DataMapAdapter<K, V> : DataProviderAdapter<K, V>, IDataMap where K : class
+  {
+    /// <summary>
+    ///	Initializes a new instance of the <see cref="DataMapAdapter{K,V}"/> class.
+    /// </summary>
+    public DataMapAdapter([NotNull] IMapper<K, V> mapper) : base(mapper)
+    {
+      if (mapper == null) throw new System.ArgumentNullException("mapper");
+    }
+
+    #region IDataMap Members
+
+    /// <summary>
+    /// Sets a value for the given <paramref name="dataHolder"/>.
+    /// </summary>
+    /// <param name="dataHolder">see <see cref="IDataAcceptor.Set"/></param>
+    /// <param name="value">see <see cref="IDataMap.Set"/></param>
+    public void Set(object dataHolder, object value)
+    {
+      // Unlike Get, holders are not unwrapped here, and a value of the wrong type, or null for a
+      // reference type, is ignored silently.
+      if(dataHolder is K && value is V)
+      {
+        K key = (K) dataHolder;
+        V val = (V) value;
+        mapper[key] = val;
+      }
+    }
+
+    /// <summary>
+    /// <see cref="IDataAcceptor.SetInt"/>
+    /// </summary>
+    public void SetInt(object dataHolder, int value)
+    {
+      // The int is boxed, so it is stored only when V is int or a type an int boxes to, such as
+      // object.
+      Set(dataHolder, value);
+    }
+
+    /// <summary>
+    /// <see cref="IDataAcceptor.SetDouble"/>
+    /// </summary>
+    public void SetDouble(object dataHolder, double value)
+    {
+      Set(dataHolder, value);
+    }
+
+    /// <summary>
+    /// <see cref="IDataAcceptor.SetBool"/>
+    /// </summary>
+    public void SetBool(object dataHolder, bool value)
+    {
+      Set(dataHolder, value);
+    }
+
+    #endregion
+  }
+
+  #endregion
+}

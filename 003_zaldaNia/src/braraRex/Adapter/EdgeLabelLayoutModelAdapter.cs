@@ -1,0 +1,260 @@
+using System;
+using System.Collections.Generic;
+using zaldaNia.Algorithms;
+using zaldaNia.Algorithms.Geometry;
+using zaldaNia.Annotations;
+using zaldaNia.Geometry;
+using zaldaNia.Graph;
+using zaldaNia.Graph.LabelModels;
+using zaldaNia.Graph.PortLocationModels;
+using zaldaNia.Graph.Styles;
+using zaldaNia.Layout;
+using zaldaNia.Utils;
+
+namespace zaldaNia.braraRex.Adapter
+{
+	internal class EdgeLabelLayoutModelAdapter : IEdgeLabelLayoutModel
+	{
+	    public EdgeLabelLayoutModelAdapter(ILabel label, LayoutGraphAdapter layoutGraphAdapter, [NotNull] IEdgeStyle edgeStyle, [NotNull] INodeStyle sourceNodeStyle, [NotNull] INodeStyle targetNodeStyle)
+		{
+			this.label = label;
+			this.layoutGraphAdapter = layoutGraphAdapter;
+			this.edgeStyle = edgeStyle;
+			this.sourceNodeStyle = sourceNodeStyle;
+			this.targetNodeStyle = targetNodeStyle;
+		}
+
+	    /// <summary>
+	    /// Use this overload for port labels: edge, portStyle and atSource are only set here and
+	    /// CreatePortLabel reads them, so the shorter overload leaves edge null and makes port
+	    /// labels fail.
+	    /// </summary>
+	    public EdgeLabelLayoutModelAdapter(ILabel label, LayoutGraphAdapter layoutGraphAdapter, IEdgeStyle edgeStyle, INodeStyle sourceNodeStyle, INodeStyle targetNodeStyle, IEdge edge, IPortStyle portStyle, bool atSource)
+			: this(label, layoutGraphAdapter, edgeStyle, sourceNodeStyle, targetNodeStyle)
+		{
+			this.edge = edge;
+			this.portStyle = portStyle;
+			this.atSource = atSource;
+		}
+
+		public object DefaultParameter
+		{
+			get
+			{
+				return this.label.LayoutParameter.Model.CreateDefaultParameter();
+			}
+		}
+
+		public YOrientedRectangle GetLabelPlacement(YDimension labelSize, IEdgeLayout edgeLayout, INodeLayout sourceLayout, INodeLayout targetLayout, object param)
+		{
+			var parameter = param as ILabelModelParameter;
+			if (parameter == null)
+			{
+				throw new ArgumentException("Wrong parameter type");
+			}
+			SimpleLabel simpleLabel = this.CreateConfiguredLabel(edgeLayout, sourceLayout, targetLayout, labelSize.Width, labelSize.Height);
+			IOrientedRectangle geometry = parameter.Model.GetGeometry(simpleLabel, parameter);
+			return geometry.ToOrientedRectangle();
+		}
+
+		private SimpleLabel CreateEdgeLabel(ILabel sourceLabel)
+		{
+            var simpleNode = new SimpleNode()
+            {
+                Layout = new MutableRectangle(),
+                Ports = new ListEnumerable<IPort>()
+            };
+		    var simpleNode2 = new SimpleNode()
+            {
+                Layout = new MutableRectangle(),
+                Ports = new ListEnumerable<IPort>(),
+            };
+		    // Ports start centre-anchored; CreateConfiguredLabel later moves them to the layout's
+		    // end points.
+		    var simplePort = new SimplePort(simpleNode, FreeNodePortLocationModel.NodeCenterAnchored);
+			var simplePort2 = new SimplePort(simpleNode2, FreeNodePortLocationModel.NodeCenterAnchored);
+			((List<IPort>)((ListEnumerable<IPort>)simpleNode.Ports).BackingEnumerable).Add(simplePort);
+			((List<IPort>)((ListEnumerable<IPort>)simpleNode2.Ports).BackingEnumerable).Add(simplePort2);
+			// The label owner is cast to IEdge, so this path only serves labels owned by an edge.
+			var ownerEdge = (IEdge)this.label.Owner;
+			simplePort.Tag = ownerEdge.SourcePort.Tag;
+			simplePort2.Tag = ownerEdge.TargetPort.Tag;
+			var simpleEdge = new SimpleEdge(simplePort, simplePort2)
+			{
+				Bends = new ListEnumerable<IBend>()
+			};
+			simpleEdge.Tag = this.label.Owner.Tag;
+			var simpleLabel = new SimpleLabel(simpleEdge, string.Empty, InteriorLabelModel.Center)
+            {
+                Style = sourceLabel.Style,
+                Tag = sourceLabel.Tag
+            };
+			var iedge = (IEdge)sourceLabel.Owner;
+			simpleEdge.Style = this.edgeStyle;
+			simpleNode.Style = this.sourceNodeStyle;
+			simpleNode.Tag = ownerEdge.SourcePort.Owner.Tag;
+			simpleNode2.Style = this.targetNodeStyle;
+			simpleNode2.Tag = ownerEdge.TargetPort.Owner.Tag;
+			((SimplePort)simpleEdge.SourcePort).Style = iedge.SourcePort.Style;
+			((SimplePort)simpleEdge.TargetPort).Style = iedge.TargetPort.Style;
+			return simpleLabel;
+		}
+
+		/// <summary>
+		/// Builds a source and a target node that share the port's location parameter, but only the
+		/// side named by atSource carries the real port's style and tags; the other side gets a
+		/// VoidPortStyle port so only one port is drawn.
+		/// </summary>
+		private void CreatePortLabel(IPort port, ILabel sourceLabel, out SimpleLabel createdLabel, out SimpleEdge createdEdge)
+        {
+            var list = new List<IPort>();
+            var simpleNode = new SimpleNode()
+            {
+                Layout = new MutableRectangle(),
+                Style = this.sourceNodeStyle,
+                Tag = this.atSource ? port.Owner.Tag : null,
+                Ports = new ListEnumerable<IPort>(list)
+            };
+            var list2 = new List<IPort>();
+            var simpleNode2 = new SimpleNode()
+            {
+                Layout = new MutableRectangle(),
+                Style = this.targetNodeStyle,
+                Tag = !this.atSource ? port.Owner.Tag : null,
+                Ports = new ListEnumerable<IPort>(list2)
+            };
+            var simplePort = new SimplePort(simpleNode, port.LocationParameter)
+            {
+                Style = this.atSource ? this.portStyle : VoidPortStyle.Instance,
+                Tag = this.atSource ? port.Tag : null
+            };
+            var simplePort2 = new SimplePort(simpleNode2, port.LocationParameter)
+            {
+                Style = !this.atSource ? this.portStyle : VoidPortStyle.Instance,
+                Tag = !this.atSource ? port.Tag : null
+            };
+            list.Add(simplePort);
+			list2.Add(simplePort2);
+		    // The label hangs on the port at the atSource end, so the label model measures
+		    // relative to that port.
+		    var simpleLabel = new SimpleLabel(this.atSource ? (IPort)simplePort : simplePort2, string.Empty, FreePortLabelModel.Instance.CreateDefaultParameter())
+		    {
+		        Style = sourceLabel.Style,
+		        Tag = sourceLabel.Tag
+		    };
+
+		    createdLabel = simpleLabel;
+            var simpleEdge = new SimpleEdge(simplePort, simplePort2)
+            {
+                Bends = new ListEnumerable<IBend>(),
+                Tag = this.edge.Tag,
+                Style = this.edgeStyle
+            };
+            createdEdge = simpleEdge;
+		}
+
+		/// <summary>
+		/// Both port-label and edge-label paths yield an edge with exactly one port per node, which
+		/// Ports[0] below depends on.
+		/// </summary>
+		private SimpleLabel CreateConfiguredLabel(IEdgeLayout edgeLayout, INodeLayout sourceLayout, INodeLayout targetLayout, double labelWidth, double labelHeight)
+		{
+			var simpleLabel = (SimpleLabel)null;
+			var simpleEdge = (SimpleEdge)null;
+			var iport = this.label.Owner as IPort;
+			if (iport != null)
+			{
+				this.CreatePortLabel(iport, this.label, out simpleLabel, out simpleEdge);
+			}
+			else
+			{
+				simpleLabel = this.CreateEdgeLabel(this.label);
+				simpleEdge = (SimpleEdge)simpleLabel.Owner;
+			}
+			var simpleNode = (SimpleNode)simpleEdge.GetSourceNode();
+			var simpleNode2 = (SimpleNode)simpleEdge.GetTargetNode();
+			double x = sourceLayout.X;
+			double y = sourceLayout.Y;
+			double width = sourceLayout.Width;
+			double height = sourceLayout.Height;
+			((IMutableRectangle)simpleNode.Layout).Reshape(x, y, width, height);
+			double x2 = targetLayout.X;
+			double y2 = targetLayout.Y;
+			double width2 = targetLayout.Width;
+			double height2 = targetLayout.Height;
+			((IMutableRectangle)simpleNode2.Layout).Reshape(x2, y2, width2, height2);
+			simpleLabel.PreferredSize = new SizeD(labelWidth, labelHeight);
+			// End points in the edge layout are relative to node centres, so the centre is added.
+			// Example: node at (10,20) size 40x30 and source offset (5,-3) gives (5+10+20,
+			// -3+20+15) = (35,32).
+			YPoint sourcePoint = edgeLayout.SourcePoint;
+			((SimplePort)simpleNode.Ports[0]).SetLocation(new PointD(sourcePoint.X + x + (width * 0.5), sourcePoint.Y + y + (height * 0.5)));
+			YPoint targetPoint = edgeLayout.TargetPoint;
+			((SimplePort)simpleNode2.Ports[0]).SetLocation(new PointD(targetPoint.X + x2 + (width2 * 0.5), targetPoint.Y + y2 + (height2 * 0.5)));
+			// Bends are replaced rather than appended, so every query starts with exactly the
+			// layout's control points in order.
+			int num = edgeLayout.PointCount();
+			var list = new List<IBend>(num);
+			simpleEdge.Bends = new ListEnumerable<IBend>(list);
+			for (int i = 0; i < num; i++)
+			{
+				YPoint point = edgeLayout.GetPoint(i);
+				list.Insert(i, new SimpleBend(simpleEdge, new PointD(point.X, point.Y)));
+			}
+			return simpleLabel;
+		}
+
+		public YList GetLabelCandidates(IEdgeLabelLayout labelLayout, IEdgeLayout edgeLayout, INodeLayout sourceLayout, INodeLayout targetLayout)
+		{
+			var ylist = new YList();
+			// Unlike the node adapter, the provider is looked up on the label here, not on its
+			// model.
+			var ilabelModelParameterProvider = this.label.Lookup(typeof(ILabelModelParameterProvider)) as ILabelModelParameterProvider;
+			if (ilabelModelParameterProvider != null)
+			{
+				double width = labelLayout.OrientedBox.Width;
+				double height = labelLayout.OrientedBox.Height;
+				SimpleLabel simpleLabel = this.CreateConfiguredLabel(edgeLayout, sourceLayout, targetLayout, width, height);
+				 foreach ( ILabelModelParameter current in ilabelModelParameterProvider.GetParameters( simpleLabel, this.label.LayoutParameter.Model ) )
+				{
+					simpleLabel.LayoutParameter = current;
+					EdgeLabelCandidate edgeLabelCandidate = this.layoutGraphAdapter.CreateEdgeLabelCandidate(this.label, simpleLabel, current, labelLayout);
+					if (edgeLabelCandidate != null)
+					{
+						ylist.Add(edgeLabelCandidate);
+					}
+				}
+			}
+			return ylist;
+		}
+
+		public object CreateModelParameter(YOrientedRectangle labelBounds, IEdgeLayout edgeLayout, INodeLayout sourceLayout, INodeLayout targetLayout)
+		{
+			// Without a finder the default parameter is returned and labelBounds is ignored.
+			var ilabelModelParameterFinder = this.label.Lookup(typeof(ILabelModelParameterFinder)) as ILabelModelParameterFinder;
+			if (ilabelModelParameterFinder != null)
+			{
+				SimpleLabel simpleLabel = this.CreateConfiguredLabel(edgeLayout, sourceLayout, targetLayout, labelBounds.Width, labelBounds.Height);
+				ILabelModelParameter labelModelParameter = ilabelModelParameterFinder.FindBestParameter(simpleLabel, this.label.LayoutParameter.Model, labelBounds.ToImmutableOrientedRectangle());
+				return labelModelParameter;
+			}
+			return this.DefaultParameter;
+		}
+
+		private readonly IEdge edge;
+
+		private readonly IPortStyle portStyle;
+
+		private readonly bool atSource;
+
+		private readonly ILabel label;
+
+		private readonly LayoutGraphAdapter layoutGraphAdapter;
+
+		private readonly IEdgeStyle edgeStyle;
+
+		private readonly INodeStyle sourceNodeStyle;
+
+		private readonly INodeStyle targetNodeStyle;
+	}
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+ /// <summary>
+ /// Single-method internal contract that consumes a KQA.
+ /// </summary>
+ internal interface JQA { void U(KQA R); }
+}

@@ -1,0 +1,9 @@
+namespace A
+{
+ public interface MGR
+ {
+  OP W { get; }
+  MP M { get; }
+  object I { get; set; }
+ }
+}

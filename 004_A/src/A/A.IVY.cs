@@ -1,0 +1,8 @@
+namespace A
+{
+ /// <summary>
+ /// Two-value enum with R = 0 as the default.
+ /// </summary>
+ public enum NFR : sbyte
+ { R = 0, L = 1 }
+}

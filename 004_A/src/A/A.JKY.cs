@@ -1,0 +1,7 @@
+namespace A
+{
+ /// <summary>
+ /// Extends PLR and exposes another PLR through a settable property.
+ /// </summary>
+ public interface RCR : PLR { PLR IT { get; set; } }
+}

@@ -1,0 +1,10 @@
+namespace A
+{
+ /// <summary>
+ /// Two-value enum with R = 0 as the default.
+ /// </summary>
+ public enum UUR : sbyte
+ {
+  R = 0, L = 1
+ }
+}

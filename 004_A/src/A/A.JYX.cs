@@ -1,0 +1,7 @@
+namespace A
+{
+ /// <summary>
+ /// Single parameterless action.
+ /// </summary>
+ internal interface VGA { void W(); }
+}

@@ -1,0 +1,13 @@
+using System;
+namespace A
+{
+
+ /// <summary>
+ /// Flag bits 1 and 2 only.
+ /// </summary>
+ [Flags]
+ public enum YFR : sbyte
+ {
+  R = 1, L = 2
+ }
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	public interface AMM
+	{
+		void O(KMM M);
+	}
+}

@@ -1,0 +1,9 @@
+namespace A
+{
+    internal class AWM
+    {
+        public AWM()
+        {
+        }
+    }
+}

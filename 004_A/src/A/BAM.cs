@@ -1,0 +1,7 @@
+namespace A
+{
+	public interface BAM
+	{
+		double LM(XDM M);
+	}
+}

@@ -1,0 +1,9 @@
+namespace A
+{
+	public enum BIO : sbyte
+	{
+		M,
+		L,
+		O
+	}
+}

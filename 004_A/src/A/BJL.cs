@@ -1,0 +1,11 @@
+namespace A
+{
+	public interface BJL
+	{
+		int I
+		{
+			get;
+			set;
+		}
+	}
+}

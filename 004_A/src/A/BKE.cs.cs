@@ -1,0 +1,11 @@
+namespace A
+{
+	public enum BKE
+	{
+		/// <summary>
+		/// Two values; 0 is the default.
+		/// </summary>
+		S = 0,
+		P = 1
+	}
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface BRL
+	{
+		void S(AXL M, ARL L, ARL O);
+	}
+}

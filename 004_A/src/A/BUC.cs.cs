@@ -1,0 +1,12 @@
+namespace A
+{
+	public enum BUC : sbyte
+	{
+		/// <summary>
+		/// Three sbyte values; 0 is the default.
+		/// </summary>
+		S = 0,
+		P = 1,
+		L = 2
+	}
+}

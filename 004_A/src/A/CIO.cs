@@ -1,0 +1,9 @@
+namespace A
+{
+	public enum CIO : sbyte
+	{
+		M,
+		L,
+		O
+	}
+}

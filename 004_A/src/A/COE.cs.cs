@@ -1,0 +1,10 @@
+namespace A
+{
+	public enum COE : sbyte
+	{
+		/// <summary>
+		/// Two sbyte values; 0 is the default.
+		/// </summary>
+		S = 0,P = 1
+	}
+}

@@ -1,0 +1,14 @@
+namespace A
+{
+	/// <summary>
+	/// MIM extends this interface.
+	/// </summary>
+	internal interface DCD
+	{
+		void IQ(CJD I);
+
+		void QQ();
+
+		void DQ();
+	}
+}

@@ -1,0 +1,11 @@
+namespace A
+{
+	public enum DGM : sbyte
+	{
+		M = 1,
+		L,
+		O,
+		T,
+		S
+	}
+}

@@ -1,0 +1,12 @@
+namespace A
+{
+	public enum DKQ : sbyte
+	{
+		I = -1,
+		Q,
+		D,
+		M = 4,
+		T,
+		F
+	}
+}

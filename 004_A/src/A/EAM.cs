@@ -1,0 +1,9 @@
+namespace A
+{
+	public enum EAM : sbyte
+	{
+		M,
+		L,
+		O
+	}
+}

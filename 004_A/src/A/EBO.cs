@@ -1,0 +1,10 @@
+namespace A
+{
+	public enum EBO : sbyte
+	{
+		M,
+		L,
+		O,
+		T
+	}
+}

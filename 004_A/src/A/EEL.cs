@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface EEL
+	{
+		void M(bool M);
+	}
+}

@@ -1,0 +1,10 @@
+namespace A
+{
+	public enum EHM : sbyte
+	{
+		M,
+		L,
+		O,
+		T
+	}
+}

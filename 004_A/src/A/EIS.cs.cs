@@ -1,0 +1,11 @@
+namespace A
+{
+
+	internal interface EIS
+	{
+		/// <summary>
+		/// Internal contract returning a double for two arguments.
+		/// </summary>
+		double D(UIS S, VAS P);
+	}
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface ETL
+	{
+		EDL EM(LIL M, VYL L, TDL O);
+	}
+}

@@ -1,0 +1,8 @@
+namespace A
+{
+	public enum FBO : sbyte
+	{
+		M,
+		L
+	}
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	public interface FHM
+	{
+		void M(GHM M);
+	}
+}

@@ -1,0 +1,10 @@
+namespace A
+{
+	/// <summary>
+	/// Extends UH with BK, which returns an OJC.
+	/// </summary>
+	internal interface FJC : UH
+	{
+		OJC BK();
+	}
+}

@@ -1,0 +1,8 @@
+namespace A
+{
+	public enum FTM : sbyte
+	{
+		M,
+		L
+	}
+}

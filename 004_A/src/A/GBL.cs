@@ -1,0 +1,7 @@
+namespace A
+{
+	public interface GBL
+	{
+		void W(NBL W);
+	}
+}

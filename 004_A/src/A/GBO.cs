@@ -1,0 +1,9 @@
+namespace A
+{
+	public enum GBO
+	{
+		M,
+		L,
+		O
+	}
+}

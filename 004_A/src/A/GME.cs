@@ -1,0 +1,12 @@
+namespace A
+{
+	/// <summary>
+	/// Backed by sbyte, with values 0 to 2.
+	/// </summary>
+	public enum GME : sbyte
+	{
+		S,
+		P,
+		L
+	}
+}

@@ -1,0 +1,10 @@
+namespace A
+{
+	public enum GVL : sbyte
+	{
+		W,
+		L,
+		M,
+		J
+	}
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	public interface HEC
+	{
+		void F(OFC G, DBC M);
+	}
+}

@@ -1,0 +1,11 @@
+namespace A
+{
+	public enum HGM : sbyte
+	{
+		M,
+		L,
+		O,
+		T = 4,
+		S = 8
+	}
+}

@@ -1,0 +1,8 @@
+namespace A
+{
+	public enum HKL : sbyte
+	{
+		W,
+		L
+	}
+}

@@ -1,0 +1,9 @@
+namespace A
+{
+    internal class HWM
+    {
+        public HWM()
+        {
+        }
+    }
+}

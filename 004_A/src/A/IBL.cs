@@ -1,0 +1,10 @@
+namespace A
+{
+	public enum IBL : sbyte
+	{
+		W,
+		L,
+		M,
+		J
+	}
+}

@@ -1,0 +1,9 @@
+namespace A
+{
+	public interface IJL
+	{
+		OJL J(YF W);
+
+		KJL M(WG W);
+	}
+}

@@ -1,0 +1,14 @@
+namespace A
+{
+	public interface IMM : CB
+	{
+		DLM JM
+		{
+			get;
+		}
+
+		void SM();
+
+		void UM();
+	}
+}

@@ -1,0 +1,10 @@
+namespace A
+{
+	public enum IPL : sbyte
+	{
+		W,
+		L,
+		M,
+		J
+	}
+}

@@ -1,0 +1,11 @@
+namespace A
+{
+	public enum IRO
+	{
+		M,
+		L,
+		O,
+		T,
+		S
+	}
+}

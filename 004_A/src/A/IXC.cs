@@ -1,0 +1,7 @@
+namespace A
+{
+	public enum IXC : sbyte
+	{
+		G = 0, M = 1, I = 2
+	}
+}

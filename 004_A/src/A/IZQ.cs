@@ -1,0 +1,10 @@
+using System;
+namespace A
+{
+	[Flags]
+	public enum IZQ : sbyte
+	{
+		I = 1,
+		Q
+	}
+}

@@ -1,0 +1,9 @@
+namespace A
+{
+	public enum JAM : sbyte
+	{
+		M,
+		L,
+		O
+	}
+}

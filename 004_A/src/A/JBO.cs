@@ -1,0 +1,14 @@
+namespace A
+{
+	public enum JBO : sbyte
+	{
+		M,
+		L,
+		O,
+		T,
+		S,
+		U,
+		J,
+		Z
+	}
+}

@@ -1,0 +1,14 @@
+namespace A
+{
+	/// <summary>
+	/// Exposes a single read-only object through I.
+	/// </summary>
+	public interface JPK
+	{
+		object I
+		{
+			get;
+		}
+
+	}
+}

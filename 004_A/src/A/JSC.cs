@@ -1,0 +1,11 @@
+namespace A
+{
+	/// <summary>
+	/// Backed by short, with values 0 and 1.
+	/// </summary>
+	internal enum JSC : short
+	{
+		S,
+		P
+	}
+}

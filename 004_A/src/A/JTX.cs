@@ -1,0 +1,9 @@
+namespace A
+{
+	public interface JTX
+	{
+		void L(JG W);
+
+		void M();
+	}
+}

@@ -1,0 +1,10 @@
+namespace A
+{
+	public enum KBO
+	{
+		M,
+		L,
+		O,
+		T
+	}
+}

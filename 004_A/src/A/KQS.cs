@@ -1,0 +1,10 @@
+namespace A
+{
+	/// <summary>
+	/// A single parameterless method.
+	/// </summary>
+	internal interface KQS
+	{
+		void R();
+	}
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	public interface KUM
+	{
+		void K(GIM M, DLM L);
+	}
+}

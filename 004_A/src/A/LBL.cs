@@ -1,0 +1,11 @@
+namespace A
+{
+	internal interface LBL
+	{
+		void NM(BXL M);
+
+		void MM();
+
+		void LM();
+	}
+}

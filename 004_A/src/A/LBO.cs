@@ -1,0 +1,9 @@
+namespace A
+{
+	public enum LBO : sbyte
+	{
+		M,
+		L,
+		O
+	}
+}

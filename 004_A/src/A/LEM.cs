@@ -1,0 +1,9 @@
+namespace A
+{
+	public enum LEM
+	{
+		M = -1,
+		L,
+		O
+	}
+}

@@ -1,0 +1,10 @@
+namespace A
+{
+	/// <summary>
+	/// A single parameterless predicate.
+	/// </summary>
+	internal interface LMK
+	{
+		bool K();
+	}
+}

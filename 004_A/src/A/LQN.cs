@@ -1,0 +1,9 @@
+namespace A
+{
+  internal interface LQN
+  {
+    // properties
+    [System.Runtime.CompilerServices.SpecialName]
+    void W(bool W);
+  }
+}

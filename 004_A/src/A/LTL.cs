@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface LTL
+	{
+		void OM(VYL M, NIL L);
+	}
+}

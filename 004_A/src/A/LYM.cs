@@ -1,0 +1,11 @@
+namespace A
+{
+	public interface LYM
+	{
+		void M(GIM M, OYM L);
+
+		void L(GIM M, OYM L, PNM O);
+
+		void O(GIM M, OYM L);
+	}
+}

@@ -1,0 +1,13 @@
+namespace A
+{
+	internal interface MIL
+	{
+		double J();
+
+		double Z();
+
+		LIL Q();
+
+		LIL F();
+	}
+}

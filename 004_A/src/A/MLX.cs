@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface MLX
+	{
+		void G(GV W, WS L, sbyte M);
+	}
+}

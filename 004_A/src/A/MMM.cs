@@ -1,0 +1,14 @@
+namespace A
+{
+	public interface MMM : CB
+	{
+		PNM TM
+		{
+			get;
+		}
+
+		void SM();
+
+		void UM();
+	}
+}

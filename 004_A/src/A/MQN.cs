@@ -1,0 +1,11 @@
+namespace A
+{
+  internal interface MQN
+  {
+    /// <summary>
+    /// Parameterless bool accessor marked SpecialName.
+    /// </summary>
+    [System.Runtime.CompilerServices.SpecialName]
+    bool W();
+  }
+}

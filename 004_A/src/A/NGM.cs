@@ -1,0 +1,15 @@
+namespace A
+{
+	public interface NGM : KDM
+	{
+		VDM Z
+		{
+			get;
+		}
+
+		VVM F
+		{
+			get;
+		}
+	}
+}

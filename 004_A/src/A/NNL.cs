@@ -1,0 +1,9 @@
+namespace A
+{
+    internal class NNL
+    {
+        public NNL()
+        {
+        }
+    }
+}

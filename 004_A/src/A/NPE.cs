@@ -1,0 +1,11 @@
+namespace A
+{
+	/// <summary>
+	/// Backed by sbyte, with values 0 and 1.
+	/// </summary>
+	public enum NPE : sbyte
+	{
+		S,
+		P
+	}
+}

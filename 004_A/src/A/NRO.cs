@@ -1,0 +1,11 @@
+namespace A
+{
+	public enum NRO : sbyte
+	{
+		M,
+		L,
+		O,
+		T,
+		S
+	}
+}

@@ -1,0 +1,11 @@
+namespace A
+{
+  internal interface NRS
+  {
+    // methods
+    void GN(SPS W);
+    // properties
+    [System.Runtime.CompilerServices.SpecialName]
+    GJ L();
+  }
+}

@@ -1,0 +1,14 @@
+namespace A
+{
+	public enum NZM : sbyte
+	{
+		M,
+		L,
+		O,
+		T,
+		S,
+		U,
+		J,
+		Z
+	}
+}

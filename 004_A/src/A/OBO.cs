@@ -1,0 +1,9 @@
+namespace A
+{
+	public enum OBO : sbyte
+	{
+		M,
+		L,
+		O
+	}
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface ONO : LBL
+	{
+		void OM(BNO M);
+	}
+}

@@ -1,0 +1,11 @@
+namespace A
+{
+	public enum OVX : sbyte
+	{
+		W,
+		L,
+		M,
+		J,
+		Z
+	}
+}

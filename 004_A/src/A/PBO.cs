@@ -1,0 +1,12 @@
+namespace A
+{
+	public enum PBO : sbyte
+	{
+		M,
+		L,
+		O,
+		T,
+		S,
+		U
+	}
+}

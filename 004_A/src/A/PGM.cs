@@ -1,0 +1,10 @@
+namespace A
+{
+	public enum PGM
+	{
+		M = 1,
+		L,
+		O,
+		T
+	}
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	public enum PIC : sbyte
+	{
+		G = 0, M = 1
+	}
+}

@@ -1,0 +1,9 @@
+namespace A
+{
+	public enum PIO : sbyte
+	{
+		M,
+		L,
+		O
+	}
+}

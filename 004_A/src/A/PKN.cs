@@ -1,0 +1,9 @@
+namespace A
+{
+  public interface PKN
+  {
+    // properties
+    int L
+    { get; set; }
+  }
+}

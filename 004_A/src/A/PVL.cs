@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface PVL
+	{
+		void T(CVL M);
+	}
+}

@@ -1,0 +1,9 @@
+namespace A
+{
+	internal interface QAM
+	{
+		void PL(WAL W);
+
+		void AL(WAL W);
+	}
+}

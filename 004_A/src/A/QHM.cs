@@ -1,0 +1,13 @@
+namespace A
+{
+	public interface QHM
+	{
+		YHM I(DLM M);
+
+		JHM D(PNM M);
+
+		KHM G(IDM M);
+
+		ZHM P(NGM M);
+	}
+}

@@ -1,0 +1,10 @@
+namespace A
+{
+	/// <summary>
+	/// Maps a node to a WVE.
+	/// </summary>
+	internal interface QRS
+	{
+		WVE S(KSE S);
+	}
+}

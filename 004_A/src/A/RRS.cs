@@ -1,0 +1,10 @@
+namespace A
+{
+  internal interface RRS
+  {
+    /// <summary>
+    /// Maps one NJ to another NJ.
+    /// </summary>
+    NJ S(NJ W);
+  }
+}

@@ -1,0 +1,11 @@
+namespace A
+{
+	public enum RVX
+	{
+		W,
+		L,
+		M,
+		J,
+		Z
+	}
+}

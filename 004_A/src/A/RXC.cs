@@ -1,0 +1,7 @@
+namespace A
+{
+	public interface RXC
+	{
+		object I { get; }
+	}
+}

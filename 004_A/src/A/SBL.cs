@@ -1,0 +1,11 @@
+using System;
+namespace A
+{
+	public interface SBL
+	{
+		System.Object M
+		{
+			get;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace A
+{
+	public enum SBO : sbyte
+	{
+		M,
+		L,
+		O
+	}
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface SCL
+	{
+		PNM L(PNM M);
+	}
+}

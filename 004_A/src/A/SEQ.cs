@@ -1,0 +1,14 @@
+namespace A
+{
+	/// <summary>
+	/// O is readable and writable.
+	/// </summary>
+	public interface SEQ
+	{
+		int O
+		{
+			get;
+			set;
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface SKL
+	{
+		void L(NIL.WKL M, VYL L, TDL O);
+	}
+}

@@ -1,0 +1,9 @@
+namespace A
+{
+	public enum SMM : sbyte
+	{
+		M = 1,
+		L,
+		O
+	}
+}

@@ -1,0 +1,2 @@
+namespace A{
+internal interface STQ:MS{ATQ CX();}}

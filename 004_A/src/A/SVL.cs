@@ -1,0 +1,8 @@
+namespace A
+{
+	public enum SVL : sbyte
+	{
+		W,
+		L
+	}
+}

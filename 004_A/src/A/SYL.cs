@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface SYL
+	{
+		void U(RKL M);
+	}
+}

@@ -1,0 +1,8 @@
+namespace A
+{
+	public enum TAM : sbyte
+	{
+		M,
+		L
+	}
+}

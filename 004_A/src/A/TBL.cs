@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface TBL
+	{
+		CVL J();
+	}
+}

@@ -1,0 +1,5 @@
+namespace A {
+internal interface TDG {
+	void S(XNG U, XDG G, XDG T);
+}
+}

@@ -1,0 +1,2 @@
+namespace A {
+public enum THX:sbyte{Z=0,T=1,Q=2}}

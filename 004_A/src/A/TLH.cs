@@ -1,0 +1,13 @@
+namespace A
+{
+  public enum TLH : sbyte
+  {
+    /// <summary>
+    /// Starts at 1, so zero names no member.
+    /// </summary>
+    W = 0x1,
+    S = 0x2,
+    H = 0x3,
+    K = 0x4
+  }
+}

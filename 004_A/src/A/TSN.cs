@@ -1,0 +1,11 @@
+namespace A
+{
+  public enum TSN : int
+  {
+    /// <summary>
+    /// Two int values; W is the default.
+    /// </summary>
+    W = 0x0,
+    S = 0x1
+  }
+}

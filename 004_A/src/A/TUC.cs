@@ -1,0 +1,13 @@
+namespace A
+{
+	/// <summary>
+	/// Values 0 to 3.
+	/// </summary>
+	public enum TUC
+	{
+		S,
+		P,
+		L,
+		T
+	}
+}

@@ -1,0 +1,2 @@
+namespace A {
+internal interface TVT{void Z(bool Z);}}

@@ -1,0 +1,12 @@
+namespace A
+{
+	/// <summary>
+	/// The backing type is sbyte, with values 0 to 2.
+	/// </summary>
+	public enum TZQ : sbyte
+	{
+		I,
+		Q,
+		D
+	}
+}

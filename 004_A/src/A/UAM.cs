@@ -1,0 +1,11 @@
+namespace A
+{
+	public enum UAM : sbyte
+	{
+		M,
+		L,
+		O,
+		T,
+		S
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+namespace A
+{
+	public interface UBL
+	{
+		System.Object M
+		{
+			get;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using zaldaNia.jalsaTro.Algorithms;
+
+namespace A
+{
+	public interface UBZ
+	{
+		void Z(UV K);
+		void I();
+	}
+}

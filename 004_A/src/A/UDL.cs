@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface UDL
+	{
+		void L(ZDL.JDL M);
+	}
+}

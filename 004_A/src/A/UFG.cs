@@ -1,0 +1,5 @@
+namespace A {
+internal interface UFG {
+	void R(RFG U);
+}
+}

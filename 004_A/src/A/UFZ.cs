@@ -1,0 +1,12 @@
+namespace A
+{
+	/// <summary>
+	/// sbyte-backed values 0 to 2; K is the default.
+	/// </summary>
+	public enum UFZ : sbyte
+	{
+		K = 0,
+		Z = 1,
+		I = 2
+	}
+}

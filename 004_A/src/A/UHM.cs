@@ -1,0 +1,11 @@
+namespace A
+{
+	public enum UHM : sbyte
+	{
+		M,
+		L,
+		O,
+		T,
+		S
+	}
+}

@@ -1,0 +1,2 @@
+namespace A{
+internal interface UST{void EX(TMT Z);KZX JX ();}}

@@ -1,0 +1,9 @@
+namespace A
+{
+	public interface UXC
+	{
+		object R { get; }
+		YXC L { get; }
+		KGC H { get; }
+	}
+}

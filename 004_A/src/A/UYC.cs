@@ -1,0 +1,14 @@
+namespace A
+{
+	/// <summary>
+	/// Backed by sbyte, with values 0 to 4.
+	/// </summary>
+	public enum UYC : sbyte
+	{
+		S,
+		P,
+		L,
+		T,
+		R
+	}
+}

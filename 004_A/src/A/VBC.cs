@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface VBC
+	{
+		bool M(object G);
+	}
+}

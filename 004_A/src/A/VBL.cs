@@ -1,0 +1,9 @@
+namespace A
+{
+	internal interface VBL
+	{
+		void ZM(BXL M);
+
+		NMM K();
+	}
+}

@@ -1,0 +1,2 @@
+namespace A{
+public interface VDX{int Q{get;set;}bool V();}}

@@ -1,0 +1,9 @@
+namespace A
+{
+  public interface VEN : A.QEN
+  {
+    // properties
+    KGN U
+    { get; }
+  }
+}

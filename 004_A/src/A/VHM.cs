@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface VHM
+	{
+		WG L(WG W);
+	}
+}

@@ -1,0 +1,9 @@
+namespace A
+{
+	public enum VIO : sbyte
+	{
+		M,
+		L,
+		O
+	}
+}

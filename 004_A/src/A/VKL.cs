@@ -1,0 +1,8 @@
+namespace A
+{
+	public enum VKL : sbyte
+	{
+		W,
+		L
+	}
+}

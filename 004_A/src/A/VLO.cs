@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface VLO : CB
+	{
+		void ZM(PNM[] M);
+	}
+}

@@ -1,0 +1,8 @@
+using System.Collections;
+namespace A
+{
+	public interface VNM : EHM
+	{
+		IComparer SC();
+	}
+}

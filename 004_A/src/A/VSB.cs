@@ -1,0 +1,8 @@
+namespace A
+{
+	internal interface VSB
+	{
+		bool R(WSB G);
+		double L(WSB G);
+	}
+}

@@ -1,0 +1,11 @@
+namespace A
+{
+	/// <summary>
+	/// Values 0 and 1.
+	/// </summary>
+	public enum VUC
+	{
+		S,
+		P
+	}
+}

@@ -1,0 +1,9 @@
+namespace A
+{
+    internal class VWM
+    {
+        public VWM()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface VZM
+	{
+		void L(OPM.APM W, MZM L, HAM M);
+	}
+}

@@ -1,0 +1,2 @@
+namespace A {
+internal interface WAT{void ZX(OLT Z);void XX();void TX();}}

@@ -1,0 +1,9 @@
+namespace A
+{
+	internal interface WBL
+	{
+		void DM(TCL M);
+
+		NMM GM();
+	}
+}

@@ -1,0 +1,59 @@
+using System;
+namespace A {
+  internal class WBM:IBM {
+    private int sumZ;private long sumSquaresZ;
+    public WBM(double x,double y,double width,double height):base(x,y,width,height) {
+    }
+    [System.Runtime.CompilerServices.SpecialName]public virtual double G() 
+    {
+      return QBM.S(apu.Count,sumZ,sumSquaresZ);
+    }
+    [System.Runtime.CompilerServices.SpecialName]public virtual double S() 
+    {
+      if(apu.Count==0){
+        return 0;
+      }
+      return(double)sumZ/(double)apu.Count;
+    }
+    public virtual void G(VMG node,double x,double y,double z) {
+      if(double.IsNaN(x)){
+        throw new System.ArgumentException("x is NaN");
+      }
+      if(double.IsNaN(y)){
+        throw new System.ArgumentException("y is NaN");
+      }
+      if(double.IsNaN(z)){
+        throw new System.ArgumentException("z is NaN");
+      }
+      base.L(node,x,y);
+      // z goes into the totals unrounded, unlike x and y, and the result is cut to int.
+      sumZ=(int)(sumZ-z);
+      sumSquaresZ=(long)(sumSquaresZ-z*z);
+    }
+    public virtual void S(VMG node,double x,double y,double z) {
+      if(double.IsNaN(x)){
+        throw new System.ArgumentException("x is NaN");
+      }
+      if(double.IsNaN(y)){
+        throw new System.ArgumentException("y is NaN");
+      }
+      if(double.IsNaN(z)){
+        throw new System.ArgumentException("z is NaN");
+      }
+      base.R(node,x,y);
+      sumZ=(int)(sumZ+z);
+      sumSquaresZ=(long)(sumSquaresZ+z*z);
+    }
+    /// <summary>
+    /// Blocked so every addition keeps the z totals in step with the x and y totals.
+    /// </summary>
+    public override void R(VMG node,double x,double y) {
+      throw new System.InvalidOperationException(
+        "Please call addNode(Node,double,double,double) instead");
+    }
+    public override void L(VMG node,double x,double y) {
+      throw new System.InvalidOperationException(
+        "Please call removeNode(Node,double,double,double) instead");
+    }
+  }
+}

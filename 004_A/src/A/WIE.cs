@@ -1,0 +1,12 @@
+namespace A
+{
+	/// <summary>
+	/// Backed by sbyte, with values 0 to 2.
+	/// </summary>
+	public enum WIE : sbyte
+	{
+		S,
+		P,
+		L
+	}
+}

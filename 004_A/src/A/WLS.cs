@@ -1,0 +1,10 @@
+namespace A
+{
+  internal interface WLS
+  {
+    /// <summary>
+    /// Single method taking an HLS.
+    /// </summary>
+    void K(HLS W);
+  }
+}

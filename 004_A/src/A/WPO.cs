@@ -1,0 +1,9 @@
+using System.Collections;
+
+namespace A
+{
+	public interface WPO : SFO
+	{
+		IComparer QM();
+	}
+}

@@ -1,0 +1,2 @@
+namespace A {
+public interface WQX{bool RC(HHX Z);void QC(HHX Z);}}

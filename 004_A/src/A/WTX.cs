@@ -1,0 +1,2 @@
+namespace A{
+internal interface WTX{bool T(object Z);}}

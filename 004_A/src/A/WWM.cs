@@ -1,0 +1,9 @@
+namespace A
+{
+    internal class WWM
+    {
+        public WWM()
+        {
+        }
+    }
+}

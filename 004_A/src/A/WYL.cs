@@ -1,0 +1,9 @@
+namespace A
+{
+	internal interface WYL
+	{
+		bool U(VYL M);
+
+		double J(VYL M);
+	}
+}

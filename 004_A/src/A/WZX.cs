@@ -1,0 +1,2 @@
+namespace A {
+public interface WZX:MS{JZX RX{get;}void YX();void IX();}}

@@ -1,0 +1,17 @@
+namespace A
+{
+	/// <summary>
+	/// Same member list as IEE.
+	/// </summary>
+	public interface XBE : WBE
+	{
+		void H(object S, object P);
+		object Q(object S);
+		void U(object S, bool P);
+		bool M(object S);
+		void O(object S, double P);
+		double D(object S);
+		void G(object S, int P);
+		int J(object S);
+	}
+}

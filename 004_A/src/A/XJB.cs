@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface XJB
+	{
+		void U(OQB G, OJB M, OJB I);
+	}
+}

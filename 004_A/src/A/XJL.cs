@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface XJL
+	{
+		EYM M(DLM M);
+	}
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	public interface XTL
+	{
+		double ML(POL W);
+	}
+}

@@ -1,0 +1,11 @@
+namespace A
+{
+  public enum XUN : sbyte
+  {
+    /// <summary>
+    /// Two values 0 and 1.
+    /// </summary>
+    W = 0x0,
+    S = 0x1,
+  }
+}

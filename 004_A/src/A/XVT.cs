@@ -1,0 +1,2 @@
+namespace A{
+internal interface XVT{bool Z();}}

@@ -1,0 +1,2 @@
+namespace A {
+internal interface XZQ:JST {KZX OX ();WZX GX ();void AX (OZQ Z);void SX (QXX Z);PTX BX ();PTX CX ();}}

@@ -1,0 +1,5 @@
+namespace A {
+internal interface YBG : AFG {
+	void TU(TOG U);
+}
+}

@@ -1,0 +1,5 @@
+namespace A {
+internal interface YCU {
+	bool U();
+}
+}

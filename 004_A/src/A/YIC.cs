@@ -1,0 +1,7 @@
+namespace A
+{
+	public enum YIC : sbyte
+	{
+		G = 0, M = 1
+	}
+}

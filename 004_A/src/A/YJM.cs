@@ -1,0 +1,7 @@
+namespace A
+{
+	public interface YJM
+	{
+		void L(GIM M, OYM L, EYM O, EYM T);
+	}
+}

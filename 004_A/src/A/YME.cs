@@ -1,0 +1,14 @@
+using System;
+
+namespace A
+{
+	/// <summary>
+	/// Two bits, S=1 and P=2.
+	/// </summary>
+	[Flags]
+	public enum YME : sbyte
+	{
+		S = 1,
+		P = 2
+	}
+}

@@ -1,0 +1,9 @@
+namespace A
+{
+  public interface YPN
+  {
+    // properties
+    object H
+    { get; }
+  }
+}

@@ -1,0 +1,2 @@
+namespace A {
+public enum YRX:sbyte{Z=0,T=1}}

@@ -1,0 +1,10 @@
+namespace A
+{
+	/// <summary>
+	/// A predicate over an object.
+	/// </summary>
+	internal interface YSE
+	{
+		bool P(object S);
+	}
+}

@@ -1,0 +1,9 @@
+using System.Runtime.CompilerServices;
+namespace A
+{
+	internal interface YTB
+	{
+		[SpecialName]
+		object R();
+	}
+}

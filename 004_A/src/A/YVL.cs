@@ -1,0 +1,11 @@
+namespace A
+{
+	internal interface YVL
+	{
+		void OM(AXL M);
+
+		void EM();
+
+		int TM();
+	}
+}

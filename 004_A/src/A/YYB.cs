@@ -1,0 +1,9 @@
+using System.Runtime.CompilerServices;
+namespace A
+{
+	internal interface YYB
+	{
+		[SpecialName]
+		bool G();
+	}
+}

@@ -1,0 +1,11 @@
+namespace A
+{
+  internal interface ZES
+  {
+    /// <summary>
+    /// ON and EN share one signature, a single WEN.
+    /// </summary>
+    void ON(WEN W);
+    void EN(WEN W);
+  }
+}

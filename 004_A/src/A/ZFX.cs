@@ -1,0 +1,2 @@
+namespace A{
+public enum ZFX:sbyte{Z=0,T=1,Q=2,V=3}}

@@ -1,0 +1,10 @@
+namespace A
+{
+	public interface ZHM
+	{
+		object O
+		{
+			get;
+		}
+	}
+}

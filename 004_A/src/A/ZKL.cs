@@ -1,0 +1,7 @@
+namespace A
+{
+	internal interface ZKL
+	{
+		double D(LIL M, VYL L);
+	}
+}

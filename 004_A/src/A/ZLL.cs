@@ -1,0 +1,7 @@
+namespace A
+{
+	public interface ZLL
+	{
+		void BM(WAL W, HJL L, IJL M, TJL J);
+	}
+}

@@ -1,0 +1,5 @@
+namespace A {
+internal interface ZSG {
+	void Q(SHG U);
+}
+}

@@ -1,0 +1,8 @@
+namespace A
+{
+  internal interface ZVN
+  {
+    // methods
+    void HN(NFS W, EOS S);
+  }
+}

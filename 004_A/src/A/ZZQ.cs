@@ -1,0 +1,2 @@
+namespace A {
+internal interface ZZQ:WAT {void QX (OZQ Z);}}

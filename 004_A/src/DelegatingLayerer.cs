@@ -1,0 +1,71 @@
+using System;
+using zaldaNia.Algorithms;
+using zaldaNia.Layout;
+using zaldaNia.Layout.Hierarchic;
+
+/// <summary>
+/// Adapts an ILayerAssigner2 to ILayerer: builds the layers it reports and reverses the edges it
+/// reports.
+/// </summary>
+internal class DelegatingLayerer : ILayerer
+{
+    public DelegatingLayerer(ILayerAssigner2 assigner)
+    {
+        if (assigner == null)
+        {
+            // A null assigner is rejected here and in the setter so AssignLayers never
+            // dereferences null.
+            throw new ArgumentException();
+        }
+
+        layerAssigner = assigner;
+    }
+
+    public virtual void AssignLayers(LayoutGraph graph, ILayers layers, ILayoutDataProvider dataProvider)
+    {
+        EdgeList edgeList = new EdgeList();
+        INodeMap nodeMap = graph.CreateNodeMap();
+        // The return value is the number of layers; every node must map to an index below it.
+        int num = layerAssigner.AssignNodeLayer(graph, nodeMap, edgeList);
+        for (int i = 0; i < num; i++)
+        {
+            // Layers are inserted in ascending order, so layer i ends up at position i.
+            layers.Insert(LayerType.Normal, i);
+        }
+
+        INodeCursor nodeCursor = graph.GetNodeCursor();
+        while (nodeCursor.Ok)
+        {
+            Node node = nodeCursor.Node;
+            int layerIndex = nodeMap.GetInt(node);
+            layers.GetLayer(layerIndex).Add(node);
+            nodeCursor.Next();
+        }
+
+        // Edges are reversed only after all nodes are placed, matching the layering the assigner
+        // computed.
+        for (ListCell listCell = edgeList.FirstCell; listCell != null; listCell = listCell.Succ())
+        {
+            graph.ReverseEdge((Edge)listCell.Info);
+        }
+
+        graph.DisposeNodeMap(nodeMap);
+    }
+
+    public virtual ILayerAssigner2 get_LayerAssigner()
+    {
+        return layerAssigner;
+    }
+
+    public virtual void set_LayerAssigner(ILayerAssigner2 assigner)
+    {
+        if (assigner == null)
+        {
+            throw new ArgumentException();
+        }
+
+        layerAssigner = assigner;
+    }
+
+    private ILayerAssigner2 layerAssigner;
+}

@@ -1,0 +1,9 @@
+using zaldaNia.jalsaTro.Algorithms;
+
+namespace E
+{
+	internal interface IConfigurationTarget : xF 
+	{
+		Aop Configuration { set; }
+	}
+}

@@ -1,0 +1,103 @@
+using zaldaNia.Algorithms;
+using zaldaNia.Algorithms.Util;
+
+/// <summary>
+/// Layout stage that gives every edge a priority before the base stage runs, and puts edges
+/// collected from groups above all others.
+/// </summary>
+internal class EdgePriorityStage: LayoutStageBase2
+{
+	private EdgeContext layoutContext;
+
+	private GroupTree hierarchy;
+
+	public virtual EdgeContext LayoutContext
+	{
+		set
+		{
+			layoutContext = value;
+		}
+	}
+
+	public virtual GroupTree Hierarchy
+	{
+		set
+		{
+			hierarchy = value;
+		}
+	}
+
+	public override void ApplyEdgePriorities()
+	{
+		IEdgeMap edgeMap = class940_0.vmethod_0().CreateEdgeMap();
+		PlanarEmbedding2 embedding = (PlanarEmbedding2)class940_0.vmethod_1();
+		// Holds the largest cost seen, so group edges can be ranked above every ordinary edge.
+		int maxPriority = 0;
+		IEdgeCursor edgeCursor = class940_0.vmethod_0().GetEdgeCursor();
+		while (edgeCursor.Ok)
+		{
+			Edge edge = edgeCursor.Edge;
+			int priority = embedding.TargetCost(edge);
+			maxPriority = System.Math.Max(maxPriority, priority);
+			edgeMap.SetInt(edge, priority);
+			edgeCursor.Next();
+		}
+		IEdgeMap edgeMap2 = Maps.CreateHashedEdgeMap();
+		IEdgeCursor edgeCursor2 = CollectGroupEdges().Edges();
+		while (edgeCursor2.Ok)
+		{
+			Edge edge2 = edgeCursor2.Edge;
+			// 50000 plus the largest cost keeps these edges above all ordinary ones; with a
+			// largest cost of 7 they get 50007.
+			edgeMap.SetInt(class940_0.vmethod_2(edge2), 50000 + maxPriority);
+			edgeMap2.SetBool(edge2, true);
+			edgeCursor2.Next();
+		}
+		vmethod_20(edgeMap);
+		// Group edges are flagged under this key only while the base stage runs, and the key is
+		// removed right after.
+		graph_0.AddDataProvider(PathCompactor.edgeDpKey_0, edgeMap2);
+		base.ApplyEdgePriorities();
+		graph_0.RemoveDataProvider(PathCompactor.edgeDpKey_0);
+		// The priority map came from the graph's own factory, so it is handed back to it once the
+		// base stage has used it.
+		class940_0.vmethod_0().DisposeEdgeMap(edgeMap);
+	}
+
+	private EdgeList CollectGroupEdges()
+	{
+		EdgeCollector collector = new EdgeCollector(this);
+		TreeWalker.VisitDepthFirstOfContainer(collector, hierarchy);
+		return collector.edges;
+	}
+
+	private class EdgeCollector: IVisitor
+	{
+		internal EdgeList edges;
+
+		private readonly EdgePriorityStage stage;
+
+		public virtual void Visit(IIterator item)
+		{
+			// Only items with no next item that are not at the end are visited; their edges are
+			// the ones collected.
+			if (!item.HasNext() && !item.IsAtEnd())
+			{
+				Node node = ((GroupTreeNode)item).GetNode();
+				IEdgeCursor edgeCursor = stage.layoutContext.GetSortedEdges(node).Edges();
+				while (edgeCursor.Ok)
+				{
+					Edge edge = edgeCursor.Edge;
+					edges.Add(edge);
+					edgeCursor.Next();
+				}
+			}
+		}
+
+		public EdgeCollector(EdgePriorityStage owner)
+		{
+			stage = owner;
+			edges = new EdgeList();
+		}
+	}
+}

@@ -1,0 +1,213 @@
+using zaldaNia.Algorithms.Geometry;
+using zaldaNia.Algorithms;
+using System;
+using Math = System.Math;
+using System.Runtime.CompilerServices;
+
+/// <summary>
+/// Places items at evenly spaced positions from an origin and keeps the ordered connections, whose
+/// count drives the extents.
+/// </summary>
+abstract class GridLayoutBase : IGraphNetwork
+{
+	protected double OriginX;
+
+	protected double ColumnPitch = 10.0;
+
+	protected double ItemWidth = 20.0;
+
+	protected double OriginY;
+
+	protected double Spacing = 10.0;
+
+	protected double ItemHeight;
+
+	protected double BottomMargin2;
+
+	protected double RightMargin2;
+
+	private double nextY;
+
+	private double nextX;
+
+	private EdgeList edges;
+
+	public GridLayoutBase()
+	{
+		Recalculate();
+	}
+
+	[SpecialName]
+	public virtual double Stiffness()
+	{
+		int count = NodeCount();
+		if (count < 1)
+		{
+			return OriginY;
+		}
+		// The extent covers the first item plus (count-1) steps. For example, with 3 items,
+		// OriginY 0, ItemHeight 0 and Spacing 10, the result is 20.
+		return OriginY + ItemHeight + (double)(count - 1) * Spacing;
+	}
+
+	[SpecialName]
+	public virtual double Radius()
+	{
+		int count = NodeCount();
+		if (count < 1)
+		{
+			return OriginX;
+		}
+		// This uses Spacing, not ColumnPitch, unlike Tension.
+		return OriginX + ItemWidth + (double)(count - 1) * Spacing;
+	}
+
+	[SpecialName]
+	public virtual double Damping()
+	{
+		int count = NodeCount();
+		if (count < 1)
+		{
+			return OriginY;
+		}
+		return OriginY + ItemHeight + (double)(count - 1) * Spacing + BottomMargin2;
+	}
+
+	[SpecialName]
+	public virtual double Tension()
+	{
+		int count = NodeCount();
+		if (count < 1)
+		{
+			return OriginX;
+		}
+		return OriginX + ItemWidth + (double)(count - 1) * ColumnPitch + RightMargin2;
+	}
+
+	/// <summary>
+	/// Resets the position cursors to the first slot; every setter calls this, so changing a
+	/// setting restarts the sequence.
+	/// </summary>
+	public virtual void Recalculate()
+	{
+		nextY = OriginY + ItemHeight;
+		nextX = OriginX + ItemWidth;
+	}
+
+	/// <summary>
+	/// Returns the current y slot and advances by Spacing; each call consumes one slot.
+	/// </summary>
+	public virtual double Weight()
+	{
+		double result = nextY;
+		nextY += Spacing;
+		return result;
+	}
+
+	public virtual double Cost()
+	{
+		double result = nextX;
+		nextX += ColumnPitch;
+		return result;
+	}
+
+	[SpecialName]
+	public virtual void RightMargin(double value)
+	{
+		ItemHeight = value;
+		Recalculate();
+	}
+
+	[SpecialName]
+	public virtual void MinY(double value)
+	{
+		ItemWidth = value;
+		Recalculate();
+	}
+
+	[SpecialName]
+	public virtual void LeftMargin(double value)
+	{
+		OriginY = value;
+		Recalculate();
+	}
+
+	[SpecialName]
+	public virtual void BottomMargin(double value)
+	{
+		// Sets the spacing and the bottom margin together.
+		Spacing = BottomMargin2 = value;
+		Recalculate();
+	}
+
+	[SpecialName]
+	public virtual void TopMargin(double value)
+	{
+		BottomMargin2 = value;
+		Recalculate();
+	}
+
+	[SpecialName]
+	public virtual void MinX(double value)
+	{
+		OriginX = value;
+		Recalculate();
+	}
+
+	[SpecialName]
+	public virtual void MaxY(double value)
+	{
+		// Sets the column pitch and the right margin together.
+		ColumnPitch = RightMargin2 = value;
+		Recalculate();
+	}
+
+	[SpecialName]
+	public virtual void MaxX(double value)
+	{
+		RightMargin2 = value;
+		Recalculate();
+	}
+
+	public virtual void AddEdge(Edge edge)
+	{
+		Edges().AddLast(edge);
+	}
+
+	public virtual int NodeCount()
+	{
+		if (edges == null)
+		{
+			return 0;
+		}
+		return edges.Count;
+	}
+
+	[SpecialName]
+	public virtual EdgeList Edges()
+	{
+		if (edges == null)
+		{
+			edges = new EdgeList();
+		}
+		return edges;
+	}
+
+	public virtual YPoint PointAt(double first, double second)
+	{
+		return new YPoint(Interpolate(first, second), Extrapolate(first, second));
+	}
+
+	public virtual void RemoveEdge(Edge edge)
+	{
+		// Inserts at the front of the list, so the edge is added rather than removed and the count
+		// grows.
+		Edges().AddFirst(edge);
+	}
+
+	public abstract YPoint ProjectPoint(double first, double second);
+
+	public abstract double Interpolate(double first, double second);
+
+	public abstract double Extrapolate(double first, double second);
+}

@@ -1,0 +1,10 @@
+namespace k
+{
+	/// <summary>
+	/// Gives a value for an item and element pair.
+	/// </summary>
+	internal interface cXQ
+	{
+		double XE(cHO item, cHe element);
+	}
+}

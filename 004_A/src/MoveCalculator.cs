@@ -1,0 +1,17 @@
+/// <summary>
+/// Computes the offset of a node relative to the center of the whole layout.
+/// </summary>
+internal class MoveCalculator : IPathCalculator
+{
+	public virtual ISegmentMetrics CalculatePath(INodeView view, LayoutContext2 context, ILayoutTarget result)
+	{
+		// The result holds the difference between the layout's mean position and this node's
+		// position; the passed vector is filled and returned.
+		context.GetGraphInterface().GetRootTarget().Combine(view.GetTarget(), result);
+		return result;
+	}
+
+	public MoveCalculator()
+	{
+	}
+}

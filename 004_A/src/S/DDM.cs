@@ -1,0 +1,10 @@
+namespace S
+{
+	internal interface DDM
+	{
+		/// <summary>
+		/// Takes a DDX.
+		/// </summary>
+		void hh(DDX p0);
+	}
+}

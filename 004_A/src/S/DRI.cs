@@ -1,0 +1,10 @@
+namespace S
+{
+	internal interface DRI
+	{
+		/// <summary>
+		/// Takes a DRb.
+		/// </summary>
+		void Cm(DRb p0);
+	}
+}

@@ -1,0 +1,79 @@
+using System.Text;
+using Algo = zaldaNia.Algorithms;
+using Geo = zaldaNia.Algorithms.Geometry;
+
+/// <summary>
+/// Holds Segment2 items in insertion order; every member casts items back to Segment2, so only
+/// Segment2 values may be added.
+/// </summary>
+internal class SegmentList {
+    // Fields
+
+    private Algo.YList items;
+
+    // Constructors
+
+    public SegmentList() {
+        items = new Algo.YList();
+    }
+
+    public SegmentList(Segment2 segment) : this() {
+        AddItem(segment);
+    }
+
+    // Methods
+
+    public virtual void AddItem(Segment2 segment) {
+        items.Add(segment);
+    }
+
+    /// <summary>
+    /// Sums NodeCount over all segments rather than any geometric length; an empty list yields 0.
+    /// </summary>
+    public virtual double TotalLength() {
+        double fWeight = 0;
+        for (Algo.ListCell lc = items.FirstCell; lc != null; lc = lc.Succ()) {
+            Segment2 bs = (Segment2)lc.Info;
+            fWeight += bs.NodeCount;
+        }
+        return fWeight;
+    }
+
+    public virtual Algo.ICursor GetCursor() {
+        return items.Cursor();
+    }
+
+    public virtual Segment2 FirstItem() {
+        return (Segment2)GetCursor().Current;
+    }
+
+    // Other methods
+
+    public static void ApplyToPairs(
+        LabelBox labelBox, SegmentList firstList, SegmentList secondList, int kind) {
+        // Visits every ordered pair, first list outer and second list inner, so the call count is
+        // the product of both sizes and either list being empty means no calls.
+        Algo.ICursor ic0 = firstList.GetCursor();
+        while (ic0.Ok) {
+            Segment2 first = (Segment2)ic0.Current;
+            Algo.ICursor ic1 = secondList.GetCursor();
+            while (ic1.Ok) {
+                Segment2 second = (Segment2)ic1.Current;
+                labelBox.vmethod_13(first, second, kind);
+                ic1.Next();
+            }
+            ic0.Next();
+        }
+    }
+
+    public override string ToString() {
+        StringBuilder sb = new StringBuilder();
+        Algo.ICursor c = GetCursor();
+        while (c.Ok) {
+            Segment2 segment = (Segment2)c.Current;
+            sb.Append(segment.ToString() + "  ");
+            c.Next();
+        }
+        return sb.ToString();
+    }
+}

@@ -1,0 +1,60 @@
+/// <summary>
+/// Pushes a node along its parent target direction with a force scaled by the square root of its
+/// top value.
+/// </summary>
+internal class SquareRootForceModel : ILayerHandler
+{
+    private double strength;
+
+    internal SquareRootForceModel()
+        : this(100d)
+    {
+    }
+
+    internal SquareRootForceModel(double value)
+    {
+        strength = value;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    public virtual double get_Strength()
+    {
+        return strength;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    public virtual void set_Strength(double value)
+    {
+        strength = value;
+    }
+
+    public virtual void HandleLayer(OrganicLayoutState.NodeData nodeData, LayoutContext2 context, ILayoutTarget target)
+    {
+        // A zero top value gives no push, so the method returns early before the square root is
+        // taken.
+        if (nodeData.GetTop() == 0d)
+        {
+            return;
+        }
+        // Nodes whose MinX is 1 are skipped; the weight factor (1 - MinX) would be zero for them.
+        if (nodeData.GetMinX() == 1d)
+        {
+            return;
+        }
+        var root = System.Math.Sqrt(nodeData.GetTop());
+        if (root == 0d)
+        {
+            return;
+        }
+        ISegmentMetrics direction = nodeData.GetParentTarget();
+        if (direction.IsEmpty())
+        {
+            return;
+        }
+        target.SetPosition(direction.Minimum(), direction.Maximum(), direction.Threshold());
+        target.Clear();
+        // Example: top 4, MinX 0.5, strength 100 gives (1 - 0.5) * 2 * 100 = 100.
+        target.SetWeight((1d - nodeData.GetMinX()) * root * strength);
+        nodeData.OffsetPosition(target);
+    }
+}

@@ -1,0 +1,2 @@
+using YkR=zaldaNia.jalsaTro.Util;using System.Collections;using System.Runtime.Serialization;namespace b
+{internal interface YOV{Yh kk(Yh a);}}

@@ -1,0 +1,2 @@
+using System.Collections;using System.Runtime.Serialization;using Object=System.Object;namespace b{public
+interface YYM{object q{get;}}}

@@ -1,0 +1,2 @@
+using YkR=zaldaNia.jalsaTro.Util;using System.Collections;using System.Runtime.Serialization;using Object=System.Object;namespace b
+{internal interface Yfk{YfO gy();}}

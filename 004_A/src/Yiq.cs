@@ -1,0 +1,2 @@
+using System.Collections;using System.Runtime.Serialization;using Object=System.Object;namespace b{internal
+interface Yiq{void S(YiY.FnU a);}}

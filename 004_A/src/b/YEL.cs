@@ -1,0 +1,1 @@
+namespace b{public enum YEL{T=0,P=1}}

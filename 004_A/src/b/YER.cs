@@ -1,0 +1,1 @@
+namespace b{public enum YER{t,M}}

@@ -1,0 +1,1 @@
+namespace b{public enum YEb{x,y,b}}

@@ -1,0 +1,1 @@
+namespace b{public enum YEk:sbyte{E=2,o=3}}

@@ -1,0 +1,1 @@
+namespace b{public enum YGh:sbyte{v=0,B=1,O=2}}

@@ -1,0 +1,1 @@
+namespace b{public enum YLL:sbyte{W=0,U=1}}

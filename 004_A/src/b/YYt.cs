@@ -1,0 +1,1 @@
+namespace b{public enum YYt:sbyte{H=0,t=1,u=2,s=3}}

@@ -1,0 +1,7 @@
+namespace l
+{
+	internal interface Fct
+	{
+		void Mh();
+	}
+}

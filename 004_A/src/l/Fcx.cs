@@ -1,0 +1,9 @@
+using zaldaNia.jalsaTro.Algorithms;
+
+namespace l
+{
+	internal interface Fcx
+	{
+		double Mh(FYJ item, FYY value);
+	}
+}

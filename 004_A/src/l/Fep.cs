@@ -1,0 +1,13 @@
+using System.Collections;
+
+namespace l
+{
+	internal interface Fep : Yc
+	{
+		IComparer er();
+
+		object eZ();
+
+		object Mp();
+	}
+}

@@ -1,0 +1,7 @@
+namespace l
+{
+	internal interface Fis : Fgc
+	{
+		void hb(Fib value);
+	}
+}

@@ -1,0 +1,8 @@
+namespace l
+{
+	public enum Fpc : sbyte
+	{
+		u = 2,
+		l = 3
+	}
+}

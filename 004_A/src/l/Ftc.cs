@@ -1,0 +1,7 @@
+namespace l
+{
+	internal interface Ftc
+	{
+		void Tn(FJb value);
+	}
+}

@@ -1,0 +1,7 @@
+namespace l
+{
+	internal interface Fti
+	{
+		Fz De(Fz item);
+	}
+}

@@ -1,0 +1,11 @@
+using zaldaNia.jalsaTro.Algorithms;
+
+namespace l
+{
+	internal interface Fvx
+	{
+		bool GL(Graph graph);
+
+		bool GF(FJb value);
+	}
+}

@@ -1,0 +1,9 @@
+namespace l
+{
+	public enum Fxb : sbyte
+	{
+		v = 0,
+		r = 1,
+		F = 2
+	}
+}

@@ -1,0 +1,1 @@
+namespace l{public static class Fxe{public static us t(){return new Yg();}public static us m(us t){return new Yg(t);}public static us s(){return new Fux();}public static us K(us t){return new Fux(t);}public static us R(System.Collections.IComparer c){return new Fux(c);}}}

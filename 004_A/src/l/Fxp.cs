@@ -1,0 +1,1 @@
+namespace l{public class Fxp:Yb{public Fxp(){}}}

@@ -1,0 +1,9 @@
+using System.Collections;
+
+namespace l
+{
+	public interface Fxz : qz
+	{
+		IComparer Bk();
+	}
+}

@@ -1,0 +1,1 @@
+namespace l{internal abstract class FAF: FAg{protected abstract Fs oY(uM p0);protected override uO Mq(FYJ a,FYY b){uM graph=b.d().@do();Fs map=oY(graph);if(map==null){return Yx.jf;}uO handlers=(uO)map.U(a.h8());if(handlers==null){return Yx.jf;}return handlers;}protected FAF():base(){}}}

@@ -1,0 +1,8 @@
+namespace l
+{
+	public enum nDD : sbyte
+	{
+		S,
+		U
+	}
+}

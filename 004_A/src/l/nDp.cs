@@ -1,0 +1,9 @@
+namespace l
+{
+	public enum nDp : sbyte
+	{
+		P,
+		l,
+		m
+	}
+}

@@ -1,0 +1,7 @@
+namespace l
+{
+	internal interface nOB : ng
+	{
+		void Tz(Dp[] p0);
+	}
+}

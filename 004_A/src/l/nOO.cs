@@ -1,0 +1,8 @@
+namespace l
+{
+	internal interface nOO
+	{
+		[System.Runtime.CompilerServices.SpecialName]
+		object gx();
+	}
+}

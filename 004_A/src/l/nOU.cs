@@ -1,0 +1,7 @@
+namespace l
+{
+	internal interface nOU
+	{
+		void Tj(niK p0);
+	}
+}

@@ -1,0 +1,7 @@
+namespace l
+{
+	internal interface nOw
+	{
+		Dp es(Dp p0);
+	}
+}

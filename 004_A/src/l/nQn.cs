@@ -1,0 +1,9 @@
+namespace l
+{
+	public enum nQn
+	{
+		I,
+		o,
+		R
+	}
+}

@@ -1,0 +1,12 @@
+namespace l
+{
+	public enum nQp : sbyte
+	{
+		I,
+		o,
+		R,
+		U,
+		q,
+		B
+	}
+}

@@ -1,0 +1,8 @@
+namespace l
+{
+	public enum nUB : sbyte
+	{
+		Y,
+		Q
+	}
+}

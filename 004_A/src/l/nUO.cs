@@ -1,0 +1,7 @@
+namespace l
+{
+	public interface nUO : VH
+	{
+		System.Collections.IComparer Oy();
+	}
+}

@@ -1,0 +1,10 @@
+namespace l
+{
+	public enum nUz
+	{
+		I,
+		o,
+		R,
+		U
+	}
+}

@@ -1,0 +1,9 @@
+namespace l
+{
+	public enum neK : sbyte
+	{
+		m,
+		q,
+		v
+	}
+}

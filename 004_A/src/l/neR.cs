@@ -1,0 +1,9 @@
+namespace l
+{
+	public enum neR : sbyte
+	{
+		Q,
+		R,
+		P
+	}
+}

@@ -1,0 +1,8 @@
+namespace l
+{
+	internal interface niU
+	{
+		[System.Runtime.CompilerServices.SpecialName]
+		niO gy();
+	}
+}

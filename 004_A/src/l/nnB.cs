@@ -1,0 +1,7 @@
+namespace l
+{
+	internal interface nnB
+	{
+		void UU(nnw p0);
+	}
+}

@@ -1,0 +1,7 @@
+namespace l
+{
+	internal interface npK
+	{
+		void d(npz.ArN p0);
+	}
+}

@@ -1,0 +1,9 @@
+namespace M
+{
+  internal sealed class AreaRouter
+  {
+    public AreaRouter()
+    {
+    }
+  }
+}

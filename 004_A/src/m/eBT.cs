@@ -1,0 +1,11 @@
+namespace m
+{
+   /// <summary>
+   /// Option enumeration with two values.
+   /// </summary>
+   public enum eBT
+   {
+      y,
+      w,
+   }
+}

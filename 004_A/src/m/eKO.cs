@@ -1,0 +1,10 @@
+namespace m
+{
+   /// <summary>
+   /// Supplies one object.
+   /// </summary>
+   internal interface eKO
+   {
+      object gx();
+   }
+}

@@ -1,0 +1,10 @@
+namespace m
+{
+   /// <summary>
+   /// Accepts an array of Wv items.
+   /// </summary>
+   internal interface eKq : eU
+   {
+      void tQ(Wv[] items);
+   }
+}

@@ -1,0 +1,10 @@
+namespace m
+{
+   /// <summary>
+   /// Single notification callback.
+   /// </summary>
+   internal interface eWi
+   {
+      void Fg();
+   }
+}

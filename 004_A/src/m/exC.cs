@@ -1,0 +1,10 @@
+namespace m
+{
+   /// <summary>
+   /// Supplies an exO.
+   /// </summary>
+   internal interface exC
+   {
+      exO gy();
+   }
+}

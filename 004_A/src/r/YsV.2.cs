@@ -1,0 +1,4 @@
+namespace r
+{
+   using zaldaNia.jalsaTro.Algorithms;
+}

@@ -1,0 +1,18 @@
+namespace zaldaNia.Layout.Labeling
+{
+  /// <summary>
+  /// Predefined cost strategies that can be applied to a label model.
+  /// </summary>
+  public enum OptimizationStrategy : sbyte
+  {
+    /// <summary>
+    /// Balanced is 0 and therefore the default value; None is the last member.
+    /// </summary>
+    Balanced,
+    NodeOverlap,
+    LabelOverlap,
+    EdgeOverlap,
+    PreferredPlacement,
+    None,
+  }
+}

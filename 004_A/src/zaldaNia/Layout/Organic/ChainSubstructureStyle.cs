@@ -1,0 +1,12 @@
+namespace zaldaNia.Layout.Organic
+{
+  /// <summary>
+  /// Member order 0 to 2 gives the values.
+  /// </summary>
+  public enum ChainSubstructureStyle : sbyte
+  {
+    None,
+    Rectangular,
+    StraightLine,
+  }
+}

@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+
+namespace zaldaNia.Layout {
+/// <summary>
+/// A LayoutAlgorithm that applies several LayoutAlgorithms sequentially.
+/// </summary>
+public class SequentialLayout : ILayoutAlgorithm {
+    /// <summary>
+    /// Order matters: each algorithm sees the result of the one before it.
+    /// </summary>
+    internal IList<ILayoutAlgorithm> ilist_0 = new List<ILayoutAlgorithm>();
+
+    /// <summary>
+    /// Applies the managed algorithms sequentially to the graph. This method is called by the framework and should be called
+    /// by clients only if this stage is applied without the framework.
+    /// </summary>
+    /// <param name="graph">The graph to process.</param>
+    public virtual void ApplyLayout(LayoutGraph graph) {
+      // The list may be replaced through Layouts; a null list would throw here.
+      if (ilist_0.Count > 0) {
+        foreach (ILayoutAlgorithm layouter in ilist_0) {
+          layouter.ApplyLayout(graph);
+        }
+      }
+    }
+
+    /// <summary>
+    /// Adds the given layout algorithm to the list of managed algorithms.
+    /// </summary>
+    /// <param name="layouter">The layout algorithm to add.</param>
+    public virtual void AppendLayout(ILayoutAlgorithm layouter) {
+      ilist_0.Insert(ilist_0.Count, layouter);
+    }
+
+    /// <summary>
+    /// Adds the given layout algorithms to the list of managed algorithms.
+    /// </summary>
+    /// <param name="layouters">The <see cref="System.Collections.Generic.ICollection{ILayoutAlgorithm}"/>of layout algorithms to be added.</param>
+    public virtual void AppendLayouts(ICollection<ILayoutAlgorithm> layouters) {
+      foreach (ILayoutAlgorithm layouter in layouters) {
+        ilist_0.Insert(ilist_0.Count, layouter);
+      }
+    }
+
+    /// <summary>
+    /// Gets or sets the collection of layout algorithms that are applied by this stage.
+    /// </summary>
+    /// <value>The collection of layout algorithms that are applied by this stage.</value>
+    public virtual IList<ILayoutAlgorithm> Layouts {
+      get {
+        return ilist_0;
+      }
+      set {
+        // The given list is stored, not copied, so later changes by the caller affect this layout.
+        ilist_0 = value;
+      }
+
+    }
+
+    /// <summary>
+    /// Removes all layout algorithms from the managed collection.
+    /// </summary>
+    public virtual void RemoveAll() {
+      ilist_0.Clear();
+    }
+}
+}

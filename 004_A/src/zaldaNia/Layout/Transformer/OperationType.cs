@@ -1,0 +1,14 @@
+namespace zaldaNia.Layout.Transformer
+{
+  /// <summary>
+  /// Uses int as the backing type; member order 0 to 4 gives the values.
+  /// </summary>
+  public enum OperationType
+  {
+    MirrorXAxis,
+    MirrorYAxis,
+    Rotate,
+    Scale,
+    Translate,
+  }
+}
