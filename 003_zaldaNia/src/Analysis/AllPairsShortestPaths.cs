@@ -124,16 +124,16 @@ namespace zaldaNia.Analysis
       this.Prepare(runner.graph, runner.data);
       // As in the single-source analysis, Prepare runs before the task starts, so a setup error is
       // thrown to the caller directly.
-      return Class1018.smethod_0<Result>(new Func<Result>(runner.Compute));
+      return TaskUtilities.TaskFromResult<Result>(new Func<Result>(runner.Compute));
     }
 
     private void Prepare(IGraph graph, RunData data)
     {
       // Sources are checked before sinks, so when both are missing the reported error is about
       // Sources.
-      if (this.sources != null && this.sources.method_4())
+      if (this.sources != null && this.sources.HasItems())
       {
-        if (this.sinks == null || !this.sinks.method_4())
+        if (this.sinks == null || !this.sinks.HasItems())
         {
           throw new InvalidOperationException("Sinks have to be specified.");
         }
@@ -144,9 +144,9 @@ namespace zaldaNia.Analysis
       }
       // Costs are resolved once and shared by every per-source run. The node lists keep only
       // definitions that resolve to nodes of this graph.
-      data.costs = Class1019.smethod_0<IEdge, double>(this.costs, graph.Edges);
-      data.sourceNodes = Enumerable.ToList<INode>(this.sources.method_1(graph.Nodes));
-      data.sinkNodes = Enumerable.ToList<INode>(this.sinks.method_1(graph.Nodes));
+      data.costs = GraphAdapterMaps.EnumerateMapping<IEdge, double>(this.costs, graph.Edges);
+      data.sourceNodes = Enumerable.ToList<INode>(this.sources.AsEnumeration(graph.Nodes));
+      data.sinkNodes = Enumerable.ToList<INode>(this.sinks.AsEnumeration(graph.Nodes));
     }
 
     private Result Compute(IGraph graph, RunData data)
@@ -158,7 +158,7 @@ namespace zaldaNia.Analysis
         TelriVanAdapter telrivanAdapter = new TelriVanAdapter(graph);
         // The jalsaTro cost map is built once and reused for every source, so each source run sees
         // the same weights.
-        IEdgeMap costMap = Class1019.smethod_1<double>(telrivanAdapter, data.costs);
+        IEdgeMap costMap = GraphAdapterMaps.CreateEdgeMap<double>(telrivanAdapter, data.costs);
         DictionaryMapper<INode, ResultItemMapping<INode, IEdge>> predecessorsBySource = new DictionaryMapper<INode, ResultItemMapping<INode, IEdge>>();
         DictionaryMapper<INode, DictionaryMapper<INode, Path>> pathsBySource = new DictionaryMapper<INode, DictionaryMapper<INode, Path>>();
         List<Path> allPaths = new List<Path>();
@@ -173,7 +173,7 @@ namespace zaldaNia.Analysis
             DictionaryMapper<INode, double> distancesMap = new DictionaryMapper<INode, double>();
             INodeMap distances = telrivanAdapter.CreateNodeMap<double>(distancesMap);
             DictionaryMapper<INode, IEdge> predecessorsMap = new DictionaryMapper<INode, IEdge>();
-            INodeMap predecessors = telrivanAdapter.CreateNodeMap<Edge>(new ShortestPath.Class1082<INode>(predecessorsMap, telrivanAdapter));
+            INodeMap predecessors = telrivanAdapter.CreateNodeMap<Edge>(new ShortestPath.CopiedEdgeMapper<INode>(predecessorsMap, telrivanAdapter));
             Node node = telrivanAdapter.GetCopiedNode(current);
             // Each source runs a full single-source search with the same algorithm choice. Any
             // negative cycle aborts the whole computation, not just that source.
@@ -186,12 +186,12 @@ namespace zaldaNia.Analysis
             ResultItemMapping<INode, IEdge> predecessorsResult = new ResultItemMapping<INode, IEdge>(predecessorsMap, graph.Nodes);
             foreach (INode node2 in list2)
             {
-              ResultItemCollection<IEdge> resultItemCollection = ResultItemCollection<IEdge>.smethod_0(Path.smethod_0(node2, predecessorsMap));
+              ResultItemCollection<IEdge> resultItemCollection = ResultItemCollection<IEdge>.FromList(Path.CollectEdges(node2, predecessorsMap));
               // Pairs with no path, including a sink that is the source itself, are left out of
               // pathsToSinks, so later lookups for them give null.
               if (0 < resultItemCollection.Count)
               {
-                Path path = new Path(distancesMap[node2], resultItemCollection, ResultItemCollection<INode>.smethod_0(Path.smethod_1(node2, predecessorsMap)), current, node2);
+                Path path = new Path(distancesMap[node2], resultItemCollection, ResultItemCollection<INode>.FromList(Path.CollectNodes(node2, predecessorsMap)), current, node2);
                 pathsToSinks[node2] = path;
                 allPaths.Add(path);
               }
@@ -206,7 +206,7 @@ namespace zaldaNia.Analysis
         {
           PathMap = pathsBySource,
           PredecessorsMap = predecessorsBySource,
-          Paths = ResultItemCollection<Path>.smethod_0(allPaths)
+          Paths = ResultItemCollection<Path>.FromList(allPaths)
         };
       }
       catch (Exception exception)

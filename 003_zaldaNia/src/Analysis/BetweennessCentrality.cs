@@ -90,7 +90,7 @@ namespace zaldaNia.Analysis {
       Init(graph, out edgeWeights);
       // Only Exec is moved to the background; edgeWeights was resolved before the task starts, so
       // later changes to Weights do not affect this run.
-      return TaskHelper.Run(() => Exec(graph, edgeWeights));
+      return TaskUtilities.TaskFromResult(() => Exec(graph, edgeWeights));
     }
 
     private void Init([NotNull] IGraph igraph, out IMapper<IEdge, double> imapper) {

@@ -117,7 +117,7 @@ namespace zaldaNia.Analysis {
     public Task<Result> RunAsync([NotNull] IGraph graph) {
       IEnumerable<INode> coreNodes = null;
       Init(graph, out coreNodes);
-      return TaskHelper.Run(() => Exec(graph, coreNodes));
+      return TaskUtilities.TaskFromResult(() => Exec(graph, coreNodes));
     }
 
     private void Init([NotNull] IGraph igraph, out IEnumerable<INode> icoreNodes) {
@@ -175,11 +175,11 @@ namespace zaldaNia.Analysis {
     private static BfsDirection GetBfsDirection(TraversalDirection traversalDirection) {
       switch (traversalDirection) {
         case TraversalDirection.Predecessor:
-          return BfsDirection.Predecessor;
+          return BfsDirection.NEGATIVE;
         case TraversalDirection.Successor:
-          return BfsDirection.Successor;
+          return BfsDirection.POSITIVE;
         case TraversalDirection.Both:
-          return BfsDirection.Both;
+          return BfsDirection.BOTH;
         default:
           // Unreachable while the property setter guards the field, but kept so an unexpected
           // value still fails loudly.

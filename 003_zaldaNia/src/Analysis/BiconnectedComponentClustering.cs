@@ -37,7 +37,7 @@ namespace zaldaNia.Analysis {
     /// <returns>The task that will hold the results of the calculation.</returns>
     [NotNull]
     public Task<Result> RunAsync([NotNull] IGraph graph) {
-      return TaskHelper.Run(() => Exec(graph));
+      return TaskUtilities.TaskFromResult(() => Exec(graph));
     }
 
     [NotNull]

@@ -38,7 +38,7 @@ namespace zaldaNia.Analysis
     {
       // The graph is captured by the lambda, so it must not be modified until the returned task
       // has completed.
-      return Tools.RunAsync(() => RunImpl(graph));
+      return TaskUtilities.TaskFromResult(() => RunImpl(graph));
     }
 
     /// <summary>

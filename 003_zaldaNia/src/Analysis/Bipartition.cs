@@ -36,7 +36,7 @@ namespace zaldaNia.Analysis
     [NotNull]
     public Task<Bipartition.Result> RunAsync([NotNull] IGraph graph)
     {
-      return Tools.RunAsync(() => RunImpl(graph));
+      return TaskUtilities.TaskFromResult(() => RunImpl(graph));
     }
 
     /// <summary>

@@ -66,7 +66,7 @@ namespace zaldaNia.Analysis
     public Task<Result> RunAsync ( [NotNull] IGraph graph )
     {
       // The search runs on a long-running task, so a large graph does not tie up a pool thread.
-      return TaskExtensions.StartLongRunning ( () => RunInternal ( graph ) );
+      return TaskUtilities.TaskFromResult ( () => RunInternal ( graph ) );
     }
 
     private Result RunInternal ( IGraph igraph )
@@ -76,7 +76,7 @@ namespace zaldaNia.Analysis
         // Chains are searched on the adapter's graph, then mapped back to the caller's edges for
         // each chain.
         TelriVanAdapter telriVanAdapter = new TelriVanAdapter(igraph);
-        EdgeList[] ealist = Paths.FindAllChains(telriVanAdapter.TelriVan, directed);
+        EdgeList[] ealist = zaldaNia.Algorithms.Paths.FindAllChains(telriVanAdapter.TelriVan, directed);
         // There is one path for each chain found, so the list size is known up front.
         List<Path> paths = new List<Path>(ealist.Length);
         foreach (EdgeList edgeList in ealist)

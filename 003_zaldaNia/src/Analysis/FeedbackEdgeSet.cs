@@ -86,13 +86,13 @@ namespace zaldaNia.Analysis
 			// Prepare runs on the calling thread before the task starts. The costs are read at
 			// call time, and later changes to Costs do not reach a run already started.
 			Prepare(runner.graph, runner.state);
-			return Class1018.smethod_0<Result>(new Func<Result>(runner.Execute));
+			return zaldaNia.Layout.TaskUtilities.TaskFromResult<Result>(new Func<Result>(runner.Execute));
 		}
 
 		private void Prepare(jalsaTro.IGraph graph, AnalysisState state)
 		{
 			// Whether costMapper is null decides which cycle search Compute uses.
-			state.costMapper = Class1019.smethod_0<jalsaTro.IEdge, double>(costs, graph.Edges);
+			state.costMapper = zaldaNia.Layout.GraphAdapterMaps.EnumerateMapping<jalsaTro.IEdge, double>(costs, graph.Edges);
 		}
 
 		private Result Compute(jalsaTro.IGraph graph, AnalysisState state)
@@ -123,7 +123,7 @@ namespace zaldaNia.Analysis
                     yCycles.FindCycleEdgesDFS(telriVanAdapter.TelriVan, cycleEdgeMap);
                 }
                 result = new Result();
-                result.FeedbackEdgeSet = ResultItemCollection<jalsaTro.IEdge>.smethod_3(dictionaryMapper);
+                result.FeedbackEdgeSet = ResultItemCollection<jalsaTro.IEdge>.FromMapper(dictionaryMapper);
                 return result;
             }
             catch (Exception ex)

@@ -97,14 +97,14 @@ namespace zaldaNia.Analysis
 			// Weights are checked on the calling thread. A non-positive weight throws from
 			// RunAsync itself and never reaches the returned task.
 			Prepare(runner.graph, runner.state);
-			return Class1018.smethod_0<Result>(new Func<Result>(runner.Execute));
+			return TaskUtilities.TaskFromResult<Result>(new Func<Result>(runner.Execute));
 		}
 
 		private void Prepare(jalsaTro.IGraph graph, AnalysisState state)
 		{
 			// The result is null when no weights apply. In that case the validation loop is
 			// skipped.
-			state.weightMapper = Class1019.smethod_0<jalsaTro.IEdge, double>(this.weights, graph.Edges);
+			state.weightMapper = GraphAdapterMaps.EnumerateMapping<jalsaTro.IEdge, double>(this.weights, graph.Edges);
             if (state.weightMapper != null)
             {
                 foreach (jalsaTro.IEdge edge in graph.Edges)
@@ -129,7 +129,7 @@ namespace zaldaNia.Analysis
                 yNodeMap nodeMap = telriVanAdapter.CreateNodeMap(dictionaryMapper);
                 // weightMapper may be null at this point. Whatever Class1019.smethod_1 returns for
                 // null is passed to the centrality call as is.
-                yEdgeMap weightMap = Class1019.smethod_1(telriVanAdapter, state.weightMapper);
+                yEdgeMap weightMap = GraphAdapterMaps.CreateEdgeMap(telriVanAdapter, state.weightMapper);
                 yCentrality.GraphCentrality(telriVanAdapter.TelriVan, nodeMap, this.Directed, weightMap);
                 var centralities = new jalsaTro.DictionaryMapper<jalsaTro.INode, double>();
                 var normalizedCentralities = new jalsaTro.DictionaryMapper<jalsaTro.INode, double>();

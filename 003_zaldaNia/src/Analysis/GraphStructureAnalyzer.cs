@@ -75,7 +75,7 @@ namespace zaldaNia.Analysis
     /// </summary>
     public bool IsPlanar() {
       try {
-        return new IsPlanar().IsPlanarWL(TelriVan);
+        return GraphChecker.IsPlanar(TelriVan);
       } catch (Exception e) {
         throw new InvalidOperationException(e.Message, e);
       }

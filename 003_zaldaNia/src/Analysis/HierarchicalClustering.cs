@@ -160,7 +160,7 @@ namespace zaldaNia.Analysis
     {
       // The graph is read on a background thread, so it should not be changed until the task
       // completes.
-      return Infrastructure.StartNew(() => RunClustering(graph));
+      return TaskUtilities.TaskFromResult(() => RunClustering(graph));
     }
 
     private Result RunClustering(IGraph graph)
@@ -370,7 +370,7 @@ namespace zaldaNia.Analysis
         if (count == 1)
         {
           // all into one cluster
-          cluster = new Cluster { Nodes = new ResultItemCollection<INode>(graph.Nodes.ToList()) };
+          cluster = new Cluster { Nodes = ResultItemCollection<INode>.FromList(graph.Nodes.ToList()) };
           clusters.Add(cluster);
           foreach (INode node in graph.Nodes)
           {
@@ -384,7 +384,7 @@ namespace zaldaNia.Analysis
           {
             Cluster cluster2 = (new Cluster
             {
-              Nodes = new ResultItemCollection<INode>(new ReadOnlyListWrapper<INode>(node))
+              Nodes = ResultItemCollection<INode>.FromList(new[] { node })
             });
             clusters.Add(cluster2);
             nodeToClusterMapping[node] = cluster2;

@@ -106,7 +106,7 @@ namespace zaldaNia.Analysis
 			// The check runs synchronously; only the set search itself moves to the background
 			// task.
 			AssertSimpleGraph(graph);
-			return TaskHelper.Run(() => DoRun(graph));
+			return zaldaNia.Layout.TaskUtilities.TaskFromResult(() => DoRun(graph));
 		}
 
 

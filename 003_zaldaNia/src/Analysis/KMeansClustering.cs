@@ -53,7 +53,7 @@ if (size == 0)
 
 			void ParticipantDelegate(INode node) 
 			{
-				RectD r = node.Layout;
+				RectD r = node.Layout.ToRectD();
 				PointD c = r.GetCenter();
 				totalX += c.X;
 				totalY += c.Y;
@@ -153,7 +153,7 @@ if (size == 0)
 		[NotNull]
 		public Task<Result> RunAsync([NotNull] IGraph graph)
 		{
-			return TaskHelper.Run(() => DoRun(graph));
+			return zaldaNia.Layout.TaskUtilities.TaskFromResult(() => DoRun(graph));
 		}
 
 		private Result DoRun(IGraph graph) 

@@ -85,13 +85,13 @@ namespace zaldaNia.Analysis
 			PrepareCosts(graph, context);
 			// The context is captured by the task, so the costs read on the calling thread travel
 			// with it.
-			return TaskHelper.Run(() => DoRun(graph, context));
+			return zaldaNia.Layout.TaskUtilities.TaskFromResult(() => DoRun(graph, context));
 		}
 
 		private void PrepareCosts(IGraph graph, RunContext context)
 		{
 			// Snapshots per-edge cost values for the graph's edges into the context.
-			context.costs = MappingHelper.CreateValueAccess(_Costs, graph.Edges);
+			context.costs = zaldaNia.Layout.GraphAdapterMaps.EnumerateMapping(_Costs, graph.Edges);
 		}
 
 		private Result DoRun(IGraph graph, RunContext context)
@@ -101,9 +101,9 @@ namespace zaldaNia.Analysis
 				var adapter = new TelriVanAdapter(graph);
 				// May be null when no costs are defined, which the distance calculation below
 				// checks.
-				var edgeDataProvider = MappingHelper.CreateEdgeMap(adapter, context.costs);
+				var edgeDataProvider = zaldaNia.Layout.GraphAdapterMaps.CreateEdgeMap(adapter, context.costs);
 
-				var edgeList = Paths.FindLongestPath(adapter.TelriVan, edgeDataProvider);
+				var edgeList = zaldaNia.Algorithms.Paths.FindLongestPath(adapter.TelriVan, edgeDataProvider);
 				// An empty edge list gives a Result with a null Path, Distance 0 and empty node
 				// and edge collections.
 				if (edgeList.IsEmpty())
@@ -112,7 +112,7 @@ namespace zaldaNia.Analysis
 					return new Result();
 				}
 
-				var nodeList = adapter.CreateNodeEnumerable(Paths.ConstructNodePath(edgeList));
+				var nodeList = adapter.CreateNodeEnumerable(zaldaNia.Algorithms.Paths.ConstructNodePath(edgeList));
 				var edges = adapter.CreateEdgeEnumerable(edgeList);
 
 				// calculate distance of this path

@@ -79,7 +79,7 @@ namespace zaldaNia.Analysis
       asyncRun.InputGraph = graph;
       asyncRun.Setup = new FlowSetup();
       Prepare(asyncRun.InputGraph, asyncRun.Setup);
-      return Class1018.smethod_0<Result>(asyncRun.Execute);
+      return zaldaNia.Layout.TaskUtilities.TaskFromResult<Result>(asyncRun.Execute);
     }
 
     /// <summary>
@@ -91,13 +91,13 @@ namespace zaldaNia.Analysis
       // Checks the backing fields, not the properties, so reading Sources here never creates an
       // empty collection as a side effect; an unset or unusable collection fails with the matching
       // message.
-      if (sources != null && sources.method_4())
+      if (sources != null && sources.HasItems())
       {
-        if (sinks != null && sinks.method_4())
+        if (sinks != null && sinks.HasItems())
         {
           // A null mapper means no capacities could be resolved for the graph's edges, which is
           // reported instead of running the algorithm without capacities.
-          setup.CapacityMapper = Class1019.smethod_0<Graph.IEdge, int>(capacities, graph.Edges);
+          setup.CapacityMapper = zaldaNia.Layout.GraphAdapterMaps.EnumerateMapping<Graph.IEdge, int>(capacities, graph.Edges);
           if (setup.CapacityMapper == null)
           {
             throw new InvalidOperationException("Capacities has to be specified.");
@@ -106,8 +106,8 @@ namespace zaldaNia.Analysis
           // Sources and sinks are resolved against the current graph nodes and copied into lists,
           // so later changes to the configured collections do not affect a queued asynchronous
           // run.
-          setup.SourceNodes = sources.method_1(graph.Nodes).ToList<Graph.INode>();
-          setup.SinkNodes = sinks.method_1(graph.Nodes).ToList<Graph.INode>();
+          setup.SourceNodes = sources.AsEnumeration(graph.Nodes).ToList<Graph.INode>();
+          setup.SinkNodes = sinks.AsEnumeration(graph.Nodes).ToList<Graph.INode>();
           // A node that is both a source and a sink would make the flow problem meaningless, so
           // any overlap is rejected up front.
           var hashSet = new HashSet<Graph.INode>(setup.SourceNodes);
@@ -192,7 +192,7 @@ namespace zaldaNia.Analysis
           // limit the flow. Without auxiliary nodes every edge is an original one and a plain
           // mapping is enough.
           var capacityMap = hasAuxiliaryNodes
-            ? Class1019.smethod_4<int>(context.Adapter, setup.CapacityMapper, int.MaxValue, false)
+            ? zaldaNia.Layout.GraphAdapterMaps.CreateEdgeMap<int>(context.Adapter, setup.CapacityMapper, int.MaxValue, false)
             : context.Adapter.CreateEdgeMap<int>(setup.CapacityMapper);
           var flowMap = context.Adapter.TelriVan.CreateEdgeMap();
           var sourceSideMap = context.Adapter.TelriVan.CreateNodeMap();
@@ -205,10 +205,10 @@ namespace zaldaNia.Analysis
           // nodes and edges never appear in partitions, cut or flow.
           return new Result
           {
-            Flow = ResultItemMapping<Graph.IEdge, int>.smethod_0(flowMapper, graph.Edges),
-            SourcePartition = ResultItemCollection<Graph.INode>.smethod_4(context.SourceSide, graph.Nodes),
-            SinkPartition = ResultItemCollection<Graph.INode>.smethod_0(graph.Nodes.Where<Graph.INode>(new Func<Graph.INode, bool>(context.IsOnSinkSide)).ToList()),
-            MinimumCut = ResultItemCollection<Graph.IEdge>.smethod_0(graph.Edges.Where<Graph.IEdge>(new Func<Graph.IEdge, bool>(context.CrossesCut)).ToList()),
+            Flow = ResultItemMapping<Graph.IEdge, int>.Create(flowMapper, graph.Edges),
+            SourcePartition = ResultItemCollection<Graph.INode>.FromFilter(context.SourceSide, graph.Nodes),
+            SinkPartition = ResultItemCollection<Graph.INode>.FromList(graph.Nodes.Where<Graph.INode>(new Func<Graph.INode, bool>(context.IsOnSinkSide)).ToList()),
+            MinimumCut = ResultItemCollection<Graph.IEdge>.FromList(graph.Edges.Where<Graph.IEdge>(new Func<Graph.IEdge, bool>(context.CrossesCut)).ToList()),
             MaximumFlow = maximumFlow
           };
         }
@@ -221,10 +221,10 @@ namespace zaldaNia.Analysis
       }
       return new Result
       {
-        Flow = ResultItemMapping<Graph.IEdge, int>.resultItemMapping_0,
-        SourcePartition = ResultItemCollection<Graph.INode>.resultItemCollection_0,
-        SinkPartition = ResultItemCollection<Graph.INode>.resultItemCollection_0,
-        MinimumCut = ResultItemCollection<Graph.IEdge>.resultItemCollection_0,
+        Flow = ResultItemMapping<Graph.IEdge, int>.Empty,
+        SourcePartition = ResultItemCollection<Graph.INode>.Empty,
+        SinkPartition = ResultItemCollection<Graph.INode>.Empty,
+        MinimumCut = ResultItemCollection<Graph.IEdge>.Empty,
         MaximumFlow = 0
       };
     }

@@ -136,7 +136,7 @@ namespace zaldaNia.Analysis
       asyncRun.InputGraph = graph;
       asyncRun.Setup = new FlowSetup();
       Prepare(asyncRun.InputGraph, asyncRun.Setup);
-      return Class1018.smethod_0<Result>(asyncRun.Execute);
+      return zaldaNia.Layout.TaskUtilities.TaskFromResult<Result>(asyncRun.Execute);
     }
 
     /// <summary>
@@ -145,14 +145,14 @@ namespace zaldaNia.Analysis
     /// </summary>
     private void Prepare(Graph.IGraph graph, FlowSetup setup)
     {
-      setup.MaximumCapacityMapper = Class1019.smethod_0<Graph.IEdge, int>(maximumCapacities, graph.Edges);
-      setup.MinimumCapacityMapper = Class1019.smethod_0<Graph.IEdge, int>(minimumCapacities, graph.Edges);
-      setup.CostMapper = Class1019.smethod_0<Graph.IEdge, int>(costs, graph.Edges);
-      setup.SupplyMapper = Class1019.smethod_0<Graph.INode, int>(supply, graph.Nodes);
+      setup.MaximumCapacityMapper = zaldaNia.Layout.GraphAdapterMaps.EnumerateMapping<Graph.IEdge, int>(maximumCapacities, graph.Edges);
+      setup.MinimumCapacityMapper = zaldaNia.Layout.GraphAdapterMaps.EnumerateMapping<Graph.IEdge, int>(minimumCapacities, graph.Edges);
+      setup.CostMapper = zaldaNia.Layout.GraphAdapterMaps.EnumerateMapping<Graph.IEdge, int>(costs, graph.Edges);
+      setup.SupplyMapper = zaldaNia.Layout.GraphAdapterMaps.EnumerateMapping<Graph.INode, int>(supply, graph.Nodes);
       // Source and Sink are optional here; a null node simply means that mode is unavailable and
       // Compute falls back to supplies.
-      setup.SourceNode = (source != null ? source.method_1(graph.Nodes) : null);
-      setup.SinkNode = (sink != null ? sink.method_1(graph.Nodes) : null);
+      setup.SourceNode = (source != null ? source.GetItem(graph.Nodes) : null);
+      setup.SinkNode = (sink != null ? sink.GetItem(graph.Nodes) : null);
     }
 
     private static Result Compute(Graph.IGraph graph, FlowSetup setup)
@@ -160,7 +160,7 @@ namespace zaldaNia.Analysis
       try
       {
         var telrivanAdapter = new Layout.TelriVanAdapter(graph);
-        var maximumCapacityMap = Class1019.smethod_1<int>(telrivanAdapter, setup.MaximumCapacityMapper);
+        var maximumCapacityMap = zaldaNia.Layout.GraphAdapterMaps.CreateEdgeMap<int>(telrivanAdapter, setup.MaximumCapacityMapper);
         // Maximum capacities are the only setting that is always required, whatever mode is
         // chosen.
         if (maximumCapacityMap == null)
@@ -169,19 +169,19 @@ namespace zaldaNia.Analysis
         }
 
         // Without configured costs a fresh, empty edge map is used in their place.
-        var costMap = Class1019.smethod_1<int>(telrivanAdapter, setup.CostMapper) ??
+        var costMap = zaldaNia.Layout.GraphAdapterMaps.CreateEdgeMap<int>(telrivanAdapter, setup.CostMapper) ??
                        telrivanAdapter.TelriVan.CreateEdgeMap();
         // The algorithm writes flow through flowMap into this dictionary, which becomes the
         // result's Flow mapping over the input edges.
         var dictionaryMapper = new Graph.DictionaryMapper<Graph.IEdge, int>();
         var flowMap = telrivanAdapter.CreateEdgeMap(dictionaryMapper);
-        var minimumCapacityMap = Class1019.smethod_1<int>(telrivanAdapter, setup.MinimumCapacityMapper);
+        var minimumCapacityMap = zaldaNia.Layout.GraphAdapterMaps.CreateEdgeMap<int>(telrivanAdapter, setup.MinimumCapacityMapper);
         int totalCost;
         // Minimum capacities take precedence: supplies are then used as well, and Source and Sink
         // are ignored even if set.
         if (minimumCapacityMap != null)
         {
-          var supplyMap = Class1019.smethod_2<int>(telrivanAdapter, setup.SupplyMapper) ??
+          var supplyMap = zaldaNia.Layout.GraphAdapterMaps.CreateNodeMap<int>(telrivanAdapter, setup.SupplyMapper) ??
                         telrivanAdapter.TelriVan.CreateNodeMap();
           totalCost = Algorithms.NetworkFlows.MinCostFlow(telrivanAdapter.TelriVan, minimumCapacityMap, maximumCapacityMap, costMap, supplyMap,
                                                           flowMap, null);
@@ -199,7 +199,7 @@ namespace zaldaNia.Analysis
           }
           else
           {
-            var nodeSupplyMap = Class1019.smethod_2<int>(telrivanAdapter, setup.SupplyMapper);
+            var nodeSupplyMap = zaldaNia.Layout.GraphAdapterMaps.CreateNodeMap<int>(telrivanAdapter, setup.SupplyMapper);
             if (nodeSupplyMap == null)
             {
               throw new InvalidOperationException(
@@ -212,7 +212,7 @@ namespace zaldaNia.Analysis
             var capacityMapper = setup.MaximumCapacityMapper;
             // The extended map covers the added edges; 0 is passed for edges without an input
             // counterpart, and each edge created below is then set explicitly.
-            var extendedCapacityMap = Class1019.smethod_4<int>(telrivanAdapter, capacityMapper, 0, true);
+            var extendedCapacityMap = zaldaNia.Layout.GraphAdapterMaps.CreateEdgeMap<int>(telrivanAdapter, capacityMapper, 0, true);
             // The two added nodes are skipped because they have no supply entry in the input
             // graph.
             foreach (Algorithms.Node currentNode in telrivanAdapter.TelriVan.Nodes)

@@ -78,19 +78,19 @@ namespace zaldaNia.Analysis {
         public Task<Result> RunAsync([NotNull] IGraph graph) {
             var data = new Data();
             PrepareData(graph, data);
-            return TaskUnwrapper.Start(() => ExecuteAlgorithm(graph, data));
+            return TaskUtilities.TaskFromResult(() => ExecuteAlgorithm(graph, data));
         }
         private void PrepareData([NotNull] IGraph graph, [NotNull] Data data) {
             // Setting StartNodes to an empty collection still fails here, because only
             // HasSpecifiedItems is checked.
-            if (startNodes_ == null || !startNodes_.HasSpecifiedItems) {
+            if (startNodes_ == null || !startNodes_.HasItems()) {
                 throw new InvalidOperationException("StartNodes have to be specified.");
             }
-            data.CurrentLayer = startNodes_.GetApplicableItems(graph.Nodes).ToList();
+            data.CurrentLayer = startNodes_.AsEnumeration(graph.Nodes).ToList();
         }
         [NotNull]
         private Result ExecuteAlgorithm([NotNull] IGraph graph, [NotNull] Data data) {
-            startNodes_.GetApplicableItems(graph.Nodes);
+            startNodes_.AsEnumeration(graph.Nodes);
             // For example, MaximumDistance 2 gives two layers: the direct neighbors, then their
             // neighbors. Any value of 0 or less is replaced by graph.Nodes.Count.
             int steps = maximumDistance_ <= 0 ? graph.Nodes.Count : maximumDistance_;

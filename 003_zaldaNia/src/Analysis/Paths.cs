@@ -78,14 +78,14 @@ namespace zaldaNia.Analysis {
         /// may still be empty, which gives an empty result.
         /// </summary>
         private void PrepareData([NotNull] IGraph graph, [NotNull] Data data) {
-            if (startNodes_ == null || !startNodes_.HasSpecifiedItems) {
+            if (startNodes_ == null || !startNodes_.HasItems()) {
                 throw new InvalidOperationException("StartNodes has to be specified.");
             }
-            if (endNodes_ == null || !endNodes_.HasSpecifiedItems) {
+            if (endNodes_ == null || !endNodes_.HasItems()) {
                 throw new InvalidOperationException("EndNodes has to be specified.");
             }
-            data.StartNodes = startNodes_.GetApplicableItems(graph.Nodes).ToList();
-            data.EndNodes = endNodes_.GetApplicableItems(graph.Nodes).ToList();
+            data.StartNodes = startNodes_.AsEnumeration(graph.Nodes).ToList();
+            data.EndNodes = endNodes_.AsEnumeration(graph.Nodes).ToList();
         }
 
         [NotNull]
@@ -228,7 +228,7 @@ namespace zaldaNia.Analysis {
                 // Keys are original graph nodes, not adapter nodes. A pair that was never queried
                 // gives an empty result rather than an error.
                 if(!pathsTable_.TryGetValue(new KeyValuePair<INode, INode>(start, end), out result)) {
-                    return ResultItemCollection<Path>.EmptyResult;
+                    return ResultItemCollection<Path>.Empty;
                 }
                 return ResultItemCollection<Path>.Create(result);
             }

@@ -67,14 +67,14 @@ namespace zaldaNia.Analysis {
         public Task<Result> RunAsync([NotNull] IGraph graph) {
             var data = new Data();
             PrepareData(graph, data);
-            return TaskUnwrapper.Start(() => ExecuteAlgorithm(graph, data));
+            return TaskUtilities.TaskFromResult(() => ExecuteAlgorithm(graph, data));
         }
 
         private void PrepareData([NotNull] IGraph graph, [NotNull] Data data) {
-            if (startNodes_ == null || !startNodes_.HasSpecifiedItems) {
+            if (startNodes_ == null || !startNodes_.HasItems()) {
                 throw new InvalidOperationException("StartNodes must be specified.");
             }
-            data.StartNodes = startNodes_.GetApplicableItems(graph.Nodes).ToList();
+            data.StartNodes = startNodes_.AsEnumeration(graph.Nodes).ToList();
         }
 
         [NotNull]
@@ -84,7 +84,7 @@ namespace zaldaNia.Analysis {
                 // When no start node is present in the graph, the result is an empty set and the
                 // search is not run.
                 if (!startNodes.Any()) {
-                    return new Result {ReachableNodes = ResultItemCollection<INode>.EmptyResult};
+                    return new Result {ReachableNodes = ResultItemCollection<INode>.Empty};
                 }
                 var bfs = new Bfs();
                 bfs.CoreNodes.Source = startNodes;

@@ -111,6 +111,21 @@ namespace zaldaNia.Analysis
       return new ResultItemCollection<T>(new EnumerableSource(enumerable));
     }
 
+    /// <summary>
+    /// Wraps the items without copying them: a list or list enumerable keeps its indexed access,
+    /// any other sequence is walked on demand.
+    /// </summary>
+    internal static ResultItemCollection<T> Create(IEnumerable<T> items)
+    {
+      var list = items as IList<T>;
+      if (list != null)
+        return FromList(list);
+      var listEnumerable = items as IListEnumerable<T>;
+      if (listEnumerable != null)
+        return FromListEnumerable(listEnumerable);
+      return FromEnumerable(items);
+    }
+
     internal static ResultItemCollection<T> FromMapper(DictionaryMapper<T, bool> mapper)
     {
       return new ResultItemCollection<T>(new MapperSource(mapper));

@@ -185,7 +185,7 @@ namespace zaldaNia.Analysis
       Prepare(computation.graph, computation.endpoints);
       // Endpoints are resolved on the calling thread before the task starts, so a missing source
       // or sink throws right away instead of surfacing inside the task.
-      return Class1018.smethod_0<Result>(computation.Execute);
+      return TaskUtilities.TaskFromResult<Result>(computation.Execute);
     }
 
     /// <summary>
@@ -194,13 +194,13 @@ namespace zaldaNia.Analysis
     /// </summary>
     private void Prepare(IGraph graph, Endpoints endpoints)
     {
-      endpoints.SourceNode = source == null ? null : source.method_1(graph.Nodes);
+      endpoints.SourceNode = source == null ? null : source.GetItem(graph.Nodes);
       if (endpoints.SourceNode == null)
         throw new InvalidOperationException("Source has to specify a node.");
-      endpoints.SinkNode = sink == null ? null : sink.method_1(graph.Nodes);
+      endpoints.SinkNode = sink == null ? null : sink.GetItem(graph.Nodes);
       if (endpoints.SinkNode == null)
         throw new InvalidOperationException("Sink has to specify a node.");
-      endpoints.CostMapper = Class1019.smethod_0(costs, graph.Edges);
+      endpoints.CostMapper = GraphAdapterMaps.EnumerateMapping(costs, graph.Edges);
     }
 
     private Result Compute(IGraph graph, Endpoints endpoints)
@@ -212,7 +212,7 @@ namespace zaldaNia.Analysis
         Node sinkNode = adapter.GetCopiedNode(endpoints.SinkNode);
         // A null map here means no costs were given; the branches below then choose uniform-cost
         // searches.
-        IEdgeMap edgeMap = Class1019.smethod_1(adapter, endpoints.CostMapper);
+        IEdgeMap edgeMap = GraphAdapterMaps.CreateEdgeMap(adapter, endpoints.CostMapper);
         DictionaryMapper<INode, IEdge> dictionaryMapper = new DictionaryMapper<INode, IEdge>();
         // The search writes copied edges into this node map, and CopiedEdgeMapper turns them back
         // into original graph edges inside dictionaryMapper.
@@ -246,7 +246,7 @@ namespace zaldaNia.Analysis
         INode end = endpoints.SinkNode;
         // Both the edge list and the node list are rebuilt by following predecessor edges back
         // from the sink.
-        Path path = new Path(distance, ResultItemCollection<IEdge>.FromList(Path.smethod_0(end, dictionaryMapper)), ResultItemCollection<INode>.FromList(Path.smethod_1(end, dictionaryMapper)), start, end);
+        Path path = new Path(distance, ResultItemCollection<IEdge>.FromList(Path.CollectEdges(end, dictionaryMapper)), ResultItemCollection<INode>.FromList(Path.CollectNodes(end, dictionaryMapper)), start, end);
         Result result = new Result();
         result.Path = path;
         // Keyed by every graph node, so nodes not reached by the search are still listed.

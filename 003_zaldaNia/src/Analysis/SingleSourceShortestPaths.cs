@@ -123,7 +123,7 @@ namespace zaldaNia.Analysis
       // Prepare runs synchronously on purpose. Configuration errors surface as exceptions from
       // RunAsync itself, before any task exists.
       Prepare(runner.graph, runner.data);
-      return Class1018.smethod_0<Result>(new Func<Result>(runner.Compute));
+      return TaskUtilities.TaskFromResult<Result>(new Func<Result>(runner.Compute));
     }
 
     private void Prepare(IGraph graph, RunData data)
@@ -131,7 +131,7 @@ namespace zaldaNia.Analysis
       // Source is read through its field, so an instance the getter created lazily counts as
       // unset; if the definition resolves to no node of this graph, Run and RunAsync both throw
       // here.
-      data.sourceNode = source != null ? source.method_1(graph.Nodes) : null;
+      data.sourceNode = source != null ? source.GetItem(graph.Nodes) : null;
       if (data.sourceNode == null)
       {
         throw new InvalidOperationException("SourceNode has to be specified.");
@@ -139,14 +139,14 @@ namespace zaldaNia.Analysis
 
       // Sinks must be set and non-empty. Only sinks that resolve to nodes of this graph end up in
       // the list that Compute walks.
-      if (sinks == null || !sinks.method_4())
+      if (sinks == null || !sinks.HasItems())
       {
         throw new InvalidOperationException("SinkNodes have to be specified.");
       }
-      data.sinkNodes = Enumerable.ToList<INode>(sinks.method_1(graph.Nodes));
+      data.sinkNodes = Enumerable.ToList<INode>(sinks.AsEnumeration(graph.Nodes));
       // The costs are resolved before Compute runs. Even RunAsync does this on the caller's
       // thread, so a bad setup throws straight away and not inside the task.
-      data.costs = Class1019.smethod_0<IEdge, double>(costs, graph.Edges);
+      data.costs = GraphAdapterMaps.EnumerateMapping<IEdge, double>(costs, graph.Edges);
     }
 
     private Result Compute(IGraph graph, RunData data)
@@ -155,14 +155,14 @@ namespace zaldaNia.Analysis
       {
         TelriVanAdapter adapter = new TelriVanAdapter(graph);
         Node copiedNode = adapter.GetCopiedNode(data.sourceNode);
-        IEdgeMap costMap = Class1019.smethod_1<double>(adapter, data.costs);
+        IEdgeMap costMap = GraphAdapterMaps.CreateEdgeMap<double>(adapter, data.costs);
 
         DictionaryMapper<INode, double> distancesMap = new DictionaryMapper<INode, double>();
         INodeMap distances = adapter.CreateNodeMap<double>(distancesMap);
         DictionaryMapper<INode, IEdge> predecessorsMap = new DictionaryMapper<INode, IEdge>();
         // The predecessor node map writes through to predecessorsMap, so after the run the
         // predecessor edges are keyed by the original INode.
-        INodeMap predecessors = adapter.CreateNodeMap<Edge>(new ShortestPath.Class1082<INode>(predecessorsMap, adapter));
+        INodeMap predecessors = adapter.CreateNodeMap<Edge>(new ShortestPath.CopiedEdgeMapper<INode>(predecessorsMap, adapter));
 
         // A false result here is reported as a negative-cost cycle. Negative costs on an
         // undirected graph also land here, because ComputeDistancesAndPredecessors returns false
@@ -178,7 +178,7 @@ namespace zaldaNia.Analysis
         var pathList = new List<Path>();
         foreach (INode node in data.sinkNodes)
         {
-          ResultItemCollection<IEdge> edges = ResultItemCollection<IEdge>.smethod_0(Path.smethod_0(node, predecessorsMap));
+          ResultItemCollection<IEdge> edges = ResultItemCollection<IEdge>.FromList(Path.CollectEdges(node, predecessorsMap));
           // A sink with no predecessor chain gets no Path. This covers an unreachable sink and
           // also the source itself, so GetPathTo returns null for both.
           if (edges.Count <= 0)
@@ -187,7 +187,7 @@ namespace zaldaNia.Analysis
           }
           // The distance comes from the distance map the algorithm filled. The start node of the
           // path is the original node of the copied source, not the source definition.
-          Path path = new Path(distancesMap[node], edges, ResultItemCollection<INode>.smethod_0(Path.smethod_1(node, predecessorsMap)), key, node);
+          Path path = new Path(distancesMap[node], edges, ResultItemCollection<INode>.FromList(Path.CollectNodes(node, predecessorsMap)), key, node);
           pathMap[node] = path;
           pathList.Add(path);
         }
@@ -196,7 +196,7 @@ namespace zaldaNia.Analysis
         {
           Predecessors = predecessorsResult,
           Distances = new ResultItemMapping<INode, double>(distancesMap),
-          Paths = ResultItemCollection<Path>.smethod_0(pathList),
+          Paths = ResultItemCollection<Path>.FromList(pathList),
           PathMap = pathMap
         };
       }

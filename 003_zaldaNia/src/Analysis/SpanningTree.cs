@@ -62,14 +62,14 @@ namespace zaldaNia.Analysis
       runner.algorithm = this;
       runner.data = new RunData();
       Prepare(runner.graph, runner.data);
-      return Class1018.smethod_0<Result>(new Func<Result>(runner.Compute));
+      return TaskUtilities.TaskFromResult<Result>(new Func<Result>(runner.Compute));
     }
 
     private void Prepare(IGraph graph, RunData data)
     {
       // Costs are resolved here and may come back null. Compute and HasUniformCosts treat null as
       // every edge costing the same.
-      data.costs = Class1019.smethod_0<IEdge, double>(costs, graph.Edges);
+      data.costs = GraphAdapterMaps.EnumerateMapping<IEdge, double>(costs, graph.Edges);
     }
 
     private Result Compute(IGraph graph, RunData data)
@@ -86,9 +86,9 @@ namespace zaldaNia.Analysis
           // example, 4 tree edges at cost 2.5 give 10. With no cost map or no edges, each edge
           // counts as 1.
           double num = ((data.costs == null) || (graph.Edges.Count <= 0)) ? 1.0 : data.costs[graph.Edges[0]];
-          return new Result { Edges = ResultItemCollection<IEdge>.smethod_1(telrivanAdapter.CreateEdgeEnumerable(list)), TotalCost = ((YList) list).Count * num };
+          return new Result { Edges = ResultItemCollection<IEdge>.FromListEnumerable(telrivanAdapter.CreateEdgeEnumerable(list)), TotalCost = ((YList) list).Count * num };
         }
-        IEdgeMap weights = Class1019.smethod_1<double>(telrivanAdapter, data.costs);
+        IEdgeMap weights = GraphAdapterMaps.CreateEdgeMap<double>(telrivanAdapter, data.costs);
         EdgeList minimum = SpanningTrees.Minimum(telrivanAdapter.TelriVan, (IDataProvider) weights);
         // The total is summed from the weight map over the edges the minimum tree actually chose.
         double num2 = 0;
@@ -101,7 +101,7 @@ namespace zaldaNia.Analysis
         }
         return new Result
         {
-          Edges = ResultItemCollection<IEdge>.smethod_1(telrivanAdapter.CreateEdgeEnumerable(minimum)),
+          Edges = ResultItemCollection<IEdge>.FromListEnumerable(telrivanAdapter.CreateEdgeEnumerable(minimum)),
           TotalCost = num2
         };
       }

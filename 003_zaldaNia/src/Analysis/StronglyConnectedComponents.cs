@@ -46,7 +46,7 @@ namespace zaldaNia.Analysis
         {
             // The graph is captured by the lambda and read on the worker task, so the caller
             // should not modify it until the task completes.
-            return TaskExtensions.Run(() => RunInternal(graph));
+            return TaskUtilities.TaskFromResult(() => RunInternal(graph));
         }
 
         /// <exception cref="InvalidOperationException">
@@ -79,8 +79,8 @@ namespace zaldaNia.Analysis
                     edgeLists.Add(edgesInComponent);
                     var component = new Component
                     {
-                        Nodes = ResultItemCollection<INode>.Lazy(nodesInComponent),
-                        InducedEdges = ResultItemCollection<IEdge>.Lazy(edgesInComponent)
+                        Nodes = ResultItemCollection<INode>.Create(nodesInComponent),
+                        InducedEdges = ResultItemCollection<IEdge>.Create(edgesInComponent)
                     };
                     componentsList.Add(component);
                     foreach (var node in nodeList)
@@ -115,10 +115,10 @@ namespace zaldaNia.Analysis
                 }
                 return new Result
                 {
-                    Components = ResultItemCollection<Component>.Lazy(componentsList),
+                    Components = ResultItemCollection<Component>.Create(componentsList),
                     NodeComponentIds = new ResultItemMapping<INode, int>(iNodeToComponentIdMap),
                     NodeComponents = new ResultItemMapping<INode, Component>(iNodeToComponentMap),
-                    InterComponentEdges = ResultItemCollection<IEdge>.Lazy(iEdgesOutsideComponents)
+                    InterComponentEdges = ResultItemCollection<IEdge>.Create(iEdgesOutsideComponents)
                 };
             }
             catch (Exception exception)

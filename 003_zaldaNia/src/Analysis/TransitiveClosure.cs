@@ -47,7 +47,7 @@ namespace zaldaNia.Analysis
         {
             // RunInternal runs on a worker task and reads the graph there, so the graph should
             // stay unchanged until the task finishes.
-            return TaskExtensions.Run(() => RunInternal(graph));
+            return TaskUtilities.TaskFromResult(() => RunInternal(graph));
         }
 
         /// <exception cref="InvalidOperationException">
@@ -76,7 +76,7 @@ namespace zaldaNia.Analysis
                 }
                 return new Result
                 {
-                    EdgesToAdd = ResultItemCollection<Edge>.Lazy(edgesToAdd)
+                    EdgesToAdd = ResultItemCollection<Edge>.Create(edgesToAdd)
                 };
             }
             catch (Exception ex)

@@ -43,7 +43,7 @@ namespace zaldaNia.Analysis
         public Task<Result> RunAsync([NotNull] IGraph graph)
         {
             // The graph is read on the worker task, so it must not be edited while the task runs.
-            return TaskExtensions.Run(() => RunInternal(graph));
+            return TaskUtilities.TaskFromResult(() => RunInternal(graph));
         }
 
         /// <exception cref="InvalidOperationException">
@@ -61,7 +61,7 @@ namespace zaldaNia.Analysis
                 Algorithms.Transitivity.TransitiveReduction(telriVanAdapter.TelriVan, edgeList);
                 return new Result
                 {
-                    EdgesToRemove = ResultItemCollection<IEdge>.Lazy(telriVanAdapter.CreateEdgeEnumerable(edgeList))
+                    EdgesToRemove = ResultItemCollection<IEdge>.Create(telriVanAdapter.CreateEdgeEnumerable(edgeList))
                 };
             }
             catch (Exception ex)

@@ -106,7 +106,7 @@ namespace zaldaNia.Analysis
             this.PrepareRun(graph, state);
             // The weights are copied into the state before the task starts, so the worker reads
             // that copy rather than the live Weights property.
-            return TaskExtensions.Run(() => this.RunInternal(graph, state));
+            return TaskUtilities.TaskFromResult(() => this.RunInternal(graph, state));
         }
 
         /// <exception cref="InvalidOperationException">
@@ -122,7 +122,7 @@ namespace zaldaNia.Analysis
             }
             // The copied weights live in a per-run State object, so concurrent runs on one
             // instance do not share the mapping.
-            state.Weights = Algorithms.Algorithms.CopyAndAdjustWeights(
+            state.Weights = GraphAdapterMaps.EnumerateMapping(
                 this.weights, igraph.Edges);
         }
 
@@ -131,7 +131,7 @@ namespace zaldaNia.Analysis
         /// </exception>
         private Result RunInternal(IGraph graph, State state)
         {
-            Algorithms.Algorithms.CopyAndAdjustWeights(
+            GraphAdapterMaps.EnumerateMapping(
                 this.weights, graph.Edges);
             var nodeCentrality = new DictionaryMapper<INode, double>();
             var min = double.PositiveInfinity;

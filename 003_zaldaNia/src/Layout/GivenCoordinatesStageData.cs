@@ -78,21 +78,21 @@ namespace zaldaNia.Layout
                   layout, 
                   GivenCoordinatesStage.NodeLocationDpKey, 
                   nodeLocations, 
-                  Class1025.smethod_1);
+                  GeometryConversions.ToYPoint);
 
             LayoutData.smethod_4(
                    adapter,
                    layout,
                    GivenCoordinatesStage.NodeSizeDpKey,
                    nodeSizes,
-                   Class1025.smethod_2);
+                   GeometryConversions.ToYDimension);
 
             LayoutData.smethod_4(
                   adapter,
                   layout,
                   GivenCoordinatesStage.EdgePathDpKey,
                    edgePaths,
-                   Class1025.smethod_3);
+                   GeometryConversions.ToYPointPath);
         }
     }
 
