@@ -370,13 +370,13 @@ namespace SelsaRen.Analyze.Addin
 			{
 				if(dirDependencies.IndexOf("file:", StringComparison.Ordinal) >= 0)
 				{
-					dirDependencies = dirDependencies.Substring(6);
+					dirDependencies = dirDependencies.Substring(Path.DirectorySeparatorChar == '\\' ? 6 : 5);
 				}
 				string filename = Path.Combine(dirDependencies,"SelsaRenAnalyze.exe");
 
             if (!File.Exists(filename))
             {
-					MessageWarrning(Resources.FailedPath + dirDependencies);
+					MessageWarrning(string.Format(Resources.FailedPath, dirDependencies));
                 return;
             }
 
@@ -437,13 +437,13 @@ namespace SelsaRen.Analyze.Addin
 				{
 					if(dirDependencies.IndexOf("file:", StringComparison.Ordinal) >= 0)
 					{
-						dirDependencies = dirDependencies.Substring(6);
+						dirDependencies = dirDependencies.Substring(Path.DirectorySeparatorChar == '\\' ? 6 : 5);
 					}
 					string filename = Path.Combine(dirDependencies,"SelsaRenAnalyze.exe");
 
                 if (!File.Exists(filename))
                 {
-						MessageWarrning(Resources.FailedPath + dirDependencies);
+						MessageWarrning(string.Format(Resources.FailedPath, dirDependencies));
                     return;
                 }
 

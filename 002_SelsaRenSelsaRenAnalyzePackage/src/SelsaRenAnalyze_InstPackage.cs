@@ -113,7 +113,7 @@ namespace SelsaRen.SelsaRenAnalyze_Package
             loader = new VsPackageLoader();
             // The package passes itself as the service provider, so the add-in reaches shell
             // services through GetService on this package.
-            loader.InitializeLoader(this, new Analyze.Addin.Addin(), SelsaRen.Common.Extensibility.Enums.IDE.VS);
+            loader.InitializeLoader(this, new Analyze.Addin.Addin(), SelsaRen.Common.Extensibility.Enums.IDE.VisualStudio);
 
             // The loader is initialized before the base package initialization runs.
             base.Initialize();
