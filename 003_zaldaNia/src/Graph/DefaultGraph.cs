@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using zaldaNia.Annotations;
 using zaldaNia.Geometry;
+using zaldaNia.Graph.LabelModels;
 using zaldaNia.Graph.PortLocationModels;
+using zaldaNia.Graph.Styles;
 using zaldaNia.Utils;
 
 namespace zaldaNia.Graph
@@ -200,6 +202,20 @@ namespace zaldaNia.Graph
       SizeD old = simpleLabel.PreferredSize;
       simpleLabel.PreferredSize = size;
       Record(() => simpleLabel.PreferredSize = old);
+    }
+
+    /// <inheritdoc/>
+    public void SetLabelLayoutParameter(ILabel label, ILabelModelParameter parameter)
+    {
+      CheckOwned(label, "label");
+      if (parameter == null)
+      {
+        throw new ArgumentNullException("parameter");
+      }
+      var simpleLabel = (SimpleLabel) label;
+      ILabelModelParameter old = simpleLabel.LayoutParameter;
+      simpleLabel.LayoutParameter = parameter;
+      Record(() => simpleLabel.LayoutParameter = old);
     }
 
     /// <inheritdoc/>
@@ -460,16 +476,60 @@ namespace zaldaNia.Graph
     }
 
     /// <summary>
-    /// Adds a label with the given text and preferred size to a node, an edge or a port.
+    /// Adds a label with the given text and preferred size to a node (in its center), an edge
+    /// (between its ends) or a port (at its location).
     /// </summary>
     [NotNull]
     public ILabel AddLabel([NotNull] ILabelOwner owner, [NotNull] string text, SizeD preferredSize, [CanBeNull] object tag = null)
     {
+      ILabelModelParameter parameter = owner is INode
+        ? InteriorLabelModel.Center
+        : owner is IPort
+          ? FreePortLabelModel.Instance.CreateDefaultParameter()
+          : FreeLabelModel.Instance.CreateDefaultParameter();
+      return AddLabel(owner, text, parameter, preferredSize, tag);
+    }
+
+    /// <summary>
+    /// Adds a label with the given text and preferred size to a node, an edge or a port, placed
+    /// by <paramref name="layoutParameter"/>.
+    /// </summary>
+    [NotNull]
+    public ILabel AddLabel([NotNull] ILabelOwner owner, [NotNull] string text, [NotNull] ILabelModelParameter layoutParameter, SizeD preferredSize, [CanBeNull] object tag = null)
+    {
       CheckOwned(owner, "owner");
-      var label = new SimpleLabel(owner, text) { PreferredSize = preferredSize, Tag = tag };
+      var label = new SimpleLabel(owner, text, layoutParameter) { PreferredSize = preferredSize, Tag = tag };
       BackingList(owner.Labels).Add(label);
       items.Add(label);
       return label;
+    }
+
+    /// <summary>Gives <paramref name="node"/> a new style.</summary>
+    public void SetStyle([NotNull] INode node, [NotNull] INodeStyle style)
+    {
+      CheckOwned(node, "node");
+      ((SimpleNode) node).Style = CheckStyle(style);
+    }
+
+    /// <summary>Gives <paramref name="edge"/> a new style.</summary>
+    public void SetStyle([NotNull] IEdge edge, [NotNull] IEdgeStyle style)
+    {
+      CheckOwned(edge, "edge");
+      ((SimpleEdge) edge).Style = CheckStyle(style);
+    }
+
+    /// <summary>Gives <paramref name="port"/> a new style.</summary>
+    public void SetStyle([NotNull] IPort port, [NotNull] IPortStyle style)
+    {
+      CheckOwned(port, "port");
+      ((SimplePort) port).Style = CheckStyle(style);
+    }
+
+    /// <summary>Gives <paramref name="label"/> a new style.</summary>
+    public void SetStyle([NotNull] ILabel label, [NotNull] ILabelStyle style)
+    {
+      CheckOwned(label, "label");
+      ((SimpleLabel) label).Style = CheckStyle(style);
     }
 
     /// <summary>
@@ -495,6 +555,15 @@ namespace zaldaNia.Graph
           yield return edge;
         }
       }
+    }
+
+    private static T CheckStyle<T>(T style) where T : class
+    {
+      if (style == null)
+      {
+        throw new ArgumentNullException("style");
+      }
+      return style;
     }
 
     private void CheckOwned(IModelItem item, string name)

@@ -76,6 +76,15 @@ namespace zaldaNia.Graph
     }
 
     /// <summary>
+    /// Returns the geometry of the label, as its layout parameter places it.
+    /// </summary>
+    [NotNull]
+    public static IOrientedRectangle GetLayout([NotNull] this ILabel label)
+    {
+      return label.LayoutParameter.Model.GetGeometry(label, label.LayoutParameter);
+    }
+
+    /// <summary>
     /// Places <paramref name="port"/> at <paramref name="relativeLocation"/>, an offset from the
     /// center of its node (from the origin for a port of an edge).
     /// </summary>

@@ -1,6 +1,8 @@
 using zaldaNia.Annotations;
 using zaldaNia.Geometry;
+using zaldaNia.Graph.LabelModels;
 using zaldaNia.Graph.PortLocationModels;
+using zaldaNia.Graph.Styles;
 using zaldaNia.Utils;
 
 namespace zaldaNia.Graph
@@ -35,6 +37,10 @@ namespace zaldaNia.Graph
     /// </summary>
     [NotNull]
     IRectangle Layout { get; }
+
+    /// <summary>Gets the style; what layout needs of it is the node's outline.</summary>
+    [NotNull]
+    INodeStyle Style { get; }
   }
 
   /// <summary>
@@ -57,6 +63,10 @@ namespace zaldaNia.Graph
     /// <summary>Gets the bends, from source to target.</summary>
     [NotNull]
     IListEnumerable<IBend> Bends { get; }
+
+    /// <summary>Gets the style.</summary>
+    [NotNull]
+    IEdgeStyle Style { get; }
   }
 
   /// <summary>
@@ -74,6 +84,10 @@ namespace zaldaNia.Graph
     /// </summary>
     [NotNull]
     IPortLocationModelParameter LocationParameter { get; }
+
+    /// <summary>Gets the style.</summary>
+    [NotNull]
+    IPortStyle Style { get; }
   }
 
   /// <summary>
@@ -91,6 +105,17 @@ namespace zaldaNia.Graph
 
     /// <summary>Gets the size the label would like to have.</summary>
     SizeD PreferredSize { get; }
+
+    /// <summary>
+    /// Gets the parameter that places the label relative to its owner
+    /// (see <see cref="GraphExtensions.GetLayout"/>).
+    /// </summary>
+    [NotNull]
+    ILabelModelParameter LayoutParameter { get; }
+
+    /// <summary>Gets the style.</summary>
+    [NotNull]
+    ILabelStyle Style { get; }
   }
 
   /// <summary>

@@ -1,5 +1,6 @@
 using zaldaNia.Annotations;
 using zaldaNia.Geometry;
+using zaldaNia.Graph.LabelModels;
 using zaldaNia.Graph.PortLocationModels;
 using zaldaNia.Utils;
 
@@ -77,6 +78,9 @@ namespace zaldaNia.Graph
 
     /// <summary>Gives <paramref name="label"/> a new preferred size.</summary>
     void SetLabelPreferredSize([NotNull] ILabel label, SizeD size);
+
+    /// <summary>Places <paramref name="label"/> by a new layout parameter.</summary>
+    void SetLabelLayoutParameter([NotNull] ILabel label, [NotNull] ILabelModelParameter parameter);
 
     /// <summary>Places <paramref name="port"/> by a new location parameter.</summary>
     void SetPortLocationParameter([NotNull] IPort port, [NotNull] IPortLocationModelParameter parameter);

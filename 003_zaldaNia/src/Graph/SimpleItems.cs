@@ -1,7 +1,9 @@
 using System;
 using zaldaNia.Annotations;
 using zaldaNia.Geometry;
+using zaldaNia.Graph.LabelModels;
 using zaldaNia.Graph.PortLocationModels;
+using zaldaNia.Graph.Styles;
 using zaldaNia.Utils;
 
 namespace zaldaNia.Graph
@@ -13,17 +15,22 @@ namespace zaldaNia.Graph
   public class SimpleNode : INode
   {
     /// <summary>
-    /// Creates a node at the origin with size 0, no ports and no labels.
+    /// Creates a node at the origin with size 0, a rectangular <see cref="ShapeNodeStyle"/>, no
+    /// ports and no labels.
     /// </summary>
     public SimpleNode()
     {
       Layout = new MutableRectangle(0, 0, 0, 0);
+      Style = new ShapeNodeStyle();
       Ports = ListEnumerable<IPort>.Empty;
       Labels = ListEnumerable<ILabel>.Empty;
     }
 
     /// <inheritdoc/>
     public IRectangle Layout { get; set; }
+
+    /// <inheritdoc/>
+    public INodeStyle Style { get; set; }
 
     /// <inheritdoc/>
     public IListEnumerable<IPort> Ports { get; set; }
@@ -78,7 +85,11 @@ namespace zaldaNia.Graph
       Bends = ListEnumerable<IBend>.Empty;
       Ports = ListEnumerable<IPort>.Empty;
       Labels = ListEnumerable<ILabel>.Empty;
+      Style = VoidEdgeStyle.Instance;
     }
+
+    /// <inheritdoc/>
+    public IEdgeStyle Style { get; set; }
 
     /// <inheritdoc/>
     public IPort SourcePort
@@ -145,7 +156,11 @@ namespace zaldaNia.Graph
       this.owner = owner;
       LocationParameter = locationParameter;
       Labels = ListEnumerable<ILabel>.Empty;
+      Style = VoidPortStyle.Instance;
     }
+
+    /// <inheritdoc/>
+    public IPortStyle Style { get; set; }
 
     /// <inheritdoc/>
     public IPortOwner Owner
@@ -189,11 +204,16 @@ namespace zaldaNia.Graph
     private readonly ILabelOwner owner;
 
     /// <summary>
-    /// Creates a label of <paramref name="owner"/> with the given text and preferred size 0.
-    /// The owner's list of labels is not changed.
+    /// Creates a label of <paramref name="owner"/> with the given text, placed by
+    /// <paramref name="layoutParameter"/>, with preferred size 0. The owner's list of labels is
+    /// not changed.
     /// </summary>
-    public SimpleLabel([NotNull] ILabelOwner owner, [NotNull] string text)
+    public SimpleLabel([NotNull] ILabelOwner owner, [NotNull] string text, [NotNull] ILabelModelParameter layoutParameter)
     {
+      if (layoutParameter == null)
+      {
+        throw new ArgumentNullException("layoutParameter");
+      }
       if (owner == null)
       {
         throw new ArgumentNullException("owner");
@@ -204,7 +224,15 @@ namespace zaldaNia.Graph
       }
       this.owner = owner;
       Text = text;
+      LayoutParameter = layoutParameter;
+      Style = VoidLabelStyle.Instance;
     }
+
+    /// <inheritdoc/>
+    public ILabelModelParameter LayoutParameter { get; set; }
+
+    /// <inheritdoc/>
+    public ILabelStyle Style { get; set; }
 
     /// <inheritdoc/>
     public ILabelOwner Owner
