@@ -14,6 +14,7 @@ using zaldaNia.Graph;
 using zaldaNia.Graph.LabelModels;
 using zaldaNia.Graph.Styles;
 using zaldaNia.Utils;
+using zaldaNia.braraRex.Adapter;
 
 namespace zaldaNia.Layout
 {

@@ -13,6 +13,9 @@ using zaldaNia.Utils;
 
 namespace zaldaNia.braraRex.Adapter
 {
+	// 004 has an internal global class of the same name, which would win over the using above.
+	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
+
 	internal class EdgeLabelLayoutModelAdapter : IEdgeLabelLayoutModel
 	{
 	    public EdgeLabelLayoutModelAdapter(ILabel label, LayoutGraphAdapter layoutGraphAdapter, [NotNull] IEdgeStyle edgeStyle, [NotNull] INodeStyle sourceNodeStyle, [NotNull] INodeStyle targetNodeStyle)

@@ -12,6 +12,9 @@ using zaldaNia.Utils;
 
 namespace zaldaNia.braraRex.Adapter
 {
+	// 004 has an internal global class of the same name, which would win over the using above.
+	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
+
 	/// <summary>
 	/// Adapts one node label, or one label of a port on a node, to the layout's node label model by
 	/// rebuilding a throwaway node sized like the given layout before each query.

@@ -1,6 +1,6 @@
 using zaldaNia.Annotations;
 
-namespace zaldaNia.Controls
+namespace zaldaNia.Controls.Input
 {
   /// <summary>
   /// Tells which items a user has selected, e.g. so that a layout treats only those.
