@@ -96,7 +96,7 @@ namespace zaldaNia.Analysis {
     private void Init([NotNull] IGraph igraph, out IMapper<IEdge, double> imapper) {
       // Reads the configured weights through an acceptor bound to this graph's edges; a null
       // acceptor means no weights, and the run then goes ahead with every edge treated alike.
-      var dataAcceptor = weights.CreateAcceptor<IEdge, double>(igraph.Edges);
+      var dataAcceptor = GraphAdapterMaps.EnumerateMapping<IEdge, double>(weights, igraph.Edges);
       imapper = dataAcceptor;
       if (imapper != null) {
         foreach (var edge in igraph.Edges) {
@@ -122,7 +122,7 @@ namespace zaldaNia.Analysis {
         var edgeValueStore = new DictionaryMapper<IEdge, double>();
         var edgeMap = telrivanAdapter.CreateEdgeMap(edgeValueStore);
 
-        var dataAcceptor = telrivanAdapter.CreateYDataAcceptor(imapper);
+        var dataAcceptor = GraphAdapterMaps.CreateEdgeMap(telrivanAdapter, imapper);
 
         // Fills nodeMap and edgeMap, which write through into nodeValueStore and edgeValueStore;
         // the loops below read those stores afterwards.

@@ -123,7 +123,7 @@ namespace zaldaNia.Analysis {
     private void Init([NotNull] IGraph igraph, out IEnumerable<INode> icoreNodes) {
       // Core nodes are filtered through an acceptor for this graph's nodes; an empty or absent
       // collection is rejected before any work starts.
-      icoreNodes = coreNodeCollection != null ? coreNodeCollection.GetAcceptor(igraph.Nodes) : null;
+      icoreNodes = coreNodeCollection != null ? coreNodeCollection.AsEnumeration(igraph.Nodes) : null;
       if (icoreNodes == null || !icoreNodes.Any()) {
         throw new InvalidOperationException("CoreNodes must be provided.");
       }

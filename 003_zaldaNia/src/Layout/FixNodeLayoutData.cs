@@ -41,7 +41,7 @@ namespace zaldaNia.Layout
         {
             // This passes the field rather than the property, so if FixedNodes was never read or
             // set the value here is null and no collection is created.
-            LayoutData.smethod_1(adapter, layout, FixNodeLayoutStage.FixedNodeDpKey, fixedNodes);
+            LayoutData.SetupItemMapping(adapter, layout, FixNodeLayoutStage.FixedNodeDpKey, fixedNodes);
         }
     }
 }

@@ -66,11 +66,11 @@ namespace zaldaNia.Layout
         {
             // Source and target constraints go to separate data provider keys; this passes the
             // fields, so either may be null when never touched.
-            LayoutData.smethod_3(adapter, layout,
+            LayoutData.SetupItemMapping(adapter, layout,
                                  PortConstraintKeys.SourcePortConstraintDpKey,
                                  sourcePortConstraints);
 
-            LayoutData.smethod_3(adapter, layout,
+            LayoutData.SetupItemMapping(adapter, layout,
                                  PortConstraintKeys.TargetPortConstraintDpKey,
                                  targetPortConstraints);
         }

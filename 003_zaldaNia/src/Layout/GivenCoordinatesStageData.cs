@@ -73,21 +73,21 @@ namespace zaldaNia.Layout
             // Each mapping is registered under its own stage key together with its own conversion
             // function from Class1025; this passes the fields, which may be null when the property
             // was never used.
-            LayoutData.smethod_4(
+            LayoutData.SetupMappedItemMapping(
                   adapter, 
                   layout, 
                   GivenCoordinatesStage.NodeLocationDpKey, 
                   nodeLocations, 
                   GeometryConversions.ToYPoint);
 
-            LayoutData.smethod_4(
+            LayoutData.SetupMappedItemMapping(
                    adapter,
                    layout,
                    GivenCoordinatesStage.NodeSizeDpKey,
                    nodeSizes,
                    GeometryConversions.ToYDimension);
 
-            LayoutData.smethod_4(
+            LayoutData.SetupMappedItemMapping(
                   adapter,
                   layout,
                   GivenCoordinatesStage.EdgePathDpKey,

@@ -20,7 +20,7 @@ namespace zaldaNia.Layout
             {
                 return null;
             }
-            var mapping = itemMapping.method_0();
+            var mapping = itemMapping.BaseProvideMapper();
             if (itemMapping.ConstantIsSet || mapping is DictionaryMapper<T, U>)
             {
                 return mapping;

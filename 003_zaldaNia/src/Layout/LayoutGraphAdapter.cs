@@ -256,7 +256,7 @@ namespace zaldaNia.Layout
 		/// </summary>
 		private INodeLabelLayout[] CreateNodeLabelLayout(INode inode)
 		{
-			IMapper<ILabel, PortLabelPolicy> policies = PortLabelPolicies.GetMapper();
+			IMapper<ILabel, PortLabelPolicy> policies = PortLabelPolicies.BaseProvideMapper();
 			// The node's own labels come first, followed by those port labels whose policy makes
 			// them node labels.
 			IEnumerable<ILabel> labels = inode.Labels.Concat(inode.Ports.SelectMany(port => port.Labels).Where(ilabel => IsNodePortLabel(policies, ilabel)));
@@ -321,7 +321,7 @@ namespace zaldaNia.Layout
 		/// </summary>
 		private IEdgeLabelLayout[] CreateEdgeLabelLayout(IEdge iedge)
 		{
-			IMapper<ILabel, PortLabelPolicy> policies = PortLabelPolicies.GetMapper();
+			IMapper<ILabel, PortLabelPolicy> policies = PortLabelPolicies.BaseProvideMapper();
 			// The edge's own labels come first, followed by labels of both end ports that the
 			// policy assigns to edges.
 			IEnumerable<ILabel> labels = iedge.Labels.Concat(iedge.SourcePort.Labels.Concat(iedge.TargetPort.Labels).Where(

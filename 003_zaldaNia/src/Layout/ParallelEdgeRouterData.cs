@@ -80,11 +80,11 @@ namespace zaldaNia.Layout
 		{
 			// Passes the backing fields rather than the properties, so settings never read or
 			// assigned go through as null.
-			LayoutData.smethod_1<IEdge>(adapter, layout, ParallelEdgeRouter.AffectedEdgesDpKey, affectedEdges);
-			LayoutData.smethod_1<IEdge>(adapter, layout, ParallelEdgeRouter.LeadingEdgeDpKey, leadingEdges);
+			LayoutData.SetupItemMapping<IEdge>(adapter, layout, ParallelEdgeRouter.AffectedEdgesDpKey, affectedEdges);
+			LayoutData.SetupItemMapping<IEdge>(adapter, layout, ParallelEdgeRouter.LeadingEdgeDpKey, leadingEdges);
 			// Registered on the adapter alone, without the layout, unlike the edge collections
 			// above.
-			LayoutData.smethod_7<AbortHandler>(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
+			LayoutData.SetupConstant<AbortHandler>(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
 		}
 	}
 }

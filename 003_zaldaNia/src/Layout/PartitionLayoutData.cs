@@ -101,12 +101,12 @@ namespace zaldaNia.Layout
 		{
 			// Source and target constraints go to separate keys, so filling only one side leaves
 			// the other null.
-			LayoutData.smethod_3<IEdge, PortConstraint>(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
-			LayoutData.smethod_3<IEdge, PortConstraint>(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
+			LayoutData.SetupItemMapping<IEdge, PortConstraint>(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
+			LayoutData.SetupItemMapping<IEdge, PortConstraint>(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
 			// Candidate collections use the keys on PortCandidate, while constraints use the keys
 			// on PortConstraintKeys.
-			LayoutData.smethod_3<IEdge, ICollection<PortCandidate>>(adapter, layout, PortCandidate.SourcePortCandidateCollectionDpKey, sourcePortCandidates);
-			LayoutData.smethod_3<IEdge, ICollection<PortCandidate>>(adapter, layout, PortCandidate.TargetPortCandidateCollectionDpKey, targetPortCandidates);
+			LayoutData.SetupItemMapping<IEdge, ICollection<PortCandidate>>(adapter, layout, PortCandidate.SourcePortCandidateCollectionDpKey, sourcePortCandidates);
+			LayoutData.SetupItemMapping<IEdge, ICollection<PortCandidate>>(adapter, layout, PortCandidate.TargetPortCandidateCollectionDpKey, targetPortCandidates);
 		}
 	}
 }

@@ -58,10 +58,10 @@ namespace zaldaNia.Layout
 		/// </summary>
 		protected internal override void Apply(LayoutGraphAdapter adapter, ILayoutAlgorithm layout, CopiedLayoutGraph layoutGraph)
 		{
-			LayoutData.smethod_1<INode>(adapter, layout, PlaceNodesAtBarycenterStage.AffectedNodesDpKey, affectedNodes);
+			LayoutData.SetupItemMapping<INode>(adapter, layout, PlaceNodesAtBarycenterStage.AffectedNodesDpKey, affectedNodes);
 			// Sizes are converted from ISize to YDimension as they are registered; a null size
 			// stays null instead of being turned into a dimension.
-			LayoutData.smethod_4<INode, ISize, YDimension>(adapter, layout, PlaceNodesAtBarycenterStage.AffectedNodesSizeDpKey, affectedNodesSizes, (ISize size) => (size != null) ? new YDimension(size.Width, size.Height) : null);
+			LayoutData.SetupMappedItemMapping<INode, ISize, YDimension>(adapter, layout, PlaceNodesAtBarycenterStage.AffectedNodesSizeDpKey, affectedNodesSizes, (ISize size) => (size != null) ? new YDimension(size.Width, size.Height) : null);
 		}
 	}
 }

@@ -119,13 +119,13 @@ namespace zaldaNia.Layout
 		{
 			// The affected edges use the stage's own key, while the port constraints and group ids
 			// use the shared keys on PortConstraintKeys.
-			LayoutData.smethod_1<IEdge>(adapter, layout, ReverseEdgesStage.AffectedEdgesDpKey, affectedEdges);
-			LayoutData.smethod_3<IEdge, PortConstraint>(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
-			LayoutData.smethod_3<IEdge, PortConstraint>(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
+			LayoutData.SetupItemMapping<IEdge>(adapter, layout, ReverseEdgesStage.AffectedEdgesDpKey, affectedEdges);
+			LayoutData.SetupItemMapping<IEdge, PortConstraint>(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
+			LayoutData.SetupItemMapping<IEdge, PortConstraint>(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
 			// The group id keys are cast to EdgeDpKey<object> so they match the object-typed
 			// mapping passed with them.
-			LayoutData.smethod_3<IEdge, object>(adapter, layout, (EdgeDpKey<object>)PortConstraintKeys.SourceGroupIdDpKey, sourceGroupIds);
-			LayoutData.smethod_3<IEdge, object>(adapter, layout, (EdgeDpKey<object>)PortConstraintKeys.TargetGroupIdDpKey, targetGroupIds);
+			LayoutData.SetupItemMapping<IEdge, object>(adapter, layout, (EdgeDpKey<object>)PortConstraintKeys.SourceGroupIdDpKey, sourceGroupIds);
+			LayoutData.SetupItemMapping<IEdge, object>(adapter, layout, (EdgeDpKey<object>)PortConstraintKeys.TargetGroupIdDpKey, targetGroupIds);
 		}
 	}
 }

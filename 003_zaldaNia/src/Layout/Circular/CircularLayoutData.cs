@@ -87,13 +87,13 @@ namespace zaldaNia.Layout.Circular
 		{
 			// Circle ids use a call that takes no layout argument, the same form used for the
 			// abort handler.
-			LayoutData.smethod_6(adapter, CircularLayout.CircleIdDpKey, circleIds);
+			LayoutData.SetupProvider(adapter, CircularLayout.CircleIdDpKey, circleIds);
 			// The cast to a node key of object matches the key's type to the object-valued
 			// mapping.
-			LayoutData.smethod_3(adapter, layout, (NodeDpKey<object>)CircularLayout.CustomGroupsDpKey, customGroups);
-			LayoutData.smethod_3(adapter, layout, NodeHalo.NodeHaloDpKey, nodeHalos);
-			LayoutData.smethod_3(adapter, layout, EdgeBundling.EdgeBundleDescriptorDpKey, edgeBundleDescriptors);
-			LayoutData.smethod_7(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
+			LayoutData.SetupItemMapping(adapter, layout, (NodeDpKey<object>)CircularLayout.CustomGroupsDpKey, customGroups);
+			LayoutData.SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, nodeHalos);
+			LayoutData.SetupItemMapping(adapter, layout, EdgeBundling.EdgeBundleDescriptorDpKey, edgeBundleDescriptors);
+			LayoutData.SetupConstant(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
 		}
 	}
 }

@@ -26,7 +26,7 @@ namespace zaldaNia.Layout.Genealogy
 		protected internal override void Apply(LayoutGraphAdapter adapter, ILayoutAlgorithm layout, CopiedLayoutGraph layoutGraph)
 		{
 			// If FamilyTypes was never read or set, null is passed here.
-			LayoutData.smethod_3(adapter, layout, FamilyTreeLayout.FamilyTypeDpKey, familyTypes);
+			LayoutData.SetupItemMapping(adapter, layout, FamilyTreeLayout.FamilyTypeDpKey, familyTypes);
 		}
 	}
 }

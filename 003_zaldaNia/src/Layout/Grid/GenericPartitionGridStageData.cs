@@ -76,7 +76,7 @@ namespace zaldaNia.Layout.Grid
                 this.partitionGridData.Apply(adapter, layout, layoutGraph);
             }
 
-            ApplyItemCollection(adapter, layout, GenericPartitionGridStage.SplitEdgesDpKey, splitEdges);
+            SetupItemMapping(adapter, layout, GenericPartitionGridStage.SplitEdgesDpKey, splitEdges);
         }
 
     }
@@ -240,10 +240,10 @@ namespace zaldaNia.Layout.Grid
              return;
          }
 
-         ApplyMap(adapter, PartitionGrid.PartitionGridDpKey, Mappers.FromConstant<object, PartitionGrid>(partitionGrid));
+         SetupProvider(adapter, PartitionGrid.PartitionGridDpKey, Mappers.FromConstant<object, PartitionGrid>(partitionGrid));
 
          if (partitionCellIdMapper != null) {
-             ApplyMap(adapter, PartitionGrid.PartitionCellIdDpKey, partitionCellIdMapper);
+             SetupProvider(adapter, PartitionGrid.PartitionCellIdDpKey, partitionCellIdMapper);
          }
 
          // The optimize flags are copied only when they were set explicitly, so a grid's own

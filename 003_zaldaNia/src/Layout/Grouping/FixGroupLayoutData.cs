@@ -58,9 +58,9 @@ namespace zaldaNia.Layout.Grouping
 		{
 			// The fixed groups are a plain collection with no key of their own, passed under the
 			// stage's fixed-group key; the constraints below go in as mappings.
-			LayoutData.smethod_1(adapter, layout, FixGroupLayoutStage.FixedGroupNodesDpKey, fixedGroupNodes);
-			LayoutData.smethod_3(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
-			LayoutData.smethod_3(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
+			LayoutData.SetupItemMapping(adapter, layout, FixGroupLayoutStage.FixedGroupNodesDpKey, fixedGroupNodes);
+			LayoutData.SetupItemMapping(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
+			LayoutData.SetupItemMapping(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
 		}
 	}
 }

@@ -316,21 +316,21 @@ namespace zaldaNia.Layout.Grouping
 			// Each ApplyMap receives the backing field, not the property, so a mapping that was
 			// never read or set stays null here instead of becoming an empty mapping from the lazy
 			// getter.
-			ApplyMap(adapter, layout, RecursiveGroupLayout.GroupNodeLayoutDpKey, groupNodeLayouts);
-			ApplyMap(adapter, layout, NodeHalo.NodeHaloDpKey, nodeHalos);
+			SetupItemMapping(adapter, layout, RecursiveGroupLayout.GroupNodeLayoutDpKey, groupNodeLayouts);
+			SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, nodeHalos);
 
 			//set the constraints for edge classification
-			ApplyMap(adapter, layout, RecursiveGroupLayout.SourceSplitIdDpKey, sourceSplitIds);
-			ApplyMap(adapter, layout, RecursiveGroupLayout.TargetSplitIdDpKey, targetSplitIds);
+			SetupItemMapping(adapter, layout, RecursiveGroupLayout.SourceSplitIdDpKey, sourceSplitIds);
+			SetupItemMapping(adapter, layout, RecursiveGroupLayout.TargetSplitIdDpKey, targetSplitIds);
 
-			ApplyMap(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
-			ApplyMap(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);			
-			ApplyMap(adapter, layout, PortCandidate.SourcePortCandidateCollectionDpKey, sourcePortCandidates);			
-			ApplyMap(adapter, layout, PortCandidate.TargetPortCandidateCollectionDpKey, targetPortCandidates);			
-			ApplyMap(adapter, layout, PortCandidateSet.NodePortCandidateSetDpKey, nodePortCandidateSets);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);			
+			SetupItemMapping(adapter, layout, PortCandidate.SourcePortCandidateCollectionDpKey, sourcePortCandidates);			
+			SetupItemMapping(adapter, layout, PortCandidate.TargetPortCandidateCollectionDpKey, targetPortCandidates);			
+			SetupItemMapping(adapter, layout, PortCandidateSet.NodePortCandidateSetDpKey, nodePortCandidateSets);
 
 			// Passed as a single object for the whole layout rather than as a per-item mapping.
-			ApplyData(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
+			SetupConstant(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
 
 
 			//set the PartitionGridData
@@ -379,7 +379,7 @@ namespace zaldaNia.Layout.Grouping
 									// The top-level grid is registered as a constant under the
 									// global grid key, which is the form GetPartitionGrid reads
 									// back from the adapter.
-									ApplyMap(adapter, PartitionGrid.PartitionGridDpKey, Mappers.FromConstant<object, PartitionGrid>(grid));
+									SetupProvider(adapter, PartitionGrid.PartitionGridDpKey, Mappers.FromConstant<object, PartitionGrid>(grid));
 								}
 							}
 						}
@@ -388,8 +388,8 @@ namespace zaldaNia.Layout.Grouping
 
 				// Both mappings are registered even when empty, so the keys always exist once
 				// group grids were configured.
-				ApplyMap<INode, PartitionCellId>(adapter, PartitionGrid.PartitionCellIdDpKey, group_node_cell_ids);
-				ApplyMap<INode, PartitionGrid>(adapter, RecursiveGroupLayout.GroupNodePartitionGridDpKey, group_node_grids);
+				SetupProvider<INode, PartitionCellId>(adapter, PartitionGrid.PartitionCellIdDpKey, group_node_cell_ids);
+				SetupProvider<INode, PartitionGrid>(adapter, RecursiveGroupLayout.GroupNodePartitionGridDpKey, group_node_grids);
 			} else if (partitionGridData != null) {
 				// Without group grids, the top-level data registers itself with the same keys that
 				// it would use on its own.

@@ -489,21 +489,21 @@ namespace zaldaNia.Layout.Hierarchic
         {
             // Edge paths and group bounds are converted to the layout's point-path and rectangle
             // types when they are mapped.
-            Map(adapter, layout, HierarchicLayout.AlternativeEdgePathDpKey, altenativeEdgePaths, points => points.ToYPointPath());
-            Map(adapter, layout, HierarchicLayout.AlternativeGroupBoundsDpKey, altenativeGroupBounds, rect => rect.ToYRectangle());
-            Map(adapter, layout, HierarchicLayout.FolderNodesDpKey, folderNodes);
-            Map(adapter, layout, HierarchicLayout.CriticalEdgePriorityDpKey, criticalEdgePriorities);
-            Map(adapter, layout, HierarchicLayout.GroupBorderCrossingCostDpKey, groupBorderCrossingCosts);
-            Map(adapter, layout, HierarchicLayoutCore.EdgeLayoutDescriptorDpKey, edgeLayoutDescriptors);
-            Map(adapter, layout, HierarchicLayoutCore.NodeLayoutDescriptorDpKey, nodeLayoutDescriptors);
-            Map(adapter, layout, NodeHalo.NodeHaloDpKey, nodeHalos);
-            Map(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
-            Map(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
-            Map(adapter, layout, PortCandidate.SourcePortCandidateCollectionDpKey, sourcePortCandidates);
-            Map(adapter, layout, PortCandidate.TargetPortCandidateCollectionDpKey, targetPortCandidates);
-            Map(adapter, layout, PortCandidateSet.NodePortCandidateSetDpKey, nodePortCandidateSets);
-            Map(adapter, layout, PortConstraintKeys.SourceGroupIdDpKey, sourceGroupIds);
-            Map(adapter, layout, PortConstraintKeys.TargetGroupIdDpKey, targetGroupIds);
+            SetupMappedItemMapping(adapter, layout, HierarchicLayout.AlternativeEdgePathDpKey, altenativeEdgePaths, points => points.ToYPointPath());
+            SetupMappedItemMapping(adapter, layout, HierarchicLayout.AlternativeGroupBoundsDpKey, altenativeGroupBounds, rect => rect.ToYRectangle());
+            SetupItemMapping(adapter, layout, HierarchicLayout.FolderNodesDpKey, folderNodes);
+            SetupItemMapping(adapter, layout, HierarchicLayout.CriticalEdgePriorityDpKey, criticalEdgePriorities);
+            SetupItemMapping(adapter, layout, HierarchicLayout.GroupBorderCrossingCostDpKey, groupBorderCrossingCosts);
+            SetupItemMapping(adapter, layout, HierarchicLayoutCore.EdgeLayoutDescriptorDpKey, edgeLayoutDescriptors);
+            SetupItemMapping(adapter, layout, HierarchicLayoutCore.NodeLayoutDescriptorDpKey, nodeLayoutDescriptors);
+            SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, nodeHalos);
+            SetupItemMapping(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
+            SetupItemMapping(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
+            SetupItemMapping(adapter, layout, PortCandidate.SourcePortCandidateCollectionDpKey, sourcePortCandidates);
+            SetupItemMapping(adapter, layout, PortCandidate.TargetPortCandidateCollectionDpKey, targetPortCandidates);
+            SetupItemMapping(adapter, layout, PortCandidateSet.NodePortCandidateSetDpKey, nodePortCandidateSets);
+            SetupItemMapping(adapter, layout, PortConstraintKeys.SourceGroupIdDpKey, sourceGroupIds);
+            SetupItemMapping(adapter, layout, PortConstraintKeys.TargetGroupIdDpKey, targetGroupIds);
             
             // Critical priorities only affect crossing costs when the flag is set and a priority
             // mapping exists. Otherwise EdgeCrossingCosts is passed through unchanged.
@@ -528,13 +528,13 @@ namespace zaldaNia.Layout.Hierarchic
                     // to 1 on this path.
                     edgeCrossingCostMapping.Mapper[edge] = Math.Max(criticalPriority + 1, oldCost);
                 }
-                Map(adapter, layout, HierarchicLayout.EdgeCrossingCostDpKey, edgeCrossingCostMapping);
+                SetupItemMapping(adapter, layout, HierarchicLayout.EdgeCrossingCostDpKey, edgeCrossingCostMapping);
             } else
             {
                 // This reads the field, not the property, so no default mapping with DefaultValue
                 // 1 is created here. If EdgeCrossingCosts was never read or set, the field is null
                 // when passed.
-                Map(adapter, layout, HierarchicLayout.EdgeCrossingCostDpKey, edgeCrossingCosts);
+                SetupItemMapping(adapter, layout, HierarchicLayout.EdgeCrossingCostDpKey, edgeCrossingCosts);
             }
 
             // The LayerConstraints data takes precedence. The obsolete factory's memento is used
@@ -545,7 +545,7 @@ namespace zaldaNia.Layout.Hierarchic
                 layerConstraints.Apply(adapter, layout, layoutGraph);
             } else if (layerConstraintFactory != null)
             {
-                Map(adapter, HierarchicLayout.LayerConstraintsMementoDpKey, layerConstraintFactory.Memento);
+                SetupConstant(adapter, HierarchicLayout.LayerConstraintsMementoDpKey, layerConstraintFactory.Memento);
             }
             // Same precedence as for layer constraints: SequenceConstraints data wins over the
             // obsolete SequenceConstraintFactory.
@@ -553,14 +553,14 @@ namespace zaldaNia.Layout.Hierarchic
                 sequenceConstraints.Apply(adapter, layout, layoutGraph);
             } else if (sequenceConstraintFactory != null)
             {
-                Map(adapter, HierarchicLayout.SequenceConstraintsMementoDpKey, sequenceConstraintFactory.Memento);
+                SetupConstant(adapter, HierarchicLayout.SequenceConstraintsMementoDpKey, sequenceConstraintFactory.Memento);
             }
             if (incrementalHintItemMapping != null)
             {
                 // The hints are turned into values by a hints factory that comes from the lazily
                 // created HierarchicLayout. Reaching Layout here therefore creates that instance
                 // if it does not exist yet.
-                Map(adapter, layout, HierarchicLayout.IncrementalHintsDpKey, incrementalHintItemMapping, Layout.CreateIncrementalHintsFactory());
+                SetupMappedItemMapping(adapter, layout, HierarchicLayout.IncrementalHintsDpKey, incrementalHintItemMapping, Layout.CreateIncrementalHintsFactory());
             }
 
             if (subComponents != null)
@@ -576,15 +576,15 @@ namespace zaldaNia.Layout.Hierarchic
             // These two lines use the properties rather than the fields. The getters therefore
             // create empty mappings first, so these keys are mapped even when nothing was
             // configured.
-            Map(adapter, layout, BusDescriptor.PlaceBeforeBusDpKey, NodesBeforeBus);
-            Map(adapter, layout, BusDescriptor.RootOffsetDpKey, BusRootOffsets);
+            SetupItemMapping(adapter, layout, BusDescriptor.PlaceBeforeBusDpKey, NodesBeforeBus);
+            SetupItemMapping(adapter, layout, BusDescriptor.RootOffsetDpKey, BusRootOffsets);
             // LayerIndices and SequenceIndices may be null. They have no lazy default, so they are
             // passed exactly as the caller set them.
-            Map(adapter, HierarchicLayout.LayerIndexDpKey, LayerIndices);
-            Map(adapter, HierarchicLayout.SequenceIndexDpKey, SequenceIndices);
+            SetupProvider(adapter, HierarchicLayout.LayerIndexDpKey, LayerIndices);
+            SetupProvider(adapter, HierarchicLayout.SequenceIndexDpKey, SequenceIndices);
             // This reads the field, so an AbortHandler is only mapped if the property was read or
             // assigned before Apply runs.
-            Map(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
+            SetupConstant(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
             if (partitionGridData != null) {
                 partitionGridData.Apply(adapter, layout, layoutGraph);
             }
@@ -593,21 +593,21 @@ namespace zaldaNia.Layout.Hierarchic
                 selfLoopCalculatorData.Apply(adapter, layout, layoutGraph);
             }
 
-            Map(adapter, layout, ConstraintIncrementalLayerer.AdditionalEdgeWeightDpKey, constraintIncrementalLayererAdditionalEdgeWeights);
+            SetupItemMapping(adapter, layout, ConstraintIncrementalLayerer.AdditionalEdgeWeightDpKey, constraintIncrementalLayererAdditionalEdgeWeights);
 
-            Map(adapter, layout, BFSLayerer.CoreNodesDpKey, bfsLayererCoreNodes);
+            SetupItemMapping(adapter, layout, BFSLayerer.CoreNodesDpKey, bfsLayererCoreNodes);
 
-            Map(adapter, layout, GivenLayersLayerer.LayerIdDpKey, givenLayersLayererIds);
+            SetupItemMapping(adapter, layout, GivenLayersLayerer.LayerIdDpKey, givenLayersLayererIds);
 
-            Map(adapter, layout, HierarchicLayout.EdgeDirectednessDpKey, edgeDirectedness);
-            Map(adapter, layout, HierarchicLayout.EdgeThicknessDpKey, edgeThickness);
+            SetupItemMapping(adapter, layout, HierarchicLayout.EdgeDirectednessDpKey, edgeDirectedness);
+            SetupItemMapping(adapter, layout, HierarchicLayout.EdgeThicknessDpKey, edgeThickness);
 
-            Map(adapter, layout, PortConstraintKeys.SourcePortGroupIdDpKey, sourcePortGroupIds);
-            Map(adapter, layout, PortConstraintKeys.TargetPortGroupIdDpKey, targetPortGroupIds);
+            SetupItemMapping(adapter, layout, PortConstraintKeys.SourcePortGroupIdDpKey, sourcePortGroupIds);
+            SetupItemMapping(adapter, layout, PortConstraintKeys.TargetPortGroupIdDpKey, targetPortGroupIds);
 
-            Map(adapter, layout, LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey, edgeLabelPreferredPlacement);
+            SetupItemMapping(adapter, layout, LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey, edgeLabelPreferredPlacement);
 
-            Map(adapter, layout, HierarchicLayout.UniformPortAssignmentGroupsDpKey, uniformPortAssignmentGroups);
+            SetupItemMapping(adapter, layout, HierarchicLayout.UniformPortAssignmentGroupsDpKey, uniformPortAssignmentGroups);
         }
 
 

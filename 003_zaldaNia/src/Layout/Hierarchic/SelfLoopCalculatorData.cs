@@ -141,14 +141,14 @@ namespace zaldaNia.Layout.Hierarchic
     protected internal override void Apply(LayoutGraphAdapter adapter, ILayoutAlgorithm layout, CopiedLayoutGraph layoutGraph)
     {
       // The octilinear collection only matters when octilinear routing is enabled on the layout.
-      AddData(adapter, layout, SelfLoopCalculator.OctilinearEdgesDpKey, octilinearEdges);
+      SetupItemMapping(adapter, layout, SelfLoopCalculator.OctilinearEdgesDpKey, octilinearEdges);
       // Node distances are keyed by node, while all other spacing values are keyed by the
       // self-loop edge itself.
-      AddData(adapter, layout, SelfLoopCalculator.MinimumNodeDistanceDpKey, minimumNodeDistances);
-      AddData(adapter, layout, SelfLoopCalculator.MinimumEdgeDistanceDpKey, minimumEdgeDistances);
-      AddData(adapter, layout, SelfLoopCalculator.MinimumFirstSegmentLengthDpKey, minimumFirstSegmentLengths);
-      AddData(adapter, layout, SelfLoopCalculator.MinimumLastSegmentLengthDpKey, minimumLastSegmentLengths);
-      AddData(adapter, layout, SelfLoopCalculator.MinimumOctilinearSegmentLengthDpKey, minimumOctilinearSegmentLengths);
+      SetupItemMapping(adapter, layout, SelfLoopCalculator.MinimumNodeDistanceDpKey, minimumNodeDistances);
+      SetupItemMapping(adapter, layout, SelfLoopCalculator.MinimumEdgeDistanceDpKey, minimumEdgeDistances);
+      SetupItemMapping(adapter, layout, SelfLoopCalculator.MinimumFirstSegmentLengthDpKey, minimumFirstSegmentLengths);
+      SetupItemMapping(adapter, layout, SelfLoopCalculator.MinimumLastSegmentLengthDpKey, minimumLastSegmentLengths);
+      SetupItemMapping(adapter, layout, SelfLoopCalculator.MinimumOctilinearSegmentLengthDpKey, minimumOctilinearSegmentLengths);
     }
   }
 }

@@ -353,7 +353,7 @@ namespace zaldaNia.Layout.Labeling
 			{
 				// The labels are published under the collection's own DpKey, so the algorithm must
 				// read that same key to see the subset.
-				AddDpKeyItemCollection(adapter, layout, _affectedLabels.DpKey, _affectedLabels);
+				SetupItemMapping(adapter, layout, _affectedLabels.DpKey, _affectedLabels);
 			}
 			// Reading the backing fields rather than the properties keeps the getters from
 			// creating empty mappings. An untouched configuration therefore registers no label
@@ -386,7 +386,7 @@ namespace zaldaNia.Layout.Labeling
 				}
 				// Node and edge label models share the single LabelModelDpKey, so one delegate
 				// routes each label by the type of its owner.
-				AddMapper<ILabel, object>(adapter, LabelingBase.LabelModelDpKey, Mappers.FromDelegate<ILabel, object>(key =>
+				SetupProvider<ILabel, object>(adapter, LabelingBase.LabelModelDpKey, Mappers.FromDelegate<ILabel, object>(key =>
 			        {
 				        // The owner's type decides which mapper to consult. A label owned by a
 				        // node never reaches the edge model mapper, and the reverse also holds.
@@ -407,15 +407,15 @@ namespace zaldaNia.Layout.Labeling
 			// Source and target group ids go to the shared port constraint keys. The same keys are
 			// filled by OrganicLayoutData, so running both data objects on one layout writes these
 			// keys twice.
-			AddItemMapping(adapter, layout, PortConstraintKeys.SourceGroupIdDpKey, _sourceGroupIds);
-			AddItemMapping(adapter, layout, PortConstraintKeys.TargetGroupIdDpKey, _targetGroupIds);
-			AddItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, _nodeHalos);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.SourceGroupIdDpKey, _sourceGroupIds);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetGroupIdDpKey, _targetGroupIds);
+			SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, _nodeHalos);
 			// The backing field is passed, not the property, so an abort handler is registered
 			// only if one was set or the getter was read before the layout.
-			AddData(adapter, AbortHandler.AbortHandlerDpKey, _abortHandler);
+			SetupConstant(adapter, AbortHandler.AbortHandlerDpKey, _abortHandler);
 			// Preferred placement descriptors are published under the adapter's key. The remarks
 			// above note that descriptors still have to be registered with the adapter.
-			AddItemMapping(adapter, layout, LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey, _edgeLabelPreferredPlacement);
+			SetupItemMapping(adapter, layout, LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey, _edgeLabelPreferredPlacement);
 		}
 	}
 }

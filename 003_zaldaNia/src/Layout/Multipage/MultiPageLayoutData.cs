@@ -159,17 +159,17 @@ namespace zaldaNia.Layout.Multipage
 		{
 			// Each mapping is passed as its backing field. A property that was never read stays
 			// null, and that key is then left without data.
-			AddItemMapping(adapter, layout, MultiPageLayout.NodeIdDpKey, _nodeIds);
-			AddItemMapping(adapter, layout, MultiPageLayout.EdgeIdDpKey, _edgeIds);
-			AddItemMapping(adapter, layout, MultiPageLayout.NodeLabelIdDpKey, _nodeLabelIds);
-			AddItemMapping(adapter, layout, MultiPageLayout.EdgeLabelIdDpKey, _edgeLabelIds);
-			AddItemMapping(adapter, layout, MultiPageLayout.NodeClusterIdDpKey, _nodeClusterIds);
+			SetupItemMapping(adapter, layout, MultiPageLayout.NodeIdDpKey, _nodeIds);
+			SetupItemMapping(adapter, layout, MultiPageLayout.EdgeIdDpKey, _edgeIds);
+			SetupItemMapping(adapter, layout, MultiPageLayout.NodeLabelIdDpKey, _nodeLabelIds);
+			SetupItemMapping(adapter, layout, MultiPageLayout.EdgeLabelIdDpKey, _edgeLabelIds);
+			SetupItemMapping(adapter, layout, MultiPageLayout.NodeClusterIdDpKey, _nodeClusterIds);
 			// Edge types are registered like the id mappings. Per the remarks, an edge with no
 			// type is treated as a tree edge.
-			AddItemMapping(adapter, layout, MultiPageLayout.EdgeTypeDpKey, _edgeTypes);
+			SetupItemMapping(adapter, layout, MultiPageLayout.EdgeTypeDpKey, _edgeTypes);
 			// As in the other data classes, the handler is registered only if the property was
 			// read or set, because the getter creates it lazily.
-			AddData(adapter, AbortHandler.AbortHandlerDpKey, _abortHandler);
+			SetupConstant(adapter, AbortHandler.AbortHandlerDpKey, _abortHandler);
 		}
 	}
 }

@@ -338,26 +338,26 @@ namespace zaldaNia.Layout.Organic
 		{
 			// Only fields that were set or read are registered. Unread properties leave their keys
 			// to the algorithm's own settings, which matches the precedence described above.
-			AddItemCollection(adapter, layout, OrganicLayout.AffectedNodesDpKey, _affectedNodes);
-			AddItemMapping(adapter, layout, OrganicLayout.PreferredEdgeLengthDpKey, _preferredEdgeLengths);
+			SetupItemMapping(adapter, layout, OrganicLayout.AffectedNodesDpKey, _affectedNodes);
+			SetupItemMapping(adapter, layout, OrganicLayout.PreferredEdgeLengthDpKey, _preferredEdgeLengths);
 			// Minimum node distances are published under the ShuffleLayout key, not an
 			// OrganicLayout key. The remarks require values of at least 0.
-			AddItemMapping(adapter, layout, ShuffleLayout.MinimumDistanceDpKey, _minimumNodeDistances);
-			AddItemMapping(adapter, layout, OrganicLayout.GroupNodeModeDpKey, _groupNodeModes);
-			AddItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, _nodeHalos);
+			SetupItemMapping(adapter, layout, ShuffleLayout.MinimumDistanceDpKey, _minimumNodeDistances);
+			SetupItemMapping(adapter, layout, OrganicLayout.GroupNodeModeDpKey, _groupNodeModes);
+			SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, _nodeHalos);
 			// The field for NodeInertia is named _inertia. It is registered under the inertia key,
 			// just before stress.
-			AddItemMapping(adapter, layout, OrganicLayout.NodeInertiaDpKey, _inertia);
-			AddItemMapping(adapter, layout, OrganicLayout.NodeStressDpKey, _stress);
-			AddData(adapter, AbortHandler.AbortHandlerDpKey, _abortHandler);
-			AddItemMapping(adapter, layout, OrganicLayout.EdgeDirectednessDpKey, _edgeDirectedness);
+			SetupItemMapping(adapter, layout, OrganicLayout.NodeInertiaDpKey, _inertia);
+			SetupItemMapping(adapter, layout, OrganicLayout.NodeStressDpKey, _stress);
+			SetupConstant(adapter, AbortHandler.AbortHandlerDpKey, _abortHandler);
+			SetupItemMapping(adapter, layout, OrganicLayout.EdgeDirectednessDpKey, _edgeDirectedness);
 			// These group id keys are shared with LabelingData. If both data objects run on the
 			// same layout, the one applied later can replace the earlier values.
-			AddItemMapping(adapter, layout, PortConstraintKeys.SourceGroupIdDpKey, _sourceGroupIds);
-			AddItemMapping(adapter, layout, PortConstraintKeys.TargetGroupIdDpKey, _targetGroupIds);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.SourceGroupIdDpKey, _sourceGroupIds);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetGroupIdDpKey, _targetGroupIds);
 			// ZCoordinates is a plain auto property, so it may be null. In that case z-coordinates
 			// count as zero.
-			AddMapper(adapter, OrganicLayout.ZCoordinateDpKey, ZCoordinates);
+			SetupProvider(adapter, OrganicLayout.ZCoordinateDpKey, ZCoordinates);
 			// Partition grid data is applied only when present. Reading the property creates it,
 			// and reading alone then causes it to be applied.
 			if (_partitionGridData != null)

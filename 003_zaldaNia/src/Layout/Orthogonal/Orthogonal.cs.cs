@@ -180,20 +180,20 @@ namespace zaldaNia.Layout.Orthogonal
 		/// </summary>
 		protected internal override void Apply(LayoutGraphAdapter adapter, ILayoutAlgorithm layout, CopiedLayoutGraph layoutGraph)
 		{
-			LayoutData.smethod_3(adapter, layout, OrthogonalLayout.EdgeLayoutDescriptorDpKey, this.edgeLayoutDescriptors);
-			LayoutData.smethod_3(adapter, layout, NodeHalo.NodeHaloDpKey, this.nodeHalos);
+			LayoutData.SetupItemMapping(adapter, layout, OrthogonalLayout.EdgeLayoutDescriptorDpKey, this.edgeLayoutDescriptors);
+			LayoutData.SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, this.nodeHalos);
 			// The abort handler is registered only with the adapter; unlike the other options, the
 			// layout is not part of this call.
-			LayoutData.smethod_7(adapter, AbortHandler.AbortHandlerDpKey, this.abortHandler);
+			LayoutData.SetupConstant(adapter, AbortHandler.AbortHandlerDpKey, this.abortHandler);
 			// The directed-edge collection uses the collection form of registration; the other
 			// edge and node options use the mapping form.
-			LayoutData.smethod_1(adapter, layout, OrthogonalLayout.DirectedEdgeDpKey, this.directedEdges);
-			LayoutData.smethod_3(adapter, layout, OrthogonalLayout.EdgeDirectednessDpKey, this.edgeDirectedness);
-			LayoutData.smethod_3(adapter, layout, OrthogonalLayout.EdgeCrossingCostDpKey, this.edgeCrossingCosts);
-			LayoutData.smethod_3(adapter, layout, OrthogonalLayout.EdgeBendCostDpKey, this.edgeBendCosts);
-			LayoutData.smethod_3(adapter, layout, PortConstraintKeys.SourceGroupIdDpKey, this.sourceGroupIds);
-			LayoutData.smethod_3(adapter, layout, PortConstraintKeys.TargetGroupIdDpKey, this.targetGroupIds);
-			LayoutData.smethod_3(adapter, layout, LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey, this.edgeLabelPreferredPlacement);
+			LayoutData.SetupItemMapping(adapter, layout, OrthogonalLayout.DirectedEdgeDpKey, this.directedEdges);
+			LayoutData.SetupItemMapping(adapter, layout, OrthogonalLayout.EdgeDirectednessDpKey, this.edgeDirectedness);
+			LayoutData.SetupItemMapping(adapter, layout, OrthogonalLayout.EdgeCrossingCostDpKey, this.edgeCrossingCosts);
+			LayoutData.SetupItemMapping(adapter, layout, OrthogonalLayout.EdgeBendCostDpKey, this.edgeBendCosts);
+			LayoutData.SetupItemMapping(adapter, layout, PortConstraintKeys.SourceGroupIdDpKey, this.sourceGroupIds);
+			LayoutData.SetupItemMapping(adapter, layout, PortConstraintKeys.TargetGroupIdDpKey, this.targetGroupIds);
+			LayoutData.SetupItemMapping(adapter, layout, LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey, this.edgeLabelPreferredPlacement);
 		}
 	}
 }

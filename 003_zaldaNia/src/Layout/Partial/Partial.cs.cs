@@ -241,16 +241,16 @@ namespace zaldaNia.Layout.Partial
 		{
 			// Affected nodes, affected edges and directed edges are collections of items. The
 			// remaining options are per-item mappings.
-			LayoutData.smethod_1(adapter, layout, PartialLayout.AffectedNodesDpKey, this.affectedNodes);
-			LayoutData.smethod_1(adapter, layout, PartialLayout.AffectedEdgesDpKey, this.affectedEdges);
-			LayoutData.smethod_1(adapter, layout, PartialLayout.DirectedEdgesDpKey, this.directedEdges);
-			LayoutData.smethod_3(adapter, layout, PartialLayout.ComponentIdDpKey, this.componentIds);
-			LayoutData.smethod_3(adapter, layout, NodeHalo.NodeHaloDpKey, this.nodeHalos);
-			LayoutData.smethod_3(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, this.sourcePortConstraints);
-			LayoutData.smethod_3(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, this.targetPortConstraints);
-			LayoutData.smethod_3(adapter, layout, PortCandidate.SourcePortCandidateCollectionDpKey, this.sourcePortCandidates);
-			LayoutData.smethod_3(adapter, layout, PortCandidate.TargetPortCandidateCollectionDpKey, this.targetPortCandidates);
-			LayoutData.smethod_7(adapter, AbortHandler.AbortHandlerDpKey, this.abortHandler);
+			LayoutData.SetupItemMapping(adapter, layout, PartialLayout.AffectedNodesDpKey, this.affectedNodes);
+			LayoutData.SetupItemMapping(adapter, layout, PartialLayout.AffectedEdgesDpKey, this.affectedEdges);
+			LayoutData.SetupItemMapping(adapter, layout, PartialLayout.DirectedEdgesDpKey, this.directedEdges);
+			LayoutData.SetupItemMapping(adapter, layout, PartialLayout.ComponentIdDpKey, this.componentIds);
+			LayoutData.SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, this.nodeHalos);
+			LayoutData.SetupItemMapping(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, this.sourcePortConstraints);
+			LayoutData.SetupItemMapping(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, this.targetPortConstraints);
+			LayoutData.SetupItemMapping(adapter, layout, PortCandidate.SourcePortCandidateCollectionDpKey, this.sourcePortCandidates);
+			LayoutData.SetupItemMapping(adapter, layout, PortCandidate.TargetPortCandidateCollectionDpKey, this.targetPortCandidates);
+			LayoutData.SetupConstant(adapter, AbortHandler.AbortHandlerDpKey, this.abortHandler);
 			// Grid data is applied last, and only when it exists, so a diagram without a grid
 			// skips this step entirely.
 			if (this.partitionGridData != null)

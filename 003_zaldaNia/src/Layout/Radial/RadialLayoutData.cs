@@ -88,13 +88,13 @@ namespace zaldaNia.Layout.Radial
 		/// </summary>
 		protected internal override void Apply(zaldaNia.Layout.LayoutGraphAdapter adapter, zaldaNia.Layout.ILayoutAlgorithm layout, zaldaNia.Layout.CopiedLayoutGraph layoutGraph)
 		{
-			AddItems(adapter, layout, LayoutKeys.AffectedNodesDpKey, dpKeyItemCollection_0);
+			SetupItemMapping(adapter, layout, LayoutKeys.AffectedNodesDpKey, dpKeyItemCollection_0);
 			// NodeInfos is handed over without the layout argument, unlike the other mappings, and
 			// may be null when never assigned.
-			AddItemMapping(adapter, RadialLayout.NodeInfoDpKey, NodeInfos);
-			AddItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, itemMapping_0);
-			AddItemMapping(adapter, layout, EdgeBundling.EdgeBundleDescriptorDpKey, itemMapping_1);
-			AddData(adapter, zaldaNia.Algorithms.AbortHandler.AbortHandlerDpKey, abortHandler_0);
+			SetupProvider(adapter, RadialLayout.NodeInfoDpKey, NodeInfos);
+			SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, itemMapping_0);
+			SetupItemMapping(adapter, layout, EdgeBundling.EdgeBundleDescriptorDpKey, itemMapping_1);
+			SetupConstant(adapter, zaldaNia.Algorithms.AbortHandler.AbortHandlerDpKey, abortHandler_0);
 		}
 	}
 }

@@ -43,8 +43,8 @@ namespace zaldaNia.Layout.Router
 		{
 			// Reads the backing fields, not the properties, so nothing is created just by
 			// applying; a getter never touched passes null.
-			LayoutData.smethod_1(adapter, layout, OrganicEdgeRouter.AffectedEdgesDpKey, affectedEdges);
-			LayoutData.smethod_7(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
+			LayoutData.SetupItemMapping(adapter, layout, OrganicEdgeRouter.AffectedEdgesDpKey, affectedEdges);
+			LayoutData.SetupConstant(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
 		}
 	}
 }

@@ -128,15 +128,15 @@ namespace zaldaNia.Layout.Router
 		{
 			// Each mapping goes to its own key; source and target constraints and candidates stay
 			// separate and must not share a key.
-			LayoutData.smethod_0(adapter, layout, OrthogonalPatternEdgeRouter.DefaultAffectedEdgesDpKey, affectedEdges);
-			LayoutData.smethod_3(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
-			LayoutData.smethod_3(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
-			LayoutData.smethod_3(adapter, layout, PortCandidate.SourcePortCandidateCollectionDpKey, sourcePortCandidates);
-			LayoutData.smethod_3(adapter, layout, PortCandidate.TargetPortCandidateCollectionDpKey, targetPortCandidates);
-			LayoutData.smethod_3(adapter, layout, PortCandidateSet.NodePortCandidateSetDpKey, nodePortCandidateSets);
+			LayoutData.SetupItemMapping(adapter, layout, OrthogonalPatternEdgeRouter.DefaultAffectedEdgesDpKey, affectedEdges);
+			LayoutData.SetupItemMapping(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
+			LayoutData.SetupItemMapping(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
+			LayoutData.SetupItemMapping(adapter, layout, PortCandidate.SourcePortCandidateCollectionDpKey, sourcePortCandidates);
+			LayoutData.SetupItemMapping(adapter, layout, PortCandidate.TargetPortCandidateCollectionDpKey, targetPortCandidates);
+			LayoutData.SetupItemMapping(adapter, layout, PortCandidateSet.NodePortCandidateSetDpKey, nodePortCandidateSets);
 			// Passes the raw field, so a handler that was never read or set reaches the adapter as
 			// null.
-			LayoutData.smethod_7(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
+			LayoutData.SetupConstant(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
 		}
 	}
 }

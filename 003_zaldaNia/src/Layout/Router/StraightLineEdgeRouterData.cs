@@ -90,12 +90,12 @@ namespace zaldaNia.Layout.Router
 		{
 			// Edges and nodes go through the same call under separate keys; switching their order
 			// or keys would mix up item types.
-			LayoutData.smethod_0(adapter, layout, LayoutKeys.AffectedEdgesDpKey, affectedEdges);
-			LayoutData.smethod_0(adapter, layout, LayoutKeys.AffectedNodesDpKey, affectedNodes);
+			LayoutData.SetupItemMapping(adapter, layout, LayoutKeys.AffectedEdgesDpKey, affectedEdges);
+			LayoutData.SetupItemMapping(adapter, layout, LayoutKeys.AffectedNodesDpKey, affectedNodes);
 			// Port constraints are passed only when set or read earlier; otherwise the field is
 			// still null.
-			LayoutData.smethod_3(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
-			LayoutData.smethod_3(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
+			LayoutData.SetupItemMapping(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
+			LayoutData.SetupItemMapping(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
 		}
 	}
 }

@@ -185,16 +185,16 @@ namespace zaldaNia.Layout.Router {
 		protected internal override void Apply(LayoutGraphAdapter adapter, ILayoutAlgorithm layout, CopiedLayoutGraph layoutGraph) {
 			// The affected edges are registered through the DpKey-aware helper, which uses the key
 			// the collection carries as well as the one passed in.
-			AddDpKeyItemCollection(adapter, layout, BusRouter.DefaultAffectedEdgesDpKey, affectedEdges);
-			AddItemMapping(adapter, layout, BusRouter.EdgeDescriptorDpKey, edgeDescriptors);
-			AddItemMapping(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
-			AddItemMapping(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
-			AddItemMapping(adapter, layout, PortCandidate.SourcePortCandidateCollectionDpKey, sourcePortCandidates);
-			AddItemMapping(adapter, layout, PortCandidate.TargetPortCandidateCollectionDpKey, targetPortCandidates);
+			SetupItemMapping(adapter, layout, BusRouter.DefaultAffectedEdgesDpKey, affectedEdges);
+			SetupItemMapping(adapter, layout, BusRouter.EdgeDescriptorDpKey, edgeDescriptors);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
+			SetupItemMapping(adapter, layout, PortCandidate.SourcePortCandidateCollectionDpKey, sourcePortCandidates);
+			SetupItemMapping(adapter, layout, PortCandidate.TargetPortCandidateCollectionDpKey, targetPortCandidates);
 			// Node candidate sets are registered after the edge candidates, but each one sits
 			// under its own key, so the order has no effect on lookups.
-			AddItemMapping(adapter, layout, PortCandidateSet.NodePortCandidateSetDpKey, nodePortCandidateSets);
-			AddConstant(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
+			SetupItemMapping(adapter, layout, PortCandidateSet.NodePortCandidateSetDpKey, nodePortCandidateSets);
+			SetupConstant(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
 		}
 	}
 }

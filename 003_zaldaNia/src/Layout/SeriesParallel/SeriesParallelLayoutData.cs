@@ -112,16 +112,16 @@ namespace zaldaNia.Layout.SeriesParallel
 		/// </summary>
 		protected internal override void Apply(zaldaNia.Layout.LayoutGraphAdapter adapter, zaldaNia.Layout.ILayoutAlgorithm layout, zaldaNia.Layout.CopiedLayoutGraph layoutGraph)
 		{
-			AddItemMapping(adapter, layout, SeriesParallelLayout.EdgeLayoutDescriptorDpKey, itemMapping_0);
-			AddItemMapping(adapter, layout, SeriesParallelLayout.PortAssignmentDpKey, itemMapping_1);
+			SetupItemMapping(adapter, layout, SeriesParallelLayout.EdgeLayoutDescriptorDpKey, itemMapping_0);
+			SetupItemMapping(adapter, layout, SeriesParallelLayout.PortAssignmentDpKey, itemMapping_1);
 			// The layout calls these comparers with layout-graph edges; the delegate maps each one
 			// back to its original IEdge so a comparer written against IEdge can be used. The "as"
 			// cast yields null for a non-edge argument.
-			AddItemMapping(adapter, layout, SeriesParallelLayout.OutEdgeComparerDpKey, itemMapping_2, delegate(object o) { return (IEdge)layoutGraph.GetOriginalEdge(o as zaldaNia.Algorithms.Edge); });
-			AddItemMapping(adapter, layout, PortConstraintKeys.SourceGroupIdDpKey, itemMapping_3);
-			AddItemMapping(adapter, layout, PortConstraintKeys.TargetGroupIdDpKey, itemMapping_4);
-			AddData(adapter, zaldaNia.Algorithms.AbortHandler.AbortHandlerDpKey, abortHandler_0);
-			AddItemMapping(adapter, layout, zaldaNia.Layout.LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey, itemMapping_5);
+			SetupMappedItemMapping(adapter, layout, SeriesParallelLayout.OutEdgeComparerDpKey, itemMapping_2, delegate(object o) { return (IEdge)layoutGraph.GetOriginalEdge(o as zaldaNia.Algorithms.Edge); });
+			SetupItemMapping(adapter, layout, PortConstraintKeys.SourceGroupIdDpKey, itemMapping_3);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetGroupIdDpKey, itemMapping_4);
+			SetupConstant(adapter, zaldaNia.Algorithms.AbortHandler.AbortHandlerDpKey, abortHandler_0);
+			SetupItemMapping(adapter, layout, zaldaNia.Layout.LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey, itemMapping_5);
 		}
 	}
 }

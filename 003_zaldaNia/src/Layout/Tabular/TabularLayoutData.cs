@@ -53,8 +53,8 @@ namespace zaldaNia.Layout.Tabular
 		/// </summary>
 		protected internal override void Apply(zaldaNia.Layout.LayoutGraphAdapter adapter, zaldaNia.Layout.ILayoutAlgorithm layout, zaldaNia.Layout.CopiedLayoutGraph layoutGraph)
 		{
-			AddItemMapping(adapter, layout, TabularLayout.NodeLayoutDescriptorDpKey, itemMapping_0);
-			AddItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, itemMapping_1);
+			SetupItemMapping(adapter, layout, TabularLayout.NodeLayoutDescriptorDpKey, itemMapping_0);
+			SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, itemMapping_1);
 			// Skipped when PartitionGridData was never read or assigned, so no grid settings reach
 			// the layout in that case.
 			if (partitionGridData_0 != null)

@@ -70,9 +70,9 @@ namespace zaldaNia.Layout.Tree
         {
             // Reads the backing fields rather than the properties so that Apply does not create
             // empty mappings for settings the caller never touched.
-            LayoutData.DeployItemDataMap<INode, double>(adapter, layout, AspectRatioTreeLayout.SubtreeAspectRatioDpKey, subtreeAspectRatios);
-            LayoutData.DeployItemDataMap<INode, RootPlacement>(adapter, layout, AspectRatioTreeLayout.RootPlacementDpKey, rootPlacements);
-            LayoutData.DeployItemDataMap<INode, SubtreeArrangement>(adapter, layout, AspectRatioTreeLayout.SubtreeRoutingPolicyDpKey, subtreeRoutingPolicies);
+            LayoutData.SetupItemMapping<INode, double>(adapter, layout, AspectRatioTreeLayout.SubtreeAspectRatioDpKey, subtreeAspectRatios);
+            LayoutData.SetupItemMapping<INode, RootPlacement>(adapter, layout, AspectRatioTreeLayout.RootPlacementDpKey, rootPlacements);
+            LayoutData.SetupItemMapping<INode, SubtreeArrangement>(adapter, layout, AspectRatioTreeLayout.SubtreeRoutingPolicyDpKey, subtreeRoutingPolicies);
         }
         #endregion
     }

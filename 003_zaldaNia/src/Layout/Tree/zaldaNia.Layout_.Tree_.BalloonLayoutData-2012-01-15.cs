@@ -133,15 +133,15 @@ namespace zaldaNia.Layout.Tree
 		protected internal override void Apply (LayoutGraphAdapter adapter, ILayoutAlgorithm layout, CopiedLayoutGraph layoutGraph) {
 			// Apply reads the backing fields, not the properties, so a setting whose property was
 			// never read or set is passed on as null rather than as a new empty instance.
-			AddItemCollection (adapter, layout, BalloonLayout.InterleavedNodesDpKey, interleavedNodes);
-			AddItemMapping (adapter, layout, NodeHalo.NodeHaloDpKey, nodeHalos);
+			SetupItemMapping (adapter, layout, BalloonLayout.InterleavedNodesDpKey, interleavedNodes);
+			SetupItemMapping (adapter, layout, NodeHalo.NodeHaloDpKey, nodeHalos);
 			// The root is resolved against the nodes of the adapted graph, so the chosen node must
 			// belong to that graph.
-			AddSingleItem (adapter, layout, BalloonLayout.SelectedRootDpKey, treeRoot, adapter.AdaptedGraph.Nodes);
+			SetupItemMapping (adapter, layout, BalloonLayout.SelectedRootDpKey, treeRoot, adapter.AdaptedGraph.Nodes);
 			// The abort handler is registered as one graph-wide constant instead of a per-item
 			// mapping, so every step of the run shares the same instance.
-			AddConstant (adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
-			AddItemMapping (adapter, layout, LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey, edgeLabelPreferredPlacement);
+			SetupConstant (adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
+			SetupItemMapping (adapter, layout, LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey, edgeLabelPreferredPlacement);
 		}
 
 }

@@ -327,29 +327,29 @@ namespace zaldaNia.Layout.Tree
 		protected internal override void Apply(LayoutGraphAdapter adapter, ILayoutAlgorithm layout, CopiedLayoutGraph layoutGraph) {
 			// Every setting is passed from its backing field, so one that was never touched is
 			// handed over as null.
-			AddItemMapping(adapter, layout, TreeLayout.NodePlacerDpKey, nodePlacers);
-			AddItemMapping(adapter, layout, TreeLayout.PortAssignmentDpKey, portAssignments);
-			AddSingleItem(adapter, layout, TreeLayout.SelectedRootDpKey, treeRoot, adapter.AdaptedGraph.Nodes);
+			SetupItemMapping(adapter, layout, TreeLayout.NodePlacerDpKey, nodePlacers);
+			SetupItemMapping(adapter, layout, TreeLayout.PortAssignmentDpKey, portAssignments);
+			SetupItemMapping(adapter, layout, TreeLayout.SelectedRootDpKey, treeRoot, adapter.AdaptedGraph.Nodes);
 			// The layout compares edges of the copied graph, but user comparisons expect original
 			// edges, so each edge is mapped back through GetOriginalEdge first; the cast of the
 			// key fixes its value type to IComparer of object.
-			AddComparerMapping<INode, IEdge>(adapter, layout, (NodeDpKey<IComparer<object>>) TreeLayout.OutEdgeComparerDpKey, outEdgeComparers, x => (IEdge)layoutGraph.GetOriginalEdge(x as Edge));
-			AddItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, nodeHalos);
-			AddItemMapping(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
-			AddItemMapping(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
-			AddItemCollection(adapter, layout, AssistantNodePlacer.AssistantNodeDpKey, assistantNodes);
-			AddItemCollection(adapter, layout, DelegatingNodePlacer.PrimaryNodesDpKey, delegatingNodePlacerPrimaryNodes);
+			SetupComparerMapping<INode, IEdge>(adapter, layout, (NodeDpKey<IComparer<object>>) TreeLayout.OutEdgeComparerDpKey, outEdgeComparers, x => (IEdge)layoutGraph.GetOriginalEdge(x as Edge));
+			SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, nodeHalos);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
+			SetupItemMapping(adapter, layout, AssistantNodePlacer.AssistantNodeDpKey, assistantNodes);
+			SetupItemMapping(adapter, layout, DelegatingNodePlacer.PrimaryNodesDpKey, delegatingNodePlacerPrimaryNodes);
 			// Only the left-side nodes are collected here, and they are registered under the
 			// placer's left-right key.
-			AddItemCollection(adapter, layout, LeftRightNodePlacer.LeftRightDpKey, leftRightNodePlacerLeftNodes);
-			AddItemMapping(adapter, layout, GridNodePlacer.RowIndexDpKey, gridNodePlacerRowIndices);
+			SetupItemMapping(adapter, layout, LeftRightNodePlacer.LeftRightDpKey, leftRightNodePlacerLeftNodes);
+			SetupItemMapping(adapter, layout, GridNodePlacer.RowIndexDpKey, gridNodePlacerRowIndices);
 			// One handler for the whole run, registered as a constant rather than per item.
-			AddConstant(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
-			AddItemMapping(adapter, layout, LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey, edgeLabelPreferredPlacement);
+			SetupConstant(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
+			SetupItemMapping(adapter, layout, LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey, edgeLabelPreferredPlacement);
 			// The memento mapper is passed as an IMapper directly, without the adapter's
 			// item-mapping step, so its keys must already be nodes this run accepts.
-			AddMapper<INode, Key>(adapter, (NodeDpKey<Key>) CompactNodePlacer.StrategyMementoDpKey, CompactNodePlacerStrategyMementos);
-			AddItemMapping(adapter, layout, TreeLayout.CriticalEdgeDpKey, criticalEdgePriorities);
+			SetupProvider<INode, Key>(adapter, (NodeDpKey<Key>) CompactNodePlacer.StrategyMementoDpKey, CompactNodePlacerStrategyMementos);
+			SetupItemMapping(adapter, layout, TreeLayout.CriticalEdgeDpKey, criticalEdgePriorities);
 		}
 	}
 }

@@ -64,8 +64,8 @@ namespace zaldaNia.Layout.Tree
 		protected internal override void Apply(LayoutGraphAdapter adapter, ILayoutAlgorithm layout, CopiedLayoutGraph layoutGraph) {
 			// Passes the field, so weights that were never touched through the property go through
 			// as null.
-			AddItemMapping(adapter, layout, TreeMapLayout.NodeWeightDpKey, nodeWeights);
-			AddConstant(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
+			SetupItemMapping(adapter, layout, TreeMapLayout.NodeWeightDpKey, nodeWeights);
+			SetupConstant(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
 		}
 	}
 }

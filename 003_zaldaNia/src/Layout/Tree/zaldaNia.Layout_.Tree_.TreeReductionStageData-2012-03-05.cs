@@ -56,8 +56,8 @@ namespace zaldaNia.Layout.Tree
 		//! <param name="layoutGraph">the graph instance to be laid out.</param>
 		protected internal override void Apply(LayoutGraphAdapter adapter, ILayoutAlgorithm layout, CopiedLayoutGraph layoutGraph) {
 			// No abort handler is registered here, unlike the other layout data classes.
-			AddItemCollection(adapter, layout, TreeReductionStage.NonTreeEdgesDpKey, nonTreeEdges);
-			AddItemMapping(adapter, layout, EdgeBundling.EdgeBundleDescriptorDpKey, edgeBundleDescriptors);
+			SetupItemMapping(adapter, layout, TreeReductionStage.NonTreeEdgesDpKey, nonTreeEdges);
+			SetupItemMapping(adapter, layout, EdgeBundling.EdgeBundleDescriptorDpKey, edgeBundleDescriptors);
 		}
 	}
 }

@@ -152,7 +152,7 @@ namespace zaldaNia.braraRex.Adapter
             };
             // The owner is cast to INode; a label owned by anything other than a node or port
             // makes this throw.
-            simpleNode.Style = this.layoutGraphAdapter.method_5(((INode)sourceLabel.Owner).Style);
+            simpleNode.Style = this.layoutGraphAdapter.GetCopiedStyle(((INode)sourceLabel.Owner).Style);
 			simpleNode.Tag = sourceLabel.Owner.Tag;
 			return simpleLabel;
 		}
@@ -163,7 +163,7 @@ namespace zaldaNia.braraRex.Adapter
             {
                 Layout = new MutableRectangle()
             };
-            simpleNode.Style = this.layoutGraphAdapter.method_5(((INode)port.Owner).Style);
+            simpleNode.Style = this.layoutGraphAdapter.GetCopiedStyle(((INode)port.Owner).Style);
 			simpleNode.Tag = port.Owner.Tag;
 
             var simplePort = new SimplePort(simpleNode, port.LocationParameter)

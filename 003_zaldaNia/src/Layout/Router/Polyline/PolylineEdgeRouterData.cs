@@ -241,34 +241,34 @@ namespace zaldaNia.Layout.Router.Polyline
 		/// </summary>
 		protected internal override void Apply(zaldaNia.Layout.LayoutGraphAdapter adapter, zaldaNia.Layout.ILayoutAlgorithm layout, zaldaNia.Layout.CopiedLayoutGraph layoutGraph)
 		{
-			AddItems(adapter, layout, LayoutKeys.AffectedEdgesDpKey, dpKeyItemCollection_0);
-			AddItems(adapter, layout, LayoutKeys.AffectedNodesDpKey, dpKeyItemCollection_1);
-			AddItems(adapter, layout, LabelLayoutKeys.IgnoredLabelsDpKey, itemCollection_0);
-			AddItemMapping(adapter, layout, zaldaNia.Layout.Router.Polyline.EdgeRouter.EdgeLayoutDescriptorDpKey, itemMapping_0);
-			AddItemMapping(adapter, layout, zaldaNia.Layout.Router.Polyline.EdgeRouter.LabelCrossingPenaltyFactorDpKey, itemMapping_1);
-			AddItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, itemMapping_2);
-			AddItemMapping(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, itemMapping_3);
-			AddItemMapping(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, itemMapping_4);
-			AddItemMapping(adapter, layout, PortCandidate.SourcePortCandidateCollectionDpKey, itemMapping_5);
-			AddItemMapping(adapter, layout, PortCandidate.TargetPortCandidateCollectionDpKey, itemMapping_6);
-			AddItemMapping(adapter, layout, PortCandidateSet.NodePortCandidateSetDpKey, itemMapping_7);
-			AddItemMapping(adapter, layout, PortConstraintKeys.SourceGroupIdDpKey, itemMapping_8);
+			SetupItemMapping(adapter, layout, LayoutKeys.AffectedEdgesDpKey, dpKeyItemCollection_0);
+			SetupItemMapping(adapter, layout, LayoutKeys.AffectedNodesDpKey, dpKeyItemCollection_1);
+			SetupItemMapping(adapter, layout, LabelLayoutKeys.IgnoredLabelsDpKey, itemCollection_0);
+			SetupItemMapping(adapter, layout, zaldaNia.Layout.Router.Polyline.EdgeRouter.EdgeLayoutDescriptorDpKey, itemMapping_0);
+			SetupItemMapping(adapter, layout, zaldaNia.Layout.Router.Polyline.EdgeRouter.LabelCrossingPenaltyFactorDpKey, itemMapping_1);
+			SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, itemMapping_2);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, itemMapping_3);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, itemMapping_4);
+			SetupItemMapping(adapter, layout, PortCandidate.SourcePortCandidateCollectionDpKey, itemMapping_5);
+			SetupItemMapping(adapter, layout, PortCandidate.TargetPortCandidateCollectionDpKey, itemMapping_6);
+			SetupItemMapping(adapter, layout, PortCandidateSet.NodePortCandidateSetDpKey, itemMapping_7);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.SourceGroupIdDpKey, itemMapping_8);
 			// Target group ids are registered before the source port group ids, which differs from
 			// the field order; each call writes its own key, so the order only matters if
 			// AddItemMapping has side effects beyond the key.
-			AddItemMapping(adapter, layout, PortConstraintKeys.TargetGroupIdDpKey, itemMapping_10);
-			AddItemMapping(adapter, layout, PortConstraintKeys.SourcePortGroupIdDpKey, itemMapping_9);
-			AddItemMapping(adapter, layout, PortConstraintKeys.TargetPortGroupIdDpKey, itemMapping_11);
-			AddItemMapping(adapter, layout, zaldaNia.Layout.LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey, itemMapping_12);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetGroupIdDpKey, itemMapping_10);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.SourcePortGroupIdDpKey, itemMapping_9);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetPortGroupIdDpKey, itemMapping_11);
+			SetupItemMapping(adapter, layout, zaldaNia.Layout.LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey, itemMapping_12);
 			// Buses are registered through the mapping object itself rather than AddItemMapping,
 			// so a null check is needed here to skip a bus mapping that was never created.
 			if (itemCollectionMapping_0 != null)
 			{
-				itemCollectionMapping_0.AddMapping(adapter, layout, null, zaldaNia.Layout.Router.Polyline.EdgeRouter.BusDescriptorDpKey);
+				itemCollectionMapping_0.Apply(adapter, layout, null, zaldaNia.Layout.Router.Polyline.EdgeRouter.BusDescriptorDpKey);
 			}
 			// The abort handler goes in as a single graph-wide value under its key, not as a
 			// per-item mapping.
-			AddData(adapter, zaldaNia.Algorithms.AbortHandler.AbortHandlerDpKey, abortHandler_0);
+			SetupConstant(adapter, zaldaNia.Algorithms.AbortHandler.AbortHandlerDpKey, abortHandler_0);
 			// Partition grid settings are applied by the nested data object against the same
 			// adapter and copied layout graph, after all item mappings of this object.
 			if (partitionGridData_0 != null)
