@@ -20,7 +20,7 @@ namespace zaldaNia.Layout
 	/// <summary>
 	/// adapts a <see cref="IGraph">graph</see> to a <see cref="ILayoutGraphAdapter">layout graph adapter</see>
 	/// </summary>
-	public partial class LayoutGraphAdapter : ILayoutGraphAdapter, IGraphInterface
+	public partial class LayoutGraphAdapter : ILayoutGraphAdapter, IGraphAdapter
 	{
 		private IGraph adaptedGraph;
 		private readonly IMapper<IModelItem, object> nodeLayouts;
@@ -726,7 +726,7 @@ namespace zaldaNia.Layout
 			return HideEdgesAtEdges ? (IEnumerable<object>)adaptedGraph.Nodes : new NodeObjectsEnumerable<object>(adaptedGraph, adaptedGraph.Nodes, adaptedGraph.Edges);
 		}
 
-		IEnumerable IGraphInterface.NodeObjects()
+		IEnumerable IGraphAdapter.NodeObjects()
 		{
 			return NodeObjects();
 		}
@@ -874,7 +874,7 @@ namespace zaldaNia.Layout
 			return HideEdgesAtEdges ? (IEnumerable<object>)new EdgeObjectsEnumerable<object>(adaptedGraph.Edges) : adaptedGraph.Edges;
 		}
 
-		IEnumerable IGraphInterface.EdgeObjects()
+		IEnumerable IGraphAdapter.EdgeObjects()
 		{
 			return EdgeObjects();
 		}
@@ -977,7 +977,7 @@ namespace zaldaNia.Layout
 			return sp;
 		}
 
-		object IGraphInterface.GetSource(object edgeObject)
+		object IGraphAdapter.GetSource(object edgeObject)
 		{
 			return GetSource(edgeObject);
 		}
@@ -1002,7 +1002,7 @@ namespace zaldaNia.Layout
 			return tp;
 		}
 
-		object IGraphInterface.GetTarget(object edgeObject)
+		object IGraphAdapter.GetTarget(object edgeObject)
 		{
 			return GetTarget(edgeObject);
 		}
@@ -1038,7 +1038,7 @@ namespace zaldaNia.Layout
 			return null;
 		}
 
-		IDataProvider IGraphInterface.GetDataProvider(object dataKey)
+		IDataProvider IGraphAdapter.GetDataProvider(object dataKey)
 		{
 			return GetDataProvider(dataKey);
 		}
@@ -1094,7 +1094,7 @@ namespace zaldaNia.Layout
 			}
 		}
 
-		object[] IGraphInterface.DataProviderKeys
+		object[] IGraphAdapter.DataProviderKeys
 		{
 			get { return DataProviderKeys; }
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using zaldaNia.Algorithms;
 
 namespace ZaldaNia.Algorithms.Routing.FlexiBell
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using zaldaNia.Algorithms;
 
 namespace zaldaNia.Layout.Orthogonal.General
 {
