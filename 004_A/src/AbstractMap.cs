@@ -760,6 +760,11 @@ internal abstract class AbstractMap : IEnumerable, IDictionary<object, object>, 
         /// </summary>
         protected readonly IToggleable _base;
 
+        /// <summary>
+        /// The wrapped iterator under the name the tree map's views use.
+        /// </summary>
+        protected IToggleable iterator { get { return _base; } }
+
         public abstract Object GetValue();
 
         /// <summary>

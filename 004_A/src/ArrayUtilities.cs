@@ -640,7 +640,7 @@ internal static class ArrayUtilities {
             this.array = array;
         }
 
-        public override object GetItem(int index) {
+        public override object Get(int index) {
             return array.GetValue(index);
         }
 
@@ -664,7 +664,7 @@ internal static class ArrayUtilities {
             return IndexOf(item) > -1;
         }
 
-        public override object SetItem(int index, object value) {
+        public override object Set(int index, object value) {
             object previous = array.GetValue(index);
             array.SetValue(value, index);
             return previous;
@@ -676,7 +676,7 @@ internal static class ArrayUtilities {
             return result;
         }
 
-        public override Array CopyTo(Array target) {
+        public override Array ToArray(Array target) {
             // If the target is too short, a new array of the target's element type and the source
             // length is created instead, and that array is the one returned.
             Array result = target.Length < array.Length ? LangSupport.NewArray(target.GetType().GetElementType(), array.Length) : target;

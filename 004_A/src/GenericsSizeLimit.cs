@@ -811,7 +811,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 			return tree_.ContainsValue(item);
 		}
 
-		public override IToggleable GetEnumerator() {
+		public override IToggleable GetIterator() {
 			return new ValuesEnumerator(new NodeIterator(tree_, tree_.root));
 		}
 
@@ -975,7 +975,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	private class EntryCollection : AbstractSet {
 		private readonly RedBlackTreeMap tree_;
 
-		public override IToggleable AsObjectCollection() {
+		public override IToggleable GetIterator() {
 			return new NodeIterator(tree_, tree_.root);
 		}
 
@@ -1010,7 +1010,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	private class KeysCollection : AbstractSet {
 		private readonly RedBlackTreeMap tree_;
 
-		public override IToggleable AsObjectCollection() {
+		public override IToggleable GetIterator() {
 			return new KeysEnumerator(new NodeIterator(tree_, tree_.root));
 		}
 
@@ -1132,7 +1132,7 @@ internal class SortedObjectSet : AbstractSet, System.Collections.IEnumerable, IC
 	public SortedObjectSet(ICollection<object> items)
 		: this()
 	{
-		ContainsAll(items);
+		AddAll(items);
 	}
 
 	public SortedObjectSet(IComparer<object> comparer)
@@ -1143,10 +1143,10 @@ internal class SortedObjectSet : AbstractSet, System.Collections.IEnumerable, IC
 	public SortedObjectSet(IOrderedObjectSet items)
 		: this(items.Comparer())
 	{
-		ContainsAll(items);
+		AddAll(items);
 	}
 
-	public override bool TryAdd(object item)
+	public override bool Add(object item)
 	{
 		// Put returns the previous value. Getting the shared Present marker back means the item
 		// was already in the set, so false is returned.
@@ -1185,12 +1185,12 @@ internal class SortedObjectSet : AbstractSet, System.Collections.IEnumerable, IC
 		return map.LastKey();
 	}
 
-	public override bool IsFixedSize()
+	public override bool IsEmpty()
 	{
 		return map.IsEmpty();
 	}
 
-	public override IToggleable AsObjectCollection()
+	public override IToggleable GetIterator()
 	{
 		return CollectionExtensions.AsIterator<object>(map.Keys);
 	}

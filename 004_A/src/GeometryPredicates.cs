@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
-using zaldaNia.Algorithms.Util.Comparers;
+using static zaldaNia.Algorithms.Util.Comparers;
 
 /// <summary>
 /// Shared orientation and comparison helpers over HomogeneousPoint; all comparers try a

@@ -528,7 +528,7 @@ internal class HashMap : AbstractMap, ICloneable
 			}
 		}
 
-		public override IToggleable AsObjectCollection()
+		public override IToggleable GetIterator()
 		{
 			return new HashMap.EntrySetView.EntryIterator(this);
 		}

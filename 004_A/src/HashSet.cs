@@ -23,7 +23,7 @@ internal class HashSet : AbstractSet, ICloneable
 	public HashSet(ICollection<object> collection)
 	{
 		this.map = new HashMap();
-		this.ContainsAll(collection);
+		this.AddAll(collection);
 	}
 
 	public HashSet(int initialCapacity)
@@ -35,7 +35,7 @@ internal class HashSet : AbstractSet, ICloneable
 	{
 		this.map = new HashMap(initialCapacity, loadFactor);
 	}
-	public override bool TryAdd(object item)
+	public override bool Add(object item)
 	{
 		// Put returns the sentinel when the element was already present, so this is false for
 		// duplicates.
@@ -49,11 +49,11 @@ internal class HashSet : AbstractSet, ICloneable
 	{
 		return this.map.ContainsKey(item);
 	}
-	public override bool IsFixedSize()
+	public override bool IsEmpty()
 	{
 		return this.map.IsEmpty();
 	}
-	public override IToggleable AsObjectCollection()
+	public override IToggleable GetIterator()
 	{
 		return CollectionExtensions.AsIterator<object>(this.map.Keys);
 	}

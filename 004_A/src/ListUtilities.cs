@@ -122,7 +122,7 @@ internal static class ListUtilities {
         /// </summary>
         /// <param name="index">the index of the element</param>
         /// <returns>always <c>null</c></returns>
-        public override object GetAt(int index) {
+        public override object Get(int index) {
             // This returns null for any index and never throws; callers relying on a range check
             // will not get one.
             return null;
@@ -219,7 +219,7 @@ internal static class ListUtilities {
             throw new NotSupportedException("List is unmodifiable");
         }
 
-        public override object RemoveAtIndex(int index) {
+        public override object RemoveAt(int index) {
             throw new NotSupportedException("List is unmodifiable");
         }
 
@@ -239,11 +239,11 @@ internal static class ListUtilities {
             throw new NotSupportedException("Not used in jalsaTro");
         }
 
-        public override object SetAt(int index, object element) {
+        public override object Set(int index, object element) {
             throw new NotSupportedException("List is unmodifiable");
         }
 
-        public override object GetAt(int index) {
+        public override object Get(int index) {
             // Reads pass straight through, so later changes to the wrapped list show through this
             // view.
             return this.list[index];

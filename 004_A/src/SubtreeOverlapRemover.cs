@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
-using zaldaNia.Algorithms.Util.Comparers;
+using static zaldaNia.Algorithms.Util.Comparers;
 using zaldaNia.Layout;
 
 internal class SubtreeOverlapRemover : MultiStageLayout

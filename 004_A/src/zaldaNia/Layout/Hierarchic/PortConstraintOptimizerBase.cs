@@ -4,7 +4,7 @@ namespace zaldaNia.Layout.Hierarchic
 	using System.Collections.Generic;
 	using zaldaNia.Algorithms;
 	using zaldaNia.Algorithms.Util;
-	using zaldaNia.Algorithms.Util.Comparers;
+	using static zaldaNia.Algorithms.Util.Comparers;
 
 	/// <summary>
 	/// Simple base implementation of IPortConstraintOptimizer that handles same-layer edges.

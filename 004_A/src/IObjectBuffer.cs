@@ -1,0 +1,41 @@
+/// <summary>
+/// An iterator over a list that moves in both directions and can change the list where it stands.
+/// </summary>
+/// <remarks>
+/// Forward it is an <see cref="IToggleable"/>; <see cref="IsReadOnly"/> and <see cref="Peek2"/>
+/// are the same pair backward. <see cref="IToggleable.Toggle"/> removes the element that either
+/// direction returned last.
+/// </remarks>
+internal interface IObjectBuffer : IToggleable
+{
+    /// <summary>
+    /// Returns <c>true</c> if an element precedes the iterator's position.
+    /// </summary>
+    bool IsReadOnly();
+
+    /// <summary>
+    /// Returns the element before the iterator's position and moves back past it.
+    /// </summary>
+    object Peek2();
+
+    /// <summary>
+    /// Returns the index of the element that <see cref="IToggleable.GetValue"/> would return.
+    /// </summary>
+    int Capacity();
+
+    /// <summary>
+    /// Returns the index of the element that <see cref="Peek2"/> would return.
+    /// </summary>
+    int Length();
+
+    /// <summary>
+    /// Replaces the element returned last with the given item.
+    /// </summary>
+    void Insert2(object item);
+
+    /// <summary>
+    /// Inserts the item at the iterator's position, before the element that
+    /// <see cref="IToggleable.GetValue"/> would return.
+    /// </summary>
+    void Add3(object item);
+}

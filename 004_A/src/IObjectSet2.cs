@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// A set that can remove a whole collection of elements at once.
+/// </summary>
+internal interface IObjectSet2 : IObjectSet
+{
+    /// <summary>
+    /// Removes every element of the given collection from this set.
+    /// </summary>
+    /// <returns><c>true</c> if the set changed</returns>
+    bool RemoveAll(ICollection<object> collection);
+}
