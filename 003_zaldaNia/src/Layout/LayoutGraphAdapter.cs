@@ -21,7 +21,7 @@ namespace zaldaNia.Layout
 	/// <summary>
 	/// adapts a <see cref="IGraph">graph</see> to a <see cref="ILayoutGraphAdapter">layout graph adapter</see>
 	/// </summary>
-	public partial class LayoutGraphAdapter : ILayoutGraphAdapter, IGraphInterface
+	public partial class LayoutGraphAdapter : ILayoutGraphAdapter, IGraphAdapter
 	{
 		private IGraph adaptedGraph;
 		private readonly IMapper<IModelItem, object> nodeLayouts;
@@ -727,7 +727,7 @@ namespace zaldaNia.Layout
 			return HideEdgesAtEdges ? (IEnumerable<object>)adaptedGraph.Nodes : new NodeObjectsEnumerable<object>(adaptedGraph, adaptedGraph.Nodes, adaptedGraph.Edges);
 		}
 
-		IEnumerable IGraphInterface.NodeObjects()
+		IEnumerable IGraphAdapter.NodeObjects()
 		{
 			return NodeObjects();
 		}
@@ -875,7 +875,7 @@ namespace zaldaNia.Layout
 			return HideEdgesAtEdges ? (IEnumerable<object>)new EdgeObjectsEnumerable<object>(adaptedGraph.Edges) : adaptedGraph.Edges;
 		}
 
-		IEnumerable IGraphInterface.EdgeObjects()
+		IEnumerable IGraphAdapter.EdgeObjects()
 		{
 			return EdgeObjects();
 		}
@@ -978,7 +978,7 @@ namespace zaldaNia.Layout
 			return sp;
 		}
 
-		object IGraphInterface.GetSource(object edgeObject)
+		object IGraphAdapter.GetSource(object edgeObject)
 		{
 			return GetSource(edgeObject);
 		}
@@ -1003,7 +1003,7 @@ namespace zaldaNia.Layout
 			return tp;
 		}
 
-		object IGraphInterface.GetTarget(object edgeObject)
+		object IGraphAdapter.GetTarget(object edgeObject)
 		{
 			return GetTarget(edgeObject);
 		}
@@ -1039,7 +1039,7 @@ namespace zaldaNia.Layout
 			return null;
 		}
 
-		IDataProvider IGraphInterface.GetDataProvider(object dataKey)
+		IDataProvider IGraphAdapter.GetDataProvider(object dataKey)
 		{
 			return GetDataProvider(dataKey);
 		}
@@ -1095,7 +1095,7 @@ namespace zaldaNia.Layout
 			}
 		}
 
-		object[] IGraphInterface.DataProviderKeys
+		object[] IGraphAdapter.DataProviderKeys
 		{
 			get { return DataProviderKeys; }
 		}
