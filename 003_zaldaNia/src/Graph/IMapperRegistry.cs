@@ -139,6 +139,16 @@ namespace zaldaNia.Graph
   public static class MapperRegistryExtensions
   {
     /// <summary>
+    /// Returns the node mapper registered under the data provider key <paramref name="key"/>, or
+    /// <c>null</c>.
+    /// </summary>
+    [CanBeNull]
+    public static IMapper<INode, V> GetMapper<V>([NotNull] this IMapperRegistry registry, [NotNull] zaldaNia.Algorithms.NodeDpKey<V> key)
+    {
+      return registry.GetMapper<INode, V>(key);
+    }
+
+    /// <summary>
     /// Puts a new <see cref="DictionaryMapper{K,V}"/> under <paramref name="tag"/> and returns it.
     /// </summary>
     [NotNull]

@@ -42,11 +42,17 @@ namespace zaldaNia.Graph
     public object Tag { get; set; }
 
     /// <summary>
-    /// Returns this node for the types it implements, otherwise <c>null</c>.
+    /// Returns this node for the types it implements, else what its style gives if the style is
+    /// an <see cref="ILookup"/> (e.g. the table of a <see cref="TableNodeStyle"/>), otherwise <c>null</c>.
     /// </summary>
     public virtual object Lookup(Type type)
     {
-      return type.IsInstanceOfType(this) ? this : null;
+      if (type.IsInstanceOfType(this))
+      {
+        return this;
+      }
+      var styleLookup = Style as ILookup;
+      return styleLookup != null ? styleLookup.Lookup(type) : null;
     }
 
     /// <inheritdoc/>

@@ -396,12 +396,39 @@ namespace zaldaNia.Graph.Styles
   /// Draws a node that holds a table: a background with the table's rows and columns on it; the
   /// outline is that of the background.
   /// </summary>
-  public class TableNodeStyle : NodeStyleBase
+  public class TableNodeStyle : NodeStyleBase, ILookup
   {
-    /// <summary>Creates the style with a rectangular background.</summary>
-    public TableNodeStyle()
+    /// <summary>Creates the style with a rectangular background and a new, empty table.</summary>
+    public TableNodeStyle() : this(new Table())
     {
+    }
+
+    /// <summary>Creates the style for <paramref name="table"/> with a rectangular background.</summary>
+    public TableNodeStyle([NotNull] ITable table)
+    {
+      if (table == null)
+      {
+        throw new ArgumentNullException("table");
+      }
+      Table = table;
       BackgroundStyle = new ShapeNodeStyle();
+    }
+
+    /// <summary>
+    /// Gets the table the node holds; a node with this style answers a lookup of
+    /// <see cref="ITable"/> with it.
+    /// </summary>
+    [NotNull]
+    public ITable Table { get; private set; }
+
+    /// <summary>Returns the table for <see cref="ITable"/>, this style for its own types, otherwise <c>null</c>.</summary>
+    public object Lookup(Type type)
+    {
+      if (type.IsInstanceOfType(Table))
+      {
+        return Table;
+      }
+      return type.IsInstanceOfType(this) ? this : null;
     }
 
     /// <summary>Gets or sets the style of the background.</summary>

@@ -95,3 +95,33 @@ namespace zaldaNia.Graph.Styles
     }
   }
 }
+
+namespace zaldaNia.Graph.Styles
+{
+  /// <summary>
+  /// The look of a row or a column of a table.
+  /// </summary>
+  public interface IStripeStyle : ICloneable
+  {
+  }
+
+  /// <summary>
+  /// A stripe style that draws nothing.
+  /// </summary>
+  public sealed class VoidStripeStyle : IStripeStyle
+  {
+    /// <summary>The only instance.</summary>
+    [NotNull]
+    public static readonly VoidStripeStyle Instance = new VoidStripeStyle();
+
+    private VoidStripeStyle()
+    {
+    }
+
+    /// <summary>Returns this instance, which never changes.</summary>
+    public object Clone()
+    {
+      return this;
+    }
+  }
+}
