@@ -52,7 +52,7 @@ namespace zaldaNia.Algorithms
             NodeList independentSet = new NodeList();
             // Each node is keyed by its current degree, so Pop chooses among nodes by how many
             // still-live neighbours they have.
-            DegreeQueue heap = new DegreeQueue(conflictGraph);
+            BucketNodeQueue heap = new BucketNodeQueue(conflictGraph);
             for (INodeCursor nodeCursor = conflictGraph.GetNodeCursor(); nodeCursor.Ok; nodeCursor.Next()) 
             {
                 Node node = nodeCursor.Node;

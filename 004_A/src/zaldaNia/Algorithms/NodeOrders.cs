@@ -79,11 +79,11 @@ namespace zaldaNia.Algorithms
         public static void St(Graph graph, int[] stOrder, Edge stEdge = null) {
             if (stEdge == null) 
             {
-                SetStOrderFromPreOrder(new StOrderSolver(graph).FindFirstCycle(), stOrder);
+                SetStOrderFromPreOrder(new CycleFinder(graph).FindFirstCycle(), stOrder);
             }
             else 
             {
-                SetStOrderFromPreOrder(new StOrderSolver(graph).FindCycleThroughEdge(stEdge), stOrder);
+                SetStOrderFromPreOrder(new CycleFinder(graph).FindCycleThroughEdge(stEdge), stOrder);
             }
         }
         /// <summary>
@@ -93,7 +93,7 @@ namespace zaldaNia.Algorithms
         /// <returns>the nodes of the graph in st-order</returns>
         /// <seealso cref="St(Graph, int[], Edge)"/>
         public static NodeList St(Graph graph) {
-            return new StOrderSolver(graph).FindFirstCycle();
+            return new CycleFinder(graph).FindFirstCycle();
         }
 #endregion
 

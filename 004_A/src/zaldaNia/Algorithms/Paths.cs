@@ -521,7 +521,7 @@ namespace zaldaNia.Algorithms
         public static EdgeList[] FindAllPaths(Graph graph, Node startNode, Node endNode, bool directed) 
         {
             // A null filter accepts every path.
-            return PathEnumerator.CollectPathEdges(graph, startNode, endNode, directed, null);
+            return EdgePathHelper.CollectPathEdges(graph, startNode, endNode, directed, null);
         }
 
         /// <summary>
@@ -532,7 +532,7 @@ namespace zaldaNia.Algorithms
         {
             // Paths are enumerated through the returned cursor rather than collected into an array
             // first.
-            return PathEnumerator.EnumeratePaths(graph, startNode, endNode, directed);
+            return EdgePathHelper.EnumeratePaths(graph, startNode, endNode, directed);
         }
 
         /// <summary>
@@ -549,7 +549,7 @@ namespace zaldaNia.Algorithms
         /// <returns>All paths satisfying the filter condition.</returns>
         public static EdgeList[] FindAllPaths(Graph graph, Node startNode, Node endNode, bool directed, Predicate<EdgeList> filter) 
         {
-            return PathEnumerator.CollectPathEdges(graph, startNode, endNode, directed, filter);
+            return EdgePathHelper.CollectPathEdges(graph, startNode, endNode, directed, filter);
         }
 
 #region Utility classes
@@ -617,7 +617,7 @@ namespace zaldaNia.Algorithms
         #endregion
 
         #region Utility classes
-        private sealed class UnitEdgeLength : DataProviderBase 
+        private sealed class UnitEdgeLength : Util.DataProviderAdapter 
         {
             /// <summary>
             /// Every edge has length 1, so the longest path is the one with the most edges.

@@ -1306,7 +1306,7 @@ namespace zaldaNia.Algorithms
     /// <returns><see cref="YList">List</see> that contains the found paths</returns>
     public static YList KShortestPaths(Graph graph, IDataProvider costDP, Node start, Node node, int k)
     {
-      return new KShortestPathFinder().CollectPaths(graph, costDP, start, node, k);
+      return new zaldaNia.Algorithms.KShortestPaths().CollectPaths(graph, costDP, start, node, k);
     }
 
     /// <summary>
@@ -1321,7 +1321,7 @@ namespace zaldaNia.Algorithms
     /// <returns>a cursor over the found paths</returns>
     public static ICursor KShortestPathsCursor(Graph graph, IDataProvider costDP, Node start, Node node, int k)
     {
-      return new KShortestPathFinder().GetPathCursor(graph, costDP, start, node, k);
+      return new zaldaNia.Algorithms.KShortestPaths().GetPathCursor(graph, costDP, start, node, k);
     }
 
     /// <summary>
@@ -1705,7 +1705,7 @@ namespace zaldaNia.Algorithms
     {
       // The search edits the graph by adding, hiding and reversing edges, so it runs on a copy.
       // The resulting edges are mapped back to the caller's graph afterwards.
-      ReducedCostGraph graphCopy = new ReducedCostGraph(graph);
+      MappedGraphCopy graphCopy = new MappedGraphCopy(graph);
       IEdgeMap nodes = Maps.CreateHashedEdgeMap();
       graphCopy.PullDoubleData(graphCopy.GetEdgeCursor(), costDP, nodes);
 
