@@ -1,108 +1,111 @@
+using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 /// <summary>
-/// A binary min-heap of objects ordered by a comparer: <see cref="Peek"/> returns the smallest
-/// element.
+/// A binary min-heap of objects ordered by a comparer, with the objects themselves as handles:
+/// Contains and Remove find an object through a position index, not by searching.
 /// </summary>
 /// <remarks>
-/// Each element is held at most once, and the heap knows its position, so it can be found and
-/// removed in logarithmic time. An element's order must not change while it is in the heap;
-/// remove it first, change its key, then add it again.
+/// Objects are told apart by reference. The comparer is asked while an object sits in the heap,
+/// so a key it reads must not change then; to change one, Remove the object, change the key and
+/// Add it again.
 /// </remarks>
 internal class BinaryHeap
 {
 	private readonly IComparer<object> comparer;
+	private readonly List<object> items;
+	private readonly Dictionary<object, int> positions;
 
-	private readonly List<object> elements = new List<object>();
-
-	private readonly Dictionary<object, int> positions = new Dictionary<object, int>();
-
-	internal BinaryHeap(IComparer<object> comparer)
+	public BinaryHeap(IComparer<object> comparer)
 	{
 		this.comparer = comparer;
+		this.items = new List<object>();
+		this.positions = new Dictionary<object, int>(IdentityComparer.Instance);
 	}
 
-	/// <summary>Whether the heap holds no element.</summary>
-	internal virtual bool IsEmpty()
+	/// <summary>
+	/// Adds the item, which is not in the heap yet.
+	/// </summary>
+	public virtual void Add(object item)
 	{
-		return elements.Count == 0;
+		this.items.Add(item);
+		this.positions[item] = this.items.Count - 1;
+		this.SiftUp(this.items.Count - 1);
 	}
 
-	/// <summary>Whether the heap holds the element.</summary>
-	internal virtual bool Contains(object element)
+	/// <summary>
+	/// Returns the smallest item without removing it, or null when the heap is empty.
+	/// </summary>
+	public virtual object Peek()
 	{
-		return positions.ContainsKey(element);
+		return this.items.Count == 0 ? null : this.items[0];
 	}
 
-	/// <summary>Adds the element, unless the heap holds it already.</summary>
-	internal virtual void Add(object element)
+	public virtual bool Contains(object item)
 	{
-		if (positions.ContainsKey(element))
-		{
-			return;
-		}
-		elements.Add(element);
-		positions[element] = elements.Count - 1;
-		SiftUp(elements.Count - 1);
+		return item != null && this.positions.ContainsKey(item);
 	}
 
-	/// <summary>Removes the element, if the heap holds it.</summary>
-	internal virtual void Remove(object element)
+	/// <summary>
+	/// Removes the item if it is in the heap.
+	/// </summary>
+	public virtual void Remove(object item)
 	{
 		int position;
-		if (!positions.TryGetValue(element, out position))
+		if (item == null || !this.positions.TryGetValue(item, out position))
 		{
 			return;
 		}
-		positions.Remove(element);
-		int last = elements.Count - 1;
-		if (position < last)
+		this.positions.Remove(item);
+		int lastPosition = this.items.Count - 1;
+		object last = this.items[lastPosition];
+		this.items.RemoveAt(lastPosition);
+		if (position == lastPosition)
 		{
-			elements[position] = elements[last];
-			positions[elements[position]] = position;
-			elements.RemoveAt(last);
-			SiftDown(position);
-			SiftUp(position);
+			return;
 		}
-		else
-		{
-			elements.RemoveAt(last);
-		}
+		// The last item fills the freed slot, then rises or sinks to its place.
+		this.items[position] = last;
+		this.positions[last] = position;
+		this.SiftUp(position);
+		this.SiftDown(this.positions[last]);
 	}
 
-	/// <summary>Returns the smallest element without removing it, or <c>null</c> when empty.</summary>
-	internal virtual object Peek()
+	public virtual bool IsEmpty()
 	{
-		return elements.Count == 0 ? null : elements[0];
+		return this.items.Count == 0;
 	}
 
-	/// <summary>Removes all elements.</summary>
-	internal virtual void Clear()
+	public virtual void Clear()
 	{
-		elements.Clear();
-		positions.Clear();
+		this.items.Clear();
+		this.positions.Clear();
 	}
 
 	private void SiftUp(int position)
 	{
-		object element = elements[position];
+		object item = this.items[position];
 		while (position > 0)
 		{
 			int parent = (position - 1) / 2;
-			if (comparer.Compare(elements[parent], element) <= 0)
+			object parentItem = this.items[parent];
+			if (this.comparer.Compare(parentItem, item) <= 0)
 			{
 				break;
 			}
-			Place(elements[parent], position);
+			this.items[position] = parentItem;
+			this.positions[parentItem] = position;
 			position = parent;
 		}
-		Place(element, position);
+		this.items[position] = item;
+		this.positions[item] = position;
 	}
 
 	private void SiftDown(int position)
 	{
-		object element = elements[position];
-		int count = elements.Count;
+		int count = this.items.Count;
+		object item = this.items[position];
 		while (true)
 		{
 			int child = 2 * position + 1;
@@ -110,23 +113,38 @@ internal class BinaryHeap
 			{
 				break;
 			}
-			if (child + 1 < count && comparer.Compare(elements[child + 1], elements[child]) < 0)
+			if (child + 1 < count && this.comparer.Compare(this.items[child + 1], this.items[child]) < 0)
 			{
 				child++;
 			}
-			if (comparer.Compare(elements[child], element) >= 0)
+			object childItem = this.items[child];
+			if (this.comparer.Compare(item, childItem) <= 0)
 			{
 				break;
 			}
-			Place(elements[child], position);
+			this.items[position] = childItem;
+			this.positions[childItem] = position;
 			position = child;
 		}
-		Place(element, position);
+		this.items[position] = item;
+		this.positions[item] = position;
 	}
 
-	private void Place(object element, int position)
+	/// <summary>
+	/// Compares by reference and hashes by identity.
+	/// </summary>
+	private sealed class IdentityComparer : IEqualityComparer<object>
 	{
-		elements[position] = element;
-		positions[element] = position;
+		internal static readonly IdentityComparer Instance = new IdentityComparer();
+
+		public new bool Equals(object x, object y)
+		{
+			return x == y;
+		}
+
+		public int GetHashCode(object obj)
+		{
+			return RuntimeHelpers.GetHashCode(obj);
+		}
 	}
 }

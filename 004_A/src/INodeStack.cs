@@ -1,29 +1,46 @@
 using zaldaNia.Algorithms;
 
 /// <summary>
-/// A priority queue of nodes with integer keys, from which <see cref="Pop"/> takes the node of
-/// smallest key.
+/// A priority queue of nodes with int keys, smallest key first.
 /// </summary>
+/// <remarks>
+/// <see cref="NodeIndexedQueue"/>, <see cref="NodePriorityQueue"/>, <see cref="BucketNodeQueue"/>
+/// and <see cref="BucketPriorityQueue"/> implement it.
+/// </remarks>
 internal interface INodeStack
 {
-	/// <summary>Queues the node, which is not queued yet, with the given key.</summary>
-	void Assign(Node node, int key);
+    /// <summary>
+    /// Adds the node, which is not in the queue yet, with the given key.
+    /// </summary>
+    void Assign(Node node, int key);
 
-	/// <summary>Lowers the key of the queued node to the given key.</summary>
-	void Push(Node node, int key);
+    /// <summary>
+    /// Lowers the key of a node in the queue to the given key.
+    /// </summary>
+    void Push(Node node, int key);
 
-	/// <summary>Removes and returns the node of smallest key.</summary>
-	Node Pop();
+    /// <summary>
+    /// Removes the node with the smallest key and returns it.
+    /// </summary>
+    Node Pop();
 
-	/// <summary>Whether the queue is empty.</summary>
-	bool IsReady();
+    /// <summary>
+    /// Returns <c>true</c> if the queue holds no node.
+    /// </summary>
+    bool IsReady();
 
-	/// <summary>Whether the node is queued.</summary>
-	bool Contains(Node node);
+    /// <summary>
+    /// Returns <c>true</c> if the node is in the queue.
+    /// </summary>
+    bool Contains(Node node);
 
-	/// <summary>The key of the queued node.</summary>
-	int IndexOf(Node node);
+    /// <summary>
+    /// Returns the current key of a node in the queue.
+    /// </summary>
+    int IndexOf(Node node);
 
-	/// <summary>Takes all nodes out of the queue.</summary>
-	void Flush();
+    /// <summary>
+    /// Removes all nodes from the queue.
+    /// </summary>
+    void Flush();
 }

@@ -1,102 +1,159 @@
+using System;
+
 /// <summary>
-/// A first-in first-out queue of objects, most often the nodes of a breadth first search, held in
-/// a ring buffer.
+/// A first-in first-out queue of objects (mostly nodes, but any object and <c>null</c> may go in,
+/// e.g. as a level separator of a breadth-first search), kept in a circular array.
 /// </summary>
 /// <remarks>
-/// The capacity given to the constructor is the expected number of elements; the buffer grows
-/// when more are queued. A <c>null</c> element may be queued, for example as a separator
-/// between the rounds of a search.
+/// The capacity given to the constructor is a hint; the array grows when it is full. Append, Add,
+/// Enqueue and Push all add at the back; Pop, PopFirst and Dequeue all take from the front.
 /// </remarks>
 internal class NodeQueue
 {
-	private object[] elements;
-
+	private object[] items;
 	private int head;
+	private int size;
 
-	private int count;
-
-	internal NodeQueue() : this(16)
+	public NodeQueue() : this(16)
 	{
 	}
 
-	internal NodeQueue(int capacity)
+	public NodeQueue(int capacity)
 	{
-		elements = new object[capacity > 0 ? capacity : 1];
+		this.items = new object[Math.Max(capacity, 1)];
+		this.head = 0;
+		this.size = 0;
 	}
 
-	/// <summary>Appends the element at the end of the queue.</summary>
-	internal virtual void Append(object element)
+	/// <summary>
+	/// Adds the item at the back of the queue.
+	/// </summary>
+	public virtual void Append(object item)
 	{
-		if (count == elements.Length)
+		if (this.size == this.items.Length)
 		{
-			object[] grown = new object[elements.Length * 2];
-			for (int i = 0; i < count; i++)
-			{
-				grown[i] = elements[(head + i) % elements.Length];
-			}
-			elements = grown;
-			head = 0;
+			this.Grow();
 		}
-		elements[(head + count) % elements.Length] = element;
-		count++;
+		this.items[(this.head + this.size) % this.items.Length] = item;
+		this.size++;
 	}
 
-	/// <summary>Removes and returns the element at the front of the queue.</summary>
-	internal virtual object PopFirst()
+	public virtual void Add(object item)
 	{
-		if (count == 0)
+		this.Append(item);
+	}
+
+	public virtual void Enqueue(object item)
+	{
+		this.Append(item);
+	}
+
+	public virtual void Push(object item)
+	{
+		this.Append(item);
+	}
+
+	/// <summary>
+	/// Removes the item at the front of the queue and returns it.
+	/// </summary>
+	public virtual object Pop()
+	{
+		if (this.size == 0)
 		{
-			throw new System.InvalidOperationException("Queue is empty.");
+			throw new InvalidOperationException("The queue is empty.");
 		}
-		object element = elements[head];
-		elements[head] = null;
-		head = (head + 1) % elements.Length;
-		count--;
-		return element;
+		object item = this.items[this.head];
+		// The slot is cleared so the queue does not keep the removed object alive.
+		this.items[this.head] = null;
+		this.head = (this.head + 1) % this.items.Length;
+		this.size--;
+		return item;
 	}
 
-	/// <summary>Returns the element at the front of the queue without removing it.</summary>
-	internal virtual object PeekFirst()
+	public virtual object PopFirst()
 	{
-		if (count == 0)
+		return this.Pop();
+	}
+
+	public virtual object Dequeue()
+	{
+		return this.Pop();
+	}
+
+	/// <summary>
+	/// Returns the item at the front of the queue without removing it.
+	/// </summary>
+	public virtual object PeekFirst()
+	{
+		if (this.size == 0)
 		{
-			throw new System.InvalidOperationException("Queue is empty.");
+			throw new InvalidOperationException("The queue is empty.");
 		}
-		return elements[head];
+		return this.items[this.head];
 	}
 
-	/// <summary>Whether the queue holds no element.</summary>
-	internal virtual bool IsEmpty()
+	public virtual bool IsEmpty()
 	{
-		return count == 0;
+		return this.size == 0;
 	}
 
-	/// <summary>The number of queued elements.</summary>
-	internal virtual int Size()
+	public virtual int Size()
 	{
-		return count;
+		return this.size;
 	}
 
-	/// <summary>Removes all elements.</summary>
-	internal virtual void Clear()
+	public virtual int Count()
 	{
-		System.Array.Clear(elements, 0, elements.Length);
-		head = 0;
-		count = 0;
+		return this.size;
 	}
 
-	// The same operations under the names other callers use.
-	internal void Enqueue(object element) => Append(element);
+	/// <summary>
+	/// Removes all items.
+	/// </summary>
+	public virtual void Clear()
+	{
+		for (int i = 0; i < this.size; i++)
+		{
+			this.items[(this.head + i) % this.items.Length] = null;
+		}
+		this.head = 0;
+		this.size = 0;
+	}
 
-	internal void Add(object element) => Append(element);
+	public virtual void Reset()
+	{
+		this.Clear();
+	}
 
-	internal void Push(object element) => Append(element);
+	/// <summary>
+	/// Append, IsEmpty and Pop under the names that some callers use.
+	/// </summary>
+	public void vmethod_3(object item)
+	{
+		this.Append(item);
+	}
 
-	internal object Dequeue() => PopFirst();
+	public bool vmethod_8()
+	{
+		return this.IsEmpty();
+	}
 
-	internal object Pop() => PopFirst();
+	public object vmethod_2()
+	{
+		return this.Pop();
+	}
 
-	internal int Count() => Size();
-
-	internal void Reset() => Clear();
+	/// <summary>
+	/// Doubles the array and lays the items out again from index 0 in queue order.
+	/// </summary>
+	private void Grow()
+	{
+		object[] grown = new object[this.items.Length * 2];
+		for (int i = 0; i < this.size; i++)
+		{
+			grown[i] = this.items[(this.head + i) % this.items.Length];
+		}
+		this.items = grown;
+		this.head = 0;
+	}
 }

@@ -1,65 +1,64 @@
+using System;
+
 /// <summary>
-/// A last-in first-out stack of objects, most often nodes or edges, held in an array.
+/// A last-in first-out stack of objects in an array, as used for depth-first searches.
 /// </summary>
 /// <remarks>
-/// The capacity given to the constructor is the expected number of elements; the array grows
-/// when more are pushed.
+/// The capacity given to the constructor is a hint; the array grows when it is full.
 /// </remarks>
 internal class NodeQueue2
 {
-	private object[] elements;
+	private object[] items;
+	private int size;
 
-	private int count;
-
-	internal NodeQueue2(int capacity)
+	public NodeQueue2(int capacity)
 	{
-		elements = new object[capacity > 0 ? capacity : 1];
+		this.items = new object[Math.Max(capacity, 1)];
+		this.size = 0;
 	}
 
-	/// <summary>Puts the element on top of the stack.</summary>
-	internal virtual void Push(object element)
+	/// <summary>
+	/// Puts the item on top of the stack.
+	/// </summary>
+	public virtual void Push(object item)
 	{
-		if (count == elements.Length)
+		if (this.size == this.items.Length)
 		{
-			object[] grown = new object[elements.Length * 2];
-			System.Array.Copy(elements, 0, grown, 0, count);
-			elements = grown;
+			object[] grown = new object[this.items.Length * 2];
+			Array.Copy(this.items, 0, grown, 0, this.size);
+			this.items = grown;
 		}
-		elements[count++] = element;
+		this.items[this.size++] = item;
 	}
 
-	/// <summary>Removes and returns the element on top of the stack.</summary>
-	internal virtual object Pop()
+	/// <summary>
+	/// Removes the item on top of the stack and returns it.
+	/// </summary>
+	public virtual object Pop()
 	{
-		if (count == 0)
+		if (this.size == 0)
 		{
-			throw new System.InvalidOperationException("Stack is empty.");
+			throw new InvalidOperationException("The stack is empty.");
 		}
-		object element = elements[--count];
-		elements[count] = null;
-		return element;
+		object item = this.items[--this.size];
+		this.items[this.size] = null;
+		return item;
 	}
 
-	/// <summary>Returns the element on top of the stack without removing it.</summary>
-	internal virtual object Peek()
+	/// <summary>
+	/// Returns the item on top of the stack without removing it.
+	/// </summary>
+	public virtual object Peek()
 	{
-		if (count == 0)
+		if (this.size == 0)
 		{
-			throw new System.InvalidOperationException("Stack is empty.");
+			throw new InvalidOperationException("The stack is empty.");
 		}
-		return elements[count - 1];
+		return this.items[this.size - 1];
 	}
 
-	/// <summary>Whether the stack holds no element.</summary>
-	internal virtual bool IsEmpty()
+	public virtual bool IsEmpty()
 	{
-		return count == 0;
+		return this.size == 0;
 	}
-
-	// The same operations under the names some callers use.
-	internal void vmethod_2(object element) => Push(element);
-
-	internal object vmethod_1() => Pop();
-
-	internal bool vmethod_6() => IsEmpty();
 }
