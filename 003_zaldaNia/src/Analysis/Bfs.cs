@@ -117,13 +117,13 @@ namespace zaldaNia.Analysis {
     public Task<Result> RunAsync([NotNull] IGraph graph) {
       IEnumerable<INode> coreNodes = null;
       Init(graph, out coreNodes);
-      return TaskHelper.Run(() => Exec(graph, coreNodes));
+      return TaskUtilities.TaskFromResult(() => Exec(graph, coreNodes));
     }
 
     private void Init([NotNull] IGraph igraph, out IEnumerable<INode> icoreNodes) {
       // Core nodes are filtered through an acceptor for this graph's nodes; an empty or absent
       // collection is rejected before any work starts.
-      icoreNodes = coreNodeCollection != null ? coreNodeCollection.GetAcceptor(igraph.Nodes) : null;
+      icoreNodes = coreNodeCollection != null ? coreNodeCollection.AsEnumeration(igraph.Nodes) : null;
       if (icoreNodes == null || !icoreNodes.Any()) {
         throw new InvalidOperationException("CoreNodes must be provided.");
       }
@@ -175,11 +175,11 @@ namespace zaldaNia.Analysis {
     private static BfsDirection GetBfsDirection(TraversalDirection traversalDirection) {
       switch (traversalDirection) {
         case TraversalDirection.Predecessor:
-          return BfsDirection.Predecessor;
+          return BfsDirection.NEGATIVE;
         case TraversalDirection.Successor:
-          return BfsDirection.Successor;
+          return BfsDirection.POSITIVE;
         case TraversalDirection.Both:
-          return BfsDirection.Both;
+          return BfsDirection.BOTH;
         default:
           // Unreachable while the property setter guards the field, but kept so an unexpected
           // value still fails loudly.
