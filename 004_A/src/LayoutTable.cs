@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using zaldaNia.Layout;
 using Node = zaldaNia.Algorithms.Node;
 using Edge = zaldaNia.Algorithms.Edge;
 using Graph = zaldaNia.Algorithms.Graph;

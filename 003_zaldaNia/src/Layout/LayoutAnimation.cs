@@ -37,7 +37,7 @@ namespace zaldaNia.Layout
             ApplyLayout(graph, layout.LayoutForOriginalGraph, adapter != null && adapter.HideEdgesAtEdges);
         }
 
-        private void ApplyLayout(IGraph graph, Interface25 layout, bool ignoreEdgesAtBadEdges)
+        private void ApplyLayout(IGraph graph, ILayoutProvider layout, bool ignoreEdgesAtBadEdges)
         {
             foreach (INode node in graph.Nodes)
             {
@@ -137,7 +137,7 @@ namespace zaldaNia.Layout
             return bends;
         }
 
-        private static IPortLocationModelParameter SetTargetParameter(IEdge edge, IEdgeLayout edgeLayout, Interface25 layout)
+        private static IPortLocationModelParameter SetTargetParameter(IEdge edge, IEdgeLayout edgeLayout, ILayoutProvider layout)
         {
             YPoint point = edgeLayout.TargetPoint;
             IPort port = edge.TargetPort;
@@ -183,7 +183,7 @@ namespace zaldaNia.Layout
         /// <summary>
         /// Mirror of SetTargetParameter for the source end, using SourcePoint and SourcePort.
         /// </summary>
-        private static IPortLocationModelParameter SetSourceParameter(IEdge edge, IEdgeLayout edgeLayout, Interface25 layout)
+        private static IPortLocationModelParameter SetSourceParameter(IEdge edge, IEdgeLayout edgeLayout, ILayoutProvider layout)
         {
             YPoint point = edgeLayout.SourcePoint;
             IPort port = edge.SourcePort;

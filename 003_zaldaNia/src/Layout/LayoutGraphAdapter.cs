@@ -18,9 +18,9 @@ using zaldaNia.Utils;
 namespace zaldaNia.Layout
 {
 	/// <summary>
-	/// adapts a <see cref="IGraph">graph</see> to a <see cref="ILayoutGraphAdapter">layout graph adapter</see>
+	/// adapts a <see cref="IGraph">graph</see> to a <see cref="ILayoutProvider">layout graph adapter</see>
 	/// </summary>
-	public partial class LayoutGraphAdapter : ILayoutGraphAdapter, IGraphAdapter
+	public partial class LayoutGraphAdapter : ILayoutProvider, IGraphAdapter
 	{
 		private IGraph adaptedGraph;
 		private readonly IMapper<IModelItem, object> nodeLayouts;
@@ -537,7 +537,7 @@ namespace zaldaNia.Layout
 		/// </summary>
 		/// <param name="node">The model node or edge port.</param>
 		/// <returns>The node layout.</returns>
-		INodeLayout ILayoutGraphAdapter.GetNodeLayout(object node)
+		INodeLayout ILayoutProvider.GetNodeLayout(object node)
 		{
 			return GetNodeLayout(node);
 		}
@@ -577,7 +577,7 @@ namespace zaldaNia.Layout
 		/// </summary>
 		/// <param name="edge">The model edge.</param>
 		/// <returns>The edge layout.</returns>
-		IEdgeLayout ILayoutGraphAdapter.GetEdgeLayout(object edge)
+		IEdgeLayout ILayoutProvider.GetEdgeLayout(object edge)
 		{
 			return GetEdgeLayout(edge);
 		}
@@ -608,7 +608,7 @@ namespace zaldaNia.Layout
 		/// </summary>
 		/// <param name="node">The model node or edge port.</param>
 		/// <returns>The labels of the node.</returns>
-		INodeLabelLayout[] ILayoutGraphAdapter.GetNodeLabelLayout(object node)
+		INodeLabelLayout[] ILayoutProvider.GetNodeLabelLayout(object node)
 		{
 			return GetNodeLabelLayout(node);
 		}
@@ -646,7 +646,7 @@ namespace zaldaNia.Layout
 		/// </summary>
 		/// <param name="edge">The model edge.</param>
 		/// <returns>The labels of the edge.</returns>
-		IEdgeLabelLayout[] ILayoutGraphAdapter.GetEdgeLabelLayout(object edge)
+		IEdgeLabelLayout[] ILayoutProvider.GetEdgeLabelLayout(object edge)
 		{
 			return GetEdgeLabelLayout(edge);
 		}
@@ -701,7 +701,7 @@ namespace zaldaNia.Layout
 			return new Rectangle2D((int)rect.X, (int)rect.Y, (int)rect.Width, (int)rect.Height);
 		}
 
-		Rectangle2D ILayoutGraphAdapter.GetBoundingBox()
+		Rectangle2D ILayoutProvider.GetBounds()
 		{
 			return GetBoundingBox();
 		}

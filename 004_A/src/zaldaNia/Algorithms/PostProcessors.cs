@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using zaldaNia.Algorithms;
+using zaldaNia.Algorithms.Geometry;
 namespace zaldaNia.Algorithms
 {
 	/// <summary>

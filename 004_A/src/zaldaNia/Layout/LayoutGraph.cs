@@ -16,7 +16,7 @@ namespace zaldaNia.Layout
   /// and edges. Implementors therefore only have tell how they obtain the layout information
   /// from their graph structure.
   /// </remarks>
-  public abstract class LayoutGraph : zaldaNia.Algorithms.Graph, ILayoutAccess
+  public abstract class LayoutGraph : zaldaNia.Algorithms.Graph, ILayoutProvider
   {
     private ILabelLayoutFactory labelFactory;
 
@@ -113,9 +113,9 @@ namespace zaldaNia.Layout
 
     /// <summary>
     /// Interface calls are routed through the internal virtual method, so a subclass override also
-    /// applies to callers that use ILayoutAccess.
+    /// applies to callers that use ILayoutProvider.
     /// </summary>
-    INodeLayout ILayoutAccess.GetNodeLayout(object node)
+    INodeLayout ILayoutProvider.GetNodeLayout(object node)
     {
       return GetNodeLayout(node);
     }
@@ -128,7 +128,7 @@ namespace zaldaNia.Layout
       return GetLayout((zaldaNia.Algorithms.Edge) edge);
     }
 
-    IEdgeLayout ILayoutAccess.GetEdgeLayout(object edge)
+    IEdgeLayout ILayoutProvider.GetEdgeLayout(object edge)
     {
       return GetEdgeLayout(edge);
     }
@@ -138,7 +138,7 @@ namespace zaldaNia.Layout
       return GetLabelLayout((zaldaNia.Algorithms.Node) node);
     }
 
-    INodeLabelLayout[] ILayoutAccess.GetNodeLabelLayout(object node)
+    INodeLabelLayout[] ILayoutProvider.GetNodeLabelLayout(object node)
     {
       return GetNodeLabelLayout(node);
     }
@@ -148,7 +148,7 @@ namespace zaldaNia.Layout
       return GetLabelLayout((zaldaNia.Algorithms.Edge) edge);
     }
 
-    IEdgeLabelLayout[] ILayoutAccess.GetEdgeLabelLayout(object edge)
+    IEdgeLabelLayout[] ILayoutProvider.GetEdgeLabelLayout(object edge)
     {
       return GetEdgeLabelLayout(edge);
     }
@@ -680,7 +680,7 @@ namespace zaldaNia.Layout
       return new IntRectangle(MathHelper.TruncateToInt(xMin), MathHelper.TruncateToInt(yMin), MathHelper.TruncateToInt(yMax - xMin), MathHelper.TruncateToInt(yMax2 - yMin));
     }
 
-    zaldaNia.Algorithms.Geometry.Rectangle2D ILayoutAccess.GetBounds()
+    zaldaNia.Algorithms.Geometry.Rectangle2D ILayoutProvider.GetBounds()
     {
       return GetBoundingBoxInternal();
     }

@@ -1766,7 +1766,7 @@ namespace zaldaNia.Layout.Multipage
             {
                 orientation = (sbyte) ((MultiStageLayout) CoreLayout).LayoutOrientation;
             }
-            partialLayout.LayoutOrientation = (zaldaNia.Layout.Partial.LayoutOrientation) orientation;
+            partialLayout.LayoutOrientation = (zaldaNia.Layout.LayoutOrientation) orientation;
             if (affectedNodes != null)
             {
                 graph.AddDataProvider(zaldaNia.Layout.Partial.PartialLayout.AffectedNodesDpKey, affectedNodes);

@@ -261,7 +261,7 @@ namespace zaldaNia.Layout.Organic
                     if (provider != null)
                     {
                         IDataProvider dataProvider = new ComponentIdNonFixedProvider(provider);
-                        graph.AddDataProvider(ComponentLayout.ComponentIdDpKey, dataProvider);
+                        graph.AddDataProvider(zaldaNia.Layout.ComponentLayout.ComponentIdDpKey, dataProvider);
                     }
                 }
                 else
@@ -432,7 +432,7 @@ namespace zaldaNia.Layout.Organic
         {
             if (smartComponentLayout)
             {
-                graph.RemoveDataProvider(ComponentLayout.ComponentIdDpKey);
+                graph.RemoveDataProvider(zaldaNia.Layout.ComponentLayout.ComponentIdDpKey);
             }
             layouter.ComponentSpacing = originalComponentSpacing;
         }

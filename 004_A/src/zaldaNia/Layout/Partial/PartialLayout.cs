@@ -312,7 +312,7 @@ namespace zaldaNia.Layout.Partial {
         /// <summary>
         /// Gets or sets the orientation of the resulting layout.
         /// </summary>
-        public virtual zaldaNia.Layout.Partial.LayoutOrientation LayoutOrientation
+        public virtual zaldaNia.Layout.LayoutOrientation LayoutOrientation
         {
             get
             {
@@ -321,7 +321,7 @@ namespace zaldaNia.Layout.Partial {
 
             set
             {
-                if (value != zaldaNia.Layout.Partial.LayoutOrientation.AutoDetect && value != zaldaNia.Layout.Partial.LayoutOrientation.BottomToTop && value != zaldaNia.Layout.Partial.LayoutOrientation.LeftToRight && value != zaldaNia.Layout.Partial.LayoutOrientation.RightToLeft && value != zaldaNia.Layout.Partial.LayoutOrientation.TopToBottom && value != zaldaNia.Layout.Partial.LayoutOrientation.None)
+                if (value != zaldaNia.Layout.LayoutOrientation.AutoDetect && value != zaldaNia.Layout.LayoutOrientation.BottomToTop && value != zaldaNia.Layout.LayoutOrientation.LeftToRight && value != zaldaNia.Layout.LayoutOrientation.RightToLeft && value != zaldaNia.Layout.LayoutOrientation.TopToBottom && value != zaldaNia.Layout.LayoutOrientation.None)
                 {
                     throw new ArgumentException("Invalid layout orientation: " + (sbyte) value);
                 }

@@ -1,4 +1,5 @@
 using System;
+using zaldaNia.Algorithms.Geometry;
 
 namespace zaldaNia.Layout.TubularDrawer {
   /// <summary>

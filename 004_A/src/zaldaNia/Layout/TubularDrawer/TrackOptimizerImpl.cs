@@ -1,5 +1,6 @@
 using System;
 using zaldaNia.Algorithms;
+using zaldaNia.Algorithms.Geometry;
 
 namespace zaldaNia.Layout.TubularDrawer {
   /// <summary>

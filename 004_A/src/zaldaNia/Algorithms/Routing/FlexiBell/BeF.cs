@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using zaldaNia.Algorithms;
+using zaldaNia.Layout;
 
 namespace ZaldaNia.Algorithms.Routing.FlexiBell
 {

@@ -1,4 +1,4 @@
-namespace zaldaNia.Layout.Partial
+namespace zaldaNia.Layout
 {
   /// <summary>
   /// AutoDetect is 5 here but 4 in the orthogonal orientation enum; None is -1.
