@@ -23,10 +23,12 @@ internal class EdgeLabelLayout : LabelLayoutBase, IEdgeLabelLayout
     }
   }
 
-  public virtual void Set(IEdgeLabelLayoutModel model)
+  public virtual void SetLabelModel(IEdgeLabelLayoutModel model)
   {
     labelModel = model;
   }
+
+  internal void vmethod_0(IEdgeLabelLayoutModel model) { SetLabelModel(model); }
 
   public virtual PreferredPlacementDescriptor PreferredPlacementDescriptor
   {
@@ -36,7 +38,9 @@ internal class EdgeLabelLayout : LabelLayoutBase, IEdgeLabelLayout
     }
   }
 
-  public virtual void Set(PreferredPlacementDescriptor value)
+  internal void vmethod_1(PreferredPlacementDescriptor value) { SetPreferredPlacementDescriptor(value); }
+
+  public virtual void SetPreferredPlacementDescriptor(PreferredPlacementDescriptor value)
   {
     // This rejects null so the getter always returns a descriptor.
     if (value == null)

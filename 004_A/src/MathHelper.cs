@@ -58,4 +58,15 @@ internal class MathHelper
         if (double.IsNaN(num2)) throw new ArgumentException("deviation is NaN");
         return num2;
     }
+
+    // The conversions below are the same as LangSupport's; some callers name them here.
+    internal static int TruncateToInt(double value) { return LangSupport.TruncateToInt(value); }
+
+    internal static int ToInt(double value) { return LangSupport.TruncateToInt(value); }
+
+    internal static long DoubleToLongBits(double value) { return LangSupport.DoubleToLongBits(value); }
+
+    internal static int ConvertToInt32(IConvertible value) { return LangSupport.ConvertToInt32(value); }
+
+    internal static double ConvertToDouble(IConvertible value) { return LangSupport.ConvertToDouble(value); }
 }

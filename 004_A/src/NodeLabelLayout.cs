@@ -20,8 +20,10 @@ internal class NodeLabelLayout : LabelLayoutBase, INodeLabelLayout
     }
   }
 
-  public virtual void Set(INodeLabelLayoutModel model)
+  public virtual void SetLabelModel(INodeLabelLayoutModel model)
   {
     labelModel = model;
   }
+
+  internal void vmethod_0(INodeLabelLayoutModel model) { SetLabelModel(model); }
 }
