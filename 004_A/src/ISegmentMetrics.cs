@@ -1,0 +1,36 @@
+/// <summary>
+/// A read-only three-dimensional vector of a force-directed layout, such as a node's position or
+/// a force: <see cref="Minimum"/>, <see cref="Maximum"/> and <see cref="Threshold"/> are its x, y
+/// and z components.
+/// </summary>
+/// <remarks>
+/// <see cref="Point3F"/> implements it; <see cref="ILayoutTarget"/> is the writable vector.
+/// </remarks>
+internal interface ISegmentMetrics
+{
+    /// <summary>
+    /// Returns the x component.
+    /// </summary>
+    double Minimum();
+
+    /// <summary>
+    /// Returns the y component.
+    /// </summary>
+    double Maximum();
+
+    /// <summary>
+    /// Returns the z component.
+    /// </summary>
+    double Threshold();
+
+    /// <summary>
+    /// Returns <c>true</c> if all three components are exactly 0.
+    /// </summary>
+    bool IsEmpty();
+
+    /// <summary>
+    /// Writes this vector minus the other one into result and returns result; this vector is left
+    /// unchanged.
+    /// </summary>
+    ILayoutTarget Combine(ISegmentMetrics other, ILayoutTarget result);
+}
