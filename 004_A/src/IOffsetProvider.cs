@@ -1,0 +1,10 @@
+/// <summary>
+/// A step of a layout that can be given a time limit.
+/// </summary>
+internal interface IOffsetProvider
+{
+    /// <summary>
+    /// Sets the time, in milliseconds, that the step may take.
+    /// </summary>
+    void SetOffset(long value);
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a layout step that runs on its own once started.
+/// </summary>
+internal interface IStartable
+{
+}
