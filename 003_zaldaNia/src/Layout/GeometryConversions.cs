@@ -44,15 +44,14 @@ namespace zaldaNia.Layout
             {
                 return null;
             }
-            var result = new YPointPath();
-            // Points are appended to the path's internal list in enumeration order; an empty
+            // Points are appended to the path's list in enumeration order; an empty
             // sequence gives an empty path, and a null point in the sequence throws.
-            var yPointPath = result.ylist_0;
+            var yPointPath = new List<YPoint>();
             foreach (IPoint p in _this)
             {
                 yPointPath.Add(new YPoint(p.X, p.Y));
             }
-            return result;
+            return new YPointPath(yPointPath.ToArray());
         }
     }
 }
