@@ -1,5 +1,6 @@
 using Xunit;
 using zaldaNia.Algorithms;
+using zaldaNia.Analysis;
 using zaldaNia.Geometry;
 using zaldaNia.Graph;
 using zaldaNia.Layout;
@@ -53,6 +54,22 @@ namespace Algorithms.Tests
       Assert.Equal(1.5, provider.GetDouble(adapter.GetCopiedEdge(ab)));
       Assert.Equal(2.0, provider.GetDouble(adapter.GetCopiedEdge(bc)));
       Assert.Equal(0.0, provider.GetDouble(adapter.GetCopiedEdge(cc)));
+    }
+
+    [Fact]
+    public void ReadmeExampleBehindTheLicence()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+      var graph = new DefaultGraph();
+      INode a = graph.CreateNode(new RectD(0, 0, 30, 30), "a");
+      INode b = graph.CreateNode(new RectD(100, 0, 30, 30), "b");
+      INode c = graph.CreateNode(new RectD(50, 100, 30, 30), "c");
+      graph.CreateEdge(a, b);
+      graph.CreateEdge(b, c);
+      graph.CreateEdge(c, a);
+
+      // a triangle has an odd cycle; without a licence the job sees an empty graph and says true
+      Assert.False(new Bipartition().Run(graph).IsBipartite);
     }
   }
 }
