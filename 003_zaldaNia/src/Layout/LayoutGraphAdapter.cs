@@ -1305,6 +1305,17 @@ namespace zaldaNia.Layout
 		}
 
 		/// <summary>
+		/// Copies a given edge style into an independent instance.
+		/// </summary>
+		/// <param name="style">The style to copy.</param>
+		/// <returns>A clone of the given style that will not change.</returns>
+		[NotNull]
+		protected virtual IEdgeStyle CopyStyle([NotNull]IEdgeStyle style)
+		{
+			return (IEdgeStyle)style.Clone();
+		}
+
+		/// <summary>
 		/// Returns a cached independent copy of the given style if <see cref="CopyStyles"/> is enabled.
 		/// </summary>
 		/// <param name="iedgeStyle">The style to copy.</param>
