@@ -13,6 +13,11 @@ namespace zaldaNia.Algorithms
 		NEGATIVE,
 
 		/// <summary>Follow all edges: every neighbour of a node.</summary>
-		BOTH
+		BOTH,
+
+		// The same directions under the names that 003 uses.
+		Successor = POSITIVE,
+		Predecessor = NEGATIVE,
+		Both = BOTH
 	}
 }
