@@ -3,7 +3,8 @@ using Xunit;
 using zaldaNia.Algorithms;
 
 // The licence result and GraphObjectList.Frozen are static, so tests that build graphs must not
-// run in parallel with each other.
+// run in parallel with each other (test classes of the "Licence" collection run one at a time
+// anyway; this also covers classes outside it).
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Algorithms.Tests
@@ -12,6 +13,7 @@ namespace Algorithms.Tests
 	/// The algorithm graph (zaldaNia.Algorithms.Graph): its node and edge lists, maps and cursors,
 	/// behind the licence check, and without a licence.
 	/// </summary>
+	[Collection("Licence")]
 	public class GraphTests
 	{
 		/// <summary>Puts a valid result where the graph's licence check reads it.</summary>
@@ -20,6 +22,7 @@ namespace Algorithms.Tests
 			LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
 		}
 
+		/// <summary>Clears the result, so that the graph's constructor makes the licence check.</summary>
 		private static void NoLicense()
 		{
 			LicenseChecker.Result = null;
