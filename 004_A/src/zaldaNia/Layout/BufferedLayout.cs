@@ -1,3 +1,5 @@
+using zaldaNia.Algorithms;
+
 namespace zaldaNia.Layout {
 	 public  class  BufferedLayout : LayoutStageBase {
 		  /// <summary>

@@ -1,4 +1,5 @@
 using zaldaNia.Algorithms;
+using zaldaNia.Layout.Labeling;
 
 namespace zaldaNia.Layout {
 /// <summary>

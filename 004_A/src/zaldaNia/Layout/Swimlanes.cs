@@ -166,7 +166,7 @@ namespace zaldaNia.Layout
             }
             ansestorNodes = ansestorNodesAsList.ToNodeArray();
             otherNodes = otherNodesAsList.ToNodeArray();
-            Utils.IComparer<object> edgeComp = new SwimlanePosComparer(bla);
+            System.Collections.Generic.IComparer<object> edgeComp = new SwimlanePosComparer(bla);
             ArrayUtilities.SortArrayWithComparer(otherNodes, edgeComp);
 
             Algorithms.Node[] nodes = Merge(ansestorNodes, otherNodes, r);
@@ -232,7 +232,7 @@ namespace zaldaNia.Layout
             gcopy.Clear();
         }
 
-        private sealed class SwimlanePosComparer : Utils.IComparer<object>
+        private sealed class SwimlanePosComparer : System.Collections.Generic.IComparer<object>
         {
 
             public SwimlanePosComparer(Algorithms.INodeMap representatives) {
@@ -307,7 +307,7 @@ namespace zaldaNia.Layout
             Algorithms.INodeMap node2Representative,
             int arrangmentMode) {
 
-            Utils.IDictionary<object, object> group2Nodes = new HashMap();
+            System.Collections.Generic.IDictionary<object, object> group2Nodes = new HashMap();
 
             Algorithms.INodeCursor nc = graph.GetNodeCursor();
             for (; nc.Ok; nc.Next()) {
@@ -349,7 +349,7 @@ namespace zaldaNia.Layout
             Algorithms.Graph graph,
             Algorithms.Graph gcopy,
             Algorithms.IDataProvider node2Swimlane,
-            Utils.IDictionary<object, object> group2Nodes,
+            System.Collections.Generic.IDictionary<object, object> group2Nodes,
             Algorithms.IEdgeMap edgeWeights,
             Algorithms.Edge[][] addedEdges) {
 
@@ -396,7 +396,7 @@ namespace zaldaNia.Layout
             Algorithms.Graph graph,
             Algorithms.Graph gcopy,
             Algorithms.IDataProvider node2Swimlane,
-            Utils.IDictionary<object, object> group2Nodes,
+            System.Collections.Generic.IDictionary<object, object> group2Nodes,
             Algorithms.IEdgeMap edgeWeights,
             Algorithms.Edge[][] addedEdges) {
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using zaldaNia.Algorithms.Utils;
+using zaldaNia.Algorithms.Util;
 
 namespace zaldaNia.Algorithms.Geometry
 {

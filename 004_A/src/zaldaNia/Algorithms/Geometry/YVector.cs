@@ -75,6 +75,13 @@ namespace zaldaNia.Algorithms.Geometry
 			this.dy *= factor;
 		}
 
+		/// <summary>Adds the given vector to this one.</summary>
+		public virtual void Add(YVector other)
+		{
+			this.dx += other.dx;
+			this.dy += other.dy;
+		}
+
 		/// <summary>Scales this vector to length 1; a zero vector stays as it is.</summary>
 		public virtual void Norm()
 		{
