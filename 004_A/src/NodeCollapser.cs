@@ -1,3 +1,4 @@
+using zaldaNia.Layout.Hierarchic;
 /// <summary>
 /// Merges grouped nodes into one representative for layer and sequence constraints before layering,
 /// and undoes it in RestoreNodes. Call CollapseNodes and RestoreNodes as a pair on the same graph;

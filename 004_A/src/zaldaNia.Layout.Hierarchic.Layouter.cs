@@ -1,3 +1,4 @@
+using zaldaNia.Layout.Hierarchic;
 internal class LayerConstraintFactory : zaldaNia.Layout.Hierarchic.ILayerConstraintFactory {
     private zaldaNia.Algorithms.Graph graph;
     private zaldaNia.Algorithms.IDataMap constraints;

@@ -29,5 +29,13 @@ namespace zaldaNia.Layout.Hierarchic
     ProxyForContentEdgeAtGroup,
     RecursiveEdgeDummy,
     BusStructureDummy,
+    /// <summary>
+    /// Names under which DefaultDrawingDistanceCalculator reads the proxy kinds above.
+    /// </summary>
+    SelfLoopSource = SourceBackLoopProxy,
+    SelfLoopTarget = TargetBackLoopProxy,
+    SameLayerEdge = SameLayerSideProxy,
+    BackLoopSource = SideProxy,
+    ProxyForFixEdgeAtGroup = ProxyForEdgeAtGroup,
   }
 }
