@@ -1,5 +1,9 @@
 using System;
 using System.Collections;
+using zaldaNia.Algorithms;
+using zaldaNia.Algorithms.Geometry;
+using zaldaNia.Algorithms.Util;
+using zaldaNia.Layout;
 using A;
 
 namespace zaldaNia.Layout.Hierarchic.Incremental
@@ -8,7 +12,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
     /// Node placer that assigns the layer coordinates and computes the coordinates
     /// within the layers by solving a weighted constraint graph.
     /// </summary>
-    public class SimplexNodePlacer : NAE
+    public class SimplexNodePlacer : INodePlacer
     {
         /// <summary>
         /// Each pending end needs this much room around an anchor in DistributeNodePorts.
@@ -22,15 +26,15 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// </summary>
         private const int Scale = 2520;
 
-        private static readonly GRE NormalType = default(GRE);
-        private static readonly GRE WideType = (GRE)1;
-        private static readonly GRE PortShiftType = (GRE)4;
-        private static readonly GRE GroupBorderType = (GRE)12;
-        private static readonly GRE GroupBorderEndType = (GRE)13;
+        private static readonly NodeDataType NormalType = default(NodeDataType);
+        private static readonly NodeDataType WideType = (NodeDataType)1;
+        private static readonly NodeDataType PortShiftType = (NodeDataType)4;
+        private static readonly NodeDataType GroupBorderType = (NodeDataType)12;
+        private static readonly NodeDataType GroupBorderEndType = (NodeDataType)13;
         private static readonly BKE MaximalGroupCompaction = (BKE)1;
 
-        private XTE distanceCalculator;
-        private GVE layoutData;
+        private IDrawingDistanceCalculator distanceCalculator;
+        private ILayoutDataProvider layoutData;
         private bool balanced;
         private double minimumLayerHeight;
         private double swimLaneCrossingWeight;
@@ -152,16 +156,16 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         }
 
         /// <summary>
-        /// A node with zero width and type GRE.P.
+        /// A node with zero width and type NodeDataType.Bend.
         /// </summary>
-        private static bool IsBend(GVE data, KSE node)
+        private static bool IsBend(ILayoutDataProvider data, Node node)
         {
-            return ((FZE)(object)node.H).SN(node) == 0d && data.T(node).SE == GRE.P;
+            return ((LayoutGraph)(object)node.Graph).GetWidth(node) == 0d && data.GetNodeData(node).Type == NodeDataType.Bend;
         }
 
-        private static bool IsGroupBorder(GVE data, KSE node)
+        private static bool IsGroupBorder(ILayoutDataProvider data, Node node)
         {
-            GRE type = data.T(node).SE;
+            NodeDataType type = data.GetNodeData(node).Type;
             return type == GroupBorderType || type == GroupBorderEndType;
         }
 
@@ -170,23 +174,23 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// with one in-edge whose source and itself are both bends. Marked edges are later relaxed,
         /// so inner segments can stay straight.
         /// </summary>
-        private void MarkType1Conflicts(WVE layers, GVE data, XBE marked, int[] positions)
+        private void MarkType1Conflicts(ILayers layers, ILayoutDataProvider data, IEdgeMap marked, int[] positions)
         {
-            int layerCount = layers.V();
+            int layerCount = layers.Size();
             for (int i = 1; i < layerCount; i++)
             {
                 int lastBound = -1;
                 int start = 0;
                 int current = 0;
-                QEE startCell = layers.R(i).Q.LE;
-                for (QEE cell = startCell; cell != null; cell = cell.T())
+                ListCell startCell = layers.GetLayer(i).List.FirstCell;
+                for (ListCell cell = startCell; cell != null; cell = cell.Succ())
                 {
-                    KSE node = (KSE)cell.K;
-                    KSE source = null;
+                    Node node = (Node)cell.Info;
+                    Node source = null;
                     bool innerSegment = false;
-                    if (node.FE == 1)
+                    if (node.InDegree == 1)
                     {
-                        source = node.IE.O;
+                        source = node.FirstInEdge.Source;
                         if (IsBend(data, source) && IsBend(data, node))
                         {
                             innerSegment = true;
@@ -196,23 +200,23 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     // check are scanned. Sources outside [lastBound, bound] are marked. At the end
                     // of the layer, bound is the previous layer's size, so only the lower limit
                     // applies.
-                    if (current == layers.R(i).Q.Count - 1 || innerSegment)
+                    if (current == layers.GetLayer(i).List.Count - 1 || innerSegment)
                     {
                         // For example, with an inner segment source at position 3 and lastBound 1,
                         // in-edges from positions 0 or 4+ into the scanned nodes are marked.
-                        int bound = innerSegment ? positions[source.U] : layers.R(i - 1).Q.Count;
+                        int bound = innerSegment ? positions[source.Index] : layers.GetLayer(i - 1).List.Count;
                         while (start <= current)
                         {
-                            KSE startNode = (KSE)startCell.K;
-                            for (ABE edge = startNode.IE; edge != null; edge = edge.CE)
+                            Node startNode = (Node)startCell.Info;
+                            for (Edge edge = startNode.FirstInEdge; edge != null; edge = edge.NextInEdge)
                             {
-                                int position = positions[edge.O.U];
+                                int position = positions[edge.Source.Index];
                                 if (position < lastBound || position > bound)
                                 {
-                                    marked.U(edge, true);
+                                    marked.SetBool(edge, true);
                                 }
                             }
-                            startCell = startCell.T();
+                            startCell = startCell.Succ();
                             start++;
                         }
                         lastBound = Math.Max(lastBound, bound);
@@ -226,29 +230,29 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// Checks every pair of in-edges per layer and marks both edges of each crossing pair. All
         /// edges must come from the previous layer, or EdgesCross throws.
         /// </summary>
-        private void MarkCrossingEdges(WVE layers, GVE data, XBE marked)
+        private void MarkCrossingEdges(ILayers layers, ILayoutDataProvider data, IEdgeMap marked)
         {
-            int layerCount = layers.V();
+            int layerCount = layers.Size();
             for (int i = 1; i < layerCount; i++)
             {
-                UBE inEdges = new UBE();
-                XVE layer = layers.R(i);
-                for (REE cursor = layer.Q.OS(); cursor.O; cursor.G())
+                EdgeList inEdges = new EdgeList();
+                ILayer layer = layers.GetLayer(i);
+                for (INodeCursor cursor = layer.List.Nodes(); cursor.Ok; cursor.Next())
                 {
-                    KSE node = cursor.RE;
-                    inEdges.D((JU)node.DE());
+                    Node node = cursor.Node;
+                    inEdges.AddAll((ICursor)node.GetInEdgeCursor());
                 }
-                ABE[] edges = inEdges.YS();
+                Edge[] edges = inEdges.ToEdgeArray();
                 for (int j = 0; j < edges.Length; j++)
                 {
-                    ABE first = edges[j];
+                    Edge first = edges[j];
                     for (int k = j + 1; k < edges.Length; k++)
                     {
-                        ABE second = edges[k];
+                        Edge second = edges[k];
                         if (EdgesCross(first, second, data))
                         {
-                            marked.U(first, true);
-                            marked.U(second, true);
+                            marked.SetBool(first, true);
+                            marked.SetBool(second, true);
                         }
                     }
                 }
@@ -259,45 +263,45 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// Same scan as MarkType1Conflicts, but a single-in-edge group border node counts as the
         /// segment, and hits are also recorded in conflicts.
         /// </summary>
-        private void MarkGroupBorderConflicts(WVE layers, GVE data, XBE marked, XBE conflicts, int[] positions)
+        private void MarkGroupBorderConflicts(ILayers layers, ILayoutDataProvider data, IEdgeMap marked, IEdgeMap conflicts, int[] positions)
         {
-            int layerCount = layers.V();
+            int layerCount = layers.Size();
             for (int i = 1; i < layerCount; i++)
             {
                 int lastBound = -1;
                 int start = 0;
                 int current = 0;
-                QEE startCell = layers.R(i).Q.LE;
-                for (QEE cell = startCell; cell != null; cell = cell.T())
+                ListCell startCell = layers.GetLayer(i).List.FirstCell;
+                for (ListCell cell = startCell; cell != null; cell = cell.Succ())
                 {
-                    KSE node = (KSE)cell.K;
-                    data.T(node);
-                    KSE source = null;
+                    Node node = (Node)cell.Info;
+                    data.GetNodeData(node);
+                    Node source = null;
                     bool innerSegment = false;
-                    if (node.FE == 1)
+                    if (node.InDegree == 1)
                     {
-                        source = node.IE.O;
+                        source = node.FirstInEdge.Source;
                         if (IsGroupBorder(data, node))
                         {
                             innerSegment = true;
                         }
                     }
-                    if (current == layers.R(i).Q.Count - 1 || innerSegment)
+                    if (current == layers.GetLayer(i).List.Count - 1 || innerSegment)
                     {
-                        int bound = innerSegment ? positions[source.U] : layers.R(i - 1).Q.Count;
+                        int bound = innerSegment ? positions[source.Index] : layers.GetLayer(i - 1).List.Count;
                         while (start <= current)
                         {
-                            KSE startNode = (KSE)startCell.K;
-                            for (ABE edge = startNode.IE; edge != null; edge = edge.CE)
+                            Node startNode = (Node)startCell.Info;
+                            for (Edge edge = startNode.FirstInEdge; edge != null; edge = edge.NextInEdge)
                             {
-                                int position = positions[edge.O.U];
+                                int position = positions[edge.Source.Index];
                                 if (position < lastBound || position > bound)
                                 {
-                                    marked.U(edge, true);
-                                    conflicts.U(edge, true);
+                                    marked.SetBool(edge, true);
+                                    conflicts.SetBool(edge, true);
                                 }
                             }
-                            startCell = startCell.T();
+                            startCell = startCell.Succ();
                             start++;
                         }
                         lastBound = Math.Max(lastBound, bound);
@@ -311,14 +315,14 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// The fixed-node path is used only when FixedNodesInLayers is set and some node is fixed
         /// for layers.
         /// </summary>
-        public virtual void AssignLayerCoordinates(FZE graph, GVE data, WVE layers)
+        public virtual void AssignLayerCoordinates(LayoutGraph graph, ILayoutDataProvider data, ILayers layers)
         {
             if (fixedNodesInLayers)
             {
                 bool found = false;
-                for (REE cursor = graph.IS(); cursor.O; cursor.G())
+                for (INodeCursor cursor = graph.GetNodeCursor(); cursor.Ok; cursor.Next())
                 {
-                    if (IsFixed(graph, data, cursor.RE, true))
+                    if (IsFixed(graph, data, cursor.Node, true))
                     {
                         found = true;
                         break;
@@ -339,18 +343,18 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// The top extension is added before placing and the bottom extension after, because
         /// GetBottomExtension reads the positions PlaceLayerNodes has just written.
         /// </summary>
-        private void AssignSimpleLayerCoordinates(WVE layers, FZE graph, GVE data)
+        private void AssignSimpleLayerCoordinates(ILayers layers, LayoutGraph graph, ILayoutDataProvider data)
         {
             double y = 0d;
-            for (int i = 0; i < layers.V(); i++)
+            for (int i = 0; i < layers.Size(); i++)
             {
-                XVE layer = layers.R(i);
+                ILayer layer = layers.GetLayer(i);
                 double height = GetMinimumLayerHeight(graph, data, layer);
-                height = Math.Max(height, GetLayerHeight(graph, (MBE)layer.Q, data));
-                y += GetTopExtension(graph, data, i, (MBE)layer.Q, height, y);
-                PlaceLayerNodes(graph, data, i, (MBE)layer.Q, height, y);
+                height = Math.Max(height, GetLayerHeight(graph, (YList)layer.List, data));
+                y += GetTopExtension(graph, data, i, (YList)layer.List, height, y);
+                PlaceLayerNodes(graph, data, i, (YList)layer.List, height, y);
                 y += height;
-                y += GetBottomExtension(graph, (MBE)layer.Q, y);
+                y += GetBottomExtension(graph, (YList)layer.List, y);
             }
         }
 
@@ -358,15 +362,15 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// 0 unless both nodes have in-edges. Otherwise it is the larger D of their first in-edges'
         /// info, with missing info counting as 0.
         /// </summary>
-        internal static double GetInEdgeDistance(KSE first, KSE second, GVE data)
+        internal static double GetInEdgeDistance(Node first, Node second, ILayoutDataProvider data)
         {
-            if (first.FE == 0 || second.FE == 0)
+            if (first.InDegree == 0 || second.InDegree == 0)
             {
                 return 0d;
             }
-            JRE firstInfo = data.L(first.IE).Z;
+            EdgeLayoutDescriptor firstInfo = data.GetEdgeData(first.FirstInEdge).EdgeLayoutDescriptor;
             double distance = firstInfo == null ? 0d : firstInfo.D;
-            JRE secondInfo = data.L(second.IE).Z;
+            EdgeLayoutDescriptor secondInfo = data.GetEdgeData(second.FirstInEdge).EdgeLayoutDescriptor;
             if (secondInfo == null)
             {
                 return distance;
@@ -374,24 +378,24 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             return Math.Max(distance, secondInfo.D);
         }
 
-        private static double GetNodePairDistance(KSE first, KSE second, GVE data)
+        private static double GetNodePairDistance(Node first, Node second, ILayoutDataProvider data)
         {
-            FZE graph = (FZE)(object)first.H;
+            LayoutGraph graph = (LayoutGraph)(object)first.Graph;
             if (graph != null)
             {
-                return graph.CN(first) + graph.CN(second) + GetInEdgeDistance(first, second, data);
+                return graph.GetHeight(first) + graph.GetHeight(second) + GetInEdgeDistance(first, second, data);
             }
             return 0d;
         }
 
-        private double GetLayerHeight(FZE graph, MBE nodes, GVE data)
+        private double GetLayerHeight(LayoutGraph graph, YList nodes, ILayoutDataProvider data)
         {
             double height = 0d;
-            KSE previous = null;
-            for (QEE cell = nodes.LE; cell != null; cell = cell.T())
+            Node previous = null;
+            for (ListCell cell = nodes.FirstCell; cell != null; cell = cell.Succ())
             {
-                KSE node = (KSE)cell.K;
-                height = Math.Max(height, graph.CN(node));
+                Node node = (Node)cell.Info;
+                height = Math.Max(height, graph.GetHeight(node));
                 // Two adjacent labels are stacked under compaction, so the layer must fit both
                 // heights plus their in-edge distance.
                 if (labelCompaction && WTS.P(previous) && WTS.P(node))
@@ -403,26 +407,26 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             return height;
         }
 
-        private static bool IsFollowedByLabelNode(QEE cell)
+        private static bool IsFollowedByLabelNode(ListCell cell)
         {
-            if (cell.T() == null)
+            if (cell.Succ() == null)
             {
                 return false;
             }
-            KSE next = (KSE)cell.T().K;
+            Node next = (Node)cell.Succ().Info;
             return WTS.P(next);
         }
 
-        private void PlaceLayerNodes(FZE graph, GVE data, int layerIndex, MBE nodes, double height, double y)
+        private void PlaceLayerNodes(LayoutGraph graph, ILayoutDataProvider data, int layerIndex, YList nodes, double height, double y)
         {
             // Runs of label nodes under labelCompaction alternate between top (0) and bottom (1)
             // alignment so adjacent labels sit above each other. For example, three in a row get
             // 0, 1, 0.
             double lastAlignment = 0.5;
-            for (QEE cell = nodes.LE; cell != null; cell = cell.T())
+            for (ListCell cell = nodes.FirstCell; cell != null; cell = cell.Succ())
             {
-                KSE node = (KSE)cell.K;
-                double nodeHeight = graph.CN((KSE)cell.K);
+                Node node = (Node)cell.Info;
+                double nodeHeight = graph.GetHeight((Node)cell.Info);
                 double alignment = GetAlignment(graph, data, node, layerIndex, height);
                 if (!labelCompaction || !WTS.P(node))
                 {
@@ -443,39 +447,39 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 // Alignment 0 is top and 1 is bottom. For example, layer height 40, node 10 and
                 // alignment 0.5 give top = y + 15.
                 double top = y + alignment * (height - nodeHeight);
-                graph.LN(node, graph.YC(node), top + nodeHeight * 0.5);
+                graph.SetCenter(node, graph.GetCenterX(node), top + nodeHeight * 0.5);
             }
         }
 
-        private double GetTopExtension(FZE graph, GVE data, int layerIndex, MBE nodes, double height, double y)
+        private double GetTopExtension(LayoutGraph graph, ILayoutDataProvider data, int layerIndex, YList nodes, double height, double y)
         {
             double extension = 0d;
-            for (QEE cell = nodes.LE; cell != null; cell = cell.T())
+            for (ListCell cell = nodes.FirstCell; cell != null; cell = cell.Succ())
             {
-                KSE node = (KSE)cell.K;
+                Node node = (Node)cell.Info;
                 CJE insets = CJE.Z(graph, node);
                 if (insets.L > 0d)
                 {
                     double alignment = GetAlignment(graph, data, node, layerIndex, height);
                     // This is the part of the top inset not covered by the node's own offset in
                     // the layer. For example, inset 10, alignment 1, height 40 and node 30 give 0.
-                    double nodeExtension = insets.L - alignment * (height - graph.CN(node));
+                    double nodeExtension = insets.L - alignment * (height - graph.GetHeight(node));
                     extension = Math.Max(extension, nodeExtension);
                 }
             }
             return extension;
         }
 
-        private double GetBottomExtension(FZE graph, MBE nodes, double y)
+        private double GetBottomExtension(LayoutGraph graph, YList nodes, double y)
         {
             double extension = 0d;
-            for (QEE cell = nodes.LE; cell != null; cell = cell.T())
+            for (ListCell cell = nodes.FirstCell; cell != null; cell = cell.Succ())
             {
-                KSE node = (KSE)cell.K;
+                Node node = (Node)cell.Info;
                 CJE insets = CJE.Z(graph, node);
                 if (insets.R > 0d)
                 {
-                    double bottom = graph.BN(node) + graph.CN(node);
+                    double bottom = graph.GetY(node) + graph.GetHeight(node);
                     extension = Math.Max(extension, bottom + insets.R - y);
                 }
             }
@@ -487,44 +491,44 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// is the mean of the current and next fixed node's OC, or the current one's after the last
         /// fixed node. Other nodes are aligned in the layer.
         /// </summary>
-        private void PlaceLayerNodesAroundFixed(FZE graph, GVE data, int layerIndex, KSE fixedNode, MBE nodes, double height, double y)
+        private void PlaceLayerNodesAroundFixed(LayoutGraph graph, ILayoutDataProvider data, int layerIndex, Node fixedNode, YList nodes, double height, double y)
         {
-            double fixedCenter = graph.OC(fixedNode);
-            QEE fixedCell = nodes.LE;
-            while (fixedCell != null && !fixedCell.K.Equals(fixedNode))
+            double fixedCenter = graph.GetCenterY(fixedNode);
+            ListCell fixedCell = nodes.FirstCell;
+            while (fixedCell != null && !fixedCell.Info.Equals(fixedNode))
             {
-                fixedCell = fixedCell.T();
+                fixedCell = fixedCell.Succ();
             }
-            for (QEE cell = nodes.LE; cell != null; cell = cell.T())
+            for (ListCell cell = nodes.FirstCell; cell != null; cell = cell.Succ())
             {
                 if (cell == fixedCell)
                 {
-                    QEE previousFixed = cell;
-                    fixedCell = fixedCell.T();
-                    while (fixedCell != null && !IsFixed(graph, data, (KSE)fixedCell.K, true))
+                    ListCell previousFixed = cell;
+                    fixedCell = fixedCell.Succ();
+                    while (fixedCell != null && !IsFixed(graph, data, (Node)fixedCell.Info, true))
                     {
-                        fixedCell = fixedCell.T();
+                        fixedCell = fixedCell.Succ();
                     }
                     if (fixedCell != null)
                     {
-                        fixedCenter = 0.5 * (graph.OC((KSE)fixedCell.K) + graph.OC((KSE)previousFixed.K));
+                        fixedCenter = 0.5 * (graph.GetCenterY((Node)fixedCell.Info) + graph.GetCenterY((Node)previousFixed.Info));
                     }
                     else
                     {
-                        fixedCenter = graph.OC((KSE)previousFixed.K);
+                        fixedCenter = graph.GetCenterY((Node)previousFixed.Info);
                     }
                 }
-                KSE node = (KSE)cell.K;
+                Node node = (Node)cell.Info;
                 if (IsFixed(graph, data, node, true))
                 {
-                    graph.LN(node, graph.YC(node), graph.OC(node));
+                    graph.SetCenter(node, graph.GetCenterX(node), graph.GetCenterY(node));
                 }
                 else
                 {
-                    double nodeHeight = graph.CN((KSE)cell.K);
+                    double nodeHeight = graph.GetHeight((Node)cell.Info);
                     double alignment = GetAlignment(graph, data, node, layerIndex, height);
                     double top = nodeHeight < 1d ? fixedCenter : y + alignment * (height - nodeHeight);
-                    graph.LN(node, graph.YC(node), top + nodeHeight * 0.5);
+                    graph.SetCenter(node, graph.GetCenterX(node), top + nodeHeight * 0.5);
                 }
             }
         }
@@ -534,30 +538,30 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// between share the free space evenly, layers before the first pinned layer use a gap of
         /// 20, and layers after the last pinned layer are stacked with 20.
         /// </summary>
-        private void AssignLayerCoordinatesWithFixedNodes(WVE layers, FZE graph, GVE data)
+        private void AssignLayerCoordinatesWithFixedNodes(ILayers layers, LayoutGraph graph, ILayoutDataProvider data)
         {
-            int layerCount = layers.V();
-            KSE[] fixedNodes = new KSE[layerCount];
+            int layerCount = layers.Size();
+            Node[] fixedNodes = new Node[layerCount];
             double[] layerY = new double[layerCount];
             double[] heights = new double[layerCount];
             double[] topExtensions = new double[layerCount];
             double[] bottomExtensions = new double[layerCount];
             double spacing = 20d;
             int lastFixedLayer = -1;
-            for (int i = 0; i < layers.V(); i++)
+            for (int i = 0; i < layers.Size(); i++)
             {
-                XVE layer = layers.R(i);
-                heights[i] = Math.Max(GetMinimumLayerHeight(graph, data, layer), GetLayerHeight(graph, (MBE)layer.Q, data));
+                ILayer layer = layers.GetLayer(i);
+                heights[i] = Math.Max(GetMinimumLayerHeight(graph, data, layer), GetLayerHeight(graph, (YList)layer.List, data));
                 // Layers with nonzero M are never pinned and keep zero insets.
-                if (layer.M != 0)
+                if (layer.Type != 0)
                 {
                     continue;
                 }
                 double top = double.MaxValue;
                 double bottom = double.MinValue;
-                for (REE cursor = layer.Q.OS(); cursor.O; cursor.G())
+                for (INodeCursor cursor = layer.List.Nodes(); cursor.Ok; cursor.Next())
                 {
-                    KSE node = cursor.RE;
+                    Node node = cursor.Node;
                     CJE insets = CJE.Z(graph, node);
                     topExtensions[i] = Math.Max(topExtensions[i], insets.L);
                     bottomExtensions[i] = Math.Max(bottomExtensions[i], insets.R);
@@ -567,8 +571,8 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         {
                             fixedNodes[i] = node;
                         }
-                        top = Math.Min(top, graph.BN(node));
-                        bottom = Math.Max(bottom, graph.BN(node) + graph.CN(node));
+                        top = Math.Min(top, graph.GetY(node));
+                        bottom = Math.Max(bottom, graph.GetY(node) + graph.GetHeight(node));
                     }
                 }
                 if (fixedNodes[i] == null)
@@ -615,21 +619,21 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             }
             if (lastFixedLayer > -1)
             {
-                for (int i = lastFixedLayer + 1; i < layers.V(); i++)
+                for (int i = lastFixedLayer + 1; i < layers.Size(); i++)
                 {
                     layerY[i] = layerY[i - 1] + heights[i - 1] + bottomExtensions[i - 1] + topExtensions[i] + spacing;
                 }
             }
-            for (int i = 0; i < layers.V(); i++)
+            for (int i = 0; i < layers.Size(); i++)
             {
-                XVE layer = layers.R(i);
+                ILayer layer = layers.GetLayer(i);
                 if (fixedNodes[i] == null)
                 {
-                    PlaceLayerNodes(graph, data, i, (MBE)layer.Q, heights[i], layerY[i]);
+                    PlaceLayerNodes(graph, data, i, (YList)layer.List, heights[i], layerY[i]);
                 }
                 else
                 {
-                    PlaceLayerNodesAroundFixed(graph, data, i, fixedNodes[i], (MBE)layer.Q, heights[i], layerY[i]);
+                    PlaceLayerNodesAroundFixed(graph, data, i, fixedNodes[i], (YList)layer.List, heights[i], layerY[i]);
                 }
             }
         }
@@ -638,48 +642,48 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// Only normal-type nodes can be fixed. For layers, YRE.K or YRE.T counts. For sequence,
         /// YRE.R or YRE.T counts, so YRE.T fixes both.
         /// </summary>
-        protected virtual bool IsFixed(FZE graph, GVE data, KSE node, bool forLayers)
+        protected virtual bool IsFixed(LayoutGraph graph, ILayoutDataProvider data, Node node, bool forLayers)
         {
             if (node == null)
             {
                 return false;
             }
-            HVE nodeData = data.T(node);
+            INodeData nodeData = data.GetNodeData(node);
             if (nodeData == null)
             {
                 return false;
             }
-            if (nodeData.SE != NormalType)
+            if (nodeData.Type != NormalType)
             {
                 return false;
             }
             if (forLayers)
             {
-                if (nodeData.F.V == YRE.K)
+                if (nodeData.IncrementalHint.V == YRE.K)
                 {
                     return true;
                 }
-                return nodeData.F.V == YRE.T;
+                return nodeData.IncrementalHint.V == YRE.T;
             }
-            if (nodeData.F.V == YRE.R)
+            if (nodeData.IncrementalHint.V == YRE.R)
             {
                 return true;
             }
-            return nodeData.F.V == YRE.T;
+            return nodeData.IncrementalHint.V == YRE.T;
         }
 
         /// <summary>
-        /// The largest layer height requested by any node's RAE info. The field value is used only
+        /// The largest layer height requested by any node's NodeLayoutDescriptor info. The field value is used only
         /// when no node has one.
         /// </summary>
-        protected virtual double GetMinimumLayerHeight(FZE graph, GVE data, XVE layer)
+        protected virtual double GetMinimumLayerHeight(LayoutGraph graph, ILayoutDataProvider data, ILayer layer)
         {
             double height = 0d;
             bool found = false;
-            for (QEE cell = layer.Q.LE; cell != null; cell = cell.T())
+            for (ListCell cell = layer.List.FirstCell; cell != null; cell = cell.Succ())
             {
-                KSE node = (KSE)cell.K;
-                RAE layerInfo = data.T(node).I;
+                Node node = (Node)cell.Info;
+                NodeLayoutDescriptor layerInfo = data.GetNodeData(node).NodeLayoutDescriptor;
                 if (layerInfo != null)
                 {
                     found = true;
@@ -720,9 +724,9 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             return sum / labels.Count;
         }
 
-        protected virtual double GetAlignment(FZE graph, GVE data, KSE node, int layerIndex, double layerHeight)
+        protected virtual double GetAlignment(LayoutGraph graph, ILayoutDataProvider data, Node node, int layerIndex, double layerHeight)
         {
-            RAE layerInfo = data.T(node).I;
+            NodeLayoutDescriptor layerInfo = data.GetNodeData(node).NodeLayoutDescriptor;
             if (layerInfo == null)
             {
                 IES labels = WTS.S(node);
@@ -735,34 +739,34 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             return layerInfo.I;
         }
 
-        public virtual void AssignSequenceCoordinates(FZE graph, GVE data, WVE layers, XTE calculator)
+        public virtual void AssignSequenceCoordinates(LayoutGraph graph, ILayoutDataProvider data, ILayers layers, IDrawingDistanceCalculator calculator)
         {
             long startTime = MAC.T();
             layoutData = data;
             distanceCalculator = calculator;
-            int[] positions = new int[graph.XE];
-            int[] firstLane = new int[graph.XE];
-            int[] lastLane = new int[graph.XE];
+            int[] positions = new int[graph.NodeCount];
+            int[] firstLane = new int[graph.NodeCount];
+            int[] lastLane = new int[graph.NodeCount];
             int maxLane = -1;
             bool hasFixedNodes = false;
-            for (int i = 0; i < layers.V(); i++)
+            for (int i = 0; i < layers.Size(); i++)
             {
                 int position = 0;
-                XVE layer = layers.R(i);
-                ACE layerInfo = layer.V;
-                for (QEE cell = layer.Q.LE; cell != null; cell = cell.T())
+                ILayer layer = layers.GetLayer(i);
+                RowDescriptor layerInfo = layer.Row;
+                for (ListCell cell = layer.List.FirstCell; cell != null; cell = cell.Succ())
                 {
-                    KSE node = (KSE)cell.K;
+                    Node node = (Node)cell.Info;
                     if (IsFixed(graph, data, node, false))
                     {
                         hasFixedNodes = true;
                     }
-                    int index = node.U;
+                    int index = node.Index;
                     positions[index] = position++;
-                    KIE lane = layoutData.T(node).V;
+                    SwimlaneDescriptor lane = layoutData.GetNodeData(node).SwimLaneDescriptor;
                     if (lane != null)
                     {
-                        KIE.RIE range = lane.TE(layerInfo);
+                        SwimlaneDescriptor.RIE range = lane.TE(layerInfo);
                         firstLane[index] = range.S();
                         lastLane[index] = range.P();
                         maxLane = Math.Max(maxLane, range.P());
@@ -777,20 +781,20 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 
             // Edge straightening is used only when MaximumDuration is larger than graph.SS.
             bool straighten = EdgeStraightening && MaximumDuration > graph.SS;
-            OBE portGroupProvider = graph.RE(OPE.EC);
-            OBE alignProvider = graph.RE("y.layout.hierarchic.incremental.SimlexNodePlacer.NODE_TO_ALIGN_WITH");
-            XBE relaxedEdges = TJC.P(new bool[graph.ES]);
+            IDataProvider portGroupProvider = graph.GetDataProvider(OPE.EC);
+            IDataProvider alignProvider = graph.GetDataProvider("y.layout.hierarchic.incremental.SimlexNodePlacer.NODE_TO_ALIGN_WITH");
+            IEdgeMap relaxedEdges = Maps.CreateIndexEdgeMap(new bool[graph.EdgeCount]);
             // Three ways to pick relaxed edges. With port groups or an align provider, every edge
             // not chosen as aligned is relaxed. With straightening, every crossing edge is
             // relaxed. Otherwise, edges conflicting with inner bend segments are relaxed.
             if (portGroupProvider != null || alignProvider != null)
             {
-                XBE alignedEdges = TJC.P(new bool[graph.ES]);
+                IEdgeMap alignedEdges = Maps.CreateIndexEdgeMap(new bool[graph.EdgeCount]);
                 MarkWeightedEdges(graph, layers, data, alignedEdges, alignProvider);
-                for (YBE cursor = graph.ZS(); cursor.O; cursor.G())
+                for (IEdgeCursor cursor = graph.GetEdgeCursor(); cursor.Ok; cursor.Next())
                 {
-                    ABE edge = cursor.PE;
-                    relaxedEdges.U(edge, !alignedEdges.M(edge));
+                    Edge edge = cursor.Edge;
+                    relaxedEdges.SetBool(edge, !alignedEdges.M(edge));
                 }
             }
             else if (straighten)
@@ -801,44 +805,44 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 MarkType1Conflicts(layers, data, relaxedEdges, positions);
             }
-            XBE conflictEdges = TJC.R();
+            IEdgeMap conflictEdges = Maps.CreateHashedEdgeMap();
             // Group border conflicts are always added on top of the chosen mode. They go into both
             // sets, so these edges are relaxed and also excluded from straightening.
             MarkGroupBorderConflicts(layers, data, relaxedEdges, conflictEdges, positions);
 
-            zaldaNia.jalsaTro.Algorithms.Graph auxGraph = new zaldaNia.jalsaTro.Algorithms.Graph();
+            Graph auxGraph = new Graph();
             // Aux nodes and edges are created in auxGraph from here on. QX.BE(auxGraph) at 1817 is
             // paired with this call.
             QX.SE(graph, auxGraph);
-            XBE weights = auxGraph.BC();
-            XBE minLengths = auxGraph.BC();
-            KSE[] edgeNodes = new KSE[graph.ES];
-            KSE[] nodeMap = new KSE[graph.XE];
+            IEdgeMap weights = auxGraph.CreateEdgeMap();
+            IEdgeMap minLengths = auxGraph.CreateEdgeMap();
+            Node[] edgeNodes = new Node[graph.EdgeCount];
+            Node[] nodeMap = new Node[graph.NodeCount];
             // leftBorder and rightBorder bound every layer. Their edge holds the compaction
             // weight, and the origin is computed relative to leftBorder.
-            KSE leftBorder = auxGraph.IE();
-            KSE rightBorder = auxGraph.IE();
-            KSE fixedAnchor = null;
+            Node leftBorder = auxGraph.CreateNode();
+            Node rightBorder = auxGraph.CreateNode();
+            Node fixedAnchor = null;
             int laneCount = maxLane + 1;
             double[] laneLeft = null;
             double[] laneRight = null;
-            KSE[] laneBorders = null;
+            Node[] laneBorders = null;
             if (laneCount > 0)
             {
                 // n lanes need n - 1 inner borders, chained leftBorder → b0 → … → b(n-2) →
                 // rightBorder. Each link's minimum length is the lane's minimum width, and its
                 // weight is swimLaneWeight times the lane spacing weight.
-                laneBorders = new KSE[laneCount - 1];
+                laneBorders = new Node[laneCount - 1];
                 laneLeft = new double[laneCount];
                 laneRight = new double[laneCount];
                 double[] laneSpacingWeight = new double[laneCount];
                 double[] laneMinWidth = new double[laneCount];
-                for (int i = 0, count = layers.V(); i < count; i++)
+                for (int i = 0, count = layers.Size(); i < count; i++)
                 {
-                    for (QEE cell = layers.R(i).Q.LE; cell != null; cell = cell.T())
+                    for (ListCell cell = layers.GetLayer(i).List.FirstCell; cell != null; cell = cell.Succ())
                     {
-                        KSE node = (KSE)cell.K;
-                        KIE lane = layoutData.T(node).V;
+                        Node node = (Node)cell.Info;
+                        SwimlaneDescriptor lane = layoutData.GetNodeData(node).SwimLaneDescriptor;
                         if (lane != null)
                         {
                             int laneIndex = lane.RE;
@@ -853,7 +857,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 }
                 for (int i = 0; i < laneCount - 1; i++)
                 {
-                    laneBorders[i] = auxGraph.IE();
+                    laneBorders[i] = auxGraph.CreateNode();
                     if (i > 0)
                     {
                         AddConstraintEdge(laneBorders[i - 1], laneBorders[i], laneMinWidth[i], swimLaneWeight * laneSpacingWeight[i], auxGraph, weights, minLengths);
@@ -870,22 +874,22 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     // minus both insets.
                     AddConstraintEdge(leftBorder, rightBorder, laneMinWidth[0] - laneLeft[0] - laneRight[0], swimLaneWeight * laneSpacingWeight[0], auxGraph, weights, minLengths);
                 }
-                for (YBE cursor = graph.ZS(); cursor.O; cursor.G())
+                for (IEdgeCursor cursor = graph.GetEdgeCursor(); cursor.Ok; cursor.Next())
                 {
-                    ABE edge = cursor.PE;
-                    int source = edge.O.U;
-                    int target = edge.G.U;
+                    Edge edge = cursor.Edge;
+                    int source = edge.Source.Index;
+                    int target = edge.Target.Index;
                     // An edge is relaxed when its ends start in different lanes or the source has
                     // no lane. It is also marked as a conflict if the lane ranges are disjoint or
                     // it was already relaxed. For example, ranges [0,0] and [2,3] are disjoint.
                     if (firstLane[source] != firstLane[target] || firstLane[source] == -1)
                     {
                         bool crossesLanes = firstLane[source] >= 0 && firstLane[target] >= 0 && (firstLane[source] > lastLane[target] || firstLane[target] > lastLane[source]);
-                        if (crossesLanes || relaxedEdges.M(edge))
+                        if (crossesLanes || relaxedEdges.GetBool(edge))
                         {
-                            conflictEdges.U(edge, true);
+                            conflictEdges.SetBool(edge, true);
                         }
-                        relaxedEdges.U(edge, true);
+                        relaxedEdges.SetBool(edge, true);
                     }
                 }
             }
@@ -894,13 +898,13 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 // In layers holding a fixed node, every bend node's in- and out-edge is relaxed
                 // and marked as a conflict, so long edges can bend around the fixed node.
-                for (int i = 0; i < layers.V(); i++)
+                for (int i = 0; i < layers.Size(); i++)
                 {
-                    XVE layer = layers.R(i);
+                    ILayer layer = layers.GetLayer(i);
                     bool containsFixed = false;
-                    for (QEE cell = layer.Q.LE; cell != null; cell = cell.T())
+                    for (ListCell cell = layer.List.FirstCell; cell != null; cell = cell.Succ())
                     {
-                        if (IsFixed(graph, data, (KSE)cell.K, false))
+                        if (IsFixed(graph, data, (Node)cell.Info, false))
                         {
                             containsFixed = true;
                             break;
@@ -908,15 +912,15 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     }
                     if (containsFixed)
                     {
-                        for (QEE cell = layer.Q.LE; cell != null; cell = cell.T())
+                        for (ListCell cell = layer.List.FirstCell; cell != null; cell = cell.Succ())
                         {
-                            KSE node = (KSE)cell.K;
+                            Node node = (Node)cell.Info;
                             if (IsBend(data, node))
                             {
-                                relaxedEdges.U(node.IE, true);
-                                relaxedEdges.U(node.AE, true);
-                                conflictEdges.U(node.IE, true);
-                                conflictEdges.U(node.AE, true);
+                                relaxedEdges.SetBool(node.FirstInEdge, true);
+                                relaxedEdges.SetBool(node.FirstOutEdge, true);
+                                conflictEdges.SetBool(node.FirstInEdge, true);
+                                conflictEdges.SetBool(node.FirstOutEdge, true);
                             }
                         }
                     }
@@ -925,62 +929,62 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 
             if (RelaxAllEdges)
             {
-                for (YBE cursor = graph.ZS(); cursor.O; cursor.G())
+                for (IEdgeCursor cursor = graph.GetEdgeCursor(); cursor.Ok; cursor.Next())
                 {
-                    relaxedEdges.U(cursor.PE, true);
+                    relaxedEdges.SetBool(cursor.Edge, true);
                 }
             }
 
             int compactionWeight = NodeCompaction ? 100000000 : 1;
-            ABE borderEdge = auxGraph.ZE(leftBorder, rightBorder);
+            Edge borderEdge = auxGraph.CreateEdge(leftBorder, rightBorder);
             // In balanced mode without lanes the border edge keeps its default weight, which the
             // solver call receives. Otherwise it gets 1, or 100000000 with NodeCompaction, pulling
             // rightBorder towards leftBorder.
             if (!balanced || laneCount != 0)
             {
-                weights.G(borderEdge, compactionWeight);
+                weights.SetInt(borderEdge, compactionWeight);
             }
 
             int chainWeight = laneCount == 0 ? proxyWeight : laneProxyWeight;
             IVC groupBeginNodes = new VAC();
             IVC groupEndNodes = new VAC();
-            UBE groupEdges = new UBE();
-            IEE shifts = TJC.L();
-            IEE alignTargets = null;
+            EdgeList groupEdges = new EdgeList();
+            INodeMap shifts = Maps.CreateHashedNodeMap();
+            INodeMap alignTargets = null;
             if (portGroupProvider != null || alignProvider != null)
             {
-                UBE alignedEdges = new UBE();
-                for (YBE cursor = graph.ZS(); cursor.O; cursor.G())
+                EdgeList alignedEdges = new EdgeList();
+                for (IEdgeCursor cursor = graph.GetEdgeCursor(); cursor.Ok; cursor.Next())
                 {
-                    ABE edge = cursor.PE;
-                    if (!relaxedEdges.M(edge))
+                    Edge edge = cursor.Edge;
+                    if (!relaxedEdges.GetBool(edge))
                     {
                         // Targets with a port shift record it in shifts. GetDistance later
                         // subtracts the left node's shift and adds the right node's.
                         alignedEdges.M(edge);
-                        if (HasPortShift(edge.G, graph, layoutData))
+                        if (HasPortShift(edge.Target, graph, layoutData))
                         {
-                            shifts.O(edge.G, graph.JN(edge).T);
+                            shifts.SetDouble(edge.Target, graph.GetTargetPointRel(edge).X);
                         }
                     }
                 }
-                alignTargets = TJC.L();
-                for (YBE cursor = alignedEdges.DS(); cursor.O; cursor.G())
+                alignTargets = Maps.CreateHashedNodeMap();
+                for (IEdgeCursor cursor = alignedEdges.DS(); cursor.Ok; cursor.Next())
                 {
-                    ABE edge = cursor.PE;
+                    Edge edge = cursor.Edge;
                     // Each target is aligned with its source. Provider entries added at 865 for
                     // the same node are written after the edge entries.
-                    alignTargets.H(edge.G, edge.O);
+                    alignTargets.Set(edge.Target, edge.Source);
                     AdjustEdgeGroup(edge, graph, data, 0.5, true, shifts);
                 }
                 if (alignProvider != null)
                 {
-                    for (REE cursor = graph.IS(); cursor.O; cursor.G())
+                    for (INodeCursor cursor = graph.GetNodeCursor(); cursor.Ok; cursor.Next())
                     {
-                        KSE node = cursor.RE;
-                        if (alignProvider.Q(node) != null)
+                        Node node = cursor.Node;
+                        if (alignProvider.Get(node) != null)
                         {
-                            alignTargets.H(node, alignProvider.Q(node));
+                            alignTargets.Set(node, alignProvider.Get(node));
                         }
                     }
                 }
@@ -988,51 +992,51 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 
             AssignGroupPositions(layers);
 
-            for (int li = 0; li < layers.V(); li++)
+            for (int li = 0; li < layers.Size(); li++)
             {
-                XVE layer = layers.R(li);
+                ILayer layer = layers.GetLayer(li);
                 double upMaxCenter = double.MinValue;
                 double downMinCenter = double.MaxValue;
-                KSE downNode = null;
-                KSE downAux = null;
-                HVE downData = null;
-                KSE downOwner = null;
-                KSE upNode = null;
-                KSE upAux = null;
-                HVE upData = null;
-                KSE upOwner = null;
-                KSE normalNode = null;
-                KSE normalAux = null;
-                KSE previousNode = null;
-                KSE previousAux = null;
+                Node downNode = null;
+                Node downAux = null;
+                INodeData downData = null;
+                Node downOwner = null;
+                Node upNode = null;
+                Node upAux = null;
+                INodeData upData = null;
+                Node upOwner = null;
+                Node normalNode = null;
+                Node normalAux = null;
+                Node previousNode = null;
+                Node previousAux = null;
                 IVC groupBeginToNode = new VAC();
-                KSE topBorder = null;
-                KSE topPort = null;
-                KSE bottomBorder = null;
-                KSE bottomPort = null;
+                Node topBorder = null;
+                Node topPort = null;
+                Node bottomBorder = null;
+                Node bottomPort = null;
                 DBE openTopGroups = new IES(16);
                 DBE openBottomGroups = new IES(16);
                 VAC proxyPairs = new VAC();
                 // First pass over the layer: pair up proxies of each same-layer edge. The
                 // ProxyPair setters throw on a second assignment, so each end has at most one
                 // proxy.
-                for (REE cursor = layer.Q.OS(); cursor.O; cursor.G())
+                for (INodeCursor cursor = layer.List.Nodes(); cursor.Ok; cursor.Next())
                 {
-                    KSE node = cursor.RE;
-                    HVE nodeData = layoutData.T(node);
-                    if (nodeData.SE == GRE.T)
+                    Node node = cursor.Node;
+                    INodeData nodeData = layoutData.GetNodeData(node);
+                    if (nodeData.Type == NodeDataType.SameLayerSideProxy)
                     {
-                        ABE sameLayerEdge = nodeData.Z;
-                        if (!proxyPairs.Q(sameLayerEdge))
+                        Edge sameLayerEdge = nodeData.AssociatedEdge;
+                        if (!proxyPairs.ContainsKey(sameLayerEdge))
                         {
-                            proxyPairs.D(sameLayerEdge, new ProxyPair());
+                            proxyPairs.Put(sameLayerEdge, new ProxyPair());
                         }
-                        ProxyPair pair = (ProxyPair)proxyPairs.M(sameLayerEdge);
+                        ProxyPair pair = (ProxyPair)proxyPairs.GetValue(sameLayerEdge);
                         // First always receives the proxy at the endpoint with the smaller J, and
                         // Second the proxy at the larger one, whichever end is the edge's source.
-                        if (layoutData.T(sameLayerEdge.O).J < layoutData.T(sameLayerEdge.G).J)
+                        if (layoutData.GetNodeData(sameLayerEdge.Source).Position < layoutData.GetNodeData(sameLayerEdge.Target).Position)
                         {
-                            if (sameLayerEdge.O == nodeData.Q)
+                            if (sameLayerEdge.Source == nodeData.AssociatedNode)
                             {
                                 pair.First = node;
                             }
@@ -1041,7 +1045,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                                 pair.Second = node;
                             }
                         }
-                        else if (sameLayerEdge.O == nodeData.Q)
+                        else if (sameLayerEdge.Source == nodeData.AssociatedNode)
                         {
                             pair.Second = node;
                         }
@@ -1052,116 +1056,116 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     }
                 }
 
-                VSE proxies = new VSE();
-                for (QEE cell = layer.Q.LE; cell != null; cell = cell.T())
+                NodeList proxies = new NodeList();
+                for (ListCell cell = layer.List.FirstCell; cell != null; cell = cell.Succ())
                 {
-                    KSE node = (KSE)cell.K;
-                    int index = node.U;
-                    HVE nodeData = data.T(node);
-                    KSE owner = null;
-                    KSE aux;
+                    Node node = (Node)cell.Info;
+                    int index = node.Index;
+                    INodeData nodeData = data.GetNodeData(node);
+                    Node owner = null;
+                    Node aux;
                     if (IsGroupBorder(data, node))
                     {
-                        HVE borderData = data.T(node);
-                        if (borderData.SE == GRE.D)
+                        INodeData borderData = data.GetNodeData(node);
+                        if (borderData.Type == NodeDataType.GroupBegin)
                         {
                             // All begin borders of one group share a single aux node across
                             // layers, and so do all end borders. The group's sides therefore line
                             // up vertically.
-                            KSE begin = (KSE)groupBeginNodes.M(borderData.Q);
+                            Node begin = (Node)groupBeginNodes.GetValue(borderData.AssociatedNode);
                             if (begin == null)
                             {
-                                begin = auxGraph.IE();
-                                groupBeginNodes.D(borderData.Q, begin);
+                                begin = auxGraph.CreateNode();
+                                groupBeginNodes.Put(borderData.AssociatedNode, begin);
                             }
                             nodeMap[index] = aux = begin;
-                            groupBeginToNode.D(borderData.Q, node);
-                            openTopGroups.M(borderData.Q);
-                            openBottomGroups.M(borderData.Q);
+                            groupBeginToNode.Put(borderData.AssociatedNode, node);
+                            openTopGroups.Add(borderData.AssociatedNode);
+                            openBottomGroups.Add(borderData.AssociatedNode);
                         }
                         else
                         {
-                            KSE end = (KSE)groupEndNodes.M(borderData.Q);
+                            Node end = (Node)groupEndNodes.GetValue(borderData.AssociatedNode);
                             if (end == null)
                             {
-                                end = auxGraph.IE();
-                                groupEndNodes.D(borderData.Q, end);
+                                end = auxGraph.CreateNode();
+                                groupEndNodes.Put(borderData.AssociatedNode, end);
                             }
                             nodeMap[index] = aux = end;
-                            if (topBorder != null && data.T(topBorder).Q == borderData.Q)
+                            if (topBorder != null && data.GetNodeData(topBorder).AssociatedNode == borderData.AssociatedNode)
                             {
-                                AddConstraintEdge(nodeMap[topBorder.U], aux, GetDistance(graph, layer, topBorder, node, shifts), 0, auxGraph, weights, minLengths);
+                                AddConstraintEdge(nodeMap[topBorder.Index], aux, GetDistance(graph, layer, topBorder, node, shifts), 0, auxGraph, weights, minLengths);
                             }
-                            if (bottomBorder != null && data.T(bottomBorder).Q == borderData.Q)
+                            if (bottomBorder != null && data.GetNodeData(bottomBorder).AssociatedNode == borderData.AssociatedNode)
                             {
-                                AddConstraintEdge(nodeMap[bottomBorder.U], aux, GetDistance(graph, layer, bottomBorder, node, shifts), 0, auxGraph, weights, minLengths);
+                                AddConstraintEdge(nodeMap[bottomBorder.Index], aux, GetDistance(graph, layer, bottomBorder, node, shifts), 0, auxGraph, weights, minLengths);
                             }
                             // The open-group stacks are popped only when the closing group is on
                             // top. A non-matching end leaves them unchanged.
-                            if (openTopGroups.Count > 0 && openTopGroups.NS(openTopGroups.Count - 1) == (object)borderData.Q)
+                            if (openTopGroups.Count > 0 && openTopGroups.Get(openTopGroups.Count - 1) == (object)borderData.AssociatedNode)
                             {
-                                openTopGroups.CS(openTopGroups.Count - 1);
+                                openTopGroups.RemoveAt(openTopGroups.Count - 1);
                             }
-                            if (openBottomGroups.Count > 0 && openBottomGroups.NS(openBottomGroups.Count - 1) == (object)borderData.Q)
+                            if (openBottomGroups.Count > 0 && openBottomGroups.Get(openBottomGroups.Count - 1) == (object)borderData.AssociatedNode)
                             {
-                                openBottomGroups.CS(openBottomGroups.Count - 1);
+                                openBottomGroups.RemoveAt(openBottomGroups.Count - 1);
                             }
                         }
                     }
-                    else if (alignTargets != null && alignTargets.Q(node) != null)
+                    else if (alignTargets != null && alignTargets.Get(node) != null)
                     {
                         // Aligned nodes reuse their partner's aux node, so both get the same x.
                         // The partner must already be mapped, meaning it lies in an earlier layer
                         // or earlier in this one.
-                        nodeMap[index] = aux = nodeMap[((KSE)alignTargets.Q(node)).U];
+                        nodeMap[index] = aux = nodeMap[((Node)alignTargets.Get(node)).Index];
                     }
-                    else if (alignTargets == null && IsBend(data, node) && IsBend(data, node.IE.O) && !relaxedEdges.M(node.IE))
+                    else if (alignTargets == null && IsBend(data, node) && IsBend(data, node.FirstInEdge.Source) && !relaxedEdges.GetBool(node.FirstInEdge))
                     {
                         // Without alignment targets, a bend fed by a bend over an unrelaxed edge
                         // shares its predecessor's aux node, which keeps that chain exactly
                         // vertical.
-                        nodeMap[index] = aux = nodeMap[node.IE.O.U];
+                        nodeMap[index] = aux = nodeMap[node.FirstInEdge.Source.Index];
                     }
                     else
                     {
-                        nodeMap[index] = aux = auxGraph.IE();
+                        nodeMap[index] = aux = auxGraph.CreateNode();
                     }
 
-                    if (nodeData.SE == GRE.T)
+                    if (nodeData.Type == NodeDataType.SameLayerSideProxy)
                     {
-                        proxies.M(node);
+                        proxies.Add(node);
                     }
 
-                    if (nodeData.SE != GRE.U)
+                    if (nodeData.Type != NodeDataType.U)
                     {
-                        // For non-GRE.U nodes, the smallest upper and lower offsets among the
+                        // For non-NodeDataType.U nodes, the smallest upper and lower offsets among the
                         // node's in-edges, out-edges and flagged same-layer edges are found. A
                         // pending top or bottom border is then tied to this node with that offset
                         // subtracted.
                         double minUpper = double.MaxValue;
                         double minLower = double.MaxValue;
-                        if (node.FE > 0)
+                        if (node.InDegree > 0)
                         {
-                            for (ABE edge = node.IE; edge != null; edge = edge.CE)
+                            for (Edge edge = node.FirstInEdge; edge != null; edge = edge.NextInEdge)
                             {
                                 minUpper = Math.Min(minUpper, graph.ZC(edge).Z.S);
                             }
                         }
-                        if (node.VE > 0)
+                        if (node.OutDegree > 0)
                         {
-                            for (ABE edge = node.AE; edge != null; edge = edge.SE)
+                            for (Edge edge = node.FirstOutEdge; edge != null; edge = edge.NextOutEdge)
                             {
                                 minLower = Math.Min(minLower, graph.ZC(edge).I.S);
                             }
                         }
-                        for (QEE edgeCell = nodeData.G; edgeCell != null; edgeCell = edgeCell.T())
+                        for (ListCell edgeCell = nodeData.FirstSameLayerEdgeCell; edgeCell != null; edgeCell = edgeCell.Succ())
                         {
-                            ABE edge = (ABE)edgeCell.K;
-                            double offset = edge.O == node ? graph.ZC(edge).I.S : graph.ZC(edge).Z.S;
-                            UVE edgeData = data.L(edge);
+                            Edge edge = (Edge)edgeCell.Info;
+                            double offset = edge.Source == node ? graph.ZC(edge).I.S : graph.ZC(edge).Z.S;
+                            IEdgeData edgeData = data.GetEdgeData(edge);
                             if (edgeData != null)
                             {
-                                if (edgeData.SE)
+                                if (edgeData.UpperSameLayerEdge)
                                 {
                                     minUpper = Math.Min(minUpper, offset);
                                 }
@@ -1175,8 +1179,8 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         {
                             if (bottomBorder != null)
                             {
-                                AddConstraintEdge(nodeMap[bottomBorder.U], aux, Math.Max(0d, GetDistance(graph, layer, bottomBorder, null, shifts) - minLower), 0, auxGraph, weights, minLengths);
-                                // Clearing the border means only the first port node after a GRE.U
+                                AddConstraintEdge(nodeMap[bottomBorder.Index], aux, Math.Max(0d, GetDistance(graph, layer, bottomBorder, null, shifts) - minLower), 0, auxGraph, weights, minLengths);
+                                // Clearing the border means only the first port node after a NodeDataType.U
                                 // node gets this constraint.
                                 bottomBorder = null;
                             }
@@ -1186,27 +1190,27 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         {
                             if (topBorder != null)
                             {
-                                AddConstraintEdge(nodeMap[topBorder.U], aux, Math.Max(0d, GetDistance(graph, layer, topBorder, null, shifts) - minUpper), 0, auxGraph, weights, minLengths);
+                                AddConstraintEdge(nodeMap[topBorder.Index], aux, Math.Max(0d, GetDistance(graph, layer, topBorder, null, shifts) - minUpper), 0, auxGraph, weights, minLengths);
                                 topBorder = null;
                             }
                             topPort = node;
                         }
                     }
 
-                    if (nodeData.SE == GRE.U)
+                    if (nodeData.Type == NodeDataType.U)
                     {
-                        // A GRE.U node with KE = 0 takes its side from the first entry of G,
+                        // A NodeDataType.U node with KE = 0 takes its side from the first entry of G,
                         // defaulting to top when G is empty. Otherwise it counts as top when it
                         // has in-edges.
                         bool fromTop;
-                        if (node.KE == 0)
+                        if (node.Degree == 0)
                         {
-                            QEE firstCell = nodeData.G;
+                            ListCell firstCell = nodeData.FirstSameLayerEdgeCell;
                             if (firstCell != null)
                             {
-                                ABE edge = (ABE)firstCell.K;
-                                UVE edgeData = layoutData.L(edge);
-                                fromTop = edgeData.SE;
+                                Edge edge = (Edge)firstCell.Info;
+                                IEdgeData edgeData = layoutData.GetEdgeData(edge);
+                                fromTop = edgeData.UpperSameLayerEdge;
                             }
                             else
                             {
@@ -1215,45 +1219,45 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         }
                         else
                         {
-                            fromTop = node.FE > 0;
+                            fromTop = node.InDegree > 0;
                         }
                         if (fromTop)
                         {
                             if (topPort != null)
                             {
-                                // The GRE.U node must stay right of the last top port node by that
+                                // The NodeDataType.U node must stay right of the last top port node by that
                                 // node's largest upper offset plus the spacing, and never by a
                                 // negative amount.
                                 double maxOffset = double.MinValue;
-                                for (ABE edge = topPort.IE; edge != null; edge = edge.CE)
+                                for (Edge edge = topPort.FirstInEdge; edge != null; edge = edge.NextInEdge)
                                 {
                                     maxOffset = Math.Max(maxOffset, graph.ZC(edge).Z.S);
                                 }
-                                for (QEE edgeCell = data.T(topPort).G; edgeCell != null; edgeCell = edgeCell.T())
+                                for (ListCell edgeCell = data.GetNodeData(topPort).FirstSameLayerEdgeCell; edgeCell != null; edgeCell = edgeCell.Succ())
                                 {
-                                    ABE edge = (ABE)edgeCell.K;
-                                    double offset = edge.O == node ? graph.ZC(edge).I.S : graph.ZC(edge).Z.S;
-                                    UVE edgeData = data.L(edge);
-                                    if (edgeData != null && edgeData.SE)
+                                    Edge edge = (Edge)edgeCell.Info;
+                                    double offset = edge.Source == node ? graph.ZC(edge).I.S : graph.ZC(edge).Z.S;
+                                    IEdgeData edgeData = data.GetEdgeData(edge);
+                                    if (edgeData != null && edgeData.UpperSameLayerEdge)
                                     {
                                         maxOffset = Math.Max(maxOffset, offset);
                                     }
                                 }
-                                AddConstraintEdge(nodeMap[topPort.U], aux, Math.Max(0d, maxOffset + GetDistance(graph, layer, null, node, shifts)), 0, auxGraph, weights, minLengths);
+                                AddConstraintEdge(nodeMap[topPort.Index], aux, Math.Max(0d, maxOffset + GetDistance(graph, layer, null, node, shifts)), 0, auxGraph, weights, minLengths);
                             }
                             // Only the innermost open group is tied here, at half the spacing from
-                            // its begin border. The stack is then cleared because the GRE.U node
+                            // its begin border. The stack is then cleared because the NodeDataType.U node
                             // follows all of them.
                             if (openTopGroups.Count > 0)
                             {
-                                KSE group = (KSE)openTopGroups.NS(openTopGroups.Count - 1);
+                                Node group = (Node)openTopGroups.Get(openTopGroups.Count - 1);
                                 openTopGroups.Clear();
-                                KSE begin = (KSE)groupBeginNodes.M(group);
+                                Node begin = (Node)groupBeginNodes.GetValue(group);
                                 AddConstraintEdge(begin, aux, GetDistance(graph, layer, null, node, shifts) * 0.5, 0, auxGraph, weights, minLengths);
                             }
                             if (topBorder != null)
                             {
-                                AddConstraintEdge(nodeMap[topBorder.U], aux, GetDistance(graph, layer, topBorder, node, shifts), 0, auxGraph, weights, minLengths);
+                                AddConstraintEdge(nodeMap[topBorder.Index], aux, GetDistance(graph, layer, topBorder, node, shifts), 0, auxGraph, weights, minLengths);
                             }
                             topBorder = node;
                             topPort = null;
@@ -1263,32 +1267,32 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                             if (bottomPort != null)
                             {
                                 double maxOffset = double.MinValue;
-                                for (ABE edge = bottomPort.AE; edge != null; edge = edge.SE)
+                                for (Edge edge = bottomPort.FirstOutEdge; edge != null; edge = edge.NextOutEdge)
                                 {
                                     maxOffset = Math.Max(maxOffset, graph.ZC(edge).I.S);
                                 }
-                                for (QEE edgeCell = data.T(bottomPort).G; edgeCell != null; edgeCell = edgeCell.T())
+                                for (ListCell edgeCell = data.GetNodeData(bottomPort).FirstSameLayerEdgeCell; edgeCell != null; edgeCell = edgeCell.Succ())
                                 {
-                                    ABE edge = (ABE)edgeCell.K;
-                                    double offset = edge.O == node ? graph.ZC(edge).I.S : graph.ZC(edge).Z.S;
-                                    UVE edgeData = data.L(edge);
-                                    if (edgeData != null && !edgeData.SE)
+                                    Edge edge = (Edge)edgeCell.Info;
+                                    double offset = edge.Source == node ? graph.ZC(edge).I.S : graph.ZC(edge).Z.S;
+                                    IEdgeData edgeData = data.GetEdgeData(edge);
+                                    if (edgeData != null && !edgeData.UpperSameLayerEdge)
                                     {
                                         maxOffset = Math.Max(maxOffset, offset);
                                     }
                                 }
-                                AddConstraintEdge(nodeMap[bottomPort.U], aux, Math.Max(0d, maxOffset + GetDistance(graph, layer, null, node, shifts)), 0, auxGraph, weights, minLengths);
+                                AddConstraintEdge(nodeMap[bottomPort.Index], aux, Math.Max(0d, maxOffset + GetDistance(graph, layer, null, node, shifts)), 0, auxGraph, weights, minLengths);
                             }
                             if (openBottomGroups.Count > 0)
                             {
-                                KSE group = (KSE)openBottomGroups.NS(openBottomGroups.Count - 1);
+                                Node group = (Node)openBottomGroups.Get(openBottomGroups.Count - 1);
                                 openBottomGroups.Clear();
-                                KSE begin = (KSE)groupBeginNodes.M(group);
+                                Node begin = (Node)groupBeginNodes.GetValue(group);
                                 AddConstraintEdge(begin, aux, GetDistance(graph, layer, null, node, shifts) * 0.5, 0, auxGraph, weights, minLengths);
                             }
                             if (bottomBorder != null)
                             {
-                                AddConstraintEdge(nodeMap[bottomBorder.U], aux, GetDistance(graph, layer, bottomBorder, node, shifts), 0, auxGraph, weights, minLengths);
+                                AddConstraintEdge(nodeMap[bottomBorder.Index], aux, GetDistance(graph, layer, bottomBorder, node, shifts), 0, auxGraph, weights, minLengths);
                             }
                             bottomBorder = node;
                             bottomPort = null;
@@ -1296,22 +1300,22 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     }
                     else if (previousNode == null)
                     {
-                        // The first non-GRE.U node of a layer is bounded by the left border of its
+                        // The first non-NodeDataType.U node of a layer is bounded by the left border of its
                         // first lane, or by leftBorder when it is in lane 0 or no lane. The bound
                         // is spacing plus half its width, plus the lane's left inset.
                         if (firstLane[index] > 0)
                         {
-                            AddConstraintEdge(laneBorders[firstLane[index] - 1], aux, GetDistance(graph, layer, null, node, shifts) + graph.SN(node) * 0.5 + laneLeft[firstLane[index]], 0, auxGraph, weights, minLengths);
+                            AddConstraintEdge(laneBorders[firstLane[index] - 1], aux, GetDistance(graph, layer, null, node, shifts) + graph.GetWidth(node) * 0.5 + laneLeft[firstLane[index]], 0, auxGraph, weights, minLengths);
                         }
                         else
                         {
-                            AddConstraintEdge(leftBorder, aux, GetDistance(graph, layer, null, node, shifts) + graph.SN(node) * 0.5, 0, auxGraph, weights, minLengths);
+                            AddConstraintEdge(leftBorder, aux, GetDistance(graph, layer, null, node, shifts) + graph.GetWidth(node) * 0.5, 0, auxGraph, weights, minLengths);
                         }
                     }
                     else
                     {
-                        int lane = firstLane[node.U];
-                        int previousLane = firstLane[previousNode.U];
+                        int lane = firstLane[node.Index];
+                        int previousLane = firstLane[previousNode.Index];
                         // At a lane change, the node is bounded by its lane's left border and the
                         // previous node by its last lane's right border. The range checks skip
                         // lane -1 (no lane) and the outer borders.
@@ -1319,29 +1323,29 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         {
                             if (lane > 0 && lane <= laneBorders.Length)
                             {
-                                AddConstraintEdge(laneBorders[lane - 1], aux, GetDistance(graph, layer, null, node, shifts) + laneLeft[lane] + graph.SN(node) * 0.5, 0, auxGraph, weights, minLengths);
+                                AddConstraintEdge(laneBorders[lane - 1], aux, GetDistance(graph, layer, null, node, shifts) + laneLeft[lane] + graph.GetWidth(node) * 0.5, 0, auxGraph, weights, minLengths);
                             }
-                            int previousEnd = lastLane[previousNode.U];
+                            int previousEnd = lastLane[previousNode.Index];
                             if (previousEnd >= 0 && previousEnd < laneBorders.Length)
                             {
-                                AddConstraintEdge(previousAux, laneBorders[previousEnd], GetDistance(graph, layer, previousNode, null, shifts) + laneRight[previousEnd] + graph.SN(previousNode) * 0.5, 0, auxGraph, weights, minLengths);
+                                AddConstraintEdge(previousAux, laneBorders[previousEnd], GetDistance(graph, layer, previousNode, null, shifts) + laneRight[previousEnd] + graph.GetWidth(previousNode) * 0.5, 0, auxGraph, weights, minLengths);
                             }
                         }
                     }
 
-                    if (nodeData.SE == GRE.L || nodeData.SE == GRE.T)
+                    if (nodeData.Type == NodeDataType.SideProxy || nodeData.Type == NodeDataType.SameLayerSideProxy)
                     {
-                        owner = nodeData.Q;
+                        owner = nodeData.AssociatedNode;
                         bool upward;
-                        if (nodeData.SE == GRE.L)
+                        if (nodeData.Type == NodeDataType.SideProxy)
                         {
-                            upward = node.FE > 0;
+                            upward = node.InDegree > 0;
                         }
                         else
                         {
-                            upward = data.L(nodeData.Z).SE;
+                            upward = data.GetEdgeData(nodeData.AssociatedEdge).UpperSameLayerEdge;
                         }
-                        // GRE.L and GRE.T nodes form separate upward and downward chains, each
+                        // NodeDataType.SideProxy and NodeDataType.SameLayerSideProxy nodes form separate upward and downward chains, each
                         // kept in order. A link gets weight 1 when both ends belong to the same
                         // owner, drawing them together.
                         if (upward)
@@ -1352,13 +1356,13 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                             }
                             else if (previousAux != null)
                             {
-                                AddConstraintEdge(previousAux, aux, graph.SN(previousNode) * 0.5 + GetDistance(graph, layer, previousNode, node, shifts), previousNode == owner ? 1 : 0, auxGraph, weights, minLengths);
+                                AddConstraintEdge(previousAux, aux, graph.GetWidth(previousNode) * 0.5 + GetDistance(graph, layer, previousNode, node, shifts), previousNode == owner ? 1 : 0, auxGraph, weights, minLengths);
                             }
-                            upMaxCenter = Math.Max(upMaxCenter, graph.OC(node));
+                            upMaxCenter = Math.Max(upMaxCenter, graph.GetCenterY(node));
                             // The up and down chains are tied only where their OC values overlap,
                             // meaning the down chain's smallest OC is not greater than this
                             // node's. The reset means one tie per overlap.
-                            if (downAux != null && downOwner != owner && downMinCenter <= graph.OC(node))
+                            if (downAux != null && downOwner != owner && downMinCenter <= graph.GetCenterY(node))
                             {
                                 AddConstraintEdge(downAux, aux, GetDistance(graph, layer, downNode, node, shifts), 0, auxGraph, weights, minLengths);
                                 downMinCenter = double.MaxValue;
@@ -1376,10 +1380,10 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                             }
                             else if (previousAux != null)
                             {
-                                AddConstraintEdge(previousAux, aux, graph.SN(previousNode) * 0.5 + GetDistance(graph, layer, previousNode, node, shifts), previousNode == owner ? 1 : 0, auxGraph, weights, minLengths);
+                                AddConstraintEdge(previousAux, aux, graph.GetWidth(previousNode) * 0.5 + GetDistance(graph, layer, previousNode, node, shifts), previousNode == owner ? 1 : 0, auxGraph, weights, minLengths);
                             }
-                            downMinCenter = Math.Min(downMinCenter, graph.OC(node));
-                            if (upAux != null && upOwner != owner && upMaxCenter >= graph.OC(node))
+                            downMinCenter = Math.Min(downMinCenter, graph.GetCenterY(node));
+                            if (upAux != null && upOwner != owner && upMaxCenter >= graph.GetCenterY(node))
                             {
                                 AddConstraintEdge(upAux, aux, GetDistance(graph, layer, upNode, node, shifts), 0, auxGraph, weights, minLengths);
                                 upMaxCenter = double.MinValue;
@@ -1390,14 +1394,14 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                             downOwner = owner;
                         }
                     }
-                    else if (nodeData.SE != GRE.U)
+                    else if (nodeData.Type != NodeDataType.U)
                     {
                         if (downAux != null)
                         {
                             // A normal node closes both chains. The link gets weight 1 only when
                             // the chain's last node belongs to this node.
-                            int weight = downData.SE == GRE.U || downData.Q != node ? 0 : 1;
-                            AddConstraintEdge(downAux, aux, graph.SN(node) * 0.5 + GetDistance(graph, layer, downNode, node, shifts), weight, auxGraph, weights, minLengths);
+                            int weight = downData.Type == NodeDataType.U || downData.AssociatedNode != node ? 0 : 1;
+                            AddConstraintEdge(downAux, aux, graph.GetWidth(node) * 0.5 + GetDistance(graph, layer, downNode, node, shifts), weight, auxGraph, weights, minLengths);
                             downMinCenter = double.MaxValue;
                             downAux = null;
                             downData = null;
@@ -1406,8 +1410,8 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         }
                         if (upAux != null)
                         {
-                            int weight = upData.SE == GRE.U || upData.Q != node ? 0 : 1;
-                            AddConstraintEdge(upAux, aux, graph.SN(node) * 0.5 + GetDistance(graph, layer, upNode, node, shifts), weight, auxGraph, weights, minLengths);
+                            int weight = upData.Type == NodeDataType.U || upData.AssociatedNode != node ? 0 : 1;
+                            AddConstraintEdge(upAux, aux, graph.GetWidth(node) * 0.5 + GetDistance(graph, layer, upNode, node, shifts), weight, auxGraph, weights, minLengths);
                             upMaxCenter = double.MinValue;
                             upAux = null;
                             upData = null;
@@ -1416,61 +1420,61 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         }
                         if (previousAux != null)
                         {
-                            AddConstraintEdge(previousAux, aux, 0.5 * (graph.SN(previousNode) + graph.SN(node)) + GetDistance(graph, layer, previousNode, node, shifts), 0, auxGraph, weights, minLengths);
+                            AddConstraintEdge(previousAux, aux, 0.5 * (graph.GetWidth(previousNode) + graph.GetWidth(node)) + GetDistance(graph, layer, previousNode, node, shifts), 0, auxGraph, weights, minLengths);
                         }
-                        if (nodeData.SE == NormalType)
+                        if (nodeData.Type == NormalType)
                         {
                             // If other nodes lie between two normal nodes, the normal nodes still
                             // get a direct spacing constraint of their own.
                             if (normalAux != null && normalAux != previousAux)
                             {
-                                AddConstraintEdge(normalAux, aux, 0.5 * (graph.SN(normalNode) + graph.SN(node)) + GetDistance(graph, layer, normalNode, node, shifts), 0, auxGraph, weights, minLengths);
+                                AddConstraintEdge(normalAux, aux, 0.5 * (graph.GetWidth(normalNode) + graph.GetWidth(node)) + GetDistance(graph, layer, normalNode, node, shifts), 0, auxGraph, weights, minLengths);
                             }
                             normalAux = aux;
                             normalNode = node;
                         }
-                        if (nodeData.SE == GRE.J)
+                        if (nodeData.Type == NodeDataType.GroupEnd)
                         {
-                            KSE group = nodeData.Q;
-                            KSE begin = (KSE)groupBeginNodes.M(group);
-                            KSE end = (KSE)groupEndNodes.M(group);
-                            if (!auxGraph.LS(begin, end))
+                            Node group = nodeData.AssociatedNode;
+                            Node begin = (Node)groupBeginNodes.GetValue(group);
+                            Node end = (Node)groupEndNodes.GetValue(group);
+                            if (!auxGraph.ContainsEdge(begin, end))
                             {
                                 // The group's width edge runs from begin to end with the spacing
                                 // measured from the begin border. It is kept in groupEdges so its
                                 // weight can be set at 1584.
-                                groupEdges.M(AddConstraintEdge(begin, end, GetDistance(graph, layer, (KSE)groupBeginToNode.M(group), node, shifts), 0, auxGraph, weights, minLengths));
+                                groupEdges.Add(AddConstraintEdge(begin, end, GetDistance(graph, layer, (Node)groupBeginToNode.GetValue(group), node, shifts), 0, auxGraph, weights, minLengths));
                             }
                         }
                         previousAux = aux;
                         previousNode = node;
                     }
 
-                    if (nodeData.SE == GRE.T)
+                    if (nodeData.Type == NodeDataType.SameLayerSideProxy)
                     {
-                        ABE sameLayerEdge = nodeData.Z;
-                        if (proxyPairs.Q(sameLayerEdge))
+                        Edge sameLayerEdge = nodeData.AssociatedEdge;
+                        if (proxyPairs.ContainsKey(sameLayerEdge))
                         {
-                            ProxyPair pair = (ProxyPair)proxyPairs.M(sameLayerEdge);
-                            KSE first = pair.First;
+                            ProxyPair pair = (ProxyPair)proxyPairs.GetValue(sameLayerEdge);
+                            Node first = pair.First;
                             if (first == null)
                             {
-                                first = layoutData.T(sameLayerEdge.O).J < layoutData.T(sameLayerEdge.G).J ? sameLayerEdge.O : sameLayerEdge.G;
+                                first = layoutData.GetNodeData(sameLayerEdge.Source).Position < layoutData.GetNodeData(sameLayerEdge.Target).Position ? sameLayerEdge.Source : sameLayerEdge.Target;
                             }
-                            KSE second = pair.Second;
+                            Node second = pair.Second;
                             if (second == null)
                             {
-                                second = layoutData.T(sameLayerEdge.O).J > layoutData.T(sameLayerEdge.G).J ? sameLayerEdge.O : sameLayerEdge.G;
+                                second = layoutData.GetNodeData(sameLayerEdge.Source).Position > layoutData.GetNodeData(sameLayerEdge.Target).Position ? sameLayerEdge.Source : sameLayerEdge.Target;
                             }
-                            KSE secondAux = nodeMap[second.U];
-                            KSE firstAux = nodeMap[first.U];
+                            Node secondAux = nodeMap[second.U];
+                            Node firstAux = nodeMap[first.U];
                             // The proxy pair gets a weight-1 spacing edge from First to Second. A
                             // missing proxy falls back to the endpoint with the smaller or larger
                             // J. An unmapped end means the other endpoint has not been visited
                             // yet.
                             if (secondAux != null && firstAux != null)
                             {
-                                double distance = GetDistance(graph, layer, first, second, shifts) + (graph.SN(first) + graph.SN(second)) * 0.5;
+                                double distance = GetDistance(graph, layer, first, second, shifts) + (graph.GetWidth(first) + graph.GetWidth(second)) * 0.5;
                                 AddConstraintEdge(firstAux, secondAux, distance, 1, auxGraph, weights, minLengths);
                             }
                         }
@@ -1479,23 +1483,23 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                             throw new Exception("Proxy must have a same layer edge");
                         }
                     }
-                    else if (nodeData.W() > 0)
+                    else if (nodeData.SameLayerEdgeCount() > 0)
                     {
-                        for (QEE edgeCell = nodeData.G; edgeCell != null; edgeCell = edgeCell.T())
+                        for (ListCell edgeCell = nodeData.FirstSameLayerEdgeCell; edgeCell != null; edgeCell = edgeCell.Succ())
                         {
-                            ABE edge = (ABE)edgeCell.K;
+                            Edge edge = (Edge)edgeCell.Info;
                             // Same-layer edges without a left proxy get a weight-1 spacing edge
                             // directly. Only the endpoint visited second finds both aux nodes set,
                             // so it is added once, earlier to later.
-                            if (!proxyPairs.Q(edge) || ((ProxyPair)proxyPairs.M(edge)).First == null)
+                            if (!proxyPairs.ContainsKey(edge) || ((ProxyPair)proxyPairs.GetValue(edge)).First == null)
                             {
-                                KSE other = edge.W(node);
-                                KSE nodeAux = nodeMap[node.U];
-                                KSE otherAux = nodeMap[other.U];
+                                Node other = edge.Opposite(node);
+                                Node nodeAux = nodeMap[node.Index];
+                                Node otherAux = nodeMap[other.Index];
                                 if (nodeAux != null && otherAux != null)
                                 {
-                                    double nodeWidth = graph.SN(node);
-                                    double otherWidth = graph.SN(other);
+                                    double nodeWidth = graph.GetWidth(node);
+                                    double otherWidth = graph.GetWidth(other);
                                     AddConstraintEdge(otherAux, nodeAux, GetDistance(graph, layer, other, node, shifts) + nodeWidth * 0.5 + otherWidth * 0.5, 1, auxGraph, weights, minLengths);
                                 }
                             }
@@ -1503,24 +1507,24 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     }
                 }
 
-                for (REE cursor = proxies.OS(); cursor.O; cursor.G())
+                for (INodeCursor cursor = proxies.Nodes(); cursor.Ok; cursor.Next())
                 {
-                    KSE proxy = cursor.RE;
-                    HVE proxyData = layoutData.T(proxy);
-                    KSE proxyOwner = proxyData.Q;
-                    ABE sameLayerEdge = proxyData.Z;
+                    Node proxy = cursor.Node;
+                    INodeData proxyData = layoutData.GetNodeData(proxy);
+                    Node proxyOwner = proxyData.AssociatedNode;
+                    Edge sameLayerEdge = proxyData.AssociatedEdge;
                     if (sameLayerEdge != null)
                     {
-                        KSE other = sameLayerEdge.W(proxyOwner);
-                        HVE otherData = layoutData.T(other);
-                        HVE ownerData = layoutData.T(proxyOwner);
-                        // A proxy whose edge leads to a GRE.U node is ordered against it by the J
+                        Node other = sameLayerEdge.Opposite(proxyOwner);
+                        INodeData otherData = layoutData.GetNodeData(other);
+                        INodeData ownerData = layoutData.GetNodeData(proxyOwner);
+                        // A proxy whose edge leads to a NodeDataType.U node is ordered against it by the J
                         // values of the owner and the other node.
-                        if (otherData.SE == GRE.U)
+                        if (otherData.Type == NodeDataType.U)
                         {
-                            KSE otherAux = nodeMap[other.U];
-                            KSE proxyAux = nodeMap[proxy.U];
-                            if (otherData.J < ownerData.J)
+                            Node otherAux = nodeMap[other.Index];
+                            Node proxyAux = nodeMap[proxy.Index];
+                            if (otherData.Position < ownerData.Position)
                             {
                                 AddConstraintEdge(otherAux, proxyAux, GetDistance(graph, layer, other, proxy, shifts), 1, auxGraph, weights, minLengths);
                             }
@@ -1532,48 +1536,48 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     }
                 }
 
-                // The last non-GRE.U node is bounded by rightBorder and by the right border of its
+                // The last non-NodeDataType.U node is bounded by rightBorder and by the right border of its
                 // last lane.
                 if (previousNode != null)
                 {
-                    AddConstraintEdge(previousAux, rightBorder, GetDistance(graph, layer, previousNode, null, shifts) + graph.SN(previousNode) * 0.5, 0, auxGraph, weights, minLengths);
-                    int previousIndex = previousNode.U;
+                    AddConstraintEdge(previousAux, rightBorder, GetDistance(graph, layer, previousNode, null, shifts) + graph.GetWidth(previousNode) * 0.5, 0, auxGraph, weights, minLengths);
+                    int previousIndex = previousNode.Index;
                     if (lastLane[previousIndex] >= 0 && lastLane[previousIndex] < laneBorders.Length)
                     {
-                        AddConstraintEdge(previousAux, laneBorders[lastLane[previousIndex]], GetDistance(graph, layer, previousNode, null, shifts) + laneRight[lastLane[previousIndex]] + graph.SN(previousNode) * 0.5, 0, auxGraph, weights, minLengths);
+                        AddConstraintEdge(previousAux, laneBorders[lastLane[previousIndex]], GetDistance(graph, layer, previousNode, null, shifts) + laneRight[lastLane[previousIndex]] + graph.GetWidth(previousNode) * 0.5, 0, auxGraph, weights, minLengths);
                     }
                 }
             }
 
-            int[] edgeWeights = new int[graph.ES];
+            int[] edgeWeights = new int[graph.EdgeCount];
             IComparer targetComparer = new TargetPositionComparer(this);
-            for (REE cursor = graph.IS(); cursor.O; cursor.G())
+            for (INodeCursor cursor = graph.GetNodeCursor(); cursor.Ok; cursor.Next())
             {
-                KSE node = cursor.RE;
+                Node node = cursor.Node;
                 // For an odd out-degree the out-edges are first reordered with
                 // TargetPositionComparer. The middle one (offset 0) then gets +4 × edgeWeight. For
                 // example, with degree 3 the offsets run -1, 0, 1. Even degrees get no bonus.
-                bool oddOutDegree = (node.VE & 1) == 1;
+                bool oddOutDegree = (node.OutDegree & 1) == 1;
                 if (oddOutDegree)
                 {
-                    node.BS(targetComparer);
+                    node.SortOutEdges(targetComparer);
                 }
-                int offset = -node.VE / 2;
-                for (ABE edge = node.AE; edge != null; edge = edge.SE)
+                int offset = -node.OutDegree / 2;
+                for (Edge edge = node.FirstOutEdge; edge != null; edge = edge.NextOutEdge)
                 {
-                    int edgeIndex = edge.U;
-                    KSE sourceAux = nodeMap[edge.O.U];
-                    KSE targetAux = nodeMap[edge.G.U];
+                    int edgeIndex = edge.Index;
+                    Node sourceAux = nodeMap[edge.Source.Index];
+                    Node targetAux = nodeMap[edge.Target.Index];
                     if (sourceAux != targetAux)
                     {
                         // Base weight 40. An unrelaxed bend-to-bend edge takes chainWeight (16000,
                         // or 800 with lanes) so long edges stay vertical. An unrelaxed edge from a
                         // bend alone gets 41.
                         int weight = edgeWeight;
-                        if (!relaxedEdges.M(edge))
+                        if (!relaxedEdges.GetBool(edge))
                         {
-                            bool sourceBend = IsBend(data, edge.O);
-                            bool targetBend = IsBend(data, edge.G);
+                            bool sourceBend = IsBend(data, edge.Source);
+                            bool targetBend = IsBend(data, edge.Target);
                             if (sourceBend && targetBend)
                             {
                                 weight = chainWeight;
@@ -1594,73 +1598,73 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             }
 
             IComparer sourceComparer = new SourcePositionComparer(this);
-            for (REE cursor = graph.IS(); cursor.O; cursor.G())
+            for (INodeCursor cursor = graph.GetNodeCursor(); cursor.Ok; cursor.Next())
             {
-                KSE node = cursor.RE;
-                bool oddInDegree = (node.FE & 1) == 1;
+                Node node = cursor.Node;
+                bool oddInDegree = (node.InDegree & 1) == 1;
                 if (oddInDegree)
                 {
-                    node.XE(sourceComparer);
+                    node.SortInEdges(sourceComparer);
                     // Same median rule for in-edges, ordered by SourcePositionComparer. A single
                     // edge can receive both bonuses.
-                    int offset = -node.FE / 2;
-                    for (ABE edge = node.IE; edge != null; edge = edge.CE)
+                    int offset = -node.InDegree / 2;
+                    for (Edge edge = node.FirstInEdge; edge != null; edge = edge.NextInEdge)
                     {
-                        KSE sourceAux = nodeMap[edge.O.U];
-                        KSE targetAux = nodeMap[edge.G.U];
+                        Node sourceAux = nodeMap[edge.Source.Index];
+                        Node targetAux = nodeMap[edge.Target.Index];
                         if (sourceAux != targetAux && offset == 0)
                         {
-                            edgeWeights[edge.U] += edgeWeight * 4;
+                            edgeWeights[edge.Index] += edgeWeight * 4;
                         }
                         offset++;
                     }
                 }
             }
 
-            for (YBE cursor = graph.ZS(); cursor.O; cursor.G())
+            for (IEdgeCursor cursor = graph.GetEdgeCursor(); cursor.Ok; cursor.Next())
             {
-                ABE edge = cursor.PE;
-                int edgeIndex = edge.U;
+                Edge edge = cursor.Edge;
+                int edgeIndex = edge.Index;
                 double weight = edgeWeights[edgeIndex];
                 double originalWeight = weight;
                 // Edges at busy nodes are damped by 10% per extra edge, counting the source's
                 // out-edges plus the target's in-edges minus 2, capped at 8. For example, 3 + 2 -
                 // 2 = 3 gives factor 0.7, and 10 or more gives 0.2.
-                weight *= 1d - 0.1 * Math.Min(8, edge.O.VE + edge.G.FE - 2);
-                if (relaxedEdges.M(edge))
+                weight *= 1d - 0.1 * Math.Min(8, edge.Source.OutDegree + edge.Target.InDegree - 2);
+                if (relaxedEdges.GetBool(edge))
                 {
                     double factor = 1d;
                     if (RelaxAllEdges)
                     {
-                        ABE original = layoutData.L(edge).Q;
-                        KSE source;
-                        KSE target;
+                        Edge original = layoutData.GetEdgeData(edge).AssociatedEdge;
+                        Node source;
+                        Node target;
                         if (original != null)
                         {
-                            source = original.O;
-                            target = original.G;
+                            source = original.Source;
+                            target = original.Target;
                         }
                         else
                         {
-                            source = edge.O;
-                            target = edge.G;
+                            source = edge.Source;
+                            target = edge.Target;
                         }
-                        HVE sourceData = layoutData.T(source);
-                        HVE targetData = layoutData.T(target);
+                        INodeData sourceData = layoutData.GetNodeData(source);
+                        INodeData targetData = layoutData.GetNodeData(target);
                         if (sourceData != null && targetData != null)
                         {
                             // With RelaxAllEdges, a relaxed edge is scaled by the layer distance
                             // of its original end nodes over (layer count - 1), so short original
                             // edges pull less. For example, span 2 of 5 layers gives 0.5 before
                             // the 0.5 at 1465.
-                            factor = (double)Math.Abs(targetData.M - sourceData.M) / (double)(layers.V() - 1);
+                            factor = (double)Math.Abs(targetData.Layer - sourceData.Layer) / (double)(layers.Size() - 1);
                         }
                     }
                     weight *= 0.5 * factor;
                 }
                 // An edge from a bend node gets +2 after damping, so it stays above plain edges of
                 // the same base weight.
-                if (IsBend(layoutData, edge.O) && weight > 0d)
+                if (IsBend(layoutData, edge.Source) && weight > 0d)
                 {
                     weight += 2d;
                 }
@@ -1671,63 +1675,63 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 
             if (laneBorders != null)
             {
-                for (YBE cursor = graph.ZS(); cursor.O; cursor.G())
+                for (IEdgeCursor cursor = graph.GetEdgeCursor(); cursor.Ok; cursor.Next())
                 {
-                    ABE edge = cursor.PE;
-                    int source = edge.O.U;
-                    int target = edge.G.U;
+                    Edge edge = cursor.Edge;
+                    int source = edge.Source.Index;
+                    int target = edge.Target.Index;
                     bool crossesLanes = firstLane[source] >= 0 && firstLane[target] >= 0 && (firstLane[source] > lastLane[target] || firstLane[target] > lastLane[source]);
                     if (crossesLanes)
                     {
                         // Lane-crossing edges are scaled by SwimLaneCrossingWeight. At 0 the
                         // weight becomes 0 and the edge adds nothing to the objective.
-                        edgeWeights[edge.U] = (int)(edgeWeights[edge.U] * swimLaneCrossingWeight);
+                        edgeWeights[edge.Index] = (int)(edgeWeights[edge.Index] * swimLaneCrossingWeight);
                     }
                 }
             }
 
-            XBE weightBoosts = TJC.R();
-            for (int li = 0; li < layers.V(); li++)
+            IEdgeMap weightBoosts = Maps.CreateHashedEdgeMap();
+            for (int li = 0; li < layers.Size(); li++)
             {
-                UBE layerEdges = new UBE();
-                for (QEE cell = layers.R(li).Q.LE; cell != null; cell = cell.T())
+                EdgeList layerEdges = new EdgeList();
+                for (ListCell cell = layers.GetLayer(li).List.FirstCell; cell != null; cell = cell.Succ())
                 {
-                    KSE node = (KSE)cell.K;
-                    for (ABE edge = node.AE; edge != null; edge = edge.SE)
+                    Node node = (Node)cell.Info;
+                    for (Edge edge = node.FirstOutEdge; edge != null; edge = edge.NextOutEdge)
                     {
-                        int edgeIndex = edge.U;
+                        int edgeIndex = edge.Index;
                         int weight = edgeWeights[edgeIndex];
                         if (weight > 0)
                         {
-                            layerEdges.M(edge);
-                            KSE sourceAux = nodeMap[edge.O.U];
-                            KSE targetAux = nodeMap[edge.G.U];
+                            layerEdges.Add(edge);
+                            Node sourceAux = nodeMap[edge.Source.Index];
+                            Node targetAux = nodeMap[edge.Target.Index];
                             if (sourceAux != targetAux)
                             {
                                 // Each weighted edge gets an edge node with constraint edges to
                                 // both endpoints' aux nodes, both carrying the edge weight. The
                                 // larger scaled port offset puts its length on the other side.
-                                KSE edgeNode = auxGraph.IE();
+                                Node edgeNode = auxGraph.CreateNode();
                                 edgeNodes[edgeIndex] = edgeNode;
-                                ABE toSource = auxGraph.ZE(edgeNode, sourceAux);
-                                ABE toTarget = auxGraph.ZE(edgeNode, targetAux);
-                                weights.G(toSource, weight);
-                                weights.G(toTarget, weight);
+                                Edge toSource = auxGraph.CreateEdge(edgeNode, sourceAux);
+                                Edge toTarget = auxGraph.CreateEdge(edgeNode, targetAux);
+                                weights.SetInt(toSource, weight);
+                                weights.SetInt(toTarget, weight);
                                 // For example, source offset 2 and target offset 5 give 5040 and
                                 // 12600, so toSource gets length 7560 and toTarget 0.
-                                double sourceOffset = Scale * graph.DN(edge).T;
-                                double targetOffset = Scale * graph.JN(edge).T;
+                                double sourceOffset = Scale * graph.GetSourcePointRel(edge).X;
+                                double targetOffset = Scale * graph.GetTargetPointRel(edge).X;
                                 if (sourceOffset > targetOffset)
                                 {
                                     int length = MAC.S(MAC.I(sourceOffset - targetOffset));
-                                    minLengths.G(toSource, 0);
-                                    minLengths.G(toTarget, length);
+                                    minLengths.SetInt(toSource, 0);
+                                    minLengths.SetInt(toTarget, length);
                                 }
                                 else
                                 {
                                     int length = MAC.S(MAC.I(targetOffset - sourceOffset));
-                                    minLengths.G(toSource, length);
-                                    minLengths.G(toTarget, 0);
+                                    minLengths.SetInt(toSource, length);
+                                    minLengths.SetInt(toTarget, 0);
                                 }
                             }
                         }
@@ -1737,26 +1741,26 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 // straighten was set at 689. Edges in conflictEdges never get a bonus.
                 if (portGroupProvider == null && alignProvider == null && straighten)
                 {
-                    UBE straightEdges = FindStraightEdges(layerEdges, (OBE)conflictEdges);
-                    for (YBE cursor = straightEdges.DS(); cursor.O; cursor.G())
+                    EdgeList straightEdges = FindStraightEdges(layerEdges, (IDataProvider)conflictEdges);
+                    for (IEdgeCursor cursor = straightEdges.Edges(); cursor.Ok; cursor.Next())
                     {
-                        ABE edge = cursor.PE;
-                        HVE sourceData = layoutData.T(edge.O);
-                        HVE targetData = layoutData.T(edge.G);
-                        bool specialSource = sourceData.SE != NormalType && !(targetData.SE == GRE.S);
-                        bool portEdge = sourceData.SE == GRE.F || targetData.SE == GRE.V;
+                        Edge edge = cursor.Edge;
+                        INodeData sourceData = layoutData.GetNodeData(edge.Source);
+                        INodeData targetData = layoutData.GetNodeData(edge.Target);
+                        bool specialSource = sourceData.Type != NormalType && !(targetData.Type == NodeDataType.Normal);
+                        bool portEdge = sourceData.Type == NodeDataType.SourceGroupNode || targetData.Type == NodeDataType.TargetGroupNode;
                         // Bonus sizes: 100000 when the source is not a normal node, the target is
-                        // not GRE.S, and neither end is a port node (source GRE.F or target
-                        // GRE.V). Otherwise 1000 with lanes and 10000 without.
+                        // not NodeDataType.Normal, and neither end is a port node (source NodeDataType.SourceGroupNode or target
+                        // NodeDataType.TargetGroupNode). Otherwise 1000 with lanes and 10000 without.
                         int bonus = specialSource && !portEdge ? 100000 : laneCount > 0 ? BaseWeight : 10000;
-                        for (YBE auxCursor = edgeNodes[edge.U].ME(); auxCursor.O; auxCursor.G())
+                        for (IEdgeCursor auxCursor = edgeNodes[edge.Index].GetEdgeCursor(); auxCursor.Ok; auxCursor.Next())
                         {
-                            ABE auxEdge = auxCursor.PE;
-                            int newWeight = weights.J(auxEdge) + bonus;
+                            Edge auxEdge = auxCursor.Edge;
+                            int newWeight = weights.GetInt(auxEdge) + bonus;
                             // The bonus is also stored in weightBoosts so maximal group compaction
                             // at 1590 can leave it out of its total.
-                            weightBoosts.G(auxEdge, bonus);
-                            weights.G(auxEdge, newWeight);
+                            weightBoosts.SetInt(auxEdge, bonus);
+                            weights.SetInt(auxEdge, newWeight);
                         }
                     }
                 }
@@ -1768,31 +1772,31 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 // Each fixed node gets its own anchorNode with edges to the shared fixedAnchor and
                 // to the node's aux node, both weighted fixedNodeWeight. The cost is lowest when
                 // the node sits x Scale units from the anchor.
-                fixedAnchor = auxGraph.IE();
+                fixedAnchor = auxGraph.CreateNode();
                 int anchorWeight = fixedNodeWeight;
-                for (REE cursor = graph.IS(); cursor.O; cursor.G())
+                for (INodeCursor cursor = graph.GetNodeCursor(); cursor.Ok; cursor.Next())
                 {
-                    KSE node = cursor.RE;
+                    Node node = cursor.Node;
                     if (IsFixed(graph, data, node, false))
                     {
-                        KSE nodeAux = nodeMap[node.U];
-                        KSE anchorNode = auxGraph.IE();
-                        ABE toAnchor = auxGraph.ZE(anchorNode, fixedAnchor);
-                        ABE toNode = auxGraph.ZE(anchorNode, nodeAux);
-                        weights.G(toAnchor, anchorWeight);
-                        weights.G(toNode, anchorWeight);
+                        Node nodeAux = nodeMap[node.Index];
+                        Node anchorNode = auxGraph.CreateNode();
+                        Edge toAnchor = auxGraph.CreateEdge(anchorNode, fixedAnchor);
+                        Edge toNode = auxGraph.CreateEdge(anchorNode, nodeAux);
+                        weights.SetInt(toAnchor, anchorWeight);
+                        weights.SetInt(toNode, anchorWeight);
                         // Whichever side x falls on carries the whole length, and the other edge
                         // gets 0. For example, YC = -1.5 gives toAnchor 3780 and toNode 0.
-                        double x = Scale * graph.YC(node);
+                        double x = Scale * graph.GetCenterX(node);
                         if (x > 0d)
                         {
-                            minLengths.G(toAnchor, 0);
-                            minLengths.G(toNode, MAC.S(MAC.I(x)));
+                            minLengths.SetInt(toAnchor, 0);
+                            minLengths.SetInt(toNode, MAC.S(MAC.I(x)));
                         }
                         else
                         {
-                            minLengths.G(toAnchor, MAC.S(MAC.I(-x)));
-                            minLengths.G(toNode, 0);
+                            minLengths.SetInt(toAnchor, MAC.S(MAC.I(-x)));
+                            minLengths.SetInt(toNode, 0);
                         }
                     }
                 }
@@ -1805,29 +1809,29 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             if (groupCompaction == MaximalGroupCompaction)
             {
                 int total = 0;
-                for (YBE cursor = auxGraph.ZS(); cursor.O; cursor.G())
+                for (IEdgeCursor cursor = auxGraph.GetEdgeCursor(); cursor.Ok; cursor.Next())
                 {
-                    ABE edge = cursor.PE;
-                    int weight = weights.J(edge) - weightBoosts.J(edge);
+                    Edge edge = cursor.Edge;
+                    int weight = weights.GetInt(edge) - weightBoosts.GetInt(edge);
                     total += weight == 0 ? 1 : weight;
                 }
-                for (YBE cursor = groupEdges.DS(); cursor.O; cursor.G())
+                for (IEdgeCursor cursor = groupEdges.Edges(); cursor.Ok; cursor.Next())
                 {
-                    weights.G(cursor.PE, 2 * total);
+                    weights.SetInt(cursor.Edge, 2 * total);
                 }
             }
             else
             {
-                for (YBE cursor = groupEdges.DS(); cursor.O; cursor.G())
+                for (IEdgeCursor cursor = groupEdges.Edges(); cursor.Ok; cursor.Next())
                 {
-                    weights.G(cursor.PE, 1);
+                    weights.SetInt(cursor.Edge, 1);
                 }
             }
 
             int maxWeight = 0;
-            for (YBE cursor = auxGraph.ZS(); cursor.O; cursor.G())
+            for (IEdgeCursor cursor = auxGraph.GetEdgeCursor(); cursor.Ok; cursor.Next())
             {
-                maxWeight = Math.Max(maxWeight, weights.J(cursor.PE));
+                maxWeight = Math.Max(maxWeight, weights.GetInt(cursor.Edge));
             }
             // Weights above MaximumAuxiliaryWeight are compressed. Weights of BaseWeight or more
             // become weight / divisor + BaseWeight, and smaller ones keep their value, so small
@@ -1838,13 +1842,13 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 // Integer division: for maxWeight between 20001 and 37999 the divisor is 1, and
                 // heavy weights only gain BaseWeight.
                 int divisor = maxWeight / 19000;
-                for (YBE cursor = auxGraph.ZS(); cursor.O; cursor.G())
+                for (IEdgeCursor cursor = auxGraph.GetEdgeCursor(); cursor.Ok; cursor.Next())
                 {
-                    ABE edge = cursor.PE;
-                    int weight = weights.J(edge);
+                    Edge edge = cursor.Edge;
+                    int weight = weights.GetInt(edge);
                     if (weight >= BaseWeight)
                     {
-                        weights.G(edge, weight / divisor + BaseWeight);
+                        weights.SetInt(edge, weight / divisor + BaseWeight);
                     }
                 }
             }
@@ -1852,54 +1856,54 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             double scale;
             if (balanced)
             {
-                int[] leftRanks = new int[auxGraph.XE];
+                int[] leftRanks = new int[auxGraph.NodeCount];
                 // Each solve gets whatever is left of maximumDuration since this method started.
                 // In balanced mode the second solve therefore gets less time than the first.
                 long remaining = maximumDuration - MAC.T() + startTime;
-                OSE.S(auxGraph, TJC.S(leftRanks), (OBE)weights, (OBE)minLengths, remaining);
+                RankAssignments.Simplex(auxGraph, Maps.CreateIndexNodeMap(leftRanks), (IDataProvider)weights, (IDataProvider)minLengths, remaining);
                 if (fixedAnchor != null)
                 {
                     // ShiftFixedNodes expects ranks that become coordinates once this offset is
                     // added. Passing the negated anchor rank here makes that offset put the anchor
                     // at x = 0.
-                    int shift = -leftRanks[fixedAnchor.U];
+                    int shift = -leftRanks[fixedAnchor.Index];
                     ShiftFixedNodes(graph, layers, data, shift, leftRanks, nodeMap);
                 }
-                int[] rightRanks = new int[auxGraph.XE];
+                int[] rightRanks = new int[auxGraph.NodeCount];
                 // The second solve runs on the aux graph after UE has been applied to every edge.
                 // Its ranks are negated at 1658 and added to leftRanks, so each x is (left + right
                 // + offset) × 1/5040, the mean of the two solutions in Scale units.
-                for (YBE cursor = auxGraph.ZS(); cursor.O; cursor.G())
+                for (IEdgeCursor cursor = auxGraph.GetEdgeCursor(); cursor.Ok; cursor.Next())
                 {
-                    auxGraph.UE(cursor.PE);
+                    auxGraph.ReverseEdge(cursor.Edge);
                 }
                 // edgeNodes is null for edges that got no edge node (zero weight or a shared aux
                 // node), and those are skipped. Each edge node's two edges go through UE once more
                 // and swap their minimum lengths.
                 for (int i = 0; i < edgeNodes.Length; i++)
                 {
-                    KSE edgeNode = edgeNodes[i];
+                    Node edgeNode = edgeNodes[i];
                     if (edgeNode != null)
                     {
-                        ABE first = edgeNode.IE;
-                        ABE second = first.CE;
-                        auxGraph.UE(first);
-                        auxGraph.UE(second);
-                        int firstLength = minLengths.J(first);
-                        int secondLength = minLengths.J(second);
-                        minLengths.G(first, secondLength);
-                        minLengths.G(second, firstLength);
+                        Edge first = edgeNode.FirstInEdge;
+                        Edge second = first.CE;
+                        auxGraph.ReverseEdge(first);
+                        auxGraph.ReverseEdge(second);
+                        int firstLength = minLengths.GetInt(first);
+                        int secondLength = minLengths.GetInt(second);
+                        minLengths.SetInt(first, secondLength);
+                        minLengths.SetInt(second, firstLength);
                     }
                 }
                 remaining = maximumDuration - MAC.T() + startTime;
-                OSE.S(auxGraph, TJC.S(rightRanks), (OBE)weights, (OBE)minLengths, remaining);
+                RankAssignments.Simplex(auxGraph, Maps.CreateIndexNodeMap(rightRanks), (IDataProvider)weights, (IDataProvider)minLengths, remaining);
                 for (int i = 0; i < rightRanks.Length; i++)
                 {
                     rightRanks[i] = -rightRanks[i];
                 }
                 if (fixedAnchor != null)
                 {
-                    int shift = -rightRanks[fixedAnchor.U];
+                    int shift = -rightRanks[fixedAnchor.Index];
                     ShiftFixedNodes(graph, layers, data, shift, rightRanks, nodeMap);
                 }
                 int offset;
@@ -1908,7 +1912,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     // With fixed nodes the anchor decides the origin, so the summed ranks put
                     // fixedAnchor at 0. Fixed nodes themselves are skipped at 1697 and keep their
                     // x.
-                    offset = -(leftRanks[fixedAnchor.U] + rightRanks[fixedAnchor.U]);
+                    offset = -(leftRanks[fixedAnchor.Index] + rightRanks[fixedAnchor.Index]);
                 }
                 else
                 {
@@ -1917,12 +1921,12 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     // Without an anchor, the origin is the smallest left-border bound over both
                     // solutions. The constraint edges ending at leftBorder are what this loop
                     // reads.
-                    if (leftBorder.FE > 0)
+                    if (leftBorder.InDegree > 0)
                     {
-                        for (ABE edge = leftBorder.IE; edge != null; edge = edge.CE)
+                        for (Edge edge = leftBorder.FirstInEdge; edge != null; edge = edge.NextInEdge)
                         {
-                            int source = edge.O.U;
-                            int length = minLengths.J(edge);
+                            int source = edge.Source.Index;
+                            int length = minLengths.GetInt(edge);
                             minLeft = Math.Min(minLeft, leftRanks[source] - length);
                             minRight = Math.Min(minRight, rightRanks[source] - length);
                         }
@@ -1935,23 +1939,23 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 }
                 // This is 1/5040 = 1/(2 × Scale), because leftRanks and rightRanks are summed.
                 scale = 0.0001984126984126984;
-                for (REE cursor = graph.IS(); cursor.O; cursor.G())
+                for (INodeCursor cursor = graph.GetNodeCursor(); cursor.Ok; cursor.Next())
                 {
-                    KSE node = cursor.RE;
-                    int auxIndex = nodeMap[node.U].U;
+                    Node node = cursor.Node;
+                    int auxIndex = nodeMap[node.Index].Index;
                     if (fixedAnchor == null || !IsFixed(graph, data, node, false))
                     {
                         // shifts is subtracted because GetDistance spaced nodes as if their port
                         // shift were already applied.
-                        graph.LN(node, (leftRanks[auxIndex] + rightRanks[auxIndex] + offset) * scale - shifts.D(node), graph.OC(node));
+                        graph.SetCenter(node, (leftRanks[auxIndex] + rightRanks[auxIndex] + offset) * scale - shifts.GetDouble(node), graph.GetCenterY(node));
                     }
                 }
                 if (laneBorders != null)
                 {
-                    laneLeft[0] = (leftRanks[leftBorder.U] + rightRanks[leftBorder.U] + offset) * scale - laneLeft[0];
+                    laneLeft[0] = (leftRanks[leftBorder.Index] + rightRanks[leftBorder.Index] + offset) * scale - laneLeft[0];
                     for (int i = 0; i < laneBorders.Length; i++)
                     {
-                        int borderIndex = laneBorders[i].U;
+                        int borderIndex = laneBorders[i].Index;
                         laneRight[i] = (leftRanks[borderIndex] + rightRanks[borderIndex] + offset) * scale;
                         if (i > 0)
                         {
@@ -1962,20 +1966,20 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     {
                         laneLeft[laneBorders.Length] = laneRight[laneBorders.Length - 1];
                     }
-                    laneRight[laneBorders.Length] += (leftRanks[rightBorder.U] + rightRanks[rightBorder.U] + offset) * scale;
+                    laneRight[laneBorders.Length] += (leftRanks[rightBorder.Index] + rightRanks[rightBorder.Index] + offset) * scale;
                 }
             }
             else
             {
-                int[] ranks = new int[auxGraph.XE];
+                int[] ranks = new int[auxGraph.NodeCount];
                 long remaining = maximumDuration - MAC.T() + startTime;
-                OSE.S(auxGraph, TJC.S(ranks), (OBE)weights, (OBE)minLengths, remaining);
+                RankAssignments.Simplex(auxGraph, Maps.CreateIndexNodeMap(ranks), (IDataProvider)weights, (IDataProvider)minLengths, remaining);
                 // This is 1/2520 = 1/Scale, since a single rank set is used.
                 scale = 0.0003968253968253968;
                 int offset;
                 if (fixedAnchor != null)
                 {
-                    offset = -ranks[fixedAnchor.U];
+                    offset = -ranks[fixedAnchor.Index];
                     ShiftFixedNodes(graph, layers, data, offset, ranks, nodeMap);
                 }
                 else
@@ -1984,12 +1988,12 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     // that edge's minimum length) maps to 0. For example, ranks 7560 and 5040 with
                     // lengths 2520 and 0 give minRank 5040 and offset -5040.
                     int minRank = int.MaxValue;
-                    if (leftBorder.VE > 0)
+                    if (leftBorder.OutDegree > 0)
                     {
-                        for (ABE edge = leftBorder.AE; edge != null; edge = edge.SE)
+                        for (Edge edge = leftBorder.FirstOutEdge; edge != null; edge = edge.NextOutEdge)
                         {
-                            int target = edge.G.U;
-                            int length = minLengths.J(edge);
+                            int target = edge.Target.Index;
+                            int length = minLengths.GetInt(edge);
                             minRank = Math.Min(minRank, ranks[target] - length);
                         }
                         offset = -minRank;
@@ -1999,34 +2003,34 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         offset = 0;
                     }
                 }
-                for (REE cursor = graph.IS(); cursor.O; cursor.G())
+                for (INodeCursor cursor = graph.GetNodeCursor(); cursor.Ok; cursor.Next())
                 {
-                    KSE node = cursor.RE;
+                    Node node = cursor.Node;
                     if (fixedAnchor == null || !IsFixed(graph, data, node, false))
                     {
-                        KSE nodeAux = nodeMap[node.U];
-                        int rank = ranks[nodeAux.U];
-                        graph.LN(node, (offset + rank) * scale - shifts.D(node), graph.OC(node));
+                        Node nodeAux = nodeMap[node.Index];
+                        int rank = ranks[nodeAux.Index];
+                        graph.SetCenter(node, (offset + rank) * scale - shifts.GetDouble(node), graph.GetCenterY(node));
                     }
                 }
                 // Port optimisation runs only in unbalanced mode, after x is written. Node sides
                 // go in ascending degree order, so busier sides are handled last.
                 if (PortOptimization)
                 {
-                    MBE sides = new MBE();
-                    for (REE cursor = graph.IS(); cursor.O; cursor.G())
+                    YList sides = new YList();
+                    for (INodeCursor cursor = graph.GetNodeCursor(); cursor.Ok; cursor.Next())
                     {
-                        KSE node = cursor.RE;
-                        if (layoutData.T(node).SE == NormalType)
+                        Node node = cursor.Node;
+                        if (layoutData.GetNodeData(node).Type == NormalType)
                         {
-                            sides.M(new NodeSide(node, false, node.FE));
-                            sides.M(new NodeSide(node, true, node.VE));
+                            sides.Add(new NodeSide(node, false, node.InDegree));
+                            sides.Add(new NodeSide(node, true, node.OutDegree));
                         }
                     }
                     sides.XE(new DegreeComparer());
-                    for (JU cursor = sides.JE(); cursor.O; cursor.G())
+                    for (ICursor cursor = sides.Cursor(); cursor.Ok; cursor.Next())
                     {
-                        NodeSide side = (NodeSide)cursor.SE;
+                        NodeSide side = (NodeSide)cursor.Size;
                         DistributeNodePorts(side.Node, graph, layoutData, 0.5, side.Outgoing);
                     }
                 }
@@ -2035,10 +2039,10 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 // right inset gets rightBorder's x added.
                 if (laneBorders != null)
                 {
-                    laneLeft[0] = (ranks[leftBorder.U] + offset) * scale - laneLeft[0];
+                    laneLeft[0] = (ranks[leftBorder.Index] + offset) * scale - laneLeft[0];
                     for (int i = 0; i < laneBorders.Length; i++)
                     {
-                        int borderIndex = laneBorders[i].U;
+                        int borderIndex = laneBorders[i].Index;
                         laneRight[i] = (ranks[borderIndex] + offset) * scale;
                         if (i > 0)
                         {
@@ -2049,18 +2053,18 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     {
                         laneLeft[laneBorders.Length] = laneRight[laneBorders.Length - 1];
                     }
-                    laneRight[laneBorders.Length] += (ranks[rightBorder.U] + offset) * scale;
+                    laneRight[laneBorders.Length] += (ranks[rightBorder.Index] + offset) * scale;
                 }
             }
 
             if (laneBorders != null)
             {
-                for (int li = 0; li < layers.V(); li++)
+                for (int li = 0; li < layers.Size(); li++)
                 {
-                    for (QEE cell = layers.R(li).Q.LE; cell != null; cell = cell.T())
+                    for (ListCell cell = layers.GetLayer(li).List.FirstCell; cell != null; cell = cell.Succ())
                     {
-                        KSE node = (KSE)cell.K;
-                        KIE lane = layoutData.T(node).V;
+                        Node node = (Node)cell.Info;
+                        SwimlaneDescriptor lane = layoutData.GetNodeData(node).SwimLaneDescriptor;
                         if (lane != null)
                         {
                             int laneIndex = lane.RE;
@@ -2077,16 +2081,16 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             distanceCalculator = null;
         }
 
-        internal virtual void AssignGroupPositions(WVE layers)
+        internal virtual void AssignGroupPositions(ILayers layers)
         {
-            for (int i = 0; i < layers.V(); i++)
+            for (int i = 0; i < layers.Size(); i++)
             {
-                XVE layer = layers.R(i);
+                ILayer layer = layers.GetLayer(i);
                 int position = 0;
-                for (QEE cell = layer.Q.LE; cell != null; cell = cell.T(), position++)
+                for (ListCell cell = layer.List.FirstCell; cell != null; cell = cell.Succ(), position++)
                 {
-                    KSE node = (KSE)cell.K;
-                    HVE nodeData = layoutData.T(node);
+                    Node node = (Node)cell.Info;
+                    INodeData nodeData = layoutData.GetNodeData(node);
                     DVE.OKE groupData = (object)nodeData as DVE.OKE;
                     if (groupData != null)
                     {
@@ -2101,110 +2105,110 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// source or target conflict, and crossing edges conflict. The edges returned are the nodes
         /// reported by AEE.P.
         /// </summary>
-        private UBE FindStraightEdges(UBE edges, OBE conflicts)
+        private EdgeList FindStraightEdges(EdgeList edges, IDataProvider conflicts)
         {
-            zaldaNia.jalsaTro.Algorithms.Graph conflictGraph = new zaldaNia.jalsaTro.Algorithms.Graph();
+            Graph conflictGraph = new Graph();
             IAC seenSources = new IAC();
-            VSE sources = new VSE();
+            NodeList sources = new NodeList();
             IAC seenTargets = new IAC();
-            VSE targets = new VSE();
-            XBE edgeToNode = TJC.R();
-            IEE nodeToEdge = TJC.L();
-            for (YBE cursor = edges.DS(); cursor.O; cursor.G())
+            NodeList targets = new NodeList();
+            IEdgeMap edgeToNode = Maps.CreateHashedEdgeMap();
+            INodeMap nodeToEdge = Maps.CreateHashedNodeMap();
+            for (IEdgeCursor cursor = edges.Edges(); cursor.Ok; cursor.Next())
             {
-                ABE edge = cursor.PE;
-                if (conflicts.M(edge))
+                Edge edge = cursor.Edge;
+                if (conflicts.GetBool(edge))
                 {
                     continue;
                 }
-                if (seenSources.M(edge.O))
+                if (seenSources.M(edge.Source))
                 {
-                    sources.M(edge.O);
+                    sources.Add(edge.Source);
                 }
-                if (seenTargets.M(edge.G))
+                if (seenTargets.M(edge.Target))
                 {
-                    targets.M(edge.G);
+                    targets.Add(edge.Target);
                 }
-                KSE conflictNode = conflictGraph.IE();
-                edgeToNode.H(edge, conflictNode);
-                nodeToEdge.H(conflictNode, edge);
+                Node conflictNode = conflictGraph.CreateNode();
+                edgeToNode.Set(edge, conflictNode);
+                nodeToEdge.Set(conflictNode, edge);
             }
 
-            for (REE cursor = sources.OS(); cursor.O; cursor.G())
+            for (INodeCursor cursor = sources.Nodes(); cursor.Ok; cursor.Next())
             {
-                KSE source = cursor.RE;
-                HVE sourceData = layoutData.T(source);
-                if (sourceData.SE == NormalType)
+                Node source = cursor.Node;
+                INodeData sourceData = layoutData.GetNodeData(source);
+                if (sourceData.Type == NormalType)
                 {
                     continue;
                 }
-                ABE[] outEdges = new UBE(source.JE()).YS();
+                Edge[] outEdges = new EdgeList(source.GetOutEdgeCursor()).YS();
                 for (int i = 0; i < outEdges.Length; i++)
                 {
-                    if (conflicts.M(outEdges[i]))
+                    if (conflicts.GetBool(outEdges[i]))
                     {
                         continue;
                     }
-                    KSE first = (KSE)edgeToNode.Q(outEdges[i]);
+                    Node first = (Node)edgeToNode.Get(outEdges[i]);
                     for (int j = i + 1; j < outEdges.Length; j++)
                     {
-                        if (conflicts.M(outEdges[j]))
+                        if (conflicts.GetBool(outEdges[j]))
                         {
                             continue;
                         }
-                        KSE second = (KSE)edgeToNode.Q(outEdges[j]);
+                        Node second = (Node)edgeToNode.Get(outEdges[j]);
                         if (first.WE(second) == null)
                         {
-                            conflictGraph.ZE(first, second);
+                            conflictGraph.CreateEdge(first, second);
                         }
                     }
                 }
             }
 
-            for (REE cursor = targets.OS(); cursor.O; cursor.G())
+            for (INodeCursor cursor = targets.Nodes(); cursor.Ok; cursor.Next())
             {
-                KSE target = cursor.RE;
-                HVE targetData = layoutData.T(target);
-                if (targetData.SE == NormalType)
+                Node target = cursor.Node;
+                INodeData targetData = layoutData.GetNodeData(target);
+                if (targetData.Type == NormalType)
                 {
                     continue;
                 }
-                ABE[] inEdges = new UBE(target.DE()).YS();
+                Edge[] inEdges = new EdgeList(target.GetInEdgeCursor()).YS();
                 for (int i = 0; i < inEdges.Length; i++)
                 {
-                    if (conflicts.M(inEdges[i]))
+                    if (conflicts.GetBool(inEdges[i]))
                     {
                         continue;
                     }
-                    KSE first = (KSE)edgeToNode.Q(inEdges[i]);
+                    Node first = (Node)edgeToNode.Get(inEdges[i]);
                     for (int j = i + 1; j < inEdges.Length; j++)
                     {
-                        if (conflicts.M(inEdges[j]))
+                        if (conflicts.GetBool(inEdges[j]))
                         {
                             continue;
                         }
-                        KSE second = (KSE)edgeToNode.Q(inEdges[j]);
+                        Node second = (Node)edgeToNode.Get(inEdges[j]);
                         if (first.WE(second) == null)
                         {
-                            conflictGraph.ZE(first, second);
+                            conflictGraph.CreateEdge(first, second);
                         }
                     }
                 }
             }
 
-            ABE[] allEdges = edges.YS();
+            Edge[] allEdges = edges.ToEdgeArray();
             for (int i = 0; i < allEdges.Length; i++)
             {
-                ABE first = allEdges[i];
-                if (conflicts.M(first))
+                Edge first = allEdges[i];
+                if (conflicts.GetBool(first))
                 {
                     continue;
                 }
-                KSE firstNode = (KSE)edgeToNode.Q(first);
+                Node firstNode = (Node)edgeToNode.Get(first);
                 for (int j = i + 1; j < allEdges.Length; j++)
                 {
-                    ABE second = allEdges[j];
-                    if (conflicts.M(second))
+                    Edge second = allEdges[j];
+                    if (conflicts.GetBool(second))
                     {
                         continue;
                     }
@@ -2212,23 +2216,23 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     {
                         continue;
                     }
-                    KSE secondNode = (KSE)edgeToNode.Q(second);
-                    conflictGraph.ZE(firstNode, secondNode);
+                    Node secondNode = (Node)edgeToNode.Get(second);
+                    conflictGraph.CreateEdge(firstNode, secondNode);
                 }
             }
 
-            UBE result = new UBE();
-            VSE independent = AEE.P(conflictGraph);
-            for (REE cursor = independent.OS(); cursor.O; cursor.G())
+            EdgeList result = new EdgeList();
+            NodeList independent = AEE.P(conflictGraph);
+            for (INodeCursor cursor = independent.Nodes(); cursor.Ok; cursor.Next())
             {
-                ABE edge = (ABE)nodeToEdge.Q(cursor.RE);
-                HVE sourceData = layoutData.T(edge.O);
-                HVE targetData = layoutData.T(edge.G);
-                // In balanced mode, edges touching a port node (source GRE.F or target GRE.V) are
+                Edge edge = (Edge)nodeToEdge.Get(cursor.Node);
+                INodeData sourceData = layoutData.GetNodeData(edge.Source);
+                INodeData targetData = layoutData.GetNodeData(edge.Target);
+                // In balanced mode, edges touching a port node (source NodeDataType.SourceGroupNode or target NodeDataType.TargetGroupNode) are
                 // dropped from the result.
-                if (!Balanced || (sourceData.SE != GRE.F && targetData.SE != GRE.V))
+                if (!Balanced || (sourceData.Type != NodeDataType.SourceGroupNode && targetData.Type != NodeDataType.TargetGroupNode))
                 {
-                    result.M(edge);
+                    result.Add(edge);
                 }
             }
             return result;
@@ -2238,25 +2242,25 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// Both edges must join the same two layers. Equal source J never counts as crossing, and
         /// neither does equal target J. For example, 0→2 with 1→1 crosses.
         /// </summary>
-        private static bool EdgesCross(ABE first, ABE second, GVE data)
+        private static bool EdgesCross(Edge first, Edge second, ILayoutDataProvider data)
         {
-            HVE firstSource = data.T(first.O);
-            HVE secondSource = data.T(second.O);
-            HVE firstTarget = data.T(first.G);
-            HVE secondTarget = data.T(second.G);
-            if (firstSource.M != secondSource.M || firstTarget.M != secondTarget.M)
+            INodeData firstSource = data.GetNodeData(first.Source);
+            INodeData secondSource = data.GetNodeData(second.Source);
+            INodeData firstTarget = data.GetNodeData(first.Target);
+            INodeData secondTarget = data.GetNodeData(second.Target);
+            if (firstSource.Layer != secondSource.Layer || firstTarget.Layer != secondTarget.Layer)
             {
                 throw new Exception("wrong input");
             }
-            if (firstSource.J < secondSource.J && firstTarget.J > secondTarget.J)
+            if (firstSource.Position < secondSource.Position && firstTarget.Position > secondTarget.Position)
             {
                 return true;
             }
-            if (firstSource.J <= secondSource.J)
+            if (firstSource.Position <= secondSource.Position)
             {
                 return false;
             }
-            return firstTarget.J < secondTarget.J;
+            return firstTarget.Position < secondTarget.Position;
         }
 
         /// <summary>
@@ -2264,16 +2268,16 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// times Scale, minus the offset). Free nodes between fixed ones are shifted or stretched
         /// so their order is kept. It does nothing unless handleFixedNodes is set.
         /// </summary>
-        private void ShiftFixedNodes(FZE graph, WVE layers, GVE data, int offset, int[] ranks, KSE[] nodeMap)
+        private void ShiftFixedNodes(LayoutGraph graph, ILayers layers, ILayoutDataProvider data, int offset, int[] ranks, Node[] nodeMap)
         {
             if (!handleFixedNodes)
             {
                 return;
             }
-            for (int i = 0; i < layers.V(); i++)
+            for (int i = 0; i < layers.Size(); i++)
             {
-                XVE layer = layers.R(i);
-                KSE[] nodes = layer.Q.BC();
+                ILayer layer = layers.GetLayer(i);
+                Node[] nodes = layer.List.BC();
                 // Nodes are visited in solved rank order, not list order, because the shift rules
                 // below only work between consecutive fixed nodes on the axis.
                 JVC.S((Array)nodes, new RankComparer(nodeMap, ranks));
@@ -2281,14 +2285,14 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 int lastShift = 0;
                 for (int j = 0; j < nodes.Length; j++)
                 {
-                    KSE node = nodes[j];
+                    Node node = nodes[j];
                     if (!IsFixed(graph, data, node, false))
                     {
                         continue;
                     }
                     // This is the rank change needed to put this fixed node on its x. For example,
                     // x = 2 gives 5040; with offset 0 and rank 5000 the shift is 40.
-                    int shift = MAC.S(MAC.I(graph.YC(node) * Scale)) - (offset + ranks[nodeMap[node.U].U]);
+                    int shift = MAC.S(MAC.I(graph.GetCenterX(node) * Scale)) - (offset + ranks[nodeMap[node.Index].Index]);
                     if (shift != 0 || lastShift != 0)
                     {
                         if (lastFixed == -1)
@@ -2300,7 +2304,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                             {
                                 for (int k = 0; k < j; k++)
                                 {
-                                    ranks[nodeMap[nodes[k].U].U] += shift;
+                                    ranks[nodeMap[nodes[k].Index].Index] += shift;
                                 }
                             }
                         }
@@ -2317,7 +2321,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                                     int middleShift = lastShift + difference / 2;
                                     for (int k = lastFixed + 1; k < j; k++)
                                     {
-                                        ranks[nodeMap[nodes[k].U].U] += middleShift;
+                                        ranks[nodeMap[nodes[k].Index].Index] += middleShift;
                                     }
                                 }
                             }
@@ -2327,22 +2331,22 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                                 // closes. Free nodes are remapped linearly from the old interval
                                 // [start, end] onto the new one. Start is the previous fixed
                                 // node's rank before its own shift was applied.
-                                int start = ranks[nodeMap[nodes[lastFixed].U].U] - lastShift;
-                                int end = ranks[nodeMap[node.U].U];
+                                int start = ranks[nodeMap[nodes[lastFixed].Index].Index] - lastShift;
+                                int end = ranks[nodeMap[node.Index].Index];
                                 for (int k = lastFixed + 1; k < j; k++)
                                 {
-                                    int nodeIndex = nodes[k].U;
-                                    double ratio = (double)(ranks[nodeMap[nodeIndex].U] - start) / (double)(end - start);
+                                    int nodeIndex = nodes[k].Index;
+                                    double ratio = (double)(ranks[nodeMap[nodeIndex].Index] - start) / (double)(end - start);
                                     // Worked example: start 0, end 100, lastShift 10, shift 0. A
                                     // node at rank 50 has ratio 0.5 and becomes 10 + 0.5 × 90 =
                                     // 55.
-                                    ranks[nodeMap[nodeIndex].U] = start + lastShift + MAC.S(MAC.I(ratio * (end + shift - (start + lastShift))));
+                                    ranks[nodeMap[nodeIndex].Index] = start + lastShift + MAC.S(MAC.I(ratio * (end + shift - (start + lastShift))));
                                 }
                             }
                         }
                         // The fixed node is shifted only after the nodes before it, because line
                         // 2043 reads its unshifted rank.
-                        ranks[nodeMap[node.U].U] += shift;
+                        ranks[nodeMap[node.Index].Index] += shift;
                     }
                     lastShift = shift;
                     lastFixed = j;
@@ -2353,13 +2357,13 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 {
                     for (int k = lastFixed + 1; k < nodes.Length; k++)
                     {
-                        ranks[nodeMap[nodes[k].U].U] += lastShift;
+                        ranks[nodeMap[nodes[k].Index].Index] += lastShift;
                     }
                 }
             }
         }
 
-        private void AddConstraintEdge(KSE from, KSE to, double minLength, double weight, zaldaNia.jalsaTro.Algorithms.Graph auxGraph, XBE weights, XBE minLengths)
+        private void AddConstraintEdge(Node from, Node to, double minLength, double weight, Graph auxGraph, IEdgeMap weights, IEdgeMap minLengths)
         {
             AddConstraintEdge(from, to, minLength, MAC.S(MAC.I(weight)), auxGraph, weights, minLengths);
         }
@@ -2368,18 +2372,18 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// Lengths are rounded up in Scale units and non-positive lengths become 0. For example,
         /// 0.5 gives 1260 and 1.0001 gives 2521.
         /// </summary>
-        private ABE AddConstraintEdge(KSE from, KSE to, double minLength, int weight, zaldaNia.jalsaTro.Algorithms.Graph auxGraph, XBE weights, XBE minLengths)
+        private Edge AddConstraintEdge(Node from, Node to, double minLength, int weight, Graph auxGraph, IEdgeMap weights, IEdgeMap minLengths)
         {
-            ABE edge = auxGraph.ZE(from, to);
-            weights.G(edge, weight);
+            Edge edge = auxGraph.CreateEdge(from, to);
+            weights.SetInt(edge, weight);
             if (minLength > 0d)
             {
                 int length = MAC.S(Math.Ceiling(Scale * minLength));
-                minLengths.G(edge, length);
+                minLengths.SetInt(edge, length);
             }
             else
             {
-                minLengths.G(edge, 0);
+                minLengths.SetInt(edge, 0);
             }
             return edge;
         }
@@ -2388,12 +2392,12 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// For example, minimum distance 10, left shift 2 and right shift 3 give 11. A null side
         /// contributes no shift.
         /// </summary>
-        private double GetDistance(FZE graph, XVE layer, KSE left, KSE right, IEE shifts)
+        private double GetDistance(LayoutGraph graph, ILayer layer, Node left, Node right, INodeMap shifts)
         {
-            return GetMinimumDistance(graph, layer, left, right) - shifts.D(left) + shifts.D(right);
+            return GetMinimumDistance(graph, layer, left, right) - shifts.GetDouble(left) + shifts.GetDouble(right);
         }
 
-        protected virtual double GetMinimumDistance(FZE graph, XVE layer, KSE left, KSE right)
+        protected virtual double GetMinimumDistance(LayoutGraph graph, ILayer layer, Node left, Node right)
         {
             // Two fixed nodes need no spacing, so their given positions are not pushed apart.
             // Without a calculator every distance is 0.
@@ -2405,69 +2409,69 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 return 0d;
             }
-            return distanceCalculator.J(graph, layer, layoutData, left, right);
+            return distanceCalculator.GetMinDistance(graph, layer, layoutData, left, right);
         }
 
         /// <summary>
-        /// GRE.PortShiftType nodes always have a shift. WideType nodes have one only when wider
+        /// NodeDataType.PortShiftType nodes always have a shift. WideType nodes have one only when wider
         /// than 1.
         /// </summary>
-        private static bool HasPortShift(KSE node, FZE graph, GVE data)
+        private static bool HasPortShift(Node node, LayoutGraph graph, ILayoutDataProvider data)
         {
-            GRE type = data.T(node).SE;
+            NodeDataType type = data.GetNodeData(node).Type;
             if (type == PortShiftType)
             {
                 return true;
             }
             if (type == WideType)
             {
-                return graph.SN(node) > 1d;
+                return graph.GetWidth(node) > 1d;
             }
             return false;
         }
 
-        private static bool IsGroupingNode(KSE node, GVE data)
+        private static bool IsGroupingNode(Node node, ILayoutDataProvider data)
         {
-            return data.T(node).SE == GRE.S;
+            return data.GetNodeData(node).Type == NodeDataType.Normal;
         }
 
         /// <summary>
-        /// For GRE.S ends, the aligned edge's end is moved to the recorded shift and the other ends
+        /// For NodeDataType.Normal ends, the aligned edge's end is moved to the recorded shift and the other ends
         /// are spread evenly towards the node's side. Nothing changes when the edge has no free
         /// ports.
         /// </summary>
-        private void AdjustEdgeGroup(ABE edge, FZE graph, GVE data, double spacing, bool useMaximum, IEE shifts)
+        private void AdjustEdgeGroup(Edge edge, LayoutGraph graph, ILayoutDataProvider data, double spacing, bool useMaximum, INodeMap shifts)
         {
-            UVE edgeData = data.L(edge);
+            IEdgeData edgeData = data.GetEdgeData(edge);
             if (!HasFreePorts(edgeData, false))
             {
                 return;
             }
-            if (IsGroupingNode(edge.O, data))
+            if (IsGroupingNode(edge.Source, data))
             {
-                double shift = shifts.D(edge.O);
-                MBE ends = CollectOutEnds(edge.O, data, graph);
-                MBE before = new MBE();
-                MBE after = new MBE();
+                double shift = shifts.GetDouble(edge.Source);
+                YList ends = CollectOutEnds(edge.Source, data, graph);
+                YList before = new YList();
+                YList after = new YList();
                 bool found = false;
-                for (JU cursor = ends.JE(); cursor.O; cursor.G())
+                for (ICursor cursor = ends.Cursor(); cursor.Ok; cursor.Next())
                 {
-                    EdgeEnd end = (EdgeEnd)cursor.SE;
+                    EdgeEnd end = (EdgeEnd)cursor.Current;
                     if (end.Refers(edge))
                     {
                         found = true;
-                        end.LocalOffset = new RY(shift, end.LocalOffset.P);
+                        end.LocalOffset = new YPoint(shift, end.LocalOffset.P);
                     }
                     else if (found)
                     {
-                        after.M(end);
+                        after.Add(end);
                     }
                     else
                     {
-                        before.M(end);
+                        before.Add(end);
                     }
                 }
-                double halfWidth = graph.SN(edge.O) / 2d;
+                double halfWidth = graph.GetWidth(edge.Source) / 2d;
                 int beforeCount = useMaximum ? Math.Max(before.Count, after.Count) : before.Count;
                 // For example, half width 20, shift 0, 3 ends before and spacing 0.5 give a step
                 // of 20 / 3.5 ≈ 5.71, so the ends sit at about -5.71, -11.43 and -17.14.
@@ -2475,67 +2479,67 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 double beforeStep = Math.Max(0d, (halfWidth + shift) / (beforeCount + spacing));
                 double position = shift;
                 before.WE();
-                for (JU cursor = before.JE(); cursor.O; cursor.G())
+                for (ICursor cursor = before.Cursor(); cursor.Ok; cursor.Next())
                 {
-                    EdgeEnd end = (EdgeEnd)cursor.SE;
+                    EdgeEnd end = (EdgeEnd)cursor.Current;
                     position -= beforeStep;
-                    end.LocalOffset = new RY(position, end.LocalOffset.P);
+                    end.LocalOffset = new YPoint(position, end.LocalOffset.P);
                 }
                 int afterCount = useMaximum ? Math.Max(before.Count, after.Count) : after.Count;
                 double afterStep = Math.Max(0d, (halfWidth - shift) / (afterCount + spacing));
                 position = shift;
-                for (JU cursor = after.JE(); cursor.O; cursor.G())
+                for (ICursor cursor = after.Cursor(); cursor.Ok; cursor.Next())
                 {
-                    EdgeEnd end = (EdgeEnd)cursor.SE;
+                    EdgeEnd end = (EdgeEnd)cursor.Current;
                     position += afterStep;
-                    end.LocalOffset = new RY(position, end.LocalOffset.P);
+                    end.LocalOffset = new YPoint(position, end.LocalOffset.P);
                 }
             }
-            if (!IsGroupingNode(edge.G, data))
+            if (!IsGroupingNode(edge.Target, data))
             {
                 return;
             }
-            double targetShift = shifts.D(edge.G);
-            MBE targetEnds = CollectInEnds(edge.G, data, graph);
-            UBE targetBefore = new UBE();
-            UBE targetAfter = new UBE();
+            double targetShift = shifts.GetDouble(edge.Target);
+            YList targetEnds = CollectInEnds(edge.Target, data, graph);
+            EdgeList targetBefore = new EdgeList();
+            EdgeList targetAfter = new EdgeList();
             bool targetFound = false;
-            for (JU cursor = targetEnds.JE(); cursor.O; cursor.G())
+            for (ICursor cursor = targetEnds.Cursor(); cursor.Ok; cursor.Next())
             {
-                EdgeEnd end = (EdgeEnd)cursor.SE;
+                EdgeEnd end = (EdgeEnd)cursor.Current;
                 if (end.Refers(edge))
                 {
                     targetFound = true;
-                    end.OppositeOffset = new RY(targetShift, end.OppositeOffset.P);
+                    end.OppositeOffset = new YPoint(targetShift, end.OppositeOffset.P);
                 }
                 else if (targetFound)
                 {
-                    targetAfter.M(end);
+                    targetAfter.Add(end);
                 }
                 else
                 {
-                    targetBefore.M(end);
+                    targetBefore.Add(end);
                 }
             }
-            double targetHalfWidth = graph.SN(edge.G) / 2d;
+            double targetHalfWidth = graph.GetWidth(edge.Target) / 2d;
             int targetBeforeCount = useMaximum ? Math.Max(targetBefore.Count, targetAfter.Count) : targetBefore.Count;
             double targetBeforeStep = Math.Max(0d, (targetHalfWidth + targetShift) / (targetBeforeCount + spacing));
             double targetPosition = targetShift;
             targetBefore.WE();
-            for (JU cursor = targetBefore.JE(); cursor.O; cursor.G())
+            for (ICursor cursor = targetBefore.Cursor(); cursor.Ok; cursor.Next())
             {
-                EdgeEnd end = (EdgeEnd)cursor.SE;
+                EdgeEnd end = (EdgeEnd)cursor.Current;
                 targetPosition -= targetBeforeStep;
-                end.OppositeOffset = new RY(targetPosition, end.OppositeOffset.P);
+                end.OppositeOffset = new YPoint(targetPosition, end.OppositeOffset.P);
             }
             int targetAfterCount = useMaximum ? Math.Max(targetBefore.Count, targetAfter.Count) : targetAfter.Count;
             double targetAfterStep = Math.Max(0d, (targetHalfWidth - targetShift) / (targetAfterCount + spacing));
             targetPosition = targetShift;
-            for (JU cursor = targetAfter.JE(); cursor.O; cursor.G())
+            for (ICursor cursor = targetAfter.Cursor(); cursor.Ok; cursor.Next())
             {
-                EdgeEnd end = (EdgeEnd)cursor.SE;
+                EdgeEnd end = (EdgeEnd)cursor.Current;
                 targetPosition += targetAfterStep;
-                end.OppositeOffset = new RY(targetPosition, end.OppositeOffset.P);
+                end.OppositeOffset = new YPoint(targetPosition, end.OppositeOffset.P);
             }
         }
 
@@ -2544,21 +2548,21 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// above. The remaining ends are spread between anchors by DistributeEnds. With no anchor,
         /// nothing moves.
         /// </summary>
-        private void DistributeNodePorts(KSE node, FZE graph, GVE data, double spacing, bool outgoing)
+        private void DistributeNodePorts(Node node, LayoutGraph graph, ILayoutDataProvider data, double spacing, bool outgoing)
         {
-            double left = graph.XC(node);
-            double right = left + graph.SN(node);
+            double left = graph.GetX(node);
+            double right = left + graph.GetWidth(node);
             if (outgoing)
             {
-                MBE ends = CollectOutEnds(node, data, graph);
-                MBE anchors = new MBE();
+                YList ends = CollectOutEnds(node, data, graph);
+                YList anchors = new YList();
                 double lastX = left;
-                MBE groups = new MBE();
-                MBE group = new MBE();
+                YList groups = new YList();
+                YList group = new YList();
                 int remaining = ends.Count;
-                for (JU cursor = ends.JE(); cursor.O; cursor.G())
+                for (ICursor cursor = ends.Cursor(); cursor.Ok; cursor.Next())
                 {
-                    EdgeEnd end = (EdgeEnd)cursor.SE;
+                    EdgeEnd end = (EdgeEnd)cursor.Current;
                     remaining--;
                     double x = end.OppositePoint.S;
                     // An anchor needs room for the pending group (3 units per end, plus 1) to its
@@ -2569,33 +2573,33 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         && right - x > MinimumPortDistance * (remaining + 1))
                     {
                         lastX = end.OppositePoint.S;
-                        end.LocalPoint = new RY(lastX, end.LocalPoint.P);
-                        anchors.M(end);
-                        groups.M(group);
-                        group = new MBE();
+                        end.LocalPoint = new YPoint(lastX, end.LocalPoint.P);
+                        anchors.Add(end);
+                        groups.Add(group);
+                        group = new YList();
                     }
                     else
                     {
-                        group.M(end);
+                        group.Add(end);
                     }
                 }
                 if (anchors.G)
                 {
                     return;
                 }
-                groups.M(group);
+                groups.Add(group);
                 DistributeEnds((EdgeEnd[])anchors.GE(new EdgeEnd[anchors.Count]), groups, graph, true, spacing, false);
                 return;
             }
-            MBE inEnds = CollectInEnds(node, data, graph);
-            MBE inAnchors = new MBE();
+            YList inEnds = CollectInEnds(node, data, graph);
+            YList inAnchors = new YList();
             double lastInX = left;
-            MBE inGroups = new MBE();
-            MBE inGroup = new UBE();
+            YList inGroups = new YList();
+            YList inGroup = new EdgeList();
             int inRemaining = inEnds.Count;
-            for (JU cursor = inEnds.JE(); cursor.O; cursor.G())
+            for (ICursor cursor = inEnds.Cursor(); cursor.Ok; cursor.Next())
             {
-                EdgeEnd end = (EdgeEnd)cursor.SE;
+                EdgeEnd end = (EdgeEnd)cursor.Current;
                 inRemaining--;
                 double x = end.LocalPoint.S;
                 if (CanMove(end, graph, false) && x > lastInX
@@ -2603,21 +2607,21 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     && right - x > MinimumPortDistance * (inRemaining + 1))
                 {
                     lastInX = end.LocalPoint.S;
-                    end.OppositePoint = new RY(lastInX, end.OppositePoint.P);
-                    inAnchors.M(end);
-                    inGroups.M(inGroup);
-                    inGroup = new MBE();
+                    end.OppositePoint = new YPoint(lastInX, end.OppositePoint.P);
+                    inAnchors.Add(end);
+                    inGroups.Add(inGroup);
+                    inGroup = new YList();
                 }
                 else
                 {
-                    inGroup.M(end);
+                    inGroup.Add(end);
                 }
             }
             if (inAnchors.G)
             {
                 return;
             }
-            inGroups.M(inGroup);
+            inGroups.Add(inGroup);
             DistributeEnds((EdgeEnd[])inAnchors.GE(new EdgeEnd[inAnchors.Count]), inGroups, graph, false, spacing, false);
         }
 
@@ -2626,13 +2630,13 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// (local) or H (opposite). The point must also lie strictly inside the node's box, so a
         /// point on the border does not qualify.
         /// </summary>
-        private static bool CanMove(EdgeEnd end, FZE graph, bool local)
+        private static bool CanMove(EdgeEnd end, LayoutGraph graph, bool local)
         {
             if (local)
             {
-                AY box = graph.PN(end.LocalNode);
+                YRectangle box = graph.PN(end.LocalNode);
                 double x = end.OppositePoint.S;
-                RHE constraint = end.LocalConstraint;
+                PortConstraint constraint = end.LocalConstraint;
                 if (constraint != null && (constraint.D || !constraint.U))
                 {
                     return false;
@@ -2643,9 +2647,9 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 }
                 return x < box.KS + box.HE;
             }
-            AY oppositeBox = graph.PN(end.OppositeNode);
+            YRectangle oppositeBox = graph.PN(end.OppositeNode);
             double localX = end.LocalPoint.S;
-            RHE oppositeConstraint = end.OppositeConstraint;
+            PortConstraint oppositeConstraint = end.OppositeConstraint;
             if (oppositeConstraint != null && (oppositeConstraint.D || !oppositeConstraint.H))
             {
                 return false;
@@ -2661,7 +2665,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// groups has one more entry than anchors: group i holds the ends left of anchor i, and the
         /// last group the ends right of the last anchor.
         /// </summary>
-        private void DistributeEnds(EdgeEnd[] anchors, MBE groups, FZE graph, bool outgoing, double spacing, bool uniform)
+        private void DistributeEnds(EdgeEnd[] anchors, YList groups, LayoutGraph graph, bool outgoing, double spacing, bool uniform)
         {
             if (anchors == null || anchors.Length == 0)
             {
@@ -2670,19 +2674,19 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             int maxGroupSize = 0;
             if (uniform)
             {
-                for (JU cursor = groups.JE(); cursor.O; cursor.G())
+                for (ICursor cursor = groups.Cursor(); cursor.Ok; cursor.Next())
                 {
-                    MBE group = (MBE)cursor.SE;
+                    YList group = (YList)cursor.Current;
                     maxGroupSize = Math.Max(maxGroupSize, group.Count);
                 }
             }
-            JU groupCursor = groups.JE();
-            double lastX = outgoing ? graph.XC(anchors[0].LocalNode) : graph.XC(anchors[0].OppositeNode);
+            ICursor groupCursor = groups.Cursor();
+            double lastX = outgoing ? graph.GetX(anchors[0].LocalNode) : graph.GetX(anchors[0].OppositeNode);
             for (int i = 0; i < anchors.Length; i++)
             {
                 EdgeEnd anchor = anchors[i];
                 double anchorX = outgoing ? anchor.LocalPoint.S : anchor.OppositePoint.S;
-                MBE group = (MBE)groupCursor.SE;
+                YList group = (YList)groupCursor.Current;
                 if (!group.G)
                 {
                     int size = uniform ? maxGroupSize : group.Count;
@@ -2694,48 +2698,48 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     double step = (anchorX - lastX) / divisor;
                     group.WE();
                     double x = anchorX;
-                    for (JU cursor = group.JE(); cursor.O; cursor.G())
+                    for (ICursor cursor = group.Cursor(); cursor.Ok; cursor.Next())
                     {
-                        EdgeEnd end = (EdgeEnd)cursor.SE;
+                        EdgeEnd end = (EdgeEnd)cursor.Current;
                         x -= step;
                         if (outgoing)
                         {
-                            end.LocalPoint = new RY(x, end.LocalPoint.P);
+                            end.LocalPoint = new YPoint(x, end.LocalPoint.P);
                         }
                         else
                         {
-                            end.OppositePoint = new RY(x, end.OppositePoint.P);
+                            end.OppositePoint = new YPoint(x, end.OppositePoint.P);
                         }
                     }
                 }
                 lastX = anchorX;
-                groupCursor.G();
+                groupCursor.Next();
             }
-            MBE lastGroup = (MBE)groupCursor.SE;
+            YList lastGroup = (YList)groupCursor.Current;
             if (lastGroup.G)
             {
                 return;
             }
             EdgeEnd lastAnchor = anchors[anchors.Length - 1];
             double rightX = outgoing
-                ? graph.XC(lastAnchor.LocalNode) + graph.SN(lastAnchor.LocalNode)
-                : graph.XC(lastAnchor.OppositeNode) + graph.SN(lastAnchor.OppositeNode);
+                ? graph.GetX(lastAnchor.LocalNode) + graph.GetWidth(lastAnchor.LocalNode)
+                : graph.GetX(lastAnchor.OppositeNode) + graph.GetWidth(lastAnchor.OppositeNode);
             int lastSize = uniform ? maxGroupSize : lastGroup.Count;
             // Ends after the last anchor are spaced towards the node's right side with size +
             // spacing steps.
             double lastStep = (rightX - lastX) / (lastSize + spacing);
             double position = lastX;
-            for (JU cursor = lastGroup.JE(); cursor.O; cursor.G())
+            for (ICursor cursor = lastGroup.Cursor(); cursor.Ok; cursor.Next())
             {
-                EdgeEnd end = (EdgeEnd)cursor.SE;
+                EdgeEnd end = (EdgeEnd)cursor.Current;
                 position += lastStep;
                 if (outgoing)
                 {
-                    end.LocalPoint = new RY(position, end.LocalPoint.P);
+                    end.LocalPoint = new YPoint(position, end.LocalPoint.P);
                 }
                 else
                 {
-                    end.OppositePoint = new RY(position, end.OppositePoint.P);
+                    end.OppositePoint = new YPoint(position, end.OppositePoint.P);
                 }
             }
         }
@@ -2744,9 +2748,9 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// Null constraints count as free. Strong (D) constraints block unless allowStrong is set,
         /// a source constraint needs U, and a target constraint needs H.
         /// </summary>
-        private static bool HasFreePorts(UVE edgeData, bool allowStrong)
+        private static bool HasFreePorts(IEdgeData edgeData, bool allowStrong)
         {
-            RHE sourceConstraint = edgeData.J;
+            PortConstraint sourceConstraint = edgeData.SourcePortConstraint;
             if (sourceConstraint != null)
             {
                 if (sourceConstraint.D && !allowStrong)
@@ -2758,7 +2762,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     return false;
                 }
             }
-            RHE targetConstraint = edgeData.O;
+            PortConstraint targetConstraint = edgeData.TargetPortConstraint;
             if (targetConstraint == null)
             {
                 return true;
@@ -2771,36 +2775,36 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         }
 
         /// <summary>
-        /// Out-edges without a strong source constraint, plus same-layer edges constrained to DME.L
+        /// Out-edges without a strong source constraint, plus same-layer edges constrained to PortSide.South
         /// at this node, sorted by local point x. Same-layer edges ending here are added reversed,
         /// so this node is the local end.
         /// </summary>
-        private MBE CollectOutEnds(KSE node, GVE data, FZE graph)
+        private YList CollectOutEnds(Node node, ILayoutDataProvider data, LayoutGraph graph)
         {
-            MBE ends = new MBE();
-            for (YBE cursor = node.JE(); cursor.O; cursor.G())
+            YList ends = new YList();
+            for (IEdgeCursor cursor = node.GetOutEdgeCursor(); cursor.Ok; cursor.Next())
             {
-                ABE edge = cursor.PE;
-                UVE edgeData = data.L(edge);
-                if (edgeData.J == null || !edgeData.J.D)
+                Edge edge = cursor.Edge;
+                IEdgeData edgeData = data.GetEdgeData(edge);
+                if (edgeData.SourcePortConstraint == null || !edgeData.SourcePortConstraint.D)
                 {
-                    ends.M(new EdgeEnd(edge, graph, data, false));
+                    ends.Add(new EdgeEnd(edge, graph, data, false));
                 }
             }
-            HVE nodeData = data.T(node);
-            if (nodeData.W() > 0)
+            INodeData nodeData = data.GetNodeData(node);
+            if (nodeData.SameLayerEdgeCount() > 0)
             {
-                for (QEE cell = nodeData.G; cell != null; cell = cell.T())
+                for (ListCell cell = nodeData.FirstSameLayerEdgeCell; cell != null; cell = cell.Succ())
                 {
-                    ABE edge = (ABE)cell.K;
-                    UVE edgeData = data.L(edge);
-                    if (edge.O == node && edgeData.J != null && !edgeData.J.D && edgeData.J.J == DME.L)
+                    Edge edge = (Edge)cell.Info;
+                    IEdgeData edgeData = data.GetEdgeData(edge);
+                    if (edge.Source == node && edgeData.SourcePortConstraint != null && !edgeData.SourcePortConstraint.D && edgeData.SourcePortConstraint.J == PortSide.South)
                     {
-                        ends.M(new EdgeEnd(edge, graph, data, false));
+                        ends.Add(new EdgeEnd(edge, graph, data, false));
                     }
-                    else if (edge.G == node && edgeData.O != null && !edgeData.O.D && edgeData.O.J == DME.L)
+                    else if (edge.Target == node && edgeData.TargetPortConstraint != null && !edgeData.TargetPortConstraint.D && edgeData.TargetPortConstraint.J == PortSide.South)
                     {
-                        ends.M(new EdgeEnd(edge, graph, data, true));
+                        ends.Add(new EdgeEnd(edge, graph, data, true));
                     }
                 }
             }
@@ -2809,35 +2813,35 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         }
 
         /// <summary>
-        /// Mirror of CollectOutEnds using DME.P, sorted by opposite point, which is this node's end
+        /// Mirror of CollectOutEnds using PortSide.North, sorted by opposite point, which is this node's end
         /// for ordinary in-edges.
         /// </summary>
-        private MBE CollectInEnds(KSE node, GVE data, FZE graph)
+        private YList CollectInEnds(Node node, ILayoutDataProvider data, LayoutGraph graph)
         {
-            MBE ends = new UBE();
-            for (YBE cursor = node.DE(); cursor.O; cursor.G())
+            YList ends = new EdgeList();
+            for (IEdgeCursor cursor = node.GetInEdgeCursor(); cursor.Ok; cursor.Next())
             {
-                ABE edge = cursor.PE;
-                UVE edgeData = data.L(edge);
-                if (edgeData.O == null || !edgeData.O.D)
+                Edge edge = cursor.Edge;
+                IEdgeData edgeData = data.GetEdgeData(edge);
+                if (edgeData.TargetPortConstraint == null || !edgeData.TargetPortConstraint.D)
                 {
-                    ends.M(new EdgeEnd(edge, graph, data, false));
+                    ends.Add(new EdgeEnd(edge, graph, data, false));
                 }
             }
-            HVE nodeData = data.T(node);
-            if (nodeData.W() > 0)
+            INodeData nodeData = data.GetNodeData(node);
+            if (nodeData.SameLayerEdgeCount() > 0)
             {
-                for (QEE cell = nodeData.G; cell != null; cell = cell.T())
+                for (ListCell cell = nodeData.FirstSameLayerEdgeCell; cell != null; cell = cell.Succ())
                 {
-                    ABE edge = (ABE)cell.K;
-                    UVE edgeData = data.L(edge);
-                    if (edge.G == node && edgeData.O != null && !edgeData.O.D && edgeData.O.J == DME.P)
+                    Edge edge = (Edge)cell.Info;
+                    IEdgeData edgeData = data.GetEdgeData(edge);
+                    if (edge.Target == node && edgeData.TargetPortConstraint != null && !edgeData.TargetPortConstraint.D && edgeData.TargetPortConstraint.J == PortSide.North)
                     {
-                        ends.M(new EdgeEnd(edge, graph, data, false));
+                        ends.Add(new EdgeEnd(edge, graph, data, false));
                     }
-                    else if (edge.O == node && edgeData.J != null && !edgeData.J.D && edgeData.J.J == DME.P)
+                    else if (edge.Source == node && edgeData.SourcePortConstraint != null && !edgeData.SourcePortConstraint.D && edgeData.SourcePortConstraint.J == PortSide.North)
                     {
-                        ends.M(new EdgeEnd(edge, graph, data, true));
+                        ends.Add(new EdgeEnd(edge, graph, data, true));
                     }
                 }
             }
@@ -2850,33 +2854,33 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// (strong constraints allowed) then compete in SelectNonCrossing. The positions array is
         /// indexed by node U.
         /// </summary>
-        private void MarkWeightedEdges(FZE graph, WVE layers, GVE data, XBE alignedEdges, OBE alignProvider)
+        private void MarkWeightedEdges(LayoutGraph graph, ILayers layers, ILayoutDataProvider data, IEdgeMap alignedEdges, IDataProvider alignProvider)
         {
             int[] positions = new int[graph.BS];
-            int layerCount = layers.V();
+            int layerCount = layers.Size();
             int position = 0;
-            for (REE cursor = layers.R(0).Q.OS(); cursor.O; cursor.G())
+            for (INodeCursor cursor = layers.GetLayer(0).List.Nodes(); cursor.Ok; cursor.Next())
             {
-                positions[cursor.RE.U] = position++;
+                positions[cursor.Node.Index] = position++;
             }
             for (int i = 1; i < layerCount; i++)
             {
-                MBE segments = new MBE();
+                YList segments = new YList();
                 position = 0;
-                for (REE cursor = layers.R(i).Q.OS(); cursor.O; cursor.G())
+                for (INodeCursor cursor = layers.GetLayer(i).List.Nodes(); cursor.Ok; cursor.Next())
                 {
-                    KSE node = cursor.RE;
-                    positions[node.U] = position++;
-                    for (YBE edgeCursor = node.DE(); edgeCursor.O; edgeCursor.G())
+                    Node node = cursor.Node;
+                    positions[node.Index] = position++;
+                    for (IEdgeCursor edgeCursor = node.GetInEdgeCursor(); edgeCursor.Ok; edgeCursor.Next())
                     {
-                        ABE edge = edgeCursor.PE;
-                        UVE edgeData = data.L(edge);
-                        alignedEdges.U(edge, false);
+                        Edge edge = edgeCursor.Edge;
+                        IEdgeData edgeData = data.GetEdgeData(edge);
+                        alignedEdges.SetBool(edge, false);
                         double weight = GetAlignmentWeight(graph, edge, data, alignProvider);
                         if (weight > 0d && HasFreePorts(edgeData, true))
                         {
-                            Segment segment = new Segment(positions[edge.O.U], positions[edge.G.U], edge, weight);
-                            segments.M(segment);
+                            Segment segment = new Segment(positions[edge.Source.Index], positions[edge.Target.Index], edge, weight);
+                            segments.Add(segment);
                         }
                     }
                 }
@@ -2888,15 +2892,15 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// The port group value of the original edge, plus 1 when the provider aligns the target
         /// with this source. Without a port group provider the result is 0 or 1.
         /// </summary>
-        private int GetAlignmentWeight(FZE graph, ABE edge, GVE data, OBE alignProvider)
+        private int GetAlignmentWeight(LayoutGraph graph, Edge edge, ILayoutDataProvider data, IDataProvider alignProvider)
         {
-            UVE edgeData = data.L(edge);
-            ABE original = edgeData.Q != null ? edgeData.Q : edge;
-            OBE portGroupProvider = graph.RE(OPE.EC);
-            bool aligned = alignProvider != null && alignProvider.Q(edge.G) == (object)edge.O;
+            IEdgeData edgeData = data.GetEdgeData(edge);
+            Edge original = edgeData.AssociatedEdge != null ? edgeData.AssociatedEdge : edge;
+            IDataProvider portGroupProvider = graph.GetDataProvider(OPE.EC);
+            bool aligned = alignProvider != null && alignProvider.Get(edge.Target) == (object)edge.Source;
             if (portGroupProvider != null)
             {
-                return portGroupProvider.J(original) + (aligned ? 1 : 0);
+                return portGroupProvider.GetInt(original) + (aligned ? 1 : 0);
             }
             if (aligned)
             {
@@ -2909,24 +2913,24 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// Greedy selection: the heaviest segment wins, with ties going to the smallest K.KE. Its
         /// conflict neighbours are removed, and this repeats until no segment is left.
         /// </summary>
-        private void SelectNonCrossing(MBE segments, XBE selected)
+        private void SelectNonCrossing(YList segments, IEdgeMap selected)
         {
-            zaldaNia.jalsaTro.Algorithms.Graph conflictGraph = new zaldaNia.jalsaTro.Algorithms.Graph();
-            IEE nodeToSegment = TJC.L();
-            for (JU cursor = segments.JE(); cursor.O; cursor.G())
+            Graph conflictGraph = new Graph();
+            INodeMap nodeToSegment = Maps.CreateHashedNodeMap();
+            for (ICursor cursor = segments.Cursor(); cursor.Ok; cursor.Next())
             {
-                Segment segment = (Segment)cursor.SE;
-                segment.K = conflictGraph.IE();
-                nodeToSegment.H(segment.K, segment);
+                Segment segment = (Segment)cursor.Size;
+                segment.K = conflictGraph.CreateNode();
+                nodeToSegment.Set(segment.K, segment);
             }
-            MBE sorted = new MBE((DES)segments);
+            YList sorted = new YList((DES)segments);
             sorted.XE(new TargetOrderComparer());
-            for (JU cursor = segments.JE(); cursor.O; cursor.G())
+            for (ICursor cursor = segments.Cursor(); cursor.Ok; cursor.Next())
             {
-                Segment segment = (Segment)cursor.SE;
-                for (JU otherCursor = sorted.JE(); otherCursor.O; otherCursor.G())
+                Segment segment = (Segment)cursor.Size;
+                for (ICursor otherCursor = sorted.Cursor(); otherCursor.Ok; otherCursor.Next())
                 {
-                    Segment other = (Segment)otherCursor.SE;
+                    Segment other = (Segment)otherCursor.Current;
                     if (other == segment)
                     {
                         continue;
@@ -2942,22 +2946,22 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     {
                         continue;
                     }
-                    if (conflictGraph.LS(other.K, segment.K))
+                    if (conflictGraph.ContainsEdge(other.K, segment.K))
                     {
                         continue;
                     }
-                    conflictGraph.ZE(segment.K, other.K);
+                    conflictGraph.CreateEdge(segment.K, other.K);
                 }
             }
             sorted.XE(new WeightDescendingComparer());
             Segment best = PickBestSegment(sorted);
             while (best != null)
             {
-                selected.U(best.R, true);
-                for (REE cursor = best.K.HE(); cursor.O; cursor.G())
+                selected.SetBool(best.R, true);
+                for (INodeCursor cursor = best.K.HE(); cursor.Ok; cursor.Next())
                 {
-                    KSE neighbor = cursor.RE;
-                    Segment conflicting = (Segment)nodeToSegment.Q(neighbor);
+                    Node neighbor = cursor.Node;
+                    Segment conflicting = (Segment)nodeToSegment.Get(neighbor);
                     conflictGraph.QE(conflicting.K);
                     conflicting.K = null;
                 }
@@ -2966,14 +2970,14 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             }
         }
 
-        private Segment PickBestSegment(MBE segments)
+        private Segment PickBestSegment(YList segments)
         {
             double bestWeight = double.MinValue;
             int bestDegree = int.MaxValue;
-            QEE bestCell = null;
-            for (QEE cell = segments.LE; cell != null; cell = cell.T())
+            ListCell bestCell = null;
+            for (ListCell cell = segments.FirstCell; cell != null; cell = cell.Succ())
             {
-                Segment segment = (Segment)cell.K;
+                Segment segment = (Segment)cell.Info;
                 if (segment.K == null)
                 {
                     continue;
@@ -3032,7 +3036,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 
             public int Compare(object o1, object o2)
             {
-                return TLE.I(placer.layoutData.T(((ABE)o1).G).J, placer.layoutData.T(((ABE)o2).G).J);
+                return TLE.I(placer.layoutData.T(((Edge)o1).Target).J, placer.layoutData.T(((Edge)o2).Target).J);
             }
         }
 
@@ -3047,7 +3051,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 
             public int Compare(object o1, object o2)
             {
-                return TLE.I(placer.layoutData.T(((ABE)o1).O).J, placer.layoutData.T(((ABE)o2).O).J);
+                return TLE.I(placer.layoutData.T(((Edge)o1).Source).J, placer.layoutData.T(((Edge)o2).Source).J);
             }
         }
 
@@ -3065,11 +3069,11 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 
         private class NodeSide
         {
-            internal KSE Node;
+            internal Node Node;
             internal bool Outgoing;
             internal int Degree;
 
-            internal NodeSide(KSE node, bool outgoing, int degree)
+            internal NodeSide(Node node, bool outgoing, int degree)
             {
                 Node = node;
                 Outgoing = outgoing;
@@ -3083,10 +3087,10 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// </summary>
         private sealed class RankComparer : IComparer
         {
-            private readonly KSE[] nodeMap;
+            private readonly Node[] nodeMap;
             private readonly int[] ranks;
 
-            public RankComparer(KSE[] nodeMap, int[] ranks)
+            public RankComparer(Node[] nodeMap, int[] ranks)
             {
                 this.nodeMap = nodeMap;
                 this.ranks = ranks;
@@ -3094,9 +3098,9 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 
             public int Compare(object o1, object o2)
             {
-                KSE first = nodeMap[((KSE)o1).U];
-                KSE second = nodeMap[((KSE)o2).U];
-                return TLE.I(ranks[first.U], ranks[second.U]);
+                Node first = nodeMap[((Node)o1).Index];
+                Node second = nodeMap[((Node)o2).Index];
+                return TLE.I(ranks[first.Index], ranks[second.Index]);
             }
         }
 
@@ -3106,105 +3110,105 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// </summary>
         private class EdgeEnd
         {
-            private ABE edge;
-            private RHE localConstraint;
-            private RHE oppositeConstraint;
-            private FZE graph;
+            private Edge edge;
+            private PortConstraint localConstraint;
+            private PortConstraint oppositeConstraint;
+            private LayoutGraph graph;
             private bool reversed;
 
-            internal EdgeEnd(ABE edge, FZE graph, GVE data, bool reversed)
+            internal EdgeEnd(Edge edge, LayoutGraph graph, ILayoutDataProvider data, bool reversed)
             {
                 this.edge = edge;
                 this.graph = graph;
-                UVE edgeData = data.L(edge);
-                localConstraint = reversed ? edgeData.O : edgeData.J;
-                oppositeConstraint = reversed ? edgeData.J : edgeData.O;
+                IEdgeData edgeData = data.GetEdgeData(edge);
+                localConstraint = reversed ? edgeData.TargetPortConstraint : edgeData.SourcePortConstraint;
+                oppositeConstraint = reversed ? edgeData.SourcePortConstraint : edgeData.TargetPortConstraint;
                 this.reversed = reversed;
             }
 
-            public virtual KSE LocalNode
+            public virtual Node LocalNode
             {
-                get { return reversed ? edge.G : edge.O; }
+                get { return reversed ? edge.Target : edge.Source; }
             }
 
-            public virtual KSE OppositeNode
+            public virtual Node OppositeNode
             {
-                get { return reversed ? edge.O : edge.G; }
+                get { return reversed ? edge.Source : edge.Target; }
             }
 
-            public virtual RHE LocalConstraint
+            public virtual PortConstraint LocalConstraint
             {
                 get { return localConstraint; }
             }
 
-            public virtual RHE OppositeConstraint
+            public virtual PortConstraint OppositeConstraint
             {
                 get { return oppositeConstraint; }
             }
 
-            public virtual ABE Edge
+            public virtual Edge Edge
             {
                 get { return edge; }
             }
 
-            public virtual bool Refers(ABE other)
+            public virtual bool Refers(Edge other)
             {
                 return edge.Equals(other);
             }
 
-            public virtual RY LocalPoint
+            public virtual YPoint LocalPoint
             {
-                get { return reversed ? graph.ON(edge) : graph.YN(edge); }
+                get { return reversed ? graph.GetTargetPointAbs(edge) : graph.GetSourcePointAbs(edge); }
                 set
                 {
                     if (reversed)
                     {
-                        graph.WN(edge, value);
+                        graph.SetTargetPointAbs(edge, value);
                         return;
                     }
-                    graph.GN(edge, value);
+                    graph.SetSourcePointAbs(edge, value);
                 }
             }
 
-            public virtual RY OppositePoint
+            public virtual YPoint OppositePoint
             {
-                get { return reversed ? graph.YN(edge) : graph.ON(edge); }
+                get { return reversed ? graph.GetSourcePointAbs(edge) : graph.GetTargetPointAbs(edge); }
                 set
                 {
                     if (reversed)
                     {
-                        graph.GN(edge, value);
+                        graph.SetSourcePointAbs(edge, value);
                         return;
                     }
-                    graph.WN(edge, value);
+                    graph.SetTargetPointAbs(edge, value);
                 }
             }
 
-            public virtual RY LocalOffset
+            public virtual YPoint LocalOffset
             {
-                get { return reversed ? graph.JN(edge) : graph.DN(edge); }
+                get { return reversed ? graph.GetTargetPointRel(edge) : graph.GetSourcePointRel(edge); }
                 set
                 {
                     if (reversed)
                     {
-                        graph.UN(edge, value);
+                        graph.SetTargetPointRel(edge, value);
                         return;
                     }
-                    graph.HN(edge, value);
+                    graph.SetSourcePointRel(edge, value);
                 }
             }
 
-            public virtual RY OppositeOffset
+            public virtual YPoint OppositeOffset
             {
-                get { return reversed ? graph.DN(edge) : graph.JN(edge); }
+                get { return reversed ? graph.GetSourcePointRel(edge) : graph.GetTargetPointRel(edge); }
                 set
                 {
                     if (reversed)
                     {
-                        graph.HN(edge, value);
+                        graph.SetSourcePointRel(edge, value);
                         return;
                     }
-                    graph.UN(edge, value);
+                    graph.SetTargetPointRel(edge, value);
                 }
             }
         }
@@ -3242,15 +3246,15 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             internal int S;
             internal int P;
             internal double L;
-            internal UBE T;
-            internal ABE R;
-            internal KSE K;
+            internal EdgeList T;
+            internal Edge R;
+            internal Node K;
 
-            internal Segment(int sourcePosition, int targetPosition, ABE edge, double weight)
+            internal Segment(int sourcePosition, int targetPosition, Edge edge, double weight)
             {
                 S = sourcePosition;
                 P = targetPosition;
-                T = new UBE();
+                T = new EdgeList();
                 R = edge;
                 L = weight;
             }
@@ -3290,14 +3294,14 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// </summary>
         private class ProxyPair
         {
-            private KSE first;
-            private KSE second;
+            private Node first;
+            private Node second;
 
             public ProxyPair()
             {
             }
 
-            public virtual KSE First
+            public virtual Node First
             {
                 get { return first; }
                 set
@@ -3311,7 +3315,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 }
             }
 
-            public virtual KSE Second
+            public virtual Node Second
             {
                 get { return second; }
                 set
