@@ -213,7 +213,7 @@ namespace zaldaNia.Layout.Tree
       this.nodeShapeProvider = nodeShapeProvider;
       this.subtreeShapeProvider = subtreeShapeProvider;
       this.graph = graph;
-      createdChildren = new ChildRegistry();
+      createdChildren = new ObjectArrayList();
 
       Edge specialChild = FindSpecialChildEdge(graph, localRoot);
       if (specialChild != null){

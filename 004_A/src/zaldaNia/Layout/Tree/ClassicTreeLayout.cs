@@ -610,7 +610,7 @@ namespace zaldaNia.Layout.Tree
 				{
 					// Port style 3 uses the bus-of-leaves assignment. Any style other than 1, 2 or
 					// 3 leaves the port assignment null.
-					portAssignment = new DefaultPortAssignment(PortAssignmentMode.BusOfLeaves, 0.5);
+					portAssignment = new DefaultPortAssignment(PortAssignmentMode.PortConstraint, 0.5);
 					break;
 				}
 			}

@@ -9,7 +9,6 @@ namespace zaldaNia.Layout.Tree
 	using IDataProvider = zaldaNia.Algorithms.IDataProvider;
 	using IEdgeCursor = zaldaNia.Algorithms.IEdgeCursor;
 	using Node = zaldaNia.Algorithms.Node;
-	using NodeDpKey = zaldaNia.Algorithms.NodeDpKey;
 	using YList = zaldaNia.Algorithms.YList;
 	using YPoint = zaldaNia.Algorithms.Geometry.YPoint;
 	using DataProviderAdapter = zaldaNia.Algorithms.Util.DataProviderAdapter;

@@ -6,7 +6,6 @@ namespace zaldaNia.Layout.Tree
 	using Edge = zaldaNia.Algorithms.Edge;
 	using IDataProvider = zaldaNia.Algorithms.IDataProvider;
 	using Node = zaldaNia.Algorithms.Node;
-	using NodeDpKey = zaldaNia.Algorithms.NodeDpKey;
 	using IComparable = System.IComparable;
 	using IComparer = System.Collections.IComparer;
     using System.Collections.Generic;
