@@ -73,26 +73,26 @@ namespace zaldaNia.Layout
             // Each mapping is registered under its own stage key together with its own conversion
             // function from Class1025; this passes the fields, which may be null when the property
             // was never used.
-            LayoutData.smethod_4(
+            LayoutData.SetupMappedItemMapping(
                   adapter, 
                   layout, 
                   GivenCoordinatesStage.NodeLocationDpKey, 
                   nodeLocations, 
-                  Class1025.smethod_1);
+                  GeometryConversions.ToYPoint);
 
-            LayoutData.smethod_4(
+            LayoutData.SetupMappedItemMapping(
                    adapter,
                    layout,
                    GivenCoordinatesStage.NodeSizeDpKey,
                    nodeSizes,
-                   Class1025.smethod_2);
+                   GeometryConversions.ToYDimension);
 
-            LayoutData.smethod_4(
+            LayoutData.SetupMappedItemMapping(
                   adapter,
                   layout,
                   GivenCoordinatesStage.EdgePathDpKey,
                    edgePaths,
-                   Class1025.smethod_3);
+                   GeometryConversions.ToYPointPath);
         }
     }
 

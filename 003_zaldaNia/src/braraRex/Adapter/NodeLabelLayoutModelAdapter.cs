@@ -12,6 +12,9 @@ using zaldaNia.Utils;
 
 namespace zaldaNia.braraRex.Adapter
 {
+	// 004 has an internal global class of the same name, which would win over the using above.
+	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
+
 	/// <summary>
 	/// Adapts one node label, or one label of a port on a node, to the layout's node label model by
 	/// rebuilding a throwaway node sized like the given layout before each query.
@@ -149,7 +152,7 @@ namespace zaldaNia.braraRex.Adapter
             };
             // The owner is cast to INode; a label owned by anything other than a node or port
             // makes this throw.
-            simpleNode.Style = this.layoutGraphAdapter.method_5(((INode)sourceLabel.Owner).Style);
+            simpleNode.Style = this.layoutGraphAdapter.GetCopiedStyle(((INode)sourceLabel.Owner).Style);
 			simpleNode.Tag = sourceLabel.Owner.Tag;
 			return simpleLabel;
 		}
@@ -160,7 +163,7 @@ namespace zaldaNia.braraRex.Adapter
             {
                 Layout = new MutableRectangle()
             };
-            simpleNode.Style = this.layoutGraphAdapter.method_5(((INode)port.Owner).Style);
+            simpleNode.Style = this.layoutGraphAdapter.GetCopiedStyle(((INode)port.Owner).Style);
 			simpleNode.Tag = port.Owner.Tag;
 
             var simplePort = new SimplePort(simpleNode, port.LocationParameter)
