@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Text;
 using zaldaNia.Algorithms;
+using zaldaNia.Algorithms.Util;
 
 namespace zaldaNia.Layout.Tree {
 

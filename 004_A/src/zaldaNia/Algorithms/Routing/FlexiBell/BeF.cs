@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using zaldaNia.Algorithms;
+using zaldaNia.Algorithms.Util;
 
 namespace ZaldaNia.Algorithms.Routing.FlexiBell
 {
