@@ -2,7 +2,11 @@ using System;
 using System.Collections;
 using System.Text;
 using zaldaNia.Algorithms;
+<<<<<<< HEAD
 using zaldaNia.Algorithms.Util;
+=======
+using zaldaNia.Algorithms.Geometry;
+>>>>>>> main
 
 namespace zaldaNia.Layout.Tree {
 
