@@ -2,11 +2,8 @@ using System;
 using System.Collections;
 using System.Text;
 using zaldaNia.Algorithms;
-<<<<<<< HEAD
 using zaldaNia.Algorithms.Util;
-=======
 using zaldaNia.Algorithms.Geometry;
->>>>>>> main
 
 namespace zaldaNia.Layout.Tree {
 

@@ -1,11 +1,8 @@
 using System;
 using System.Collections;
 using zaldaNia.Algorithms;
-<<<<<<< HEAD
 using zaldaNia.Algorithms.Util;
-=======
 using zaldaNia.Layout;
->>>>>>> main
 
 namespace ZaldaNia.Algorithms.Routing.FlexiBell
 {
