@@ -1,10 +1,10 @@
 using zaldaNia.Algorithms;
 
 /// <summary>
-/// Maps an edge to another edge, for example the next edge around a face of a planar embedding.
+/// Tells which edge follows a given one when the faces of a planar embedding are traced.
 /// </summary>
 internal interface IEdgeMapper
 {
-	/// <summary>The edge that the given edge maps to.</summary>
-	Edge MapEdge(Edge edge);
+    /// <summary>Returns the edge that follows the given one on its face.</summary>
+    Edge MapEdge(Edge edge);
 }
