@@ -308,7 +308,7 @@ namespace zaldaNia.Layout.Hierarchic
       }
       // The memento is registered even if only explicit constraints were added, so both sources
       // reach the layout together.
-      LayoutData.AddData(layoutGraphAdapter, HierarchicLayout.LayerConstraintsMementoDpKey, layerConstraints.Memento);
+      LayoutData.SetupConstant(layoutGraphAdapter, HierarchicLayout.LayerConstraintsMementoDpKey, layerConstraints.Memento);
     }
   }
 }

@@ -180,7 +180,7 @@ namespace zaldaNia.Layout.Hierarchic
           }
         }
       }
-      LayoutData.AddData(layoutGraphAdapter, HierarchicLayout.SequenceConstraintsMementoDpKey, sequenceConstraints.Memento);
+      LayoutData.SetupConstant(layoutGraphAdapter, HierarchicLayout.SequenceConstraintsMementoDpKey, sequenceConstraints.Memento);
     }
 
     private class Constraint
