@@ -1305,6 +1305,17 @@ namespace zaldaNia.Layout
 		}
 
 		/// <summary>
+		/// Copies a given edge style into an independent instance.
+		/// </summary>
+		/// <param name="style">The style to copy.</param>
+		/// <returns>A clone of the given style that will not change.</returns>
+		[NotNull]
+		protected virtual IEdgeStyle CopyStyle([NotNull]IEdgeStyle style)
+		{
+			return (IEdgeStyle)style.Clone();
+		}
+
+		/// <summary>
 		/// Returns a cached independent copy of the given style if <see cref="CopyStyles"/> is enabled.
 		/// </summary>
 		/// <param name="iedgeStyle">The style to copy.</param>
@@ -1449,7 +1460,7 @@ namespace zaldaNia.Layout
 
 			// The copy is prepared with the preferred placement key, so edge label descriptors
 			// reach the algorithm.
-			copiedLayoutGraph.PrepareForLayout(EdgeLabelLayoutPreferredPlacementDescriptorDpKey);
+			copiedLayoutGraph.ApplyPreferredPlacements(EdgeLabelLayoutPreferredPlacementDescriptorDpKey);
 
 			// All writes back to the graph are collected in this edit, so the layout is undone as
 			// one step.
