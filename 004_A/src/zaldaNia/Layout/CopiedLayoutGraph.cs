@@ -125,6 +125,8 @@ namespace zaldaNia.Layout
             }
         }
 
+        internal void PrepareForLayout(IEdgeLabelLayoutDpKey<PreferredPlacementDescriptor> preferredPlacementDescriptorsKey) { ApplyPreferredPlacements(preferredPlacementDescriptorsKey); }
+
         internal void ApplyPreferredPlacements(IEdgeLabelLayoutDpKey<PreferredPlacementDescriptor> preferredPlacementDescriptorsKey)
         {
             // Every provider of the original graph is registered here under the same key, wrapped

@@ -50,6 +50,13 @@ namespace zaldaNia.Layout
 		/// </summary>
 		public readonly double right;
 
+		// Callers read the three sides also under capitalized names.
+		public double Left { get { return this.left; } }
+
+		public double Bottom { get { return this.bottom; } }
+
+		public double Right { get { return this.right; } }
+
 		/// <summary>
 		/// Private so that every instance goes through Create and its argument checks; fields are
 		/// readonly, so instances are immutable and can be shared, as ZeroHalo is.

@@ -12,6 +12,8 @@ namespace zaldaNia.Algorithms.Geometry
 		/// </summary>
 		public readonly double Top;
 
+		internal double top { get { return this.Top; } }
+
 		/// <summary>
 		/// Returns the left inset.
 		/// </summary>
