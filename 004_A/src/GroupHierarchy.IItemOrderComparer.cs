@@ -1,9 +1,11 @@
+using System.Collections.Generic;
+
 internal partial class GroupHierarchy
 {
     /// <summary>
-    /// Marks a comparer that orders the items of a layer, nodes and child groups alike.
+    /// Comparer of the items of a layer (nodes and child groups) by their place in the layer.
     /// </summary>
-    public interface IItemOrderComparer
+    internal interface IItemOrderComparer : IComparer<object>
     {
     }
 }

@@ -1,21 +1,21 @@
 using zaldaNia.Algorithms;
 
 /// <summary>
-/// Listens to the edge and face splits and merges of a planar embedding of the orthogonal layout,
-/// and carries the data kept per edge (flags, descriptors, labels) over to the edges that replace
-/// others.
+/// Listens to the changes of a planar embedding: edges split into segments or merged back, and
+/// faces split or merged by an edge. Listeners carry their own per-edge data across these changes.
 /// </summary>
+/// <seealso cref="PlanarEmbedding2"/>
 internal interface IEdgeRouter
 {
-    /// <summary>Called when an edge has been split into the given edges.</summary>
-    void RouteToEdges(Edge edge, Edge[] edges);
+	/// <summary>The edge was split into the given segments.</summary>
+	void RouteToEdges(Edge edge, Edge[] segments);
 
-    /// <summary>Called when the given edges have been merged into one edge.</summary>
-    void RouteFromEdges(Edge[] edges, Edge edge);
+	/// <summary>The given segments were merged into the edge.</summary>
+	void RouteFromEdges(Edge[] segments, Edge edge);
 
-    /// <summary>Called when inserting the edge has split the old faces into the new ones.</summary>
-    void ApplyBends(Edge edge, Face[] oldFaces, Face[] newFaces);
+	/// <summary>Inserting the edge split the old faces into the new faces.</summary>
+	void ApplyBends(Edge edge, Face[] oldFaces, Face[] newFaces);
 
-    /// <summary>Called when removing the edge has merged the old faces into the new ones.</summary>
-    void ApplyPorts(Edge edge, Face[] oldFaces, Face[] newFaces);
+	/// <summary>Removing the edge merged the old faces into the new faces.</summary>
+	void ApplyPorts(Edge edge, Face[] oldFaces, Face[] newFaces);
 }
