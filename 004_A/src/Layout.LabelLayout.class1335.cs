@@ -18,6 +18,14 @@ internal class LabelPositioner
 	private readonly double offset;
 	private double verticalOffset;
 
+	/// <summary>
+	/// The label this item positions; EdgeLabelPlacer and the node placer read it.
+	/// </summary>
+	internal LabelLayoutData LabelData()
+	{
+		return labelLayoutData;
+	}
+
 	internal LabelPositioner(LabelLayoutData data, bool mirrored, PortAnchor anchor, double offset, LayoutGraph graph)
 	{
 		labelLayoutData = data;

@@ -1,10 +1,10 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
 using zaldaNia.Algorithms.Util;
 using zaldaNia.Layout;
-using A;
 
 namespace zaldaNia.Layout.Hierarchic.Incremental
 {
@@ -31,14 +31,14 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         private static readonly NodeDataType PortShiftType = (NodeDataType)4;
         private static readonly NodeDataType GroupBorderType = (NodeDataType)12;
         private static readonly NodeDataType GroupBorderEndType = (NodeDataType)13;
-        private static readonly BKE MaximalGroupCompaction = (BKE)1;
+        private static readonly GroupCompactionPolicy MaximalGroupCompaction = (GroupCompactionPolicy)1;
 
         private IDrawingDistanceCalculator distanceCalculator;
         private ILayoutDataProvider layoutData;
         private bool balanced;
         private double minimumLayerHeight;
         private double swimLaneCrossingWeight;
-        private BKE groupCompaction;
+        private GroupCompactionPolicy groupCompaction;
         private bool labelCompaction;
         private bool nodeCompaction;
         private bool relaxAllEdges;
@@ -68,6 +68,58 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         {
         }
 
+        /// <summary>
+        /// HierarchicLayoutCore registers a node map under this key while the edges are routed and
+        /// removes it afterwards.
+        /// </summary>
+        public static readonly NodeDpKey<object> NodeUniformCoordinatesDpKey = new NodeDpKey<object>(typeof(SimplexNodePlacer), "NodeUniformCoordinatesDpKey");
+
+        /// <summary>
+        /// Edge weights for straightening: an int per edge, added to the weight of keeping the
+        /// edge's ends aligned.
+        /// </summary>
+        public static readonly object StraightEdgesDpKey = "y.layout.IncrementalHierarchicLayouter.STRAIGHT_EDGES_DPKEY";
+
+        private bool allowLayerOverlaps;
+        private sbyte layoutOrientation;
+        private int mirrorMask = 4;
+
+        /// <summary>
+        /// The name under which HierarchicLayoutCore reads EdgeStraightening.
+        /// </summary>
+        public virtual bool StraightenEdges
+        {
+            get { return EdgeStraightening; }
+            set { EdgeStraightening = value; }
+        }
+
+        /// <summary>
+        /// Set by HierarchicLayoutCore from the layerOverlapAllowed property.
+        /// </summary>
+        internal virtual void SetAllowLayerOverlapsEnabled(bool enabled)
+        {
+            allowLayerOverlaps = enabled;
+        }
+
+        internal virtual bool IsAllowLayerOverlapsEnabled()
+        {
+            return allowLayerOverlaps;
+        }
+
+        /// <summary>
+        /// The layout orientation and mirror mask of the run, as HierarchicLayoutCore reads them
+        /// from its properties (0 and 4 when unset).
+        /// </summary>
+        internal virtual void SetLayoutOrientation(sbyte orientation)
+        {
+            layoutOrientation = orientation;
+        }
+
+        internal virtual void SetMirrorMask(int mask)
+        {
+            mirrorMask = mask;
+        }
+
         public virtual bool LabelCompaction
         {
             get { return labelCompaction; }
@@ -92,7 +144,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             set { portOptimization = value; }
         }
 
-        public virtual BKE GroupCompactionStrategy
+        public virtual GroupCompactionPolicy GroupCompactionStrategy
         {
             get { return groupCompaction; }
             set { groupCompaction = value; }
@@ -369,13 +421,13 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 return 0d;
             }
             EdgeLayoutDescriptor firstInfo = data.GetEdgeData(first.FirstInEdge).EdgeLayoutDescriptor;
-            double distance = firstInfo == null ? 0d : firstInfo.D;
+            double distance = firstInfo == null ? 0d : firstInfo.MinimumDistance;
             EdgeLayoutDescriptor secondInfo = data.GetEdgeData(second.FirstInEdge).EdgeLayoutDescriptor;
             if (secondInfo == null)
             {
                 return distance;
             }
-            return Math.Max(distance, secondInfo.D);
+            return Math.Max(distance, secondInfo.MinimumDistance);
         }
 
         private static double GetNodePairDistance(Node first, Node second, ILayoutDataProvider data)
@@ -398,7 +450,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 height = Math.Max(height, graph.GetHeight(node));
                 // Two adjacent labels are stacked under compaction, so the layer must fit both
                 // heights plus their in-edge distance.
-                if (labelCompaction && WTS.P(previous) && WTS.P(node))
+                if (labelCompaction && HasLabelItems(previous) && HasLabelItems(node))
                 {
                     height = Math.Max(height, GetNodePairDistance(previous, node, data));
                 }
@@ -414,7 +466,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 return false;
             }
             Node next = (Node)cell.Succ().Info;
-            return WTS.P(next);
+            return HasLabelItems(next);
         }
 
         private void PlaceLayerNodes(LayoutGraph graph, ILayoutDataProvider data, int layerIndex, YList nodes, double height, double y)
@@ -428,7 +480,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 Node node = (Node)cell.Info;
                 double nodeHeight = graph.GetHeight((Node)cell.Info);
                 double alignment = GetAlignment(graph, data, node, layerIndex, height);
-                if (!labelCompaction || !WTS.P(node))
+                if (!labelCompaction || !HasLabelItems(node))
                 {
                     lastAlignment = 0.5;
                 }
@@ -457,13 +509,13 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             for (ListCell cell = nodes.FirstCell; cell != null; cell = cell.Succ())
             {
                 Node node = (Node)cell.Info;
-                CJE insets = CJE.Z(graph, node);
-                if (insets.L > 0d)
+                NodeHalo insets = NodeHalo.GetHalo(graph, node);
+                if (insets.Top > 0d)
                 {
                     double alignment = GetAlignment(graph, data, node, layerIndex, height);
                     // This is the part of the top inset not covered by the node's own offset in
                     // the layer. For example, inset 10, alignment 1, height 40 and node 30 give 0.
-                    double nodeExtension = insets.L - alignment * (height - graph.GetHeight(node));
+                    double nodeExtension = insets.Top - alignment * (height - graph.GetHeight(node));
                     extension = Math.Max(extension, nodeExtension);
                 }
             }
@@ -476,11 +528,11 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             for (ListCell cell = nodes.FirstCell; cell != null; cell = cell.Succ())
             {
                 Node node = (Node)cell.Info;
-                CJE insets = CJE.Z(graph, node);
-                if (insets.R > 0d)
+                NodeHalo insets = NodeHalo.GetHalo(graph, node);
+                if (insets.bottom > 0d)
                 {
                     double bottom = graph.GetY(node) + graph.GetHeight(node);
-                    extension = Math.Max(extension, bottom + insets.R - y);
+                    extension = Math.Max(extension, bottom + insets.bottom - y);
                 }
             }
             return extension;
@@ -488,7 +540,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 
         /// <summary>
         /// Fixed nodes keep their centre. Nodes lower than 1 are placed at the fixed centre, which
-        /// is the mean of the current and next fixed node's OC, or the current one's after the last
+        /// is the mean of the current and next fixed node's center y, or the current one's after the last
         /// fixed node. Other nodes are aligned in the layer.
         /// </summary>
         private void PlaceLayerNodesAroundFixed(LayoutGraph graph, ILayoutDataProvider data, int layerIndex, Node fixedNode, YList nodes, double height, double y)
@@ -562,9 +614,9 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 for (INodeCursor cursor = layer.List.Nodes(); cursor.Ok; cursor.Next())
                 {
                     Node node = cursor.Node;
-                    CJE insets = CJE.Z(graph, node);
-                    topExtensions[i] = Math.Max(topExtensions[i], insets.L);
-                    bottomExtensions[i] = Math.Max(bottomExtensions[i], insets.R);
+                    NodeHalo insets = NodeHalo.GetHalo(graph, node);
+                    topExtensions[i] = Math.Max(topExtensions[i], insets.Top);
+                    bottomExtensions[i] = Math.Max(bottomExtensions[i], insets.bottom);
                     if (IsFixed(graph, data, node, true))
                     {
                         if (fixedNodes[i] == null)
@@ -639,8 +691,9 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         }
 
         /// <summary>
-        /// Only normal-type nodes can be fixed. For layers, YRE.K or YRE.T counts. For sequence,
-        /// YRE.R or YRE.T counts, so YRE.T fixes both.
+        /// Only normal-type nodes can be fixed. For layers, ScaleSetting.Maximal (exact layer) or
+        /// ScaleSetting.Large (exact coordinates) counts. For sequence, ScaleSetting.Bigger (exact
+        /// sequence) or Large counts, so Large fixes both.
         /// </summary>
         protected virtual bool IsFixed(LayoutGraph graph, ILayoutDataProvider data, Node node, bool forLayers)
         {
@@ -659,17 +712,17 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             }
             if (forLayers)
             {
-                if (nodeData.IncrementalHint.V == YRE.K)
+                if (((HierarchicLayoutCore.IncrementalHint)nodeData.IncrementalHint).HintType() == ScaleSetting.Maximal)
                 {
                     return true;
                 }
-                return nodeData.IncrementalHint.V == YRE.T;
+                return ((HierarchicLayoutCore.IncrementalHint)nodeData.IncrementalHint).HintType() == ScaleSetting.Large;
             }
-            if (nodeData.IncrementalHint.V == YRE.R)
+            if (((HierarchicLayoutCore.IncrementalHint)nodeData.IncrementalHint).HintType() == ScaleSetting.Bigger)
             {
                 return true;
             }
-            return nodeData.IncrementalHint.V == YRE.T;
+            return ((HierarchicLayoutCore.IncrementalHint)nodeData.IncrementalHint).HintType() == ScaleSetting.Large;
         }
 
         /// <summary>
@@ -687,7 +740,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 if (layerInfo != null)
                 {
                     found = true;
-                    height = Math.Max(height, layerInfo.Q);
+                    height = Math.Max(height, layerInfo.MinimumLayerHeight);
                 }
             }
             if (found)
@@ -698,25 +751,26 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         }
 
         /// <summary>
-        /// A label counts 0.5 with PE, 1 with LE and 0 otherwise, averaged. For example, PE, LE and
-        /// neither give 0.5. When labels.G holds, defaultAlignment is returned instead.
+        /// A label counts 0.5 when placed at the center of its edge, 1 at the target and 0
+        /// otherwise, averaged. For example, center, target and source give 0.5. When labels is
+        /// empty, defaultAlignment is returned instead.
         /// </summary>
-        private double GetAverageAlignment(IES labels)
+        private double GetAverageAlignment(ObjectArrayList labels)
         {
-            if (labels.G)
+            if (labels.IsEmpty())
             {
                 return defaultAlignment;
             }
             double sum = 0d;
-            HG iterator = labels.HE();
-            while (iterator.I)
+            IToggleable iterator = labels.GetIterator();
+            while (iterator.IsEnabled())
             {
-                AHE label = ((ZDE)iterator.Z()).Q;
-                if (label.PE)
+                PreferredPlacementDescriptor label = ((LabelPositioner)iterator.GetValue()).LabelData().PreferredPlacementDescriptor;
+                if (label.IsAtCenter)
                 {
                     sum += 0.5;
                 }
-                else if (label.LE)
+                else if (label.IsAtTarget)
                 {
                     sum++;
                 }
@@ -724,24 +778,43 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             return sum / labels.Count;
         }
 
+        /// <summary>
+        /// The edge-label items that the edge labeling placed on the label node node, or null when
+        /// node is no label node.
+        /// </summary>
+        private static ObjectArrayList GetLabelItems(Node node)
+        {
+            if (node == null || node.Graph == null)
+            {
+                return null;
+            }
+            EdgeLabelPlacer placer = EdgeLabelPlacer.GetInstance(node.Graph);
+            return placer == null ? null : placer.GetLabelItems(node);
+        }
+
+        private static bool HasLabelItems(Node node)
+        {
+            return GetLabelItems(node) != null;
+        }
+
         protected virtual double GetAlignment(LayoutGraph graph, ILayoutDataProvider data, Node node, int layerIndex, double layerHeight)
         {
             NodeLayoutDescriptor layerInfo = data.GetNodeData(node).NodeLayoutDescriptor;
             if (layerInfo == null)
             {
-                IES labels = WTS.S(node);
+                ObjectArrayList labels = GetLabelItems(node);
                 if (labels == null)
                 {
                     return defaultAlignment;
                 }
                 return GetAverageAlignment(labels);
             }
-            return layerInfo.I;
+            return layerInfo.LayerAlignment;
         }
 
         public virtual void AssignSequenceCoordinates(LayoutGraph graph, ILayoutDataProvider data, ILayers layers, IDrawingDistanceCalculator calculator)
         {
-            long startTime = MAC.T();
+            long startTime = LangSupport.GetFixedTimeMillis();
             layoutData = data;
             distanceCalculator = calculator;
             int[] positions = new int[graph.NodeCount];
@@ -766,10 +839,10 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     SwimlaneDescriptor lane = layoutData.GetNodeData(node).SwimLaneDescriptor;
                     if (lane != null)
                     {
-                        SwimlaneDescriptor.RIE range = lane.TE(layerInfo);
-                        firstLane[index] = range.S();
-                        lastLane[index] = range.P();
-                        maxLane = Math.Max(maxLane, range.P());
+                        SwimlaneDescriptor.MinMaxSwimlaneIndex range = lane.GetMinMaxSwimlaneIndex(layerInfo);
+                        firstLane[index] = range.GetMinIndex();
+                        lastLane[index] = range.GetMaxIndex();
+                        maxLane = Math.Max(maxLane, range.GetMaxIndex());
                     }
                     else
                     {
@@ -779,9 +852,9 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 }
             }
 
-            // Edge straightening is used only when MaximumDuration is larger than graph.SS.
-            bool straighten = EdgeStraightening && MaximumDuration > graph.SS;
-            IDataProvider portGroupProvider = graph.GetDataProvider(OPE.EC);
+            // Edge straightening is used only when MaximumDuration is larger than graph.EdgeCount.
+            bool straighten = EdgeStraightening && MaximumDuration > graph.EdgeCount;
+            IDataProvider portGroupProvider = graph.GetDataProvider(StraightEdgesDpKey);
             IDataProvider alignProvider = graph.GetDataProvider("y.layout.hierarchic.incremental.SimlexNodePlacer.NODE_TO_ALIGN_WITH");
             IEdgeMap relaxedEdges = Maps.CreateIndexEdgeMap(new bool[graph.EdgeCount]);
             // Three ways to pick relaxed edges. With port groups or an align provider, every edge
@@ -794,7 +867,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 for (IEdgeCursor cursor = graph.GetEdgeCursor(); cursor.Ok; cursor.Next())
                 {
                     Edge edge = cursor.Edge;
-                    relaxedEdges.SetBool(edge, !alignedEdges.M(edge));
+                    relaxedEdges.SetBool(edge, !alignedEdges.GetBool(edge));
                 }
             }
             else if (straighten)
@@ -811,9 +884,9 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             MarkGroupBorderConflicts(layers, data, relaxedEdges, conflictEdges, positions);
 
             Graph auxGraph = new Graph();
-            // Aux nodes and edges are created in auxGraph from here on. QX.BE(auxGraph) at 1817 is
-            // paired with this call.
-            QX.SE(graph, auxGraph);
+            // Aux nodes and edges are created in auxGraph from here on. The abort handler is removed
+            // from auxGraph again at the end of this method.
+            AbortHandler.CopyHandler(graph, auxGraph);
             IEdgeMap weights = auxGraph.CreateEdgeMap();
             IEdgeMap minLengths = auxGraph.CreateEdgeMap();
             Node[] edgeNodes = new Node[graph.EdgeCount];
@@ -845,13 +918,13 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         SwimlaneDescriptor lane = layoutData.GetNodeData(node).SwimLaneDescriptor;
                         if (lane != null)
                         {
-                            int laneIndex = lane.RE;
+                            int laneIndex = lane.ComputedLaneIndex;
                             // Per lane, the largest left inset, right inset, minimum width and
                             // spacing weight over all its nodes is used.
-                            laneLeft[laneIndex] = Math.Max(laneLeft[laneIndex], lane.BE);
-                            laneRight[laneIndex] = Math.Max(laneRight[laneIndex], lane.EE);
-                            laneMinWidth[laneIndex] = Math.Max(laneMinWidth[laneIndex], lane.W);
-                            laneSpacingWeight[laneIndex] = Math.Max(laneSpacingWeight[laneIndex], lane.O);
+                            laneLeft[laneIndex] = Math.Max(laneLeft[laneIndex], lane.LeftLaneInset);
+                            laneRight[laneIndex] = Math.Max(laneRight[laneIndex], lane.RightLaneInset);
+                            laneMinWidth[laneIndex] = Math.Max(laneMinWidth[laneIndex], lane.MinimumLaneWidth);
+                            laneSpacingWeight[laneIndex] = Math.Max(laneSpacingWeight[laneIndex], lane.LaneTightness);
                         }
                     }
                 }
@@ -946,8 +1019,8 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             }
 
             int chainWeight = laneCount == 0 ? proxyWeight : laneProxyWeight;
-            IVC groupBeginNodes = new VAC();
-            IVC groupEndNodes = new VAC();
+            HashMap groupBeginNodes = new HashMap();
+            HashMap groupEndNodes = new HashMap();
             EdgeList groupEdges = new EdgeList();
             INodeMap shifts = Maps.CreateHashedNodeMap();
             INodeMap alignTargets = null;
@@ -961,7 +1034,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     {
                         // Targets with a port shift record it in shifts. GetDistance later
                         // subtracts the left node's shift and adds the right node's.
-                        alignedEdges.M(edge);
+                        alignedEdges.Add(edge);
                         if (HasPortShift(edge.Target, graph, layoutData))
                         {
                             shifts.SetDouble(edge.Target, graph.GetTargetPointRel(edge).X);
@@ -1009,14 +1082,14 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 Node normalAux = null;
                 Node previousNode = null;
                 Node previousAux = null;
-                IVC groupBeginToNode = new VAC();
+                HashMap groupBeginToNode = new HashMap();
                 Node topBorder = null;
                 Node topPort = null;
                 Node bottomBorder = null;
                 Node bottomPort = null;
-                DBE openTopGroups = new IES(16);
-                DBE openBottomGroups = new IES(16);
-                VAC proxyPairs = new VAC();
+                ObjectArrayList openTopGroups = new ObjectArrayList(16);
+                ObjectArrayList openBottomGroups = new ObjectArrayList(16);
+                HashMap proxyPairs = new HashMap();
                 // First pass over the layer: pair up proxies of each same-layer edge. The
                 // ProxyPair setters throw on a second assignment, so each end has at most one
                 // proxy.
@@ -1136,9 +1209,9 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         proxies.Add(node);
                     }
 
-                    if (nodeData.Type != NodeDataType.U)
+                    if (nodeData.Type != NodeDataType.ProxyForEdgeAtGroup)
                     {
-                        // For non-NodeDataType.U nodes, the smallest upper and lower offsets among the
+                        // For non-NodeDataType.ProxyForEdgeAtGroup nodes, the smallest upper and lower offsets among the
                         // node's in-edges, out-edges and flagged same-layer edges are found. A
                         // pending top or bottom border is then tied to this node with that offset
                         // subtracted.
@@ -1148,20 +1221,20 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         {
                             for (Edge edge = node.FirstInEdge; edge != null; edge = edge.NextInEdge)
                             {
-                                minUpper = Math.Min(minUpper, graph.ZC(edge).Z.S);
+                                minUpper = Math.Min(minUpper, graph.GetEdgeLayout(edge).TargetPoint.X);
                             }
                         }
                         if (node.OutDegree > 0)
                         {
                             for (Edge edge = node.FirstOutEdge; edge != null; edge = edge.NextOutEdge)
                             {
-                                minLower = Math.Min(minLower, graph.ZC(edge).I.S);
+                                minLower = Math.Min(minLower, graph.GetEdgeLayout(edge).SourcePoint.X);
                             }
                         }
                         for (ListCell edgeCell = nodeData.FirstSameLayerEdgeCell; edgeCell != null; edgeCell = edgeCell.Succ())
                         {
                             Edge edge = (Edge)edgeCell.Info;
-                            double offset = edge.Source == node ? graph.ZC(edge).I.S : graph.ZC(edge).Z.S;
+                            double offset = edge.Source == node ? graph.GetEdgeLayout(edge).SourcePoint.X : graph.GetEdgeLayout(edge).TargetPoint.X;
                             IEdgeData edgeData = data.GetEdgeData(edge);
                             if (edgeData != null)
                             {
@@ -1180,7 +1253,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                             if (bottomBorder != null)
                             {
                                 AddConstraintEdge(nodeMap[bottomBorder.Index], aux, Math.Max(0d, GetDistance(graph, layer, bottomBorder, null, shifts) - minLower), 0, auxGraph, weights, minLengths);
-                                // Clearing the border means only the first port node after a NodeDataType.U
+                                // Clearing the border means only the first port node after a NodeDataType.ProxyForEdgeAtGroup
                                 // node gets this constraint.
                                 bottomBorder = null;
                             }
@@ -1197,10 +1270,10 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         }
                     }
 
-                    if (nodeData.Type == NodeDataType.U)
+                    if (nodeData.Type == NodeDataType.ProxyForEdgeAtGroup)
                     {
-                        // A NodeDataType.U node with KE = 0 takes its side from the first entry of G,
-                        // defaulting to top when G is empty. Otherwise it counts as top when it
+                        // A NodeDataType.ProxyForEdgeAtGroup node with degree 0 takes its side from its first same-layer edge,
+                        // defaulting to top when it has none. Otherwise it counts as top when it
                         // has in-edges.
                         bool fromTop;
                         if (node.Degree == 0)
@@ -1225,18 +1298,18 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         {
                             if (topPort != null)
                             {
-                                // The NodeDataType.U node must stay right of the last top port node by that
+                                // The NodeDataType.ProxyForEdgeAtGroup node must stay right of the last top port node by that
                                 // node's largest upper offset plus the spacing, and never by a
                                 // negative amount.
                                 double maxOffset = double.MinValue;
                                 for (Edge edge = topPort.FirstInEdge; edge != null; edge = edge.NextInEdge)
                                 {
-                                    maxOffset = Math.Max(maxOffset, graph.ZC(edge).Z.S);
+                                    maxOffset = Math.Max(maxOffset, graph.GetEdgeLayout(edge).TargetPoint.X);
                                 }
                                 for (ListCell edgeCell = data.GetNodeData(topPort).FirstSameLayerEdgeCell; edgeCell != null; edgeCell = edgeCell.Succ())
                                 {
                                     Edge edge = (Edge)edgeCell.Info;
-                                    double offset = edge.Source == node ? graph.ZC(edge).I.S : graph.ZC(edge).Z.S;
+                                    double offset = edge.Source == node ? graph.GetEdgeLayout(edge).SourcePoint.X : graph.GetEdgeLayout(edge).TargetPoint.X;
                                     IEdgeData edgeData = data.GetEdgeData(edge);
                                     if (edgeData != null && edgeData.UpperSameLayerEdge)
                                     {
@@ -1246,7 +1319,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                                 AddConstraintEdge(nodeMap[topPort.Index], aux, Math.Max(0d, maxOffset + GetDistance(graph, layer, null, node, shifts)), 0, auxGraph, weights, minLengths);
                             }
                             // Only the innermost open group is tied here, at half the spacing from
-                            // its begin border. The stack is then cleared because the NodeDataType.U node
+                            // its begin border. The stack is then cleared because the NodeDataType.ProxyForEdgeAtGroup node
                             // follows all of them.
                             if (openTopGroups.Count > 0)
                             {
@@ -1269,12 +1342,12 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                                 double maxOffset = double.MinValue;
                                 for (Edge edge = bottomPort.FirstOutEdge; edge != null; edge = edge.NextOutEdge)
                                 {
-                                    maxOffset = Math.Max(maxOffset, graph.ZC(edge).I.S);
+                                    maxOffset = Math.Max(maxOffset, graph.GetEdgeLayout(edge).SourcePoint.X);
                                 }
                                 for (ListCell edgeCell = data.GetNodeData(bottomPort).FirstSameLayerEdgeCell; edgeCell != null; edgeCell = edgeCell.Succ())
                                 {
                                     Edge edge = (Edge)edgeCell.Info;
-                                    double offset = edge.Source == node ? graph.ZC(edge).I.S : graph.ZC(edge).Z.S;
+                                    double offset = edge.Source == node ? graph.GetEdgeLayout(edge).SourcePoint.X : graph.GetEdgeLayout(edge).TargetPoint.X;
                                     IEdgeData edgeData = data.GetEdgeData(edge);
                                     if (edgeData != null && !edgeData.UpperSameLayerEdge)
                                     {
@@ -1300,7 +1373,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     }
                     else if (previousNode == null)
                     {
-                        // The first non-NodeDataType.U node of a layer is bounded by the left border of its
+                        // The first non-NodeDataType.ProxyForEdgeAtGroup node of a layer is bounded by the left border of its
                         // first lane, or by leftBorder when it is in lane 0 or no lane. The bound
                         // is spacing plus half its width, plus the lane's left inset.
                         if (firstLane[index] > 0)
@@ -1359,8 +1432,8 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                                 AddConstraintEdge(previousAux, aux, graph.GetWidth(previousNode) * 0.5 + GetDistance(graph, layer, previousNode, node, shifts), previousNode == owner ? 1 : 0, auxGraph, weights, minLengths);
                             }
                             upMaxCenter = Math.Max(upMaxCenter, graph.GetCenterY(node));
-                            // The up and down chains are tied only where their OC values overlap,
-                            // meaning the down chain's smallest OC is not greater than this
+                            // The up and down chains are tied only where their center y values overlap,
+                            // meaning the down chain's smallest center y is not greater than this
                             // node's. The reset means one tie per overlap.
                             if (downAux != null && downOwner != owner && downMinCenter <= graph.GetCenterY(node))
                             {
@@ -1394,13 +1467,13 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                             downOwner = owner;
                         }
                     }
-                    else if (nodeData.Type != NodeDataType.U)
+                    else if (nodeData.Type != NodeDataType.ProxyForEdgeAtGroup)
                     {
                         if (downAux != null)
                         {
                             // A normal node closes both chains. The link gets weight 1 only when
                             // the chain's last node belongs to this node.
-                            int weight = downData.Type == NodeDataType.U || downData.AssociatedNode != node ? 0 : 1;
+                            int weight = downData.Type == NodeDataType.ProxyForEdgeAtGroup || downData.AssociatedNode != node ? 0 : 1;
                             AddConstraintEdge(downAux, aux, graph.GetWidth(node) * 0.5 + GetDistance(graph, layer, downNode, node, shifts), weight, auxGraph, weights, minLengths);
                             downMinCenter = double.MaxValue;
                             downAux = null;
@@ -1410,7 +1483,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         }
                         if (upAux != null)
                         {
-                            int weight = upData.Type == NodeDataType.U || upData.AssociatedNode != node ? 0 : 1;
+                            int weight = upData.Type == NodeDataType.ProxyForEdgeAtGroup || upData.AssociatedNode != node ? 0 : 1;
                             AddConstraintEdge(upAux, aux, graph.GetWidth(node) * 0.5 + GetDistance(graph, layer, upNode, node, shifts), weight, auxGraph, weights, minLengths);
                             upMaxCenter = double.MinValue;
                             upAux = null;
@@ -1466,8 +1539,8 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                             {
                                 second = layoutData.GetNodeData(sameLayerEdge.Source).Position > layoutData.GetNodeData(sameLayerEdge.Target).Position ? sameLayerEdge.Source : sameLayerEdge.Target;
                             }
-                            Node secondAux = nodeMap[second.U];
-                            Node firstAux = nodeMap[first.U];
+                            Node secondAux = nodeMap[second.Index];
+                            Node firstAux = nodeMap[first.Index];
                             // The proxy pair gets a weight-1 spacing edge from First to Second. A
                             // missing proxy falls back to the endpoint with the smaller or larger
                             // J. An unmapped end means the other endpoint has not been visited
@@ -1518,9 +1591,9 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         Node other = sameLayerEdge.Opposite(proxyOwner);
                         INodeData otherData = layoutData.GetNodeData(other);
                         INodeData ownerData = layoutData.GetNodeData(proxyOwner);
-                        // A proxy whose edge leads to a NodeDataType.U node is ordered against it by the J
+                        // A proxy whose edge leads to a NodeDataType.ProxyForEdgeAtGroup node is ordered against it by the J
                         // values of the owner and the other node.
-                        if (otherData.Type == NodeDataType.U)
+                        if (otherData.Type == NodeDataType.ProxyForEdgeAtGroup)
                         {
                             Node otherAux = nodeMap[other.Index];
                             Node proxyAux = nodeMap[proxy.Index];
@@ -1536,7 +1609,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     }
                 }
 
-                // The last non-NodeDataType.U node is bounded by rightBorder and by the right border of its
+                // The last non-NodeDataType.ProxyForEdgeAtGroup node is bounded by rightBorder and by the right border of its
                 // last lane.
                 if (previousNode != null)
                 {
@@ -1670,7 +1743,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 }
                 // A weight that was positive before damping never drops below 1, so the edge still
                 // gets an edge node at 1500. A zero weight stays zero and no edge node is created.
-                edgeWeights[edgeIndex] = MAC.S(originalWeight > 0d ? Math.Max(1d, weight) : 0d);
+                edgeWeights[edgeIndex] = (int)(originalWeight > 0d ? Math.Max(1d, weight) : 0d);
             }
 
             if (laneBorders != null)
@@ -1723,13 +1796,13 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                                 double targetOffset = Scale * graph.GetTargetPointRel(edge).X;
                                 if (sourceOffset > targetOffset)
                                 {
-                                    int length = MAC.S(MAC.I(sourceOffset - targetOffset));
+                                    int length = (int)(Math.Floor(sourceOffset - targetOffset + 0.5));
                                     minLengths.SetInt(toSource, 0);
                                     minLengths.SetInt(toTarget, length);
                                 }
                                 else
                                 {
-                                    int length = MAC.S(MAC.I(targetOffset - sourceOffset));
+                                    int length = (int)(Math.Floor(targetOffset - sourceOffset + 0.5));
                                     minLengths.SetInt(toSource, length);
                                     minLengths.SetInt(toTarget, 0);
                                 }
@@ -1786,16 +1859,16 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         weights.SetInt(toAnchor, anchorWeight);
                         weights.SetInt(toNode, anchorWeight);
                         // Whichever side x falls on carries the whole length, and the other edge
-                        // gets 0. For example, YC = -1.5 gives toAnchor 3780 and toNode 0.
+                        // gets 0. For example, a center x of -1.5 gives toAnchor 3780 and toNode 0.
                         double x = Scale * graph.GetCenterX(node);
                         if (x > 0d)
                         {
                             minLengths.SetInt(toAnchor, 0);
-                            minLengths.SetInt(toNode, MAC.S(MAC.I(x)));
+                            minLengths.SetInt(toNode, (int)(Math.Floor(x + 0.5)));
                         }
                         else
                         {
-                            minLengths.SetInt(toAnchor, MAC.S(MAC.I(-x)));
+                            minLengths.SetInt(toAnchor, (int)(Math.Floor(-x + 0.5)));
                             minLengths.SetInt(toNode, 0);
                         }
                     }
@@ -1859,7 +1932,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 int[] leftRanks = new int[auxGraph.NodeCount];
                 // Each solve gets whatever is left of maximumDuration since this method started.
                 // In balanced mode the second solve therefore gets less time than the first.
-                long remaining = maximumDuration - MAC.T() + startTime;
+                long remaining = maximumDuration - LangSupport.GetFixedTimeMillis() + startTime;
                 RankAssignments.Simplex(auxGraph, Maps.CreateIndexNodeMap(leftRanks), (IDataProvider)weights, (IDataProvider)minLengths, remaining);
                 if (fixedAnchor != null)
                 {
@@ -1870,7 +1943,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     ShiftFixedNodes(graph, layers, data, shift, leftRanks, nodeMap);
                 }
                 int[] rightRanks = new int[auxGraph.NodeCount];
-                // The second solve runs on the aux graph after UE has been applied to every edge.
+                // The second solve runs on the aux graph after every edge has been reversed.
                 // Its ranks are negated at 1658 and added to leftRanks, so each x is (left + right
                 // + offset) × 1/5040, the mean of the two solutions in Scale units.
                 for (IEdgeCursor cursor = auxGraph.GetEdgeCursor(); cursor.Ok; cursor.Next())
@@ -1878,7 +1951,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     auxGraph.ReverseEdge(cursor.Edge);
                 }
                 // edgeNodes is null for edges that got no edge node (zero weight or a shared aux
-                // node), and those are skipped. Each edge node's two edges go through UE once more
+                // node), and those are skipped. Each edge node's two edges are reversed once more
                 // and swap their minimum lengths.
                 for (int i = 0; i < edgeNodes.Length; i++)
                 {
@@ -1886,7 +1959,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     if (edgeNode != null)
                     {
                         Edge first = edgeNode.FirstInEdge;
-                        Edge second = first.CE;
+                        Edge second = first.NextInEdge;
                         auxGraph.ReverseEdge(first);
                         auxGraph.ReverseEdge(second);
                         int firstLength = minLengths.GetInt(first);
@@ -1895,7 +1968,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         minLengths.SetInt(second, firstLength);
                     }
                 }
-                remaining = maximumDuration - MAC.T() + startTime;
+                remaining = maximumDuration - LangSupport.GetFixedTimeMillis() + startTime;
                 RankAssignments.Simplex(auxGraph, Maps.CreateIndexNodeMap(rightRanks), (IDataProvider)weights, (IDataProvider)minLengths, remaining);
                 for (int i = 0; i < rightRanks.Length; i++)
                 {
@@ -1972,7 +2045,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             else
             {
                 int[] ranks = new int[auxGraph.NodeCount];
-                long remaining = maximumDuration - MAC.T() + startTime;
+                long remaining = maximumDuration - LangSupport.GetFixedTimeMillis() + startTime;
                 RankAssignments.Simplex(auxGraph, Maps.CreateIndexNodeMap(ranks), (IDataProvider)weights, (IDataProvider)minLengths, remaining);
                 // This is 1/2520 = 1/Scale, since a single rank set is used.
                 scale = 0.0003968253968253968;
@@ -2027,10 +2100,10 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                             sides.Add(new NodeSide(node, true, node.OutDegree));
                         }
                     }
-                    sides.XE(new DegreeComparer());
+                    sides.Sort(new DegreeComparer());
                     for (ICursor cursor = sides.Cursor(); cursor.Ok; cursor.Next())
                     {
-                        NodeSide side = (NodeSide)cursor.Size;
+                        NodeSide side = (NodeSide)cursor.Current;
                         DistributeNodePorts(side.Node, graph, layoutData, 0.5, side.Outgoing);
                     }
                 }
@@ -2067,14 +2140,14 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         SwimlaneDescriptor lane = layoutData.GetNodeData(node).SwimLaneDescriptor;
                         if (lane != null)
                         {
-                            int laneIndex = lane.RE;
-                            lane.SE(laneLeft[laneIndex]);
-                            lane.NE(laneRight[laneIndex] - laneLeft[laneIndex]);
+                            int laneIndex = lane.ComputedLaneIndex;
+                            lane.SetComputedLanePosition(laneLeft[laneIndex]);
+                            lane.SetComputedLaneWidth(laneRight[laneIndex] - laneLeft[laneIndex]);
                         }
                     }
                 }
             }
-            QX.BE(auxGraph);
+            AbortHandler.RemoveFromGraph(auxGraph);
             // These fields are read by the comparers and GetMinimumDistance only during this call,
             // and are cleared here.
             layoutData = null;
@@ -2091,10 +2164,10 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 {
                     Node node = (Node)cell.Info;
                     INodeData nodeData = layoutData.GetNodeData(node);
-                    DVE.OKE groupData = (object)nodeData as DVE.OKE;
+                    INodeDataWriter groupData = (object)nodeData as INodeDataWriter;
                     if (groupData != null)
                     {
-                        groupData.P(position);
+                        groupData.SetIndex(position);
                     }
                 }
             }
@@ -2103,14 +2176,14 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// <summary>
         /// Builds a conflict graph over the layer's non-conflict edges. Edges sharing a non-normal
         /// source or target conflict, and crossing edges conflict. The edges returned are the nodes
-        /// reported by AEE.P.
+        /// reported by IndependentSets.GetIndependentSet.
         /// </summary>
         private EdgeList FindStraightEdges(EdgeList edges, IDataProvider conflicts)
         {
             Graph conflictGraph = new Graph();
-            IAC seenSources = new IAC();
+            HashSet seenSources = new HashSet();
             NodeList sources = new NodeList();
-            IAC seenTargets = new IAC();
+            HashSet seenTargets = new HashSet();
             NodeList targets = new NodeList();
             IEdgeMap edgeToNode = Maps.CreateHashedEdgeMap();
             INodeMap nodeToEdge = Maps.CreateHashedNodeMap();
@@ -2121,11 +2194,11 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 {
                     continue;
                 }
-                if (seenSources.M(edge.Source))
+                if (seenSources.Add(edge.Source))
                 {
                     sources.Add(edge.Source);
                 }
-                if (seenTargets.M(edge.Target))
+                if (seenTargets.Add(edge.Target))
                 {
                     targets.Add(edge.Target);
                 }
@@ -2142,7 +2215,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 {
                     continue;
                 }
-                Edge[] outEdges = new EdgeList(source.GetOutEdgeCursor()).YS();
+                Edge[] outEdges = new EdgeList(source.GetOutEdgeCursor()).ToEdgeArray();
                 for (int i = 0; i < outEdges.Length; i++)
                 {
                     if (conflicts.GetBool(outEdges[i]))
@@ -2157,7 +2230,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                             continue;
                         }
                         Node second = (Node)edgeToNode.Get(outEdges[j]);
-                        if (first.WE(second) == null)
+                        if (first.GetEdgeTo(second) == null)
                         {
                             conflictGraph.CreateEdge(first, second);
                         }
@@ -2173,7 +2246,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 {
                     continue;
                 }
-                Edge[] inEdges = new EdgeList(target.GetInEdgeCursor()).YS();
+                Edge[] inEdges = new EdgeList(target.GetInEdgeCursor()).ToEdgeArray();
                 for (int i = 0; i < inEdges.Length; i++)
                 {
                     if (conflicts.GetBool(inEdges[i]))
@@ -2188,7 +2261,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                             continue;
                         }
                         Node second = (Node)edgeToNode.Get(inEdges[j]);
-                        if (first.WE(second) == null)
+                        if (first.GetEdgeTo(second) == null)
                         {
                             conflictGraph.CreateEdge(first, second);
                         }
@@ -2222,7 +2295,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             }
 
             EdgeList result = new EdgeList();
-            NodeList independent = AEE.P(conflictGraph);
+            NodeList independent = IndependentSets.GetIndependentSet(conflictGraph);
             for (INodeCursor cursor = independent.Nodes(); cursor.Ok; cursor.Next())
             {
                 Edge edge = (Edge)nodeToEdge.Get(cursor.Node);
@@ -2264,7 +2337,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         }
 
         /// <summary>
-        /// Moves solved ranks layer by layer so every fixed node lands exactly on its current x (YC
+        /// Moves solved ranks layer by layer so every fixed node lands exactly on its current x (center x
         /// times Scale, minus the offset). Free nodes between fixed ones are shifted or stretched
         /// so their order is kept. It does nothing unless handleFixedNodes is set.
         /// </summary>
@@ -2277,10 +2350,10 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             for (int i = 0; i < layers.Size(); i++)
             {
                 ILayer layer = layers.GetLayer(i);
-                Node[] nodes = layer.List.BC();
+                Node[] nodes = layer.List.ToNodeArray();
                 // Nodes are visited in solved rank order, not list order, because the shift rules
                 // below only work between consecutive fixed nodes on the axis.
-                JVC.S((Array)nodes, new RankComparer(nodeMap, ranks));
+                ArrayUtilities.SortArrayWithComparer((Array)nodes, new RankComparer(nodeMap, ranks));
                 int lastFixed = -1;
                 int lastShift = 0;
                 for (int j = 0; j < nodes.Length; j++)
@@ -2292,7 +2365,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     }
                     // This is the rank change needed to put this fixed node on its x. For example,
                     // x = 2 gives 5040; with offset 0 and rank 5000 the shift is 40.
-                    int shift = MAC.S(MAC.I(graph.GetCenterX(node) * Scale)) - (offset + ranks[nodeMap[node.Index].Index]);
+                    int shift = (int)(Math.Floor(graph.GetCenterX(node) * Scale + 0.5)) - (offset + ranks[nodeMap[node.Index].Index]);
                     if (shift != 0 || lastShift != 0)
                     {
                         if (lastFixed == -1)
@@ -2340,7 +2413,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                                     // Worked example: start 0, end 100, lastShift 10, shift 0. A
                                     // node at rank 50 has ratio 0.5 and becomes 10 + 0.5 × 90 =
                                     // 55.
-                                    ranks[nodeMap[nodeIndex].Index] = start + lastShift + MAC.S(MAC.I(ratio * (end + shift - (start + lastShift))));
+                                    ranks[nodeMap[nodeIndex].Index] = start + lastShift + (int)(Math.Floor(ratio * (end + shift - (start + lastShift)) + 0.5));
                                 }
                             }
                         }
@@ -2365,7 +2438,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 
         private void AddConstraintEdge(Node from, Node to, double minLength, double weight, Graph auxGraph, IEdgeMap weights, IEdgeMap minLengths)
         {
-            AddConstraintEdge(from, to, minLength, MAC.S(MAC.I(weight)), auxGraph, weights, minLengths);
+            AddConstraintEdge(from, to, minLength, (int)(Math.Floor(weight + 0.5)), auxGraph, weights, minLengths);
         }
 
         /// <summary>
@@ -2378,7 +2451,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             weights.SetInt(edge, weight);
             if (minLength > 0d)
             {
-                int length = MAC.S(Math.Ceiling(Scale * minLength));
+                int length = (int)(Math.Ceiling(Scale * minLength));
                 minLengths.SetInt(edge, length);
             }
             else
@@ -2460,7 +2533,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     if (end.Refers(edge))
                     {
                         found = true;
-                        end.LocalOffset = new YPoint(shift, end.LocalOffset.P);
+                        end.LocalOffset = new YPoint(shift, end.LocalOffset.Y);
                     }
                     else if (found)
                     {
@@ -2478,12 +2551,12 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 // useMaximum uses the larger count on both sides, which gives equal steps.
                 double beforeStep = Math.Max(0d, (halfWidth + shift) / (beforeCount + spacing));
                 double position = shift;
-                before.WE();
+                before.Reverse();
                 for (ICursor cursor = before.Cursor(); cursor.Ok; cursor.Next())
                 {
                     EdgeEnd end = (EdgeEnd)cursor.Current;
                     position -= beforeStep;
-                    end.LocalOffset = new YPoint(position, end.LocalOffset.P);
+                    end.LocalOffset = new YPoint(position, end.LocalOffset.Y);
                 }
                 int afterCount = useMaximum ? Math.Max(before.Count, after.Count) : after.Count;
                 double afterStep = Math.Max(0d, (halfWidth - shift) / (afterCount + spacing));
@@ -2492,7 +2565,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 {
                     EdgeEnd end = (EdgeEnd)cursor.Current;
                     position += afterStep;
-                    end.LocalOffset = new YPoint(position, end.LocalOffset.P);
+                    end.LocalOffset = new YPoint(position, end.LocalOffset.Y);
                 }
             }
             if (!IsGroupingNode(edge.Target, data))
@@ -2510,7 +2583,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 if (end.Refers(edge))
                 {
                     targetFound = true;
-                    end.OppositeOffset = new YPoint(targetShift, end.OppositeOffset.P);
+                    end.OppositeOffset = new YPoint(targetShift, end.OppositeOffset.Y);
                 }
                 else if (targetFound)
                 {
@@ -2525,12 +2598,12 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             int targetBeforeCount = useMaximum ? Math.Max(targetBefore.Count, targetAfter.Count) : targetBefore.Count;
             double targetBeforeStep = Math.Max(0d, (targetHalfWidth + targetShift) / (targetBeforeCount + spacing));
             double targetPosition = targetShift;
-            targetBefore.WE();
+            targetBefore.Reverse();
             for (ICursor cursor = targetBefore.Cursor(); cursor.Ok; cursor.Next())
             {
                 EdgeEnd end = (EdgeEnd)cursor.Current;
                 targetPosition -= targetBeforeStep;
-                end.OppositeOffset = new YPoint(targetPosition, end.OppositeOffset.P);
+                end.OppositeOffset = new YPoint(targetPosition, end.OppositeOffset.Y);
             }
             int targetAfterCount = useMaximum ? Math.Max(targetBefore.Count, targetAfter.Count) : targetAfter.Count;
             double targetAfterStep = Math.Max(0d, (targetHalfWidth - targetShift) / (targetAfterCount + spacing));
@@ -2539,7 +2612,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 EdgeEnd end = (EdgeEnd)cursor.Current;
                 targetPosition += targetAfterStep;
-                end.OppositeOffset = new YPoint(targetPosition, end.OppositeOffset.P);
+                end.OppositeOffset = new YPoint(targetPosition, end.OppositeOffset.Y);
             }
         }
 
@@ -2564,7 +2637,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 {
                     EdgeEnd end = (EdgeEnd)cursor.Current;
                     remaining--;
-                    double x = end.OppositePoint.S;
+                    double x = end.OppositePoint.X;
                     // An anchor needs room for the pending group (3 units per end, plus 1) to its
                     // left, and for every remaining end (3 units each, plus 1) to its right. For
                     // example, lastX 0 with 2 pending ends needs x > 9.
@@ -2572,8 +2645,8 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         && x - lastX > MinimumPortDistance * (group.Count + 1)
                         && right - x > MinimumPortDistance * (remaining + 1))
                     {
-                        lastX = end.OppositePoint.S;
-                        end.LocalPoint = new YPoint(lastX, end.LocalPoint.P);
+                        lastX = end.OppositePoint.X;
+                        end.LocalPoint = new YPoint(lastX, end.LocalPoint.Y);
                         anchors.Add(end);
                         groups.Add(group);
                         group = new YList();
@@ -2583,12 +2656,12 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         group.Add(end);
                     }
                 }
-                if (anchors.G)
+                if (anchors.IsEmpty())
                 {
                     return;
                 }
                 groups.Add(group);
-                DistributeEnds((EdgeEnd[])anchors.GE(new EdgeEnd[anchors.Count]), groups, graph, true, spacing, false);
+                DistributeEnds((EdgeEnd[])anchors.ToArray(new EdgeEnd[anchors.Count]), groups, graph, true, spacing, false);
                 return;
             }
             YList inEnds = CollectInEnds(node, data, graph);
@@ -2601,13 +2674,13 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 EdgeEnd end = (EdgeEnd)cursor.Current;
                 inRemaining--;
-                double x = end.LocalPoint.S;
+                double x = end.LocalPoint.X;
                 if (CanMove(end, graph, false) && x > lastInX
                     && x - lastInX > MinimumPortDistance * (inGroup.Count + 1)
                     && right - x > MinimumPortDistance * (inRemaining + 1))
                 {
-                    lastInX = end.LocalPoint.S;
-                    end.OppositePoint = new YPoint(lastInX, end.OppositePoint.P);
+                    lastInX = end.LocalPoint.X;
+                    end.OppositePoint = new YPoint(lastInX, end.OppositePoint.Y);
                     inAnchors.Add(end);
                     inGroups.Add(inGroup);
                     inGroup = new YList();
@@ -2617,12 +2690,12 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     inGroup.Add(end);
                 }
             }
-            if (inAnchors.G)
+            if (inAnchors.IsEmpty())
             {
                 return;
             }
             inGroups.Add(inGroup);
-            DistributeEnds((EdgeEnd[])inAnchors.GE(new EdgeEnd[inAnchors.Count]), inGroups, graph, false, spacing, false);
+            DistributeEnds((EdgeEnd[])inAnchors.ToArray(new EdgeEnd[inAnchors.Count]), inGroups, graph, false, spacing, false);
         }
 
         /// <summary>
@@ -2634,31 +2707,31 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         {
             if (local)
             {
-                YRectangle box = graph.PN(end.LocalNode);
-                double x = end.OppositePoint.S;
+                YRectangle box = graph.GetBoundingBox(end.LocalNode);
+                double x = end.OppositePoint.X;
                 PortConstraint constraint = end.LocalConstraint;
-                if (constraint != null && (constraint.D || !constraint.U))
+                if (constraint != null && (constraint.Strong || !constraint.AtSouth))
                 {
                     return false;
                 }
-                if (!(x > box.KS))
+                if (!(x > box.X))
                 {
                     return false;
                 }
-                return x < box.KS + box.HE;
+                return x < box.X + box.Width;
             }
-            YRectangle oppositeBox = graph.PN(end.OppositeNode);
-            double localX = end.LocalPoint.S;
+            YRectangle oppositeBox = graph.GetBoundingBox(end.OppositeNode);
+            double localX = end.LocalPoint.X;
             PortConstraint oppositeConstraint = end.OppositeConstraint;
-            if (oppositeConstraint != null && (oppositeConstraint.D || !oppositeConstraint.H))
+            if (oppositeConstraint != null && (oppositeConstraint.Strong || !oppositeConstraint.AtNorth))
             {
                 return false;
             }
-            if (!(localX > oppositeBox.KS))
+            if (!(localX > oppositeBox.X))
             {
                 return false;
             }
-            return localX < oppositeBox.KS + oppositeBox.HE;
+            return localX < oppositeBox.X + oppositeBox.Width;
         }
 
         /// <summary>
@@ -2685,9 +2758,9 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             for (int i = 0; i < anchors.Length; i++)
             {
                 EdgeEnd anchor = anchors[i];
-                double anchorX = outgoing ? anchor.LocalPoint.S : anchor.OppositePoint.S;
+                double anchorX = outgoing ? anchor.LocalPoint.X : anchor.OppositePoint.X;
                 YList group = (YList)groupCursor.Current;
-                if (!group.G)
+                if (!group.IsEmpty())
                 {
                     int size = uniform ? maxGroupSize : group.Count;
                     // The first group shares the space from the node's left side using size +
@@ -2696,7 +2769,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     // 15.
                     double divisor = i == 0 ? size + spacing : size + 1;
                     double step = (anchorX - lastX) / divisor;
-                    group.WE();
+                    group.Reverse();
                     double x = anchorX;
                     for (ICursor cursor = group.Cursor(); cursor.Ok; cursor.Next())
                     {
@@ -2704,11 +2777,11 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                         x -= step;
                         if (outgoing)
                         {
-                            end.LocalPoint = new YPoint(x, end.LocalPoint.P);
+                            end.LocalPoint = new YPoint(x, end.LocalPoint.Y);
                         }
                         else
                         {
-                            end.OppositePoint = new YPoint(x, end.OppositePoint.P);
+                            end.OppositePoint = new YPoint(x, end.OppositePoint.Y);
                         }
                     }
                 }
@@ -2716,7 +2789,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 groupCursor.Next();
             }
             YList lastGroup = (YList)groupCursor.Current;
-            if (lastGroup.G)
+            if (lastGroup.IsEmpty())
             {
                 return;
             }
@@ -2735,11 +2808,11 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 position += lastStep;
                 if (outgoing)
                 {
-                    end.LocalPoint = new YPoint(position, end.LocalPoint.P);
+                    end.LocalPoint = new YPoint(position, end.LocalPoint.Y);
                 }
                 else
                 {
-                    end.OppositePoint = new YPoint(position, end.OppositePoint.P);
+                    end.OppositePoint = new YPoint(position, end.OppositePoint.Y);
                 }
             }
         }
@@ -2753,11 +2826,11 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             PortConstraint sourceConstraint = edgeData.SourcePortConstraint;
             if (sourceConstraint != null)
             {
-                if (sourceConstraint.D && !allowStrong)
+                if (sourceConstraint.Strong && !allowStrong)
                 {
                     return false;
                 }
-                if (!sourceConstraint.U)
+                if (!sourceConstraint.AtSouth)
                 {
                     return false;
                 }
@@ -2767,11 +2840,11 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 return true;
             }
-            if (targetConstraint.D && !allowStrong)
+            if (targetConstraint.Strong && !allowStrong)
             {
                 return false;
             }
-            return targetConstraint.H;
+            return targetConstraint.AtNorth;
         }
 
         /// <summary>
@@ -2786,7 +2859,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 Edge edge = cursor.Edge;
                 IEdgeData edgeData = data.GetEdgeData(edge);
-                if (edgeData.SourcePortConstraint == null || !edgeData.SourcePortConstraint.D)
+                if (edgeData.SourcePortConstraint == null || !edgeData.SourcePortConstraint.Strong)
                 {
                     ends.Add(new EdgeEnd(edge, graph, data, false));
                 }
@@ -2798,17 +2871,17 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 {
                     Edge edge = (Edge)cell.Info;
                     IEdgeData edgeData = data.GetEdgeData(edge);
-                    if (edge.Source == node && edgeData.SourcePortConstraint != null && !edgeData.SourcePortConstraint.D && edgeData.SourcePortConstraint.J == PortSide.South)
+                    if (edge.Source == node && edgeData.SourcePortConstraint != null && !edgeData.SourcePortConstraint.Strong && edgeData.SourcePortConstraint.Side == PortSide.South)
                     {
                         ends.Add(new EdgeEnd(edge, graph, data, false));
                     }
-                    else if (edge.Target == node && edgeData.TargetPortConstraint != null && !edgeData.TargetPortConstraint.D && edgeData.TargetPortConstraint.J == PortSide.South)
+                    else if (edge.Target == node && edgeData.TargetPortConstraint != null && !edgeData.TargetPortConstraint.Strong && edgeData.TargetPortConstraint.Side == PortSide.South)
                     {
                         ends.Add(new EdgeEnd(edge, graph, data, true));
                     }
                 }
             }
-            ends.XE(new LocalPointComparer());
+            ends.Sort(new LocalPointComparer());
             return ends;
         }
 
@@ -2823,7 +2896,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 Edge edge = cursor.Edge;
                 IEdgeData edgeData = data.GetEdgeData(edge);
-                if (edgeData.TargetPortConstraint == null || !edgeData.TargetPortConstraint.D)
+                if (edgeData.TargetPortConstraint == null || !edgeData.TargetPortConstraint.Strong)
                 {
                     ends.Add(new EdgeEnd(edge, graph, data, false));
                 }
@@ -2835,17 +2908,17 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 {
                     Edge edge = (Edge)cell.Info;
                     IEdgeData edgeData = data.GetEdgeData(edge);
-                    if (edge.Target == node && edgeData.TargetPortConstraint != null && !edgeData.TargetPortConstraint.D && edgeData.TargetPortConstraint.J == PortSide.North)
+                    if (edge.Target == node && edgeData.TargetPortConstraint != null && !edgeData.TargetPortConstraint.Strong && edgeData.TargetPortConstraint.Side == PortSide.North)
                     {
                         ends.Add(new EdgeEnd(edge, graph, data, false));
                     }
-                    else if (edge.Source == node && edgeData.SourcePortConstraint != null && !edgeData.SourcePortConstraint.D && edgeData.SourcePortConstraint.J == PortSide.North)
+                    else if (edge.Source == node && edgeData.SourcePortConstraint != null && !edgeData.SourcePortConstraint.Strong && edgeData.SourcePortConstraint.Side == PortSide.North)
                     {
                         ends.Add(new EdgeEnd(edge, graph, data, true));
                     }
                 }
             }
-            ends.XE(new OppositePointComparer());
+            ends.Sort(new OppositePointComparer());
             return ends;
         }
 
@@ -2856,7 +2929,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// </summary>
         private void MarkWeightedEdges(LayoutGraph graph, ILayers layers, ILayoutDataProvider data, IEdgeMap alignedEdges, IDataProvider alignProvider)
         {
-            int[] positions = new int[graph.BS];
+            int[] positions = new int[graph.NodeCount];
             int layerCount = layers.Size();
             int position = 0;
             for (INodeCursor cursor = layers.GetLayer(0).List.Nodes(); cursor.Ok; cursor.Next())
@@ -2896,7 +2969,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         {
             IEdgeData edgeData = data.GetEdgeData(edge);
             Edge original = edgeData.AssociatedEdge != null ? edgeData.AssociatedEdge : edge;
-            IDataProvider portGroupProvider = graph.GetDataProvider(OPE.EC);
+            IDataProvider portGroupProvider = graph.GetDataProvider(StraightEdgesDpKey);
             bool aligned = alignProvider != null && alignProvider.Get(edge.Target) == (object)edge.Source;
             if (portGroupProvider != null)
             {
@@ -2910,7 +2983,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         }
 
         /// <summary>
-        /// Greedy selection: the heaviest segment wins, with ties going to the smallest K.KE. Its
+        /// Greedy selection: the heaviest segment wins, with ties going to the smallest K.Degree. Its
         /// conflict neighbours are removed, and this repeats until no segment is left.
         /// </summary>
         private void SelectNonCrossing(YList segments, IEdgeMap selected)
@@ -2919,15 +2992,15 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             INodeMap nodeToSegment = Maps.CreateHashedNodeMap();
             for (ICursor cursor = segments.Cursor(); cursor.Ok; cursor.Next())
             {
-                Segment segment = (Segment)cursor.Size;
+                Segment segment = (Segment)cursor.Current;
                 segment.K = conflictGraph.CreateNode();
                 nodeToSegment.Set(segment.K, segment);
             }
-            YList sorted = new YList((DES)segments);
-            sorted.XE(new TargetOrderComparer());
+            YList sorted = new YList((ICollection<object>)segments);
+            sorted.Sort(new TargetOrderComparer());
             for (ICursor cursor = segments.Cursor(); cursor.Ok; cursor.Next())
             {
-                Segment segment = (Segment)cursor.Size;
+                Segment segment = (Segment)cursor.Current;
                 for (ICursor otherCursor = sorted.Cursor(); otherCursor.Ok; otherCursor.Next())
                 {
                     Segment other = (Segment)otherCursor.Current;
@@ -2953,7 +3026,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     conflictGraph.CreateEdge(segment.K, other.K);
                 }
             }
-            sorted.XE(new WeightDescendingComparer());
+            sorted.Sort(new WeightDescendingComparer());
             Segment best = PickBestSegment(sorted);
             while (best != null)
             {
@@ -2962,10 +3035,10 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 {
                     Node neighbor = cursor.Node;
                     Segment conflicting = (Segment)nodeToSegment.Get(neighbor);
-                    conflictGraph.QE(conflicting.K);
+                    conflictGraph.RemoveNode(conflicting.K);
                     conflicting.K = null;
                 }
-                conflictGraph.QE(best.K);
+                conflictGraph.RemoveNode(best.K);
                 best = PickBestSegment(sorted);
             }
         }
@@ -2989,17 +3062,17 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 {
                     break;
                 }
-                if (segment.K.KE >= bestDegree)
+                if (segment.K.Degree >= bestDegree)
                 {
                     continue;
                 }
                 bestWeight = segment.L;
-                bestDegree = segment.K.KE;
+                bestDegree = segment.K.Degree;
                 bestCell = cell;
             }
             if (bestCell != null)
             {
-                return (Segment)segments.ME(bestCell);
+                return (Segment)segments.RemoveCell(bestCell);
             }
             return null;
         }
@@ -3025,7 +3098,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// Orders edges by the J of their target's data. It reads layoutData, so it is only valid
         /// during AssignSequenceCoordinates.
         /// </summary>
-        private sealed class TargetPositionComparer : IComparer
+        private sealed class TargetPositionComparer : IComparer<object>
         {
             private readonly SimplexNodePlacer placer;
 
@@ -3036,11 +3109,11 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 
             public int Compare(object o1, object o2)
             {
-                return TLE.I(placer.layoutData.T(((Edge)o1).Target).J, placer.layoutData.T(((Edge)o2).Target).J);
+                return Comparers.CompareInts(placer.layoutData.GetNodeData(((Edge)o1).Target).Position, placer.layoutData.GetNodeData(((Edge)o2).Target).Position);
             }
         }
 
-        private sealed class SourcePositionComparer : IComparer
+        private sealed class SourcePositionComparer : IComparer<object>
         {
             private readonly SimplexNodePlacer placer;
 
@@ -3051,11 +3124,11 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 
             public int Compare(object o1, object o2)
             {
-                return TLE.I(placer.layoutData.T(((Edge)o1).Source).J, placer.layoutData.T(((Edge)o2).Source).J);
+                return Comparers.CompareInts(placer.layoutData.GetNodeData(((Edge)o1).Source).Position, placer.layoutData.GetNodeData(((Edge)o2).Source).Position);
             }
         }
 
-        private sealed class DegreeComparer : IComparer
+        private sealed class DegreeComparer : IComparer<object>
         {
             public DegreeComparer()
             {
@@ -3063,7 +3136,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 
             public int Compare(object o1, object o2)
             {
-                return TLE.I(((NodeSide)o1).Degree, ((NodeSide)o2).Degree);
+                return Comparers.CompareInts(((NodeSide)o1).Degree, ((NodeSide)o2).Degree);
             }
         }
 
@@ -3085,7 +3158,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// Orders nodes by the solved rank of their aux node, so nodes sharing an aux node compare
         /// equal.
         /// </summary>
-        private sealed class RankComparer : IComparer
+        private sealed class RankComparer : IComparer<object>
         {
             private readonly Node[] nodeMap;
             private readonly int[] ranks;
@@ -3100,7 +3173,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 Node first = nodeMap[((Node)o1).Index];
                 Node second = nodeMap[((Node)o2).Index];
-                return TLE.I(ranks[first.Index], ranks[second.Index]);
+                return Comparers.CompareInts(ranks[first.Index], ranks[second.Index]);
             }
         }
 
@@ -3213,7 +3286,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             }
         }
 
-        private sealed class LocalPointComparer : IComparer
+        private sealed class LocalPointComparer : IComparer<object>
         {
             public LocalPointComparer()
             {
@@ -3223,11 +3296,11 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 EdgeEnd first = (EdgeEnd)o1;
                 EdgeEnd second = (EdgeEnd)o2;
-                return TLE.I(first.LocalPoint.S, second.LocalPoint.S);
+                return Comparers.CompareInts(first.LocalPoint.X, second.LocalPoint.X);
             }
         }
 
-        private sealed class OppositePointComparer : IComparer
+        private sealed class OppositePointComparer : IComparer<object>
         {
             public OppositePointComparer()
             {
@@ -3237,7 +3310,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 EdgeEnd first = (EdgeEnd)o1;
                 EdgeEnd second = (EdgeEnd)o2;
-                return TLE.I(first.OppositePoint.S, second.OppositePoint.S);
+                return Comparers.CompareInts(first.OppositePoint.X, second.OppositePoint.X);
             }
         }
 
@@ -3260,7 +3333,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             }
         }
 
-        private class TargetOrderComparer : IComparer
+        private class TargetOrderComparer : IComparer<object>
         {
             public TargetOrderComparer()
             {
@@ -3270,11 +3343,11 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 Segment first = (Segment)o1;
                 Segment second = (Segment)o2;
-                return TLE.I(first.P, second.P);
+                return Comparers.CompareInts(first.P, second.P);
             }
         }
 
-        private class WeightDescendingComparer : IComparer
+        private class WeightDescendingComparer : IComparer<object>
         {
             public WeightDescendingComparer()
             {
@@ -3284,7 +3357,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 Segment first = (Segment)o1;
                 Segment second = (Segment)o2;
-                return TLE.I(second.L, first.L);
+                return Comparers.Compare(second.L, first.L);
             }
         }
 
