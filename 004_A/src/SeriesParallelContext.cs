@@ -72,7 +72,7 @@ internal class SeriesParallelContext {
     }
 
     public virtual zaldaNia.Algorithms.Edge GetRoutedEdge(zaldaNia.Algorithms.Edge edge) {
-        return RoutingContext.GetOriginalEdge(edge);
+        return RoutingContext().GetOriginalEdge(edge);
     }
 
     /// <summary>
@@ -80,11 +80,11 @@ internal class SeriesParallelContext {
     /// considered and by halo bounds if the graph has halos.
     /// </summary>
     public virtual EdgeGroupBounds CreateNodeLayout(zaldaNia.Algorithms.Node node) {
-        zaldaNia.Layout.LayoutGraph layoutGraph = Graph;
+        zaldaNia.Layout.LayoutGraph layoutGraph = Graph();
         EdgeGroupBounds bounds = new EdgeGroupBounds();
         bounds.SetBounds(layoutGraph.GetBoundingBox(node));
-        EdgeLabelPlacer2 labelPlacer = new EdgeLabelPlacer2(node, layoutGraph, NodeInfoMap, EdgeInfos);
-        if (ConsiderNodeLabels) {
+        EdgeLabelPlacer2 labelPlacer = new EdgeLabelPlacer2(node, layoutGraph, NodeInfoMap(), EdgeInfos());
+        if (ConsiderNodeLabels()) {
             labelPlacer.CollectNodeLabelBounds(bounds);
         }
         if (zaldaNia.Layout.NodeHalo.HasHalos(layoutGraph)) {
@@ -105,7 +105,7 @@ internal class SeriesParallelContext {
         // that edge; all other kinds get empty bounds.
         if (relation.Kind() == 0) {
             zaldaNia.Algorithms.Edge edge = relation.Source().GetEdge(relation.Target());
-            return new EdgeGroupBounds(Graph, edge);
+            return new EdgeGroupBounds(Graph(), edge);
         }
         return new EdgeGroupBounds();
     }
@@ -139,16 +139,16 @@ internal class SeriesParallelContext {
         graph.DisposeEdgeMap(edgeRoutes);
     }
 
-    public virtual zaldaNia.Layout.LayoutGraph Graph {
-        get { return graph; }
+    public virtual zaldaNia.Layout.LayoutGraph Graph() {
+        return graph;
     }
 
-    public virtual zaldaNia.Algorithms.INodeMap NodeInfoMap {
-        get { return nodeInfoMap; }
+    public virtual zaldaNia.Algorithms.INodeMap NodeInfoMap() {
+        return nodeInfoMap;
     }
 
-    public virtual zaldaNia.Algorithms.IEdgeMap EdgeInfos {
-        get { return edgeInfos; }
+    public virtual zaldaNia.Algorithms.IEdgeMap EdgeInfos() {
+        return edgeInfos;
     }
     
     public virtual zaldaNia.Layout.SeriesParallel.IPortAssignment GetPortAssignment(zaldaNia.Algorithms.Node node) {
@@ -161,12 +161,12 @@ internal class SeriesParallelContext {
         return defaultPortAssignment;
     }
 
-    public virtual zaldaNia.Layout.EdgeLabelOrientationSupport LabelOrientationSupport {
-        get { return labelOrientationSupport; }
+    public virtual zaldaNia.Layout.EdgeLabelOrientationSupport LabelOrientationSupport() {
+        return labelOrientationSupport;
     }
 
-    public virtual double BaseSpacing {
-        get { return baseSpacing; }
+    public virtual double BaseSpacing() {
+        return baseSpacing;
     }
     
     public virtual zaldaNia.Algorithms.IDataAcceptor SourcePortConstraintMap {
@@ -187,8 +187,8 @@ internal class SeriesParallelContext {
         }
     }
 
-    public virtual zaldaNia.Algorithms.IEdgeMap EdgeRoutes {
-        get { return edgeRoutes; }
+    public virtual zaldaNia.Algorithms.IEdgeMap EdgeRoutes() {
+        return edgeRoutes;
     }
     
     public virtual zaldaNia.Layout.SeriesParallel.EdgeLayoutDescriptor GetEdgeLayoutDescriptor(zaldaNia.Algorithms.Edge edge) {
@@ -214,50 +214,50 @@ internal class SeriesParallelContext {
         return defaultOutEdgeComparer;
     }
 
-    public virtual double MinimumNodeToNodeDistance {
-        get { return minimumNodeToNodeDistance; }
+    public virtual double MinimumNodeToNodeDistance() {
+        return minimumNodeToNodeDistance;
     }
 
-    public virtual double MinimumNodeToEdgeDistance {
-        get { return minimumNodeToEdgeDistance; }
+    public virtual double MinimumNodeToEdgeDistance() {
+        return minimumNodeToEdgeDistance;
     }
 
-    public virtual double MinimumEdgeToEdgeDistance {
-        get { return minimumEdgeToEdgeDistance; }
+    public virtual double MinimumEdgeToEdgeDistance() {
+        return minimumEdgeToEdgeDistance;
     }
 
-    public virtual bool IsIntegratedEdgeLabeling {
-        get { return integratedEdgeLabeling; }
+    public virtual bool IsIntegratedEdgeLabeling() {
+        return integratedEdgeLabeling;
     }
 
     public virtual double VerticalAlignment {
         get { return verticalAlignment; }
     }
 
-    public virtual GroupNodeExpander RoutingContext {
-        get { return routingContext; }
+    public virtual GroupNodeExpander RoutingContext() {
+        return routingContext;
     }
 
-    public virtual bool ConsiderNodeLabels {
-        get { return considerNodeLabels; }
+    public virtual bool ConsiderNodeLabels() {
+        return considerNodeLabels;
     }
     
-    public virtual sbyte RoutingStyle {
-        get { return routingStyle; }
+    public virtual sbyte RoutingStyle() {
+        return routingStyle;
     }
 
-    public virtual double MinimumPolylineSegmentLength {
-        get { return minimumPolylineSegmentLength; }
+    public virtual double MinimumPolylineSegmentLength() {
+        return minimumPolylineSegmentLength;
     }
 
-    public virtual double OctilinearDiagonalOffset {
+    public virtual double OctilinearDiagonalOffset() {
         // Half the preferred octilinear segment length times the square root of 2; for a preferred
         // length of 20 this gives 10 * 1.414, about 14.14.
-        get { return preferredOctilinearSegmentLength / 2d * Sqrt2; }
+        return preferredOctilinearSegmentLength / 2d * Sqrt2;
     }
 
-    public virtual double MinimumSlope {
-        get { return minimumSlope; }
+    public virtual double MinimumSlope() {
+        return minimumSlope;
     }
     
     public virtual bool IsPortDistributed(zaldaNia.Algorithms.Node node) {
@@ -278,9 +278,9 @@ internal class SeriesParallelContext {
         return portAssignment.ForkStyle == zaldaNia.Layout.SeriesParallel.ForkStyle.AtNode;
     }
     
-    public virtual bool HasSimpleRoutingStyle {
+    public virtual bool HasSimpleRoutingStyle() {
         // Routing style value 1 is the one treated as simple routing.
-        get { return RoutingStyle == 1; }
+        return RoutingStyle() == 1;
     }
 
     internal virtual void SetExtraDataProvider(zaldaNia.Algorithms.IDataProvider provider) {

@@ -476,6 +476,10 @@ internal class SubtreeOverlapRemover : MultiStageLayout
 	public static readonly NodeDpKey<int> NodeShapeDpKey = new NodeDpKey<int>(typeof(SubtreeOverlapRemover), "NodeShapeDpKey");
 	public static readonly NodeDpKey<YList> NodeToLabelBoxesDpKey = new NodeDpKey<YList>(typeof(SubtreeOverlapRemover), "NodeToLabelBoxesDpKey");
 	public static readonly EdgeDpKey<YList> EdgeToMultiEdgesDpKey = new EdgeDpKey<YList>(typeof(SubtreeOverlapRemover), "EdgeToMultiEdgesDpKey");
+	// The names CircularLayout registers its data under.
+	public static readonly NodeDpKey<int> ExtentModeDpKey = NodeShapeDpKey;
+	public static readonly NodeDpKey<YList> LabelBoxesDpKey = NodeToLabelBoxesDpKey;
+	public static readonly EdgeDpKey<YList> EdgeOffsetsDpKey = EdgeToMultiEdgesDpKey;
 	private YList GetLabelBoxes(Node node)
 	{
 		if (labelBoxesProvider == null)

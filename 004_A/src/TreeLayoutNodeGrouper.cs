@@ -1,3 +1,4 @@
+using MultiParentEdgeStyle = zaldaNia.Layout.Tree.MultiParentRoutingStyle;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -550,7 +550,7 @@ namespace zaldaNia.Layout.Circular
 			if (HasHalosOrLabels(layoutGraph)) {
 				EnlargeNodes(labelMap, true);
 			}
-			Node root = partitionGraph.RootNode();
+			Node root = partitionGraph.RootNode;
 			IEdgeMap sketchAngles = partitionGraph.CreateEdgeMap();
 			if (fromSketchMode) {
 				CalcSketchAngles(partitionGraph, sketchAngles);
@@ -622,7 +622,7 @@ namespace zaldaNia.Layout.Circular
 			double rootRotation = NicifyRootNode(partitionGraph, root, outAngles, sketchAngles);
 			balloonLayout.InitializeAngles(outAngles, inAngles);
 			if (fromSketchMode) {
-				balloonLayout.set_EdgeWeights(sketchAngles);
+				balloonLayout.EdgeWeights = sketchAngles;
 			}
 
 			IEdgeMap bundledEdges = null;
@@ -1153,7 +1153,7 @@ namespace zaldaNia.Layout.Circular
 				}
 				groups.Next();
 			}
-			Node root = pgraph.RootNode();
+			Node root = pgraph.RootNode;
 			CalcPreferredAngles(pgraph, root, subIndex, outAngleMap, inAngleMap);
 		}
 

@@ -179,7 +179,7 @@ namespace zaldaNia.Layout.Tree
             get { return interleavedMode; }
             set
             {
-                if (value < InterleavedMode.Off || value > InterleavedMode.SelectedNodes)
+                if (value < InterleavedMode.Off || value > InterleavedMode.MarkedNodes)
                 {
                     throw new ArgumentException("Invalid mode for interleaved child arrangement: " + (int)value);
                 }
@@ -1054,7 +1054,7 @@ namespace zaldaNia.Layout.Tree
                 }
                 return;
             }
-            if (interleavedMode == InterleavedMode.SelectedNodes)
+            if (interleavedMode == InterleavedMode.MarkedNodes)
             {
                 IDataProvider provider = graph.GetDataProvider(InterleavedNodesDpKey);
                 if (provider != null)

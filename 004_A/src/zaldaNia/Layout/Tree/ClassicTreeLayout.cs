@@ -413,7 +413,7 @@ namespace zaldaNia.Layout.Tree
 		{
 			// Polyline routing maps to placer style 3 and every other style maps to 1. The
 			// multi-parent descriptor relies on this split.
-			if (this.EdgeRoutingStyle == EdgeRoutingStyle.PolyLine)
+			if (this.EdgeRoutingStyle == EdgeRoutingStyle.Plain)
 			{
 				return 3;
 			}
@@ -562,7 +562,7 @@ namespace zaldaNia.Layout.Tree
 			defaultNodePlacer.RoutingStyle = (RoutingStyle)this.GetRoutingStyle();
 			defaultNodePlacer.VerticalAlignment = this.verticalAlignment;
 			defaultNodePlacer.MinimumChannelSegmentDistance = this.MinimumBusSegmentDistance;
-			DefaultNodePlacer leftStackedPlacer = new DefaultNodePlacer(ChildPlacement.VerticalToLeft, RootAlignment.LeadingOnBus, RoutingStyle.SingleSourcePort, 20.0, 80.0);
+			DefaultNodePlacer leftStackedPlacer = new DefaultNodePlacer(ChildPlacement.VerticalToLeft, RootAlignment.LeadingOnBus, RoutingStyle.Fork, 20.0, 80.0);
 			leftStackedPlacer.ChildPlacement = ChildPlacement.VerticalToLeft;
 			leftStackedPlacer.RootAlignment = RootAlignment.LeadingOnBus;
 			leftStackedPlacer.RoutingStyle = RoutingStyle.ForkAtRoot;
@@ -571,7 +571,7 @@ namespace zaldaNia.Layout.Tree
 			// distance.
 			leftStackedPlacer.HorizontalDistance = this.minimumLayerDistance;
 			leftStackedPlacer.VerticalAlignment = this.verticalAlignment;
-			DefaultNodePlacer rightStackedPlacer = new DefaultNodePlacer(ChildPlacement.VerticalToLeft, RootAlignment.LeadingOnBus, RoutingStyle.SingleSourcePort, 20.0, 80.0);
+			DefaultNodePlacer rightStackedPlacer = new DefaultNodePlacer(ChildPlacement.VerticalToLeft, RootAlignment.LeadingOnBus, RoutingStyle.Fork, 20.0, 80.0);
 			rightStackedPlacer.ChildPlacement = ChildPlacement.VerticalToRight;
 			rightStackedPlacer.RootAlignment = RootAlignment.LeadingOnBus;
 			rightStackedPlacer.RoutingStyle = RoutingStyle.ForkAtRoot;
@@ -979,9 +979,9 @@ namespace zaldaNia.Layout.Tree
 		/// <value>Edge routing style for hierarchic node placing.</value>
 		/// <exception cref="ArgumentException">when setting with an unknown edge routing style.</exception>
 		/// <remarks>
-		/// Possible values are restricted to <see cref="EdgeRoutingStyle.Orthogonal"/> or <see cref="EdgeRoutingStyle.PolyLine"/>.
+		/// Possible values are restricted to <see cref="EdgeRoutingStyle.Orthogonal"/> or <see cref="EdgeRoutingStyle.Plain"/>.
 		/// <see cref="EdgeRoutingStyle.Orthogonal"/> produces a drawing with bus structures,
-		/// <see cref="EdgeRoutingStyle.PolyLine"/> uses no bus structures.
+		/// <see cref="EdgeRoutingStyle.Plain"/> uses no bus structures.
 		/// </remarks>
 		public virtual EdgeRoutingStyle EdgeRoutingStyle
 		{
@@ -991,7 +991,7 @@ namespace zaldaNia.Layout.Tree
 			}
 			set
 			{
-				if (value != EdgeRoutingStyle.PolyLine && value != EdgeRoutingStyle.Orthogonal)
+				if (value != EdgeRoutingStyle.Plain && value != EdgeRoutingStyle.Orthogonal)
 				{
 					throw new ArgumentException("Invalid layout style: " + ((int)value).ToString());
 				}

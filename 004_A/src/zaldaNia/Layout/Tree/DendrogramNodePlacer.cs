@@ -127,18 +127,18 @@ namespace zaldaNia.Layout.Tree
 			{
 				switch (parentConnectorDirection)
 				{
-					case ParentConnectorDirection.Right:
+					case ParentConnectorDirection.East:
 						shape.AddTargetPoint(shape.ConnectorX, shape.MinY - this.MinimumSubtreeDistance);
 						shape.AddTargetPoint(shape.MaxX, shape.ConnectorY);
 						shape.UpdateConnectorShape();
 						break;
-					case ParentConnectorDirection.Bottom:
+					case ParentConnectorDirection.South:
 						shape.AddTargetPoint(shape.ConnectorX, shape.MinY - this.MinimumSubtreeDistance);
 						shape.AddTargetPoint(shape.MinX - this.MinimumSubtreeDistance, shape.ConnectorY);
 						shape.AddTargetPoint(shape.ConnectorX, shape.MaxY);
 						shape.UpdateConnectorShape();
 						break;
-					case ParentConnectorDirection.Left:
+					case ParentConnectorDirection.West:
 						shape.AddTargetPoint(shape.ConnectorX, shape.MinY - this.MinimumSubtreeDistance);
 						shape.AddTargetPoint(shape.MinX, shape.ConnectorY);
 						shape.UpdateConnectorShape();

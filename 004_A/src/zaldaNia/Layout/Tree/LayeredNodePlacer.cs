@@ -21,7 +21,7 @@ namespace zaldaNia.Layout.Tree
     private double busAlignment = 0.3;
     private readonly object id;
     // The routing style for edges
-    private int edgeRoutingStyle = (int)LayeredRoutingStyle.Plain;
+    private int edgeRoutingStyle = (int)LayeredRoutingStyle.Straight;
 
     internal const double DefaultLayerSpacing = 40;
     private double layerSpacing = DefaultLayerSpacing;
@@ -362,7 +362,7 @@ namespace zaldaNia.Layout.Tree
     private void BindTargetPort(Node node, ParentConnectorDirection parentConnectorDirection, RotatedSubtreeShape nodeRSubtreeShape)
     {
       // In plain style the target side is left unbound, as straight lines need no port.
-      if (edgeRoutingStyle == (int)LayeredRoutingStyle.Plain)
+      if (edgeRoutingStyle == (int)LayeredRoutingStyle.Straight)
       {
         return;
       }

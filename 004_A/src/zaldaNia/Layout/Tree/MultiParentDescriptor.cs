@@ -105,7 +105,7 @@ namespace zaldaNia.Layout.Tree
 				{
 					case (sbyte) MultiParentRoutingStyle.Orthogonal:
 					case (sbyte) MultiParentRoutingStyle.Polyline:
-					case (sbyte) MultiParentRoutingStyle.SimplePolyline:
+					case (sbyte) MultiParentRoutingStyle.Straight:
 						edgeStyle = (sbyte) value;
 						break;
 					default:

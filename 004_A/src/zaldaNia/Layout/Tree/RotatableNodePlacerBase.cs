@@ -41,6 +41,24 @@ namespace zaldaNia.Layout.Tree
 		/// </summary>
 		internal double spacing = 20d;
 
+		/// <summary>The spacing under the name some placers use.</summary>
+		internal double double_0
+		{
+			get { return spacing; }
+			set { spacing = value; }
+		}
+
+		/// <summary>The modification matrix under the names some placers use.</summary>
+		internal Matrix matrix
+		{
+			get { return modificationMatrix; }
+		}
+
+		internal Matrix matrix_0
+		{
+			get { return modificationMatrix; }
+		}
+
 		protected RotatableNodePlacerBase(Matrix modificationMatrix)
 		{
 			this.modificationMatrix = modificationMatrix;
@@ -580,6 +598,11 @@ namespace zaldaNia.Layout.Tree
 			public double GetComponent(int index)
 			{
 				return index == 0 ? x : y;
+			}
+
+			public double vmethod_1(int index)
+			{
+				return GetComponent(index);
 			}
 
 			public double Dot(ApproachResult other)

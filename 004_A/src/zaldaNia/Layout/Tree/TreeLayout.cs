@@ -935,8 +935,8 @@ namespace zaldaNia.Layout.Tree
 				IProcessor processor = GetProcessor(node, layoutGraph, processorMap);
 				if (processor != null)
 				{
-					processor.PreProcess(nodePlacerWrapper.get_DataMap(), portAssignmentWrapper.get_DataMap(),
-					                                    outEdgeComparerWrapper.get_DataMap());
+					processor.PreProcess(nodePlacerWrapper.DataMap, portAssignmentWrapper.DataMap,
+					                                    outEdgeComparerWrapper.DataMap);
 					// Inserting at the front reverses the visiting order. Processors of deeper
 					// nodes end up before those of their ancestors when post-processing runs.
 					processors.AddFirst(processor);
@@ -2413,6 +2413,17 @@ namespace zaldaNia.Layout.Tree
 					this.maxX += dx;
 					this.minY += dy;
 					this.maxY += dy;
+				}
+
+				// The names TreeLayoutNodeGrouper uses for Translate and SetBounds.
+				public virtual void SetToCenter(double dx, double dy)
+				{
+					Translate(dx, dy);
+				}
+
+				public virtual void ResetBounds(double newMinX, double newMaxX, double newMinY, double newMaxY)
+				{
+					SetBounds(newMinX, newMaxX, newMinY, newMaxY);
 				}
 
 				public virtual void SetFromTransformed(RotatableNodePlacerBase.Matrix matrix, ShapeExtent source)

@@ -55,7 +55,7 @@ namespace zaldaNia.Layout.Tree
 		/// into sub-areas for each node.
 		/// </summary>
 		/// <remarks>
-		/// The <see cref="TilingPolicy.BreadthFirst"/> policy groups the children into rows and columns so that
+		/// The <see cref="TilingPolicy.Squarified"/> policy groups the children into rows and columns so that
 		/// the tilings get as square as the <see cref="AspectRatio"/> allows, while the
 		/// <see cref="TilingPolicy.SliceAndDice"/> policy alternates between vertical and horizontal
 		/// subdivisions from one tree level to the next.
@@ -69,7 +69,7 @@ namespace zaldaNia.Layout.Tree
 				return (TilingPolicy)tilingPolicy;
 			}
 			set {
-				if (value != TilingPolicy.BreadthFirst &&
+				if (value != TilingPolicy.Squarified &&
 					value != TilingPolicy.SliceAndDice)
 				{
 					throw new System.ArgumentException("Unknown tiling policy specified.");
@@ -272,7 +272,7 @@ namespace zaldaNia.Layout.Tree
 			sbyte currentPolicy = (sbyte) this.TilingPolicy;
 			switch (currentPolicy)
 			{
-				case (sbyte)  TilingPolicy.BreadthFirst:
+				case (sbyte)  TilingPolicy.Squarified:
 					this.doAreaInclusiveDrawingBreadthFirst(graph, root, rootedTree);
 					break;
 				case (sbyte)  TilingPolicy.SliceAndDice:

@@ -681,7 +681,7 @@ namespace zaldaNia.Layout.Tree
 
         var edgeLayouter = new EdgeBundlingLayout();
         // Only the non-tree edges are passed to the bundling layout.
-        edgeLayouter.EdgeSelector( nonTreeEdgeMap );
+        edgeLayouter.EdgeSelector = nonTreeEdgeMap;
 
         edgeLayouter.ApplyLayout( graph );
 
