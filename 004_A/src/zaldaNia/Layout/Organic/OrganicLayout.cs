@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
 using zaldaNia.Algorithms.Util;
-using zaldaNia.Algorithms.Util.DataProviders;
+using static zaldaNia.Algorithms.Util.DataProviders;
 using zaldaNia.Layout.Grid;
 using zaldaNia.Layout.Grouping;
 using Math = System.Math;
