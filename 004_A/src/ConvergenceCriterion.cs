@@ -3,87 +3,87 @@
 /// </summary>
 internal class ConvergenceCriterion : ILayerTester
 {
-    protected double NodeTolerance;
-    protected double EdgeTolerance;
+    protected double nodeToleranceValue;
+    protected double edgeToleranceValue;
     private double smoothedProgress;
 
     public ConvergenceCriterion()
         : this(0.03d, 0.02d)
     {
         // Redundant with the field initializer; both set 30000.
-        MaxOperations = 30000L;
+        maxOperations = 30000L;
     }
 
-    protected int MaxSteps = int.MaxValue;
-    protected long MaxOperations = 30000L;
+    protected int maxSteps = int.MaxValue;
+    protected long maxOperations = 30000L;
 
     public ConvergenceCriterion(double nodeTolerance, double edgeTolerance)
     {
-        NodeTolerance = nodeTolerance;
-        EdgeTolerance = edgeTolerance;
+        nodeToleranceValue = nodeTolerance;
+        edgeToleranceValue = edgeTolerance;
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual double get_NodeTolerance()
+    public virtual double NodeTolerance
     {
-        return NodeTolerance;
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_NodeTolerance(double value)
-    {
-        NodeTolerance = value;
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual double get_EdgeTolerance()
-    {
-        return EdgeTolerance;
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_EdgeTolerance(double value)
-    {
-        EdgeTolerance = value;
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual int get_MaxSteps()
-    {
-        return MaxSteps;
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_MaxSteps(int value)
-    {
-        // Zero means no step limit.
-        if (value == 0)
+        get
         {
-            MaxSteps = int.MaxValue;
+            return nodeToleranceValue;
         }
-        else
+        set
         {
-            MaxSteps = value;
+            nodeToleranceValue = value;
         }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual long get_MaxOperations()
+    public virtual double EdgeTolerance
     {
-        return MaxOperations;
+        get
+        {
+            return edgeToleranceValue;
+        }
+        set
+        {
+            edgeToleranceValue = value;
+        }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_MaxOperations(long value)
+    public virtual int MaxSteps
     {
-        // Zero means no operation limit.
-        if (value == 0L)
+        get
         {
-            MaxOperations = long.MaxValue;
+            return maxSteps;
         }
-        else
+        set
         {
-            MaxOperations = value;
+            // Zero means no step limit.
+            if (value == 0)
+            {
+                maxSteps = int.MaxValue;
+            }
+            else
+            {
+                maxSteps = value;
+            }
+        }
+    }
+
+    public virtual long MaxOperations
+    {
+        get
+        {
+            return maxOperations;
+        }
+        set
+        {
+            // Zero means no operation limit.
+            if (value == 0L)
+            {
+                maxOperations = long.MaxValue;
+            }
+            else
+            {
+                maxOperations = value;
+            }
         }
     }
 
@@ -99,27 +99,27 @@ internal class ConvergenceCriterion : ILayerTester
         {
             smoothedProgress = 0d;
         }
-        var nodeRange = 1.0d - NodeTolerance;
+        var nodeRange = 1.0d - nodeToleranceValue;
         ILayoutGraphView view = context.GetGraphInterface();
         // Example: padding 0.5 and node tolerance 0.03 give 0.5 / 0.97, about 0.515.
         var nodeProgress = (1.0d - view.GetPadding()) / nodeRange;
-        var combinedRange = 1.0d - (NodeTolerance + EdgeTolerance);
+        var combinedRange = 1.0d - (nodeToleranceValue + edgeToleranceValue);
         var combinedProgress = (1.0d - (view.GetPadding() + view.GetSpacing())) / combinedRange;
-        var edgeRange = 1.0d - EdgeTolerance;
+        var edgeRange = 1.0d - edgeToleranceValue;
         var edgeProgress = (1.0d - view.GetSpacing()) / edgeRange;
         // The three progress terms are weighted 0.4, 0.5 and 0.1, and the sum is then squared.
         var weighted = nodeProgress * 0.4d + combinedProgress * 0.5d + edgeProgress * 0.1d;
         var squared = weighted * weighted;
         var stepProgress = 0d;
-        if (MaxSteps > 0 && MaxSteps < int.MaxValue)
+        if (maxSteps > 0 && maxSteps < int.MaxValue)
         {
-            stepProgress = (double)context.GetIterationCount() / (double)MaxSteps;
+            stepProgress = (double)context.GetIterationCount() / (double)maxSteps;
         }
         var progress = System.Math.Max(squared, stepProgress);
         var timeProgress = 0d;
-        if (MaxOperations > 0L && MaxOperations < long.MaxValue)
+        if (maxOperations > 0L && maxOperations < long.MaxValue)
         {
-            timeProgress = (double)context.GetElapsedTicks() / (double)MaxOperations;
+            timeProgress = (double)context.GetElapsedTicks() / (double)maxOperations;
         }
         progress = System.Math.Max(progress, timeProgress);
         // An exponential moving average: each new value counts 40 percent, so the reported
@@ -142,6 +142,6 @@ internal class ConvergenceCriterion : ILayerTester
     {
         // Graphs with fewer than two nodes are done at once; otherwise the limits or both
         // tolerances end the run.
-        return context.GetGraphInterface().GetLayoutGraph().N < 2 || context.GetElapsedTicks() > MaxOperations || context.GetIterationCount() >= MaxSteps || context.GetGraphInterface().GetPadding() < NodeTolerance && context.GetGraphInterface().GetSpacing() < EdgeTolerance;
+        return context.GetGraphInterface().GetLayoutGraph().N < 2 || context.GetElapsedTicks() > maxOperations || context.GetIterationCount() >= maxSteps || context.GetGraphInterface().GetPadding() < nodeToleranceValue && context.GetGraphInterface().GetSpacing() < edgeToleranceValue;
     }
 }

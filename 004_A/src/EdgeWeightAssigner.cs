@@ -22,7 +22,7 @@ internal class EdgeWeightAssigner : ILayerAssigner
             // Only these two exact values are replaced; any other value already set is kept.
             if (edgeData.GetSourceX() == 0d || edgeData.GetSourceX() == 50d)
             {
-                var value = layouter.get_NodeDistance();
+                var value = layouter.NodeDistance;
                 if (lengthProvider != null)
                 {
                     var preferred = lengthProvider.GetDouble(edge);

@@ -27,52 +27,52 @@ internal class ElasticEdgeForce : IPathCalculator
         anchorPoint = anchor;
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual double get_Strength()
+    public virtual double Strength
     {
-        return strength;
+        get
+        {
+            return strength;
+        }
+        set
+        {
+            strength = value;
+        }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_Strength(double value)
+    public virtual double IdealLength
     {
-        strength = value;
+        get
+        {
+            return idealLength;
+        }
+        set
+        {
+            idealLength = value;
+        }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual double get_IdealLength()
+    public virtual double AspectValue
     {
-        return idealLength;
+        get
+        {
+            return aspectValue;
+        }
+        set
+        {
+            aspectValue = value;
+        }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_IdealLength(double value)
+    public virtual ISegmentMetrics AnchorPoint
     {
-        idealLength = value;
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual double get_AspectValue()
-    {
-        return aspectValue;
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_AspectValue(double value)
-    {
-        aspectValue = value;
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual ISegmentMetrics get_AnchorPoint()
-    {
-        return anchorPoint;
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_AnchorPoint(ISegmentMetrics value)
-    {
-        anchorPoint = value;
+        get
+        {
+            return anchorPoint;
+        }
+        set
+        {
+            anchorPoint = value;
+        }
     }
 
     public virtual ISegmentMetrics CalculatePath(INodeView nodeView, LayoutContext2 context, ILayoutTarget target)

@@ -37,10 +37,10 @@ internal class GroupAwareStyle : ScaledLayoutBase {
     /// </summary>
     public override int EdgeSpacingSteps {
         get {
-            return ((GroupAwareStyle.NodeRepulsionForce)EdgeSpacing.Core).Exponent;
+            return ((GroupAwareStyle.NodeRepulsionForce)edgeSpacing.Core).Exponent;
         }
         set {
-            ((GroupAwareStyle.NodeRepulsionForce)EdgeSpacing.Core).Exponent = value;
+            ((GroupAwareStyle.NodeRepulsionForce)edgeSpacing.Core).Exponent = value;
         }
     }
     /// <summary>
@@ -49,10 +49,10 @@ internal class GroupAwareStyle : ScaledLayoutBase {
     /// </summary>
     public override int NodeSpacingSteps {
         get {
-            return ((GroupAwareStyle.EdgeSpringForce)NodeSpacing.Core).Exponent;
+            return ((GroupAwareStyle.EdgeSpringForce)nodeSpacing.Core).Exponent;
         }
         set {
-            ((GroupAwareStyle.EdgeSpringForce)NodeSpacing.Core).Exponent = value;
+            ((GroupAwareStyle.EdgeSpringForce)nodeSpacing.Core).Exponent = value;
         }
     }
     public GroupAwareStyle() {

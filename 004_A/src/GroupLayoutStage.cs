@@ -77,7 +77,7 @@ internal class GroupLayoutStage : ILayerAssigner
 				// outer force's padding and corner radius.
 				double margin = Math.Min(innerWidth, innerHeight) / 10.0;
 				WeightedCalculator innerCalculator = new WeightedCalculator(new RectangleRegion(innerX, innerY, innerWidth, innerHeight, margin), WeightedCalculator.ConstantCurve, 0.0, 1.0);
-				innerCalculator.Factor(10.0);
+				innerCalculator.Factor = 10.0;
 				ObjectArrayList childCalculators = new ObjectArrayList(1);
 				childCalculators.Add(innerCalculator);
 				innerCalculators.Set(node, childCalculators);
@@ -85,8 +85,8 @@ internal class GroupLayoutStage : ILayerAssigner
 				// example, a box at (0,0) of size 100 by 60 with margin 5 becomes (-5,-5) of size
 				// 110 by 70.
 				WeightedCalculator outerCalculator = new WeightedCalculator(new RoundedRectangleForce(graph.GetX(node) - margin, graph.GetY(node) - margin, graph.GetWidth(node) + 2.0 * margin, graph.GetHeight(node) + 2.0 * margin, margin), WeightedCalculator.DefaultCurve, 0.0, 1.0);
-				outerCalculator.TimeModel(WeightedCalculator.SteepCurve);
-				outerCalculator.Factor(10.0);
+				outerCalculator.TimeModel = WeightedCalculator.SteepCurve;
+				outerCalculator.Factor = 10.0;
 				// Only top-level fixed groups feed the list shared by nodes that have no fixed
 				// ancestor.
 				if (grouping.GetParent(node) == grouping.Root)

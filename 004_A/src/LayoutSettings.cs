@@ -4,35 +4,35 @@
 /// </summary>
 internal class LayoutSettings : LayoutFeature
 {
-    internal WeightedCalculator NodeSpacing;
-    internal WeightedCalculator EdgeSpacing;
-    internal WeightedCalculator Attraction;
-    internal WeightedCalculator Damping;
-    internal WeightedCalculator IterationBudget;
+    internal WeightedCalculator nodeSpacing;
+    internal WeightedCalculator edgeSpacing;
+    internal WeightedCalculator attractionValue;
+    internal WeightedCalculator dampingValue;
+    internal WeightedCalculator iterationBudget;
 
     public LayoutSettings()
     {
         // Despite the names, NodeSpacing wraps EdgeSpringForce and EdgeSpacing wraps
         // NodeRepulsionForce; the exponent accessors cast to those types.
-        NodeSpacing = new WeightedCalculator(CreateNodeSettings(), WeightedCalculator.DefaultCurve, 0d, 50d);
-        NodeSpacing.TimeModel = WeightedCalculator.SpacingCurve;
-        NodeSpacing.Factor = 1d;
-        EdgeSpacing = new WeightedCalculator(CreateEdgeSettings(), WeightedCalculator.DefaultCurve, 0d, 50d);
-        EdgeSpacing.TimeModel = WeightedCalculator.SpacingCurve;
-        EdgeSpacing.Factor = 1d;
+        nodeSpacing = new WeightedCalculator(CreateNodeSettings(), WeightedCalculator.DefaultCurve, 0d, 50d);
+        nodeSpacing.TimeModel = WeightedCalculator.SpacingCurve;
+        nodeSpacing.Factor = 1d;
+        edgeSpacing = new WeightedCalculator(CreateEdgeSettings(), WeightedCalculator.DefaultCurve, 0d, 50d);
+        edgeSpacing.TimeModel = WeightedCalculator.SpacingCurve;
+        edgeSpacing.Factor = 1d;
         // Attraction has a wider range of 0 to 200 and starts at factor 0.3.
-        Attraction = new WeightedCalculator((IPathCalculator)CreateAttractionSettings(), WeightedCalculator.DefaultCurve, 0d, 200d);
-        Attraction.TimeModel = WeightedCalculator.AttractionCurve;
-        Attraction.Factor = 0.3d;
+        attractionValue = new WeightedCalculator((IPathCalculator)CreateAttractionSettings(), WeightedCalculator.DefaultCurve, 0d, 200d);
+        attractionValue.TimeModel = WeightedCalculator.AttractionCurve;
+        attractionValue.Factor = 0.3d;
         // IterationBudget starts at factor 0, so it has no effect until ApplyQuality or a setter
         // raises it.
-        IterationBudget = new WeightedCalculator(CreateBudgetSettings(), WeightedCalculator.DefaultCurve, 0d, 10000d);
-        IterationBudget.TimeModel = WeightedCalculator.SpacingCurve;
-        IterationBudget.Factor = 0d;
+        iterationBudget = new WeightedCalculator(CreateBudgetSettings(), WeightedCalculator.DefaultCurve, 0d, 10000d);
+        iterationBudget.TimeModel = WeightedCalculator.SpacingCurve;
+        iterationBudget.Factor = 0d;
         // Damping is limited to the range 0 to 1 and starts at 0.01.
-        Damping = new WeightedCalculator(new RandomPerturbation(), WeightedCalculator.DefaultCurve, 0d, 1d);
-        Damping.TimeModel = WeightedCalculator.DampingCurve;
-        Damping.Factor = 0.01d;
+        dampingValue = new WeightedCalculator(new RandomPerturbation(), WeightedCalculator.DefaultCurve, 0d, 1d);
+        dampingValue.TimeModel = WeightedCalculator.DampingCurve;
+        dampingValue.Factor = 0.01d;
     }
 
     internal virtual Sensitivity.ScaledSensitivity CreateAttractionSettings()
@@ -62,145 +62,147 @@ internal class LayoutSettings : LayoutFeature
     public override void Handle(OrganicLayouter layouter)
     {
         base.Handle(layouter);
-        layouter.AddForceModel(NodeSpacing);
-        layouter.AddForceModel(EdgeSpacing);
-        layouter.AddForceModel(Damping);
-        layouter.AddForceModel(Attraction);
-        layouter.AddForceModel(IterationBudget);
+        layouter.AddForceModel(nodeSpacing);
+        layouter.AddForceModel(edgeSpacing);
+        layouter.AddForceModel(dampingValue);
+        layouter.AddForceModel(attractionValue);
+        layouter.AddForceModel(iterationBudget);
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual double get_EdgeSpacing()
+    public virtual double EdgeSpacing
     {
-        return EdgeSpacing.Factor;
+        get
+        {
+            return edgeSpacing.Factor;
+        }
+        set
+        {
+            edgeSpacing.Factor = value;
+        }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_EdgeSpacing(double value)
+    public virtual WeightedCalculator.IEasingCurve EdgeSpacingMode
     {
-        EdgeSpacing.Factor = value;
+        get
+        {
+            return edgeSpacing.TimeModel;
+        }
+        set
+        {
+            edgeSpacing.TimeModel = value;
+        }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual WeightedCalculator.IEasingCurve get_EdgeSpacingMode()
+    public virtual double NodeSpacing
     {
-        return EdgeSpacing.TimeModel;
+        get
+        {
+            return nodeSpacing.Factor;
+        }
+        set
+        {
+            nodeSpacing.Factor = value;
+        }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_EdgeSpacingMode(WeightedCalculator.IEasingCurve mode)
+    public virtual WeightedCalculator.IEasingCurve NodeSpacingMode
     {
-        EdgeSpacing.TimeModel = mode;
+        get
+        {
+            return nodeSpacing.TimeModel;
+        }
+        set
+        {
+            nodeSpacing.TimeModel = value;
+        }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual double get_NodeSpacing()
+    public virtual double Damping
     {
-        return NodeSpacing.Factor;
+        get
+        {
+            return dampingValue.Factor;
+        }
+        set
+        {
+            dampingValue.Factor = value;
+        }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_NodeSpacing(double value)
+    public virtual WeightedCalculator.IEasingCurve DampingMode
     {
-        NodeSpacing.Factor = value;
+        get
+        {
+            return dampingValue.TimeModel;
+        }
+        set
+        {
+            dampingValue.TimeModel = value;
+        }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual WeightedCalculator.IEasingCurve get_NodeSpacingMode()
+    public virtual double Attraction
     {
-        return NodeSpacing.TimeModel;
+        get
+        {
+            return attractionValue.Factor;
+        }
+        set
+        {
+            attractionValue.Factor = value;
+        }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_NodeSpacingMode(WeightedCalculator.IEasingCurve mode)
+    public virtual double IterationBudget
     {
-        NodeSpacing.TimeModel = mode;
+        get
+        {
+            return iterationBudget.Factor;
+        }
+        set
+        {
+            iterationBudget.Factor = value;
+        }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual double get_Damping()
+    public virtual WeightedCalculator.IEasingCurve AttractionMode
     {
-        return Damping.Factor;
+        get
+        {
+            return attractionValue.TimeModel;
+        }
+        set
+        {
+            attractionValue.TimeModel = value;
+        }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_Damping(double value)
+    public virtual int EdgeSpacingSteps
     {
-        Damping.Factor = value;
+        get
+        {
+            // Works only while EdgeSpacing.Core is still a NodeRepulsionForce; an override of
+            // CreateEdgeSettings returning another type makes this cast throw.
+            return ((NodeRepulsionForce)edgeSpacing.Core).GetExponent();
+        }
+        set
+        {
+            ((NodeRepulsionForce)edgeSpacing.Core).SetExponent(value);
+        }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual WeightedCalculator.IEasingCurve get_DampingMode()
+    public virtual int NodeSpacingSteps
     {
-        return Damping.TimeModel;
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_DampingMode(WeightedCalculator.IEasingCurve mode)
-    {
-        Damping.TimeModel = mode;
-    }
-
-    public virtual double get_Attraction()
-    {
-        return Attraction.Factor;
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual double get_IterationBudget()
-    {
-        return IterationBudget.Factor;
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_IterationBudget(double value)
-    {
-        IterationBudget.Factor = value;
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_Attraction(double value)
-    {
-        Attraction.Factor = value;
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual WeightedCalculator.IEasingCurve get_AttractionMode()
-    {
-        return Attraction.TimeModel;
-    }
-
-    public virtual void set_AttractionMode(WeightedCalculator.IEasingCurve mode)
-    {
-        Attraction.TimeModel = mode;
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual int get_EdgeSpacingSteps()
-    {
-        // Works only while EdgeSpacing.Core is still a NodeRepulsionForce; an override of
-        // CreateEdgeSettings returning another type makes this cast throw.
-        return ((NodeRepulsionForce)EdgeSpacing.Core).GetExponent();
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_EdgeSpacingSteps(int steps)
-    {
-        ((NodeRepulsionForce)EdgeSpacing.Core).SetExponent(steps);
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual int get_NodeSpacingSteps()
-    {
-        // Works only while NodeSpacing.Core is an EdgeSpringForce; the same applies to
-        // CreateNodeSettings overrides.
-        return ((EdgeSpringForce)NodeSpacing.Core).GetExponent();
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_NodeSpacingSteps(int steps)
-    {
-        ((EdgeSpringForce)NodeSpacing.Core).SetExponent(steps);
+        get
+        {
+            // Works only while NodeSpacing.Core is an EdgeSpringForce; the same applies to
+            // CreateNodeSettings overrides.
+            return ((EdgeSpringForce)nodeSpacing.Core).GetExponent();
+        }
+        set
+        {
+            ((EdgeSpringForce)nodeSpacing.Core).SetExponent(value);
+        }
     }
 
     /// <summary>
@@ -213,67 +215,67 @@ internal class LayoutSettings : LayoutFeature
         // Only exactly zero takes this branch; negative values fall into the band below 0.2.
         if (quality == 0d)
         {
-            set_IterationBudget(0d);
-            set_NodeSpacingSteps(1);
-            set_EdgeSpacingSteps(1);
+            IterationBudget = 0d;
+            NodeSpacingSteps = 1;
+            EdgeSpacingSteps = 1;
         }
         else if (quality < 0.2d)
         {
-            set_IterationBudget(0d);
-            set_NodeSpacingSteps(2);
-            set_EdgeSpacingSteps(1);
+            IterationBudget = 0d;
+            NodeSpacingSteps = 2;
+            EdgeSpacingSteps = 1;
         }
         else if (quality < 0.4d)
         {
-            set_IterationBudget(0d);
-            set_NodeSpacingSteps(1);
-            set_EdgeSpacingSteps(2);
+            IterationBudget = 0d;
+            NodeSpacingSteps = 1;
+            EdgeSpacingSteps = 2;
         }
         else if (quality < 0.5d)
         {
-            set_IterationBudget(0d);
-            set_NodeSpacingSteps(2);
-            set_EdgeSpacingSteps(2);
+            IterationBudget = 0d;
+            NodeSpacingSteps = 2;
+            EdgeSpacingSteps = 2;
         }
         else if (quality < 0.6d)
         {
-            set_IterationBudget(0d);
-            set_NodeSpacingSteps(3);
-            set_EdgeSpacingSteps(2);
+            IterationBudget = 0d;
+            NodeSpacingSteps = 3;
+            EdgeSpacingSteps = 2;
         }
         else if (quality < 0.7d)
         {
-            set_IterationBudget(0d);
-            set_NodeSpacingSteps(3);
-            set_EdgeSpacingSteps(3);
+            IterationBudget = 0d;
+            NodeSpacingSteps = 3;
+            EdgeSpacingSteps = 3;
         }
         else if (quality < 0.8d)
         {
             // The iteration budget first becomes nonzero at quality 0.7, where both exponents are
             // already at their top value of 3.
-            set_IterationBudget(0.1d);
-            set_NodeSpacingSteps(3);
-            set_EdgeSpacingSteps(3);
+            IterationBudget = 0.1d;
+            NodeSpacingSteps = 3;
+            EdgeSpacingSteps = 3;
         }
         else if (quality < 0.9d)
         {
-            set_IterationBudget(0.3d);
-            set_NodeSpacingSteps(3);
-            set_EdgeSpacingSteps(3);
+            IterationBudget = 0.3d;
+            NodeSpacingSteps = 3;
+            EdgeSpacingSteps = 3;
         }
         else if (quality < 1d)
         {
-            set_IterationBudget(0.6d);
-            set_NodeSpacingSteps(3);
-            set_EdgeSpacingSteps(3);
+            IterationBudget = 0.6d;
+            NodeSpacingSteps = 3;
+            EdgeSpacingSteps = 3;
         }
         else
         {
             // Any quality of 1 or more, including values far above 1, gets the largest budget of
             // 2.
-            set_IterationBudget(2d);
-            set_NodeSpacingSteps(3);
-            set_EdgeSpacingSteps(3);
+            IterationBudget = 2d;
+            NodeSpacingSteps = 3;
+            EdgeSpacingSteps = 3;
         }
     }
 }

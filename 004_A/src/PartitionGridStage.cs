@@ -63,11 +63,11 @@ internal class PartitionGridStage : ScaledLayoutBase
 	{
 		get
 		{
-			return ((PartitionGridStage.NodeRepulsionForce)this.EdgeSpacing.Core()).Exponent;
+			return ((PartitionGridStage.NodeRepulsionForce)this.edgeSpacing.Core).Exponent;
 		}
 		set
 		{
-			((PartitionGridStage.NodeRepulsionForce)this.EdgeSpacing.Core()).Exponent = value;
+			((PartitionGridStage.NodeRepulsionForce)this.edgeSpacing.Core).Exponent = value;
 		}
 	}
 
@@ -75,11 +75,11 @@ internal class PartitionGridStage : ScaledLayoutBase
 	{
 		get
 		{
-			return ((PartitionGridStage.EdgeAttractionForce)this.NodeSpacing.Core()).Exponent;
+			return ((PartitionGridStage.EdgeAttractionForce)this.nodeSpacing.Core).Exponent;
 		}
 		set
 		{
-			((PartitionGridStage.EdgeAttractionForce)this.NodeSpacing.Core()).Exponent = value;
+			((PartitionGridStage.EdgeAttractionForce)this.nodeSpacing.Core).Exponent = value;
 		}
 	}
 

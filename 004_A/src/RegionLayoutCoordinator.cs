@@ -23,7 +23,7 @@ internal class RegionLayoutCoordinator : IPathCalculator
   public virtual void SetBaseScale(double value)
   {
     this.scaling.Factor = value;
-    WeightedCalculator calculator = new WeightedCalculator((IPathCalculator) this.scaling, WeightedCalculator.LinearModel, 0.0, 1000.0);
+    WeightedCalculator calculator = new WeightedCalculator((IPathCalculator) this.scaling, WeightedCalculator.LinearCurve, 0.0, 1000.0);
     calculator.Factor = 0.1;
     this.activeCalculator = calculator;
   }

@@ -7,28 +7,28 @@ internal class RepulsiveForceStep : IPathCalculator
     private bool useBoundingBox;
     private double nodeSize = 50d;
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual bool get_UseBoundingBox()
+    public virtual bool UseBoundingBox
     {
-        return useBoundingBox;
+        get
+        {
+            return useBoundingBox;
+        }
+        set
+        {
+            useBoundingBox = value;
+        }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_UseBoundingBox(bool value)
+    public virtual double NodeSize
     {
-        useBoundingBox = value;
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual double get_NodeSize()
-    {
-        return nodeSize;
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_NodeSize(double value)
-    {
-        nodeSize = value;
+        get
+        {
+            return nodeSize;
+        }
+        set
+        {
+            nodeSize = value;
+        }
     }
 
     public RepulsiveForceStep()

@@ -16,17 +16,19 @@ internal class SquareRootForceModel : ILayerHandler
         strength = value;
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual double get_Strength()
+    public virtual double Strength
     {
-        return strength;
+        get
+        {
+            return strength;
+        }
+        set
+        {
+            strength = value;
+        }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_Strength(double value)
-    {
-        strength = value;
-    }
+    public virtual void Apply(OrganicLayoutState.NodeData nodeData, LayoutContext2 context, ILayoutTarget target) => HandleLayer(nodeData, context, target);
 
     public virtual void Apply(OrganicLayoutState.NodeData nodeData, LayoutContext2 context, ILayoutTarget target) => HandleLayer(nodeData, context, target);
 

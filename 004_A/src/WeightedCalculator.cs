@@ -34,6 +34,30 @@ internal class WeightedCalculator : IPathCalculator
 
     public static readonly IEasingCurve LinearDec05Curve = new LinearDec05Model();
 
+    // The names the layout settings and stages use for the curves above. Only their names say
+    // which curve they mean; each is the curve whose shape fits the name.
+
+    /// <summary>The distance model of a plain force: its length grows linearly with distance.</summary>
+    public static readonly IEasingCurve DefaultCurve = LinearCurve;
+
+    /// <summary>The default time model: time has no effect.</summary>
+    public static readonly IEasingCurve DefaultTimeModel = ConstantCurve;
+
+    /// <summary>A distance model growing with the square of the distance.</summary>
+    public static readonly IEasingCurve SquareModel = QuadCurve;
+
+    /// <summary>The time model of the spacing forces: they gain weight as the layout progresses.</summary>
+    public static readonly IEasingCurve SpacingCurve = LinearCurve;
+
+    /// <summary>The time model of the attraction: it fades out as the layout progresses.</summary>
+    public static readonly IEasingCurve AttractionCurve = LinearNegCurve;
+
+    /// <summary>The time model of the damping perturbation: it dies down quickly.</summary>
+    public static readonly IEasingCurve DampingCurve = QuadNegCurve;
+
+    /// <summary>A time model that stays small for long and rises steeply towards the end.</summary>
+    public static readonly IEasingCurve SteepCurve = CubicCurve;
+
     /// <summary>
     /// This array holds the same instances as the named fields, in a different order. Code that
     /// relies on the index order must match this list.

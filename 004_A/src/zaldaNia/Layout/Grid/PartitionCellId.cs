@@ -50,7 +50,7 @@ namespace zaldaNia.Layout.Grid
                 }
             }
             // make sure that the cells are always sorted
-            ListUtilities.Sort(_cells);
+            CellCollectionHelper.Sort(_cells);
             // Any id made from lists counts as spanning, even one that covers a single cell, so it
             // is never equal to the id from the single-cell constructor.
             _isSpanning = true;

@@ -8,5 +8,7 @@ namespace zaldaNia.Layout.Organic
     Layout,
     Fixed,
     Ignore,
+    /// <summary>The name <see cref="ClassicOrganicLayout"/> uses for <see cref="Layout"/>.</summary>
+    Normal = Layout,
   }
 }

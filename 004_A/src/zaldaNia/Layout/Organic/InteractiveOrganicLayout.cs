@@ -126,10 +126,10 @@ namespace zaldaNia.Layout.Organic {
       // A copied graph needs a mapper between copy and original; any other graph is handled
       // directly.
       if (graph is CopiedLayoutGraph) {
-        layouter.InteractionHandler(new CopiedGraphMapper(layouter));
+        layouter.InteractionHandler = new CopiedGraphMapper(layouter);
       }
       else {
-        layouter.InteractionHandler(new GraphElementAdapter());
+        layouter.InteractionHandler = new GraphElementAdapter();
       }
       // The restriction configures the layouter before it preprocesses the graph, so preprocessing
       // sees the configured state.
@@ -154,7 +154,7 @@ namespace zaldaNia.Layout.Organic {
     public virtual Thread StartLayout(LayoutGraph graph) {
       // Timing is switched on only for the threaded run, which is the one that works in time
       // slices.
-      layouter.TimingEnabled(true);
+      layouter.TimingEnabled = true;
       Thread thread = new Thread(new ThreadStart(Run));
       // A background thread does not keep the process alive, so callers must still stop the layout
       // before disposing the graph.
@@ -232,7 +232,7 @@ namespace zaldaNia.Layout.Organic {
     /// </summary>
     public virtual long LastWakeupTime {
       get {
-        return layouter.LastTimestamp();
+        return layouter.LastTimestamp;
       }
     }
 
@@ -245,7 +245,7 @@ namespace zaldaNia.Layout.Organic {
     public virtual void AddStructureUpdate(EventHandler handler, EventArgs args) {
       // The action is queued and executed later on the layout thread, not on the caller's thread.
       // The handler receives a null sender.
-      layouter.InteractionHandler().SetCommand(new EventHandlerAction(handler, args));
+      layouter.InteractionHandler.SetCommand(new EventHandlerAction(handler, args));
     }
 
     private sealed class EventHandlerAction : IExecutable {
@@ -274,7 +274,7 @@ namespace zaldaNia.Layout.Organic {
     /// </summary>
     public virtual bool Stopped {
       get {
-        return layouter.IsSuspended();
+        return layouter.IsSuspended;
       }
     }
 
@@ -284,7 +284,7 @@ namespace zaldaNia.Layout.Organic {
     /// <returns>whether the Layouter's thread is sleeping or not.</returns>
     public virtual bool Sleeping {
       get {
-        return layouter.IsAwaitingSignal();
+        return layouter.IsAwaitingSignal;
       }
     }
 
@@ -305,14 +305,14 @@ namespace zaldaNia.Layout.Organic {
     /// <value>(0,1].</value>
     public virtual double WorkingRatio {
       get {
-        return layouter.TimeSliceRatio();
+        return layouter.TimeSliceRatio;
       }
       set {
         // The accepted range is (0, 1]. Zero is rejected as well as values above 1.
         if (value <= 0.0 || value > 1.0) {
           throw new ArgumentException("Working ratio may not be greater than 1.");
         }
-        layouter.TimeSliceRatio(value);
+        layouter.TimeSliceRatio = value;
       }
     }
 
@@ -352,7 +352,7 @@ namespace zaldaNia.Layout.Organic {
     /// <param name="edge">An edge.</param>
     /// <param name="newEdgeLength">The preferred length of an edge.</param>
     public virtual void SetPreferredEdgeLength(Edge edge, double newEdgeLength) {
-      layouter.InteractionHandler().SetEdgeWeight(edge, newEdgeLength);
+      layouter.InteractionHandler.SetEdgeWeight(edge, newEdgeLength);
     }
 
     /// <summary>
@@ -365,7 +365,7 @@ namespace zaldaNia.Layout.Organic {
       if (inertia < 0.0 || inertia > 1.0) {
         throw new ArgumentException("Inertia must lie within the interval [0,1].");
       }
-      layouter.InteractionHandler().SetNodeHeight(node, inertia);
+      layouter.InteractionHandler.SetNodeHeight(node, inertia);
     }
 
     /// <summary>
@@ -375,7 +375,7 @@ namespace zaldaNia.Layout.Organic {
     /// <param name="x">Abscissa of node's center.</param>
     /// <param name="y">Ordinate of node's center.</param>
     public virtual void SetCenter(Node node, double x, double y) {
-      layouter.InteractionHandler().SetNodeBounds(node, x, y);
+      layouter.InteractionHandler.SetNodeBounds(node, x, y);
     }
 
     /// <summary>
@@ -384,7 +384,7 @@ namespace zaldaNia.Layout.Organic {
     /// <param name="node">The node whose radius should be set.</param>
     /// <param name="radius">Radius of the specified node.</param>
     public virtual void SetRadius(Node node, double radius) {
-      layouter.InteractionHandler().SetNodeDepth(node, radius);
+      layouter.InteractionHandler.SetNodeDepth(node, radius);
     }
 
     /// <summary>
@@ -397,7 +397,7 @@ namespace zaldaNia.Layout.Organic {
       if (stress < 0.0 || stress > 1.0) {
         throw new ArgumentException("Stress value must lie within the interval [0,1].");
       }
-      layouter.InteractionHandler().SetNodeWidth(node, stress);
+      layouter.InteractionHandler.SetNodeWidth(node, stress);
     }
 
     /// <summary>
@@ -418,7 +418,7 @@ namespace zaldaNia.Layout.Organic {
     /// <param name="node">The node whose x position should be set.</param>
     /// <param name="value">The x-coordinate of node's center.</param>
     public virtual void SetCenterX(Node node, double value) {
-      layouter.InteractionHandler().SetNodeX(node, value);
+      layouter.InteractionHandler.SetNodeX(node, value);
     }
 
     /// <summary>
@@ -427,7 +427,7 @@ namespace zaldaNia.Layout.Organic {
     /// <param name="node">The node whose y position should be set.</param>
     /// <param name="value">The y-coordinate of node's center.</param>
     public virtual void SetCenterY(Node node, double value) {
-      layouter.InteractionHandler().SetNodeY(node, value);
+      layouter.InteractionHandler.SetNodeY(node, value);
     }
 
     /// <summary>
@@ -544,7 +544,7 @@ namespace zaldaNia.Layout.Organic {
           // The lock is taken before the command is queued. The layout thread's Execute then
           // cannot pulse before this thread is inside Monitor.Wait, so the pulse cannot be missed.
           lock (action) {
-            layouter.InteractionHandler().SetCommand(action);
+            layouter.InteractionHandler.SetCommand(action);
             do {
               // The layout thread is woken on every pass, in case it is sleeping and would
               // otherwise never run the queued action.
@@ -559,7 +559,7 @@ namespace zaldaNia.Layout.Organic {
           }
         }
         else {
-          layouter.InteractionHandler().SetCommand(action);
+          layouter.InteractionHandler.SetCommand(action);
         }
       }
     }

@@ -1250,8 +1250,8 @@ namespace zaldaNia.Layout.Organic
             step.UseBoundingBox = true;
             step.NodeSize = preferredMinimumNodeToEdgeDistance;
             WeightedCalculator edgeModel = new WeightedCalculator(step, WeightedCalculator.DefaultTimeModel, 0d, 50d);
-            edgeModel.TimeModel(WeightedCalculator.DefaultTimeModel);
-            edgeModel.Factor(0d);
+            edgeModel.TimeModel = WeightedCalculator.DefaultTimeModel;
+            edgeModel.Factor = 0d;
             return edgeModel;
         }
 
@@ -1323,7 +1323,7 @@ namespace zaldaNia.Layout.Organic
             if (nodeEdgeOverlapAvoided)
             {
                 WeightedCalculator edgeModel = CreateEdgeSpacingModel();
-                edgeModel.Factor(settings.EdgeSpacing);
+                edgeModel.Factor = settings.EdgeSpacing;
                 coreLayouter.AddForceModel(edgeModel);
             }
             return coreLayouter;

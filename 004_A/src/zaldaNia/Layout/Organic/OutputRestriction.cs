@@ -34,7 +34,7 @@ namespace zaldaNia.Layout.Organic
 		/// </summary>
 		internal virtual RegionLayoutCoordinator GetBoundsRestrictionForceCalculator(OrganicLayouter layouter)
 		{
-			IToggleable enumerator = CollectionExtensions.AsIterator<object>(layouter.get_ForceModels());
+			IToggleable enumerator = CollectionExtensions.AsIterator<object>(layouter.ForceModels);
 			while (enumerator.IsEnabled())
 			{
 				IPathCalculator forceModel = (IPathCalculator)enumerator.GetValue();

@@ -8,5 +8,7 @@ namespace zaldaNia.Layout.Organic
     All,
     MainlySubset,
     Subset,
+    /// <summary>The name <see cref="ClassicOrganicLayout"/> uses for <see cref="MainlySubset"/>.</summary>
+    MainSubset = MainlySubset,
   }
 }

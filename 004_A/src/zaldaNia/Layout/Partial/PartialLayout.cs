@@ -3680,6 +3680,12 @@ namespace zaldaNia.Layout.Partial {
             {
                 this.Clear();
             }
+
+            void IPlacementQueue.Assign(Node node, int key) => this.Add4(node, key);
+            void IPlacementQueue.Push(Node node, int key) => this.SetPriority(node, key);
+            bool IPlacementQueue.IsReady() => this.IsDone();
+            Node IPlacementQueue.Pop() => this.PopNext();
+            int IPlacementQueue.IndexOf(Node node) => this.GetPriority(node);
         }
 
         private sealed class ReverseLevelComparer : IComparer<object>

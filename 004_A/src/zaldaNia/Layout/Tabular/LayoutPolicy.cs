@@ -24,5 +24,9 @@ namespace zaldaNia.Layout.Tabular
     /// but leads to potentially unwanted resizes of the table in the general case.
     /// </summary>
     FromSketch,
+    /// <summary>
+    /// The name <see cref="TabularLayout"/> uses for <see cref="AutoSize"/>, its default: a complete relayout.
+    /// </summary>
+    FromScratch = AutoSize,
   }
 }

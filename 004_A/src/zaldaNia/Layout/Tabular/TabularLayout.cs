@@ -891,7 +891,7 @@ namespace zaldaNia.Layout.Tabular
 		if (rowDistortion < columnDistortion)// distribute nodes on their rows
 		{
 		  int rowIndex = 0;
-		  IToggleable nodes = rows.Iterator();
+		  IToggleable nodes = rows.GetIterator();
 		  while (nodes.IsEnabled())
 		  {
 			ObjectArrayList rowL = (ObjectArrayList) nodes.GetValue();
@@ -899,7 +899,7 @@ namespace zaldaNia.Layout.Tabular
 			ListUtilities.SortWithComparer(rowL, new NodeXComparer(graph));
 
 			int columnIndex = 0;
-			IToggleable rowNodes = rowL.Iterator();
+			IToggleable rowNodes = rowL.GetIterator();
 			while (rowNodes.IsEnabled())
 			{
 			  Node v = (Node) rowNodes.GetValue();
@@ -915,7 +915,7 @@ namespace zaldaNia.Layout.Tabular
 		else// distribute nodes on their columns
 		{
 		  int columnIndex = 0;
-		  IToggleable nodes = columns.Iterator();
+		  IToggleable nodes = columns.GetIterator();
 		  while (nodes.IsEnabled())
 		  {
 			ObjectArrayList columnL = (ObjectArrayList) nodes.GetValue();
@@ -923,7 +923,7 @@ namespace zaldaNia.Layout.Tabular
 			ListUtilities.SortWithComparer(columnL, new NodeYComparer(graph));
 
 			int rowIndex = 0;
-			IToggleable columnNodes = columnL.Iterator();
+			IToggleable columnNodes = columnL.GetIterator();
 			while (columnNodes.IsEnabled())
 			{
 			  Node v = (Node) columnNodes.GetValue();
