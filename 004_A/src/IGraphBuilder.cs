@@ -1,27 +1,53 @@
+using zaldaNia.Algorithms;
+
 /// <summary>
-/// Collects changes to a running force-directed layout (commands, node moves, size changes,
-/// removals) from other threads, and hands them to the layout between its steps.
+/// Takes changes to a running interactive organic layout (commands and per-node or per-edge
+/// values) from any thread and writes them into the layout state between iterations
+/// (<see cref="ChangeRecorder"/>).
 /// </summary>
-/// <remarks>
-/// <see cref="ChangeRecorder"/> implements it.
-/// </remarks>
 internal interface IGraphBuilder
 {
-    /// <summary>Queues a command to run before the next step.</summary>
+    /// <summary>
+    /// Returns the node data of the layout state for the given item, or <c>null</c>.
+    /// </summary>
+    OrganicLayoutState.NodeData CreateLayerEdge(OrganicLayoutState state, object item);
+
+    /// <summary>
+    /// Queues a command to run before the next iteration.
+    /// </summary>
     void SetCommand(IExecutable command);
 
-    /// <summary>Runs the queued commands on the layout.</summary>
+    /// <summary>
+    /// Runs the queued commands on the layout state.
+    /// </summary>
     void SetLayer(LayoutContext2 layoutContext);
 
-    /// <summary>Returns <c>true</c> while commands are queued.</summary>
-    bool IsEmpty();
-
-    /// <summary>Returns <c>true</c> while per-element changes are pending.</summary>
-    bool IsBuilt();
-
-    /// <summary>Applies the pending per-element changes to the layout.</summary>
+    /// <summary>
+    /// Writes the queued values into the layout state.
+    /// </summary>
     void RemoveLayer(LayoutContext2 layoutContext);
 
-    /// <summary>Creates the layout state of a node added while the layout runs.</summary>
-    OrganicLayoutState.NodeData CreateLayerEdge(OrganicLayoutState state, object item);
+    /// <summary>
+    /// Returns whether commands are queued (the implementer's name says the opposite).
+    /// </summary>
+    bool IsEmpty();
+
+    /// <summary>
+    /// Returns whether values are queued to be written.
+    /// </summary>
+    bool IsBuilt();
+
+    void SetEdgeWeight(Edge edge, double value);
+
+    void SetNodeWidth(Node node, double value);
+
+    void SetNodeHeight(Node node, double value);
+
+    void SetNodeX(Node node, double value);
+
+    void SetNodeY(Node node, double value);
+
+    void SetNodeDepth(Node node, double value);
+
+    void SetNodeBounds(Node node, double x, double y);
 }

@@ -1,13 +1,10 @@
 /// <summary>
-/// A feature that installs itself into a force-directed layouter, such as a stage or a force.
+/// A feature that configures an <see cref="OrganicLayouter"/> when it is added to it.
 /// </summary>
-/// <remarks>
-/// <see cref="LayoutFeature"/> implements it.
-/// </remarks>
 internal interface IHandler
 {
     /// <summary>
-    /// Installs this feature into the layouter.
+    /// Applies this feature to the layouter.
     /// </summary>
     void Handle(OrganicLayouter layouter);
 }

@@ -1,26 +1,33 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The stepper of a force-directed layout: it is handed the forces, the metric and the movement
-/// model, and then runs one step of the layout at a time.
+/// The stepper of a force-directed layout run: it is configured with the force models, the
+/// position metric and the movement model, then performs one iteration per call.
 /// </summary>
-/// <remarks>
-/// <see cref="LayoutStage"/> implements it.
-/// </remarks>
 internal interface ILayoutVisitor
 {
-    /// <summary>Sets the forces (each an <see cref="IPathCalculator"/>) to apply.</summary>
+    /// <summary>
+    /// Performs one iteration: sums up the forces and moves the nodes.
+    /// </summary>
+    void VisitLayer(LayoutContext2 layoutContext);
+
+    /// <summary>
+    /// Sets the force models (<see cref="IPathCalculator"/>s) to sum up.
+    /// </summary>
     void VisitList(IList<object> list);
 
-    /// <summary>Sets the metric that rates the nodes.</summary>
-    void VisitMetric(IMetric metric);
+    /// <summary>
+    /// Sets the movement model.
+    /// </summary>
+    void VisitHandler(ILayerHandler newHandler);
 
-    /// <summary>Sets the movement model.</summary>
-    void VisitHandler(ILayerHandler handler);
+    /// <summary>
+    /// Sets the metric that rates each node before it moves.
+    /// </summary>
+    void VisitMetric(IMetric newMetric);
 
-    /// <summary>Ends the setup.</summary>
+    /// <summary>
+    /// Called once the configuration is complete.
+    /// </summary>
     void Complete();
-
-    /// <summary>Runs one step of the layout.</summary>
-    void VisitLayer(LayoutContext2 layoutContext);
 }

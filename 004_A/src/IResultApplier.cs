@@ -1,14 +1,10 @@
 /// <summary>
-/// Is told of every node move of a running force-directed layout, e.g. to write positions back
-/// while the layout runs.
+/// Listens to node moves in a running force-directed layout (<see cref="OrganicLayoutState.AddApplier"/>).
 /// </summary>
-/// <remarks>
-/// <see cref="OrganicLayoutState"/> notifies the appliers added to it.
-/// </remarks>
 internal interface IResultApplier
 {
     /// <summary>
-    /// Takes note of one node move, with the node's old and new position.
+    /// Called when a node has moved; the state holds its old and new position.
     /// </summary>
     void Apply(NodeStates.NodeState state);
 }
