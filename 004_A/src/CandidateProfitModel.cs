@@ -769,6 +769,34 @@ internal class CandidateProfitModel : IProfitModel
 		return maxArea;
 	}
 
+	// The weight setters MISLabelingBase calls with a row of its strategy weights; each sets the
+	// weight of this model that the row's column stands for (the column a strategy raises is the
+	// one its name in OptimizationStrategy says: NodeOverlap raises placement, LabelOverlap the
+	// penalty, EdgeOverlap the quality and PreferredPlacement the solidity column).
+	public virtual void SetPlacementWeight(double weight) { NodeOverlapWeight = weight; }
+
+	public virtual void SetQualityWeight(double weight) { EdgeOverlapWeight = weight; }
+
+	public virtual void SetPenaltyWeight(double weight) { LabelOverlapWeight = weight; }
+
+	public virtual void SetDistanceWeight(double weight) { EdgeDistanceWeight = weight; }
+
+	public virtual void SetSolidityWeight(double weight) { PreferredPlacementWeight = weight; }
+
+	public virtual void SetAmbiguityWeight(double weight) { CandidateCountWeight = weight; }
+
+	public virtual void SetOverlapWeight(double weight) { NodeOverlapChangeWeight = weight; }
+
+	public virtual void SetProximityWeight(double weight) { LabelSizeWeight = weight; }
+
+	public virtual void SetBalanceWeight(double weight) { CustomProfitWeight = weight; }
+
+	/// <summary>
+	/// The share of the chained profit model's profit in the result (<see cref="ModelStrength"/>,
+	/// kept between 0 and 1).
+	/// </summary>
+	public virtual void SetCustomProfitRatio(double ratio) { ModelStrength = ratio; }
+
 	public virtual void SetChainedProfitModel(IProfitModel profitModel)
 	{
 		chainedProfitModel = profitModel;

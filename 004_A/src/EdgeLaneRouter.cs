@@ -44,6 +44,9 @@ class EdgeLaneRouter:LayoutStageBase
   internal sbyte RouteScope;
   internal object AffectedNodesKey;
   internal object AffectedEdgesKey;
+  // The names OrthogonalEdgeRouter sets these by.
+  internal bool AddSpacing { get => AddSpareTracks; set => AddSpareTracks = value; }
+  internal int BaseSpacing { get => MinimumDistance; set => MinimumDistance = value; }
   internal IObjectSet SelfLoopNodeSet;
   internal IList<object> selfLoopNodes;
 

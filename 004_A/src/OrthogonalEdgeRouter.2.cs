@@ -1,7 +1,7 @@
 using System;
 using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
-using zaldaNia.Algorithms.Util.Maps;
+using static zaldaNia.Algorithms.Util.Maps;
 using zaldaNia.Layout;
 
 internal partial class OrthogonalEdgeRouter : LayoutStageBase

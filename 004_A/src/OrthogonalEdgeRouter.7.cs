@@ -3,7 +3,7 @@ using System.Collections;
 
 using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
-using zaldaNia.Algorithms.Util.Maps;
+using static zaldaNia.Algorithms.Util.Maps;
 using zaldaNia.Layout;
 using zaldaNia.Layout.Router;
 

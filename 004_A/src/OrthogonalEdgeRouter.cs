@@ -2,7 +2,7 @@ using System;
 using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
 using zaldaNia.Algorithms.Util;
-using zaldaNia.Algorithms.Util.Maps;
+using static zaldaNia.Algorithms.Util.Maps;
 using zaldaNia.Layout;
 using IComparer = System.Collections.Generic.IComparer<object>;
 using ICollection = System.Collections.Generic.ICollection<object>;

@@ -1004,6 +1004,12 @@ internal class PolylineRoutingContext
         return item;
     }
 
+    /// <summary>The path request of the edge; the name EdgeInfo calls <see cref="GetEdgeInfo"/> by.</summary>
+    internal virtual SegmentedPathRequest GetPathRequest(Edge edge, GraphPartition partition) => GetEdgeInfo(edge, partition);
+
+    /// <summary>The edge's layout descriptor; the name EdgeInfo calls <see cref="GetEdgeLayoutDescriptor"/> by.</summary>
+    internal virtual EdgeLayoutDescriptor GetEdgeRequest(Edge edge) => GetEdgeLayoutDescriptor(edge);
+
     internal virtual HashMap GetEdgeInfoMap()
     {
         return this.edgeInfos;

@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
-using zaldaNia.Algorithms.Util.Maps;
+using static zaldaNia.Algorithms.Util.Maps;
 using zaldaNia.Layout;
 
 internal partial class OrthogonalEdgeRouter : LayoutStageBase
@@ -211,7 +211,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 		allowRigModification = true;
 		observeOccupiedPorts = true;
 		ignoreUnselectedEdges = false;
-		set_PortAssignmentStyle(LevelSetting.High);
+		PortAssignmentStyle = LevelSetting.High;
 		alignToNodeCenter = true;
 		edgeMode = 0;
 		isGridRouting = false;
@@ -323,8 +323,8 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 			if (affectedCount > 0 && isGridRouting)
 			{
 				OrthogonalEdgeRouter fallbackRouter = CloneConfiguration(this);
-				fallbackRouter.set_UseGrid(false);
-				fallbackRouter.set_RoutingScope(zaldaNia.Layout.Router.Scope.RouteAffectedEdges);
+				fallbackRouter.UseGrid = false;
+				fallbackRouter.RoutingScope = zaldaNia.Layout.Router.Scope.RouteAffectedEdges;
 				object key = AffectedEdgesKey();
 				IDataProvider previousProvider = graph.GetDataProvider(key);
 				graph.AddDataProvider(key, affectedEdgeMap);
@@ -414,25 +414,25 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 		OrthogonalEdgeRouter clone = new OrthogonalEdgeRouter();
 		clone.CoreLayout = original.CoreLayout;
 		clone.SetCompactMode(original.IsCompactMode());
-		clone.set_SegmentSpacing(original.get_SegmentSpacing());
-		clone.set_IsPreprocessingEnabled(original.get_IsPreprocessingEnabled());
-		clone.set_CompactnessFactor(original.get_CompactnessFactor());
-		clone.set_AllowNodeOverlap(original.get_AllowNodeOverlap());
-		clone.BendCost(original.BendCost());
-		clone.set_PortDistance(original.get_PortDistance());
-		clone.set_IsBendOptimized(original.get_IsBendOptimized());
+		clone.SegmentSpacing = original.SegmentSpacing;
+		clone.IsPreprocessingEnabled = original.IsPreprocessingEnabled;
+		clone.CompactnessFactor = original.CompactnessFactor;
+		clone.AllowNodeOverlap = original.AllowNodeOverlap;
+		clone.BendCost = original.BendCost;
+		clone.PortDistance = original.PortDistance;
+		clone.IsBendOptimized = original.IsBendOptimized;
 		clone.SetPreserveOrder(original.PreserveOrder());
-		clone.SetGridOrigin(LangSupport.TruncateToInt(original.get_GridOrigin().X), LangSupport.TruncateToInt(original.get_GridOrigin().Y));
-		clone.set_UseGrid(original.get_UseGrid());
-		clone.set_GridWidth(original.get_GridWidth());
-		clone.set_UseNodeCenters(original.get_UseNodeCenters());
-		clone.set_KeepsOrthogonalBends(original.get_KeepsOrthogonalBends());
-		clone.set_MinimumDistance(original.get_MinimumDistanceUnits());
-		clone.set_SegmentSpacing(original.get_SegmentSpacing());
+		clone.SetGridOrigin(LangSupport.TruncateToInt(original.GridOrigin.X), LangSupport.TruncateToInt(original.GridOrigin.Y));
+		clone.UseGrid = original.UseGrid;
+		clone.GridWidth = original.GridWidth;
+		clone.UseNodeCenters = original.UseNodeCenters;
+		clone.KeepsOrthogonalBends = original.KeepsOrthogonalBends;
+		clone.MinimumDistance = original.MinimumDistanceUnits;
+		clone.SegmentSpacing = original.SegmentSpacing;
 		clone.SetMonotonicRestriction(original.MonotonicRestriction());
-		clone.Enabled(original.Enabled());
-		clone.set_PortAssignmentStyle(original.get_PortAssignmentStyle());
-		clone.set_RoutingScope(original.get_RoutingScope());
+		clone.Enabled = original.Enabled;
+		clone.PortAssignmentStyle = original.PortAssignmentStyle;
+		clone.RoutingScope = original.RoutingScope;
 		clone.SetAffectedEdgesKey(original.AffectedEdgesKey());
 		return clone;
 	}

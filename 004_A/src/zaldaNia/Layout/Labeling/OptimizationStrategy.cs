@@ -14,5 +14,11 @@ namespace zaldaNia.Layout.Labeling
     EdgeOverlap,
     PreferredPlacement,
     None,
+
+    /// <summary>The names the MIS labeling uses for strategies 1 to 4.</summary>
+    Unbalanced = NodeOverlap,
+    Quality = LabelOverlap,
+    Penalty = EdgeOverlap,
+    Solidity = PreferredPlacement,
   }
 }

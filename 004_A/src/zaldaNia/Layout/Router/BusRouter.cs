@@ -12,7 +12,7 @@ namespace zaldaNia.Layout.Router
         /// </summary>
         private static readonly int[] SideDirections = new int[]{1, 4, 2, 8};
         private readonly BusRouterBase busSegmentRouter;
-        private readonly OrthogonalRouterBase orthogonalRouter;
+        private readonly OrthogonalEdgeRouter orthogonalRouter;
         private readonly ILayoutStage routingStage;
         private readonly BackboneSubgraphLayout backboneLayout;
         internal readonly BusRouter.TrackSettings trackSettings;
@@ -39,23 +39,23 @@ namespace zaldaNia.Layout.Router
             this.reportAllErrors = false;
         }
         
-        internal virtual OrthogonalRouterBase CreateOrthogonalEdgeRouter()
+        internal virtual OrthogonalEdgeRouter CreateOrthogonalEdgeRouter()
         {
             BusRouter.AlignedEdgeRouter router = new BusRouter.AlignedEdgeRouter();
             // Rig modification is off by default. RouteSimpleEdges switches it on only for the
             // duration of its own call.
             router.TrySetOption("AllowRigModification", (object)false);
-            router.set_PortAssignmentStyle(ChannelSearchMode.High);
-            router.set_AllowNodeOverlap(false);
-            router.set_SegmentSpacing(10);
-            router.set_MinimumDistance(5);
-            router.set_KeepsOrthogonalBends(false);
-            router.Enabled(false);
-            router.BendCost(1.0);
-            router.set_UseGrid(false);
+            router.PortAssignmentStyle = LevelSetting.High;
+            router.AllowNodeOverlap = false;
+            router.SegmentSpacing = 10;
+            router.MinimumDistance = 5;
+            router.KeepsOrthogonalBends = false;
+            router.Enabled = false;
+            router.BendCost = 1.0;
+            router.UseGrid = false;
             router.SetGridOrigin(0, 0);
-            router.set_GridWidth(10);
-            return (OrthogonalRouterBase)router;
+            router.GridWidth = 10;
+            return (OrthogonalEdgeRouter)router;
         }
 
         /// <summary>
@@ -450,7 +450,7 @@ namespace zaldaNia.Layout.Router
             // Rig modification is allowed only while simple edges are routed, and is switched back
             // off afterwards.
             this.orthogonalRouter.TrySetOption("AllowRigModification", (object)true);
-            this.orthogonalRouter.set_RoutingScope(zaldaNia.Layout.Router.Scope.RouteAffectedEdges);
+            this.orthogonalRouter.RoutingScope = zaldaNia.Layout.Router.Scope.RouteAffectedEdges;
             this.orthogonalRouter.SetAffectedEdgesKey(BusRouter.SimpleRoutingEdgeDpKey);
             // The temporary marker provider tells the orthogonal router which edges to route. It
             // must be removed after use, and the map disposed.
@@ -470,7 +470,7 @@ namespace zaldaNia.Layout.Router
             // Only the invalid edges of this bus are left visible while they are rerouted.
             hider.Hide(bus.GetEdgeCursor());
             hider.UnhideEdges(edges);
-            this.orthogonalRouter.set_RoutingScope(zaldaNia.Layout.Router.Scope.RouteAffectedEdges);
+            this.orthogonalRouter.RoutingScope = zaldaNia.Layout.Router.Scope.RouteAffectedEdges;
             this.orthogonalRouter.SetAffectedEdgesKey(BusRouter.SimpleRoutingEdgeDpKey);
             graph.AddDataProvider(BusRouter.SimpleRoutingEdgeDpKey, (zaldaNia.Algorithms.IDataProvider) marks);
             this.routingStage.ApplyLayout(graph);
@@ -496,7 +496,7 @@ namespace zaldaNia.Layout.Router
             hider.UnhideAll();
         }
         
-        internal virtual OrthogonalRouterBase GetEdgeRouter()
+        internal virtual OrthogonalEdgeRouter GetEdgeRouter()
         {
             return this.orthogonalRouter;
         }
@@ -540,11 +540,11 @@ namespace zaldaNia.Layout.Router
         {
             get
             {
-                return orthogonalRouter.get_GridWidth();
+                return orthogonalRouter.GridWidth;
             }
             set
             {
-                orthogonalRouter.set_GridWidth(value);
+                orthogonalRouter.GridWidth = value;
             }
         }
         
@@ -552,11 +552,11 @@ namespace zaldaNia.Layout.Router
         {
             get
             {
-                return orthogonalRouter.get_UseGrid();
+                return orthogonalRouter.UseGrid;
             }
             set
             {
-                orthogonalRouter.set_UseGrid(value);
+                orthogonalRouter.UseGrid = value;
             }
         }
         
@@ -564,11 +564,11 @@ namespace zaldaNia.Layout.Router
         {
             get
             {
-                return orthogonalRouter.get_SegmentSpacing();
+                return orthogonalRouter.SegmentSpacing;
             }
             set
             {
-                orthogonalRouter.set_SegmentSpacing(value);
+                orthogonalRouter.SegmentSpacing = value;
             }
         }
         
@@ -576,11 +576,11 @@ namespace zaldaNia.Layout.Router
         {
             get
             {
-                return orthogonalRouter.get_MinimumDistanceUnits();
+                return orthogonalRouter.MinimumDistanceUnits;
             }
             set
             {
-                orthogonalRouter.set_MinimumDistance(value);
+                orthogonalRouter.MinimumDistance = value;
             }
         }
         
@@ -588,7 +588,7 @@ namespace zaldaNia.Layout.Router
         {
             get
             {
-                return orthogonalRouter.BendCost();
+                return orthogonalRouter.BendCost;
             }
             set
             {
@@ -598,7 +598,7 @@ namespace zaldaNia.Layout.Router
                 }
                 else
                 {
-                    orthogonalRouter.BendCost(value);
+                    orthogonalRouter.BendCost = value;
                 }
             }
         }
@@ -607,11 +607,11 @@ namespace zaldaNia.Layout.Router
         {
             get
             {
-                return orthogonalRouter.Enabled();
+                return orthogonalRouter.Enabled;
             }
             set
             {
-                orthogonalRouter.Enabled(value);
+                orthogonalRouter.Enabled = value;
             }
         }
         
@@ -785,7 +785,7 @@ namespace zaldaNia.Layout.Router
             return handled;
         }
 
-        private class AlignedEdgeRouter : OrthogonalRouterBase
+        private class AlignedEdgeRouter : OrthogonalEdgeRouter
         {
             public override void ApplyLayout(LayoutGraph graph)
             {
@@ -795,7 +795,7 @@ namespace zaldaNia.Layout.Router
                 while (cursor.Ok)
                 {
                     zaldaNia.Algorithms.Edge edge = cursor.Edge;
-                    if ((sbyte)this.get_RoutingScope() == 0 || affected != null && affected.GetBool(edge))
+                    if ((sbyte)this.RoutingScope == 0 || affected != null && affected.GetBool(edge))
                     {
                         BusRouter.AlignedEdgeRouter.AlignPath(graph, edge);
                     }
@@ -1102,7 +1102,7 @@ namespace zaldaNia.Layout.Router
                     double position;
                     if (this.router.GridRouting)
                     {
-                        gridOrigin = MathHelper.TruncateToInt(horizontal ? (double) this.router.orthogonalRouter.get_GridOrigin().X : (double) this.router.orthogonalRouter.get_GridOrigin().Y);
+                        gridOrigin = MathHelper.TruncateToInt(horizontal ? (double) this.router.orthogonalRouter.GridOrigin.X : (double) this.router.orthogonalRouter.GridOrigin.Y);
                         double[] bounds = this.GetGridBounds(start, end, horizontal);
                         step = bounds[0];
                         lower = bounds[1];
@@ -1270,7 +1270,7 @@ namespace zaldaNia.Layout.Router
 
                     if (this.CenterPc)
                     {
-                        int gridOrigin = MathHelper.TruncateToInt(horizontal ? (double) this.router.orthogonalRouter.get_GridOrigin().X : (double) this.router.orthogonalRouter.get_GridOrigin().Y);
+                        int gridOrigin = MathHelper.TruncateToInt(horizontal ? (double) this.router.orthogonalRouter.GridOrigin.X : (double) this.router.orthogonalRouter.GridOrigin.Y);
                         double center = OrthogonalRouting.RoundWithinRange(0.5 * (start + end), gridOrigin, this.router.GridSpacing, lower, upper);
                         if (double.IsNaN(center))
                         {
@@ -1295,7 +1295,7 @@ namespace zaldaNia.Layout.Router
             
             private double[] GetGridBounds(double start, double end, bool horizontal)
             {
-                int origin = MathHelper.TruncateToInt(horizontal ? (double) this.router.orthogonalRouter.get_GridOrigin().X : (double) this.router.orthogonalRouter.get_GridOrigin().Y);
+                int origin = MathHelper.TruncateToInt(horizontal ? (double) this.router.orthogonalRouter.GridOrigin.X : (double) this.router.orthogonalRouter.GridOrigin.Y);
                 // Returns step, lower and upper bounds. The step is the smallest multiple of
                 // GridSpacing that is at least MinimumDistanceToEdge, and never less than 1.
                 // Example: spacing 10 and distance 15 give a step of 20. The bounds are snapped

@@ -81,9 +81,9 @@ namespace zaldaNia.Layout.Router
 			{
 				if (pathFinderStrategy != null)
 				{
-					// Routers derived from OrthogonalRouterBase are run through an adapter; any
+					// Routers derived from OrthogonalEdgeRouter are run through an adapter; any
 					// other algorithm is applied as is.
-					if (pathFinderStrategy is OrthogonalRouterBase)
+					if (pathFinderStrategy is OrthogonalEdgeRouter)
 					{
 						new PatternRouterAdapter(pathFinderStrategy).ApplyLayout(graph);
 					}
@@ -143,7 +143,7 @@ namespace zaldaNia.Layout.Router
 		/// A route stage that handles only the affected edges when the key's data provider is
 		/// present, and all edges otherwise.
 		/// </summary>
-		internal class ScopedRouteStage : OrthogonalRouterBase
+		internal class ScopedRouteStage : OrthogonalEdgeRouter
 		{
 			public ScopedRouteStage()
 			{
@@ -157,14 +157,14 @@ namespace zaldaNia.Layout.Router
 				ApplyLayoutCore(graph); 
 				if (graph.GetDataProvider(AffectedEdgesKey()) != null)
 				{
-					set_RoutingScope(Scope.RouteAffectedEdges);
+					RoutingScope = Scope.RouteAffectedEdges;
 				}
 				else
 				{
-					set_RoutingScope(Scope.RouteAllEdges);
+					RoutingScope = Scope.RouteAllEdges;
 				}
 				TrySetOption("AllowRigModification", false);
-				set_KeepsOrthogonalBends(false);
+				KeepsOrthogonalBends = false;
 				base.ApplyLayout(graph);
 			}
 			

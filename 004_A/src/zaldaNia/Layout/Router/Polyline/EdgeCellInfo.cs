@@ -28,7 +28,7 @@ namespace zaldaNia.Layout.Router.Polyline
 
 		private sbyte routingType;
 
-		private CrossingInformation crossingInformation;
+		private EdgeCellRouter crossingInformation;
 
 		private YList cellSegmentInfos;
 
@@ -40,7 +40,7 @@ namespace zaldaNia.Layout.Router.Polyline
 
 		internal bool isUpdated;
 
-		internal CellRoutingState cellRoutingState;
+		internal ObjectArrayList cellRoutingState;
 
 		public virtual int BendCount
 		{
@@ -213,11 +213,11 @@ namespace zaldaNia.Layout.Router.Polyline
 			exitSegmentIndex = enterSegmentNo + BendCount;
 		}
 
-		internal virtual CrossingInformation GetCrossingInformation()
+		internal virtual EdgeCellRouter GetCrossingInformation()
 		{
 			if (crossingInformation == null)
 			{
-				crossingInformation = new CrossingInformation(this);
+				crossingInformation = new EdgeCellRouter(this);
 			}
 			return crossingInformation;
 		}
@@ -242,7 +242,7 @@ namespace zaldaNia.Layout.Router.Polyline
 			}
 			// The crossing data is rebuilt here rather than lazily, so it never reflects the old
 			// intervals.
-			crossingInformation = new CrossingInformation(this);
+			crossingInformation = new EdgeCellRouter(this);
 		}
 
 		internal virtual SegmentGroupPair GetSegmentGroupPair()

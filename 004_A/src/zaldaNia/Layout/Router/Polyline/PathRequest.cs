@@ -30,7 +30,7 @@ namespace zaldaNia.Layout.Router.Polyline {
 
 		private IList<object> edgeCellInfos;
 
-		private CellRoutingState registrations;
+		private ObjectArrayList registrations;
 
 		public virtual Obstacle Source => source;
 
@@ -139,7 +139,7 @@ namespace zaldaNia.Layout.Router.Polyline {
 			// registrations saved by DeregisterEdgeCellInfos are replayed and stored back in the
 			// graph's map.
 			if (registrations == null) {
-				IToggleable cursor = CollectionUtil.AsIterator(edgeCellInfos);
+				IToggleable cursor = CollectionExtensions.AsIterator<object>(edgeCellInfos);
 				while (cursor.IsEnabled()) {
 					EdgeCellInfo edgeCellInfo = (EdgeCellInfo)cursor.GetValue();
 					edgeCellInfo.Cell.GetCellEdgeSegmentManager().RegisterPathRequest(edgeCellInfo, this, graph);
@@ -156,7 +156,7 @@ namespace zaldaNia.Layout.Router.Polyline {
 			IDataMap registrationMap = (IDataMap)graph.GetDataProvider(EdgeRouter.registeredEdgeInfoKey);
 			// The registrations are kept after unregistering so RegisterEdgeCellInfo can restore
 			// them later.
-			registrations = (CellRoutingState)registrationMap.Get(this);
+			registrations = (ObjectArrayList)registrationMap.Get(this);
 			if (registrations != null) {
 				for (int i = 0; i < registrations.Count; i++) {
 					(registrations[i] as CellSegmentManager.EdgeCellRegistration).Unregister();

@@ -293,7 +293,7 @@ namespace zaldaNia.Layout.Router.Polyline
 		}  
 		
 		/// <summary>
-		/// Alignment used by the optimization algorithm; by default the alignment is <see cref="Alignment.Free"/>
+		/// Alignment used by the optimization algorithm; by default the alignment is <see cref="Alignment.Any"/>
 		/// </summary>
 		public virtual Alignment PreferredAlignment
 		{
@@ -304,9 +304,9 @@ namespace zaldaNia.Layout.Router.Polyline
 			
 			set
 			{
-                // Only Start, Free and Center are accepted. The initial zero value of
+                // Only Min, Any and Max are accepted. The initial zero value of
                 // preferredAlignment is read back as whatever Alignment has the value 0.
-                if ((value != Alignment.Start) && (value != Alignment.Free) && (value != Alignment.Center))
+                if ((value != Alignment.Min) && (value != Alignment.Any) && (value != Alignment.Max))
 					throw new System.ArgumentException("Unknown alignment " + ((sbyte)value).ToString());
 
                 this.preferredAlignment = (sbyte)value;
