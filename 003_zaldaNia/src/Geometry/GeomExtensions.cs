@@ -101,7 +101,7 @@ namespace zaldaNia.Geometry
         {
             // Insets fields are read in the order left, top, right, bottom, which matches the
             // InsetsD constructor parameters.
-            return new InsetsD(insets.left, insets.Top, insets.right, insets.bottom);
+            return new InsetsD(insets.left, insets.top, insets.right, insets.bottom);
         }
 
 		/// <summary>

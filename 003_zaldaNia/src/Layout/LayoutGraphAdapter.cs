@@ -1460,7 +1460,7 @@ namespace zaldaNia.Layout
 
 			// The copy is prepared with the preferred placement key, so edge label descriptors
 			// reach the algorithm.
-			copiedLayoutGraph.ApplyPreferredPlacements(EdgeLabelLayoutPreferredPlacementDescriptorDpKey);
+			copiedLayoutGraph.PrepareForLayout(EdgeLabelLayoutPreferredPlacementDescriptorDpKey);
 
 			// All writes back to the graph are collected in this edit, so the layout is undone as
 			// one step.
