@@ -586,7 +586,7 @@ namespace zaldaNia.Algorithms.Geometry
 		/// </summary>
 		public int Compare(Fraction val)
 		{
-			int hi = YM.v(_signum, val._signum);
+			int hi = zaldaNia.Algorithms.Util.Comparers.CompareInts(_signum, val._signum);
 			if (hi != 0)
 			{
 				return hi;
@@ -603,7 +603,7 @@ namespace zaldaNia.Algorithms.Geometry
 		static int Compare(Fraction v0, Fraction v1)
 		{
 			// This relies on trimmed magnitudes: a longer magnitude is always the larger one.
-			int hi = YM.v(v0._mag.Length, v1._mag.Length);
+			int hi = zaldaNia.Algorithms.Util.Comparers.CompareInts(v0._mag.Length, v1._mag.Length);
 			if (hi != 0)
 			{
 				return hi;
@@ -638,7 +638,7 @@ namespace zaldaNia.Algorithms.Geometry
 				return -1;
 			}
 
-			return YM.v(v0, v1);
+			return zaldaNia.Algorithms.Util.Comparers.CompareInts(v0, v1);
 		}
 
 		/// <summary>
@@ -669,7 +669,7 @@ namespace zaldaNia.Algorithms.Geometry
 			if (_signum != val._signum) return false;
 			if (_mag.Length != val._mag.Length)
 				return false;
-			return EC.m(_mag, val._mag);
+			return System.Linq.Enumerable.SequenceEqual(_mag, val._mag);
 		}
 
 		/// <summary>
