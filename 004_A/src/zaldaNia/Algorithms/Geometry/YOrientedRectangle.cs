@@ -124,7 +124,8 @@ namespace zaldaNia.Algorithms.Geometry
 			get
 			{
 				double angle = Math.Atan2(-this.upX, -this.upY);
-				return angle < 0d ? angle + 2d * Math.PI : angle;
+				// Atan2 gives -0 for the default up vector; 0 is returned instead.
+				return angle < 0d ? angle + 2d * Math.PI : (angle == 0d ? 0d : angle);
 			}
 			set
 			{
