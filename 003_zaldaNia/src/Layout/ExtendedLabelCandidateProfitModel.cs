@@ -1,4 +1,5 @@
 using zaldaNia.Graph.LabelModels;
+using zaldaNia.Layout.Labeling;
 
 namespace zaldaNia.Layout
 {
