@@ -1,14 +1,12 @@
 /// <summary>
-/// The movement model of a force-directed layout: it turns the state of a node into the step the
-/// node takes.
+/// The movement model of a force-directed layout run: moves one node by the force summed up for
+/// it in the current iteration.
 /// </summary>
-/// <remarks>
-/// <see cref="SquareRootForceModel"/> implements it.
-/// </remarks>
 internal interface ILayerHandler
 {
     /// <summary>
-    /// Writes the movement of the node into the target.
+    /// Moves the node by the force held in its data; <paramref name="target"/> is scratch space for
+    /// the displacement.
     /// </summary>
     void Apply(OrganicLayoutState.NodeData nodeData, LayoutContext2 context, ILayoutTarget target);
 }
