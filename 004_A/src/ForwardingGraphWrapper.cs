@@ -41,10 +41,8 @@ internal class ForwardingGraphWrapper : IEdgeStore {
         return border.GetOffset(i);
     }
 
-    public virtual EdgeList Edges {
-        get {
-            return border.Edges;
-        }
+    public virtual EdgeList Edges() {
+        return border.Edges();
     }
 
     public virtual IGraphNetwork GetNetwork(int i) {

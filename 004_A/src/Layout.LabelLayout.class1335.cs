@@ -18,14 +18,6 @@ internal class LabelPositioner
 	private readonly double offset;
 	private double verticalOffset;
 
-	/// <summary>
-	/// The label this item positions; EdgeLabelPlacer and the node placer read it.
-	/// </summary>
-	internal LabelLayoutData LabelData()
-	{
-		return labelLayoutData;
-	}
-
 	internal LabelPositioner(LabelLayoutData data, bool mirrored, PortAnchor anchor, double offset, LayoutGraph graph)
 	{
 		labelLayoutData = data;
@@ -60,7 +52,7 @@ internal class LabelPositioner
 		// anchor - 10.
 		double left = rightExtent > 0.0 ? center.X + anchor.Position - rightExtent : center.X + anchor.Position + leftExtent - labelLayoutData.Width;
 		// The label is vertically centred on the node centre plus verticalOffset.
-		LabelData.SetLocation(left, center.Y + verticalOffset - Height * 0.5);
+		LabelData().SetLocation(left, center.Y + verticalOffset - Height * 0.5);
 	}
 
 	public virtual PortAnchor Anchor
@@ -73,9 +65,12 @@ internal class LabelPositioner
 		get { return offset; }
 	}
 
-	public virtual LabelLayoutData LabelData
+	/// <summary>
+	/// A method, as EdgeLabelPlacer, PortLabelPlacer and SimplexNodePlacer call it.
+	/// </summary>
+	public virtual LabelLayoutData LabelData()
 	{
-		get { return labelLayoutData; }
+		return labelLayoutData;
 	}
 
 	public virtual double VerticalOffset

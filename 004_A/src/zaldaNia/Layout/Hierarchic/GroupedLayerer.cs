@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using zaldaNia.Geometry;
 using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
 using zaldaNia.Algorithms.Util;

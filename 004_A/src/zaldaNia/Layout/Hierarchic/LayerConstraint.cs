@@ -1,6 +1,5 @@
 using System;
 using zaldaNia.Layout.Hierarchic;
-using zaldaNia.Geometry;
 using zaldaNia.Algorithms;
 using zaldaNia.Layout;
 namespace zaldaNia.Layout.Hierarchic

@@ -17,5 +17,14 @@ namespace zaldaNia.Layout.Hierarchic
     AddLeftTopAligned = 19,
     AddLeftBottomAligned = 35,
     AddLeftCenterAligned = 67,
+    /// <summary>
+    /// The names under which DefaultLayeredComponentsMerger reads the values above.
+    /// </summary>
+    AlignTopAddRight = AddRightTopAligned,
+    AlignBottomAddRight = AddRightBottomAligned,
+    AlignCenterAddRight = AddRightCenterAligned,
+    AlignTopAddLeft = AddLeftTopAligned,
+    AlignBottomAddLeft = AddLeftBottomAligned,
+    AlignCenterAddLeft = AddLeftCenterAligned,
   }
 }

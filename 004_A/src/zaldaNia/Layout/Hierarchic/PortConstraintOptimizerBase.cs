@@ -244,7 +244,7 @@ namespace zaldaNia.Layout.Hierarchic
 				for (ListCell listCell1 = layers.GetLayer(i).List.FirstCell; listCell1 != null; listCell1 = listCell1.Succ())
 				{
 					Node node = (Node) listCell1.Info;
-					if (layoutDataProvider.GetNodeData(node).Type == NodeTypes.NORMAL_NODE)
+					if (layoutDataProvider.GetNodeData(node).Type == NodeDataType.Normal)
 					{
 						OptimizeAfterSequencing(node, inEdgeOrder, outEdgeOrder, graph, layoutDataProvider, itemFactory);
 					}
