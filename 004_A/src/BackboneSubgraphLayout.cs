@@ -52,7 +52,7 @@ internal class BackboneSubgraphLayout {
     /// </summary>
     internal virtual NodeList RouteBackbone(OrthogonalRouting.EdgeBus bus, IList<object> segments) {
         // The segment edges are rerouted from scratch here, so existing bends are not kept.
-        orthogonalRouter.set_KeepsOrthogonalBends(false);
+        orthogonalRouter.KeepsOrthogonalBends = false;
         LayoutGraph graph = bus.GetLayoutGraph();
         segmentsByNode = new HashMap();
         IDataProvider nodeIdProvider = graph.GetDataProvider(GroupingKeys.NodeIdDpKey);
@@ -187,7 +187,7 @@ internal class BackboneSubgraphLayout {
                 segmentCursor.Next();
             }
         }
-        orthogonalRouter.set_RoutingScope(Scope.RouteAffectedEdges);
+        orthogonalRouter.RoutingScope = Scope.RouteAffectedEdges;
         orthogonalRouter.SetAffectedEdgesKey(BackboneSubgraphDpKey);
         graph.AddDataProvider(BackboneSubgraphDpKey, affectedEdges);
         hider = new LayoutGraphHider(graph);
@@ -435,7 +435,7 @@ internal class BackboneSubgraphLayout {
                 layoutEdges[segmentGraph.CreateEdge(segmentGraphNodes[j], segmentGraphNodes[i])] = connection;
             }
         }
-        orthogonalRouter.set_RoutingScope(Scope.RouteAffectedEdges);
+        orthogonalRouter.RoutingScope = Scope.RouteAffectedEdges;
         orthogonalRouter.SetAffectedEdgesKey(BackboneSubgraphDpKey);
         graph.AddDataProvider(BackboneSubgraphDpKey, affectedEdges);
         layoutStage.ApplyLayout(graph);

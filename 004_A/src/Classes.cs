@@ -68,7 +68,7 @@ internal static class PortCandidateHelper
         {
             // Only the first candidate of each end is used; any others are dropped by the Clear
             // below.
-            portCandidate = (PortCandidate)CollectionExtensions.AsIterator<object>(sourceCandidates).imethod_1();
+            portCandidate = (PortCandidate)CollectionExtensions.AsIterator<object>(sourceCandidates).GetValue();
         }
         if (targetCandidates == null)
         {
@@ -81,7 +81,7 @@ internal static class PortCandidateHelper
         }
         else
         {
-            portCandidate2 = (PortCandidate)CollectionExtensions.AsIterator<object>(targetCandidates).imethod_1();
+            portCandidate2 = (PortCandidate)CollectionExtensions.AsIterator<object>(targetCandidates).GetValue();
         }
         // Only when both ends allow a common side are directions split; otherwise the first
         // candidates are kept unchanged.
@@ -307,7 +307,7 @@ internal class RegionRoutingStage : LayoutStageBase
             return;
         }
         NodeList nodeList = new NodeList();
-        if (router.get_RoutingScope() == Scope.RouteEdgesAtAffectedNodes)
+        if (router.RoutingScope == Scope.RouteEdgesAtAffectedNodes)
         {
             IDataProvider dataProvider = graph.GetDataProvider(router.AffectedNodesKey());
             if (dataProvider != null)
@@ -331,7 +331,7 @@ internal class RegionRoutingStage : LayoutStageBase
                 }
             }
         }
-        else if (router.get_RoutingScope() == Scope.RouteAffectedEdges)
+        else if (router.RoutingScope == Scope.RouteAffectedEdges)
         {
             IDataProvider dataProvider2 = graph.GetDataProvider(router.AffectedEdgesKey());
             if (dataProvider2 != null)
@@ -351,7 +351,7 @@ internal class RegionRoutingStage : LayoutStageBase
         Rectangle2D boundingBox = LayoutGraphUtilities.GetBoundingBox(graph, nodeList.Nodes());
         // Padding is five minimum distances but at least 50. Example: distance 4 gives max(20,50)
         // = 50; distance 15 gives 75.
-        double num = System.Math.Max(5 * router.get_MinimumDistanceUnits(), 50);
+        double num = System.Math.Max(5 * router.MinimumDistanceUnits, 50);
         boundingBox.SetFrame(boundingBox.X - num, boundingBox.Y - num, boundingBox.Width + 2d * num, boundingBox.Height + 2d * num);
         LayoutGraphHider layoutGraphHider = new LayoutGraphHider(graph);
         IObjectSet touchedNodes = new HashSet();
@@ -440,7 +440,7 @@ internal class RegionRoutingStage : LayoutStageBase
 
     internal virtual bool ShouldUseRegion(LayoutGraph graph, OrthogonalEdgeRouter router)
     {
-        if (router.get_RoutingScope() == Scope.RouteAllEdges)
+        if (router.RoutingScope == Scope.RouteAllEdges)
         {
             return false;
         }

@@ -998,10 +998,10 @@ class EdgeLaneRouter:LayoutStageBase
 
       // Edges fixed by a strong port constraint or a straight connection, edges marked by an
       // earlier side, and ignored edges keep their route and get no edge node.
-      if(!info.GetSecondaryFlag(atSource) && !info.GetPrimaryFlag(atSource) && !info.IsMarked() && !ignoredEdges.GetBool(edge))
+      if(!info.GetSecondaryFlag(atSource) && !info.GetPrimaryFlag(atSource) && !info.IsMarked && !ignoredEdges.GetBool(edge))
       {
         Node edgeNode = constraintGraph.CreateNode();
-        info.Node(edgeNode);
+        info.Node = edgeNode;
         if(previous != null)
           previous.SetParent(edgeNode);
         NodeState state = new NodeState();
@@ -1010,7 +1010,7 @@ class EdgeLaneRouter:LayoutStageBase
         state.SetEdge(edge);
         nodeStates.Set(edgeNode, state);
 
-        ICursor segmentCursor = info.SegmentCursor();
+        ICursor segmentCursor = info.SegmentCursor;
         if(atSource)
           segmentCursor.ToFirst();
         else
@@ -1298,7 +1298,7 @@ class EdgeLaneRouter:LayoutStageBase
           partnerState = (NodeState)nodeStates.Get(partner);
           Edge routed = (Edge)partnerState.GetEdge();
           EdgeRouteInfo info = (EdgeRouteInfo)edgeInfos.Get(routed);
-          ICursor segmentCursor = info.SegmentCursor();
+          ICursor segmentCursor = info.SegmentCursor;
           bool atSource = node == routed.Source;
 
           if(atSource)
@@ -1323,13 +1323,13 @@ class EdgeLaneRouter:LayoutStageBase
           // the stored segments are rebuilt from the new path, and the adjacent segment's interval
           // is refreshed to the moved bend.
           if(segmentCursor.Size == 1)
-            info.IsMarked(true);
+            info.IsMarked = true;
           else
           {
             // MoveEdgeEnd changed the path points. The LineSegment keys in lineSegmentMap must be
             // replaced, or later lookups by segment would miss.
             RefreshSegments(routed);
-            segmentCursor = info.SegmentCursor();
+            segmentCursor = info.SegmentCursor;
             if(atSource)
             {
               segmentCursor.ToFirst();
@@ -1359,7 +1359,7 @@ class EdgeLaneRouter:LayoutStageBase
   {
     EdgeRouteInfo info = (EdgeRouteInfo)edgeInfos.Get(edge);
     ILineSegmentCursor pathCursor = graph.GetPath(edge).LineSegments();
-    ICursor storedCursor = info.SegmentCursor();
+    ICursor storedCursor = info.SegmentCursor;
     YList segments = new YList();
 
     while(storedCursor.Ok)
@@ -1374,7 +1374,7 @@ class EdgeLaneRouter:LayoutStageBase
       storedCursor.Next();
       pathCursor.Next();
     }
-    info.Segments(segments);
+    info.Segments = segments;
   }
 
   /// <summary>
@@ -1385,7 +1385,7 @@ class EdgeLaneRouter:LayoutStageBase
   private void MoveEdgeEnd(Edge edge, bool atSource, double coordinate, SegmentSweep target)
   {
     EdgeRouteInfo info = (EdgeRouteInfo)edgeInfos.Get(edge);
-    ICursor segmentCursor = info.SegmentCursor();
+    ICursor segmentCursor = info.SegmentCursor;
 
     if(atSource)
       segmentCursor.ToFirst();
@@ -1473,7 +1473,7 @@ class EdgeLaneRouter:LayoutStageBase
   private YList FindParallelPatches(Node node, Edge edge, YList sweeps)
   {
     YList result = new YList();
-    ICursor segmentCursor = ((EdgeRouteInfo)edgeInfos.Get(edge)).SegmentCursor();
+    ICursor segmentCursor = ((EdgeRouteInfo)edgeInfos.Get(edge)).SegmentCursor;
     segmentCursor.ToFirst();
     Segment3 patch = (Segment3)lineSegmentMap.Get(segmentCursor.Current);
     double width = patch.GetWidth();
@@ -1520,7 +1520,7 @@ class EdgeLaneRouter:LayoutStageBase
   private YList FindAdjacentPatches(Node node, Edge edge, YList sweeps)
   {
     YList result = new YList();
-    ICursor segmentCursor = ((EdgeRouteInfo)edgeInfos.Get(edge)).SegmentCursor();
+    ICursor segmentCursor = ((EdgeRouteInfo)edgeInfos.Get(edge)).SegmentCursor;
     LineSegment nextSegment;
     Segment3 patch;
 
@@ -1635,8 +1635,7 @@ class EdgeLaneRouter:LayoutStageBase
 
       if(intervalCursor != null && intervalCursor.Size > 0)
       {
-        sweep.Active();
-        sweep.Active(true);
+        sweep.Active = true;
 
         double coordinate = ((SegmentSweep.EdgeInterval)intervalCursor.Current).Coordinate;
         SegmentSweep.EdgeInterval interval;
@@ -1672,7 +1671,7 @@ class EdgeLaneRouter:LayoutStageBase
 
             while(segmentCursor.Ok)
             {
-              double neighborMax = ((SegmentSweep)segmentCursor.Current).MaxCoordinate();
+              double neighborMax = ((SegmentSweep)segmentCursor.Current).MaxCoordinate;
 
               // Tracks start past the largest coordinate of the neighbouring sweeps, so spare
               // tracks do not sit beside lanes already in use.
@@ -1734,7 +1733,7 @@ class EdgeLaneRouter:LayoutStageBase
                 // An interval that starts at the cross start is blocked when its edge is port
                 // constrained here, or when it spans the whole width and its edge was already
                 // placed.
-                blocked = constrained | (interval.To == sweep.GetCrossEndCoordinate() && info.IsMarked());
+                blocked = constrained | (interval.To == sweep.GetCrossEndCoordinate() && info.IsMarked);
               }
               else
               {
@@ -1751,7 +1750,7 @@ class EdgeLaneRouter:LayoutStageBase
               EdgeRouteInfo info = (EdgeRouteInfo)edgeInfos.Get(interval.Edge);
               bool atSource = interval.Edge.Source == node;
               bool constrained = info.GetSecondaryFlag(atSource) || info.GetPrimaryFlag(atSource);
-              blocked = constrained | (interval.From == sweep.GetCrossStartCoordinate() && info.IsMarked());
+              blocked = constrained | (interval.From == sweep.GetCrossStartCoordinate() && info.IsMarked);
             }
             else
             {
@@ -1796,7 +1795,7 @@ class EdgeLaneRouter:LayoutStageBase
 
             while(segmentCursor.Ok)
             {
-              double neighborMin = ((SegmentSweep)segmentCursor.Current).MinCoordinate();
+              double neighborMin = ((SegmentSweep)segmentCursor.Current).MinCoordinate;
 
               if(!double.IsNaN(neighborMin))
                 minCoordinate = Math.Min(bound, neighborMin);
@@ -1845,7 +1844,7 @@ class EdgeLaneRouter:LayoutStageBase
 
           while(startCursor.Ok)
           {
-            double neighborMax = ((SegmentSweep)startCursor.Current).MaxCoordinate();
+            double neighborMax = ((SegmentSweep)startCursor.Current).MaxCoordinate;
 
             if(!double.IsNaN(neighborMax))
               maxCoordinate = Math.Max(startBound, neighborMax);
@@ -1865,7 +1864,7 @@ class EdgeLaneRouter:LayoutStageBase
 
           while(endCursor.Ok)
           {
-            double neighborMin = ((SegmentSweep)endCursor.Current).MinCoordinate();
+            double neighborMin = ((SegmentSweep)endCursor.Current).MinCoordinate;
 
             if(!double.IsNaN(neighborMin))
               minCoordinate = Math.Min(endBound, neighborMin);

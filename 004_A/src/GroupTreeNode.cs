@@ -34,6 +34,9 @@ internal class GroupTreeNode : ComponentItem
 	
 	///
 	/// Returns a print of this node.
+	// The name the edge rerouter adds a new child group by.
+	public virtual void AddChildNode(GroupTreeNode child) => AddChild(child);
+
 	public override string ToString()
 	{
 		// Two line breaks start each entry, so concatenated node texts read as separate blocks.
@@ -41,6 +44,6 @@ internal class GroupTreeNode : ComponentItem
 			"\n" +
 			"Node: " + node +
 			"\n" +
-			"Depth: " + int_0;
+			"Depth: " + depth;
 	}
 }

@@ -674,6 +674,9 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 		gridOrigin = new YPoint(x, y);
 	}
 
+	// The grid origin under the name the bus router's adapter asks for it.
+	internal virtual YPoint GetPivotPoint() => GridOrigin;
+
 	public virtual YPoint GridOrigin {
 		get {
 			return gridOrigin;

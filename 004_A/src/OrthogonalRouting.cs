@@ -422,6 +422,9 @@ sealed class OrthogonalRouting
             return anchorPoint;
         }
 
+        // The name the bus representations read the anchor point by.
+        internal virtual zaldaNia.Algorithms.Geometry.YPoint GetLocation() => anchorPoint;
+
         internal virtual void SetAnchorPoint(zaldaNia.Algorithms.Geometry.YPoint point)
         {
             anchorPoint = point;

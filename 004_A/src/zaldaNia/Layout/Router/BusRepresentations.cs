@@ -1,3 +1,4 @@
+using static OrthogonalRouting;
 using System;
 using System.Collections.Generic;
 using zaldaNia.Algorithms;
