@@ -31,7 +31,7 @@ internal class GroupCollapseStage : LayoutStageBase
 		{
 			var flag = useGroupBorderNodes;
 			// Without a positive bend cost, border nodes are left out even if they were asked for.
-			if (router.BendCost() <= 0.0)
+			if (router.BendCost <= 0.0)
 			{
 				flag = false;
 			}

@@ -193,7 +193,7 @@ internal class OrthogonalSweepline {
     /// and north.
     /// </summary>
     private void AddDistantNeighbor(EndpointEvent nodeEvent, EndpointEvent freeEvent, sbyte side) {
-        Node node = (Node)nodeEvent.Payload();
+        Node node = (Node)nodeEvent.Payload;
         PortSideBuckets freeBuckets = (PortSideBuckets)eventInfos.Get(freeEvent);
         PortSideBuckets nodeBuckets = (PortSideBuckets)nodeInfos.Get(node);
         if (vertical) {
@@ -227,7 +227,7 @@ internal class OrthogonalSweepline {
     /// after later events at the same position.
     /// </summary>
     private void AddAdjacentNeighbor(EndpointEvent nodeEvent, EndpointEvent freeEvent, sbyte side) {
-        Node node = (Node)nodeEvent.Payload();
+        Node node = (Node)nodeEvent.Payload;
         PortSideBuckets freeBuckets = (PortSideBuckets)eventInfos.Get(freeEvent);
         PortSideBuckets nodeBuckets = (PortSideBuckets)nodeInfos.Get(node);
         if (vertical) {
@@ -497,7 +497,7 @@ internal class OrthogonalSweepline {
         Segment3 previous = null;
         ICursor cursor = sideEvents.Cursor();
         while (cursor.Ok) {
-            Segment3 patch = (Segment3)((EndpointEvent)cursor.Current).Payload();
+            Segment3 patch = (Segment3)((EndpointEvent)cursor.Current).Payload;
             if (!object.ReferenceEquals(patch, previous) && patch != null) {
                 result.Add(patch);
             }
@@ -619,12 +619,12 @@ internal class OrthogonalSweepline {
     private void CloseRemainingPatches() {
         for (ICursor cursor = freeTree.Items.Cursor(); cursor.Ok; cursor.Next()) {
             EndpointEvent freeEvent = (EndpointEvent)cursor.Current;
-            double x = freeEvent.Position();
-            double y = freeEvent.RangeStart();
+            double x = freeEvent.Position;
+            double y = freeEvent.RangeStart;
             EndpointEvent removed = (EndpointEvent)freeTree.Remove(y, freeEvent);
             Segment3 patch = CreatePatch(x, y, boundingBox.X + boundingBox.Width - x, boundingBox.Y + boundingBox.Height - y);
-            removed.Payload(patch);
-            freeEvent.Payload(patch);
+            removed.Payload = patch;
+            freeEvent.Payload = patch;
             patch.SetNeighbors(removed, freeEvent);
             if (trackBends) {
                 ((OrthogonalSegment)patch).SpliceSegments(true, removed.forwardItems);
@@ -647,22 +647,22 @@ internal class OrthogonalSweepline {
         ICursor cursor = sortedEvents.Cursor();
         // Reads the first event before the loop. This assumes at least one event exists, meaning
         // at least one node or edge segment.
-        double position = ((EndpointEvent)cursor.Current).Position();
+        double position = ((EndpointEvent)cursor.Current).Position;
         AbortHandler abortHandler = AbortHandler.GetFromGraph(graph);
         while (cursor.Ok) {
             abortHandler.Check();
             EndpointEvent sweepEvent = (EndpointEvent)cursor.Current;
-            if (sweepEvent.Position() > position) {
-                position = sweepEvent.Position();
+            if (sweepEvent.Position > position) {
+                position = sweepEvent.Position;
                 HandleCloseEvents();
                 HandleOpenEvents();
                 openEvents.Clear();
                 closeEvents.Clear();
             }
-            if (sweepEvent.Kind() == 8) {
+            if (sweepEvent.Kind == 8) {
                 openEvents.Add(sweepEvent);
             }
-            if (sweepEvent.Kind() == -8) {
+            if (sweepEvent.Kind == -8) {
                 closeEvents.Add(sweepEvent);
             }
             cursor.Next();
@@ -696,14 +696,14 @@ internal class OrthogonalSweepline {
         ICursor cursor = closeEvents.Cursor();
         while (cursor.Ok) {
             closeEvent = (EndpointEvent)cursor.Current;
-            double lowerBound = closeEvent.RangeStart();
-            double upperBound = closeEvent.RangeEnd();
+            double lowerBound = closeEvent.RangeStart;
+            double upperBound = closeEvent.RangeEnd;
             ICursor freeCursor = freeTree.Items.Cursor();
             bool done = false;
             while (freeCursor.Ok && !done) {
                 EndpointEvent freeEvent = (EndpointEvent)freeCursor.Current;
-                double start = freeEvent.RangeStart();
-                double end = freeEvent.RangeEnd();
+                double start = freeEvent.RangeStart;
+                double end = freeEvent.RangeEnd;
                 if (!(end < lowerBound)) {
                     if (start > upperBound) {
                         done = true;
@@ -711,15 +711,15 @@ internal class OrthogonalSweepline {
                         EndpointEvent removed = (EndpointEvent)freeTree.Remove(start, freeEvent);
                         // A free interval opened at this same position would make a patch of zero
                         // width, so it is dropped without a patch.
-                        if (closeEvent.Position() > freeEvent.Position()) {
-                            Segment3 patch = CreatePatch(freeEvent.Position(), start, closeEvent.Position() - freeEvent.Position(), end - start);
+                        if (closeEvent.Position > freeEvent.Position) {
+                            Segment3 patch = CreatePatch(freeEvent.Position, start, closeEvent.Position - freeEvent.Position, end - start);
                             // An interval whose previous payload is an edge is marked fixed on its
                             // patch.
-                            if (removed.Payload() is Edge) {
+                            if (removed.Payload is Edge) {
                                 patch.MarkFixed();
                             }
-                            removed.Payload(patch);
-                            freeEvent.Payload(patch);
+                            removed.Payload = patch;
+                            freeEvent.Payload = patch;
                             patch.SetNeighbors(removed, freeEvent);
                             if (trackBends) {
                                 bendPatches.Add(patch);
@@ -730,14 +730,14 @@ internal class OrthogonalSweepline {
                 }
                 freeCursor.Next();
             }
-            obstacleTree.Remove(closeEvent.RangeStart(), closeEvent);
+            obstacleTree.Remove(closeEvent.RangeStart, closeEvent);
             cursor.Next();
         }
         double gapStart = 0.0;
         double gapEnd = 0.0;
         // Uses the last close event handled. That event is never null here, because the list was
         // checked for being empty.
-        double position = closeEvent.Position();
+        double position = closeEvent.Position;
         double sweepY = boundingBox.Y;
         cursor = obstacleTree.Items.Cursor();
         ICursor freeItems = freeTree.Items.Cursor();
@@ -763,8 +763,8 @@ internal class OrthogonalSweepline {
             double upperBound = 0.0;
             while (cursor.Ok) {
                 closeEvent = (EndpointEvent)cursor.Current;
-                double lowerBound = closeEvent.RangeStart();
-                upperBound = closeEvent.RangeEnd();
+                double lowerBound = closeEvent.RangeStart;
+                upperBound = closeEvent.RangeEnd;
                 if (lowerBound <= sweepY) {
                     if (upperBound > sweepY) {
                         sweepY = upperBound;
@@ -804,8 +804,8 @@ internal class OrthogonalSweepline {
             bool found = false;
             while (cursor.Ok && !found) {
                 closeEvent = (EndpointEvent)cursor.Current;
-                double lowerBound = closeEvent.RangeStart();
-                double upperBound = closeEvent.RangeEnd();
+                double lowerBound = closeEvent.RangeStart;
+                double upperBound = closeEvent.RangeEnd;
                 if (lowerBound <= sweepY) {
                     if (upperBound > sweepY) {
                         sweepY = upperBound;
@@ -826,7 +826,7 @@ internal class OrthogonalSweepline {
             bool freeChecked = false;
             while (freeItems.Ok && !freeChecked) {
                 EndpointEvent freeEvent = (EndpointEvent)freeItems.Current;
-                double start = freeEvent.RangeStart();
+                double start = freeEvent.RangeStart;
                 if (start > gapEnd) {
                     eventCounter++;
                     EndpointEvent gapEvent = new EndpointEvent(position, gapStart, gapEnd, 8, eventCounter);
@@ -871,14 +871,14 @@ internal class OrthogonalSweepline {
         ICursor cursor = openEvents.Cursor();
         while (cursor.Ok) {
             EndpointEvent openEvent = (EndpointEvent)cursor.Current;
-            double lowerBound = openEvent.RangeStart();
-            double upperBound = openEvent.RangeEnd();
+            double lowerBound = openEvent.RangeStart;
+            double upperBound = openEvent.RangeEnd;
             ICursor freeCursor = freeTree.Items.Cursor();
             bool done = false;
             while (freeCursor.Ok && !done) {
                 EndpointEvent freeEvent = (EndpointEvent)freeCursor.Current;
-                double start = freeEvent.RangeStart();
-                double end = freeEvent.RangeEnd();
+                double start = freeEvent.RangeStart;
+                double end = freeEvent.RangeEnd;
                 if (end < lowerBound) {
                     freeCursor.Next();
                     continue;
@@ -891,22 +891,22 @@ internal class OrthogonalSweepline {
                 EndpointEvent below = null;
                 if (start < lowerBound) {
                     eventCounter++;
-                    below = new EndpointEvent(openEvent.Position(), start, lowerBound, 8, eventCounter);
+                    below = new EndpointEvent(openEvent.Position, start, lowerBound, 8, eventCounter);
                     freeTree.Insert(start, below);
                 }
                 EndpointEvent above = null;
                 if (end > upperBound) {
                     eventCounter++;
-                    above = new EndpointEvent(openEvent.Position(), upperBound, end, 8, eventCounter);
+                    above = new EndpointEvent(openEvent.Position, upperBound, end, 8, eventCounter);
                     freeTree.Insert(upperBound, above);
                 }
-                if (openEvent.Position() > freeEvent.Position()) {
-                    Segment3 patch = CreatePatch(freeEvent.Position(), start, openEvent.Position() - freeEvent.Position(), end - start);
-                    if (removed.Payload() is Edge) {
+                if (openEvent.Position > freeEvent.Position) {
+                    Segment3 patch = CreatePatch(freeEvent.Position, start, openEvent.Position - freeEvent.Position, end - start);
+                    if (removed.Payload is Edge) {
                         patch.MarkFixed();
                     }
-                    removed.Payload(patch);
-                    freeEvent.Payload(patch);
+                    removed.Payload = patch;
+                    freeEvent.Payload = patch;
                     patch.SetNeighbors(removed, freeEvent);
                     if (trackBends) {
                         if (below != null) {
@@ -935,7 +935,7 @@ internal class OrthogonalSweepline {
                 }
                 freeCursor.Next();
             }
-            obstacleTree.Insert(openEvent.RangeStart(), openEvent);
+            obstacleTree.Insert(openEvent.RangeStart, openEvent);
             cursor.Next();
         }
         AssignNeighbors();
@@ -960,32 +960,32 @@ internal class OrthogonalSweepline {
         obstacleCursor.ToFirst();
         while (obstacleCursor.Ok) {
             EndpointEvent edgeCandidate = (EndpointEvent)obstacleCursor.Current;
-            if (edgeCandidate.Payload() is Edge) {
+            if (edgeCandidate.Payload is Edge) {
                 edgeEvents.Add(edgeCandidate);
             }
             obstacleCursor.Next();
         }
         obstacleCursor.ToFirst();
         EndpointEvent previousFree = (EndpointEvent)freeCursor.Current;
-        double previousStart = previousFree.RangeStart();
-        double previousEnd = previousFree.RangeEnd();
+        double previousStart = previousFree.RangeStart;
+        double previousEnd = previousFree.RangeEnd;
         if (eventInfos.Get(previousFree) == null) {
             eventInfos.Set(previousFree, new PortSideBuckets());
         }
         freeCursor.Next();
         while (freeCursor.Ok) {
             EndpointEvent currentFree = (EndpointEvent)freeCursor.Current;
-            double currentStart = currentFree.RangeStart();
-            double currentEnd = currentFree.RangeEnd();
+            double currentStart = currentFree.RangeStart;
+            double currentEnd = currentFree.RangeEnd;
             if (eventInfos.Get(currentFree) == null) {
                 eventInfos.Set(currentFree, new PortSideBuckets());
             }
             bool done = false;
             while (obstacleCursor.Ok && !done) {
                 EndpointEvent obstacle = (EndpointEvent)obstacleCursor.Current;
-                double start = obstacle.RangeStart();
-                double end = obstacle.RangeEnd();
-                if (obstacle.Payload() is Edge) {
+                double start = obstacle.RangeStart;
+                double end = obstacle.RangeEnd;
+                if (obstacle.Payload is Edge) {
                     obstacleCursor.Next();
                     continue;
                 }
@@ -1023,9 +1023,9 @@ internal class OrthogonalSweepline {
         }
         while (obstacleCursor.Ok) {
             EndpointEvent obstacle = (EndpointEvent)obstacleCursor.Current;
-            double start = obstacle.RangeStart();
-            double end = obstacle.RangeEnd();
-            if (!(obstacle.Payload() is Edge)) {
+            double start = obstacle.RangeStart;
+            double end = obstacle.RangeEnd;
+            if (!(obstacle.Payload is Edge)) {
                 if (start >= previousEnd) {
                     if (start == previousEnd) {
                         AddAdjacentNeighbor(obstacle, previousFree, 1);
@@ -1052,14 +1052,14 @@ internal class OrthogonalSweepline {
     /// </summary>
     private void AddUnblockedNeighbor(YList edgeEvents, EndpointEvent obstacle, EndpointEvent freeEvent, sbyte side) {
         bool blocked = false;
-        double obstacleStart = obstacle.RangeStart();
-        double obstacleEnd = obstacle.RangeEnd();
-        double freeStart = freeEvent.RangeStart();
-        double freeEnd = freeEvent.RangeEnd();
+        double obstacleStart = obstacle.RangeStart;
+        double obstacleEnd = obstacle.RangeEnd;
+        double freeStart = freeEvent.RangeStart;
+        double freeEnd = freeEvent.RangeEnd;
         if (side == 2) {
             for (ICursor cursor = edgeEvents.Cursor(); cursor.Ok && !blocked; cursor.Next()) {
                 EndpointEvent edgeEvent = (EndpointEvent)cursor.Current;
-                double end = edgeEvent.RangeEnd();
+                double end = edgeEvent.RangeEnd;
                 if (end >= obstacleEnd && end <= freeStart) {
                     blocked = true;
                 }
@@ -1067,7 +1067,7 @@ internal class OrthogonalSweepline {
         } else {
             for (ICursor cursor = edgeEvents.Cursor(); cursor.Ok && !blocked; cursor.Next()) {
                 EndpointEvent edgeEvent = (EndpointEvent)cursor.Current;
-                double start = edgeEvent.RangeStart();
+                double start = edgeEvent.RangeStart;
                 if (start <= obstacleStart && start >= freeEnd) {
                     blocked = true;
                 }
@@ -1267,14 +1267,14 @@ internal class OrthogonalSweepline {
 
     private EndpointEvent AddOpenEvent(YList eventList, double position, double start, double end, long id, object payload) {
         EndpointEvent sweepEvent = new EndpointEvent(position, start, end, 8, id);
-        sweepEvent.Payload(payload);
+        sweepEvent.Payload = payload;
         eventList.Add(sweepEvent);
         return sweepEvent;
     }
 
     private EndpointEvent AddCloseEvent(YList eventList, double position, double start, double end, long id, object payload) {
         EndpointEvent sweepEvent = new EndpointEvent(position, start, end, -8, id);
-        sweepEvent.Payload(payload);
+        sweepEvent.Payload = payload;
         eventList.Add(sweepEvent);
         return sweepEvent;
     }
@@ -1531,21 +1531,21 @@ internal class OrthogonalSweepline {
     /// </summary>
     internal class OwnerMatcher : KeyMatcher {
         public override bool Matches(object object1, object object2) {
-            return ((EndpointEvent)object1).SequenceId() == ((EndpointEvent)object2).SequenceId();
+            return ((EndpointEvent)object1).SequenceId == ((EndpointEvent)object2).SequenceId;
         }
     }
 
     internal class EventComparer : IComparer<object> {
         public virtual int Compare(object edge1, object edge2) {
-            int result = Comparers.Compare(((EndpointEvent)edge1).Position(), ((EndpointEvent)edge2).Position());
+            int result = Comparers.Compare(((EndpointEvent)edge1).Position, ((EndpointEvent)edge2).Position);
             if (result != 0) {
                 return result;
             }
-            result = Comparers.Compare(((EndpointEvent)edge1).RangeStart(), ((EndpointEvent)edge2).RangeStart());
+            result = Comparers.Compare(((EndpointEvent)edge1).RangeStart, ((EndpointEvent)edge2).RangeStart);
             if (result != 0) {
                 return result;
             }
-            result = Comparers.Compare(((EndpointEvent)edge1).RangeEnd(), ((EndpointEvent)edge2).RangeEnd());
+            result = Comparers.Compare(((EndpointEvent)edge1).RangeEnd, ((EndpointEvent)edge2).RangeEnd);
             return result;
         }
     }
