@@ -27,7 +27,7 @@ internal class Arc : Vertex {
         return target;
     }
     internal virtual void ReleaseFromTarget() {
-        edges.vmethod_2();
+        edges.Swap();
         if (target != null) {
             target.GetParentLink().Reverse();
         }

@@ -67,8 +67,8 @@ internal class PlanarEmbedding
     public virtual void Triangulate()
     {
         var triangulator = new Triangulator3(this);
-        triangulator.vmethod_36();
-        triangulator.vmethod_20();
+        triangulator.SortNodeEdges();
+        triangulator.RemoveFlaggedEdges();
     }
 
     public virtual void TraceFaces() => TraceFacesWith(successorResolver);

@@ -257,7 +257,7 @@ internal class PlanarEmbedder : IGraphFilter {
                     MergedEdge openLink = (MergedEdge)mI3.GetValue();
                     openLink.GetSource().GetContractedVertex().AddOutgoingLink(openLink);
                 }
-                for (IToggleable mI4 = current.GetArcs().GetIterator(); mI4.IsEnabled();) {
+                for (IToggleable mI4 = current.GetArcs().GetCursor(); mI4.IsEnabled();) {
                     queue1.Add(((Arc)mI4.GetValue()).GetTarget());
                 }
                 if (current.GetPendingArcs() != null) {
@@ -310,7 +310,7 @@ internal class PlanarEmbedder : IGraphFilter {
         // Arcs at the front of the list are reconnected one at a time with the sides swapped,
         // until no incoming arc remains at this index.
         while (node.HasIncomingArcAt(index)) {
-            node.Connect(node.GetArcs().GetFirst(), side ^ 1, side);
+            node.Connect(node.GetArcs().PeekFirst(), side ^ 1, side);
         }
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using zaldaNia.Algorithms;
 using zaldaNia.Annotations;
 using zaldaNia.Graph;

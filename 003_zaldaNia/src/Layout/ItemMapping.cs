@@ -138,7 +138,7 @@ namespace zaldaNia.Layout
         return Mappers.FromDelegate(Delegate);
 
       if (ConstantIsSet)
-        return Mappers.FromConstant(Constant);
+        return Mappers.FromConstant<TItem, TValue>(Constant);
 
       return null;
     }
