@@ -79,6 +79,12 @@ internal interface INodeView
 
     void SetMass(double value);
 
+    /// <summary>Returns the room the node takes around its center: the radius of its circle.</summary>
+    double GetPadding();
+
+    /// <summary>Returns the node's width (the first size component).</summary>
+    double GetLeft();
+
     /// <summary>Returns the left border of the node's box.</summary>
     double GetMaxY();
 

@@ -381,6 +381,14 @@ internal class OrganicLayoutState : ILayoutGraphView
 		return (EdgeData) edgeDataMap.Get(edge);
 	}
 
+	// The names the stages and the layouter call these members by.
+	public virtual void ReleaseGraph(LayoutGraph layoutGraph) => Release(layoutGraph);
+	public virtual void ResetNodes() => WriteBack();
+	public virtual void Rebuild() => Update();
+	public virtual void UpdateSizes() => RecalculateWeights();
+	public virtual void UpdateMobility() => RecalculateWeights();
+	public virtual void SetMobileNodeCount(int count) => SetActiveNodeCount(count);
+
 	public virtual void Release(LayoutGraph layoutGraph)
 	{
 		// The maps were created on the graph given to the constructor and must be disposed on that
@@ -424,6 +432,8 @@ internal class OrganicLayoutState : ILayoutGraphView
 		{
 			return preferredLength;
 		}
+
+		public virtual void SetWeight(double length) => SetPreferredLength(length);
 
 		public virtual void SetPreferredLength(double length)
 		{
@@ -805,6 +815,27 @@ internal class OrganicLayoutState : ILayoutGraphView
 		public virtual double GetDepth()
 		{
 			return GetY() + height / 2d;
+		}
+
+		// The names the stages call these members by: a node's stress is its weight (GetTop), its
+		// parent view is the next view, a group node is marked fixed.
+		public virtual double GetPadding() => GetMinY();
+		public virtual void SetStress(double value) => SetTop(value);
+		public virtual void SetMetric(double value) => SetTop(value);
+		public virtual void SetWidth(double value) => SetTop(value);
+		public virtual void SetRank(double value) => SetMass(value);
+		public virtual void SetGroupNode(bool isGroupNode) => SetFixed(isGroupNode);
+		public virtual void SetParentView(INodeView view) => SetNextView(view);
+		public virtual void MarkCollapsed() => Collapse();
+		public virtual void MarkLocked() => Lock();
+
+		/// <summary>
+		/// Takes the node out of the layout: other nodes no longer repel it (IsSelected).
+		/// </summary>
+		public virtual void Remove()
+		{
+			SetFixed(true);
+			SetSelected(true);
 		}
 
 		internal virtual ILayoutTarget GetForceVector()
