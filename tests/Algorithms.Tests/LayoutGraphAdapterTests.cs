@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+using zaldaNia.Algorithms;
+using zaldaNia.Geometry;
+using zaldaNia.Graph;
+using zaldaNia.Layout;
+
+namespace Algorithms.Tests
+{
+  /// <summary>
+  /// LayoutGraphAdapter.ApplyLayout copies an IGraph into a CopiedLayoutGraph, runs a stage with the
+  /// LayoutData's per-item values and writes the result back; behind the licence check.
+  /// </summary>
+  [Collection("Licence")]
+  public class LayoutGraphAdapterTests
+  {
+    [Fact]
+    public void GivenCoordinatesMoveNodesAndSetBends()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+
+      var graph = new DefaultGraph();
+      INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+      INode b = graph.CreateNode(new RectD(100, 0, 30, 30));
+      IEdge ab = graph.CreateEdge(a, b);
+
+      var data = new GivenCoordinatesStageData();
+      data.NodeLocations.Mapper[a] = new PointD(200, 300);
+      data.NodeLocations.Mapper[b] = new PointD(400, 300);
+      // a path runs from the source end through the bends to the target end
+      data.EdgePaths.Mapper[ab] = new List<IPoint>
+      {
+        new PointD(215, 315), new PointD(215, 500), new PointD(415, 500), new PointD(415, 315)
+      };
+
+      LayoutGraphAdapter.ApplyLayout(graph, new GivenCoordinatesStage(), data);
+
+      Assert.Equal(200, a.Layout.X, 6);
+      Assert.Equal(300, a.Layout.Y, 6);
+      Assert.Equal(400, b.Layout.X, 6);
+      Assert.Equal(30, b.Layout.Width, 6);
+      Assert.Equal(new[] { new PointD(215, 500), new PointD(415, 500) },
+                   ab.Bends.Select(bend => new PointD(bend.Location.X, bend.Location.Y)).ToArray());
+    }
+  }
+}
