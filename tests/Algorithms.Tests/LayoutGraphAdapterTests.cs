@@ -43,5 +43,33 @@ namespace Algorithms.Tests
       Assert.Equal(new[] { new PointD(215, 500), new PointD(415, 500) },
                    ab.Bends.Select(bend => new PointD(bend.Location.X, bend.Location.Y)).ToArray());
     }
-  }
+  
+    [Fact]
+    public void FixNodeLayoutKeepsTheFixedNodeWhileTheCoreMovesTheRest()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+
+      var graph = new DefaultGraph();
+      INode a = graph.CreateNode(new RectD(10, 20, 30, 30));
+      INode b = graph.CreateNode(new RectD(100, 0, 30, 30));
+      INode c = graph.CreateNode(new RectD(0, 100, 30, 30));
+      graph.CreateEdge(a, b);
+      graph.CreateEdge(b, c);
+
+      // the core layout puts every node somewhere else; both LayoutData are honoured together
+      var core = new GivenCoordinatesStageData();
+      core.NodeLocations.Mapper[a] = new PointD(500, 500);
+      core.NodeLocations.Mapper[b] = new PointD(700, 500);
+      core.NodeLocations.Mapper[c] = new PointD(500, 650);
+      var fix = new FixNodeLayoutData();
+      fix.FixedNodes.Item = a;
+
+      LayoutGraphAdapter.ApplyLayout(graph, new FixNodeLayoutStage(new GivenCoordinatesStage()), fix.CombineWith(core));
+
+      Assert.Equal(new RectD(10, 20, 30, 30), a.Layout.ToRectD());
+      // the others keep their places relative to the fixed node that the core layout gave them
+      Assert.Equal(new RectD(210, 20, 30, 30), b.Layout.ToRectD());
+      Assert.Equal(new RectD(10, 170, 30, 30), c.Layout.ToRectD());
+    }
+}
 }
