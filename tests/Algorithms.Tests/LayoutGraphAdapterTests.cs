@@ -71,5 +71,40 @@ namespace Algorithms.Tests
       Assert.Equal(new RectD(210, 20, 30, 30), b.Layout.ToRectD());
       Assert.Equal(new RectD(10, 170, 30, 30), c.Layout.ToRectD());
     }
+
+    [Fact]
+    public void GivenCoordinatesComeBackForGroupsPortsAndLabels()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+
+      var graph = new DefaultGraph();
+      INode group = graph.CreateGroupNode(null, new RectD(0, 0, 200, 200));
+      INode a = graph.CreateNode(group, new RectD(10, 10, 30, 30));
+      INode b = graph.CreateNode(new RectD(300, 0, 40, 40));
+      IPort pa = graph.AddPort(a, new PointD(40, 25));
+      IPort pb = graph.AddPort(b, new PointD(300, 20));
+      IEdge ab = graph.CreateEdge(pa, pb);
+      ILabel label = graph.AddLabel(a, "a", new SizeD(20, 10));
+      PointD labelOffset = label.GetLayout().GetBounds().GetCenter() - a.Layout.GetCenter();
+
+      var data = new GivenCoordinatesStageData();
+      data.NodeLocations.Mapper[group] = new PointD(1000, 0);
+      data.NodeLocations.Mapper[a] = new PointD(1050, 50);
+      data.NodeLocations.Mapper[b] = new PointD(1300, 300);
+      data.EdgePaths.Mapper[ab] = new List<IPoint> { new PointD(1080, 60), new PointD(1310, 60), new PointD(1310, 300) };
+
+      LayoutGraphAdapter.ApplyLayout(graph, new GivenCoordinatesStage(), data);
+
+      Assert.Equal(new RectD(1000, 0, 200, 200), group.Layout.ToRectD());
+      Assert.Same(group, graph.GetParent(a));
+      Assert.Equal(new RectD(1050, 50, 30, 30), a.Layout.ToRectD());
+      Assert.Equal(new PointD(1080, 60), pa.GetLocation());
+      Assert.Equal(new PointD(1310, 300), pb.GetLocation());
+      Assert.Equal(new[] { new PointD(1310, 60) }, ab.Bends.Select(bend => new PointD(bend.Location.X, bend.Location.Y)).ToArray());
+      // the node's label keeps its place relative to the node
+      PointD newOffset = label.GetLayout().GetBounds().GetCenter() - a.Layout.GetCenter();
+      Assert.Equal(labelOffset.X, newOffset.X, 6);
+      Assert.Equal(labelOffset.Y, newOffset.Y, 6);
+    }
 }
 }
