@@ -106,5 +106,27 @@ namespace Algorithms.Tests
       Assert.Equal(labelOffset.X, newOffset.X, 6);
       Assert.Equal(labelOffset.Y, newOffset.Y, 6);
     }
+
+    [Fact]
+    public void PlaceNodesAtBarycenterPutsTheAffectedNodeBetweenItsNeighbours()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+
+      var graph = new DefaultGraph();
+      INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+      INode b = graph.CreateNode(new RectD(200, 100, 30, 30));
+      INode c = graph.CreateNode(new RectD(500, 500, 10, 10));
+      graph.CreateEdge(a, c);
+      graph.CreateEdge(c, b);
+
+      var data = new PlaceNodesAtBarycenterStageData();
+      data.AffectedNodes.Item = c;
+      data.AffectedNodesSizes.Mapper[c] = new SizeD(40, 20);
+
+      LayoutGraphAdapter.ApplyLayout(graph, new PlaceNodesAtBarycenterStage(), data);
+
+      Assert.Equal(new RectD(0, 0, 30, 30), a.Layout.ToRectD());
+      Assert.Equal(new RectD(95, 55, 40, 20), c.Layout.ToRectD());
+    }
 }
 }
