@@ -128,5 +128,31 @@ namespace Algorithms.Tests
       Assert.Equal(new RectD(0, 0, 30, 30), a.Layout.ToRectD());
       Assert.Equal(new RectD(95, 55, 40, 20), c.Layout.ToRectD());
     }
+
+    [Fact]
+    public void ReverseEdgesLetsTheCoreLayoutSeeTheAffectedEdgesReversed()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+
+      var graph = new DefaultGraph();
+      INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+      INode b = graph.CreateNode(new RectD(200, 0, 30, 30));
+      INode c = graph.CreateNode(new RectD(400, 0, 30, 30));
+      IEdge ab = graph.CreateEdge(a, b);
+      IEdge bc = graph.CreateEdge(b, c);
+
+      // the core layout lays out ab as an edge from b to a, and bc as it is
+      var core = new GivenCoordinatesStageData();
+      core.EdgePaths.Mapper[ab] = new List<IPoint> { new PointD(215, 15), new PointD(215, 100), new PointD(15, 100), new PointD(15, 15) };
+      core.EdgePaths.Mapper[bc] = new List<IPoint> { new PointD(215, 15), new PointD(215, -50), new PointD(415, -50), new PointD(415, 15) };
+      var reverse = new ReverseEdgesStageData();
+      reverse.AffectedEdges.Item = ab;
+
+      LayoutGraphAdapter.ApplyLayout(graph, new ReverseEdgesStage(new GivenCoordinatesStage()), reverse.CombineWith(core));
+
+      Assert.Same(a, ab.GetSourceNode());
+      Assert.Equal(new[] { new PointD(15, 100), new PointD(215, 100) }, ab.Bends.Select(bend => new PointD(bend.Location.X, bend.Location.Y)).ToArray());
+      Assert.Equal(new[] { new PointD(215, -50), new PointD(415, -50) }, bc.Bends.Select(bend => new PointD(bend.Location.X, bend.Location.Y)).ToArray());
+    }
 }
 }
