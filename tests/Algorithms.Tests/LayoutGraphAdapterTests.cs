@@ -154,5 +154,32 @@ namespace Algorithms.Tests
       Assert.Equal(new[] { new PointD(15, 100), new PointD(215, 100) }, ab.Bends.Select(bend => new PointD(bend.Location.X, bend.Location.Y)).ToArray());
       Assert.Equal(new[] { new PointD(215, -50), new PointD(415, -50) }, bc.Bends.Select(bend => new PointD(bend.Location.X, bend.Location.Y)).ToArray());
     }
+
+    [Fact]
+    public void FixPortLocationKeepsStronglyConstrainedPortsWhereTheyWere()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+
+      var graph = new DefaultGraph();
+      INode a = graph.CreateNode(new RectD(10, 10, 30, 30));
+      INode b = graph.CreateNode(new RectD(200, 10, 30, 30));
+      IPort pa = graph.AddPort(a, new PointD(40, 25));
+      IPort pb = graph.AddPort(b, new PointD(200, 25));
+      IEdge ab = graph.CreateEdge(pa, pb);
+
+      // the core layout moves both ports to the node centers
+      var core = new GivenCoordinatesStageData();
+      core.EdgePaths.Mapper[ab] = new List<IPoint> { new PointD(25, 25), new PointD(25, 100), new PointD(215, 100), new PointD(215, 25) };
+      var fix = new FixPortLocationStageData();
+      fix.SourcePortConstraints.Mapper[ab] = PortConstraint.Create(PortSide.East, true);
+      fix.TargetPortConstraints.Mapper[ab] = PortConstraint.Create(PortSide.West, false);
+
+      var stage = new FixPortLocationStage(new GivenCoordinatesStage()) { KeepCalculatedPorts = false };
+      LayoutGraphAdapter.ApplyLayout(graph, stage, fix.CombineWith(core));
+
+      Assert.Equal(new PointD(40, 25), pa.GetLocation());
+      Assert.Equal(new PointD(215, 25), pb.GetLocation());
+      Assert.Equal(new[] { new PointD(25, 100), new PointD(215, 100) }, ab.Bends.Select(bend => new PointD(bend.Location.X, bend.Location.Y)).ToArray());
+    }
 }
 }
