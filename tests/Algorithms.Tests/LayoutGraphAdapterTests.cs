@@ -5,6 +5,7 @@ using zaldaNia.Algorithms;
 using zaldaNia.Geometry;
 using zaldaNia.Graph;
 using zaldaNia.Layout;
+using zaldaNia.Layout.Grouping;
 
 namespace Algorithms.Tests
 {
@@ -180,6 +181,36 @@ namespace Algorithms.Tests
       Assert.Equal(new PointD(40, 25), pa.GetLocation());
       Assert.Equal(new PointD(215, 25), pb.GetLocation());
       Assert.Equal(new[] { new PointD(25, 100), new PointD(215, 100) }, ab.Bends.Select(bend => new PointD(bend.Location.X, bend.Location.Y)).ToArray());
+    }
+
+    [Fact]
+    public void TemporaryGroupNodeInsertionLaysOutAComponentWithItsOwnAlgorithm()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+
+      var graph = new DefaultGraph();
+      INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+      INode b = graph.CreateNode(new RectD(100, 0, 30, 30));
+      INode c = graph.CreateNode(new RectD(0, 300, 30, 30));
+      graph.CreateEdge(a, b);
+      graph.CreateEdge(b, c);
+
+      // a and b form a component laid out by its own algorithm, which puts b below a
+      var coordinates = new GivenCoordinatesStageData();
+      coordinates.NodeLocations.Mapper[a] = new PointD(0, 0);
+      coordinates.NodeLocations.Mapper[b] = new PointD(0, 100);
+      var components = new TemporaryGroupNodeInsertionData();
+      ItemCollection<INode> component = components.Components.Add(new GivenCoordinatesStage());
+      component.Items.Add(a);
+      component.Items.Add(b);
+
+      var stage = new TemporaryGroupNodeInsertionStage(new RecursiveGroupLayout());
+      LayoutGraphAdapter.ApplyLayout(graph, stage, components.CombineWith(coordinates));
+
+      Assert.Equal(3, graph.Nodes.Count);
+      Assert.Equal(a.Layout.X, b.Layout.X, 6);
+      Assert.Equal(a.Layout.Y + 100, b.Layout.Y, 6);
+      Assert.Equal(new RectD(0, 300, 30, 30), c.Layout.ToRectD());
     }
 }
 }
