@@ -212,5 +212,30 @@ namespace Algorithms.Tests
       Assert.Equal(a.Layout.Y + 100, b.Layout.Y, 6);
       Assert.Equal(new RectD(0, 300, 30, 30), c.Layout.ToRectD());
     }
+
+    [Fact]
+    public void PartitionLayoutDataPortConstraintsReachTheStage()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+
+      var graph = new DefaultGraph();
+      INode a = graph.CreateNode(new RectD(10, 10, 30, 30));
+      INode b = graph.CreateNode(new RectD(200, 10, 30, 30));
+      IPort pa = graph.AddPort(a, new PointD(40, 25));
+      IPort pb = graph.AddPort(b, new PointD(215, 10));
+      IEdge ab = graph.CreateEdge(pa, pb);
+
+      var core = new GivenCoordinatesStageData();
+      core.EdgePaths.Mapper[ab] = new List<IPoint> { new PointD(25, 25), new PointD(215, 25) };
+      var partition = new PartitionLayoutData();
+      partition.TargetPortConstraints.Mapper[ab] = PortConstraint.Create(PortSide.North, true);
+
+      var stage = new FixPortLocationStage(new GivenCoordinatesStage()) { KeepCalculatedPorts = false };
+      LayoutGraphAdapter.ApplyLayout(graph, stage, partition.CombineWith(core));
+
+      // only the strongly constrained target port goes back to its old place
+      Assert.Equal(new PointD(25, 25), pa.GetLocation());
+      Assert.Equal(new PointD(215, 10), pb.GetLocation());
+    }
 }
 }
