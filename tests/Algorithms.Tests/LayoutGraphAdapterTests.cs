@@ -237,5 +237,38 @@ namespace Algorithms.Tests
       Assert.Equal(new PointD(25, 25), pa.GetLocation());
       Assert.Equal(new PointD(215, 10), pb.GetLocation());
     }
+
+    [Fact]
+    public void LayoutAnimationMovesTheGraphFromItsOldToItsNewLayout()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+
+      var graph = new DefaultGraph();
+      INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+      INode b = graph.CreateNode(new RectD(100, 0, 30, 30));
+      graph.CreateEdge(a, b);
+
+      // the new layout is computed on a copy; the animation carries it over to the graph
+      var adapter = new LayoutGraphAdapter(graph, null);
+      var copy = new CopiedLayoutGraph(adapter, adapter, false);
+      var layout = new GivenCoordinatesStage();
+      var data = new GivenCoordinatesStageData();
+      data.NodeLocations.Mapper[a] = new PointD(200, 100);
+      data.Apply(adapter, layout, copy);
+      copy.PrepareForLayout(LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey);
+      layout.ApplyLayout(copy);
+
+      var animation = new LayoutAnimation(graph, copy, System.TimeSpan.FromSeconds(1));
+      animation.Initialize();
+      animation.Animate(0);
+      Assert.Equal(new RectD(0, 0, 30, 30), a.Layout.ToRectD());
+      animation.Animate(0.5);
+      Assert.Equal(100, a.Layout.X, 6);
+      Assert.Equal(50, a.Layout.Y, 6);
+      animation.Animate(1);
+      animation.CleanUp();
+      Assert.Equal(new RectD(200, 100, 30, 30), a.Layout.ToRectD());
+      Assert.Equal(new RectD(100, 0, 30, 30), b.Layout.ToRectD());
+    }
 }
 }
