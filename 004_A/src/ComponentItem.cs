@@ -101,4 +101,12 @@ internal class ComponentItem : IIterator
       return;
     ((ComponentItem) this.Next2()).children.Remove((object) this);
   }
+
+  /// <summary>
+  /// Detach under the name that TreeBase.ClearNode calls.
+  /// </summary>
+  public void vmethod_4()
+  {
+    this.Detach();
+  }
 }

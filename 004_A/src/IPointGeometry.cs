@@ -43,8 +43,14 @@ internal interface IPointGeometry
     /// <summary>Returns <c>true</c> if the point lies strictly inside the polygon.</summary>
     bool ContainsPoint(HomogeneousPoint[] polygon, HomogeneousPoint point);
 
-    /// <summary>Returns the comparer of points by x, then by y.</summary>
+    /// <summary>Returns the lexicographic comparer of points.</summary>
     IComparer<object> XComparer();
+
+    /// <summary>Returns the comparer of points by their x coordinate.</summary>
+    IComparer<object> YComparer();
+
+    /// <summary>Returns the comparer of points by their y coordinate.</summary>
+    IComparer<object> DistanceComparer();
 
     /// <summary>Returns the comparer of segments along a sweep line.</summary>
     IComparer<object> SegmentComparer2();
