@@ -28,10 +28,6 @@ internal class SquareRootForceModel : ILayerHandler
         }
     }
 
-    public virtual void Apply(OrganicLayoutState.NodeData nodeData, LayoutContext2 context, ILayoutTarget target) => HandleLayer(nodeData, context, target);
-
-    public virtual void Apply(OrganicLayoutState.NodeData nodeData, LayoutContext2 context, ILayoutTarget target) => HandleLayer(nodeData, context, target);
-
     public virtual void Apply(OrganicLayoutState.NodeData nodeData, LayoutContext2 context, ILayoutTarget target)
     {
         // A zero top value gives no push, so the method returns early before the square root is
