@@ -2,42 +2,45 @@ using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
 
 /// <summary>
-/// Lays out the ordered edges at one side of a node on evenly spaced slots, e.g. the ports of a
-/// collapsed node side or the self-loops at a side.
+/// Evenly spaced slots along one side of a node (GridLayoutBase and its port locators): edges are
+/// added, then each call of Weight or Cost hands out the next slot.
 /// </summary>
-/// <remarks>
-/// <see cref="GridLayoutBase"/> implements it.
-/// </remarks>
-internal interface IGraphNetwork
+public interface IGraphNetwork
 {
-    /// <summary>Adds an edge at the end of the order.</summary>
-    void AddEdge(Edge edge);
+  void AddEdge(Edge edge);
 
-    /// <summary>Removes an edge from the order.</summary>
-    void RemoveEdge(Edge edge);
+  void RemoveEdge(Edge edge);
 
-    /// <summary>Returns the edges in their order.</summary>
-    EdgeList Edges();
+  /// <summary>
+  /// The number of edges added.
+  /// </summary>
+  int NodeCount();
 
-    /// <summary>Returns the number of edges.</summary>
-    int NodeCount();
+  EdgeList Edges();
 
-    /// <summary>Returns the next y slot and moves on.</summary>
-    double Weight();
+  /// <summary>
+  /// The next y slot; each call consumes one.
+  /// </summary>
+  double Weight();
 
-    /// <summary>Returns the next x slot and moves on.</summary>
-    double Cost();
+  /// <summary>
+  /// The next x slot; each call consumes one.
+  /// </summary>
+  double Cost();
 
-    /// <summary>Returns the bottom of the slots, including the bottom margin.</summary>
-    double Damping();
+  /// <summary>
+  /// The extent of all slots plus the bottom margin.
+  /// </summary>
+  double Damping();
 
-    void LeftMargin(double value);
+  void LeftMargin(double value);
 
-    void BottomMargin(double value);
+  void BottomMargin(double value);
 
-    /// <summary>Returns the point at the given slot coordinates.</summary>
-    YPoint PointAt(double first, double second);
+  /// <summary>
+  /// The point of the slot coordinates in the node's frame.
+  /// </summary>
+  YPoint PointAt(double first, double second);
 
-    /// <summary>Returns the point that the given coordinates map to on this side.</summary>
-    YPoint ProjectPoint(double first, double second);
+  YPoint ProjectPoint(double first, double second);
 }
