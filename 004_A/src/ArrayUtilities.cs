@@ -687,14 +687,9 @@ internal static class ArrayUtilities {
     }
 
     /// <summary>
-    /// A jagged array of length1 arrays of elementType, each of length2 (Java's
-    /// new T[length1][length2]).
+    /// The name under which PartitionGridLayoutStage calls LangSupport.NewJaggedArray.
     /// </summary>
     public static Array CreateArray(Type elementType, int length1, int length2) {
-        Array outer = Array.CreateInstance(elementType.MakeArrayType(), length1);
-        for (int i = 0; i < length1; i++) {
-            outer.SetValue(Array.CreateInstance(elementType, length2), i);
-        }
-        return outer;
+        return LangSupport.NewJaggedArray(elementType, length1, length2);
     }
 }

@@ -52,19 +52,21 @@ internal class DelegatingLayerer : ILayerer
         graph.DisposeNodeMap(nodeMap);
     }
 
-    public virtual ILayerAssigner2 get_LayerAssigner()
+    public virtual ILayerAssigner2 LayerAssigner
     {
-        return layerAssigner;
-    }
-
-    public virtual void set_LayerAssigner(ILayerAssigner2 assigner)
-    {
-        if (assigner == null)
+        get
         {
-            throw new ArgumentException();
+            return layerAssigner;
         }
+        set
+        {
+            if (value == null)
+            {
+                throw new ArgumentException();
+            }
 
-        layerAssigner = assigner;
+            layerAssigner = value;
+        }
     }
 
     private ILayerAssigner2 layerAssigner;

@@ -309,7 +309,7 @@ internal class NodeCollapser {
                             GetConstraintList(groupId).Add(constraint);
                         }
                         else {
-                            LayerConstraint groupConstraint = new LayerConstraint(constraint.Kind, subjectGroupId, constraint.Index, constraint.Offset);
+                            LayerConstraint groupConstraint = new LayerConstraint(constraint.Kind(), subjectGroupId, constraint.Index(), constraint.Offset());
                             if (groupId == null) {
                                 redirected.Add(groupConstraint);
                                 if (deferredEdges == null) {

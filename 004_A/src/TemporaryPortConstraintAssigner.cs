@@ -78,7 +78,7 @@ internal class TemporaryPortConstraintAssigner
   private static PortCandidate GetAnyDirectionCandidate(IEdgeData edgeData, bool source)
   {
     System.Collections.Generic.ICollection<object> objects = source ? edgeData.SourcePortCandidates : edgeData.TargetPortCandidates;
-    PortCandidate portCandidate = objects == null || CollectionExtensions.IsEmptyCollection<object>(objects) ? (PortCandidate) null : (PortCandidate) CollectionExtensions.AsIterator<object>(objects).imethod_1();
+    PortCandidate portCandidate = objects == null || CollectionExtensions.IsEmptyCollection<object>(objects) ? (PortCandidate) null : (PortCandidate) CollectionExtensions.AsIterator<object>(objects).GetValue();
     if (portCandidate != null && portCandidate.Direction == PortDirections.Any)
       return portCandidate;
     return (PortCandidate) null;
@@ -95,7 +95,7 @@ internal class TemporaryPortConstraintAssigner
     // A single candidate fixes the side unless its direction is Any; two or more candidates always
     // count as fixed.
     if (objects.Count == 1)
-      return ((PortCandidate) CollectionExtensions.AsIterator<object>(objects).imethod_1()).Direction != PortDirections.Any;
+      return ((PortCandidate) CollectionExtensions.AsIterator<object>(objects).GetValue()).Direction != PortDirections.Any;
     return true;
   }
 

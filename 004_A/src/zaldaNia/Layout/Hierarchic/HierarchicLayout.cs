@@ -556,7 +556,7 @@ namespace zaldaNia.Layout.Hierarchic
 				}
 				if (obj is DelegatingLayerer)
 				{
-					obj = ((DelegatingLayerer)obj).get_LayerAssigner();
+					obj = ((DelegatingLayerer)obj).LayerAssigner;
 				}
 				if (obj is TopologicalLayerer)
 				{

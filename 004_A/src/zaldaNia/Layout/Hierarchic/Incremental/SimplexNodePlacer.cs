@@ -1042,10 +1042,10 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     }
                 }
                 alignTargets = Maps.CreateHashedNodeMap();
-                for (IEdgeCursor cursor = alignedEdges.DS(); cursor.Ok; cursor.Next())
+                for (IEdgeCursor cursor = alignedEdges.Edges(); cursor.Ok; cursor.Next())
                 {
                     Edge edge = cursor.Edge;
-                    // Each target is aligned with its source. Provider entries added at 865 for
+                    // Each target is aligned with its source. Provider entries added below for
                     // the same node are written after the edge entries.
                     alignTargets.Set(edge.Target, edge.Source);
                     AdjustEdgeGroup(edge, graph, data, 0.5, true, shifts);
@@ -1623,7 +1623,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             }
 
             int[] edgeWeights = new int[graph.EdgeCount];
-            IComparer targetComparer = new TargetPositionComparer(this);
+            IComparer<object> targetComparer = new TargetPositionComparer(this);
             for (INodeCursor cursor = graph.GetNodeCursor(); cursor.Ok; cursor.Next())
             {
                 Node node = cursor.Node;
@@ -1670,7 +1670,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 }
             }
 
-            IComparer sourceComparer = new SourcePositionComparer(this);
+            IComparer<object> sourceComparer = new SourcePositionComparer(this);
             for (INodeCursor cursor = graph.GetNodeCursor(); cursor.Ok; cursor.Next())
             {
                 Node node = cursor.Node;
