@@ -98,7 +98,7 @@ internal class GroupConstraintBuilder
 	/// </summary>
 	private int AssignLayers(Node[] nodes, LayoutGraph graph, INodeMap layerMap, GroupingSupport groupingSupport)
 	{
-		ArrayUtilities.SortArrayWithComparer<object>(nodes, new GroupConstraintBuilder.GroupFirstComparer(this, groupingSupport, graph));
+		ArrayUtilities.SortArrayWithComparer(nodes, new GroupConstraintBuilder.GroupFirstComparer(this, groupingSupport, graph));
 		int firstNonGroup = GroupConstraintBuilder.FirstNonGroupIndex(nodes, groupingSupport);
 		for (int i = 0; i < firstNonGroup; i++)
 		{
@@ -222,7 +222,7 @@ internal class GroupConstraintBuilder
 			IDataProvider ids = graph.GetDataProvider(LayoutKeys.NodeIdDpKey);
 			// Sorting by layer keeps groups (layer -1) in front, so firstNonGroup still separates
 			// them.
-			ArrayUtilities.SortArrayWithComparer<object>(nodes, new GroupConstraintBuilder.NodeIndexComparer(layerMap));
+			ArrayUtilities.SortArrayWithComparer(nodes, new GroupConstraintBuilder.NodeIndexComparer(layerMap));
 			int firstNonGroup = GroupConstraintBuilder.FirstNonGroupIndex(nodes, groupingSupport);
 			// Consecutive nodes in the same layer are tied with a same-layer constraint, and a
 			// node in a new layer is placed above-relative to its predecessor. This chains the
@@ -264,7 +264,7 @@ internal class GroupConstraintBuilder
 			Node[] lastInLayer = new Node[layerCount];
 			// Ties in x go to the shallower node first, so an enclosing group precedes its
 			// contents.
-			ArrayUtilities.SortArrayWithComparer<object>(nodes, new GroupConstraintBuilder.CenterXComparer(groupingSupport, groupRanges, graph, depths));
+			ArrayUtilities.SortArrayWithComparer(nodes, new GroupConstraintBuilder.CenterXComparer(groupingSupport, groupRanges, graph, depths));
 			for (int l = 0; l < nodes.Length; l++)
 			{
 				if (groupingSupport.IsGroupNode(nodes[l]))

@@ -1,3 +1,4 @@
+using LayerConstraint = zaldaNia.Layout.Hierarchic.LayerConstraint;
 internal class LeafNodeRearranger
 {
 	private zaldaNia.Algorithms.Util.LayoutGraphHider hider;

@@ -7,6 +7,7 @@ using zaldaNia.Algorithms.Geometry;
 using zaldaNia.Algorithms.Util;
 using zaldaNia.Layout.Grid;
 using zaldaNia.Layout.Grouping;
+using zaldaNia.Layout.Hierarchic.Incremental;
 namespace zaldaNia.Layout.Hierarchic
 {
 	/// <summary>

@@ -5,6 +5,7 @@ using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
 using zaldaNia.Algorithms.Util;
 using zaldaNia.Layout;
+using zaldaNia.Layout.Grid;
 
 namespace zaldaNia.Layout.Hierarchic.Incremental
 {
@@ -3031,7 +3032,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             while (best != null)
             {
                 selected.SetBool(best.R, true);
-                for (INodeCursor cursor = best.K.HE(); cursor.Ok; cursor.Next())
+                for (INodeCursor cursor = best.K.GetNeighborCursor(); cursor.Ok; cursor.Next())
                 {
                     Node neighbor = cursor.Node;
                     Segment conflicting = (Segment)nodeToSegment.Get(neighbor);
@@ -3296,7 +3297,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 EdgeEnd first = (EdgeEnd)o1;
                 EdgeEnd second = (EdgeEnd)o2;
-                return Comparers.CompareInts(first.LocalPoint.X, second.LocalPoint.X);
+                return Comparers.Compare(first.LocalPoint.X, second.LocalPoint.X);
             }
         }
 
@@ -3310,7 +3311,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 EdgeEnd first = (EdgeEnd)o1;
                 EdgeEnd second = (EdgeEnd)o2;
-                return Comparers.CompareInts(first.OppositePoint.X, second.OppositePoint.X);
+                return Comparers.Compare(first.OppositePoint.X, second.OppositePoint.X);
             }
         }
 
