@@ -16,19 +16,19 @@ internal class SquareRootForceModel : ILayerHandler
         strength = value;
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual double get_Strength()
+    public virtual double Strength
     {
-        return strength;
+        get
+        {
+            return strength;
+        }
+        set
+        {
+            strength = value;
+        }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_Strength(double value)
-    {
-        strength = value;
-    }
-
-    public virtual void HandleLayer(OrganicLayoutState.NodeData nodeData, LayoutContext2 context, ILayoutTarget target)
+    public virtual void Apply(OrganicLayoutState.NodeData nodeData, LayoutContext2 context, ILayoutTarget target)
     {
         // A zero top value gives no push, so the method returns early before the square root is
         // taken.
