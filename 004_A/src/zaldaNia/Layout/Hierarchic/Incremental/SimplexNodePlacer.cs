@@ -5,6 +5,7 @@ using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
 using zaldaNia.Algorithms.Util;
 using zaldaNia.Layout;
+using zaldaNia.Layout.Grid;
 
 namespace zaldaNia.Layout.Hierarchic.Incremental
 {
@@ -1042,10 +1043,10 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     }
                 }
                 alignTargets = Maps.CreateHashedNodeMap();
-                for (IEdgeCursor cursor = alignedEdges.DS(); cursor.Ok; cursor.Next())
+                for (IEdgeCursor cursor = alignedEdges.Edges(); cursor.Ok; cursor.Next())
                 {
                     Edge edge = cursor.Edge;
-                    // Each target is aligned with its source. Provider entries added at 865 for
+                    // Each target is aligned with its source. Provider entries added below for
                     // the same node are written after the edge entries.
                     alignTargets.Set(edge.Target, edge.Source);
                     AdjustEdgeGroup(edge, graph, data, 0.5, true, shifts);
@@ -1623,7 +1624,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             }
 
             int[] edgeWeights = new int[graph.EdgeCount];
-            IComparer targetComparer = new TargetPositionComparer(this);
+            IComparer<object> targetComparer = new TargetPositionComparer(this);
             for (INodeCursor cursor = graph.GetNodeCursor(); cursor.Ok; cursor.Next())
             {
                 Node node = cursor.Node;
@@ -1670,7 +1671,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 }
             }
 
-            IComparer sourceComparer = new SourcePositionComparer(this);
+            IComparer<object> sourceComparer = new SourcePositionComparer(this);
             for (INodeCursor cursor = graph.GetNodeCursor(); cursor.Ok; cursor.Next())
             {
                 Node node = cursor.Node;
@@ -3031,7 +3032,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             while (best != null)
             {
                 selected.SetBool(best.R, true);
-                for (INodeCursor cursor = best.K.HE(); cursor.Ok; cursor.Next())
+                for (INodeCursor cursor = best.K.GetNeighborCursor(); cursor.Ok; cursor.Next())
                 {
                     Node neighbor = cursor.Node;
                     Segment conflicting = (Segment)nodeToSegment.Get(neighbor);
@@ -3296,7 +3297,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 EdgeEnd first = (EdgeEnd)o1;
                 EdgeEnd second = (EdgeEnd)o2;
-                return Comparers.CompareInts(first.LocalPoint.X, second.LocalPoint.X);
+                return Comparers.Compare(first.LocalPoint.X, second.LocalPoint.X);
             }
         }
 
@@ -3310,7 +3311,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 EdgeEnd first = (EdgeEnd)o1;
                 EdgeEnd second = (EdgeEnd)o2;
-                return Comparers.CompareInts(first.OppositePoint.X, second.OppositePoint.X);
+                return Comparers.Compare(first.OppositePoint.X, second.OppositePoint.X);
             }
         }
 
