@@ -589,7 +589,7 @@ internal class SubtreeOverlapRemover : MultiStageLayout
 				// A node without a parent starts from angle pi.
 				double startAngle = ((parentCenter != null) ? SubtreeOverlapRemover.GetAngle(center, parentCenter) : 3.1415926535897931);
 				EdgeAngleComparer comparer = new EdgeAngleComparer(this, center, startAngle);
-				EdgeList outEdges = new EdgeList(node.GetOutEdgeCursor((Node)null));
+				EdgeList outEdges = new EdgeList(node.GetOutEdgeCursor((Edge)null));
 				outEdges.Sort(comparer);
 				NodeList children = new NodeList();
 				IEdgeCursor cursor = outEdges.Edges();

@@ -65,7 +65,7 @@ internal class NodePlacementBuilder {
         // strategy. Only the other nodes choose among the compact strategies.
         if (!context.HasFlag(node) && !IsCompactNode(node)) {
           TreeLayoutStrategy strategy = new TreeLayoutStrategy();
-          strategy.NodePlacer(treeLayout.GetOrigNodePlacer(node));
+          strategy.NodePlacer = treeLayout.GetOrigNodePlacer(node);
           strategyMap.Set(node, CreateSingletonList(strategy));
         }
         else {
