@@ -96,15 +96,15 @@ internal class NodePlacementBuilder {
 
   private static IList<object> CreateCompactStrategyList(int mode) {
     SegmentPlacer placer = PlacerFactory.CreateStrategy(mode);
-    placer.Enabled(true);
+    placer.Enabled = true;
     IList<object> list = CreateSingletonList(placer);
     // Mode 3 also carries strategies 0 and 1, so the choice can still fall back to either of them.
     if (mode == 3) {
       SegmentPlacer firstPlacer = PlacerFactory.CreateStrategy(0);
-      firstPlacer.Enabled(true);
+      firstPlacer.Enabled = true;
       list.Add(firstPlacer);
       SegmentPlacer secondPlacer = PlacerFactory.CreateStrategy(1);
-      secondPlacer.Enabled(true);
+      secondPlacer.Enabled = true;
       list.Add(secondPlacer);
     }
     return list;
