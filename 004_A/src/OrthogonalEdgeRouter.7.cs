@@ -3,7 +3,7 @@ using System.Collections;
 
 using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
-using zaldaNia.Algorithms.Util.Maps;
+using static zaldaNia.Algorithms.Util.Maps;
 using zaldaNia.Layout;
 using zaldaNia.Layout.Router;
 
@@ -673,6 +673,9 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 	public virtual void SetGridOrigin(int x, int y) {
 		gridOrigin = new YPoint(x, y);
 	}
+
+	// The grid origin under the name the bus router's adapter asks for it.
+	internal virtual YPoint GetPivotPoint() => GridOrigin;
 
 	public virtual YPoint GridOrigin {
 		get {
