@@ -134,6 +134,16 @@ internal class RegionFinder
 		internal bool newGraph;
 		private bool grabNodes = true;	// means : node might not be in the convexHull
 		
+		// The names the node placer and the partial layout use for the fields above.
+		internal YRectangle Region { get { return convexHull; } set { convexHull = value; } }
+		internal YList OuterRegion { get { return convexHulls; } set { convexHulls = value; } }
+		internal bool IsStrict { get { return restricted; } }
+		internal bool AllowsFallback { get { return !restricted; } }
+		internal YRectangle yrectangle_0 { get { return convexHull; } set { convexHull = value; } }
+		internal YList ylist_0 { get { return convexHulls; } set { convexHulls = value; } }
+		internal bool bool_0 { get { return restricted; } set { restricted = value; } }
+		internal bool bool_2 { get { return grabNodes; } set { grabNodes = value; } }
+
 		public RegionFinder()
 		{
 			convexHulls = new YList();

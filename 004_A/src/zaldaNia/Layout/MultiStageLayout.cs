@@ -267,6 +267,21 @@ namespace zaldaNia.Layout
 			set { this.labelingEnabled = value; }
 		}
 
+		/// <summary>
+		/// Switches every stage of the pipeline off, so only the core algorithm runs (the organic,
+		/// orthogonal and circular layouts use this for the layouts they run inside their own).
+		/// </summary>
+		public virtual void DisableAllStages()
+		{
+			SubgraphLayoutEnabled = false;
+			HideGroupsStageEnabled = false;
+			ComponentLayoutEnabled = false;
+			OrientationLayoutEnabled = false;
+			SelfLoopRouterEnabled = false;
+			ParallelEdgeRouterEnabled = false;
+			LabelingEnabled = false;
+		}
+
 		/// <summary>The innermost link of the pipeline: it runs the core algorithm.</summary>
 		private sealed class CoreRunner : ILayoutAlgorithm
 		{
