@@ -792,11 +792,11 @@ namespace zaldaNia.Layout.Orthogonal
                     PlanarSolver solver = new PlanarSolver();
                     // A budget of -1 is set together with the optimization switches. Fallback and
                     // postprocessing are exact opposites, both driven by face maximization.
-                    solver.Budget = -1;
-                    solver.UseFallback = !faceMaximization;
-                    solver.UseHeuristic = randomize;
-                    solver.UseInsertion = reduceCrossings;
-                    solver.UsePostprocessing = faceMaximization;
+                    solver.SetBudget(-1);
+                    solver.SetUseFallback(!faceMaximization);
+                    solver.SetUseHeuristic(randomize);
+                    solver.SetUseInsertion(reduceCrossings);
+                    solver.SetUsePostprocessing(faceMaximization);
                     primaryRouter = solver;
                 }
 
@@ -811,12 +811,12 @@ namespace zaldaNia.Layout.Orthogonal
                     else
                     {
                         OrthogonalEdgeDirector director = new OrthogonalEdgeDirector();
-                        director.EdgeWeighting = compactionStage;
+                        director.EdgeWeighting(compactionStage);
                         // With no parallel edge router, the director receives null as its edge
                         // weighting.
-                        director.AdjustDegreeOneNodes2 = uniformPortAssignment;
-                        director.ApplyPostProcessing2 = optimizeBends;
-                        director.CompactionEnabled2 = reduceEdgeLength;
+                        director.AdjustDegreeOneNodes2(uniformPortAssignment);
+                        director.ApplyPostProcessing2(optimizeBends);
+                        director.CompactionEnabled2(reduceEdgeLength);
                         secondaryRouter = director;
                     }
                 }
@@ -902,11 +902,11 @@ namespace zaldaNia.Layout.Orthogonal
                     DegreeReducer reducer = new DegreeReducer();
                     if (LayoutStyle == LayoutStyle.Mixed)
                     {
-                        reducer.Mode = 1;
+                        reducer.set_Mode(1);
                     }
                     else
                     {
-                        reducer.Mode = 0;
+                        reducer.set_Mode(0);
                     }
                     preprocessor = reducer;
                 }
