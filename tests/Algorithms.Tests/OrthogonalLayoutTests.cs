@@ -1,0 +1,52 @@
+using System.Linq;
+using Xunit;
+using zaldaNia.Algorithms;
+using zaldaNia.Geometry;
+using zaldaNia.Graph;
+using zaldaNia.Layout;
+using zaldaNia.Layout.Router;
+
+namespace Algorithms.Tests
+{
+	/// <summary>
+	/// Issue 10: the edge routers run on an IGraph of the project's graph class through
+	/// LayoutGraphAdapter.ApplyLayout, behind the licence check.
+	/// </summary>
+	[Collection("Licence")]
+	public class OrthogonalLayoutTests
+	{
+		private static void License()
+		{
+			LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+		}
+
+		[Fact]
+		public void StraightLineEdgeRouterStraightensTheAffectedEdgeOnly()
+		{
+			License();
+			try
+			{
+				var graph = new DefaultGraph();
+				INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+				INode b = graph.CreateNode(new RectD(200, 0, 30, 30));
+				INode c = graph.CreateNode(new RectD(0, 200, 30, 30));
+				IEdge ab = graph.CreateEdge(a, b);
+				IEdge ac = graph.CreateEdge(a, c);
+				graph.AddBend(ab, new PointD(100, -80), 0);
+				graph.AddBend(ac, new PointD(-80, 100), 0);
+
+				var router = new StraightLineEdgeRouter { Scope = Scope.RouteAffectedEdges };
+				var data = new StraightLineEdgeRouterData();
+				data.AffectedEdges.Items.Add(ab);
+				LayoutGraphAdapter.ApplyLayout(graph, router, data);
+
+				Assert.Empty(ab.Bends);
+				Assert.Single(ac.Bends);
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+	}
+}
