@@ -48,5 +48,34 @@ namespace Algorithms.Tests
 				LicenseChecker.Result = null;
 			}
 		}
+
+		[Fact]
+		public void OrthogonalPatternEdgeRouterGivesOnlyHorizontalAndVerticalSegments()
+		{
+			License();
+			try
+			{
+				var graph = new DefaultGraph();
+				INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+				INode b = graph.CreateNode(new RectD(200, 150, 30, 30));
+				IEdge ab = graph.CreateEdge(a, b);
+
+				LayoutGraphAdapter.ApplyLayout(graph, new OrthogonalPatternEdgeRouter(), new OrthogonalPatternEdgeRouterData());
+
+				var points = new[] { ab.SourcePort.GetLocation() }
+					.Concat(ab.Bends.Select(bend => bend.Location.ToPointD()))
+					.Concat(new[] { ab.TargetPort.GetLocation() }).ToList();
+				Assert.NotEmpty(ab.Bends);
+				for (int i = 1; i < points.Count; i++)
+				{
+					Assert.True(points[i - 1].X == points[i].X || points[i - 1].Y == points[i].Y,
+						"segment " + i + " from " + points[i - 1] + " to " + points[i] + " is slanted");
+				}
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
 	}
 }
