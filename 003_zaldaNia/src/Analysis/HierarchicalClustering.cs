@@ -395,7 +395,7 @@ namespace zaldaNia.Analysis
         }
         else
         {
-          var priorityQueue = new PriorityQueue<DendrogramNode>();
+          var priorityQueue = new Queue<DendrogramNode>();
           var lst = new List<DendrogramNode>();
           priorityQueue.Enqueue(DendrogramRoot);
           while (priorityQueue.Count > 0)
@@ -426,7 +426,7 @@ namespace zaldaNia.Analysis
             IListEnumerable<INode> clusterContents = nd.ClusterNodes;
             var cls = new Cluster
             {
-              Nodes = new ResultItemCollection<INode>(clusterContents)
+              Nodes = ResultItemCollection<INode>.FromListEnumerable(clusterContents)
             };
             clusters.Add(cls);
             foreach (INode n in clusterContents)
@@ -440,7 +440,7 @@ namespace zaldaNia.Analysis
 
         NodeClusterIds = new ResultItemMapping<INode, int>(mapping);
         NodeClusters = new ResultItemMapping<INode, Cluster>(nodeToClusterMapping);
-        Clusters = new ResultItemCollection<Cluster>(clusters);
+        Clusters = ResultItemCollection<Cluster>.FromList(clusters);
       }
 
       internal void ApplyCutoff(double cutoff)
@@ -459,7 +459,7 @@ namespace zaldaNia.Analysis
           // cutoff stops at a leaf at the latest.
           if (element.DissimilarityValue <= cutoff)
           {
-            clusterList.Add(new Cluster { Nodes = new ResultItemCollection<INode>(element.ClusterNodes) });
+            clusterList.Add(new Cluster { Nodes = ResultItemCollection<INode>.FromListEnumerable(element.ClusterNodes) });
           }
           else
           {
@@ -486,7 +486,7 @@ namespace zaldaNia.Analysis
 
         NodeClusterIds = new ResultItemMapping<INode, int>(mapping2);
         NodeClusters = new ResultItemMapping<INode, Cluster>(mapping);
-        Clusters = new ResultItemCollection<Cluster>(clusterList);
+        Clusters = ResultItemCollection<Cluster>.FromList(clusterList);
       }
     }
 
