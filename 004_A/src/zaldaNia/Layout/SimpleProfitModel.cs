@@ -1,5 +1,4 @@
 using zaldaNia.Algorithms;
-using zaldaNia.Layout.Labeling;
 
 namespace zaldaNia.Layout {
 /// <summary>

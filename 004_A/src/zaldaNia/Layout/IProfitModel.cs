@@ -1,4 +1,4 @@
-namespace zaldaNia.Layout.Labeling
+namespace zaldaNia.Layout
 {
 	/// <summary>
 	/// Rates label candidates: the higher the profit, the more a labeling algorithm prefers the
