@@ -77,10 +77,6 @@ namespace zaldaNia.Layout
 		public virtual void ApplyLayout(LayoutGraph graph)
 		{
 			List<ILayoutStage> stages = new List<ILayoutStage>();
-			for (int i = this.prependedStages.Count - 1; i >= 0; i--)
-			{
-				stages.Add(this.prependedStages[i]);
-			}
 			this.AddIfActive(stages, this.subgraphLayout, this.subgraphLayoutEnabled);
 			this.AddIfActive(stages, this.hideGroupsStage, this.hideGroupsStageEnabled);
 			this.AddIfActive(stages, this.componentLayout, this.componentLayoutEnabled);
@@ -89,12 +85,25 @@ namespace zaldaNia.Layout
 			this.AddIfActive(stages, this.parallelEdgeRouter, this.parallelEdgeRouterEnabled);
 			this.AddIfActive(stages, this.labeling, this.labelingEnabled);
 			stages.AddRange(this.appendedStages);
+			int standardCount = stages.Count;
+			// Each prepended stage goes outside those prepended before it.
+			foreach (ILayoutStage stage in this.prependedStages)
+			{
+				stages.Insert(0, stage);
+			}
+			int prependedCount = stages.Count - standardCount;
 
-			// Link the stages from the inside out and remember each stage's own core.
+			// Link the stages from the inside out and remember each stage's own core. The
+			// prepended stages see the rest of the pipeline as a MultiStageLayout, so that they
+			// can read its settings such as the LayoutOrientation.
 			ILayoutAlgorithm[] oldCores = new ILayoutAlgorithm[stages.Count];
 			ILayoutAlgorithm next = new CoreRunner(this);
 			for (int i = stages.Count - 1; i >= 0; i--)
 			{
+				if (i == prependedCount - 1)
+				{
+					next = new PipelineRest(this, next);
+				}
 				oldCores[i] = stages[i].CoreLayout;
 				stages[i].CoreLayout = next;
 				next = stages[i];
@@ -120,13 +129,13 @@ namespace zaldaNia.Layout
 			}
 		}
 
-		/// <summary>Adds a stage that runs outside all stages added so far.</summary>
+		/// <summary>Adds a stage that runs outside all stages added so far (as <see cref="CompositeLayoutStage.PrependStage"/>).</summary>
 		public virtual void PrependStage(ILayoutStage stage)
 		{
 			this.prependedStages.Add(stage);
 		}
 
-		/// <summary>Adds a stage that runs inside all stages added so far, next to the core.</summary>
+		/// <summary>Adds a stage that runs inside all stages added so far, next to the core (as <see cref="CompositeLayoutStage.AppendStage"/>).</summary>
 		public virtual void AppendStage(ILayoutStage stage)
 		{
 			this.appendedStages.Add(stage);
@@ -265,6 +274,39 @@ namespace zaldaNia.Layout
 		{
 			get { return this.labelingEnabled; }
 			set { this.labelingEnabled = value; }
+		}
+
+		/// <summary>
+		/// The part of the pipeline inside the prepended stages, as their core layout: it reports
+		/// the owner's settings and runs the standard stages.
+		/// </summary>
+		private sealed class PipelineRest : MultiStageLayout
+		{
+			private readonly MultiStageLayout owner;
+
+			private readonly ILayoutAlgorithm rest;
+
+			internal PipelineRest(MultiStageLayout owner, ILayoutAlgorithm rest)
+			{
+				this.owner = owner;
+				this.rest = rest;
+			}
+
+			public override LayoutOrientation LayoutOrientation
+			{
+				get { return this.owner.LayoutOrientation; }
+				set { this.owner.LayoutOrientation = value; }
+			}
+
+			public override void ApplyLayout(LayoutGraph graph)
+			{
+				this.rest.ApplyLayout(graph);
+			}
+
+			public override void ApplyLayoutCore(LayoutGraph graph)
+			{
+				this.owner.ApplyLayoutCore(graph);
+			}
 		}
 
 		/// <summary>The innermost link of the pipeline: it runs the core algorithm.</summary>
