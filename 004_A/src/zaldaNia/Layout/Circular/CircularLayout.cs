@@ -81,10 +81,10 @@ namespace zaldaNia.Layout.Circular
 				singleCycleLayout = new SingleCycleLayout();
 			} else if (partitionStyle == zaldaNia.Layout.Circular.PartitionStyle.Disk) {
 				singleCycleLayout = new ExtentAwareCircularLayout();
-				((ExtentAwareCircularLayout)singleCycleLayout).UseOrganicPrelayout(false);
+				((ExtentAwareCircularLayout)singleCycleLayout).UseOrganicPrelayout = false;
 			} else if (partitionStyle == zaldaNia.Layout.Circular.PartitionStyle.Organic) {
 				singleCycleLayout = new ExtentAwareCircularLayout();
-				((ExtentAwareCircularLayout)singleCycleLayout).UseOrganicPrelayout(true);
+				((ExtentAwareCircularLayout)singleCycleLayout).UseOrganicPrelayout = true;
 			}
 			balloonLayout = new SketchBalloonLayout();
 			((SelfLoopRouter)this.SelfLoopRouter).LayoutStyle = SelfLoopStyle.Rounded;
@@ -140,14 +140,14 @@ namespace zaldaNia.Layout.Circular
 				}
 				if (value == zaldaNia.Layout.Circular.PartitionStyle.Disk) {
 					singleCycleLayout = new ExtentAwareCircularLayout();
-					((ExtentAwareCircularLayout)singleCycleLayout).UseOrganicPrelayout(false);
+					((ExtentAwareCircularLayout)singleCycleLayout).UseOrganicPrelayout = false;
 					return;
 				}
 				if (value != zaldaNia.Layout.Circular.PartitionStyle.Organic) {
 					throw new ArgumentException("Unknown partition layout style!");
 				}
 				singleCycleLayout = new ExtentAwareCircularLayout();
-				((ExtentAwareCircularLayout)singleCycleLayout).UseOrganicPrelayout(true);
+				((ExtentAwareCircularLayout)singleCycleLayout).UseOrganicPrelayout = true;
 			}
 		}
 
