@@ -206,13 +206,13 @@ namespace zaldaNia.Layout.Transformer {
 		/// <param name="graph">the graph.</param>
 		/// <param name="angle">the angle.</param>
 		/// <param name="boundingBox">The graphs' bounding box (see <see cref="LayoutGraph.GetBoundingBoxInternal"/>).</param>
-		private static void Rotate(LayoutGraph graph, double angle, BoundingBox boundingBox) {
+		private static void Rotate(LayoutGraph graph, double angle, Rectangle2D boundingBox) {
 			
 			AffineTransform affineTransform = new AffineTransform();
 
 			// The pivot is the bounding box centre.
-			double x = boundingBox.left2 + boundingBox.width2 / 2;
-			double y = boundingBox.top2 + boundingBox.height2 / 2;
+			double x = boundingBox.left + boundingBox.width / 2;
+			double y = boundingBox.top + boundingBox.height / 2;
 
 			Point2D point = new Point2D();
 
@@ -454,10 +454,10 @@ namespace zaldaNia.Layout.Transformer {
 				CoreLayout.ApplyLayout(graph);
 			}
 		
-			BoundingBox boundingBox = graph.GetBoundingBoxInternal();
+			Rectangle2D boundingBox = graph.GetBoundingBoxInternal();
 			// When the box has zero width or height, every operation, including translation, is
 			// skipped, for example for a single point or for nodes that all lie on one line.
-			if (boundingBox.width2 > 0 && boundingBox.height2 > 0) { 
+			if (boundingBox.width > 0 && boundingBox.height > 0) { 
 				switch (operation) {
 					// FlipX mirrors across the horizontal centre line, so y changes; the ports
 					// relative to each node have their Y sign flipped to match.
@@ -541,8 +541,8 @@ namespace zaldaNia.Layout.Transformer {
 					case (int) OperationType.Scale: {
 						AffineTransform affineTransform = new AffineTransform();
 
-						double x = boundingBox.left2 + boundingBox.width2/2;
-						double y = boundingBox.top2 + boundingBox.height2/2;
+						double x = boundingBox.left + boundingBox.width/2;
+						double y = boundingBox.top + boundingBox.height/2;
 
 						Point2D point = new Point2D();
 
@@ -622,15 +622,15 @@ namespace zaldaNia.Layout.Transformer {
 			}
 		}
 
-		private static YPoint MirrorPointVertically(YPoint point, BoundingBox bounds) {
+		private static YPoint MirrorPointVertically(YPoint point, Rectangle2D bounds) {
 			// Reflects y about top + height/2. For example with top 0 and height 100, y = 30
 			// becomes 70.
-			return new YPoint(point.X, 2*bounds.top2 + bounds.height2 - point.Y);
+			return new YPoint(point.X, 2*bounds.top + bounds.height - point.Y);
 		}
 
-		private static YPoint MirrorPointHorizontally(YPoint point, BoundingBox bounds) {
+		private static YPoint MirrorPointHorizontally(YPoint point, Rectangle2D bounds) {
 			// Reflects x about left + width/2.
-			return new YPoint(2*bounds.left2 + bounds.width2 - point.X, point.Y);
+			return new YPoint(2*bounds.left + bounds.width - point.X, point.Y);
 		}
 
 		private static YList GetPoints(LayoutGraph layoutGraph) {

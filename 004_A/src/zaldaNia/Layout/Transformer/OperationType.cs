@@ -10,5 +10,9 @@ namespace zaldaNia.Layout.Transformer
     Rotate,
     Scale,
     Translate,
+    /// <summary>The name <see cref="GraphTransformer"/> uses for <see cref="MirrorXAxis"/>: y changes.</summary>
+    FlipX = MirrorXAxis,
+    /// <summary>The name <see cref="GraphTransformer"/> uses for <see cref="MirrorYAxis"/>: x changes.</summary>
+    FlipY = MirrorYAxis,
   }
 }
