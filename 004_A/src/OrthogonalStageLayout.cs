@@ -241,7 +241,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
         return result;
     }
 
-    protected override void CheckNodeSize(zaldaNia.Layout.LayoutGraph graph)
+    protected virtual void CheckNodeSize(zaldaNia.Layout.LayoutGraph graph)
     {
     }
 
