@@ -296,6 +296,12 @@ internal class TreeRouter : TreeLayoutBase
 		return branchEdges;
 	}
 
+	/// <summary>The branch edges, under the name OrthogonalStageLayout uses.</summary>
+	internal virtual EdgeList GetTreeEdges() => GetBranchEdges();
+
+	/// <summary>The subtree roots, under the name ChainContractor uses; chains must not hide them.</summary>
+	internal virtual IObjectSet vmethod_38() => RootNodes;
+
 	public override void ApplyLayout(LayoutGraph graph, OrthogonalShapeGraph orthogonalShapeGraph, PlanarEmbedding2 planarEmbedding)
 	{
 		shapeGraph = orthogonalShapeGraph;
@@ -399,7 +405,7 @@ internal class TreeRouter : TreeLayoutBase
 			}
 			else
 			{
-				embedding.OuterFace(embedding.GetFaceCursor().Current());
+				embedding.OuterFace(embedding.GetFaceCursor().GetBend());
 			}
 		}
 	}
