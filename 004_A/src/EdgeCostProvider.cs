@@ -41,6 +41,11 @@ internal class EdgeCostProvider : IResettable, IOffsetProvider {
             keepPorts = value;
         }
     }
+    // The names OrthogonalLayout uses: the incremental edges are the ones removed and reinserted,
+    // the incremental nodes the selected ones, and the grid is kept by keeping the ports.
+    public virtual void SetIncrementalEdges(IEdgeMap edges) => RemovedEdges = edges;
+    public virtual void SetIncrementalNodes(INodeMap nodes) => SelectedNodes = nodes;
+    public virtual void SetKeepGrid(bool keepGrid) => KeepPorts = keepGrid;
     public virtual void Start() {
         if (embedding == null) {
             return;

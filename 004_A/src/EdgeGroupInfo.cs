@@ -55,34 +55,44 @@ using zaldaNia.Algorithms;
 			priority = groupPriority;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
-		public virtual short get_SourceGroupKind()
+		public virtual short SourceGroupKind
 		{
-			return sourceKind;
+			get
+			{
+				return sourceKind;
+			}
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
-		public virtual short get_SourceSide()
+		public virtual short SourceSide
 		{
-			return sourceSide;
+			get
+			{
+				return sourceSide;
+			}
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
-		public virtual short get_TargetSide()
+		public virtual short TargetSide
 		{
-			return targetSide;
+			get
+			{
+				return targetSide;
+			}
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
-		public virtual bool get_IsOriented()
+		public virtual bool IsOriented
 		{
-			return oriented;
+			get
+			{
+				return oriented;
+			}
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
-		public virtual short get_Priority()
+		public virtual short Priority
 		{
-			return priority;
+			get
+			{
+				return priority;
+			}
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -98,9 +108,11 @@ using zaldaNia.Algorithms;
 			return sourceKind == 1;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
-		public virtual bool get_IsTargetSideEnd()
+		public virtual bool IsTargetSideEnd
 		{
-			return targetSide == 2;
+			get
+			{
+				return targetSide == 2;
+			}
 		}
 	}
