@@ -68,6 +68,9 @@ internal class ComponentItem : IIterator
     return (IIterator) this.parent;
   }
 
+  /// <summary>The parent item, under the name EdgeContext uses.</summary>
+  public virtual ComponentItem imethod_0() => this.parent;
+
   public virtual void SetParent(ComponentItem parentItem)
   {
     this.parent = parentItem;

@@ -44,6 +44,9 @@ internal class Face
 	/// <summary> Get edge cursor.
 	/// </summary>
 	/// <returns>An edge cursor which is moved via next or prev.</returns>
+	/// <summary>The face's edge cursor, under the name OrientedTreeLayout uses.</summary>
+	public virtual IEdgeCursor vmethod_2() => GetEdgeCursor();
+
 	public virtual IEdgeCursor GetEdgeCursor()
 	{
 		return edges.Edges();
