@@ -424,7 +424,7 @@ internal class CompositeOrthogonalLayout : zaldaNia.Layout.MultiStageLayout
         zaldaNia.Layout.OrientationLayout userOrientation = (zaldaNia.Layout.OrientationLayout)OrientationLayout;
         zaldaNia.Layout.OrientationLayout combinedOrientation = CombineOrientationLayouts(innerOrientation, userOrientation);
         OrientationLayoutAlgorithm algorithm = new OrientationLayoutAlgorithm(combinedOrientation);
-        algorithm.TimeLimit = maximumDuration;
+        algorithm.set_TimeLimit(maximumDuration);
 
         // Every edge gets its own copy of its descriptor, so the segment-length swaps during
         // reversal and later stages never alter the caller's descriptors or the shared default.
@@ -463,7 +463,7 @@ internal class CompositeOrthogonalLayout : zaldaNia.Layout.MultiStageLayout
                 }
             }
         }
-        algorithm.PortConstraints = edgeRouter;
+        algorithm.set_PortConstraints(edgeRouter);
 
         ChainContractor chainContractor = null;
         if (!disableAdvancedStages && ChainStyle != zaldaNia.Layout.Orthogonal.ChainLayoutStyle.None)
@@ -575,28 +575,28 @@ internal class CompositeOrthogonalLayout : zaldaNia.Layout.MultiStageLayout
         graph.AddDataProvider(EdgeGroupInfo.SourceGroupDpKey, sourceGroups);
         graph.AddDataProvider(EdgeGroupInfo.TargetGroupDpKey, targetGroups);
 
-        algorithm.EdgeDescriptor = DefaultEdgeLayout;
-        algorithm.PreserveLabels = ForceEdgeRouting;
+        algorithm.set_EdgeDescriptor(DefaultEdgeLayout);
+        algorithm.set_PreserveLabels(ForceEdgeRouting);
         // Compaction and routing of every edge are switched on only when label layout data is
         // present for nodes or edges respectively.
-        algorithm.CompactEdges = graph.GetDataProvider(zaldaNia.Layout.LabelLayoutKeys.NodeLabelLayoutDpKey) != null;
-        algorithm.RouteAllEdges = graph.GetDataProvider(zaldaNia.Layout.LabelLayoutKeys.EdgeLabelLayoutDpKey) != null;
-        algorithm.RightPadding = 0;
+        algorithm.set_CompactEdges(graph.GetDataProvider(zaldaNia.Layout.LabelLayoutKeys.NodeLabelLayoutDpKey) != null);
+        algorithm.set_RouteAllEdges(graph.GetDataProvider(zaldaNia.Layout.LabelLayoutKeys.EdgeLabelLayoutDpKey) != null);
+        algorithm.set_RightPadding(0);
         if (preferFast)
         {
-            algorithm.GroupMode = 2;
+            algorithm.set_GroupMode(2);
         }
         else
         {
-            algorithm.GroupMode = 3;
+            algorithm.set_GroupMode(3);
         }
-        algorithm.AdjustPorts = adjustPorts;
-        algorithm.AllowBends = true;
-        algorithm.UseEdgeGroups = DisableAdvancedStages;
-        algorithm.GridSpacing = GridSize;
-        algorithm.Preprocessor = treeLayout;
-        algorithm.Compactor = chainContractor;
-        algorithm.NodePlacer = cycleStage;
+        algorithm.set_AdjustPorts(adjustPorts);
+        algorithm.set_AllowBends(true);
+        algorithm.set_UseEdgeGroups(DisableAdvancedStages);
+        algorithm.set_GridSpacing(GridSize);
+        algorithm.set_Preprocessor(treeLayout);
+        algorithm.set_Compactor(chainContractor);
+        algorithm.set_NodePlacer(cycleStage);
 
         // These stages restore their hidden elements before the core runs, so the core sees the
         // full graph with the substructure information already recorded.

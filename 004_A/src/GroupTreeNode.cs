@@ -36,6 +36,8 @@ internal class GroupTreeNode : ComponentItem
 	/// Returns a print of this node.
 	// The name the edge rerouter adds a new child group by.
 	public virtual void AddChildNode(GroupTreeNode child) => AddChild(child);
+	// The name the orthogonal layout and the tree builder attach a child by.
+	public virtual void vmethod_3(GroupTreeNode child) => AddChild(child);
 
 	public override string ToString()
 	{

@@ -377,14 +377,14 @@ using OrientationLayout=zaldaNia.Layout.OrientationLayout;
 			grouping.GroupParallelEdges(graph, groupNodeMap, sourceGroupProvider, targetGroupProvider, nodeMap);
 			var stage = new OrthogonalStageLayout();
 
-			stage.GridSpacing(gridSpacing);
-			stage.ParallelEdgeMerging(get_PreserveLabels());
-			stage.DefaultEdgeDescriptor(edgeDescriptor);
-			stage.PathRefiner(portConstraints);
-			stage.TreeLayouter(preprocessor);
-			stage.GroupLayouter(compactor);
-			stage.PortLayouter(nodePlacer);
-			stage.TimeLimit(timeLimit);
+			stage.GridSpacing = gridSpacing;
+			stage.ParallelEdgeMerging = get_PreserveLabels();
+			stage.DefaultEdgeDescriptor = edgeDescriptor;
+			stage.PathRefiner = portConstraints;
+			stage.TreeLayouter = preprocessor;
+			stage.GroupLayouter = compactor;
+			stage.PortLayouter = nodePlacer;
+			stage.TimeLimit = timeLimit;
 			IEdgeMap edgeMap2 = null;
 			IEdgeMap incrementalHintsAttribute = null;
 			EmbeddingTracker tracker = null;
@@ -398,8 +398,8 @@ using OrientationLayout=zaldaNia.Layout.OrientationLayout;
 			{
 				incrementalHintsAttribute = graph.CreateEdgeMap();
 				var costProvider = new EdgeCostProvider();
-				costProvider.vmethod_4(true);
-				costProvider.vmethod_1(incrementalHintsAttribute);
+				costProvider.SetKeepGrid(true);
+				costProvider.SetIncrementalEdges(incrementalHintsAttribute);
 				orderer = costProvider;
 				var portAssignment = new PortAssignmentLayout();
 				portAssignment.SetEdgeFilter(incrementalHintsAttribute);
@@ -446,17 +446,17 @@ using OrientationLayout=zaldaNia.Layout.OrientationLayout;
 			router.vmethod_12(groupMode);
 			router.vmethod_7(true);
 			router.vmethod_5(portConstraints);
-			stage.PrimaryRouter(orderer);
-			stage.SecondaryRouter(shaper);
-			stage.TertiaryRouter(router);
+			stage.PrimaryRouter = orderer;
+			stage.SecondaryRouter = shaper;
+			stage.TertiaryRouter = router;
 			var labelStage = new EdgeLabelStage();
-			stage.LabelLayouter(labelStage);
+			stage.LabelLayouter = labelStage;
 			if (portConstraints != null)
 			{
-			    labelStage.vmethod_1(portConstraints.get_LabelPositions());
+			    labelStage.vmethod_1(portConstraints.LabelPositions);
 			}
-			stage.LabelsEnabled(graph.GetDataProvider(zaldaNia.Layout.LabelLayoutKeys.EdgeLabelLayoutDpKey) != null);
-			stage.PostProcessingEnabled(compactEdges);
+			stage.LabelsEnabled = graph.GetDataProvider(zaldaNia.Layout.LabelLayoutKeys.EdgeLabelLayoutDpKey) != null;
+			stage.PostProcessingEnabled = compactEdges;
 			// Disables the stages before layout runs.
 			stage.DisableAllStages();
 			stage.ApplyLayout(graph);

@@ -382,10 +382,10 @@ internal class OrthogonalLayout2: MultiStageLayout
 		stageLayout.LabelContext = layoutContext;
 		stageLayout.TimeLimit = stepLimit;
 		OrthogonalEdgeSplitter edgeSplitter = new OrthogonalEdgeSplitter(layoutContext, originalEdges);
-		edgeSplitter.SubgraphMode = searchDepth;
-		edgeSplitter.EdgeCallback = parallelRouter;
-		edgeSplitter.Rerouting = reroute;
-		edgeSplitter.PlaceLabels = placeLabels;
+		edgeSplitter.SubgraphMode(searchDepth);
+		edgeSplitter.EdgeCallback(parallelRouter);
+		edgeSplitter.Rerouting(reroute);
+		edgeSplitter.PlaceLabels(placeLabels);
 		stageLayout.PrimaryRouter = edgeSplitter;
 		stageLayout.HideGroupsStageEnabled = false;
 		GroupFlattener groupFlattener = new GroupFlattener(layoutContext, originalEdges);

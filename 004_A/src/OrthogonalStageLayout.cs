@@ -1076,7 +1076,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
         // A non-convex node still counts as a fixed endpoint when the primary router is an
         // OrthogonalEdgeSplitter whose edge layout has already finished that node.
         return PrimaryRouter is OrthogonalEdgeSplitter &&
-               ((OrthogonalEdgeSplitter) PrimaryRouter).EdgeLayout.IsNodeDone(node);
+               ((OrthogonalEdgeSplitter) PrimaryRouter).EdgeLayout().IsNodeDone(node);
     }
 
     /// <summary>

@@ -28,7 +28,7 @@ namespace zaldaNia.Layout.Grouping
     ///       a specified edge is "normal", which means that both endpoints of the edge have the
     ///       same parent.
     /// </summary>
-    public class GroupingSupport
+    public class GroupingSupport : System.IDisposable
     {
         /// <summary>
         /// Generates group support for the given Graph.

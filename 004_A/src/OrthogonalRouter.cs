@@ -1,0 +1,94 @@
+using zaldaNia.Algorithms;
+using zaldaNia.Algorithms.Geometry;
+
+/// <summary>
+/// Turns an orthogonal shape graph into grid positions: it builds the horizontal and the vertical
+/// <see cref="LabelBox"/>, lets the placer rewrite the face turns into constraints, lets the aligner
+/// assign the segment layers and, unless the post-processing mode is 3, runs a
+/// <see cref="CrossingMinimizer"/> sweep with that mode.
+/// </summary>
+internal class OrthogonalRouter
+{
+  public const int PostProcessCompact = 0;
+  public const int PostProcessSimplex = 1;
+  public const int PostProcessSimplexWithCompaction = 2;
+  public const int PostProcessNone = 3;
+
+  private OrthogonalShapeGraph shapeGraph;
+  private ILabelAligner aligner;
+  private ILabelPlacer placer;
+  private int postProcessMode = PostProcessNone;
+  private bool inverted;
+
+  public virtual void vmethod_2(OrthogonalShapeGraph shapeGraph)
+  {
+    this.shapeGraph = shapeGraph;
+  }
+
+  /// <summary>
+  /// The step that assigns the layers of the segments.
+  /// </summary>
+  public virtual void vmethod_3(ILabelAligner aligner)
+  {
+    this.aligner = aligner;
+  }
+
+  /// <summary>
+  /// The optional step that runs before the aligner and adds constraints.
+  /// </summary>
+  public virtual void vmethod_4(ILabelPlacer placer)
+  {
+    this.placer = placer;
+  }
+
+  public virtual int vmethod_5()
+  {
+    return this.postProcessMode;
+  }
+
+  public virtual void vmethod_6(int mode)
+  {
+    this.postProcessMode = mode;
+  }
+
+  public virtual bool vmethod_9()
+  {
+    return this.inverted;
+  }
+
+  public virtual void vmethod_10(bool inverted)
+  {
+    this.inverted = inverted;
+  }
+
+  /// <summary>
+  /// Runs all steps and stores one <see cref="YPoint"/> per node of the shape graph in the map:
+  /// x is the layer of the node's segment in the horizontal box, y the one in the vertical box.
+  /// </summary>
+  public virtual void vmethod_11(INodeMap positions)
+  {
+    LabelBox horizontalBox = new LabelBox((int) LabelBox.Horizontal, this.shapeGraph);
+    LabelBox verticalBox = new LabelBox((int) LabelBox.Vertical, this.shapeGraph);
+    if (this.placer != null)
+      this.placer.PlaceLabel(this.shapeGraph, horizontalBox, verticalBox);
+    this.aligner.AlignLabel(this.shapeGraph, horizontalBox, verticalBox);
+    if (this.postProcessMode != PostProcessNone)
+    {
+      CrossingMinimizer postProcessor = new CrossingMinimizer();
+      postProcessor.PostProcessMode = this.postProcessMode;
+      postProcessor.AlignLabel(this.shapeGraph, horizontalBox, verticalBox);
+    }
+    INodeCursor nodeCursor = this.shapeGraph.GetGraph().GetNodeCursor();
+    while (nodeCursor.Ok)
+    {
+      Node node = nodeCursor.Node;
+      int x = horizontalBox.GetNodeSegment(node).Layer;
+      int y = verticalBox.GetNodeSegment(node).Layer;
+      positions.Set((object) node, (object) new YPoint((double) x, (double) y));
+      nodeCursor.Next();
+    }
+    // The boxes drop their node maps on the shape graph's graph.
+    verticalBox.Dispose();
+    horizontalBox.Dispose();
+  }
+}
