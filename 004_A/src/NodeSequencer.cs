@@ -23,6 +23,10 @@ class NodeSequencer
     /// </summary>
     public virtual Graph Graph
     {
+        get
+        {
+            return graph;
+        }
         set
         {
             graph = value;
@@ -37,6 +41,10 @@ class NodeSequencer
 
     public virtual bool UseRandomSelection
     {
+        get
+        {
+            return useRandomSelection;
+        }
         set
         {
             useRandomSelection = value;
