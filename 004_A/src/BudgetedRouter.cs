@@ -43,6 +43,19 @@ internal class BudgetedRouter
     set => this.costMap = value;
   }
 
+  /// <summary>The layouters set the cost map under this name.</summary>
+  public virtual void SetCostMap(IEdgeMap costMap) => this.CostMap = costMap;
+
+  // The face editor calls the routing methods under the numbered names of their declaration order.
+  internal void vmethod_1(EdgeList edges) => this.RouteEdges(edges);
+
+  internal int vmethod_2(EdgeList edges) => this.CountRoutedEdges(edges);
+
+  internal void vmethod_5(int maxRounds, EdgeList edges) => this.RouteEdgesWithLimit(maxRounds, edges);
+
+  /// <summary>The improvement pass of the layouters: reroutes edges while that lowers their crossings.</summary>
+  public virtual void ImproveRoutes(int maxRounds, EdgeList edges) => this.RouteEdgesWithLimit(maxRounds, edges);
+
   public virtual void RouteEdges(EdgeList edges)
   {
     Triangulator3 triangulator = new Triangulator3((PlanarEmbedding) this.embedding, edges);
@@ -98,7 +111,7 @@ internal class BudgetedRouter
     // leave or enter through any of those faces.
     Node sourceNode = dualGraph.CreateNode();
     Node targetNode = dualGraph.CreateNode();
-    IEdgeCursor outEdgeCursor1 = edge.Source.GetOutEdgeCursor((EdgeCursor) null);
+    IEdgeCursor outEdgeCursor1 = edge.Source.GetOutEdgeCursor((Edge) null);
     while (outEdgeCursor1.Ok)
     {
       Edge edgeEnd = outEdgeCursor1.Edge;
@@ -106,7 +119,7 @@ internal class BudgetedRouter
       dualGraph.CreateEdge(sourceNode, faceNode);
       outEdgeCursor1.Next();
     }
-    IEdgeCursor outEdgeCursor2 = edge.Target.GetOutEdgeCursor((EdgeCursor) null);
+    IEdgeCursor outEdgeCursor2 = edge.Target.GetOutEdgeCursor((Edge) null);
     while (outEdgeCursor2.Ok)
     {
       Edge edgeEnd = outEdgeCursor2.Edge;

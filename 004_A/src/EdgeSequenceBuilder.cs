@@ -224,7 +224,7 @@ internal class EdgeSequenceBuilder: IOwnedItem
         IEdgeMap flowMap = flowGraph.CreateEdgeMap();
         // The flow result goes into flowMap; every later read of it depends on this call filling
         // all arcs.
-        new EdgeOrdering().vmethod_2(flowGraph, null, capacityMap, costMap, supplyMap, flowMap, null);
+        new MinCostFlowSolver().ComputeMinCostFlow(flowGraph, null, capacityMap, costMap, supplyMap, flowMap, null);
         {
             IEdgeCursor edgeCursor = workingGraph.GetEdgeCursor();
             while (edgeCursor.Ok)

@@ -281,6 +281,15 @@ internal class ElementList {
     /// <returns>
     /// A string in the form "[(elem1), (elem2), ...]".
     /// </returns>
+    // The routers call these under the numbered names of their declaration order.
+    internal void vmethod_1() { Reset(); }
+    internal IToggleable vmethod_3() { return GetEnumerator(); }
+    internal ListElement vmethod_4(MergedEdge edge) { return AddLast(edge); }
+    internal void vmethod_8(ElementList other) { AppendList(other); }
+    internal void vmethod_9(ElementList other) { PrependList(other); }
+    internal void vmethod_10(ElementList other) { SwapAndAppend(other); }
+    internal void vmethod_11(ElementList other) { SwapAndPrepend(other); }
+
     public override string ToString() {
         String str = "[";
         IToggleable enumerator = this.GetEnumerator();

@@ -25,6 +25,12 @@ internal class LayoutSession
     }
   }
 
+  /// <summary>The solvers open a session with Begin, which hides the self-loops.</summary>
+  public virtual void Begin() => this.CollectSelfLoops();
+
+  /// <summary>End puts the hidden self-loops back into the embedding.</summary>
+  public virtual void End() => this.ReinsertSelfLoops();
+
   public virtual void ReinsertSelfLoops()
   {
     zaldaNia.Algorithms.Graph graph = this.embedding.Graph();
@@ -43,13 +49,13 @@ internal class LayoutSession
       else
       {
         Edge anchor = (Edge) null;
-        for (IEdgeCursor outEdgeCursor = edge.Source.GetOutEdgeCursor((EdgeCursor) null); outEdgeCursor.Ok; outEdgeCursor.Next())
+        for (IEdgeCursor outEdgeCursor = edge.Source.GetOutEdgeCursor((Edge) null); outEdgeCursor.Ok; outEdgeCursor.Next())
         {
           if (anchor == null)
             anchor = outEdgeCursor.Edge;
           // Prefers an out-edge whose face has a single edge; if several qualify the last wins,
           // otherwise the first out-edge is used.
-          if (this.embedding.GetFace(outEdgeCursor.Edge).Edges().Size == 1)
+          if (this.embedding.GetFace(outEdgeCursor.Edge).GetEdgeCursor().Size == 1)
             anchor = outEdgeCursor.Edge;
         }
         graph.Unhide(edge);

@@ -146,10 +146,10 @@ internal class PlanarSolver : IResettable, IOffsetProvider {
         // inserting is not deducted.
         long remaining = timeLimit - (now - startTime);
         editor.Compact(insertedEdges);
-        editor.set_Limit(remaining);
+        editor.Limit = remaining;
         if (useInsertion && HasTimeLeft(embedding.Graph())) {
             editor.InsertAt(budget, allEdges);
-            editor.set_Limit(remaining);
+            editor.Limit = remaining;
         }
         abortHandler.Check();
         Face largestFace = null;
@@ -194,8 +194,8 @@ internal class PlanarSolver : IResettable, IOffsetProvider {
         switch (setting) {
             case OrderSetting.First: {
                 var planarizer = new UpwardPlanarizer();
-                planarizer.set_Randomized(useHeuristic);
-                planarizer.set_Iterations(maxDegree);
+                planarizer.Randomized = useHeuristic;
+                planarizer.Iterations = maxDegree;
                 return new OptionsStrategy(planarizer);
             }
             case OrderSetting.Second:

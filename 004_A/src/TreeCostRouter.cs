@@ -45,7 +45,7 @@ using Graph=zaldaNia.Algorithms.Graph;
 					int cost = 0;
 					if (node.GetPendingArcs() != null)
 					{
-				        IToggleable arcs = node.GetPendingArcs().method_0();
+				        IToggleable arcs = node.GetPendingArcs().GetForwardIterator();
 						while (arcs.IsEnabled())
 						{
 							Arc arc = (Arc) arcs.GetValue();

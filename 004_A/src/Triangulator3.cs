@@ -63,6 +63,14 @@ internal class Triangulator3 : PlanarEmbedding, IEdgeRouter
 		}
 	}
 
+	/// <summary>The router follows the embedding's changes from Prepare to Restore.</summary>
+	public virtual void Prepare() => BeginUpdate();
+
+	public virtual void Restore() => EndUpdate();
+
+	/// <summary>The node of the dual graph that stands for the face.</summary>
+	public virtual Node GetFaceNode(Face face) => GetNode(face);
+
 	public virtual Face GetFace(Node node)
 	{
 		if (!dualComputed)
