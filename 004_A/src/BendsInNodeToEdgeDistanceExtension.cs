@@ -63,22 +63,22 @@ internal class BendsInNodeToEdgeDistanceExtension : PathSearchExtension
 	protected override double CalculateCosts(CellEntrance currentEntrance, PartitionCell enteredCell,
 											 OrthogonalInterval enterInterval, EdgeCellInfo edgeCellInfo, double maxAllowedCosts)
 	{
-		CellType type = edgeCellInfo.Type;
+		RoutingType type = edgeCellInfo.Type;
 		double currentPenalty = 0;
 		// Start and end cells are never penalized, and cells on a node always are.
-		if (type == CellType.END || type == CellType.START)
+		if (type == RoutingType.End || type == RoutingType.Straight)
 		{
 			currentPenalty = 0.0;
 		}
 		else
 		{
-			if (type == CellType.ON_NODE)
+			if (type == RoutingType.UTurn)
 			{
 				currentPenalty = bendsInNodeToEdgeDistancePenalty;
 			}
 			else
 			{
-				if (type == CellType.LAST_AND_FIRST)
+				if (type == RoutingType.StraightBending)
 				{
 					// In a cell that is both last and first, any node that is wrapped by the
 					// source/target box or whose port side is not used triggers the penalty.

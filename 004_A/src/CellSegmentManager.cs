@@ -209,6 +209,17 @@ internal class CellSegmentManager
         return this.cellInfos;
     }
 
+    // The names the path search, the pre-router and the crossing costs use.
+    public virtual YList GetEdgeCellInfos()
+    {
+        return GetCellInfoList();
+    }
+
+    public virtual void AddEdgeCellInfo(EdgeCellInfo edgeCellInfo, PathRequest pathRequest, Graph graph)
+    {
+        RegisterPathRequest(edgeCellInfo, pathRequest, graph);
+    }
+
     [System.Runtime.CompilerServices.SpecialName]
     public virtual YList GetRoutedEdges()
     {

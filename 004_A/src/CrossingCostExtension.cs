@@ -39,7 +39,7 @@ class CrossingCostExtension : PathSearchExtension, IPathSearchStep {
     internal override void CalculateAllCosts(CellEntrance currentEntrance, PartitionCell enteredCell, OrthogonalInterval[] enterIntervals, EdgeCellInfo[] edgeCellInfos, double[] costs, double[] maxAllowedCosts) {
         if (!enabled) {
             // Reports zero crossing cost for display while leaving the costs unchanged.
-            AddCostToAllVisualizationData("crossing cost", 0, doMultiply: false);
+            AddCostToAllVisualizationData("crossing cost", 0, estimatedValue: false);
         } else {
             base.CalculateAllCosts(currentEntrance, enteredCell, enterIntervals, edgeCellInfos, costs, maxAllowedCosts);
         }
@@ -81,7 +81,7 @@ class CrossingCostExtension : PathSearchExtension, IPathSearchStep {
         // Corrections can make the sum negative; it is clamped at zero, for example -2 crossings
         // costs 0.
         double num2 = Math.Max(num, 0) * crossingPenalty;
-        AddCostToVisualizationData("crossing cost", num2, doMultiply: false);
+        AddCostToVisualizationData("crossing cost", num2, estimatedValue: false);
         return num2;
     }
 

@@ -253,9 +253,9 @@ internal class EdgeCellRouter
     // A side with no fixed label is resolved from the overlap of the two ranges for normal
     // routing, or from the raw range otherwise. The intersection is computed at most once and
     // reused for the exit side.
-    object enterSide = (sides[enterIndex] == null) ? DetermineSide(enterIndex, (nextInfo.Type == zaldaNia.Layout.Router.Polyline.RoutingType.Normal) ? (intersection = zaldaNia.Layout.Router.Polyline.Interval.CalculateIntersection(enterRange, exitRange)) : enterRange) : sides[enterIndex];
+    object enterSide = (sides[enterIndex] == null) ? DetermineSide(enterIndex, (nextInfo.Type == zaldaNia.Layout.Router.Polyline.RoutingType.Straight) ? (intersection = zaldaNia.Layout.Router.Polyline.Interval.CalculateIntersection(enterRange, exitRange)) : enterRange) : sides[enterIndex];
     int exitIndex = GetSideIndex(nextInfo.ExitDirection, false);
-    object exitSide = (sides[exitIndex] == null) ? DetermineSide(exitIndex, (nextInfo.Type == zaldaNia.Layout.Router.Polyline.RoutingType.Normal) ? ((intersection != null) ? intersection : zaldaNia.Layout.Router.Polyline.Interval.CalculateIntersection(enterRange, exitRange)) : exitRange) : sides[exitIndex];
+    object exitSide = (sides[exitIndex] == null) ? DetermineSide(exitIndex, (nextInfo.Type == zaldaNia.Layout.Router.Polyline.RoutingType.Straight) ? ((intersection != null) ? intersection : zaldaNia.Layout.Router.Polyline.Interval.CalculateIntersection(enterRange, exitRange)) : exitRange) : sides[exitIndex];
     if (enterSide == null || exitSide == null) {
       return new RouteCost(0);
     }

@@ -89,7 +89,7 @@ internal class EdgeLabelPlacer3
 							psc.CurrentRequest = request;
 							// Requests without a found path get one from the fallback search,
 							// which starts from the exit direction of the previous request.
-							path = pathSearch.GetFallbackPathSearch().GetPath(psc, prevEdgeExitDirection);
+							path = pathSearch.GetFallbackPathSearch().FindPathInDirection(psc, prevEdgeExitDirection);
 						}
 						// The mirrored enter direction of the last entrance is the direction in
 						// which the path leaves, and it seeds the next fallback search.
@@ -1313,6 +1313,11 @@ internal class EdgeLabelPlacer3
 			this.direction = direction;
 			this.startAnchor = startAnchor;
 			this.endAnchor = endAnchor;
+		}
+
+		internal virtual IList<object> Labels
+		{
+			get { return labels; }
 		}
 
 		public virtual YDimension Size

@@ -341,6 +341,17 @@ internal class ObjectArrayList : AbstractList, ICloneable
         return -1;
     }
 
+    // The names some callers use for the forward iterator of GetIterator.
+    public IToggleable Iterator()
+    {
+        return GetIterator();
+    }
+
+    public IToggleable imethod_4()
+    {
+        return GetIterator();
+    }
+
     public virtual object Clone()
     {
         ObjectArrayList clone = (ObjectArrayList)MemberwiseClone();

@@ -276,6 +276,30 @@ internal class PartitionCellState
 	/// <summary>
 	/// Cell values exist from construction, so GetCellValue and SetCellRank need no null check.
 	/// </summary>
+	/// <summary>Whether pre-routing ran for the current request and ranked a corridor of cells.</summary>
+	public virtual bool IsPreRoutingEnabled()
+	{
+		return !suppressed && ranks != null;
+	}
+
+	/// <summary>Whether pre-routing was skipped for the current request.</summary>
+	public virtual bool IsPreRoutingSuppressed()
+	{
+		return suppressed;
+	}
+
+	/// <summary>Whether pre-routing ran for the current request but found no corridor.</summary>
+	public virtual bool HasFailed()
+	{
+		return !suppressed && startCell != null && ranks == null;
+	}
+
+	/// <summary>The number of cells that pre-routing reserved for the current request.</summary>
+	public virtual int vmethod_10()
+	{
+		return reservedCells != null ? reservedCells.Count : 0;
+	}
+
 	public PartitionCellState()
 	{
 		cellValues = new HashMap();

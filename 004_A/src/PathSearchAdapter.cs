@@ -136,6 +136,12 @@ internal class PathSearchAdapter
 		return Path.JoinFoundPaths(request, theCurrentPathSearchContext, graphPartition);
 	}
 
+	// The name the node route planner calls the fallback search by.
+	internal virtual Path vmethod_2(PathSearchContext context)
+	{
+		return FindPath(context);
+	}
+
 	internal virtual Path FindPathInDirection(PathSearchContext theCurrentPathSearchContext, Direction lockedMirroredTargetEnterDirection)
 	{
 		this.pathSearchContext = theCurrentPathSearchContext;
@@ -861,11 +867,11 @@ internal class PathSearchAdapter
 		// A U-turn or a straight entry that still needs bending counts as two bends.
 		switch (current.PreviousEdgeCellInfo.Type)
 		{
-			case EdgeCellInfoType.Bend:
+			case RoutingType.Bending:
 				return bendCost;
 
-			case EdgeCellInfoType.UTurn:
-			case EdgeCellInfoType.StraightBending:
+			case RoutingType.UTurn:
+			case RoutingType.StraightBending:
 				return 2 * bendCost;
 
 			default:
@@ -966,15 +972,15 @@ internal class PathSearchAdapter
 			return false;
 		}
 
-		EdgeCellInfoType cellConnectivityType = current.PreviousEdgeCellInfo.Type;
-		if (cellConnectivityType == EdgeCellInfoType.Bend || cellConnectivityType == EdgeCellInfoType.UTurn)
+		RoutingType cellConnectivityType = current.PreviousEdgeCellInfo.Type;
+		if (cellConnectivityType == RoutingType.Bending || cellConnectivityType == RoutingType.UTurn)
 		{
 
 			// For a bend, the range of the previous enter interval is used. For a U-turn, the
 			// whole extent of the previous cell across the entry direction is used.
 			Interval previousInterval;
 
-			if (cellConnectivityType == EdgeCellInfoType.Bend)
+			if (cellConnectivityType == RoutingType.Bending)
 			{
 				previousInterval = prevEntry.EnterInterval.Range;
 			}

@@ -1,3 +1,4 @@
+using zaldaNia.Algorithms.Geometry;
 using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Util;
 using zaldaNia.Layout;

@@ -966,6 +966,13 @@ internal class PolylineRoutingContext
         return true;
     }
 
+    // The node corner distance asks under this name whether the edge runs from or to the shared
+    // cells of an edge group block rather than from its own node.
+    internal virtual bool RoutingSourceAndTargetCells(Edge edge)
+    {
+        return HasEdgeBlock(edge);
+    }
+
     internal virtual bool IsVirtualNode(Node node)
     {
         if (node == null || this.virtualNodes == null)

@@ -136,9 +136,9 @@ internal class PortPenaltyExtension : PathSearchExtension, IEnterIntervalCalcula
         if (!enabled)
         {
             // Zero entries keep the visualization data complete when the extension is off.
-            AddCostToAllVisualizationData((object) "source port penalty", 0,
+            AddCostToAllVisualizationData("source port penalty", 0,
                 false);
-            AddCostToAllVisualizationData((object) "target port penalty", 0,
+            AddCostToAllVisualizationData("target port penalty", 0,
                 false);
             return;
         }
@@ -176,7 +176,7 @@ internal class PortPenaltyExtension : PathSearchExtension, IEnterIntervalCalcula
             }
         }
 
-        AddCostToVisualizationData((object) "source port penalty", sourcePenalty,
+        AddCostToVisualizationData("source port penalty", sourcePenalty,
             false);
         // Above the allowed maximum the target penalty is not computed, since the sum can only be
         // larger.
@@ -186,7 +186,7 @@ internal class PortPenaltyExtension : PathSearchExtension, IEnterIntervalCalcula
         }
 
         double targetPenalty = CalculateTargetPenalty(cell, enteredCell, enterInterval);
-        AddCostToVisualizationData((object) "target port penalty", targetPenalty,
+        AddCostToVisualizationData("target port penalty", targetPenalty,
             false);
         return sourcePenalty + targetPenalty;
     }
@@ -223,7 +223,7 @@ internal class PortPenaltyExtension : PathSearchExtension, IEnterIntervalCalcula
             !preRoutingResult.IsCellBlocked(entrance.Cell))
         {
             value = preRoutingResult.LeftBound;
-            AddCostToVisualizationData((object) "HEUR target port penalty", value, true);
+            AddCostToVisualizationData("HEUR target port penalty", value, true);
         }
         else
         {

@@ -547,7 +547,7 @@ internal class PreRouter
 
 		private void ClearOutCrossingCosts(PreRouter.RoutingNode routingNode)
 		{
-			IEdgeCursor outEdgeCursor = routingNode.GetOutEdgeCursor((EdgeDirectednessCondition) null);
+			IEdgeCursor outEdgeCursor = routingNode.GetOutEdgeCursor((zaldaNia.Algorithms.Edge) null);
 			while (outEdgeCursor.Ok)
 			{
 				PreRouter.RoutingEdge routingEdge = (PreRouter.RoutingEdge) outEdgeCursor.Edge;
@@ -571,7 +571,7 @@ internal class PreRouter
 
 		private void SetOutCrossingCosts(PreRouter.RoutingNode routingNode, double cost)
 		{
-			IEdgeCursor outEdgeCursor = routingNode.GetOutEdgeCursor((EdgeDirectednessCondition) null);
+			IEdgeCursor outEdgeCursor = routingNode.GetOutEdgeCursor((zaldaNia.Algorithms.Edge) null);
 			while (outEdgeCursor.Ok)
 			{
 				PreRouter.RoutingEdge routingEdge = (PreRouter.RoutingEdge) outEdgeCursor.Edge;
@@ -678,7 +678,7 @@ internal class PreRouter
 
 		private void ClearOutDistanceCosts(PreRouter.RoutingNode routingNode)
 		{
-			IEdgeCursor outEdgeCursor = routingNode.GetOutEdgeCursor((EdgeDirectednessCondition) null);
+			IEdgeCursor outEdgeCursor = routingNode.GetOutEdgeCursor((zaldaNia.Algorithms.Edge) null);
 			while (outEdgeCursor.Ok)
 			{
 				PreRouter.RoutingEdge routingEdge = (PreRouter.RoutingEdge) outEdgeCursor.Edge;
@@ -696,7 +696,7 @@ internal class PreRouter
 			PreRouter.RoutingCell routingCell = new PreRouter.RoutingCell(partitionCell, this.routingGraph);
 			for (int index = 0; index < routingCell.sides.Length; ++index)
 				routingCell.sides[index].cell = routingCell;
-			partitionCell.SetRoutingGraphCell((object) routingCell);
+			partitionCell.SetRoutingGraphCell(routingCell);
 			this.ComputeCrossingCosts(partitionCell, this.currentPenaltySettings, true);
 			routingCell.CreateEdges(this.routingGraph, this.currentPenaltySettings, this.maximumDistance);
 			this.createdCells.Add((object)partitionCell);
@@ -826,7 +826,7 @@ internal class PreRouter
 		/// </summary>
 		private bool[] GetAllowedPortSides(PathSearchContext pathSearchContext)
 		{
-			IList<object> candidates = pathSearchContext.CurrentRequest.GetPortCandidateInfo().GetPortCandidates(false);
+			IList<object> candidates = pathSearchContext.CurrentRequest.GetPortCandidateInfo().GetCandidates(false);
 			bool[] flagArray = new bool[4];
 			if (candidates != null && !CollectionExtensions.IsEmptyCollection<object>(candidates))
 			{
@@ -855,13 +855,13 @@ internal class PreRouter
 			if (allowedSides == null)
 				return;
 			if (!allowedSides[0])
-				PreRouter.AddPortViolationCost(routingCell.sides[1].GetOutEdgeCursor((EdgeDirectednessCondition) null), edges, penalty);
+				PreRouter.AddPortViolationCost(routingCell.sides[1].GetOutEdgeCursor((zaldaNia.Algorithms.Edge) null), edges, penalty);
 			if (!allowedSides[1])
-				PreRouter.AddPortViolationCost(routingCell.sides[3].GetOutEdgeCursor((EdgeDirectednessCondition) null), edges, penalty);
+				PreRouter.AddPortViolationCost(routingCell.sides[3].GetOutEdgeCursor((zaldaNia.Algorithms.Edge) null), edges, penalty);
 			if (!allowedSides[2])
-				PreRouter.AddPortViolationCost(routingCell.sides[5].GetOutEdgeCursor((EdgeDirectednessCondition) null), edges, penalty);
+				PreRouter.AddPortViolationCost(routingCell.sides[5].GetOutEdgeCursor((zaldaNia.Algorithms.Edge) null), edges, penalty);
 			if (!allowedSides[3])
-				PreRouter.AddPortViolationCost(routingCell.sides[7].GetOutEdgeCursor((EdgeDirectednessCondition) null), edges, penalty);
+				PreRouter.AddPortViolationCost(routingCell.sides[7].GetOutEdgeCursor((zaldaNia.Algorithms.Edge) null), edges, penalty);
 		}
 
 		/// <summary>
@@ -891,6 +891,22 @@ internal class PreRouter
 			if (this.configuration.EdgeRouter.Rerouting)
 				return;
 			this.pendingPaths.Add((object) path);
+		}
+
+		// The names the path search calls these steps by.
+		internal virtual void RegisterPath(Path path)
+		{
+			AddPath(path);
+		}
+
+		internal virtual void InitializeRequest(PathSearchContext pathSearchContext)
+		{
+			Prepare(pathSearchContext);
+		}
+
+		internal virtual double GetEstimatedCosts(CellEntrance cellEntrance)
+		{
+			return GetEntranceCost(cellEntrance);
 		}
 
 		private void ApplyPath(Path path)
@@ -979,7 +995,7 @@ internal class PreRouter
 		/// </summary>
 		private void SetDensityCost(double penalty, PreRouter.RoutingNode routingNode)
 		{
-			IEdgeCursor inEdgeCursor = routingNode.GetInEdgeCursor((EdgeDirectednessCondition) null);
+			IEdgeCursor inEdgeCursor = routingNode.GetInEdgeCursor((zaldaNia.Algorithms.Edge) null);
 			while (inEdgeCursor.Ok)
 			{
 				PreRouter.RoutingEdge routingEdge = (PreRouter.RoutingEdge) inEdgeCursor.Edge;

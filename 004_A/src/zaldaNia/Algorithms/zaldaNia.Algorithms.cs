@@ -405,6 +405,9 @@ namespace zaldaNia.Algorithms {
         internal IToggleable GetForwardIterator() {
             return new ForwardIterator(this, head);
         }
+        internal IToggleable GetIterator() {
+            return GetForwardIterator();
+        }
         internal IObjectBuffer GetListIterator() {
             return new ListIterator(this, 0, head);
         }

@@ -287,7 +287,7 @@ namespace zaldaNia.Layout.Hierarchic
 				zaldaNia.Algorithms.Geometry.Insets insets = null;
 				if (dataProvider2 != null)
 				{
-					insets = ArrayUtilities.ToInsets(dataProvider2.Get(nodeData.GroupNode));
+					insets = LangSupport.ToInsets(dataProvider2.Get(nodeData.GroupNode));
 				}
 				double num5 = Math.Max((yDimension != null) ? yDimension.WidthValue : 0d, (insets != null) ? (insets.left + insets.right) : this.m_nodeDist) - 0.5 * (graph.GetWidth(left) - graph.GetWidth(right));
 				return (num5 > 0d) ? num5 : 0d;
@@ -302,12 +302,12 @@ namespace zaldaNia.Layout.Hierarchic
 				{
 					if (leftKind == 4)
 					{
-						zaldaNia.Algorithms.Geometry.Insets insets2 = ArrayUtilities.ToInsets(dataProvider3.Get(nodeData.GroupNode));
+						zaldaNia.Algorithms.Geometry.Insets insets2 = LangSupport.ToInsets(dataProvider3.Get(nodeData.GroupNode));
 						return Math.Max(0d, rightInset + ((insets2 != null) ? insets2.left : 0d) - graph.GetWidth(left));
 					}
 					if (rightKind == 4)
 					{
-						zaldaNia.Algorithms.Geometry.Insets insets3 = ArrayUtilities.ToInsets(dataProvider3.Get(nodeData2.GroupNode));
+						zaldaNia.Algorithms.Geometry.Insets insets3 = LangSupport.ToInsets(dataProvider3.Get(nodeData2.GroupNode));
 						return Math.Max(0d, leftInset + ((insets3 != null) ? insets3.right : 0d) - graph.GetWidth(right));
 					}
 				}

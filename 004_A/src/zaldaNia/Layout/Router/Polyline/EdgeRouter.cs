@@ -1180,7 +1180,7 @@ namespace zaldaNia.Layout.Router.Polyline
 					DoInnerLayout(graph);
 					if (integratedEdgeLabeling)
 					{
-						EdgeLabelSync.smethod_0(graph, this);
+						EdgeLabelSync.RouteEdgesWithLabels(graph, this);
 					}
 				}
 			}

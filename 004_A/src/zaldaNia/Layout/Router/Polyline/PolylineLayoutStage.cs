@@ -116,7 +116,7 @@ namespace zaldaNia.Layout.Router.Polyline
 		/// Specifies the <see cref="T:zaldaNia.Layout.Router.Scope"/>.
 		/// </summary>
 		/// <remarks>
-		/// By default this mode is set to <see cref="F:zaldaNia.Layout.Router.Scope.RouteAll"/>.
+		/// By default this mode is set to <see cref="F:zaldaNia.Layout.Router.Scope.RouteAllEdges"/>.
 		/// </remarks>
 		/// <exception cref="ArgumentException">
 		/// when the given mode is not a member of the <see cref="T:zaldaNia.Layout.Router.Scope"/> enum type 
@@ -128,7 +128,7 @@ namespace zaldaNia.Layout.Router.Polyline
             {
                 switch (value)
                 {
-                    case Scope.RouteAll:
+                    case Scope.RouteAllEdges:
                     case Scope.RouteAffectedEdges:
                     case Scope.RouteEdgesAtAffectedNodes:
                         break;
@@ -313,7 +313,7 @@ namespace zaldaNia.Layout.Router.Polyline
 
         private bool NeedsRouting(Edge edge, Graph graph)
         {
-            if (Scope == Scope.RouteAll)
+            if (Scope == Scope.RouteAllEdges)
             {
                 return true;
             }
