@@ -2223,7 +2223,7 @@ internal class BusStructureSupport
 			{
 				YList busPart = new YList();
 				YList memberPart = new YList();
-				LabelLayoutData[] result = new LabelLayoutData[2][];
+				LabelLayoutData[][] result = new LabelLayoutData[2][];
 				for (int i = 0; i < labels.Length; i++)
 				{
 					LabelLayoutData labelLayoutData = labels[i];
