@@ -1,0 +1,394 @@
+using System;
+using System.Linq;
+using Xunit;
+using zaldaNia.Algorithms;
+using zaldaNia.Geometry;
+using zaldaNia.Graph;
+using zaldaNia.Layout;
+using zaldaNia.Graph.LabelModels;
+using zaldaNia.Graph.Styles;
+using zaldaNia.Layout.Grid;
+using zaldaNia.Layout.Grouping;
+using zaldaNia.Layout.Labeling;
+using zaldaNia.Layout.Router;
+using zaldaNia.Layout.Tabular;
+
+namespace Algorithms.Tests
+{
+	/// <summary>
+	/// Issues 9 and 10: tabular, labeling, organic and parallel edge routing, recursive group and
+	/// partition grid jobs run on an IGraph through LayoutGraphAdapter.ApplyLayout, behind the
+	/// licence check.
+	/// </summary>
+	[Collection("Licence")]
+	public class LayoutJobsTests : IDisposable
+	{
+		public LayoutJobsTests()
+		{
+			LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+		}
+
+		public void Dispose()
+		{
+			LicenseChecker.Result = null;
+		}
+
+		private static bool Overlap(INode a, INode b)
+		{
+			RectD r = a.Layout.ToRectD(), s = b.Layout.ToRectD();
+			return r.X < s.X + s.Width && s.X < r.X + r.Width && r.Y < s.Y + s.Height && s.Y < r.Y + r.Height;
+		}
+
+		[Fact]
+		public void TabularLayoutPlacesNodesInTheCellsOfATable()
+		{
+			var graph = new DefaultGraph();
+			INode[] n = Enumerable.Range(0, 4).Select(i => graph.CreateNode(new RectD(i * 7, 0, 30 + 10 * i, 20 + 5 * i))).ToArray();
+			graph.CreateEdge(n[0], n[3]);
+
+			LayoutGraphAdapter.ApplyLayout(graph, new TabularLayout(), new TabularLayoutData());
+
+			// four nodes give two rows of two, filled in input order, cells side by side
+			Assert.True(n[0].Layout.GetCenter().Y == n[1].Layout.GetCenter().Y);
+			Assert.True(n[2].Layout.GetCenter().Y == n[3].Layout.GetCenter().Y);
+			Assert.True(n[1].Layout.X >= n[0].Layout.X + n[0].Layout.Width);
+			Assert.True(n[2].Layout.Y >= n[0].Layout.Y + n[0].Layout.Height);
+			Assert.Equal(n[0].Layout.GetCenter().X, n[2].Layout.GetCenter().X, 6);
+		}
+			private static bool Overlap(IOrientedRectangle a, IOrientedRectangle b)
+		{
+			RectD r = a.GetBounds(), s = b.GetBounds();
+			return r.X < s.X + s.Width && s.X < r.X + r.Width && r.Y < s.Y + s.Height && s.Y < r.Y + r.Height;
+		}
+
+		private static bool Inside(RectD r, RectD outer)
+		{
+			return r.X >= outer.X - 1e-9 && r.Y >= outer.Y - 1e-9
+				&& r.X + r.Width <= outer.X + outer.Width + 1e-9 && r.Y + r.Height <= outer.Y + outer.Height + 1e-9;
+		}
+
+		[Fact]
+		public void GenericLabelingPlacesNodeLabelsApartWhereTheirModelAllows()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 100, 60));
+			ILabel first = graph.AddLabel(a, "first", new SizeD(40, 12));
+			ILabel second = graph.AddLabel(a, "second", new SizeD(40, 12));
+			Assert.True(Overlap(first.GetLayout(), second.GetLayout()));
+
+			LayoutGraphAdapter.ApplyLayout(graph, new GenericLabeling { MoveInternalNodeLabels = true }, new LabelingData());
+
+			// both stay inside the node (interior label model) and no longer overlap
+			Assert.False(Overlap(first.GetLayout(), second.GetLayout()));
+			Assert.True(Inside(first.GetLayout().GetBounds(), a.Layout.ToRectD()));
+			Assert.True(Inside(second.GetLayout().GetBounds(), a.Layout.ToRectD()));
+		}
+			/// <summary>A graph whose lookup rates the label places: only the north east corner pays.</summary>
+		private sealed class RatedGraph : DefaultGraph, ILabelCandidateDescriptorProvider
+		{
+			public override object Lookup(Type type)
+			{
+				return type == typeof(ILabelCandidateDescriptorProvider) ? this : base.Lookup(type);
+			}
+
+			public ILabelCandidateDescriptor GetDescriptor(ILabel label, ILabelModelParameter parameter)
+			{
+				return new LabelCandidateDescriptor { Profit = parameter == InteriorLabelModel.NorthEast ? 1 : 0 };
+			}
+		}
+
+		[Fact]
+		public void ExtendedCandidatesWithTheirProfitModelPickTheBestRatedPlace()
+		{
+			var graph = new RatedGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 100, 60));
+			ILabel label = graph.AddLabel(a, "label", new SizeD(40, 12));
+
+			var labeling = new GenericLabeling { MoveInternalNodeLabels = true, ProfitModel = new ExtendedLabelCandidateProfitModel() };
+			LayoutGraphAdapter.ApplyLayout(graph, labeling, new LabelingData());
+
+			Assert.Same(InteriorLabelModel.NorthEast, label.LayoutParameter);
+			Assert.Equal(new RectD(60, 0, 40, 12), label.GetLayout().GetBounds());
+		}
+
+		[Fact]
+		public void GenericLabelingLeavesInternalNodeLabelsUnlessAskedToMoveThem()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 100, 60));
+			ILabel first = graph.AddLabel(a, "first", new SizeD(40, 12));
+			ILabel second = graph.AddLabel(a, "second", new SizeD(40, 12));
+
+			LayoutGraphAdapter.ApplyLayout(graph, new GenericLabeling(), new LabelingData());
+
+			Assert.Same(InteriorLabelModel.Center, first.LayoutParameter);
+			Assert.Same(InteriorLabelModel.Center, second.LayoutParameter);
+		}
+			/// <summary>The edge's path from its source port through its bends to its target port.</summary>
+		private static PointD[] Path(IEdge edge)
+		{
+			return new[] { edge.SourcePort.GetLocation() }
+				.Concat(edge.Bends.Select(b => new PointD(b.Location.X, b.Location.Y)))
+				.Concat(new[] { edge.TargetPort.GetLocation() }).ToArray();
+		}
+
+		/// <summary>Whether the segment from p to q meets the rectangle (Liang-Barsky clipping).</summary>
+		private static bool Crosses(PointD p, PointD q, RectD r)
+		{
+			double t0 = 0, t1 = 1, dx = q.X - p.X, dy = q.Y - p.Y;
+			double[] pp = { -dx, dx, -dy, dy };
+			double[] qq = { p.X - r.X, r.X + r.Width - p.X, p.Y - r.Y, r.Y + r.Height - p.Y };
+			for (int i = 0; i < 4; i++)
+			{
+				if (pp[i] == 0) { if (qq[i] < 0) return false; continue; }
+				double t = qq[i] / pp[i];
+				if (pp[i] < 0) t0 = Math.Max(t0, t); else t1 = Math.Min(t1, t);
+			}
+			return t0 < t1;
+		}
+
+		private static bool PathCrosses(IEdge edge, RectD r)
+		{
+			PointD[] path = Path(edge);
+			for (int i = 0; i + 1 < path.Length; i++)
+			{
+				if (Crosses(path[i], path[i + 1], r)) return true;
+			}
+			return false;
+		}
+
+		[Fact]
+		public void OrganicEdgeRouterRoutesTheAffectedEdgeAroundANodeInTheWay()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode b = graph.CreateNode(new RectD(300, 0, 30, 30));
+			INode c = graph.CreateNode(new RectD(135, -15, 60, 60));
+			INode d = graph.CreateNode(new RectD(0, 200, 30, 30));
+			IEdge ab = graph.CreateEdge(a, b);
+			IEdge ad = graph.CreateEdge(a, d);
+			graph.AddBend(ad, new PointD(-50, 100), 0);
+			Assert.True(PathCrosses(ab, c.Layout.ToRectD()));
+
+			var data = new OrganicEdgeRouterData();
+			data.AffectedEdges.Items.Add(ab);
+			LayoutGraphAdapter.ApplyLayout(graph, new OrganicEdgeRouter(), data);
+
+			Assert.NotEmpty(ab.Bends);
+			Assert.False(PathCrosses(ab, c.Layout.ToRectD()));
+			Assert.Equal(new[] { new PointD(-50, 100) }, ad.Bends.Select(p => new PointD(p.Location.X, p.Location.Y)).ToArray());
+		}
+
+		[Fact]
+		public void ParallelEdgeRouterSpreadsParallelEdgesAlongsideTheLeadingEdge()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 60, 60));
+			INode b = graph.CreateNode(new RectD(300, 0, 60, 60));
+			IEdge[] edges = Enumerable.Range(0, 3).Select(i => graph.CreateEdge(a, b)).ToArray();
+
+			LayoutGraphAdapter.ApplyLayout(graph, new ParallelEdgeRouter(), new ParallelEdgeRouterData());
+
+			// the leading edge keeps the line between the centers, the others run beside it at the line distance
+			Assert.Equal(new[] { new PointD(30, 30), new PointD(330, 30) }, Path(edges[0]));
+			Assert.Equal(new[] { 20.0, 40.0 }, edges.Skip(1).Select(e => Path(e).Select(p => p.Y).Distinct().Single()).OrderBy(y => y).ToArray());
+			Assert.All(edges, e => Assert.Empty(e.Bends));
+		}
+			[Fact]
+		public void ParallelEdgeRouterFollowsTheGivenLeadingEdgeAndOnlyTheAffectedEdges()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 60, 60));
+			INode b = graph.CreateNode(new RectD(300, 0, 60, 60));
+			IEdge[] edges = Enumerable.Range(0, 3).Select(i => graph.CreateEdge(a, b)).ToArray();
+
+			var data = new ParallelEdgeRouterData();
+			data.AffectedEdges.Items.Add(edges[1]);
+			data.AffectedEdges.Items.Add(edges[2]);
+			data.LeadingEdges.Items.Add(edges[2]);
+			// the leading edge keeps its line instead of moving to the middle of the bundle
+			LayoutGraphAdapter.ApplyLayout(graph, new ParallelEdgeRouter { AdjustLeadingEdge = false }, data);
+
+			Assert.Equal(new[] { new PointD(30, 30), new PointD(330, 30) }, Path(edges[2]));
+			Assert.NotEqual(30, Path(edges[1])[0].Y);
+			// the edge that is not affected is left where it was
+			Assert.Equal(new[] { new PointD(30, 30), new PointD(330, 30) }, Path(edges[0]));
+		}
+			private static bool Inside(INode node, INode group)
+		{
+			return Inside(node.Layout.ToRectD(), group.Layout.ToRectD());
+		}
+
+		[Fact]
+		public void RecursiveGroupLayoutLaysEachGroupOutWithItsOwnLayout()
+		{
+			var graph = new DefaultGraph();
+			INode tabular = graph.CreateGroupNode(null, new RectD(0, 0, 100, 100));
+			INode[] grid = Enumerable.Range(0, 4).Select(i => graph.CreateNode(tabular, new RectD(10 + i, 10 + i, 30, 30))).ToArray();
+			INode kept = graph.CreateGroupNode(null, new RectD(0, 0, 100, 100));
+			INode k1 = graph.CreateNode(kept, new RectD(10, 10, 30, 30));
+			INode k2 = graph.CreateNode(kept, new RectD(60, 70, 30, 30));
+			INode top = graph.CreateNode(new RectD(0, 0, 30, 30));
+			graph.CreateEdge(grid[0], k1);
+			graph.CreateEdge(top, k2);
+
+			var data = new RecursiveGroupLayoutData();
+			data.GroupNodeLayouts.Mapper[tabular] = new TabularLayout();
+			data.GroupNodeLayouts.Mapper[kept] = RecursiveGroupLayout.NullLayout;
+			LayoutGraphAdapter.ApplyLayout(graph, new RecursiveGroupLayout(new TabularLayout()), data);
+
+			// the tabular group's content is a 2 x 2 table inside the group
+			Assert.All(grid, n => Assert.True(Inside(n, tabular)));
+			Assert.Equal(grid[0].Layout.Y, grid[1].Layout.Y, 6);
+			Assert.Equal(grid[0].Layout.X, grid[2].Layout.X, 6);
+			Assert.True(grid[2].Layout.Y >= grid[0].Layout.Y + 30);
+			// the other group's content keeps its arrangement, the group encloses it
+			Assert.True(Inside(k1, kept) && Inside(k2, kept));
+			Assert.Equal(new PointD(50, 60), k2.Layout.GetTopLeft() - k1.Layout.GetTopLeft());
+			// on the top level the two groups and the node are laid out as a table of their own
+			Assert.False(Overlap(tabular, kept));
+			Assert.False(Overlap(tabular, top));
+			Assert.False(Overlap(kept, top));
+		}
+			private static RectD Cell(PartitionGrid grid, int row, int column)
+		{
+			RowDescriptor r = grid.GetRow(row);
+			ColumnDescriptor c = grid.GetColumn(column);
+			return new RectD(c.ComputedPosition, r.ComputedPosition, c.ComputedWidth, r.ComputedHeight);
+		}
+
+		[Fact]
+		public void GenericPartitionGridStagePlacesEachNodeInItsCell()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(300, 300, 30, 30));
+			INode b = graph.CreateNode(new RectD(0, 0, 40, 40));
+			INode c = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode d = graph.CreateNode(new RectD(0, 0, 50, 20));
+			INode e = graph.CreateNode(new RectD(0, 0, 30, 30));
+			graph.CreateEdge(a, b);
+			graph.CreateEdge(c, e);
+			var cells = new[] { (a, 0, 0), (b, 0, 0), (c, 0, 1), (d, 1, 1), (e, 1, 0) };
+
+			var grid = new PartitionGrid(2, 2);
+			var data = new GenericPartitionGridStageData();
+			data.PartitionGridData.Grid = grid;
+			foreach (var (node, row, column) in cells)
+			{
+				data.PartitionGridData.RowIndices.Mapper[node] = row;
+				data.PartitionGridData.ColumnIndices.Mapper[node] = column;
+			}
+			LayoutGraphAdapter.ApplyLayout(graph, new GenericPartitionGridStage(new TabularLayout()), data);
+
+			foreach (var (node, row, column) in cells)
+			{
+				Assert.True(Inside(node.Layout.ToRectD(), Cell(grid, row, column)), node + " outside its cell");
+			}
+			// the columns and rows follow each other without overlapping
+			Assert.True(Cell(grid, 0, 1).X >= Cell(grid, 0, 0).X + Cell(grid, 0, 0).Width);
+			Assert.True(Cell(grid, 1, 0).Y >= Cell(grid, 0, 0).Y + Cell(grid, 0, 0).Height);
+			Assert.False(Overlap(a, b));
+		}
+			[Fact]
+		public void TableLayoutConfiguratorPlacesNodesInTheirTableCellsAndRestoresTheStripes()
+		{
+			var graph = new DefaultGraph();
+			var table = new Table();
+			IRow[] rows = { table.CreateRow(), table.CreateRow() };
+			IColumn[] columns = { table.CreateColumn(), table.CreateColumn() };
+			foreach (IStripe stripe in rows.Cast<IStripe>().Concat(columns))
+			{
+				table.SetSize(stripe, 100);
+			}
+			INode tableNode = graph.CreateGroupNode(null, new RectD(0, 0, 200, 200));
+			graph.SetStyle(tableNode, new TableNodeStyle(table));
+			INode small = graph.CreateNode(tableNode, new RectD(30, 30, 30, 30));
+			// wider than its column: the column has to grow
+			INode wide = graph.CreateNode(tableNode, new RectD(110, 130, 160, 30));
+			graph.CreateEdge(small, wide);
+
+			var configurator = new TableLayoutConfigurator();
+			configurator.Prepare(graph);
+			LayoutGraphAdapter.ApplyLayout(graph, new GenericPartitionGridStage(new TabularLayout()));
+			configurator.Restore(graph);
+
+			// compaction shrinks the stripes to their content; the wide node's column grows to hold it
+			Assert.Equal(new[] { 30.0, 160.0 }, columns.Select(c => c.Size).ToArray());
+			Assert.Equal(new[] { 30.0, 30.0 }, rows.Select(r => r.Size).ToArray());
+			// each node lies in its row and column, relative to the table node
+			PointD origin = tableNode.Layout.GetTopLeft();
+			foreach (var (node, row, column) in new[] { (small, rows[0], columns[0]), (wide, rows[1], columns[1]) })
+			{
+				RectD cell = new RectD(origin.X + column.Layout.X, origin.Y + row.Layout.Y, column.Layout.Width, row.Layout.Height);
+				Assert.True(Inside(node.Layout.ToRectD(), cell), node + " outside " + cell);
+			}
+			Assert.Equal(new RectD(0, 0, 190, 60), tableNode.Layout.ToRectD());
+		}
+			[Fact]
+		public void TabularLayoutWithAFixedGridPutsNodesIntoTheirCellsAlignedAsDescribed()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode wide = graph.CreateNode(new RectD(0, 0, 100, 30));
+			INode b = graph.CreateNode(new RectD(0, 0, 30, 30));
+
+			var data = new TabularLayoutData();
+			data.PartitionGridData.Grid = new PartitionGrid(3, 2);
+			data.PartitionGridData.RowIndices.Mapper[a] = 2;
+			data.PartitionGridData.ColumnIndices.Mapper[a] = 1;
+			data.PartitionGridData.RowIndices.Mapper[wide] = 0;
+			data.PartitionGridData.ColumnIndices.Mapper[wide] = 1;
+			data.PartitionGridData.RowIndices.Mapper[b] = 1;
+			data.PartitionGridData.ColumnIndices.Mapper[b] = 0;
+			data.NodeLayoutDescriptors.Mapper[a] = new NodeLayoutDescriptor { HorizontalAlignment = 1 };
+			LayoutGraphAdapter.ApplyLayout(graph, new TabularLayout { LayoutPolicy = LayoutPolicy.FixedSize }, data);
+
+			// rows from top to bottom: wide, b, a; b in the left column, the others in the right one
+			Assert.True(b.Layout.Y >= wide.Layout.Y + 30 && a.Layout.Y >= b.Layout.Y + 30);
+			Assert.True(wide.Layout.X >= b.Layout.X + 30);
+			// a sits at the right end of its column, the column as wide as the wide node
+			Assert.Equal(wide.Layout.X + 100, a.Layout.X + 30, 6);
+		}
+
+		[Fact]
+		public void TabularLayoutRejectsAFixedSizeWithoutGridAndTwoNodesInOneCell()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode b = graph.CreateNode(new RectD(0, 0, 30, 30));
+
+			Assert.Throws<InvalidGraphStructureException>(() => LayoutGraphAdapter.ApplyLayout(graph,
+				new TabularLayout { LayoutPolicy = LayoutPolicy.FixedSize }, new TabularLayoutData()));
+
+			// room for both, but both ask for the first cell
+			var data = new TabularLayoutData();
+			data.PartitionGridData.Grid = new PartitionGrid(2, 2);
+			data.PartitionGridData.RowIndices.Mapper[a] = 0;
+			data.PartitionGridData.RowIndices.Mapper[b] = 0;
+			Assert.Throws<ArgumentException>(() => LayoutGraphAdapter.ApplyLayout(graph,
+				new TabularLayout { LayoutPolicy = LayoutPolicy.FixedSize }, data));
+		}
+			[Fact]
+		public void TableLayoutConfiguratorMustBeCleanedUpBeforeItPreparesAgain()
+		{
+			var graph = new DefaultGraph();
+			var table = new Table();
+			table.SetSize(table.CreateRow(), 100);
+			table.SetSize(table.CreateColumn(), 100);
+			INode tableNode = graph.CreateGroupNode(null, new RectD(0, 0, 100, 100));
+			graph.SetStyle(tableNode, new TableNodeStyle(table));
+			graph.CreateNode(tableNode, new RectD(30, 30, 30, 30));
+
+			var configurator = new TableLayoutConfigurator();
+			configurator.Prepare(graph);
+			Assert.NotNull(graph.MapperRegistry.GetMapper<object, PartitionGrid>(PartitionGrid.PartitionGridDpKey));
+			Assert.Throws<ArgumentException>(() => configurator.Prepare(graph));
+
+			// CleanUp takes the grid away again, after which it may prepare anew
+			configurator.CleanUp(graph);
+			Assert.Null(graph.MapperRegistry.GetMapper<object, PartitionGrid>(PartitionGrid.PartitionGridDpKey));
+			configurator.Prepare(graph);
+			Assert.NotNull(configurator.Grid);
+		}
+	}
+}
