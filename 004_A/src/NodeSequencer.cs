@@ -23,6 +23,7 @@ class NodeSequencer
     /// </summary>
     public virtual Graph Graph
     {
+        get { return graph; }
         set
         {
             graph = value;
@@ -37,6 +38,7 @@ class NodeSequencer
 
     public virtual bool UseRandomSelection
     {
+        get { return useRandomSelection; }
         set
         {
             useRandomSelection = value;

@@ -41,7 +41,7 @@ internal class VerticalOffsetCalculator {
     if (useAlignmentLines) {
       segments = AlignmentLineBuilder.BuildAlignmentLines(graph, nodes, groupInfo, rectangle, origin, true, this.nodeSpacing);
     } else {
-      IComparer comparer = GridNodePlacer2.PrioritizedSegment.OrderComparer;
+      System.Collections.Generic.IComparer<object> comparer = GridNodePlacer2.PrioritizedSegment.OrderComparer;
       segments = new SortedObjectSet(comparer);
       IntRectangle boundingBoxInternal = graph.GetBoundingBoxInternal();
       double minX = boundingBoxInternal.MinX;

@@ -1,5 +1,6 @@
 using System;
 using zaldaNia.Algorithms.Util;
+using MathUtil = MathHelper;
 
 namespace zaldaNia.Layout.Duplicator {
 
