@@ -1,3 +1,4 @@
+using System;
 /// <summary>
 /// Packs child subtrees into rows beside the parent by trying candidate widths and heights against
 /// the given contours and recording each packing that fits.

@@ -52,7 +52,7 @@ internal class SortedStrategy : SegmentPlacer
     {
       node.SortOutEdges((System.Collections.Generic.IComparer<object>) dataProvider.Get(node));
     }
-    else if (!this.Enabled())
+    else if (!this.Enabled)
     {
       if (this.context.GetOutEdgeComparer() != null)
       {
