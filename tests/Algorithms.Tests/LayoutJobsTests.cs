@@ -21,7 +21,7 @@ namespace Algorithms.Tests
 	/// licence check.
 	/// </summary>
 	[Collection("Licence")]
-	public class LayoutJobsTests : IDisposable
+	public partial class LayoutJobsTests : IDisposable
 	{
 		public LayoutJobsTests()
 		{

@@ -117,7 +117,7 @@ namespace zaldaNia.Layout.SeriesParallel
 			// The layout calls these comparers with layout-graph edges; the delegate maps each one
 			// back to its original IEdge so a comparer written against IEdge can be used. The "as"
 			// cast yields null for a non-edge argument.
-			SetupMappedItemMapping(adapter, layout, SeriesParallelLayout.OutEdgeComparerDpKey, itemMapping_2, delegate(object o) { return (IEdge)layoutGraph.GetOriginalEdge(o as zaldaNia.Algorithms.Edge); });
+			SetupComparerMapping<INode, IEdge>(adapter, layout, SeriesParallelLayout.OutEdgeComparerDpKey, itemMapping_2, delegate(object o) { return (IEdge)layoutGraph.GetOriginalEdge(o as zaldaNia.Algorithms.Edge); });
 			SetupItemMapping(adapter, layout, PortConstraintKeys.SourceGroupIdDpKey, itemMapping_3);
 			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetGroupIdDpKey, itemMapping_4);
 			SetupConstant(adapter, zaldaNia.Algorithms.AbortHandler.AbortHandlerDpKey, abortHandler_0);
