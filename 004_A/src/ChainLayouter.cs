@@ -48,34 +48,28 @@ internal class ChainLayouter : SeriesParallelRouter
 
 		// A part that is a single edge has no extent of its own; it is routed when the terminal at
 		// its other end is placed.
+		// Each side is centered first, since the spacing the edges need depends on how far they run
+		// sideways; then the distance is taken.
 		if (!upperIsEdge)
 		{
+			middleBounds.Translate(CenterX(upper) - middleBounds.Bounds().CenterX(), 0.0);
 			double spacing = ComputeSpacing(upper.TargetEndPoints(), graph, false, context, middleBounds);
 			double clearance = GetBottomClearance(upper, spacing, context);
-			middleBounds.Translate(CenterX(upper) - middleBounds.Bounds().CenterX(), upper.MaxY() + clearance - middleBounds.MinY());
+			middleBounds.Translate(0.0, upper.MaxY() + clearance - middleBounds.MinY());
 		}
 		if (!lowerIsEdge)
 		{
+			lower.Translate(middleBounds.Bounds().CenterX() - CenterX(lower), 0.0);
 			double spacing = ComputeSpacing(lower.SourceEndPoints(), graph, true, context, middleBounds);
 			double clearance = GetTopClearance(lower, spacing, context);
-			lower.Translate(middleBounds.Bounds().CenterX() - CenterX(lower), middleBounds.MaxY() + clearance - lower.MinY());
+			lower.Translate(0.0, middleBounds.MaxY() + clearance - lower.MinY());
 		}
 
-		// Route the edges between the middle node and the parts; the routed edges are kept with the
-		// parts, whose offsets they share from here on.
-		if (!upperIsEdge)
-		{
-			RouteTopSegments(middleBounds, upper, middleBounds, context);
-		}
-		else
+		if (upperIsEdge)
 		{
 			upper = SingleEdgeBounds(graph, upperPart, relations);
 		}
-		if (!lowerIsEdge)
-		{
-			RouteBottomSegments(middleBounds, lower, middleBounds, context);
-		}
-		else
+		if (lowerIsEdge)
 		{
 			lower = SingleEdgeBounds(graph, lowerPart, relations);
 		}
@@ -87,6 +81,18 @@ internal class ChainLayouter : SeriesParallelRouter
 		result.AddNode(middle, graph);
 		result.MergeWith(upper, true);
 		result.MergeWith(lower, false);
+
+		// Route the edges between the middle node and the parts; the routed edges are kept with the
+		// parts, whose offsets they share from here on, and their segments widen the result (not
+		// the middle node's bounds, from which the routers measure their rows).
+		if (!upperIsEdge)
+		{
+			RouteTopSegments(middleBounds, upper, result, context);
+		}
+		if (!lowerIsEdge)
+		{
+			RouteBottomSegments(middleBounds, lower, result, context);
+		}
 
 		if (node.InDegree == 0)
 		{
