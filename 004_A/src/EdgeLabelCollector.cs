@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using zaldaNia.Algorithms;
 using zaldaNia.Layout;
 
-internal class EdgeLabelCollector : EdgeLabelStage {
+internal class EdgeLabelCollector : BendHandler {
 	public EdgeLabelCollector(IEdgeMap edgeLabelMap) {
 		this.EdgeLabelMap = edgeLabelMap;
 	}
 
-	public override void Initialize(PlanarEmbedding2 layoutContext, IDataProvider dataProvider, int segmentUnit) {
+	public override void Install(PlanarEmbedding2 layoutContext, IDataProvider dataProvider, int segmentUnit) {
 		this.LayoutContext = layoutContext;
 		this.SegmentUnit = segmentUnit;
 		this.LayoutGraph = (zaldaNia.Layout.LayoutGraph)layoutContext.Graph();
@@ -96,7 +96,7 @@ internal class EdgeLabelCollector : EdgeLabelStage {
 			ObjectArrayList sourceLabels = new ObjectArrayList();
 			ObjectArrayList centerLabels = new ObjectArrayList();
 			ObjectArrayList targetLabels = new ObjectArrayList();
-			IToggleable iterator = labels.CreateIterator();
+			IToggleable iterator = labels.GetIterator();
 			while (iterator.IsEnabled()) {
 				LabelLayoutData labelLayoutData = (LabelLayoutData)iterator.GetValue();
 				switch ((sbyte)labelLayoutData.PreferredPlacementDescriptor.PlaceAlongEdge) {

@@ -449,7 +449,7 @@ using OrientationLayout=zaldaNia.Layout.OrientationLayout;
 			stage.PrimaryRouter = orderer;
 			stage.SecondaryRouter = shaper;
 			stage.TertiaryRouter = router;
-			var labelStage = new EdgeLabelStage();
+			var labelStage = new BendHandler();
 			stage.LabelLayouter = labelStage;
 			if (portConstraints != null)
 			{

@@ -38,6 +38,8 @@ internal class PlanarEmbedding2:PlanarEmbedding
 	{
 		return costModel; 
 	}
+	/// <summary>The path builders read the cost model under this name.</summary>
+	public virtual OrthogonalEdgeCosts GetEdgeCosts() => CostModel();
 	/// <summary>
 	/// The cost model is also registered as a listener, so it follows splits and merges.
 	/// </summary>

@@ -101,8 +101,8 @@ internal class UpwardPlanarizer : IEdgeSource
 			zaldaNia.Algorithms.INodeMap incoming = graph.CreateNodeMap();
 			zaldaNia.Algorithms.INodeMap outgoing = graph.CreateNodeMap();
 			this.AssignIncomingOutgoing(incoming, outgoing, nodeOrder);
-			zaldaNia.Algorithms.EdgeList firstCut = new zaldaNia.Algorithms.EdgeList(solver.FirstCut().Cursor());
-			zaldaNia.Algorithms.EdgeList secondCut = new zaldaNia.Algorithms.EdgeList(solver.SecondCut().Cursor());
+			zaldaNia.Algorithms.EdgeList firstCut = new zaldaNia.Algorithms.EdgeList(solver.FirstCut().GetIterator());
+			zaldaNia.Algorithms.EdgeList secondCut = new zaldaNia.Algorithms.EdgeList(solver.SecondCut().GetIterator());
 			// Incident edge sorting hides every edge and links mirror edges, so it must run after
 			// the cuts and the incoming and outgoing maps are computed from the unchanged graph.
 			this.SortIncidentEdges(firstCut, secondCut, incoming, outgoing, order);
@@ -589,6 +589,11 @@ internal class UpwardPlanarizer : IEdgeSource
 			indexArray = indices;
 		}
 
+		// UpwardOrientation calls these two under its own names.
+		public virtual void SetRanks(int[] ranks) => SetIndexArray(ranks);
+
+		public virtual void SetNode(zaldaNia.Algorithms.Node node) => SetReferenceNode(node);
+
 		public virtual void SetReferenceNode(zaldaNia.Algorithms.Node node)
 		{
 			referenceNode = node;
@@ -653,6 +658,11 @@ internal class UpwardPlanarizer : IEdgeSource
 			indexArray = indices;
 		}
 
+		// UpwardOrientation calls these two under its own names.
+		public virtual void SetRanks(int[] ranks) => SetIndexArray(ranks);
+
+		public virtual void SetNode(zaldaNia.Algorithms.Node node) => SetReferenceNode(node);
+
 		/// <summary>
 		/// Mirror image of the ascending rule. Neighbors on the same side sort lowest first, and
 		/// neighbors on opposite sides sort highest first.
@@ -705,6 +715,8 @@ internal class UpwardPlanarizer : IEdgeSource
 		{
 			edgeOrder = order;
 		}
+
+		public virtual void SetOrder(zaldaNia.Algorithms.EdgeList order) => SetEdgeOrder(order);
 
 		/// <summary>
 		/// Each IndexOf is a linear scan, so sorting a node of degree d costs about d squared times

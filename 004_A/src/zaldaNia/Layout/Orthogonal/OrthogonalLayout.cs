@@ -754,7 +754,7 @@ namespace zaldaNia.Layout.Orthogonal
 
                 if (doUniformLayout)
                 {
-                    EdgeLabelStage labelStage = new EdgeLabelStage();
+                    BendHandler labelStage = new BendHandler();
                     if (compactionStage != null)
                     {
                         // Label positions come from the parallel edge router only when that router
