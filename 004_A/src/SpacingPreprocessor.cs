@@ -51,8 +51,8 @@ internal class SpacingPreprocessor : BoxAssignmentStage
               sourceSpace = insets == null ? 0.0 : insets.bottom;
             }
             // Rounds up to whole grid units: a space of 25 at spacing 10 becomes 3.
-            double targetUnits = System.Math.Ceiling(targetSpace / (double) SpacingPreprocessor.GridSpacing);
-            double sourceUnits = System.Math.Ceiling(sourceSpace / (double) SpacingPreprocessor.GridSpacing);
+            double targetUnits = System.Math.Ceiling(targetSpace / (double) this.GridSpacing);
+            double sourceUnits = System.Math.Ceiling(sourceSpace / (double) this.GridSpacing);
             this.shapeGraph.SetSourceIndex(edge, LangSupport.TruncateToInt(sourceUnits));
             // The dual edge gets the same indices, so both representations agree.
             this.shapeGraph.SetSourceIndex(this.shapeGraph.GetDualEdge(edge), LangSupport.TruncateToInt(sourceUnits));
@@ -99,8 +99,8 @@ internal class SpacingPreprocessor : BoxAssignmentStage
         YDimension minimumSize = (YDimension) minimumSizeProvider.Get((object) node);
         if (minimumSize != null)
         {
-          int minimumWidth = LangSupport.TruncateToInt(System.Math.Ceiling(minimumSize.Width / (double) SpacingPreprocessor.GridSpacing));
-          int minimumHeight = LangSupport.TruncateToInt(System.Math.Ceiling(minimumSize.Height / (double) SpacingPreprocessor.GridSpacing));
+          int minimumWidth = LangSupport.TruncateToInt(System.Math.Ceiling(minimumSize.Width / (double) this.GridSpacing));
+          int minimumHeight = LangSupport.TruncateToInt(System.Math.Ceiling(minimumSize.Height / (double) this.GridSpacing));
           SpacingPreprocessor.CornerNodes corners = this.FindCorners(edgeList);
           // Both shapes run between the south-east and north-west corners, one for the width going
           // right and one for the height going down.

@@ -1,0 +1,168 @@
+using zaldaNia.Algorithms;
+using zaldaNia.Layout;
+
+/// <summary>
+/// The compaction step of the orthogonal layout: it turns the orthogonal shape graph into a grid
+/// drawing. An <see cref="OrthogonalGridLayouter"/> replaces each node by a box of ports (the node
+/// model chosen by the mode), an <see cref="OrthogonalRouter"/> assigns grid coordinates to that
+/// routed graph, and the grid layouter writes node boxes and edge paths back to the layout graph.
+/// </summary>
+/// <remarks>
+/// Mode is the node model of the grid layouter: 0 boxes sized by their ports
+/// (<see cref="CompactGridStrategy"/>), 1 size-adjusted boxes, 2 given node sizes, 3 and 4 point
+/// nodes. The compaction level picks the step that assigns the segment layers (0
+/// <see cref="CompactionRanker"/>, 1 <see cref="SimplePlacer"/>, 2 <see cref="SimplexRanker"/>);
+/// the optimization level is the router's post-processing mode (2 simplex with compaction, 3 none).
+/// </remarks>
+internal class BoxAssignmentStage : IPropertyHolder
+{
+  /// <summary>
+  /// The space in grid units that a node keeps around its ports; the layouts register a constant
+  /// 5 under this key while they run.
+  /// </summary>
+  public static readonly NodeDpKey<int> NodeInsetKey = new NodeDpKey<int>(typeof (BoxAssignmentStage), "NodeInsetKey");
+
+  /// <summary>The key above, under the name the orthogonal layout registers it with.</summary>
+  public static readonly NodeDpKey<int> NodeSpacingDpKey = NodeInsetKey;
+
+  /// <summary>The key above, under the name the other layouts register it with.</summary>
+  public static readonly NodeDpKey<int> nodeDpKey_0 = NodeInsetKey;
+
+  protected OrthogonalShapeGraph shapeGraph;
+  protected LayoutGraph layoutGraph;
+  private int gridSpacing = 10;
+  private short mode;
+  private short compactionLevel = 2;
+  private short optimizationLevel = 3;
+  private bool randomization;
+  private bool uniformPorts;
+  private ParallelEdgeRouter2 parallelRouter;
+  private ILabelPlacer postPass;
+
+  /// <summary>The distance between two grid lines.</summary>
+  public virtual int GridSpacing
+  {
+    get { return gridSpacing; }
+  }
+
+  public virtual void SetOwner(OrthogonalShapeGraph owner)
+  {
+    this.shapeGraph = owner;
+    this.layoutGraph = (LayoutGraph) owner.GetGraph();
+  }
+
+  /// <summary>The stage layout hands its grid spacing over with this call.</summary>
+  public virtual void SetCount(int count)
+  {
+    this.gridSpacing = count;
+  }
+
+  public virtual void Reset()
+  {
+    this.Run();
+  }
+
+  public virtual short GetMode()
+  {
+    return mode;
+  }
+
+  public virtual void SetMode(short value)
+  {
+    mode = value;
+  }
+
+  public virtual void SetCompactionLevel(short value)
+  {
+    compactionLevel = value;
+  }
+
+  public virtual void SetOptimizationLevel(short value)
+  {
+    optimizationLevel = value;
+  }
+
+  public virtual void SetRandomization(bool value)
+  {
+    randomization = value;
+  }
+
+  public virtual void SetUniformPorts(bool value)
+  {
+    uniformPorts = value;
+  }
+
+  /// <summary>The router of parallel edges whose bundles the grid layouter keeps together.</summary>
+  public virtual void SetParallelRouter(ParallelEdgeRouter2 router)
+  {
+    parallelRouter = router;
+  }
+
+  /// <summary>
+  /// The step that rewrites the faces before the layers are assigned. Without one, the bends
+  /// around the faces are removed by a <see cref="RouteCompactor"/>.
+  /// </summary>
+  public virtual void SetPostPass(ILabelPlacer pass)
+  {
+    postPass = pass;
+  }
+
+  // The layouts call these setters under the numbered names of their declaration order.
+  internal void imethod_2(int gridSpacing) => SetCount(gridSpacing);
+
+  internal void vmethod_5(ParallelEdgeRouter2 router) => SetParallelRouter(router);
+
+  internal void vmethod_7(bool value) => SetRandomization(value);
+
+  internal void vmethod_9(short value) => SetMode(value);
+
+  internal void vmethod_10(short value) => SetCompactionLevel(value);
+
+  internal void vmethod_12(short value) => SetOptimizationLevel(value);
+
+  internal void vmethod_12(int value) => SetOptimizationLevel((short) value);
+
+  /// <summary>
+  /// SetOwner and SetCount must have run. The routed graph of the grid layouter lives only during
+  /// this call.
+  /// </summary>
+  public virtual void Run()
+  {
+    OrthogonalGridLayouter gridLayouter = new OrthogonalGridLayouter(shapeGraph, mode, gridSpacing, parallelRouter);
+    gridLayouter.SetPreferMidpoints(uniformPorts);
+    gridLayouter.RouteEdges();
+    MarkedLayoutModel routed = gridLayouter.GetOutput();
+    OrthogonalRouter router = new OrthogonalRouter();
+    router.vmethod_6(optimizationLevel);
+    router.vmethod_3(CreateAligner());
+    ILabelPlacer placer = postPass;
+    if (placer == null)
+    {
+      // The faces that stand for the node boxes keep their shape; only the other faces lose bends.
+      RouteCompactor compactor = new RouteCompactor();
+      compactor.SetExcludedNodes(gridLayouter.GetPaths());
+      compactor.SetRandomizer(randomization ? new RandomSampler(42L) : null);
+      placer = compactor;
+    }
+    router.vmethod_4(placer);
+    router.vmethod_2(routed);
+    Graph routedGraph = routed.GetGraph();
+    INodeMap positions = routedGraph.CreateNodeMap();
+    router.vmethod_11(positions);
+    gridLayouter.ApplyLayout(positions, layoutGraph);
+    routedGraph.DisposeNodeMap(positions);
+  }
+
+  private ILabelAligner CreateAligner()
+  {
+    switch (compactionLevel)
+    {
+      case 0:
+        return new CompactionRanker();
+      case 1:
+        return new SimplePlacer();
+      default:
+        return new SimplexRanker();
+    }
+  }
+}
