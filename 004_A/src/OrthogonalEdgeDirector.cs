@@ -1063,7 +1063,7 @@ internal class OrthogonalEdgeDirector : IOwnedItem, IOffsetProvider
     /// plus one, looked up on the dual edge for inserted edges. Example: cost 2 with bundle size 3
     /// gives 8.
     /// </summary>
-    private int GetEdgeCost(Edge edge)
+    protected virtual int GetEdgeCost(Edge edge)
     {
         int cost = ((PlanarEmbedding2)RoutingState.GetBaseGraph()).TargetCost(edge);
         if (edgeWeighting == null)
