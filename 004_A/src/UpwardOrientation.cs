@@ -137,8 +137,8 @@ internal class UpwardOrientation : UpwardPlanarizer, IEdgeSource, IEdgeList
       {
         this.LinkConsecutiveNodes(incomingEdges, outgoingEdges, nodeList, ranks);
       }
-      zaldaNia.Algorithms.EdgeList upEdges = new zaldaNia.Algorithms.EdgeList(minCut.FirstCut().GetEdgeList());
-      zaldaNia.Algorithms.EdgeList downEdges = new zaldaNia.Algorithms.EdgeList(minCut.SecondCut().GetEdgeList());
+      zaldaNia.Algorithms.EdgeList upEdges = new zaldaNia.Algorithms.EdgeList((zaldaNia.Algorithms.Edge[]) minCut.FirstCut().ToArray(new zaldaNia.Algorithms.Edge[minCut.FirstCut().Count]));
+      zaldaNia.Algorithms.EdgeList downEdges = new zaldaNia.Algorithms.EdgeList((zaldaNia.Algorithms.Edge[]) minCut.SecondCut().ToArray(new zaldaNia.Algorithms.Edge[minCut.SecondCut().Count]));
       this.SortIncidentEdges(upEdges, downEdges, incomingEdges, outgoingEdges, ranks);
       this.graph.DisposeNodeMap(incomingEdges);
       this.graph.DisposeNodeMap(outgoingEdges);

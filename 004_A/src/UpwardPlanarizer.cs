@@ -101,8 +101,8 @@ internal class UpwardPlanarizer : IEdgeSource
 			zaldaNia.Algorithms.INodeMap incoming = graph.CreateNodeMap();
 			zaldaNia.Algorithms.INodeMap outgoing = graph.CreateNodeMap();
 			this.AssignIncomingOutgoing(incoming, outgoing, nodeOrder);
-			zaldaNia.Algorithms.EdgeList firstCut = new zaldaNia.Algorithms.EdgeList(solver.FirstCut().Cursor());
-			zaldaNia.Algorithms.EdgeList secondCut = new zaldaNia.Algorithms.EdgeList(solver.SecondCut().Cursor());
+			zaldaNia.Algorithms.EdgeList firstCut = new zaldaNia.Algorithms.EdgeList((zaldaNia.Algorithms.Edge[]) solver.FirstCut().ToArray(new zaldaNia.Algorithms.Edge[solver.FirstCut().Count]));
+			zaldaNia.Algorithms.EdgeList secondCut = new zaldaNia.Algorithms.EdgeList((zaldaNia.Algorithms.Edge[]) solver.SecondCut().ToArray(new zaldaNia.Algorithms.Edge[solver.SecondCut().Count]));
 			// Incident edge sorting hides every edge and links mirror edges, so it must run after
 			// the cuts and the incoming and outgoing maps are computed from the unchanged graph.
 			this.SortIncidentEdges(firstCut, secondCut, incoming, outgoing, order);
@@ -584,6 +584,10 @@ internal class UpwardPlanarizer : IEdgeSource
 
 	public class AscendingEdgeComparer : System.Collections.Generic.IComparer<object>
 	{
+		// The names the upward orientation sets the ranks and the node by.
+		public virtual void SetRanks(int[] ranks) => SetIndexArray(ranks);
+		public virtual void SetNode(zaldaNia.Algorithms.Node node) => SetReferenceNode(node);
+
 		public virtual void SetIndexArray(int[] indices)
 		{
 			indexArray = indices;
@@ -648,6 +652,10 @@ internal class UpwardPlanarizer : IEdgeSource
 			referenceNode = node;
 		}
 
+		// The names the upward orientation sets the ranks and the node by.
+		public virtual void SetRanks(int[] ranks) => SetIndexArray(ranks);
+		public virtual void SetNode(zaldaNia.Algorithms.Node node) => SetReferenceNode(node);
+
 		public virtual void SetIndexArray(int[] indices)
 		{
 			indexArray = indices;
@@ -701,6 +709,8 @@ internal class UpwardPlanarizer : IEdgeSource
 
 	public class EdgeOrderComparer : System.Collections.Generic.IComparer<object>
 	{
+		public virtual void SetOrder(zaldaNia.Algorithms.EdgeList order) => SetEdgeOrder(order);
+
 		public virtual void SetEdgeOrder(zaldaNia.Algorithms.EdgeList order)
 		{
 			edgeOrder = order;

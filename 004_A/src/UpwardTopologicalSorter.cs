@@ -59,7 +59,7 @@ internal class UpwardTopologicalSorter : FlowCountingBase
           if (this.visited[node1.Index])
             throw new System.Exception("UpwardGT: already seen node " + node1?.ToString());
           this.visited[node1.Index] = true;
-          for (zaldaNia.Algorithms.IEdgeCursor inEdgeCursor = !this.UseRandomSelection ? node1.GetInEdgeCursor((zaldaNia.Algorithms.EdgeList) null) : this.ShuffleEdges(node1.GetInEdgeCursor((zaldaNia.Algorithms.EdgeList) null)); inEdgeCursor.Ok; inEdgeCursor.Next())
+          for (zaldaNia.Algorithms.IEdgeCursor inEdgeCursor = !this.UseRandomSelection ? node1.GetInEdgeCursor((zaldaNia.Algorithms.Edge) null) : this.ShuffleEdges(node1.GetInEdgeCursor((zaldaNia.Algorithms.Edge) null)); inEdgeCursor.Ok; inEdgeCursor.Next())
           {
             zaldaNia.Algorithms.Edge edge = inEdgeCursor.Edge;
             zaldaNia.Algorithms.Node source;
@@ -122,7 +122,7 @@ internal class UpwardTopologicalSorter : FlowCountingBase
       zaldaNia.Algorithms.Node node = nodeCursor.Node;
       int num1 = 0;
       int num2 = 0;
-      for (zaldaNia.Algorithms.IEdgeCursor outEdgeCursor = node.GetOutEdgeCursor((zaldaNia.Algorithms.EdgeList) null); outEdgeCursor.Ok; outEdgeCursor.Next())
+      for (zaldaNia.Algorithms.IEdgeCursor outEdgeCursor = node.GetOutEdgeCursor((zaldaNia.Algorithms.Edge) null); outEdgeCursor.Ok; outEdgeCursor.Next())
       {
         zaldaNia.Algorithms.Edge edge = outEdgeCursor.Edge;
         if (this.IsFlowEdge(edge))
