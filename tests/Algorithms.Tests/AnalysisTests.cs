@@ -16,7 +16,7 @@ namespace Algorithms.Tests
   /// check (the test puts a valid licence result where the algorithm graph's constructor reads it).
   /// </summary>
   [Collection("Licence")]
-  public class AnalysisTests
+  public partial class AnalysisTests
   {
     /// <summary>
     /// A DefaultGraph built from a spec: "ab bc" makes nodes a, b, c (tags "a", "b", "c") and
