@@ -1971,6 +1971,8 @@ internal class EdgeLabelPlacer
 		}
 	}
 
+	internal static double GetLabelDistance(LabelLayoutData l) => GetAdditionalSpace(l);
+
 	internal static double GetAdditionalSpace(LabelLayoutData l)
 	{
 		PreferredPlacementDescriptor descr = l.PreferredPlacementDescriptor;

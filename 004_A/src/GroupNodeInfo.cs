@@ -75,6 +75,72 @@ internal class GroupNodeInfo
 	internal bool HasAlternativeBounds;
 	internal YRectangle NodeBounds;
 	internal HashMap OffsetByNode;
+	/// <summary>
+	/// Index in HierarchyRoot.ItemRegistry, set by GroupHierarchy before it fills its per-group
+	/// position arrays.
+	/// </summary>
+	internal int Id;
+	/// <summary>
+	/// Space above the top border node and below the bottom border node, and the packed position of
+	/// the bottom border; written by GroupHierarchy when it packs the border layers.
+	/// </summary>
+	internal double TopSpace;
+	internal double BottomSpace;
+	internal double BottomPosition;
+
+	// The names other files use for the members above.
+	internal Node GroupNode => RepresentativeNode;
+	internal Node groupNode => RepresentativeNode;
+	internal GroupHierarchy Hierarchy => Context;
+	internal ILayer TopLayer => FirstLayer;
+	internal ILayer BottomLayer => LastLayer;
+	internal ILayer FirstNormalLayer { get => FirstEdgeLayer; set => FirstEdgeLayer = value; }
+	internal ILayer LastNormalLayer { get => LastEdgeLayer; set => LastEdgeLayer = value; }
+	internal ILayer TopBorderLayer => FirstEdgeLayer;
+	internal ILayer BottomBorderLayer => LastEdgeLayer;
+	internal int OrderIndex { get => OrderInLayer; set => OrderInLayer = value; }
+	internal double TopPosition { get => BaseGroupHeight; set => BaseGroupHeight = value; }
+	internal Rectangle2D Bounds { get => LayoutBounds; set => LayoutBounds = value; }
+	internal YRectangle ClipBounds => AlternativeBounds;
+	/// <summary>A group with alternative bounds keeps them, so its border nodes are not incremental.</summary>
+	internal bool IsFixed => HasAlternativeBounds;
+	internal void AddItem(object item) => AddMember(item);
+	internal void AddNode(object item) => AddMember(item);
+	internal void vmethod_0(object item) => AddMember(item);
+	internal void RemoveItem(object item) => RemoveMember(item);
+	internal ScoredList GetLayerList(int layerIndex) => GetLayerRow(layerIndex);
+	internal ScoredList GetLayerItems(int layerIndex) => GetLayerRow(layerIndex);
+	internal ScoredList GetLayerNodes(int layerIndex) => GetLayerRow(layerIndex);
+	internal System.Collections.Generic.ICollection<object> GetChildren() => GetMemberCollection();
+	internal void UpdateLayerRange() => PropagateLayerRange();
+	internal void SetDepth(int layerIndex) => AssignLayerIndices(layerIndex);
+	internal void PrepareLayerRange(int firstIndex, int lastIndex) => ComputeCumulativeReachability(firstIndex, lastIndex);
+	internal void AssignLayerPositions(int layerIndex, float[] weights, IDataProvider connectedNodes, ILayoutDataProvider dataProvider, bool topDown) => SortLayer(layerIndex, weights, connectedNodes, dataProvider, topDown);
+	internal void SortLayer(int layerIndex, bool topDown, IDictionary<object, object> swimlanes, IDictionary<object, object> inheritedSwimlanes) => SortMembersInLayer(layerIndex, topDown, swimlanes, inheritedSwimlanes);
+	internal ListCell ApplyLayerOrder(int layerIndex, ListCell targetCell) => FlattenNodesInLayer(layerIndex, targetCell);
+	internal ListCell CreateItems(ILayer layer, ListCell insertionCell, IItemFactory itemFactory, HierarchyRoot root) => InsertGroupBorders(layer, insertionCell, itemFactory, root);
+	internal void ArrangeLayer(ILayers layers, int layerIndex, ILayoutDataProvider dataProvider) => OrderProxiesInLayer(layers, layerIndex, dataProvider);
+	internal void RemoveBorderNodes(ILayoutDataProvider dataProvider) => RemoveGroupBorders(dataProvider);
+	internal void ReserveSpace(FrontierPacker packer, ILayer layer, bool topSide, double offset) => AddLayerConstraints(packer, layer, topSide, offset);
+	internal void UpdateBorderNodeSizes(ILayer layer, LayoutGraph layoutGraph) => ComputeLayerHeights(layer, layoutGraph);
+	internal void UpdateLayerSpans(ILayers layers, ILayoutDataProvider dataProvider, HierarchyRoot root) => PopulateLayerRows(layers, dataProvider, root);
+	/// <summary>Checks the order of the direct child groups after the rows were reordered.</summary>
+	internal void Refresh() => CheckGroupingConsistency();
+
+	/// <summary>
+	/// Empty rows for the current layer span; a group without a span has none.
+	/// </summary>
+	internal void ClearLayerLists()
+	{
+		if (FirstLayer != null && LastLayer != null)
+		{
+			AllocateLayerRows();
+		}
+		else
+		{
+			LayerRows = null;
+		}
+	}
 
 	/// <summary>
 	/// node may be null, which leaves the bounds null. With provided alternative bounds, NodeBounds

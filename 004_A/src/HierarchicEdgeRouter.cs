@@ -2639,7 +2639,7 @@ internal class HierarchicEdgeRouter : ILayeringStage {
 	{
 		if (placer != null)
 		{
-			return placer.IsFeasible();
+			return placer.IsFeasible;
 		}
 		return false;
 	}
@@ -2666,9 +2666,9 @@ internal class HierarchicEdgeRouter : ILayeringStage {
 				{
 					// Space the label takes above and below the segment is reserved in the packer
 					// for this item.
-					item.lowerSpacing = placer.Above();
-					item.upperSpacing = placer.Below();
-					EdgeLabelPlacer.ClearNodeLabelLayout(placer.Node(), layoutGraph, labelPlacer);
+					item.lowerSpacing = placer.Above;
+					item.upperSpacing = placer.Below;
+					EdgeLabelPlacer.ClearNodeLabelLayout(placer.Node, layoutGraph, labelPlacer);
 				}
 				else
 				{

@@ -782,4 +782,12 @@ internal class HierarchyRoot : GroupNodeInfo
       }
     }
   }
+
+  /// <summary>
+  /// Records the left-to-right order of the groups, for every level of the tree, from the current
+  /// rows. GroupHierarchy runs it after each reordering and before incremental items come back.
+  /// </summary>
+  internal new void Refresh() => this.ComputeReachability();
+
+  internal void ClearState() => this.ComputeReachability();
 }

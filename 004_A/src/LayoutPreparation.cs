@@ -60,7 +60,7 @@ internal class LayoutPreparation
 		IDataProvider dpAffectedNodes = graph.GetDataProvider(router.AffectedNodesDpKey);
 
 		IDataProvider dpSpecialEdges = null;
-		if ((Scope) oldScope == Scope.RouteAll)
+		if ((Scope) oldScope == Scope.RouteAllEdges)
 		{
 			dpSpecialEdges = new TrueDataProvider();
 		}

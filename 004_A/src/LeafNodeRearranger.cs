@@ -17,7 +17,7 @@ internal class LeafNodeRearranger
 	private zaldaNia.Algorithms.IDataProvider sameLayerCandidates;
 	internal LeafNodeRearranger(zaldaNia.Layout.Hierarchic.IEdgeReverser edgeReverser, GroupHierarchy groupHierarchy, zaldaNia.Layout.Hierarchic.ILayoutDataProvider layoutDataProvider, zaldaNia.Layout.LayoutGraph graph)
 	{
-		this.sameLayerCandidates = graph.GetDataProvider(HierarchicLayerAssigner.SameLayerCandidateDpKey);
+		this.sameLayerCandidates = graph.GetDataProvider(zaldaNia.Layout.Hierarchic.HierarchicLayerAssigner.SameLayerCandidateDpKey);
 		this.edgeReverser = edgeReverser;
 		this.groupHierarchy = groupHierarchy;
 		this.layoutDataProvider = layoutDataProvider;

@@ -190,6 +190,12 @@ internal class ObjectArrayList : AbstractList, ICloneable
         return false;
     }
 
+    // The name the hierarchic label placers use for GetIterator.
+    public IToggleable GetCursor()
+    {
+        return GetIterator();
+    }
+
     public override bool IsEmpty()
     {
         return size == 0;

@@ -21,7 +21,7 @@ internal class PortLabelPlacer
 			LabelPositioner obj2 = (LabelPositioner)edge2;
 			// Sorts port labels by anchor position along the node, so labels at the same port are
 			// next to each other.
-			return Comparers.Compare(obj.Anchor().Position(), obj2.Anchor().Position());
+			return Comparers.Compare(obj.Anchor.Position, obj2.Anchor.Position);
 		}
 	}
 
@@ -110,15 +110,15 @@ internal class PortLabelPlacer
 		while (cursor.IsEnabled())
 		{
 			LabelPositioner positioner = (LabelPositioner)cursor.GetValue();
-			LabelPositioner.PortAnchor anchor = positioner.Anchor();
+			LabelPositioner.PortAnchor anchor = positioner.Anchor;
 			// When the anchor changes, the finished port gets a zero-width spike up to its
 			// outermost label, so no space is left free between the node and that port's labels.
-			if (previous != null && previous.Anchor().Position() != anchor.Position())
+			if (previous != null && previous.Anchor.Position != anchor.Position)
 			{
-				BorderLine borderLine = (previous.Anchor().IsNorth() ? nodeData.CreateBorderLine(0, nodeLayout) : nodeData.CreateBorderLine(2, nodeLayout));
-				double offsetY = previous.VerticalOffset() + halfHeight;
-				double anchorX = previous.Anchor().Position() + halfWidth;
-				if (previous.Anchor().IsNorth())
+				BorderLine borderLine = (previous.Anchor.IsNorth ? nodeData.CreateBorderLine(0, nodeLayout) : nodeData.CreateBorderLine(2, nodeLayout));
+				double offsetY = previous.VerticalOffset + halfHeight;
+				double anchorX = previous.Anchor.Position + halfWidth;
+				if (previous.Anchor.IsNorth)
 				{
 					borderLine.SetMinValue(anchorX, anchorX, offsetY);
 				}
@@ -128,7 +128,7 @@ internal class PortLabelPlacer
 				}
 			}
 			double labelWidth = positioner.LabelData().Width;
-			double labelStart = ((positioner.RightExtent() > 0.0) ? (anchor.Position() + halfWidth - positioner.RightExtent()) : (anchor.Position() + halfWidth + positioner.LeftExtent() - labelWidth));
+			double labelStart = ((positioner.RightExtent > 0.0) ? (anchor.Position + halfWidth - positioner.RightExtent) : (anchor.Position + halfWidth + positioner.LeftExtent - labelWidth));
 			double labelEnd = labelStart + labelWidth;
 			// Zero or negative label widths reserve nothing and do not become previous.
 			if (!(labelStart >= labelEnd))
@@ -136,20 +136,20 @@ internal class PortLabelPlacer
 				YOrientedRectangle yOrientedRectangle = positioner.LabelData().Bounds;
 				double centerX = labelStart + labelWidth / 2.0;
 				yOrientedRectangle.SetCenter(centerX, 0.0);
-				bool isNorth = anchor.IsNorth();
+				bool isNorth = anchor.IsNorth;
 				NodeHalo nodeHalo = ((INodeDataWriter)nodeData).Halo();
 				// Without obstacles the label sits just outside the halo: above, its centre is
 				// half a label height above the top, and below the bottom in the same way.
-				double preferredY = (isNorth ? (0.0 - nodeHalo.Top - positioner.Height() * 0.5) : (height + nodeHalo.bottom + positioner.Height() * 0.5));
+				double preferredY = (isNorth ? (0.0 - nodeHalo.Top - positioner.Height * 0.5) : (height + nodeHalo.bottom + positioner.Height * 0.5));
 				BorderLine topBorder = nodeData.CreateBorderLine(0, nodeLayout);
 				BorderLine bottomBorder = nodeData.CreateBorderLine(2, nodeLayout);
 				// The gap to the labels already placed is at least scale, which is 1.0 by default.
-				double distance = Math.Max(scale, positioner.Offset());
+				double distance = Math.Max(scale, positioner.Offset);
 				double centerY = ComputeLabelCenterY(yOrientedRectangle, isNorth ? topBorder : bottomBorder, distance, preferredY, isNorth);
 				yOrientedRectangle.SetCenter(centerX, centerY);
 				// The stored offset is relative to the node centre and is read back when the next
 				// anchor closes this one.
-				positioner.VerticalOffset(centerY - halfHeight);
+				positioner.VerticalOffset = centerY - halfHeight;
 				topBorder.MergeWithMin(BorderLines.CreateTopBorder(yOrientedRectangle));
 				bottomBorder.MergeWithMax(BorderLines.CreateBottomBorder(yOrientedRectangle));
 				nodeData.CreateBorderLine(3, nodeLayout).MergeWithMin(BorderLines.CreateLeftBorder(yOrientedRectangle));
@@ -161,11 +161,11 @@ internal class PortLabelPlacer
 		// between ports.
 		if (previous != null)
 		{
-			LabelPositioner.PortAnchor lastAnchor = previous.Anchor();
-			double anchorX = lastAnchor.Position() + halfWidth;
-			BorderLine lastBorder = (lastAnchor.IsNorth() ? nodeData.CreateBorderLine(0, nodeLayout) : nodeData.CreateBorderLine(2, nodeLayout));
-			double offsetY = previous.VerticalOffset() + halfHeight;
-			if (lastAnchor.IsNorth())
+			LabelPositioner.PortAnchor lastAnchor = previous.Anchor;
+			double anchorX = lastAnchor.Position + halfWidth;
+			BorderLine lastBorder = (lastAnchor.IsNorth ? nodeData.CreateBorderLine(0, nodeLayout) : nodeData.CreateBorderLine(2, nodeLayout));
+			double offsetY = previous.VerticalOffset + halfHeight;
+			if (lastAnchor.IsNorth)
 			{
 				lastBorder.SetMinValue(anchorX - 1.0, anchorX + 1.0, offsetY);
 			}

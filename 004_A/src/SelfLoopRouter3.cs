@@ -131,7 +131,7 @@ internal class SelfLoopRouter3
 			public override bool GetBool(object edge)
 			{
 				EdgeLayoutDescriptor edgeLayoutDescriptor = layoutData.GetEdgeData((Edge)edge).EdgeLayoutDescriptor;
-				return edgeLayoutDescriptor != null && edgeLayoutDescriptor.RoutingStyle.SelfLoopRoutingStyle != SelfLoopRoutingStyle.Default;
+				return edgeLayoutDescriptor != null && edgeLayoutDescriptor.RoutingStyle.SelfLoopRoutingStyle == EdgeRoutingStyle.Octilinear;
 			}
 		}
 

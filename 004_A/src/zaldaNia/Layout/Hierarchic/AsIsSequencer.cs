@@ -118,7 +118,7 @@ namespace zaldaNia.Layout.Hierarchic
 				// in their place.
 				layoutGraphHider.UnhideAll();
 				NodeList dummyNodes = new NodeList();
-				YRectangle groupBounds = groupInfo.Bounds;
+				YRectangle groupBounds = groupInfo.AlternativeBounds;
 				// lastTop tracks the top of the last layer that had real nodes, so layers with no
 				// normal nodes can stack their dummy directly below it.
 				double lastTop = groupBounds.OriginY;
@@ -980,7 +980,7 @@ namespace zaldaNia.Layout.Hierarchic
 								// and case 13 at the right edge.
 								GroupNodeInfo groupInfo = groupHierarchy.GetGroupInfo(
 									nodeData.GroupNode);
-								graph.SetCenter(node, groupInfo.Bounds.OriginX,
+								graph.SetCenter(node, groupInfo.AlternativeBounds.OriginX,
 									yPos);
 								break;
 							}
@@ -989,8 +989,8 @@ namespace zaldaNia.Layout.Hierarchic
 								GroupNodeInfo groupInfo = groupHierarchy.GetGroupInfo(
 									nodeData.GroupNode);
 								graph.SetCenter(node,
-									groupInfo.Bounds.OriginX +
-									groupInfo.Bounds.WidthValue, yPos);
+									groupInfo.AlternativeBounds.OriginX +
+									groupInfo.AlternativeBounds.WidthValue, yPos);
 								break;
 							}
 							case 17:

@@ -1836,7 +1836,7 @@ namespace zaldaNia.Layout.Hierarchic
 			}
 			if (sequencer is SubgraphLayerSequencer)
 			{
-				((SubgraphLayerSequencer)sequencer).MaximalDuration(duration);
+				((SubgraphLayerSequencer)sequencer).MaximalDuration = duration;
 			}
 		}
 
@@ -1848,7 +1848,7 @@ namespace zaldaNia.Layout.Hierarchic
 			}
 			if (sequencer is SubgraphLayerSequencer)
 			{
-				return ((SubgraphLayerSequencer)sequencer).MaximalDuration();
+				return ((SubgraphLayerSequencer)sequencer).MaximalDuration;
 			}
 			return Int64.MaxValue;
 		}
@@ -2304,8 +2304,8 @@ namespace zaldaNia.Layout.Hierarchic
 			SubgraphLayerSequencer localLayerSequencer = new SubgraphLayerSequencer();
 			if (sequencer is DefaultLayerSequencer)
 			{
-				localLayerSequencer.TranspositionEnabled(((DefaultLayerSequencer)sequencer).Transposition);
-				localLayerSequencer.GroupTranspositionEnabled(((DefaultLayerSequencer)sequencer).GroupTransposition);
+				localLayerSequencer.TranspositionEnabled = ((DefaultLayerSequencer)sequencer).Transposition;
+				localLayerSequencer.GroupTranspositionEnabled = ((DefaultLayerSequencer)sequencer).GroupTransposition;
 			}
 			localLayerSequencer.Configure(algorithmProperties);
 			return localLayerSequencer;
@@ -2372,7 +2372,7 @@ namespace zaldaNia.Layout.Hierarchic
 			Object mindist = GetAlgorithmProperty("GroupingSupport.minimumGroupDistance");
 			if (mindist is IConvertible)
 			{
-				groupingSupport.SetMinimumGroupDistance(LangSupport.ConvertToDouble((IConvertible)mindist));
+				groupingSupport.SetMinimumDistance(LangSupport.ConvertToDouble((IConvertible)mindist));
 			}
 			mindist = GetAlgorithmProperty("GroupingSupport.minimumFirstLastSegmentLengthConsiderationEnabled");
 			if (mindist is bool)

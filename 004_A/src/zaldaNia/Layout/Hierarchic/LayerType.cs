@@ -17,5 +17,11 @@ namespace zaldaNia.Layout.Hierarchic
     /// </summary>
     UpperGroupConnectorNodes,
     LowerGroupConnectorNodes,
+    /// <summary>
+    /// This version keeps source and target label nodes in one Label layer type; the router's
+    /// names for the two kinds stand for it.
+    /// </summary>
+    SourceLabels = Label,
+    TargetLabels = Label,
   }
 }

@@ -236,7 +236,7 @@ namespace zaldaNia.Layout.Partial {
 
             set
             {
-                if (value != zaldaNia.Layout.Partial.ComponentAssignmentStrategy.Clustering && value != zaldaNia.Layout.Partial.ComponentAssignmentStrategy.Connected && value != zaldaNia.Layout.Partial.ComponentAssignmentStrategy.Customized && value != zaldaNia.Layout.Partial.ComponentAssignmentStrategy.Grouping)
+                if (value != zaldaNia.Layout.Partial.ComponentAssignmentStrategy.Clustering && value != zaldaNia.Layout.Partial.ComponentAssignmentStrategy.Connected && value != zaldaNia.Layout.Partial.ComponentAssignmentStrategy.Customized && value != zaldaNia.Layout.Partial.ComponentAssignmentStrategy.Single)
                 {
                     throw new ArgumentException("Invalid component assignment strategy: " + (sbyte) value);
                 }
