@@ -11,7 +11,7 @@ namespace zaldaNia.Layout
     /// </summary>
     internal static class GeometryConversions
     {
-        public static YRectangle ToYRectangle(IRectangle _this)
+        public static YRectangle ToYRectangle(this IRectangle _this)
         {
             if (_this == null)
             {
@@ -38,7 +38,7 @@ namespace zaldaNia.Layout
             return new YDimension(_this.Width, _this.Height);
         }
 
-        public static YPointPath ToYPointPath(IEnumerable<IPoint> _this)
+        public static YPointPath ToYPointPath(this IEnumerable<IPoint> _this)
         {
             if (_this == null)
             {

@@ -560,7 +560,7 @@ namespace zaldaNia.Layout.Hierarchic
                 // The hints are turned into values by a hints factory that comes from the lazily
                 // created HierarchicLayout. Reaching Layout here therefore creates that instance
                 // if it does not exist yet.
-                SetupMappedItemMapping(adapter, layout, HierarchicLayout.IncrementalHintsDpKey, incrementalHintItemMapping, Layout.CreateIncrementalHintsFactory());
+                SetupMappedContextItemMapping(adapter, layout, HierarchicLayout.IncrementalHintsDpKey, incrementalHintItemMapping, Layout.CreateIncrementalHintsFactory());
             }
 
             if (subComponents != null)
