@@ -40,11 +40,11 @@ internal class BalloonTreeLayouter
 		// several trees are treated alike.
 		if (TreeNodes.Length == 1 && TreeNodes[0].Count == Graph.NodeCount)
 		{
-			balloonLayout.PreferredRootWedge = 360.0;
+			balloonLayout.PreferredRootWedge = 360;
 		}
 		else
 		{
-			balloonLayout.PreferredRootWedge = 360.0;
+			balloonLayout.PreferredRootWedge = 360;
 		}
 		// Everything is hidden first so that ApplyLayoutCore only sees the one tree unhidden in
 		// each pass.

@@ -9,7 +9,7 @@ using zaldaNia.Layout;
 /// </summary>
 internal class EdgeBundlingRouter : BundlingLayoutBase
 {
-	internal static readonly EdgeDpKey<bool> MarkedEdgeKey = zaldaNia.Layout.Tree.BalloonLayout.edgeDpKey_0;
+	internal static readonly EdgeDpKey<bool> MarkedEdgeKey = zaldaNia.Layout.Tree.BalloonLayout.ReversedEdgesDpKey;
 
 	private Node rootNode;
 

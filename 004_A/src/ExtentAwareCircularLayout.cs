@@ -263,9 +263,9 @@ internal class ExtentAwareCircularLayout : SingleCycleLayout
 		// The attracting ring band is one fifth of the radius thick, and each relaxer step adds at
 		// most that much.
 		radiusFunction.SetThickness(0.2 * radius);
-		WeightedCalculator lastly1 = new WeightedCalculator(radiusFunction, WeightedCalculator.interface61_3, 0.0d, 1.0d);
+		WeightedCalculator lastly1 = new WeightedCalculator(radiusFunction, WeightedCalculator.QuadCurve, 0.0d, 1.0d);
 		lastly1.Factor = 1.0d;
-		lastly1.TimeModel = WeightedCalculator.interface61_2;
+		lastly1.TimeModel = WeightedCalculator.ConstantCurve;
 		circularLayouter.AddForceModel(lastly1);
 		RadiusRelaxer lastly2 = new RadiusRelaxer(this);
 		circularLayouter.AddIterationStage(lastly2);
@@ -338,10 +338,10 @@ internal class ExtentAwareCircularLayout : SingleCycleLayout
 
 		circularLayouter.NodeDistance = spacing;
 		circularLayouter.GroupDistance = spacing;
-		WeightedCalculator tmp1 = new WeightedCalculator(new RepulsiveForceStep(), WeightedCalculator.interface61_0, 0.0d, System.Math.Max(spacing, MaxExtent));
+		WeightedCalculator tmp1 = new WeightedCalculator(new RepulsiveForceStep(), WeightedCalculator.LinearCurve, 0.0d, System.Math.Max(spacing, MaxExtent));
 		((RepulsiveForceStep)tmp1.Core).NodeSize = spacing;
 		tmp1.Factor = 0.25;
-		tmp1.TimeModel = WeightedCalculator.interface61_9;
+		tmp1.TimeModel = WeightedCalculator.Linear05Curve;
 
 		circularLayouter.AddForceModel(tmp1);
 
@@ -352,7 +352,7 @@ internal class ExtentAwareCircularLayout : SingleCycleLayout
 		radiusFunction.SetOuterRadius(radius - width);
 		radiusFunction.SetThickness(width);
 
-		WeightedCalculator tmp2 = new WeightedCalculator(radiusFunction, WeightedCalculator.interface61_3, 0.0d, 1.0d);
+		WeightedCalculator tmp2 = new WeightedCalculator(radiusFunction, WeightedCalculator.QuadCurve, 0.0d, 1.0d);
 		circularLayouter.AddForceModel(tmp2);
 
 		tmp2.Factor = 1.0d;
@@ -1171,7 +1171,7 @@ internal class ExtentAwareCircularLayout : SingleCycleLayout
 			while (ic.Ok)
 			{
 				Node n = ic.Node;
-				state.vmethod_8(n).SetRadius(System.Math.Max(graph.GetWidth(n), graph.GetHeight(n)));
+				state.GetNodeData(n).SetRadius(System.Math.Max(graph.GetWidth(n), graph.GetHeight(n)));
 
 				ic.Next();
 			}
@@ -1189,7 +1189,7 @@ internal class ExtentAwareCircularLayout : SingleCycleLayout
 			INodeCursor nc = layout.coreNodes.Nodes();
 			while (nc.Ok)
 			{
-				state.vmethod_8(nc.Node).SetEnergy(1.0d);
+				state.GetNodeData(nc.Node).SetEnergy(1.0d);
 				nc.Next();
 			}
 		}
@@ -1209,7 +1209,7 @@ internal class ExtentAwareCircularLayout : SingleCycleLayout
 		{
 			base.CalculatePath(view, context, target);
 
-			layout.coreCandMap.SetDouble(view.GetNode(), target.imethod_1());
+			layout.coreCandMap.SetDouble(view.GetNode(), target.Length());
 			return target;
 		}
 		internal DistanceTrackingStrategy(ExtentAwareCircularLayout layout)
@@ -1285,10 +1285,10 @@ internal class ExtentAwareCircularLayout : SingleCycleLayout
 				while (nc2.Ok)
 				{
 					Node node = nc2.Node;
-					OrganicLayoutState.NodeData nodeData = state.vmethod_8(node);
+					OrganicLayoutState.NodeData nodeData = state.GetNodeData(node);
 					double x = nodeData.GetX() * scaling;
 					double y = nodeData.GetY() * scaling;
-					nodeData.vmethod_8(x, y, 0);
+					nodeData.SetPosition(x, y, 0);
 					nc2.Next();
 				}
 			}

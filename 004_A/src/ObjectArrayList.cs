@@ -372,4 +372,138 @@ internal class ObjectArrayList : AbstractList, ICloneable
             elements = resized;
         }
     }
+
+    /// <summary>
+    /// Returns a copy of the elements from <paramref name="fromIndex"/> (inclusive) to
+    /// <paramref name="toIndex"/> (exclusive).
+    /// </summary>
+    public virtual IList<object> SubList(int fromIndex, int toIndex)
+    {
+        if (fromIndex < 0 || toIndex > size || fromIndex > toIndex)
+        {
+            throw new IndexOutOfRangeException("Index value out of range: " + fromIndex.ToString() + ".." + toIndex.ToString() + " (boundary: " + size.ToString() + ")");
+        }
+        ObjectArrayList list = new ObjectArrayList(toIndex - fromIndex);
+        for (int i = fromIndex; i < toIndex; i++)
+        {
+            list.Add(elements[i]);
+        }
+        return list;
+    }
+
+    /// <summary>
+    /// Returns an iterator that starts before the element at <paramref name="index"/> and can walk
+    /// both ways; <c>GetListIterator(Count)</c> starts behind the last element.
+    /// </summary>
+    public virtual IObjectBuffer GetListIterator(int index)
+    {
+        if (index < 0 || index > size)
+        {
+            throw new IndexOutOfRangeException("Index value out of range: " + index.ToString() + " (boundary: " + size.ToString() + ")");
+        }
+        return new ListIterator(this, index);
+    }
+
+    /// <summary>
+    /// Walks the list by index in both directions. A change of the list other than through this
+    /// iterator makes its next call throw.
+    /// </summary>
+    private sealed class ListIterator : IObjectBuffer
+    {
+        private readonly ObjectArrayList list;
+        private int cursor;
+        private int lastReturned = -1;
+        private int expectedModCount;
+
+        internal ListIterator(ObjectArrayList list, int index)
+        {
+            this.list = list;
+            cursor = index;
+            expectedModCount = list.modCount;
+        }
+
+        private void CheckForComodification()
+        {
+            if (expectedModCount != list.modCount)
+            {
+                throw new CustomException();
+            }
+        }
+
+        public bool IsEnabled()
+        {
+            return cursor < list.size;
+        }
+
+        public bool IsReadOnly()
+        {
+            return cursor > 0;
+        }
+
+        public object GetValue()
+        {
+            CheckForComodification();
+            if (cursor >= list.size)
+            {
+                throw new InvalidOperationException("No more elements in the list");
+            }
+            lastReturned = cursor++;
+            return list.elements[lastReturned];
+        }
+
+        public object Peek2()
+        {
+            CheckForComodification();
+            if (cursor <= 0)
+            {
+                throw new InvalidOperationException("No previous element in the list");
+            }
+            lastReturned = --cursor;
+            return list.elements[lastReturned];
+        }
+
+        public int Capacity()
+        {
+            return cursor;
+        }
+
+        public int Length()
+        {
+            return cursor - 1;
+        }
+
+        public void Insert2(object item)
+        {
+            if (lastReturned < 0)
+            {
+                throw new InvalidOperationException("Iterator not moved yet or current item already removed");
+            }
+            CheckForComodification();
+            list.elements[lastReturned] = item;
+        }
+
+        public void Add3(object item)
+        {
+            CheckForComodification();
+            list.Insert(cursor++, item);
+            lastReturned = -1;
+            expectedModCount = list.modCount;
+        }
+
+        public void Toggle()
+        {
+            if (lastReturned < 0)
+            {
+                throw new InvalidOperationException("Iterator not moved yet or current item already removed");
+            }
+            CheckForComodification();
+            list.RemoveAt(lastReturned);
+            if (lastReturned < cursor)
+            {
+                cursor--;
+            }
+            lastReturned = -1;
+            expectedModCount = list.modCount;
+        }
+    }
 }

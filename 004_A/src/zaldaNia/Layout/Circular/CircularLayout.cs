@@ -275,7 +275,7 @@ namespace zaldaNia.Layout.Circular
 					NodeList allNodes = new NodeList(graph.GetNodeCursor());
 					NodeList circleNodes = allNodes;
 					if (singleCycleLayout is ExtentAwareCircularLayout) {
-						circleNodes = ((ExtentAwareCircularLayout)singleCycleLayout).PeripheralNodes();
+						circleNodes = ((ExtentAwareCircularLayout)singleCycleLayout).PeripheralNodes;
 					}
 					ShrinkCircle(circleNodes, allNodes, labelMap);
 					// After shrinking, the radius is measured again from the actual positions,
@@ -566,7 +566,7 @@ namespace zaldaNia.Layout.Circular
 				// can place it.
 				if (layoutGraph.N > 1) {
 					if (singleCycleLayout is ExtentAwareCircularLayout) {
-						((ExtentAwareCircularLayout)singleCycleLayout).PeripheralNodes(partitionGraph.GetConnectedNodes(partition));
+						((ExtentAwareCircularLayout)singleCycleLayout).PeripheralNodes = partitionGraph.GetConnectedNodes(partition);
 					}
 					if (fromSketchMode) {
 						if (partition == root) {
@@ -599,7 +599,7 @@ namespace zaldaNia.Layout.Circular
 					// that much room.
 					partitionGraph.SetSize(partition, bounds.width2, bounds.height2);
 					if (singleCycleLayout is ExtentAwareCircularLayout) {
-						peripheralMap.Set(partition, ((ExtentAwareCircularLayout)singleCycleLayout).PeripheralNodes());
+						peripheralMap.Set(partition, ((ExtentAwareCircularLayout)singleCycleLayout).PeripheralNodes);
 					}
 				} else if (layoutGraph.N == 1) {
 					Node singleNode = layoutGraph.FirstNode;
