@@ -2,6 +2,7 @@ using System;
 using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
 using zaldaNia.Layout;
+using zaldaNia.Layout.Circular.Internal;
 
 /// <summary>
 /// Routes bundled edges of the original graph along a helper tree built over the layout graph; the

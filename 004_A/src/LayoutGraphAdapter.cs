@@ -3,6 +3,10 @@ using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Util;
 using zaldaNia.Layout;
 
+// In a namespace of its own, so that it does not hide 003's zaldaNia.Layout.LayoutGraphAdapter from
+// code that imports zaldaNia.Layout (a global type is found before any imported one).
+namespace zaldaNia.Layout.Circular.Internal;
+
 /// <summary>
 /// A layout graph whose nodes represent groups of nodes of an original graph.
 /// </summary>

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
 using zaldaNia.Algorithms.Util;
+using zaldaNia.Layout.Circular.Internal;
 using zaldaNia.Layout.Grouping;
 using zaldaNia.Layout.Tree;
 using System;
