@@ -456,7 +456,7 @@ internal class EdgeBundlingLayout : ILayoutAlgorithm
             }
             if (points.Count >= 3)
             {
-                IObjectBuffer reverseIterator = points.GetListIteratorAt(points.Count);
+                IObjectBuffer reverseIterator = points.GetListIterator(points.Count);
                 for (YPoint last = (YPoint) reverseIterator.Peek2();
                      reverseIterator.IsReadOnly();) 
                 {
