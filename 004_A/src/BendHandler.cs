@@ -4,6 +4,7 @@ using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
 using zaldaNia.Layout;
 using zaldaNia.Layout.Orthogonal;
+using Direction = zaldaNia.Layout.Direction;
 
 internal class BendHandler : IEdgeRouter
 {

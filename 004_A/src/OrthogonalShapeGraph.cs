@@ -23,6 +23,10 @@ internal class OrthogonalShapeGraph
 	{
 		return embedding.GetLinkedEdge(edge);
 	}
+	// The first three members under the numbered names the edge priority stage calls them by.
+	public Graph vmethod_0() => GetGraph();
+	public PlanarEmbedding vmethod_1() => GetBaseGraph();
+	public Edge vmethod_2(Edge edge) => GetDualEdge(edge);
 	/// <summary> Links two edges in the embedding.</summary>
 	public virtual void LinkDualEdge(Edge edge0, Edge edge1)
 	{

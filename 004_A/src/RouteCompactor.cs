@@ -137,7 +137,7 @@ internal class RouteCompactor : ILabelPlacer {
 								if (model.IsEdgeMarked(model.GetDualEdge(edge))) {
 									arc1.vmethod_9(true);
 								}
-								if (model.IsEdgeMarked(model.GetDualEdge(model.GetBaseGraph().vmethod_16(edge)))) {
+								if (model.IsEdgeMarked(model.GetDualEdge(model.GetBaseGraph().GetNextEdgeAroundNode(edge)))) {
 									arc1.vmethod_11(true);
 								}
 							}
