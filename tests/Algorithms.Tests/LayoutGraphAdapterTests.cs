@@ -9,6 +9,9 @@ using zaldaNia.Layout.Grouping;
 
 namespace Algorithms.Tests
 {
+  // 004's internal global LayoutGraphAdapter would hide 003's otherwise.
+  using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
+
   /// <summary>
   /// LayoutGraphAdapter.ApplyLayout copies an IGraph into a CopiedLayoutGraph, runs a stage with the
   /// LayoutData's per-item values and writes the result back; behind the licence check.

@@ -15,6 +15,9 @@ using zaldaNia.Layout.Tabular;
 
 namespace Algorithms.Tests
 {
+	// 004's internal global LayoutGraphAdapter would hide 003's otherwise.
+	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
+
 	/// <summary>
 	/// Issues 9 and 10: tabular, labeling, organic and parallel edge routing, recursive group and
 	/// partition grid jobs run on an IGraph through LayoutGraphAdapter.ApplyLayout, behind the

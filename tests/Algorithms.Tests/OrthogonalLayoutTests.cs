@@ -8,6 +8,9 @@ using zaldaNia.Layout.Router;
 
 namespace Algorithms.Tests
 {
+	// 004's internal global LayoutGraphAdapter would hide 003's otherwise.
+	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
+
 	/// <summary>
 	/// Issue 10: the edge routers run on an IGraph of the project's graph class through
 	/// LayoutGraphAdapter.ApplyLayout, behind the licence check.

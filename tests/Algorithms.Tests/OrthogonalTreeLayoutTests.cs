@@ -1,0 +1,155 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+using zaldaNia.Algorithms;
+using zaldaNia.Geometry;
+using zaldaNia.Graph;
+using zaldaNia.Layout;
+using zaldaNia.Layout.Orthogonal;
+using zaldaNia.Layout.Tree;
+
+namespace Algorithms.Tests
+{
+	// 004's internal global LayoutGraphAdapter would hide 003's otherwise.
+	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
+
+	/// <summary>
+	/// Issue 10 item 1 and issue 8 item 1: OrthogonalLayout and TreeLayout run on an IGraph of the
+	/// project's graph class through LayoutGraphAdapter.ApplyLayout, behind the licence check.
+	/// </summary>
+	[Collection("Licence")]
+	public class OrthogonalTreeLayoutTests
+	{
+		private static void License()
+		{
+			LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+		}
+
+		private static List<PointD> Path(IEdge edge)
+		{
+			return new[] { edge.SourcePort.GetLocation() }
+				.Concat(edge.Bends.Select(bend => bend.Location.ToPointD()))
+				.Concat(new[] { edge.TargetPort.GetLocation() }).ToList();
+		}
+
+		private static void AssertNoOverlaps(IGraph graph)
+		{
+			var nodes = graph.Nodes.ToList();
+			for (int i = 0; i < nodes.Count; i++)
+			{
+				for (int j = i + 1; j < nodes.Count; j++)
+				{
+					RectD first = nodes[i].Layout.ToRectD();
+					RectD second = nodes[j].Layout.ToRectD();
+					bool apart = first.X + first.Width <= second.X || second.X + second.Width <= first.X
+						|| first.Y + first.Height <= second.Y || second.Y + second.Height <= first.Y;
+					Assert.True(apart, first + " overlaps " + second);
+				}
+			}
+		}
+
+		private static DefaultGraph Tree(out INode root, out INode[] children, out INode[] grandChildren)
+		{
+			var graph = new DefaultGraph();
+			root = graph.CreateNode(new RectD(0, 0, 30, 30));
+			children = new INode[3];
+			grandChildren = new INode[3];
+			for (int i = 0; i < 3; i++)
+			{
+				children[i] = graph.CreateNode(new RectD(0, 0, 30, 30));
+				graph.CreateEdge(root, children[i]);
+			}
+			for (int i = 0; i < 3; i++)
+			{
+				grandChildren[i] = graph.CreateNode(new RectD(0, 0, 30, 30));
+				graph.CreateEdge(children[0], grandChildren[i]);
+			}
+			return graph;
+		}
+
+		[Fact]
+		public void OrthogonalLayoutGivesOnlyHorizontalAndVerticalSegmentsWithoutOverlaps()
+		{
+			License();
+			try
+			{
+				// a cycle with a chord and a pendant node: not a tree, so edges must bend around
+				var graph = new DefaultGraph();
+				var nodes = Enumerable.Range(0, 6).Select(i => graph.CreateNode(new RectD(0, 0, 30, 30))).ToArray();
+				for (int i = 0; i < 5; i++)
+				{
+					graph.CreateEdge(nodes[i], nodes[(i + 1) % 5]);
+				}
+				graph.CreateEdge(nodes[0], nodes[2]);
+				graph.CreateEdge(nodes[3], nodes[5]);
+
+				LayoutGraphAdapter.ApplyLayout(graph, new OrthogonalLayout(), new OrthogonalLayoutData());
+
+				foreach (IEdge edge in graph.Edges)
+				{
+					List<PointD> points = Path(edge);
+					for (int i = 1; i < points.Count; i++)
+					{
+						Assert.True(System.Math.Abs(points[i - 1].X - points[i].X) < 1e-6 || System.Math.Abs(points[i - 1].Y - points[i].Y) < 1e-6,
+							"segment " + i + " from " + points[i - 1] + " to " + points[i] + " is slanted");
+					}
+				}
+				AssertNoOverlaps(graph);
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		[Fact]
+		public void TreeLayoutPutsEachChildBelowItsParentWithoutOverlaps()
+		{
+			License();
+			try
+			{
+				INode root;
+				INode[] children;
+				INode[] grandChildren;
+				DefaultGraph graph = Tree(out root, out children, out grandChildren);
+
+				LayoutGraphAdapter.ApplyLayout(graph, new TreeLayout(), new TreeLayoutData());
+
+				foreach (IEdge edge in graph.Edges)
+				{
+					IRectangle parent = edge.GetSourceNode().Layout;
+					IRectangle child = edge.GetTargetNode().Layout;
+					Assert.True(child.Y >= parent.Y + parent.Height, child + " is not below " + parent);
+				}
+				AssertNoOverlaps(graph);
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		[Fact]
+		public void TreeLayoutRejectsAGraphThatIsNotATree()
+		{
+			License();
+			try
+			{
+				var graph = new DefaultGraph();
+				INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+				INode b = graph.CreateNode(new RectD(0, 0, 30, 30));
+				INode c = graph.CreateNode(new RectD(0, 0, 30, 30));
+				graph.CreateEdge(a, b);
+				graph.CreateEdge(b, c);
+				graph.CreateEdge(a, c);
+
+				Assert.Throws<InvalidGraphStructureException>(
+					() => LayoutGraphAdapter.ApplyLayout(graph, new TreeLayout(), new TreeLayoutData()));
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+	}
+}
