@@ -2,6 +2,7 @@ using System;
 using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
 using zaldaNia.Layout;
+using zaldaNia.Layout.Circular.Internal;
 
 /// <summary>
 /// Routes bundled edges of the original graph along a helper tree built over the layout graph; the
@@ -9,7 +10,7 @@ using zaldaNia.Layout;
 /// </summary>
 internal class EdgeBundlingRouter : BundlingLayoutBase
 {
-	internal static readonly EdgeDpKey<bool> MarkedEdgeKey = zaldaNia.Layout.Tree.BalloonLayout.edgeDpKey_0;
+	internal static readonly EdgeDpKey<bool> MarkedEdgeKey = zaldaNia.Layout.Tree.BalloonLayout.ReversedEdgesDpKey;
 
 	private Node rootNode;
 
