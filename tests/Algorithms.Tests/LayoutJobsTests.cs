@@ -393,5 +393,89 @@ namespace Algorithms.Tests
 			configurator.Prepare(graph);
 			Assert.NotNull(configurator.Grid);
 		}
+
+		private static bool Orthogonal(IEdge edge)
+		{
+			PointD[] path = Path(edge);
+			for (int i = 0; i + 1 < path.Length; i++)
+			{
+				if (Math.Abs(path[i].X - path[i + 1].X) > 1e-6 && Math.Abs(path[i].Y - path[i + 1].Y) > 1e-6) return false;
+			}
+			return true;
+		}
+
+		[Fact]
+		public void BusRouterRoutesTheEdgesOfABusOrthogonallyAlongACommonBackbone()
+		{
+			var graph = new DefaultGraph();
+			INode hub = graph.CreateNode(new RectD(150, 0, 60, 30));
+			INode[] leaves = Enumerable.Range(0, 4).Select(i => graph.CreateNode(new RectD(i * 100, 200, 60, 30))).ToArray();
+			IEdge[] edges = leaves.Select(l => graph.CreateEdge(hub, l)).ToArray();
+
+			var data = new BusRouterData();
+			foreach (IEdge e in edges)
+			{
+				data.EdgeDescriptors.Mapper[e] = new BusDescriptor("bus");
+			}
+			LayoutGraphAdapter.ApplyLayout(graph, new BusRouter(), data);
+
+			Assert.All(edges, e => Assert.True(Orthogonal(e)));
+			// every edge runs along one horizontal backbone between the hub and the leaves
+			double[] backbones = edges.Select(e => Path(e).Skip(1).First().Y).Distinct().ToArray();
+			Assert.Single(backbones);
+			Assert.InRange(backbones[0], 30, 200);
+			Assert.All(edges, e => Assert.Equal(backbones[0], Path(e)[2].Y));
+		}
+
+		[Fact]
+		public void ChannelEdgeRouterRoutesTheAffectedEdgesOrthogonally()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode b = graph.CreateNode(new RectD(200, 150, 30, 30));
+			INode c = graph.CreateNode(new RectD(0, 300, 30, 30));
+			INode d = graph.CreateNode(new RectD(300, 0, 30, 30));
+			IEdge ab = graph.CreateEdge(a, b);
+			IEdge cd = graph.CreateEdge(c, d);
+			IEdge ac = graph.CreateEdge(a, c);
+			graph.AddBend(ac, new PointD(-60, 150), 0);
+
+			var data = new ChannelEdgeRouterData();
+			data.AffectedEdges.Items.Add(ab);
+			data.AffectedEdges.Items.Add(cd);
+			LayoutGraphAdapter.ApplyLayout(graph, new ChannelEdgeRouter(), data);
+
+			Assert.True(Orthogonal(ab) && Orthogonal(cd));
+			Assert.NotEmpty(ab.Bends);
+			Assert.False(PathCrosses(cd, a.Layout.ToRectD()) || PathCrosses(cd, b.Layout.ToRectD()));
+			// the edge that is not affected keeps its slanted path
+			Assert.Equal(new[] { new PointD(-60, 150) }, ac.Bends.Select(p => new PointD(p.Location.X, p.Location.Y)).ToArray());
+		}
+		[Fact]
+		public void BusRouterGivesEachBusItsOwnBackboneAndLeavesEdgesOutsideTheScope()
+		{
+			var graph = new DefaultGraph();
+			INode hub = graph.CreateNode(new RectD(150, 0, 60, 30));
+			INode[] leaves = Enumerable.Range(0, 4).Select(i => graph.CreateNode(new RectD(i * 100, 200, 60, 30))).ToArray();
+			IEdge[] edges = leaves.Select(l => graph.CreateEdge(hub, l)).ToArray();
+			INode other = graph.CreateNode(new RectD(500, 0, 30, 30));
+			IEdge untouched = graph.CreateEdge(other, leaves[3]);
+			graph.AddBend(untouched, new PointD(600, 100), 0);
+
+			var data = new BusRouterData();
+			for (int i = 0; i < edges.Length; i++)
+			{
+				data.EdgeDescriptors.Mapper[edges[i]] = new BusDescriptor(i < 2 ? "left" : "right");
+				data.AffectedEdges.Items.Add(edges[i]);
+			}
+			LayoutGraphAdapter.ApplyLayout(graph, new BusRouter { Scope = Scope.RouteAffectedEdges }, data);
+
+			Assert.All(edges, e => Assert.True(Orthogonal(e)));
+			Assert.Equal(new[] { new PointD(600, 100) }, untouched.Bends.Select(p => new PointD(p.Location.X, p.Location.Y)).ToArray());
+			// the edges of one bus leave the hub together along one backbone, the other bus along another
+			Assert.Equal(Path(edges[0])[1], Path(edges[1])[1]);
+			Assert.Equal(Path(edges[2])[1], Path(edges[3])[1]);
+			Assert.NotEqual(Path(edges[0])[1].X, Path(edges[2])[1].X);
+		}
 	}
 }
