@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 using zaldaNia.Algorithms;
@@ -60,7 +61,11 @@ namespace Algorithms.Tests
 		}
 			private static bool Overlap(IOrientedRectangle a, IOrientedRectangle b)
 		{
-			RectD r = a.GetBounds(), s = b.GetBounds();
+			return Overlap(a.GetBounds(), b.GetBounds());
+		}
+
+		private static bool Overlap(RectD r, RectD s)
+		{
 			return r.X < s.X + s.Width && s.X < r.X + r.Width && r.Y < s.Y + s.Height && s.Y < r.Y + r.Height;
 		}
 
@@ -476,6 +481,58 @@ namespace Algorithms.Tests
 			Assert.Equal(Path(edges[0])[1], Path(edges[1])[1]);
 			Assert.Equal(Path(edges[2])[1], Path(edges[3])[1]);
 			Assert.NotEqual(Path(edges[0])[1].X, Path(edges[2])[1].X);
+		}
+		/// <summary>An edge label model with five places along the line between the edge's ports, above it.</summary>
+		private sealed class AlongEdgeLabelModel : ILabelModel, ILabelModelParameterProvider, ILookup
+		{
+			internal static readonly AlongEdgeLabelModel Instance = new AlongEdgeLabelModel();
+			private readonly ILabelModelParameter[] places;
+
+			private AlongEdgeLabelModel()
+			{
+				places = new[] { 0.1, 0.3, 0.5, 0.7, 0.9 }.Select(r => (ILabelModelParameter) new Place(this, r)).ToArray();
+			}
+
+			internal sealed class Place : ILabelModelParameter
+			{
+				internal Place(ILabelModel model, double ratio) { Model = model; Ratio = ratio; }
+				public ILabelModel Model { get; private set; }
+				public double Ratio { get; private set; }
+			}
+
+			public IOrientedRectangle GetGeometry(ILabel label, ILabelModelParameter parameter)
+			{
+				var edge = (IEdge) label.Owner;
+				PointD s = edge.SourcePort.GetLocation(), t = edge.TargetPort.GetLocation();
+				double r = ((Place) parameter).Ratio;
+				double x = s.X + (t.X - s.X) * r - label.PreferredSize.Width / 2, y = s.Y + (t.Y - s.Y) * r - 2;
+				return OrientedRectangle.CreateImmutable(x, y, label.PreferredSize.Width, label.PreferredSize.Height, 0, -1);
+			}
+
+			public ILookup GetContext(ILabel label, ILabelModelParameter parameter) { return this; }
+			public ILabelModelParameter CreateDefaultParameter() { return places[2]; }
+			public IEnumerable<ILabelModelParameter> GetParameters(ILabel label, ILabelModel model) { return places; }
+			public object Lookup(Type type) { return type.IsInstanceOfType(this) ? this : null; }
+		}
+
+		[Fact]
+		public void GenericLabelingPlacesEdgeLabelsAtFreePlacesTheirModelOffers()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode b = graph.CreateNode(new RectD(400, 0, 30, 30));
+			// a node right above the middle of the edge
+			INode c = graph.CreateNode(new RectD(180, -40, 70, 30));
+			IEdge ab = graph.CreateEdge(a, b);
+			ILabel first = graph.AddLabel(ab, "first", AlongEdgeLabelModel.Instance.CreateDefaultParameter(), new SizeD(40, 12));
+			ILabel second = graph.AddLabel(ab, "second", AlongEdgeLabelModel.Instance.CreateDefaultParameter(), new SizeD(40, 12));
+			Assert.True(Overlap(first.GetLayout(), second.GetLayout()));
+
+			LayoutGraphAdapter.ApplyLayout(graph, new GenericLabeling(), new LabelingData());
+
+			Assert.IsType<AlongEdgeLabelModel.Place>(first.LayoutParameter);
+			Assert.False(Overlap(first.GetLayout(), second.GetLayout()));
+			Assert.All(new[] { first, second }, l => Assert.False(Overlap(l.GetLayout().GetBounds(), c.Layout.ToRectD())));
 		}
 	}
 }

@@ -256,11 +256,18 @@ namespace zaldaNia.Graph
     public object Tag { get; set; }
 
     /// <summary>
-    /// Returns this label for the types it implements, otherwise <c>null</c>.
+    /// Returns this label for the types it implements, else what the model of its layout
+    /// parameter gives (e.g. its <see cref="ILabelModelParameterProvider"/> and
+    /// <see cref="ILabelModelParameterFinder"/>, which the layout's label adapters ask the label
+    /// for), otherwise <c>null</c>.
     /// </summary>
     public virtual object Lookup(Type type)
     {
-      return type.IsInstanceOfType(this) ? this : null;
+      if (type.IsInstanceOfType(this))
+      {
+        return this;
+      }
+      return LayoutParameter != null ? LayoutParameter.Model.Lookup(type) : null;
     }
 
     /// <inheritdoc/>
