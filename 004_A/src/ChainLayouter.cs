@@ -43,7 +43,7 @@ internal class ChainLayouter : SeriesParallelRouter
 		if (context.IsIntegratedEdgeLabeling())
 		{
 			new EdgeLabelPlacer2(middle, graph, context.NodeInfoMap(), context.EdgeInfos())
-				.ArrangeEdgeLabels(middleBounds, context, upper.TargetEndPoints(), lower.SourceEndPoints());
+				.ArrangeEdgeLabels(middleBounds, context, lower.SourceEndPoints(), upper.TargetEndPoints());
 		}
 
 		// A part that is a single edge has no extent of its own; it is routed when the terminal at

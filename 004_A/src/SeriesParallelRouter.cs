@@ -152,7 +152,7 @@ internal abstract class SeriesParallelRouter : INodeLocator
     if (integratedLabeling)
     {
       EdgeLabelPlacer2 labelPlacer = new EdgeLabelPlacer2(node1, graph, context.NodeInfoMap(), context.EdgeInfos());
-      labelPlacer.ArrangeEdgeLabels(info1, context, null, port_constraints.SourceEndPoints());
+      labelPlacer.ArrangeEdgeLabels(info1, context, port_constraints.SourceEndPoints(), null);
     }
     // compute desired edge length
     spacing = ComputeSpacing(port_constraints.SourceEndPoints(), graph, true, context, info1);
@@ -170,7 +170,7 @@ internal abstract class SeriesParallelRouter : INodeLocator
     if (integratedLabeling)
     {
       EdgeLabelPlacer2 labelPlacer = new EdgeLabelPlacer2(node2, graph, context.NodeInfoMap(), context.EdgeInfos());
-      labelPlacer.ArrangeEdgeLabels(info2, context, port_constraints.TargetEndPoints(), null);
+      labelPlacer.ArrangeEdgeLabels(info2, context, null, port_constraints.TargetEndPoints());
     }
     // compute desired edge length
     spacing = ComputeSpacing(port_constraints.TargetEndPoints(), graph, false, context, info2);
