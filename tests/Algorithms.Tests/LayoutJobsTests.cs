@@ -15,6 +15,10 @@ using zaldaNia.Layout.Tabular;
 
 namespace Algorithms.Tests
 {
+	// 004 has an internal LayoutGraphAdapter of its own in the global namespace (the circular
+	// layout's partition graph), which the global namespace would find first.
+	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
+
 	/// <summary>
 	/// Issues 9 and 10: tabular, labeling, organic and parallel edge routing, recursive group and
 	/// partition grid jobs run on an IGraph through LayoutGraphAdapter.ApplyLayout, behind the
