@@ -9,8 +9,7 @@ using zaldaNia.Layout.Grouping;
 
 namespace Algorithms.Tests
 {
-  // 004 has an internal LayoutGraphAdapter of its own in the global namespace (the circular
-  // layout's partition graph), which the global namespace would find first.
+  // 004's internal global LayoutGraphAdapter would hide 003's otherwise.
   using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
 
   /// <summary>
