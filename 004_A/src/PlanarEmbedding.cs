@@ -145,9 +145,6 @@ internal class PlanarEmbedding
     /// <summary>
     /// Circular counterpart of GetNextEdgeAroundNode: before the first out-edge comes the last.
     /// </summary>
-    // RouteCompactor calls the method above under the numbered name of its declaration order.
-    internal zaldaNia.Algorithms.Edge vmethod_16(zaldaNia.Algorithms.Edge edge) => GetNextEdgeAroundNode(edge);
-
     public virtual zaldaNia.Algorithms.Edge GetPrevEdgeAroundNode(zaldaNia.Algorithms.Edge edge)
     {
         zaldaNia.Algorithms.Edge prevOutEdge = edge.PrevOutEdge;
