@@ -8,7 +8,8 @@ using zaldaNia.Layout.Router;
 
 namespace Algorithms.Tests
 {
-	// 004's internal global LayoutGraphAdapter would hide 003's otherwise.
+	// 004 has an internal LayoutGraphAdapter of its own in the global namespace (the circular
+	// layout's partition graph), which the global namespace would find first.
 	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
 
 	/// <summary>
