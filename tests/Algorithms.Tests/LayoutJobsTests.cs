@@ -534,5 +534,26 @@ namespace Algorithms.Tests
 			Assert.False(Overlap(first.GetLayout(), second.GetLayout()));
 			Assert.All(new[] { first, second }, l => Assert.False(Overlap(l.GetLayout().GetBounds(), c.Layout.ToRectD())));
 		}
+		[Fact]
+		public void ChannelEdgeRouterHonoursPortConstraints()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode b = graph.CreateNode(new RectD(200, 150, 30, 30));
+			IEdge ab = graph.CreateEdge(a, b);
+
+			// leave a at its bottom, reach b at its left side
+			var data = new ChannelEdgeRouterData();
+			data.SourcePortConstraints.Mapper[ab] = PortConstraint.Create(PortSide.South);
+			data.TargetPortConstraints.Mapper[ab] = PortConstraint.Create(PortSide.West);
+			LayoutGraphAdapter.ApplyLayout(graph, new ChannelEdgeRouter(), data);
+
+			PointD[] path = Path(ab);
+			Assert.True(Orthogonal(ab));
+			Assert.Equal(a.Layout.Y + a.Layout.Height, path[0].Y, 6);
+			Assert.Equal(path[0].X, path[1].X, 6);
+			Assert.Equal(b.Layout.X, path.Last().X, 6);
+			Assert.Equal(path.Last().Y, path[path.Length - 2].Y, 6);
+		}
 	}
 }
