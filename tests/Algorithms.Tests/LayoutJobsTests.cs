@@ -20,9 +20,9 @@ namespace Algorithms.Tests
 	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
 
 	/// <summary>
-	/// Issues 9 and 10: tabular, labeling, organic and parallel edge routing, recursive group and
-	/// partition grid jobs run on an IGraph through LayoutGraphAdapter.ApplyLayout, behind the
-	/// licence check.
+	/// Issues 9 and 10: tabular, labeling, organic, parallel, bus and channel edge routing,
+	/// recursive group and partition grid jobs run on an IGraph through
+	/// LayoutGraphAdapter.ApplyLayout, behind the licence check.
 	/// </summary>
 	[Collection("Licence")]
 	public partial class LayoutJobsTests : IDisposable
