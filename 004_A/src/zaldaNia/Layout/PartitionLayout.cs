@@ -261,8 +261,8 @@ namespace zaldaNia.Layout
 		    else
 		    {
 			    ChannelEdgeRouter.ScopedRouteStage pathFinder = new ChannelEdgeRouter.ScopedRouteStage();
-			    pathFinder.vmethod_51(ChannelSearchMode.Low);
-			    pathFinder.vmethod_49(0.75);
+			    pathFinder.PortAssignmentStyle = LevelSetting.Low;
+			    pathFinder.CompactnessFactor = 0.75;
 			    this.channelRouter = new ChannelEdgeRouter();
 			    this.channelRouter.PathFinderStrategy = pathFinder;
 		    }
