@@ -151,5 +151,36 @@ namespace Algorithms.Tests
 				LicenseChecker.Result = null;
 			}
 		}
+
+		[Fact]
+		public void TreeReductionStageLetsTreeLayoutLayOutAGraphThatIsNotATree()
+		{
+			License();
+			try
+			{
+				INode root;
+				INode[] children;
+				INode[] grandChildren;
+				DefaultGraph graph = Tree(out root, out children, out grandChildren);
+				// an extra edge closes a cycle; the stage hides it while the tree is laid out
+				IEdge extra = graph.CreateEdge(children[2], grandChildren[2]);
+
+				var layout = new TreeLayout();
+				layout.PrependStage(new TreeReductionStage());
+				LayoutGraphAdapter.ApplyLayout(graph, layout, new TreeLayoutData().CombineWith(new TreeReductionStageData()));
+
+				// the node with two parents lies below both; every other child below its parent
+				foreach (IEdge edge in graph.Edges)
+				{
+					Assert.True(edge.GetTargetNode().Layout.Y >= edge.GetSourceNode().Layout.Y + 30);
+				}
+				AssertNoOverlaps(graph);
+				Assert.Contains(extra, graph.Edges);
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
 	}
 }
