@@ -1,43 +1,62 @@
 /// <summary>
-/// Ties two segments of a <see cref="LabelBox"/> together: the partner should not lie more than
-/// the distance before the owner, so compaction pulls the pair close.
+/// A maximum distance between two segments of a <see cref="LabelBox"/>: the second, later segment
+/// may lie at most the distance after the first. With a minimum distance of the same value, as for
+/// a node of fixed size, the two are held exactly that far apart.
 /// </summary>
+/// <remarks>
+/// The steps read the pair from the two ends. <see cref="OwnerSegment"/> and
+/// <see cref="PartnerSegment"/> are the first and the second segment, in the direction of the
+/// constraint edge between them. <see cref="GetOwner"/> and <see cref="GetPartner"/> are the
+/// second and the first: the later segment owns the bound and pulls its partner after it.
+/// </remarks>
 internal class SeparationConstraint
 {
-  private Segment2 owner;
-  private Segment2 partner;
+  private Segment2 first;
+  private Segment2 second;
   private double distance;
 
-  public SeparationConstraint(Segment2 owner, Segment2 partner, double distance)
+  public SeparationConstraint(Segment2 first, Segment2 second, double distance)
   {
-    this.owner = owner;
-    this.partner = partner;
+    this.first = first;
+    this.second = second;
     this.distance = distance;
   }
 
+  /// <summary>
+  /// The second segment; the first may lie at most the distance before it.
+  /// </summary>
   public virtual Segment2 GetOwner()
   {
-    return this.owner;
+    return this.second;
   }
 
+  /// <summary>
+  /// The first segment.
+  /// </summary>
+  public virtual Segment2 GetPartner()
+  {
+    return this.first;
+  }
+
+  /// <summary>
+  /// The first segment, the source of the constraint edge to the second.
+  /// </summary>
   public virtual Segment2 OwnerSegment
   {
     get
     {
-      return this.owner;
+      return this.first;
     }
   }
 
-  public virtual Segment2 GetPartner()
-  {
-    return this.partner;
-  }
-
+  /// <summary>
+  /// The second segment, the target of the constraint edge from the first.
+  /// </summary>
   public virtual Segment2 PartnerSegment
   {
     get
     {
-      return this.partner;
+      return this.second;
     }
   }
 

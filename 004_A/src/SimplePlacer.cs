@@ -18,9 +18,9 @@ internal class SimplePlacer : ILabelAligner
   /// lengths is dual to a maximum-cost flow whose balance at each node is its weighted in-degree
   /// minus its weighted out-degree. Each flow is written as capacity minus a reversed flow with the
   /// minimum length as cost, which turns it into a minimum-cost flow; the capacity, total weight
-  /// plus 1, is above any flow the dual can need. A separation constraint adds an edge from the
-  /// partner to the owner whose cost is its distance, bounding how far the owner lies after the
-  /// partner.
+  /// plus 1, is above any flow the dual can need. A separation constraint adds an edge from its
+  /// first to its second segment whose cost is its distance; that edge is not reversed, so its
+  /// potentials bound how far the second lies after the first.
   /// </summary>
   public virtual void AssignLayers(LabelBox box)
   {
@@ -60,9 +60,9 @@ internal class SimplePlacer : ILabelAligner
       Node node = nodeCursor.Node;
       Segment2 segment = box.GetSegmentOfConstraintNode(node);
       SeparationConstraint constraint = box.GetSeparationConstraint(segment);
-      if (constraint != null && (object) constraint.GetOwner() == (object) segment)
+      if (constraint != null && (object) constraint.OwnerSegment == (object) segment)
       {
-        Edge edge = graph.CreateEdge(constraint.GetPartner().SourceNode, segment.SourceNode);
+        Edge edge = graph.CreateEdge(segment.SourceNode, constraint.PartnerSegment.SourceNode);
         costs.SetInt((object) edge, LangSupport.TruncateToInt(constraint.GetDistance()));
         separationEdges.Add((object) edge);
       }

@@ -103,6 +103,45 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void BoxStyleGrowsANodeWithMoreThanFourEdgesIntoABox()
+		{
+			License();
+			try
+			{
+				// the hub has six edges, more than a point node has sides for
+				var graph = new DefaultGraph();
+				INode hub = graph.CreateNode(new RectD(0, 0, 30, 30));
+				var leaves = Enumerable.Range(0, 6).Select(i => graph.CreateNode(new RectD(0, 0, 30, 30))).ToArray();
+				foreach (INode leaf in leaves)
+				{
+					graph.CreateEdge(hub, leaf);
+				}
+				graph.CreateEdge(leaves[0], leaves[1]);
+
+				LayoutGraphAdapter.ApplyLayout(graph, new OrthogonalLayout { LayoutStyle = LayoutStyle.Box }, new OrthogonalLayoutData());
+
+				foreach (INode leaf in leaves)
+				{
+					Assert.True(hub.Layout.Width * hub.Layout.Height > leaf.Layout.Width * leaf.Layout.Height,
+						"hub " + hub.Layout.ToRectD() + " is not larger than " + leaf.Layout.ToRectD());
+				}
+				foreach (IEdge edge in graph.Edges)
+				{
+					List<PointD> points = Path(edge);
+					for (int i = 1; i < points.Count; i++)
+					{
+						Assert.True(System.Math.Abs(points[i - 1].X - points[i].X) < 1e-6 || System.Math.Abs(points[i - 1].Y - points[i].Y) < 1e-6);
+					}
+				}
+				AssertNoOverlaps(graph);
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		[Fact]
 		public void TreeLayoutPutsEachChildBelowItsParentWithoutOverlaps()
 		{
 			License();
