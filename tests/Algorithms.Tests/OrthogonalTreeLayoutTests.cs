@@ -169,6 +169,35 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void TreeLayoutDataNodePlacerStacksTheRootsChildrenOnBothSides()
+		{
+			License();
+			try
+			{
+				INode root;
+				INode[] children;
+				INode[] grandChildren;
+				DefaultGraph graph = Tree(out root, out children, out grandChildren);
+				var data = new TreeLayoutData();
+				data.NodePlacers.Mapper[root] = new LeftRightNodePlacer();
+
+				LayoutGraphAdapter.ApplyLayout(graph, new TreeLayout(), data);
+
+				// the default placer puts siblings in one row; this one stacks them left and right
+				double rootCenter = root.Layout.X + root.Layout.Width / 2;
+				Assert.True(children.Select(child => child.Layout.Y).Distinct().Count() > 1);
+				Assert.Contains(children, child => child.Layout.X + child.Layout.Width <= rootCenter);
+				Assert.Contains(children, child => child.Layout.X >= rootCenter);
+				Assert.All(children, child => Assert.True(child.Layout.Y >= root.Layout.Y + root.Layout.Height));
+				AssertNoOverlaps(graph);
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		[Fact]
 		public void TreeLayoutRejectsAGraphThatIsNotATree()
 		{
 			License();
