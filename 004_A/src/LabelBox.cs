@@ -70,11 +70,6 @@ internal class LabelBox
     return this.segments.Cursor();
   }
 
-  public virtual int GetSegmentCount()
-  {
-    return this.segments.Count;
-  }
-
   /// <summary>
   /// The segment that the given node of the shape graph belongs to.
   /// </summary>

@@ -9,9 +9,6 @@ using zaldaNia.Algorithms.Geometry;
 /// </summary>
 internal class OrthogonalRouter
 {
-  public const int PostProcessCompact = 0;
-  public const int PostProcessSimplex = 1;
-  public const int PostProcessSimplexWithCompaction = 2;
   public const int PostProcessNone = 3;
 
   private OrthogonalShapeGraph shapeGraph;
@@ -41,21 +38,14 @@ internal class OrthogonalRouter
     this.placer = placer;
   }
 
-  public virtual int vmethod_5()
-  {
-    return this.postProcessMode;
-  }
-
   public virtual void vmethod_6(int mode)
   {
     this.postProcessMode = mode;
   }
 
-  public virtual bool vmethod_9()
-  {
-    return this.inverted;
-  }
-
+  /// <summary>
+  /// Recorded as given; the positions do not depend on it.
+  /// </summary>
   public virtual void vmethod_10(bool inverted)
   {
     this.inverted = inverted;
