@@ -1,29 +1,32 @@
+using System.Collections.Generic;
 using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
 
 namespace zaldaNia.Layout.Router.Polyline
 {
   /// <summary>
-  /// Stores with every new cell of the partition the nodes that lie within the minimum node to
-  /// edge distance of it, under <see cref="PartitionCellKeys.NodesInNodeToEdgeDistanceKey" />: the
-  /// nodes whose bounds, grown by that distance (and by their halo) on every side, overlap the cell.
+  /// Puts the band around every node that edges should keep clear of into the partition: an
+  /// obstacle with the node's bounds grown on every side by the minimum node to edge distance and
+  /// the node's halo. The partition's cells then end where the bands end, and every new cell gets
+  /// the nodes whose band covers it under <see cref="PartitionCellKeys.NodesInNodeToEdgeDistanceKey" />.
   /// </summary>
   internal class ObstacleChangeListener : GraphPartitionExtensionAdapter
   {
-    private ObjectArrayList nodes;
-    private ObjectArrayList boxes;
-
     public override void PreparePartition(PathSearchConfiguration configuration, GraphPartition graphPartition)
     {
       base.PreparePartition(configuration, graphPartition);
       LayoutGraph graph = configuration.Graph;
       double distance = configuration.EdgeRouter.MinimumNodeToEdgeDistance;
       IDataProvider halos = graph.GetDataProvider(NodeHalo.NodeHaloDpKey);
-      nodes = new ObjectArrayList();
-      boxes = new ObjectArrayList();
       for (INodeCursor nc = graph.GetNodeCursor(); nc.Ok; nc.Next())
       {
         Node node = nc.Node;
+        DistanceBand band = new DistanceBand(node);
+        // A band registered before (e.g. by a second instance of this listener) is kept.
+        if (graphPartition.GetObstacle(band) != null)
+        {
+          continue;
+        }
         YRectangle box = graph.GetBoundingBox(node);
         double top = distance, left = distance, bottom = distance, right = distance;
         NodeHalo halo = halos != null ? (NodeHalo)halos.Get(node) : null;
@@ -34,36 +37,49 @@ namespace zaldaNia.Layout.Router.Polyline
           bottom += halo.bottom;
           right += halo.right;
         }
-        nodes.Add(node);
-        boxes.Add(new YRectangle(box.X - left, box.Y - top, box.Width + left + right, box.Height + top + bottom));
+        graphPartition.CreateObstacle(new YRectangle(box.X - left, box.Y - top, box.Width + left + right, box.Height + top + bottom), band);
       }
-    }
-
-    public override void CleanUp()
-    {
-      base.CleanUp();
-      nodes = null;
-      boxes = null;
     }
 
     public override void OnCellCreated(PartitionCell createdCell)
     {
-      ObjectArrayList result = new ObjectArrayList();
-      if (nodes != null)
+      ObjectArrayList nodes = new ObjectArrayList();
+      IObstaclePartition partition = createdCell.Partition as IObstaclePartition;
+      if (partition != null)
       {
-        YRectangle cell = createdCell.Bounds;
-        for (int i = 0; i < nodes.Count; i++)
+        IList<object> obstacles = partition.GetObstacles(createdCell);
+        for (int i = 0; i < obstacles.Count; i++)
         {
-          YRectangle box = (YRectangle)boxes[i];
-          // Overlapping with some area, not only touching a border.
-          if (box.X < cell.X + cell.Width && cell.X < box.X + box.Width
-              && box.Y < cell.Y + cell.Height && cell.Y < box.Y + box.Height)
+          DistanceBand band = ((Obstacle)obstacles[i]).Data as DistanceBand;
+          if (band != null && !nodes.Contains(band.Node))
           {
-            result.Add(nodes[i]);
+            nodes.Add(band.Node);
           }
         }
       }
-      createdCell.PutData(PartitionCellKeys.NodesInNodeToEdgeDistanceKey, result);
+      createdCell.PutData(PartitionCellKeys.NodesInNodeToEdgeDistanceKey, nodes);
+    }
+
+    /// <summary>The data of the band obstacle of a node; bands of the same node are equal.</summary>
+    internal sealed class DistanceBand
+    {
+      internal readonly Node Node;
+
+      internal DistanceBand(Node node)
+      {
+        Node = node;
+      }
+
+      public override bool Equals(object obj)
+      {
+        DistanceBand other = obj as DistanceBand;
+        return other != null && other.Node == Node;
+      }
+
+      public override int GetHashCode()
+      {
+        return Node.GetHashCode();
+      }
     }
   }
 }

@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using System.Linq;
+using zaldaNia.Algorithms;
+using Xunit;
+using zaldaNia.Geometry;
+using zaldaNia.Graph;
+using zaldaNia.Layout;
+using zaldaNia.Layout.Router;
+using zaldaNia.Layout.Router.Polyline;
+
+namespace Algorithms.Tests
+{
+  // 004's internal global LayoutGraphAdapter would hide 003's otherwise.
+  using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
+
+  /// <summary>The polyline EdgeRouter through LayoutGraphAdapter.ApplyLayout, behind the licence check.</summary>
+  [Collection("Licence")]
+  public class PolylineEdgeRouterTests
+  {
+    private static List<PointD> PathOf(IEdge edge)
+    {
+      var points = new List<PointD> { edge.SourcePort.GetLocation() };
+      points.AddRange(edge.Bends.Select(b => new PointD(b.Location.X, b.Location.Y)));
+      points.Add(edge.TargetPort.GetLocation());
+      return points;
+    }
+
+    // Whether the segment p-q passes through the inside of r (Liang-Barsky clipping).
+    private static bool Crosses(PointD p, PointD q, RectD r)
+    {
+      double t0 = 0, t1 = 1, dx = q.X - p.X, dy = q.Y - p.Y;
+      double[] pp = { -dx, dx, -dy, dy };
+      double[] qq = { p.X - r.X, r.X + r.Width - p.X, p.Y - r.Y, r.Y + r.Height - p.Y };
+      for (int i = 0; i < 4; i++)
+      {
+        if (pp[i] == 0) { if (qq[i] <= 0) return false; continue; }
+        double t = qq[i] / pp[i];
+        if (pp[i] < 0) t0 = System.Math.Max(t0, t); else t1 = System.Math.Min(t1, t);
+      }
+      return t1 - t0 > 1e-9;
+    }
+
+    [Fact]
+    public void AnEdgeIsRoutedAroundTheNodeInItsWay()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+      var graph = new DefaultGraph();
+      INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+      INode b = graph.CreateNode(new RectD(300, 0, 30, 30));
+      INode blocker = graph.CreateNode(new RectD(130, -40, 60, 110));
+      IEdge ab = graph.CreateEdge(a, b);
+
+      LayoutGraphAdapter.ApplyLayout(graph, new EdgeRouter(), new PolylineEdgeRouterData());
+
+      List<PointD> path = PathOf(ab);
+      Assert.True(path.Count > 2);
+      for (int i = 0; i + 1 < path.Count; i++)
+      {
+        Assert.False(Crosses(path[i], path[i + 1], blocker.Layout.ToRectD()));
+      }
+    }
+
+    [Fact]
+    public void TheDetourKeepsTheMinimumNodeToEdgeDistance()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+      var graph = new DefaultGraph();
+      INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+      INode b = graph.CreateNode(new RectD(300, 0, 30, 30));
+      INode blocker = graph.CreateNode(new RectD(130, -40, 60, 110));
+      IEdge ab = graph.CreateEdge(a, b);
+
+      LayoutGraphAdapter.ApplyLayout(graph, new EdgeRouter { MinimumNodeToEdgeDistance = 15 }, new PolylineEdgeRouterData());
+
+      // the blocker grown by the distance (less rounding) is still not crossed
+      RectD band = new RectD(130 - 14.9, -40 - 14.9, 60 + 29.8, 110 + 29.8);
+      List<PointD> path = PathOf(ab);
+      for (int i = 0; i + 1 < path.Count; i++)
+      {
+        Assert.False(Crosses(path[i], path[i + 1], band));
+      }
+    }
+
+    [Fact]
+    public void OnlyTheAffectedEdgesAreRouted()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+      var graph = new DefaultGraph();
+      INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+      INode b = graph.CreateNode(new RectD(300, 0, 30, 30));
+      graph.CreateNode(new RectD(130, -40, 60, 110));
+      INode c = graph.CreateNode(new RectD(0, 200, 30, 30));
+      INode d = graph.CreateNode(new RectD(300, 200, 30, 30));
+      IEdge ab = graph.CreateEdge(a, b);
+      IEdge cd = graph.CreateEdge(c, d);
+      graph.AddBend(cd, new PointD(15, 300), 0);
+      graph.AddBend(cd, new PointD(315, 300), 1);
+
+      var router = new EdgeRouter { Scope = Scope.RouteAffectedEdges };
+      var data = new PolylineEdgeRouterData();
+      data.AffectedEdges.Item = ab;
+      LayoutGraphAdapter.ApplyLayout(graph, router, data);
+
+      Assert.True(ab.Bends.Count > 0);
+      Assert.Equal(new[] { new PointD(15, 300), new PointD(315, 300) },
+                   cd.Bends.Select(p => new PointD(p.Location.X, p.Location.Y)).ToArray());
+    }
+  }
+}
