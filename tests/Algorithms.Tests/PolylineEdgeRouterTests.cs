@@ -4,6 +4,7 @@ using zaldaNia.Algorithms;
 using Xunit;
 using zaldaNia.Geometry;
 using zaldaNia.Graph;
+using zaldaNia.Graph.LabelModels;
 using zaldaNia.Layout;
 using zaldaNia.Layout.Router;
 using zaldaNia.Layout.Router.Polyline;
@@ -78,6 +79,32 @@ namespace Algorithms.Tests
       for (int i = 0; i + 1 < path.Count; i++)
       {
         Assert.False(Crosses(path[i], path[i + 1], band));
+      }
+    }
+
+    [Fact]
+    public void NodeLabelsAreAvoidedOnlyWhenConsidered()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+      var graph = new DefaultGraph();
+      INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+      INode b = graph.CreateNode(new RectD(300, 0, 30, 30));
+      INode c = graph.CreateNode(new RectD(140, -200, 40, 20));
+      // c's label hangs far below c, across the straight line from a to b
+      ILabel label = graph.AddLabel(c, "c", FreeLabelModel.Instance.CreateParameter(new PointD(0, 205)), new SizeD(40, 40));
+      IEdge ab = graph.CreateEdge(a, b);
+      RectD labelBounds = label.GetLayout().GetBounds();
+
+      LayoutGraphAdapter.ApplyLayout(graph, new EdgeRouter(), new PolylineEdgeRouterData());
+      List<PointD> straight = PathOf(ab);
+      LayoutGraphAdapter.ApplyLayout(graph, new EdgeRouter { ConsiderNodeLabels = true }, new PolylineEdgeRouterData());
+      List<PointD> detour = PathOf(ab);
+
+      Assert.Equal(2, straight.Count);
+      Assert.True(Crosses(straight[0], straight[1], labelBounds));
+      for (int i = 0; i + 1 < detour.Count; i++)
+      {
+        Assert.False(Crosses(detour[i], detour[i + 1], labelBounds));
       }
     }
 
