@@ -109,6 +109,28 @@ namespace Algorithms.Tests
     }
 
     [Fact]
+    public void PortConstraintsChooseTheSidesTheEdgeLeavesAndEntersBy()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+      var graph = new DefaultGraph();
+      INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+      INode b = graph.CreateNode(new RectD(300, 0, 30, 30));
+      IEdge ab = graph.CreateEdge(a, b);
+      var data = new PolylineEdgeRouterData();
+      data.SourcePortConstraints.Mapper[ab] = PortConstraint.Create(PortSide.North);
+      data.TargetPortConstraints.Mapper[ab] = PortConstraint.Create(PortSide.South);
+
+      LayoutGraphAdapter.ApplyLayout(graph, new EdgeRouter(), data);
+
+      List<PointD> path = PathOf(ab);
+      // out of a's top border upwards, into b's bottom border upwards
+      Assert.Equal(0, path[0].Y, 6);
+      Assert.True(path[1].Y < 0);
+      Assert.Equal(30, path[path.Count - 1].Y, 6);
+      Assert.True(path[path.Count - 2].Y > 30);
+    }
+
+    [Fact]
     public void OnlyTheAffectedEdgesAreRouted()
     {
       LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
