@@ -203,18 +203,23 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
-		public void SelfLoopIsRoutedOrthogonallyOutsideItsNode()
+		public void SelfLoopIsRoutedOrthogonallyOutsideItsNodeWithItsMinimumSegmentLengths()
 		{
 			var graph = Graph(2, out var n);
 			graph.CreateEdge(n[0], n[1]);
 			IEdge loop = graph.CreateEdge(n[1], n[1]);
+			var data = new HierarchicLayoutData();
+			data.EdgeLayoutDescriptors.Mapper[loop] = new EdgeLayoutDescriptor { MinimumFirstSegmentLength = 40, MinimumLastSegmentLength = 40 };
 
-			Run(graph, null);
+			Run(graph, data);
 
 			AssertOrthogonal(loop);
-			Assert.True(loop.Bends.Count >= 2);
 			RectD r = n[1].Layout.ToRectD();
 			Assert.All(loop.Bends, b => Assert.False(r.Contains(b.Location.ToPointD())));
+			var path = Path(loop);
+			Assert.True(path.Count >= 4);
+			Assert.True((path[1] - path[0]).VectorLength >= 40 - 1e-6);
+			Assert.True((path[path.Count - 1] - path[path.Count - 2]).VectorLength >= 40 - 1e-6);
 		}
 
 		[Fact]
@@ -280,6 +285,91 @@ namespace Algorithms.Tests
 			RectD left = n[1].Layout.X < n[2].Layout.X ? n[1].Layout.ToRectD() : n[2].Layout.ToRectD();
 			RectD right = n[1].Layout.X < n[2].Layout.X ? n[2].Layout.ToRectD() : n[1].Layout.ToRectD();
 			Assert.True(right.X - (left.X + left.Width) >= 120 - 1e-6, $"{left} {right}");
+		}
+
+		[Fact]
+		public void PortCandidateChoosesTheSideOfTheEdgeEnd()
+		{
+			var graph = Graph(2, out var n);
+			IEdge edge = graph.CreateEdge(n[0], n[1]);
+			var data = new HierarchicLayoutData();
+			data.SourcePortCandidates.Mapper[edge] = new List<PortCandidate> { PortCandidate.CreateCandidate(PortDirections.East) };
+
+			Run(graph, data);
+
+			Assert.Equal(n[0].Layout.X + n[0].Layout.Width, edge.SourcePort.GetLocation().X, 6);
+			AssertOrthogonal(edge);
+		}
+
+		[Fact]
+		public void PortGroupSharesOnePortAtTheSource()
+		{
+			var graph = Graph(4, out var n);
+			IEdge first = graph.CreateEdge(n[0], n[1]);
+			graph.CreateEdge(n[0], n[2]);
+			IEdge last = graph.CreateEdge(n[0], n[3]);
+			var data = new HierarchicLayoutData();
+			data.SourcePortGroupIds.Mapper[first] = "p";
+			data.SourcePortGroupIds.Mapper[last] = "p";
+
+			Run(graph, data);
+
+			Assert.Equal(first.SourcePort.GetLocation(), last.SourcePort.GetLocation());
+		}
+
+		[Fact]
+		public void BusEdgesLeaveTheRootOnOneSharedSegment()
+		{
+			var graph = Graph(7, out var n);
+			var edges = Enumerable.Range(1, 6).Select(i => graph.CreateEdge(n[0], n[i])).ToArray();
+			var data = new HierarchicLayoutData();
+			var bus = data.Buses.Add(new BusDescriptor());
+			foreach (var edge in edges)
+			{
+				bus.Items.Add(edge);
+			}
+
+			Run(graph, data);
+
+			Assert.Single(edges.Select(e => e.SourcePort.GetLocation()).Distinct());
+			Assert.Single(edges.Select(e => e.Bends.First().Location.X).Distinct());
+			// the children no longer fit one layer: the bus stacks them
+			Assert.True(n.Skip(1).Select(CenterY).Distinct().Count() > 1);
+		}
+
+		[Fact]
+		public void CriticalEdgePrioritiesDecideWhichCycleEdgeIsReversed()
+		{
+			var graph = Graph(3, out var n);
+			IEdge low = graph.CreateEdge(n[0], n[1]);
+			IEdge high1 = graph.CreateEdge(n[1], n[2]);
+			IEdge high2 = graph.CreateEdge(n[2], n[0]);
+			var data = new HierarchicLayoutData();
+			data.CriticalEdgePriorities.Mapper[high1] = 1;
+			data.CriticalEdgePriorities.Mapper[high2] = 1;
+
+			Run(graph, data);
+
+			// only the edge of lowest priority points upwards
+			Assert.True(CenterY(n[0]) > CenterY(n[1]));
+			Assert.True(CenterY(n[1]) < CenterY(n[2]) && CenterY(n[2]) < CenterY(n[0]));
+		}
+
+		[Fact]
+		public void ThickEdgesGetMoreRoomBetweenTheLayers()
+		{
+			var thin = Graph(3, out var a);
+			thin.CreateEdge(a[0], a[1]);
+			thin.CreateEdge(a[0], a[2]);
+			Run(thin, null);
+			var thick = Graph(3, out var b);
+			var data = new HierarchicLayoutData();
+			data.EdgeThickness.Mapper[thick.CreateEdge(b[0], b[1])] = 20;
+			data.EdgeThickness.Mapper[thick.CreateEdge(b[0], b[2])] = 20;
+
+			Run(thick, data);
+
+			Assert.True(CenterY(b[1]) - CenterY(b[0]) > CenterY(a[1]) - CenterY(a[0]));
 		}
 	}
 }
