@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 using zaldaNia.Algorithms;
@@ -19,9 +20,9 @@ namespace Algorithms.Tests
 	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
 
 	/// <summary>
-	/// Issues 9 and 10: tabular, labeling, organic and parallel edge routing, recursive group and
-	/// partition grid jobs run on an IGraph through LayoutGraphAdapter.ApplyLayout, behind the
-	/// licence check.
+	/// Issues 9 and 10: tabular, labeling, organic, parallel, bus and channel edge routing,
+	/// recursive group and partition grid jobs run on an IGraph through
+	/// LayoutGraphAdapter.ApplyLayout, behind the licence check.
 	/// </summary>
 	[Collection("Licence")]
 	public partial class LayoutJobsTests : IDisposable
@@ -60,7 +61,11 @@ namespace Algorithms.Tests
 		}
 			private static bool Overlap(IOrientedRectangle a, IOrientedRectangle b)
 		{
-			RectD r = a.GetBounds(), s = b.GetBounds();
+			return Overlap(a.GetBounds(), b.GetBounds());
+		}
+
+		private static bool Overlap(RectD r, RectD s)
+		{
 			return r.X < s.X + s.Width && s.X < r.X + r.Width && r.Y < s.Y + s.Height && s.Y < r.Y + r.Height;
 		}
 
@@ -392,6 +397,163 @@ namespace Algorithms.Tests
 			Assert.Null(graph.MapperRegistry.GetMapper<object, PartitionGrid>(PartitionGrid.PartitionGridDpKey));
 			configurator.Prepare(graph);
 			Assert.NotNull(configurator.Grid);
+		}
+
+		private static bool Orthogonal(IEdge edge)
+		{
+			PointD[] path = Path(edge);
+			for (int i = 0; i + 1 < path.Length; i++)
+			{
+				if (Math.Abs(path[i].X - path[i + 1].X) > 1e-6 && Math.Abs(path[i].Y - path[i + 1].Y) > 1e-6) return false;
+			}
+			return true;
+		}
+
+		[Fact]
+		public void BusRouterRoutesTheEdgesOfABusOrthogonallyAlongACommonBackbone()
+		{
+			var graph = new DefaultGraph();
+			INode hub = graph.CreateNode(new RectD(150, 0, 60, 30));
+			INode[] leaves = Enumerable.Range(0, 4).Select(i => graph.CreateNode(new RectD(i * 100, 200, 60, 30))).ToArray();
+			IEdge[] edges = leaves.Select(l => graph.CreateEdge(hub, l)).ToArray();
+
+			var data = new BusRouterData();
+			foreach (IEdge e in edges)
+			{
+				data.EdgeDescriptors.Mapper[e] = new BusDescriptor("bus");
+			}
+			LayoutGraphAdapter.ApplyLayout(graph, new BusRouter(), data);
+
+			Assert.All(edges, e => Assert.True(Orthogonal(e)));
+			// every edge runs along one horizontal backbone between the hub and the leaves
+			double[] backbones = edges.Select(e => Path(e).Skip(1).First().Y).Distinct().ToArray();
+			Assert.Single(backbones);
+			Assert.InRange(backbones[0], 30, 200);
+			Assert.All(edges, e => Assert.Equal(backbones[0], Path(e)[2].Y));
+		}
+
+		[Fact]
+		public void ChannelEdgeRouterRoutesTheAffectedEdgesOrthogonally()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode b = graph.CreateNode(new RectD(200, 150, 30, 30));
+			INode c = graph.CreateNode(new RectD(0, 300, 30, 30));
+			INode d = graph.CreateNode(new RectD(300, 0, 30, 30));
+			IEdge ab = graph.CreateEdge(a, b);
+			IEdge cd = graph.CreateEdge(c, d);
+			IEdge ac = graph.CreateEdge(a, c);
+			graph.AddBend(ac, new PointD(-60, 150), 0);
+
+			var data = new ChannelEdgeRouterData();
+			data.AffectedEdges.Items.Add(ab);
+			data.AffectedEdges.Items.Add(cd);
+			LayoutGraphAdapter.ApplyLayout(graph, new ChannelEdgeRouter(), data);
+
+			Assert.True(Orthogonal(ab) && Orthogonal(cd));
+			Assert.NotEmpty(ab.Bends);
+			Assert.False(PathCrosses(cd, a.Layout.ToRectD()) || PathCrosses(cd, b.Layout.ToRectD()));
+			// the edge that is not affected keeps its slanted path
+			Assert.Equal(new[] { new PointD(-60, 150) }, ac.Bends.Select(p => new PointD(p.Location.X, p.Location.Y)).ToArray());
+		}
+		[Fact]
+		public void BusRouterGivesEachBusItsOwnBackboneAndLeavesEdgesOutsideTheScope()
+		{
+			var graph = new DefaultGraph();
+			INode hub = graph.CreateNode(new RectD(150, 0, 60, 30));
+			INode[] leaves = Enumerable.Range(0, 4).Select(i => graph.CreateNode(new RectD(i * 100, 200, 60, 30))).ToArray();
+			IEdge[] edges = leaves.Select(l => graph.CreateEdge(hub, l)).ToArray();
+			INode other = graph.CreateNode(new RectD(500, 0, 30, 30));
+			IEdge untouched = graph.CreateEdge(other, leaves[3]);
+			graph.AddBend(untouched, new PointD(600, 100), 0);
+
+			var data = new BusRouterData();
+			for (int i = 0; i < edges.Length; i++)
+			{
+				data.EdgeDescriptors.Mapper[edges[i]] = new BusDescriptor(i < 2 ? "left" : "right");
+				data.AffectedEdges.Items.Add(edges[i]);
+			}
+			LayoutGraphAdapter.ApplyLayout(graph, new BusRouter { Scope = Scope.RouteAffectedEdges }, data);
+
+			Assert.All(edges, e => Assert.True(Orthogonal(e)));
+			Assert.Equal(new[] { new PointD(600, 100) }, untouched.Bends.Select(p => new PointD(p.Location.X, p.Location.Y)).ToArray());
+			// the edges of one bus leave the hub together along one backbone, the other bus along another
+			Assert.Equal(Path(edges[0])[1], Path(edges[1])[1]);
+			Assert.Equal(Path(edges[2])[1], Path(edges[3])[1]);
+			Assert.NotEqual(Path(edges[0])[1].X, Path(edges[2])[1].X);
+		}
+		/// <summary>An edge label model with five places along the line between the edge's ports, above it.</summary>
+		private sealed class AlongEdgeLabelModel : ILabelModel, ILabelModelParameterProvider, ILookup
+		{
+			internal static readonly AlongEdgeLabelModel Instance = new AlongEdgeLabelModel();
+			private readonly ILabelModelParameter[] places;
+
+			private AlongEdgeLabelModel()
+			{
+				places = new[] { 0.1, 0.3, 0.5, 0.7, 0.9 }.Select(r => (ILabelModelParameter) new Place(this, r)).ToArray();
+			}
+
+			internal sealed class Place : ILabelModelParameter
+			{
+				internal Place(ILabelModel model, double ratio) { Model = model; Ratio = ratio; }
+				public ILabelModel Model { get; private set; }
+				public double Ratio { get; private set; }
+			}
+
+			public IOrientedRectangle GetGeometry(ILabel label, ILabelModelParameter parameter)
+			{
+				var edge = (IEdge) label.Owner;
+				PointD s = edge.SourcePort.GetLocation(), t = edge.TargetPort.GetLocation();
+				double r = ((Place) parameter).Ratio;
+				double x = s.X + (t.X - s.X) * r - label.PreferredSize.Width / 2, y = s.Y + (t.Y - s.Y) * r - 2;
+				return OrientedRectangle.CreateImmutable(x, y, label.PreferredSize.Width, label.PreferredSize.Height, 0, -1);
+			}
+
+			public ILookup GetContext(ILabel label, ILabelModelParameter parameter) { return this; }
+			public ILabelModelParameter CreateDefaultParameter() { return places[2]; }
+			public IEnumerable<ILabelModelParameter> GetParameters(ILabel label, ILabelModel model) { return places; }
+			public object Lookup(Type type) { return type.IsInstanceOfType(this) ? this : null; }
+		}
+
+		[Fact]
+		public void GenericLabelingPlacesEdgeLabelsAtFreePlacesTheirModelOffers()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode b = graph.CreateNode(new RectD(400, 0, 30, 30));
+			// a node right above the middle of the edge
+			INode c = graph.CreateNode(new RectD(180, -40, 70, 30));
+			IEdge ab = graph.CreateEdge(a, b);
+			ILabel first = graph.AddLabel(ab, "first", AlongEdgeLabelModel.Instance.CreateDefaultParameter(), new SizeD(40, 12));
+			ILabel second = graph.AddLabel(ab, "second", AlongEdgeLabelModel.Instance.CreateDefaultParameter(), new SizeD(40, 12));
+			Assert.True(Overlap(first.GetLayout(), second.GetLayout()));
+
+			LayoutGraphAdapter.ApplyLayout(graph, new GenericLabeling(), new LabelingData());
+
+			Assert.IsType<AlongEdgeLabelModel.Place>(first.LayoutParameter);
+			Assert.False(Overlap(first.GetLayout(), second.GetLayout()));
+			Assert.All(new[] { first, second }, l => Assert.False(Overlap(l.GetLayout().GetBounds(), c.Layout.ToRectD())));
+		}
+		[Fact]
+		public void ChannelEdgeRouterHonoursPortConstraints()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode b = graph.CreateNode(new RectD(200, 150, 30, 30));
+			IEdge ab = graph.CreateEdge(a, b);
+
+			// leave a at its bottom, reach b at its left side
+			var data = new ChannelEdgeRouterData();
+			data.SourcePortConstraints.Mapper[ab] = PortConstraint.Create(PortSide.South);
+			data.TargetPortConstraints.Mapper[ab] = PortConstraint.Create(PortSide.West);
+			LayoutGraphAdapter.ApplyLayout(graph, new ChannelEdgeRouter(), data);
+
+			PointD[] path = Path(ab);
+			Assert.True(Orthogonal(ab));
+			Assert.Equal(a.Layout.Y + a.Layout.Height, path[0].Y, 6);
+			Assert.Equal(path[0].X, path[1].X, 6);
+			Assert.Equal(b.Layout.X, path.Last().X, 6);
+			Assert.Equal(path.Last().Y, path[path.Length - 2].Y, 6);
 		}
 	}
 }
