@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+using zaldaNia.Algorithms;
+using zaldaNia.Geometry;
+using zaldaNia.Graph;
+using zaldaNia.Layout;
+using zaldaNia.Layout.Grouping;
+using zaldaNia.Layout.Hierarchic;
+using zaldaNia.Layout.Multipage;
+using zaldaNia.Layout.Partial;
+
+namespace Algorithms.Tests
+{
+	// 004's internal global LayoutGraphAdapter would hide 003's otherwise.
+	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
+
+	/// <summary>
+	/// Issue 9: multi-page, partial and fix-group layouts run on an IGraph through
+	/// LayoutGraphAdapter.ApplyLayout, behind the licence check.
+	/// </summary>
+	[Collection("Licence")]
+	public class PartialMultiPageLayoutTests : IDisposable
+	{
+		public PartialMultiPageLayoutTests()
+		{
+			LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+		}
+
+		public void Dispose()
+		{
+			LicenseChecker.Result = null;
+		}
+
+		private static bool Overlap(INode a, INode b, double gap = 0)
+		{
+			RectD r = a.Layout.ToRectD(), s = b.Layout.ToRectD();
+			return r.X < s.X + s.Width + gap && s.X < r.X + r.Width + gap && r.Y < s.Y + s.Height + gap && s.Y < r.Y + r.Height + gap;
+		}
+
+		private sealed class Callback : ILayoutCallback
+		{
+			public MultiPageLayoutResult Result;
+			public void LayoutDone(MultiPageLayoutResult result) { Result = result; }
+		}
+
+		/// <summary>Multi-page data whose ids are the IGraph's own items.</summary>
+		private static MultiPageLayoutData IdData()
+		{
+			var data = new MultiPageLayoutData();
+			data.NodeIds.Delegate = n => n;
+			data.EdgeIds.Delegate = e => e;
+			data.NodeLabelIds.Delegate = l => l;
+			data.EdgeLabelIds.Delegate = l => l;
+			return data;
+		}
+
+		private static MultiPageLayoutResult RunMultiPage(IGraph graph, MultiPageLayoutData data)
+		{
+			var callback = new Callback();
+			var layout = new MultiPageLayout(new HierarchicLayout())
+			{
+				MaximumPageSize = new zaldaNia.Algorithms.Geometry.YDimension(400, 400),
+				LayoutCallback = callback,
+			};
+			LayoutGraphAdapter.ApplyLayout(graph, layout, data);
+			return callback.Result;
+		}
+
+		private static IEnumerable<(Node Node, INodeInfo Info)> Nodes(MultiPageLayoutResult result, int page)
+		{
+			LayoutGraph g = result.GetPage(page);
+			for (INodeCursor nc = g.GetNodeCursor(); nc.Ok; nc.Next())
+			{
+				yield return (nc.Node, result.GetNodeInfo(nc.Node));
+			}
+		}
+
+		[Fact]
+		public void MultiPageLayoutSplitsAChainIntoPagesJoinedByConnectors()
+		{
+			var graph = new DefaultGraph();
+			INode[] n = Enumerable.Range(0, 10).Select(i => graph.CreateNode(new RectD(0, 0, 150, 150))).ToArray();
+			for (int i = 0; i + 1 < n.Length; i++) graph.CreateEdge(n[i], n[i + 1]);
+			var before = n.Select(x => x.Layout.ToRectD()).ToArray();
+
+			MultiPageLayoutResult result = RunMultiPage(graph, IdData());
+
+			Assert.NotNull(result);
+			Assert.True(result.PageCount() > 1);
+			var normal = new List<object>();
+			for (int p = 0; p < result.PageCount(); p++)
+			{
+				var nodes = Nodes(result, p).ToList();
+				Assert.All(nodes, x => Assert.Equal(p, x.Info.PageNo));
+				normal.AddRange(nodes.Where(x => x.Info.Type == NodeType.Normal).Select(x => x.Info.Id));
+				// every page is cut from the chain, so each one holds a connector for its cut edges
+				Assert.Contains(nodes, x => x.Info.Type == NodeType.Connector);
+				// a page's drawing fits into the maximum page size
+				var box = LayoutGraphUtilities.GetBoundingBox(result.GetPage(p), result.GetPage(p).GetNodeCursor(), result.GetPage(p).GetEdgeCursor());
+				Assert.True(box.Width <= 400 + 1e-6 && box.Height <= 400 + 1e-6, box.ToString());
+			}
+			// each node of the IGraph lies on exactly one page, named by its own id
+			Assert.Equal(n.Cast<object>().OrderBy(x => Array.IndexOf(n, x)), normal.OrderBy(x => Array.IndexOf(n, x)));
+			// the IGraph itself is left as it was: the pages are separate graphs
+			Assert.Equal(before, n.Select(x => x.Layout.ToRectD()).ToArray());
+		}
+
+		[Fact]
+		public void PartialLayoutPlacesANewNodeWithoutMovingTheFixedOnes()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 40, 40));
+			INode b = graph.CreateNode(new RectD(200, 0, 40, 40));
+			INode c = graph.CreateNode(new RectD(100, 150, 40, 40));
+			graph.CreateEdge(a, b);
+			graph.CreateEdge(b, c);
+			INode added = graph.CreateNode(new RectD(10, 10, 40, 40));
+			graph.CreateEdge(added, c);
+			var fixedBefore = new[] { a, b, c }.Select(x => x.Layout.ToRectD()).ToArray();
+
+			var data = new PartialLayoutData();
+			data.AffectedNodes.Items.Add(added);
+			LayoutGraphAdapter.ApplyLayout(graph, new PartialLayout(), data);
+
+			Assert.Equal(fixedBefore, new[] { a, b, c }.Select(x => x.Layout.ToRectD()).ToArray());
+			Assert.Equal((40.0, 40.0), (added.Layout.Width, added.Layout.Height));
+			// the new node keeps the minimum node distance (15) to every fixed node
+			Assert.All(new[] { a, b, c }, x => Assert.False(Overlap(added, x, 15 - 1e-6), x.Layout.ToRectD() + " / " + added.Layout.ToRectD()));
+		}
+
+		[Fact]
+		public void FixGroupLayoutStageKeepsAFixedGroupsContentAsItWas()
+		{
+			var graph = new DefaultGraph();
+			INode group = graph.CreateGroupNode(null, new RectD(0, 0, 200, 200));
+			INode k1 = graph.CreateNode(group, new RectD(20, 20, 30, 30));
+			INode k2 = graph.CreateNode(group, new RectD(120, 130, 30, 30));
+			INode top = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode other = graph.CreateNode(new RectD(5, 5, 30, 30));
+			graph.CreateEdge(top, k1);
+			graph.CreateEdge(top, other);
+
+			var data = new FixGroupLayoutData();
+			data.FixedGroupNodes.Items.Add(group);
+			LayoutGraphAdapter.ApplyLayout(graph, new FixGroupLayoutStage(new HierarchicLayout()), data);
+
+			// the content keeps its offset to the group and to each other
+			Assert.Equal(new PointD(20, 20), k1.Layout.GetTopLeft() - group.Layout.GetTopLeft());
+			Assert.Equal(new PointD(100, 110), k2.Layout.GetTopLeft() - k1.Layout.GetTopLeft());
+			Assert.Equal((200.0, 200.0), (group.Layout.Width, group.Layout.Height));
+			// the rest is laid out around the fixed group
+			Assert.False(Overlap(group, top));
+			Assert.False(Overlap(group, other));
+			Assert.False(Overlap(top, other));
+		}
+	}
+}
