@@ -155,5 +155,66 @@ namespace Algorithms.Tests
 			Assert.False(Overlap(group, other));
 			Assert.False(Overlap(top, other));
 		}
+			[Fact]
+		public void MultiPageLayoutNeedsIdsForLabelsToo()
+		{
+			var graph = new DefaultGraph();
+			graph.CreateEdge(graph.CreateNode(new RectD(0, 0, 30, 30)), graph.CreateNode(new RectD(0, 0, 30, 30)));
+			var data = new MultiPageLayoutData();
+			data.NodeIds.Delegate = n => n;
+			data.EdgeIds.Delegate = e => e;
+
+			var e = Assert.Throws<ArgumentException>(() => RunMultiPage(graph, data));
+			Assert.Contains("NODE_LABEL_ID_DPKEY", e.Message);
+		}
+
+		[Fact]
+		public void MultiPageLayoutKeepsASmallGraphOnOnePageWithoutConnectors()
+		{
+			var graph = new DefaultGraph();
+			INode[] n = Enumerable.Range(0, 3).Select(i => graph.CreateNode(new RectD(0, 0, 30, 30))).ToArray();
+			graph.CreateEdge(n[0], n[1]);
+			graph.CreateEdge(n[1], n[2]);
+
+			MultiPageLayoutResult result = RunMultiPage(graph, IdData());
+
+			Assert.Equal(1, result.PageCount());
+			Assert.All(Nodes(result, 0), x => Assert.Equal(NodeType.Normal, x.Info.Type));
+			Assert.Equal(3, Nodes(result, 0).Count());
+		}
+
+		[Fact]
+		public void PartialLayoutWithoutAffectedItemsLaysOutTheWholeGraphWithItsCore()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 40, 40));
+			INode b = graph.CreateNode(new RectD(5, 5, 40, 40));
+			graph.CreateEdge(a, b);
+
+			LayoutGraphAdapter.ApplyLayout(graph, new PartialLayout(new HierarchicLayout()), new PartialLayoutData());
+
+			// the hierarchic core puts the target below the source
+			Assert.False(Overlap(a, b));
+			Assert.True(b.Layout.Y >= a.Layout.Y + a.Layout.Height);
+		}
+
+		[Fact]
+		public void FixGroupLayoutStageLetsTheCoreArrangeGroupsThatAreNotFixed()
+		{
+			var graph = new DefaultGraph();
+			INode group = graph.CreateGroupNode(null, new RectD(0, 0, 200, 200));
+			INode k1 = graph.CreateNode(group, new RectD(20, 20, 30, 30));
+			INode k2 = graph.CreateNode(group, new RectD(120, 130, 30, 30));
+			graph.CreateEdge(k2, k1);
+
+			var data = new FixGroupLayoutData();
+			data.FixedGroupNodes.Items.Clear();
+			LayoutGraphAdapter.ApplyLayout(graph, new FixGroupLayoutStage(new HierarchicLayout()), data);
+
+			// the hierarchic core now puts k1 below k2 inside the group
+			Assert.True(k1.Layout.Y >= k2.Layout.Y + k2.Layout.Height);
+			Assert.True(group.Layout.ToRectD().Contains(k1.Layout.GetCenter()));
+			Assert.True(group.Layout.ToRectD().Contains(k2.Layout.GetCenter()));
+		}
 	}
 }
