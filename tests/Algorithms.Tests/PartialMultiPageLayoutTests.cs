@@ -103,6 +103,26 @@ namespace Algorithms.Tests
 			}
 			// each node of the IGraph lies on exactly one page, named by its own id
 			Assert.Equal(n.Cast<object>().OrderBy(x => Array.IndexOf(n, x)), normal.OrderBy(x => Array.IndexOf(n, x)));
+			var pageOf = Enumerable.Range(0, result.PageCount()).SelectMany(p => Nodes(result, p)
+				.Where(x => x.Info.Type == NodeType.Normal).Select(x => (Node: (INode) x.Info.Id, Page: p))).ToDictionary(x => x.Node, x => x.Page);
+			// connectors come in pairs on two pages; each stands for the cut edge's end on the other page
+			int connectors = 0;
+			for (int p = 0; p < result.PageCount(); p++)
+			{
+				foreach (var c in Nodes(result, p).Where(x => x.Info.Type == NodeType.Connector))
+				{
+					connectors++;
+					INodeInfo partner = result.GetNodeInfo(c.Info.ReferencingNode);
+					Assert.Equal(NodeType.Connector, partner.Type);
+					Assert.NotEqual(p, partner.PageNo);
+					Assert.Same(c.Node, partner.ReferencingNode);
+					var represented = (INode) result.GetNodeInfo(c.Info.RepresentedNode).Id;
+					Assert.Equal(partner.PageNo, pageOf[represented]);
+					Assert.Contains(graph.EdgesAt(represented, AdjacencyTypes.All), e => pageOf[(INode) e.Opposite(represented)] == p);
+				}
+			}
+			// a cut chain of k pages has k - 1 cut edges, each with a connector at both ends
+			Assert.Equal(2 * (result.PageCount() - 1), connectors);
 			// the IGraph itself is left as it was: the pages are separate graphs
 			Assert.Equal(before, n.Select(x => x.Layout.ToRectD()).ToArray());
 		}
@@ -128,6 +148,35 @@ namespace Algorithms.Tests
 			Assert.Equal((40.0, 40.0), (added.Layout.Width, added.Layout.Height));
 			// the new node keeps the minimum node distance (15) to every fixed node
 			Assert.All(new[] { a, b, c }, x => Assert.False(Overlap(added, x, 15 - 1e-6), x.Layout.ToRectD() + " / " + added.Layout.ToRectD()));
+			// placed at the barycenter of its fixed neighbour c, away from where it was drawn at a
+			PointD center = added.Layout.GetCenter();
+			Assert.True((center - c.Layout.GetCenter()).VectorLength < (center - a.Layout.GetCenter()).VectorLength);
+		}
+
+		[Fact]
+		public void PartialLayoutFromSketchKeepsNewNodesWhereDrawnAndRoutesOrthogonally()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 40, 40));
+			INode c = graph.CreateNode(new RectD(400, 300, 40, 40));
+			graph.CreateEdge(a, c);
+			INode added = graph.CreateNode(new RectD(-300, 500, 40, 40));
+			IEdge edge = graph.CreateEdge(added, c);
+
+			var data = new PartialLayoutData();
+			data.AffectedNodes.Items.Add(added);
+			var layout = new PartialLayout { SubgraphPlacement = SubgraphPlacement.FromSketch, EdgeRoutingStrategy = EdgeRoutingStrategy.Orthogonal };
+			LayoutGraphAdapter.ApplyLayout(graph, layout, data);
+
+			Assert.Equal(new RectD(-300, 500, 40, 40), added.Layout.ToRectD());
+			Assert.Equal(new RectD(400, 300, 40, 40), c.Layout.ToRectD());
+			var path = new[] { edge.SourcePort.GetLocation() }.Concat(edge.Bends.Select(x => new PointD(x.Location.X, x.Location.Y)))
+				.Concat(new[] { edge.TargetPort.GetLocation() }).ToArray();
+			Assert.True(path.Length > 2);
+			for (int i = 0; i + 1 < path.Length; i++)
+			{
+				Assert.True(Math.Abs(path[i].X - path[i + 1].X) < 1e-6 || Math.Abs(path[i].Y - path[i + 1].Y) < 1e-6, string.Join(" ", path));
+			}
 		}
 
 		[Fact]
