@@ -188,7 +188,7 @@ namespace Algorithms.Tests
 			INode k2 = graph.CreateNode(group, new RectD(120, 130, 30, 30));
 			INode top = graph.CreateNode(new RectD(0, 0, 30, 30));
 			INode other = graph.CreateNode(new RectD(5, 5, 30, 30));
-			graph.CreateEdge(top, k1);
+			IEdge into = graph.CreateEdge(top, k1);
 			graph.CreateEdge(top, other);
 
 			var data = new FixGroupLayoutData();
@@ -203,6 +203,58 @@ namespace Algorithms.Tests
 			Assert.False(Overlap(group, top));
 			Assert.False(Overlap(group, other));
 			Assert.False(Overlap(top, other));
+			// the edge into the group ends at its own node again, at that node's center (ReRoute)
+			Assert.Same(k1, into.TargetPort.Owner);
+			Assert.Equal(k1.Layout.GetCenter(), into.TargetPort.GetLocation());
+		}
+
+		[Fact]
+		public void FixGroupLayoutStageRoutesEdgesIntoAFixedGroupAroundItsContentInAutoStyle()
+		{
+			var graph = new DefaultGraph();
+			INode group = graph.CreateGroupNode(null, new RectD(0, 0, 200, 200));
+			INode k1 = graph.CreateNode(group, new RectD(20, 150, 30, 30));
+			INode k2 = graph.CreateNode(group, new RectD(10, 60, 60, 40));
+			INode top = graph.CreateNode(new RectD(0, 0, 30, 30));
+			IEdge into = graph.CreateEdge(top, k1);
+
+			var data = new FixGroupLayoutData();
+			data.FixedGroupNodes.Items.Add(group);
+			var stage = new FixGroupLayoutStage(new HierarchicLayout()) { InterEdgeRoutingStyle = InterEdgeRoutingStyle.Auto };
+			LayoutGraphAdapter.ApplyLayout(graph, stage, data);
+
+			Assert.Equal(new PointD(-10, -90), k2.Layout.GetTopLeft() - k1.Layout.GetTopLeft());
+			Assert.Same(k1, into.TargetPort.Owner);
+			var path = new[] { into.SourcePort.GetLocation() }.Concat(into.Bends.Select(x => new PointD(x.Location.X, x.Location.Y)))
+				.Concat(new[] { into.TargetPort.GetLocation() }).ToArray();
+			Assert.True(k1.Layout.ToRectD().Contains(path[path.Length - 1]) || OnBorder(k1, path[path.Length - 1]), string.Join(" ", path));
+			// k2 lies between the group's top and k1, so the routed edge must bend around it
+			RectD k2r = k2.Layout.ToRectD();
+			for (int i = 0; i + 1 < path.Length; i++)
+			{
+				Assert.False(SegmentMeets(path[i], path[i + 1], k2r), string.Join(" ", path));
+			}
+		}
+
+		private static bool OnBorder(INode node, PointD p)
+		{
+			RectD r = node.Layout.ToRectD();
+			return p.X >= r.X - 1e-6 && p.X <= r.X + r.Width + 1e-6 && p.Y >= r.Y - 1e-6 && p.Y <= r.Y + r.Height + 1e-6;
+		}
+
+		/// <summary>Whether the segment from p to q meets the rectangle's inside (Liang-Barsky clipping).</summary>
+		private static bool SegmentMeets(PointD p, PointD q, RectD r)
+		{
+			double t0 = 0, t1 = 1, dx = q.X - p.X, dy = q.Y - p.Y;
+			double[] pp = { -dx, dx, -dy, dy };
+			double[] qq = { p.X - r.X, r.X + r.Width - p.X, p.Y - r.Y, r.Y + r.Height - p.Y };
+			for (int i = 0; i < 4; i++)
+			{
+				if (pp[i] == 0) { if (qq[i] <= 0) return false; continue; }
+				double t = qq[i] / pp[i];
+				if (pp[i] < 0) t0 = Math.Max(t0, t); else t1 = Math.Min(t1, t);
+			}
+			return t0 < t1;
 		}
 			[Fact]
 		public void MultiPageLayoutNeedsIdsForLabelsToo()
