@@ -317,5 +317,32 @@ namespace Algorithms.Tests
 			Assert.True(group.Layout.ToRectD().Contains(k1.Layout.GetCenter()));
 			Assert.True(group.Layout.ToRectD().Contains(k2.Layout.GetCenter()));
 		}
+			[Fact]
+		public void MultiPageLayoutWithStrictClusterSeparationKeepsClustersOnTheirOwnPages()
+		{
+			var graph = new DefaultGraph();
+			INode[] n = Enumerable.Range(0, 6).Select(i => graph.CreateNode(new RectD(0, 0, 30, 30))).ToArray();
+			for (int i = 0; i + 1 < n.Length; i++) graph.CreateEdge(n[i], n[i + 1]);
+			MultiPageLayoutData data = IdData();
+			// clusters {0, 2, 4} and {1, 3, 5}: the small graph would fit on one page
+			data.NodeClusterIds.Delegate = x => Array.IndexOf(n, x) % 2;
+
+			var callback = new Callback();
+			var layout = new MultiPageLayout(new HierarchicLayout())
+			{
+				MaximumPageSize = new zaldaNia.Algorithms.Geometry.YDimension(400, 400),
+				LayoutCallback = callback,
+				StrictClusterSeparation = true,
+			};
+			LayoutGraphAdapter.ApplyLayout(graph, layout, data);
+			MultiPageLayoutResult result = callback.Result;
+
+			Assert.True(result.PageCount() >= 2);
+			for (int p = 0; p < result.PageCount(); p++)
+			{
+				var clusters = Nodes(result, p).Where(x => x.Info.Type == NodeType.Normal).Select(x => Array.IndexOf(n, x.Info.Id) % 2).Distinct();
+				Assert.Single(clusters);
+			}
+		}
 	}
 }
