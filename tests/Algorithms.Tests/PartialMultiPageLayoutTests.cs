@@ -344,5 +344,31 @@ namespace Algorithms.Tests
 				Assert.Single(clusters);
 			}
 		}
+			[Fact]
+		public void PartialLayoutWithOnlyAffectedEdgesReroutesThemAndMovesNoNode()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 40, 40));
+			INode b = graph.CreateNode(new RectD(300, 200, 40, 40));
+			INode c = graph.CreateNode(new RectD(0, 200, 40, 40));
+			IEdge edge = graph.CreateEdge(a, b);
+			IEdge kept = graph.CreateEdge(a, c);
+			graph.AddBend(kept, new PointD(-50, 100), 0);
+
+			var data = new PartialLayoutData();
+			data.AffectedEdges.Items.Add(edge);
+			LayoutGraphAdapter.ApplyLayout(graph, new PartialLayout { EdgeRoutingStrategy = EdgeRoutingStrategy.Orthogonal }, data);
+
+			Assert.Equal(new[] { new RectD(0, 0, 40, 40), new RectD(300, 200, 40, 40), new RectD(0, 200, 40, 40) },
+				new[] { a, b, c }.Select(x => x.Layout.ToRectD()).ToArray());
+			Assert.Equal(new[] { new PointD(-50, 100) }, kept.Bends.Select(x => new PointD(x.Location.X, x.Location.Y)).ToArray());
+			var path = new[] { edge.SourcePort.GetLocation() }.Concat(edge.Bends.Select(x => new PointD(x.Location.X, x.Location.Y)))
+				.Concat(new[] { edge.TargetPort.GetLocation() }).ToArray();
+			Assert.NotEmpty(edge.Bends);
+			for (int i = 0; i + 1 < path.Length; i++)
+			{
+				Assert.True(Math.Abs(path[i].X - path[i + 1].X) < 1e-6 || Math.Abs(path[i].Y - path[i + 1].Y) < 1e-6, string.Join(" ", path));
+			}
+		}
 	}
 }
