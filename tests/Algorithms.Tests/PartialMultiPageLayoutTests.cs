@@ -370,5 +370,48 @@ namespace Algorithms.Tests
 				Assert.True(Math.Abs(path[i].X - path[i + 1].X) < 1e-6 || Math.Abs(path[i].Y - path[i + 1].Y) < 1e-6, string.Join(" ", path));
 			}
 		}
+			[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void MultiPageLayoutDrawsAHubOnOtherPagesAsProxiesReferringToIt(bool proxyReferences)
+		{
+			var graph = new DefaultGraph();
+			INode hub = graph.CreateNode(new RectD(0, 0, 60, 60));
+			foreach (var leaf in Enumerable.Range(0, 10).Select(i => graph.CreateNode(new RectD(0, 0, 120, 120))))
+				graph.CreateEdge(hub, leaf);
+
+			var callback = new Callback();
+			var layout = new MultiPageLayout(new HierarchicLayout())
+			{
+				MaximumPageSize = new zaldaNia.Algorithms.Geometry.YDimension(400, 400),
+				LayoutCallback = callback,
+				CreateProxyReferenceNodes = proxyReferences,
+			};
+			LayoutGraphAdapter.ApplyLayout(graph, layout, IdData());
+			MultiPageLayoutResult result = callback.Result;
+
+			var all = Enumerable.Range(0, result.PageCount()).SelectMany(p => Nodes(result, p)).ToList();
+			var original = Assert.Single(all, x => x.Info.Type == NodeType.Normal && x.Info.Id == (object) hub);
+			var proxies = all.Where(x => x.Info.Type == NodeType.Proxy).ToList();
+			Assert.NotEmpty(proxies);
+			foreach (var proxy in proxies)
+			{
+				Assert.NotEqual(original.Info.PageNo, proxy.Info.PageNo);
+				Assert.Same(hub, result.GetNodeInfo(proxy.Info.RepresentedNode).Id);
+				INodeInfo referred = result.GetNodeInfo(proxy.Info.ReferencingNode);
+				if (proxyReferences)
+				{
+					// the proxy refers to a reference node on the hub's page, which refers back to it
+					Assert.Equal(NodeType.ProxyReference, referred.Type);
+					Assert.Equal(original.Info.PageNo, referred.PageNo);
+					Assert.Same(proxy.Node, referred.ReferencingNode);
+				}
+				else
+				{
+					Assert.Same(original.Node, proxy.Info.ReferencingNode);
+				}
+			}
+			Assert.Equal(proxyReferences, all.Any(x => x.Info.Type == NodeType.ProxyReference));
+		}
 	}
 }
