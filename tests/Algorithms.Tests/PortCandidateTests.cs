@@ -5,6 +5,7 @@ using zaldaNia.Geometry;
 using zaldaNia.Graph;
 using zaldaNia.Layout;
 using zaldaNia.Layout.Hierarchic;
+using zaldaNia.Layout.Orthogonal;
 
 namespace Algorithms.Tests
 {
@@ -37,6 +38,46 @@ namespace Algorithms.Tests
 
         Assert.Equal(a.Layout.X, ab.SourcePort.GetLocation().X, 6);
         Assert.Equal(b.Layout.X + b.Layout.Width, ab.TargetPort.GetLocation().X, 6);
+      }
+      finally
+      {
+        LicenseChecker.Result = null;
+      }
+    }
+      [Fact]
+    public void CompactOrthogonalLayoutRoutesEveryEdgeOrthogonally()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+      try
+      {
+        var graph = new DefaultGraph();
+        var nodes = new List<INode>();
+        for (int i = 0; i < 8; i++) nodes.Add(graph.CreateNode(new RectD(i * 5, i * 3, 30, 30)));
+        // two squares joined by one edge, so the partition finder has parts to place and an edge between them
+        for (int i = 0; i < 4; i++)
+        {
+          graph.CreateEdge(nodes[i], nodes[(i + 1) % 4]);
+          graph.CreateEdge(nodes[4 + i], nodes[4 + (i + 1) % 4]);
+        }
+        graph.CreateEdge(nodes[0], nodes[4]);
+
+        LayoutGraphAdapter.ApplyLayout(graph, new CompactOrthogonalLayout());
+
+        foreach (IEdge edge in graph.Edges)
+        {
+          var path = new List<PointD> { edge.SourcePort.GetLocation() };
+          foreach (IBend bend in edge.Bends) path.Add(bend.Location.ToPointD());
+          path.Add(edge.TargetPort.GetLocation());
+          for (int i = 1; i < path.Count; i++)
+            Assert.True(System.Math.Abs(path[i].X - path[i - 1].X) < 1e-6 || System.Math.Abs(path[i].Y - path[i - 1].Y) < 1e-6,
+                        $"{path[i - 1]} -> {path[i]}");
+        }
+        for (int i = 0; i < nodes.Count; i++)
+          for (int j = i + 1; j < nodes.Count; j++)
+          {
+            RectD a = nodes[i].Layout.ToRectD(), b = nodes[j].Layout.ToRectD();
+            Assert.True(a.X + a.Width <= b.X + 1e-6 || b.X + b.Width <= a.X + 1e-6 || a.Y + a.Height <= b.Y + 1e-6 || b.Y + b.Height <= a.Y + 1e-6, $"{a} {b}");
+          }
       }
       finally
       {

@@ -261,8 +261,8 @@ namespace zaldaNia.Layout
 		    else
 		    {
 			    ChannelEdgeRouter.ScopedRouteStage pathFinder = new ChannelEdgeRouter.ScopedRouteStage();
-			    pathFinder.vmethod_51(ChannelSearchMode.Low);
-			    pathFinder.vmethod_49(0.75);
+			    pathFinder.PortAssignmentStyle = LevelSetting.Low;
+			    pathFinder.CompactnessFactor = 0.75;
 			    this.channelRouter = new ChannelEdgeRouter();
 			    this.channelRouter.PathFinderStrategy = pathFinder;
 		    }
@@ -345,7 +345,7 @@ namespace zaldaNia.Layout
 		    ChannelEdgeRouter.ScopedRouteStage scopedStage = layoutAlgorithm as ChannelEdgeRouter.ScopedRouteStage;
 		    if (scopedStage != null)
 		    {
-			    scopedStage.vmethod_3(this.affectedEdgesKey);
+			    scopedStage.SetAffectedEdgesKey(this.affectedEdgesKey);
 		    } 
 		    else
 		    {
@@ -435,7 +435,7 @@ namespace zaldaNia.Layout
 		    // Frames the drawing with four barrier nodes so the channel router keeps routes within
 		    // a margin around the current bounds, then runs the router and removes the barriers
 		    // again.
-		    GraphBounds bounds = graph.GetBoundingBoxInternal();
+		    IntRectangle bounds = graph.GetBoundingBoxInternal();
 		    double width = (double)bounds.width2;
 		    double height = (double)bounds.height2;
 		    // A height of zero would divide by zero, so a ratio of 1 is used instead.
