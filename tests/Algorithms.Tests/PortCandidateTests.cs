@@ -84,5 +84,47 @@ namespace Algorithms.Tests
         LicenseChecker.Result = null;
       }
     }
+      [Fact]
+    public void CompactOrthogonalLayoutPacksThePartsTowardTheAspectRatio()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+      try
+      {
+        RectD Bounds(double aspectRatio)
+        {
+          var graph = new DefaultGraph();
+          // nine separate triangles: the parts the placer arranges on its grid
+          for (int i = 0; i < 9; i++)
+          {
+            INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+            INode b = graph.CreateNode(new RectD(0, 0, 30, 30));
+            INode c = graph.CreateNode(new RectD(0, 0, 30, 30));
+            graph.CreateEdge(a, b);
+            graph.CreateEdge(b, c);
+            graph.CreateEdge(c, a);
+          }
+          LayoutGraphAdapter.ApplyLayout(graph, new CompactOrthogonalLayout { AspectRatio = aspectRatio });
+          double minX = double.MaxValue, minY = double.MaxValue, maxX = double.MinValue, maxY = double.MinValue;
+          foreach (INode node in graph.Nodes)
+          {
+            minX = System.Math.Min(minX, node.Layout.X);
+            minY = System.Math.Min(minY, node.Layout.Y);
+            maxX = System.Math.Max(maxX, node.Layout.X + node.Layout.Width);
+            maxY = System.Math.Max(maxY, node.Layout.Y + node.Layout.Height);
+          }
+          return new RectD(minX, minY, maxX - minX, maxY - minY);
+        }
+
+        RectD wide = Bounds(5);
+        RectD tall = Bounds(0.2);
+        Assert.True(wide.Width > wide.Height, wide.ToString());
+        Assert.True(tall.Height > tall.Width, tall.ToString());
+        Assert.Throws<System.ArgumentException>(() => new CompactOrthogonalLayout { GridSpacing = 0 });
+      }
+      finally
+      {
+        LicenseChecker.Result = null;
+      }
+    }
   }
 }
