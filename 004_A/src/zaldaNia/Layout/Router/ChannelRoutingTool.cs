@@ -3,6 +3,13 @@ using System.Collections.Generic;
 using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
 using zaldaNia.Algorithms.Util;
+// The key store, its key view and the lists below stand in this build under these names.
+using ISegmentKeyStore = IObjectSet;
+using SegmentKeyStore = HashSet;
+using IKeyView = IToggleable;
+using KeySetAdapter = CollectionExtensions;
+using ObjectList = ObjectArrayList;
+using NumericHelper = LangSupport;
 namespace zaldaNia.Layout.Router
 {
 	/// <summary>
