@@ -1998,8 +1998,8 @@ internal class BusStructureSupport
 
 	private bool IsOutsideGroupRange(BusInfo bus, int layer)
 	{
-		GroupNodeInfo groupInfo = groupHierarchy.GetGroupInfo(bus.dummyNode).nodeInfo;
-		if (groupInfo != null && groupInfo.firstLayer != null && groupInfo.lastLayer != null && !IsWithinLayerRange(layer, groupInfo))
+		GroupNodeInfo groupInfo = groupHierarchy.GetGroupInfo(groupHierarchy.GetParentGroup(bus.dummyNode));
+		if (groupInfo != null && groupInfo.FirstLayer != null && groupInfo.LastLayer != null && !IsWithinLayerRange(layer, groupInfo))
 		{
 			return true;
 		}
@@ -2008,11 +2008,11 @@ internal class BusStructureSupport
 
 	private static bool IsWithinLayerRange(int layer, GroupNodeInfo groupInfo)
 	{
-		if (layer < groupInfo.firstLayer.Index)
+		if (layer < groupInfo.FirstLayer.Index)
 		{
 			return false;
 		}
-		if (layer > groupInfo.lastLayer.Index)
+		if (layer > groupInfo.LastLayer.Index)
 		{
 			return false;
 		}
