@@ -6,6 +6,9 @@ using zaldaNia.Algorithms;
 using zaldaNia.Geometry;
 using zaldaNia.Graph;
 using zaldaNia.Layout;
+using zaldaNia.Layout.Circular;
+using zaldaNia.Layout.Organic;
+using zaldaNia.Layout.Radial;
 using zaldaNia.Layout.Tree;
 using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
 
@@ -16,7 +19,7 @@ namespace Algorithms.Tests
 	/// project's graph class through LayoutGraphAdapter.ApplyLayout, behind the licence check.
 	/// </summary>
 	[Collection("Licence")]
-	public partial class OrganicCircularLayoutTests
+	public class OrganicCircularLayoutTests
 	{
 		private static void License()
 		{
@@ -105,6 +108,311 @@ namespace Algorithms.Tests
 				Cycle(graph, 3, 0);
 
 				Assert.Throws<InvalidGraphStructureException>(() => LayoutGraphAdapter.ApplyLayout(graph, new BalloonLayout(), new BalloonLayoutData()));
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		/// <summary>
+		/// The nodes' centres lie on one circle (through the first three of them, which need not be
+		/// spread evenly); returns its centre.
+		/// </summary>
+		private static PointD AssertOnOneCircle(IEnumerable<INode> nodes)
+		{
+			PointD[] p = nodes.Select(n => n.Layout.GetCenter()).ToArray();
+			double ax = p[0].X, ay = p[0].Y, bx = p[1].X, by = p[1].Y, cx = p[2].X, cy = p[2].Y;
+			double d = 2 * (ax * (by - cy) + bx * (cy - ay) + cx * (ay - by));
+			double ux = ((ax * ax + ay * ay) * (by - cy) + (bx * bx + by * by) * (cy - ay) + (cx * cx + cy * cy) * (ay - by)) / d;
+			double uy = ((ax * ax + ay * ay) * (cx - bx) + (bx * bx + by * by) * (ax - cx) + (cx * cx + cy * cy) * (bx - ax)) / d;
+			double[] radii = p.Select(q => Math.Sqrt((q.X - ux) * (q.X - ux) + (q.Y - uy) * (q.Y - uy))).ToArray();
+			Assert.True(radii[0] > 30);
+			Assert.All(radii, r => Assert.Equal(radii[0], r, 1));
+			return new PointD(ux, uy);
+		}
+
+		[Fact]
+		public void CircularLayoutPutsTheNodesOfACycleOnACircle()
+		{
+			License();
+			try
+			{
+				var graph = new DefaultGraph();
+				INode[] cycle = Cycle(graph, 6, 0);
+
+				LayoutGraphAdapter.ApplyLayout(graph, new CircularLayout(), new CircularLayoutData());
+
+				AssertNoOverlaps(graph);
+				AssertOnOneCircle(cycle);
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		[Fact]
+		public void CircularLayoutPutsEachCustomGroupOnACircleOfItsOwnAndWritesTheCircleIds()
+		{
+			License();
+			try
+			{
+				var graph = new DefaultGraph();
+				INode[] first = Cycle(graph, 5, 0);
+				INode[] second = Cycle(graph, 4, 50);
+				graph.CreateEdge(first[0], second[0]);
+				var data = new CircularLayoutData();
+				foreach (INode node in first)
+				{
+					data.CustomGroups.Mapper[node] = "first";
+				}
+				foreach (INode node in second)
+				{
+					data.CustomGroups.Mapper[node] = "second";
+				}
+				var circleIds = new DictionaryMapper<INode, int>();
+				data.CircleIds = circleIds;
+
+				LayoutGraphAdapter.ApplyLayout(graph, new CircularLayout { LayoutStyle = LayoutStyle.CustomGroups }, data);
+
+				AssertNoOverlaps(graph);
+				AssertOnOneCircle(first);
+				AssertOnOneCircle(second);
+				// the layout writes back the circle each node stands on
+				Assert.Single(first.Select(n => circleIds[n]).Distinct());
+				Assert.Single(second.Select(n => circleIds[n]).Distinct());
+				Assert.NotEqual(circleIds[first[0]], circleIds[second[0]]);
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		[Fact]
+		public void OrganicLayoutSpreadsTheGraphAtThePreferredEdgeLength()
+		{
+			License();
+			try
+			{
+				var graph = new DefaultGraph();
+				INode[] cycle = Cycle(graph, 6, 0);
+				INode hub = graph.CreateNode(new RectD(5, 5, 30, 30));
+				foreach (INode node in cycle)
+				{
+					graph.CreateEdge(hub, node);
+				}
+				var data = new OrganicLayoutData();
+				data.PreferredEdgeLengths.Constant = 80;
+
+				LayoutGraphAdapter.ApplyLayout(graph, new OrganicLayout { Deterministic = true }, data);
+
+				AssertNoOverlaps(graph);
+				// twice the layout's own default of 40, between the nodes' centres
+				Assert.All(graph.Edges, edge => Assert.InRange(Distance(edge.GetSourceNode(), edge.GetTargetNode()), 64, 96));
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		[Fact]
+		public void OrganicLayoutKeepsTheMinimumNodeDistance()
+		{
+			License();
+			try
+			{
+				var graph = new DefaultGraph();
+				INode hub = graph.CreateNode(new RectD(0, 0, 30, 30));
+				for (int i = 0; i < 8; i++)
+				{
+					graph.CreateEdge(hub, graph.CreateNode(new RectD(5 * i, 5, 30, 30)));
+				}
+				var data = new OrganicLayoutData();
+				data.PreferredEdgeLengths.Constant = 40;
+				data.MinimumNodeDistances.Constant = 40;
+
+				LayoutGraphAdapter.ApplyLayout(graph, new OrganicLayout { Deterministic = true }, data);
+
+				// the eight leaves do not fit around the hub at the short edge length without coming
+				// closer than 40 to each other (without the distances the gap is about 10), so the
+				// edges grow instead
+				INode[] nodes = graph.Nodes.ToArray();
+				for (int i = 0; i < nodes.Length; i++)
+				{
+					for (int j = i + 1; j < nodes.Length; j++)
+					{
+						Assert.True(Distance(nodes[i], nodes[j]) - 30 >= 38, "nodes " + i + " and " + j + " are too close");
+					}
+				}
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		[Fact]
+		public void OrganicLayoutWithASubsetScopeMovesOnlyTheAffectedNodes()
+		{
+			License();
+			try
+			{
+				var graph = new DefaultGraph();
+				INode[] cycle = Cycle(graph, 5, 0);
+				for (int i = 0; i < cycle.Length; i++)
+				{
+					graph.SetNodeLayout(cycle[i], new RectD(200 * Math.Cos(i * 2 * Math.PI / 5), 200 * Math.Sin(i * 2 * Math.PI / 5), 30, 30));
+				}
+				INode added = graph.CreateNode(new RectD(500, 500, 30, 30));
+				graph.CreateEdge(cycle[0], added);
+				RectD[] before = cycle.Select(n => n.Layout.ToRectD()).ToArray();
+				var data = new OrganicLayoutData();
+				data.AffectedNodes.Items.Add(added);
+
+				LayoutGraphAdapter.ApplyLayout(graph, new OrganicLayout { Scope = Scope.Subset }, data);
+
+				for (int i = 0; i < cycle.Length; i++)
+				{
+					Assert.Equal(before[i].X, cycle[i].Layout.X, 6);
+					Assert.Equal(before[i].Y, cycle[i].Layout.Y, 6);
+				}
+				Assert.NotEqual(new RectD(500, 500, 30, 30), added.Layout.ToRectD());
+				AssertNoOverlaps(graph);
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		[Fact]
+		public void RadialLayoutPutsTheCenterInTheMiddleAndTheOthersOnCirclesByDistance()
+		{
+			License();
+			try
+			{
+				var graph = new DefaultGraph();
+				INode center = graph.CreateNode(new RectD(0, 0, 30, 30));
+				var children = new List<INode>();
+				var grandChildren = new List<INode>();
+				for (int i = 0; i < 3; i++)
+				{
+					INode child = graph.CreateNode(new RectD(0, 0, 30, 30));
+					graph.CreateEdge(center, child);
+					children.Add(child);
+					for (int j = 0; j < 2; j++)
+					{
+						INode grandChild = graph.CreateNode(new RectD(0, 0, 30, 30));
+						graph.CreateEdge(child, grandChild);
+						grandChildren.Add(grandChild);
+					}
+				}
+				var data = new RadialLayoutData();
+				data.CenterNodes.Items.Add(center);
+
+				LayoutGraphAdapter.ApplyLayout(graph, new RadialLayout { CenterNodesPolicy = CenterNodesPolicy.Custom }, data);
+
+				AssertNoOverlaps(graph);
+				double inner = Distance(center, children[0]), outer = Distance(center, grandChildren[0]);
+				Assert.True(inner > 30);
+				Assert.True(outer > inner + 30);
+				Assert.All(children, c => Assert.Equal(inner, Distance(center, c), 1));
+				Assert.All(grandChildren, c => Assert.Equal(outer, Distance(center, c), 1));
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		[Fact]
+		public void CircularLayoutPutsEachBiconnectedComponentOnACircleOfItsOwn()
+		{
+			License();
+			try
+			{
+				// two cycles that share the node left[0]: two biconnected components; the shared node
+				// goes on one of the two circles
+				var graph = new DefaultGraph();
+				INode[] left = Cycle(graph, 5, 0);
+				INode[] right = new INode[5];
+				right[0] = left[0];
+				for (int i = 1; i < 5; i++)
+				{
+					right[i] = graph.CreateNode(new RectD(60 + 5 * i, 40, 30, 30));
+					graph.CreateEdge(right[i - 1], right[i]);
+				}
+				graph.CreateEdge(right[4], right[0]);
+
+				LayoutGraphAdapter.ApplyLayout(graph, new CircularLayout(), new CircularLayoutData());
+
+				AssertNoOverlaps(graph);
+				PointD leftCenter = AssertOnOneCircle(left.Skip(1));
+				PointD rightCenter = AssertOnOneCircle(right.Skip(1));
+				Assert.True(Math.Abs(leftCenter.X - rightCenter.X) + Math.Abs(leftCenter.Y - rightCenter.Y) > 30);
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		[Fact]
+		public void CircularLayoutWithSingleCyclePutsATreeOnOneCircle()
+		{
+			License();
+			try
+			{
+				var graph = new DefaultGraph();
+				INode root = graph.CreateNode(new RectD(0, 0, 30, 30));
+				var nodes = new List<INode> { root };
+				for (int i = 0; i < 5; i++)
+				{
+					INode child = graph.CreateNode(new RectD(10 * i, 40, 30, 30));
+					graph.CreateEdge(nodes[i / 2], child);
+					nodes.Add(child);
+				}
+
+				LayoutGraphAdapter.ApplyLayout(graph, new CircularLayout { LayoutStyle = LayoutStyle.SingleCycle }, new CircularLayoutData());
+
+				AssertNoOverlaps(graph);
+				AssertOnOneCircle(nodes);
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+		[Fact]
+		public void CircularLayoutWithDiskStylePlacesSomeNodesInsideTheCircle()
+		{
+			License();
+			try
+			{
+				// one dense biconnected partition of ten nodes
+				var graph = new DefaultGraph();
+				INode[] nodes = Cycle(graph, 10, 0);
+				for (int i = 0; i < 10; i++)
+				{
+					for (int j = i + 2; j < 10; j++)
+					{
+						if ((i + j) % 3 == 0)
+						{
+							graph.CreateEdge(nodes[i], nodes[j]);
+						}
+					}
+				}
+
+				LayoutGraphAdapter.ApplyLayout(graph, new CircularLayout { PartitionStyle = PartitionStyle.Disk }, new CircularLayoutData());
+
+				AssertNoOverlaps(graph);
+				double cx = nodes.Average(n => n.Layout.GetCenter().X), cy = nodes.Average(n => n.Layout.GetCenter().Y);
+				double[] radii = nodes.Select(n => Math.Sqrt(Math.Pow(n.Layout.GetCenter().X - cx, 2) + Math.Pow(n.Layout.GetCenter().Y - cy, 2))).ToArray();
+				// unlike the cycle style, a node stands near the middle of the disk
+				Assert.Contains(radii, r => r < radii.Max() / 2);
 			}
 			finally
 			{
