@@ -371,5 +371,21 @@ namespace Algorithms.Tests
 
 			Assert.True(CenterY(b[1]) - CenterY(b[0]) > CenterY(a[1]) - CenterY(a[0]));
 		}
+
+		[Fact]
+		public void CriticalEdgeIsDrawnStraight()
+		{
+			var graph = Graph(4, out var n);
+			graph.CreateEdge(n[0], n[1]);
+			graph.CreateEdge(n[0], n[2]);
+			IEdge critical = graph.CreateEdge(n[0], n[3]);
+			var data = new HierarchicLayoutData();
+			data.CriticalEdgePriorities.Mapper[critical] = 5;
+
+			Run(graph, data);
+
+			Assert.Equal(CenterX(n[0]), CenterX(n[3]), 6);
+			Assert.Empty(critical.Bends);
+		}
 	}
 }

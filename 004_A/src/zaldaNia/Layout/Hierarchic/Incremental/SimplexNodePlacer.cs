@@ -79,7 +79,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// Edge weights for straightening: an int per edge, added to the weight of keeping the
         /// edge's ends aligned.
         /// </summary>
-        public static readonly object StraightEdgesDpKey = "y.layout.IncrementalHierarchicLayouter.STRAIGHT_EDGES_DPKEY";
+        public static readonly object StraightEdgesDpKey = HierarchicLayout.CriticalEdgePriorityDpKey;
 
         private bool allowLayerOverlaps;
         private sbyte layoutOrientation;
