@@ -387,5 +387,28 @@ namespace Algorithms.Tests
 			Assert.Equal(CenterX(n[0]), CenterX(n[3]), 6);
 			Assert.Empty(critical.Bends);
 		}
+
+		[Fact]
+		public void LabelOfALongEdgeStaysOffTheNodesOfItsLayer()
+		{
+			var graph = Graph(4, out var n);
+			graph.CreateEdge(n[0], n[1]);
+			graph.CreateEdge(n[1], n[2]);
+			IEdge labelled = graph.CreateEdge(n[0], n[2]);
+			graph.CreateEdge(n[0], n[3]);
+			graph.CreateEdge(n[3], n[2]);
+			ILabel label = graph.AddLabel(labelled, "label", new SizeD(40, 14));
+
+			Run(graph, new HierarchicLayoutData(), new HierarchicLayout { OrthogonalRouting = true, IntegratedEdgeLabeling = true });
+
+			// the label keeps the place the layout gave it on its edge, clear of d beside it
+			RectD l = label.GetLayout().GetBounds();
+			Assert.Contains(Path(labelled), p => p.X > l.X && p.X < l.X + l.Width);
+			foreach (var node in n)
+			{
+				RectD r = node.Layout.ToRectD();
+				Assert.False(l.X < r.X + r.Width && r.X < l.X + l.Width && l.Y < r.Y + r.Height && r.Y < l.Y + l.Height, $"label {l} over node {r}");
+			}
+		}
 	}
 }

@@ -9,7 +9,7 @@ namespace zaldaNia.Graph.LabelModels
   /// port (<see cref="FreePortLabelModel"/>), or from the middle between the ends of an edge or the
   /// center of a node (<see cref="FreeLabelModel"/>). The offset is that of the label's center.
   /// </summary>
-  public class FreeLabelModel : ILabelModel
+  public class FreeLabelModel : ILabelModel, ILabelModelParameterFinder
   {
     /// <summary>The shared instance.</summary>
     [NotNull]
@@ -46,6 +46,14 @@ namespace zaldaNia.Graph.LabelModels
     public ILookup GetContext(ILabel label, ILabelModelParameter parameter)
     {
       return new LabelContext(label, this);
+    }
+
+    /// <summary>
+    /// Returns the parameter that puts the label's center at the center of <paramref name="layout"/>.
+    /// </summary>
+    public ILabelModelParameter FindBestParameter(ILabel label, ILabelModel model, IOrientedRectangle layout)
+    {
+      return CreateParameter(layout.GetBounds().GetCenter() - GetReferencePoint(label.Owner));
     }
 
     /// <summary>
