@@ -515,7 +515,10 @@ namespace zaldaNia.Layout.Tree
 				Edge edge = outEdges.Edge;
 				Node succ = edge.Target;
 				SubtreeLayoutInfo childInfo = (SubtreeLayoutInfo) infoMap.Get(succ);
-				graph.SetLocation(succ, posx + childInfo.offsetX, posy + childInfo.offsetY);
+				// A top placed child is centred in its subtree's box, as SetNodeSizeInfo sized it and
+				// as its own children are placed around its centre.
+				double centring = RootPlacement.Top.Equals(GetRootPlacement(succ)) ? (childInfo.subtreeWidth - graph.GetWidth(succ)) / 2 : 0;
+				graph.SetLocation(succ, posx + childInfo.offsetX + centring, posy + childInfo.offsetY);
 				if (!lspecificInfo.IsLeaf(succ))
 				{
 					SetPositions(succ);
