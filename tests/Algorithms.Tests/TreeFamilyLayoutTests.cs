@@ -55,6 +55,24 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void SeriesParallelLayoutDataOrdersTheBranchesByTheOutEdgeComparers()
+		{
+			// a -> b -> d and a -> c -> d; the comparer puts the edge to c first
+			var graph = new DefaultGraph();
+			INode[] n = Enumerable.Range(0, 4).Select(i => graph.CreateNode(new RectD(i * 40, 0, 30, 30))).ToArray();
+			IEdge ab = graph.CreateEdge(n[0], n[1]), ac = graph.CreateEdge(n[0], n[2]);
+			graph.CreateEdge(n[1], n[3]);
+			graph.CreateEdge(n[2], n[3]);
+			var data = new SeriesParallelLayoutData();
+			data.OutEdgeComparers.Delegate = v => (e1, e2) => (e1 == ac ? 0 : 1).CompareTo(e2 == ac ? 0 : 1);
+
+			LayoutGraphAdapter.ApplyLayout(graph, new SeriesParallelLayout(), data);
+
+			Assert.True(n[2].Layout.X + 30 <= n[1].Layout.X, "c is not left of b");
+			Assert.Equal(n[1].Layout.Y, n[2].Layout.Y, 6);
+		}
+
+		[Fact]
 		public void SeriesParallelLayoutRejectsAGraphThatIsNotSeriesParallel()
 		{
 			// the bridge a -> b between two parallel branches makes it no series-parallel graph
@@ -198,6 +216,18 @@ namespace Algorithms.Tests
 			Func<INode, double> area = v => v.Layout.Width * v.Layout.Height;
 			Assert.Equal(2.0, area(leaves[2]) / area(leaves[0]), 1);
 			Assert.Equal(1.0, area(leaves[3]) / area(inner), 1);
+		}
+
+		[Fact]
+		public void TreeMapLayoutWeighsEachLeafOneWithoutWeights()
+		{
+			DefaultGraph graph = SmallTree(out INode root, out INode[] leaves);
+			INode inner = graph.Nodes.First(v => v != root && !leaves.Contains(v));
+
+			LayoutGraphAdapter.ApplyLayout(graph, new TreeMapLayout { Spacing = 0 }, new TreeMapLayoutData());
+
+			// three leaves under the inner node against one beside it
+			Assert.Equal(3.0, inner.Layout.Width * inner.Layout.Height / (leaves[3].Layout.Width * leaves[3].Layout.Height), 1);
 		}
 
 		[Fact]
