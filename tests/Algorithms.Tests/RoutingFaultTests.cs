@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+using zaldaNia.Algorithms;
+using zaldaNia.Geometry;
+using zaldaNia.Graph;
+using zaldaNia.Layout;
+using zaldaNia.Layout.Orthogonal;
+
+namespace Algorithms.Tests
+{
+	// 004's internal global LayoutGraphAdapter would hide 003's otherwise.
+	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
+
+	/// <summary>
+	/// Faults found in the orthogonal layout and the polyline edge router (issue 10), each with a
+	/// test that failed before its mend.
+	/// </summary>
+	[Collection("Licence")]
+	public class RoutingFaultTests
+	{
+		private static void License()
+		{
+			LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+		}
+
+		private static List<PointD> Path(IEdge edge)
+		{
+			return new[] { edge.SourcePort.GetLocation() }
+				.Concat(edge.Bends.Select(bend => bend.Location.ToPointD()))
+				.Concat(new[] { edge.TargetPort.GetLocation() }).ToList();
+		}
+
+		/// <summary>
+		/// Directed edges send OrthogonalLayout through the composite layout, whose compaction step
+		/// runs the longest-path CompactionRanker before the simplex post pass. When the ranker read
+		/// a separation constraint from the wrong end it placed a segment before its partner, the
+		/// sweep's constraints closed a cycle and the simplex ranker threw "Graph is not acyclic".
+		/// </summary>
+		[Fact]
+		public void OrthogonalLayoutWithDirectedEdgesRoutesOrthogonally()
+		{
+			License();
+			try
+			{
+				var graph = new DefaultGraph();
+				var nodes = Enumerable.Range(0, 6).Select(i => graph.CreateNode(new RectD(0, 0, 30, 30))).ToArray();
+				var directed = new List<IEdge>();
+				for (int i = 0; i < 5; i++)
+				{
+					directed.Add(graph.CreateEdge(nodes[i], nodes[i + 1]));
+				}
+				graph.CreateEdge(nodes[0], nodes[3]);
+				graph.CreateEdge(nodes[5], nodes[1]);
+
+				var data = new OrthogonalLayoutData();
+				foreach (IEdge edge in directed)
+				{
+					data.DirectedEdges.Items.Add(edge);
+				}
+				LayoutGraphAdapter.ApplyLayout(graph, new OrthogonalLayout(), data);
+
+				foreach (IEdge edge in graph.Edges)
+				{
+					List<PointD> points = Path(edge);
+					for (int i = 1; i < points.Count; i++)
+					{
+						Assert.True(System.Math.Abs(points[i - 1].X - points[i].X) < 1e-6 || System.Math.Abs(points[i - 1].Y - points[i].Y) < 1e-6,
+							"segment " + i + " from " + points[i - 1] + " to " + points[i] + " is slanted");
+					}
+				}
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+	}
+}
