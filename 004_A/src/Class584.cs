@@ -1,121 +1,167 @@
+using System.Collections.Generic;
 using zaldaNia.Algorithms;
 using zaldaNia.Layout.Router.Polyline;
 
 /// <summary>
-/// Charges the invalid edge grouping penalty for a grouped edge that leaves its source cells
-/// through another cell than the first routed edge of its source group did, or enters its target
-/// cells from another cell than the first routed edge of its target group: the edges of a group
-/// are meant to share their first (last) segments.
+/// Bundles the edges of an edge group that needs no hub node. Such a block has been turned so that
+/// the grouped end is the source of every member, and its members are routed one after another in
+/// one batch. A later member may start on any entrance of the paths already found for earlier
+/// members (as <see cref="SharedPortPathSearchExtension"/> does for the members behind a hub),
+/// a member that leaves the source cells through another cell than the first one did is charged
+/// the invalid edge grouping penalty, and after the batch the shared segments of the members are
+/// merged into segment groups, so the members leave the node at one port along a common trunk.
 /// </summary>
+/// <remarks>
+/// The group ids themselves cannot be read here: the blocks clear them in the routing context when
+/// they claim an edge end. The block of the edge stands for its group.
+/// </remarks>
 internal class Class584 : PathSearchExtension
 {
 	private double penalty;
-	private object sourceGroup;
-	private object targetGroup;
-	private HashMap sourceExitCells;
-	private HashMap targetEntryCells;
+	private NodeRoutingState currentBlock;
+	private HashMap entrancesByBlock;
+	private HashMap exitCellsByBlock;
 
 	protected internal override void InitializeEdges(PathSearchContext context)
 	{
 		base.InitializeEdges(context);
-		sourceExitCells = new HashMap();
-		targetEntryCells = new HashMap();
+		entrancesByBlock = new HashMap();
+		exitCellsByBlock = new HashMap();
+	}
+
+	/// <summary>
+	/// Only members of a primary block without hub count, and only at the block's owner as source.
+	/// </summary>
+	protected internal override void InitializeCurrentEdge(PathSearchContext context)
+	{
+		base.InitializeCurrentEdge(context);
+		currentBlock = null;
+		PolylineRoutingContext routingContext = Configuration.GetLayoutDataProvider();
+		if (!routingContext.HasBlocks())
+		{
+			return;
+		}
+		Edge edge = context.CurrentEdge;
+		NodeRoutingState block = routingContext.GetEdgeBlock(edge);
+		if (block != null && !block.HasPendingNode() && !block.IsSecondary() && !edge.SelfLoop && edge.Source == block.OwnerNode())
+		{
+			currentBlock = block;
+		}
 	}
 
 	protected internal override void InitializeCurrentPathRequest(PathSearchContext context)
 	{
 		base.InitializeCurrentPathRequest(context);
 		penalty = context.CurrentEdgeLayoutDescriptor.PenaltySettings.InvalidEdgeGroupingPenalty;
-		PolylineRoutingContext routingContext = Configuration.GetLayoutDataProvider();
-		Edge edge = context.CurrentEdge;
-		sourceGroup = GroupKey(routingContext.GetGroupId(edge, true), context.CurrentRequest.Source.Data);
-		targetGroup = GroupKey(routingContext.GetGroupId(edge, false), context.CurrentRequest.Target.Data);
 	}
 
-	private static object GroupKey(object groupId, object node)
+	/// <summary>
+	/// Offers the entrances of earlier members' paths, free of cost, to a request that starts at
+	/// the owner; cells that are source or target cells of this request are left out.
+	/// </summary>
+	protected internal override void AppendStartEntrances(IList<object> allStartEntrances)
 	{
-		return groupId == null ? null : new Pair(node, groupId);
+		if (currentBlock == null || Context.CurrentRequest.Source.Data != currentBlock.OwnerNode())
+		{
+			return;
+		}
+		ObjectArrayList entrances = (ObjectArrayList) entrancesByBlock[currentBlock];
+		if (entrances == null)
+		{
+			return;
+		}
+		for (int i = 0; i < entrances.Count; i++)
+		{
+			CellEntrance entrance = (CellEntrance) entrances[i];
+			if (!Context.IsSourceCell(entrance.Cell) && !Context.IsTargetCell(entrance.Cell))
+			{
+				entrance.SetTargetActive(false);
+				entrance.Costs = 0.0;
+				allStartEntrances.Add(entrance);
+			}
+		}
 	}
 
 	protected override double CalculateCosts(CellEntrance currentEntrance, PartitionCell enteredCell, OrthogonalInterval enterInterval, EdgeCellInfo edgeCellInfo, double maxAllowedCosts)
 	{
 		double cost = 0.0;
-		if (penalty > 0.0)
+		if (penalty > 0.0 && currentBlock != null && Context.IsSourceCell(currentEntrance.Cell) && !Context.IsSourceCell(enteredCell))
 		{
-			if (sourceGroup != null && Context.IsSourceCell(currentEntrance.Cell) && !Context.IsSourceCell(enteredCell))
+			object cell = exitCellsByBlock[currentBlock];
+			if (cell != null && cell != enteredCell)
 			{
-				object cell = sourceExitCells[sourceGroup];
-				if (cell != null && cell != enteredCell)
-				{
-					cost = penalty;
-				}
-			}
-			if (targetGroup != null && Context.IsTargetCell(enteredCell) && !Context.IsTargetCell(currentEntrance.Cell))
-			{
-				object cell = targetEntryCells[targetGroup];
-				if (cell != null && cell != currentEntrance.Cell)
-				{
-					cost = System.Math.Max(cost, penalty);
-				}
+				cost = penalty;
 			}
 		}
 		AddCostToVisualizationData("invalid edge grouping cost", cost, false);
 		return cost;
 	}
 
-	protected internal override void FinalizePath(Path path)
+	/// <summary>
+	/// Records the entrances of the member's path for the later members, and the cell through which
+	/// the first member left the source cells.
+	/// </summary>
+	protected internal override void FinalizeCurrentEdge(PathSearchContext context)
 	{
-		base.FinalizePath(path);
+		base.FinalizeCurrentEdge(context);
+		if (currentBlock == null)
+		{
+			return;
+		}
+		Path path = context.PathSearch.GetFinalizedPath(context.CurrentEdge);
 		if (path == null)
 		{
 			return;
 		}
-		// The first routed edge of a group sets where the group leaves and enters.
-		for (int i = 1; i < path.Length(); i++)
+		ObjectArrayList entrances = (ObjectArrayList) entrancesByBlock[currentBlock];
+		if (entrances == null)
 		{
-			PartitionCell previous = path.GetEntrance(i - 1).Cell;
-			PartitionCell cell = path.GetEntrance(i).Cell;
-			if (sourceGroup != null && sourceExitCells[sourceGroup] == null && Context.IsSourceCell(previous) && !Context.IsSourceCell(cell))
+			entrances = new ObjectArrayList();
+			entrancesByBlock[currentBlock] = entrances;
+		}
+		for (int i = 0; i < path.Length(); i++)
+		{
+			CellEntrance entrance = path.GetEntrance(i);
+			if (i > 0 && exitCellsByBlock[currentBlock] == null && context.IsSourceCell(path.GetEntrance(i - 1).Cell) && !context.IsSourceCell(entrance.Cell))
 			{
-				sourceExitCells[sourceGroup] = cell;
+				exitCellsByBlock[currentBlock] = entrance.Cell;
 			}
-			if (targetGroup != null && targetEntryCells[targetGroup] == null && Context.IsTargetCell(cell) && !Context.IsTargetCell(previous))
+			if (entrance.EnterInterval != null && entrance.PreviousEntrance != null && !entrances.Contains(entrance))
 			{
-				targetEntryCells[targetGroup] = previous;
+				entrances.Add(entrance);
 			}
+		}
+	}
+
+	/// <summary>
+	/// Merges the shared segments of each block routed in this batch, once per block.
+	/// </summary>
+	protected internal override void FinalizeEdges(PathSearchContext context)
+	{
+		base.FinalizeEdges(context);
+		PolylineRoutingContext routingContext = Configuration.GetLayoutDataProvider();
+		if (!routingContext.HasBlocks())
+		{
+			return;
+		}
+		HashSet handledBlocks = new HashSet();
+		IEdgeCursor edges = context.Edges;
+		while (edges.Ok)
+		{
+			NodeRoutingState block = routingContext.GetEdgeBlock(edges.Edge);
+			if (block != null && !block.HasPendingNode() && !block.IsSecondary() && entrancesByBlock[block] != null && handledBlocks.TryAdd(block))
+			{
+				SharedPortPathSearchExtension.PartitionSharedSegments(context, block);
+			}
+			edges.Next();
 		}
 	}
 
 	protected internal override void CleanUp()
 	{
 		base.CleanUp();
-		sourceExitCells = null;
-		targetEntryCells = null;
-		sourceGroup = null;
-		targetGroup = null;
-	}
-
-	/// <summary>An end node together with a group id, equal when both are.</summary>
-	private sealed class Pair
-	{
-		private readonly object node;
-		private readonly object id;
-
-		internal Pair(object node, object id)
-		{
-			this.node = node;
-			this.id = id;
-		}
-
-		public override bool Equals(object obj)
-		{
-			Pair other = obj as Pair;
-			return other != null && Equals(node, other.node) && Equals(id, other.id);
-		}
-
-		public override int GetHashCode()
-		{
-			return (node != null ? node.GetHashCode() * 31 : 0) ^ (id != null ? id.GetHashCode() : 0);
-		}
+		currentBlock = null;
+		entrancesByBlock = null;
+		exitCellsByBlock = null;
 	}
 }

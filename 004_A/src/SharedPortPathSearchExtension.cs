@@ -221,8 +221,8 @@ internal class SharedPortPathSearchExtension : PathSearchExtension {
     /// Groups finalized paths of the block by matching first entrance and hands every group of two
     /// or more to SegmentPartitioner, which splits shared segments.
     /// </summary>
-    private void PartitionSharedSegments(PathSearchContext context, NodeRoutingState state) {
-        Grid grid = Configuration.EdgeRouter.Grid;
+    internal static void PartitionSharedSegments(PathSearchContext context, NodeRoutingState state) {
+        Grid grid = context.Configuration.EdgeRouter.Grid;
         ObjectArrayList pairs = new ObjectArrayList(context.Edges.Size);
         IEdgeCursor edges = state.Edges().Edges();
         while (edges.Ok) {

@@ -6,6 +6,7 @@ using zaldaNia.Geometry;
 using zaldaNia.Graph;
 using zaldaNia.Layout;
 using zaldaNia.Layout.Orthogonal;
+using zaldaNia.Layout.Router.Polyline;
 
 namespace Algorithms.Tests
 {
@@ -69,6 +70,39 @@ namespace Algorithms.Tests
 							"segment " + i + " from " + points[i - 1] + " to " + points[i] + " is slanted");
 					}
 				}
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		/// <summary>
+		/// Two edges of one node with the same source group id leave it at one port and share a
+		/// trunk before they split towards their targets.
+		/// </summary>
+		[Fact]
+		public void EdgeRouterBundlesEdgesOfOneSourceGroup()
+		{
+			License();
+			try
+			{
+				var graph = new DefaultGraph();
+				INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+				INode b = graph.CreateNode(new RectD(300, -100, 30, 30));
+				INode c = graph.CreateNode(new RectD(300, 100, 30, 30));
+				IEdge ab = graph.CreateEdge(a, b);
+				IEdge ac = graph.CreateEdge(a, c);
+
+				var data = new PolylineEdgeRouterData();
+				data.SourceGroupIds.Mapper[ab] = "g";
+				data.SourceGroupIds.Mapper[ac] = "g";
+				LayoutGraphAdapter.ApplyLayout(graph, new EdgeRouter(), data);
+
+				List<PointD> first = Path(ab);
+				List<PointD> second = Path(ac);
+				Assert.Equal(first[0], second[0]);
+				Assert.Equal(first[1], second[1]);
 			}
 			finally
 			{
