@@ -109,5 +109,39 @@ namespace Algorithms.Tests
 				LicenseChecker.Result = null;
 			}
 		}
+
+		/// <summary>
+		/// A target group is turned around before routing, so that its members share the end at
+		/// their common target like a source group; the edges come back in their own direction.
+		/// </summary>
+		[Fact]
+		public void EdgeRouterBundlesEdgesOfOneTargetGroupIntoTheirTarget()
+		{
+			License();
+			try
+			{
+				var graph = new DefaultGraph();
+				INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+				INode b = graph.CreateNode(new RectD(300, -100, 30, 30));
+				INode c = graph.CreateNode(new RectD(300, 100, 30, 30));
+				IEdge ba = graph.CreateEdge(b, a);
+				IEdge ca = graph.CreateEdge(c, a);
+
+				var data = new PolylineEdgeRouterData();
+				data.TargetGroupIds.Mapper[ba] = "g";
+				data.TargetGroupIds.Mapper[ca] = "g";
+				LayoutGraphAdapter.ApplyLayout(graph, new EdgeRouter(), data);
+
+				List<PointD> first = Path(ba);
+				List<PointD> second = Path(ca);
+				Assert.Equal(b.Layout.ToRectD().GetCenter().X, first[0].X, 6);
+				Assert.Equal(first[first.Count - 1], second[second.Count - 1]);
+				Assert.Equal(first[first.Count - 2], second[second.Count - 2]);
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
 	}
 }
