@@ -103,6 +103,45 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void BoxStyleGrowsANodeWithMoreThanFourEdgesIntoABox()
+		{
+			License();
+			try
+			{
+				// the hub has six edges, more than a point node has sides for
+				var graph = new DefaultGraph();
+				INode hub = graph.CreateNode(new RectD(0, 0, 30, 30));
+				var leaves = Enumerable.Range(0, 6).Select(i => graph.CreateNode(new RectD(0, 0, 30, 30))).ToArray();
+				foreach (INode leaf in leaves)
+				{
+					graph.CreateEdge(hub, leaf);
+				}
+				graph.CreateEdge(leaves[0], leaves[1]);
+
+				LayoutGraphAdapter.ApplyLayout(graph, new OrthogonalLayout { LayoutStyle = LayoutStyle.Box }, new OrthogonalLayoutData());
+
+				foreach (INode leaf in leaves)
+				{
+					Assert.True(hub.Layout.Width * hub.Layout.Height > leaf.Layout.Width * leaf.Layout.Height,
+						"hub " + hub.Layout.ToRectD() + " is not larger than " + leaf.Layout.ToRectD());
+				}
+				foreach (IEdge edge in graph.Edges)
+				{
+					List<PointD> points = Path(edge);
+					for (int i = 1; i < points.Count; i++)
+					{
+						Assert.True(System.Math.Abs(points[i - 1].X - points[i].X) < 1e-6 || System.Math.Abs(points[i - 1].Y - points[i].Y) < 1e-6);
+					}
+				}
+				AssertNoOverlaps(graph);
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		[Fact]
 		public void TreeLayoutPutsEachChildBelowItsParentWithoutOverlaps()
 		{
 			License();
@@ -130,6 +169,35 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void TreeLayoutDataNodePlacerStacksTheRootsChildrenOnBothSides()
+		{
+			License();
+			try
+			{
+				INode root;
+				INode[] children;
+				INode[] grandChildren;
+				DefaultGraph graph = Tree(out root, out children, out grandChildren);
+				var data = new TreeLayoutData();
+				data.NodePlacers.Mapper[root] = new LeftRightNodePlacer();
+
+				LayoutGraphAdapter.ApplyLayout(graph, new TreeLayout(), data);
+
+				// the default placer puts siblings in one row; this one stacks them left and right
+				double rootCenter = root.Layout.X + root.Layout.Width / 2;
+				Assert.True(children.Select(child => child.Layout.Y).Distinct().Count() > 1);
+				Assert.Contains(children, child => child.Layout.X + child.Layout.Width <= rootCenter);
+				Assert.Contains(children, child => child.Layout.X >= rootCenter);
+				Assert.All(children, child => Assert.True(child.Layout.Y >= root.Layout.Y + root.Layout.Height));
+				AssertNoOverlaps(graph);
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		[Fact]
 		public void TreeLayoutRejectsAGraphThatIsNotATree()
 		{
 			License();
@@ -145,6 +213,37 @@ namespace Algorithms.Tests
 
 				Assert.Throws<InvalidGraphStructureException>(
 					() => LayoutGraphAdapter.ApplyLayout(graph, new TreeLayout(), new TreeLayoutData()));
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		[Fact]
+		public void TreeReductionStageLetsTreeLayoutLayOutAGraphThatIsNotATree()
+		{
+			License();
+			try
+			{
+				INode root;
+				INode[] children;
+				INode[] grandChildren;
+				DefaultGraph graph = Tree(out root, out children, out grandChildren);
+				// an extra edge closes a cycle; the stage hides it while the tree is laid out
+				IEdge extra = graph.CreateEdge(children[2], grandChildren[2]);
+
+				var layout = new TreeLayout();
+				layout.PrependStage(new TreeReductionStage());
+				LayoutGraphAdapter.ApplyLayout(graph, layout, new TreeLayoutData().CombineWith(new TreeReductionStageData()));
+
+				// the node with two parents lies below both; every other child below its parent
+				foreach (IEdge edge in graph.Edges)
+				{
+					Assert.True(edge.GetTargetNode().Layout.Y >= edge.GetSourceNode().Layout.Y + 30);
+				}
+				AssertNoOverlaps(graph);
+				Assert.Contains(extra, graph.Edges);
 			}
 			finally
 			{

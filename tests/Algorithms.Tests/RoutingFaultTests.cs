@@ -1,0 +1,147 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+using zaldaNia.Algorithms;
+using zaldaNia.Geometry;
+using zaldaNia.Graph;
+using zaldaNia.Layout;
+using zaldaNia.Layout.Orthogonal;
+using zaldaNia.Layout.Router.Polyline;
+
+namespace Algorithms.Tests
+{
+	// 004's internal global LayoutGraphAdapter would hide 003's otherwise.
+	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
+
+	/// <summary>
+	/// Faults found in the orthogonal layout and the polyline edge router (issue 10), each with a
+	/// test that failed before its mend.
+	/// </summary>
+	[Collection("Licence")]
+	public class RoutingFaultTests
+	{
+		private static void License()
+		{
+			LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+		}
+
+		private static List<PointD> Path(IEdge edge)
+		{
+			return new[] { edge.SourcePort.GetLocation() }
+				.Concat(edge.Bends.Select(bend => bend.Location.ToPointD()))
+				.Concat(new[] { edge.TargetPort.GetLocation() }).ToList();
+		}
+
+		/// <summary>
+		/// Directed edges send OrthogonalLayout through the composite layout, whose compaction step
+		/// runs the longest-path CompactionRanker before the simplex post pass. When the ranker read
+		/// a separation constraint from the wrong end it placed a segment before its partner, the
+		/// sweep's constraints closed a cycle and the simplex ranker threw "Graph is not acyclic".
+		/// </summary>
+		[Fact]
+		public void OrthogonalLayoutWithDirectedEdgesRoutesOrthogonally()
+		{
+			License();
+			try
+			{
+				var graph = new DefaultGraph();
+				var nodes = Enumerable.Range(0, 6).Select(i => graph.CreateNode(new RectD(0, 0, 30, 30))).ToArray();
+				var directed = new List<IEdge>();
+				for (int i = 0; i < 5; i++)
+				{
+					directed.Add(graph.CreateEdge(nodes[i], nodes[i + 1]));
+				}
+				graph.CreateEdge(nodes[0], nodes[3]);
+				graph.CreateEdge(nodes[5], nodes[1]);
+
+				var data = new OrthogonalLayoutData();
+				foreach (IEdge edge in directed)
+				{
+					data.DirectedEdges.Items.Add(edge);
+				}
+				LayoutGraphAdapter.ApplyLayout(graph, new OrthogonalLayout(), data);
+
+				foreach (IEdge edge in graph.Edges)
+				{
+					List<PointD> points = Path(edge);
+					for (int i = 1; i < points.Count; i++)
+					{
+						Assert.True(System.Math.Abs(points[i - 1].X - points[i].X) < 1e-6 || System.Math.Abs(points[i - 1].Y - points[i].Y) < 1e-6,
+							"segment " + i + " from " + points[i - 1] + " to " + points[i] + " is slanted");
+					}
+				}
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		/// <summary>
+		/// Two edges of one node with the same source group id leave it at one port and share a
+		/// trunk before they split towards their targets.
+		/// </summary>
+		[Fact]
+		public void EdgeRouterBundlesEdgesOfOneSourceGroup()
+		{
+			License();
+			try
+			{
+				var graph = new DefaultGraph();
+				INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+				INode b = graph.CreateNode(new RectD(300, -100, 30, 30));
+				INode c = graph.CreateNode(new RectD(300, 100, 30, 30));
+				IEdge ab = graph.CreateEdge(a, b);
+				IEdge ac = graph.CreateEdge(a, c);
+
+				var data = new PolylineEdgeRouterData();
+				data.SourceGroupIds.Mapper[ab] = "g";
+				data.SourceGroupIds.Mapper[ac] = "g";
+				LayoutGraphAdapter.ApplyLayout(graph, new EdgeRouter(), data);
+
+				List<PointD> first = Path(ab);
+				List<PointD> second = Path(ac);
+				Assert.Equal(first[0], second[0]);
+				Assert.Equal(first[1], second[1]);
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		/// <summary>
+		/// A target group is turned around before routing, so that its members share the end at
+		/// their common target like a source group; the edges come back in their own direction.
+		/// </summary>
+		[Fact]
+		public void EdgeRouterBundlesEdgesOfOneTargetGroupIntoTheirTarget()
+		{
+			License();
+			try
+			{
+				var graph = new DefaultGraph();
+				INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+				INode b = graph.CreateNode(new RectD(300, -100, 30, 30));
+				INode c = graph.CreateNode(new RectD(300, 100, 30, 30));
+				IEdge ba = graph.CreateEdge(b, a);
+				IEdge ca = graph.CreateEdge(c, a);
+
+				var data = new PolylineEdgeRouterData();
+				data.TargetGroupIds.Mapper[ba] = "g";
+				data.TargetGroupIds.Mapper[ca] = "g";
+				LayoutGraphAdapter.ApplyLayout(graph, new EdgeRouter(), data);
+
+				List<PointD> first = Path(ba);
+				List<PointD> second = Path(ca);
+				Assert.Equal(b.Layout.ToRectD().GetCenter().X, first[0].X, 6);
+				Assert.Equal(first[first.Count - 1], second[second.Count - 1]);
+				Assert.Equal(first[first.Count - 2], second[second.Count - 2]);
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+	}
+}
