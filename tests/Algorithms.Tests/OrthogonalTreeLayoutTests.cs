@@ -169,6 +169,32 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void TreeLayoutDataPortAssignmentSpreadsTheRootsOutEdges()
+		{
+			License();
+			try
+			{
+				INode root;
+				INode[] children;
+				INode[] grandChildren;
+				DefaultGraph graph = Tree(out root, out children, out grandChildren);
+				var data = new TreeLayoutData();
+				data.PortAssignments.Mapper[root] = new DefaultPortAssignment(PortAssignmentMode.DistributedSouth);
+
+				LayoutGraphAdapter.ApplyLayout(graph, new TreeLayout(), data);
+
+				// the default assignment starts every out-edge at the node's center; this one spreads them over its bottom side
+				var sources = graph.OutEdgesAt(root).Select(edge => edge.SourcePort.GetLocation()).ToList();
+				Assert.Equal(sources.Count, sources.Select(p => p.X).Distinct().Count());
+				Assert.All(sources, p => Assert.Equal(root.Layout.Y + root.Layout.Height, p.Y, 6));
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		[Fact]
 		public void TreeLayoutDataNodePlacerStacksTheRootsChildrenOnBothSides()
 		{
 			License();
