@@ -9,9 +9,6 @@
 /// </remarks>
 internal class LayerEdge
 {
-  public const int KindConvex = 0;
-  public const int KindConcave = 1;
-
   private SegmentList sourceList;
   private SegmentList targetList;
   private int kind;
@@ -118,10 +115,5 @@ internal class LayerEdge
   public virtual void vmethod_11(bool value)
   {
     this.targetMarked = value;
-  }
-
-  public override string ToString()
-  {
-    return "type=" + (this.kind == KindConcave ? "concave" : "convex") + " dir=" + (object) this.direction;
   }
 }

@@ -56,29 +56,14 @@ internal class LayoutStageBase2 : OrthogonalEdgeDirector
     groupNodeMap = value;
   }
 
-  public virtual INodeMap GetGroupNodeMap()
-  {
-    return groupNodeMap;
-  }
-
   public virtual void set_FlexibleEdgeMap(IEdgeMap value)
   {
     flexibleEdgeMap = value;
   }
 
-  public virtual IEdgeMap GetFlexibleEdgeMap()
-  {
-    return flexibleEdgeMap;
-  }
-
   public virtual void set_KeepOrientation(bool value)
   {
     keepOrientation = value;
-  }
-
-  public virtual bool GetKeepOrientation()
-  {
-    return keepOrientation;
   }
 
   /// <summary>The map that receives one shape string per edge.</summary>

@@ -51,10 +51,8 @@ namespace zaldaNia.Layout.Router.Polyline
             continue;
           }
           double factor = GetFactor(factors, label);
-          ObjectArrayList list = new ObjectArrayList(1);
-          list.Add(label);
           YRectangle bounds = CalculateLabelBounds(label, edgeLayout, sourceLayout, targetLayout, 0);
-          graphPartition.CreateObstacle(bounds, new EdgeLabelData(list, factor));
+          graphPartition.CreateObstacle(bounds, new EdgeLabelData(factor));
         }
       }
     }
@@ -98,24 +96,17 @@ namespace zaldaNia.Layout.Router.Polyline
       {
         factor = System.Math.Max(factor, GetFactor(factors, labels[i]));
       }
-      return new EdgeLabelData(labels, factor);
+      return new EdgeLabelData(factor);
     }
 
     /// <summary>The data of an edge label obstacle.</summary>
     internal class EdgeLabelData
     {
-      private readonly IList<object> labels;
       private readonly double penaltyFactor;
 
-      internal EdgeLabelData(IList<object> labels, double penaltyFactor)
+      internal EdgeLabelData(double penaltyFactor)
       {
-        this.labels = labels;
         this.penaltyFactor = penaltyFactor;
-      }
-
-      internal virtual IList<object> GetLabels()
-      {
-        return labels;
       }
 
       /// <summary>The factor the edge label crossing penalty is multiplied with for these labels.</summary>

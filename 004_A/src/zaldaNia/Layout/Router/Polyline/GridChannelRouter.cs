@@ -11,12 +11,10 @@ namespace zaldaNia.Layout.Router.Polyline
   /// </summary>
   internal class GridChannelRouter
   {
-    private readonly PathSearchResult pathSearchResult;
     private readonly Grid grid;
 
     internal GridChannelRouter(PathSearchResult pathSearchResult, Grid grid)
     {
-      this.pathSearchResult = pathSearchResult;
       this.grid = grid;
     }
 

@@ -37,7 +37,7 @@ namespace zaldaNia.Layout.Router.Polyline
             continue;
           }
           double factor = factors != null && factors.Get(label) != null ? factors.GetDouble(label) : 1.0;
-          graphPartition.CreateObstacle(CalculateNodeLabelBounds(label, nodeLayout), new LabelData(label, node, factor));
+          graphPartition.CreateObstacle(CalculateNodeLabelBounds(label, nodeLayout), new LabelData(label, factor));
         }
       }
     }
@@ -53,24 +53,17 @@ namespace zaldaNia.Layout.Router.Polyline
     internal class LabelData
     {
       private readonly INodeLabelLayout labelLayout;
-      private readonly Node node;
       private readonly double penaltyFactor;
 
-      internal LabelData(INodeLabelLayout labelLayout, Node node, double penaltyFactor)
+      internal LabelData(INodeLabelLayout labelLayout, double penaltyFactor)
       {
         this.labelLayout = labelLayout;
-        this.node = node;
         this.penaltyFactor = penaltyFactor;
       }
 
       internal virtual INodeLabelLayout GetLabelLayout()
       {
         return labelLayout;
-      }
-
-      internal virtual Node GetNode()
-      {
-        return node;
       }
 
       /// <summary>The factor the node label crossing penalty is multiplied with for this label.</summary>
