@@ -8,23 +8,21 @@ internal class CrossingCounter
 {
   private LabelBox horizontalBox;
   private LabelBox verticalBox;
-  private OrthogonalShapeGraph shapeGraph;
+
+  public CrossingCounter(LabelBox horizontalBox, LabelBox verticalBox)
+  {
+    this.horizontalBox = horizontalBox;
+    this.verticalBox = verticalBox;
+  }
 
   /// <summary>
   /// Sets the two ends of every segment of each box to the segments of the other box that hold the
   /// segment's first and last node, so a segment spans the layers of its neighbours.
   /// </summary>
-  public CrossingCounter(LabelBox horizontalBox, LabelBox verticalBox)
-  {
-    this.horizontalBox = horizontalBox;
-    this.verticalBox = verticalBox;
-    CrossingCounter.LinkEnds(horizontalBox, verticalBox);
-    CrossingCounter.LinkEnds(verticalBox, horizontalBox);
-  }
-
   public virtual void Initialize(OrthogonalShapeGraph shapeGraph)
   {
-    this.shapeGraph = shapeGraph;
+    CrossingCounter.LinkEnds(this.horizontalBox, this.verticalBox);
+    CrossingCounter.LinkEnds(this.verticalBox, this.horizontalBox);
   }
 
   private static void LinkEnds(LabelBox box, LabelBox other)

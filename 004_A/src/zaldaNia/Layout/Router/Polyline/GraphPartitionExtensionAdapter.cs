@@ -4,19 +4,12 @@ namespace zaldaNia.Layout.Router.Polyline
 {
   /// <summary>
   /// Base for <see cref="IGraphPartitionExtension" />s that only need some of the hooks: it keeps the
-  /// configuration and the partition given to <see cref="PreparePartition" /> until
+  /// partition given to <see cref="PreparePartition" /> until
   /// <see cref="CleanUp" /> and ignores all decomposition events.
   /// </summary>
   public abstract class GraphPartitionExtensionAdapter : IGraphPartitionExtension
   {
-    private PathSearchConfiguration configuration;
     private GraphPartition graphPartition;
-
-    /// <summary>The configuration of the current partition run, or <see langword="null" /> outside a run.</summary>
-    protected internal virtual PathSearchConfiguration Configuration
-    {
-      get { return configuration; }
-    }
 
     /// <summary>The partition of the current run, or <see langword="null" /> outside a run.</summary>
     protected internal virtual GraphPartition GraphPartition
@@ -26,13 +19,11 @@ namespace zaldaNia.Layout.Router.Polyline
 
     public virtual void PreparePartition(PathSearchConfiguration configuration, GraphPartition graphPartition)
     {
-      this.configuration = configuration;
       this.graphPartition = graphPartition;
     }
 
     public virtual void CleanUp()
     {
-      configuration = null;
       graphPartition = null;
     }
 
