@@ -118,8 +118,6 @@ internal class BoxAssignmentStage : IPropertyHolder
 
   internal void vmethod_10(short value) => SetCompactionLevel(value);
 
-  internal void vmethod_12(short value) => SetOptimizationLevel(value);
-
   internal void vmethod_12(int value) => SetOptimizationLevel((short) value);
 
   /// <summary>
