@@ -9,7 +9,6 @@ using zaldaNia.Layout.Hierarchic;
 
 namespace Algorithms.Tests
 {
-	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
 
 	/// <summary>
 	/// Issue 7: HierarchicLayout with HierarchicLayoutData runs on an IGraph of the project's graph

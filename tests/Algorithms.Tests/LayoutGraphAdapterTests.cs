@@ -9,9 +9,6 @@ using zaldaNia.Layout.Grouping;
 
 namespace Algorithms.Tests
 {
-  // 004 has an internal LayoutGraphAdapter of its own in the global namespace (the circular
-  // layout's partition graph), which the global namespace would find first.
-  using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
 
   /// <summary>
   /// LayoutGraphAdapter.ApplyLayout copies an IGraph into a CopiedLayoutGraph, runs a stage with the

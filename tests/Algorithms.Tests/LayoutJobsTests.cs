@@ -16,8 +16,6 @@ using zaldaNia.Layout.Tabular;
 
 namespace Algorithms.Tests
 {
-	// 004's internal global LayoutGraphAdapter would hide 003's otherwise.
-	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
 
 	/// <summary>
 	/// Issues 9 and 10: tabular, labeling, organic, parallel, bus and channel edge routing,

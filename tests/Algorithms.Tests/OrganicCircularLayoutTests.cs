@@ -10,7 +10,6 @@ using zaldaNia.Layout.Circular;
 using zaldaNia.Layout.Organic;
 using zaldaNia.Layout.Radial;
 using zaldaNia.Layout.Tree;
-using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
 
 namespace Algorithms.Tests
 {

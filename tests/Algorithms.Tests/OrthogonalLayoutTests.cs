@@ -8,9 +8,6 @@ using zaldaNia.Layout.Router;
 
 namespace Algorithms.Tests
 {
-	// 004 has an internal LayoutGraphAdapter of its own in the global namespace (the circular
-	// layout's partition graph), which the global namespace would find first.
-	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
 
 	/// <summary>
 	/// Issue 10: the edge routers run on an IGraph of the project's graph class through

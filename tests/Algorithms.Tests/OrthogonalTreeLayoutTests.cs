@@ -10,8 +10,6 @@ using zaldaNia.Layout.Tree;
 
 namespace Algorithms.Tests
 {
-	// 004's internal global LayoutGraphAdapter would hide 003's otherwise.
-	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
 
 	/// <summary>
 	/// Issue 10 item 1 and issue 8 item 1: OrthogonalLayout and TreeLayout run on an IGraph of the

@@ -13,8 +13,6 @@ using zaldaNia.Layout.Partial;
 
 namespace Algorithms.Tests
 {
-	// 004's internal global LayoutGraphAdapter would hide 003's otherwise.
-	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
 
 	/// <summary>
 	/// Issue 9: multi-page, partial and fix-group layouts run on an IGraph through

@@ -11,8 +11,6 @@ using zaldaNia.Layout.Router.Polyline;
 
 namespace Algorithms.Tests
 {
-  // 004's internal global LayoutGraphAdapter would hide 003's otherwise.
-  using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
 
   /// <summary>The polyline EdgeRouter through LayoutGraphAdapter.ApplyLayout, behind the licence check.</summary>
   [Collection("Licence")]

@@ -9,7 +9,6 @@ using zaldaNia.Layout.Orthogonal;
 
 namespace Algorithms.Tests
 {
-  using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
 
   /// <summary>
   /// Issue 6, item 3: PartitionLayoutData hands its port constraints and port candidates to a layout

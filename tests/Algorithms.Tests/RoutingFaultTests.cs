@@ -10,8 +10,6 @@ using zaldaNia.Layout.Router.Polyline;
 
 namespace Algorithms.Tests
 {
-	// 004's internal global LayoutGraphAdapter would hide 003's otherwise.
-	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
 
 	/// <summary>
 	/// Faults found in the orthogonal layout and the polyline edge router (issue 10), each with a

@@ -12,8 +12,6 @@ using zaldaNia.Layout.Tree;
 
 namespace Algorithms.Tests
 {
-	// 004's internal global LayoutGraphAdapter would hide 003's otherwise.
-	using LayoutGraphAdapter = zaldaNia.Layout.LayoutGraphAdapter;
 
 	// Issue 8 items 2, 5 and 6: aspect-ratio tree, tree map, series-parallel and family tree
 	// layouts on an IGraph (licence set in LayoutJobsTests' constructor).
