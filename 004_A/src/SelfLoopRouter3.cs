@@ -509,15 +509,20 @@ internal class SelfLoopRouter3
 			IDataProvider octilinearEdges = new SelfLoopRoutingProvider(layoutData);
 			IDataProvider octilinearSegmentLengths = new OctilinearSegmentLengthProvider(layoutData);
 			IDataProvider thicknesses = new EdgeThicknessProvider(layoutData);
-			// These providers exist only for the SelfLoopCalculator. The finally block removes
-			// them even if routing throws, so they never outlive this call.
-			graph.AddDataProvider(SelfLoopCalculator.MinimumEdgeDistanceDpKey, edgeDistances);
-			graph.AddDataProvider(SelfLoopCalculator.MinimumLastSegmentLengthDpKey, lastSegmentLengths);
-			graph.AddDataProvider(SelfLoopCalculator.MinimumNodeDistanceDpKey, nodeDistances);
-			graph.AddDataProvider(SelfLoopCalculator.MinimumFirstSegmentLengthDpKey, firstSegmentLengths);
-			graph.AddDataProvider(SelfLoopCalculator.OctilinearEdgesDpKey, octilinearEdges);
-			graph.AddDataProvider(SelfLoopCalculator.MinimumOctilinearSegmentLengthDpKey, octilinearSegmentLengths);
-			graph.AddDataProvider(SelfLoopCalculator.ThicknessKey, thicknesses);
+			object[] keys = { SelfLoopCalculator.MinimumEdgeDistanceDpKey, SelfLoopCalculator.MinimumLastSegmentLengthDpKey, SelfLoopCalculator.MinimumNodeDistanceDpKey, SelfLoopCalculator.MinimumFirstSegmentLengthDpKey, SelfLoopCalculator.OctilinearEdgesDpKey, SelfLoopCalculator.MinimumOctilinearSegmentLengthDpKey, SelfLoopCalculator.ThicknessKey };
+			IDataProvider[] providers = { edgeDistances, lastSegmentLengths, nodeDistances, firstSegmentLengths, octilinearEdges, octilinearSegmentLengths, thicknesses };
+			bool[] added = new bool[keys.Length];
+			// These providers exist only for the SelfLoopCalculator. A key that the layout data
+			// already set (SelfLoopCalculatorData) keeps its provider; the ones added here are
+			// removed by the finally block even if routing throws, so they never outlive this call.
+			for (int k = 0; k < keys.Length; k++)
+			{
+				added[k] = graph.GetDataProvider(keys[k]) == null;
+				if (added[k])
+				{
+					graph.AddDataProvider(keys[k], providers[k]);
+				}
+			}
 			try
 			{
 				BorderLine[] borderLines = new BorderLine[4];
@@ -823,13 +828,13 @@ internal class SelfLoopRouter3
 			}
 			finally
 			{
-				graph.RemoveDataProvider(SelfLoopCalculator.MinimumEdgeDistanceDpKey);
-				graph.RemoveDataProvider(SelfLoopCalculator.MinimumLastSegmentLengthDpKey);
-				graph.RemoveDataProvider(SelfLoopCalculator.MinimumNodeDistanceDpKey);
-				graph.RemoveDataProvider(SelfLoopCalculator.MinimumFirstSegmentLengthDpKey);
-				graph.RemoveDataProvider(SelfLoopCalculator.OctilinearEdgesDpKey);
-				graph.RemoveDataProvider(SelfLoopCalculator.MinimumOctilinearSegmentLengthDpKey);
-				graph.RemoveDataProvider(SelfLoopCalculator.ThicknessKey);
+				for (int k = 0; k < keys.Length; k++)
+				{
+					if (added[k])
+					{
+						graph.RemoveDataProvider(keys[k]);
+					}
+				}
 			}
 		}
 

@@ -222,6 +222,23 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void SelfLoopCalculatorDataSetsTheSelfLoopSegmentLengths()
+		{
+			var graph = Graph(2, out var n);
+			graph.CreateEdge(n[0], n[1]);
+			IEdge loop = graph.CreateEdge(n[1], n[1]);
+			var data = new HierarchicLayoutData();
+			data.SelfLoopCalculatorData.MinimumFirstSegmentLengths.Mapper[loop] = 60;
+			data.SelfLoopCalculatorData.MinimumLastSegmentLengths.Mapper[loop] = 60;
+
+			Run(graph, data);
+
+			var path = Path(loop);
+			Assert.True((path[1] - path[0]).VectorLength >= 60 - 1e-6);
+			Assert.True((path[path.Count - 1] - path[path.Count - 2]).VectorLength >= 60 - 1e-6);
+		}
+
+		[Fact]
 		public void PortConstraintsPutTheEdgeEndsOnTheGivenSides()
 		{
 			var graph = Graph(2, out var n);
