@@ -15,13 +15,21 @@ namespace Algorithms.Tests
   /// LayoutData's per-item values and writes the result back; behind the licence check.
   /// </summary>
   [Collection("Licence")]
-  public class LayoutGraphAdapterTests
+  public class LayoutGraphAdapterTests : System.IDisposable
   {
+    public LayoutGraphAdapterTests()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+    }
+
+    public void Dispose()
+    {
+      LicenseChecker.Result = null;
+    }
+
     [Fact]
     public void GivenCoordinatesMoveNodesAndSetBends()
     {
-      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
-
       var graph = new DefaultGraph();
       INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
       INode b = graph.CreateNode(new RectD(100, 0, 30, 30));
@@ -49,8 +57,6 @@ namespace Algorithms.Tests
     [Fact]
     public void FixNodeLayoutKeepsTheFixedNodeWhileTheCoreMovesTheRest()
     {
-      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
-
       var graph = new DefaultGraph();
       INode a = graph.CreateNode(new RectD(10, 20, 30, 30));
       INode b = graph.CreateNode(new RectD(100, 0, 30, 30));
@@ -77,8 +83,6 @@ namespace Algorithms.Tests
     [Fact]
     public void GivenCoordinatesComeBackForGroupsPortsAndLabels()
     {
-      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
-
       var graph = new DefaultGraph();
       INode group = graph.CreateGroupNode(null, new RectD(0, 0, 200, 200));
       INode a = graph.CreateNode(group, new RectD(10, 10, 30, 30));
@@ -112,8 +116,6 @@ namespace Algorithms.Tests
     [Fact]
     public void PlaceNodesAtBarycenterPutsTheAffectedNodeBetweenItsNeighbours()
     {
-      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
-
       var graph = new DefaultGraph();
       INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
       INode b = graph.CreateNode(new RectD(200, 100, 30, 30));
@@ -134,8 +136,6 @@ namespace Algorithms.Tests
     [Fact]
     public void ReverseEdgesLetsTheCoreLayoutSeeTheAffectedEdgesReversed()
     {
-      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
-
       var graph = new DefaultGraph();
       INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
       INode b = graph.CreateNode(new RectD(200, 0, 30, 30));
@@ -160,8 +160,6 @@ namespace Algorithms.Tests
     [Fact]
     public void FixPortLocationKeepsStronglyConstrainedPortsWhereTheyWere()
     {
-      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
-
       var graph = new DefaultGraph();
       INode a = graph.CreateNode(new RectD(10, 10, 30, 30));
       INode b = graph.CreateNode(new RectD(200, 10, 30, 30));
@@ -187,8 +185,6 @@ namespace Algorithms.Tests
     [Fact]
     public void TemporaryGroupNodeInsertionLaysOutAComponentWithItsOwnAlgorithm()
     {
-      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
-
       var graph = new DefaultGraph();
       INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
       INode b = graph.CreateNode(new RectD(100, 0, 30, 30));
@@ -217,8 +213,6 @@ namespace Algorithms.Tests
     [Fact]
     public void PartitionLayoutDataPortConstraintsReachTheStage()
     {
-      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
-
       var graph = new DefaultGraph();
       INode a = graph.CreateNode(new RectD(10, 10, 30, 30));
       INode b = graph.CreateNode(new RectD(200, 10, 30, 30));
@@ -242,8 +236,6 @@ namespace Algorithms.Tests
     [Fact]
     public void LayoutAnimationMovesTheGraphFromItsOldToItsNewLayout()
     {
-      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
-
       var graph = new DefaultGraph();
       INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
       INode b = graph.CreateNode(new RectD(100, 0, 30, 30));

@@ -18,11 +18,16 @@ namespace Algorithms.Tests
 	/// project's graph class through LayoutGraphAdapter.ApplyLayout, behind the licence check.
 	/// </summary>
 	[Collection("Licence")]
-	public class OrganicCircularLayoutTests
+	public class OrganicCircularLayoutTests : IDisposable
 	{
-		private static void License()
+		public OrganicCircularLayoutTests()
 		{
 			LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+		}
+
+		public void Dispose()
+		{
+			LicenseChecker.Result = null;
 		}
 
 		private static double Distance(INode a, INode b)
@@ -48,38 +53,30 @@ namespace Algorithms.Tests
 		[Fact]
 		public void BalloonLayoutPutsTheChildrenOfANodeAroundIt()
 		{
-			License();
-			try
+			var graph = new DefaultGraph();
+			INode root = graph.CreateNode(new RectD(0, 0, 30, 30));
+			var children = new List<INode>();
+			for (int i = 0; i < 4; i++)
 			{
-				var graph = new DefaultGraph();
-				INode root = graph.CreateNode(new RectD(0, 0, 30, 30));
-				var children = new List<INode>();
-				for (int i = 0; i < 4; i++)
+				INode child = graph.CreateNode(new RectD(0, 0, 30, 30));
+				graph.CreateEdge(root, child);
+				children.Add(child);
+				for (int j = 0; j < 2; j++)
 				{
-					INode child = graph.CreateNode(new RectD(0, 0, 30, 30));
-					graph.CreateEdge(root, child);
-					children.Add(child);
-					for (int j = 0; j < 2; j++)
-					{
-						graph.CreateEdge(child, graph.CreateNode(new RectD(0, 0, 30, 30)));
-					}
+					graph.CreateEdge(child, graph.CreateNode(new RectD(0, 0, 30, 30)));
 				}
-				var data = new BalloonLayoutData();
-				data.TreeRoot.Item = root;
-
-				LayoutGraphAdapter.ApplyLayout(graph, new BalloonLayout(), data);
-
-				AssertNoOverlaps(graph);
-				// the root's children stand on one circle around it, at four different angles
-				double radius = Distance(root, children[0]);
-				Assert.True(radius > 30);
-				Assert.All(children, c => Assert.Equal(radius, Distance(root, c), 1));
-				Assert.Equal(4, children.Select(c => Math.Round(Math.Atan2(c.Layout.GetCenter().Y - root.Layout.GetCenter().Y, c.Layout.GetCenter().X - root.Layout.GetCenter().X), 2)).Distinct().Count());
 			}
-			finally
-			{
-				LicenseChecker.Result = null;
-			}
+			var data = new BalloonLayoutData();
+			data.TreeRoot.Item = root;
+
+			LayoutGraphAdapter.ApplyLayout(graph, new BalloonLayout(), data);
+
+			AssertNoOverlaps(graph);
+			// the root's children stand on one circle around it, at four different angles
+			double radius = Distance(root, children[0]);
+			Assert.True(radius > 30);
+			Assert.All(children, c => Assert.Equal(radius, Distance(root, c), 1));
+			Assert.Equal(4, children.Select(c => Math.Round(Math.Atan2(c.Layout.GetCenter().Y - root.Layout.GetCenter().Y, c.Layout.GetCenter().X - root.Layout.GetCenter().X), 2)).Distinct().Count());
 		}
 
 		private static INode[] Cycle(DefaultGraph graph, int count, double x)
@@ -100,18 +97,10 @@ namespace Algorithms.Tests
 		[Fact]
 		public void BalloonLayoutRejectsAGraphWithACycle()
 		{
-			License();
-			try
-			{
-				var graph = new DefaultGraph();
-				Cycle(graph, 3, 0);
+			var graph = new DefaultGraph();
+			Cycle(graph, 3, 0);
 
-				Assert.Throws<InvalidGraphStructureException>(() => LayoutGraphAdapter.ApplyLayout(graph, new BalloonLayout(), new BalloonLayoutData()));
-			}
-			finally
-			{
-				LicenseChecker.Result = null;
-			}
+			Assert.Throws<InvalidGraphStructureException>(() => LayoutGraphAdapter.ApplyLayout(graph, new BalloonLayout(), new BalloonLayoutData()));
 		}
 
 		/// <summary>
@@ -134,289 +123,217 @@ namespace Algorithms.Tests
 		[Fact]
 		public void CircularLayoutPutsTheNodesOfACycleOnACircle()
 		{
-			License();
-			try
-			{
-				var graph = new DefaultGraph();
-				INode[] cycle = Cycle(graph, 6, 0);
+			var graph = new DefaultGraph();
+			INode[] cycle = Cycle(graph, 6, 0);
 
-				LayoutGraphAdapter.ApplyLayout(graph, new CircularLayout(), new CircularLayoutData());
+			LayoutGraphAdapter.ApplyLayout(graph, new CircularLayout(), new CircularLayoutData());
 
-				AssertNoOverlaps(graph);
-				AssertOnOneCircle(cycle);
-			}
-			finally
-			{
-				LicenseChecker.Result = null;
-			}
+			AssertNoOverlaps(graph);
+			AssertOnOneCircle(cycle);
 		}
 
 		[Fact]
 		public void CircularLayoutPutsEachCustomGroupOnACircleOfItsOwnAndWritesTheCircleIds()
 		{
-			License();
-			try
+			var graph = new DefaultGraph();
+			INode[] first = Cycle(graph, 5, 0);
+			INode[] second = Cycle(graph, 4, 50);
+			graph.CreateEdge(first[0], second[0]);
+			var data = new CircularLayoutData();
+			foreach (INode node in first)
 			{
-				var graph = new DefaultGraph();
-				INode[] first = Cycle(graph, 5, 0);
-				INode[] second = Cycle(graph, 4, 50);
-				graph.CreateEdge(first[0], second[0]);
-				var data = new CircularLayoutData();
-				foreach (INode node in first)
-				{
-					data.CustomGroups.Mapper[node] = "first";
-				}
-				foreach (INode node in second)
-				{
-					data.CustomGroups.Mapper[node] = "second";
-				}
-				var circleIds = new DictionaryMapper<INode, int>();
-				data.CircleIds = circleIds;
-
-				LayoutGraphAdapter.ApplyLayout(graph, new CircularLayout { LayoutStyle = LayoutStyle.CustomGroups }, data);
-
-				AssertNoOverlaps(graph);
-				AssertOnOneCircle(first);
-				AssertOnOneCircle(second);
-				// the layout writes back the circle each node stands on
-				Assert.Single(first.Select(n => circleIds[n]).Distinct());
-				Assert.Single(second.Select(n => circleIds[n]).Distinct());
-				Assert.NotEqual(circleIds[first[0]], circleIds[second[0]]);
+				data.CustomGroups.Mapper[node] = "first";
 			}
-			finally
+			foreach (INode node in second)
 			{
-				LicenseChecker.Result = null;
+				data.CustomGroups.Mapper[node] = "second";
 			}
+			var circleIds = new DictionaryMapper<INode, int>();
+			data.CircleIds = circleIds;
+
+			LayoutGraphAdapter.ApplyLayout(graph, new CircularLayout { LayoutStyle = LayoutStyle.CustomGroups }, data);
+
+			AssertNoOverlaps(graph);
+			AssertOnOneCircle(first);
+			AssertOnOneCircle(second);
+			// the layout writes back the circle each node stands on
+			Assert.Single(first.Select(n => circleIds[n]).Distinct());
+			Assert.Single(second.Select(n => circleIds[n]).Distinct());
+			Assert.NotEqual(circleIds[first[0]], circleIds[second[0]]);
 		}
 
 		[Fact]
 		public void OrganicLayoutSpreadsTheGraphAtThePreferredEdgeLength()
 		{
-			License();
-			try
+			var graph = new DefaultGraph();
+			INode[] cycle = Cycle(graph, 6, 0);
+			INode hub = graph.CreateNode(new RectD(5, 5, 30, 30));
+			foreach (INode node in cycle)
 			{
-				var graph = new DefaultGraph();
-				INode[] cycle = Cycle(graph, 6, 0);
-				INode hub = graph.CreateNode(new RectD(5, 5, 30, 30));
-				foreach (INode node in cycle)
-				{
-					graph.CreateEdge(hub, node);
-				}
-				var data = new OrganicLayoutData();
-				data.PreferredEdgeLengths.Constant = 80;
-
-				LayoutGraphAdapter.ApplyLayout(graph, new OrganicLayout { Deterministic = true }, data);
-
-				AssertNoOverlaps(graph);
-				// twice the layout's own default of 40, between the nodes' centres
-				Assert.All(graph.Edges, edge => Assert.InRange(Distance(edge.GetSourceNode(), edge.GetTargetNode()), 64, 96));
+				graph.CreateEdge(hub, node);
 			}
-			finally
-			{
-				LicenseChecker.Result = null;
-			}
+			var data = new OrganicLayoutData();
+			data.PreferredEdgeLengths.Constant = 80;
+
+			LayoutGraphAdapter.ApplyLayout(graph, new OrganicLayout { Deterministic = true }, data);
+
+			AssertNoOverlaps(graph);
+			// twice the layout's own default of 40, between the nodes' centres
+			Assert.All(graph.Edges, edge => Assert.InRange(Distance(edge.GetSourceNode(), edge.GetTargetNode()), 64, 96));
 		}
 
 		[Fact]
 		public void OrganicLayoutKeepsTheMinimumNodeDistance()
 		{
-			License();
-			try
+			var graph = new DefaultGraph();
+			INode hub = graph.CreateNode(new RectD(0, 0, 30, 30));
+			for (int i = 0; i < 8; i++)
 			{
-				var graph = new DefaultGraph();
-				INode hub = graph.CreateNode(new RectD(0, 0, 30, 30));
-				for (int i = 0; i < 8; i++)
-				{
-					graph.CreateEdge(hub, graph.CreateNode(new RectD(5 * i, 5, 30, 30)));
-				}
-				var data = new OrganicLayoutData();
-				data.PreferredEdgeLengths.Constant = 40;
-				data.MinimumNodeDistances.Constant = 40;
-
-				LayoutGraphAdapter.ApplyLayout(graph, new OrganicLayout { Deterministic = true }, data);
-
-				// the eight leaves do not fit around the hub at the short edge length without coming
-				// closer than 40 to each other (without the distances the gap is about 10), so the
-				// edges grow instead
-				INode[] nodes = graph.Nodes.ToArray();
-				for (int i = 0; i < nodes.Length; i++)
-				{
-					for (int j = i + 1; j < nodes.Length; j++)
-					{
-						Assert.True(Distance(nodes[i], nodes[j]) - 30 >= 38, "nodes " + i + " and " + j + " are too close");
-					}
-				}
+				graph.CreateEdge(hub, graph.CreateNode(new RectD(5 * i, 5, 30, 30)));
 			}
-			finally
+			var data = new OrganicLayoutData();
+			data.PreferredEdgeLengths.Constant = 40;
+			data.MinimumNodeDistances.Constant = 40;
+
+			LayoutGraphAdapter.ApplyLayout(graph, new OrganicLayout { Deterministic = true }, data);
+
+			// the eight leaves do not fit around the hub at the short edge length without coming
+			// closer than 40 to each other (without the distances the gap is about 10), so the
+			// edges grow instead
+			INode[] nodes = graph.Nodes.ToArray();
+			for (int i = 0; i < nodes.Length; i++)
 			{
-				LicenseChecker.Result = null;
+				for (int j = i + 1; j < nodes.Length; j++)
+				{
+					Assert.True(Distance(nodes[i], nodes[j]) - 30 >= 38, "nodes " + i + " and " + j + " are too close");
+				}
 			}
 		}
 
 		[Fact]
 		public void OrganicLayoutWithASubsetScopeMovesOnlyTheAffectedNodes()
 		{
-			License();
-			try
+			var graph = new DefaultGraph();
+			INode[] cycle = Cycle(graph, 5, 0);
+			for (int i = 0; i < cycle.Length; i++)
 			{
-				var graph = new DefaultGraph();
-				INode[] cycle = Cycle(graph, 5, 0);
-				for (int i = 0; i < cycle.Length; i++)
-				{
-					graph.SetNodeLayout(cycle[i], new RectD(200 * Math.Cos(i * 2 * Math.PI / 5), 200 * Math.Sin(i * 2 * Math.PI / 5), 30, 30));
-				}
-				INode added = graph.CreateNode(new RectD(500, 500, 30, 30));
-				graph.CreateEdge(cycle[0], added);
-				RectD[] before = cycle.Select(n => n.Layout.ToRectD()).ToArray();
-				var data = new OrganicLayoutData();
-				data.AffectedNodes.Items.Add(added);
-
-				LayoutGraphAdapter.ApplyLayout(graph, new OrganicLayout { Scope = Scope.Subset }, data);
-
-				for (int i = 0; i < cycle.Length; i++)
-				{
-					Assert.Equal(before[i].X, cycle[i].Layout.X, 6);
-					Assert.Equal(before[i].Y, cycle[i].Layout.Y, 6);
-				}
-				Assert.NotEqual(new RectD(500, 500, 30, 30), added.Layout.ToRectD());
-				AssertNoOverlaps(graph);
+				graph.SetNodeLayout(cycle[i], new RectD(200 * Math.Cos(i * 2 * Math.PI / 5), 200 * Math.Sin(i * 2 * Math.PI / 5), 30, 30));
 			}
-			finally
+			INode added = graph.CreateNode(new RectD(500, 500, 30, 30));
+			graph.CreateEdge(cycle[0], added);
+			RectD[] before = cycle.Select(n => n.Layout.ToRectD()).ToArray();
+			var data = new OrganicLayoutData();
+			data.AffectedNodes.Items.Add(added);
+
+			LayoutGraphAdapter.ApplyLayout(graph, new OrganicLayout { Scope = Scope.Subset }, data);
+
+			for (int i = 0; i < cycle.Length; i++)
 			{
-				LicenseChecker.Result = null;
+				Assert.Equal(before[i].X, cycle[i].Layout.X, 6);
+				Assert.Equal(before[i].Y, cycle[i].Layout.Y, 6);
 			}
+			Assert.NotEqual(new RectD(500, 500, 30, 30), added.Layout.ToRectD());
+			AssertNoOverlaps(graph);
 		}
 
 		[Fact]
 		public void RadialLayoutPutsTheCenterInTheMiddleAndTheOthersOnCirclesByDistance()
 		{
-			License();
-			try
+			var graph = new DefaultGraph();
+			INode center = graph.CreateNode(new RectD(0, 0, 30, 30));
+			var children = new List<INode>();
+			var grandChildren = new List<INode>();
+			for (int i = 0; i < 3; i++)
 			{
-				var graph = new DefaultGraph();
-				INode center = graph.CreateNode(new RectD(0, 0, 30, 30));
-				var children = new List<INode>();
-				var grandChildren = new List<INode>();
-				for (int i = 0; i < 3; i++)
+				INode child = graph.CreateNode(new RectD(0, 0, 30, 30));
+				graph.CreateEdge(center, child);
+				children.Add(child);
+				for (int j = 0; j < 2; j++)
 				{
-					INode child = graph.CreateNode(new RectD(0, 0, 30, 30));
-					graph.CreateEdge(center, child);
-					children.Add(child);
-					for (int j = 0; j < 2; j++)
-					{
-						INode grandChild = graph.CreateNode(new RectD(0, 0, 30, 30));
-						graph.CreateEdge(child, grandChild);
-						grandChildren.Add(grandChild);
-					}
+					INode grandChild = graph.CreateNode(new RectD(0, 0, 30, 30));
+					graph.CreateEdge(child, grandChild);
+					grandChildren.Add(grandChild);
 				}
-				var data = new RadialLayoutData();
-				data.CenterNodes.Items.Add(center);
-
-				LayoutGraphAdapter.ApplyLayout(graph, new RadialLayout { CenterNodesPolicy = CenterNodesPolicy.Custom }, data);
-
-				AssertNoOverlaps(graph);
-				double inner = Distance(center, children[0]), outer = Distance(center, grandChildren[0]);
-				Assert.True(inner > 30);
-				Assert.True(outer > inner + 30);
-				Assert.All(children, c => Assert.Equal(inner, Distance(center, c), 1));
-				Assert.All(grandChildren, c => Assert.Equal(outer, Distance(center, c), 1));
 			}
-			finally
-			{
-				LicenseChecker.Result = null;
-			}
+			var data = new RadialLayoutData();
+			data.CenterNodes.Items.Add(center);
+
+			LayoutGraphAdapter.ApplyLayout(graph, new RadialLayout { CenterNodesPolicy = CenterNodesPolicy.Custom }, data);
+
+			AssertNoOverlaps(graph);
+			double inner = Distance(center, children[0]), outer = Distance(center, grandChildren[0]);
+			Assert.True(inner > 30);
+			Assert.True(outer > inner + 30);
+			Assert.All(children, c => Assert.Equal(inner, Distance(center, c), 1));
+			Assert.All(grandChildren, c => Assert.Equal(outer, Distance(center, c), 1));
 		}
 
 		[Fact]
 		public void CircularLayoutPutsEachBiconnectedComponentOnACircleOfItsOwn()
 		{
-			License();
-			try
+			// two cycles that share the node left[0]: two biconnected components; the shared node
+			// goes on one of the two circles
+			var graph = new DefaultGraph();
+			INode[] left = Cycle(graph, 5, 0);
+			INode[] right = new INode[5];
+			right[0] = left[0];
+			for (int i = 1; i < 5; i++)
 			{
-				// two cycles that share the node left[0]: two biconnected components; the shared node
-				// goes on one of the two circles
-				var graph = new DefaultGraph();
-				INode[] left = Cycle(graph, 5, 0);
-				INode[] right = new INode[5];
-				right[0] = left[0];
-				for (int i = 1; i < 5; i++)
-				{
-					right[i] = graph.CreateNode(new RectD(60 + 5 * i, 40, 30, 30));
-					graph.CreateEdge(right[i - 1], right[i]);
-				}
-				graph.CreateEdge(right[4], right[0]);
-
-				LayoutGraphAdapter.ApplyLayout(graph, new CircularLayout(), new CircularLayoutData());
-
-				AssertNoOverlaps(graph);
-				PointD leftCenter = AssertOnOneCircle(left.Skip(1));
-				PointD rightCenter = AssertOnOneCircle(right.Skip(1));
-				Assert.True(Math.Abs(leftCenter.X - rightCenter.X) + Math.Abs(leftCenter.Y - rightCenter.Y) > 30);
+				right[i] = graph.CreateNode(new RectD(60 + 5 * i, 40, 30, 30));
+				graph.CreateEdge(right[i - 1], right[i]);
 			}
-			finally
-			{
-				LicenseChecker.Result = null;
-			}
+			graph.CreateEdge(right[4], right[0]);
+
+			LayoutGraphAdapter.ApplyLayout(graph, new CircularLayout(), new CircularLayoutData());
+
+			AssertNoOverlaps(graph);
+			PointD leftCenter = AssertOnOneCircle(left.Skip(1));
+			PointD rightCenter = AssertOnOneCircle(right.Skip(1));
+			Assert.True(Math.Abs(leftCenter.X - rightCenter.X) + Math.Abs(leftCenter.Y - rightCenter.Y) > 30);
 		}
 
 		[Fact]
 		public void CircularLayoutWithSingleCyclePutsATreeOnOneCircle()
 		{
-			License();
-			try
+			var graph = new DefaultGraph();
+			INode root = graph.CreateNode(new RectD(0, 0, 30, 30));
+			var nodes = new List<INode> { root };
+			for (int i = 0; i < 5; i++)
 			{
-				var graph = new DefaultGraph();
-				INode root = graph.CreateNode(new RectD(0, 0, 30, 30));
-				var nodes = new List<INode> { root };
-				for (int i = 0; i < 5; i++)
-				{
-					INode child = graph.CreateNode(new RectD(10 * i, 40, 30, 30));
-					graph.CreateEdge(nodes[i / 2], child);
-					nodes.Add(child);
-				}
-
-				LayoutGraphAdapter.ApplyLayout(graph, new CircularLayout { LayoutStyle = LayoutStyle.SingleCycle }, new CircularLayoutData());
-
-				AssertNoOverlaps(graph);
-				AssertOnOneCircle(nodes);
+				INode child = graph.CreateNode(new RectD(10 * i, 40, 30, 30));
+				graph.CreateEdge(nodes[i / 2], child);
+				nodes.Add(child);
 			}
-			finally
-			{
-				LicenseChecker.Result = null;
-			}
+
+			LayoutGraphAdapter.ApplyLayout(graph, new CircularLayout { LayoutStyle = LayoutStyle.SingleCycle }, new CircularLayoutData());
+
+			AssertNoOverlaps(graph);
+			AssertOnOneCircle(nodes);
 		}
 		[Fact]
 		public void CircularLayoutWithDiskStylePlacesSomeNodesInsideTheCircle()
 		{
-			License();
-			try
+			// one dense biconnected partition of ten nodes
+			var graph = new DefaultGraph();
+			INode[] nodes = Cycle(graph, 10, 0);
+			for (int i = 0; i < 10; i++)
 			{
-				// one dense biconnected partition of ten nodes
-				var graph = new DefaultGraph();
-				INode[] nodes = Cycle(graph, 10, 0);
-				for (int i = 0; i < 10; i++)
+				for (int j = i + 2; j < 10; j++)
 				{
-					for (int j = i + 2; j < 10; j++)
+					if ((i + j) % 3 == 0)
 					{
-						if ((i + j) % 3 == 0)
-						{
-							graph.CreateEdge(nodes[i], nodes[j]);
-						}
+						graph.CreateEdge(nodes[i], nodes[j]);
 					}
 				}
-
-				LayoutGraphAdapter.ApplyLayout(graph, new CircularLayout { PartitionStyle = PartitionStyle.Disk }, new CircularLayoutData());
-
-				AssertNoOverlaps(graph);
-				double cx = nodes.Average(n => n.Layout.GetCenter().X), cy = nodes.Average(n => n.Layout.GetCenter().Y);
-				double[] radii = nodes.Select(n => Math.Sqrt(Math.Pow(n.Layout.GetCenter().X - cx, 2) + Math.Pow(n.Layout.GetCenter().Y - cy, 2))).ToArray();
-				// unlike the cycle style, a node stands near the middle of the disk
-				Assert.Contains(radii, r => r < radii.Max() / 2);
 			}
-			finally
-			{
-				LicenseChecker.Result = null;
-			}
+
+			LayoutGraphAdapter.ApplyLayout(graph, new CircularLayout { PartitionStyle = PartitionStyle.Disk }, new CircularLayoutData());
+
+			AssertNoOverlaps(graph);
+			double cx = nodes.Average(n => n.Layout.GetCenter().X), cy = nodes.Average(n => n.Layout.GetCenter().Y);
+			double[] radii = nodes.Select(n => Math.Sqrt(Math.Pow(n.Layout.GetCenter().X - cx, 2) + Math.Pow(n.Layout.GetCenter().Y - cy, 2))).ToArray();
+			// unlike the cycle style, a node stands near the middle of the disk
+			Assert.Contains(radii, r => r < radii.Max() / 2);
 		}
 	}
 }

@@ -14,68 +14,57 @@ namespace Algorithms.Tests
 	/// LayoutGraphAdapter.ApplyLayout, behind the licence check.
 	/// </summary>
 	[Collection("Licence")]
-	public class OrthogonalLayoutTests
+	public class OrthogonalLayoutTests : System.IDisposable
 	{
-		private static void License()
+		public OrthogonalLayoutTests()
 		{
 			LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+		}
+
+		public void Dispose()
+		{
+			LicenseChecker.Result = null;
 		}
 
 		[Fact]
 		public void StraightLineEdgeRouterStraightensTheAffectedEdgeOnly()
 		{
-			License();
-			try
-			{
-				var graph = new DefaultGraph();
-				INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
-				INode b = graph.CreateNode(new RectD(200, 0, 30, 30));
-				INode c = graph.CreateNode(new RectD(0, 200, 30, 30));
-				IEdge ab = graph.CreateEdge(a, b);
-				IEdge ac = graph.CreateEdge(a, c);
-				graph.AddBend(ab, new PointD(100, -80), 0);
-				graph.AddBend(ac, new PointD(-80, 100), 0);
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode b = graph.CreateNode(new RectD(200, 0, 30, 30));
+			INode c = graph.CreateNode(new RectD(0, 200, 30, 30));
+			IEdge ab = graph.CreateEdge(a, b);
+			IEdge ac = graph.CreateEdge(a, c);
+			graph.AddBend(ab, new PointD(100, -80), 0);
+			graph.AddBend(ac, new PointD(-80, 100), 0);
 
-				var router = new StraightLineEdgeRouter { Scope = Scope.RouteAffectedEdges };
-				var data = new StraightLineEdgeRouterData();
-				data.AffectedEdges.Items.Add(ab);
-				LayoutGraphAdapter.ApplyLayout(graph, router, data);
+			var router = new StraightLineEdgeRouter { Scope = Scope.RouteAffectedEdges };
+			var data = new StraightLineEdgeRouterData();
+			data.AffectedEdges.Items.Add(ab);
+			LayoutGraphAdapter.ApplyLayout(graph, router, data);
 
-				Assert.Empty(ab.Bends);
-				Assert.Single(ac.Bends);
-			}
-			finally
-			{
-				LicenseChecker.Result = null;
-			}
+			Assert.Empty(ab.Bends);
+			Assert.Single(ac.Bends);
 		}
 
 		[Fact]
 		public void OrthogonalPatternEdgeRouterGivesOnlyHorizontalAndVerticalSegments()
 		{
-			License();
-			try
-			{
-				var graph = new DefaultGraph();
-				INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
-				INode b = graph.CreateNode(new RectD(200, 150, 30, 30));
-				IEdge ab = graph.CreateEdge(a, b);
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode b = graph.CreateNode(new RectD(200, 150, 30, 30));
+			IEdge ab = graph.CreateEdge(a, b);
 
-				LayoutGraphAdapter.ApplyLayout(graph, new OrthogonalPatternEdgeRouter(), new OrthogonalPatternEdgeRouterData());
+			LayoutGraphAdapter.ApplyLayout(graph, new OrthogonalPatternEdgeRouter(), new OrthogonalPatternEdgeRouterData());
 
-				var points = new[] { ab.SourcePort.GetLocation() }
-					.Concat(ab.Bends.Select(bend => bend.Location.ToPointD()))
-					.Concat(new[] { ab.TargetPort.GetLocation() }).ToList();
-				Assert.NotEmpty(ab.Bends);
-				for (int i = 1; i < points.Count; i++)
-				{
-					Assert.True(points[i - 1].X == points[i].X || points[i - 1].Y == points[i].Y,
-						"segment " + i + " from " + points[i - 1] + " to " + points[i] + " is slanted");
-				}
-			}
-			finally
+			var points = new[] { ab.SourcePort.GetLocation() }
+				.Concat(ab.Bends.Select(bend => bend.Location.ToPointD()))
+				.Concat(new[] { ab.TargetPort.GetLocation() }).ToList();
+			Assert.NotEmpty(ab.Bends);
+			for (int i = 1; i < points.Count; i++)
 			{
-				LicenseChecker.Result = null;
+				Assert.True(points[i - 1].X == points[i].X || points[i - 1].Y == points[i].Y,
+					"segment " + i + " from " + points[i - 1] + " to " + points[i] + " is slanted");
 			}
 		}
 	}

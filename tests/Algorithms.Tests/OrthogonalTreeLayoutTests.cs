@@ -16,11 +16,16 @@ namespace Algorithms.Tests
 	/// project's graph class through LayoutGraphAdapter.ApplyLayout, behind the licence check.
 	/// </summary>
 	[Collection("Licence")]
-	public class OrthogonalTreeLayoutTests
+	public class OrthogonalTreeLayoutTests : System.IDisposable
 	{
-		private static void License()
+		public OrthogonalTreeLayoutTests()
 		{
 			LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+		}
+
+		public void Dispose()
+		{
+			LicenseChecker.Result = null;
 		}
 
 		private static List<PointD> Path(IEdge edge)
@@ -68,211 +73,155 @@ namespace Algorithms.Tests
 		[Fact]
 		public void OrthogonalLayoutGivesOnlyHorizontalAndVerticalSegmentsWithoutOverlaps()
 		{
-			License();
-			try
+			// a cycle with a chord and a pendant node: not a tree, so edges must bend around
+			var graph = new DefaultGraph();
+			var nodes = Enumerable.Range(0, 6).Select(i => graph.CreateNode(new RectD(0, 0, 30, 30))).ToArray();
+			for (int i = 0; i < 5; i++)
 			{
-				// a cycle with a chord and a pendant node: not a tree, so edges must bend around
-				var graph = new DefaultGraph();
-				var nodes = Enumerable.Range(0, 6).Select(i => graph.CreateNode(new RectD(0, 0, 30, 30))).ToArray();
-				for (int i = 0; i < 5; i++)
-				{
-					graph.CreateEdge(nodes[i], nodes[(i + 1) % 5]);
-				}
-				graph.CreateEdge(nodes[0], nodes[2]);
-				graph.CreateEdge(nodes[3], nodes[5]);
-
-				LayoutGraphAdapter.ApplyLayout(graph, new OrthogonalLayout(), new OrthogonalLayoutData());
-
-				foreach (IEdge edge in graph.Edges)
-				{
-					List<PointD> points = Path(edge);
-					for (int i = 1; i < points.Count; i++)
-					{
-						Assert.True(System.Math.Abs(points[i - 1].X - points[i].X) < 1e-6 || System.Math.Abs(points[i - 1].Y - points[i].Y) < 1e-6,
-							"segment " + i + " from " + points[i - 1] + " to " + points[i] + " is slanted");
-					}
-				}
-				AssertNoOverlaps(graph);
+				graph.CreateEdge(nodes[i], nodes[(i + 1) % 5]);
 			}
-			finally
+			graph.CreateEdge(nodes[0], nodes[2]);
+			graph.CreateEdge(nodes[3], nodes[5]);
+
+			LayoutGraphAdapter.ApplyLayout(graph, new OrthogonalLayout(), new OrthogonalLayoutData());
+
+			foreach (IEdge edge in graph.Edges)
 			{
-				LicenseChecker.Result = null;
+				List<PointD> points = Path(edge);
+				for (int i = 1; i < points.Count; i++)
+				{
+					Assert.True(System.Math.Abs(points[i - 1].X - points[i].X) < 1e-6 || System.Math.Abs(points[i - 1].Y - points[i].Y) < 1e-6,
+						"segment " + i + " from " + points[i - 1] + " to " + points[i] + " is slanted");
+				}
 			}
+			AssertNoOverlaps(graph);
 		}
 
 		[Fact]
 		public void BoxStyleGrowsANodeWithMoreThanFourEdgesIntoABox()
 		{
-			License();
-			try
+			// the hub has six edges, more than a point node has sides for
+			var graph = new DefaultGraph();
+			INode hub = graph.CreateNode(new RectD(0, 0, 30, 30));
+			var leaves = Enumerable.Range(0, 6).Select(i => graph.CreateNode(new RectD(0, 0, 30, 30))).ToArray();
+			foreach (INode leaf in leaves)
 			{
-				// the hub has six edges, more than a point node has sides for
-				var graph = new DefaultGraph();
-				INode hub = graph.CreateNode(new RectD(0, 0, 30, 30));
-				var leaves = Enumerable.Range(0, 6).Select(i => graph.CreateNode(new RectD(0, 0, 30, 30))).ToArray();
-				foreach (INode leaf in leaves)
-				{
-					graph.CreateEdge(hub, leaf);
-				}
-				graph.CreateEdge(leaves[0], leaves[1]);
-
-				LayoutGraphAdapter.ApplyLayout(graph, new OrthogonalLayout { LayoutStyle = LayoutStyle.Box }, new OrthogonalLayoutData());
-
-				foreach (INode leaf in leaves)
-				{
-					Assert.True(hub.Layout.Width * hub.Layout.Height > leaf.Layout.Width * leaf.Layout.Height,
-						"hub " + hub.Layout.ToRectD() + " is not larger than " + leaf.Layout.ToRectD());
-				}
-				foreach (IEdge edge in graph.Edges)
-				{
-					List<PointD> points = Path(edge);
-					for (int i = 1; i < points.Count; i++)
-					{
-						Assert.True(System.Math.Abs(points[i - 1].X - points[i].X) < 1e-6 || System.Math.Abs(points[i - 1].Y - points[i].Y) < 1e-6);
-					}
-				}
-				AssertNoOverlaps(graph);
+				graph.CreateEdge(hub, leaf);
 			}
-			finally
+			graph.CreateEdge(leaves[0], leaves[1]);
+
+			LayoutGraphAdapter.ApplyLayout(graph, new OrthogonalLayout { LayoutStyle = LayoutStyle.Box }, new OrthogonalLayoutData());
+
+			foreach (INode leaf in leaves)
 			{
-				LicenseChecker.Result = null;
+				Assert.True(hub.Layout.Width * hub.Layout.Height > leaf.Layout.Width * leaf.Layout.Height,
+					"hub " + hub.Layout.ToRectD() + " is not larger than " + leaf.Layout.ToRectD());
 			}
+			foreach (IEdge edge in graph.Edges)
+			{
+				List<PointD> points = Path(edge);
+				for (int i = 1; i < points.Count; i++)
+				{
+					Assert.True(System.Math.Abs(points[i - 1].X - points[i].X) < 1e-6 || System.Math.Abs(points[i - 1].Y - points[i].Y) < 1e-6);
+				}
+			}
+			AssertNoOverlaps(graph);
 		}
 
 		[Fact]
 		public void TreeLayoutPutsEachChildBelowItsParentWithoutOverlaps()
 		{
-			License();
-			try
-			{
-				INode root;
-				INode[] children;
-				INode[] grandChildren;
-				DefaultGraph graph = Tree(out root, out children, out grandChildren);
+			INode root;
+			INode[] children;
+			INode[] grandChildren;
+			DefaultGraph graph = Tree(out root, out children, out grandChildren);
 
-				LayoutGraphAdapter.ApplyLayout(graph, new TreeLayout(), new TreeLayoutData());
+			LayoutGraphAdapter.ApplyLayout(graph, new TreeLayout(), new TreeLayoutData());
 
-				foreach (IEdge edge in graph.Edges)
-				{
-					IRectangle parent = edge.GetSourceNode().Layout;
-					IRectangle child = edge.GetTargetNode().Layout;
-					Assert.True(child.Y >= parent.Y + parent.Height, child + " is not below " + parent);
-				}
-				AssertNoOverlaps(graph);
-			}
-			finally
+			foreach (IEdge edge in graph.Edges)
 			{
-				LicenseChecker.Result = null;
+				IRectangle parent = edge.GetSourceNode().Layout;
+				IRectangle child = edge.GetTargetNode().Layout;
+				Assert.True(child.Y >= parent.Y + parent.Height, child + " is not below " + parent);
 			}
+			AssertNoOverlaps(graph);
 		}
 
 		[Fact]
 		public void TreeLayoutDataPortAssignmentSpreadsTheRootsOutEdges()
 		{
-			License();
-			try
-			{
-				INode root;
-				INode[] children;
-				INode[] grandChildren;
-				DefaultGraph graph = Tree(out root, out children, out grandChildren);
-				var data = new TreeLayoutData();
-				data.PortAssignments.Mapper[root] = new DefaultPortAssignment(PortAssignmentMode.DistributedSouth);
+			INode root;
+			INode[] children;
+			INode[] grandChildren;
+			DefaultGraph graph = Tree(out root, out children, out grandChildren);
+			var data = new TreeLayoutData();
+			data.PortAssignments.Mapper[root] = new DefaultPortAssignment(PortAssignmentMode.DistributedSouth);
 
-				LayoutGraphAdapter.ApplyLayout(graph, new TreeLayout(), data);
+			LayoutGraphAdapter.ApplyLayout(graph, new TreeLayout(), data);
 
-				// the default assignment starts every out-edge at the node's center; this one spreads them over its bottom side
-				var sources = graph.OutEdgesAt(root).Select(edge => edge.SourcePort.GetLocation()).ToList();
-				Assert.Equal(sources.Count, sources.Select(p => p.X).Distinct().Count());
-				Assert.All(sources, p => Assert.Equal(root.Layout.Y + root.Layout.Height, p.Y, 6));
-			}
-			finally
-			{
-				LicenseChecker.Result = null;
-			}
+			// the default assignment starts every out-edge at the node's center; this one spreads them over its bottom side
+			var sources = graph.OutEdgesAt(root).Select(edge => edge.SourcePort.GetLocation()).ToList();
+			Assert.Equal(sources.Count, sources.Select(p => p.X).Distinct().Count());
+			Assert.All(sources, p => Assert.Equal(root.Layout.Y + root.Layout.Height, p.Y, 6));
 		}
 
 		[Fact]
 		public void TreeLayoutDataNodePlacerStacksTheRootsChildrenOnBothSides()
 		{
-			License();
-			try
-			{
-				INode root;
-				INode[] children;
-				INode[] grandChildren;
-				DefaultGraph graph = Tree(out root, out children, out grandChildren);
-				var data = new TreeLayoutData();
-				data.NodePlacers.Mapper[root] = new LeftRightNodePlacer();
+			INode root;
+			INode[] children;
+			INode[] grandChildren;
+			DefaultGraph graph = Tree(out root, out children, out grandChildren);
+			var data = new TreeLayoutData();
+			data.NodePlacers.Mapper[root] = new LeftRightNodePlacer();
 
-				LayoutGraphAdapter.ApplyLayout(graph, new TreeLayout(), data);
+			LayoutGraphAdapter.ApplyLayout(graph, new TreeLayout(), data);
 
-				// the default placer puts siblings in one row; this one stacks them left and right
-				double rootCenter = root.Layout.X + root.Layout.Width / 2;
-				Assert.True(children.Select(child => child.Layout.Y).Distinct().Count() > 1);
-				Assert.Contains(children, child => child.Layout.X + child.Layout.Width <= rootCenter);
-				Assert.Contains(children, child => child.Layout.X >= rootCenter);
-				Assert.All(children, child => Assert.True(child.Layout.Y >= root.Layout.Y + root.Layout.Height));
-				AssertNoOverlaps(graph);
-			}
-			finally
-			{
-				LicenseChecker.Result = null;
-			}
+			// the default placer puts siblings in one row; this one stacks them left and right
+			double rootCenter = root.Layout.X + root.Layout.Width / 2;
+			Assert.True(children.Select(child => child.Layout.Y).Distinct().Count() > 1);
+			Assert.Contains(children, child => child.Layout.X + child.Layout.Width <= rootCenter);
+			Assert.Contains(children, child => child.Layout.X >= rootCenter);
+			Assert.All(children, child => Assert.True(child.Layout.Y >= root.Layout.Y + root.Layout.Height));
+			AssertNoOverlaps(graph);
 		}
 
 		[Fact]
 		public void TreeLayoutRejectsAGraphThatIsNotATree()
 		{
-			License();
-			try
-			{
-				var graph = new DefaultGraph();
-				INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
-				INode b = graph.CreateNode(new RectD(0, 0, 30, 30));
-				INode c = graph.CreateNode(new RectD(0, 0, 30, 30));
-				graph.CreateEdge(a, b);
-				graph.CreateEdge(b, c);
-				graph.CreateEdge(a, c);
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode b = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode c = graph.CreateNode(new RectD(0, 0, 30, 30));
+			graph.CreateEdge(a, b);
+			graph.CreateEdge(b, c);
+			graph.CreateEdge(a, c);
 
-				Assert.Throws<InvalidGraphStructureException>(
-					() => LayoutGraphAdapter.ApplyLayout(graph, new TreeLayout(), new TreeLayoutData()));
-			}
-			finally
-			{
-				LicenseChecker.Result = null;
-			}
+			Assert.Throws<InvalidGraphStructureException>(
+				() => LayoutGraphAdapter.ApplyLayout(graph, new TreeLayout(), new TreeLayoutData()));
 		}
 
 		[Fact]
 		public void TreeReductionStageLetsTreeLayoutLayOutAGraphThatIsNotATree()
 		{
-			License();
-			try
-			{
-				INode root;
-				INode[] children;
-				INode[] grandChildren;
-				DefaultGraph graph = Tree(out root, out children, out grandChildren);
-				// an extra edge closes a cycle; the stage hides it while the tree is laid out
-				IEdge extra = graph.CreateEdge(children[2], grandChildren[2]);
+			INode root;
+			INode[] children;
+			INode[] grandChildren;
+			DefaultGraph graph = Tree(out root, out children, out grandChildren);
+			// an extra edge closes a cycle; the stage hides it while the tree is laid out
+			IEdge extra = graph.CreateEdge(children[2], grandChildren[2]);
 
-				var layout = new TreeLayout();
-				layout.PrependStage(new TreeReductionStage());
-				LayoutGraphAdapter.ApplyLayout(graph, layout, new TreeLayoutData().CombineWith(new TreeReductionStageData()));
+			var layout = new TreeLayout();
+			layout.PrependStage(new TreeReductionStage());
+			LayoutGraphAdapter.ApplyLayout(graph, layout, new TreeLayoutData().CombineWith(new TreeReductionStageData()));
 
-				// the node with two parents lies below both; every other child below its parent
-				foreach (IEdge edge in graph.Edges)
-				{
-					Assert.True(edge.GetTargetNode().Layout.Y >= edge.GetSourceNode().Layout.Y + 30);
-				}
-				AssertNoOverlaps(graph);
-				Assert.Contains(extra, graph.Edges);
-			}
-			finally
+			// the node with two parents lies below both; every other child below its parent
+			foreach (IEdge edge in graph.Edges)
 			{
-				LicenseChecker.Result = null;
+				Assert.True(edge.GetTargetNode().Layout.Y >= edge.GetSourceNode().Layout.Y + 30);
 			}
+			AssertNoOverlaps(graph);
+			Assert.Contains(extra, graph.Edges);
 		}
 	}
 }

@@ -14,8 +14,18 @@ namespace Algorithms.Tests
 
   /// <summary>The polyline EdgeRouter through LayoutGraphAdapter.ApplyLayout, behind the licence check.</summary>
   [Collection("Licence")]
-  public class PolylineEdgeRouterTests
+  public class PolylineEdgeRouterTests : System.IDisposable
   {
+    public PolylineEdgeRouterTests()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+    }
+
+    public void Dispose()
+    {
+      LicenseChecker.Result = null;
+    }
+
     private static List<PointD> PathOf(IEdge edge)
     {
       var points = new List<PointD> { edge.SourcePort.GetLocation() };
@@ -42,7 +52,6 @@ namespace Algorithms.Tests
     [Fact]
     public void AnEdgeIsRoutedAroundTheNodeInItsWay()
     {
-      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
       var graph = new DefaultGraph();
       INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
       INode b = graph.CreateNode(new RectD(300, 0, 30, 30));
@@ -62,7 +71,6 @@ namespace Algorithms.Tests
     [Fact]
     public void TheDetourKeepsTheMinimumNodeToEdgeDistance()
     {
-      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
       var graph = new DefaultGraph();
       INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
       INode b = graph.CreateNode(new RectD(300, 0, 30, 30));
@@ -83,7 +91,6 @@ namespace Algorithms.Tests
     [Fact]
     public void NodeLabelsAreAvoidedOnlyWhenConsidered()
     {
-      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
       var graph = new DefaultGraph();
       INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
       INode b = graph.CreateNode(new RectD(300, 0, 30, 30));
@@ -109,7 +116,6 @@ namespace Algorithms.Tests
     [Fact]
     public void PortConstraintsChooseTheSidesTheEdgeLeavesAndEntersBy()
     {
-      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
       var graph = new DefaultGraph();
       INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
       INode b = graph.CreateNode(new RectD(300, 0, 30, 30));
@@ -131,7 +137,6 @@ namespace Algorithms.Tests
     [Fact]
     public void OnlyTheAffectedEdgesAreRouted()
     {
-      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
       var graph = new DefaultGraph();
       INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
       INode b = graph.CreateNode(new RectD(300, 0, 30, 30));

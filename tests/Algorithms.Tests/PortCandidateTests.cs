@@ -15,115 +15,101 @@ namespace Algorithms.Tests
   /// that reads them (HierarchicLayout), behind the licence check.
   /// </summary>
   [Collection("Licence")]
-  public class PortCandidateTests
+  public class PortCandidateTests : System.IDisposable
   {
+    public PortCandidateTests()
+    {
+      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+    }
+
+    public void Dispose()
+    {
+      LicenseChecker.Result = null;
+    }
+
     [Fact]
     public void PartitionLayoutDataPortConstraintsAndCandidatesReachTheLayout()
     {
-      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
-      try
-      {
-        var graph = new DefaultGraph();
-        INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
-        INode b = graph.CreateNode(new RectD(100, 0, 30, 30));
-        IEdge ab = graph.CreateEdge(a, b);
+      var graph = new DefaultGraph();
+      INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+      INode b = graph.CreateNode(new RectD(100, 0, 30, 30));
+      IEdge ab = graph.CreateEdge(a, b);
 
-        // the source end by a constraint, the target end by a candidate: both sides against the flow
-        var partition = new PartitionLayoutData();
-        partition.SourcePortConstraints.Mapper[ab] = PortConstraint.Create(PortSide.West);
-        partition.TargetPortCandidates.Mapper[ab] = new List<PortCandidate> { PortCandidate.CreateCandidate(PortDirections.East) };
+      // the source end by a constraint, the target end by a candidate: both sides against the flow
+      var partition = new PartitionLayoutData();
+      partition.SourcePortConstraints.Mapper[ab] = PortConstraint.Create(PortSide.West);
+      partition.TargetPortCandidates.Mapper[ab] = new List<PortCandidate> { PortCandidate.CreateCandidate(PortDirections.East) };
 
-        LayoutGraphAdapter.ApplyLayout(graph, new HierarchicLayout { OrthogonalRouting = true }, partition);
+      LayoutGraphAdapter.ApplyLayout(graph, new HierarchicLayout { OrthogonalRouting = true }, partition);
 
-        Assert.Equal(a.Layout.X, ab.SourcePort.GetLocation().X, 6);
-        Assert.Equal(b.Layout.X + b.Layout.Width, ab.TargetPort.GetLocation().X, 6);
-      }
-      finally
-      {
-        LicenseChecker.Result = null;
-      }
+      Assert.Equal(a.Layout.X, ab.SourcePort.GetLocation().X, 6);
+      Assert.Equal(b.Layout.X + b.Layout.Width, ab.TargetPort.GetLocation().X, 6);
     }
       [Fact]
     public void CompactOrthogonalLayoutRoutesEveryEdgeOrthogonally()
     {
-      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
-      try
+      var graph = new DefaultGraph();
+      var nodes = new List<INode>();
+      for (int i = 0; i < 8; i++) nodes.Add(graph.CreateNode(new RectD(i * 5, i * 3, 30, 30)));
+      // two squares joined by one edge, so the partition finder has parts to place and an edge between them
+      for (int i = 0; i < 4; i++)
       {
-        var graph = new DefaultGraph();
-        var nodes = new List<INode>();
-        for (int i = 0; i < 8; i++) nodes.Add(graph.CreateNode(new RectD(i * 5, i * 3, 30, 30)));
-        // two squares joined by one edge, so the partition finder has parts to place and an edge between them
-        for (int i = 0; i < 4; i++)
-        {
-          graph.CreateEdge(nodes[i], nodes[(i + 1) % 4]);
-          graph.CreateEdge(nodes[4 + i], nodes[4 + (i + 1) % 4]);
-        }
-        graph.CreateEdge(nodes[0], nodes[4]);
-
-        LayoutGraphAdapter.ApplyLayout(graph, new CompactOrthogonalLayout());
-
-        foreach (IEdge edge in graph.Edges)
-        {
-          var path = new List<PointD> { edge.SourcePort.GetLocation() };
-          foreach (IBend bend in edge.Bends) path.Add(bend.Location.ToPointD());
-          path.Add(edge.TargetPort.GetLocation());
-          for (int i = 1; i < path.Count; i++)
-            Assert.True(System.Math.Abs(path[i].X - path[i - 1].X) < 1e-6 || System.Math.Abs(path[i].Y - path[i - 1].Y) < 1e-6,
-                        $"{path[i - 1]} -> {path[i]}");
-        }
-        for (int i = 0; i < nodes.Count; i++)
-          for (int j = i + 1; j < nodes.Count; j++)
-          {
-            RectD a = nodes[i].Layout.ToRectD(), b = nodes[j].Layout.ToRectD();
-            Assert.True(a.X + a.Width <= b.X + 1e-6 || b.X + b.Width <= a.X + 1e-6 || a.Y + a.Height <= b.Y + 1e-6 || b.Y + b.Height <= a.Y + 1e-6, $"{a} {b}");
-          }
+        graph.CreateEdge(nodes[i], nodes[(i + 1) % 4]);
+        graph.CreateEdge(nodes[4 + i], nodes[4 + (i + 1) % 4]);
       }
-      finally
+      graph.CreateEdge(nodes[0], nodes[4]);
+
+      LayoutGraphAdapter.ApplyLayout(graph, new CompactOrthogonalLayout());
+
+      foreach (IEdge edge in graph.Edges)
       {
-        LicenseChecker.Result = null;
+        var path = new List<PointD> { edge.SourcePort.GetLocation() };
+        foreach (IBend bend in edge.Bends) path.Add(bend.Location.ToPointD());
+        path.Add(edge.TargetPort.GetLocation());
+        for (int i = 1; i < path.Count; i++)
+          Assert.True(System.Math.Abs(path[i].X - path[i - 1].X) < 1e-6 || System.Math.Abs(path[i].Y - path[i - 1].Y) < 1e-6,
+                      $"{path[i - 1]} -> {path[i]}");
       }
+      for (int i = 0; i < nodes.Count; i++)
+        for (int j = i + 1; j < nodes.Count; j++)
+        {
+          RectD a = nodes[i].Layout.ToRectD(), b = nodes[j].Layout.ToRectD();
+          Assert.True(a.X + a.Width <= b.X + 1e-6 || b.X + b.Width <= a.X + 1e-6 || a.Y + a.Height <= b.Y + 1e-6 || b.Y + b.Height <= a.Y + 1e-6, $"{a} {b}");
+        }
     }
       [Fact]
     public void CompactOrthogonalLayoutPacksThePartsTowardTheAspectRatio()
     {
-      LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
-      try
+      RectD Bounds(double aspectRatio)
       {
-        RectD Bounds(double aspectRatio)
+        var graph = new DefaultGraph();
+        // nine separate triangles: the parts the placer arranges on its grid
+        for (int i = 0; i < 9; i++)
         {
-          var graph = new DefaultGraph();
-          // nine separate triangles: the parts the placer arranges on its grid
-          for (int i = 0; i < 9; i++)
-          {
-            INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
-            INode b = graph.CreateNode(new RectD(0, 0, 30, 30));
-            INode c = graph.CreateNode(new RectD(0, 0, 30, 30));
-            graph.CreateEdge(a, b);
-            graph.CreateEdge(b, c);
-            graph.CreateEdge(c, a);
-          }
-          LayoutGraphAdapter.ApplyLayout(graph, new CompactOrthogonalLayout { AspectRatio = aspectRatio });
-          double minX = double.MaxValue, minY = double.MaxValue, maxX = double.MinValue, maxY = double.MinValue;
-          foreach (INode node in graph.Nodes)
-          {
-            minX = System.Math.Min(minX, node.Layout.X);
-            minY = System.Math.Min(minY, node.Layout.Y);
-            maxX = System.Math.Max(maxX, node.Layout.X + node.Layout.Width);
-            maxY = System.Math.Max(maxY, node.Layout.Y + node.Layout.Height);
-          }
-          return new RectD(minX, minY, maxX - minX, maxY - minY);
+          INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+          INode b = graph.CreateNode(new RectD(0, 0, 30, 30));
+          INode c = graph.CreateNode(new RectD(0, 0, 30, 30));
+          graph.CreateEdge(a, b);
+          graph.CreateEdge(b, c);
+          graph.CreateEdge(c, a);
         }
+        LayoutGraphAdapter.ApplyLayout(graph, new CompactOrthogonalLayout { AspectRatio = aspectRatio });
+        double minX = double.MaxValue, minY = double.MaxValue, maxX = double.MinValue, maxY = double.MinValue;
+        foreach (INode node in graph.Nodes)
+        {
+          minX = System.Math.Min(minX, node.Layout.X);
+          minY = System.Math.Min(minY, node.Layout.Y);
+          maxX = System.Math.Max(maxX, node.Layout.X + node.Layout.Width);
+          maxY = System.Math.Max(maxY, node.Layout.Y + node.Layout.Height);
+        }
+        return new RectD(minX, minY, maxX - minX, maxY - minY);
+      }
 
-        RectD wide = Bounds(5);
-        RectD tall = Bounds(0.2);
-        Assert.True(wide.Width > wide.Height, wide.ToString());
-        Assert.True(tall.Height > tall.Width, tall.ToString());
-        Assert.Throws<System.ArgumentException>(() => new CompactOrthogonalLayout { GridSpacing = 0 });
-      }
-      finally
-      {
-        LicenseChecker.Result = null;
-      }
+      RectD wide = Bounds(5);
+      RectD tall = Bounds(0.2);
+      Assert.True(wide.Width > wide.Height, wide.ToString());
+      Assert.True(tall.Height > tall.Width, tall.ToString());
+      Assert.Throws<System.ArgumentException>(() => new CompactOrthogonalLayout { GridSpacing = 0 });
     }
   }
 }

@@ -16,11 +16,16 @@ namespace Algorithms.Tests
 	/// test that failed before its mend.
 	/// </summary>
 	[Collection("Licence")]
-	public class RoutingFaultTests
+	public class RoutingFaultTests : System.IDisposable
 	{
-		private static void License()
+		public RoutingFaultTests()
 		{
 			LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+		}
+
+		public void Dispose()
+		{
+			LicenseChecker.Result = null;
 		}
 
 		private static List<PointD> Path(IEdge edge)
@@ -39,39 +44,31 @@ namespace Algorithms.Tests
 		[Fact]
 		public void OrthogonalLayoutWithDirectedEdgesRoutesOrthogonally()
 		{
-			License();
-			try
+			var graph = new DefaultGraph();
+			var nodes = Enumerable.Range(0, 6).Select(i => graph.CreateNode(new RectD(0, 0, 30, 30))).ToArray();
+			var directed = new List<IEdge>();
+			for (int i = 0; i < 5; i++)
 			{
-				var graph = new DefaultGraph();
-				var nodes = Enumerable.Range(0, 6).Select(i => graph.CreateNode(new RectD(0, 0, 30, 30))).ToArray();
-				var directed = new List<IEdge>();
-				for (int i = 0; i < 5; i++)
-				{
-					directed.Add(graph.CreateEdge(nodes[i], nodes[i + 1]));
-				}
-				graph.CreateEdge(nodes[0], nodes[3]);
-				graph.CreateEdge(nodes[5], nodes[1]);
-
-				var data = new OrthogonalLayoutData();
-				foreach (IEdge edge in directed)
-				{
-					data.DirectedEdges.Items.Add(edge);
-				}
-				LayoutGraphAdapter.ApplyLayout(graph, new OrthogonalLayout(), data);
-
-				foreach (IEdge edge in graph.Edges)
-				{
-					List<PointD> points = Path(edge);
-					for (int i = 1; i < points.Count; i++)
-					{
-						Assert.True(System.Math.Abs(points[i - 1].X - points[i].X) < 1e-6 || System.Math.Abs(points[i - 1].Y - points[i].Y) < 1e-6,
-							"segment " + i + " from " + points[i - 1] + " to " + points[i] + " is slanted");
-					}
-				}
+				directed.Add(graph.CreateEdge(nodes[i], nodes[i + 1]));
 			}
-			finally
+			graph.CreateEdge(nodes[0], nodes[3]);
+			graph.CreateEdge(nodes[5], nodes[1]);
+
+			var data = new OrthogonalLayoutData();
+			foreach (IEdge edge in directed)
 			{
-				LicenseChecker.Result = null;
+				data.DirectedEdges.Items.Add(edge);
+			}
+			LayoutGraphAdapter.ApplyLayout(graph, new OrthogonalLayout(), data);
+
+			foreach (IEdge edge in graph.Edges)
+			{
+				List<PointD> points = Path(edge);
+				for (int i = 1; i < points.Count; i++)
+				{
+					Assert.True(System.Math.Abs(points[i - 1].X - points[i].X) < 1e-6 || System.Math.Abs(points[i - 1].Y - points[i].Y) < 1e-6,
+						"segment " + i + " from " + points[i - 1] + " to " + points[i] + " is slanted");
+				}
 			}
 		}
 
@@ -82,30 +79,22 @@ namespace Algorithms.Tests
 		[Fact]
 		public void EdgeRouterBundlesEdgesOfOneSourceGroup()
 		{
-			License();
-			try
-			{
-				var graph = new DefaultGraph();
-				INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
-				INode b = graph.CreateNode(new RectD(300, -100, 30, 30));
-				INode c = graph.CreateNode(new RectD(300, 100, 30, 30));
-				IEdge ab = graph.CreateEdge(a, b);
-				IEdge ac = graph.CreateEdge(a, c);
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode b = graph.CreateNode(new RectD(300, -100, 30, 30));
+			INode c = graph.CreateNode(new RectD(300, 100, 30, 30));
+			IEdge ab = graph.CreateEdge(a, b);
+			IEdge ac = graph.CreateEdge(a, c);
 
-				var data = new PolylineEdgeRouterData();
-				data.SourceGroupIds.Mapper[ab] = "g";
-				data.SourceGroupIds.Mapper[ac] = "g";
-				LayoutGraphAdapter.ApplyLayout(graph, new EdgeRouter(), data);
+			var data = new PolylineEdgeRouterData();
+			data.SourceGroupIds.Mapper[ab] = "g";
+			data.SourceGroupIds.Mapper[ac] = "g";
+			LayoutGraphAdapter.ApplyLayout(graph, new EdgeRouter(), data);
 
-				List<PointD> first = Path(ab);
-				List<PointD> second = Path(ac);
-				Assert.Equal(first[0], second[0]);
-				Assert.Equal(first[1], second[1]);
-			}
-			finally
-			{
-				LicenseChecker.Result = null;
-			}
+			List<PointD> first = Path(ab);
+			List<PointD> second = Path(ac);
+			Assert.Equal(first[0], second[0]);
+			Assert.Equal(first[1], second[1]);
 		}
 
 		/// <summary>
@@ -115,31 +104,23 @@ namespace Algorithms.Tests
 		[Fact]
 		public void EdgeRouterBundlesEdgesOfOneTargetGroupIntoTheirTarget()
 		{
-			License();
-			try
-			{
-				var graph = new DefaultGraph();
-				INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
-				INode b = graph.CreateNode(new RectD(300, -100, 30, 30));
-				INode c = graph.CreateNode(new RectD(300, 100, 30, 30));
-				IEdge ba = graph.CreateEdge(b, a);
-				IEdge ca = graph.CreateEdge(c, a);
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode b = graph.CreateNode(new RectD(300, -100, 30, 30));
+			INode c = graph.CreateNode(new RectD(300, 100, 30, 30));
+			IEdge ba = graph.CreateEdge(b, a);
+			IEdge ca = graph.CreateEdge(c, a);
 
-				var data = new PolylineEdgeRouterData();
-				data.TargetGroupIds.Mapper[ba] = "g";
-				data.TargetGroupIds.Mapper[ca] = "g";
-				LayoutGraphAdapter.ApplyLayout(graph, new EdgeRouter(), data);
+			var data = new PolylineEdgeRouterData();
+			data.TargetGroupIds.Mapper[ba] = "g";
+			data.TargetGroupIds.Mapper[ca] = "g";
+			LayoutGraphAdapter.ApplyLayout(graph, new EdgeRouter(), data);
 
-				List<PointD> first = Path(ba);
-				List<PointD> second = Path(ca);
-				Assert.Equal(b.Layout.ToRectD().GetCenter().X, first[0].X, 6);
-				Assert.Equal(first[first.Count - 1], second[second.Count - 1]);
-				Assert.Equal(first[first.Count - 2], second[second.Count - 2]);
-			}
-			finally
-			{
-				LicenseChecker.Result = null;
-			}
+			List<PointD> first = Path(ba);
+			List<PointD> second = Path(ca);
+			Assert.Equal(b.Layout.ToRectD().GetCenter().X, first[0].X, 6);
+			Assert.Equal(first[first.Count - 1], second[second.Count - 1]);
+			Assert.Equal(first[first.Count - 2], second[second.Count - 2]);
 		}
 	}
 }
