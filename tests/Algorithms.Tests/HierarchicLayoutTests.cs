@@ -41,7 +41,7 @@ namespace Algorithms.Tests
 
 		private static double CenterX(INode node) => node.Layout.X + node.Layout.Width / 2;
 
-		private static void AssertNoOverlaps(IGraph graph)
+		internal static void AssertNoOverlaps(IGraph graph)
 		{
 			var nodes = graph.Nodes.ToList();
 			for (int i = 0; i < nodes.Count; i++)
@@ -54,7 +54,7 @@ namespace Algorithms.Tests
 				}
 		}
 
-		private static List<PointD> Path(IEdge edge)
+		internal static List<PointD> Path(IEdge edge)
 		{
 			var points = new List<PointD> { edge.SourcePort.GetLocation() };
 			points.AddRange(edge.Bends.Select(b => b.Location.ToPointD()));
@@ -62,7 +62,7 @@ namespace Algorithms.Tests
 			return points;
 		}
 
-		private static void AssertOrthogonal(IEdge edge)
+		internal static void AssertOrthogonal(IEdge edge)
 		{
 			var points = Path(edge);
 			for (int i = 1; i < points.Count; i++)

@@ -13,6 +13,7 @@ using zaldaNia.Layout.Grouping;
 using zaldaNia.Layout.Labeling;
 using zaldaNia.Layout.Router;
 using zaldaNia.Layout.Tabular;
+using static Algorithms.Tests.HierarchicLayoutTests;
 
 namespace Algorithms.Tests
 {
@@ -130,14 +131,6 @@ namespace Algorithms.Tests
 			Assert.Same(InteriorLabelModel.Center, first.LayoutParameter);
 			Assert.Same(InteriorLabelModel.Center, second.LayoutParameter);
 		}
-			/// <summary>The edge's path from its source port through its bends to its target port.</summary>
-		private static PointD[] Path(IEdge edge)
-		{
-			return new[] { edge.SourcePort.GetLocation() }
-				.Concat(edge.Bends.Select(b => new PointD(b.Location.X, b.Location.Y)))
-				.Concat(new[] { edge.TargetPort.GetLocation() }).ToArray();
-		}
-
 		/// <summary>Whether the segment from p to q meets the rectangle (Liang-Barsky clipping).</summary>
 		private static bool Crosses(PointD p, PointD q, RectD r)
 		{
@@ -155,8 +148,8 @@ namespace Algorithms.Tests
 
 		private static bool PathCrosses(IEdge edge, RectD r)
 		{
-			PointD[] path = Path(edge);
-			for (int i = 0; i + 1 < path.Length; i++)
+			List<PointD> path = Path(edge);
+			for (int i = 0; i + 1 < path.Count; i++)
 			{
 				if (Crosses(path[i], path[i + 1], r)) return true;
 			}
@@ -397,16 +390,6 @@ namespace Algorithms.Tests
 			Assert.NotNull(configurator.Grid);
 		}
 
-		private static bool Orthogonal(IEdge edge)
-		{
-			PointD[] path = Path(edge);
-			for (int i = 0; i + 1 < path.Length; i++)
-			{
-				if (Math.Abs(path[i].X - path[i + 1].X) > 1e-6 && Math.Abs(path[i].Y - path[i + 1].Y) > 1e-6) return false;
-			}
-			return true;
-		}
-
 		[Fact]
 		public void BusRouterRoutesTheEdgesOfABusOrthogonallyAlongACommonBackbone()
 		{
@@ -422,7 +405,7 @@ namespace Algorithms.Tests
 			}
 			LayoutGraphAdapter.ApplyLayout(graph, new BusRouter(), data);
 
-			Assert.All(edges, e => Assert.True(Orthogonal(e)));
+			Assert.All(edges, AssertOrthogonal);
 			// every edge runs along one horizontal backbone between the hub and the leaves
 			double[] backbones = edges.Select(e => Path(e).Skip(1).First().Y).Distinct().ToArray();
 			Assert.Single(backbones);
@@ -448,7 +431,8 @@ namespace Algorithms.Tests
 			data.AffectedEdges.Items.Add(cd);
 			LayoutGraphAdapter.ApplyLayout(graph, new ChannelEdgeRouter(), data);
 
-			Assert.True(Orthogonal(ab) && Orthogonal(cd));
+			AssertOrthogonal(ab);
+			AssertOrthogonal(cd);
 			Assert.NotEmpty(ab.Bends);
 			Assert.False(PathCrosses(cd, a.Layout.ToRectD()) || PathCrosses(cd, b.Layout.ToRectD()));
 			// the edge that is not affected keeps its slanted path
@@ -473,7 +457,7 @@ namespace Algorithms.Tests
 			}
 			LayoutGraphAdapter.ApplyLayout(graph, new BusRouter { Scope = Scope.RouteAffectedEdges }, data);
 
-			Assert.All(edges, e => Assert.True(Orthogonal(e)));
+			Assert.All(edges, AssertOrthogonal);
 			Assert.Equal(new[] { new PointD(600, 100) }, untouched.Bends.Select(p => new PointD(p.Location.X, p.Location.Y)).ToArray());
 			// the edges of one bus leave the hub together along one backbone, the other bus along another
 			Assert.Equal(Path(edges[0])[1], Path(edges[1])[1]);
@@ -546,12 +530,12 @@ namespace Algorithms.Tests
 			data.TargetPortConstraints.Mapper[ab] = PortConstraint.Create(PortSide.West);
 			LayoutGraphAdapter.ApplyLayout(graph, new ChannelEdgeRouter(), data);
 
-			PointD[] path = Path(ab);
-			Assert.True(Orthogonal(ab));
+			List<PointD> path = Path(ab);
+			AssertOrthogonal(ab);
 			Assert.Equal(a.Layout.Y + a.Layout.Height, path[0].Y, 6);
 			Assert.Equal(path[0].X, path[1].X, 6);
 			Assert.Equal(b.Layout.X, path.Last().X, 6);
-			Assert.Equal(path.Last().Y, path[path.Length - 2].Y, 6);
+			Assert.Equal(path.Last().Y, path[path.Count - 2].Y, 6);
 		}
 	}
 }

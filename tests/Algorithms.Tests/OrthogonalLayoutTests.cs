@@ -1,10 +1,10 @@
-using System.Linq;
 using Xunit;
 using zaldaNia.Algorithms;
 using zaldaNia.Geometry;
 using zaldaNia.Graph;
 using zaldaNia.Layout;
 using zaldaNia.Layout.Router;
+using static Algorithms.Tests.HierarchicLayoutTests;
 
 namespace Algorithms.Tests
 {
@@ -57,9 +57,7 @@ namespace Algorithms.Tests
 
 			LayoutGraphAdapter.ApplyLayout(graph, new OrthogonalPatternEdgeRouter(), new OrthogonalPatternEdgeRouterData());
 
-			var points = new[] { ab.SourcePort.GetLocation() }
-				.Concat(ab.Bends.Select(bend => bend.Location.ToPointD()))
-				.Concat(new[] { ab.TargetPort.GetLocation() }).ToList();
+			var points = Path(ab);
 			Assert.NotEmpty(ab.Bends);
 			for (int i = 1; i < points.Count; i++)
 			{

@@ -10,6 +10,7 @@ using zaldaNia.Layout.Grouping;
 using zaldaNia.Layout.Hierarchic;
 using zaldaNia.Layout.Multipage;
 using zaldaNia.Layout.Partial;
+using static Algorithms.Tests.HierarchicLayoutTests;
 
 namespace Algorithms.Tests
 {
@@ -168,13 +169,8 @@ namespace Algorithms.Tests
 
 			Assert.Equal(new RectD(-300, 500, 40, 40), added.Layout.ToRectD());
 			Assert.Equal(new RectD(400, 300, 40, 40), c.Layout.ToRectD());
-			var path = new[] { edge.SourcePort.GetLocation() }.Concat(edge.Bends.Select(x => new PointD(x.Location.X, x.Location.Y)))
-				.Concat(new[] { edge.TargetPort.GetLocation() }).ToArray();
-			Assert.True(path.Length > 2);
-			for (int i = 0; i + 1 < path.Length; i++)
-			{
-				Assert.True(Math.Abs(path[i].X - path[i + 1].X) < 1e-6 || Math.Abs(path[i].Y - path[i + 1].Y) < 1e-6, string.Join(" ", path));
-			}
+			Assert.True(Path(edge).Count > 2);
+			AssertOrthogonal(edge);
 		}
 
 		[Fact]
@@ -223,12 +219,11 @@ namespace Algorithms.Tests
 
 			Assert.Equal(new PointD(-10, -90), k2.Layout.GetTopLeft() - k1.Layout.GetTopLeft());
 			Assert.Same(k1, into.TargetPort.Owner);
-			var path = new[] { into.SourcePort.GetLocation() }.Concat(into.Bends.Select(x => new PointD(x.Location.X, x.Location.Y)))
-				.Concat(new[] { into.TargetPort.GetLocation() }).ToArray();
-			Assert.True(k1.Layout.ToRectD().Contains(path[path.Length - 1]) || OnBorder(k1, path[path.Length - 1]), string.Join(" ", path));
+			var path = Path(into);
+			Assert.True(k1.Layout.ToRectD().Contains(path[path.Count - 1]) || OnBorder(k1, path[path.Count - 1]), string.Join(" ", path));
 			// k2 lies between the group's top and k1, so the routed edge must bend around it
 			RectD k2r = k2.Layout.ToRectD();
-			for (int i = 0; i + 1 < path.Length; i++)
+			for (int i = 0; i + 1 < path.Count; i++)
 			{
 				Assert.False(SegmentMeets(path[i], path[i + 1], k2r), string.Join(" ", path));
 			}
@@ -360,13 +355,8 @@ namespace Algorithms.Tests
 			Assert.Equal(new[] { new RectD(0, 0, 40, 40), new RectD(300, 200, 40, 40), new RectD(0, 200, 40, 40) },
 				new[] { a, b, c }.Select(x => x.Layout.ToRectD()).ToArray());
 			Assert.Equal(new[] { new PointD(-50, 100) }, kept.Bends.Select(x => new PointD(x.Location.X, x.Location.Y)).ToArray());
-			var path = new[] { edge.SourcePort.GetLocation() }.Concat(edge.Bends.Select(x => new PointD(x.Location.X, x.Location.Y)))
-				.Concat(new[] { edge.TargetPort.GetLocation() }).ToArray();
 			Assert.NotEmpty(edge.Bends);
-			for (int i = 0; i + 1 < path.Length; i++)
-			{
-				Assert.True(Math.Abs(path[i].X - path[i + 1].X) < 1e-6 || Math.Abs(path[i].Y - path[i + 1].Y) < 1e-6, string.Join(" ", path));
-			}
+			AssertOrthogonal(edge);
 		}
 			[Theory]
 		[InlineData(false)]

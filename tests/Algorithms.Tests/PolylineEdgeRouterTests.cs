@@ -8,6 +8,7 @@ using zaldaNia.Graph.LabelModels;
 using zaldaNia.Layout;
 using zaldaNia.Layout.Router;
 using zaldaNia.Layout.Router.Polyline;
+using static Algorithms.Tests.HierarchicLayoutTests;
 
 namespace Algorithms.Tests
 {
@@ -24,14 +25,6 @@ namespace Algorithms.Tests
     public void Dispose()
     {
       LicenseChecker.Result = null;
-    }
-
-    private static List<PointD> PathOf(IEdge edge)
-    {
-      var points = new List<PointD> { edge.SourcePort.GetLocation() };
-      points.AddRange(edge.Bends.Select(b => new PointD(b.Location.X, b.Location.Y)));
-      points.Add(edge.TargetPort.GetLocation());
-      return points;
     }
 
     // Whether the segment p-q passes through the inside of r (Liang-Barsky clipping).
@@ -60,7 +53,7 @@ namespace Algorithms.Tests
 
       LayoutGraphAdapter.ApplyLayout(graph, new EdgeRouter(), new PolylineEdgeRouterData());
 
-      List<PointD> path = PathOf(ab);
+      List<PointD> path = Path(ab);
       Assert.True(path.Count > 2);
       for (int i = 0; i + 1 < path.Count; i++)
       {
@@ -81,7 +74,7 @@ namespace Algorithms.Tests
 
       // the blocker grown by the distance (less rounding) is still not crossed
       RectD band = new RectD(130 - 14.9, -40 - 14.9, 60 + 29.8, 110 + 29.8);
-      List<PointD> path = PathOf(ab);
+      List<PointD> path = Path(ab);
       for (int i = 0; i + 1 < path.Count; i++)
       {
         Assert.False(Crosses(path[i], path[i + 1], band));
@@ -101,9 +94,9 @@ namespace Algorithms.Tests
       RectD labelBounds = label.GetLayout().GetBounds();
 
       LayoutGraphAdapter.ApplyLayout(graph, new EdgeRouter(), new PolylineEdgeRouterData());
-      List<PointD> straight = PathOf(ab);
+      List<PointD> straight = Path(ab);
       LayoutGraphAdapter.ApplyLayout(graph, new EdgeRouter { ConsiderNodeLabels = true }, new PolylineEdgeRouterData());
-      List<PointD> detour = PathOf(ab);
+      List<PointD> detour = Path(ab);
 
       Assert.Equal(2, straight.Count);
       Assert.True(Crosses(straight[0], straight[1], labelBounds));
@@ -126,7 +119,7 @@ namespace Algorithms.Tests
 
       LayoutGraphAdapter.ApplyLayout(graph, new EdgeRouter(), data);
 
-      List<PointD> path = PathOf(ab);
+      List<PointD> path = Path(ab);
       // out of a's top border upwards, into b's bottom border upwards
       Assert.Equal(0, path[0].Y, 6);
       Assert.True(path[1].Y < 0);

@@ -6,6 +6,7 @@ using zaldaNia.Graph;
 using zaldaNia.Layout;
 using zaldaNia.Layout.Hierarchic;
 using zaldaNia.Layout.Orthogonal;
+using static Algorithms.Tests.HierarchicLayoutTests;
 
 namespace Algorithms.Tests
 {
@@ -63,19 +64,9 @@ namespace Algorithms.Tests
 
       foreach (IEdge edge in graph.Edges)
       {
-        var path = new List<PointD> { edge.SourcePort.GetLocation() };
-        foreach (IBend bend in edge.Bends) path.Add(bend.Location.ToPointD());
-        path.Add(edge.TargetPort.GetLocation());
-        for (int i = 1; i < path.Count; i++)
-          Assert.True(System.Math.Abs(path[i].X - path[i - 1].X) < 1e-6 || System.Math.Abs(path[i].Y - path[i - 1].Y) < 1e-6,
-                      $"{path[i - 1]} -> {path[i]}");
+        AssertOrthogonal(edge);
       }
-      for (int i = 0; i < nodes.Count; i++)
-        for (int j = i + 1; j < nodes.Count; j++)
-        {
-          RectD a = nodes[i].Layout.ToRectD(), b = nodes[j].Layout.ToRectD();
-          Assert.True(a.X + a.Width <= b.X + 1e-6 || b.X + b.Width <= a.X + 1e-6 || a.Y + a.Height <= b.Y + 1e-6 || b.Y + b.Height <= a.Y + 1e-6, $"{a} {b}");
-        }
+      AssertNoOverlaps(graph);
     }
       [Fact]
     public void CompactOrthogonalLayoutPacksThePartsTowardTheAspectRatio()

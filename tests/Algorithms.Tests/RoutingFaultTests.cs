@@ -7,6 +7,7 @@ using zaldaNia.Graph;
 using zaldaNia.Layout;
 using zaldaNia.Layout.Orthogonal;
 using zaldaNia.Layout.Router.Polyline;
+using static Algorithms.Tests.HierarchicLayoutTests;
 
 namespace Algorithms.Tests
 {
@@ -26,13 +27,6 @@ namespace Algorithms.Tests
 		public void Dispose()
 		{
 			LicenseChecker.Result = null;
-		}
-
-		private static List<PointD> Path(IEdge edge)
-		{
-			return new[] { edge.SourcePort.GetLocation() }
-				.Concat(edge.Bends.Select(bend => bend.Location.ToPointD()))
-				.Concat(new[] { edge.TargetPort.GetLocation() }).ToList();
 		}
 
 		/// <summary>
@@ -63,12 +57,7 @@ namespace Algorithms.Tests
 
 			foreach (IEdge edge in graph.Edges)
 			{
-				List<PointD> points = Path(edge);
-				for (int i = 1; i < points.Count; i++)
-				{
-					Assert.True(System.Math.Abs(points[i - 1].X - points[i].X) < 1e-6 || System.Math.Abs(points[i - 1].Y - points[i].Y) < 1e-6,
-						"segment " + i + " from " + points[i - 1] + " to " + points[i] + " is slanted");
-				}
+				AssertOrthogonal(edge);
 			}
 		}
 

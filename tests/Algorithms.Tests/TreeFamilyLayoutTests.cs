@@ -9,6 +9,7 @@ using zaldaNia.Layout;
 using zaldaNia.Layout.Genealogy;
 using zaldaNia.Layout.SeriesParallel;
 using zaldaNia.Layout.Tree;
+using static Algorithms.Tests.HierarchicLayoutTests;
 
 namespace Algorithms.Tests
 {
@@ -34,8 +35,8 @@ namespace Algorithms.Tests
 			{
 				INode from = e.GetSourceNode(), to = e.GetTargetNode();
 				Assert.True(from.Layout.Y + from.Layout.Height < to.Layout.Y, e + " does not lead downwards");
-				Assert.True(Orthogonal(e));
-				PointD[] path = Path(e);
+				AssertOrthogonal(e);
+				List<PointD> path = Path(e);
 				Assert.True(path.Zip(path.Skip(1), (p, q) => q.Y >= p.Y).All(down => down), e + " turns upwards");
 				Assert.Equal(from.Layout.Y + from.Layout.Height, path[0].Y, 6);
 				Assert.Equal(to.Layout.Y, path.Last().Y, 6);
@@ -103,11 +104,6 @@ namespace Algorithms.Tests
 			return graph;
 		}
 
-		private static bool Contains(INode outer, INode inner)
-		{
-			return Inside(inner.Layout.ToRectD(), outer.Layout.ToRectD());
-		}
-
 		[Fact]
 		public void AspectRatioTreeLayoutLaysOutATreeWithoutOverlaps()
 		{
@@ -127,8 +123,8 @@ namespace Algorithms.Tests
 			Assert.All(nodes, v => Assert.True(v.Layout.Y >= root.Layout.Y && v.Layout.X >= root.Layout.X));
 			foreach (IEdge e in graph.Edges)
 			{
-				PointD[] path = Path(e);
-				Assert.True(Orthogonal(e));
+				List<PointD> path = Path(e);
+				AssertOrthogonal(e);
 				Assert.True(e.GetSourceNode().Layout.ToRectD().Contains(path[0]) || OnBorder(e.GetSourceNode(), path[0]));
 				Assert.True(e.GetTargetNode().Layout.ToRectD().Contains(path.Last()) || OnBorder(e.GetTargetNode(), path.Last()));
 			}
@@ -202,7 +198,7 @@ namespace Algorithms.Tests
 			// each child lies inside its parent, siblings apart, and a leaf's area follows its weight
 			foreach (IEdge e in graph.Edges)
 			{
-				Assert.True(Contains(e.GetSourceNode(), e.GetTargetNode()), e + ": child outside its parent");
+				Assert.True(Inside(e.GetTargetNode(), e.GetSourceNode()), e + ": child outside its parent");
 			}
 			for (int i = 0; i < leaves.Length; i++)
 			{
