@@ -44,20 +44,16 @@ namespace zaldaNia.Layout.Router.Polyline
       }
     }
 
-    /// <summary>Moves the location up to the next grid line if that line still lies in the range.</summary>
+    /// <summary>Moves the location up to the next grid line if that line still lies in the range, else down to the previous one if that does.</summary>
     private double Snap(double location, Interval range, bool vertical)
     {
-      if (grid == null)
-      {
-        return location;
-      }
-      double origin = vertical ? grid.OriginX : grid.OriginY;
-      double snapped = Math.Ceiling((location - origin) / grid.Spacing) * grid.Spacing + origin;
+      // A vertical channel places x coordinates, so the grid's x origin applies.
+      double snapped = CellSegmentManager.SnapUp(location, vertical, grid);
       if (snapped <= range.Max)
       {
         return snapped;
       }
-      snapped = Math.Floor((location - origin) / grid.Spacing) * grid.Spacing + origin;
+      snapped = CellSegmentManager.SnapDown(location, vertical, grid);
       return snapped >= range.Min ? snapped : location;
     }
 
