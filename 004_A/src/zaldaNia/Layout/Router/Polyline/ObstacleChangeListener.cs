@@ -17,7 +17,6 @@ namespace zaldaNia.Layout.Router.Polyline
       base.PreparePartition(configuration, graphPartition);
       LayoutGraph graph = configuration.Graph;
       double distance = configuration.EdgeRouter.MinimumNodeToEdgeDistance;
-      IDataProvider halos = graph.GetDataProvider(NodeHalo.NodeHaloDpKey);
       for (INodeCursor nc = graph.GetNodeCursor(); nc.Ok; nc.Next())
       {
         Node node = nc.Node;
@@ -28,15 +27,8 @@ namespace zaldaNia.Layout.Router.Polyline
           continue;
         }
         YRectangle box = graph.GetBoundingBox(node);
-        double top = distance, left = distance, bottom = distance, right = distance;
-        NodeHalo halo = halos != null ? (NodeHalo)halos.Get(node) : null;
-        if (halo != null)
-        {
-          top += halo.Top;
-          left += halo.left;
-          bottom += halo.bottom;
-          right += halo.right;
-        }
+        NodeHalo halo = NodeHalo.GetHalo(graph, node);
+        double top = distance + halo.Top, left = distance + halo.left, bottom = distance + halo.bottom, right = distance + halo.right;
         graphPartition.CreateObstacle(new YRectangle(box.X - left, box.Y - top, box.Width + left + right, box.Height + top + bottom), band);
       }
     }
