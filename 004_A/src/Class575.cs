@@ -48,7 +48,7 @@ internal class Class575 : PathSearchExtension
 		return cost;
 	}
 
-	/// <summary>The largest distance between a point of the cell and the node's bounds along one axis.</summary>
+	/// <summary>The gap between the cell and the node's bounds along the axis where it is larger; 0 where they overlap.</summary>
 	private static double Distance(YRectangle cell, YRectangle node)
 	{
 		double dx = System.Math.Max(node.X - (cell.X + cell.Width), cell.X - (node.X + node.Width));
