@@ -190,7 +190,7 @@ internal class ObjectArrayList : AbstractList, ICloneable
         return false;
     }
 
-    // The name the hierarchic label placers use for GetIterator.
+    // The name the label placers use for GetIterator.
     public IToggleable GetCursor()
     {
         return GetIterator();

@@ -553,7 +553,7 @@ internal class OrthogonalLayout2: MultiStageLayout
 		{
 			ObjectArrayList firstLabels = new ObjectArrayList();
 			ObjectArrayList lastLabels = new ObjectArrayList();
-			IToggleable iterator = labels.GetIterator();
+			IToggleable iterator = labels.imethod_4();
 			while (iterator.IsEnabled())
 			{
 				LabelLayoutData labelLayoutData = (LabelLayoutData)iterator.GetValue();

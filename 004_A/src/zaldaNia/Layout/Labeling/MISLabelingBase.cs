@@ -392,7 +392,7 @@ namespace zaldaNia.Layout.Labeling
                     }
                     // Cells are collected and removed after both passes, so the candidate list is
                     // never changed while it is being walked.
-                    IToggleable removedCursor = removedCells.GetIterator();
+                    IToggleable removedCursor = removedCells.GetCursor();
                     while (removedCursor.IsEnabled())
                     {
                         candidates.RemoveCell((ListCell)removedCursor.GetValue());
