@@ -275,12 +275,6 @@ internal class ElementList {
         return (!this.IsEmpty() && ((this.head.GetOtherLink(null)).GetEdge() != (this.tail.GetOtherLink(null)).GetEdge()));
     }
 
-    /// <summary>
-    /// The string representation of this doubly-linked list.
-    /// </summary>
-    /// <returns>
-    /// A string in the form "[(elem1), (elem2), ...]".
-    /// </returns>
     // The routers call these under the numbered names of their declaration order.
     internal void vmethod_1() { Reset(); }
     internal IToggleable vmethod_3() { return GetEnumerator(); }
@@ -290,6 +284,12 @@ internal class ElementList {
     internal void vmethod_10(ElementList other) { SwapAndAppend(other); }
     internal void vmethod_11(ElementList other) { SwapAndPrepend(other); }
 
+    /// <summary>
+    /// The string representation of this doubly-linked list.
+    /// </summary>
+    /// <returns>
+    /// A string in the form "[(elem1), (elem2), ...]".
+    /// </returns>
     public override string ToString() {
         String str = "[";
         IToggleable enumerator = this.GetEnumerator();

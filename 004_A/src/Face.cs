@@ -41,12 +41,12 @@ internal class Face
 		return false;
 	}
 	
-	/// <summary> Get edge cursor.
-	/// </summary>
-	/// <returns>An edge cursor which is moved via next or prev.</returns>
 	/// <summary>The face's edge cursor, under the name OrientedTreeLayout uses.</summary>
 	public virtual IEdgeCursor vmethod_2() => GetEdgeCursor();
 
+	/// <summary> Get edge cursor.
+	/// </summary>
+	/// <returns>An edge cursor which is moved via next or prev.</returns>
 	public virtual IEdgeCursor GetEdgeCursor()
 	{
 		return edges.Edges();

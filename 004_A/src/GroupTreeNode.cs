@@ -32,13 +32,13 @@ internal class GroupTreeNode : ComponentItem
 		node = grNode;
 	}
 	
-	///
-	/// Returns a print of this node.
 	// The name the edge rerouter adds a new child group by.
 	public virtual void AddChildNode(GroupTreeNode child) => AddChild(child);
 	// The name the orthogonal layout and the tree builder attach a child by.
 	public virtual void vmethod_3(GroupTreeNode child) => AddChild(child);
 
+	///
+	/// Returns a print of this node.
 	public override string ToString()
 	{
 		// Two line breaks start each entry, so concatenated node texts read as separate blocks.

@@ -273,19 +273,16 @@ internal class PartitionCellState
 		};
 	}
 
-	/// <summary>
-	/// Cell values exist from construction, so GetCellValue and SetCellRank need no null check.
-	/// </summary>
 	/// <summary>Whether pre-routing ran for the current request and ranked a corridor of cells.</summary>
 	public virtual bool IsPreRoutingEnabled()
 	{
 		return !suppressed && ranks != null;
 	}
 
-	/// <summary>Whether pre-routing was skipped for the current request.</summary>
+	/// <summary>IsSuppressed, under the name PreRouter asks by.</summary>
 	public virtual bool IsPreRoutingSuppressed()
 	{
-		return suppressed;
+		return IsSuppressed;
 	}
 
 	/// <summary>Whether pre-routing ran for the current request but found no corridor.</summary>
@@ -300,6 +297,9 @@ internal class PartitionCellState
 		return reservedCells != null ? reservedCells.Count : 0;
 	}
 
+	/// <summary>
+	/// Cell values exist from construction, so GetCellValue and SetCellRank need no null check.
+	/// </summary>
 	public PartitionCellState()
 	{
 		cellValues = new HashMap();
