@@ -11,17 +11,5 @@ namespace zaldaNia.Geometry {
 		new double Y { get; set; }
 
 		new double Z { get; set; }
-
-		/// <summary>Sets all three coordinates at once.</summary>
-		void SetLocation(double x, double y, double z);
-
-		/// <summary>Sets the vector back to zero.</summary>
-		void Reset();
-
-		/// <summary>The euclidean length of the vector.</summary>
-		double Length();
-
-		/// <summary>Scales every coordinate by factor.</summary>
-		void Multiply(double factor);
 	}
 }
