@@ -15,7 +15,6 @@ internal class OrthogonalRouter
   private ILabelAligner aligner;
   private ILabelPlacer placer;
   private int postProcessMode = PostProcessNone;
-  private bool inverted;
 
   public virtual void vmethod_2(OrthogonalShapeGraph shapeGraph)
   {
@@ -44,11 +43,10 @@ internal class OrthogonalRouter
   }
 
   /// <summary>
-  /// Recorded as given; the positions do not depend on it.
+  /// Taken for the callers that hand it over; the positions do not depend on it.
   /// </summary>
   public virtual void vmethod_10(bool inverted)
   {
-    this.inverted = inverted;
   }
 
   /// <summary>
