@@ -107,6 +107,15 @@ namespace Algorithms.Tests
     }
 
     [Fact]
+    public void AStarWithoutCostsCountsEachEdgeOne()
+    {
+      var g = new G("sa at sb bc ct");
+      var result = new ShortestPath { Source = { Item = g["s"] }, Sink = { Item = g["t"] }, Heuristic = (n, t) => n == g["a"] ? 1 : 0 }.Run(g.Graph);
+      Assert.Equal(2, result.Distance);
+      Assert.Equal("sat", Seq(result.Nodes));
+    }
+
+    [Fact]
     public void ShortestPathChecksItsEndpoints()
     {
       var g = new G("ab");

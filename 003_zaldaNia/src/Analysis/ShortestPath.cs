@@ -221,8 +221,8 @@ namespace zaldaNia.Analysis
         if (Heuristic != null)
         {
           IDataProvider heuristicDataProvider = adapter.CreateDataProvider(new HeuristicMapper(Heuristic, endpoints.SinkNode));
-          // A* always needs an edge map, so a fresh one is created when no costs are given.
-          distance = ShortestPaths.AStar(adapter.TelriVan, sourceNode, sinkNode, directed, edgeMap ?? adapter.TelriVan.CreateEdgeMap(), heuristicDataProvider, nodeMap);
+          // A* always needs an edge map; without costs every edge costs 1, as in the uniform search.
+          distance = ShortestPaths.AStar(adapter.TelriVan, sourceNode, sinkNode, directed, edgeMap ?? adapter.CreateEdgeMap<double>(e => 1), heuristicDataProvider, nodeMap);
         }
         else if (edgeMap == null)
         {
