@@ -298,6 +298,17 @@ namespace Algorithms.Tests
     }
 
     [Fact]
+    public void MinimumCutHoldsOnlyEdgesFromTheSourceSide()
+    {
+      // the sink side {c, t} has an edge cb back into the source side
+      var g = new G("sa sb ba ac cb bd dc ct dt");
+      var capacities = Ints(g, "sa:16 sb:13 ba:4 ac:12 cb:9 bd:14 dc:7 ct:20 dt:4");
+      var flow = new MaximumFlow { Sources = { Item = g["s"] }, Sinks = { Item = g["t"] }, Capacities = { Delegate = capacities } }.Run(g.Graph);
+      Assert.Equal("ac dc dt", Set(flow.MinimumCut));
+      Assert.Equal(flow.MaximumFlow, flow.MinimumCut.Sum(e => capacities(e)));
+    }
+
+    [Fact]
     public void Centralities()
     {
       var g = new G("ab bc cd be");

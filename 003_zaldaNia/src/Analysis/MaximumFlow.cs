@@ -333,12 +333,11 @@ namespace zaldaNia.Analysis
       }
 
       /// <summary>
-      /// An edge is in the minimum cut exactly when its endpoints lie on different sides; this also
-      /// counts edges running from the sink side back to the source side.
+      /// An edge is in the minimum cut exactly when it runs from the source side to the sink side.
       /// </summary>
       public bool CrossesCut(Graph.IEdge edge)
       {
-        return SourceSide[Graph.GraphExtensions.GetSourceNode(edge)] != SourceSide[Graph.GraphExtensions.GetTargetNode(edge)];
+        return SourceSide[Graph.GraphExtensions.GetSourceNode(edge)] && !SourceSide[Graph.GraphExtensions.GetTargetNode(edge)];
       }
     }
   }
