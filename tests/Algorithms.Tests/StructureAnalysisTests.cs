@@ -141,6 +141,20 @@ namespace Algorithms.Tests
     }
 
     [Fact]
+    public void HierarchicalClusteringLinksSingleByTheNearestAndCompleteByTheFarthestPair()
+    {
+      var line = new G("ab bc cd de");
+      double[] x = { 0, 1, 3, 6.5, 11 };
+      Func<INode, double> pos = n => x["abcde".IndexOf((string)n.Tag)];
+      var cases = new[] { (HierarchicalClustering.LinkageMethod.Single, "a b c d | e"), (HierarchicalClustering.LinkageMethod.Complete, "a b c | d e") };
+      foreach (var (linkage, clusters) in cases)
+      {
+        var h = new HierarchicalClustering { ClusterCount = 2, Linkage = linkage, Metric = (p, q) => Math.Abs(pos(p) - pos(q)) }.Run(line.Graph);
+        Assert.Equal(clusters, Groups(h.Clusters.Select(c => c.Nodes)));
+      }
+    }
+
+    [Fact]
     public void KMeansClusteringGroupsNearNodes()
     {
       var g = new G("ab bc cd de");

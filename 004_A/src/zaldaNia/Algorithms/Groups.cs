@@ -782,7 +782,7 @@ public static class Groups {
 			// first index is irrelevant
 			originalDist[0] = 0;
 
-			var indeciesOfMinimumInRow = FindIndeciesOfMinimumInEachRow(distances2, linkage);
+			var indeciesOfMinimumInRow = FindIndeciesOfMinimumInEachRow(distances2);
 			for (var i = 0; i < distances2.Length - 1; i++) {
 				//////////////////////////////////
 				//	M A I N - M E T H O D
@@ -882,7 +882,7 @@ public static class Groups {
 						indeciesOfMinimumInRow[row] = minY;
 					}
 					var index1 = indeciesOfMinimumInRow[minY];
-					if ((linkage == LINKAGE_SINGLE && distances2[minY][row] > distances2[minY][index1]) || ((linkage == LINKAGE_COMPLETE || linkage == LINKAGE_AVERAGE) && distances2[minY][row] < distances2[minY][index1])) {
+					if (distances2[minY][row] < distances2[minY][index1]) {
 						indeciesOfMinimumInRow[minY] = row;
 					}
 				}
@@ -907,14 +907,14 @@ public static class Groups {
 
 		/// <summary>
 		/// This combines the linkage value of firstCluster against each of the two merged clusters.
-		/// It returns the pairwise minimum for complete linkage, the maximum for single linkage,
+		/// It returns the pairwise minimum for single linkage, the maximum for complete linkage,
 		/// and the sum for average linkage.
 		/// </summary>
 		private static double CalculateUpdatedDistance(double[][] distance, NodeList firstCluster, NodeList secondCluster, NodeList thirdCluster, sbyte linkage) {
 			double membershipDistance;
-			if (linkage == LINKAGE_COMPLETE) {
+			if (linkage == LINKAGE_SINGLE) {
 				membershipDistance = double.MaxValue;
-			} else if (linkage == LINKAGE_SINGLE) {
+			} else if (linkage == LINKAGE_COMPLETE) {
 				// double.Epsilon is the smallest positive double, which serves here as the start
 				// value for taking a maximum.
 				membershipDistance = double.Epsilon;
@@ -925,9 +925,9 @@ public static class Groups {
 			var membershipOfLowClusterNumber = GetMembershipValues(distance, firstCluster, thirdCluster, linkage, membershipDistance);
 			var membershipOfHighClusterNumber = GetMembershipValues(distance, firstCluster, secondCluster, linkage, membershipDistance);
 
-			if (linkage == LINKAGE_COMPLETE) {
+			if (linkage == LINKAGE_SINGLE) {
 				membershipDistance = Math.Min(membershipOfLowClusterNumber, membershipOfHighClusterNumber);
-			} else if (linkage == LINKAGE_SINGLE) {
+			} else if (linkage == LINKAGE_COMPLETE) {
 				membershipDistance = Math.Max(membershipOfLowClusterNumber, membershipOfHighClusterNumber);
 			} else {
 				membershipDistance = membershipOfLowClusterNumber + membershipOfHighClusterNumber;
@@ -946,10 +946,10 @@ public static class Groups {
 				while (innerNodeIterator.Ok) {
 					Node m = innerNodeIterator.Node;
 					var current = distance[n.Index][m.Index];
-					if (linkage == LINKAGE_COMPLETE) {
+					if (linkage == LINKAGE_SINGLE) {
 						membershipDistance = Math.Min(current, membershipDistance);
-					} else if (linkage == LINKAGE_SINGLE) {
-						// For single linkage, infinite entries are skipped, so retired slots do
+					} else if (linkage == LINKAGE_COMPLETE) {
+						// For complete linkage, infinite entries are skipped, so retired slots do
 						// not take over the maximum.
 						membershipDistance = distance[n.Index][m.Index] != double.PositiveInfinity ? Math.Max(current, membershipDistance) : membershipDistance;
 					} else {
@@ -962,12 +962,12 @@ public static class Groups {
 			return membershipDistance;
 		}
 
-		private static int[] FindIndeciesOfMinimumInEachRow(double[][] a, sbyte linkage) {
+		private static int[] FindIndeciesOfMinimumInEachRow(double[][] a) {
 			var output = new int[a.Length];
 			for (var i = 0; i < a.Length; i++) {
 				var index = 0;
 				for (var j = 0; j < a[i].Length; j++) {
-					if ((linkage == LINKAGE_SINGLE && a[i][j] > a[i][index]) || (linkage == LINKAGE_COMPLETE || (linkage == LINKAGE_AVERAGE && a[i][j] < a[i][index]))) {
+					if (a[i][j] < a[i][index]) {
 						index = j;
 					}
 				}
