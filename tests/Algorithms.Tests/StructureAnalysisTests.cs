@@ -155,6 +155,15 @@ namespace Algorithms.Tests
     }
 
     [Fact]
+    public void AverageLinkageKeepsTheWholeAverageDistance()
+    {
+      var g = new G("ab");
+      var h = new HierarchicalClustering { Cutoff = 0.75, Linkage = HierarchicalClustering.LinkageMethod.Average, Metric = (p, q) => p == q ? 0 : 1 }.Run(g.Graph);
+      Assert.Equal(1, h.DendrogramRoot.DissimilarityValue);
+      Assert.Equal("a | b", Groups(h.Clusters.Select(c => c.Nodes)));
+    }
+
+    [Fact]
     public void KMeansClusteringGroupsNearNodes()
     {
       var g = new G("ab bc cd de");

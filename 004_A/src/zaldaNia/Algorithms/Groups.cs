@@ -792,9 +792,6 @@ public static class Groups {
 				// This scans only the strict lower triangle for the smallest remaining distance.
 				// Retired rows and columns hold PositiveInfinity and are never picked.
 				var levelValue = FindMinimumInTriangularMatrix(distances2, minDistance);
-				if (linkage == LINKAGE_AVERAGE) {
-					levelValue /= 2;
-				}
 				originalDist[index] = levelValue;
 				var minX = LangSupport.TruncateToInt(minDistance.X);
 				var minY = LangSupport.TruncateToInt(minDistance.Y);
