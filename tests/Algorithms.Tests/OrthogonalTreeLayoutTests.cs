@@ -171,6 +171,34 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void DefaultNodePlacerVerticalPlacementsStackTheChildrenDownwardsBesideTheRoot()
+		{
+			// issue 19 item 1: r -> a, b, c, d stacked to the right, then to the left of r
+			foreach (ChildPlacement placement in new[] { ChildPlacement.VerticalToRight, ChildPlacement.VerticalToLeft })
+			{
+				var graph = new DefaultGraph();
+				INode root = graph.CreateNode(new RectD(0, 0, 30, 30));
+				INode[] children = Enumerable.Range(0, 4).Select(i => graph.CreateNode(new RectD(0, 0, 30, 30))).ToArray();
+				foreach (INode child in children)
+				{
+					graph.CreateEdge(root, child);
+				}
+				var data = new TreeLayoutData();
+				data.NodePlacers.Mapper[root] = new DefaultNodePlacer { ChildPlacement = placement, RootAlignment = RootAlignment.Leading };
+
+				LayoutGraphAdapter.ApplyLayout(graph, new TreeLayout(), data);
+
+				for (int i = 0; i < children.Length; i++)
+				{
+					IRectangle child = children[i].Layout;
+					Assert.True(child.Y >= (i == 0 ? root.Layout.Y : children[i - 1].Layout.Y + 30), placement + ": child " + i + " at " + child);
+					Assert.True(placement == ChildPlacement.VerticalToRight ? child.X >= root.Layout.X + 30 : child.X + 30 <= root.Layout.X, placement + ": child " + i + " at " + child);
+				}
+				AssertNoOverlaps(graph);
+			}
+		}
+
+		[Fact]
 		public void TreeLayoutRejectsAGraphThatIsNotATree()
 		{
 			var graph = new DefaultGraph();

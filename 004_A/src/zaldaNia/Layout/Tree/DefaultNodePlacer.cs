@@ -14,8 +14,8 @@ namespace zaldaNia.Layout.Tree
 	/// </summary>
 	/// <remarks>
 	/// The placement is computed for children below the root and turned into the
-	/// <see cref="ChildPlacement"/> direction with the matching modification matrix (the same
-	/// matrices TreeLayoutNodeGrouper assigns to this placer).
+	/// <see cref="ChildPlacement"/> direction with the matching modification matrix; the
+	/// vertical placements stack the children from top to bottom.
 	/// </remarks>
 	public class DefaultNodePlacer : INodePlacer, IFromSketchNodePlacer
 	{
@@ -172,11 +172,11 @@ namespace zaldaNia.Layout.Tree
 			switch (childPlacement)
 			{
 				case ChildPlacement.VerticalToLeft:
-					return RotatableNodePlacerBase.Matrix.MirHorRot90;
+					return RotatableNodePlacerBase.Matrix.Rot270;
 				case ChildPlacement.HorizontalUpward:
 					return RotatableNodePlacerBase.Matrix.MirHor;
 				case ChildPlacement.VerticalToRight:
-					return RotatableNodePlacerBase.Matrix.Rot90;
+					return RotatableNodePlacerBase.Matrix.MirVertRot90;
 				default:
 					return RotatableNodePlacerBase.Matrix.Default;
 			}
