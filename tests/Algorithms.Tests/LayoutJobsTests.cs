@@ -516,6 +516,80 @@ namespace Algorithms.Tests
 			Assert.False(Overlap(first.GetLayout(), second.GetLayout()));
 			Assert.All(new[] { first, second }, l => Assert.False(Overlap(l.GetLayout().GetBounds(), c.Layout.ToRectD())));
 		}
+
+		// Issue 18: label-keyed layout data reaches the algorithms; free node labels get candidates.
+		[Fact]
+		public void LabelingDataMovesOnlyTheAffectedLabels()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 100, 60));
+			ILabel first = graph.AddLabel(a, "first", new SizeD(40, 12));
+			ILabel second = graph.AddLabel(a, "second", new SizeD(40, 12));
+			var key = new ILabelLayoutDpKey<bool>(typeof(LayoutJobsTests), "Affected");
+			var data = new LabelingData();
+			data.AffectedLabels.DpKey = key;
+			data.AffectedLabels.Items.Add(first);
+
+			LayoutGraphAdapter.ApplyLayout(graph, new GenericLabeling { MoveInternalNodeLabels = true, AffectedLabelsDpKey = key }, data);
+
+			Assert.NotSame(InteriorLabelModel.Center, first.LayoutParameter);
+			Assert.Same(InteriorLabelModel.Center, second.LayoutParameter);
+		}
+
+		[Fact]
+		public void LabelingDataGivesALabelTheCandidatesOfItsNamedModel()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 100, 60));
+			ILabel label = graph.AddLabel(a, "label", new SizeD(40, 12));
+			var data = new LabelingData();
+			data.NodeLabelModels.Mapper[label] = new DiscreteNodeLabelLayoutModel(DiscreteNodeLabelPositions.BottomCenter, 0);
+
+			LayoutGraphAdapter.ApplyLayout(graph, new GenericLabeling { MoveInternalNodeLabels = true }, data);
+
+			Assert.Same(InteriorLabelModel.South, label.LayoutParameter);
+		}
+
+		[Fact]
+		public void LabelingDataPutsAnEdgeLabelAtItsPreferredPlacement()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode b = graph.CreateNode(new RectD(200, 0, 30, 30));
+			IEdge ab = graph.CreateEdge(a, b);
+			ILabel label = graph.AddLabel(ab, "label", new SizeD(40, 12));
+			var data = new LabelingData();
+			data.EdgeLabelPreferredPlacement.Mapper[label] = new PreferredPlacementDescriptor
+			{
+				PlaceAlongEdge = LabelPlacements.AtSource, SideOfEdge = LabelPlacements.LeftOfEdge
+			};
+
+			LayoutGraphAdapter.ApplyLayout(graph, new GenericLabeling(), data);
+
+			// the edge runs east along y = 15 from x = 30 to 200: left of it is above, the source half is west
+			RectD bounds = label.GetLayout().GetBounds();
+			Assert.True(bounds.Y + bounds.Height <= 15);
+			Assert.True(bounds.X + bounds.Width * 0.5 < 100);
+		}
+
+		[Fact]
+		public void PolylineEdgeRouterDataLetsAnEdgeCrossTheIgnoredLabel()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode b = graph.CreateNode(new RectD(300, 0, 30, 30));
+			INode c = graph.CreateNode(new RectD(140, -200, 40, 20));
+			// c's label hangs across the straight line from a to b
+			ILabel label = graph.AddLabel(c, "c", FreeLabelModel.Instance.CreateParameter(new PointD(0, 205)), new SizeD(40, 40));
+			IEdge ab = graph.CreateEdge(a, b);
+			var data = new zaldaNia.Layout.Router.Polyline.PolylineEdgeRouterData();
+			data.IgnoredLabels.Items.Add(label);
+
+			LayoutGraphAdapter.ApplyLayout(graph, new zaldaNia.Layout.Router.Polyline.EdgeRouter { ConsiderNodeLabels = true }, data);
+
+			Assert.Equal(2, Path(ab).Count);
+		}
+
 		[Fact]
 		public void ChannelEdgeRouterHonoursPortConstraints()
 		{

@@ -30,7 +30,8 @@ namespace zaldaNia.Layout
     /// </summary>
     public object Get(object dataHolder)
     {
-      // Layout graph holders are unwrapped to the item they stand for before the type test.
+      // Layout graph holders and label layouts are unwrapped to the item they stand for before the
+      // type test.
       dataHolder = GetItem(dataHolder);
       if (dataHolder is TKey)
       {
@@ -99,6 +100,10 @@ namespace zaldaNia.Layout
         dataHolder = ((LayoutGraphAdapter.NodeHolder)dataHolder).Item;
       else if (dataHolder is LayoutGraphAdapter.EdgeHolder)
         dataHolder = ((LayoutGraphAdapter.EdgeHolder)dataHolder).Item;
+      else if (dataHolder is LayoutGraphAdapter.NodeLabelLayout)
+        dataHolder = ((LayoutGraphAdapter.NodeLabelLayout)dataHolder).Label;
+      else if (dataHolder is LayoutGraphAdapter.EdgeLabelLayout)
+        dataHolder = ((LayoutGraphAdapter.EdgeLabelLayout)dataHolder).Label;
       return dataHolder;
     }
 
