@@ -591,6 +591,23 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void GenericLabelingMovesAFreeNodeLabelOffItsNeighbourBesideItsOwnNode()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 60, 40));
+			INode b = graph.CreateNode(new RectD(100, 0, 60, 40));
+			// a's label lies on b
+			ILabel label = graph.AddLabel(a, "a", FreeLabelModel.Instance.CreateParameter(new PointD(100, 0)), new SizeD(40, 12));
+
+			LayoutGraphAdapter.ApplyLayout(graph, new GenericLabeling(), new LabelingData());
+
+			RectD bounds = label.GetLayout().GetBounds();
+			Assert.False(Overlap(bounds, a.Layout.ToRectD()));
+			Assert.False(Overlap(bounds, b.Layout.ToRectD()));
+			Assert.True(Overlap(bounds, new RectD(-20, -20, 100, 80)));
+		}
+
+		[Fact]
 		public void ChannelEdgeRouterHonoursPortConstraints()
 		{
 			var graph = new DefaultGraph();

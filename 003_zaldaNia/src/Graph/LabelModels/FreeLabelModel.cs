@@ -5,9 +5,10 @@ using zaldaNia.Geometry;
 namespace zaldaNia.Graph.LabelModels
 {
   /// <summary>
-  /// Places a label at a fixed offset from a point of its owner, upright: from the location of a
-  /// port (<see cref="FreePortLabelModel"/>), or from the middle between the ends of an edge or the
-  /// center of a node (<see cref="FreeLabelModel"/>). The offset is that of the label's center.
+  /// Places a label at a fixed offset from a point of its owner, turned by a fixed up vector: from
+  /// the location of a port (<see cref="FreePortLabelModel"/>), or from the middle between the ends
+  /// of an edge or the center of a node (<see cref="FreeLabelModel"/>). The offset is that of the
+  /// label's center.
   /// </summary>
   public class FreeLabelModel : ILabelModel, ILabelModelParameterFinder
   {
@@ -24,12 +25,12 @@ namespace zaldaNia.Graph.LabelModels
 
     /// <summary>
     /// Returns a parameter that puts the label's center at <paramref name="offset"/> from the
-    /// owner's reference point.
+    /// owner's reference point, upright.
     /// </summary>
     [NotNull]
     public ILabelModelParameter CreateParameter(PointD offset)
     {
-      return new Parameter(this, offset);
+      return new Parameter(this, offset, 0, -1);
     }
 
     /// <inheritdoc/>
@@ -38,8 +39,11 @@ namespace zaldaNia.Graph.LabelModels
       var p = (Parameter) parameter;
       SizeD size = label.PreferredSize;
       PointD center = GetReferencePoint(label.Owner) + p.Offset;
-      return OrientedRectangle.CreateImmutable(center.X - size.Width * 0.5, center.Y + size.Height * 0.5,
-                                               size.Width, size.Height, 0, -1);
+      // the anchor lies half the height against the up vector and half the width against its
+      // right-hand side (-upY, upX) from the center
+      return OrientedRectangle.CreateImmutable(center.X - (p.UpX * size.Height - p.UpY * size.Width) * 0.5,
+                                               center.Y - (p.UpY * size.Height + p.UpX * size.Width) * 0.5,
+                                               size.Width, size.Height, p.UpX, p.UpY);
     }
 
     /// <inheritdoc/>
@@ -49,19 +53,20 @@ namespace zaldaNia.Graph.LabelModels
     }
 
     /// <summary>
-    /// Returns the parameter that puts the label's center at the center of <paramref name="layout"/>.
+    /// Returns the parameter that puts the label's center at the center of <paramref name="layout"/>,
+    /// turned as <paramref name="layout"/>.
     /// </summary>
     public ILabelModelParameter FindBestParameter(ILabel label, ILabelModel model, IOrientedRectangle layout)
     {
-      return CreateParameter(layout.GetBounds().GetCenter() - GetReferencePoint(label.Owner));
+      return new Parameter(this, layout.GetBounds().GetCenter() - GetReferencePoint(label.Owner), layout.UpX, layout.UpY);
     }
 
     /// <summary>
-    /// Returns a parameter with offset 0.
+    /// Returns an upright parameter with offset 0.
     /// </summary>
     public ILabelModelParameter CreateDefaultParameter()
     {
-      return new Parameter(this, PointD.Origin);
+      return CreateParameter(PointD.Origin);
     }
 
     /// <summary>
@@ -98,13 +103,19 @@ namespace zaldaNia.Graph.LabelModels
     {
       private readonly ILabelModel model;
 
-      public Parameter(ILabelModel model, PointD offset)
+      public Parameter(ILabelModel model, PointD offset, double upX, double upY)
       {
         this.model = model;
         Offset = offset;
+        UpX = upX;
+        UpY = upY;
       }
 
       public PointD Offset { get; private set; }
+
+      public double UpX { get; private set; }
+
+      public double UpY { get; private set; }
 
       public ILabelModel Model
       {
