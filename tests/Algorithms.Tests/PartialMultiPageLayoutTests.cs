@@ -401,5 +401,45 @@ namespace Algorithms.Tests
 			}
 			Assert.Equal(proxyReferences, all.Any(x => x.Info.Type == NodeType.ProxyReference));
 		}
+
+		[Fact]
+		public void MultiPageLayoutMergesTheSmallPagesOfABinaryTree()
+		{
+			var graph = new DefaultGraph();
+			INode[] n = Enumerable.Range(0, 15).Select(i => graph.CreateNode(new RectD(0, 0, 100, 80))).ToArray();
+			for (int i = 1; i < n.Length; i++) graph.CreateEdge(n[(i - 1) / 2], n[i]);
+
+			var callback = new Callback();
+			var layout = new MultiPageLayout(new HierarchicLayout())
+			{
+				MaximumPageSize = new zaldaNia.Algorithms.Geometry.YDimension(350, 350),
+				LayoutCallback = callback,
+			};
+			LayoutGraphAdapter.ApplyLayout(graph, layout, IdData());
+
+			Assert.NotNull(callback.Result);
+			Assert.True(callback.Result.PageCount() > 1);
+		}
+
+		[Fact]
+		public void PartialLayoutWithOctilinearRoutingPlacesAndRoutes()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 40, 40));
+			INode c = graph.CreateNode(new RectD(200, 150, 40, 40));
+			graph.CreateEdge(a, c);
+			INode added = graph.CreateNode(new RectD(10, 10, 40, 40));
+			IEdge edge = graph.CreateEdge(added, c);
+
+			var data = new PartialLayoutData();
+			data.AffectedNodes.Items.Add(added);
+			LayoutGraphAdapter.ApplyLayout(graph, new PartialLayout { EdgeRoutingStrategy = EdgeRoutingStrategy.Octilinear }, data);
+
+			Assert.False(Overlap(added, a) || Overlap(added, c));
+			List<PointD> path = Path(edge);
+			Assert.True(added.Layout.ToRectD().Contains(path[0]));
+			Assert.True(c.Layout.ToRectD().Contains(path[path.Count - 1]));
+		}
+
 	}
 }

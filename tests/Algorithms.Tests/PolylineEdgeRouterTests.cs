@@ -150,5 +150,34 @@ namespace Algorithms.Tests
       Assert.Equal(new[] { new PointD(15, 300), new PointD(315, 300) },
                    cd.Bends.Select(p => new PointD(p.Location.X, p.Location.Y)).ToArray());
     }
+  
+    [Fact]
+    public void PolylineRoutingRoutesAroundTheNodesInTheWay()
+    {
+      var graph = new DefaultGraph();
+      INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+      INode b = graph.CreateNode(new RectD(300, 0, 30, 30));
+      INode c = graph.CreateNode(new RectD(0, 200, 30, 30));
+      graph.CreateNode(new RectD(130, -40, 60, 110));
+      graph.CreateNode(new RectD(130, 150, 60, 110));
+      graph.CreateEdge(a, b);
+      graph.CreateEdge(c, b);
+
+      LayoutGraphAdapter.ApplyLayout(graph, new EdgeRouter { PolylineRouting = true }, new PolylineEdgeRouterData());
+
+      foreach (IEdge edge in graph.Edges)
+      {
+        List<PointD> path = Path(edge);
+        Assert.True(edge.GetSourceNode().Layout.ToRectD().Contains(path[0]));
+        Assert.True(edge.GetTargetNode().Layout.ToRectD().Contains(path[path.Count - 1]));
+        foreach (INode node in graph.Nodes.Where(n => n != edge.GetSourceNode() && n != edge.GetTargetNode()))
+        {
+          for (int i = 0; i + 1 < path.Count; i++)
+          {
+            Assert.False(Crosses(path[i], path[i + 1], node.Layout.ToRectD()), string.Join(" ", path));
+          }
+        }
+      }
+    }
   }
 }

@@ -4,10 +4,11 @@ using zaldaNia.Algorithms;
 namespace zaldaNia.Layout.Router.Polyline
 {
   /// <summary>
-  /// Stores with every new cell of the partition the nodes whose obstacles lie in it, under
+  /// Puts the node obstacles into the partition (as <see cref="Class644" /> does) and stores with every
+  /// new cell of the partition the nodes whose obstacles lie in it, under
   /// <see cref="PartitionCellKeys.NodesKey" />.
   /// </summary>
-  internal class PartitionChangeListener : GraphPartitionExtensionAdapter
+  internal class PartitionChangeListener : Class644
   {
     public override void OnCellCreated(PartitionCell createdCell)
     {
