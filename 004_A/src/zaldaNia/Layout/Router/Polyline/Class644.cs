@@ -17,7 +17,7 @@ namespace zaldaNia.Layout.Router.Polyline
       for (INodeCursor nc = graph.GetNodeCursor(); nc.Ok; nc.Next())
       {
         Node node = nc.Node;
-        // A node with an obstacle already (e.g. from another partition run) keeps it.
+        // A node with an obstacle already (e.g. put in by PartitionChangeListener, which derives from this class) keeps it.
         if (graphPartition.GetObstacle(node) == null)
         {
           graphPartition.CreateObstacle(graph.GetBoundingBox(node), node);
