@@ -62,6 +62,63 @@ namespace Algorithms.Tests
 		}
 
 		/// <summary>
+		/// Issue 20: the shapes that EdgeShapeAssigner gives the directed edges (upwards inside the
+		/// composite layout, downwards after its orientation) are kept by the shape step, so on a
+		/// directed chain and on a small DAG every directed edge runs down from source to target.
+		/// </summary>
+		[Theory]
+		[InlineData("01 12 23 34 45")]
+		[InlineData("01 02 13 23 34 25 05")]
+		public void OrthogonalLayoutPointsDirectedEdgesDownwards(string edges)
+		{
+			var graph = new DefaultGraph();
+			var nodes = Enumerable.Range(0, 6).Select(i => graph.CreateNode(new RectD(0, 0, 30, 30))).ToArray();
+			var data = new OrthogonalLayoutData();
+			foreach (string pair in edges.Split(' '))
+			{
+				data.DirectedEdges.Items.Add(graph.CreateEdge(nodes[pair[0] - '0'], nodes[pair[1] - '0']));
+			}
+			LayoutGraphAdapter.ApplyLayout(graph, new OrthogonalLayout(), data);
+
+			foreach (IEdge edge in graph.Edges)
+			{
+				AssertOrthogonal(edge);
+				List<PointD> path = Path(edge);
+				Assert.True(path[0].Y < path[path.Count - 1].Y, "edge " + edge + " ends above its start");
+				for (int i = 1; i < path.Count; i++)
+				{
+					Assert.True(path[i].Y >= path[i - 1].Y, "edge " + edge + " points up at " + path[i - 1]);
+				}
+			}
+			AssertNoOverlaps(graph);
+		}
+
+		/// <summary>
+		/// Issue 20: with a group node OrthogonalLayout runs the edge priority stage, whose shape step
+		/// had no result map to write the shapes into and threw a NullReferenceException; it now
+		/// assigns the shapes itself, as the director does.
+		/// </summary>
+		[Fact]
+		public void OrthogonalLayoutWithAGroupNodeRoutesOrthogonally()
+		{
+			var graph = new DefaultGraph();
+			INode group = graph.CreateGroupNode(null, new RectD(0, 0, 100, 100), "g");
+			var nodes = Enumerable.Range(0, 4).Select(i => graph.CreateNode(new RectD(0, 0, 30, 30))).ToArray();
+			graph.SetParent(nodes[0], group);
+			graph.SetParent(nodes[1], group);
+			for (int i = 0; i < 4; i++)
+			{
+				graph.CreateEdge(nodes[i], nodes[(i + 1) % 4]);
+			}
+			LayoutGraphAdapter.ApplyLayout(graph, new OrthogonalLayout(), new OrthogonalLayoutData());
+
+			foreach (IEdge edge in graph.Edges)
+			{
+				AssertOrthogonal(edge);
+			}
+		}
+
+		/// <summary>
 		/// Two edges of one node with the same source group id leave it at one port and share a
 		/// trunk before they split towards their targets.
 		/// </summary>
