@@ -111,7 +111,9 @@ internal class LayoutStageBase2 : OrthogonalEdgeDirector
   }
 
   /// <summary>
-  /// Computes the shapes into the result map with the current weights.
+  /// Computes the shapes into the result map with the current weights. Without a result map the
+  /// shapes go to the shape graph, and are compacted when compaction is on; the compactor reads
+  /// the fixed paths that a subclass flags for this call.
   /// </summary>
   public virtual void ApplyEdgePriorities()
   {
@@ -136,9 +138,24 @@ internal class LayoutStageBase2 : OrthogonalEdgeDirector
   /// </summary>
   protected override int BuildFlowNetwork(Graph flowGraph, IEdgeMap costs, ObjectArrayList chains, Node[] terminals, INodeMap nodeLabels, ObjectArrayList nodeChains)
   {
+    YList segments = new YList();
+    if (groupNodeMap != null)
+    {
+      for (INodeCursor nodeCursor = graph.GetNodeCursor(); nodeCursor.Ok; nodeCursor.Next())
+      {
+        YList nodeSegments = (YList) groupNodeMap.Get(nodeCursor.Node);
+        if (nodeSegments != null)
+        {
+          foreach (object segment in nodeSegments)
+          {
+            segments.Add(segment);
+          }
+        }
+      }
+    }
     // The edges of segments of side -1 are known before the director prices the bends.
     zeroAngleEdges = Maps.CreateHashedEdgeMap();
-    ForEachSegment(segment =>
+    foreach (PortSegment segment in segments)
     {
       if (segment.GetSide() < 0)
       {
@@ -148,29 +165,13 @@ internal class LayoutStageBase2 : OrthogonalEdgeDirector
           zeroAngleEdges.SetBool(RoutingState.GetDualEdge(edgeCursor.Edge), true);
         }
       }
-    });
+    }
     int supply = base.BuildFlowNetwork(flowGraph, costs, chains, terminals, nodeLabels, nodeChains);
-    ForEachSegment(segment => supply += BindSegment(flowGraph, costs, chains, terminals, segment));
+    foreach (PortSegment segment in segments)
+    {
+      supply += BindSegment(flowGraph, costs, chains, terminals, segment);
+    }
     return supply;
-  }
-
-  private void ForEachSegment(System.Action<PortSegment> action)
-  {
-    if (groupNodeMap == null)
-    {
-      return;
-    }
-    for (INodeCursor nodeCursor = graph.GetNodeCursor(); nodeCursor.Ok; nodeCursor.Next())
-    {
-      YList segments = (YList) groupNodeMap.Get(nodeCursor.Node);
-      if (segments != null)
-      {
-        foreach (PortSegment segment in segments)
-        {
-          action(segment);
-        }
-      }
-    }
   }
 
   /// <summary>
