@@ -168,5 +168,60 @@ namespace Algorithms.Tests
 			Assert.Equal(first[first.Count - 1], second[second.Count - 1]);
 			Assert.Equal(first[first.Count - 2], second[second.Count - 2]);
 		}
+
+		// The group's edges end at one port and leave it along one line in one direction.
+		private static void AssertBundled(IEnumerable<IEdge> edges, bool atSource)
+		{
+			var paths = edges.Select(e => atSource ? Path(e) : Enumerable.Reverse(Path(e)).ToList()).ToList();
+			PointD port = paths[0][0], first = paths[0][1] - port;
+			Assert.All(paths, p => Assert.Equal(port, p[0]));
+			Assert.All(paths, p =>
+			{
+				PointD d = p[1] - port;
+				Assert.True(d.X * first.Y == d.Y * first.X && d.X * first.X + d.Y * first.Y > 0, string.Join(" ", p));
+			});
+		}
+
+		[Fact]
+		public void ASourceGroupIsBundledWhenOneMemberCouldRunStraight()
+		{
+			var graph = new DefaultGraph();
+			INode s = graph.CreateNode(new RectD(0, 150, 40, 40));
+			IEdge e0 = graph.CreateEdge(s, graph.CreateNode(new RectD(350, 40, 40, 40)));
+			IEdge e1 = graph.CreateEdge(s, graph.CreateNode(new RectD(350, 160, 40, 40)));
+			var data = new PolylineEdgeRouterData();
+			data.SourceGroupIds.Mapper[e0] = "g";
+			data.SourceGroupIds.Mapper[e1] = "g";
+			var router = new EdgeRouter();
+			router.DefaultEdgeLayoutDescriptor.PenaltySettings.InvalidEdgeGroupingPenalty = 1e6;
+
+			LayoutGraphAdapter.ApplyLayout(graph, router, data);
+
+			AssertBundled(new[] { e0, e1 }, true);
+		}
+
+		[Fact]
+		public void SourceAndTargetGroupsOfThreeAreBundled()
+		{
+			var graph = new DefaultGraph();
+			INode s = graph.CreateNode(new RectD(0, 150, 40, 40));
+			INode u = graph.CreateNode(new RectD(700, 150, 40, 40));
+			var data = new PolylineEdgeRouterData();
+			var outs = new List<IEdge>();
+			var ins = new List<IEdge>();
+			for (int i = 0; i < 3; i++)
+			{
+				INode m = graph.CreateNode(new RectD(350, 40 + 120 * i, 40, 40));
+				outs.Add(graph.CreateEdge(s, m));
+				ins.Add(graph.CreateEdge(m, u));
+				data.SourceGroupIds.Mapper[outs[i]] = "g";
+				data.TargetGroupIds.Mapper[ins[i]] = "h";
+			}
+
+			LayoutGraphAdapter.ApplyLayout(graph, new EdgeRouter(), data);
+
+			AssertBundled(outs, true);
+			AssertBundled(ins, false);
+		}
 	}
 }
