@@ -100,7 +100,8 @@ internal class LayoutStageBase2 : OrthogonalEdgeDirector
   internal void vmethod_22(bool value) => set_KeepOrientation(value);
 
   /// <summary>
-  /// SetOwner and set_ResultMap must have run. GetIndex reports the number of bends afterwards.
+  /// SetOwner must have run; without a result map the shapes go to the shape graph. GetIndex
+  /// reports the number of bends afterwards.
   /// </summary>
   public override void Detach()
   {
