@@ -122,11 +122,14 @@ namespace SelsaRen.SelsaRenAnalyze_Package
 
         protected override int QueryClose(out bool canClose)
         {
-            // The loader sets canClose first, but that value is then overwritten, because the base
-            // call also writes the same out parameter and its result is what the shell gets.
-            loader.QueryCloseLoader(out canClose);
+            // The loader and the base call each give an answer, and the package may close only
+            // if both of them allow it.
+            bool loaderCanClose;
+            loader.QueryCloseLoader(out loaderCanClose);
 
-            return base.QueryClose(out canClose);
+            int hr = base.QueryClose(out canClose);
+            canClose = canClose && loaderCanClose;
+            return hr;
         }
         #endregion
 
