@@ -238,9 +238,13 @@ namespace zaldaNia.Analysis
       var orderStack = new List<INode>();
       foreach (INode v in _graph.Nodes) {
         // A self-loop counts toward the node's own in-degree and can only be released by the node
-        // itself. A node with a self-loop therefore never reaches zero and leads to the acyclic
-        // exception.
+        // itself. Self-loops are therefore subtracted here and skipped when edges are consumed.
         cnt[v] = _graph.InDegree(v);
+        foreach (var edge in _graph.OutEdgesAt(v)) {
+          if (edge.IsSelfloop()) {
+            cnt[v]--;
+          }
+        }
         if (cnt[v] == 0) {
           orderStack.Add(v);
         }
@@ -258,6 +262,9 @@ namespace zaldaNia.Analysis
           INode node = edge.GetTargetNode();
           if (node == null) {
             throw new InvalidOperationException("Graph contains edge-to-edge connections.");
+          }
+          if (edge.IsSelfloop()) {
+            continue;
           }
           // A node goes onto the stack only when its last incoming edge is consumed. With parallel
           // edges, in-degree counts each copy, so each copy decrements once and the count still
