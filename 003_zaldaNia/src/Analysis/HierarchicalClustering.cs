@@ -409,9 +409,10 @@ namespace zaldaNia.Analysis
               priorityQueue.Enqueue(child);
             }
           }
-          // The queue only collects every dendrogram node; this sort puts them in descending order
-          // of dissimilarity, so the order of the walk does not matter for which nodes get cut.
-          lst.Sort((n, n2) => Comparer<double>.Default.Compare(n2.DissimilarityValue, n.DissimilarityValue));
+          // The breadth-first walk lists every node after its ancestors; the stable sort keeps
+          // that order among equal dissimilarities and puts leaves last, so no inner node is cut
+          // before an ancestor of the same value.
+          lst = lst.OrderByDescending(n => n.DissimilarityValue).ThenBy(n => n.IsLeaf).ToList();
 
           // Cutting the count-1 largest inner nodes leaves exactly count subtrees; their children
           // that were not cut themselves become the clusters. Example: count 3 cuts the root and
