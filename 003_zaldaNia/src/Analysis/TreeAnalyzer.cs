@@ -127,8 +127,8 @@ namespace zaldaNia.Analysis
                     if (ancestor == null)
                     {
                         // Reaching a root without touching the first node's path means the nodes
-                        // lie in different trees, and this throws instead of returning null.
-                        throw new InvalidOperationException("Graph is not a tree");
+                        // lie in different trees, so there is no common ancestor.
+                        return null;
                     }
                 }
                 if (!nodePath.Add(ancestor))
