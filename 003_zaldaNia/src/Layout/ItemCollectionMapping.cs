@@ -58,8 +58,8 @@ namespace zaldaNia.Layout
                     // Indices follow the order in which the collections were added: the first Add
                     // gets 0, the next 1, and so on.
                     int currentIndex = index++;
-                    // This can be null for a collection with nothing set; ValueMapper would then
-                    // throw when it reaches that entry.
+                    // This can be null for a collection with nothing set; ValueMapper skips such
+                    // an entry.
                     IMapper<TItem, bool> mapper = current.ProvideMapper(adapter, layout);
                     indexList.Add(new KeyValuePair<object, IMapper<TItem, bool>>(currentIndex, mapper));
                     valueList.Add(new KeyValuePair<TValue, IMapper<TItem, bool>>(current.Value, mapper));
@@ -91,7 +91,7 @@ namespace zaldaNia.Layout
                     // value of the earliest one added. An item in none gets null.
                     foreach (KeyValuePair<V, IMapper<TItem, bool>> current in this.entries)
                     {
-                        if (current.Value[item])
+                        if (current.Value != null && current.Value[item])
                         {
                             return current.Key;
                         }
