@@ -88,8 +88,9 @@ namespace zaldaNia.Layout
         var itemMapper = mapping.ProvideMapper(layoutGraphAdapter, layout);
         // The mapped value is converted on each lookup; the composed delegate mapper is then
         // synchronized and cached by SetupProvider.
-        SetupProvider(layoutGraphAdapter, key, 
-          Mappers.FromDelegate((T item) => mapFunction(itemMapper[item])));
+        if(itemMapper != null)
+          SetupProvider(layoutGraphAdapter, key, 
+            Mappers.FromDelegate((T item) => mapFunction(itemMapper[item])));
       }
     }
 
