@@ -1480,10 +1480,10 @@ namespace zaldaNia.Layout
 				layoutGraphAlgorithm = lastStage;
 			}
 
-			layoutGraphAlgorithm.ApplyLayout(copiedLayoutGraph);
 			bool success = false;
 			try
 			{
+				layoutGraphAlgorithm.ApplyLayout(copiedLayoutGraph);
 				// The results of the copy are written to the graph inside the edit. If this
 				// throws, the finally block cancels the edit.
 				copiedLayoutGraph.CommitLayoutToOriginalGraph();
@@ -1653,8 +1653,8 @@ namespace zaldaNia.Layout
 				if (node == null)
 				{
 					// A port owned by an edge has no node outline, so the center of the layout
-					// square the algorithm passed in is returned unchanged.
-					return new YPoint(nodeLayout.X + nodeLayout.Width * 0.5, nodeLayout.Y + nodeLayout.Height * 0.5);
+					// square the algorithm passed in is returned, as a zero offset from that center.
+					return YPoint.Origin;
 				}
 				// A detached node carrying the copied style and the box the algorithm chose lets
 				// the style compute its outline at the new position without touching the real
