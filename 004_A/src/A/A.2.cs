@@ -179,6 +179,10 @@ namespace A
         }
         public override void AJ(JCR graph)
         {
+            if (IT != null)
+            {
+                IT.AJ(graph);
+            }
             for (IRR nodes = graph.CA(); nodes.Q; nodes.P())
             {
                 VAR node = nodes.IR;
