@@ -680,19 +680,19 @@ namespace A
 					
 					if (realizer.G(FFR.R))
 					{
-						sideCounts[0] += entry.W;
+						sideCounts[0] = System.Math.Max(sideCounts[0], 0) + entry.W;
 					}
 					if (realizer.G(FFR.U))
 					{
-						sideCounts[1] += entry.W;
+						sideCounts[1] = System.Math.Max(sideCounts[1], 0) + entry.W;
 					}
 					if (realizer.G(FFR.S))
 					{
-						sideCounts[2] += entry.W;
+						sideCounts[2] = System.Math.Max(sideCounts[2], 0) + entry.W;
 					}
 					if (realizer.G(FFR.L))
 					{
-						sideCounts[3] += entry.W;
+						sideCounts[3] = System.Math.Max(sideCounts[3], 0) + entry.W;
 					}
 				}
 			}
