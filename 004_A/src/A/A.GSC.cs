@@ -168,12 +168,16 @@ namespace A
 
 			UBE returnPath = new UBE();
 
+			if (source == target)
+			{
+				return returnPath;
+			}
+
 			KSE current = target;
 			ABE edge = (ABE) NodesToEdge.Q(current);
 			returnPath.M(edge);
 
-			// Parent edges are added at the front, so the list reads from source to target. Source
-			// equal to target finds no parent edge here.
+			// Parent edges are added at the front, so the list reads from source to target.
 			while (edge.W(current) != source)
 			{
 				current = edge.W(current);
