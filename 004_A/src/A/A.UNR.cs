@@ -598,6 +598,7 @@ namespace A
 	            }
 	            nodes.P();
 	        }
+	        boundsCache.F(graph);
 	        if (nodeCount <= 2)
 	        {
 	            return true;
@@ -3513,7 +3514,7 @@ namespace A
 	            {
 	                int first = finder.edgeQueue.F(o1);
 	                int second = finder.edgeQueue.F(o2);
-	                return MWR.J(second, first);
+	                return MWR.J(first, second);
 	            }
 	        }
 	    }
