@@ -1016,7 +1016,7 @@ internal class YSS
         {
             System.Object tmp = heap[node];
             int cur = node;
-            int child = 2 * node;
+            int child = 2 * node + 1;
             int max = count - 1;
 
             while (child < max)
@@ -1031,7 +1031,7 @@ internal class YSS
                 }
                 heap[cur] = heap[child];
                 cur = child;
-                child *= 2;
+                child = 2 * child + 1;
             }
 
             if (child == max && comparator.Compare(tmp, heap[child]) > 0)
@@ -1058,7 +1058,7 @@ internal class YSS
 
             for (; child > 0; )
             {
-                parent = child / 2;
+                parent = (child - 1) / 2;
                 if (comparator.Compare(heap[parent], o) > 0)
                 {
                     heap[child] = heap[parent];
