@@ -159,8 +159,8 @@ namespace A
 					LR groupBounds = boundsProvider.S(graph, groupNodes[level], hierarchy.R(groupNodes[level]));
 					// Rounding difference to the grid: with spacing 10 and width 37, Q(3.7)*10-37
 					// gives 3 if Q rounds to 40, so width grows by 6.
-					double deltaX = LWO.Q(groupBounds.DU / gridSpacing) * gridSpacing - groupBounds.DU;
-					double deltaY = LWO.Q(groupBounds.CU / gridSpacing) * gridSpacing - groupBounds.CU;
+					double deltaX = gridSpacing > 0 ? LWO.Q(groupBounds.DU / gridSpacing) * gridSpacing - groupBounds.DU : 0;
+					double deltaY = gridSpacing > 0 ? LWO.Q(groupBounds.CU / gridSpacing) * gridSpacing - groupBounds.CU : 0;
 					if (deltaX < 0)
 					{
 						// Doubling delta keeps the group centered on the grid while its size
