@@ -460,10 +460,10 @@ namespace A
 					return ONQ.G(I, Q);
 				}
 
-				return -1;
+				return 1;
 			}
 
-		    return Q < 0 ? 1 : ONQ.G(I, Q);
+		    return Q < 0 ? -1 : ONQ.G(I, Q);
 		}
 
 		/// <summary>
