@@ -282,7 +282,7 @@ return list;
 /// </summary>
 internal virtual void S()
 {
-YBE edgeCursor = layoutGraph.ZS();
+YBE edgeCursor = edges.DS();
 while (edgeCursor.O)
 {
 ABE edge = edgeCursor.PE;
