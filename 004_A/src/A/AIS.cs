@@ -94,9 +94,14 @@ namespace A
 				MJS outer = new MJS(new VIS(graph.XC(node) - margin, graph.BN(node) - margin, graph.SN(node) + 2 * margin, graph.CN(node) + 2 * margin, margin), MJS.auy, 0, 1);
 				outer.S(MJS.Z);
 				outer.P(10);
-				// Outer forces of top-level groups apply to all nodes whose nearest handled
-				// ancestor is the root.
-				if (grouping.I(node) == grouping.Z)
+				// Outer forces of groups without a handled ancestor apply to all nodes whose
+				// nearest handled ancestor is the root.
+				KSE outerParent = grouping.I(node);
+				while (outerParent != grouping.Z && !handledGroups.M(outerParent))
+				{
+					outerParent = grouping.I(outerParent);
+				}
+				if (outerParent == grouping.Z)
 				{
 					rootForces.M(outer);
 				}
