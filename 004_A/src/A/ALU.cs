@@ -432,8 +432,8 @@ namespace A
 						FP endCluster = (FP) clusterOf.G(end);
 						// The LU check stops a second cluster edge from being made for the same
 						// articulation point when many edges of the component touch it. It tests
-						// only the direction from the articulation cluster.
-						if (isArticulation.G(end) && endCluster.LU(componentCluster) == null)
+						// only the direction from the component cluster.
+						if (isArticulation.G(end) && componentCluster.LU(endCluster) == null)
 						{
 							UB subedges = new UB();
 							EB adjacent = end.FU();
