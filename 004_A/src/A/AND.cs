@@ -69,7 +69,7 @@ namespace A
 			}
 			else
 			{
-				placementState = previousModel.H;
+				placementState = previousModel != null ? previousModel.H : null;
 			}
 			
 			TM box;
