@@ -1121,7 +1121,7 @@ namespace A
                         continue;
                     }
                     groupInfo.AC = position + distance;
-                    groupInfo.UC = position - distance - I.GY(node);
+                    groupInfo.UC = position + distance - I.GY(node);
                     if (border != null)
                     {
                         ORB.KRB shape = shapes.L((object)groupInfo);
@@ -2373,7 +2373,7 @@ namespace A
             {
                 KGC edge = cursor.EC;
                 bool touchesGroup = LB(edge.J) || LB(edge.Q);
-                if (touchesGroup)
+                if (touchesGroup && LB(edge.J))
                 {
                     XHC data = P.I(edge);
                     if (data is ZHC.MHC)
@@ -2388,7 +2388,7 @@ namespace A
                         groupData.S(true, null);
                     }
                 }
-                if (touchesGroup)
+                if (touchesGroup && LB(edge.Q))
                 {
                     XHC data = P.I(edge);
                     if (data is ZHC.MHC)
