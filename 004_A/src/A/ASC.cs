@@ -72,11 +72,13 @@ namespace A
 		public virtual void BE()
 		{
 			cursor.BE();
+			valid = cursor.O;
 		}
 
 		public virtual void EE()
 		{
 			cursor.EE();
+			valid = cursor.O;
 		}
 	}
 }
