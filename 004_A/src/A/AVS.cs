@@ -28,7 +28,7 @@ namespace A {
 			else if (box.OE == 1 && box.GE == 0)
 				rectangle = new AY(box.QE, box.ME, box.UE, box.HE);
 			else if (box.OE == -1 && box.GE == 0)
-				rectangle = new AY(box.QE - box.HE, box.ME - box.UE, box.UE, box.HE);
+				rectangle = new AY(box.QE - box.UE, box.ME - box.HE, box.UE, box.HE);
 			else
 				return null;
 
