@@ -813,7 +813,7 @@ namespace A
 
         internal static long[] S(long[] fraction)
         {
-            long a = S(fraction[0], fraction[1]);
+            long a = System.Math.Abs(S(fraction[0], fraction[1]));
             fraction[0] = fraction[0]/a;
             fraction[1] = fraction[1]/a;
             return fraction;
