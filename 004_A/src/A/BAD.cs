@@ -71,7 +71,7 @@ namespace A
 		{
 			YK provider = graph.BA( ENA.L );
 			ARA settings = provider != null ? (ARA) provider.F( graph ) : null;
-			bool assignSlots = settings.S() && this.slots != null;
+			bool assignSlots = settings != null && settings.S() && this.slots != null;
 
 			graph.BA( BQA.P );
 			this.sourceGroupsByNode = new RVR();
