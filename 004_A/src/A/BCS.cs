@@ -53,6 +53,7 @@ namespace A {
 			// From here on maxCost is the cost given to artificial edges, so routing flow through
 			// one is dearer than any path made of real edges.
 			maxCost *= nodeCount;
+			if (maxCost == 0) maxCost = 1;
 			UBE artificialEdges = new UBE();
 			// Each node other than this root gets an artificial edge to and from it, so every
 			// imbalance can be routed; a leftover flow on one means the real network cannot carry
@@ -430,7 +431,7 @@ namespace A {
 							}
 						}
 					}
-					if (flow[edgeIndex] > 0) {
+					if (flow[edgeIndex] > lowerCapacity[edgeIndex]) {
 						if (distance[target] != int.MaxValue) {
 							int newDistance = distance[target] - cost[edgeIndex];
 							if (distance[source] > newDistance) {
@@ -451,7 +452,7 @@ namespace A {
 				if (distance[source] != int.MaxValue && flow[edgeIndex] < upperCapacity[edgeIndex]) {
 					if (distance[target] > distance[source] + cost[edgeIndex]) return false;
 				}
-				if (distance[target] != int.MaxValue && flow[edgeIndex] > 0) {
+				if (distance[target] != int.MaxValue && flow[edgeIndex] > lowerCapacity[edgeIndex]) {
 					if (distance[source] > distance[target] - cost[edgeIndex]) return false;
 				}
 				cc.G();
