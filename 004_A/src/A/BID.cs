@@ -997,7 +997,7 @@ namespace A
         // If no candidate is left for an edge, matching stops and only the pairs found so far are
         // applied.
         if (chosen == null)
-          return;
+          break;
 
         RemoveActivations(activations, otherInfo.R(), info.R());
         markedEdges.W(chosen, true);
