@@ -665,8 +665,8 @@ namespace A
 				return sketch.S(interpolated, interval, horizontal);
 			}
 			double corrected = interval.Q(interpolated);
-			double minLeft = KeyNextStepBlockCoordinate(i, corrected, left, opt);
-			double minRight = KeyPreviousStepBlockCoordinate(i, corrected, right, opt);
+			double minLeft = KeyNextStepBlockCoordinate(i, left[i], left, opt);
+			double minRight = KeyPreviousStepBlockCoordinate(i, right[i], right, opt);
 			if (minRight >= minLeft)
 			{
 				interval = new XG(minLeft, minRight);
