@@ -934,7 +934,7 @@ namespace A {
 	  }
 	  edgeAngles.Q(edge, angle);
 	  if (fromSketch) {
-	    inAngles.Q(edge, inAngles.G(edge) - rotation);
+	    inAngles.Q(edge, inAngles.G(edge) - FY.I(rotation));
 	  }
 	  rotateCursor.P();
 	}
