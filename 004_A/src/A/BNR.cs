@@ -226,6 +226,18 @@ namespace A
 					{
 						throw new ArithmeticException("Edge weight between " + source + " and " + target + " overflows double");
 					}
+					double oldDistance = tentativeDistance.G(target);
+					if (Math.Abs(weights.G(edge) - oldDistance) < epsilon)
+					{
+						KRA equalPredecessors = (KRA)predecessors.O(target);
+						equalPredecessors.K(edge);
+						predecessors.D(target, equalPredecessors);
+						continue;
+					}
+					if (weights.G(edge) > oldDistance)
+					{
+						continue;
+					}
 					tentativeDistance.Q(target, weights.G(edge));
 					if (queue.W(target))
 					{
@@ -236,6 +248,7 @@ namespace A
 						queue.M(target, tentativeDistance.G(target));
 					}
 					KRA targetPredecessors = (KRA)predecessors.O(target);
+					targetPredecessors.Clear();
 					targetPredecessors.K(edge);
 					predecessors.D(target, targetPredecessors);
 				}
@@ -244,6 +257,18 @@ namespace A
 					for (OXR edge = source.KR; edge != null; edge = edge.LR)
 					{
 						VAR neighbor = edge.Q;
+						double oldDistance = tentativeDistance.G(neighbor);
+						if (Math.Abs(weights.G(edge) - oldDistance) < epsilon)
+						{
+							KRA equalPredecessors = (KRA)predecessors.O(neighbor);
+							equalPredecessors.K(edge);
+							predecessors.D(neighbor, equalPredecessors);
+							continue;
+						}
+						if (weights.G(edge) > oldDistance)
+						{
+							continue;
+						}
 						tentativeDistance.Q(neighbor, weights.G(edge));
 						if (queue.W(neighbor))
 						{
@@ -254,6 +279,7 @@ namespace A
 							queue.M(neighbor, tentativeDistance.G(neighbor));
 						}
 						KRA neighborPredecessors = (KRA)predecessors.O(neighbor);
+						neighborPredecessors.Clear();
 						neighborPredecessors.K(edge);
 						predecessors.D(neighbor, neighborPredecessors);
 					}
