@@ -126,19 +126,19 @@ namespace A
 				double dx = point.M - center.M;
 				double dy = point.L - center.L;
 				double distance = Math.Abs(dx);
-				// Only a zero x-offset returns early here, so a node directly above or below the
-				// center keeps its y unchanged as well.
-				if (distance == 0.0)
+				// Only the center point itself returns early here; a node directly above or below
+				// the center still has its y distorted.
+				if (distance == 0.0 && dy == 0.0)
 				{
 					return;
 				}
 				double newDistance = (distance < innerRadius) ? (distance * scale) : ((distance < outerRadius) ? (distance * scale - (distance - innerRadius) * (distance - innerRadius) * curvature) : (outerOffset + distance - outerRadius));
 				point.M = center.M + ((dx > 0.0) ? newDistance : (-newDistance));
-				// Unlike the radial case, the y-offset is multiplied by aspectRatio before banding
-				// and is not divided back.
+				// The y-offset is multiplied by aspectRatio before banding and divided back
+				// afterwards.
 				distance = Math.Abs(dy) * aspectRatio;
 				newDistance = (distance < innerRadius) ? (distance * scale) : ((distance < outerRadius) ? (distance * scale - (distance - innerRadius) * (distance - innerRadius) * curvature) : (outerOffset + distance - outerRadius));
-				point.L = center.L + ((dy > 0.0) ? newDistance : (-newDistance));
+				point.L = center.L + ((dy > 0.0) ? newDistance : (-newDistance)) / aspectRatio;
 			}
 		}
 
