@@ -53,7 +53,7 @@ namespace A
                     placer.L.IG = 2 * value;
                     placer.L.AG = value;
                 }
-                if (this.CX is DG)
+                if (this.CX is OJE.JJE)
                 {
                     OJE.JJE stage = (OJE.JJE)this.CX;
                     stage.H.OF = new GG(0d, 0d, value);
