@@ -668,7 +668,7 @@ namespace A
 							reached[target] = 1;
 						}
 					}
-					if (flows[id] > 0 && distances[target] != int.MaxValue)
+					if (flows[id] > lowerCaps[id] && distances[target] != int.MaxValue)
 					{
 						int dist = distances[target] - costs[id];
 						if (distances[source] > dist)
@@ -691,7 +691,7 @@ namespace A
 				{
 					return false;
 				}
-				if (distances[target] != int.MaxValue && flows[id] > 0
+				if (distances[target] != int.MaxValue && flows[id] > lowerCaps[id]
 					&& distances[source] > distances[target] - costs[id])
 				{
 					return false;
