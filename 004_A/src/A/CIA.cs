@@ -556,6 +556,7 @@ namespace A
 					KIA group = (KIA)item.M;
 					if (group.I.T + endSlack < layer || group.agw.T - startSlack > layer)
 					{
+						depth--;
 						continue;
 					}
 					if (!seen.Contains(group))
