@@ -20,13 +20,15 @@ JK(graph);
 HBN.Z(0, "  Create reversed edges ...");
 BL cursor = graph.FR();
 cursor.KK();
+var last = cursor.Q ? cursor.ZK : default;
 while (cursor.Q)
 {
+last = cursor.ZK;
 source.T(cursor.ZK);
 cursor.W();
 }
 source.L();
-source.Z(source.V(cursor.ZK));
+source.Z(source.V(last));
 }
 
 /// <summary>
