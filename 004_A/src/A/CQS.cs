@@ -129,8 +129,8 @@ namespace A
 
 		private void Throttle()
 		{
-			// Sleeps for 50 units when the left side exceeds the total of compute and sleep time.
-			if ((double)this.computeTime * (1.0 - this.computeRatio) > (double)this.sleepTime + (double)this.computeTime)
+			// Sleeps for 50 units when compute time exceeds computeRatio of compute plus sleep time.
+			if ((double)this.computeTime * (1.0 - this.computeRatio) > (double)this.sleepTime * this.computeRatio)
 			{
 				long sleepStart = MAC.T();
 				try
