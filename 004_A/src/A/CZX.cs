@@ -421,15 +421,15 @@ namespace A
 		private static bool IsRed(CZX.TZX P)
 		{
 			
-			// Null children count as black in the fix-ups, yet IsBlack below returns false for
-			// null. Callers rely on each form as written.
+			// Null children count as black in the fix-ups, so this returns false and IsBlack
+			// below returns true for null.
 			return (P != null && P.I());
 		}
 		
 		private static bool IsBlack(CZX.TZX P)
 		{
 			
-			return (P != null && P.M());
+			return (P == null || P.M());
 		}
 		
         private static CZX.TZX Successor(CZX.TZX t)
@@ -840,7 +840,10 @@ namespace A
 				// Only one removal is allowed per Q call.
 				if (removed)
 					throw new System.InvalidOperationException("Iterator not moved yet or current item already removed");
-				map.IL(current);
+				// The snapshot may hold a node whose contents moved to another node, so the live
+				// node for the key is removed.
+				CZX.TZX node = map.W(current.O);
+				map.IL(node != null ? node : current);
 				removed = true;
 			}
 		}
