@@ -137,8 +137,8 @@ namespace A
 
     /// <summary>
     /// Modularity Q = sum over clusters of (e_c/m - (d_c/2m)^2), where d_c = 2*e_c + cut edges;
-    /// since row 0 counts each inner edge once, degree here is e_c + cut, and the 4m^2 divisor uses
-    /// that.
+    /// since row 0 counts each inner edge once, it is doubled for the degree, and the 4m^2 divisor
+    /// uses that.
     /// </summary>
     private class ModularityMeasure : ClusterQualityMeasure
     {
@@ -152,8 +152,8 @@ namespace A
         for (int index = 0; index < clusterCount; ++index)
         {
           modularity += edgeCounts[0][index] / (double) edges.Length;
-          double degree = edgeCounts[0][index] + edgeCounts[1][index];
-          // Example: m = 4, one cluster with 3 inner and 1 cut edge gives 3/4 - 16/64 = 0.5 from
+          double degree = 2.0 * edgeCounts[0][index] + edgeCounts[1][index];
+          // Example: m = 4, one cluster with 3 inner and 1 cut edge gives 3/4 - 49/64 = -1/64 from
           // that cluster.
           modularity -= degree * degree / (4.0 * (double) edges.Length * (double) edges.Length);
         }
