@@ -624,12 +624,12 @@ namespace A
 			
 			public YF K( zaldaNia.jalsaTro.Algorithms.Graph targetGraph , YF node ) 
 			{
-				return graph.IL( node );
+				return targetGraph.IL();
 			}
 
 			public WG T( zaldaNia.jalsaTro.Algorithms.Graph targetGraph , YF source, YF target, WG edge )  
 			{
-				return graph.HL( edge );
+				return targetGraph.HL( source, target );
 			}
 			
 			public zaldaNia.jalsaTro.Algorithms.Graph Q() 
