@@ -151,7 +151,15 @@ namespace A
 							maxFixed = oy;
 						double dx = item.P() - ox;
 						double dy = item.I() - oy;
-						double f = link.U() / Math.Sqrt( dx * dx + dy * dy );
+						double d = Math.Sqrt( dx * dx + dy * dy );
+						if ( d == 0 )
+						{
+							// Coincident centres have no direction; push along the x axis.
+							dx = 1;
+							dy = 0;
+							d = 1;
+						}
+						double f = link.U() / d;
 						double w = link.L();
 						sumX += w * ( ox + f * dx );
 						sumY += w * ( oy + f * dy );
