@@ -189,8 +189,8 @@ namespace A{
 		if (!preference.NE && !preference.PE && preference.LE) {
 		    return ratio.Z;
 		}
-		// Center or mixed preferences: ratio 0.5 rates 0.5 and ratio 0.9 rates 0.9.
-		return System.Math.Abs(0.5 - ratio.Z) + 0.5;
+		// Center or mixed preferences: ratio 0.5 rates 1 and ratio 0.9 rates 0.6.
+		return 1d - System.Math.Abs(0.5 - ratio.Z);
 	    }
 	}
     }
