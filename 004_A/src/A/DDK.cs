@@ -129,8 +129,9 @@ namespace A {
             }
             private void LayoutWithSelection(EGK graph, DL interEdges) {
                 // The inter-edge map is registered under the selection key just for this run and
-                // removed afterwards. Any provider that was already stored under that key is not
+                // removed afterwards. Any provider that was already stored under that key is
                 // put back.
+                DL previousProvider = graph.GK(selectionKey);
                 graph.HN(selectionKey, interEdges);
                 BQ stage = layouter.IKK;
                 if (stage is QUK.YUK) {
@@ -148,6 +149,9 @@ namespace A {
                 }
                 LayoutWithPadding(graph);
                 graph.GN(selectionKey);
+                if (previousProvider != null) {
+                    graph.HN(selectionKey, previousProvider);
+                }
             }
             private void LayoutWithPortConstraints(EGK graph, DL interEdges) {
                 // The existing constraint maps are saved first and put back at the end, so the
