@@ -81,8 +81,8 @@ internal class DEC{
         if (specialNodes.M(nodes.GS())){
             OIC helper=new OIC(graph);
             KSE node=nodes.GS();
-            UBE upperEdges=helper.U(node);
-            UBE lowerEdges=helper.O(node);
+            UBE upperEdges=helper.U(node) ?? new UBE();
+            UBE lowerEdges=helper.O(node) ?? new UBE();
             // When neither side has edges, each list is filled from the node's own cursors so that
             // the limit scans below still have edges to read.
             if ((upperEdges == null || upperEdges.Count == 0) && (lowerEdges == null || lowerEdges.Count == 0)){
@@ -142,9 +142,9 @@ internal class DEC{
             OBE insetsProvider=graph.RE(GIC.T);
             MY insets=MAC.S(insetsProvider.Q(node));
             if (hasUpper && hasLower){
-                // This is half the gap, measured from zero rather than from upperLimit, e.g.
-                // limits 100 and 300 give 100.
-                position=(lowerLimit - upperLimit) / 2;
+                // This is the midpoint between the limits, e.g.
+                // limits 100 and 300 give 200.
+                position=upperLimit + (lowerLimit - upperLimit) / 2;
             }else if (hasUpper){
                 // With only an upper slice, the center sits half the new height plus spacing plus
                 // the node's upper inset below that slice.
