@@ -163,7 +163,7 @@ namespace A
 			}
 			if (bounds.OE == -1 && bounds.GE == 0)
 			{
-				return new AY(bounds.QE - bounds.HE, bounds.ME - bounds.UE, bounds.UE, bounds.HE);
+				return new AY(bounds.QE - bounds.UE, bounds.ME - bounds.HE, bounds.UE, bounds.HE);
 			}
 			return null;
 		}
