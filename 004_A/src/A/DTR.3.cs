@@ -431,9 +431,9 @@ namespace A {
                 ILR commonHint = null;
                 for (IRR childCursor = hierarchy.O(group).EA(); childCursor.Q; childCursor.P()) {
                     VAR child = childCursor.IR;
-                    // A hint already stored for the group takes precedence over the layer hint
+                    // A hint already stored for the child takes precedence over the layer hint
                     // from the graph.
-                    object hintsObject = groupHints.O(group) != null ? groupHints.O(group) : layerHints.O(group);
+                    object hintsObject = groupHints.O(child) != null ? groupHints.O(child) : layerHints.O(child);
                     ILR hint = (ILR) hintsObject;
                     if (conflicting.K(child)) {
                         conflicting.Z(group, true);
