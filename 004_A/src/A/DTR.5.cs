@@ -744,16 +744,16 @@ namespace A
                     }
                     int shared = 0;
                     // The ancestor lists are collected from the node upward, so this loop compares
-                    // them from their innermost entries.
+                    // them from their last, outermost entries.
                     while (shared < sourceAncestors.Count && shared < targetAncestors.Count
-                           && sourceAncestors.UA(shared) == targetAncestors.UA(shared))
+                           && sourceAncestors.UA(sourceAncestors.Count - 1 - shared) == targetAncestors.UA(targetAncestors.Count - 1 - shared))
                     {
                       shared++;
                     }
                     VAR commonAncestor;
                     if (shared > 0)
                     {
-                      commonAncestor = (VAR) sourceAncestors.UA(shared - 1);
+                      commonAncestor = (VAR) sourceAncestors.UA(sourceAncestors.Count - shared);
                     }
                     else
                     {
