@@ -378,7 +378,7 @@ namespace A
                                     case 0:
                                     {
                                         // same layer
-                                        if (this.R(other, groups, layers) == nodeLayer)
+                                        if (other != null && this.R(other, groups, layers) == nodeLayer)
                                         {
                                             if (groups.G(node) && groups.G(other))
                                             {
@@ -420,7 +420,7 @@ namespace A
                                     {
                                         // node lies above the other node
                                         int otherLayer = this.R(other, groups, layers);
-                                        if (otherLayer >= nodeLayer)
+                                        if (other != null && otherLayer >= nodeLayer)
                                         {
                                             int distance = System.Math.Min(constraint.L(), otherLayer - nodeLayer);
                                             if (groups.G(node) && groups.G(other))
@@ -462,7 +462,7 @@ namespace A
                                     {
                                         // node lies below the other node
                                         int otherLayer = this.R(other, groups, layers);
-                                        if (otherLayer <= nodeLayer)
+                                        if (other != null && otherLayer <= nodeLayer)
                                         {
                                             // This mirrors the case above. The other node is the
                                             // upper one here, so its upper corner and the node's
@@ -524,8 +524,8 @@ namespace A
                                         {
                                             if (groups.G(node))
                                             {
-                                                VAR nodeLower = (VAR) lowerCorners.O(node);
-                                                constraints.J(nodeLower);
+                                                VAR nodeUpper = (VAR) upperCorners.O(node);
+                                                constraints.J(nodeUpper);
                                             }
                                             else
                                             {
