@@ -969,7 +969,7 @@ namespace A
 				}
 				hl.QS(originalEdge, hl.DS(part));
 				hl.FR(node);
-				return part;
+				return originalEdge;
 			}
 
 			public YTR DA(OXR edge, bool atSource, IQR constraint)
