@@ -576,7 +576,7 @@ namespace A
                     PXR restore = hiddenNodes.ZA();
                     while (restore.Q)
                     {
-                        graph.PR(restore.UR);
+                        graph.QR(restore.UR);
                         restore.P();
                     }
                 }
