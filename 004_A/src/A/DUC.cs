@@ -76,6 +76,7 @@ namespace A
 		private sealed class LabelAwareBoundsProvider : BZC
 		{
 			private readonly DUC layouter;
+			private readonly Hashtable movedLabels = new Hashtable();
 			
 			public LabelAwareBoundsProvider(DUC enclosingInstance)
 			{
@@ -107,10 +108,11 @@ namespace A
 									// Labels of group nodes are still stored relative to the
 									// centre, so they are moved to absolute coordinates here. This
 									// changes the label itself.
-									if (layouter.grouping.D(v))
+									if (layouter.grouping.D(v) && !movedLabels.Contains(label))
 									{
 										FQE nodeBounds = graph.IC(v);
 										label.F(label.V + nodeBounds.R + nodeBounds.F * 0.5, label.I + nodeBounds.K + nodeBounds.V * 0.5);
+										movedLabels[label] = true;
 									}
 									result.U(label.V, label.I);
 									result.U(label.V + label.R, label.I + label.K);
@@ -413,12 +415,15 @@ namespace A
 					if (grouped)
 					{
 						groupHider.Q();
+						groupHider = null;
 						KZC tg = new KZC(KZC.GT);
 						tg.MTE = false;
 						tg.NM = new LabelAwareBoundsProvider(this);
 						tg.PF(graph);
 						graph.EC(this.groupsByAncestor);
 						graph.EC(this.ancestorByGroup);
+						this.groupsByAncestor = null;
+						this.ancestorByGroup = null;
 						this.grouping.W();
 						
 						this.grouping = null;
@@ -447,6 +452,25 @@ namespace A
 					this.connectorDirections = null;
 					this.subtreeShapes = null;
 					JE = null;
+					if (groupHider != null)
+					{
+						groupHider.Q();
+					}
+					if (this.groupsByAncestor != null)
+					{
+						graph.EC(this.groupsByAncestor);
+						this.groupsByAncestor = null;
+					}
+					if (this.ancestorByGroup != null)
+					{
+						graph.EC(this.ancestorByGroup);
+						this.ancestorByGroup = null;
+					}
+					if (this.grouping != null)
+					{
+						this.grouping.W();
+						this.grouping = null;
+					}
 				}
 			}
 			else
