@@ -579,10 +579,9 @@ namespace A
 					for(REE childCursor = hierarchy.Q(group).OS(); childCursor.O; childCursor.G())
 					{
 						KSE child = childCursor.RE;
-						// The group's own constraint is read from groupData when set and from the
-						// constraint map otherwise; it does not depend on the child, so the loop
-						// checks consistency only through the child marks.
-						object value = groupData.Q(group) != null ? groupData.Q(group) : constraintMap.Q(group);
+						// The child's constraint is read from groupData when set and from the
+						// constraint map otherwise, so the loop compares the children's layers.
+						object value = groupData.Q(child) != null ? groupData.Q(child) : constraintMap.Q(child);
 						RCE constraint = (RCE)value;
 						// A group becomes inconsistent when one of its children was already marked
 						// inconsistent, which needs children handled before their parents.
