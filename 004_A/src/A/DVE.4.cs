@@ -1018,7 +1018,7 @@ namespace A
 				}
 				hl.UN(original, hl.JN(edge));
 				hl.QE(node);
-				return edge;
+				return original;
 			}
 			
 			/// <summary>
