@@ -209,8 +209,8 @@ namespace A
             {
                 this.P = gn;
                 this.L = e;
-                this.L(gn);
-                this.S(orientation);
+                base.L(gn);
+                base.S(orientation);
             }
             public override QEE G
             {
@@ -585,7 +585,7 @@ namespace A
             {
                 this.S = type;
                 this.L(gn);
-                this.S(orientation);
+                base.S(orientation);
             }
             public override GRE SE
             {
