@@ -522,7 +522,7 @@ namespace A
 				{
 					for (YBE hiddenCursor = hiddenEdges.DS(); hiddenCursor.O; hiddenCursor.G())
 					{
-						S.UE(hiddenCursor.PE);
+						S.JE(hiddenCursor.PE);
 					}
 				}
 				this.P(S, layers);
