@@ -123,8 +123,8 @@ namespace A
                             break;
                         }
                     }
-                    // The test is target > 0, so a first match at component 0 causes no merge.
-                    if (target > 0)
+                    // A merge happens whenever any component matched, including component 0.
+                    if (target >= 0)
                     {
                         YBE edges = graph.ZS();
                         while (edges.O)
