@@ -187,7 +187,7 @@ namespace A
 				{
 					U.XR();
 				}
-				return ((TAR) U.H).XL();
+				return ((TAR) U.H).EA().IR;
 			}
 		}
 		/// <summary>
@@ -199,10 +199,11 @@ namespace A
 			W = 0;
 		}
 		/// <summary>
-		/// Unlike the pop methods, removal leaves the count W unchanged.
+		/// Like the pop methods, removal lowers the count W.
 		/// </summary>
 		public virtual void P(VAR R)
 		{
+			W--;
 			GRR entryCell = (GRR) chf.O(R);
 			GRR bucketCell = (GRR) L.O(R);
 			chf.D(R, null);
