@@ -422,12 +422,20 @@ namespace A
                     double minX = np.F();
                     if (minX < oa.I)
                     {
+                        if (oa.I < double.MaxValue)
+                        {
+                            oa.V += oa.I - minX;
+                        }
                         oa.I = minX;
                     }
 
                     double minY = np.T();
                     if (minY < oa.J)
                     {
+                        if (oa.J < double.MaxValue)
+                        {
+                            oa.P += oa.J - minY;
+                        }
                         oa.J = minY;
                     }
 
