@@ -94,14 +94,13 @@ namespace A
 		}
 
 		/// <summary>
-		/// The hash uses raw coordinates, so equal points with differently scaled weights can hash
-		/// differently.
+		/// The hash uses only the signs of the coordinates, which do not change when the positive
+		/// weight is scaled, so equal points hash alike.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			int h1 = homogeneousX.GetHashCode();
-			h1 = (31)*h1 + homogeneousY.GetHashCode();
-			h1 = (31)*h1 + weight.GetHashCode();
+			int h1 = Math.Sign(homogeneousX.K());
+			h1 = (31)*h1 + Math.Sign(homogeneousY.K());
 			return h1;
 		}
 
