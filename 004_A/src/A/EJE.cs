@@ -219,8 +219,8 @@ namespace A {
 					MBE points = S.IN(P);
 					RY last = (RY) points.LE.K;
 					QEE cell = points.LE.T();
-					while (cell != points.TE) {
-						if (cell.K.Equals((object) last))
+					while (cell != null) {
+						if (cell.K.Equals((object) last) && points.Count > 2)
 							points.ME(cell);
 						last = (RY) cell.K;
 						cell = cell.T();
