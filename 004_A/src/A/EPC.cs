@@ -27,7 +27,7 @@ namespace A {
 			segment = S(line);
 			length = line.L().K(line.P());
 			// Without an explicit area, the line's own bounding box is used.
-			this.area = area == null ? new JY.DY(line.S(), line.K(), line.R() -
+			this.area = area == null ? new JY.DY(line.S(), line.T(), line.R() -
 				line.S(), line.K() - line.T()) : area;
 			this.outside = outside;
 			horizontal = line.T() == line.K();
