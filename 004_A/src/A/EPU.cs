@@ -433,7 +433,7 @@ namespace A {
 				CheckModification();
 				int parentFrom = from + offset;
 				int parentTo = to + offset;
-				if (parentFrom >= end) {
+				if (parentFrom > end || (parentFrom == end && from != to)) {
 					throw new IndexOutOfRangeException("Index value out of range: " + from);
 				}
 				parent.UO(parentFrom, parentTo);
