@@ -727,6 +727,13 @@ namespace A
 			// the graph is left as it was.
 			if (grouping != null)
 				grouping.W();
+			for (int i = 0; i < ancestorEdges.Count; i++)
+			{
+				ABE edge = (ABE) ancestorEdges.NS(i);
+				if (layoutGraph.PS(edge))
+					layoutGraph.ME(edge);
+			}
+
 			if (hiddenEdges == null)
 				return false;
 			for (int i = 0; i < hiddenEdges.Count; i++)
