@@ -255,8 +255,8 @@ namespace A
 					edges.TE();
 					ABE next = edges.PE;
 					edges.LE();
-					ABE twin = U(next);
-					if (Q(twin) != edge)
+					ABE twin = U(edge);
+					if (Q(twin) != next)
 					{
 						HDC.T("Edge " + edge + " in wrong order !");
 						return false;
