@@ -87,7 +87,7 @@ namespace A
           {
             WIQ edge = edges.BQ;
             ADQ neighbor = edge.H(node);
-            if (!this.IsIncluded(neighbor))
+            if (!this.IsIncluded(neighbor) || infos[neighbor.R] == null)
               continue;
             EdgeBetweenness.NodeInfo neighborInfo = infos[neighbor.R];
             if (neighborInfo.Distance < 0)
