@@ -196,6 +196,14 @@ namespace A
 					VE target = edge.J;
 					if(weights.M(edge) == double.PositiveInfinity)
 						throw new System.ArithmeticException("Edge weight between "+source+" and "+target+" overflows double");
+					double oldSeed = tentative.M(target);
+					if(System.Math.Abs(weights.M(edge)-oldSeed) < epsilon){
+						GET samePreds = (GET)predecessors.K(target);
+						samePreds.F(edge);
+						predecessors.R(target,samePreds);
+						continue;
+					}
+					if(weights.M(edge) > oldSeed) continue;
 					tentative.L(target,weights.M(edge));
 					if(queue.G(target)){
 						queue.P(target,tentative.M(target));
@@ -203,12 +211,21 @@ namespace A
 						queue.I(target,tentative.M(target));
 					}
 					GET targetPreds = (GET)predecessors.K(target);
+					targetPreds.Clear();
 					targetPreds.F(edge);
 					predecessors.R(target,targetPreds);
 				}
 				if(!directed){
 					for(TD edge = source.CT; edge != null; edge = edge.ZT){
 						VE other = edge.L;
+						double oldOther = tentative.M(other);
+						if(System.Math.Abs(weights.M(edge)-oldOther) < epsilon){
+							GET sameOther = (GET)predecessors.K(other);
+							sameOther.F(edge);
+							predecessors.R(other,sameOther);
+							continue;
+						}
+						if(weights.M(edge) > oldOther) continue;
 						tentative.L(other,weights.M(edge));
 						if(queue.G(other)){
 							queue.P(other,tentative.M(other));
@@ -216,6 +233,7 @@ namespace A
 							queue.I(other,tentative.M(other));
 						}
 						GET otherPreds = (GET)predecessors.K(other);
+						otherPreds.Clear();
 						otherPreds.F(edge);
 						predecessors.R(other,otherPreds);
 					}
