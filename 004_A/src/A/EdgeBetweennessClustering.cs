@@ -116,8 +116,9 @@ namespace A
 				for (int i = edgeCount - 1; i >= 0; i--){
 					int source = componentMap.P(edges[i].L);
 					int target = componentMap.P(edges[i].J);
-					matrix[source][target] = matrix[source][target] + 1d;
-					matrix[target][source] = matrix[target][source] + 1d;
+					double share = source == target ? 1d : 0.5d;
+					matrix[source][target] = matrix[source][target] + share;
+					matrix[target][source] = matrix[target][source] + share;
 				}
 				for (int i = count - 1; i >= 0; i--){
 					matrix[i][i] = matrix[i][i] / 2d;
