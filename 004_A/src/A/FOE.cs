@@ -315,7 +315,7 @@ namespace A
             internal bool S = true;
             public override void PF(FZE graph) 
             {
-                if (!AV.RF(graph)) S = false;
+                if (!P.RF(graph)) S = false;
             }
             public override bool RF(FZE graph) 
             {
