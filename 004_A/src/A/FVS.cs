@@ -66,7 +66,7 @@ namespace A
 			FQE sourceLayout = graph.IC(edge.O);
 			FQE targetLayout = graph.IC(edge.G);
 			IQE model = label.V;
-			object param = label.F == null ? model.H : label.F;
+			object param = label.F == null && model != null ? model.H : label.F;
 			TY box;
 			if (model == null)
 			{
