@@ -92,6 +92,7 @@ namespace A {
       public virtual void VR(OEA info) {
          planarInfo = info;
          graph = info.O();
+         referenceEdge = null;
          // A graph with no nodes skips all ordering and ends with an empty hidden list. Nodes with
          // no edges need no edge order, so the work also stops early.
          if (graph.RA != 0) {
