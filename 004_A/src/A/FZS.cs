@@ -38,7 +38,7 @@ namespace A
 			{
 				return 0;
 			}
-			double b = Math.Sqrt(a / (count * (count - 1)));
+			double b = Math.Sqrt(a / ((double)count * (count - 1)));
 			if (b < .001)
 			{
 				return 0;
