@@ -456,7 +456,7 @@ namespace A
 						FXR layer = layers[i];
 						SortLayerEdges(layer, upperSideComparer, lowerSideComparer);
 						sbyte flags = TransposeLayer(layer, true, true, order);
-						changed = (flags & ResultSwapped) != 0;
+						changed |= (flags & ResultSwapped) != 0;
 						result |= flags;
 					}
 				}
@@ -473,7 +473,7 @@ namespace A
 						FXR layer = layers[i];
 						SortLayerEdges(layer, upperSideComparer, lowerSideComparer);
 						sbyte flags = TransposeLayer(layer, true, true, order);
-						changed = (flags & ResultSwapped) != 0;
+						changed |= (flags & ResultSwapped) != 0;
 						result |= flags;
 					}
 				}
@@ -1925,7 +1925,7 @@ namespace A
 			{
 				for (OXR edge = node.OR; edge != null; edge = edge.AR)
 				{
-					float value = order[edge.P.Z];
+					float value = layerIndices[edge.P.Z] >= 0 ? order[edge.P.Z] : order[(edge.LR == null ? edge.UR.Q : edge.LR.Q).Z];
 					if (targetSides != null)
 					{
 						int index = edge.Z;
