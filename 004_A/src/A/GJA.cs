@@ -337,7 +337,7 @@ namespace A {
 				while (changed && --rounds > 0) {
 					changed = false;
 					for (int layer = first; layer >= last; layer--) {
-						if (subgraphNodes[layer] != null) {
+						if (subgraphNodeCount == 0 || subgraphNodes[layer] != null) {
 							FXR list;
 							list = layers[layer];
 							this.SortEdges(list, inEdgeSideComparer, outEdgeSideComparer);
@@ -353,7 +353,7 @@ namespace A {
 				while (changed && --rounds > 0) {
 					changed = false;
 					for (int layer = first; layer <= last; layer++) {
-						if (subgraphNodes[layer] != null) {
+						if (subgraphNodeCount == 0 || subgraphNodes[layer] != null) {
 							FXR list;
 							list = layers[layer];
 							this.SortEdges(list, inEdgeSideComparer, outEdgeSideComparer);
