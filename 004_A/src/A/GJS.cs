@@ -120,9 +120,9 @@ namespace A
 					}
 					edges.G();
 				}
-				// Both parts must be nonzero, so an exactly horizontal or vertical direction
+				// At least one part must be nonzero; a zero direction
 				// leaves the component unrotated.
-				if (directionX != 0 && directionY != 0)
+				if (directionX != 0 || directionY != 0)
 				{
 					double length = Math.Sqrt(directionX * directionX + directionY * directionY);
 					directionX /= length;
