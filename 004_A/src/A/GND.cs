@@ -36,6 +36,11 @@ namespace A
 			}
 			else
 			{
+				if (ecData == null)
+				{
+					OQR.Z("Label Model null !");
+					return ;
+				}
 				akt = ecData.M(this.Label, gfContext.TR(path));
 			}
 		}
