@@ -148,7 +148,7 @@ namespace A
  
         // The label is positioned from the new angled path. F does the same on the flipped
         // original path before restoring, so both use the same geometry.
-        GQE.Z(P, L); 
+        GQE.Z(P, direction); 
       }
 
       private class PathState
