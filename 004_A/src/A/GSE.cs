@@ -603,8 +603,8 @@ namespace A
       if (!directed) {
         for (YBE ec = graph.ZS(); ec.O; ec.G()) {
           ABE e = ec.PE;
-          if (e != pred[e.O.U]) {
-            nonTreeEdges[e.U] = true;
+          if (e == pred[e.O.U]) {
+            nonTreeEdges[e.U] = false;
           }
         }
       }
