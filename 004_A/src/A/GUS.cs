@@ -287,6 +287,7 @@ namespace A
 			if (other != null)
 			{
 				GetEdgeInfo(edge).HasEdge = true; GetEdgeInfo(edge).Data = other;
+				GetEdgeInfo(edge).HasList = false; GetEdgeInfo(edge).HasMarkedList = false;
 			}
 			else
 			{
