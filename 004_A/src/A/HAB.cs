@@ -84,8 +84,8 @@ namespace A
 		private void Throttle()
 		{
 			// Sleeps 50 ms when the work time exceeds the allowed share; the test compares
-			// workTime·(1−maximumLoad) against the total of work and sleep time.
-			if (this.workTime * (1.0 - this.maximumLoad) > this.sleepTime + this.workTime)
+			// workTime against maximumLoad times the total of work and sleep time.
+			if (this.workTime > this.maximumLoad * (this.sleepTime + this.workTime))
 			{
 				long sleepStart = VSM.P();
 				try
