@@ -247,7 +247,7 @@ namespace A{
 	    FQE targetLayout = graph.IC(edge.G);
 	    // Undoes the source-center offset used when candidates were created; it must match how the
 	    // candidates were stored.
-	    if (FW) {
+	    if (FW || edgeCandidateMap != null) {
 		box = box.SS(sourceLayout.R + sourceLayout.F * 0.5, sourceLayout.K + sourceLayout.V * 0.5);
 	    }
 	    // The box is turned into a model parameter and back, so the label ends up on a position
