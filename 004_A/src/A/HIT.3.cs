@@ -449,10 +449,10 @@ namespace A{
 					JD children=grouping.K(group).AQ();
 					while (children.L){
 						VE child=children.WT;
-						// The hint is looked up for the group, not the child, so every iteration
-						// of this loop gets the same hint. A group is mixed if any child is
+						// The hint is looked up for each child, falling back to the group hint
+						// map. A group is mixed if any child is
 						// already mixed or the hint's G differs from the first one.
-						object value=hints.K(group)!=null?hints.K(group):groupHints.K(group);
+						object value=hints.K(child)!=null?hints.K(child):groupHints.K(child);
 						JA hint=(JA)value;
 						if (mixed.F(child)){
 							mixed.D(group,true);
