@@ -811,7 +811,7 @@ namespace A
 				}
 				hl.XG(original, hl.YG(part));
 				hl.MT(node);
-				return part;
+				return original;
 			}
 
 			public OIT YQ(TD edge, bool atSource, VFT port) {
