@@ -1443,6 +1443,7 @@ public partial class HIT:XM {
       else {
         result=new BGT(this.K,this.O,(atSource)?(constraint):(null),this.R,(atSource)?(null):(constraint),this.J);
       }
+      result.ZT=this.ZT;
       return result;
     }
   }
