@@ -439,14 +439,14 @@ namespace A
 								}
 								int common = 0;
 								// Walks both ancestor paths while they match. Because the paths
-								// are built from the node upward, this comparison only works when
-								// both paths end at the same root. With no shared group, the root
+								// are built from the node upward, the comparison starts at their
+								// top ends. With no shared group, the root
 								// O is used as the common ancestor.
-								while (common < sourcePath.Count && common < targetPath.Count && sourcePath.GQ(common) == targetPath.GQ(common))
+								while (common < sourcePath.Count && common < targetPath.Count && sourcePath.GQ(sourcePath.Count - 1 - common) == targetPath.GQ(targetPath.Count - 1 - common))
 								{
 									common++;
 								}
-								VE commonAncestor = common > 0 ? (VE)sourcePath.GQ(common - 1) : edgeHierarchy.O;
+								VE commonAncestor = common > 0 ? (VE)sourcePath.GQ(sourcePath.Count - common) : edgeHierarchy.O;
 								VE sourceRepresentative = edgeHierarchy.J(source, commonAncestor);
 								VE targetRepresentative = edgeHierarchy.J(target, commonAncestor);
 								helperEdges.F(S.BT(sourceRepresentative, targetRepresentative));
