@@ -380,6 +380,10 @@ namespace A
 							continue;
 						}
 						VE other = (VE) nodesById.F(constraint.S());
+						if (other == null && constraint.Z() != 2 && constraint.Z() != -2)
+						{
+							continue;
+						}
 						
 						switch (constraint.Z())
 						{
@@ -539,8 +543,8 @@ namespace A
 								}
 								if (hierarchy.M(node))
 								{
-									VE nodeTop = (VE) topMap.K(node);
-									constraints.W(nodeTop);
+									VE nodeBottom = (VE) bottomMap.K(node);
+									constraints.W(nodeBottom);
 								}
 								else
 								{
