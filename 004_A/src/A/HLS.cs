@@ -1410,8 +1410,11 @@ namespace A
 									else
 									{
 										double edgeY = solver.R(edge);
-										graph.GN(edge, new RY(end.S, edgeY));
-										bounds.BE(new QU(Math.Min(end.S, x), Math.Max(end.S, x), edgeY));
+										graph.GN(edge, new RY(end.S, double.IsNaN(edgeY) ? y : edgeY));
+										if (!double.IsNaN(edgeY))
+										{
+											bounds.BE(new QU(Math.Min(end.S, x), Math.Max(end.S, x), edgeY));
+										}
 									}
 								}
 							}
@@ -2224,7 +2227,7 @@ namespace A
 
 		private double GetBendCost(GVE infos, ABE edge)
 		{
-			if (!descriptorsIgnored)
+			if (!descriptorsIgnored && infos.L(edge).Z != null)
 			{
 				return infos.L(edge).Z.W;
 			}
