@@ -156,7 +156,7 @@ namespace A
 				while (edges.O)
 				{
 					ABE edge = edges.PE;
-					if (include.M(edge) && distance + lengths.D(edge) > distances.D(edge.G))
+					if (distance > -100d && include.M(edge) && distance + lengths.D(edge) > distances.D(edge.G))
 					{
 						distances.O(edge.G, distance + lengths.D(edge));
 					}
@@ -411,7 +411,10 @@ namespace A
 							}
 							// The second branch is prepended so that the chain stays in path
 							// order.
-							chain.I(otherEdge);
+							if (node != start)
+							{
+								chain.I(otherEdge);
+							}
 							node = otherEdge.W(start);
 							// The visited test also stops at the start node, so a cycle of chain
 							// nodes ends there.
