@@ -93,7 +93,7 @@ namespace A
 			{
 				// When searching downward, the group is placed at the far side of the gap's upper
 				// edge, so its width is subtracted.
-				for (int i = index; i >= 0 && positions[i] > endCoord; i--)
+				for (int i = index < positions.Length && positions[index] <= startCoord ? index : index - 1; i >= 0 && positions[i] > endCoord; i--)
 				{
 					double next = positions[i];
 					if (current - next >= minDistance)
@@ -288,7 +288,7 @@ namespace A
 			HG it = elements.HE();
 			// The loop stops once both bits have been ruled out, since the result can no longer
 			// change.
-			while (it.I && first && second)
+			while (it.I && (first || second))
 			{
 				ZDE element = (ZDE) it.Z();
 				sbyte states = (sbyte) element.Q.U;
