@@ -121,11 +121,11 @@ namespace A
 		protected virtual bool HorizontalRequest(KSE S)
 		{
 			OBE dataProvider = graph.RE(SubtreeOrientationKey);
-			// With no provider the default is horizontal, but with a provider a node whose value
-			// is neither constant is neither placed nor sized.
+			// With no provider the default is horizontal, and with a provider every node whose
+			// value is not VerticalSubtree is horizontal as well.
 			if (dataProvider == null)
 				return true;
-			return dataProvider.Q(S) == HorizontalSubtree;
+			return dataProvider.Q(S) != VerticalSubtree;
 		}
 		
 		internal virtual void LayoutSubtree(KSE S)
