@@ -392,11 +392,19 @@ namespace A
 					double minX = shape.M();
 					if (minX < bounds.L)
 					{
+						if (bounds.L < double.MaxValue)
+						{
+							bounds.S += bounds.L - minX;
+						}
 						bounds.L = minX;
 					}
 					double minY = shape.F();
 					if (minY < bounds.Z)
 					{
+						if (bounds.Z < double.MaxValue)
+						{
+							bounds.T += bounds.Z - minY;
+						}
 						bounds.Z = minY;
 					}
 					double maxX = shape.W();
