@@ -231,6 +231,10 @@ namespace A
 				}
 				if (!InitNodes(graph, null))
 				{
+					if (PNB)
+					{
+						hider.R();
+					}
 					return;
 				}
 			}
@@ -488,9 +492,21 @@ namespace A
 			// here, because WU returns at once without calling RestoreGroups.
 			if (!InitNodes(graph, distances))
 			{
+				for (var i = 0; i < groupEdges.Count; i++)
+				{
+					var edge = (XH) groupEdges.JZ(i);
+					if (graph.WZ(edge))
+					{
+						graph.LB(edge);
+					}
+				}
+				groupEdges = null;
+				fixedGroupOf = null;
+				edgeTypes = null;
 				if (groups != null)
 				{
 					groups.T();
+					groups = null;
 				}
 				if (hiddenEdges != null)
 				{
@@ -908,7 +924,7 @@ namespace A
 			for (var nodes = currentGraph.YZ(); nodes.O; nodes.K())
 			{
 				var node = nodes.NB;
-				if (!active.L(node))
+				if (active.L(node))
 				{
 					continue;
 				}
@@ -938,10 +954,10 @@ namespace A
 						marks.D(neighbor, queued);
 						queue.I(neighbor);
 					}
-					// A neighbor counts toward the barycenter if it is active or has already been
+					// A neighbor counts toward the barycenter if it is not active or has already been
 					// placed. Its coordinates are read as they are at that moment, including any
 					// update made earlier in this pass.
-					if (active.L(neighbor) || marks.Q(neighbor) == placed)
+					if (!active.L(neighbor) || marks.Q(neighbor) == placed)
 					{
 						sumX = (int) (sumX + nodeInfos[neighbor.V].S);
 						sumY = (int) (sumY + nodeInfos[neighbor.V].U);
