@@ -219,7 +219,10 @@ namespace A {
 				double targetHeight = this.owner.I[target];
 				double distance = System.Math.Sqrt(dx * dx + dy * dy);
 				double factor;
-				if (dx == 0d) {
+				if (distance == 0d) {
+					// Coincident centers cannot be separated by scaling, so no spreading is recorded.
+					factor = 1d;
+				} else if (dx == 0d) {
 					// Vertical alignment: the factor is the scale that separates the centers by
 					// the mean of the heights, e.g. heights 10 and 10 with distance 5 give 2.
 					factor = (sourceHeight + targetHeight) / (2d * distance);
