@@ -344,11 +344,7 @@ namespace A
                     IRS ni = (IRS)nm.Q(outEdge.G);
                     irsNode.collapsedGroupDescendants.F(ni.cslIndex);
                     irsNode.outEdges.M(ni);
-                }
-                for (ABE inEdge = node.IE; inEdge != null; inEdge = inEdge.SE)
-                {
-                    IRS ni = (IRS)nm.Q(inEdge.O);
-                    irsNode.inEdges.M(ni);
+                    ni.inEdges.M(irsNode);
                 }
                 irsNode.recordOrder();
             }
