@@ -215,10 +215,13 @@ namespace A
 				circle.DB = false;
 				circle.GB = this.J;
 				// HA is assumed to return a node. It needs at least one placed node.
-				VAR firstNode = this.placedNodes.HA();
-				double startAngle = Math.Atan2(graph.NL(firstNode), graph.HL(firstNode));
-				circle.TB = startAngle;
-				circle.PB(this.placedNodes.EA(), startAngle);
+				if (placedCount > 0)
+				{
+					VAR firstNode = this.placedNodes.HA();
+					double startAngle = Math.Atan2(graph.NL(firstNode), graph.HL(firstNode));
+					circle.TB = startAngle;
+					circle.PB(this.placedNodes.EA(), startAngle);
+				}
 			}
 			// The temporary maps must be released on every run, including when no nodes are
 			// placed.
