@@ -712,13 +712,13 @@ namespace A
         public override int GetHashCode()
         {
             // The hash starts at 23 and adds each element's hash code, so an empty set hashes to
-            // 23. A null element throws.
+            // 23. A null element adds zero.
             int result = 23;
             HG it = HE();
             while (it.I)
             {
                 object value = it.Z();
-                result += value.GetHashCode();
+                result += value == null ? 0 : value.GetHashCode();
             }
             return result;
         }
