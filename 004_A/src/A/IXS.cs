@@ -475,6 +475,7 @@ namespace A
 				}
 			}
 			int bestCount = 0;
+			IES bestEdges = null;
 			for (JU cursor = points.JE(); cursor.O; cursor.G())
 			{
 				RY point = (RY)cursor.SE;
@@ -483,11 +484,15 @@ namespace A
 				if (count > bestCount)
 				{
 					bestPoint = point;
-					// The result is filled up again each time a larger set is found. Only an empty
-					// result leaves just the largest set.
-					result.D(pointEdges);
+					// The largest set found so far is kept and added to the result once the
+					// loop ends, so the result holds just the largest set.
+					bestEdges = pointEdges;
 					bestCount = count;
 				}
+			}
+			if (bestEdges != null)
+			{
+				result.D(bestEdges);
 			}
 			return bestPoint;
 		}
