@@ -283,8 +283,8 @@ namespace A
 				FQE nodeLayout = graph.IC(node);
 				double minx = datas.Bounds.LE;
 				double miny = datas.Bounds.TE;
-				double centerX = nodeLayout.R + nodeLayout.F / 2;
-				double centerY = nodeLayout.K + nodeLayout.V / 2;
+				double centerX = nodeLayout.R + (graph.ON(datas.Edge).S < graph.YN(datas.Edge).S ? nodeLayout.F : 0);
+				double centerY = nodeLayout.K + (graph.ON(datas.Edge).P < graph.YN(datas.Edge).P ? nodeLayout.V : 0);
 				
 				REE enumerator = datas.Nodes.OS();
 				
@@ -310,7 +310,8 @@ namespace A
 					if (isDirectionSwiched)
 					{
 						// Offsets are measured from the tree's original bounding-box corner and
-						// applied from the package node's center. Example: minx 10, centerX 200,
+						// applied from the package node's matching corner (its far side when
+						// mirrored). Example: minx 10, centerX 200,
 						// node center 40 gives 230, or 170 when mirrored.
 						packageCenterX = centerX - (packageCenterX - minx);
 					}
