@@ -2,8 +2,8 @@ using System;
 namespace A{public class JGE:JG{private int partitionThreshold=1000;public JGE(YCE coreLayouter){AV=coreLayouter;}public override bool RF(FZE graph){return AV.RF(graph);}public virtual int TNE{get{return partitionThreshold;}set{partitionThreshold=value;}}
 public override void PF(FZE graph){MYE router=this.FindEdgeRouter();if(router==null){throw new System.InvalidOperationException("No OrthogonalEdgeRouter in coreLayouter");}
 if(!this.ShouldPartition(graph,router)){AV.PF(graph);return;}
-IEE partitions=graph.XS();int bestObstacleCount=int.MaxValue;int minSize=Math.Min(this.TNE/4,200);int bestSize=minSize;QX graphState=QX.EE(graph);
-// Sizes grow by doubling from the smaller of a quarter of the threshold and 200, up to 2000; with
+IEE partitions=graph.XS();int bestObstacleCount=int.MaxValue;int minSize=Math.Max(2,Math.Min(this.TNE/4,200));int bestSize=minSize;QX graphState=QX.EE(graph);
+// Sizes grow by doubling from the smaller of a quarter of the threshold and 200 (at least 2), up to 2000; with
 // the default threshold of 1000 that tries 200, 400, 800 and 1600. The loop always runs at least
 // once.
 for(int size=minSize;size<=Math.Max(minSize,2000);size=(int)(size*2d)){graphState.O();int candidateCount=this.AssignPartitions(graph,partitions,size);int nodesPerPartition=graph.XE/candidateCount;QVC candidateObstacles=this.FindObstacles(graph,(OBE)partitions);
