@@ -234,10 +234,12 @@ namespace A
 			{
 				KSE o = nodes.RE;
 				DIS tandem = (DIS)nodeDiffs.Q(o);
+				bool isNew = false;
 				if (tandem == null)
 				{
 					tandem = S(o);
 					nodeDiffs.H(o, tandem);
+					isNew = true;
 				}
 				// Only nodes with a weight below 1 are counted for the average. The value sum
 				// still includes every node, so the average divides the sum over all nodes by the
@@ -250,15 +252,18 @@ namespace A
 				valueSum += evalue;
 				squaredValueSum += evalue * evalue;
 				OZS vector = tandem.PE();
-				positionSum.H(vector);
-				double dtemp = vector.Z();
-				// Each coordinate's square is added separately, so the spreads can be computed
-				// without a second pass.
-				squaredPositionSum.BE(squaredPositionSum.Z() + dtemp * dtemp);
-				dtemp = vector.Q();
-				squaredPositionSum.EE(squaredPositionSum.Q() + dtemp * dtemp);
-				dtemp = vector.M();
-				squaredPositionSum.SE(squaredPositionSum.M() + dtemp * dtemp);
+				if (!isNew)
+				{
+					positionSum.H(vector);
+					double dtemp = vector.Z();
+					// Each coordinate's square is added separately, so the spreads can be computed
+					// without a second pass.
+					squaredPositionSum.BE(squaredPositionSum.Z() + dtemp * dtemp);
+					dtemp = vector.Q();
+					squaredPositionSum.EE(squaredPositionSum.Q() + dtemp * dtemp);
+					dtemp = vector.M();
+					squaredPositionSum.SE(squaredPositionSum.M() + dtemp * dtemp);
+				}
 				nodes.G();
 			}
 			I();
@@ -627,7 +632,7 @@ namespace A
 			[System.Runtime.CompilerServices.SpecialName]
 			public virtual bool BE()
 			{
-				return state == StateFixedAndMarked;
+				return state == StateMarked || state == StateFixedAndMarked;
 			}
 
 			[System.Runtime.CompilerServices.SpecialName]
