@@ -1102,10 +1102,10 @@ namespace A
 					}
 				}
 
-				// Border offsets are stored relative to the top-left of the group bounds, so they
+				// Border offsets are stored relative to the center of the group bounds, so they
 				// stay valid after MoveGroupContents shifts the group.
-				double originX = bounds.LE;
-				double originY = bounds.TE;
+				double originX = bounds.LE + bounds.W * 0.5;
+				double originY = bounds.TE + bounds.BE * 0.5;
 
 				// store the path pieces of the replacement edges relative to their ends
 				for (QEE cell = levelEdges.LE; cell != null; cell = cell.T())
@@ -1202,7 +1202,7 @@ namespace A
 						RY end = layoutGraph.ON( edge );
 						sourcePath.M( new QY.ZY( end.S - last.S, end.P - last.P ) );
 						// The dummy's position becomes where the original edge leaves the group,
-						// relative to the group's top-left corner.
+						// relative to the group's center.
 						SetSourceOffset( original, end.S - originX, end.P - originY );
 					}
 					layoutGraph.QE( dummy );
