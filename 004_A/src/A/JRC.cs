@@ -549,8 +549,7 @@ namespace A
 			/// </summary>
 			public virtual void S(JRC.DRC other)
 			{
-				L.BS(other.L);
-				T.D(other.T);
+				P(other.L);
 			}
 
 			/// <summary>
