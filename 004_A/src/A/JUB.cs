@@ -393,7 +393,7 @@ namespace A
 						// Shared is the parent of the group that owns the target's parent; used
 						// only if the source layer falls inside its span.
 						ZUB shared = this.G((object)this.G((object)targetParent));
-						if (targetParentInfo.YC == CRC.Z && sourceInfo.YC == CRC.S
+						if (targetParentInfo.YC == CRC.Z && sourceInfo.YC == CRC.S && shared != null
 							&& sourceInfo.K >= shared.agw.D && sourceInfo.K <= shared.L.D)
 						{
 							this.G(target, shared);
@@ -637,8 +637,8 @@ namespace A
 								reachedAgain.K((object)group);
 							}
 						}
-						distance--;
 					}
+					distance--;
 					cell = cell.P();
 				}
 				otherCursor.Q();
