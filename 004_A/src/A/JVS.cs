@@ -156,7 +156,7 @@ namespace A
 		private bool S(KSE node, RQE label)
 		{
 			AY rect = this.S((TQE) label, (object) node);
-			return graph.PN(node).TE(rect) && !(label is PME);
+			return graph.PN(node).TE(rect) && !(label.V is PME);
 		}
 		
 		private void  S(OBE selection)
