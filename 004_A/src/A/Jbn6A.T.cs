@@ -576,6 +576,10 @@ namespace A
             }
             int count = 0;
             double last = W() - 1d;
+            if (segments == null)
+            {
+                return count;
+            }
             for (JU cursor = segments.JE(); cursor.O; cursor.G())
             {
                 Segment segment = (Segment)cursor.SE;
