@@ -651,8 +651,8 @@ namespace A
 				{
 					int source = clusterIds.J(edges[i].O);
 					int target = clusterIds.J(edges[i].G);
-					matrix[source][target] = matrix[source][target] + 1.0;
-					matrix[target][source] = matrix[target][source] + 1.0;
+					matrix[source][target] = matrix[source][target] + (source == target ? 1.0 : 0.5);
+					matrix[target][source] = matrix[target][source] + (source == target ? 1.0 : 0.5);
 				}
 
 				for (int i = clusterCount - 1; i >= 0; i--)
