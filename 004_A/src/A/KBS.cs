@@ -101,7 +101,7 @@ namespace A
 						{
 							ABE edge = edgeCursor.PE;
 							KSE neighbor = edge.W(current);
-							if (S(neighbor))
+							if (S(neighbor) && infos[neighbor.U] != null)
 							{
 								NodeInfo neighborInfo = infos[neighbor.U];
 								// Distance is int.MinValue until a node is first reached.
