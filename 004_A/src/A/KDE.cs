@@ -765,7 +765,7 @@ namespace A
 						columnLength = Math.Max(width - lastEdgeSpace - edgeSpace, 100d);
 						// Keeps the new column at least as long as the object starting at this
 						// event, ending one unit past it.
-						columnLength = Math.Max(columnLength, start - cutEvent.GetEnd() + 1d);
+						columnLength = Math.Max(columnLength, cutEvent.GetEnd() - start + 1d);
 						column.ActiveEdges = passing;
 						column.X = x;
 						column = StartColumn(column, scanlines, activeEdges, x);
