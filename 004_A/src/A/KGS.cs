@@ -264,7 +264,7 @@ namespace A
 		/// <summary>Determines whether the specified node is special </summary>
 		public virtual bool V(KSE S)
 		{
-			return F(S) || Z(S);
+			return R(S) || Z(S);
 		}
 		
 		/// <summary>Assigns an angle information to an edge </summary>
@@ -840,7 +840,7 @@ namespace A
 				ABE edge = reverseCursor.PE;
 				string shape = L(edge);
 				string reversed = S(shape);
-				if (!reversed.Equals(S(shape)))
+				if (!reversed.Equals(L(D(edge))))
 					throw new System.Exception("Shapes are not compatible for " + edge + " !");
 				reverseCursor.G();
 			}
@@ -1140,6 +1140,11 @@ namespace A
 					edges.G();
 				}
 				
+				if (start == null)
+				{
+					nodes.G();
+					continue;
+				}
 				ABE edge = start;
 				do
 				{
