@@ -262,14 +262,14 @@ namespace A
         {
             if (S)
             {
-                if (P(0) || P(2))
+                if (P(0) | P(2))
                 {
                     Q = null;
                 }
             }
             else
             {
-                if (P(1) || P(3))
+                if (P(1) | P(3))
                 {
                     M = null;
                 }
@@ -760,6 +760,7 @@ namespace A
             internal RLC(FO S, Y.LD.GG P)
             {
                 L = P != null && P.P(S.H, S.SE)?P.S(S.H, S.SE):S.H;
+                this.S = (UW) S.TE;
                 this.P = 1;
             }
             
