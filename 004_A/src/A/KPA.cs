@@ -145,13 +145,13 @@ namespace A
 			KQA commonCluster = ABA.S(startCluster, endCluster);
 			// The walk starts at the parent, so the endpoint's own cluster gets no crossing edges.
 			// It stops below the common cluster, excluding it as well.
-			startCluster = startCluster.U();
+			startCluster = startCluster == commonCluster ? startCluster : startCluster.U();
 			while (startCluster != commonCluster)
 			{
 				this.R(((XBA) startCluster).R(), 3);
 				startCluster = startCluster.U();
 			}
-			endCluster = endCluster.U();
+			endCluster = endCluster == commonCluster ? endCluster : endCluster.U();
 			while (endCluster != commonCluster)
 			{
 				this.R(((XBA) endCluster).R(), 4);
