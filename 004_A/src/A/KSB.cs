@@ -84,8 +84,8 @@ namespace A {
 					double gap = System.Math.Max(length - (nodeInfo.OC() + layout.Z(current).OC()), 1.00000E-3);
 
 					double strength = graph.BC();
-					// Scales the direction vector by 1/gap before weighting.
-					vector.PC(1.0d / gap);
+					// Normalizes the direction vector before weighting.
+					vector.PC(1.0d / System.Math.Max(length, 1.00000E-3));
 
 					double weight;
 					switch (falloff) {
