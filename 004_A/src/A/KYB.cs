@@ -212,7 +212,7 @@ namespace A
 					allNodes.Q();
 				}
 				// Sorting by angle gives the order in which the circle places the nodes.
-				placedNodes.CB(new AngleComparer(positions));
+				placedNodes.CB(new AngleComparer(positions, centerX, centerY));
 				EFC circle = new EFC();
 				circle.OJ = false;
 				circle.AJ = S;
@@ -249,10 +249,14 @@ namespace A
 		private sealed class AngleComparer : System.Collections.IComparer
 		{
 			private readonly OCC positions;
+			private readonly double centerX;
+			private readonly double centerY;
 
-			public AngleComparer(OCC positions)
+			public AngleComparer(OCC positions, double centerX, double centerY)
 			{
 				this.positions = positions;
+				this.centerX = centerX;
+				this.centerY = centerY;
 			}
 
 			public int Compare(object o1, object o2)
@@ -260,8 +264,8 @@ namespace A
 				SZ first = (SZ) positions.F(o1);
 				SZ second = (SZ) positions.F(o2);
 				// Atan2 takes y first, giving an angle from -pi to pi.
-				double firstAngle = System.Math.Atan2(first.M, first.G);
-				double secondAngle = System.Math.Atan2(second.M, second.G);
+				double firstAngle = System.Math.Atan2(first.M - centerY, first.G - centerX);
+				double secondAngle = System.Math.Atan2(second.M - centerY, second.G - centerX);
 				if (firstAngle > secondAngle)
 				{
 					return 1;
