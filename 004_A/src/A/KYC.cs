@@ -252,7 +252,7 @@ namespace A
                             
                             case 4: 
                                 connector.R(0, true);
-                                connector.L(1, true);
+                                connector.L(0, true);
                                 break;
                             
                             case 1: 
