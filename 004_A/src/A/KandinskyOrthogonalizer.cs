@@ -649,7 +649,7 @@ namespace A
 				for (PXR nodeEdges = node.QR(); nodeEdges.Q; nodeEdges.P())
 				{
 					OXR incoming = awg.G(nodeEdges.UR);
-					if (!kandinskyEdges.K(incoming))
+					if (kandinskyEdges == null || !kandinskyEdges.K(incoming))
 					{
 						continue;
 					}
