@@ -134,9 +134,9 @@ namespace A
 		private class Modularity : LBS
 		{
 			/// <summary>
-			/// With no edges it returns -0.5. Each cluster adds intra/m and subtracts (intra +
-			/// inter)^2 / (4m^2). For example, one edge inside a single cluster gives 1 - 1/4 =
-			/// 0.75.
+			/// With no edges it returns -0.5. Each cluster adds intra/m and subtracts (2 * intra +
+			/// inter)^2 / (4m^2). For example, one edge inside a single cluster gives 1 - 4/4 =
+			/// 0.
 			/// </summary>
 			internal override double F(ABE[] edges, OBE clustering, int clusterCount)
 			{
@@ -147,7 +147,7 @@ namespace A
 				for (int i = 0; i < clusterCount; i++)
 				{
 					num += array[0][i] / (double)edges.Length;
-					double num2 = array[0][i] + array[1][i];
+					double num2 = 2.0 * array[0][i] + array[1][i];
 					num -= num2 * num2 / (4.0 * (double)edges.Length * (double)edges.Length);
 				}
 				return num;
