@@ -611,11 +611,11 @@ namespace A
 			}
 			public VAR V(zaldaNia.jalsaTro.Algorithms.Graph R, VAR L)
 			{
-				return graph.KR(L);
+				return ((LGR) R).KR(graph.WU(L));
 			}
 			public OXR J(zaldaNia.jalsaTro.Algorithms.Graph R, VAR L, VAR S, OXR U)
 			{
-				return graph.GR(U);
+				return ((LGR) R).GR(graph.MU(U));
 			}
 			public zaldaNia.jalsaTro.Algorithms.Graph T()
 			{
