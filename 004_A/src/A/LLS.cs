@@ -2002,7 +2002,7 @@ namespace A
 					}
 					// The next layer moves down by the channel height minus the gap that already
 					// exists.
-					offset += channelHeight + (targetTop - maxBottom);
+					offset += channelHeight - (targetTop - maxBottom);
 				}
 				else
 				{
