@@ -446,8 +446,9 @@ namespace A {
                         st.DRE = false;
                         st.PF(graph);
                     } else {
-                        // A fixed seed of 42 when node sizes matter makes the result repeatable.
-                        JJC random = nodeSizeAware ? new JJC(42L) : new JJC();
+                        // A fixed seed of 42 when node sizes matter or deterministic mode is on
+                        // makes the result repeatable.
+                        JJC random = nodeSizeAware || deterministic ? new JJC(42L) : new JJC();
                         IQC deact = new IQC(random, minimalNodeDistance);
                         deact.PF(graph);
                     }
