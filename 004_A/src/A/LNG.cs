@@ -1650,12 +1650,12 @@ namespace A
 			{
 				if (gridSpacing > 0.0)
 				{
-					double origin = isX ? gridOrigin.T : gridOrigin.I;
+					double origin = isX ? rotatedGridOrigin.T : rotatedGridOrigin.I;
 					// With origin 0 and spacing 10: a value of 23 gives down = -3 and up = 7, so
 					// -3 is returned. At 25 the two magnitudes are equal and up (5) wins, because
 					// the comparison is strict.
-					double down = (Math.Floor((value - origin) / gridSpacing)) * gridSpacing - value;
-					double up = (Math.Ceiling((value - origin) / gridSpacing)) * gridSpacing - value;
+					double down = (Math.Floor((value - origin) / gridSpacing)) * gridSpacing + origin - value;
+					double up = (Math.Ceiling((value - origin) / gridSpacing)) * gridSpacing + origin - value;
 					return (Math.Abs(down) < Math.Abs(up)) ? down : up;
 				}
 			}
