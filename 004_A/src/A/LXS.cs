@@ -214,7 +214,7 @@ namespace A
 			// The current partition orientation is kept so it can be put back at the end; the
 			// lines after the run restore this and free every map created here.
 			OBE oldOrientationProvider = graph.RE("PARTITION_ORIENTATION_DPKEY");
-			AJE oldOrientation = (AJE) oldOrientationProvider.Q(graph);
+			AJE oldOrientation = oldOrientationProvider == null ? null : (AJE) oldOrientationProvider.Q(graph);
 			graph.LC("PARTITION_ORIENTATION_DPKEY", TDC.L(this.partitionOrientation));
 			new PNS();
 			IEE edgeWeights = graph.XS();
@@ -335,7 +335,14 @@ namespace A
 			// never points at a freed map.
 			graph.TC(EHS.awb);
 			graph.EC(edgeWeights);
-			graph.LC("PARTITION_ORIENTATION_DPKEY", TDC.L(oldOrientation));
+			if (oldOrientationProvider == null)
+			{
+				graph.TC("PARTITION_ORIENTATION_DPKEY");
+			}
+			else
+			{
+				graph.LC("PARTITION_ORIENTATION_DPKEY", TDC.L(oldOrientation));
+			}
 		}
 
 		protected virtual void S(zaldaNia.jalsaTro.Algorithms.Graph graph)
