@@ -549,15 +549,21 @@ namespace A {
 					LabelCandidate ldist = (LabelCandidate) it.jl();
 					double xC = ldist.Zl();
 					if (xC < mutableRectangle.S) {
+						if (mutableRectangle.S != double.MaxValue) {
+							mutableRectangle.T += mutableRectangle.S - xC;
+						}
 						mutableRectangle.S = xC;
 					}
 					double PJ = ldist.Za();
 					if (PJ < mutableRectangle.l) {
+						if (mutableRectangle.l != double.MaxValue) {
+							mutableRectangle.h += mutableRectangle.l - PJ;
+						}
 						mutableRectangle.l = PJ;
 					}
 					double NX = ldist.ZS();
-					// The width is measured from the current minimum, so later boxes with smaller
-					// left edges still widen the box only through their own right edge.
+					// The width is measured from the current minimum, whose moves already keep the
+					// right edge of earlier boxes.
 					if (NX > mutableRectangle.S + mutableRectangle.T) {
 						mutableRectangle.T = NX - mutableRectangle.S;
 					}
