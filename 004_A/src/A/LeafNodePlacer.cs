@@ -94,7 +94,7 @@ namespace A
 							case 1:
 								{
 									sver.L(0, true);
-									sver.T(1, true);
+									sver.T(0, true);
 									break;
 								}
 							case 4:
