@@ -176,7 +176,8 @@ namespace A
             // an iterator would add.
             if (S is MBE list)
             {
-                for (var node = list.LE; node != null; node = node.T())
+                var remaining = list.dg;
+                for (var node = list.LE; node != null && remaining-- > 0; node = node.T())
                 {
                     if (M(node.K))
                     {
@@ -672,10 +673,10 @@ namespace A
 		
 		public virtual bool D(int S, DES P)
 		{
-			QEE node = TC(S);
-			// Either an index at the last element appends every item, or each item goes after the
-			// one inserted before it so the source order is kept.
-			if (node.S == null)
+			QEE node = S == dg ? null : TC(S);
+			// Either an index equal to Count appends every item, or each item goes before the
+			// element now at that index so the source order is kept.
+			if (node == null)
 			{
 				for (HG hg = P.HE(); hg.I; )
 				{
@@ -686,7 +687,7 @@ namespace A
 			{
 				for (HG hg = P.HE(); hg.I; )
 				{
-					node = O(hg.Z(), node);
+					J(hg.Z(), node);
 				}
 			}
 			// The result says only whether the source had items, not whether the list changed.
@@ -761,10 +762,14 @@ namespace A
 		
 		public virtual JBE UE(int S)
 		{
-			// An index equal to Count puts the cursor past the end: it starts on the tail and is
-			// advanced once.
+			// An index equal to Count puts the cursor past the end: on a non-empty list it starts on
+			// the tail and is advanced once.
 			if (S == dg)
 			{
+				if (S == 0)
+				{
+					return new ZBE(this, 0, null);
+				}
 				ZBE iterator = new ZBE(this, S - 1, L);
 				iterator.Z();
 				return iterator;
@@ -1067,6 +1072,10 @@ namespace A
 				if ((object) lastReturned.S == (object) next)
 				{
 					index--;
+				}
+				else if ((object) lastReturned == (object) next)
+				{
+					next = lastReturned.S;
 				}
 				di.ME(lastReturned);
 				lastReturned = null;
