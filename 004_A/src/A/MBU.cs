@@ -24,8 +24,9 @@ namespace A {
 			bool flag = false;
 			TN iterator = collection.HU();
 			while (iterator.S) {
-				G(iterator.V());
-				flag = true;
+				if (G(iterator.V())) {
+					flag = true;
+				}
 			}
 			return flag;
 		}
