@@ -976,7 +976,7 @@ namespace A
 						{
 							KGC edge = edgeCursor.EC;
 							DBC neighbor = edge.V(partition);
-							if (positions[neighbor.Z] != null)
+							if (positions[neighbor.Z] == null)
 							{
 								positions[neighbor.Z] = GetCenter(partitionGraph.R(neighbor));
 							}
