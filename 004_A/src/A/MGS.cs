@@ -139,8 +139,8 @@ namespace A
 		[System.Runtime.CompilerServices.SpecialName]
 		public virtual void P(bool value)
 		{
-			// The argument is ignored; calling this always turns the prepared-graph mode on.
-			this.usePreparedGraph = true;
+			// Sets whether the prepared-graph mode is used.
+			this.usePreparedGraph = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
