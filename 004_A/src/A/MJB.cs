@@ -22,6 +22,7 @@ namespace A {
         private MCC borderInfoMap;
         private RTB insetsListener;
         private RTB haloListener;
+        private RTB borderInfoListener;
 
         public MJB(IZB handler, XGC edgeList) {
             gridHandler = handler;
@@ -92,7 +93,8 @@ namespace A {
                 haloListener = new EdgeMapSynchronizer(haloMap);
                 clusterGraph.M(haloListener);
             }
-            clusterGraph.M(new BorderInfoSynchronizer(borderInfoMap));
+            borderInfoListener = new BorderInfoSynchronizer(borderInfoMap);
+            clusterGraph.M(borderInfoListener);
             // Seeds the cluster graph from the first border edge of the root's first child; this
             // throws if the root has no children.
             UJB firstEntry = (UJB) decomposition.L().U().YC;
@@ -125,6 +127,9 @@ namespace A {
                 clusterGraph.G(haloListener);
             }
 
+            if (borderInfoListener != null) {
+                clusterGraph.G(borderInfoListener);
+            }
             graph.UM(I);
             graph.YM(borderInfoMap);
             clusterGraph.H();
