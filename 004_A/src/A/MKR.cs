@@ -1569,7 +1569,7 @@ namespace A {
 									OXR sameEdge = (OXR) sameCell.M;
 									double portX;
 
-									if ((object) sameEdge.Q == (object) node) {
+									if ((object) sameEdge.Q == (object) upperRun) {
 										portX = graph.CL(sameEdge).J.R;
 									} else {
 										portX = graph.CL(sameEdge).T.R;
@@ -1642,7 +1642,7 @@ namespace A {
 									OXR sameEdge = (OXR) sameCell.M;
 									double portX;
 
-									if ((object) sameEdge.Q == (object) node) {
+									if ((object) sameEdge.Q == (object) lowerRun) {
 										portX = graph.CL(sameEdge).J.R;
 									} else {
 										portX = graph.CL(sameEdge).T.R;
