@@ -431,11 +431,14 @@ namespace A
 
           double offset = getSegmentOffset(graph, arrangement, v);
           double[] extent = new double[2];
-          liner.G(graph, v, (sbyte)0, extent, true, sourcePoint.G < targetPoint.G);
+          if (liner != null)
+          {
+            liner.G(graph, v, (sbyte)0, extent, true, sourcePoint.G < targetPoint.G);
+          }
           JUC style = arrangement.I(v).D;
           ORB.KRB segment = segments.G(v, defaultThickness, offset, offset, extent[0], extent[1],
                                        sourcePoint.G, !routeUp, targetPoint.G, !routeUp,
-                                       !isStraightRouted(arrangement, v), style.V);
+                                       !isStraightRouted(arrangement, v), style != null ? style.V : 0d);
           if (routeUp)
           {
             segment.Q = minY;
@@ -548,7 +551,7 @@ namespace A
             minY = Math.Min(minY, Math.Min(startY + startShift, endY + endShift));
             maxY = Math.Max(maxY, Math.Max(startY + startShift, endY + endShift));
             JUC style = arrangement.I(edge).D;
-            double bendSize = style.V / Sqrt2;
+            double bendSize = style != null ? style.V / Sqrt2 : 0d;
             double bendOffset = isStraightRouted(arrangement, edge) ? 0d : bendSize;
             segments.G(edge, thickness, Math.Max(offset, firstBox.G) + bendOffset, Math.Max(offset, secondBox.G) + bendOffset,
                        startY + startShift, true, endY + endShift, false, false, 0d);
@@ -581,7 +584,7 @@ namespace A
             minY = Math.Min(minY, Math.Min(endY + endShift, startY + startShift));
             maxY = Math.Max(maxY, Math.Max(endY + endShift, startY + startShift));
             JUC style = arrangement.I(edge).D;
-            double bendSize = style.V / Sqrt2;
+            double bendSize = style != null ? style.V / Sqrt2 : 0d;
             double bendOffset = isStraightRouted(arrangement, edge) ? 0d : bendSize;
             segments.G(edge, thickness, Math.Max(offset, secondBox.G) + bendOffset, Math.Max(offset, firstBox.G) + bendOffset,
                        startY + startShift, true, endY + endShift, false, false, 0d);
@@ -627,7 +630,7 @@ namespace A
             double startY = sourceLayout.R + sourceLayout.H * 0.5 + sourceOffset.M;
             double endY = targetLayout.R + targetLayout.H * 0.5 + targetOffset.M;
             JUC style = arrangement.I(edge).D;
-            double bendSize = style.V / Sqrt2;
+            double bendSize = style != null ? style.V / Sqrt2 : 0d;
             if (segment.G() != 2)
             {
               if (startY - endY <= 2d * bendSize)
@@ -664,7 +667,7 @@ namespace A
             double startY = targetLayout.R + targetLayout.H * 0.5 + sourceOffset.M;
             double endY = sourceLayout.R + sourceLayout.H * 0.5 + targetOffset.M;
             JUC style = arrangement.I(edge).D;
-            double bendSize = style.V / Sqrt2;
+            double bendSize = style != null ? style.V / Sqrt2 : 0d;
             if (segment.G() == 2)
             {
               if (startY - endY <= 2d * bendSize)
@@ -908,7 +911,7 @@ namespace A
                   double sourceX = sourceAtSide ? bendArea.U(0).G : graph.ZY(v).G;
                   double targetX = targetAtSide ? bendArea.U(bendArea.P() - 1).G : graph.JY(v).G;
                   JUC style = arrangement.I(v).D;
-                  double bendSize = style.V / Sqrt2;
+                  double bendSize = style != null ? style.V / Sqrt2 : 0d;
                   ORB.KRB segment = segments.L(v);
                   bool upward = segment.G() == 0;
                   double startY = upward ? segment.H - (segment.IC - segment.R) : segment.H + (segment.IC - segment.R);
