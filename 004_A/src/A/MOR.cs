@@ -96,18 +96,23 @@ namespace A
                 // first node.
                 this.GP(components, componentIndex);
                 TDL hider = new TDL(R, componentIndex);
-                for (int j = 0; j < componentCount; j++)
+                try
                 {
-                    Object component = componentIndex.O(components[j].HA());
-                    // Only this component is shown while the layouter and the sequencer run on it.
-                    hider.O(component);
-                    HTR settings = L.U();
-                    coreLayouter.VC(R, settings, S);
-                    componentSequencer.L(R, S, settings, L);
+                    for (int j = 0; j < componentCount; j++)
+                    {
+                        Object component = componentIndex.O(components[j].HA());
+                        // Only this component is shown while the layouter and the sequencer run on it.
+                        hider.O(component);
+                        HTR settings = L.U();
+                        coreLayouter.VC(R, settings, S);
+                        componentSequencer.L(R, S, settings, L);
+                    }
                 }
-                // Unhides the nodes hidden for the last component. An exception skips this step,
-                // but the finally block still frees the index map.
-                hider.P();
+                finally
+                {
+                    // Unhides the nodes hidden for the last component, also when an exception occurs.
+                    hider.P();
+                }
             }
             finally
             {
