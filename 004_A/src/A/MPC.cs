@@ -1228,12 +1228,11 @@ namespace A
                         chosenData = (APC)nodeData.Q(chosen);
                         maxPosition = Math.Max(maxPosition, ((IPC)chosenData.R()).P);
                     }
-                    // A slot with no feasible candidate ends the whole assignment. Ends matched so
-                    // far are still applied only if the loop below runs, and here it is skipped by
-                    // the return.
-                    if (chosenLink == null)
+                    // A slot with no feasible candidate ends the matching; the ends matched so far
+                    // are still applied by the loop below.
+                    if (!accepted)
                     {
-                        return;
+                        break;
                     }
                     RemoveDemand(demands, chosenData.L(), data.L());
                     keptEdges.U(chosenLink, true);
