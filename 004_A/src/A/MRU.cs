@@ -140,7 +140,8 @@ namespace A {
 							// The predecessor edge is taken from PD. The walk ends at the source,
 							// which has no entry, or at the first cell whose orientation differs,
 							// so chainInfo becomes null or holds the limiting cell.
-							chainNode = ((HH)PD.R(chainNode)).Z(chainNode);
+							HH chainEdge = (HH)PD.R(chainNode);
+							chainNode = chainEdge == null ? null : chainEdge.Z(chainNode);
 							chainInfo = chainNode == null ? null : (TOO)FE.R(chainNode);
 						}
 						if (chainInfo != null) {
@@ -156,7 +157,8 @@ namespace A {
 							// links) instead of PD until it reaches a node whose OU() differs, and
 							// mirrors which bound is taken, so the limit faces the source instead
 							// of the target.
-							chainNode = ((HH)PD.R(chainNode)).Z(chainNode);
+							HH chainEdge = (HH)PD.R(chainNode);
+							chainNode = chainEdge == null ? null : chainEdge.Z(chainNode);
 							chainInfo = chainNode == null ? null : (TOO)FE.R(chainNode);
 						}
 						if (chainInfo != null) {
@@ -313,7 +315,8 @@ namespace A {
 						TOO chainInfo = nodeInfo;
 						FP chainNode = node;
 						while (chainInfo != null && chainInfo.OU()) {
-							chainNode = ((HH)MD.R(chainNode)).Z(chainNode);
+							HH chainEdge = (HH)MD.R(chainNode);
+							chainNode = chainEdge == null ? null : chainEdge.Z(chainNode);
 							chainInfo = chainNode == null ? null : (TOO)FE.R(chainNode);
 						}
 						if (chainInfo != null) {
@@ -325,7 +328,8 @@ namespace A {
 						TOO chainInfo = nodeInfo;
 						FP chainNode = node;
 						while (chainInfo != null && !chainInfo.OU()) {
-							chainNode = ((HH)MD.R(chainNode)).Z(chainNode);
+							HH chainEdge = (HH)MD.R(chainNode);
+							chainNode = chainEdge == null ? null : chainEdge.Z(chainNode);
 							chainInfo = chainNode == null ? null : (TOO)FE.R(chainNode);
 						}
 						if (chainInfo != null) {
