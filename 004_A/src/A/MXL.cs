@@ -80,7 +80,7 @@ namespace A
 					for (; inEdges.Q; inEdges.P())
 					{
 						OXR inEdge = inEdges.UR;
-						if (J.K(inEdge))
+						if (J.K(inEdge) && IsTypeOne(inEdge) && --L[inEdge.Q.Z] == 0)
 							V.RR(inEdge.Q);
 					}
 					PXR edges = node.DR();
