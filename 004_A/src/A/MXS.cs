@@ -86,7 +86,7 @@ namespace A
                 {
                     // Edges the planarization keeps are queued to be restored at the end; edges it
                     // hides were collected into the hidden set above.
-                    if (currentPlanarization.W(edges.PE))
+                    if (currentPlanarization.W(edges.PE) && removedEdges.IndexOf(edges.PE) < 0)
                     {
                         removedEdges.M(edges.PE);
                     }
