@@ -123,7 +123,7 @@ namespace A {
             JKC ancestorData = currentData;
             KSE ancestor = current;
             while (ancestorData != null && ancestorData.CE()) {
-              ancestor = ((ABE)GL.Q(ancestor)).W(ancestor);
+              ancestor = GL.Q(ancestor) == null ? null : ((ABE)GL.Q(ancestor)).W(ancestor);
               ancestorData = ancestor == null ? null : (JKC)this.MS.Q(ancestor);
             }
             if (ancestorData != null) {
@@ -135,7 +135,7 @@ namespace A {
             JKC ancestorData = currentData;
             KSE ancestor = current;
             while (ancestorData != null && !ancestorData.CE()) {
-              ancestor = ((ABE)GL.Q(ancestor)).W(ancestor);
+              ancestor = GL.Q(ancestor) == null ? null : ((ABE)GL.Q(ancestor)).W(ancestor);
               ancestorData = ancestor == null ? null : (JKC)this.MS.Q(ancestor);
             }
             if (ancestorData != null) {
@@ -273,7 +273,7 @@ namespace A {
             JKC ancestorData = currentData;
             KSE ancestor = current;
             while (ancestorData != null && ancestorData.CE()) {
-              ancestor = ((ABE)WL.Q(ancestor)).W(ancestor);
+              ancestor = WL.Q(ancestor) == null ? null : ((ABE)WL.Q(ancestor)).W(ancestor);
               ancestorData = ancestor == null ? null : (JKC)this.MS.Q(ancestor);
             }
             if (ancestorData != null) {
@@ -285,7 +285,7 @@ namespace A {
             JKC ancestorData = currentData;
             KSE ancestor = current;
             while (ancestorData != null && !ancestorData.CE()) {
-              ancestor = ((ABE)WL.Q(ancestor)).W(ancestor);
+              ancestor = WL.Q(ancestor) == null ? null : ((ABE)WL.Q(ancestor)).W(ancestor);
               ancestorData = ancestor == null ? null : (JKC)this.MS.Q(ancestor);
             }
             if (ancestorData != null) {
