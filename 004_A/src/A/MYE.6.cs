@@ -199,8 +199,8 @@ namespace A
 					{
 						JKC cell = (JKC) this.MS.Q(node);
 						// In this branch a node is restored when its cell is wide enough or when K
-						// is clear.
-						if (!(cell.H() < limit) || !cell.K)
+						// is set.
+						if (!(cell.H() < limit) || cell.K)
 						{
 							YBE edges = node.ME();
 							while (edges.O)
