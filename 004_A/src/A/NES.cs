@@ -92,11 +92,10 @@ namespace A
 
 		public override int GetHashCode()
 		{
-			// Hashes the raw components, so two equal points with different scales, such as
-			// (2,4,2) and (1,2,1), can hash differently.
-			int result = x.GetHashCode();
-		   result = 31 * result + y.GetHashCode();
-		   result = 31 * result + w.GetHashCode();
+			// Hashes only the signs of x and y, which do not depend on the scale since w is
+			// positive, so equal points such as (2,4,2) and (1,2,1) hash alike.
+			int result = x.Q();
+		   result = 31 * result + y.Q();
 			return result;
 		}
 
