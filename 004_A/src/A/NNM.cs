@@ -112,6 +112,7 @@ namespace A
 			}
 			dfsNumCounter = 0;
 			completionNumCounter = 0;
+			canceled = false;
 
 			// Initial capacity only, capped at 60; Push grows the arrays when a deeper path is
 			// met.
