@@ -190,8 +190,9 @@ namespace A
 					position += info.M;
 				}
 				
-				// Deviation is measured only when every branch fits inside the wedge.
-				if (position <= sectorEnd)
+				// Deviation is measured only when every branch fits inside the wedge, or the wedge
+				// already spans 360.
+				if (position <= sectorEnd || sector >= 360.0)
 				{
 					System.Double deviation = 0;
 					position = (360.0 - sector) / 2.0;
