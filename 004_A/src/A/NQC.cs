@@ -111,9 +111,10 @@ namespace A {
 						double dx = element.T() - otherX;
 						double dy = element.L() - otherY;
 						// Scales the offset so the neighbour's suggestion lies R() away from it
-						// along the current direction; coincident centers give a zero length and
-						// an infinite or NaN factor.
-						double factor = connection.R() / System.Math.Sqrt(dx * dx + dy * dy);
+						// along the current direction; coincident centers give a zero factor, so
+						// that neighbour suggests its own center.
+						double length = System.Math.Sqrt(dx * dx + dy * dy);
+						double factor = length > 0d ? connection.R() / length : 0d;
 						double weight = connection.F();
 						sumX += weight * (otherX + factor * dx);
 						sumY += weight * (otherY + factor * dy);
