@@ -1005,7 +1005,7 @@ namespace A {
 									}
 									break;
 								case 1:
-									if (range.P() <= otherRange.P()) {
+									if (otherRange.S() <= range.P()) {
 										orderConstraints.M((object)new NRE.CRE(node, constraint));
 										weightSum += constraint.L();
 									}
