@@ -130,9 +130,9 @@ namespace zaldaNia.Layout.Hierarchic
       IGraph graph = layoutGraphAdapter.AdaptedGraph;
       {
         int numNodesEdges = graph.Nodes.Count + graph.Edges.Count;
-        if (itemMapping != null && numNodesEdges > 0)
+        IMapper<IModelItem, IComparable> itemOrderMapper = itemMapping != null ? itemMapping.ProvideMapper(layoutGraphAdapter, layout) : null;
+        if (itemOrderMapper != null && numNodesEdges > 0)
         {
-          IMapper<IModelItem, IComparable> itemOrderMapper = itemMapping.ProvideMapper(layoutGraphAdapter, layout);
           
           // Nodes and edges share one array so that a single priority sequence can order both
           // kinds of item against each other.
