@@ -267,9 +267,9 @@ namespace zaldaNia.Layout.Hierarchic
         int numNodes = graph.Nodes.Count;
         // An empty graph skips the sorting, but the explicit constraints are still registered
         // below.
-        if (nodeComparables != null && numNodes > 0)
+        IMapper<INode, IComparable> nodeOrderMapper = nodeComparables != null ? nodeComparables.ProvideMapper(layoutGraphAdapter, layout) : null;
+        if (nodeOrderMapper != null && numNodes > 0)
         {
-          IMapper<INode, IComparable> nodeOrderMapper = nodeComparables.ProvideMapper(layoutGraphAdapter, layout);
 
           INode[] nodes = graph.Nodes.ToArray();
           Array.Sort(nodes, new ComparerObject<INode>(nodeOrderMapper));
