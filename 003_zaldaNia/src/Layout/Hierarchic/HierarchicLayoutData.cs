@@ -517,7 +517,7 @@ namespace zaldaNia.Layout.Hierarchic
                 var edgeCostMapper = edgeCrossingCosts != null ? edgeCrossingCosts.ProvideMapper(adapter, layout) : null;
                 foreach (var edge in adapter.AdaptedGraph.Edges)
                 {
-                    int criticalPriority = criticalEdgeMapper[edge];
+                    int criticalPriority = criticalEdgeMapper != null ? criticalEdgeMapper[edge] : 0;
                     // With no EdgeCrossingCosts mapping set, the base cost is 1, which matches the
                     // DefaultValue the EdgeCrossingCosts getter would have given.
                     double oldCost = edgeCostMapper != null ? edgeCostMapper[edge] : 1;
