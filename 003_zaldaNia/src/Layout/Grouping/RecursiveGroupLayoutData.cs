@@ -351,7 +351,7 @@ namespace zaldaNia.Layout.Grouping
 				foreach (INode group_node in group_node_list) {
 					// The null entry takes the shared top-level data; every group takes its own
 					// entry from the mapping, and a group with no entry is skipped.
-					var pgd = (group_node == null) ? partitionGridData : group_node_partition_grids[group_node];
+					var pgd = (group_node == null) ? partitionGridData : group_node_partition_grids != null ? group_node_partition_grids[group_node] : null;
 					if (pgd != null) {
 						PartitionGrid out_partitionGrid;
 						IMapper<INode, PartitionCellId> out_mapping;
