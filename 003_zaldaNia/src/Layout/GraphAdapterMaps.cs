@@ -9,7 +9,7 @@ namespace zaldaNia.Layout
     internal static class GraphAdapterMaps
     {
         /// <summary>
-        /// Returns null only when itemMapping is null. A constant mapping or one that already is a
+        /// Returns null when itemMapping is null or has nothing set. A constant mapping or one that already is a
         /// DictionaryMapper is returned as is; any other mapping is read once per item into a new
         /// DictionaryMapper, so later changes to the source mapping are not seen.
         /// </summary>
@@ -21,7 +21,7 @@ namespace zaldaNia.Layout
                 return null;
             }
             var mapping = itemMapping.BaseProvideMapper();
-            if (itemMapping.ConstantIsSet || mapping is DictionaryMapper<T, U>)
+            if (mapping == null || itemMapping.ConstantIsSet || mapping is DictionaryMapper<T, U>)
             {
                 return mapping;
             }
