@@ -74,6 +74,12 @@ namespace Algorithms.Tests
     }
 
     [Fact]
+    public void TopologicalOrderPassesOverASelfLoop()
+    {
+      Assert.Equal("ab", Seq(new G("ab bb").Graph.GetStructureAnalyzer().GetTopologicalOrder()));
+    }
+
+    [Fact]
     public void TreeAnalyzerAnswersTreeQueries()
     {
       var g = new G("ab ac bd be cf");
