@@ -96,6 +96,13 @@ namespace Algorithms.Tests
     }
 
     [Fact]
+    public void TreeAnalyzerFindsNoCommonAncestorInTwoTrees()
+    {
+      var forest = new G("ab cd");
+      Assert.Null(new TreeAnalyzer(forest.Graph).GetNearestCommonAncestor(forest["b"], forest["d"]));
+    }
+
+    [Fact]
     public void TreeAnalyzerRejectsNoTreeAndForeignNodes()
     {
       var dag = new G("ab ac bd cd");
