@@ -168,6 +168,16 @@ namespace Algorithms.Tests
     }
 
     [Fact]
+    public void HierarchicalClusteringCutsEqualMergesIntoTheGivenCount()
+    {
+      // nine nodes all at distance 1: every merge has the same dissimilarity
+      var g = new G("a b c d e f g h i");
+      var h = new HierarchicalClustering { ClusterCount = 5, Metric = (p, q) => p == q ? 0 : 1 }.Run(g.Graph);
+      Assert.Equal(5, h.Clusters.Count());
+      Assert.Equal(9, h.Clusters.Sum(c => c.Nodes.Count()));
+    }
+
+    [Fact]
     public void AverageLinkageKeepsTheWholeAverageDistance()
     {
       var g = new G("ab");
