@@ -55,6 +55,22 @@ namespace Algorithms.Tests
     }
   
     [Fact]
+    public void GivenCoordinatesPassOverAMappingWithNothingSet()
+    {
+      var graph = new DefaultGraph();
+      INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+      graph.CreateEdge(a, graph.CreateNode(new RectD(100, 0, 30, 30)));
+
+      var data = new GivenCoordinatesStageData();
+      data.NodeLocations.Mapper[a] = new PointD(200, 300);
+      data.EdgePaths.Delegate = null;
+
+      LayoutGraphAdapter.ApplyLayout(graph, new GivenCoordinatesStage(), data);
+
+      Assert.Equal(new RectD(200, 300, 30, 30), a.Layout.ToRectD());
+    }
+
+    [Fact]
     public void FixNodeLayoutKeepsTheFixedNodeWhileTheCoreMovesTheRest()
     {
       var graph = new DefaultGraph();
