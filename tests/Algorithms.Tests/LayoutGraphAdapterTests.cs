@@ -227,6 +227,22 @@ namespace Algorithms.Tests
     }
 
     [Fact]
+    public void TemporaryGroupNodeInsertionPassesOverAComponentWithNoNodes()
+    {
+      var graph = new DefaultGraph();
+      INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+      INode b = graph.CreateNode(new RectD(100, 0, 30, 30));
+      graph.CreateEdge(a, b);
+
+      var components = new TemporaryGroupNodeInsertionData();
+      components.Components.Add(new GivenCoordinatesStage());
+
+      LayoutGraphAdapter.ApplyLayout(graph, new TemporaryGroupNodeInsertionStage(new RecursiveGroupLayout()), components);
+
+      Assert.Equal(new RectD(100, 0, 30, 30), b.Layout.ToRectD());
+    }
+
+    [Fact]
     public void PartitionLayoutDataPortConstraintsReachTheStage()
     {
       var graph = new DefaultGraph();
