@@ -948,8 +948,8 @@ namespace zaldaNia.Algorithms
         while (ecer.Ok)
         {
           Edge edge = ecer.Edge;
-          if (edge != pred[edge.Source.Index])
-            isSeen[edge.Index] = true;
+          if (edge == pred[edge.Source.Index])
+            isSeen[edge.Index] = false;
           ecer.Next();
         }
       }
