@@ -1540,7 +1540,7 @@ internal sealed class HierarchicItemFactory : IItemFactory
         graph.ReInsertEdge(originalSameLayerEdge);
         IEdgeLayout el = graph.GetEdgeLayout(originalSameLayerEdge);
         // The route is rebuilt as upper bends, then the proxy center, then lower bends, with the
-        // ports of the outer pieces. The lower piece is returned before the proxy is removed with
+        // ports of the outer pieces. The restored edge is returned once the proxy is removed with
         // its edges.
         el.ClearPoints();
         Edge upper = node.FirstInEdge;
@@ -1565,7 +1565,7 @@ internal sealed class HierarchicItemFactory : IItemFactory
 
         graph.SetTargetPointRel(originalSameLayerEdge, graph.GetTargetPointRel(lower));
         graph.RemoveNode(node);
-        return lower;
+        return originalSameLayerEdge;
     }
 
     /// <inheritdoc/>
