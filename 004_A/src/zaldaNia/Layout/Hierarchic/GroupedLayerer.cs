@@ -85,8 +85,7 @@ namespace zaldaNia.Layout.Hierarchic
 								node2 = groupingSupport2.GetParent(node2);
 							}
 							// Both ancestor lists run from the direct parent upward, so the loop
-							// compares them from the nearest parent outward; i counts the leading
-							// equal entries.
+							// compares them from their top ends; i counts the equal entries there.
 							int i = 0;
 							while (i < list.Count)
 							{
@@ -94,14 +93,14 @@ namespace zaldaNia.Layout.Hierarchic
 								{
 									break;
 								}
-								if (list[i] != list2[i])
+								if (list[list.Count - 1 - i] != list2[list2.Count - 1 - i])
 								{
 									break;
 								}
 								i++;
 							}
 							// With no shared entry the common level is the root.
-							Node node3 = (i > 0) ? ((Node)list[i - 1]) : groupingSupport2.Root;
+							Node node3 = (i > 0) ? ((Node)list[list.Count - i]) : groupingSupport2.Root;
 							Node first = groupingSupport2.GetRepresentative(source, node3);
 							Node second = groupingSupport2.GetRepresentative(target, node3);
 							edgeList.Add(graph.CreateEdge(first, second));
