@@ -786,7 +786,7 @@ internal class GroupAwareLayerer {
 								    groupingSupport.GetParent(node) == null) {
 									if (groupingSupport.IsGroupNode(node)) {
 										Node nodeBorder =
-											(Node)topNodes.Get(node);
+											(Node)bottomNodes.Get(node);
 										collector.AddBottomLayer(nodeBorder);
 									} else {
 										collector.AddBottomLayer(node);
