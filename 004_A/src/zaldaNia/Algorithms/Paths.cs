@@ -142,9 +142,9 @@ namespace zaldaNia.Algorithms
                 for (IEdgeCursor edgeCursor = node.GetOutEdgeCursor(); edgeCursor.Ok; edgeCursor.Next()) 
                 {
                     Edge edge = edgeCursor.Edge;
-                    // Only edges accepted by the predicate are relaxed. This can still improve a
-                    // node left at -100 through a chain of negative lengths.
-                    if (predicate.GetBool(edge) && distance + dist.GetDouble(edge) > maxDist.GetDouble(edge.Target))
+                    // Only edges accepted by the predicate and leaving a reached node are relaxed;
+                    // a node left at -100 is not reached from startNode.
+                    if (distance > -100 && predicate.GetBool(edge) && distance + dist.GetDouble(edge) > maxDist.GetDouble(edge.Target))
                         maxDist.SetDouble(edge.Target, distance + dist.GetDouble(edge));
                 }
             }
