@@ -126,9 +126,8 @@ internal class NodeLabelPlacer
 		}
 		else if (startX > endX)
 		{
-			// Walking backwards from the insertion index, which can equal positions.Length when
-			// startX is beyond every position.
-			for (int i = first; i >= 0; i--)
+			// Walking backwards from the last index at or before startX.
+			for (int i = first < positions.Length && positions[first] <= startX ? first : first - 1; i >= 0; i--)
 			{
 				if (positions[i] <= endX)
 				{
@@ -339,9 +338,9 @@ internal class NodeLabelPlacer
 		bool flag = true;
 		bool flag2 = true;
 		IToggleable cursor = labels.GetCursor();
-		// The loop stops early once either flag clears, since both are needed for BothSides. An
+		// The loop stops early once both flags clear, since the result can no longer change. An
 		// empty list yields BothSides.
-		while (cursor.IsEnabled() && flag && flag2)
+		while (cursor.IsEnabled() && (flag || flag2))
 		{
 			LabelLayoutData labelLayoutData = (LabelLayoutData) cursor.GetValue();
 			LabelPlacements placeAlongEdge = labelLayoutData.PreferredPlacementDescriptor.PlaceAlongEdge;
