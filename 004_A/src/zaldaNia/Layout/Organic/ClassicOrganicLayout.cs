@@ -1056,7 +1056,7 @@ namespace zaldaNia.Layout.Organic {
       INodeCursor nodeCursor = layoutGraph.GetNodeCursor();
       while (nodeCursor.Ok) {
         Node node = nodeCursor.Node;
-        if (affected.GetBool(node)) {
+        if (!affected.GetBool(node)) {
           INodeCursor neighborCursor = node.GetNeighborCursor();
           while (neighborCursor.Ok) {
             Node neighbor = neighborCursor.Node;
@@ -1081,7 +1081,7 @@ namespace zaldaNia.Layout.Organic {
             stateMap.Set(neighbor, queued);
             queue.AddLast(neighbor);
           }
-          if (affected.GetBool(neighbor)|| stateMap.Get(neighbor) == placed) {
+          if (!affected.GetBool(neighbor)|| stateMap.Get(neighbor) == placed) {
             sumX = (int) (sumX + this.nodeInfos[neighbor.Index].X);
             sumY = (int) (sumY + this.nodeInfos[neighbor.Index].Y);
             count++;
