@@ -203,7 +203,7 @@ internal class RadialLayoutAlgorithm : ILayoutAlgorithm
       else
         break;
     }
-    if (!this.evenlySpaced)
+    if (!this.evenlySpaced && this.placedNodes.Count > 0)
     {
       INodeCursor nodeCursor = graph.GetNodeCursor();
       while (nodeCursor.Ok)
