@@ -56,8 +56,8 @@ internal abstract class AbstractSet : AbstractCollection, IEnumerable, ICollecti
         while (it.IsEnabled())
         {
             object element = it.GetValue();
-            // A null element would throw NullReferenceException here.
-            hash += element.GetHashCode();
+            // A null element adds zero.
+            hash += element == null ? 0 : element.GetHashCode();
         }
         return hash;
     }
