@@ -35,9 +35,7 @@ using LayoutBase = zaldaNia.Layout.INodeLabelLayout;
                     candidates.Add(new zaldaNia.Layout.NodeLabelCandidate(inodeLabelLayoutModel.GetLabelPlacement(size, graph.GetLayout(node), modelParameter), modelParameter, LabelLayout, false));
                 }
             }
-            else {
-                // This branch reads the model without a null check, so a label reaching it must
-                // have a model.
+            else if (inodeLabelLayoutModel != null) {
                 candidates = inodeLabelLayoutModel.GetLabelCandidates(LabelLayout, graph.GetLayout(node));
             }
         }
