@@ -671,11 +671,8 @@ internal class HierarchyRoot : GroupNodeInfo
               depthByGroup[(System.Object) child] = (System.Object) index5;
             }
           }
-          // This decrements only for covering groups, unlike the first pass. Depth values from the
-          // successor side can therefore differ from those of the predecessor side for the same
-          // chain.
-          --index5;
         }
+        --index5;
       }
       cursor3.Next();
     }
