@@ -24,7 +24,7 @@ internal class BackEdgeCollector : Dfs, IEdgeSource {
             edgeCursor.Prev();
         }
         embedding.TraceFaces();
-        embedding.OuterFace(embedding.GetFace(edgeCursor.Edge));
+        embedding.OuterFace(embedding.GetFace(graph.FirstEdge));
     }
 
     public virtual EdgeList GetEdges() {
