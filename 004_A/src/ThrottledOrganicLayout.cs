@@ -53,9 +53,8 @@ internal class ThrottledOrganicLayout : OrganicLayouter {
         }
     }
     private void ThrottleIfNeeded() {
-        // Sleeps SleepMillis when active × (1 − ratio) is greater than slept + active. Because
-        // slept time is never negative, this cannot hold for any ratio in [0, 1].
-        if (activeTime * (1d - timeSliceRatio) > sleptTime + activeTime) {
+        // Sleeps SleepMillis when active time exceeds the ratio of active plus slept time.
+        if (activeTime * (1d - timeSliceRatio) > sleptTime * timeSliceRatio) {
             long start = LangSupport.GetFixedTimeMillis();
             try {
                 LangSupport.Sleep(SleepMillis);
