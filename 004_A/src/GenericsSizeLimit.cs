@@ -385,12 +385,11 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	}
 
 	/// <summary>
-	/// A null link counts as neither red nor black here, because isRed and isBlack both return
-	/// false for null.
+	/// A null link counts as black, as the fix-ups need.
 	/// </summary>
 	private static bool isBlack(Node2 node)
 	{
-		return node != null && node.IsBlack();
+		return node == null || node.IsBlack();
 	}
 
 	public virtual void SetColor(Node2 node, bool red)
@@ -1109,9 +1108,10 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 			{
 				throw new InvalidOperationException("Iterator not moved yet or current item already removed");
 			}
-			// Removes the last node returned by GetValue. After a two-child removal, that node
-			// object keeps the successor's entry in the tree.
-			map.RemoveNode(current);
+			// Removes the last node returned by GetValue. After a two-child removal the successor's
+			// entry moved into another node, so the live node for the key is removed.
+			Node2 node = map.FindNode(current.Key());
+			map.RemoveNode(node != null ? node : current);
 			removed = true;
 		}
 	}
