@@ -70,7 +70,7 @@ internal abstract class ClusterMeasure
 	{
 		/// <summary>
 		/// Row 0 holds the intra-cluster edge counts and row 1 the inter-cluster edge endpoints per
-		/// cluster. Their sum is the cluster's degree share, so each cluster subtracts
+		/// cluster. Twice row 0 plus row 1 is the cluster's degree, so each cluster subtracts
 		/// (degree/2m)^2.
 		/// </summary>
 		internal override double Evaluate(zaldaNia.Algorithms.Edge[] edges, IDataProvider clusterIds, int clusterCount)
@@ -85,7 +85,7 @@ internal abstract class ClusterMeasure
 			for (int i = 0; i < clusterCount; i++)
 			{
 				num += array[0][i] / edges.Length;
-				double num2 = array[0][i] + array[1][i];
+				double num2 = 2.0 * array[0][i] + array[1][i];
 				num -= num2 * num2 / (4.0 * edges.Length * edges.Length);
 			}
 			return num;
