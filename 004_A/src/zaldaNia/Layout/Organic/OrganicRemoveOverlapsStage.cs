@@ -211,9 +211,16 @@ namespace zaldaNia.Layout.Organic
 							}
 							double dx = box.GetCenterX() - otherX;
 							double dy = box.GetCenterY() - otherY;
-							// This divides by the distance between the two centers, so boxes with
-							// the same center give an infinite or NaN scale.
-							double scale = link.IdealLength() / Math.Sqrt(dx * dx + dy * dy);
+							double distance = Math.Sqrt(dx * dx + dy * dy);
+							if (distance == 0.0)
+							{
+								// Boxes with the same center have no direction; the push goes
+								// along the x axis.
+								dx = 1.0;
+								dy = 0.0;
+								distance = 1.0;
+							}
+							double scale = link.IdealLength() / distance;
 							double stiffness = link.Stiffness();
 							// Each neighbour proposes the point at the link's ideal length along
 							// the current direction; the new center is the stiffness-weighted
