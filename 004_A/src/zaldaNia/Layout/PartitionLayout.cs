@@ -334,10 +334,11 @@ namespace zaldaNia.Layout
 	    /// <summary>
 	    /// Registers the inter-edge marks under the affected-edges key and points the path-finder
 	    /// and segment-distribution stages at that key, so only inter-partition edges are rerouted.
-	    /// The key is unregistered after routing.
+	    /// After routing, the key gets back the provider it held before, if any.
 	    /// </summary>
 	    private void RouteMarkedEdges(LayoutGraph graph, IDataProvider interEdgeDP)
 	    {
+		    IDataProvider previousProvider = graph.GetDataProvider(this.affectedEdgesKey);
 		    graph.AddDataProvider(this.affectedEdgesKey, interEdgeDP);
 		    // Only a ScopedRouteStage or an OrthogonalPatternEdgeRouter path finder is pointed at
 		    // the key; any other strategy is left as configured.
@@ -364,6 +365,10 @@ namespace zaldaNia.Layout
 
 		    this.ApplyChannelRouter(graph);
 		    graph.RemoveDataProvider(this.affectedEdgesKey);
+		    if (previousProvider != null)
+		    {
+			    graph.AddDataProvider(this.affectedEdgesKey, previousProvider);
+		    }
 	    }
 
 	    /// <summary>
