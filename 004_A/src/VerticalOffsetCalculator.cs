@@ -68,8 +68,8 @@ internal class VerticalOffsetCalculator {
     if (groupNodeMap.GetBool(groupInfo.GetNodes().FirstNode())) {
       GroupingSupport groupingSupport = new GroupingSupport(graph);
       Node node = groupInfo.GetNodes().FirstNode();
-      EdgeList edgesGoingIn = groupingSupport.GetEdgesGoingIn(node);
-      EdgeList edgesGoingOut = groupingSupport.GetEdgesGoingOut(node);
+      EdgeList edgesGoingIn = groupingSupport.GetEdgesGoingIn(node) ?? new EdgeList();
+      EdgeList edgesGoingOut = groupingSupport.GetEdgesGoingOut(node) ?? new EdgeList();
       // When the grouping support finds no edges either way, the node's own in and out edges are
       // used instead.
       if (edgesGoingIn == null || edgesGoingIn.Count == 0) {
