@@ -464,6 +464,8 @@ namespace zaldaNia.Layout.Tree
 						}.ApplyLayout(graph);
 					graph.DisposeNodeMap(ancestorGroupsMap);
 					graph.DisposeNodeMap(groupAncestorMap);
+					ancestorGroupsMap = null;
+					groupAncestorMap = null;
 					groupingSupport.Dispose();
 					groupingSupport = null;
 				}
@@ -531,6 +533,20 @@ namespace zaldaNia.Layout.Tree
 				{
 					graph.DisposeEdgeMap(reversedEdgesMap);
 					reversedEdgesMap = null;
+				}
+				// After an exception the hidden groups are shown again and the group data released.
+				if (groupingSupport != null)
+				{
+					groupHider.UnhideAll();
+					if (ancestorGroupsMap != null)
+					{
+						graph.DisposeNodeMap(ancestorGroupsMap);
+						graph.DisposeNodeMap(groupAncestorMap);
+						ancestorGroupsMap = null;
+						groupAncestorMap = null;
+					}
+					groupingSupport.Dispose();
+					groupingSupport = null;
 				}
 				// this.graph is used here instead of the parameter. Both refer to the same graph
 				// because it was assigned before the try block.
