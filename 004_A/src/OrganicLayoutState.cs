@@ -165,11 +165,13 @@ internal class OrganicLayoutState : ILayoutGraphView
 			Node node = nc.Node;
 			NodeData data = (NodeData) nodeDataMap.Get(node);
 			// Nodes added after construction get data here; creating it also moves them, which
-			// adds to the position sums before the loop adds them again.
+			// already adds them to the position sums, so the loop skips their positions.
+			bool isNew = false;
 			if (data == null)
 			{
 				data = CreateNodeData(node);
 				nodeDataMap.Set(node, data);
+				isNew = true;
 			}
 			// A node counts as active while the value from GetMinX is below 1.
 			if (data.GetMinX() < 1d)
@@ -180,15 +182,18 @@ internal class OrganicLayoutState : ILayoutGraphView
 			weightSum += weight;
 			weightSquareSum += weight * weight;
 			ISegmentMetrics position = data.GetTarget();
-			// SetParent accumulates the position into the sum; the square sums are added per axis
-			// by hand below.
-			positionSum.SetParent(position);
-			double x = position.Minimum();
-			positionSquareSum.SetDepth(positionSquareSum.Minimum() + x * x);
-			double y = position.Maximum();
-			positionSquareSum.SetWidth(positionSquareSum.Maximum() + y * y);
-			double z = position.Threshold();
-			positionSquareSum.SetHeight(positionSquareSum.Threshold() + z * z);
+			if (!isNew)
+			{
+				// SetParent accumulates the position into the sum; the square sums are added per
+				// axis by hand below.
+				positionSum.SetParent(position);
+				double x = position.Minimum();
+				positionSquareSum.SetDepth(positionSquareSum.Minimum() + x * x);
+				double y = position.Maximum();
+				positionSquareSum.SetWidth(positionSquareSum.Maximum() + y * y);
+				double z = position.Threshold();
+				positionSquareSum.SetHeight(positionSquareSum.Threshold() + z * z);
+			}
 			nc.Next();
 		}
 		UpdateAverageEnergy();
