@@ -374,8 +374,7 @@ class SegmentPartitioner {
     }
 
     public virtual void Merge(SegmentPartitioner.EdgeGroup other) {
-      this.edges.Splice(other.edges);
-      CollectionExtensions.TryAddRange<object>((System.Collections.Generic.ICollection<object>) this.edgeSet, (System.Collections.Generic.ICollection<object>) other.edgeSet);
+      this.AddEdges(other.edges);
     }
 
     [System.Runtime.CompilerServices.SpecialName]
