@@ -637,7 +637,7 @@ internal class SegmentSweep : OrthogonalSegment
 
     /// <summary>
     /// Counts distinct coordinates in one pass over the sorted list; the start coordinate minus one
-    /// ensures the first interval counts. For coordinates 2, 2, 5 the result is 2. Throws if no
+    /// ensures the first interval counts. For coordinates 2, 2, 5 the result is 2. Returns 0 if no
     /// interval was ever added.
     /// </summary>
     public virtual int CountDistinctCoordinates(IDataProvider firstProvider, IDataProvider secondProvider)
@@ -649,6 +649,10 @@ internal class SegmentSweep : OrthogonalSegment
         }
         int count = 0;
         double last = this.GetStartCoordinate() - 1.0;
+        if (this.intervals == null)
+        {
+            return count;
+        }
         ICursor cursor = this.intervals.Cursor();
         while (cursor.Ok)
         {
