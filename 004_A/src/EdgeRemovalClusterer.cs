@@ -146,8 +146,8 @@ internal class EdgeRemovalClusterer
 			{
 				int sourceCluster = clusterIds.GetInt(edges[i].Source);
 				int targetCluster = clusterIds.GetInt(edges[i].Target);
-				counts[sourceCluster][targetCluster] = counts[sourceCluster][targetCluster] + 1d;
-				counts[targetCluster][sourceCluster] = counts[targetCluster][sourceCluster] + 1d;
+				counts[sourceCluster][targetCluster] = counts[sourceCluster][targetCluster] + (sourceCluster == targetCluster ? 1d : 0.5d);
+				counts[targetCluster][sourceCluster] = counts[targetCluster][sourceCluster] + (sourceCluster == targetCluster ? 1d : 0.5d);
 			}
 			// Each undirected intra-cluster edge was added to the diagonal twice above, so halving
 			// restores one count per edge.
