@@ -187,6 +187,19 @@ namespace Algorithms.Tests
     }
 
     [Fact]
+    public void EdgeBetweennessClusteringCutsAPathInTheMiddle()
+    {
+      // a-b-c-d: two clusters {a, b}, {c, d} have modularity 1/6, one cluster 0
+      var graph = new zaldaNia.Algorithms.Graph();
+      var n = new[] { graph.CreateNode(), graph.CreateNode(), graph.CreateNode(), graph.CreateNode() };
+      for (int i = 0; i < 3; i++)
+      {
+        graph.CreateEdge(n[i], n[i + 1]);
+      }
+      Assert.Equal(2, zaldaNia.Algorithms.Groups.EdgeBetweennessClustering(graph, graph.CreateNodeMap(), false, 1, 4, null));
+    }
+
+    [Fact]
     public void KMeansClusteringGroupsNearNodes()
     {
       var g = new G("ab bc cd de");
