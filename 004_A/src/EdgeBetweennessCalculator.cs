@@ -120,7 +120,7 @@ internal class EdgeBetweennessCalculator
                     {
                         Edge edge = edgeCursor.Edge;
                         Node node4 = edge.Opposite(node3);
-                        if (IsConsidered(node4))
+                        if (IsConsidered(node4) && array[node4.Index] != null)
                         {
                             NodePathInfo neighborInfo = array[node4.Index];
                             // distance starts at int.MinValue, so any negative value means the
