@@ -837,7 +837,7 @@ namespace zaldaNia.Layout
 						edgeShift = edgeSpace;
 						lineStart = lastX;
 						width = Math.Max(lineWidth - edgeShift - edgeSpace, 100);
-						width = Math.Max(width, lineStart - sweepEvent.GetExtent() + 1);
+						width = Math.Max(width, sweepEvent.GetExtent() - lineStart + 1);
 						column.eventsBefore = eventsBefore;
 						column.startX = lastX;
 						column = StartNextColumn(column, columns, openEdges, lastX);
@@ -855,7 +855,7 @@ namespace zaldaNia.Layout
 						if (column.bounds.height >= 0)
 						{
 							width = Math.Max(lineWidth - edgeShift - edgeSpace, 100);
-							width = Math.Max(width, lineStart - sweepEvent.GetExtent() + 1);
+							width = Math.Max(width, sweepEvent.GetExtent() - lineStart + 1);
 							column.eventsBefore = eventsBefore;
 							column.startX = lastX;
 							column = StartNextColumn(column, columns, openEdges, lastX);
