@@ -914,9 +914,7 @@ internal class OrthogonalShapeGraph
         {
             Edge e1 = ec.Edge;
             String s1 = this.GetEdgeShape(e1);
-            // This compares a string with itself, so the check never throws; it still throws on a
-            // null shape.
-            if (!ReverseShape(s1).Equals(ReverseShape(s1)))
+            if (!ReverseShape(s1).Equals(this.GetEdgeShape(this.GetDualEdge(e1))))
             {
                 throw new System.Exception("Shapes are not compatible for " + e1 + " !");
             }
@@ -1420,7 +1418,11 @@ internal class OrthogonalShapeGraph
                 ec.Next();
             }
 
-            // If no outgoing edge has a positive angle, first is null and this walk fails.
+            if (first == null)
+            {
+                nc.Next();
+                continue;
+            }
             Edge e = first;
             do
             {
