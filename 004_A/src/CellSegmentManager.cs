@@ -318,20 +318,20 @@ internal class CellSegmentManager
     }
 
     /// <summary>
-    /// Only a bound that actually changed discards the cached blocked list for that axis. If the
-    /// Left bound changed, the Right bound is not re-checked on this call.
+    /// Only a bound that actually changed discards the cached blocked list for that axis. Both
+    /// bounds of the axis are re-checked on each call.
     /// </summary>
     private void InvalidateBlockedIntervals(bool horizontal)
     {
         if (horizontal)
         {
-            if (this.UpdateBound(0) || this.UpdateBound(2))
+            if (this.UpdateBound(0) | this.UpdateBound(2))
             {
                 this.blockedXIntervals = null;
                 return;
             }
         }
-        else if (this.UpdateBound(1) || this.UpdateBound(3))
+        else if (this.UpdateBound(1) | this.UpdateBound(3))
         {
             this.blockedYIntervals = null;
         }
@@ -845,6 +845,7 @@ internal class CellSegmentManager
         internal SegmentEntry(CellSegmentInfo cellSegmentInfo, Grid grid)
         {
             this.range = this.AlignRange(cellSegmentInfo.LocationRange, grid, cellSegmentInfo.Vertical);
+            this.segmentGroup = cellSegmentInfo.SegmentGroup;
             this.usageCount = 1;
         }
 
