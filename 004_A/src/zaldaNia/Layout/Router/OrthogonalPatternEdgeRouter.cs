@@ -1876,9 +1876,9 @@ namespace zaldaNia.Layout.Router
 		{
 			if (gridRouting && gridSpacing > 0.0)
 			{
-				double origin = useX ? gridOrigin.X : gridOrigin.Y;
-				double lowerOffset = Math.Floor((coordinate - origin) / gridSpacing) * gridSpacing - coordinate;
-				double upperOffset = Math.Ceiling((coordinate - origin) / gridSpacing) * gridSpacing - coordinate;
+				double origin = useX ? rotatedGridOrigin.X : rotatedGridOrigin.Y;
+				double lowerOffset = Math.Floor((coordinate - origin) / gridSpacing) * gridSpacing + origin - coordinate;
+				double upperOffset = Math.Ceiling((coordinate - origin) / gridSpacing) * gridSpacing + origin - coordinate;
 				if (Math.Abs(lowerOffset) < Math.Abs(upperOffset))
 				{
 					return lowerOffset;
