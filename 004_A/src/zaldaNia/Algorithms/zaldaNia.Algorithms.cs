@@ -158,7 +158,8 @@ namespace zaldaNia.Algorithms {
         public bool AddAll([zaldaNia.Utils.Annotations.NotNull] System.Collections.Generic.ICollection<object> collection) {
             bool changed = false;
             if (collection is YList) {
-                for (ListCell cell = ((YList)collection).FirstCell; cell != null; cell = cell.Succ()) {
+                int remaining = ((YList)collection).count;
+                for (ListCell cell = ((YList)collection).FirstCell; cell != null && remaining-- > 0; cell = cell.Succ()) {
                     if (Add(cell.Info)) {
                         changed = true;
                     }
@@ -608,6 +609,9 @@ namespace zaldaNia.Algorithms {
         }
         internal IObjectBuffer GetListIteratorAt(int index) {
             if (index == count) {
+                if (index == 0) {
+                    return new ListIterator(this, 0, null);
+                }
                 ListIterator iterator = new ListIterator(this, index - 1, tail);
                 iterator.GetValue();
                 return iterator;
@@ -811,6 +815,8 @@ namespace zaldaNia.Algorithms {
                 if (lastReturned != null) {
                     if (lastReturned.successor == next) {
                         index--;
+                    } else if (lastReturned == next) {
+                        next = lastReturned.successor;
                     }
                 } else {
                     throw new System.InvalidOperationException();
