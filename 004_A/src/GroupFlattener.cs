@@ -21,6 +21,7 @@ internal class GroupFlattener : IItemCollection
 	private zaldaNia.Algorithms.IEdgeMap originalNodeMap;
 	private IEdgeRouter insetsListener;
 	private IEdgeRouter haloListener;
+	private IEdgeRouter borderInfoListener;
 	private ParallelEdgeRouter2 edgeRouter;
 
 	public GroupFlattener(EdgeContext spacingAdapter, zaldaNia.Algorithms.EdgeList hiddenEdges)
@@ -139,7 +140,8 @@ internal class GroupFlattener : IItemCollection
 			haloListener = new GroupFlattener.InsetsEdgeCopier(haloMap);
 			hlayout.AddListener(haloListener);
 		}
-		hlayout.AddListener(new GroupFlattener.BorderInfoEdgeCopier(originalNodeMap));
+		borderInfoListener = new GroupFlattener.BorderInfoEdgeCopier(originalNodeMap);
+		hlayout.AddListener(borderInfoListener);
 		
 		//the face of the first edge of the first top level node becomes the outer face
 		firstChild = (GroupTreeNode) layoutTree.GetIterator().GetCursor().Current;
@@ -183,6 +185,11 @@ internal class GroupFlattener : IItemCollection
 		if (haloListener != null)
 		{
 			hlayout.RemoveListener(haloListener);
+		}
+		
+		if (borderInfoListener != null)
+		{
+			hlayout.RemoveListener(borderInfoListener);
 		}
 		graph.RemoveDataProvider(GroupFlattener.BorderInfoDpKey);
 		graph.DisposeEdgeMap(originalNodeMap);
