@@ -1310,7 +1310,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                                 for (ListCell edgeCell = data.GetNodeData(topPort).FirstSameLayerEdgeCell; edgeCell != null; edgeCell = edgeCell.Succ())
                                 {
                                     Edge edge = (Edge)edgeCell.Info;
-                                    double offset = edge.Source == node ? graph.GetEdgeLayout(edge).SourcePoint.X : graph.GetEdgeLayout(edge).TargetPoint.X;
+                                    double offset = edge.Source == topPort ? graph.GetEdgeLayout(edge).SourcePoint.X : graph.GetEdgeLayout(edge).TargetPoint.X;
                                     IEdgeData edgeData = data.GetEdgeData(edge);
                                     if (edgeData != null && edgeData.UpperSameLayerEdge)
                                     {
@@ -1348,7 +1348,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                                 for (ListCell edgeCell = data.GetNodeData(bottomPort).FirstSameLayerEdgeCell; edgeCell != null; edgeCell = edgeCell.Succ())
                                 {
                                     Edge edge = (Edge)edgeCell.Info;
-                                    double offset = edge.Source == node ? graph.GetEdgeLayout(edge).SourcePoint.X : graph.GetEdgeLayout(edge).TargetPoint.X;
+                                    double offset = edge.Source == bottomPort ? graph.GetEdgeLayout(edge).SourcePoint.X : graph.GetEdgeLayout(edge).TargetPoint.X;
                                     IEdgeData edgeData = data.GetEdgeData(edge);
                                     if (edgeData != null && !edgeData.UpperSameLayerEdge)
                                     {
