@@ -85,24 +85,30 @@ namespace zaldaNia.Layout.Hierarchic
           Algorithms.Util.GraphPartitionManager gpm = new Algorithms.Util.GraphPartitionManager(graph, componentIDMap);
           // After sorting, array position no longer matches the component number, so the key for
           // each partition is read back from the list's first node.
-          for (int finishedComponentCount = 0; finishedComponentCount < count; ++finishedComponentCount)
+          try
           {
-            // display the current component
-            object key = componentIDMap.Get(components[finishedComponentCount].FirstNode());
-            // Only the current component stays visible, so the delegate layerer sees a graph of
-            // one connected part.
-            gpm.DisplayPartition(key);
-            // layer it
-            ILayers layersForAComponent = layers.CreateInstance();
-            // Each component gets a fresh layers instance, keeping its layering apart from the
-            // accumulated result until the merge.
-            singleComponentLayerer.AssignLayers(graph, layersForAComponent, layoutDataProvider);
-            // merge current component into the existing ones
-            merger.Merge(graph, layoutDataProvider, layersForAComponent, layers);
-          } // of components
-          // Restores every hidden node once all components are merged; it is not reached if a
-          // layerer or merger throws.
-          gpm.UnhideAll();
+            for (int finishedComponentCount = 0; finishedComponentCount < count; ++finishedComponentCount)
+            {
+              // display the current component
+              object key = componentIDMap.Get(components[finishedComponentCount].FirstNode());
+              // Only the current component stays visible, so the delegate layerer sees a graph of
+              // one connected part.
+              gpm.DisplayPartition(key);
+              // layer it
+              ILayers layersForAComponent = layers.CreateInstance();
+              // Each component gets a fresh layers instance, keeping its layering apart from the
+              // accumulated result until the merge.
+              singleComponentLayerer.AssignLayers(graph, layersForAComponent, layoutDataProvider);
+              // merge current component into the existing ones
+              merger.Merge(graph, layoutDataProvider, layersForAComponent, layers);
+            } // of components
+          }
+          finally
+          {
+            // Restores every hidden node once all components are merged, also when a layerer or
+            // merger throws.
+            gpm.UnhideAll();
+          }
         }
       }
       finally
