@@ -1226,7 +1226,7 @@ class EdgeLaneRouter:LayoutStageBase
         }
         // No lane fits this edge, so the remaining edges on the side keep their current routes.
         // Matches made so far are not applied, because the apply pass below is skipped.
-        if(chosen == null)
+        if(!removable)
           return;
         RemoveProfileEntry(profile, partnerState.GetPosition(), state.GetPosition());
         processedEdges.SetBool(chosen, true);
