@@ -104,7 +104,8 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 					Node currentNode = node;
 					while (current != null && current.IsVertical())
 					{
-						currentNode = ((Edge)edgeOfNodeMap.Get(currentNode)).Opposite(currentNode);
+						Edge chainEdge = (Edge)edgeOfNodeMap.Get(currentNode);
+						currentNode = chainEdge == null ? null : chainEdge.Opposite(currentNode);
 						current = currentNode == null ? null : (Segment3)nodeSegments.Get(currentNode);
 					}
 					if (current != null)
@@ -119,7 +120,8 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 					Node currentNode = node;
 					while (current != null && !current.IsVertical())
 					{
-						currentNode = ((Edge)edgeOfNodeMap.Get(currentNode)).Opposite(currentNode);
+						Edge chainEdge = (Edge)edgeOfNodeMap.Get(currentNode);
+						currentNode = chainEdge == null ? null : chainEdge.Opposite(currentNode);
 						current = currentNode == null ? null : (Segment3)nodeSegments.Get(currentNode);
 					}
 					if (current != null)
@@ -278,7 +280,8 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 					Node currentNode = node;
 					while (current != null && current.IsVertical())
 					{
-						currentNode = ((Edge)nodeEdgeAfter.Get(currentNode)).Opposite(currentNode);
+						Edge chainEdge = (Edge)nodeEdgeAfter.Get(currentNode);
+						currentNode = chainEdge == null ? null : chainEdge.Opposite(currentNode);
 						current = currentNode == null ? null : (Segment3)nodeSegments.Get(currentNode);
 					}
 					if (current != null)
@@ -293,7 +296,8 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 					Node currentNode = node;
 					while (current != null && !current.IsVertical())
 					{
-						currentNode = ((Edge)nodeEdgeAfter.Get(currentNode)).Opposite(currentNode);
+						Edge chainEdge = (Edge)nodeEdgeAfter.Get(currentNode);
+						currentNode = chainEdge == null ? null : chainEdge.Opposite(currentNode);
 						current = currentNode == null ? null : (Segment3)nodeSegments.Get(currentNode);
 					}
 					if (current != null)
