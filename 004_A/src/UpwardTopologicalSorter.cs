@@ -63,9 +63,9 @@ internal class UpwardTopologicalSorter : FlowCountingBase
           {
             zaldaNia.Algorithms.Edge edge = inEdgeCursor.Edge;
             zaldaNia.Algorithms.Node source;
-            // Sources of costly incoming edges are pushed, so a node can be pushed several times;
-            // the visited check catches a repeated emit.
-            if (this.edgeCosts.GetBool((object) edge))
+            // The source of a costly incoming flow edge is pushed once all its costly outgoing flow
+            // edges are placed.
+            if (this.edgeCosts.GetBool((object) edge) && this.IsFlowEdge(edge) && --this.flowInDegrees2[edge.Source.Index] == 0)
             {
               source = edge.Source;
               this.sourceStack.Push((object) source);
