@@ -818,7 +818,7 @@ internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
     /// <summary>
     /// Undoes the raise for marked nodes whose segment now fits again: their edges go back to
     /// weight 1 and the mark is cleared. Outside grid mode, a node stays marked only while its
-    /// segment is both too short and selected.
+    /// segment is too short and not selected.
     /// </summary>
     private void ResetMarkedNodeEdges() {
         zaldaNia.Algorithms.INodeCursor nodeCursor;
@@ -852,7 +852,7 @@ internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
             zaldaNia.Algorithms.Node current = cursor.Node;
             if (nodeBends.GetBool(current)) {
                 Segment3 currentSegment = (Segment3)nodeSegments.Get(current);
-                if (!(currentSegment.GetLength() < minLength) || !currentSegment.isSelected) {
+                if (!(currentSegment.GetLength() < minLength) || currentSegment.isSelected) {
                     zaldaNia.Algorithms.IEdgeCursor currentEdges = current.GetEdgeCursor();
                     while (currentEdges.Ok) {
                         zaldaNia.Algorithms.Edge currentEdge = currentEdges.Edge;
