@@ -74,14 +74,14 @@ internal class HomogeneousPoint
     }
 
     /// <summary>
-    /// Hashes the stored parts, so two Equals points with differently scaled parts can produce
-    /// different hash codes.
+    /// Hashes what does not depend on the scale, so points that are Equals hash alike.
     /// </summary>
     public override int GetHashCode()
     {
-        int hashCode = this.x.GetHashCode();
-        hashCode = hashCode*31 + this.y.GetHashCode();
-        return hashCode*31 + this.w.GetHashCode();
+        // Only the signs of x and y, which do not depend on the scale since w is positive, so
+        // equal points such as (2,4,2) and (1,2,1) hash alike.
+        int hashCode = this.x.GetCount();
+        return hashCode*31 + this.y.GetCount();
     }
 
     public override string ToString()
