@@ -70,6 +70,7 @@ namespace zaldaNia.Algorithms
 				}
 				this.dfsNumberCounter = 0;
 				this.completionNumberCounter = 0;
+				this.canceled = false;
 				// Initial capacity is capped at 60; deeper graphs grow the stack inside Push.
 				TraversalStack stack = new TraversalStack(Math.Min(60, graph.N + 3));
 				try
