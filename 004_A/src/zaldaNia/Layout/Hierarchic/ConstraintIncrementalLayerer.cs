@@ -1574,7 +1574,7 @@ namespace zaldaNia.Layout.Hierarchic
 									}
 									break;
 								case 1:
-									if ((otherPosition == 0 || position == 0) && rows.GetMax() <= otherRows.GetMax())
+									if ((otherPosition == 0 || position == 0) && otherRows.GetMin() <= rows.GetMax())
 									{
 										relativeConstraints.Add(new PendingConstraint(node, constraint));
 										largeWeight += constraint.Offset();
