@@ -65,5 +65,20 @@ namespace Algorithms.Tests
 					"segment " + i + " from " + points[i - 1] + " to " + points[i] + " is slanted");
 			}
 		}
+
+		[Fact]
+		public void OrthogonalPatternEdgeRouterPutsAFreeSourcePortOnAGridWithAnOrigin()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 40, 40));
+			INode b = graph.CreateNode(new RectD(200, 150, 40, 40));
+			IEdge ab = graph.CreateEdge(a, b);
+
+			var router = new OrthogonalPatternEdgeRouter { GridRouting = true, GridSpacing = 10, GridOrigin = new zaldaNia.Algorithms.Geometry.YPoint(5, 5) };
+			LayoutGraphAdapter.ApplyLayout(graph, router, new OrthogonalPatternEdgeRouterData());
+
+			PointD source = ab.SourcePort.GetLocation();
+			Assert.True((source.X - 5) % 10 == 0 || (source.Y - 5) % 10 == 0, "source port " + source + " is off the grid");
+		}
 	}
 }
