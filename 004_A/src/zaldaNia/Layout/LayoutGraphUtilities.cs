@@ -414,12 +414,12 @@ namespace zaldaNia.Layout
 				{
 					var pathList = graph.GetPathList(edge);
 					var previousInfo = pathList.FirstCell.Info;
-					// The first and last cells are the end points and are never removed. Because
-					// previousInfo is taken from the removed cell, a run of equal points is
-					// reduced to one.
-					for (var listCell = pathList.FirstCell.Succ(); listCell != pathList.LastCell; listCell = listCell.Succ())
+					// The last cell is checked too, so a last bend equal to the target point goes;
+					// two end points always stay. Because previousInfo is taken from the removed
+					// cell, a run of equal points is reduced to one.
+					for (var listCell = pathList.FirstCell.Succ(); listCell != null; listCell = listCell.Succ())
 					{
-						if (listCell.Info.Equals(previousInfo))
+						if (listCell.Info.Equals(previousInfo) && pathList.Count > 2)
 						{
 							pathList.RemoveCell(listCell);
 						}
