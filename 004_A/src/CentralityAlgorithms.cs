@@ -253,8 +253,14 @@ internal static class CentralityAlgorithms
         double weight = GetEdgeWeight( dataProvider, currentEdge );
         CheckValue( weight, targetNode );
         // The source's neighbours are placed in the queue before the main loop. The source itself
-        // is never queued. This relax step overwrites and does not compare, so with parallel edges
-        // the last one wins, and the source is added once for each such edge.
+        // is never queued. Of parallel edges the shortest wins, and the source is added once for
+        // each edge as short.
+        if( System.Math.Abs( weight - nodeIndex3Map.GetDouble( targetNode ) ) < MinimumEdgeWeight ) {
+          ( (ObjectArrayList)nodeIndex2Map.Get( targetNode ) ).Add( source );
+          continue;
+        }
+        if( weight > nodeIndex3Map.GetDouble( targetNode ) ) continue;
+        ( (ObjectArrayList)nodeIndex2Map.Get( targetNode ) ).Clear();
         nodeIndex3Map.SetDouble( targetNode, weight );
         InsertOrDecrease( q, targetNode, weight );
         ( (ObjectArrayList)nodeIndex2Map.Get( targetNode ) ).Add( source );
@@ -266,6 +272,12 @@ internal static class CentralityAlgorithms
 
           double weight = GetEdgeWeight( dataProvider, currentEdge );
           CheckValue( weight, targetNode );
+          if( System.Math.Abs( weight - nodeIndex3Map.GetDouble( targetNode ) ) < MinimumEdgeWeight ) {
+            ( (ObjectArrayList)nodeIndex2Map.Get( targetNode ) ).Add( source );
+            continue;
+          }
+          if( weight > nodeIndex3Map.GetDouble( targetNode ) ) continue;
+          ( (ObjectArrayList)nodeIndex2Map.Get( targetNode ) ).Clear();
           nodeIndex3Map.SetDouble( targetNode, weight );
           InsertOrDecrease( q, targetNode, weight );
           ( (ObjectArrayList)nodeIndex2Map.Get( targetNode ) ).Add( source );
@@ -607,6 +619,12 @@ internal static class CentralityAlgorithms
           throw new ArithmeticException(
             "Edge weight between " + source + " and " + targetNode + " overflows double" );
         }
+        if( System.Math.Abs( GetEdgeWeight( dataProvider, currentEdge ) - nodeIndex4Map.GetDouble( targetNode ) ) < delta ) {
+          ( (ObjectArrayList)nodeIndex2Map.Get( targetNode ) ).Add( currentEdge );
+          continue;
+        }
+        if( GetEdgeWeight( dataProvider, currentEdge ) > nodeIndex4Map.GetDouble( targetNode ) ) continue;
+        ( (ObjectArrayList)nodeIndex2Map.Get( targetNode ) ).Clear();
         nodeIndex4Map.SetDouble( targetNode, GetEdgeWeight( dataProvider, currentEdge ) );
 
         if( !q.Contains( targetNode ) )
@@ -622,6 +640,12 @@ internal static class CentralityAlgorithms
       if( !directed ) {
         for( currentEdge = source.FirstInEdge; currentEdge != null; currentEdge = currentEdge.NextInEdge ) {
           targetNode = currentEdge.Source;
+          if( System.Math.Abs( GetEdgeWeight( dataProvider, currentEdge ) - nodeIndex4Map.GetDouble( targetNode ) ) < delta ) {
+            ( (ObjectArrayList)nodeIndex2Map.Get( targetNode ) ).Add( currentEdge );
+            continue;
+          }
+          if( GetEdgeWeight( dataProvider, currentEdge ) > nodeIndex4Map.GetDouble( targetNode ) ) continue;
+          ( (ObjectArrayList)nodeIndex2Map.Get( targetNode ) ).Clear();
           nodeIndex4Map.SetDouble( targetNode, GetEdgeWeight( dataProvider, currentEdge ) );
 
           if( !q.Contains( targetNode ) )
@@ -1000,6 +1024,12 @@ internal static class CentralityAlgorithms
           throw new ArithmeticException(
             "Edge weight between " + source + " and " + targetNode + " overflows double" );
         }
+        if( System.Math.Abs( GetEdgeWeight( dataProvider, currentEdge ) - nodeIndex5Map.GetDouble( targetNode ) ) < delta ) {
+          ( (ObjectArrayList)nodeIndex3Map.Get( targetNode ) ).Add( currentEdge );
+          continue;
+        }
+        if( GetEdgeWeight( dataProvider, currentEdge ) > nodeIndex5Map.GetDouble( targetNode ) ) continue;
+        ( (ObjectArrayList)nodeIndex3Map.Get( targetNode ) ).Clear();
         nodeIndex5Map.SetDouble( targetNode, GetEdgeWeight( dataProvider, currentEdge ) );
 
         if( !q.Contains( targetNode ) )
@@ -1015,6 +1045,12 @@ internal static class CentralityAlgorithms
       if( !directed ) {
         for( Edge currentEdge = source.FirstInEdge; currentEdge != null; currentEdge = currentEdge.NextInEdge ) {
           Node targetNode = currentEdge.Source;
+          if( System.Math.Abs( GetEdgeWeight( dataProvider, currentEdge ) - nodeIndex5Map.GetDouble( targetNode ) ) < delta ) {
+            ( (ObjectArrayList)nodeIndex3Map.Get( targetNode ) ).Add( currentEdge );
+            continue;
+          }
+          if( GetEdgeWeight( dataProvider, currentEdge ) > nodeIndex5Map.GetDouble( targetNode ) ) continue;
+          ( (ObjectArrayList)nodeIndex3Map.Get( targetNode ) ).Clear();
           nodeIndex5Map.SetDouble( targetNode, GetEdgeWeight( dataProvider, currentEdge ) );
 
           if( !q.Contains( targetNode ) )
