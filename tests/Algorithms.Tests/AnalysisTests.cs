@@ -334,5 +334,15 @@ namespace Algorithms.Tests
       weights.Delegate = Costs(g, "ab:1 bc:0 cd:1 be:4");
       Assert.Throws<InvalidOperationException>(() => new WeightCentrality { Weights = weights }.Run(g.Graph));
     }
+
+    [Fact]
+    public void WeightedBetweennessSeedsWithTheShorterOfTwoParallelEdges()
+    {
+      // undirected, a and b are joined by ab (1) and ba (5): ba lies on no shortest path
+      var g = new G("ab ba bc");
+      var weights = new zaldaNia.Layout.ItemMapping<IEdge, double> { Delegate = Costs(g, "ab:1 ba:5 bc:1") };
+      var betweenness = new BetweennessCentrality { Directed = false, Weights = weights }.Run(g.Graph);
+      Assert.Equal(0.0, betweenness.EdgeCentrality[g.E("ba")]);
+    }
   }
 }
