@@ -280,8 +280,17 @@ internal static class EdgeBetweennessCentrality
                 {
                     throw new System.ArithmeticException("Edge weight between " + source + " and " + target + " overflows double");
                 }
-                // With parallel source edges the last one wins, yet every one is still recorded as
-                // a predecessor.
+                // Of parallel source edges the shortest wins; one as short is one more predecessor.
+                if (System.Math.Abs(edgeCosts.GetDouble(outEdge) - tentativeDistances.GetDouble(target)) < epsilon)
+                {
+                    ((ObjectArrayList)predecessorEdges.Get(target)).Add(outEdge);
+                    continue;
+                }
+                if (edgeCosts.GetDouble(outEdge) > tentativeDistances.GetDouble(target))
+                {
+                    continue;
+                }
+                ((ObjectArrayList)predecessorEdges.Get(target)).Clear();
                 tentativeDistances.SetDouble(target, edgeCosts.GetDouble(outEdge));
                 if (!queue.vmethod_7(target))
                 {
@@ -300,6 +309,16 @@ internal static class EdgeBetweennessCentrality
                 for (inEdge = source.FirstInEdge; inEdge != null; inEdge = inEdge.NextInEdge)
                 {
                     neighbor = inEdge.Source;
+                    if (System.Math.Abs(edgeCosts.GetDouble(inEdge) - tentativeDistances.GetDouble(neighbor)) < epsilon)
+                    {
+                        ((ObjectArrayList)predecessorEdges.Get(neighbor)).Add(inEdge);
+                        continue;
+                    }
+                    if (edgeCosts.GetDouble(inEdge) > tentativeDistances.GetDouble(neighbor))
+                    {
+                        continue;
+                    }
+                    ((ObjectArrayList)predecessorEdges.Get(neighbor)).Clear();
                     tentativeDistances.SetDouble(neighbor, edgeCosts.GetDouble(inEdge));
                     if (!queue.vmethod_7(neighbor))
                     {
