@@ -102,7 +102,7 @@ internal class EdgeLabelCandidateFactory
 
 		IEdgeLabelLayoutModel originalLabelModel = iedgeLabelLayout.LabelModel;
 
-		object originalParameter = ( iedgeLabelLayout.ModelParameter == null )
+		object originalParameter = ( iedgeLabelLayout.ModelParameter == null && originalLabelModel != null )
                                    ? originalLabelModel.DefaultParameter
                                    : iedgeLabelLayout.ModelParameter;
 	
