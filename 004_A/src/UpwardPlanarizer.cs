@@ -84,6 +84,7 @@ internal class UpwardPlanarizer : IEdgeSource
 	{
 		host = embedding;
 		graph = embedding.Graph();
+		startEdge = null;
 		if (graph.NodeCount != 0 && graph.EdgeCount != 0)
 		{
 			nodeOrderer.Graph = graph;
