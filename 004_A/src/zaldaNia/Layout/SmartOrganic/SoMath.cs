@@ -84,7 +84,7 @@ namespace zaldaNia.Layout.SmartOrganic
 			{
 				return 0d;
 			}
-			double deviation = Math.Sqrt(variance / (count * (count - 1)));
+			double deviation = Math.Sqrt(variance / ((double)count * (count - 1)));
 			if (deviation < 0.001)
 			{
 				return 0d;
