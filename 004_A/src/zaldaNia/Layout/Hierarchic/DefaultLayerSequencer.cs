@@ -529,7 +529,7 @@ namespace zaldaNia.Layout.Hierarchic
                             sbyte layerResult = this.TransposeLayer(layer, true, true, positions);
                             // Bit 4 of the result means some pair was swapped. Bit 2 means an
                             // in-edge order changed and bit 1 means an out-edge order changed.
-                            changed = ((int)layerResult & 4) != 0;
+                            changed |= ((int)layerResult & 4) != 0;
                             result |= (sbyte)layerResult;
                         }
                     }
@@ -551,7 +551,7 @@ namespace zaldaNia.Layout.Hierarchic
                             YList layer = this.layers[index];
                             this.SortLayerEdges(layer, this.inEdgeSideComparer, this.outEdgeSideComparer);
                             sbyte layerResult = this.TransposeLayer(layer, true, true, positions);
-                            changed = ((int)layerResult & 4) != 0;
+                            changed |= ((int)layerResult & 4) != 0;
                             result |= (sbyte)layerResult;
                         }
                     }
