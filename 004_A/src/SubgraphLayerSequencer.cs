@@ -389,9 +389,8 @@ internal class SubgraphLayerSequencer : ISequencer
 						YList layerList = layers[layer];
 						SortLayerEdges(layerList, inEdgeSideComparer, outEdgeSideComparer);
 						sbyte layerResult = Transpose(layer, layerList, true, true, nodePositions);
-						// Only the last layer's swap flag survives each pass, so a swap in an
-						// earlier layer alone does not cause another pass.
-						changed = ((layerResult & 4) != 0);
+						// A swap in any layer of the pass causes another pass.
+						changed |= ((layerResult & 4) != 0);
 						result |= layerResult;
 					}
 				}
@@ -411,7 +410,7 @@ internal class SubgraphLayerSequencer : ISequencer
 						YList layerList = layers[layer];
 						SortLayerEdges(layerList, inEdgeSideComparer, outEdgeSideComparer);
 						sbyte layerResult = Transpose(layer, layerList, true, true, nodePositions);
-						changed = ((layerResult & 4) != 0);
+						changed |= ((layerResult & 4) != 0);
 						result |= layerResult;
 					}
 				}
