@@ -153,9 +153,8 @@ internal class BalloonTreeLayouter
 				}
 				edgeCursor.Next();
 			}
-			// If either component is zero, for example when the direction is exactly horizontal,
-			// the tree is left unrotated.
-			if (dirX != 0.0 && dirY != 0.0)
+			// Only a zero direction leaves the tree unrotated.
+			if (dirX != 0.0 || dirY != 0.0)
 			{
 				double norm = Math.Sqrt(dirX * dirX + dirY * dirY);
 				dirX /= norm;
