@@ -343,8 +343,8 @@ namespace A {
 							this.SortEdges(list, inEdgeSideComparer, outEdgeSideComparer);
 							sbyte layerResult;
 							layerResult = this.TransposeLayer(layer, list, true, true, order);
-							// Only the last visited layer decides whether another pass runs.
-							changed = ((layerResult & OrderChanged) != 0);
+							// A change in any visited layer makes another pass run.
+							changed |= ((layerResult & OrderChanged) != 0);
 							result |= layerResult;
 						}
 					}
@@ -359,7 +359,7 @@ namespace A {
 							this.SortEdges(list, inEdgeSideComparer, outEdgeSideComparer);
 							sbyte layerResult;
 							layerResult = this.TransposeLayer(layer, list, true, true, order);
-							changed = ((layerResult & OrderChanged) != 0);
+							changed |= ((layerResult & OrderChanged) != 0);
 							result |= layerResult;
 						}
 					}
