@@ -147,19 +147,19 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
                     // each of them, so side totals can exceed the node's real connection count.
                     if (candidate0.IsInDirection(PortDirections.North))
                     {
-                        directionCounts[0] += entry0.Connections;
+                        directionCounts[0] = Math.Max(directionCounts[0], 0) + entry0.Connections;
                     }
                     if (candidate0.IsInDirection(PortDirections.South))
                     {
-                        directionCounts[1] += entry0.Connections;
+                        directionCounts[1] = Math.Max(directionCounts[1], 0) + entry0.Connections;
                     }
                     if (candidate0.IsInDirection(PortDirections.West))
                     {
-                        directionCounts[2] += entry0.Connections;
+                        directionCounts[2] = Math.Max(directionCounts[2], 0) + entry0.Connections;
                     }
                     if (candidate0.IsInDirection(PortDirections.East))
                     {
-                        directionCounts[3] += entry0.Connections;
+                        directionCounts[3] = Math.Max(directionCounts[3], 0) + entry0.Connections;
                     }
                 }
             }
@@ -176,8 +176,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
             {
                 directionPoints[i0] = new YList();
                 // -1 marks a side no free candidate has named yet; the first add on a side
-                // therefore counts one less than the connections summed, e.g. 2 + 3 connections
-                // give 4, not 5.
+                // replaces it, e.g. 2 + 3 connections give 5.
                 directionCounts[i0] = - 1;
             }
         }
