@@ -686,6 +686,7 @@ namespace zaldaNia.Layout.Multipage
                 }
             }
             bool result;
+            boundsCache.RemoveKey(subgraph);
             // A page with up to two real nodes is accepted whatever its size, so a node that is
             // too big on its own is not split without end. Three nodes count as fitting when one
             // of them is a proxy reference.
@@ -3772,8 +3773,8 @@ namespace zaldaNia.Layout.Multipage
                 public int Compare(object edge1, object edge2)
                 {
                     int key = merger.edgeHeap.GetKey(edge1);
-                    // The arguments are reversed, so edges sort by descending heap key.
-                    return Algorithms.Util.Comparers.CompareInts(merger.edgeHeap.GetKey(edge2), key);
+                    // Edges sort by ascending heap key, so the strongest connection comes first.
+                    return Algorithms.Util.Comparers.CompareInts(key, merger.edgeHeap.GetKey(edge2));
                 }
             }
         }
