@@ -595,9 +595,9 @@ namespace zaldaNia.Algorithms
 			{
 				object item = Items[index];
 				int hole = index;
-				int child = 2 * index;
+				int child = 2 * index + 1;
 				int last = Count - 1;
-				for (; child < last;child *= 2)
+				for (; child < last;child = 2 * child + 1)
 				{
 					if (Comparer.Compare(Items[child], Items[child + 1]) > 0)
 					{
@@ -633,7 +633,7 @@ namespace zaldaNia.Algorithms
 				hole = Count;
 				if (hole > 0)
 				{
-					for (int parent = hole / 2; Comparer.Compare(Items[parent], item) > 0; parent /= 2)
+					for (int parent = (hole - 1) / 2; Comparer.Compare(Items[parent], item) > 0; parent = (hole - 1) / 2)
 					{
 						Items[hole] = Items[parent];
 						hole = parent;
