@@ -176,6 +176,35 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void KShortestPathsComeInCostOrder()
+		{
+			License();
+			var graph = new Graph();
+			Node s = graph.CreateNode();
+			Node b = graph.CreateNode();
+			Node c = graph.CreateNode();
+			Node a = graph.CreateNode();
+			Node t = graph.CreateNode();
+			IEdgeMap costs = graph.CreateEdgeMap();
+			foreach (var (from, to, cost) in new[] { (a, s, 5.0), (a, t, 7.0), (c, s, 4.0), (t, s, 6.0), (t, a, 7.0), (t, a, 5.0), (t, a, 1.0), (s, a, 9.0) })
+			{
+				costs.SetDouble(graph.CreateEdge(from, to), cost);
+			}
+			var found = new List<double>();
+			foreach (object path in Items(ShortestPaths.KShortestPaths(graph, costs, s, t, 5).Cursor()))
+			{
+				double sum = 0;
+				for (IEdgeCursor ec = ((EdgeList)path).Edges(); ec.Ok; ec.Next())
+				{
+					sum += costs.GetDouble(ec.Edge);
+				}
+				found.Add(sum);
+			}
+			// s-a-t (16), then with one detour t-a-t (8, 12, 14) or a-s-a (14)
+			Assert.Equal(new[] { 16.0, 24.0, 28.0, 30.0, 30.0 }, found);
+		}
+
+		[Fact]
 		public void WithoutLicenseNewGraphStaysEmpty()
 		{
 			NoLicense();
