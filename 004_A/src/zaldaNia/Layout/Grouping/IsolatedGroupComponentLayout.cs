@@ -184,12 +184,12 @@ namespace zaldaNia.Layout.Grouping
                     /* component */
                     Rectangle2D cbb = minimumSizeGroupBoundsCalculator.CalculateBounds(graph, CompGnodes[c], groupingSupport.GetChildren(CompGnodes[c]));
                     // now map this to grid, ALWAYS use grid spacing grid and align the center with the grid
-                    double dx = (LangSupport.RoundToLong(cbb.CenterX / gridSpacing) * gridSpacing) - cbb.CenterX;
+                    double dx = gridSpacing > 0 ? (LangSupport.RoundToLong(cbb.CenterX / gridSpacing) * gridSpacing) - cbb.CenterX : 0;
                     // dx and dy move the bounds center onto the nearest grid point. The bounds
                     // grow by twice the shift on one side so the center lands there. Example:
                     // spacing 10, center X 23 gives dx -3, so X drops by 6, width grows by 6 and
                     // the center becomes 20.
-                    double dy = (LangSupport.RoundToLong(cbb.CenterY / gridSpacing) * gridSpacing) - cbb.CenterY;
+                    double dy = gridSpacing > 0 ? (LangSupport.RoundToLong(cbb.CenterY / gridSpacing) * gridSpacing) - cbb.CenterY : 0;
 
                     if (dx < 0)
                     {
