@@ -87,9 +87,14 @@ internal class GroupLayoutStage : ILayerAssigner
 				WeightedCalculator outerCalculator = new WeightedCalculator(new RoundedRectangleForce(graph.GetX(node) - margin, graph.GetY(node) - margin, graph.GetWidth(node) + 2.0 * margin, graph.GetHeight(node) + 2.0 * margin, margin), WeightedCalculator.DefaultCurve, 0.0, 1.0);
 				outerCalculator.TimeModel = WeightedCalculator.SteepCurve;
 				outerCalculator.Factor = 10.0;
-				// Only top-level fixed groups feed the list shared by nodes that have no fixed
-				// ancestor.
-				if (grouping.GetParent(node) == grouping.Root)
+				// Fixed groups with no fixed ancestor feed the list shared by nodes that have no
+				// fixed ancestor.
+				Node outerAncestor = grouping.GetParent(node);
+				while (outerAncestor != grouping.Root && !fixedGroups.GetBool(outerAncestor))
+				{
+					outerAncestor = grouping.GetParent(outerAncestor);
+				}
+				if (outerAncestor == grouping.Root)
 				{
 					rootCalculators.Add(outerCalculator);
 				}
