@@ -203,15 +203,14 @@ internal class GeometryPredicates : IPointGeometry
     {
         // If both entries are zero the divisor is zero and the division throws; ToFraction always
         // gives a nonzero scale, so this does not arise from CreatePoint.
-        long divisor = GreatestCommonDivisor(fraction[0], fraction[1]);
+        long divisor = Math.Abs(GreatestCommonDivisor(fraction[0], fraction[1]));
         fraction[0] /= divisor;
         fraction[1] /= divisor;
         return fraction;
     }
 
     /// <summary>
-    /// Euclid's algorithm; the result can be negative when a is negative, which only flips the
-    /// signs of both entries.
+    /// Euclid's algorithm; the result can be negative when a is negative.
     /// </summary>
     internal static long GreatestCommonDivisor(long a, long b)
     {
