@@ -103,6 +103,10 @@ internal class MinCostFlowSolver
 		// Artificial edges cost more than any simple path of real edges, so flow only uses them
 		// when no real route exists.
 		maxPathCost *= nodeCount;
+		if (maxPathCost == 0)
+		{
+			maxPathCost = 1;
+		}
 		artificialEdges = new zaldaNia.Algorithms.EdgeList();
 		// Every other node gets an edge to and from the first node, so every supply can reach
 		// every demand and the search always finds some path.
@@ -599,7 +603,7 @@ internal class MinCostFlowSolver
 				int sourceIndex = edge.Source.Index;
 				int targetIndex = edge.Target.Index;
 				// A forward residual arc exists while the flow is below capacity, and a backward
-				// arc exists while the flow is positive.
+				// arc exists while the flow is above its lower capacity.
 				if (flows[index] < upperCapacities[index])
 				{
 					if (distances[sourceIndex] != 2147483647)
@@ -612,7 +616,7 @@ internal class MinCostFlowSolver
 						}
 					}
 				}
-				if (flows[index] > 0)
+				if (flows[index] > lowerCapacities[index])
 				{
 					if (distances[targetIndex] != 2147483647)
 					{
@@ -642,7 +646,7 @@ internal class MinCostFlowSolver
 					return false;
 				}
 			}
-			if (flows[index] > 0 && distances[targetIndex] != 2147483647)
+			if (flows[index] > lowerCapacities[index] && distances[targetIndex] != 2147483647)
 			{
 				if (distances[sourceIndex] > distances[targetIndex] - costs[index])
 				{
