@@ -1225,9 +1225,9 @@ class EdgeLaneRouter:LayoutStageBase
           limit = Math.Max(limit, ((SegmentEntry)partnerState.GetEdge()).Offset);
         }
         // No lane fits this edge, so the remaining edges on the side keep their current routes.
-        // Matches made so far are not applied, because the apply pass below is skipped.
+        // Matches made so far are still applied by the pass below.
         if(!removable)
-          return;
+          break;
         RemoveProfileEntry(profile, partnerState.GetPosition(), state.GetPosition());
         processedEdges.SetBool(chosen, true);
         processedNodes.SetBool(current, true);
