@@ -1225,8 +1225,8 @@ internal class SegmentLocationOptimizer
 			double finalPos = range.GetClosest(position);
 
 			// if there's some minimal space to grow we need to compute some corrections
-			double lowerLimit = GetLowerLimit(index, finalPos, lowerBounds, layout);
-			double upperLimit = GetUpperLimit(index, finalPos, upperBounds, layout);
+			double lowerLimit = GetLowerLimit(index, lowerBounds[index], lowerBounds, layout);
+			double upperLimit = GetUpperLimit(index, upperBounds[index], upperBounds, layout);
 			// The neighbor limits are applied only when they leave a range that is not empty;
 			// otherwise the earlier clamp stands.
 			if (upperLimit >= lowerLimit)
