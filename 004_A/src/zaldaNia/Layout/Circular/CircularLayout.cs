@@ -1089,7 +1089,7 @@ namespace zaldaNia.Layout.Circular
 					}
 					outAngleMap.SetDouble(edge, angle);
 					if (fromSketchMode) {
-						sketchAngles.SetDouble(edge, sketchAngles.GetDouble(edge) - gapCenter);
+						sketchAngles.SetDouble(edge, sketchAngles.GetDouble(edge) - Geom.ToRadians(gapCenter));
 					}
 					rotateCursor.Next();
 				}
