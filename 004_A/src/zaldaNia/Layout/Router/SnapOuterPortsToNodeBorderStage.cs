@@ -21,6 +21,7 @@ namespace zaldaNia.Layout.Router
         /// </summary>
         public override void ApplyLayout(LayoutGraph graph)
         {
+            ApplyLayoutCore(graph);
             for (INodeCursor nc = graph.GetNodeCursor(); nc.Ok; nc.Next())
             {
                 Node n = nc.Node;
