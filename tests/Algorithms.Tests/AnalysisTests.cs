@@ -298,6 +298,20 @@ namespace Algorithms.Tests
     }
 
     [Fact]
+    public void MinimumCostFlowWithoutCosts()
+    {
+      // with every cost 0 the two units still find their way over s-a-t and s-b-t
+      var g = new G("sa sb at bt");
+      MinimumCostFlow.Result result = new MinimumCostFlow
+      {
+        MaximumCapacities = { Delegate = Ints(g, "sa:1 sb:1 at:1 bt:1") },
+        Supply = { Delegate = n => n == g["s"] ? 2 : n == g["t"] ? -2 : 0 },
+      }.Run(g.Graph);
+      Assert.Equal(0, result.TotalCost);
+      Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { "sa", "sb", "at", "bt" }.Select(e => result.Flow[g.E(e)]));
+    }
+
+    [Fact]
     public void MinimumCutHoldsOnlyEdgesFromTheSourceSide()
     {
       // the sink side {c, t} has an edge cb back into the source side
