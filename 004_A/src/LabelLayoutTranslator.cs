@@ -44,9 +44,8 @@ internal class EdgeLabelCandidateProvider : CandidateProviderBase
 				return;
 			}
 		}
-		else
+		else if (labelModel != null)
 		{
-			// This branch does not check the label model for null.
 			candidates = labelModel.GetLabelCandidates(EdgeLabelLayout, graph.GetLayout(edge), graph.GetLayout(edge.Source), graph.GetLayout(edge.Target));
 		}
 	}
