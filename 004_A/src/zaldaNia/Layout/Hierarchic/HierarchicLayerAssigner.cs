@@ -1519,7 +1519,7 @@ namespace zaldaNia.Layout.Hierarchic
 								case 1:
 									if (otherKind == 0 || kind == 0)
 									{
-										if (!(range.GetMax() > otherRange.GetMax()))
+										if (!(otherRange.GetMin() > range.GetMax()))
 										{
 											relativeCandidates.Add(new HierarchicLayerAssigner.LayerCandidate(node, constraint));
 										}
