@@ -133,6 +133,19 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void LayerConstraintsPassOverNodeComparablesWithNothingSet()
+		{
+			var graph = Graph(2, out var n);
+			graph.CreateEdge(n[0], n[1]);
+			var data = new HierarchicLayoutData();
+			data.LayerConstraints.NodeComparables.Delegate = null;
+
+			Run(graph, data);
+
+			Assert.True(CenterY(n[0]) < CenterY(n[1]));
+		}
+
+		[Fact]
 		public void SequenceConstraintsAreHonoured()
 		{
 			var graph = Graph(5, out var n);
