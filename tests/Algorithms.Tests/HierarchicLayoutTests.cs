@@ -166,6 +166,19 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void SequenceConstraintsPassOverItemComparablesWithNothingSet()
+		{
+			var graph = Graph(2, out var n);
+			graph.CreateEdge(n[0], n[1]);
+			var data = new HierarchicLayoutData();
+			data.SequenceConstraints.ItemComparables.Delegate = null;
+
+			Run(graph, data);
+
+			Assert.True(CenterY(n[0]) < CenterY(n[1]));
+		}
+
+		[Fact]
 		public void IncrementalHintsKeepTheFixedOrderAndInsertTheNewNode()
 		{
 			var graph = Graph(4, out var n);
