@@ -398,6 +398,19 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void ReducingCriticalEdgeCrossingsPassesOverPrioritiesWithNothingSet()
+		{
+			var graph = Graph(2, out var n);
+			graph.CreateEdge(n[0], n[1]);
+			var data = new HierarchicLayoutData { ReduceCriticalEdgeCrossings = true };
+			data.CriticalEdgePriorities.Delegate = null;
+
+			Run(graph, data);
+
+			Assert.True(CenterY(n[0]) < CenterY(n[1]));
+		}
+
+		[Fact]
 		public void ThickEdgesGetMoreRoomBetweenTheLayers()
 		{
 			var thin = Graph(3, out var a);
