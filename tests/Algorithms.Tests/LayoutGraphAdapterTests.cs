@@ -243,6 +243,22 @@ namespace Algorithms.Tests
     }
 
     [Fact]
+    public void RecursiveGroupLayoutPassesOverGroupPartitionGridsWithNothingSet()
+    {
+      var graph = new DefaultGraph();
+      INode group = graph.CreateGroupNode(null, new RectD(0, 0, 50, 50));
+      INode a = graph.CreateNode(group, new RectD(200, 200, 30, 30));
+
+      var data = new RecursiveGroupLayoutData();
+      data.GroupNodePartitionGrids.Delegate = null;
+
+      LayoutGraphAdapter.ApplyLayout(graph, new RecursiveGroupLayout(), data);
+
+      RectD g = group.Layout.ToRectD(), r = a.Layout.ToRectD();
+      Assert.True(g.X <= r.X && g.Y <= r.Y && r.X + r.Width <= g.X + g.Width && r.Y + r.Height <= g.Y + g.Height, $"{r} outside {g}");
+    }
+
+    [Fact]
     public void PartitionLayoutDataPortConstraintsReachTheStage()
     {
       var graph = new DefaultGraph();
