@@ -228,6 +228,22 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void CompactGroupPlacedAtBottomComesBelowTheOtherNodes()
+		{
+			var graph = new DefaultGraph();
+			INode group = graph.CreateGroupNode(null, new RectD(0, 0, 50, 50));
+			INode a = graph.CreateNode(group, new RectD(0, 0, 30, 30));
+			INode b = graph.CreateNode(new RectD(0, 0, 30, 30));
+			graph.CreateEdge(a, b);
+			var data = new HierarchicLayoutData();
+			data.LayerConstraints.PlaceAtBottom(group);
+
+			Run(graph, data, new HierarchicLayout { OrthogonalRouting = true, CompactGroups = true });
+
+			Assert.True(b.Layout.Y + b.Layout.Height <= group.Layout.Y, $"{b.Layout} {group.Layout}");
+		}
+
+		[Fact]
 		public void SelfLoopIsRoutedOrthogonallyOutsideItsNodeWithItsMinimumSegmentLengths()
 		{
 			var graph = Graph(2, out var n);
