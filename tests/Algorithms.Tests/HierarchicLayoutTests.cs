@@ -146,6 +146,25 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void LayerConstraintKeepsItsDistanceToANodeInAnEarlierPartitionRow()
+		{
+			var graph = Graph(4, out var n);
+			graph.CreateEdge(n[2], n[3]);
+			var data = new HierarchicLayoutData();
+			data.PartitionGridData.Grid = new zaldaNia.Layout.Grid.PartitionGrid(2, 1);
+			foreach (INode node in n.Skip(1))
+			{
+				data.PartitionGridData.RowIndices.Mapper[node] = 1;
+			}
+			data.LayerConstraints.PlaceBelow(n[0], n[1], 3);
+
+			Run(graph, data);
+
+			// n0 alone in the first row, n2 and n3 in the next two layers; n1 three layers below n0
+			Assert.True(CenterY(n[1]) > CenterY(n[3]), $"{n[1].Layout} {n[3].Layout}");
+		}
+
+		[Fact]
 		public void SequenceConstraintsAreHonoured()
 		{
 			var graph = Graph(5, out var n);
