@@ -165,6 +165,25 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void LayerConstraintKeepsItsDistanceAcrossPartitionRowsUnderMixedDirectedness()
+		{
+			var graph = Graph(4, out var n);
+			var data = new HierarchicLayoutData();
+			// mixed directedness takes the layer assigner for directedness
+			data.EdgeDirectedness.Mapper[graph.CreateEdge(n[2], n[3])] = -1;
+			data.PartitionGridData.Grid = new zaldaNia.Layout.Grid.PartitionGrid(2, 1);
+			foreach (INode node in n.Skip(1))
+			{
+				data.PartitionGridData.RowIndices.Mapper[node] = 1;
+			}
+			data.LayerConstraints.PlaceBelow(n[0], n[1], 3);
+
+			Run(graph, data);
+
+			Assert.True(CenterY(n[1]) > CenterY(n[2]) && CenterY(n[1]) > CenterY(n[3]), $"{n[1].Layout} {n[2].Layout} {n[3].Layout}");
+		}
+
+		[Fact]
 		public void SequenceConstraintsAreHonoured()
 		{
 			var graph = Graph(5, out var n);
