@@ -249,6 +249,27 @@ namespace Algorithms.Tests
 			Assert.False(Overlap(tabular, top));
 			Assert.False(Overlap(kept, top));
 		}
+
+		/// <summary>
+		/// Without a grid (spacing 0, the default) IsolatedGroupComponentLayout leaves a group's
+		/// bounds unsnapped: the group fits its children instead of growing by twice its centre.
+		/// </summary>
+		[Fact]
+		public void IsolatedGroupComponentLayoutWithoutAGridFitsTheGroupToItsChildren()
+		{
+			var graph = new DefaultGraph();
+			INode group = graph.CreateGroupNode(null, new RectD(400, 400, 100, 100));
+			INode a = graph.CreateNode(group, new RectD(410, 410, 30, 30));
+			INode b = graph.CreateNode(group, new RectD(460, 460, 30, 30));
+			graph.CreateNode(new RectD(0, 0, 30, 30));
+
+			LayoutGraphAdapter.ApplyLayout(graph, new IsolatedGroupComponentLayout(new TabularLayout()), new TabularLayoutData());
+
+			RectD g = group.Layout.ToRectD(), ra = a.Layout.ToRectD(), rb = b.Layout.ToRectD();
+			Assert.Equal(Math.Min(ra.X, rb.X), g.X, 6);
+			Assert.Equal(Math.Max(ra.X + ra.Width, rb.X + rb.Width) - g.X, g.Width, 6);
+			Assert.Equal(Math.Max(ra.Y + ra.Height, rb.Y + rb.Height) - g.Y, g.Height, 6);
+		}
 			private static RectD Cell(PartitionGrid grid, int row, int column)
 		{
 			RowDescriptor r = grid.GetRow(row);
