@@ -49,6 +49,7 @@ namespace zaldaNia.Layout.Hierarchic
       // The node map holds each node's component number; it is released in the finally block even
       // when a delegate layerer throws.
       Algorithms.INodeMap componentIDMap = graph.CreateNodeMap();
+      Algorithms.Util.GraphPartitionManager gpm = null;
       try
       {
         // With a single component the delegate layers the whole graph directly into the caller's
@@ -82,37 +83,34 @@ namespace zaldaNia.Layout.Hierarchic
           Sort(components, componentIDMap);
 
           // now layer each main component individually
-          Algorithms.Util.GraphPartitionManager gpm = new Algorithms.Util.GraphPartitionManager(graph, componentIDMap);
+          gpm = new Algorithms.Util.GraphPartitionManager(graph, componentIDMap);
           // After sorting, array position no longer matches the component number, so the key for
           // each partition is read back from the list's first node.
-          try
+          for (int finishedComponentCount = 0; finishedComponentCount < count; ++finishedComponentCount)
           {
-            for (int finishedComponentCount = 0; finishedComponentCount < count; ++finishedComponentCount)
-            {
-              // display the current component
-              object key = componentIDMap.Get(components[finishedComponentCount].FirstNode());
-              // Only the current component stays visible, so the delegate layerer sees a graph of
-              // one connected part.
-              gpm.DisplayPartition(key);
-              // layer it
-              ILayers layersForAComponent = layers.CreateInstance();
-              // Each component gets a fresh layers instance, keeping its layering apart from the
-              // accumulated result until the merge.
-              singleComponentLayerer.AssignLayers(graph, layersForAComponent, layoutDataProvider);
-              // merge current component into the existing ones
-              merger.Merge(graph, layoutDataProvider, layersForAComponent, layers);
-            } // of components
-          }
-          finally
-          {
-            // Restores every hidden node once all components are merged, also when a layerer or
-            // merger throws.
-            gpm.UnhideAll();
-          }
+            // display the current component
+            object key = componentIDMap.Get(components[finishedComponentCount].FirstNode());
+            // Only the current component stays visible, so the delegate layerer sees a graph of
+            // one connected part.
+            gpm.DisplayPartition(key);
+            // layer it
+            ILayers layersForAComponent = layers.CreateInstance();
+            // Each component gets a fresh layers instance, keeping its layering apart from the
+            // accumulated result until the merge.
+            singleComponentLayerer.AssignLayers(graph, layersForAComponent, layoutDataProvider);
+            // merge current component into the existing ones
+            merger.Merge(graph, layoutDataProvider, layersForAComponent, layers);
+          } // of components
         }
       }
       finally
       {
+        // Restores every hidden node once all components are merged, also when a layerer or
+        // merger throws.
+        if (gpm != null)
+        {
+          gpm.UnhideAll();
+        }
         graph.DisposeNodeMap(componentIDMap);
       }
     }
