@@ -108,9 +108,9 @@ namespace A
 			{
 				if (label2.D)
 				{
-					// Unlike the other three branches, this assignment replaces score2 instead of
-					// adding, which drops its owner-end part.
-					score2 = - 8;
+					// As in the other three branches, this adds to score2 and keeps its owner-end
+					// part.
+					score2 += - 8;
 				}
 			}
 			score2 += S(label2);
