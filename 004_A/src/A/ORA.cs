@@ -106,11 +106,12 @@ namespace A
 
 		public virtual int R(SRA point)
 		{
-			IComparer comparer = calculator.K();
+			IComparer comparer = calculator.G();
+			IComparer secondComparer = calculator.F();
 			int toMinFirst = comparer.Compare(point, minFirst);
 			int toMaxFirst = comparer.Compare(point, maxFirst);
-			int toMinSecond = comparer.Compare(point, minSecond);
-			int toMaxSecond = comparer.Compare(point, maxSecond);
+			int toMinSecond = secondComparer.Compare(point, minSecond);
+			int toMaxSecond = secondComparer.Compare(point, maxSecond);
 
 			// This is a quick reject: a point beyond the extreme corners along either axis order
 			// cannot be inside.
