@@ -71,13 +71,12 @@ namespace A {
 			if (width <= 0 || height <= 0)
 				throw new System.ArgumentException("width and height must be > 0");
 
-			// The margin is subtracted from the radii, so an ellipse whose half-width is under the
-			// margin gets a non-positive radius.
+			// The radii are grown by the margin, as for the rectangle and circle.
 			double margin = System.Math.Max(10, System.Math.Min(50, System.Math.Min(width / 3, height / 3)));
 			ellipse.M(margin);
 			ellipse.G(new QOB(x + width * 0.5, y + height * 0.5, 0));
-			ellipse.I(width * 0.5 - margin);
-			ellipse.G(height * 0.5 - margin);
+			ellipse.I(width * 0.5 + margin);
+			ellipse.G(height * 0.5 + margin);
 			XNB constraint = new XNB(ellipse, XNB.avb, 0, 1);
 			constraint.M(1.0);
 			activeConstraint = constraint;
