@@ -89,8 +89,8 @@ namespace A
 			}
 			else if (box.OE == -1d && box.GE == 0d)
 			{
-				x = box.QE - box.HE;
-				y = box.ME - box.UE;
+				x = box.QE - box.UE;
+				y = box.ME - box.HE;
 				width = box.UE;
 				height = box.HE;
 			}
