@@ -122,7 +122,7 @@ namespace A
 		{
 			OXR reverse = M.Z(merged);
 			OXR first = parts[0];
-			OXR second = M.Z(parts[1]);
+			OXR second = M.Z(parts[parts.Length - 1]);
 			if (L(first.Q) == first)
 			{
 				L(first.Q, merged);
