@@ -759,7 +759,7 @@ namespace A
 				double x = scan.T();
 				double y = scan.P();
 				ZFC removed = (ZFC) openSegments.Remove(y, scan);
-				JKC segment = createSightSegment(x, y, boundingBox.O + boundingBox.W - x, boundingBox.G + boundingBox.BE - y);
+				JKC segment = createSightSegment(x, y, boundingBox.O + boundingBox.W - x, scan.K() - y);
 				removed.S(segment);
 				scan.S(segment);
 				segment.S(removed, scan);
@@ -784,9 +784,9 @@ namespace A
 			MBE events = obstacleEvents;
 			insertInitialScanSegment();
 			JU it = events.JE();
-			// This reads the first event without checking that the list is non-empty. With no
-			// obstacles at all, the first element is taken from an empty iterator.
-			double position = ((ZFC) it.SE).T();
+			// With no obstacles at all there is no first event, and the position starts at the
+			// left edge of the box.
+			double position = it.O ? ((ZFC) it.SE).T() : boundingBox.O;
 			QX abortHandler = QX.EE(graph);
 			while (it.O)
 			{
@@ -956,10 +956,10 @@ namespace A
 					}
 				}
 				time++;
-				// upper is the bound of the last obstacle visited, not the largest bound seen. A
-				// gap is opened from there up to the top of the box even when it is empty.
-				ZFC last = new ZFC(x, upper, boundingBox.G + boundingBox.BE, 8, time);
-				openSegments.Insert(upper, last);
+				// covered is the largest bound seen. A gap is opened from there up to the top of
+				// the box even when it is empty.
+				ZFC last = new ZFC(x, covered, boundingBox.G + boundingBox.BE, 8, time);
+				openSegments.Insert(covered, last);
 				if (collectNeighbors)
 				{
 					for (JU cit = created.JE(); cit.O; cit.G())
