@@ -568,10 +568,10 @@ namespace A
 			factors[0] = 1;
 			// Each factor is larger than the sum of all broken edges of lower cost. For example,
 			// with two broken cost-1 edges, factor[2] = 2*1+1 = 3, so a single cost-2 edge
-			// outweighs both. The loop stops below maxCost, so factors[maxCost] stays 0.
-			for (int i = 1; i < maxCost; i++)
+			// outweighs both. The loop runs up to maxCost, so broken user constraints are weighted too.
+			for (int i = 1; i <= maxCost; i++)
 			{
-				factors[i] = costCounts[i] * factors[i - 1] + 1;
+				factors[i] = costCounts[i - 1] * factors[i - 1] + factors[i - 1];
 			}
 			// Arrays are sized to the node and edge count after cycle breaking, because split
 			// nodes were added.
@@ -1091,7 +1091,7 @@ namespace A
 				double gapExtent;
 				if (l1.x < l2.x)
 				{
-					double y = l1.x + (l2.x - l1.x) * l1.slope;
+					double y = l1.y + (l2.x - l1.x) * l1.slope;
 					Segment before = (Segment) pos2.H().O;
 					// The upper y at this x is the lesser of the segment's own y and the previous
 					// segment extended by its slope. pos2 must have a predecessor here.
@@ -1100,7 +1100,7 @@ namespace A
 				}
 				else
 				{
-					double y = l2.x + (l1.x - l2.x) * l2.slope;
+					double y = l2.y + (l1.x - l2.x) * l2.slope;
 					Segment before = (Segment) pos1.H().O;
 					double y2 = Math.Max(l1.y, before.y + (l1.x - before.x) * before.slope);
 					gapExtent = -(y + l2.extent) - (y2 + l1.extent);
@@ -1597,9 +1597,9 @@ namespace A
 						{
 							return result;
 						}
-						// The offset is added outside the Max, so it builds up over the segments
-						// in the range.
-						result = Math.Max(result, segment.y + Math.Max(segment.distance, distance)) + segment.offset;
+						// Each segment's offset is added inside the Max, so it counts only for
+						// that segment.
+						result = Math.Max(result, segment.y + Math.Max(segment.distance, distance) + segment.offset);
 						cell = cell.S();
 					}
 					return result;
@@ -1738,6 +1738,11 @@ namespace A
 				groupPatch.upperBound = upperBound;
 				// The members list is the key of the group patch. getPatchOrFail maps a member to
 				// its group's list and then to this patch.
+				Patch previousGroupPatch = (Patch) patchesByElement.I(members);
+				if (previousGroupPatch != null)
+				{
+					((KXY) patches).Remove(previousGroupPatch);
+				}
 				patchesByElement.Q(members, groupPatch);
 				patches.I(groupPatch);
 			}
@@ -2343,7 +2348,7 @@ namespace A
 			}
 			double startLimit = limit(previous, patch.min, patch);
 			// The left margin is tested against previous, because the scan runs right to left.
-			while (cell != null && patch.max - patch.halfWidth - Math.Max(patch.lowerDistance, current.distance) < previous.x + previous.extent - 0.001)
+			while (cell != null && patch.min - patch.halfWidth - Math.Max(patch.lowerDistance, current.distance) < previous.x + previous.extent - 0.001)
 			{
 				double x = previous.x;
 				if (!current.anchored)
