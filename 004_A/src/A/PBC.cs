@@ -57,7 +57,7 @@ namespace A
 							}
 							else
 							{
-								replace = !chainMarks.M(existing) && chainMarks.M(edge);
+								replace = IsForward(existing) == IsForward(edge) && !chainMarks.M(existing) && chainMarks.M(edge);
 							}
 							if (replace)
 							{
