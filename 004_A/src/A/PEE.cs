@@ -228,11 +228,13 @@ namespace A {
 				}
 				// The representatives are chained in list order; with k of them k-1 edges are
 				// added, and none when there is only one.
-				KSE previous = leaves.XS();
-				while (!leaves.G) {
-					KSE next = leaves.XS();
-					result.EE(graph.ZE(previous, next));
-					previous = next;
+				if (!leaves.G) {
+					KSE previous = leaves.XS();
+					while (!leaves.G) {
+						KSE next = leaves.XS();
+						result.EE(graph.ZE(previous, next));
+						previous = next;
+					}
 				}
 			}
 			return result;
