@@ -81,11 +81,12 @@ namespace A {
         /// before any edge test.
         /// </summary>
         public virtual int S(NES S) {
-            IComparer comparer = this.geometry.M();
+            IComparer comparer = this.geometry.D();
+            IComparer comparer2 = this.geometry.J();
             int num = comparer.Compare(S, this.minX);
             int num2 = comparer.Compare(S, this.maxX);
-            int num3 = comparer.Compare(S, this.minY);
-            int num4 = comparer.Compare(S, this.maxY);
+            int num3 = comparer2.Compare(S, this.minY);
+            int num4 = comparer2.Compare(S, this.maxY);
             if (num < 0 || num2 > 0 || num3 < 0 || num4 > 0) {
                 return 2;
             }
