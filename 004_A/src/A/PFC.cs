@@ -240,14 +240,14 @@ namespace A
 					info.Detach();
 					if (wasFirst)
 					{
-						info.Bus.Z();
-						// The bus is moved to the load entry of the segment being removed, so that
-						// segment is not taken out of the map while the loop is still using it.
-						QVC buses = (QVC)busesBySegment.Q(weakest);
+						KSE newSegment = info.Bus.Z().O;
+						// The bus is moved to the load entry of the segment that its new first edge
+						// belongs to.
+						QVC buses = (QVC)busesBySegment.Q(newSegment);
 						if (buses == null)
 						{
 							buses = new IAC();
-							busesBySegment.H(weakest, buses);
+							busesBySegment.H(newSegment, buses);
 						}
 						buses.M(info.Bus.T());
 					}
@@ -610,7 +610,7 @@ namespace A
 				{
 					ABE edge = cursor.PE;
 					KSE opposite = edge.W(segmentNode);
-					RY location = edge.O.Equals((object)segmentNode) ? PYE.S(graph.YN(edge)) : PYE.S(graph.ON(edge));
+					RY location = edge.O.Equals((object)segmentNode) ? PYE.S(graph.ON(edge)) : PYE.S(graph.YN(edge));
 					KSE splitNode = graph.IE();
 					created.M((object)splitNode);
 					graph.LN(splitNode, location);
