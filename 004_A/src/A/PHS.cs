@@ -401,6 +401,7 @@ namespace A {
 			timer.V();
 
 			// Parse the solution to get the angle and bends of each edge.
+			numberOfBends = 0;
 			StringBuilder sequence = new StringBuilder(12);
 			for (YBE edges = graph.ZS(); edges.O; edges.G()) {
 				ABE edge = edges.PE;
