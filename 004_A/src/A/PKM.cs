@@ -870,6 +870,7 @@ namespace A
 					JBG graph = layout.FG();
 					YSG cellMap = graph.HG(QTG.G);
 					fixedNodes = EAT.M();
+					hasFixedNodes = false;
 					for (FGG cursor = graph.OM(); cursor.Z; cursor.R())
 					{
 						VMG node = cursor.HG;
@@ -1916,7 +1917,7 @@ namespace A
 						// square root of their ratio. A ratio of 4 doubles it.
 						if (parent.PG() > parent.DG())
 						{
-							factor *= System.Math.Sqrt(parent.PG()/parent.DG());
+							factor *= System.Math.Sqrt(parent.PG()/(halfSize*2.0));
 						}
 						force.TG(dx*factor, dy*factor, dz*factor);
 					}
@@ -1971,9 +1972,9 @@ namespace A
 					{
 						continue;
 					}
-					// Repulsion is only skipped when each node counts as a container of the other
+					// Repulsion is skipped when either node counts as a container of the other
 					// under S.
-					if (PKM.S(node, other) && PKM.S(other, node))
+					if (PKM.S(node, other) || PKM.S(other, node))
 					{
 						continue;
 					}
@@ -2204,7 +2205,7 @@ namespace A
 							break;
 						
 						default: 
-							factor = ZAM.S(distance/length, exponent)/distance;
+							factor = ZAM.S(distance/length, currentExponent)/distance;
 							break;
 					}
 					force.K(dx*factor, dy*factor, dz*factor);
