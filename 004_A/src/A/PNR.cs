@@ -257,15 +257,24 @@ namespace A
                     double length = PNR.R(edgeWeights, edge);
                     // Throws on an infinite or NaN length, before it is stored as a distance.
                     PNR.R(length, target);
-                    distance.Q(target, length);
-                    // If parallel edges reach the same target, the queue entry is updated, not
-                    // added twice.
-                    PNR.R(queue, target, length);
-                    // add startNode to the set of predecessors of target
-                    ((DRA)predecessors.O(target)).K(startNode);
+                    double oldDistance = distance.G(target);
+                    if (System.Math.Abs(length - oldDistance) < tf)
+                    {
+                        // add startNode to the set of predecessors of target
+                        ((DRA)predecessors.O(target)).K(startNode);
+                    }
+                    else if (length < oldDistance)
+                    {
+                        distance.Q(target, length);
+                        // If parallel edges reach the same target, the queue entry is updated, not
+                        // added twice.
+                        PNR.R(queue, target, length);
+                        DRA temp = (DRA)predecessors.O(target);
+                        temp.Clear();
+                        temp.K(startNode);
+                    }
                 }
-                // Here a later, longer parallel edge still overwrites the distance, and every edge
-                // is added as a predecessor.
+                // The same seeding for incoming edges, used in undirected mode.
                 if (!directed)
                 {
                     for (OXR edge = startNode.KR; edge != null; edge = edge.LR)
@@ -273,9 +282,19 @@ namespace A
                         VAR source = edge.Q;
                         double length = PNR.R(edgeWeights, edge);
                         PNR.R(length, source);
-                        distance.Q(source, length);
-                        PNR.R(queue, source, length);
-                        ((DRA)predecessors.O(source)).K(startNode);
+                        double oldDistance = distance.G(source);
+                        if (System.Math.Abs(length - oldDistance) < tf)
+                        {
+                            ((DRA)predecessors.O(source)).K(startNode);
+                        }
+                        else if (length < oldDistance)
+                        {
+                            distance.Q(source, length);
+                            PNR.R(queue, source, length);
+                            DRA temp = (DRA)predecessors.O(source);
+                            temp.Clear();
+                            temp.K(startNode);
+                        }
                     }
                 }
                 // The start node goes first on the stack, so the reverse sweep handles it last.
@@ -620,10 +639,20 @@ namespace A
                             " and " + edgeTarget + " overflows double");
                     }
                     // Weights below tf count as 1 here too, matching the relaxation below.
-                    tentativeDistance.Q(edgeTarget, PNR.R(edgeWeights, adjEdgeIter));
-                    PNR.R(queue, edgeTarget, tentativeDistance.G(edgeTarget));
+                    double length = PNR.R(edgeWeights, adjEdgeIter);
+                    double oldDistance = tentativeDistance.G(edgeTarget);
                     KRA temp = (KRA)predecessors.O(edgeTarget);
-                    temp.K(adjEdgeIter);
+                    if (System.Math.Abs(length - oldDistance) < epsilon)
+                    {
+                        temp.K(adjEdgeIter);
+                    }
+                    else if (length < oldDistance)
+                    {
+                        tentativeDistance.Q(edgeTarget, length);
+                        PNR.R(queue, edgeTarget, length);
+                        temp.Clear();
+                        temp.K(adjEdgeIter);
+                    }
                     predecessors.D(edgeTarget, temp);
                 }
 
@@ -635,10 +664,20 @@ namespace A
                         VAR x = edgeItr.Q;
                         // Unlike the directed loop, no infinity check is made on these weights
                         // before use.
-                        tentativeDistance.Q(x, PNR.R(edgeWeights, edgeItr));
-                        PNR.R(queue, x, tentativeDistance.G(x));
+                        double length = PNR.R(edgeWeights, edgeItr);
+                        double oldDistance = tentativeDistance.G(x);
                         KRA temp = (KRA)predecessors.O(x);
-                        temp.K(edgeItr);
+                        if (System.Math.Abs(length - oldDistance) < epsilon)
+                        {
+                            temp.K(edgeItr);
+                        }
+                        else if (length < oldDistance)
+                        {
+                            tentativeDistance.Q(x, length);
+                            PNR.R(queue, x, length);
+                            temp.Clear();
+                            temp.K(edgeItr);
+                        }
                         predecessors.D(x, temp);
                     }
                 }
@@ -1011,10 +1050,20 @@ namespace A
                         throw new System.ArithmeticException("Edge weight between " + current +
                             " and " + edgeTarget + " overflows double");
                     }
-                    tentativeDistance.Q(edgeTarget, PNR.R(edgeWeights, adjEdge));
-                    PNR.R(queue, edgeTarget, tentativeDistance.G(edgeTarget));
+                    double length = PNR.R(edgeWeights, adjEdge);
+                    double oldDistance = tentativeDistance.G(edgeTarget);
                     KRA temp = (KRA)predecessors.O(edgeTarget);
-                    temp.K(adjEdge);
+                    if (System.Math.Abs(length - oldDistance) < epsilon)
+                    {
+                        temp.K(adjEdge);
+                    }
+                    else if (length < oldDistance)
+                    {
+                        tentativeDistance.Q(edgeTarget, length);
+                        PNR.R(queue, edgeTarget, length);
+                        temp.Clear();
+                        temp.K(adjEdge);
+                    }
                     predecessors.D(edgeTarget, temp);
                 }
 
@@ -1024,10 +1073,20 @@ namespace A
                     for (OXR edgeItr = current.KR; edgeItr != null; edgeItr = edgeItr.LR)
                     {
                         VAR target = edgeItr.Q;
-                        tentativeDistance.Q(target, PNR.R(edgeWeights, edgeItr));
-                        PNR.R(queue, target, tentativeDistance.G(target));
+                        double length = PNR.R(edgeWeights, edgeItr);
+                        double oldDistance = tentativeDistance.G(target);
                         KRA temp = (KRA)predecessors.O(target);
-                        temp.K(edgeItr);
+                        if (System.Math.Abs(length - oldDistance) < epsilon)
+                        {
+                            temp.K(edgeItr);
+                        }
+                        else if (length < oldDistance)
+                        {
+                            tentativeDistance.Q(target, length);
+                            PNR.R(queue, target, length);
+                            temp.Clear();
+                            temp.K(edgeItr);
+                        }
                         predecessors.D(target, temp);
                     }
                 }
