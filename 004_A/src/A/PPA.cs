@@ -254,7 +254,7 @@ namespace A
         }
         /// <summary>
         /// Copies the edge's map value to every part on a split. On a merge, the edge receives
-        /// parts[0] itself rather than the value stored for it.
+        /// the value stored for parts[0].
         /// </summary>
         internal class ZPA : RYA
         {
@@ -272,7 +272,7 @@ namespace A
             }
             public virtual void RR(OXR[] parts, OXR edge)
             {
-                this.R.D(edge, parts[0]);
+                this.R.D(edge, this.R.O(parts[0]));
             }
             public virtual void AR(OXR edge, CAL[] first, CAL[] second)
             {
@@ -300,7 +300,7 @@ namespace A
             }
             public virtual void RR(OXR[] parts, OXR edge)
             {
-                this.R.D(edge, parts[0]);
+                this.R.D(edge, this.R.O(parts[0]));
             }
             public virtual void AR(OXR edge, CAL[] first, CAL[] second)
             {
