@@ -308,20 +308,20 @@ namespace A
             if (separated)
             {
                 // Separated nodes start from a negative shift of half their combined SN values, so
-                // the base distance later replaces it rather than adding to it.
+                // the base distance later adds to it.
                 shift = -(S.SN(T) + S.SN(R)) / 2.0;
             }
             double distance = shift;
             double alignedDistance = (!separated && uFlag) ? (alignedDistances.J(S, P, L, T, R)) : (0.0);
             // The aligned distance is used only when it is positive and below BE. Otherwise the
-            // base distance replaces the running value, including any shift.
+            // base distance is added to the running value, including any shift.
             if ((alignedDistance > 0.0) && (alignedDistance < BE))
             {
                 distance += alignedDistance;
             }
             else
             {
-                distance = baseDistances.J(S, P, L, T, R);
+                distance += baseDistances.J(S, P, L, T, R);
             }
             // The additional distance can only widen the gap. A negative value leaves the distance
             // unchanged.
