@@ -228,7 +228,11 @@ namespace A
                // cycle of side edges.
                if (side == 3)
                {
-                  this.CreateSideEdges(node, previous, corners[0], 3, edgeCost, A.PVB.debugValue);
+                  A.KGC closingEdge = this.CreateSideEdges(node, previous, corners[0], 3, edgeCost, A.PVB.debugValue);
+                  if (firstEdge == null)
+                  {
+                     nodeEdges.T(node, closingEdge);
+                  }
                }
                else
                {
