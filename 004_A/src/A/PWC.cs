@@ -39,7 +39,7 @@ namespace A {
         /// <summary>
         /// Hides every edge, then unhides one component at a time. While each component is visible
         /// it runs the planarizer, saves the per-node edge segments and hides the component again.
-        /// At the end it restores the hidden edges, hides the planar ones, restores the edge order
+        /// At the end it restores the hidden edges, hides the removed ones, restores the edge order
         /// and rebuilds the embedding with the last component's outer edge.
         /// </summary>
         public virtual void TK(XPC planarInformation) {
@@ -127,13 +127,13 @@ namespace A {
                     this.graph.JK(edges.XK);
                 }
             }
-            // First restores everything that was hidden along the way, then hides the planar
-            // subgraph. This appears to leave only the non-planar rest visible while the order and
+            // First restores everything that was hidden along the way, then hides the removed
+            // edges. This leaves only the planar subgraph visible while the order and
             // embedding are rebuilt.
             for (edges = hiddenEdges.WC(); edges.M; edges.G()) {
                 this.graph.MK(edges.XK);
             }
-            for (edges = this.planarEdges.WC(); edges.M; edges.G()) {
+            for (edges = this.removedEdges.WC(); edges.M; edges.G()) {
                 this.graph.JK(edges.XK);
             }
             this.RestoreEdgeOrder();
