@@ -1296,7 +1296,7 @@ namespace A {
                         // The leftover of the span that does not divide evenly into steps is split
                         // between both ends, which centers the run of positions in the interval.
                         double rest = PYE.P((upper - lower) % step);
-                        for (double position = lower + 0.5 * rest; position <= upper; position += step)
+                        for (double position = lower + 0.5 * rest; positions.Count < count && position <= upper; position += step)
                             positions.M(PYE.P(position));
                     }
                 }
