@@ -64,7 +64,9 @@ node);QEE pCursor=(QEE)predecessorsToCursors.Q(node);JDC.Bucket oldKey=
 (JDC.Bucket)pCursor.K;int ok=oldKey.GetPriority();for(;k>ok;ok++){TE(
 node);}}public virtual KSE M{get{for(;((VSE)predecessorsCursor.W).G;
 predecessorsCursor.BE()){}return((VSE)predecessorsCursor.W).XS();}}
-public virtual void H(){predecessorsCursor.Clear();size=0;}public
+public virtual void H(){REE nc=graph.IS();for(;nc.O;nc.G()){
+predecessorsToCursors.H(nc.RE,null);arcsToPredecessors.H(nc.RE,null);}
+predecessorsCursor.Clear();size=0;}public
 virtual void G(KSE node){QEE cursor=(QEE)arcsToPredecessors.Q(node);QEE
 pCursor=(QEE)predecessorsToCursors.Q(node);arcsToPredecessors.H(node,
 null);predecessorsToCursors.H(node,null);VSE q=(VSE)pCursor.K;q.ME(
