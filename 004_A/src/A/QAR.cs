@@ -107,6 +107,8 @@ namespace A
 				nodes.P();
 			}
 			distances.Q(start, 0);
+			bool[] reached = new bool[graph.XA];
+			reached[start.Z] = true;
 			IRR cursor = order.EA();
 			while (true)
 			{
@@ -124,8 +126,9 @@ namespace A
 						break;
 					}
 					OXR edge = edges.UR;
-					if ( included.K(edge) )
+					if ( reached[node.Z] && included.K(edge) )
 					{
+						reached[edge.P.Z] = true;
 						if ( distance + weights.G(edge) > distances.G(edge.P) )
 						{
 							distances.Q(edge.P, distance + weights.G(edge));
