@@ -659,6 +659,8 @@ namespace A
 			int label = 1;
 			QX abortHandler = QX.EE(graph);
 
+			try
+			{
 			while (state.getComponentCount() < maximumClusterCount && state.hasCandidate())
 			{
 				abortHandler.O();
@@ -693,11 +695,15 @@ namespace A
 				}
 			}
 
-			// Only the best snapshot is copied out. FBS.create copies the ids, because
-			// state.getComponentIds keeps changing during later removals.
-			copyValues((JU) graph.IS(), (OBE) best.getClusterIds(), (GBE) clusterIds);
-			state.dispose();
-			edgeHider.D();
+				// Only the best snapshot is copied out. FBS.create copies the ids, because
+				// state.getComponentIds keeps changing during later removals.
+				copyValues((JU) graph.IS(), (OBE) best.getClusterIds(), (GBE) clusterIds);
+			}
+			finally
+			{
+				state.dispose();
+				edgeHider.D();
+			}
 			return best.getClusterCount();
 		}
 
@@ -962,6 +968,7 @@ namespace A
 			internal IEE distances;
 			internal readonly XBE localScores;
 			private readonly QBS owner;
+			private bool addBackPending;
 
 			internal ABS(QBS algorithm, DefaultGraph graph) : base(algorithm, graph)
 			{
@@ -984,6 +991,7 @@ namespace A
 			{
 				// This reuses the distances filled by the last nextEdge, so it must run after
 				// nextEdge for the same edge.
+				addBackPending = false;
 				owner.scoreCalculator.S(graph, component, distances, localScores);
 				addValues((JU) localEdges.DS(), (WBE) weights, (OBE) localScores);
 				for (YBE cursor = localEdges.DS(); cursor.O; cursor.G())
@@ -1001,6 +1009,22 @@ namespace A
 			{
 			}
 
+			internal override void updateComponent(VSE component)
+			{
+				// Without a split, the neighbourhood scores subtracted in nextEdge are added back here.
+				if (addBackPending)
+				{
+					addBackPending = false;
+					owner.scoreCalculator.S(graph, component, distances, localScores);
+					addValues((JU) localEdges.DS(), (WBE) weights, (OBE) localScores);
+					for (YBE cursor = localEdges.DS(); cursor.O; cursor.G())
+					{
+						updatePriority(cursor.PE);
+					}
+				}
+				base.updateComponent(component);
+			}
+
 			internal override ABE nextEdge()
 			{
 				ABE edge = base.nextEdge();
@@ -1010,12 +1034,14 @@ namespace A
 				collectNeighborhood(edge, owner.scoreCalculator.P(), localNodes, localEdges, distances);
 				owner.scoreCalculator.S(graph, localNodes, distances, localScores);
 				// The old contributions of the neighbourhood around the removed edge are
-				// subtracted now and added back in splitComponent after the removal. This way only
-				// local scores change instead of the whole component being recomputed.
+				// subtracted now and added back in splitComponent or updateComponent after the
+				// removal. This way only local scores change instead of the whole component being
+				// recomputed.
 				subtractValues((JU) localEdges.DS(), (WBE) weights, (OBE) localScores);
 				// The removed edge is left out of the later add-back, so its score is not
 				// restored.
 				localEdges.Remove(edge);
+				addBackPending = true;
 				return edge;
 			}
 		}
