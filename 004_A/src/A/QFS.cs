@@ -471,7 +471,7 @@ namespace A
 					// first down to last.
 					for (int i = first; i >= last; i--)
 					{
-						if (markedNodes[i] == null)
+						if (markedCount > 0 && markedNodes[i] == null)
 						{
 							continue;
 						}
@@ -493,7 +493,7 @@ namespace A
 					changed = false;
 					for (int i = first; i <= last; i++)
 					{
-						if (markedNodes[i] == null)
+						if (markedCount > 0 && markedNodes[i] == null)
 						{
 							continue;
 						}
@@ -1884,7 +1884,7 @@ namespace A
 				}
 				else
 				{
-					int last = System.Math.Min(layerSequences.Length - 1, lastMarkedLayer);
+					int last = System.Math.Min(layerSequences.Length - 2, lastMarkedLayer) + 1;
 					sequenceSupport.VE(last);
 					for (int i = last - 1; i >= firstMarkedLayer; i--)
 					{
@@ -2665,8 +2665,9 @@ namespace A
 				if (layer >= 0)
 				{
 					MBE sequence = layers[layer];
-					// Marked nodes are relinked in the order the traversal reaches them.
-					if (sequencer.IsMarked(node))
+					// Marked nodes, or all nodes when none are marked, are relinked in the order
+					// the traversal reaches them.
+					if (sequencer.markedCount <= 0 || sequencer.IsMarked(node))
 					{
 						sequence.ME(cell);
 						sequence.Z(cell);
