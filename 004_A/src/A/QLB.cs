@@ -443,10 +443,9 @@ namespace A
                     changed = false;
                     for (int index = first; index <= last; index++)
                     {
-                        // Only layers that contain selected nodes are transposed; this test also
-                        // makes a run without a selection skip every layer, because selectedNodes
-                        // is null then.
-                        if (selectedNodes[index] == null)
+                        // With a selection, only layers that contain selected nodes are
+                        // transposed; without a selection every layer is transposed.
+                        if (selectedCount > 0 && selectedNodes[index] == null)
                         {
                             continue;
                         }
@@ -469,7 +468,7 @@ namespace A
                     changed = false;
                     for (int index = first; index >= last; index--)
                     {
-                        if (selectedNodes[index] == null)
+                        if (selectedCount > 0 && selectedNodes[index] == null)
                         {
                             continue;
                         }
