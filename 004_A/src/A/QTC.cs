@@ -242,22 +242,22 @@ namespace A
 		{
 			AQE side = segment.IE;
 			double minLength = targetMinLength;
-			// The side selects which source inset is added to the minimum length.
+			// The side selects which target inset is added to the minimum length.
 			if (AQE.S.Equals(side))
 			{
-				minLength += sourceInsets.R;
+				minLength += targetInsets.R;
 			}
 			else if (AQE.T.Equals(side))
 			{
-				minLength += sourceInsets.K;
+				minLength += targetInsets.K;
 			}
 			else if (AQE.L.Equals(side))
 			{
-				minLength += sourceInsets.L;
+				minLength += targetInsets.L;
 			}
 			else
 			{
-				minLength += sourceInsets.T;
+				minLength += targetInsets.T;
 			}
 			SG current = segment;
 			KO node = path;
