@@ -384,26 +384,26 @@ namespace A
 			while (nodeCursor.Q)
 			{
 				VAR node = nodeCursor.IR;
-				JGR layout = this.graph.ZL(node);
+				OP layout = this.GetBounds(this.graph, new TAR(node).EA(), 0D);
 				if (dx > 0D)
 				{
-					minX = System.Math.Min(minX, layout.W);
-					maxX = System.Math.Max(maxX, layout.W + layout.I + dx);
+					minX = System.Math.Min(minX, layout.JA);
+					maxX = System.Math.Max(maxX, layout.JA + layout.YR + dx);
 				}
 				else
 				{
-					minX = System.Math.Min(minX, layout.W + dx);
-					maxX = System.Math.Max(maxX, layout.W + layout.I);
+					minX = System.Math.Min(minX, layout.JA + dx);
+					maxX = System.Math.Max(maxX, layout.JA + layout.YR);
 				}
 				if (dy > 0D)
 				{
-					minY = System.Math.Min(minY, layout.M);
-					maxY = System.Math.Max(maxY, layout.M + layout.V + dy);
+					minY = System.Math.Min(minY, layout.TA);
+					maxY = System.Math.Max(maxY, layout.TA + layout.PR + dy);
 				}
 				else
 				{
-					minY = System.Math.Min(minY, layout.M + dy);
-					maxY = System.Math.Max(maxY, layout.M + layout.V);
+					minY = System.Math.Min(minY, layout.TA + dy);
+					maxY = System.Math.Max(maxY, layout.TA + layout.PR);
 				}
 				nodeCursor.P();
 			}
