@@ -464,14 +464,15 @@ namespace A
 			{
 				base.D(source, target);
 				// reuse the data map registered with the target graph, otherwise register a new one
-				if (target.RE(this.P) != null)
-				{
-					this.dataMap = (WBE) target.RE(this.P);
-				}
-				else
+				object existing = target.RE(this.P);
+				this.dataMap = existing as WBE;
+				if (this.dataMap == null)
 				{
 					this.dataMap = U(target);
-					target.LC(this.P, this.dataMap);
+					if (existing == null || source != target)
+					{
+						target.LC(this.P, this.dataMap);
+					}
 				}
 			}
 
