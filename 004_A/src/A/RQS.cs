@@ -48,6 +48,8 @@ namespace A {
 
         private void Prepare(FZE graph) {
             this.currentGraph = graph;
+            this.positionSynchronizer = null;
+            this.positionMover = null;
             this.graphListener = null;
             if (graph is CQE) {
                 CQE copiedGraph = (CQE) graph;
