@@ -32,7 +32,8 @@ namespace A
 			
 			K.R();
 			
-			// The cursor is read after the loop has run past the end.
+			// The cursor is reset before it is read.
+			edges.KK();
 			K.U(K.G(edges.XK));
 		}
 
