@@ -156,7 +156,7 @@ internal class SLU : HLU {
         // No improvement over the previous pass forces the weight reset below instead of further
         // growth.
         if (deviation >= bestDeviation) {
-          maxWeight = weightLimit;
+          maxWeight = weightLimit + 1;
         }
         bestDeviation = deviation;
       }
