@@ -15,6 +15,11 @@ namespace A {
 		public static double P(double value, int digits)
 		{
 			double scaled = value * SPC.PowersOfTen[digits];
+			double nearest = System.Math.Round(scaled);
+			if (nearest / SPC.PowersOfTen[digits] == value)
+			{
+				scaled = nearest;
+			}
 			scaled = System.Math.Floor(scaled);
 			return scaled / SPC.PowersOfTen[digits];
 		}
