@@ -30,9 +30,10 @@ namespace A
             {
                 planarInformation.D(edges.PE);
             }
-            // After the twins exist, the outer face is set from the face at the cursor's position
-            // once the loop has ended.
+            // After the twins exist, the cursor is reset and the outer face is set from the face
+            // at its position.
             planarInformation.H();
+            edges.EE();
             planarInformation.T(planarInformation.G(edges.PE));
         }
         /// <summary>
