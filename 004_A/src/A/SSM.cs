@@ -159,8 +159,8 @@ namespace A
 				double columnSum = 0.0;
 				for (int j = clusterCount - 1; j >= 0; j--)
 				{
-					rowSum += matrix[i][j];
-					columnSum += matrix[j][i];
+					rowSum += (directed || i == j) ? matrix[i][j] : matrix[i][j] / 2.0;
+					columnSum += (directed || i == j) ? matrix[j][i] : matrix[j][i] / 2.0;
 				}
 				expected += rowSum * columnSum;
 			}
