@@ -177,7 +177,7 @@ namespace A
 				VAR node = (VAR) obj;
 				JCR layout = (JCR) node.D;
 				double nodeWidth = layout.RS(node);
-				return - 0.5 * nodeWidth;
+				return 0.5 * nodeWidth;
 			}
 		}
 		
