@@ -193,7 +193,7 @@ namespace A
 					// the radius is forced past the limit to trigger the reset below.
 					if (deviation >= bestDeviation)
 					{
-						radius = maxRadius;
+						radius = maxRadius + 1;
 					}
 					bestDeviation = deviation;
 				}
