@@ -41,7 +41,7 @@ namespace A
 				// does.
 				if (task == null || task.HU(data))
 				{
-					return this.IXJ != null;
+					return true;
 				}
 			}
 			return false;
