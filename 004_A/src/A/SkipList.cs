@@ -534,7 +534,7 @@ namespace A
                 // This removes the value most recently returned by Z, meaning the node before the
                 // current one. Calling it before any Z, or twice in a row, removes something else
                 // or fails.
-                list.Remove(list.Previous(current));
+                list.Remove(current == null ? list.Last() : list.Previous(current));
             }
 		}
 	}
