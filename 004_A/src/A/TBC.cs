@@ -85,7 +85,9 @@ namespace A
 					while (inEdges.O)
 					{
 						ABE edge = inEdges.PE;
-						if (I.M(edge))
+						// The source of a marked forward in-edge is queued once all its marked
+						// forward out-edges are placed.
+						if (I.M(edge) && IsForward(edge) && --P[edge.O.U] == 0)
 						{
 							V.EE(edge.O);
 						}
