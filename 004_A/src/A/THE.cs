@@ -74,11 +74,12 @@ namespace A
         /// <summary> Removes a candidate with specified entry. </summary>
         public virtual void F(THE.PHE entry)
         {
-            // Removal does not lower totalCount, so K still includes the removed entry.
+            // Removal lowers totalCount by the removed entry's cardinality.
             int i = entries.IndexOf(entry);
             if (i < 0)
                 return ;
             entries.CS(i);
+            totalCount -= entry.R;
         }
 
         public virtual HG V
