@@ -68,7 +68,11 @@ namespace A
 				if (jIA2.Index > -1)
 				{
 					// Reachability is the transitive closure of the helper graph. It is null after
-					// D, so this call is only valid between F and D.
+					// D, so then only the placements decide.
+					if (this.current.reachable == null)
+					{
+						return jIA.Placement != jIA2.Placement;
+					}
 					return this.current.reachable[jIA.Index][jIA2.Index];
 				}
 				return jIA.IsFirst();
