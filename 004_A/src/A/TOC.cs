@@ -1358,7 +1358,7 @@ namespace A
 					placed.U(node, false);
 					componentNodes.G();
 				}
-				UBE outerEdges = (UBE) externalEdges.M(component.GS());
+				UBE outerEdges = (UBE) externalEdges.M(component);
 				if (outerEdges != null)
 				{
 					YBE edges = outerEdges.DS();
