@@ -141,13 +141,12 @@ namespace A
 		protected override DQP HJ(RT node, RYP assignment)
 		{
 			DQP result = QJ(node);
-			// A second matrix of the node itself; for a leaf it is returned untouched while port
-			// assignments go into the other one.
+			// A second matrix of the node itself; its bottom edge is where the side stacks start.
 			DQP leafResult = QJ(node);
 			if (node.SJ == 0)
 			{
 				ApplyPortAssignment(node, (sbyte)assignment, result);
-				return leafResult;
+				return result;
 			}
 
 			WM firstCell = node.BJ;
