@@ -129,10 +129,10 @@ namespace A {
                 double y = 0.0;
                 BV insets = K.SK(DOZ.U);
                 IA inset = SUZ.K(insets.D(node));
-                // With both bounds this is half the gap, not the midpoint between top and bottom;
-                // e.g. top 100 and bottom 300 give y 100.
+                // With both bounds this is the midpoint between top and bottom;
+                // e.g. top 100 and bottom 300 give y 200.
                 if (hasTop && hasBottom) {
-                    y = (bottom - top) / 2.0;
+                    y = top + (bottom - top) / 2.0;
                 }
                 else if (hasTop) {
                     // Places the node's centre below top by half its height plus the standoff plus
