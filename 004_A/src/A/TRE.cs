@@ -76,7 +76,7 @@ namespace A
             // shifts existing target layers up, and the offset moves toward zero.
             while ((offset < 0))
             {
-                target.K(source.R(leadingIndex).M, 0);
+                target.K(source.R(leadingIndex).M, leadingIndex);
                 ++leadingIndex;
                 ++offset;
             }
