@@ -842,11 +842,12 @@ namespace A
 							{
 								KSE inner = chainEdge.G;
 								chain.M(chainEdge);
+								ABE incomingReverse = model.U(chainEdge);
 								YBE nextCursor = inner.JE();
 								while (nextCursor.O)
 								{
 									chainEdge = nextCursor.PE;
-									if (gridToEdge.Q(newToGrid.Q(chainEdge)) == originalEdge)
+									if (chainEdge != incomingReverse && gridToEdge.Q(newToGrid.Q(chainEdge)) == originalEdge)
 									{
 										break;
 									}
@@ -1359,9 +1360,9 @@ namespace A
 				{
 					if (y2 < 0)
 					{
-						return - sign;
+						return sign;
 					}
-					return sign;
+					return - sign;
 				}
 				
 				return TLE.I(y1 / x1, y2 / x2);
