@@ -403,9 +403,9 @@ namespace A
                 }
 
                 // When no outer group was recorded, minOuterLayer stays int.MaxValue and
-                // maxOuterLayer int.MinValue, so the subtraction overflows and outerCount comes
-                // out as 0, leaving both bucket arrays empty.
-                int outerCount = maxOuterLayer - minOuterLayer + 1;
+                // maxOuterLayer int.MinValue, so outerCount is set to 0, leaving both bucket
+                // arrays empty.
+                int outerCount = minOuterLayer > maxOuterLayer ? 0 : maxOuterLayer - minOuterLayer + 1;
                 FXR[] upperOuter = new FXR[outerCount];
                 FXR[] lowerOuter = new FXR[outerCount];
                 for (int i = 0; i < outerCount; i++)
@@ -1375,7 +1375,7 @@ namespace A
                 {
                     group.KR = position + margin;
                     // Lower side: WR is how far below the marker the bottom border lies.
-                    group.WR = position - margin - S.NL(node);
+                    group.WR = position + margin - S.NL(node);
                     if (grid != null)
                     {
                         VVA.IVA gridCell = partition.I(group);
@@ -2067,7 +2067,7 @@ namespace A
                     }
 
                     DTR.BVR portData = (DTR.BVR)data;
-                    PXR nodeEdges = node.DR();
+                    PXR nodeEdges = new YXR(node.DR()).ZA();
                     while (nodeEdges.Q)
                     {
                         OXR edge = nodeEdges.UR;
@@ -2712,7 +2712,7 @@ namespace A
             while (edges.Q)
             {
                 OXR edge = edges.UR;
-                if (VA(edge.Q) || VA(edge.P))
+                if (VA(edge.Q))
                 {
                     YTR edgeData = U.S(edge);
                     if (edgeData is DTR.NJR)
@@ -2728,8 +2728,8 @@ namespace A
                     }
                 }
 
-                // The condition matches the one above, so both ends of every group edge are reset.
-                if (VA(edge.P) || VA(edge.Q))
+                // Only the end that lies at a group node is reset.
+                if (VA(edge.P))
                 {
                     YTR edgeData = U.S(edge);
                     if (edgeData is DTR.NJR)
@@ -2827,7 +2827,7 @@ namespace A
                             count++;
                         }
                     }
-                    else if (mins[((KIA)previous).AR] == maxs[child.AR])
+                    else if (maxs[((KIA)previous).AR] == mins[child.AR])
                     {
                         count++;
                     }
