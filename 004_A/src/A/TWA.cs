@@ -45,7 +45,7 @@ namespace A
             {
                 return aei;
             }
-            return aei + aek + (count - 1) * W;
+            return aei + aek + (count - 1) * aej;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
