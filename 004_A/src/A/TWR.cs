@@ -650,7 +650,7 @@ namespace A
 				lastLayer = layer;
 			}
 			// This is the index of the last layer after compaction, not the number of layers.
-			return lastLayer - gap + 1;
+			return lastLayer - gap;
 		}
 
 		public virtual int AC(JCR graph, KRR layers, YXR reversedEdges)
