@@ -149,12 +149,11 @@ namespace A
 			FYC shape = this.ZE(node);
 			FYC otherShape = this.ZE(node);
 			
-			// A leaf returns a second, untouched copy of its shape. The connector constraints are
-			// applied to the first copy, which is then dropped.
+			// A leaf returns its shape with the connector constraints applied.
 			if (node.VE == 0)
 			{
 				this.ConfigureConnectors(node, (sbyte) placement, shape);
-				return otherShape;
+				return shape;
 			}
 
 			ABE firstEdge = node.AE;
