@@ -282,7 +282,7 @@ namespace A
                         groupMarks.U(node, true);
                         parentIds.H(node, parentIdDp.Q(node));
                         nodeIds.H(node, nodeIdDp.Q(node));
-                        groupInsets.H(node, insetsDp.Q(node));
+                        groupInsets.H(node, insetsDp != null ? insetsDp.Q(node) : null);
                     }
                 }
                 graph.TC(groupDp);
@@ -353,8 +353,8 @@ namespace A
                     {
                         continue;
                     }
-                    // A member is dropped when its parent group is directly inside another
-                    // member's parent group, which leaves only the outermost members.
+                    // A member is dropped when another member's parent group is directly inside
+                    // its parent group, which leaves only the deepest members.
                     for (int i = 0; i < members.get_Count(); i++)
                     {
                         KSE memberGroup = (KSE) groupsById.Q(parentIdDp.Q(members.NS(i)));
@@ -364,6 +364,7 @@ namespace A
                             if (nodeIdDp.Q(otherGroup).Equals(parentIdDp.Q(memberGroup)))
                             {
                                 members.CS(j);
+                                j--;
                             }
                         }
                     }
@@ -446,6 +447,7 @@ namespace A
             }
             finally
             {
+                RestoreGraph(graph);
                 graph.TC(GIC.L);
                 graph.TC(GIC.P);
                 graph.TC(GIC.S);
@@ -466,7 +468,6 @@ namespace A
                 {
                     graph.LC(GIC.T, insetsDp);
                 }
-                RestoreGraph(graph);
             }
             // Hidden nodes must be unhidden before the added group nodes are removed, and the
             // hidden edges restored before the crossing-edge routing.
@@ -514,9 +515,9 @@ namespace A
             targetGroupIds = graph.BC();
             sourcePorts = graph.BC();
             targetPorts = graph.BC();
-            if ((coreLayouter is OPE) && (sortingPolicy != 0))
+            if ((XA is OPE) && (sortingPolicy != 0))
             {
-                sequenceConstraints = ((OPE) coreLayouter).ND(graph);
+                sequenceConstraints = ((OPE) XA).ND(graph);
             }
             BuildComponentGroups(graph, groupLayouter);
             REE nodes = graph.IS();
