@@ -18,6 +18,12 @@ namespace A
 		
 		public override void PF(FZE graph)
 		{
+			YCE coreLayouter = AV;
+			if (coreLayouter != null)
+			{
+				coreLayouter.PF(graph);
+			}
+			
 			REE nodes = graph.IS();
 			while (nodes.O)
 			{
