@@ -550,7 +550,7 @@ namespace A
 				}
 				else
 				{
-					double distance = positions[next] - positions[blockRoot] - gapToSuccessor[node] - 0.5 * (nodeWidth[node] + nodeWidth[next]);
+					double distance = positions[next] - positions[node] - gapToSuccessor[node] - 0.5 * (nodeWidth[node] + nodeWidth[next]);
 					if (shift[nextSink] != double.MaxValue)
 					{
 						distance += shift[nextSink];
