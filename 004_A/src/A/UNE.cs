@@ -986,14 +986,14 @@ namespace A
                     if (newcrossings < bestcrossings)
                     {
                         StorePositions(best);
+                        bestcrossings = newcrossings;
                     }
                     else
                     {
                         improved = false;
                     }
-                    // bestcrossings takes the last count even when it is worse. The loop then ends
-                    // and the restore puts back the stored positions.
-                    bestcrossings = newcrossings;
+                    // bestcrossings keeps the best count. A worse count ends the loop and the
+                    // restore puts back the stored positions.
                 }
                 RestorePositions(best);
                 ApplyPositions();
@@ -1124,9 +1124,9 @@ namespace A
                 }
             }
 
-            // Applies the changed positions to the layers. Positions may repeat at this point, and
-            // ApplyPositions needs them distinct per layer.
-            ApplyPositions();
+            // Applies the changed positions to the layers. Positions may repeat at this point, so
+            // each layer is sorted by them and renumbered.
+            ApplyChainPositions(saved);
             // The edge map is handed back to the graph, which presumably frees it.
             ez.SC(owners);
         }
@@ -1244,7 +1244,22 @@ namespace A
 
             // The incoming edge map is not handed back to the graph here, unlike in the outgoing
             // case.
-            ApplyPositions();
+            ApplyChainPositions(saved);
+        }
+
+        /// <summary>Sorts each layer by the chain positions, breaking ties by the saved positions. </summary>
+        private void ApplyChainPositions(int[] saved)
+        {
+            for (int l = 0; l < BE.Length; l++)
+            {
+                int count = BE[l].Count;
+                for (QEE tmp = BE[l].LE; tmp != null; tmp = tmp.T())
+                {
+                    int index = ((KSE) tmp.K).U;
+                    nodeKeys[index] = es[index] + (float) saved[index] / (float) (count + 1);
+                }
+                SortLayer(BE[l], keyComparer);
+            }
         }
 
         /// <summary>Returns the layer distance between two nodes. </summary>
@@ -1955,7 +1970,7 @@ namespace A
                 bool adjust = false;
                 if (cells.Length == 1)
                 {
-                    split = toFront ? 0 : 1;
+                    split = toFront ? 1 : 0;
                 }
                 else if (toFront)
                 {
@@ -1995,7 +2010,7 @@ namespace A
                                 high = mid;
                             }
                         }
-                        split = low;
+                        split = high;
                         adjust = true;
                     }
                     else
