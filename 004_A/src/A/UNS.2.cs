@@ -397,7 +397,7 @@ namespace A
 				RemoveSeparatedPairs(overlappingPairs, nodeSize);
 				currentRadius = enlargedRadius;
 			}
-			return radius;
+			return currentRadius;
 		}
 
 		/// <summary>
