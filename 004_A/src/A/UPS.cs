@@ -69,8 +69,8 @@ namespace A
 			}
 			else if (edge.OE == -1d && edge.GE == 0d)
 			{
-				x = edge.QE - edge.HE;
-				y = edge.ME - edge.UE;
+				x = edge.QE - edge.UE;
+				y = edge.ME - edge.HE;
 				width = edge.UE;
 				height = edge.HE;
 			}
