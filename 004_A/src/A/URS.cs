@@ -213,7 +213,7 @@ namespace A
 			{
 				// Twice the port count leaves room for target items behind the gap items.
 				// GrowItems enlarges the array later when needed.
-				this.items[layer] = new URS.QueueItem[this.layerPorts[layer].Count * 2];
+				this.items[layer] = new URS.QueueItem[this.layerPorts[layer].Count * 2 + 2];
 			}
 
 			for (int layer = 0; layer < this.layers.V(); ++layer)
@@ -696,6 +696,10 @@ namespace A
 			if (targetCount > 0)
 			{
 				this.Search(targetCount);
+			}
+			else
+			{
+				this.queue.U();
 			}
 
 			System.Collections.IComparer comparer = new URS.EdgeComparer(this, port, layer, targets);
