@@ -31,7 +31,7 @@ namespace A
 			object modelParameter;
 			if (parameter.F == null)
 			{
-				modelParameter = model.V;
+				modelParameter = model != null ? model.V : null;
 			}
 			else
 			{
@@ -121,14 +121,14 @@ namespace A
 				RY leftLocation = new RY(left, y);
 				TY leftBox = new TY(template);
 				leftBox.ES(leftLocation.T + labelSize.HE * 0.5, leftLocation.R + labelSize.UE * 0.5);
-				object modelParameter = model.Q(leftBox, ownerBox);
+				object modelParameter = model != null ? model.Q(leftBox, ownerBox) : null;
 				NJE candidate = new NJE(leftBox, modelParameter, parameter, false);
 				result.M(candidate);
 
 				RY rightLocation = new RY(right, y);
 				TY rightBox = new TY(template);
 				rightBox.ES(rightLocation.T + labelSize.HE * 0.5, rightLocation.R + labelSize.UE * 0.5);
-				modelParameter = model.Q(rightBox, ownerBox);
+				modelParameter = model != null ? model.Q(rightBox, ownerBox) : null;
 				candidate = new NJE(rightBox, modelParameter, parameter, false);
 				result.M(candidate);
 
@@ -148,14 +148,14 @@ namespace A
 				RY topLocation = new RY(x, top);
 				TY topBox = new TY(template);
 				topBox.ES(topLocation.T + labelSize.HE * 0.5, topLocation.R + labelSize.UE * 0.5);
-				object modelParameter = model.Q(topBox, ownerBox);
+				object modelParameter = model != null ? model.Q(topBox, ownerBox) : null;
 				NJE candidate = new NJE(topBox, modelParameter, parameter, false);
 				result.M(candidate);
 
 				RY bottomLocation = new RY(x, bottom);
 				TY bottomBox = new TY(template);
 				bottomBox.ES(bottomLocation.T + labelSize.HE * 0.5, bottomLocation.R + labelSize.UE * 0.5);
-				modelParameter = model.Q(bottomBox, ownerBox);
+				modelParameter = model != null ? model.Q(bottomBox, ownerBox) : null;
 				candidate = new NJE(bottomBox, modelParameter, parameter, false);
 				result.M(candidate);
 
