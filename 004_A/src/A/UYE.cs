@@ -377,7 +377,7 @@ namespace A {
                     if (member.End.S > end) {
                         end = member.End.S;
                         sbyte endSide = member.Classify(center);
-                        lowAtEnd = endSide == Interval.HighLow || endSide == Interval.LowHigh;
+                        lowAtEnd = endSide == Interval.HighLow || endSide == Interval.BothLow;
                     }
 
                     // Member keys are added to keys here rather than in U, so G and O report group
@@ -432,7 +432,7 @@ namespace A {
 
             sbyte side = interval.Classify(center);
             Boundary startBoundary = new Boundary(interval.Start.T, interval.Start.R, side == Interval.LowHigh || side == Interval.BothLow);
-            Boundary endBoundary = new Boundary(interval.End.T, interval.End.R, side == Interval.HighLow || side == Interval.LowHigh);
+            Boundary endBoundary = new Boundary(interval.End.T, interval.End.R, side == Interval.HighLow || side == Interval.BothLow);
             QEE cell = line.LE;
             Boundary current = (Boundary) cell.K;
             double track = current.V;
