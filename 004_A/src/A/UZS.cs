@@ -608,9 +608,8 @@ namespace A
 							factor = 1d / length;
 							break;
 						default:
-							// The default branch raises to the within-group exponent even when the
-							// cross-group exponent selected it.
-							factor = JJS.S(distance / length, this.exponent) / distance;
+							// The default branch raises to the selected exponent.
+							factor = JJS.S(distance / length, usedExponent) / distance;
 							break;
 					}
 					force.U(dx * factor, dy * factor, dz * factor);
