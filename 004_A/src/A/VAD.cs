@@ -187,9 +187,9 @@ namespace A
 			}
 			// Starts at double.MinValue so the first occupied line compared can never fail.
 			double lastMax = double.MinValue;
-			// Index 0 is never compared, so the first occupied line does not set lastMax; an
+			// Every line from index 0 is compared, so the first occupied line sets lastMax; an
 			// overlap is a later occupied line that starts before the previous occupied line ends.
-			for (int i = 1; i < lines.Length; i++)
+			for (int i = 0; i < lines.Length; i++)
 			{
 				if (minCoordinates[i] < double.MaxValue)
 				{
