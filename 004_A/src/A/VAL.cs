@@ -91,6 +91,7 @@ namespace A {
             zaldaNia.jalsaTro.Algorithms.Graph graph = O();
             graph.UA();
             this.faceToNode.Z();
+            this.primalToDualEdge = UZL.W();
             // Every face gets its node before any dual edge is built, because the second pass
             // looks up the node of the opposite face.
             for (GAL faces = primal.F(); faces.Q; faces.P()) {
