@@ -49,6 +49,8 @@ namespace A {
     private void Prepare(A.WEN graph) {
       this.currentGraph=graph;
       this.graphListener=null;
+      this.updater=null;
+      this.evaluator=null;
       if (graph is AEN) {
         AEN copiedGraph=(AEN)graph;
         ZA structure=copiedGraph.MK;
