@@ -229,7 +229,7 @@ namespace A
 			// rewritten in place while the nodes are processed in ascending layer order.
 			max = CompactLayers((zaldaNia.jalsaTro.Algorithms.Graph) graph, (OBE) layers, (GBE) layers);
 			hider.Q();
-			return max + 1;
+			return max;
 		}
 		
 		/// <summary>
