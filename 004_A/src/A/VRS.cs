@@ -563,13 +563,14 @@ namespace A
 					}
 					KSE source = GetMapped(sourceData.node);
 					if (targetData.node == null) {
+						if (source.OE(root) == null) {
+							constraintEdges.U(mainGraph.ZE(source, root), other.IsConstraintEdge(edge));
+						}
 						continue;
 					}
 					KSE mappedTarget = GetMapped(targetData.node);
 					if (source.OE(mappedTarget) == null) {
 						constraintEdges.U(mainGraph.ZE(source, mappedTarget), other.IsConstraintEdge(edge));
-					} else if (source.OE(root) == null) {
-						constraintEdges.U(mainGraph.ZE(source, root), other.IsConstraintEdge(edge));
 					}
 				}
 				if (order.Length < mainGraph.BS) {
@@ -1057,6 +1058,9 @@ namespace A
 							minRangeLayer = maxRangeLayer = layerConstraint.RE;
 						} else {
 							KIE.RIE range = layerConstraint.TE(layers.R(nodeData.M).V);
+							if (range == null) {
+								continue;
+							}
 							minRangeLayer = range.S();
 							maxRangeLayer = range.P();
 						}
