@@ -347,11 +347,11 @@ namespace A
 			return ((node != null) && node.Q());
 		}
 		/// <summary>
-		/// A null child yields false here, so callers never treat a missing child as black.
+		/// A null child yields true here, so callers treat a missing child as black.
 		/// </summary>
 		private static bool IsBlack(HAC node)
 		{
-			return ((node != null) && node.L());
+			return ((node == null) || node.L());
 		}
 		public virtual void S(HAC S, bool P)
 		{
@@ -622,16 +622,17 @@ namespace A
 			return null;
 		}
 		/// <summary>
-		/// Reads V from the node after deletion; when the node had two children its fields were
-		/// overwritten with the successor's, so the value returned is the successor's.
+		/// Reads V from the node before deletion, since a node with two children has its fields
+		/// overwritten with the successor's.
 		/// </summary>
 		public override object J(object S)
 		{
 			HAC node = this.S(S);
 			if (node != null)
 			{
+				object value = node.V;
 				IE(node);
-				return node.V;
+				return value;
 			}
 			return null;
 		}
@@ -986,7 +987,7 @@ namespace A
 				{
 					throw new InvalidOperationException("Iterator not moved yet or current item already removed");
 				}
-				owner.IE(current);
+				owner.IE(owner.S(current.F) ?? current);
 				currentRemoved = true;
 			}
 			bool currentRemoved;
