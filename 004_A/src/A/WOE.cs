@@ -1226,8 +1226,8 @@ namespace A {
                 double origin = horizontal ? gridOrigin.T : gridOrigin.R;
                 // Chooses the grid line nearest to the center and returns its signed offset. A tie
                 // goes to the line above. Example: spacing 10, origin 0, value 23 gives -3.
-                double below = Math.Floor((value - origin) / gridSpacing) * gridSpacing - value;
-                double above = Math.Ceiling((value - origin) / gridSpacing) * gridSpacing - value;
+                double below = Math.Floor((value - origin) / gridSpacing) * gridSpacing + origin - value;
+                double above = Math.Ceiling((value - origin) / gridSpacing) * gridSpacing + origin - value;
                 if (Math.Abs(below) < Math.Abs(above)) {
                     return below;
                 } else {
