@@ -90,6 +90,8 @@ namespace A
 
 				private RQD tasks;
 
+				private System.Exception failure;
+
 				public ThreadPoolRunner()
 				{
 				}
@@ -99,12 +101,17 @@ namespace A
 					// The workers remove items from this RQD, not from I.
 					RQD pending = new RQD((YQD)I);
 					this.tasks = pending;
+					this.failure = null;
 					int maxWorkerThreads;
 					int maxCompletionPortThreads;
 					System.Threading.ThreadPool.GetMaxThreads(out maxWorkerThreads, out maxCompletionPortThreads);
 					// One worker per item, capped at 64 because WaitHandle.WaitAll accepts at most
 					// 64 handles. For example, 10 items give 10 workers and 500 items give 64.
 					int workerCount = System.Math.Min(pending.Count, 64);
+					if (workerCount == 0)
+					{
+						return;
+					}
 					System.Collections.Generic.List<System.Threading.WaitHandle> handles = new System.Collections.Generic.List<System.Threading.WaitHandle>(workerCount);
 					System.Collections.Generic.List<ThreadPoolRunner.WorkerState> workers = new System.Collections.Generic.List<ThreadPoolRunner.WorkerState>(workerCount);
 					int created = 0;
@@ -165,6 +172,10 @@ namespace A
 						// kept as the inner exception.
 						throw new System.Exception("Thread interrupted!", innerException);
 					}
+					if (this.failure != null)
+					{
+						throw this.failure;
+					}
 				}
 
 				/// <summary>
@@ -223,10 +234,14 @@ namespace A
 							task.T();
 						}
 					}
+					catch (System.Exception e)
+					{
+						System.Threading.Interlocked.CompareExchange(ref this.failure, e, null);
+					}
 					finally
 					{
 						// Set in a finally block so WaitAll still returns when an item throws. The
-						// exception then escapes on the pool thread.
+						// first exception is kept and rethrown to the caller of Q.
 						worker.Handle().Set();
 					}
 				}
