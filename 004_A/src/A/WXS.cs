@@ -127,9 +127,9 @@ namespace A
       {
         graph.OE(edges.PE);
       }
-      // After every edge is unhidden, the planar edges are hidden, so the graph shows only the
-      // edges the planarizer left out.
-      for (edges = planarEdges.DS(); edges.O; edges.G())
+      // After every edge is unhidden, the removed edges are hidden, so the graph shows only the
+      // edges the planarizer kept.
+      for (edges = removedEdges.DS(); edges.O; edges.G())
       {
         graph.YE(edges.PE);
       }
