@@ -68,7 +68,7 @@ namespace A
 					nodes.Q();
 				}
 			}
-			VMC core = LH;
+			VMC core = zw.LH;
 			// The wrapper runs the current core layout, hiding the marked edges around it when
 			// requested.
 			UFC wrapper = new HidingStage(this, addedEdgeMap, core);
