@@ -150,10 +150,10 @@ namespace A
 				ratio = 1d / aspectRatio;
 			}
 			ZR box = graph.FO();
-			// The current ratio is height to width of the drawing's bounds, compared against the
+			// The current ratio is width to height of the drawing's bounds, compared against the
 			// desired ratio. Wrapping only happens when a fixed width is requested or the desired
 			// ratio is below it.
-			double currentRatio = (double) box.Q / box.O;
+			double currentRatio = (double) box.O / box.Q;
 			IComparer comparer = new EventComparer();
 			if (useFixedWidth || ratio < currentRatio)
 			{
@@ -726,7 +726,7 @@ namespace A
 						stripWidth = Math.Max(width - usedChannel - channel, 100d);
 						// The strip is widened to reach past the end of the current event plus
 						// one, so the element starting here fits into a single strip.
-						stripWidth = Math.Max(stripWidth, stripStart - sweepEvent.End + 1d);
+						stripWidth = Math.Max(stripWidth, sweepEvent.End - stripStart + 1d);
 						strip.ActiveEdges = stripEdges;
 						strip.CutX = lastX;
 						strip = StartNextStrip(strip, strips, activeEdges, lastX);
@@ -778,7 +778,7 @@ namespace A
 					object other;
 					if (edgeEvent.Type == EdgeEvent.SourceType)
 					{
-						other = path.QE(1);
+						other = path.QE(edgeEvent.Index + 1);
 					}
 					else
 					{
