@@ -34,7 +34,7 @@ namespace A
 		}
 
 		/// <summary>
-		/// Fits all node centers into the bounds, first by scaling around the box origin and then
+		/// Fits all node centers into the bounds, first by scaling around the box center and then
 		/// by shifting.
 		/// </summary>
 		internal virtual void S(OQM context, ZOM graph)
@@ -64,14 +64,16 @@ namespace A
 			KX box = this.G(context, graph);
 			double halfWidth = this.bounds.L / 2;
 			double halfHeight = this.bounds.SG / 2;
+			double boxCenterX = box.EG + box.L / 2;
+			double boxCenterY = box.UG + box.SG / 2;
 			double scaleX = 1;
 			double scaleY = 1;
 			FGG scaleCursor = nodes.OM();
 			while (scaleCursor.Z)
 			{
 				ZOM.COM node = graph.G(scaleCursor.HG);
-				double distanceX = System.Math.Abs(box.EG - node.EG());
-				double distanceY = System.Math.Abs(box.UG - node.UG());
+				double distanceX = System.Math.Abs(boxCenterX - node.EG());
+				double distanceY = System.Math.Abs(boxCenterY - node.UG());
 				double spaceX = halfWidth - node.VG() / 2;
 				double spaceY = halfHeight - node.FG() / 2;
 
@@ -84,11 +86,11 @@ namespace A
 			// Positions are only shrunk and never enlarged.
 			if (scaleX < 1 || scaleY < 1)
 			{
-				this.S(context, graph, box.EG, box.UG, scaleX, scaleY);
+				this.S(context, graph, boxCenterX, boxCenterY, scaleX, scaleY);
 			}
 			box = this.G(context, graph);
-			double offsetX = this.bounds.EG - box.EG;
-			double offsetY = this.bounds.UG - box.UG;
+			double offsetX = (this.bounds.EG + halfWidth) - (box.EG + box.L / 2);
+			double offsetY = (this.bounds.UG + halfHeight) - (box.UG + box.SG / 2);
 			// No shift is needed when the bounds already contain the box.
 			if (this.bounds.P(box))
 			{
