@@ -315,10 +315,10 @@ namespace A
 			{
 				KSE next = layer[positionInLayer[last.U] + 1];
 				XLE.Block nextBlock = blockOf[next.U];
-				// Two blocks merge only when they already sit closer than ES and the left one
+				// Two blocks merge only when they already sit no further apart than ES and the left one
 				// wants to move right at least as much as the right one, since moving them apart
 				// would overlap them.
-				if (this.Gap(last, next) < ES && block.AverageShift() >= nextBlock.AverageShift())
+				if (this.Gap(last, next) <= ES && block.AverageShift() >= nextBlock.AverageShift())
 				{
 					merged = true;
 					JU nodeCursor = nextBlock.nodes.JE();
