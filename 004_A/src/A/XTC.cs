@@ -44,7 +44,7 @@ namespace A
                     // With the option set, boxes lying entirely inside the node bounds are not
                     // registered.
                     if (skipContainedBoxes
-                        && nodeBounds.R <= box.S && nodeBounds.R + nodeBounds.F >= box.KS + box.HE
+                        && nodeBounds.R <= box.KS && nodeBounds.R + nodeBounds.F >= box.KS + box.HE
                         && nodeBounds.K <= box.FS && nodeBounds.K + nodeBounds.V >= box.FS + box.UE)
                         continue;
                     AY enlargedBox = Enlarge(box);
