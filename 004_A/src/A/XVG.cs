@@ -114,6 +114,7 @@ namespace A
 			zaldaNia.jalsaTro.Algorithms.Graph dualGraph = this.Z();
 			dualGraph.RG();
 			this.faceToDualNode.J();
+			this.primalToDualEdge = VAT.S();
 			QVG faces = this.primalEmbedding.M();
 			while (faces.V)
 			{
