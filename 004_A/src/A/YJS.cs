@@ -286,6 +286,8 @@ namespace A
 				minY = value;
 				if (y < value)
 				{
+					bounds = null;
+					location = null;
 					y = value;
 				}
 			}
