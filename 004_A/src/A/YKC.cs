@@ -352,7 +352,7 @@ namespace A
 				{
 					num[0]++;
 				}
-				if (targetCandidate.D(MME.P))
+				if (targetCandidate.D(MME.T))
 				{
 					num[1]++;
 				}
