@@ -451,7 +451,7 @@ namespace A
 						portCalculator.S(graph, edge, ((sbyte) 0), extents, true, sourcePoint.S < targetPoint.S);
 					}
 					var style = layerData.L(edge).Z;
-					var segment = channels.S((object) edge, this.defaultThickness, distance, distance, extents[0], extents[1], sourcePoint.S, !above, targetPoint.S, !above, !this.HasPlainRouting(layerData, edge), style.W);
+					var segment = channels.S((object) edge, this.defaultThickness, distance, distance, extents[0], extents[1], sourcePoint.S, !above, targetPoint.S, !above, !this.HasPlainRouting(layerData, edge), style == null ? 0d : style.W);
 					if (above)
 					{
 						segment.G = lowerBound;
@@ -583,7 +583,7 @@ namespace A
 					minY = System.Math.Min(minY, System.Math.Min(secondY + secondOffset, firstY + firstOffset));
 					maxY = System.Math.Max(maxY, System.Math.Max(secondY + secondOffset, firstY + firstOffset));
 					var style = layerData.L(edge).Z;
-					var bendSize = style.W / SquareRootOfTwo;
+					var bendSize = style == null ? 0d : style.W / SquareRootOfTwo;
 					var margin = this.HasPlainRouting(layerData, edge) ? 0d : bendSize;
 					channels.S((object) edge, thickness, System.Math.Max(distance, insetsB.S) + margin, System.Math.Max(distance, insetsA.S) + margin, firstY + firstOffset, true, secondY + secondOffset, false, false, 0d);
 					if (style != null)
@@ -614,7 +614,7 @@ namespace A
 					minY = System.Math.Min(minY, System.Math.Min(firstY + firstOffset, secondY + secondOffset));
 					maxY = System.Math.Max(maxY, System.Math.Max(firstY + firstOffset, secondY + secondOffset));
 					var style = layerData.L(edge).Z;
-					var bendSize = style.W / SquareRootOfTwo;
+					var bendSize = style == null ? 0d : style.W / SquareRootOfTwo;
 					var margin = this.HasPlainRouting(layerData, edge) ? 0d : bendSize;
 					channels.S((object) edge, thickness, System.Math.Max(distance, insetsA.S) + margin, System.Math.Max(distance, insetsB.S) + margin, firstY + firstOffset, true, secondY + secondOffset, false, false, 0d);
 					if (style != null)
