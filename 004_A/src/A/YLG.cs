@@ -245,7 +245,16 @@ namespace A
 					{
 						throw new ArithmeticException("Edge weight between " + source + " and " + target + " overflows double");
 					}
-					tentativeDistance.Z(target, weights.O(edge));
+					double oldDistance = tentativeDistance.O(target);
+					if (Math.Abs(weights.O(edge) - oldDistance) >= epsilon)
+					{
+						if (weights.O(edge) > oldDistance)
+						{
+							continue;
+						}
+						tentativeDistance.Z(target, weights.O(edge));
+						((BGM)predecessors.J(target)).Clear();
+					}
 					if (queue.I(target))
 					{
 						queue.P(target, tentativeDistance.O(target));
@@ -263,7 +272,16 @@ namespace A
 					for (OSG edge = source.OG; edge != null; edge = edge.TG)
 					{
 						VMG neighbour = edge.Z;
-						tentativeDistance.Z(neighbour, weights.O(edge));
+						double oldDistance = tentativeDistance.O(neighbour);
+						if (Math.Abs(weights.O(edge) - oldDistance) >= epsilon)
+						{
+							if (weights.O(edge) > oldDistance)
+							{
+								continue;
+							}
+							tentativeDistance.Z(neighbour, weights.O(edge));
+							((BGM)predecessors.J(neighbour)).Clear();
+						}
 						if (queue.I(neighbour))
 						{
 							queue.P(neighbour, tentativeDistance.O(neighbour));
