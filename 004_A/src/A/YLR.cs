@@ -554,6 +554,7 @@ namespace A
             }
             finally
             {
+                Cleanup(graph);
                 graph.ML(HKL.S);
                 graph.ML(HKL.L);
                 graph.ML(HKL.R);
@@ -574,7 +575,6 @@ namespace A
                 {
                     graph.WL(HKL.U, insetsProvider);
                 }
-                Cleanup(graph);
             }
 
             // Hidden groups are unhidden before the created ones are removed, so removal works on
@@ -627,9 +627,9 @@ namespace A
             sourcePortConstraints = graph.RL();
             targetPortConstraints = graph.RL();
 
-            if (layouter is BUR && membersOrder != 0)
+            if (PO is BUR && membersOrder != 0)
             {
-                orderConstraints = ((BUR)layouter).SD(graph);
+                orderConstraints = ((BUR)PO).SD(graph);
             }
 
             CreateGenerationGroups(graph, generationLayouter);
@@ -1323,7 +1323,12 @@ namespace A
                 // second pass.
                 graph.WL(HKL.U, owner.groupInsets);
 
-                BUR coreLayouter = (BUR)sourcePoints.IT;
+                PLR coreStage = sourcePoints.IT;
+                if (coreStage is RCR)
+                {
+                    coreStage = ((RCR)coreStage).IT;
+                }
+                BUR coreLayouter = (BUR)coreStage;
                 // Second pass keeps current order from the first pass, and the layouter mode is
                 // reset afterwards.
                 coreLayouter.OD = UUR.R;
