@@ -127,9 +127,9 @@ namespace A
 					}
 				}
 				source = WithType(source, ToIndex(dirSrc));
-				// The target point is rebuilt from the source point, so its position and other
-				// data come from the source.
-				target = WithType(source, ToIndex(dirTgt));
+				// The target point is rebuilt from the target point, so its position and other
+				// data are kept.
+				target = WithType(target, ToIndex(dirTgt));
 			}
 
 			// Both lists are cleared and end up holding exactly one point each.
