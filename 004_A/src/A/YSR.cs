@@ -1059,8 +1059,8 @@ namespace A {
 					else
 					{
 						SavePositions(best);
+						count = current;
 					}
-					count = current;
 				}
 
 				RestorePositions(best);
@@ -1175,7 +1175,7 @@ namespace A {
 							{
 								// Only es is changed here. ApplyPositions below reorders the
 								// lists, and this needs positions to stay unique within a layer.
-								es[current.Z] = positions[reference.Z];
+								MovePosition(current, positions[reference.Z]);
 							}
 							current = current.KR.Q;
 							column--;
@@ -1289,7 +1289,7 @@ namespace A {
 						{
 							if (positions[current.Z] != positions[reference.Z])
 							{
-								es[current.Z] = positions[reference.Z];
+								MovePosition(current, positions[reference.Z]);
 							}
 							current = current.OR.P;
 							column--;
@@ -1310,6 +1310,26 @@ namespace A {
 		{
 			// Positive when the first node lies in a later layer. Example: layers 5 and 2 give 3.
 			return layering.F(first) - layering.F(second);
+		}
+
+		// exchanges the position of the node with the node at the given position in its layer
+		private void MovePosition(VAR node, int position)
+		{
+			FXR layer = XR[layering.F(node)];
+			if (position < 0 || position >= layer.Count)
+			{
+				return;
+			}
+			for (GRR cell = layer.WR; cell != null; cell = cell.U())
+			{
+				VAR other = (VAR) cell.M;
+				if (es[other.Z] == position)
+				{
+					es[other.Z] = es[node.Z];
+					es[node.Z] = position;
+					return;
+				}
+			}
 		}
 
 		// maps the edges of chains leaving a node with more than one free chain to that node
