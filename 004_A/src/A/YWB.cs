@@ -70,12 +70,14 @@ namespace A {
 
         /// <summary>
         /// The floor only ever rises, and if it rises above y then y is pushed up to it. Bounds and
-        /// centre are not cleared here, so cached values can still show the old y.
+        /// centre are cleared when y moves, so cached values follow the new y.
         /// </summary>
         public virtual void P(double value) {
             if (lowerBound < value) {
                 lowerBound = value;
                 if (y < value) {
+                    bounds = null;
+                    center = null;
                     y = value;
                 }
             }
