@@ -227,9 +227,18 @@ namespace A
                     KSE target = outEdge.G;
                     double weight = YXE.S(weights, outEdge);
                     YXE.S(weight, target);
-                    distance.O(target, weight);
-                    YXE.S(queue, target, weight);
-                    ((IES)predecessors.Q(target)).M(source);
+                    if (System.Math.Abs(weight - distance.D(target)) < tf)
+                    {
+                        ((IES)predecessors.Q(target)).M(source);
+                    }
+                    else if (weight < distance.D(target))
+                    {
+                        distance.O(target, weight);
+                        YXE.S(queue, target, weight);
+                        IES targetPredecessors = (IES)predecessors.Q(target);
+                        targetPredecessors.Clear();
+                        targetPredecessors.M(source);
+                    }
                     outEdge = outEdge.SE;
                 }
                 if (!directed)
@@ -240,9 +249,18 @@ namespace A
                         KSE origin = inEdge.O;
                         double weight = YXE.S(weights, inEdge);
                         YXE.S(weight, origin);
-                        distance.O(origin, weight);
-                        YXE.S(queue, origin, weight);
-                        ((IES)predecessors.Q(origin)).M(source);
+                        if (System.Math.Abs(weight - distance.D(origin)) < tf)
+                        {
+                            ((IES)predecessors.Q(origin)).M(source);
+                        }
+                        else if (weight < distance.D(origin))
+                        {
+                            distance.O(origin, weight);
+                            YXE.S(queue, origin, weight);
+                            IES originPredecessors = (IES)predecessors.Q(origin);
+                            originPredecessors.Clear();
+                            originPredecessors.M(source);
+                        }
                         inEdge = inEdge.CE;
                     }
                 }
@@ -564,11 +582,22 @@ namespace A
                     {
                         throw new System.ArithmeticException("Edge weight between " + source + " and " + target + " overflows double");
                     }
-                    distance.O(target, YXE.S(weights, outEdge));
-                    YXE.S(queue, target, distance.D(target));
-                    IES targetPredecessors = (IES)predecessors.Q(target);
-                    targetPredecessors.M(outEdge);
-                    predecessors.H(target, targetPredecessors);
+                    double weight = YXE.S(weights, outEdge);
+                    if (System.Math.Abs(weight - distance.D(target)) < tolerance)
+                    {
+                        IES targetPredecessors = (IES)predecessors.Q(target);
+                        targetPredecessors.M(outEdge);
+                        predecessors.H(target, targetPredecessors);
+                    }
+                    else if (weight < distance.D(target))
+                    {
+                        distance.O(target, weight);
+                        YXE.S(queue, target, weight);
+                        IES targetPredecessors = (IES)predecessors.Q(target);
+                        targetPredecessors.Clear();
+                        targetPredecessors.M(outEdge);
+                        predecessors.H(target, targetPredecessors);
+                    }
                     outEdge = outEdge.SE;
                 }
                 if (!directed)
@@ -577,11 +606,22 @@ namespace A
                     while (inEdge != null)
                     {
                         KSE origin = inEdge.O;
-                        distance.O(origin, YXE.S(weights, inEdge));
-                        YXE.S(queue, origin, distance.D(origin));
-                        IES originPredecessors = (IES)predecessors.Q(origin);
-                        originPredecessors.M(inEdge);
-                        predecessors.H(origin, originPredecessors);
+                        double weight = YXE.S(weights, inEdge);
+                        if (System.Math.Abs(weight - distance.D(origin)) < tolerance)
+                        {
+                            IES originPredecessors = (IES)predecessors.Q(origin);
+                            originPredecessors.M(inEdge);
+                            predecessors.H(origin, originPredecessors);
+                        }
+                        else if (weight < distance.D(origin))
+                        {
+                            distance.O(origin, weight);
+                            YXE.S(queue, origin, weight);
+                            IES originPredecessors = (IES)predecessors.Q(origin);
+                            originPredecessors.Clear();
+                            originPredecessors.M(inEdge);
+                            predecessors.H(origin, originPredecessors);
+                        }
                         inEdge = inEdge.CE;
                     }
                 }
@@ -920,11 +960,22 @@ namespace A
                     {
                         throw new System.ArithmeticException("Edge weight between " + source + " and " + target + " overflows double");
                     }
-                    distance.O(target, YXE.S(weights, outEdge));
-                    YXE.S(queue, target, distance.D(target));
-                    IES targetPredecessors = (IES)predecessors.Q(target);
-                    targetPredecessors.M(outEdge);
-                    predecessors.H(target, targetPredecessors);
+                    double weight = YXE.S(weights, outEdge);
+                    if (System.Math.Abs(weight - distance.D(target)) < tolerance)
+                    {
+                        IES targetPredecessors = (IES)predecessors.Q(target);
+                        targetPredecessors.M(outEdge);
+                        predecessors.H(target, targetPredecessors);
+                    }
+                    else if (weight < distance.D(target))
+                    {
+                        distance.O(target, weight);
+                        YXE.S(queue, target, weight);
+                        IES targetPredecessors = (IES)predecessors.Q(target);
+                        targetPredecessors.Clear();
+                        targetPredecessors.M(outEdge);
+                        predecessors.H(target, targetPredecessors);
+                    }
                     outEdge = outEdge.SE;
                 }
                 if (!directed)
@@ -933,11 +984,22 @@ namespace A
                     while (inEdge != null)
                     {
                         KSE origin = inEdge.O;
-                        distance.O(origin, YXE.S(weights, inEdge));
-                        YXE.S(queue, origin, distance.D(origin));
-                        IES originPredecessors = (IES)predecessors.Q(origin);
-                        originPredecessors.M(inEdge);
-                        predecessors.H(origin, originPredecessors);
+                        double weight = YXE.S(weights, inEdge);
+                        if (System.Math.Abs(weight - distance.D(origin)) < tolerance)
+                        {
+                            IES originPredecessors = (IES)predecessors.Q(origin);
+                            originPredecessors.M(inEdge);
+                            predecessors.H(origin, originPredecessors);
+                        }
+                        else if (weight < distance.D(origin))
+                        {
+                            distance.O(origin, weight);
+                            YXE.S(queue, origin, weight);
+                            IES originPredecessors = (IES)predecessors.Q(origin);
+                            originPredecessors.Clear();
+                            originPredecessors.M(inEdge);
+                            predecessors.H(origin, originPredecessors);
+                        }
                         inEdge = inEdge.CE;
                     }
                 }
