@@ -309,9 +309,8 @@ namespace A
 			
 			public virtual void EE(ABE[] parts, ABE edge)
 			{
-				// A merged edge takes the first piece itself as its value, not the value stored
-				// for that piece.
-				this.S.H(edge, parts[0]);
+				// A merged edge takes the value stored for the first piece.
+				this.S.H(edge, this.S.Q(parts[0]));
 			}
 			
 			public virtual void SE(ABE edge, ZSC[] first, ZSC[] second)
@@ -342,7 +341,7 @@ namespace A
 			
 			public virtual void EE(ABE[] parts, ABE edge)
 			{
-				this.S.H(edge, parts[0]);
+				this.S.H(edge, this.S.Q(parts[0]));
 			}
 			
 			public virtual void SE(ABE edge, ZSC[] first, ZSC[] second)
