@@ -29,8 +29,9 @@ namespace A
 		/// Clears the tree.
 		public virtual void R()
 		{
-			// size is not reset here, so F() still gives the old count after a clear.
+			// size is reset here, so F() gives zero after a clear.
 			root = null;
+			size = 0;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
