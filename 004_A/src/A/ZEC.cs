@@ -784,7 +784,7 @@ namespace A
                     double currentY = y1;
                     // The y value where the line crosses the next column boundary. Starting from
                     // the exact start point avoids cumulative rounding from the cell origin.
-                    double nextY = (System.Math.Floor(x1 / cellSize) + 1.0 - startX) * slope + y1;
+                    double nextY = ((startX + 1.0) * cellSize - x1) * slope + y1;
                     double stepY = cellSize * slope;
                     for (int x = startX; x < endX; x++)
                     {
@@ -807,7 +807,7 @@ namespace A
                 {
                     double slope = dy / dx;
                     double currentY = y2;
-                    double nextY = (System.Math.Floor(x2 / cellSize) + 1.0 - endX) * slope + y2;
+                    double nextY = ((endX + 1.0) * cellSize - x2) * slope + y2;
                     double stepY = cellSize * slope;
                     for (int x = endX; x < startX; x++)
                     {
@@ -831,7 +831,7 @@ namespace A
                 {
                     double slope = dx / dy;
                     double currentX = x1;
-                    double nextX = (System.Math.Floor(y1 / cellSize) + 1.0 - startY) * slope + x1;
+                    double nextX = ((startY + 1.0) * cellSize - y1) * slope + x1;
                     double stepX = cellSize * slope;
                     for (int y = startY; y < endY; y++)
                     {
@@ -852,7 +852,7 @@ namespace A
                 {
                     double slope = dx / dy;
                     double currentX = x2;
-                    double nextX = (System.Math.Floor(y2 / cellSize) + 1.0 - endY) * slope + x2;
+                    double nextX = ((endY + 1.0) * cellSize - y2) * slope + x2;
                     double stepX = cellSize * slope;
                     for (int y = endY; y < startY; y++)
                     {
