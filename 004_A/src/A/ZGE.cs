@@ -62,6 +62,6 @@ internal virtual MYE FindEdgeRouter(){YCE layouter=AV;while(layouter is EZE){if(
 /// <summary>
 /// Replacing AV in the constructor means creating a probe changes the owner until RF is called.
 /// </summary>
-internal class CanLayoutProbe:JG{internal YCE originalCoreLayouter;internal EZE owner;internal bool canLayout=true;internal CanLayoutProbe(EZE layouter){originalCoreLayouter=layouter.AV;owner=layouter;layouter.AV=this;}public override void PF(FZE graph){if(!AV.RF(graph)){this.canLayout=false;}}public override bool RF(FZE graph){owner.AV=originalCoreLayouter;return this.canLayout;}}
+internal class CanLayoutProbe:JG{internal YCE originalCoreLayouter;internal EZE owner;internal bool canLayout=true;internal CanLayoutProbe(EZE layouter){originalCoreLayouter=layouter.AV;owner=layouter;layouter.AV=this;}public override void PF(FZE graph){if(!originalCoreLayouter.RF(graph)){this.canLayout=false;}}public override bool RF(FZE graph){owner.AV=originalCoreLayouter;return this.canLayout;}}
 private sealed class GridEdgeFilter:PO{private readonly sbyte mode;private readonly OBE originalFilter;private readonly OBE nodeFilter;private readonly IEE gridNodes;public GridEdgeFilter(sbyte mode,OBE originalFilter,OBE nodeFilter,IEE gridNodes){this.mode=mode;this.originalFilter=originalFilter;this.nodeFilter=nodeFilter;this.gridNodes=gridNodes;}
 public override bool M(object item){ABE edge=(ABE)item;if(mode==2&&!originalFilter.M(edge)){return false;}if(mode==4){return nodeFilter.M(edge.O)||nodeFilter.M(edge.G);}return !gridNodes.M(edge.O);}}}}
