@@ -172,7 +172,7 @@ namespace A
 				double dx = position.S - center.S;
 				double dy = position.P - center.P;
 				double distance = System.Math.Abs(dx);
-				// When the x distance is 0 neither coordinate changes, including y.
+				// When the x distance is 0 the x coordinate does not change.
 				if (distance != 0)
 				{
 					double newDistance;
@@ -193,9 +193,13 @@ namespace A
 						}
 					}
 					position.S = center.S + ((((dx > 0) ? (newDistance) : (-newDistance))));
-					// The y distance is weighted by yFactor before the curve, but the result is
-					// not divided by it again.
-					distance = System.Math.Abs(dy) * yFactor;
+				}
+				// The y distance is weighted by yFactor before the curve, and the result is
+				// divided by it again.
+				distance = System.Math.Abs(dy) * yFactor;
+				if (distance != 0)
+				{
+					double newDistance;
 					if (distance < innerDistance)
 					{
 						newDistance = distance * factor;
@@ -211,7 +215,7 @@ namespace A
 							newDistance = outerOffset + distance - outerDistance;
 						}
 					}
-					position.P = center.P + ((((dy > 0) ? (newDistance) : (-newDistance))));
+					position.P = center.P + ((((dy > 0) ? (newDistance) : (-newDistance)))) / yFactor;
 				}
 			}
 		}
