@@ -121,6 +121,7 @@ namespace A {
       while (cursor.Z) {
         VMG node = cursor.HG;
         ZOM.COM info = (ZOM.COM) nodeDataMap.J(node);
+        bool created = info == null;
         if (info == null) {
           info = S(node);
           nodeDataMap.D(node,info);
@@ -132,14 +133,17 @@ namespace A {
         heatSum += heat;
         heatSquareSum += heat*heat;
         RBM position = info.WG();
-        positionSum.D(position);
-        double x = position.V();
-        // The square sums are kept per axis, so each coordinate is squared and added separately.
-        positionSquareSum.SG(positionSquareSum.V()+x*x);
-        double y = position.J();
-        positionSquareSum.GG(positionSquareSum.J()+y*y);
-        double z = position.Q();
-        positionSquareSum.MG(positionSquareSum.Q()+z*z);
+        // A node created just above has already added its position through its constructor.
+        if (!created) {
+          positionSum.D(position);
+          double x = position.V();
+          // The square sums are kept per axis, so each coordinate is squared and added separately.
+          positionSquareSum.SG(positionSquareSum.V()+x*x);
+          double y = position.J();
+          positionSquareSum.GG(positionSquareSum.J()+y*y);
+          double z = position.Q();
+          positionSquareSum.MG(positionSquareSum.Q()+z*z);
+        }
         cursor.R();
       }
       // Recomputed last, once movableNodeCount and heatSum hold their new values.
