@@ -204,6 +204,11 @@ namespace A
 			}
 			int count = openCandidates.Count;
 			int size = count + 1;
+			if (accumulatedCosts.Length < size)
+			{
+				accumulatedCosts = new double[size];
+				segmentCosts = new double[size];
+			}
 			JVC.P(accumulatedCosts, 0d);
 			CW[] extended = GetCandidateArray(size);
 			for (int i = 0; i < count; i++)
