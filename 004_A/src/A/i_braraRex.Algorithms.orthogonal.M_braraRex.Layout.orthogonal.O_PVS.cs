@@ -43,8 +43,8 @@ namespace A
                 ABE edge = yBE.PE;
                 // Both maps are filled before AV runs, because the inner layout reads them for
                 // every edge.
-                sourceConstraints.H(edge, DetermineConstraint(edge, true, oldSourceConstraints, targetConstraints, sourceCandidates, targetCandidates, S));
-                targetConstraints.H(edge, DetermineConstraint(edge, false, oldSourceConstraints, targetConstraints, sourceCandidates, targetCandidates, S));
+                sourceConstraints.H(edge, DetermineConstraint(edge, true, oldSourceConstraints, oldTargetConstraints, sourceCandidates, targetCandidates, S));
+                targetConstraints.H(edge, DetermineConstraint(edge, false, oldSourceConstraints, oldTargetConstraints, sourceCandidates, targetCandidates, S));
                 yBE.G();
             }
             AV.PF(S);
