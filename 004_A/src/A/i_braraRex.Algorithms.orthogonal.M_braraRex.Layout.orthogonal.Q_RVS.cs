@@ -19,13 +19,13 @@ namespace A
             IQE v = this.S.V;
             object candidate = this.S.F;
             ABE aBE = S.UC(this.S);
+            if (v == null)
+            {
+                return;
+            }
             if (!base.S())
             {
                 akt = v.O(this.S, S.JC(aBE), S.JC(aBE.O), S.JC(aBE.G));
-                return;
-            }
-            if (v == null)
-            {
                 return;
             }
             if (candidate == null)
