@@ -908,7 +908,7 @@ namespace A
 					double y = y1;
 					// This is the minor-axis position where the line reaches the right edge of the
 					// first column. Each later column adds cellWidth times the slope.
-					double nextY = (System.Math.Floor(x1 / cellWidth) + 1.0 - startX) * slope + y1;
+					double nextY = ((System.Math.Floor(x1 / cellWidth) + 1.0) * cellWidth - x1) * slope + y1;
 					for (int column = startX; column < endX; column++)
 					{
 						int row = MAC.S(System.Math.Floor(y / cellHeight));
@@ -933,7 +933,7 @@ namespace A
 					// When the segment runs right to left, the walk starts from the other endpoint
 					// so the loop still counts columns upward.
 					double y = y2;
-					double nextY = (System.Math.Floor(x2 / cellWidth) + 1.0 - endX) * slope + y2;
+					double nextY = ((System.Math.Floor(x2 / cellWidth) + 1.0) * cellWidth - x2) * slope + y2;
 					for (int column = endX; column < startX; column++)
 					{
 						int row = MAC.S(System.Math.Floor(y / cellHeight));
@@ -960,7 +960,7 @@ namespace A
 			if (startY <= endY)
 			{
 				double x = x1;
-				double nextX = (System.Math.Floor(y1 / cellHeight) + 1.0 - startY) * inverseSlope + x1;
+				double nextX = ((System.Math.Floor(y1 / cellHeight) + 1.0) * cellHeight - y1) * inverseSlope + x1;
 				for (int row = startY; row < endY; row++)
 				{
 					int column = MAC.S(System.Math.Floor(x / cellWidth));
@@ -983,7 +983,7 @@ namespace A
 			else
 			{
 				double x = x2;
-				double nextX = (System.Math.Floor(y2 / cellHeight) + 1.0 - endY) * inverseSlope + x2;
+				double nextX = ((System.Math.Floor(y2 / cellHeight) + 1.0) * cellHeight - y2) * inverseSlope + x2;
 				for (int row = endY; row < startY; row++)
 				{
 					int column = MAC.S(System.Math.Floor(x / cellWidth));
