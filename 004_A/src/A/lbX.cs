@@ -98,7 +98,7 @@ namespace A
 				double dx = point.S - this.center.bk;
 				double dy = point.afv - this.center.bn;
 				double distance = lD.lDX.lDC.Q(dx, 193, 197);
-				if (distance == 0d)
+				if (distance == 0d && dy == 0d)
 				{
 					return;
 				}
@@ -109,7 +109,7 @@ namespace A
 				point.S = this.center.bk + (dx > 0d ? scaled : -scaled);
 
 				distance = lD.lDX.lDC.Q(dy, 194, 198) * verticalScale;
-				scaled = Scale(distance);
+				scaled = Scale(distance) / verticalScale;
 				point.afv = this.center.bn + (dy > 0d ? scaled : -scaled);
 			}
 
