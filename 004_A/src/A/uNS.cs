@@ -293,7 +293,7 @@ namespace A
 				double d4 = graph.OC(kse);
 				double d5 = Angle(ry.S, ry.P, d3, d4, d, d2);
 				double d6 = S(ry.S, ry.P, d3, d4, d5);
-				if (d6 >= best)
+				if (assigned.M(kse) || d6 >= best)
 				{
 					continue;
 				}
