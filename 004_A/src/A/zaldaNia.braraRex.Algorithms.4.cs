@@ -320,10 +320,12 @@ namespace A
                     }
                     else
                     {
-                        // For every other edge, only the source port is mirrored here; its target
-                        // port is left as it is.
+                        // For every other edge, both the source port and the target port are
+                        // mirrored here.
                         IP port = edgeLayout.J;
                         edgeLayout.J = new IP(flipX ? -port.R : port.R, flipY ? -port.L : port.L);
+                        IP targetPort = edgeLayout.T;
+                        edgeLayout.T = new IP(flipX ? -targetPort.R : targetPort.R, flipY ? -targetPort.L : targetPort.L);
                     }
                     edgeCursor.P();
                 }
