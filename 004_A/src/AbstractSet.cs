@@ -89,10 +89,9 @@ internal abstract class AbstractSet : AbstractCollection, IEnumerable, ICollecti
             while (it.IsEnabled())
             {
                 object element = it.GetValue();
-                Remove(element);
-                // In this branch changed becomes true on any non-empty collection, even when none
-                // of its elements were in the set.
-                if (!changed)
+                bool removed = Remove(element);
+                // In this branch changed becomes true only when an element was actually removed.
+                if (removed && !changed)
                 {
                     changed = true;
                 }
