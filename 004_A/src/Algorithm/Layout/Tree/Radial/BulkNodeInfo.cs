@@ -80,6 +80,9 @@ namespace Algorithm.Layout.Tree.Radial
 			{
 				graph.UnhideEdge(ec.Edge);
 			}
+			// Hiding and unhiding edges may leave the face lists stale, so the faces are
+			// recalculated before they are used.
+			embedding.CalculateFaces();
 
 			faceLayers = embedding.CreateFaceMap();
 			for (FaceCursor fc = embedding.GetFaceCursor(); fc.Ok; fc.Next())
@@ -200,9 +203,6 @@ namespace Algorithm.Layout.Tree.Radial
 					setOriginalEdge(dualEdge, original);
 				}
 			}
-			// Hiding and unhiding edges may leave the face lists stale, so the faces are
-			// recalculated.
-			embedding.CalculateFaces();
 			// The edge was added to the caller's list at the start and is taken out again here.
 			hiddenEdges.Remove(edge);
 		}
@@ -355,11 +355,15 @@ namespace Algorithm.Layout.Tree.Radial
 			{
 				Node node = nc.Node;
 				int layer = -1;
-				for (NodeCursor pc = node.Predecessors(); pc.Ok; pc.Next())
+				for (EdgeCursor pc = node.InEdges(); pc.Ok; pc.Next())
 				{
+					if (!filter.GetBool(pc.Edge))
+					{
+						continue;
+					}
 					// In topological order every predecessor already has its final layer, giving
 					// the longest path length.
-					layer = Math.Max(layer, layerMap.GetInt(pc.Node));
+					layer = Math.Max(layer, layerMap.GetInt(pc.Edge.Source));
 				}
 				layerMap.SetInt(node, layer + 1);
 				max = Math.Max(max, layer + 1);
