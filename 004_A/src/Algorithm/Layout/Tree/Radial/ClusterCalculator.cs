@@ -144,6 +144,7 @@ namespace Algorithm.Layout.Tree.Radial
 				last = crossing;
 			}
 
+			graph.HideEdge(edge);
 			Edge lastEdge = graph.CreateEdge(last, target);
 			path.Add(lastEdge);
 			embedding.InsertEdge(face, lastEdge, predecessor, successor);
