@@ -343,7 +343,7 @@ int current = distanceMatrix.R(source.S(), target.S());
 if (current == Infinity)
 {
 OXR edge = graph.GR(source.M(), target.M());
-distanceMatrix.R(source.S(), target.S(), 1);
+distanceMatrix.R(source.S(), target.S(), (distanceMatrix.R(source.S(), first.S()) + distanceMatrix.R(second.S(), target.S())) + 1);
 SetExtraDistance(edge, 0);
 }
 else
