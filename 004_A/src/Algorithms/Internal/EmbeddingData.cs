@@ -547,7 +547,7 @@ namespace Algorithms.Internal
 
         /// <summary>
         /// Rebuilds both lists from the current out-edges: an edge goes into the inner list when
-        /// this node is the tree parent of the edge's source, otherwise into the outer list.
+        /// this node is the tree parent of the edge's target, otherwise into the outer list.
         /// </summary>
         public void ClassifyEdges(Node node)
         {
@@ -557,7 +557,7 @@ namespace Algorithms.Internal
             inner.Clear();
             for (EdgeCursor edges = node.GetOutEdgeCursor(); edges.Ok; edges.Next())
             {
-                Node source = edges.Edge.Source;
+                Node source = edges.Edge.Target;
                 TreeNode sourceTreeNode = tree.GetTreeNode(source);
                 TreeNode nodeTreeNode = tree.GetTreeNode(node);
                 if (nodeTreeNode == sourceTreeNode.GetParent())
