@@ -42,6 +42,7 @@ namespace Algorithms.Internal
         public void Clear()
         {
             root = null;
+            treeNodes = new ObjectMap();
         }
 
         public void Release()
