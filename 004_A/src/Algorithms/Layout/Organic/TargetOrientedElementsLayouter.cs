@@ -744,10 +744,12 @@ namespace Algorithms.Layout.Organic {
 				LocationHolder element = (LocationHolder)cursor.m();
 				double minX = element.GetMinX();
 				if (minX < bounds.w) {
+					bounds.y = bounds.w == Double.MaxValue ? 0 : bounds.y + bounds.w - minX;
 					bounds.w = minX;
 				}
 				double minY = element.GetMinY();
 				if (minY < bounds.A) {
+					bounds.bw = bounds.A == Double.MaxValue ? 0 : bounds.bw + bounds.A - minY;
 					bounds.A = minY;
 				}
 				double maxX = element.GetMaxX();
