@@ -410,9 +410,11 @@ namespace Algorithms
 				// test whether this graph is too large
 				throw new Exception("Internal error: maxPathCost overflow!");
 			}
-			// maxCost becomes nodeCount times the largest absolute arc cost, so an artificial arc
-			// costs more than any simple path of real arcs. For example, 10 nodes with a largest
-			// cost of 7 give artificial arcs of cost 70.
+			// maxCost becomes nodeCount times the largest absolute arc cost (at least 1), so an
+			// artificial arc costs more than any simple path of real arcs. For example, 10 nodes
+			// with a largest cost of 7 give artificial arcs of cost 70.
+			if (maxCost == 0)
+				maxCost = 1;
 			maxCost *= nodeCount;
 
 			// connect every node with a hub node by expensive artificial arcs
@@ -868,8 +870,8 @@ namespace Algorithms
 						}
 					}
 					// This is the backward residual arc. It exists only while the arc carries
-					// flow, and it has the negated cost.
-					if (flow[edgeIndex] > 0 && dist[to] != int.MaxValue)
+					// flow above its lower bound, and it has the negated cost.
+					if (flow[edgeIndex] > lCap[edgeIndex] && dist[to] != int.MaxValue)
 					{
 						int k = dist[to] - cost[edgeIndex];
 						if (dist[from] > k)
@@ -895,7 +897,7 @@ namespace Algorithms
 				{
 					return false;
 				}
-				if (dist[to] != int.MaxValue && flow[edgeIndex] > 0 &&
+				if (dist[to] != int.MaxValue && flow[edgeIndex] > lCap[edgeIndex] &&
 					dist[from] > dist[to] - cost[edgeIndex])
 				{
 					return false;
