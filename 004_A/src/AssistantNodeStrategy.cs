@@ -136,10 +136,15 @@ internal class AssistantNodeStrategy : SegmentPlacer {
         // Every child of the dummy is moved back to the parent before the dummy edge and the dummy
         // node are removed.
         zaldaNia.Algorithms.IEdgeCursor cursor = dummyNode.GetOutEdgeCursor(null);
+        zaldaNia.Algorithms.EdgeList movedEdges = new zaldaNia.Algorithms.EdgeList();
         while (cursor.Ok) {
             zaldaNia.Algorithms.Edge edge = cursor.Edge;
-            context.GetLayoutGraph().ChangeEdge(edge, parentNode, edge.Target);
+            movedEdges.Add(edge);
             cursor.Next();
+        }
+        zaldaNia.Algorithms.Edge[] edges = movedEdges.ToEdgeArray();
+        for (int i = 0; i < edges.Length; i++) {
+            context.GetLayoutGraph().ChangeEdge(edges[i], parentNode, edges[i].Target);
         }
         dummyEdge = parentNode.GetEdge(dummyNode);
         context.GetLayoutGraph().RemoveEdge(dummyEdge);
