@@ -275,11 +275,11 @@ internal class BackboneSubgraphLayout {
                 // cheapest edge becomes the anchor's first.
                 removedInfo.RestoreCell();
                 if (wasFirst) {
-                    removedInfo.route.GetFirstFixedEdge();
-                    reassignedAnchors = (IObjectSet)connectedAnchors.Get(firstNode);
+                    Node newOwner = removedInfo.route.GetFirstFixedEdge().Source;
+                    reassignedAnchors = (IObjectSet)connectedAnchors.Get(newOwner);
                     if (reassignedAnchors == null) {
                         reassignedAnchors = new HashSet();
-                        connectedAnchors.Set(firstNode, reassignedAnchors);
+                        connectedAnchors.Set(newOwner, reassignedAnchors);
                     }
                     reassignedAnchors.TryAdd(removedInfo.route.GetNode());
                 }

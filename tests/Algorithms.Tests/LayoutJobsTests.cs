@@ -427,11 +427,12 @@ namespace Algorithms.Tests
 			LayoutGraphAdapter.ApplyLayout(graph, new BusRouter(), data);
 
 			Assert.All(edges, AssertOrthogonal);
-			// every edge runs along one horizontal backbone between the hub and the leaves
-			double[] backbones = edges.Select(e => Path(e).Skip(1).First().Y).Distinct().ToArray();
+			// every edge runs down one vertical backbone from the hub, which owns the hub and the
+			// two middle leaves: those hang on it directly
+			double[] backbones = edges.Select(e => Path(e)[1].X).Distinct().ToArray();
 			Assert.Single(backbones);
-			Assert.InRange(backbones[0], 30, 200);
-			Assert.All(edges, e => Assert.Equal(backbones[0], Path(e)[2].Y));
+			Assert.InRange(backbones[0], 150, 210);
+			Assert.All(edges.Skip(1).Take(2), e => Assert.Equal(3, Path(e).Count));
 		}
 
 		[Fact]
