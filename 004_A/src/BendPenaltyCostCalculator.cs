@@ -62,8 +62,9 @@ internal class BendPenaltyCostCalculator : PathSearchExtension
         if (pc != null)
         {
             list = pc.GetCandidates(false);
-            // The flag is only set, never cleared here, so it carries over from an earlier request
+            // The flag is reset for each request so it does not carry over from an earlier request
             // on the same instance.
+            _nonDirectedPortCandidatesAtCommonSideOfSourceAndTargetNodes = false;
             if (HasDirectedCandidates(list) && HasDirectedCandidates(pc.GetCandidates(true)))
             {
                 _nonDirectedPortCandidatesAtCommonSideOfSourceAndTargetNodes = true;
@@ -72,6 +73,7 @@ internal class BendPenaltyCostCalculator : PathSearchExtension
         else
         {
             list = null;
+            _nonDirectedPortCandidatesAtCommonSideOfSourceAndTargetNodes = false;
         }
         _sourcePortTargetAreaInfos = null;
         if (list != null && !CollectionExtensions.IsEmptyCollection(list))
