@@ -294,7 +294,7 @@ using zaldaNia.Algorithms;
       if (node == minimalNode) {
         // Searches up from the old key, and the moved node is now in a higher bucket, so a
         // non-empty bucket is always found.
-        while (old.IsEmpty()) {
+        while (old == null || old.IsEmpty()) {
           old = keyToListMap[++oldKey];
         }
         minimalNode = (Node)old.First;
@@ -314,7 +314,7 @@ using zaldaNia.Algorithms;
         Push(node, key);
         return;
       }
-      else if (k > key) {
+      else if (key > k) {
         RaisePriority(node, key);
       }
       else return;
