@@ -273,6 +273,8 @@ internal class BudgetedRouter
             segments.Next();
           }
           EdgeList route = this.FindRoute(candidate, SideSetting.Minimum, triangulator, freeEdges);
+          if (route == null)
+            continue;
           int newCrossings = 0;
           if (route.Count != 0)
           {
