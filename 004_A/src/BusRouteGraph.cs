@@ -169,6 +169,7 @@ internal class BusRouteGraph {
 				if (segment.Length() > num) {
 					list.Pop();
 					list.Add(segment);
+					num = segment.Length();
 				}
 			}
 			return list;
