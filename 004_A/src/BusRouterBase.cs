@@ -92,6 +92,8 @@ internal abstract class BusRouterBase {
         // if free space is missing in one direction and grid routing is used,
         // search again without the grid.
         if(AreAllEmpty(connected) && UsesGridRouting()) {
+            connected[0].Clear();
+            connected[1].Clear();
             ConnectSegments(innerSegments[0], connected[0], vert[0], false);
             ConnectSegments(innerSegments[1], connected[1], vert[1], false);
         }
