@@ -319,7 +319,7 @@ internal class ChainContractor
             continue;
           }
           if (singleChain)
-            chain.startNode = chainNodes.FirstNode();
+            chain.startNode = chainNodes.PopNode();
           else
           {
             // Orients an open chain so that its degree-one end is last; the popped first node is
@@ -589,7 +589,7 @@ internal class ChainContractor
         incomingEdges.Set(next, chainEdge);
         bool forward = chainEdge.Source == node;
         embedding.MarkAsOriginal(chainEdge);
-        embedding.AssignEdgeToFace(chainEdge, next, forward ? dualFace : face);
+        embedding.AssignEdgeToFace(chainEdge, next, forward ? face : dualFace);
         Edge directed = chainEdge.Source == node ? chainEdge : shapeGraph.GetDualEdge(chainEdge);
         // At each turn the direction rotates twice, reversing the run, and the side alternates,
         // producing a serpentine.
