@@ -146,6 +146,8 @@ class ChildLayerPlacer : SegmentPlacer
 
             double tentativeWidth = treeDim.Width;
 
+            double rowTop = treeDim.Height;
+
             int currYCount = 1;
 
             int[] childrenLevels = new int[childNodes.Length];
@@ -176,12 +178,13 @@ class ChildLayerPlacer : SegmentPlacer
                 if (tentativeWidth + currChildHeight <= x)
                 {
                     tentativeWidth += currChildHeight;
-                    height = System.Math.Max(height, currChildWidth + treeDim.Height + 0.5);
+                    height = System.Math.Max(height, currChildWidth + rowTop + 0.5);
                 }
                 else
                 {
                     if (childIndex != 0)
                     {
+                        rowTop = height;
                         height += currChildWidth + 0.5;
                         width = System.Math.Max(width, tentativeWidth);
                         currYCount += 1;
