@@ -100,7 +100,10 @@ namespace Collections
 			if (flag)
 			{
 				TreeNode node = (TreeNode)this.GetParent();
-				node.cgg.Remove(this);
+				if (node.cgg != null)
+				{
+					node.cgg.Remove(this);
+				}
 			}
 		}
 	}
