@@ -103,8 +103,8 @@ internal class ComponentContraction : IValueSource, IIteratorSource {
 	}
 
 	/// <summary>
-	/// Unhides each original before deleting its representative; calling this twice would try to
-	/// remove edges already removed.
+	/// Unhides each original before deleting its representative, then starts a fresh list of
+	/// created edges.
 	/// </summary>
 	public virtual void RestoreEdges() {
 		IEdgeCursor edgeCursor = this.createdEdges.Edges();
@@ -114,6 +114,7 @@ internal class ComponentContraction : IValueSource, IIteratorSource {
 			this.graph.RemoveEdge(edge);
 			edgeCursor.Next();
 		}
+		this.createdEdges = new zaldaNia.Algorithms.EdgeList();
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
