@@ -625,10 +625,7 @@ internal class CompositeOrthogonalLayout : zaldaNia.Layout.MultiStageLayout
         // the edges flip back to their input direction.
         if (!targetGroupsPreferred)
         {
-            if (edgeLabelingEnabled)
-            {
-                RestoreEdgeLabelPlacements(graph);
-            }
+            RestoreEdgeLabelPlacements(graph);
             ReverseEdges(graph, reversedEdges.Edges());
         }
         if (directedEdges != null)
