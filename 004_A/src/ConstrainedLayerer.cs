@@ -669,10 +669,9 @@ internal class ConstrainedLayerer : ILayerAssigner2, ILayerer
 										distance = co.Distance;
 										Edge e = constraintGraph.CreateEdge(m, nm);
 										edgeLengths.SetInt(e, distance);
-										// Predecessor edges get weight 0, so they set only a
-										// minimum distance; successor edges use the entry's range
-										// as weight.
-										edgeWeights.SetInt(e, 0);
+										// Predecessor edges, like successor edges, use the
+										// entry's range as weight.
+										edgeWeights.SetInt(e, co.Range);
 										heavyWeight++;
 									}
 									break;
@@ -1020,7 +1019,7 @@ internal class ConstrainedLayerer : ILayerAssigner2, ILayerer
 		}
 
 		/// <summary>
-		/// Range defaults to 0, which makes successor constraints weight 0.
+		/// Range defaults to 0, which makes predecessor and successor constraints weight 0.
 		/// </summary>
 		public ConstraintEntry(sbyte kind, object reference, int distance) : this(kind,
 			reference,
