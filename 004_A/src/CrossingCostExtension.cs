@@ -74,7 +74,7 @@ class CrossingCostExtension : PathSearchExtension, IPathSearchStep {
                 previousEdgeCellInfo = previousEntrance.PreviousEdgeCellInfo;
                 previousEntrance = previousEntrance.PreviousEntrance;
             }
-        } else {
+        } else if (edgeCellInfo != null) {
             num = CountCrossings(currentEntrance, edgeCellInfo, edgeCellInfo.EnterInterval.Range, edgeCellInfo.ExitInterval.Range, isStraight: true, null);
         }
 
