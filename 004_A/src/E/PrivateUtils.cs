@@ -897,11 +897,12 @@ namespace E
 		/// </returns>
 		public int kZ(Acn p)
 		{
-			IComparer comp = kernel_.at();
+			IComparer comp = kernel_.au();
+			IComparer yComp = kernel_.av();
 			int mp = comp.Compare(p, min_);
 			int mx = comp.Compare(p, max_);
-			int mxy = comp.Compare(p, top_);
-			int mix = comp.Compare(p, bottom_);
+			int mxy = yComp.Compare(p, top_);
+			int mix = yComp.Compare(p, bottom_);
 
 			// This is a quick reject against the extreme points before the segment scans.
 			if (mp < 0 || mx > 0 || mxy < 0 || mix > 0)
