@@ -79,9 +79,9 @@ internal class RegionLayoutCoordinator : IPathCalculator
     double num = Math.Max(10.0, Math.Min(50.0, Math.Min(width / 3.0, height / 3.0)));
     this.elasticForce.Strength = num;
     this.elasticForce.AnchorPoint = new Point3F(x + width * 0.5, y + height * 0.5, 0.0);
-    // The semi-axes are the half width and half height, each shrunk by the margin.
-    this.elasticForce.IdealLength = width * 0.5 - num;
-    this.elasticForce.AspectValue = height * 0.5 - num;
+    // The semi-axes are the half width and half height, each grown by the margin.
+    this.elasticForce.IdealLength = width * 0.5 + num;
+    this.elasticForce.AspectValue = height * 0.5 + num;
     WeightedCalculator calculator = new WeightedCalculator((IPathCalculator) this.elasticForce, WeightedCalculator.SquareModel, 0.0, 1.0);
     calculator.Factor = 1.0;
     this.activeCalculator = calculator;
