@@ -183,6 +183,20 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void OrganicLayoutKeepsTheNodesInsideAnEllipticalCage()
+		{
+			var graph = new DefaultGraph();
+			INode[] cycle = Cycle(graph, 6, 0);
+			var layout = new OrganicLayout { Deterministic = true, OutputRestriction = OutputRestriction.CreateEllipticalCageRestriction(0, 0, 150, 120) };
+
+			LayoutGraphAdapter.ApplyLayout(graph, layout, new OrganicLayoutData());
+
+			// every node's centre stays within the cage's box grown by the 40-unit margin
+			Assert.All(cycle, n => Assert.InRange(n.Layout.GetCenter().X, -40, 190));
+			Assert.All(cycle, n => Assert.InRange(n.Layout.GetCenter().Y, -40, 160));
+		}
+
+		[Fact]
 		public void OrganicLayoutKeepsTheMinimumNodeDistance()
 		{
 			var graph = new DefaultGraph();
