@@ -613,8 +613,8 @@ internal class OrthogonalSweepline {
     }
 
     /// <summary>
-    /// Free intervals still open when the events run out are closed against the right and top edges
-    /// of the bounding box.
+    /// Free intervals still open when the events run out are closed against the right edge of the
+    /// bounding box.
     /// </summary>
     private void CloseRemainingPatches() {
         for (ICursor cursor = freeTree.Items.Cursor(); cursor.Ok; cursor.Next()) {
@@ -622,7 +622,7 @@ internal class OrthogonalSweepline {
             double x = freeEvent.Position;
             double y = freeEvent.RangeStart;
             EndpointEvent removed = (EndpointEvent)freeTree.Remove(y, freeEvent);
-            Segment3 patch = CreatePatch(x, y, boundingBox.X + boundingBox.Width - x, boundingBox.Y + boundingBox.Height - y);
+            Segment3 patch = CreatePatch(x, y, boundingBox.X + boundingBox.Width - x, freeEvent.RangeEnd - y);
             removed.Payload = patch;
             freeEvent.Payload = patch;
             patch.SetNeighbors(removed, freeEvent);
@@ -645,9 +645,8 @@ internal class OrthogonalSweepline {
         YList sortedEvents = events;
         AddInitialFreeEvent();
         ICursor cursor = sortedEvents.Cursor();
-        // Reads the first event before the loop. This assumes at least one event exists, meaning
-        // at least one node or edge segment.
-        double position = ((EndpointEvent)cursor.Current).Position;
+        // With no events at all, the position starts at the left edge of the box.
+        double position = cursor.Ok ? ((EndpointEvent)cursor.Current).Position : boundingBox.X;
         AbortHandler abortHandler = AbortHandler.GetFromGraph(graph);
         while (cursor.Ok) {
             abortHandler.Check();
@@ -757,8 +756,8 @@ internal class OrthogonalSweepline {
             return;
         }
         // With no free intervals left, new intervals are created in the gaps between the
-        // obstacles, ordered by range start, plus one from the last obstacle's upper bound up to
-        // the top edge.
+        // obstacles, ordered by range start, plus one from the highest upper bound up to the top
+        // edge.
         if (freeItems.Size == 0) {
             double upperBound = 0.0;
             while (cursor.Ok) {
@@ -785,8 +784,8 @@ internal class OrthogonalSweepline {
                 cursor.Next();
             }
             eventCounter++;
-            EndpointEvent lastEvent = new EndpointEvent(position, upperBound, boundingBox.Y + boundingBox.Height, 8, eventCounter);
-            freeTree.Insert(upperBound, lastEvent);
+            EndpointEvent lastEvent = new EndpointEvent(position, sweepY, boundingBox.Y + boundingBox.Height, 8, eventCounter);
+            freeTree.Insert(sweepY, lastEvent);
             if (trackBends) {
                 ICursor bendCursor = bendPatches.Cursor();
                 while (bendCursor.Ok) {
