@@ -223,5 +223,16 @@ namespace Algorithms.Tests
 			AssertBundled(outs, true);
 			AssertBundled(ins, false);
 		}
+
+		[Fact]
+		public void OrthogonalSweeplineRunsOnAnEmptyGraph()
+		{
+			var sweepline = new OrthogonalSweepline(new DefaultLayoutGraph());
+
+			sweepline.RunSweep();
+
+			// the box's one free interval, closed at the end of the sweep
+			Assert.Equal(1, sweepline.VerticalPatches.Count);
+		}
 	}
 }
