@@ -567,11 +567,10 @@ namespace A
 					factors[0] = 1;
 					// Each factor exceeds the total of all lighter cuts, so that keeping one
 					// heavier edge outweighs keeping every lighter one. For example, counts
-					// {_,2,1} give factors 1, 3 and 4. Only indices below maxWeight are filled, so
-					// factors[3] stays 0.
-					for (int w = 1; w < maxWeight; w++)
+					// {0,2,1} give factors 1, 1, 3 and 6. Every index up to maxWeight is filled.
+					for (int w = 1; w <= maxWeight; w++)
 					{
-						factors[w] = cycleCounts[w] * factors[w - 1] + 1;
+						factors[w] = cycleCounts[w - 1] * factors[w - 1] + factors[w - 1];
 					}
 
 					IEE ranks = TJC.S(new int[graph.BS]);
@@ -1132,14 +1131,14 @@ namespace A
 				double gap;
 				if (top.Start < bottom.Start)
 				{
-					double topLevel = top.Start + (bottom.Start - top.Start) * top.Slope;
+					double topLevel = top.Level + (bottom.Start - top.Start) * top.Slope;
 					Segment before = (Segment)lower.R().K;
 					double bottomLevel = System.Math.Min(bottom.Level, before.Level + (bottom.Start - before.Start) * before.Slope);
 					gap = -(bottomLevel + bottom.HalfWidth) - (topLevel + top.HalfWidth);
 				}
 				else
 				{
-					double bottomLevel = bottom.Start + (top.Start - bottom.Start) * bottom.Slope;
+					double bottomLevel = bottom.Level + (top.Start - bottom.Start) * bottom.Slope;
 					Segment before = (Segment)upper.R().K;
 					double topLevel = System.Math.Max(top.Level, before.Level + (top.Start - before.Start) * before.Slope);
 					gap = -(bottomLevel + bottom.HalfWidth) - (topLevel + top.HalfWidth);
@@ -1739,7 +1738,7 @@ namespace A
 					return result;
 				}
 
-				result = System.Math.Max(result, current.Level + System.Math.Max(current.Spacing, spacing)) + current.Margin;
+				result = System.Math.Max(result, current.Level + System.Math.Max(current.Spacing, spacing) + current.Margin);
 				cell = cell.T();
 			}
 
@@ -1882,6 +1881,11 @@ namespace A
 				RKS groupRegion = RKS.S(group, halfWidth * 2.0D, min, minOpen, max, maxOpen, double.MinValue, double.MaxValue, before, after, extraBefore, extraAfter, false, 0.0D);
 				groupRegion.O = lower;
 				groupRegion.G = upper;
+				RKS previousGroupRegion = (RKS)regionMap.M(group);
+				if (previousGroupRegion != null)
+				{
+					regionList.Remove(previousGroupRegion);
+				}
 				regionMap.D(group, groupRegion);
 				regionList.M(groupRegion);
 			}
@@ -2535,7 +2539,7 @@ namespace A
 			}
 
 			double frontierStart = DistanceAt(previous, region.K, region);
-			while (cell != null && region.F - region.I - System.Math.Max(region.Z, segment.Spacing) < previous.Start + previous.HalfWidth - Epsilon)
+			while (cell != null && region.K - region.I - System.Math.Max(region.Z, segment.Spacing) < previous.Start + previous.HalfWidth - Epsilon)
 			{
 				double position = previous.Start;
 				if (!segment.Open)
