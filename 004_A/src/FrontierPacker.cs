@@ -1062,12 +1062,12 @@ internal class FrontierPacker
 						}
 						// Scales the weights of cut edges so that one cut of a higher priority
 						// outweighs all cuts of lower priority together. Example: removed[1]=2
-						// gives factors[1]=3; removed[2]=1 then gives factors[2]=1*3+1=4.
+						// gives factors[2]=2*1+1=3; removed[2]=1 then gives factors[3]=1*3+3=6.
 						int[] factors = new int[maxWeight + 1];
 						factors[0] = 1;
-						for (int w = 1; w < maxWeight; w++)
+						for (int w = 1; w <= maxWeight; w++)
 						{
-							factors[w] = removedCounts[w] * factors[w - 1] + 1;
+							factors[w] = removedCounts[w - 1] * factors[w - 1] + factors[w - 1];
 						}
 						INodeMap ranks = Maps.CreateIndexNodeMap(new int[graph.NodeCount]);
 						IEdgeMap edgeWeights = Maps.CreateIndexEdgeMap(new int[graph.EdgeCount]);
@@ -1648,13 +1648,13 @@ internal class FrontierPacker
 			double distance;
 			if (bottom.start < top.start)
 			{
-				double bottomLevel = bottom.start + (top.start - bottom.start) * bottom.slope;
+				double bottomLevel = bottom.level + (top.start - bottom.start) * bottom.slope;
 				FrontierSegment previousTop = (FrontierSegment)topCell.Pred().Info;
 				distance = -(Math.Min(top.level, previousTop.level + (top.start - previousTop.start) * previousTop.slope) + top.width) - (bottomLevel + bottom.width);
 			}
 			else
 			{
-				double topLevel = top.start + (bottom.start - top.start) * top.slope;
+				double topLevel = top.level + (bottom.start - top.start) * top.slope;
 				FrontierSegment previousBottom = (FrontierSegment)bottomCell.Pred().Info;
 				double bottomLevel = Math.Max(bottom.level, previousBottom.level + (bottom.start - previousBottom.start) * previousBottom.slope);
 				distance = -(topLevel + top.width) - (bottomLevel + bottom.width);
@@ -2270,7 +2270,7 @@ internal class FrontierPacker
 			{
 				return level;
 			}
-			level = Math.Max(level, next.level + Math.Max(next.gap, margin)) + next.trailing;
+			level = Math.Max(level, next.level + Math.Max(next.gap, margin) + next.trailing);
 		}
 		return gridSnapper.SnapUp(level);
 	}
@@ -2402,6 +2402,11 @@ internal class FrontierPacker
 			LabelItem value = LabelItem.CreateFull(group, halfSize * 2, start, startOpen, end, endOpen, double.MinValue, double.MaxValue, leftSpacing, rightSpacing, lowerSpacing, upperSpacing, false, 0);
 			value.minBound = minBound;
 			value.maxBound = maxBound;
+			object previousGroupItem;
+			if (items.TryGetValue(group, out previousGroupItem))
+			{
+				itemList.Remove(previousGroupItem);
+			}
 			items[group] = value;
 			itemList.Add(value);
 		}
@@ -3132,7 +3137,7 @@ internal class FrontierPacker
 			}
 		}
 		double startSloped = SlopedLevel(previous, label.Start, label);
-		while (cell != null && label.End - label.halfSize - Math.Max(label.leftSpacing, current.gap) < previous.start + previous.width - Epsilon)
+		while (cell != null && label.Start - label.halfSize - Math.Max(label.leftSpacing, current.gap) < previous.start + previous.width - Epsilon)
 		{
 			double x = previous.start;
 			if (!current.IsUpper)
