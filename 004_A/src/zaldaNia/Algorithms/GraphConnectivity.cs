@@ -398,7 +398,7 @@ namespace zaldaNia.Algorithms
                 // The chosen representatives are joined in a chain, so each new edge links two
                 // consecutive leaf blocks. The edges are created in the graph, and Push puts them
                 // into the result in reverse order of creation.
-                var dummyNode = rducdList.PopNode();
+                var dummyNode = rducdList.IsEmpty() ? null : rducdList.PopNode();
                 while (!rducdList.IsEmpty())
                 {
                     var start = rducdList.PopNode();
