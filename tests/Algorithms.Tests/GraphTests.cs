@@ -229,5 +229,23 @@ namespace Algorithms.Tests
 			Assert.Equal(LicenseChecker.LicenseStatus.Invalid, LicenseChecker.GetLicense(null).GetStatus());
 			Assert.Null(new zaldaNia.Controls.CanvasLicenseProvider().GetLicense(null, typeof(Graph), null, false));
 		}
+
+		[Fact]
+		public void MakeBiconnectedOfTwoSeparateTrianglesAddsNoEdge()
+		{
+			License();
+			var graph = new Graph();
+			for (int t = 0; t < 2; t++)
+			{
+				Node a = graph.CreateNode(), b = graph.CreateNode(), c = graph.CreateNode();
+				graph.CreateEdge(a, b);
+				graph.CreateEdge(b, c);
+				graph.CreateEdge(c, a);
+			}
+
+			// neither block hangs on an articulation point, so there is no leaf block to join
+			Assert.True(GraphConnectivity.MakeBiconnected(graph).IsEmpty());
+			Assert.Equal(6, graph.E);
+		}
 	}
 }
