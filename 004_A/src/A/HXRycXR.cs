@@ -196,7 +196,7 @@ representatives.K(representative);
 i++;
 }
 // Chains representatives in order, so r representatives yield r - 1 new edges.
-VAR previous = representatives.XL();
+VAR previous = representatives.P ? null : representatives.XL();
 while (!representatives.P) {
 VAR next = representatives.XL();
 addedEdges.RR(graph.GR(previous, next));
