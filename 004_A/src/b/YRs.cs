@@ -90,11 +90,12 @@ namespace b
 		/// </summary>
 		public int kR(YRE point)
 		{
-			IComparer order = geometry.at();
+			IComparer order = geometry.au();
+			IComparer yOrder = geometry.av();
 			int compareMinX = order.Compare(point, minX);
 			int compareMaxX = order.Compare(point, maxX);
-			int compareMinY = order.Compare(point, minY);
-			int compareMaxY = order.Compare(point, maxY);
+			int compareMinY = yOrder.Compare(point, minY);
+			int compareMaxY = yOrder.Compare(point, maxY);
 			if (compareMinX < 0 || compareMaxX > 0 || compareMinY < 0 || compareMaxY > 0)
 			{
 				return 2;
