@@ -94,13 +94,14 @@ namespace S
 		/// </returns>
 		public int bz(DLR vertex)
 		{
-			System.Collections.IComparer primaryComparator = lineFactory.at();
+			System.Collections.IComparer primaryComparator = lineFactory.au();
+			System.Collections.IComparer yComparator = lineFactory.av();
 
 			// Cheap rejection against the extreme vertices before any edge tests.
 			int leftb = primaryComparator.Compare(vertex, minX);
 			int rightb = primaryComparator.Compare(vertex, maxX);
-			int topb = primaryComparator.Compare(vertex, minY);
-			int bottomb = primaryComparator.Compare(vertex, maxY);
+			int topb = yComparator.Compare(vertex, minY);
+			int bottomb = yComparator.Compare(vertex, maxY);
 
 			if (leftb < 0 || rightb > 0 || topb < 0 || bottomb > 0) {
 				return 2;
