@@ -92,11 +92,12 @@ namespace i
 		/// </summary>
 		public int nu(LLN point)
 		{
-			System.Collections.IComparer order = geometry.at();
+			System.Collections.IComparer order = geometry.au();
+			System.Collections.IComparer yOrder = geometry.av();
 			int toMinX = order.Compare(point, minX);
 			int toMaxX = order.Compare(point, maxX);
-			int toMinY = order.Compare(point, minY);
-			int toMaxY = order.Compare(point, maxY);
+			int toMinY = yOrder.Compare(point, minY);
+			int toMaxY = yOrder.Compare(point, maxY);
 			if (toMinX < 0 || toMaxX > 0 || toMinY < 0 || toMaxY > 0)
 				return 2;
 			
