@@ -472,13 +472,14 @@ namespace K {
         // <li>2 if p is outside this triangle</li>
         // </ol>
         public int fS(oYJ p) {
-            System.Collections.IComparer comparer = computer.at();
+            System.Collections.IComparer comparer = computer.au();
+            System.Collections.IComparer yOrder = computer.av();
             int i;
             {
                 int c1 = comparer.Compare(p, left);
                 int c2 = comparer.Compare(p, right);
-                int c3 = comparer.Compare(p, top);
-                int c4 = comparer.Compare(p, bottom);
+                int c3 = yOrder.Compare(p, top);
+                int c4 = yOrder.Compare(p, bottom);
                 // Quick rejection by the bounding extremes before the exact segment tests.
                 if (c1 < 0 || c2 > 0 || c3 < 0 || c4 > 0) {
                     return 2;
