@@ -100,13 +100,13 @@ namespace p
 		public int fL(LTO point)
 		{
 			// first exclude the trivial cases
-			System.Collections.IComparer order = geometry.at();
-			// Uses the lexicographic order against extreme points by x and y as a cheap rejection;
-			// ties on x still fall through to the full test.
+			System.Collections.IComparer order = geometry.au();
+			System.Collections.IComparer yOrder = geometry.av();
+			// Uses the x and y orders against the extreme points by x and y as a cheap rejection.
 			int cx = order.Compare(point, minX); // outside region evidence if < 0
 			int cy = order.Compare(point, maxX); // outside region evidence if > 0
-			int cw = order.Compare(point, minY); // outside region evidence if < 0
-			int ch = order.Compare(point, maxY); // outside region evidence if > 0
+			int cw = yOrder.Compare(point, minY); // outside region evidence if < 0
+			int ch = yOrder.Compare(point, maxY); // outside region evidence if > 0
 
 			if (cx < 0 || cy > 0 || cw < 0 || ch > 0)
 			{
