@@ -80,11 +80,12 @@ namespace l
 		// 0: on the border, 1: inside, 2: outside
 		public int jZ(FuA point)
 		{
-			IComparer comparer = kernel.at;
+			IComparer comparer = kernel.au;
+			IComparer yComparer = kernel.av;
 			int toMinX = comparer.Compare(point, minX);
 			int toMaxX = comparer.Compare(point, maxX);
-			int toMinY = comparer.Compare(point, minY);
-			int toMaxY = comparer.Compare(point, maxY);
+			int toMinY = yComparer.Compare(point, minY);
+			int toMaxY = yComparer.Compare(point, maxY);
 			if (toMinX < 0 || toMaxX > 0 || toMinY < 0 || toMaxY > 0)
 			{
 				return 2;
