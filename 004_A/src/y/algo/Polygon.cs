@@ -110,13 +110,13 @@ namespace y.algo
 		/// </summary>
 		public virtual int RegionOf(HomogeneousPoint point)
 		{
-			IComparer comparer = kernel.PointComparer();
+			IComparer comparer = kernel.XComparer();
+			IComparer yComparer = kernel.YComparer();
 			int compareMinX = comparer.Compare(point, minX);
 			int compareMaxX = comparer.Compare(point, maxX);
-			int compareMinY = comparer.Compare(point, minY);
-			int compareMaxY = comparer.Compare(point, maxY);
-			// Quick rejection outside the extreme points. This relies on PointComparer ordering in
-			// a way that agrees with the x and y extremes.
+			int compareMinY = yComparer.Compare(point, minY);
+			int compareMaxY = yComparer.Compare(point, maxY);
+			// Quick rejection outside the extreme points, under the orders that found them.
 			if (compareMinX < 0 || compareMaxX > 0 || compareMinY < 0 || compareMaxY > 0)
 			{
 				return OUTSIDE;
