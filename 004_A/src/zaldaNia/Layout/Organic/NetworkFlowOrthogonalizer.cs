@@ -115,6 +115,7 @@ namespace zaldaNia.Layout.Organic
                                    firstArcList, secondArcList, arcCosts, arcCapacities);
             Rf.K(this, jO.G<object, object>("---> Solving Network took ", timer, 'ˮ', 751));
             timer.yC();
+            bendCount = 0;
 
             // The builder is reused for every edge; it is cleared at the start of each iteration,
             // so no bends carry over between edges.
