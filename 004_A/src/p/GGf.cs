@@ -91,6 +91,7 @@ namespace p
 			cost = bvn.l(network, terminals[0], terminals[1], costs, flow, supply, sources, sinks, M, bvj);
 			Wd.d(this, yu.R<object, object>("---> Solving Network took ", timer, '\u0292', 674));
 			timer.B();
+			bvk = 0;
 			var bendString = new System.Text.StringBuilder(12);
 			var edges = K.Ue();
 			while (((GA) edges).e)
