@@ -127,6 +127,7 @@ namespace l {
             cost = networkSolver.p(net, terminals[0], terminals[1], nodeMapping, flow, supply, edgeMapping, faceMapping, arcCosts, arcBounds);
             ut.U(this, "---> Solving Network took " + timer);
             timer.s();
+            totalBendCount = 0;
             StringBuilder bends = new StringBuilder(12);
             uF cursor = graph.Oi();
             while (cursor.l) {
