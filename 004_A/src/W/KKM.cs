@@ -72,6 +72,7 @@ namespace W{
 			double cost = networkSolver.H(network, terminals[0], terminals[1], arcData, flow, supply, firstList, secondList, lowerBounds, upperBounds);
 			sY.C(this, KlJ.r<object, object>("---> Solving Network took ", timer, 735, 'ʂ'));
 			timer.u();
+			bendCount = 0;
 			StringBuilder sb = new StringBuilder(12);
 			sK edges = graph.A();
 			while (edges.W) {
