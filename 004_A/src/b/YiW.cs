@@ -277,8 +277,8 @@ namespace b
 
 			public void sP(Yh[] parts, Yh merged)
 			{
-				// The merged edge is given parts[0] itself, not the value stored for it.
-				insets.j(merged, parts[0]);
+				// The merged edge is given the value stored for parts[0].
+				insets.j(merged, insets.j(parts[0]));
 			}
 
 			public void bR(Yh edge, YfR[] oldFaces, YfR[] newFaces)
@@ -309,7 +309,7 @@ namespace b
 
 			public void sP(Yh[] parts, Yh merged)
 			{
-				owners.j(merged, parts[0]);
+				owners.j(merged, owners.j(parts[0]));
 			}
 
 			public void bR(Yh edge, YfR[] oldFaces, YfR[] newFaces)
