@@ -139,8 +139,8 @@ namespace S
 
             public void wf(Dz[] parts, Dz merged)
             {
-                // The merged edge is mapped to the first part itself, not to that part's value.
-                map.h(merged, parts[0]);
+                // The merged edge is mapped to the first part's value.
+                map.h(merged, map.u(parts[0]));
             }
 
             public void Se(Dz edge, DRG[] first, DRG[] second)
@@ -168,7 +168,7 @@ namespace S
 
             public void wf(Dz[] parts, Dz merged)
             {
-                map.h(merged, parts[0]);
+                map.h(merged, map.u(parts[0]));
             }
 
             public void Se(Dz edge, DRG[] first, DRG[] second)
