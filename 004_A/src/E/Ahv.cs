@@ -238,7 +238,7 @@ namespace E
 			/// </summary>
 			public void RS(Az[] parts, Az merged)
 			{
-				r.v(merged, parts[0]);
+				r.v(merged, r.E(parts[0]));
 			}
 
 			public void bg(Az edge, Ahs[] before, Ahs[] after)
@@ -269,7 +269,7 @@ namespace E
 
 			public void RS(Az[] parts, Az merged)
 			{
-				D.v(merged, parts[0]);
+				D.v(merged, D.E(parts[0]));
 			}
 
 			public void bg(Az edge, Ahs[] before, Ahs[] after)
