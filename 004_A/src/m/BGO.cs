@@ -213,11 +213,10 @@ namespace M {
 			}
 
 			/// <summary>
-			/// On a merge, the merged edge gets parts[0] as its value, not the value stored for
-			/// parts[0].
+			/// On a merge, the merged edge gets the value stored for parts[0].
 			/// </summary>
 			public void FB(Bz[] parts, Bz edge) {
-				M.E(edge, parts[0]);
+				M.E(edge, M.I(parts[0]));
 			}
 
 			public void Mo(Bz edge, BGx[] oldFaces, BGx[] newFaces) {
@@ -241,7 +240,7 @@ namespace M {
 			}
 
 			public void FB(Bz[] parts, Bz edge) {
-				k.E(edge, parts[0]);
+				k.E(edge, k.I(parts[0]));
 			}
 
 			public void Mo(Bz edge, BGx[] oldFaces, BGx[] newFaces) {
