@@ -119,11 +119,10 @@ namespace zaldaNia.Layout.Orthogonal {
 			}
 
 			/// <summary>
-			/// On merge, stores the first part itself as the value for the merged edge rather than
-			/// copying that part's value.
+			/// On merge, copies the first part's value to the merged edge.
 			/// </summary>
 			public void OO(Yz[] parts, Yz edge) {
-				map.g(edge, parts[0]);
+				map.g(edge, map.g(parts[0]));
 			}
 
 			public void kh(Yz edge, Face[] first, Face[] second) {
@@ -147,7 +146,7 @@ namespace zaldaNia.Layout.Orthogonal {
 			}
 
 			public void OO(Yz[] parts, Yz edge) {
-				map.g(edge, parts[0]);
+				map.g(edge, map.g(parts[0]));
 			}
 
 			public void kh(Yz edge, Face[] first, Face[] second) {
