@@ -1216,7 +1216,7 @@ namespace zaldaNia.Layout.Router
                     double remainder = OrthogonalRouting.RoundToGrid((last - first) % gap);
                     double current = first + 0.5 * remainder;
 
-                    while (current <= last)
+                    while (result.Count < count && current <= last)
                     {
                         result.Add((object)OrthogonalRouting.RoundToGrid(current));
                         current += gap;
