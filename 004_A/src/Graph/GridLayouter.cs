@@ -212,7 +212,11 @@ namespace Graph
 					// back to the left corner.
 					if (side == 3)
 					{
-						ConnectPorts(node, previous, ports[0], 3, minLength, gridSupport);
+						EdgeHandle closingEdge = ConnectPorts(node, previous, ports[0], 3, minLength, gridSupport);
+						if (firstEdge == null)
+						{
+							nodeEdges.n(node, closingEdge);
+						}
 					}
 					else
 					{
