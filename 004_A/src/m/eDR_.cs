@@ -320,7 +320,11 @@ namespace m
 					// becomes a closed ring of four corners.
 					if (side == 3)
 					{
-						T(node, previous, corners[0], 3, weight, B);
+						Wv closingEdge = T(node, previous, corners[0], 3, weight, B);
+						if (firstEdge == null)
+						{
+							nodeEdges.U(node, closingEdge);
+						}
 					}
 					else
 					{
