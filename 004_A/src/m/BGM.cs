@@ -161,7 +161,10 @@ namespace M {
 					}
 					// The last side closes the outline back to the first corner.
 					if (side == 3) {
-						CreateSideEdges(node, last, corners[0], 3, sideCost, edgeFlag);
+						Bz closingEdge = CreateSideEdges(node, last, corners[0], 3, sideCost, edgeFlag);
+						if (firstEdge == null) {
+							nodeSideEdges.E(node, closingEdge);
+						}
 					}
 					else {
 						CreateSideEdges(node, last, corners[side + 1], side, sideCost, edgeFlag);
