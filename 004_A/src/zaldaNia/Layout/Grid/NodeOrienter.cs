@@ -295,7 +295,10 @@ namespace zaldaNia.Layout.Grid {
 					// Side 3 closes the rectangle by going back to the top left corner; the other
 					// sides end at the next corner clockwise.
 					if (side == 3) {
-						ConnectAlongSide(block_node, corner, corners[0], 3, sideWeight, debugLevel);
+						Yh closingEdge = ConnectAlongSide(block_node, corner, corners[0], 3, sideWeight, debugLevel);
+						if (firstEdge == null) {
+							nodeEdges.j(block_node, closingEdge);
+						}
 					} else {
 						ConnectAlongSide(block_node, corner, corners[side + 1], side, sideWeight, debugLevel);
 					}
