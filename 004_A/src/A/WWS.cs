@@ -297,7 +297,11 @@ namespace A
 					}
 					if (side == 3)
 					{
-						this.CreateEdgePair(node, previous, corners[0], 3, edgeWeight, WWS.debugValue);
+						ABE closingEdge = this.CreateEdgePair(node, previous, corners[0], 3, edgeWeight, WWS.debugValue);
+						if (firstEdge == null)
+						{
+							firstEdges.H(node, closingEdge);
+						}
 					}
 					else
 					{
