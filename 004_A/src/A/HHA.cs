@@ -212,7 +212,11 @@ namespace A
 					// closed cycle.
 					if (side == 3)
 					{
-						CreateSideEdges(node, previous, corners[0], 3, sideEdgeCost, debugFlag);
+						OXR closingEdge = CreateSideEdges(node, previous, corners[0], 3, sideEdgeCost, debugFlag);
+						if (firstEdge == null)
+						{
+							sideEdgeMap.D(node, closingEdge);
+						}
 					}
 					else
 					{
