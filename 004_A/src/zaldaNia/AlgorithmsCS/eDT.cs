@@ -462,7 +462,7 @@ namespace zaldaNia.AlgorithmsCS
 					// the square root of the ratio, so oversized groups tighten.
 					if (parent.ia() > parent.ib())
 					{
-						factor *= Math.Sqrt(parent.ia() / parent.ib());
+						factor *= Math.Sqrt(parent.ia() / (scale * 2.0));
 					}
 					force.gu(dx * factor, dy * factor, dz * factor);
 				}
@@ -629,9 +629,7 @@ namespace zaldaNia.AlgorithmsCS
 
 						default:
 						{
-							// The default branch uses the configured exponent rather than the
-							// local power chosen for cross-group edges.
-							factor = Math.Pow(distance / length, exponent) / distance;
+							factor = Math.Pow(distance / length, power) / distance;
 							break;
 						}
 					}
