@@ -383,7 +383,7 @@ namespace E
 				// example, a ratio of 4 doubles it.
 				if (parent.ia() > parent.ib())
 				{
-					factor *= HHM.n(parent.ia() / parent.ib(), 894, 783);
+					factor *= HHM.n(parent.ia() / (scale * 2.0), 894, 783);
 				}
 				force.Hy(dx * factor, dy * factor, dz * factor);
 				return force;
@@ -521,8 +521,7 @@ namespace E
 							factor = 1d / length;
 							break;
 						default:
-							// The default case raises to exponent, not power.
-							factor = HSq.p(distance / length, exponent) / distance;
+							factor = HSq.p(distance / length, power) / distance;
 							break;
 					}
 					force.HW(dx * factor, dy * factor, dz * factor);
