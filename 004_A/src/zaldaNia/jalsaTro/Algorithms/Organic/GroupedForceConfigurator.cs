@@ -322,7 +322,7 @@ namespace zaldaNia.jalsaTro.Algorithms.Organic
                 // their ratio: radius 400 and size 100 double it.
                 if (parent.GetRadius() > parent.GetSize())
                 {
-                    factor *= Math.Sqrt(parent.GetRadius() / parent.GetSize());
+                    factor *= Math.Sqrt(parent.GetRadius() / (limit * 2.0));
                 }
                 // AddLimited is used here, while the other forces use Add.
                 force.AddLimited(dx * factor, dy * factor, dz * factor);
@@ -485,9 +485,7 @@ namespace zaldaNia.jalsaTro.Algorithms.Organic
                             factor = 1d / length;
                             break;
                         default:
-                            // The default case uses exponent even when currentExponent is the
-                            // cross-group exponent.
-                            factor = FastMath.Pow(distance / length, exponent) / distance;
+                            factor = FastMath.Pow(distance / length, currentExponent) / distance;
                             break;
                     }
                     force.Add(dx * factor, dy * factor, dz * factor);
