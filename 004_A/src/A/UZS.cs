@@ -412,7 +412,7 @@ namespace A
 						}
 						if (parent.QE() > parent.ME())
 						{
-							factor = factor * Math.Sqrt(parent.QE() / parent.ME());
+							factor = factor * Math.Sqrt(parent.QE() / (radius * 2.0));
 						}
 						force.CE(dx * factor, dy * factor, dz * factor);
 					}
