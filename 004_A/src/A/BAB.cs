@@ -370,7 +370,7 @@ namespace A
 					// root of the ratio; e.g. 4 times larger doubles the force.
 					if (parent.OC() > parent.NC())
 					{
-						factor *= Math.Sqrt(parent.OC() / parent.NC());
+						factor *= Math.Sqrt(parent.OC() / (halfSize * 2.0));
 					}
 					force.IC(dx * factor, dy * factor, dz * factor);
 				}
