@@ -1019,8 +1019,7 @@ namespace E
 				throw new System.ArgumentException("width and height must be > 0");
 			}
 			// The border is clamped to the range 10 to 50 from a third of the smaller axis. It is
-			// subtracted from the half-axes, so the ellipse shrinks inward, unlike the rectangle
-			// and circle, which grow outward.
+			// added to the half-axes, as for the rectangle and circle.
 			double border = HHM.d(
 				10.0,
 				HHM.d(50.0, HHM.d(width / 3.0, height / 3.0, 565, 580), 428, 477),
@@ -1029,8 +1028,8 @@ namespace E
 				);
 			ellipse.b(border);
 			ellipse.a((HBT)new HHC(x + width * 0.5, y + height * 0.5, 0.0));
-			ellipse.c(width * 0.5 - border);
-			ellipse.a(height * 0.5 - border);
+			ellipse.c(width * 0.5 + border);
+			ellipse.a(height * 0.5 + border);
 			HHN k = new HHN(ellipse, HHN.L, 0.0, 1.0);
 			k.b(1.0);
 			current = k;
