@@ -83,14 +83,13 @@ namespace K
         public void SetEllipse(double x, double y, double width, double height)
         {
             if (width <= 0d || height <= 0d) throw new ArgumentException("width and height must be > 0");
-            // The ellipse radii are reduced by the border, so here the border lies inside the
-            // given box. The force subtracts the border once more from radiusX when it computes
-            // its inner radius.
+            // The ellipse radii are grown by the border. The force subtracts the border from
+            // radiusX when it computes its inner radius.
             double border = Nv.Ub.H(10d, Nv.Ub.H(50d, Nv.Ub.H(width / 3d, height / 3d, 580, '\u0265'), 768, '\u0321'), 136, '\u00AA');
             ellipse.SetBorder(border);
             ellipse.SetCenter(new NNW(x + width * 0.5, y + height * 0.5, 0d));
-            ellipse.SetRadiusX(width * 0.5 - border);
-            ellipse.SetRadiusY(height * 0.5 - border);
+            ellipse.SetRadiusX(width * 0.5 + border);
+            ellipse.SetRadiusY(height * 0.5 + border);
 
             NNN provider = new NNN(ellipse, NNN.Y, 0d, 1d);
             provider.b(1d);
