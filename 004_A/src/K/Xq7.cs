@@ -713,15 +713,14 @@ namespace K {
             if (height <= 0)
                 throw new ArgumentException("width and height must be > 0");
 
-            // The wall is a third of the smaller side, kept between 10 and 50. Unlike the ellipse,
-            // it is taken from inside the rectangle, so the half extents shrink by the wall.
+            // The wall is a third of the smaller side, kept between 10 and 50, and grows the half
+            // extents as for the circle.
             var wallHeight = OO.o(10, eBh.s(50, eBh.s(width/3d, height/3d, 849, '̝'), 665, '˕'), 390, 456);
             rectangularGlass.b(wallHeight);
 
             rectangularGlass.a(new eIZ(x + width*0.5, y + height*0.5, 0));
-            /* set bounding box of magnifying glass so that its walls lie inside of the rectangle given to us by the user */
-            rectangularGlass.c(width*0.5 - wallHeight);
-            rectangularGlass.a(height*0.5 - wallHeight);
+            rectangularGlass.c(width*0.5 + wallHeight);
+            rectangularGlass.a(height*0.5 + wallHeight);
 
             var layer = new eIS(rectangularGlass, eIS.W, 0, 1);
             layer.b(1);
