@@ -114,13 +114,12 @@ namespace k
 		{
 			if (width <= 0 || height <= 0)
 				throw new System.ArgumentException("width and height must be > 0");
-			// The ellipse is not grown like the rectangle and circle. Its radii shrink by the
-			// padding instead, so forces start padding inside the requested box.
+			// The ellipse is grown by the padding like the rectangle and circle.
 			double padding = System.Math.Max(10, System.Math.Min(System.Math.Min(width / 3, height / 3), 50)); // padding inside
 			ellipseArea.b(padding);
 			ellipseArea.a(new cXi(xmin + width * 0.5, ymin + height * 0.5, 0.0));
-			ellipseArea.c(width * 0.5 - padding);
-			ellipseArea.a(height * 0.5 - padding);
+			ellipseArea.c(width * 0.5 + padding);
+			ellipseArea.a(height * 0.5 + padding);
 			cXc chain = new cXc(ellipseArea, cXc.w, 0, 1);
 			chain.b(1);
 			activeLayer = chain;
