@@ -101,13 +101,13 @@ namespace k
 			{
 				throw new ArgumentException("width and height must be > 0");
 			}
-			// The ellipse is centred on the box, and both radii are shrunk by the margin, so the
-			// box edge marks the outer end of the margin band.
+			// The ellipse is centred on the box, and both radii are grown by the margin, so the
+			// box edge marks the inner end of the margin band.
 			double margin = cHV.F(10.0, cjA.V(50.0, cjA.V(width / 3.0, height / 3.0, 809, 775), 255, 209), '\u01C5', 400);
 			ellipseField.b(margin);
 			ellipseField.a(new cMc(x + (width * 0.5), y + (height * 0.5), 0.0));
-			ellipseField.c((width * 0.5) - margin);
-			ellipseField.a((height * 0.5) - margin);
+			ellipseField.c((width * 0.5) + margin);
+			ellipseField.a((height * 0.5) + margin);
 			cNE cNE3 = new cNE(ellipseField, cNE.y, 0.0, 1.0);
 			cNE3.b(1.0);
 			current = cNE3;
