@@ -97,8 +97,8 @@ namespace K
         }
 
         /// <summary>
-        /// Bounds to the ellipse inscribed in the rectangle. Unlike F and J, the radii are shrunk
-        /// by the margin, so the band lies inside the requested area.
+        /// Bounds to the ellipse inscribed in the rectangle. As in F and J, the radii are grown
+        /// by the margin.
         /// </summary>
         public void P(double x, double y, double width, double height)
         {
@@ -110,8 +110,8 @@ namespace K
             double margin = YM.M(10, dC.X(50, dC.X(width / 3, height / 3, 845, 838), 792, 787), '\u027E', 597);
             this.ellipse.b(margin);
             this.ellipse.a((okg) new okt(x + width * 0.5, y + height * 0.5, 0));
-            this.ellipse.c(width * 0.5 - margin);
-            this.ellipse.a(height * 0.5 - margin);
+            this.ellipse.c(width * 0.5 + margin);
+            this.ellipse.a(height * 0.5 + margin);
             okx ranged = new okx(this.ellipse, okx.T, 0, 1);
             ranged.b(1);
             this.active = ranged;
