@@ -91,13 +91,12 @@ namespace S
 			{
 				throw new System.ArgumentException("width and height must be > 0");
 			}
-			// Unlike the rectangle, the ellipse is shrunk by the margin, so nodes are pushed back
-			// before reaching the requested bounds.
+			// As the rectangle, the ellipse is grown by the margin.
 			double margin = PR.x(10.0, DXH.S(50.0, DXH.S(width / 3.0, height / 3.0, '\u02a8', 685), 'è', 237), 33, 71);
 			this.ellipseModifier.b(margin);
 			this.ellipseModifier.a((DDu)new DDG(x + width * 0.5, y + height * 0.5, 0.0));
-			this.ellipseModifier.c(width * 0.5 - margin);
-			this.ellipseModifier.a(height * 0.5 - margin);
+			this.ellipseModifier.c(width * 0.5 + margin);
+			this.ellipseModifier.a(height * 0.5 + margin);
 			DDf wrapper = new DDf(this.ellipseModifier, DDf.P, 0.0, 1.0);
 			wrapper.b(1.0);
 			this.modifier = wrapper;
