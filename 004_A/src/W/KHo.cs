@@ -87,13 +87,13 @@ namespace W
 			{
 				throw new ArgumentException("width and height must be > 0");
 			}
-			// For 90 by 300 the margin is 30, so the radii become 15 and 120 around the area's
+			// For 90 by 300 the margin is 30, so the radii become 75 and 180 around the area's
 			// center.
 			double margin = Qf.aI.m(10d, ni.YK.C(50d, ni.YK.C(width / 3d, height / 3d, 546, 565), 873, 894), '£', 205);
 			ellipseForce.b(margin);
 			ellipseForce.a(new Kio(x + width * 0.5, y + height * 0.5, 0d));
-			ellipseForce.c(width * 0.5 - margin);
-			ellipseForce.a(height * 0.5 - margin);
+			ellipseForce.c(width * 0.5 + margin);
+			ellipseForce.a(height * 0.5 + margin);
 			KiB weighted = new KiB(ellipseForce, KiB.y, 0d, 1d);
 			weighted.b(1d);
 			current = weighted;
