@@ -88,9 +88,9 @@ namespace B
 			double margin = CE.VCO.e(10.0, xb.A(50.0, xb.A(width / 3.0, height / 3.0, 287, 379), 599, 563), '˱', '˽');
 			ellipseForce.b(margin);
 			ellipseForce.a(new DMK(x + width * 0.5, y + height * 0.5, 0.0));
-			// Unlike Q and i, the ellipse radii are shrunk by the margin.
-			ellipseForce.c(width * 0.5 - margin);
-			ellipseForce.a(height * 0.5 - margin);
+			// As in Q and i, the ellipse radii are grown by the margin.
+			ellipseForce.c(width * 0.5 + margin);
+			ellipseForce.a(height * 0.5 + margin);
 			DME handler = new DME(ellipseForce, DME.A, 0.0, 1.0);
 			handler.b(1.0);
 			current = handler;
