@@ -96,13 +96,12 @@ namespace b
 				throw new System.ArgumentException("width and height must be > 0");
 			}
 			// Threshold is taken from a third of the box sides, combined with 50 and 10 as above,
-			// and is subtracted from the half extents. A side smaller than twice the threshold
-			// gives a negative half extent.
+			// and is added to the half extents.
 			double threshold = Ybi.FSm.h(10d, Eq.U(50d, Eq.U(width / 3d, height / 3d, 446, 'Ƹ'), 272, 'Ė'), 873, 795);
 			boxLimiter.b(threshold);
 			boxLimiter.a((Ybt) new YLR(x + width * 0.5, y + height * 0.5, 0d));
-			boxLimiter.c(width * 0.5 - threshold);
-			boxLimiter.a(height * 0.5 - threshold);
+			boxLimiter.c(width * 0.5 + threshold);
+			boxLimiter.a(height * 0.5 + threshold);
 			Ybh limiter = new Ybh(boxLimiter, Ybh.T, 0d, 1d);
 			limiter.b(1d);
 			activeLimiter = limiter;
