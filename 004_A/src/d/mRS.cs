@@ -73,13 +73,12 @@ namespace d
         throw new ArgumentException("width and height must be > 0");
       if (height <= 0.0)
         throw new ArgumentException("width and height must be > 0");
-      // Same clamp as the rectangle, but the margin is taken inside the ellipse radii, so a side
-      // under twice the margin leaves no inner area.
+      // Same clamp as the rectangle, and the margin is added to the ellipse radii.
       var margin = Vg.GL.i(10.0, Vg.GL.i(50.0, Vg.GL.i(width / 3.0, height / 3.0, 770, 820), 89, 111), 662, 673);
       ellipseConstraint.b(margin);
       ellipseConstraint.a((mmy) new mmS(x + width * 0.5, y + height * 0.5, 0.0));
-      ellipseConstraint.c(width * 0.5 - margin);
-      ellipseConstraint.a(height * 0.5 - margin);
+      ellipseConstraint.c(width * 0.5 + margin);
+      ellipseConstraint.a(height * 0.5 + margin);
       var scaled = new mmX(ellipseConstraint, mmX.K, 0.0, 1.0);
       scaled.b(1.0);
       activeConstraint = (mmU) scaled;
