@@ -98,13 +98,12 @@ namespace i
 			{
 				throw new ArgumentException("width and height must be > 0");
 			}
-			// Unlike the rectangle and circle, the ellipse's semi-axes shrink by the margin. A
-			// margin of at least half the width or height makes an axis zero or negative.
+			// As for the rectangle and circle, the ellipse's semi-axes grow by the margin.
 			double margin = cP.M(10, wi.P(50, wi.P(width / 3, height / 3, 88, 8), 350, 270), 613, 'Ƚ');
 			ellipseConstraint.b(margin);
 			ellipseConstraint.a(new LNv(x + width * 0.5, y + height * 0.5, 0));
-			ellipseConstraint.c(width * 0.5 - margin);
-			ellipseConstraint.a(height * 0.5 - margin);
+			ellipseConstraint.c(width * 0.5 + margin);
+			ellipseConstraint.a(height * 0.5 + margin);
 			LNI constraint = new LNI(ellipseConstraint, LNI.S, 0, 1);
 			constraint.b(1);
 			this.activeConstraint = constraint;
