@@ -88,13 +88,13 @@ namespace l
             if (height <= 0.0) {
                 throw new System.ArgumentException("width and height must be > 0");
             }
-            // The semi-axes shrink by the margin, so the shorter side must exceed twice the margin
-            // for a positive axis. A 30 by 300 box gives margin 10 and semi-axes 140 and 5.
+            // The semi-axes grow by the margin. A 30 by 300 box gives margin 10 and semi-axes 160
+            // and 25.
             double z = Math.Max(10.0, Math.Min(50.0, Math.Min(width / 3.0, height / 3.0)));
             ellipse.b(z);
             ellipse.a((FYW) new FYd(x + width * 0.5, y + height * 0.5, 0.0));
-            ellipse.c(width * 0.5 - z);
-            ellipse.a(height * 0.5 - z);
+            ellipse.c(width * 0.5 + z);
+            ellipse.a(height * 0.5 + z);
             current = new FYn(ellipse, FYn.cbr, 0.0, 1.0);
             ((FYn) current).b(1.0);
         }
