@@ -101,10 +101,9 @@ namespace M
 			double num = rF.ur.ux.M(10.0, BGB.v(50.0, BGB.v(width / 3.0, height / 3.0, 981, 978), 87, 80), 783, '͝');
 			ellipseForce.b(num);
 			ellipseForce.a(new Bax(x + width * 0.5, y + height * 0.5, 0.0));
-			// Unlike the rectangle and circle, the ellipse's half axes are reduced by the margin,
-			// so the force acts inside the requested bounds.
-			ellipseForce.c(width * 0.5 - num);
-			ellipseForce.a(height * 0.5 - num);
+			// As for the rectangle and circle, the ellipse's half axes are grown by the margin.
+			ellipseForce.c(width * 0.5 + num);
+			ellipseForce.a(height * 0.5 + num);
 			Bap bap = new Bap(ellipseForce, Bap.G, 0.0, 1.0);
 			bap.b(1.0);
 			force = bap;
