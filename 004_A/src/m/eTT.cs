@@ -91,13 +91,12 @@ namespace m
 			{
 				throw new ArgumentException("width and height must be > 0");
 			}
-			// The margin is a third of the smaller side, capped at 50. Here the radii are shrunk
-			// by the margin instead of grown.
+			// The margin is a third of the smaller side, capped at 50. The radii are grown by it.
 			double margin = eWG.L(10.0, eTi.m(50.0, eTi.m(width / 3.0, height / 3.0, 'N', 'r'), 'Ô', 'è'), 250, 151);
 			ellipse.b(margin);
 			ellipse.a(new eWT(x + width * 0.5, y + height * 0.5, 0.0));
-			ellipse.c(width * 0.5 - margin);
-			ellipse.a(height * 0.5 - margin);
+			ellipse.c(width * 0.5 + margin);
+			ellipse.a(height * 0.5 + margin);
 			eez bounded = new eez(ellipse, eez.G, 0.0, 1.0);
 			bounded.b(1.0);
 			active = bounded;
