@@ -86,13 +86,13 @@ namespace n
             {
                 throw new ArgumentException("width and height must be > 0");
             }
-            // The ellipse takes its border from a third of the smaller side and shrinks both radii
-            // by it, unlike the rectangle and circle, which grow outward.
+            // The ellipse takes its border from a third of the smaller side and grows both radii
+            // by it, as the rectangle and circle do.
             double border = FGa.dVq.X(10d, RD.N(50d, RD.N(width / 3, height / 3, 'ʴ', 641), '\u008E', 187), 'ă', 'ž');
             ellipseHandler.b(border);
             ellipseHandler.a(new FFY(x + width * 0.5, y + height * 0.5, 0));
-            ellipseHandler.c(width * 0.5 - border);
-            ellipseHandler.a(height * 0.5 - border);
+            ellipseHandler.c(width * 0.5 + border);
+            ellipseHandler.a(height * 0.5 + border);
             FFo handler = new FFo(ellipseHandler, FFo.M, 0, 1);
             handler.b(1.0);
             activeHandler = handler;
