@@ -111,13 +111,13 @@ namespace t
 			{
 				throw new ArgumentException("width and height must be > 0");
 			}
-			// The radii are half the extent minus the margin, and Fre subtracts the margin once
-			// more, so the band ends inside the given extent.
+			// The radii are half the extent plus the margin, and Fre subtracts the margin, so the
+			// band starts at the given extent.
 			double margin = Vh.b(10.0, MV.g(50.0, MV.g(width / 3.0, height / 3.0, 255, 207), 238, 222), 860, 807);
 			ellipseModel.b(margin);
 			ellipseModel.a(new FFi(x1 + width * 0.5, y1 + height * 0.5, 0.0));
-			ellipseModel.c(width * 0.5 - margin);
-			ellipseModel.a(height * 0.5 - margin);
+			ellipseModel.c(width * 0.5 + margin);
+			ellipseModel.a(height * 0.5 + margin);
 			FFN curving = new FFN(ellipseModel, FFN.I, 0.0, 1.0);
 			curving.b(1.0);
 			model = curving;
