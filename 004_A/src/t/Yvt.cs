@@ -69,13 +69,12 @@ namespace T
 			{
 				throw new System.ArgumentException("width and height must be > 0");
 			}
-			// Unlike the rectangle, the ellipse shrinks its radii by the margin, so the margin
-			// band lies inside the given box.
+			// As the rectangle, the ellipse grows its radii by the margin.
 			double margin = YYY.bYn.c(10.0, Yts.J(50.0, Yts.J(d / 3.0, e / 3.0, 65, 'n'), 145, '¾'), 276, 291);
 			this.ellipseForce.b(margin);
 			this.ellipseForce.a(new Yft(b + d * 0.5, c + e * 0.5, 0.0));
-			this.ellipseForce.c(d * 0.5 - margin);
-			this.ellipseForce.a(e * 0.5 - margin);
+			this.ellipseForce.c(d * 0.5 + margin);
+			this.ellipseForce.a(e * 0.5 + margin);
 			YfG force = new YfG(this.ellipseForce, YfG.V, 0.0, 1.0);
 			force.b(1.0);
 			this.activeForce = force;
