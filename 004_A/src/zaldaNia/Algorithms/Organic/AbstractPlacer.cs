@@ -147,13 +147,13 @@ namespace zaldaNia.Algorithms.Organic
 			{
 				throw new ArgumentException("width and height must be > 0");
 			}
-			// Unlike the rectangle and circle, the ellipse radii shrink by the margin. A width of
-			// 60 gives margin 20 and an x radius of 10.
+			// As for the rectangle and circle, the ellipse radii grow by the margin. A width of
+			// 60 gives margin 20 and an x radius of 50.
 			double margin = Math.Max(10d, Math.Min(50d, Math.Min(width / 3d, height / 3d)));
 			ellipseForce.SetMargin(margin);
 			ellipseForce.SetCenter(new Vector3D(x + width * 0.5, y + height * 0.5, 0d));
-			ellipseForce.SetRadiusX(width * 0.5 - margin);
-			ellipseForce.SetRadiusY(height * 0.5 - margin);
+			ellipseForce.SetRadiusX(width * 0.5 + margin);
+			ellipseForce.SetRadiusY(height * 0.5 + margin);
 			BoundedForce bounded = new BoundedForce(ellipseForce, BoundedForce.ModeImmediate, 0d, 1d);
 			bounded.SetFactor(1d);
 			constraint = bounded;
