@@ -436,6 +436,14 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void BusRouterSpreadsNoMoreTrackPositionsThanAsked()
+		{
+			var tracks = new BusRouter.TrackSettings(new BusRouter()) { CenterPc = false };
+
+			Assert.Single(tracks.ComputeTrackPositions(1, 0, 100, true));
+		}
+
+		[Fact]
 		public void ChannelEdgeRouterRoutesTheAffectedEdgesOrthogonally()
 		{
 			var graph = new DefaultGraph();
