@@ -485,6 +485,8 @@ internal class ComponentSplitter
 
       private readonly ComponentSplitter owner;
 
+      private bool addBackPending;
+
       internal LocalPartitionStrategy(ComponentSplitter pOwner, Graph pGraph) : base(pOwner, pGraph)
       {
         this.owner = pOwner;
@@ -504,6 +506,7 @@ internal class ComponentSplitter
 
       internal override NodeList[] SplitComponent(NodeList pComp, INodeMap pCompMap)
       {
+        this.addBackPending = false;
         this.owner.betweennessCalculator.CalculateWithNodeFilter(this.graph, pComp, this.collectedIndex, this.edgeMarks);
         ComponentSplitter.AddDoubleValues(this.collectedEdges.Edges(), this.edgeWeights, this.edgeMarks);
         IEdgeCursor edgeCursor = this.collectedEdges.Edges();
@@ -516,11 +519,27 @@ internal class ComponentSplitter
       }
 
       /// <summary>
-      /// Left empty on purpose. Rescoring is done by the local subtract and add in DequeueEdge and
-      /// SplitComponent.
+      /// Left empty on purpose. Rescoring is done by the local subtract and add in DequeueEdge,
+      /// SplitComponent and StoreComponent.
       /// </summary>
       internal override void PartitionLargeComponent(NodeList pComp)
       {
+      }
+
+      internal override void StoreComponent(NodeList pComp)
+      {
+        // Without a split, the scores subtracted in DequeueEdge are added back here.
+        if (this.addBackPending)
+        {
+          this.addBackPending = false;
+          this.owner.betweennessCalculator.CalculateWithNodeFilter(this.graph, pComp, this.collectedIndex, this.edgeMarks);
+          ComponentSplitter.AddDoubleValues(this.collectedEdges.Edges(), this.edgeWeights, this.edgeMarks);
+          for (IEdgeCursor edgeCursor = this.collectedEdges.Edges(); edgeCursor.Ok; edgeCursor.Next())
+          {
+            this.QueueEdge(edgeCursor.Edge);
+          }
+        }
+        base.StoreComponent(pComp);
       }
 
       internal override Edge DequeueEdge()
@@ -535,6 +554,7 @@ internal class ComponentSplitter
         ComponentSplitter.SubtractDoubleValues(this.collectedEdges.Edges(), this.edgeWeights, this.edgeMarks);
         // The removed edge is dropped from the set, so the later add-back does not queue it again.
         this.collectedEdges.Remove(edge);
+        this.addBackPending = true;
         return edge;
       }
     }
