@@ -1908,8 +1908,8 @@ internal class SubgraphLayerSequencer : ISequencer
 			}
 			else
 			{
-				groupHierarchy.SetGroupDepth(SystemMath.Min(layers.Length - 1, lastIncrementalLayer));
-				for (int layer = SystemMath.Min(layers.Length - 1, lastIncrementalLayer) - 1; layer >= firstIncrementalLayer; layer--)
+				groupHierarchy.SetGroupDepth(SystemMath.Min(layers.Length - 2, lastIncrementalLayer) + 1);
+				for (int layer = SystemMath.Min(layers.Length - 2, lastIncrementalLayer); layer >= firstIncrementalLayer; layer--)
 				{
 					if (incrementalNodes[layer] != null)
 					{
@@ -2639,10 +2639,11 @@ internal class SubgraphLayerSequencer : ISequencer
 			if (layer >= 0)
 			{
 				YList layerList = layerLists[layer];
-				if (sequencer.IsIncremental(node))
+				if (sequencer.incrementalNodeCount <= 0 || sequencer.IsIncremental(node))
 				{
-					// Each incremental node the DFS reaches moves to the end of its layer, in
-					// visit order. Fixed nodes keep their relative order.
+					// Each incremental node (every node when none is incremental) the DFS reaches
+					// moves to the end of its layer, in visit order. Fixed nodes keep their
+					// relative order.
 					layerList.RemoveCell(cell);
 					layerList.AddLastCell(cell);
 				}
