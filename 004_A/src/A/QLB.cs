@@ -1883,10 +1883,10 @@ namespace A
             }
             else
             {
-                layerSupport.DC(System.Math.Min(layers.Length - 1, lastSelectedLayer));
-                // A bottom-up sweep starts one layer above the last selected layer, never below
-                // the last layer index.
-                for (int i = System.Math.Min(layers.Length - 1, lastSelectedLayer) - 1; i >= firstSelectedLayer; i--)
+                layerSupport.DC(System.Math.Min(layers.Length - 2, lastSelectedLayer) + 1);
+                // A bottom-up sweep starts at the last selected layer, or one layer above the
+                // last layer index.
+                for (int i = System.Math.Min(layers.Length - 2, lastSelectedLayer); i >= firstSelectedLayer; i--)
                 {
                     if (selectedNodes[i] != null)
                     {
@@ -2622,7 +2622,7 @@ namespace A
                 if (layerIndex >= 0)
                 {
                     TGC layer = layers[layerIndex];
-                    if (sequencer.IsSelected(node))
+                    if (sequencer.selectedCount <= 0 || sequencer.IsSelected(node))
                     {
                         layer.NC(cell);
                         layer.D(cell);
