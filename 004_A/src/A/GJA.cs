@@ -1507,7 +1507,7 @@ namespace A {
 					}
 				} else {
 					int start;
-					start = System.Math.Min(layers.Length - 1, lastSubgraphLayer);
+					start = System.Math.Min(layers.Length - 2, lastSubgraphLayer) + 1;
 					sequencingHelper.TR(start);
 					for (int layer = start - 1; layer >= firstSubgraphLayer; layer--) {
 						if (subgraphNodes[layer] != null) {
@@ -2118,7 +2118,7 @@ namespace A {
 				if (layer >= 0) {
 					FXR list;
 					list = layers[layer];
-					if (sequencer.IsSubgraphNode(node)) {
+					if (sequencer.subgraphNodeCount <= 0 || sequencer.IsSubgraphNode(node)) {
 						list.DR(cell);
 						list.T(cell);
 					}
