@@ -812,7 +812,7 @@ internal class SubtreeOverlapRemover : MultiStageLayout
 		while (nodeCursor.Ok)
 		{
 			Node node = nodeCursor.Node;
-			INodeLayout layout = graph.GetLayout(node);
+			YRectangle layout = GetBoundsWithLabels(node);
 			if (dx > 0.0)
 			{
 				minX = Math.Min(minX, layout.X);
@@ -836,6 +836,28 @@ internal class SubtreeOverlapRemover : MultiStageLayout
 			nodeCursor.Next();
 		}
 		return new YRectangle(minX - margin, minY - margin, maxX - minX + 2.0 * margin, maxY - minY + 2.0 * margin);
+	}
+	/// <summary>
+	/// The node's box grown to hold its label boxes, which move with the node.
+	/// </summary>
+	private YRectangle GetBoundsWithLabels(Node node)
+	{
+		YRectangle bounds = graph.GetBoundingBox(node);
+		YList labelBoxes = GetLabelBoxes(node);
+		if (labelBoxes != null)
+		{
+			YPoint center = graph.GetCenter(node);
+			for (ICursor labelCursor = labelBoxes.Cursor(); labelCursor.Ok; labelCursor.Next())
+			{
+				YRectangle relativeBox = (YRectangle)labelCursor.Current;
+				double minX = Math.Min(bounds.X, center.X + relativeBox.X);
+				double minY = Math.Min(bounds.Y, center.Y + relativeBox.Y);
+				double maxX = Math.Max(bounds.X + bounds.Width, center.X + relativeBox.X + relativeBox.Width);
+				double maxY = Math.Max(bounds.Y + bounds.Height, center.Y + relativeBox.Y + relativeBox.Height);
+				bounds = new YRectangle(minX, minY, maxX - minX, maxY - minY);
+			}
+		}
+		return bounds;
 	}
 	private void StoreCenters(INodeCursor nodeCursor, INodeMap centerMap)
 	{
