@@ -323,16 +323,18 @@ internal class GraphCopier
 		protected override void OnPrepareCopy(Graph source, Graph target)
 		{
 			base.OnPrepareCopy(source, target);
-			// An existing provider under the key is reused and cast to IDataMap. Otherwise a new
-			// map is created and registered, so every copied element writes into the same map.
-			if (target.GetDataProvider(providerKey) != null)
-			{
-				dataMap = (IDataMap)target.GetDataProvider(providerKey);
-			}
-			else
+			// An existing data map under the key is reused. Otherwise a new map is created and
+			// registered (unless it would replace the source's own provider), so every copied
+			// element writes into the same map.
+			IDataProvider existing = target.GetDataProvider(providerKey);
+			dataMap = existing as IDataMap;
+			if (dataMap == null)
 			{
 				dataMap = CreateDataMap(target);
-				target.AddDataProvider(providerKey, dataMap);
+				if (existing == null || source != target)
+				{
+					target.AddDataProvider(providerKey, dataMap);
+				}
 			}
 		}
 
