@@ -550,18 +550,19 @@ namespace A
       protected override void InitializeCopyCore(zaldaNia.jalsaTro.Algorithms.Graph source, zaldaNia.jalsaTro.Algorithms.Graph target)
       {
         base.InitializeCopyCore(source, target);
-        // An existing provider under the key is reused, so copying into a graph that already holds
+        // An existing data map under the key is reused, so copying into a graph that already holds
         // it does not replace the entries stored there.
-        if (target.IR(this.key) != null)
-        {
-          this.map = (HXR) target.IR(this.key);
-        }
-        else
+        object existing = target.IR(this.key);
+        this.map = existing as HXR;
+        if (this.map == null)
         {
           this.map = CreateDataProvider(target);
           // A new provider is registered under the same key, so the copy exposes its data under
-          // the key the source uses.
-          target.WL(this.key, this.map);
+          // the key the source uses (unless it would replace the source's own provider).
+          if (existing == null || source != target)
+          {
+            target.WL(this.key, this.map);
+          }
         }
       }
 
