@@ -123,6 +123,8 @@ namespace zaldaNia.Layout.Organic {
 
     private void BeginLayout(LayoutGraph graph) {
       currentGraph = graph;
+      positionCommitter = null;
+      smoothPositionCommitter = null;
       // A copied graph needs a mapper between copy and original; any other graph is handled
       // directly.
       if (graph is CopiedLayoutGraph) {
@@ -193,7 +195,7 @@ namespace zaldaNia.Layout.Organic {
     public virtual void CommitPositions() {
       // This does nothing unless the layouter is running and a graph is bound.
       if (layouter.IsRunning && currentGraph != null) {
-        // The committer is created once and then reused. It keeps the graph it was created with.
+        // The committer is created once per run and then reused.
         if (positionCommitter == null) {
           positionCommitter = new PositionCommitterBase.PositionCommitter(layouter, currentGraph);
         }
