@@ -67,6 +67,8 @@ namespace E
 			// Commit and sync calls only act while this is non-null, which is from Prepare until
 			// Cleanup.
 			currentGraph = graph;
+			positionCommitter = null;
+			smoothPositionCommitter = null;
 			graphListener = null;
 			if (graph is Xl)
 			{
@@ -129,8 +131,8 @@ namespace E
 		}
 
 		/// <summary>
-		/// The committer is created once and bound to the graph current at that moment. Later
-		/// commits reuse it even if a different graph is being laid out.
+		/// The committer is created once per run, bound to the graph of that run, and reused by
+		/// later commits of the run.
 		/// </summary>
 		public virtual void CommitPositions()
 		{
