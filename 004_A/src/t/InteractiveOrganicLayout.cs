@@ -65,6 +65,8 @@ namespace t
         private void Prepare(rt graph)
         {
             currentGraph = graph;
+            positionCommitter = null;
+            smoothCommitter = null;
             graphListener = null;
             eN observable = graph as eN;
             if (observable != null)
@@ -120,7 +122,7 @@ namespace t
 
         /// <summary>
         /// Does nothing unless the engine is running on a current graph; the committer is created
-        /// once and reused.
+        /// once per run and reused.
         /// </summary>
         public virtual void CommitPositions()
         {
