@@ -65,6 +65,8 @@ namespace zaldaNia.jalsaTro.Algorithms.Organic
         private void Prepare(LayoutGraph graph)
         {
             this.graph = graph;
+            immediateCommit = null;
+            smoothCommit = null;
             graphListener = null;
             // Only a copied graph has an original graph to listen to and commit to; any other
             // graph is written through directly.
@@ -128,7 +130,7 @@ namespace zaldaNia.jalsaTro.Algorithms.Organic
 
         /// <summary>
         /// Does nothing unless the core is running with a prepared graph; the commit helper is
-        /// created once and reused.
+        /// created once per run and reused.
         /// </summary>
         public virtual void CommitPositions()
         {
