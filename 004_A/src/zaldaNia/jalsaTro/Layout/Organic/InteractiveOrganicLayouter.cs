@@ -62,6 +62,8 @@ namespace zaldaNia.jalsaTro.Layout.Organic {
 		/// </summary>
 		private void Prepare(LayoutGraph graph) {
 			this.graph = graph;
+			positionWriter = null;
+			smoothPositionWriter = null;
 			structureListener = null;
 			CopiedLayoutGraph copiedGraph = graph as CopiedLayoutGraph;
 			if (copiedGraph != null) {
@@ -125,8 +127,8 @@ namespace zaldaNia.jalsaTro.Layout.Organic {
 			if (!core.IsRunning() || graph == null) {
 				return;
 			}
-			// The writer is created on first use and then reused, bound to the graph current at
-			// that moment.
+			// The writer is created on first use in a run and then reused, bound to that run's
+			// graph.
 			if (positionWriter == null) {
 				positionWriter = new NodePositionWriter.Immediate(core, graph);
 			}
