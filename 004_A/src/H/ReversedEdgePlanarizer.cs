@@ -27,6 +27,7 @@ namespace H
 				edges.g();
 			}
 			planarization.f();
+			edges.n();
 			planarization.d(planarization.E(edges.v));
 		}
 		public YP ai()
