@@ -28,6 +28,7 @@ namespace k
 				c.T();
 			}
 			pc.P();
+			c.Y();
 			pc.d(pc.rE(c.j));
 		}
 
