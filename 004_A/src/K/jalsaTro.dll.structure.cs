@@ -439,6 +439,7 @@ namespace k {
 				edges.D();
 			}
 			context.e();
+			edges.T();
 			context.d(context.C(edges.Q));
 		}
 
