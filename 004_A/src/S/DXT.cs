@@ -25,8 +25,8 @@ namespace S
 				cursor.C();
 			}
 			data.M();
-			// Runs after the loop, so the cursor is already past its last edge when it is read
-			// here.
+			// The cursor is reset before it is read.
+			cursor.G();
 			data.d(data.v(cursor.h));
 		}
 
