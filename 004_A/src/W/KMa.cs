@@ -20,6 +20,7 @@ namespace W
 				cursor.i();
 			}
 			((KcX)(graph)).N();
+			cursor.T();
 			graph.d(graph.S(cursor.D));
 		}
 		public se g()
