@@ -19,8 +19,7 @@ namespace b {
 			Rf.h(0, "  Create reversed edges ...");
 
 			// Every edge of the planarization graph is handed to H on the same planarization
-			// before e and d run; d then receives Y applied to the cursor's element after the loop
-			// has ended.
+			// before e and d run; d then receives Y applied to the cursor's first element.
 			Rq cursor = graph.fp();
 			cursor.v();
 			while (cursor.h) {
@@ -29,6 +28,7 @@ namespace b {
 			}
 
 			planarization.e();
+			cursor.v();
 			planarization.d(((YRM)planarization).Y(cursor.S));
 		}
 
