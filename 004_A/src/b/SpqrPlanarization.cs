@@ -26,6 +26,7 @@ namespace B
 				cursor.p();
 			}
 			planarization.f();
+			cursor.z();
 			planarization.d(planarization.Gx(cursor.b));
 		}
 		[global::System.Runtime.CompilerServices.SpecialName]
