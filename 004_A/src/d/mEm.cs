@@ -49,8 +49,8 @@ namespace d
 			}
 
 			createPlanarization.WE();
-			// The cursor is spent here after the loop, so its current edge is whatever it holds
-			// past the end.
+			// The cursor is reset before it is read.
+			edgeCursor.iT();
 			createPlanarization.d(createPlanarization.Bn(edgeCursor.B));
 		}
 
