@@ -24,6 +24,7 @@ namespace i {
             }
 
             ((LLF)a).y();
+            nodes.PV();
             a.d(a.y(nodes.Y));
         }
 
