@@ -24,7 +24,7 @@ namespace   l
 
          DQ.b(0, "  Create reversed edges ...");
          // Every edge is handed to the container before S() runs. The final d call then uses the
-         // cursor's position after the loop.
+         // cursor's first edge.
          Di ec = inputGraph.EC();
          ((ng)ec).T();
          while (ec.r) 
@@ -34,6 +34,7 @@ namespace   l
          }
          container.S();
 
+         ((ng)ec).T();
          container.d(container.Y(ec.T));
       }
         
