@@ -24,6 +24,7 @@ namespace M {
 				edges.E ();
 			}
 			((zv)planarInfo).x ();
+			edges.A ();
 			planarInfo.d (planarInfo.C (edges.x));
 		}
 		public rK g () {
