@@ -26,6 +26,7 @@ internal sealed class eOH:pf,eKC
             cursor.K();
         }
         context.A();
+        cursor.x();
         context.d(context.MK(cursor.M));
     }
 
