@@ -49,6 +49,7 @@ namespace n
 				nodeCursor.I();
 			}
 			problem.Hk();
+			nodeCursor.k();
 			problem.d(problem.GG(nodeCursor.J));
 		}
 
