@@ -30,6 +30,7 @@ namespace p
 				b.h();
 			}
 			a.e();
+			b.nK();
 			a.d(a.F(b.X));
 		}
 		[System.Runtime.CompilerServices.SpecialName]
