@@ -34,6 +34,7 @@ namespace q
 				ec.W();
 			}
 			((Oa)gs).O();
+			ec.v();
 			gs.d(gs.O(ec.M));
 		}
 
