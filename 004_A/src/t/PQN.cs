@@ -18,6 +18,7 @@ namespace t {
                 edgeCursor.X();
             }
             embedding.vi();
+            edgeCursor.U();
             embedding.d(embedding.qa(edgeCursor.J));
         }
         [System.Runtime.CompilerServices.SpecialName()]
