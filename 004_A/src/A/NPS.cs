@@ -215,7 +215,7 @@ namespace A
 					}
 					if (deviation >= bestDeviation)
 					{
-						maxRadius = radiusLimit;
+						maxRadius = radiusLimit + 1;
 					}
 					bestDeviation = deviation;
 				}
