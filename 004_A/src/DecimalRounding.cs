@@ -2,7 +2,12 @@ internal static class DecimalRounding {
     public static double FloorToDecimals(double value, int decimals) {
         // Example: 2.3456 with 2 decimals gives floor(234.56)/100 = 2.34; negatives move away from
         // zero, -2.345 gives -2.35.
-        return System.Math.Floor(value * PowersOfTen[decimals]) / PowersOfTen[decimals];
+        double scaled = value * PowersOfTen[decimals];
+        double nearest = System.Math.Round(scaled);
+        if (nearest / PowersOfTen[decimals] == value) {
+            scaled = nearest;
+        }
+        return System.Math.Floor(scaled) / PowersOfTen[decimals];
     }
     public static double CeilingToDecimals(double value, int decimals) {
         return System.Math.Ceiling(value * PowersOfTen[decimals]) / PowersOfTen[decimals];
