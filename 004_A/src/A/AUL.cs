@@ -16,6 +16,11 @@ namespace A
 			// digits must be 0 to 6, or the table lookup throws. For example, L(2.567, 2) gives
 			// floor(256.7) / 100 = 2.56, and L(-2.561, 2) gives -2.57.
 			double scaled = value * PowersOfTen[digits];
+			double nearest = System.Math.Round(scaled);
+			if (nearest / PowersOfTen[digits] == value)
+			{
+				scaled = nearest;
+			}
 			scaled = System.Math.Floor(scaled);
 			return scaled / PowersOfTen[digits];
 		}
