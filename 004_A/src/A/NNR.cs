@@ -134,8 +134,8 @@ namespace A
 				{
 					int source = clusterIds.F(edges[i].Q);
 					int target = clusterIds.F(edges[i].P);
-					matrix[source][target] = matrix[source][target] + 1.0;
-					matrix[target][source] = matrix[target][source] + 1.0;
+					matrix[source][target] = matrix[source][target] + (source == target ? 1.0 : 0.5);
+					matrix[target][source] = matrix[target][source] + (source == target ? 1.0 : 0.5);
 				}
 				for (int i = clusterCount - 1; i >= 0; i--)
 				{
