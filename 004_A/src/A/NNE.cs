@@ -162,7 +162,7 @@ namespace A
 		}
 
 		/**
-		* Places the alignment point of each node at minus half of its width.
+		* Places the alignment point of each node at half of its width.
 		*/
 		public sealed class SNE : PO
 		{
@@ -175,7 +175,7 @@ namespace A
 				KSE node = (KSE)S;
 				FZE graph = (FZE)node.H;
 				double width = graph.SN(node);
-				double point = -0.5 * width;
+				double point = 0.5 * width;
 				return point;
 			}
 		}
