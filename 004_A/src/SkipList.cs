@@ -585,8 +585,8 @@ internal class SkipList {
 		/// </summary>
 		public virtual void Toggle() {
 			// The current node is already one past the last returned value, so its predecessor is
-			// the value to remove.
-			list.Remove(list.PreviousNode(current));
+			// the value to remove; past the end, that is the last node.
+			list.Remove(current == null ? list.Last() : list.PreviousNode(current));
 		}
 	}
 }
