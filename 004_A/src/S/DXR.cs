@@ -124,9 +124,9 @@ namespace S
 				while (inEdges.L)
 				{
 					Dz edge = inEdges.h;
-					// Following J-edges backwards pushes their sources, so the walk runs along
-					// J-edges.
-					if (J.q(edge))
+					// Following J-edges backwards pushes their sources, once all their forward
+					// J-edges are placed, so the walk runs along J-edges.
+					if (J.q(edge) && IsForward(edge) && --cpf[edge.c.K] == 0)
 					{
 						cph.n((object) edge.c);
 					}
