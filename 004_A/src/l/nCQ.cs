@@ -86,7 +86,7 @@ namespace l
                     while (incoming.r)
                     {
                         Dp edge = (Dp)incoming.T;
-                        if (this.u.K(edge))
+                        if (this.u.K(edge) && IsCandidateEdge(edge) && --this.q[edge.d.k] == 0)
                         {
                             DH source = edge.d;
                             this.S.g(source);
