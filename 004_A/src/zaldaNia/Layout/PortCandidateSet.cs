@@ -64,13 +64,14 @@ namespace zaldaNia.Layout {
     /// <param name="entry">Candidate to be removed.</param>
     public virtual void Remove(PortCandidateSet.IEntry entry) {
       // Entries are matched by reference, so only an IEntry taken from this set can be removed.
-      // Removing does not lower the stored capacity total.
+      // Removing lowers the stored capacity total by the entry's connections.
       int index = list.IndexOf(entry);
       if(index < 0) {
         // not contained
         return;
       }
       CollectionExtensions.TakeAt<object>(list, index);
+      m_capacity -= entry.Connections;
     }
 
     /// <summary>
