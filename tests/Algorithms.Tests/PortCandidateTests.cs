@@ -102,5 +102,17 @@ namespace Algorithms.Tests
       Assert.True(tall.Height > tall.Width, tall.ToString());
       Assert.Throws<System.ArgumentException>(() => new CompactOrthogonalLayout { GridSpacing = 0 });
     }
+
+    [Fact]
+    public void PortCandidateSetRemoveLowersTheConnectionCount()
+    {
+      var set = new PortCandidateSet();
+      set.Add(PortCandidate.CreateCandidate(PortDirections.East), 2);
+      set.Add(PortCandidate.CreateCandidate(PortDirections.West), 3);
+      IEnumerator<object> entries = set.Entries;
+      entries.MoveNext();
+      set.Remove((PortCandidateSet.IEntry)entries.Current);
+      Assert.Equal(3, set.ConnectionCount);
+    }
   }
 }
