@@ -931,10 +931,10 @@ internal class SequenceConstraintFilter:SequenceConstraintKeys, INodeOrdering
 						{
 							sequenceEdgeMap.SetBool(sequenceGraph.CreateEdge(source, target), other.IsSequenceEdge(edge));
 						}
-						else if (source.GetEdgeTo(rootNode) == null)
-						{
-							sequenceEdgeMap.SetBool(sequenceGraph.CreateEdge(source, rootNode), other.IsSequenceEdge(edge));
-						}
+					}
+					else if (source.GetEdgeTo(rootNode) == null)
+					{
+						sequenceEdgeMap.SetBool(sequenceGraph.CreateEdge(source, rootNode), other.IsSequenceEdge(edge));
 					}
 				}
 				else if (targetInfo.node != null)
