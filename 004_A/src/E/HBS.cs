@@ -327,17 +327,13 @@ namespace E
             }
             return null;
         }
-        /// <summary>
-        /// A null child is neither red nor black here, so IsBlack(null) is false; the fix loops
-        /// depend on this when a nephew is missing.
-        /// </summary>
         private static bool IsRed(pnm node)
         {
             return ((node == null) ? false : node.i());
         }
         private static bool IsBlack(pnm node)
         {
-            return ((node == null) ? false : node.c());
+            return ((node == null) ? true : node.c());
         }
         public void O(pnm node, bool red)
         {
@@ -608,17 +604,14 @@ namespace E
             S = S + 1;
             return null;
         }
-        /// <summary>
-        /// Value is read after yt, so it must be read from node itself. When DeleteNode swaps in
-        /// the successor, node then holds the successor's value, not the removed one.
-        /// </summary>
         public override object gZ(object key)
         {
             pnm node = yR(key);
             if (node != null)
             {
+                object value = node.Value;
                 yt(node);
-                return node.Value;
+                return value;
             }
             else
             {
@@ -875,17 +868,13 @@ namespace E
                 current = (pnm) pending.Remove(pending.i - 1);
                 return current;
             }
-            /// <summary>
-            /// Removing through the map can move a successor's key and value into a node still
-            /// pending in this iterator, so later items may repeat or skip entries.
-            /// </summary>
             public void e()
             {
                 if (removed)
                 {
                     throw new InvalidOperationException("Iterator not moved yet or current item already removed");
                 }
-                map.yt(current);
+                map.yt(map.yR(current.Key) ?? current);
                 removed = true;
             }
         }
