@@ -362,7 +362,7 @@ namespace m
 		
 		private static bool IsBlack(eLU.RcY node)
 		{
-			return node != null && node.c();
+			return node == null || node.c();
 		}
 
 		
@@ -855,8 +855,7 @@ namespace m
 			
 			/// <summary>
 			/// Removes the last returned node. Because RemoveNode can move a successor's key and
-			/// value into that node, the pending stack may then hold an unlinked node in place of
-			/// the moved entry.
+			/// value into another node, the live node for the key is removed.
 			/// </summary>
 			public void F()
 			{
@@ -864,7 +863,7 @@ namespace m
 				{
 					throw new InvalidOperationException("Iterator not moved yet or current item already removed");
 				}
-				this.map.eL(this.current);
+				this.map.eL(this.map.ee(this.current.Key) ?? this.current);
 				this.removed = true;
 			}
 		}
