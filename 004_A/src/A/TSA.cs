@@ -58,7 +58,7 @@ namespace A
 					nodeCursor.P();
 				}
 			}
-			PLR coreLayouter = this.IT;
+			PLR coreLayouter = this.zw.IT;
 			// Wraps the core layouter so the added edges can be hidden from it. The original
 			// layouter is restored at the end.
 			this.zw.IT = new TSA.HidingLayouter(this, addedEdgeMap, coreLayouter);
