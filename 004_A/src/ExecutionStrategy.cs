@@ -55,9 +55,12 @@ internal abstract class ExecutionStrategy {
 		{
 			private ObjectArrayList pending;
 
+			private System.Exception failure;
+
 			public void Process(IList<object> tasks) {
 				ObjectArrayList list = new ObjectArrayList(tasks);
 				pending = list;
+				failure = null;
 				System.Threading.ThreadPool.GetMaxThreads(out int maxWorkerThreads, out int maxCompletionPortThreads);
 				// At most 64 workers are used. That is also the limit WaitHandle.WaitAll accepts.
 				int workerCount = System.Math.Min(list.Count, 64);
@@ -95,6 +98,9 @@ internal abstract class ExecutionStrategy {
 				catch (System.Threading.ThreadInterruptedException interruptedException) {
 					throw new System.Exception("Thread interrupted!", interruptedException);
 				}
+				if (failure != null) {
+					throw failure;
+				}
 			}
 
 			public void Finish() {
@@ -121,9 +127,12 @@ internal abstract class ExecutionStrategy {
 						task.Execute();
 					}
 				}
+				catch (System.Exception e) {
+					System.Threading.Interlocked.CompareExchange(ref failure, e, null);
+				}
 				finally {
 					// The signal is set in finally so that Process does not wait forever when a
-					// task throws.
+					// task throws; the first exception is rethrown to the caller of Process.
 					signal.Handle().Set();
 				}
 			}
