@@ -349,5 +349,17 @@ namespace Algorithms.Tests
 			// unlike the cycle style, a node stands near the middle of the disk
 			Assert.Contains(radii, r => r < radii.Max() / 2);
 		}
+
+		private sealed class FailingTask : IExecutable
+		{
+			public void Execute() { throw new InvalidOperationException("task failed"); }
+		}
+
+		[Fact]
+		public void ParallelExecutorReportsTaskExceptionToCaller()
+		{
+			IBatchProcessor executor = ExecutionStrategy.Parallel.CreateExecutor();
+			Assert.Throws<InvalidOperationException>(() => executor.Process(new List<object> { new FailingTask() }));
+		}
 	}
 }
