@@ -821,11 +821,11 @@ namespace A
 					MBE path = graph.IN(edge);
 					RY p = element.Point;
 					RY other;
-					// A source event stands for the segment to the first path point. Otherwise the
+					// A source event stands for the segment to the path point after Index. Otherwise the
 					// point at Index is used, so segment numbers and path points have to match.
 					if (element.Kind == EdgeEvent.SourceKind)
 					{
-						other = (RY)path.NS(1);
+						other = (RY)path.NS(element.Index + 1);
 					}
 					else
 					{
