@@ -1016,7 +1016,7 @@ namespace W
 						lastWidth = usedWidth;
 						xPos = tx;
 						xWidth = Qf.aI.m(extent - lastWidth - usedWidth, 100.0, 'Ą', 362);
-						xWidth = Qf.aI.m(xWidth, xPos - cur.ec() + 1.0, 'Ɔ', 488);
+						xWidth = Qf.aI.m(xWidth, cur.ec() - xPos + 1.0, 'Ɔ', 488);
 						line.Q = lineEdges;
 						line.O = tx;
 						line = g(line, result, open, tx);
@@ -1074,9 +1074,9 @@ namespace W
 					object other;
 					if (p.O == 0)
 					{
-						// For a source event the segment runs to the path's second point; for a
+						// For a source event the segment runs to the path point after its index; for a
 						// bend it runs to the point at its own index.
-						other = path.s(1);
+						other = path.s(p.F + 1);
 					}
 					else
 					{
