@@ -798,7 +798,7 @@ namespace zaldaNia.Layout.GenericLabeling
 						stripeWidth = Math.Max(width - previousMargin - margin, 100);
 						// The next stripe must be at least wide enough to reach the current
 						// event's MaxX, so the event fits in a single stripe.
-						stripeWidth = Math.Max(stripeWidth, stripeStart - sweepEvent.MaxX + 1);
+						stripeWidth = Math.Max(stripeWidth, sweepEvent.MaxX - stripeStart + 1);
 						stripe.ActiveEvents = cutEvents;
 						stripe.CutX = lastX;
 						stripe = StartStripe(stripe, stripes, activeEvents, lastX);
@@ -856,12 +856,12 @@ namespace zaldaNia.Layout.GenericLabeling
 					OFC graph = (OFC) edge.T;
 					TGC path = graph.DY(edge);
 					object next;
-					// A Source event's next point is path entry 1. For any other open event the
+					// A Source event's next point is path entry Index + 1. For any other open event the
 					// point is read at its own Index, which is the point after it once the path
 					// also holds the source point.
 					if (edgeEvent.Type == EdgeEvent.Source)
 					{
-						next = path.PB(1);
+						next = path.PB(edgeEvent.Index + 1);
 					}
 					else
 					{
