@@ -116,12 +116,15 @@ namespace zaldaNia.jalsaTro.Algorithms.Util
         /// </summary>
         private YArrayList availableJobs;
 
+        private Exception failure;
+
         public void Execute(YCollection jobs)
         {
           // The jobs are copied, so the workers consume this list and the caller's collection is
           // never emptied.
           YArrayList jobList = new YArrayList((Collection) jobs);
           availableJobs = jobList;
+          failure = null;
           int maxThreads;
           int minThreads;
           // Both values are read but never used; the worker count comes from the cap below.
@@ -173,6 +176,10 @@ namespace zaldaNia.jalsaTro.Algorithms.Util
             {
               throw new Exception("Thread interrupted!", e);
             }
+            if (failure != null)
+            {
+              throw failure;
+            }
           }
         }
 
@@ -216,6 +223,10 @@ namespace zaldaNia.jalsaTro.Algorithms.Util
               // Runs outside the lock so other workers can take jobs while this one executes.
               tmpJob.Execute();
             }
+          }
+          catch (Exception e)
+          {
+            Interlocked.CompareExchange(ref failure, e, null);
           }
           finally
           {
