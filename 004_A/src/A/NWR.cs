@@ -280,10 +280,10 @@ namespace A{
             if (this.indexInLayer[last.Z] < layer.Length - 1) {
                 VAR right = layer[this.indexInLayer[last.Z] + 1];
                 NWR.NodeBlock rightBlock = this.blockOfNode[right.Z];
-                // Joins only when the two blocks already sit closer than AA and the left block
+                // Joins only when the two blocks already sit no further apart than AA and the left block
                 // wants to move at least as far right as the right block does. In that case moving
                 // them apart independently would make them collide.
-                if (this.Gap(last, right) < this.AA && block.AverageShift() >= rightBlock.AverageShift()) {
+                if (this.Gap(last, right) <= this.AA && block.AverageShift() >= rightBlock.AverageShift()) {
                     merged = true;
                     for (ZY cursor = rightBlock.Nodes.QR(); cursor.Q; cursor.P()) {
                         VAR node = (VAR)cursor.AR;
