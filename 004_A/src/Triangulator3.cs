@@ -112,6 +112,7 @@ internal class Triangulator3 : PlanarEmbedding, IEdgeRouter
 		Graph dualGraph = Graph();
 		dualGraph.Clear();
 		faceToNode.Clear();
+		primalToDual = Maps.CreateHashedEdgeMap();
 		
 		// Создаем узлы двойственного графа
 		for (IBendCursor faces = embedding.GetFaceCursor(); faces.Ok; faces.Next())
