@@ -147,6 +147,7 @@ namespace A
 			zaldaNia.jalsaTro.Algorithms.Graph dualGraph = Q();
 			dualGraph.NS();
 			faceToDualNode.U();
+			primalToDualEdge = TJC.R();
 
 			for (QSC fitr = primal.J(); fitr.O; fitr.G())
 			{
