@@ -103,7 +103,7 @@ internal class NodeBox : IPlaneObject
 
     /// <summary>
     /// The bound only rises; a lower bound than the current one is ignored. A centre above the new
-    /// bound is pulled down to it without clearing the cached rectangle or point.
+    /// bound is pulled down to it, and the cached rectangle and point are cleared.
     /// </summary>
     public virtual void ConstrainTopBound(double bound)
     {
@@ -112,6 +112,8 @@ internal class NodeBox : IPlaneObject
             topBound = bound;
             if (centerY < bound)
             {
+                boundingBox = null;
+                center = null;
                 centerY = bound;
             }
         }
