@@ -310,7 +310,12 @@ namespace zaldaNia.Layout.Genealogy
 				// Re-registers the insets map because the hidden-nodes stage removes the group
 				// insets provider when it finishes.
 				graph.AddDataProvider(GroupingKeys.GroupNodeInsetsDpKey, layout.insetsMap);
-				HierarchicLayout hierarchicLayout = (HierarchicLayout)recordingStage.CoreLayout;
+				ILayoutAlgorithm layoutCore = recordingStage.CoreLayout;
+				if (layoutCore is ILayoutStage)
+				{
+					layoutCore = ((ILayoutStage)layoutCore).CoreLayout;
+				}
+				HierarchicLayout hierarchicLayout = (HierarchicLayout)layoutCore;
 				hierarchicLayout.LayoutMode = LayoutMode.Incremental;
 				// In incremental mode the placement algorithm orders each row by the current x
 				// positions, so the mirroring survives the second pass.
