@@ -94,7 +94,7 @@ namespace m {
 					}
 				}
 				fromNorth = withDirections(fromNorth, encode(ns));
-				fromSouth = withDirections(fromNorth, encode(we));
+				fromSouth = withDirections(fromSouth, encode(we));
 			}
 			north.Clear();
 			north.Add(fromNorth);
