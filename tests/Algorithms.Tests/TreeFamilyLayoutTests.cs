@@ -295,5 +295,16 @@ namespace Algorithms.Tests
 			Assert.Throws<InvalidOperationException>(() =>
 				LayoutGraphAdapter.ApplyLayout(graph, new FamilyTreeLayout(), new FamilyTreeLayoutData()));
 		}
+
+		[Fact]
+		public void FamilyTreeLayoutAcceptsAWrappedHierarchicTopLayout()
+		{
+			DefaultGraph graph = Family(out INode father, out INode mother, out INode family, out INode[] kids, out FamilyTreeLayoutData data);
+			var layout = new FamilyTreeLayout { TopLayout = new OrientationLayout(new zaldaNia.Layout.Hierarchic.HierarchicLayout()) };
+
+			LayoutGraphAdapter.ApplyLayout(graph, layout, data);
+
+			Assert.Equal(father.Layout.GetCenter().Y, mother.Layout.GetCenter().Y, 6);
+		}
 	}
 }
