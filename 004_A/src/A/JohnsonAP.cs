@@ -248,7 +248,16 @@ namespace A
 						throw new System.ArithmeticException(string.Concat("Edge weight between ", source, " and ", target, " overflows double"));
 					}
 
-					tentativeDistance.O(target, weights.D(edge));
+					double oldDistance = tentativeDistance.D(target);
+					if (System.Math.Abs(weights.D(edge) - oldDistance) >= epsilon)
+					{
+						if (weights.D(edge) > oldDistance)
+						{
+							continue;
+						}
+						tentativeDistance.O(target, weights.D(edge));
+						((IES)predecessors.Q(target)).Clear();
+					}
 
 					if (queue.R(target))
 					{
@@ -269,7 +278,16 @@ namespace A
 					for (ABE edge = source.IE; edge != null; edge = edge.CE)
 					{
 						KSE neighbor = edge.O;
-						tentativeDistance.O(neighbor, weights.D(edge));
+						double oldDistance = tentativeDistance.D(neighbor);
+						if (System.Math.Abs(weights.D(edge) - oldDistance) >= epsilon)
+						{
+							if (weights.D(edge) > oldDistance)
+							{
+								continue;
+							}
+							tentativeDistance.O(neighbor, weights.D(edge));
+							((IES)predecessors.Q(neighbor)).Clear();
+						}
 
 						if (queue.R(neighbor))
 						{
