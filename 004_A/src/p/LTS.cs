@@ -200,7 +200,14 @@ namespace p {
 						message[4] = " overflows double";
 						throw new ArithmeticException(LDM.P(message, '¥', 189));
 					}
-					tentativeDistances.Q(target, edgeWeights.Q(edge));
+					double oldDistance = tentativeDistances.Q(target);
+					if(Math.Abs(edgeWeights.Q(edge) - oldDistance) >= epsilon) {
+						if(edgeWeights.Q(edge) > oldDistance) {
+							continue;
+						}
+						tentativeDistances.Q(target, edgeWeights.Q(edge));
+						((nx)predecessors.n(target)).Clear();
+					}
 					if(queue.GK(target)) {
 						queue.C(target, tentativeDistances.Q(target));
 					}
@@ -214,7 +221,14 @@ namespace p {
 				if(!directed) {
 					for(LZ edge = source.P; edge != null; edge = edge.n) {
 						nD neighbor = edge.b;
-						tentativeDistances.Q(neighbor, edgeWeights.Q(edge));
+						double oldDistance = tentativeDistances.Q(neighbor);
+						if(Math.Abs(edgeWeights.Q(edge) - oldDistance) >= epsilon) {
+							if(edgeWeights.Q(edge) > oldDistance) {
+								continue;
+							}
+							tentativeDistances.Q(neighbor, edgeWeights.Q(edge));
+							((nx)predecessors.n(neighbor)).Clear();
+						}
 						if(queue.GK(neighbor)) {
 							queue.C(neighbor, tentativeDistances.Q(neighbor));
 						}
