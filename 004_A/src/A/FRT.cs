@@ -507,7 +507,16 @@ namespace A
 					{
 						throw new System.ArithmeticException("Edge weight between " + source + " and " + w + " overflows double");
 					}
-					tentativeDistance.L(w, FRT.S(edgeCosts, edge));
+					double oldDistance = tentativeDistance.M(w);
+					if (System.Math.Abs(FRT.S(edgeCosts, edge) - oldDistance) >= epsilon)
+					{
+						if (FRT.S(edgeCosts, edge) > oldDistance)
+						{
+							continue;
+						}
+						tentativeDistance.L(w, FRT.S(edgeCosts, edge));
+						((GET) predecessors.K(w)).Clear();
+					}
 					FRT.S(queue, w, tentativeDistance.M(w));
 					GET parents = (GET) predecessors.K(w);
 					parents.F(edge);
@@ -518,7 +527,16 @@ namespace A
 					for (TD edge = source.CT; edge != null; edge = edge.ZT)
 					{
 						VE w = edge.L;
-						tentativeDistance.L(w, FRT.S(edgeCosts, edge));
+						double oldDistance = tentativeDistance.M(w);
+						if (System.Math.Abs(FRT.S(edgeCosts, edge) - oldDistance) >= epsilon)
+						{
+							if (FRT.S(edgeCosts, edge) > oldDistance)
+							{
+								continue;
+							}
+							tentativeDistance.L(w, FRT.S(edgeCosts, edge));
+							((GET) predecessors.K(w)).Clear();
+						}
 						FRT.S(queue, w, tentativeDistance.M(w));
 						GET parents = (GET) predecessors.K(w);
 						parents.F(edge);
@@ -831,7 +849,16 @@ namespace A
 					{
 						throw new System.ArithmeticException("Edge weight between " + source + " and " + w + " overflows double");
 					}
-					tentativeDistance.L(w, FRT.S(edgeCosts, edge));
+					double oldDistance = tentativeDistance.M(w);
+					if (System.Math.Abs(FRT.S(edgeCosts, edge) - oldDistance) >= epsilon)
+					{
+						if (FRT.S(edgeCosts, edge) > oldDistance)
+						{
+							continue;
+						}
+						tentativeDistance.L(w, FRT.S(edgeCosts, edge));
+						((GET) predecessors.K(w)).Clear();
+					}
 					FRT.S(queue, w, tentativeDistance.M(w));
 					GET parents = (GET) predecessors.K(w);
 					parents.F(edge);
@@ -842,7 +869,16 @@ namespace A
 					for (TD edge = source.CT; edge != null; edge = edge.ZT)
 					{
 						VE w = edge.L;
-						tentativeDistance.L(w, FRT.S(edgeCosts, edge));
+						double oldDistance = tentativeDistance.M(w);
+						if (System.Math.Abs(FRT.S(edgeCosts, edge) - oldDistance) >= epsilon)
+						{
+							if (FRT.S(edgeCosts, edge) > oldDistance)
+							{
+								continue;
+							}
+							tentativeDistance.L(w, FRT.S(edgeCosts, edge));
+							((GET) predecessors.K(w)).Clear();
+						}
 						FRT.S(queue, w, tentativeDistance.M(w));
 						GET parents = (GET) predecessors.K(w);
 						parents.F(edge);
