@@ -235,8 +235,8 @@ namespace l
 				// The queue is reused for every source and cleared first.
 				queue.pU();
 				// The source's neighbours are seeded directly with the edge weight; if a neighbour
-				// is reached by several edges, the last one sets its tentative distance while all
-				// of them are kept as predecessors.
+				// is reached by several edges, the shortest sets its tentative distance and only
+				// the edges as short as it are kept as predecessors.
 				for (Dp sourceOut = source.b; sourceOut != null; sourceOut = sourceOut.Q)
 				{
 					DH target = sourceOut.A;
@@ -253,7 +253,16 @@ namespace l
 						};
 						throw new ArithmeticException(nfM.b(def0, 'ɣ', 597));
 					}
-					tentative.T(target, weights.j(sourceOut));
+					double oldDistance = tentative.j(target);
+					if (Math.Abs(weights.j(sourceOut) - oldDistance) >= tolerance)
+					{
+						if (weights.j(sourceOut) > oldDistance)
+						{
+							continue;
+						}
+						tentative.T(target, weights.j(sourceOut));
+						((DB)predecessors.l(target)).Clear();
+					}
 					// Lowers the key when the node is already queued, otherwise inserts it.
 					if (queue.sX(target))
 					{
@@ -272,7 +281,16 @@ namespace l
 					for (Dp sourceIn = source.a; sourceIn != null; sourceIn = sourceIn.R)
 					{
 						DH other = sourceIn.d;
-						tentative.T(other, weights.j(sourceIn));
+						double oldDistance = tentative.j(other);
+						if (Math.Abs(weights.j(sourceIn) - oldDistance) >= tolerance)
+						{
+							if (weights.j(sourceIn) > oldDistance)
+							{
+								continue;
+							}
+							tentative.T(other, weights.j(sourceIn));
+							((DB)predecessors.l(other)).Clear();
+						}
 						if (queue.sX(other))
 						{
 							queue.I(other, tentative.j(other));
