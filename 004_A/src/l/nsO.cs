@@ -59,16 +59,18 @@ namespace l
 			nQ box = this.o(context, layout);
 			double halfWidth = ((nQ)this.bounds).X / 2;
 			double halfHeight = ((nQ)this.bounds).j / 2;
+			double boxCenterX = box.S + box.X / 2;
+			double boxCenterY = box.U + box.j / 2;
 			double scaleX = 1;
 			double scaleY = 1;
 			DM cursor = graph.Eu();
 			while (cursor.r)
 			{
 				nnU.AYY nodeData = layout.eV(cursor.c);
-				// Scaling is done about the top left of the center box; a distance of 0 gives an
+				// Scaling is done about the center of the center box; a distance of 0 gives an
 				// infinite factor, which the minimum ignores.
-				double distanceX = nfX.ATh.E(box.S - nodeData.h1(), 'ʅ', 722);
-				double distanceY = nfX.ATh.E(box.U - nodeData.h2(), 'Ą', 339);
+				double distanceX = nfX.ATh.E(boxCenterX - nodeData.h1(), 'ʅ', 722);
+				double distanceY = nfX.ATh.E(boxCenterY - nodeData.h2(), 'Ą', 339);
 				double spaceX = halfWidth - nodeData.h5() / 2;
 				double spaceY = halfHeight - nodeData.h4() / 2;
 				scaleX = nUj.N(scaleX, spaceX / distanceX, 'ħ', 'ł');
@@ -78,12 +80,12 @@ namespace l
 			// Nodes are only ever drawn together, never spread apart.
 			if (scaleX < 1 || scaleY < 1)
 			{
-				this.l(context, layout, box.S, box.U, scaleX, scaleY);
+				this.l(context, layout, boxCenterX, boxCenterY, scaleX, scaleY);
 			}
 			// The box is measured again after scaling before the shift is computed.
 			box = this.o(context, layout);
-			double shiftX = this.bounds.S - box.S;
-			double shiftY = ((nQ)this.bounds).U - box.U;
+			double shiftX = (this.bounds.S + halfWidth) - (box.S + box.X / 2);
+			double shiftY = (((nQ)this.bounds).U + halfHeight) - (box.U + box.j / 2);
 			// Nodes already inside the bounds are not shifted.
 			if (this.bounds.g(box))
 			{
