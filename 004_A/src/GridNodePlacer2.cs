@@ -1994,9 +1994,9 @@ internal class GridNodePlacer2
 			{
 				double slope = dy / dx;
 				double currentY = y2;
-				// nextY is the y where the segment leaves the current column. The term
-				// floor(x/size)+1-endX equals 1, so this is y plus one cell's worth of slope.
-				double nextY = (Math.Floor(x2 / size) + 1.0 - (double)endX) * slope + y2;
+				// nextY is the y where the segment leaves the current column: the distance to
+				// the column's right border times the slope is added to y.
+				double nextY = ((Math.Floor(x2 / size) + 1.0) * size - x2) * slope + y2;
 				double stepY = size * slope;
 				for (int x = endX; x < startX; x++)
 				{
@@ -2023,7 +2023,7 @@ internal class GridNodePlacer2
 			{
 				double slope = dy / dx;
 				double currentY = y1;
-				double nextY = (Math.Floor(x1 / size) + 1.0 - (double)startX) * slope + y1;
+				double nextY = ((Math.Floor(x1 / size) + 1.0) * size - x1) * slope + y1;
 				double stepY = size * slope;
 				for (int x = startX; x < endX; x++)
 				{
@@ -2049,7 +2049,7 @@ internal class GridNodePlacer2
 		{
 			double slope = dx / dy;
 			double currentX = x2;
-			double nextX = (Math.Floor(y2 / size) + 1.0 - (double)endY) * slope + x2;
+			double nextX = ((Math.Floor(y2 / size) + 1.0) * size - y2) * slope + x2;
 			double stepX = size * slope;
 			for (int y = endY; y < startY; y++)
 			{
@@ -2074,7 +2074,7 @@ internal class GridNodePlacer2
 		{
 			double slope = dx / dy;
 			double currentX = x1;
-			double nextX = (Math.Floor(y1 / size) + 1.0 - (double)startY) * slope + x1;
+			double nextX = ((Math.Floor(y1 / size) + 1.0) * size - y1) * slope + x1;
 			double stepX = size * slope;
 			for (int y = startY; y < endY; y++)
 			{
