@@ -1210,9 +1210,9 @@ namespace zaldaNia.Layout
 					//move from end to start
 					double slope = dy / dx;
 					double y1 = toY;
-					// y2 is meant to be the y value where the line crosses into the next cell
+					// y2 is the y value where the line crosses into the next cell
 					// column.
-					double y2 = (Math.Floor(toX / stepX) + 1 - endx) * slope + toY;
+					double y2 = ((Math.Floor(toX / stepX) + 1) * stepX - toX) * slope + toY;
 					double yPerStep = stepX * slope;
 					for (int x = endx; x < startx; x++)
 					{
@@ -1240,7 +1240,7 @@ namespace zaldaNia.Layout
 					//move from start to end
 					double slope = dy / dx;
 					double y1 = fromY;
-					double y2 = (Math.Floor(fromX / stepX) + 1 - startx) * slope + fromY;
+					double y2 = ((Math.Floor(fromX / stepX) + 1) * stepX - fromX) * slope + fromY;
 					double yPerStep = stepX * slope;
 					for (int x = startx; x < endx; x++)
 					{
@@ -1269,7 +1269,7 @@ namespace zaldaNia.Layout
 					//move from end to start
 					double slope = dx / dy;
 					double x1 = toX;
-					double x2 = (Math.Floor(toY / stepY) + 1 - endy) * slope + toX;
+					double x2 = ((Math.Floor(toY / stepY) + 1) * stepY - toY) * slope + toX;
 					double xPerStep = stepY * slope;
 					for (int y = endy; y < starty; y++)
 					{
@@ -1295,7 +1295,7 @@ namespace zaldaNia.Layout
 					//move from start to end
 					double slope = dx / dy;
 					double x1 = fromX;
-					double x2 = (Math.Floor(fromY / stepY) + 1 - starty) * slope + fromX;
+					double x2 = ((Math.Floor(fromY / stepY) + 1) * stepY - fromY) * slope + fromX;
 					double xPerStep = stepY * slope;
 					for (int y = starty; y < endy; y++)
 					{
