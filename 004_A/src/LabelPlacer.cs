@@ -490,7 +490,7 @@ internal class LabelPlacer {
 						double y = y2;
 						// Gives the y where the line leaves the first column, measured from the
 						// column's right border.
-						double nextY = (Math.Floor(x2 / cellSize) + 1.0 - (double)cellX2) * slope + y2;
+						double nextY = ((Math.Floor(x2 / cellSize) + 1.0) * cellSize - x2) * slope + y2;
 						double stepY = cellSize * slope;
 						for (int x = cellX2; x < cellX1; x++) {
 							int row = LangSupport.TruncateToInt(Math.Floor(y / cellSize));
@@ -513,7 +513,7 @@ internal class LabelPlacer {
 					} else {
 						double slope = dy / dx;
 						double y = y1;
-						double nextY = (Math.Floor(x1 / cellSize) + 1.0 - (double)cellX1) * slope + y1;
+						double nextY = ((Math.Floor(x1 / cellSize) + 1.0) * cellSize - x1) * slope + y1;
 						double stepY = cellSize * slope;
 						for (int x = cellX1; x < cellX2; x++) {
 							int row = LangSupport.TruncateToInt(Math.Floor(y / cellSize));
@@ -537,7 +537,7 @@ internal class LabelPlacer {
 				} else if (cellY1 > cellY2) {
 					double slope = dx / dy;
 					double x = x2;
-					double nextX = (Math.Floor(y2 / cellSize) + 1.0 - (double)cellY2) * slope + x2;
+					double nextX = ((Math.Floor(y2 / cellSize) + 1.0) * cellSize - y2) * slope + x2;
 					double stepX = cellSize * slope;
 					for (int y = cellY2; y < cellY1; y++) {
 						int column = LangSupport.TruncateToInt(Math.Floor(x / cellSize));
@@ -557,7 +557,7 @@ internal class LabelPlacer {
 				} else {
 					double slope = dx / dy;
 					double x = x1;
-					double nextX = (Math.Floor(y1 / cellSize) + 1.0 - (double)cellY1) * slope + x1;
+					double nextX = ((Math.Floor(y1 / cellSize) + 1.0) * cellSize - y1) * slope + x1;
 					double stepX = cellSize * slope;
 					for (int y = cellY1; y < cellY2; y++) {
 						int column = LangSupport.TruncateToInt(Math.Floor(x / cellSize));
