@@ -696,9 +696,9 @@ namespace A
 				if (startColumn <= endColumn)
 				{
 					double ystart = y1;
-					// y where the segment leaves the first column, taken as one column width along
-					// the slope from the start point.
-					double yend = (System.Math.Floor(x1 / tileSize) + 1 - startColumn) * tan + y1;
+					// y where the segment leaves the first column, taken as the distance to its right
+					// border along the slope from the start point.
+					double yend = ((System.Math.Floor(x1 / tileSize) + 1) * tileSize - x1) * tan + y1;
 					double overhang = tileSize * tan;
 					for (int column = startColumn; column < endColumn; column++)
 					{
@@ -724,7 +724,7 @@ namespace A
 					// Walks from the end point when the segment runs leftward, so the loop always
 					// advances in increasing column order.
 					double ystart = y2;
-					double yend = (System.Math.Floor(x2 / tileSize) + 1 - endColumn) * tan + y2;
+					double yend = ((System.Math.Floor(x2 / tileSize) + 1) * tileSize - x2) * tan + y2;
 					double overhang = tileSize * tan;
 					for (int column = endColumn; column < startColumn; column++)
 					{
@@ -752,7 +752,7 @@ namespace A
 				if (startRow <= endRow)
 				{
 					double xstart = x1;
-					double xend = (System.Math.Floor(y1 / tileSize) + 1 - startRow) * tan + x1;
+					double xend = ((System.Math.Floor(y1 / tileSize) + 1) * tileSize - y1) * tan + x1;
 					double overhang = tileSize * tan;
 					for (int row = startRow; row < endRow; row++)
 					{
@@ -776,7 +776,7 @@ namespace A
 				else
 				{
 					double xstart = x2;
-					double xend = (System.Math.Floor(y2 / tileSize) + 1 - endRow) * tan + x2;
+					double xend = ((System.Math.Floor(y2 / tileSize) + 1) * tileSize - y2) * tan + x2;
 					double overhang = tileSize * tan;
 					for (int row = endRow; row < startRow; row++)
 					{
