@@ -1075,11 +1075,10 @@ namespace E
                 {
                     double slope = dy / dx;
                     double currentY = y1;
-                    // The minor-axis value at the far border of the first cell. Floor(x1 /
-                    // cellSize) equals startX, so this is slope × 1 + y1, a one-unit step, while
-                    // later steps add a full cellSize × slope. With cellSize 10 and slope 0.5 from
-                    // y1 = 0, nextY is 0.5 after the first step and then 5.5, 10.5 and so on.
-                    double nextY = (Math.Floor(x1 / cellSize) + 1d - startX) * slope + y1;
+                    // The minor-axis value at the far border of the first cell: the distance from x1
+                    // to that border times the slope, added to y1. Later steps add a full
+                    // cellSize × slope.
+                    double nextY = ((Math.Floor(x1 / cellSize) + 1d) * cellSize - x1) * slope + y1;
                     double increment = cellSize * slope;
                     for (int column = startX; column < endX; column++)
                     {
@@ -1108,7 +1107,7 @@ namespace E
                     // higher column.
                     double slope = dy / dx;
                     double currentY = y2;
-                    double nextY = (Math.Floor(x2 / cellSize) + 1d - endX) * slope + y2;
+                    double nextY = ((Math.Floor(x2 / cellSize) + 1d) * cellSize - x2) * slope + y2;
                     double increment = cellSize * slope;
                     for (int column = endX; column < startX; column++)
                     {
@@ -1136,7 +1135,7 @@ namespace E
                 {
                     double slope = dx / dy;
                     double currentX = x1;
-                    double nextX = (Math.Floor(y1 / cellSize) + 1d - startY) * slope + x1;
+                    double nextX = ((Math.Floor(y1 / cellSize) + 1d) * cellSize - y1) * slope + x1;
                     double increment = cellSize * slope;
                     for (int row = startY; row < endY; row++)
                     {
@@ -1161,7 +1160,7 @@ namespace E
                 {
                     double slope = dx / dy;
                     double currentX = x2;
-                    double nextX = (Math.Floor(y2 / cellSize) + 1d - endY) * slope + x2;
+                    double nextX = ((Math.Floor(y2 / cellSize) + 1d) * cellSize - y2) * slope + x2;
                     double increment = cellSize * slope;
                     for (int row = endY; row < startY; row++)
                     {
