@@ -1157,7 +1157,7 @@ namespace E
           double currentY = y1;
           // Y value where the line leaves its first column. It steps one cell width at a time from
           // then on.
-          double nextY = (Hor.pOp.B(x1 / cellSize, 'ʞ', 752) + 1d - startX) * slope + y1;
+          double nextY = ((Hor.pOp.B(x1 / cellSize, 'ʞ', 752) + 1d) * cellSize - x1) * slope + y1;
           double stepY = cellSize * slope;
 
           int column = startX;
@@ -1192,7 +1192,7 @@ namespace E
           // columns are still visited in increasing order.
           double slope = deltaY / deltaX;
           double currentY = y2;
-          double nextY = (Hor.pOp.B(x2 / cellSize, 'ʩ', 711) + 1d - endX) * slope + y2;
+          double nextY = ((Hor.pOp.B(x2 / cellSize, 'ʩ', 711) + 1d) * cellSize - x2) * slope + y2;
           double stepY = cellSize * slope;
 
           int column = endX;
@@ -1228,7 +1228,7 @@ namespace E
         {
           double slope = deltaX / deltaY;
           double currentX = x1;
-          double nextX = (System.Math.Floor(y1 / cellSize) + 1d - startY) * slope + x1;
+          double nextX = ((System.Math.Floor(y1 / cellSize) + 1d) * cellSize - y1) * slope + x1;
           double stepX = cellSize * slope;
 
           int row = startY;
@@ -1259,7 +1259,7 @@ namespace E
         {
           double slope = deltaX / deltaY;
           double currentX = x2;
-          double nextX = (Hor.pOp.B(y2 / cellSize, 'ʱ', 735) + 1d - endY) * slope + x2;
+          double nextX = ((Hor.pOp.B(y2 / cellSize, 'ʱ', 735) + 1d) * cellSize - y2) * slope + x2;
           double stepX = cellSize * slope;
 
           int row = endY;
