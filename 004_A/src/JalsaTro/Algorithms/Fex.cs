@@ -895,7 +895,7 @@ namespace JalsaTro.Algorithms
         if (startColumn <= endColumn) {
           double slope = dy / dx;
           double currentY = y1;
-          double nextY = (FWi.j(x1 / cellSize, 'ρ', 944) + 1d - startColumn) * slope + y1;
+          double nextY = ((FWi.j(x1 / cellSize, 'ρ', 944) + 1d) * cellSize - x1) * slope + y1;
           double stepY = cellSize * slope;
           for (int column = startColumn; column < endColumn; column++) {
             int row = ui.wf(FWi.j(currentY / cellSize, 'Â', 179));
@@ -915,7 +915,7 @@ namespace JalsaTro.Algorithms
         } else {
           double slope = dy / dx;
           double currentY = y2;
-          double nextY = (FWi.j(x2 / cellSize, 'ϩ', 920) + 1d - endColumn) * slope + y2;
+          double nextY = ((FWi.j(x2 / cellSize, 'ϩ', 920) + 1d) * cellSize - x2) * slope + y2;
           double stepY = cellSize * slope;
           for (int column = endColumn; column < startColumn; column++) {
             int row = ui.wf(FWi.j(currentY / cellSize, 'è', 153));
@@ -937,7 +937,7 @@ namespace JalsaTro.Algorithms
         if (startRow <= endRow) {
           double slope = dx / dy;
           double currentX = x1;
-          double nextX = (System.Math.Floor(y1 / cellSize) + 1d - startRow) * slope + x1;
+          double nextX = ((System.Math.Floor(y1 / cellSize) + 1d) * cellSize - y1) * slope + x1;
           double stepX = cellSize * slope;
           for (int row = startRow; row < endRow; row++) {
             int column = ui.wf(FWi.j(currentX / cellSize, 'ʳ', 706));
@@ -957,7 +957,7 @@ namespace JalsaTro.Algorithms
         } else {
           double slope = dx / dy;
           double currentX = x2;
-          double nextX = (FWi.j(y2 / cellSize, 'ͧ', 790) + 1d - endRow) * slope + x2;
+          double nextX = ((FWi.j(y2 / cellSize, 'ͧ', 790) + 1d) * cellSize - y2) * slope + x2;
           double stepX = cellSize * slope;
           for (int row = endRow; row < startRow; row++) {
             int column = ui.wf(System.Math.Floor(currentX / cellSize));
