@@ -826,10 +826,9 @@ namespace k
                 {
                     double slope = dy / dx;
                     double y = y1;
-                    // nextY is y where the line leaves the first column; Math.Floor(x1 / cellSize)
-                    // equals startX, so this is y1 + slope, and step adds one cell width of slope
-                    // each column after.
-                    double nextY = (Math.Floor(x1 / cellSize) + 1d - startX) * slope + y1;
+                    // nextY is y where the line leaves the first column, and step adds one cell width
+                    // of slope each column after.
+                    double nextY = ((Math.Floor(x1 / cellSize) + 1d) * cellSize - x1) * slope + y1;
                     double step = cellSize * slope;
                     for (int column = startX; column < endX; column++)
                     {
@@ -852,7 +851,7 @@ namespace k
                 {
                     double slope = dy / dx;
                     double y = y2;
-                    double nextY = (Math.Floor(x2 / cellSize) + 1d - endX) * slope + y2;
+                    double nextY = ((Math.Floor(x2 / cellSize) + 1d) * cellSize - x2) * slope + y2;
                     double step = cellSize * slope;
                     for (int column = endX; column < startX; column++)
                     {
@@ -874,7 +873,7 @@ namespace k
             {
                 double slope = dx / dy;
                 double x = x1;
-                double nextX = (Math.Floor(y1 / cellSize) + 1d - startY) * slope + x1;
+                double nextX = ((Math.Floor(y1 / cellSize) + 1d) * cellSize - y1) * slope + x1;
                 double step = cellSize * slope;
                 for (int row = startY; row < endY; row++)
                 {
@@ -895,7 +894,7 @@ namespace k
             {
                 double slope = dx / dy;
                 double x = x2;
-                double nextX = (Math.Floor(y2 / cellSize) + 1d - endY) * slope + x2;
+                double nextX = ((Math.Floor(y2 / cellSize) + 1d) * cellSize - y2) * slope + x2;
                 double step = cellSize * slope;
                 for (int row = endY; row < startY; row++)
                 {
