@@ -919,7 +919,7 @@ namespace k
 				{
 					double slope = dy / dx;
 					double currentY = y1;
-					double nextY = (Hg.FH.Fs.S(x1 / cell, '̎', 'Ώ') + 1d - startColumn) * slope + y1;
+					double nextY = ((Hg.FH.Fs.S(x1 / cell, '̎', 'Ώ') + 1d) * cell - x1) * slope + y1;
 					double stepY = cell * slope;
 					for (int column = startColumn; column < endColumn; column++)
 					{
@@ -944,7 +944,7 @@ namespace k
 				{
 					double slope = dy / dx;
 					double currentY = y2;
-					double nextY = (Hg.FH.Fs.S(x2 / cell, 'Ȳ', 'ʳ') + 1d - endColumn) * slope + y2;
+					double nextY = ((Hg.FH.Fs.S(x2 / cell, 'Ȳ', 'ʳ') + 1d) * cell - x2) * slope + y2;
 					double stepY = cell * slope;
 					for (int column = endColumn; column < startColumn; column++)
 					{
@@ -970,7 +970,7 @@ namespace k
 			{
 				double slope = dx / dy;
 				double currentX = x1;
-				double nextX = (Math.Floor(y1 / cell) + 1d - startRow) * slope + x1;
+				double nextX = ((Math.Floor(y1 / cell) + 1d) * cell - y1) * slope + x1;
 				double stepX = cell * slope;
 				for (int row = startRow; row < endRow; row++)
 				{
@@ -995,7 +995,7 @@ namespace k
 			{
 				double slope = dx / dy;
 				double currentX = x2;
-				double nextX = (Hg.FH.Fs.S(y2 / cell, 'Ϙ', '͙') + 1d - endRow) * slope + x2;
+				double nextX = ((Hg.FH.Fs.S(y2 / cell, 'Ϙ', '͙') + 1d) * cell - y2) * slope + x2;
 				double stepX = cell * slope;
 				for (int row = endRow; row < startRow; row++)
 				{
