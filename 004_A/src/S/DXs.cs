@@ -803,7 +803,7 @@ namespace S {
                     double y = y1;
                     // nextY is the y value where the segment leaves the first column, so each
                     // column marks the rows at its entry and at its exit.
-                    double nextY = (Pn.I(x1 / q, 549, 'Ʌ') + 1d - startX) * slope + y1;
+                    double nextY = ((Pn.I(x1 / q, 549, 'Ʌ') + 1d) * q - x1) * slope + y1;
                     double step = q * slope;
                     for (int col = startX; col < endX; col++) {
                         int row = eC.De(Pn.I(y / q, 69, '%'));
@@ -824,7 +824,7 @@ namespace S {
                     }
                 } else {
                     double y = y2;
-                    double nextY = (Pn.I(x2 / q, 293, 'Ņ') + 1d - endX) * slope + y2;
+                    double nextY = ((Pn.I(x2 / q, 293, 'Ņ') + 1d) * q - x2) * slope + y2;
                     double step = q * slope;
                     for (int col = endX; col < startX; col++) {
                         int row = eC.De(Pn.I(y / q, 171, 'Ë'));
@@ -847,7 +847,7 @@ namespace S {
                 double slope = dx / dy;
                 if (startY <= endY) {
                     double x = x1;
-                    double nextX = (System.Math.Floor(y1 / q) + 1d - startY) * slope + x1;
+                    double nextX = ((System.Math.Floor(y1 / q) + 1d) * q - y1) * slope + x1;
                     double step = q * slope;
                     for (int row = startY; row < endY; row++) {
                         int col = eC.De(Pn.I(x / q, 743, 'ʇ'));
@@ -866,7 +866,7 @@ namespace S {
                     }
                 } else {
                     double x = x2;
-                    double nextX = (Pn.I(y2 / q, 65, '!') + 1d - endY) * slope + x2;
+                    double nextX = ((Pn.I(y2 / q, 65, '!') + 1d) * q - y2) * slope + x2;
                     double step = q * slope;
                     for (int row = endY; row < startY; row++) {
                         int col = eC.De(System.Math.Floor(x / q));
