@@ -1068,7 +1068,7 @@ namespace W
 				{
 					double slope = dy / dx;
 					double current = y1;
-					double next = (Kwe.Oge.F(x1 / size, 941, 971) + 1d - startX) * slope + y1;
+					double next = ((Kwe.Oge.F(x1 / size, 941, 971) + 1d) * size - x1) * slope + y1;
 					double increment = size * slope;
 					int column = startX;
 					while (column < endX)
@@ -1095,7 +1095,7 @@ namespace W
 				{
 					double slope = dy / dx;
 					double current = y2;
-					double next = (Kwe.Oge.F(x2 / size, 551, 577) + 1d - endX) * slope + y2;
+					double next = ((Kwe.Oge.F(x2 / size, 551, 577) + 1d) * size - x2) * slope + y2;
 					double increment = size * slope;
 					int column = endX;
 					while (column < startX)
@@ -1125,7 +1125,7 @@ namespace W
 				{
 					double slope = dx / dy;
 					double current = x1;
-					double next = (Math.Floor(y1 / size) + 1d - startY) * slope + x1;
+					double next = ((Math.Floor(y1 / size) + 1d) * size - y1) * slope + x1;
 					double increment = size * slope;
 					int row = startY;
 					while (row < endY)
@@ -1152,7 +1152,7 @@ namespace W
 				{
 					double slope = dx / dy;
 					double current = x2;
-					double next = (Kwe.Oge.F(y2 / size, 258, 356) + 1d - endY) * slope + x2;
+					double next = ((Kwe.Oge.F(y2 / size, 258, 356) + 1d) * size - y2) * slope + x2;
 					double increment = size * slope;
 					int row = endY;
 					while (row < startY)
