@@ -1083,7 +1083,7 @@ namespace B
 				{
 					double slope = dy / dx;
 					double currentY = startY;
-					double nextY = (Math.Floor(startX / spacing) + 1.0 - column1) * slope + startY;
+					double nextY = ((Math.Floor(startX / spacing) + 1.0) * spacing - startX) * slope + startY;
 					double stepY = spacing * slope;
 					int column = column1;
 					while (column < column2)
@@ -1112,7 +1112,7 @@ namespace B
 					// runs toward increasing columns.
 					double slope = dy / dx;
 					double currentY = endY;
-					double nextY = (Math.Floor(endX / spacing) + 1.0 - column2) * slope + endY;
+					double nextY = ((Math.Floor(endX / spacing) + 1.0) * spacing - endX) * slope + endY;
 					double stepY = spacing * slope;
 					int column = column2;
 					while (column < column1)
@@ -1142,7 +1142,7 @@ namespace B
 				{
 					double slope = dx / dy;
 					double currentX = startX;
-					double nextX = (Math.Floor(startY / spacing) + 1.0 - row1) * slope + startX;
+					double nextX = ((Math.Floor(startY / spacing) + 1.0) * spacing - startY) * slope + startX;
 					double stepX = spacing * slope;
 					int row = row1;
 					while (row < row2)
@@ -1169,7 +1169,7 @@ namespace B
 				{
 					double slope = dx / dy;
 					double currentX = endX;
-					double nextX = (Math.Floor(endY / spacing) + 1.0 - row2) * slope + endX;
+					double nextX = ((Math.Floor(endY / spacing) + 1.0) * spacing - endY) * slope + endX;
 					double stepX = spacing * slope;
 					int row = row2;
 					while (row < row1)
