@@ -978,7 +978,7 @@ namespace M
 					double currentY = y1;
 					// The first crossing of a column boundary sits one cell to the right of x1's
 					// column.
-					double nextY = (Math.Floor(x1 / gridSize) + 1d - startX) * slope + y1;
+					double nextY = ((Math.Floor(x1 / gridSize) + 1d) * gridSize - x1) * slope + y1;
 					double deltaY = gridSize * slope;
 					int column = startX;
 					while (column < endX)
@@ -1005,7 +1005,7 @@ namespace M
 				{
 					double slope = dy / dx;
 					double currentY = y2;
-					double nextY = (Math.Floor(x2 / gridSize) + 1d - endX) * slope + y2;
+					double nextY = ((Math.Floor(x2 / gridSize) + 1d) * gridSize - x2) * slope + y2;
 					double deltaY = gridSize * slope;
 					int column = endX;
 					while (column < startX)
@@ -1037,7 +1037,7 @@ namespace M
 				{
 					double slope = dx / dy;
 					double currentX = x1;
-					double nextX = (Math.Floor(y1 / gridSize) + 1d - startY) * slope + x1;
+					double nextX = ((Math.Floor(y1 / gridSize) + 1d) * gridSize - y1) * slope + x1;
 					double deltaX = gridSize * slope;
 					int row = startY;
 					while (row < endY)
@@ -1064,7 +1064,7 @@ namespace M
 				{
 					double slope = dx / dy;
 					double currentX = x2;
-					double nextX = (Math.Floor(y2 / gridSize) + 1d - endY) * slope + x2;
+					double nextX = ((Math.Floor(y2 / gridSize) + 1d) * gridSize - y2) * slope + x2;
 					double deltaX = gridSize * slope;
 					int row = endY;
 					while (row < startY)
