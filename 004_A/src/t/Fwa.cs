@@ -1139,7 +1139,7 @@ namespace t
                     double currentY = y1;
                     // nextY is the segment's value at the next column boundary, measured from x1
                     // rather than from the cell edge.
-                    double nextY = (FQt.i(x1 / cellSize, 855, 871) + 1d - startColumn) * slope + y1;
+                    double nextY = ((FQt.i(x1 / cellSize, 855, 871) + 1d) * cellSize - x1) * slope + y1;
                     double stepY = cellSize * slope;
                     for (int column = startColumn; column < endColumn; column++)
                     {
@@ -1166,7 +1166,7 @@ namespace t
                 {
                     double slope = dy / dx;
                     double currentY = y2;
-                    double nextY = (FQt.i(x2 / cellSize, 566, 518) + 1d - endColumn) * slope + y2;
+                    double nextY = ((FQt.i(x2 / cellSize, 566, 518) + 1d) * cellSize - x2) * slope + y2;
                     double stepY = cellSize * slope;
                     for (int column = endColumn; column < startColumn; column++)
                     {
@@ -1192,7 +1192,7 @@ namespace t
             {
                 double slope = dx / dy;
                 double currentX = x1;
-                double nextX = (System.Math.Floor(y1 / cellSize) + 1d - startRow) * slope + x1;
+                double nextX = ((System.Math.Floor(y1 / cellSize) + 1d) * cellSize - y1) * slope + x1;
                 double stepX = cellSize * slope;
                 for (int row = startRow; row < endRow; row++)
                 {
@@ -1217,7 +1217,7 @@ namespace t
             {
                 double slope = dx / dy;
                 double currentX = x2;
-                double nextX = (FQt.i(y2 / cellSize, 795, 811) + 1d - endRow) * slope + x2;
+                double nextX = ((FQt.i(y2 / cellSize, 795, 811) + 1d) * cellSize - y2) * slope + x2;
                 double stepX = cellSize * slope;
                 for (int row = endRow; row < startRow; row++)
                 {
