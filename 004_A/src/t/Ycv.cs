@@ -760,7 +760,7 @@ namespace T
 					double rowStart = y1;
 					// The row-axis coordinate at the right edge of the first column: the x
 					// distance to that edge times the slope, added to y1.
-					double rowEnd = (Yts.U(x1 / cellSize, 302, 'ğ') + 1 - startColumn) * slope + y1;
+					double rowEnd = ((Yts.U(x1 / cellSize, 302, 'ğ') + 1) * cellSize - x1) * slope + y1;
 					double rowStep = cellSize * slope;
 					int column;
 					for (column = startColumn; column < endColumn; column++)
@@ -782,7 +782,7 @@ namespace T
 				{
 					double slope = dy / dx;
 					double rowStart = y2;
-					double rowEnd = (Yts.U(x2 / cellSize, 551, 'Ȗ') + 1 - endColumn) * slope + y2;
+					double rowEnd = ((Yts.U(x2 / cellSize, 551, 'Ȗ') + 1) * cellSize - x2) * slope + y2;
 					double rowStep = cellSize * slope;
 					int column;
 					for (column = endColumn; column < startColumn; column++)
@@ -807,7 +807,7 @@ namespace T
 				{
 					double slope = dx / dy;
 					double columnStart = x1;
-					double columnEnd = (System.Math.Floor(y1 / cellSize) + 1 - startRow) * slope + x1;
+					double columnEnd = ((System.Math.Floor(y1 / cellSize) + 1) * cellSize - y1) * slope + x1;
 					double columnStep = cellSize * slope;
 					int row;
 					for (row = startRow; row < endRow; row++)
@@ -829,7 +829,7 @@ namespace T
 				{
 					double slope = dx / dy;
 					double columnStart = x2;
-					double columnEnd = (Yts.U(y2 / cellSize, 279, 'Ħ') + 1 - endRow) * slope + x2;
+					double columnEnd = ((Yts.U(y2 / cellSize, 279, 'Ħ') + 1) * cellSize - y2) * slope + x2;
 					double columnStep = cellSize * slope;
 					int row;
 					for (row = endRow; row < startRow; row++)
