@@ -903,7 +903,7 @@ namespace zaldaNia.Algorithms
 				{
 					double slope = dy / dx;
 					double currentY = y1;
-					double nextY = (Math.Floor(x1 / cellSize) + 1d - column1) * slope + y1;
+					double nextY = ((Math.Floor(x1 / cellSize) + 1d) * cellSize - x1) * slope + y1;
 					double stepY = cellSize * slope;
 					for (int column = column1; column < column2; column++)
 					{
@@ -926,7 +926,7 @@ namespace zaldaNia.Algorithms
 				{
 					double slope = dy / dx;
 					double currentY = y2;
-					double nextY = (Math.Floor(x2 / cellSize) + 1d - column2) * slope + y2;
+					double nextY = ((Math.Floor(x2 / cellSize) + 1d) * cellSize - x2) * slope + y2;
 					double stepY = cellSize * slope;
 					for (int column = column2; column < column1; column++)
 					{
@@ -948,7 +948,7 @@ namespace zaldaNia.Algorithms
 			{
 				double slope = dx / dy;
 				double currentX = x1;
-				double nextX = (Math.Floor(y1 / cellSize) + 1d - row1) * slope + x1;
+				double nextX = ((Math.Floor(y1 / cellSize) + 1d) * cellSize - y1) * slope + x1;
 				double stepX = cellSize * slope;
 				for (int row = row1; row < row2; row++)
 				{
@@ -969,7 +969,7 @@ namespace zaldaNia.Algorithms
 			{
 				double slope = dx / dy;
 				double currentX = x2;
-				double nextX = (Math.Floor(y2 / cellSize) + 1d - row2) * slope + x2;
+				double nextX = ((Math.Floor(y2 / cellSize) + 1d) * cellSize - y2) * slope + x2;
 				double stepX = cellSize * slope;
 				for (int row = row2; row < row1; row++)
 				{
