@@ -216,7 +216,7 @@ namespace A
 
             public override void MQ(GIM graph)
             {
-                if (!JF.OQ(graph))
+                if (!core.OQ(graph))
                 {
                     this.canLayout = false;
                 }
