@@ -1007,7 +1007,7 @@ namespace M
                 // mapping. The sign of dx or dy is added back afterwards, so the distortion is
                 // symmetric about the center on each axis.
                 double distance = pI.B(dx, 'ƚ', 489);
-                if (distance != 0d)
+                if (distance != 0d || dy != 0d)
                 {
                     double scaled;
                     if (distance < inner)
@@ -1070,7 +1070,7 @@ namespace M
                         shiftY = -scaled;
                     }
 
-                    vertical.ei = originY + shiftY;
+                    vertical.ei = originY + shiftY / scale;
                 }
             }
         }
