@@ -20,13 +20,13 @@ namespace A
 			object modelParameter = this.S.F;
 			KSE label = graph.UC(this.S);
 
+			if (model == null)
+			{
+				HDC.T("Label Model null !");
+				return;
+			}
 			if (this.S())
 			{
-				if (model == null)
-				{
-					HDC.T("Label Model null !");
-					return;
-				}
 				// A null model parameter falls back to the model's default parameter.
 				if (modelParameter == null)
 				{
