@@ -334,6 +334,8 @@ namespace p
 					{
 						GQ sourceOffset = path.O;
 						path.O = new GQ(mirrorX ? -sourceOffset.bo : sourceOffset.bo, mirrorY ? -sourceOffset.Y : sourceOffset.Y);
+						GQ targetOffset = path.T;
+						path.T = new GQ(mirrorX ? -targetOffset.bo : targetOffset.bo, mirrorY ? -targetOffset.Y : targetOffset.Y);
 					}
 					edgeCursor.V();
 				}
