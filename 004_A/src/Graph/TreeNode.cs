@@ -109,7 +109,10 @@ namespace Graph
                 TreeNode parentNode = (TreeNode)this.GetParent();
                 // The Parent field is left set, so the node still reports itself as non-root and
                 // keeps its depth.
-                parentNode.S.Remove(this);
+                if (parentNode.S != null)
+                {
+                    parentNode.S.Remove(this);
+                }
             }
         }
     }
