@@ -270,6 +270,19 @@ namespace Algorithms.Tests
 			Assert.Equal(Math.Max(ra.X + ra.Width, rb.X + rb.Width) - g.X, g.Width, 6);
 			Assert.Equal(Math.Max(ra.Y + ra.Height, rb.Y + rb.Height) - g.Y, g.Height, 6);
 		}
+
+		/// <summary>
+		/// ComponentLayout marks the grid cells a sloped edge segment passes: from (1, 0) to
+		/// (31, 19.5) on 10 by 10 cells the segment enters row 1 while still in column 1.
+		/// </summary>
+		[Fact]
+		public void ComponentLayoutMarksEveryCellASlopedSegmentCrosses()
+		{
+			var grid = new ComponentLayout.OccupancyGrid(0, 0, 4, 2);
+			ComponentLayout.MarkLineSegmentCells(grid, 1, 0, 31, 19.5, 10, 10);
+			Assert.True(grid.cells.Get(1 * 4 + 1), grid.ToString());
+		}
+
 			private static RectD Cell(PartitionGrid grid, int row, int column)
 		{
 			RowDescriptor r = grid.GetRow(row);
