@@ -188,7 +188,7 @@ namespace k
 				double dx = point.J - this.center.ay;
 				double dy = point.A - this.center.az;
 				double distance = cyO.DAQ.H(dx, 435, 511);
-				if (distance == 0.0)
+				if (distance == 0.0 && dy == 0.0)
 				{
 					return;
 				}
@@ -224,8 +224,8 @@ namespace k
 					xShift = -scaled;
 				}
 				xTarget.J = xOrigin + xShift;
-				// The y distance is recomputed independently, scaled by aspect, and then run
-				// through the same three-zone profile.
+				// The y distance is recomputed independently, scaled by aspect, run through the
+				// same three-zone profile and divided by aspect again.
 				distance = cyO.DAQ.H(dy, 359, 299) * this.aspect;
 				if (distance < this.innerRadius)
 				{
@@ -253,7 +253,7 @@ namespace k
 				{
 					yShift = -scaled;
 				}
-				yTarget.A = yOrigin + yShift;
+				yTarget.A = yOrigin + yShift / this.aspect;
 			}
 		}
 
