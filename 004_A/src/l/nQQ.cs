@@ -207,9 +207,9 @@ namespace l
 				double dx = c.Y - center.bc;
 				double dy = c.Q - center.bd;
 				double distance = nfX.ATh.E(dx, 'c', 52);
-				// When the horizontal offset is zero the method returns before the vertical axis
-				// is processed, so such a node keeps its position on both axes.
-				if (distance == 0.0)
+				// Only the centre itself returns early; a node straight above or below it still
+				// has its vertical offset mapped.
+				if (distance == 0.0 && dy == 0.0)
 				{
 					return;
 				}
@@ -229,7 +229,7 @@ namespace l
 				// The mapped distance is never negative, so the sign of the original offset
 				// decides the side of the centre.
 				c.Y = center.bc + ((dx > 0.0) ? newX : (0.0 - newX));
-				// The vertical scale is applied to the distance before mapping and is not divided
+				// The vertical scale is applied to the distance before mapping and is divided
 				// back out afterwards.
 				distance = nfX.ATh.E(dy, 'ˌ', 667) * verticalScale;
 				double newY;
@@ -246,7 +246,7 @@ namespace l
 					newY = offset + distance - outerRadius;
 				}
 				// If dy is zero, newY is zero here and the node keeps its vertical coordinate.
-				c.Q = center.bd + ((dy > 0.0) ? newY : (0.0 - newY));
+				c.Q = center.bd + ((dy > 0.0) ? newY : (0.0 - newY)) / verticalScale;
 			}
 		}
 
