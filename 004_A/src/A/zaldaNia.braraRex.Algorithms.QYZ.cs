@@ -183,8 +183,8 @@ namespace A
                 double dx = point.S - this.center.S;
                 double dy = point.T - this.center.T;
                 double distance = Math.Abs(dx);
-                // When dx is zero the whole point is left unchanged, including its y offset.
-                if (distance != 0.0)
+                // Only the centre itself is left unchanged; with dx zero the x offset stays zero.
+                if (distance != 0.0 || dy != 0.0)
                 {
                     double newDistance;
                     if (distance < this.innerRadius)
@@ -213,7 +213,7 @@ namespace A
                     {
                         newDistance = this.offset + distance - this.outerRadius;
                     }
-                    point.T = this.center.T + ((dy > 0.0) ? newDistance : (0.0 - newDistance));
+                    point.T = this.center.T + ((dy > 0.0) ? newDistance : (0.0 - newDistance)) / this.verticalScale;
                 }
             }
         }
