@@ -131,8 +131,8 @@ namespace m
             {
                point.q = this.center.y - newDistance;
             }
-            // The vertical distance is scaled by yScale before the profile is applied, but the
-            // result is not scaled back.
+            // The vertical distance is scaled by yScale before the profile is applied, and the
+            // result is scaled back.
             distance = iB.Wj.W(dy, 'Υ', 972) * this.yScale;
             if (distance < this.innerRadius)
             {
@@ -148,11 +148,11 @@ namespace m
             }
             if (dy > 0.0)
             {
-               point.r = this.center.w + newDistance;
+               point.r = this.center.w + newDistance / this.yScale;
             }
             else
             {
-               point.r = this.center.w - newDistance;
+               point.r = this.center.w - newDistance / this.yScale;
             }
          }
       }
