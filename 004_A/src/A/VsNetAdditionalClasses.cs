@@ -824,7 +824,7 @@ namespace A
 				}
 				point.T = center.T + (dx > 0d ? newDistance : -newDistance);
 				// Unlike the radial case, the y distance is multiplied by yRatio, and the result
-				// is not scaled back.
+				// is divided by it again.
 				distance = System.Math.Abs(dy) * yRatio;
 				if (distance < innerRadius) {
 					newDistance = distance * magnification;
@@ -833,7 +833,7 @@ namespace A
 				} else {
 					newDistance = offset + distance - outerRadius;
 				}
-				point.U = center.U + (dy > 0d ? newDistance : -newDistance);
+				point.U = center.U + (dy > 0d ? newDistance : -newDistance) / yRatio;
 			}
 		}
 
