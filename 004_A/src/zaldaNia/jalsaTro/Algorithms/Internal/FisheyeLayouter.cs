@@ -187,7 +187,7 @@ namespace zaldaNia.jalsaTro.Algorithms.Internal
 				}
 				point.X = center.XCoord + (dx > 0d ? newDistance : -newDistance);
 				// The vertical distance is |dy| multiplied by aspectRatio before it goes through
-				// the same profile.
+				// the same profile, and the result is divided by it again.
 				distance = Math.Abs(dy) * aspectRatio;
 				if (distance < innerRadius)
 				{
@@ -201,7 +201,7 @@ namespace zaldaNia.jalsaTro.Algorithms.Internal
 				{
 					newDistance = offset + distance - outerRadius;
 				}
-				point.Y = center.YCoord + (dy > 0d ? newDistance : -newDistance);
+				point.Y = center.YCoord + (dy > 0d ? newDistance : -newDistance) / aspectRatio;
 			}
 		}
 
