@@ -204,9 +204,18 @@ namespace A
 					VE w = edge.J;
 					double cost = FRT.S(edgeCosts, edge);
 					FRT.S(cost, w);
-					distance.L(w, cost);
-					FRT.S(queue, w, cost); // adding node to priority queue
-					((WET) predecessors.K(w)).F(source);
+					if (System.Math.Abs(cost - distance.M(w)) < FRT.tf)
+					{
+						((WET) predecessors.K(w)).F(source);
+					}
+					else if (cost < distance.M(w))
+					{
+						distance.L(w, cost);
+						FRT.S(queue, w, cost); // adding node to priority queue
+						WET parentsOfW = (WET) predecessors.K(w);
+						parentsOfW.Clear();
+						parentsOfW.F(source);
+					}
 				}
 				if (!directed)
 				{
@@ -215,9 +224,18 @@ namespace A
 						VE w = edge.L;
 						double cost = FRT.S(edgeCosts, edge);
 						FRT.S(cost, w);
-						distance.L(w, cost);
-						FRT.S(queue, w, cost); // adding node to priority queue
-						((WET) predecessors.K(w)).F(source);
+						if (System.Math.Abs(cost - distance.M(w)) < FRT.tf)
+						{
+							((WET) predecessors.K(w)).F(source);
+						}
+						else if (cost < distance.M(w))
+						{
+							distance.L(w, cost);
+							FRT.S(queue, w, cost); // adding node to priority queue
+							WET parentsOfW = (WET) predecessors.K(w);
+							parentsOfW.Clear();
+							parentsOfW.F(source);
+						}
 					}
 				}
 				// The source is pushed before any dequeued node, so the backward pass handles it
