@@ -303,6 +303,8 @@ namespace B
 				throw new Exception("Internal error: maxPathCost overflow!");
 			}
 			maxCost *= this.nodeCount;
+			if (maxCost == 0)
+				maxCost = 1;
 			wL artificialEdges = new wL();
 			wG root = this.graph.G;
 			for (wU nodeCursor = this.graph.OT(); nodeCursor.C; nodeCursor.T())
@@ -726,8 +728,8 @@ namespace B
 		
 		/// <summary>
 		/// Bellman-Ford over the residual network: forward where flow is below upper capacity,
-		/// backward at negated cost where flow is positive. If an arc still relaxes after the
-		/// rounds, it returns false.
+		/// backward at negated cost where flow is above the lower capacity. If an arc still
+		/// relaxes after the rounds, it returns false.
 		/// </summary>
 		private bool HasNoNegativeCycle(int source, int[] reached)
 		{
@@ -754,7 +756,7 @@ namespace B
 							reached[head] = 1;
 						}
 					}
-					if (this.flow[index] > 0 && this.distance[head] != int.MaxValue)
+					if (this.flow[index] > this.lowerCapacity[index] && this.distance[head] != int.MaxValue)
 					{
 						int length = this.distance[head] - this.cost[index];
 						if (this.distance[tail] > length)
@@ -775,7 +777,7 @@ namespace B
 				{
 					return false;
 				}
-				if (this.distance[head] != int.MaxValue && this.flow[index] > 0 && this.distance[tail] > this.distance[head] - this.cost[index])
+				if (this.distance[head] != int.MaxValue && this.flow[index] > this.lowerCapacity[index] && this.distance[tail] > this.distance[head] - this.cost[index])
 				{
 					return false;
 				}
