@@ -106,6 +106,8 @@ namespace S
 				throw new Exception("Internal error: maxPathCost overflow!");
 			}
 			maxCost *= this.nodeCount;
+			if (maxCost == 0)
+				maxCost = 1;
 
 			eM auxiliaryEdges = new eM();
 			// Every other node is joined to this hub in both directions with uncapacitated edges,
@@ -511,7 +513,7 @@ namespace S
 							reached[targetIndex] = 1;
 						}
 					}
-					if (this.flow[edgeIndex] > 0 && this.distance[targetIndex] != int.MaxValue)
+					if (this.flow[edgeIndex] > this.lowerCapacity[edgeIndex] && this.distance[targetIndex] != int.MaxValue)
 					{
 						int candidate = this.distance[targetIndex] - this.cost[edgeIndex];
 						if (this.distance[sourceIndex] > candidate)
@@ -534,7 +536,7 @@ namespace S
 				{
 					return false;
 				}
-				if (this.distance[targetIndex] != int.MaxValue && this.flow[edgeIndex] > 0 && this.distance[sourceIndex] > this.distance[targetIndex] - this.cost[edgeIndex])
+				if (this.distance[targetIndex] != int.MaxValue && this.flow[edgeIndex] > this.lowerCapacity[edgeIndex] && this.distance[sourceIndex] > this.distance[targetIndex] - this.cost[edgeIndex])
 				{
 					return false;
 				}
