@@ -98,6 +98,8 @@ namespace M {
 				throw new Exception("Internal error: maxPathCost overflow!");
 			}
 			maxCost *= nodeCount;
+			if (maxCost == 0)
+				maxCost = 1;
 
 			// Artificial edges in both directions between every node and the root carry unlimited
 			// capacity at maximum path cost, so a flow always exists. Nonzero flow on any of them
