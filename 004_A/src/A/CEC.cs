@@ -113,6 +113,8 @@ namespace A
 				throw new Exception("Internal error: maxPathCost overflow!");
 			}
 			maxCost *= nodeCount;
+			if (maxCost == 0)
+				maxCost = 1;
 
 			// connect every node to an additional node by expensive edges of unlimited capacity
 			UBE artificialEdges = new UBE();
