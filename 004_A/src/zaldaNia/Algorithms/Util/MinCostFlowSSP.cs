@@ -99,6 +99,8 @@ namespace zaldaNia.Algorithms.Util
 			if (int.MaxValue / n < maxCost)
 				throw new Exception("Internal error: maxPathCost overflow!");
 			maxCost *= n;
+			if (maxCost == 0)
+				maxCost = 1;
 
 			// connect every node with the hub node by artificial edges of high cost
 			EdgeList artificialEdges = new EdgeList();
@@ -530,7 +532,7 @@ namespace zaldaNia.Algorithms.Util
 			reached[s] = 1;
 
 			// There are n rounds of relaxation over residual arcs: forward arcs while flow is
-			// below cap, and backward arcs while flow is positive.
+			// below cap, and backward arcs while flow is above minCap.
 			for (int round = 0; round <= g.NodeCount - 1; round++)
 			{
 				for (IEdgeCursor ec = g.GetEdgeCursor(); ec.Ok; ec.Next())
@@ -548,7 +550,7 @@ namespace zaldaNia.Algorithms.Util
 							reached[target] = 1;
 						}
 					}
-					if (flow[index] > 0 && dist[target] != int.MaxValue)
+					if (flow[index] > minCap[index] && dist[target] != int.MaxValue)
 					{
 						int d = dist[target] - cost[index];
 						if (dist[source] > d)
@@ -571,7 +573,7 @@ namespace zaldaNia.Algorithms.Util
 				if (dist[source] != int.MaxValue && flow[index] < cap[index]
 					&& dist[target] > dist[source] + cost[index])
 					return false;
-				if (dist[target] != int.MaxValue && flow[index] > 0
+				if (dist[target] != int.MaxValue && flow[index] > minCap[index]
 					&& dist[source] > dist[target] - cost[index])
 					return false;
 			}
