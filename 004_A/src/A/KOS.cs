@@ -272,7 +272,7 @@ namespace A
         /// After separating first from second, every predecessor of first (first included) must
         /// precede every successor of second (second included). Existing entries grow to the path
         /// length through the new gap of 1. Example: pred to first 5, second to succ 4 gives at
-        /// least 10. Missing pairs get a new edge of weight 1.
+        /// least 10. Missing pairs get a new edge and the same path length.
         /// </summary>
         public virtual void L(WOS first, WOS second)
         {
@@ -300,7 +300,7 @@ namespace A
                     else
                     {
                         ABE edge = graph.ZE(predecessor.K(), successor.K());
-                        distanceMatrix.S(predecessor.L(), successor.L(), 1);
+                        distanceMatrix.S(predecessor.L(), successor.L(), distanceMatrix.S(predecessor.L(), first.L()) + distanceMatrix.S(second.L(), successor.L()) + 1);
                         this.S(edge, 0);
                     }
                     if (!outEdges.O)
