@@ -167,7 +167,7 @@ public bool Iv(HWC pc, HWC pc1) {
 
 /// <summary>
 /// Makes every predecessor of pc reach every successor of pc1. An existing distance is raised to
-/// dist(pred,pc)+dist(pc1,succ)+1; a new pair starts at 1. Example: 2 and 3 give 6.
+/// dist(pred,pc)+dist(pc1,succ)+1; a new pair starts at that sum. Example: 2 and 3 give 6.
 /// </summary>
 public void Y(HWC pc, HWC pc1) {
 	if (!matrixMode)
@@ -187,7 +187,7 @@ public void Y(HWC pc, HWC pc1) {
 			}
 			else {
 				HZ edge = graph.X(pred.f(), succ.f());
-				minDists.m(pred.Q(), succ.Q(), 1);
+				minDists.m(pred.Q(), succ.Q(), minDists.Is(pred.Q(), pc.Q()) + minDists.Is(pc1.Q(), succ.Q()) + 1);
 				Iv(edge, 0);
 			}
 			// The loops run the body before advancing, so pc and pc1 themselves are always
