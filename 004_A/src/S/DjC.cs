@@ -176,7 +176,7 @@ namespace S
 		/// <summary>
 		/// Forces every segment reachable backwards from h1 to stay at least one unit before every
 		/// segment reachable forwards from h2. Existing distances are raised to the combined path
-		/// length plus one; unconnected pairs get a new edge with distance 1.
+		/// length plus one; unconnected pairs get a new edge with that same distance.
 		/// </summary>
 		public void D(DjG h1,DjG h2){
 			if(this.symmetric){
@@ -194,7 +194,7 @@ namespace S
 							}
 						}else{
 							Dz el=this.constraintGraph.Q(left.f(),rigth.f());
-							matMinDist.K(left.E(),rigth.E(),1);
+							matMinDist.K(left.E(),rigth.E(),matMinDist.dC(left.E(),h1.E())+matMinDist.dC(h2.E(),rigth.E())+1);
 							this.dh(el,0);
 						}
 						if(!higher.L){
