@@ -196,7 +196,7 @@ namespace B
 					if(dist==int.MaxValue)
 					{
 						Dz si = graph.u(source.Node, target.Node);
-						matrix.c(source.Index(), target.Index(), 1);
+						matrix.c(source.Index(), target.Index(), matrix.sx(source.Index(), l_I.Index()) + matrix.sx(ws.Index(), target.Index()) + 1);
 						SetWeight(si, 0);
 					}
 					else
