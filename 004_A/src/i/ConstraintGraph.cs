@@ -269,7 +269,7 @@ namespace i
 					{
 						// node pairs are in different equivalence classes
 						Lz new_edge = m_graph.U(aS.Node, bS.Node);
-						m_matrix.Set(aS.Index(), bS.Index(), 1);
+						m_matrix.Set(aS.Index(), bS.Index(), m_matrix.Get(aS.Index(), aN.Index()) + m_matrix.Get(bN.Index(), bS.Index()) + 1);
 						SetEdgeMinDist(new_edge, 0);
 					}
 					else
