@@ -290,11 +290,11 @@ namespace l
 					}
 					else
 					{
-						// Pairs with no known distance get a fresh edge of minimum distance 1;
-						// because the loop visits s1 and s2 first, this is where the pair itself
-						// is separated.
+						// Pairs with no known distance get a fresh edge and the same distance as
+						// above; because the loop visits s1 and s2 first, this is where the pair
+						// itself is separated.
 						Dp edge = graph.U(before.f(), after.f());
-						distMatrix.b(before.Y(), after.Y(), 1);
+						distMatrix.b(before.Y(), after.Y(), distMatrix.OQ(before.Y(), s1.Y()) + distMatrix.OQ(s2.Y(), after.Y()) + 1);
 						OU(edge, 0);
 					}
 					if (!successors.r)
