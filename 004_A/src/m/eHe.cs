@@ -266,7 +266,7 @@ namespace m
 					else
 					{
 						Wv edge = constraintGraph.x(source.f(), target.f());
-						distanceMatrix.H(source.q(), target.q(), 1);
+						distanceMatrix.H(source.q(), target.q(), distanceMatrix.Fa(source.q(), first.q()) + distanceMatrix.Fa(second.q(), target.q()) + 1);
 						FQ(edge, 0);
 					}
 					if (!outgoing.Q)
