@@ -229,7 +229,7 @@ namespace t
 				throw new Exception("separate in non-matrix mode");
 
 			// Every pair taken from first plus its direct predecessors and second plus its direct
-			// successors is separated. A new pair gets distance 1. An existing pair is raised to
+			// successors is separated. A new pair gets, and an existing pair is raised to,
 			// d(from, first) + d(second, to) + 1; with d(p, first) = 4 and d(second, s) = 3 the
 			// pair p, s needs at least 8.
 			Fsi from = first;
@@ -244,7 +244,7 @@ namespace t
 					if (current == int.MaxValue)
 					{
 						FZ edge = graph.Y(from.f(), to.f());
-						distances.W(from.G(), to.G(), 1);
+						distances.W(from.G(), to.G(), distances.sf(from.G(), first.G()) + distances.sf(second.G(), to.G()) + 1);
 						SetEdgeCost(edge, 0);
 					}
 					else
