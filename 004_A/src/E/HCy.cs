@@ -274,11 +274,13 @@ namespace E
 					double minX = path.tJ();
 					if (minX < bounds.m)
 					{
+						bounds.J = bounds.m == double.MaxValue ? 0 : bounds.J + bounds.m - minX;
 						bounds.m = minX;
 					}
 					double minY = path.tP();
 					if (minY < bounds.t)
 					{
+						bounds.cf = bounds.t == double.MaxValue ? 0 : bounds.cf + bounds.t - minY;
 						bounds.t = minY;
 					}
 					double maxX = path.tt();
