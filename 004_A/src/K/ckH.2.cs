@@ -790,11 +790,13 @@ namespace k
                     double n = c.CR();
                     if (n < b.bt) 
                     {
+                        b.Y = b.bt == double.MaxValue ? 0 : b.Y + b.bt - n;
                         b.bt = n;
                     }
                     double m = c.CG();
                     if (m < b.R) 
                     {
+                        b.k = b.R == double.MaxValue ? 0 : b.k + b.R - m;
                         b.R = m;
                     }
                     double O = c.Ck();
