@@ -493,15 +493,17 @@ namespace S
 					DqL dql = (DqL)it.e ();
 					double minX = dql.X ();
 					if (minX < result.bt) {
+						result.cg = result.bt == double.MaxValue ? 0 : result.cg + result.bt - minX;
 						result.bt = minX;
 					}
 					double minY = dql.M ();
 					if (minY < result.bv) {
+						result.ch = result.bv == double.MaxValue ? 0 : result.ch + result.bv - minY;
 						result.bv = minY;
 					}
 					double maxX = dql.L ();
-					// The width is measured from the current min x, so a later smaller x grows the
-					// width because the stored max stays fixed.
+					// The width is measured from the current min x; a smaller min x above has
+					// already grown it to keep the stored max.
 					if (maxX > result.bt + result.cg) {
 						result.cg = maxX - result.bt;
 					}
