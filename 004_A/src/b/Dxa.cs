@@ -678,10 +678,12 @@ namespace B {
 					DxS shape = (DxS) iterator.m();
 					double minY = shape.HH();
 					if (minY < bounds.M) {
+						bounds.w = bounds.M == double.MaxValue ? 0 : bounds.w + bounds.M - minY;
 						bounds.M = minY;
 					}
 					double minX = shape.Hf();
 					if (minX < bounds.ca) {
+						bounds.cb = bounds.ca == double.MaxValue ? 0 : bounds.cb + bounds.ca - minX;
 						bounds.ca = minX;
 					}
 					double maxY = shape.Hc();
