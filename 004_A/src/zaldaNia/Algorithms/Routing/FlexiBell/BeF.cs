@@ -718,11 +718,13 @@ namespace ZaldaNia.Algorithms.Routing.FlexiBell
                     double minX = bus.GetMinX();
                     if (minX < bounds.X)
                     {
+                        bounds.W = bounds.X == double.MaxValue ? 0 : bounds.W + bounds.X - minX;
                         bounds.X = minX;
                     }
                     double minY = bus.GetMinY();
                     if (minY < bounds.Y)
                     {
+                        bounds.H = bounds.Y == double.MaxValue ? 0 : bounds.H + bounds.Y - minY;
                         bounds.Y = minY;
                     }
                     double maxX = bus.GetMaxX();
