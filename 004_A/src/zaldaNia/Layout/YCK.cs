@@ -612,16 +612,17 @@ namespace zaldaNia.Layout {
                     YCd child = (YCd) cursor.d();
                     double minX = child.tv();
                     if (minX < bounds.cn) {
+                        bounds.cq = bounds.cn == double.MaxValue ? 0 : bounds.cq + bounds.cn - minX;
                         bounds.cn = minX;
                     }
                     double minY = child.tt();
                     if (minY < bounds.T) {
+                        bounds.w = bounds.T == double.MaxValue ? 0 : bounds.w + bounds.T - minY;
                         bounds.T = minY;
                     }
                     double maxX = child.z();
-                    // The width is recomputed from the current left edge, so a later smaller left
-                    // edge keeps an earlier right edge only if that edge is rechecked by a later
-                    // child.
+                    // The width is recomputed from the current left edge; a smaller left edge
+                    // above has already widened it to keep the earlier right edge.
                     if (maxX > bounds.cn + bounds.cq) {
                         bounds.cq = maxX - bounds.cn;
                     }
