@@ -86,8 +86,7 @@ namespace A
 			return (value <= 0.0) ? 0.0 : Math.Acos(dot / value);
 		}
 		/// <summary>
-		/// usedNodes is not consulted, so an already placed node can win again. The caller then
-		/// skips that sample point.
+		/// Nodes in usedNodes are skipped, so an already placed node cannot win again.
 		/// </summary>
 		private VAR FindClosestNode(IP point, JCR graph, VAR[] nodes, KRR usedNodes, double centerX, double centerY)
 		{
@@ -100,7 +99,7 @@ namespace A
 				double nodeY = graph.BL(node);
 				double angle = this.ComputeAngle(point.R, point.L, nodeX, nodeY, centerX, centerY);
 				double distance = this.R(point.R, point.L, nodeX, nodeY, angle);
-				if (distance < minDistance)
+				if (!usedNodes.K(node) && distance < minDistance)
 				{
 					minDistance = distance;
 					result = node;
