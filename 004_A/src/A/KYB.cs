@@ -102,7 +102,7 @@ namespace A
 				// center is penalised more.
 				double angle = GetAngle(point.G, point.M, x, y, centerX, centerY);
 				double cost = G(point.G, point.M, x, y, angle);
-				if (cost < minCost)
+				if (!assigned.K(node) && cost < minCost)
 				{
 					minCost = cost;
 					closest = node;
@@ -181,8 +181,8 @@ namespace A
 					break;
 				}
 				SZ point = (SZ) cursor.YC;
-				// The closest node may already be assigned, in which case this candidate point
-				// stays unused.
+				// The closest node is one not yet assigned; when none is left, this candidate
+				// point stays unused.
 				DBC node = FindClosestNode(point, graph, nodes, assigned, centerX, centerY);
 				if (node != null && !assigned.K(node))
 				{
