@@ -100,9 +100,7 @@ namespace K
 			return result;
 		}
 		/// <summary>
-		/// Picks the lowest-cost node over all nodes, including ones already placed. The caller
-		/// skips the slot when the winner is already assigned, so a slot never takes a second-best
-		/// node.
+		/// Picks the lowest-cost node among the nodes not yet placed.
 		/// </summary>
 		private AW FindClosestNode(NH point, Ao graph, AW[] nodes, AH assigned, double centerX, double centerY)
 		{
@@ -116,7 +114,7 @@ namespace K
 				double nodeY = graph.P(node);
 				double angle = Angle(point.be, point.bf, nodeX, nodeY, centerX, centerY);
 				double cost = U(point.be, point.bf, nodeX, nodeY, angle);
-				if (cost < bestCost)
+				if (!assigned.j((object)node) && cost < bestCost)
 				{
 					best = node;
 					bestCost = cost;
