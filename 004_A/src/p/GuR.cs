@@ -118,7 +118,7 @@ namespace p
 				double nodeY = graph.v(wc);
 				double angle = this.Angle(point.bo, point.Y, nodeX, nodeY, centerX, centerY);
 				double num2 = this.t(point.bo, point.Y, nodeX, nodeY, angle);
-				if (num2 < num)
+				if (!assigned.z(wc) && num2 < num)
 				{
 					num = num2;
 					result = wc;
