@@ -111,7 +111,7 @@ namespace E{
         
         double ang = computeAngle(d.O, d.l, qx, qy, l, m);
         double dist = i(d.O, d.l, qx, qy, ang);
-        if(dist < min) {
+        if(!k.V(point) && dist < min) {
           min = dist;
           child = point;
         }
