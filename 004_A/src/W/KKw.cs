@@ -239,6 +239,8 @@ namespace W{
 					}else{
 						Ki port=edgeLayout.V;
 						edgeLayout.V=new Ki(mirrorX?-port.L:port.L,mirrorY?-port.t:port.t);
+						Ki targetPort=edgeLayout.W;
+						edgeLayout.W=new Ki(mirrorX?-targetPort.L:targetPort.L,mirrorY?-targetPort.t:targetPort.t);
 					}
 					edgeCursor.V();
 				}
