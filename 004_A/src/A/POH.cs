@@ -643,11 +643,12 @@ namespace A
 			{
 				KSE node = oc.RE;
 				int layer = -1;
-				REE pc = node.UE();
-				while (pc.O)
+				for (ABE inEdge = node.IE; inEdge != null; inEdge = inEdge.CE)
 				{
-					layer = Math.Max(layer, layers.J(pc.RE));
-					pc.G();
+					if (forward.M(inEdge))
+					{
+						layer = Math.Max(layer, layers.J(inEdge.O));
+					}
 				}
 				layers.G(node, layer + 1);
 				maxLayer = Math.Max(maxLayer, layer + 1);
