@@ -352,11 +352,14 @@ namespace l
 			{
 				DH node = nodes.c;
 				int layer = -1;
-				DM predecessors = node.Wc();
-				while (predecessors.r)
+				Di inEdges = node.WR();
+				while (inEdges.r)
 				{
-					layer = HQ.u(layer, layers.R(predecessors.c), 1019, 1000);
-					predecessors.e();
+					if (filter.K(inEdges.T))
+					{
+						layer = HQ.u(layer, layers.R(inEdges.T.d), 1019, 1000);
+					}
+					inEdges.e();
 				}
 				layers.g(node, layer + 1);
 				maxLayer = HQ.u(maxLayer, layer + 1, 194, 209);
