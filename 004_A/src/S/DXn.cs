@@ -352,7 +352,7 @@ namespace S
 			eR nodes = order.H();
 			while (nodes.L)
 			{
-				// Resetting to -1 first makes predecessors not yet reached count as below layer 0.
+				// Every node starts at -1, so a node without predecessors ends up at layer 0.
 				e.G(nodes.A, -1);
 				nodes.h();
 			}
@@ -361,11 +361,14 @@ namespace S
 			{
 				eP node = nodes.A;
 				int layer = -1;
-				eR predecessors = node.DD();
-				while (predecessors.L)
+				eD inEdges = node.v();
+				while (inEdges.L)
 				{
-					layer = Tv.Nqr.s(layer, e.m(predecessors.A), 'Ƨ', 448);
-					predecessors.h();
+					if (filter.q(inEdges.h))
+					{
+						layer = Tv.Nqr.s(layer, e.m(inEdges.h.c), 'Ƨ', 448);
+					}
+					((Df) inEdges).h();
 				}
 				e.G(node, layer + 1);
 				result = Tv.Nqr.s(result, layer + 1, 'ȳ', 596);
