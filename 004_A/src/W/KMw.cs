@@ -310,8 +310,10 @@ namespace W
 			for (sc nodes = order.F(); nodes.W; nodes.V()) {
 				sH node = nodes.I;
 				int layer = -1;
-				for (sc predecessors = node.JM(); predecessors.W; predecessors.V()) {
-					layer = Hz.Xf.f(layer, e.U(predecessors.I), 660, 695);
+				for (sK inEdges = node.Jl(); inEdges.W; inEdges.V()) {
+					if (filter.C(inEdges.D)) {
+						layer = Hz.Xf.f(layer, e.U(inEdges.D.F), 660, 695);
+					}
 				}
 
 				e.T(node, layer + 1);
