@@ -216,7 +216,7 @@ namespace p
       
       /// <summary>
       /// When an edge is split, each part inherits its inset value; when parts are merged, the edge
-      /// is mapped to the first part.
+      /// takes the first part's value.
       /// </summary>
       internal sealed class jao : GdR
       {
@@ -237,7 +237,7 @@ namespace p
          
          public void ir(GZ[] parts, GZ edge)
          {
-            this.e.V(edge, parts[0]);
+            this.e.V(edge, this.e.g(parts[0]));
          }
          
          public void Xq(GZ edge, Gki[] first, Gki[] second)
@@ -271,7 +271,7 @@ namespace p
          
          public void ir(GZ[] parts, GZ edge)
          {
-            this.s.V(edge, parts[0]);
+            this.s.V(edge, this.s.g(parts[0]));
          }
          
          public void Xq(GZ edge, Gki[] first, Gki[] second)
