@@ -44,8 +44,9 @@ namespace S
 		//		 
 		public virtual void L()
 		{
-			// R is not touched here, so the cached size is left to subclasses.
+			// R is reset here too, so the size is zero after a clear.
 			cch = null;
+			R = 0;
 		}
 
 		//
