@@ -249,9 +249,9 @@ namespace S
 			valueKey.G(node, value);
 			if (node == minNode)
 			{
-				// Relies on an L(value) bucket higher up being non-empty, and on every bucket
-				// passed having been created, or this dereferences null.
-				while (bucket.E)
+				// Relies on an L(value) bucket higher up being non-empty; buckets never created
+				// are passed over.
+				while (bucket == null || bucket.E)
 				{
 					bucket = ccd[++oldValue];
 				}
