@@ -86,6 +86,24 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void WrappedChainStyleFoldsAGraphThatIsOnePathIntoASquare()
+		{
+			// nine nodes in a row: the chain turns every three nodes, the rounded-up square root
+			var graph = new DefaultGraph();
+			var nodes = Enumerable.Range(0, 9).Select(i => graph.CreateNode(new RectD(0, 0, 30, 30))).ToArray();
+			for (int i = 0; i < 8; i++)
+			{
+				graph.CreateEdge(nodes[i], nodes[i + 1]);
+			}
+
+			LayoutGraphAdapter.ApplyLayout(graph, new OrthogonalLayout { ChainStyle = ChainLayoutStyle.WrappedWithNodesAtTurns }, new OrthogonalLayoutData());
+
+			Assert.Equal(3, nodes.Select(n => n.Layout.X).Distinct().Count());
+			Assert.Equal(3, nodes.Select(n => n.Layout.Y).Distinct().Count());
+			AssertNoOverlaps(graph);
+		}
+
+		[Fact]
 		public void BoxStyleGrowsANodeWithMoreThanFourEdgesIntoABox()
 		{
 			// the hub has six edges, more than a point node has sides for
