@@ -131,6 +131,28 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void OrthogonalLayoutWithSourceGroupsGivesBackTheEdgeLabelsPlacement()
+		{
+			// a source group reverses the edges for the core run; labeling is off
+			var graph = new DefaultLayoutGraph();
+			Node a = graph.CreateNode(), b = graph.CreateNode();
+			graph.SetSize(a, 30, 30);
+			graph.SetSize(b, 30, 30);
+			graph.SetLocation(b, 100, 100);
+			Edge e = graph.CreateEdge(a, b);
+			var label = new LabelLayoutData(new zaldaNia.Algorithms.Geometry.YOrientedRectangle(0, 0, 20, 10), PreferredPlacementDescriptor.NewSharedInstance(LabelPlacements.AtSource));
+			IEdgeMap labels = graph.CreateEdgeMap(), groups = graph.CreateEdgeMap();
+			labels.Set(e, new[] { label });
+			groups.Set(e, "g");
+			graph.AddDataProvider(LabelLayoutKeys.EdgeLabelLayoutDpKey, labels);
+			graph.AddDataProvider(PortConstraintKeys.SourceGroupIdDpKey, groups);
+
+			new OrthogonalLayout().ApplyLayout(graph);
+
+			Assert.True(label.PreferredPlacementDescriptor.IsAtSource);
+		}
+
+		[Fact]
 		public void TreeLayoutPutsEachChildBelowItsParentWithoutOverlaps()
 		{
 			INode root;
