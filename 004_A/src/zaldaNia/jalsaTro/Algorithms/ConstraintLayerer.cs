@@ -549,9 +549,7 @@ namespace zaldaNia.jalsaTro.Algorithms
 								minDistance = constraint.MinDistance;
 								constraintEdge = constraintGraph.AddEdge(representative, reference);
 								minLengthMap.SetInt(constraintEdge, minDistance);
-								// Unlike Below, an Above constraint always gets weight 0, whatever
-								// weight was passed in.
-								weightMap.SetInt(constraintEdge, 0);
+								weightMap.SetInt(constraintEdge, constraint.Weight);
 								strongWeight++;
 							}
 							break;
