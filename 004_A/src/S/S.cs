@@ -82,10 +82,10 @@ namespace S {
 			}
 		}
 		/// <summary>
-		/// The original edge is restored before its replacement is removed. clm is not emptied
-		/// here.
+		/// The original edge is restored before its replacement is removed; clm then starts
+		/// empty.
 		/// </summary>
-		public void r() {var edges = clm.c();while(edges.L) {var replacement = edges.h;graph.Op( (Dz)(originalEdges.u(replacement)) );graph.H(replacement);((Df)edges).h();}}
+		public void r() {var edges = clm.c();while(edges.L) {var replacement = edges.h;graph.Op( (Dz)(originalEdges.u(replacement)) );graph.H(replacement);((Df)edges).h();}clm = new eM();}
 		[System.Runtime.CompilerServices.SpecialName]public eM g() {return clm;}
 		public Dz yy(Dz replacement) {return (Dz)(originalEdges.u(replacement));}
 		/// <summary>
