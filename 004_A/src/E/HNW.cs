@@ -117,6 +117,7 @@ namespace E
                 graph.Q(e1);
                 selfLoops.J();
             }
+            B = new zaldaNia.jalsaTro.Algorithms.SW();
         }
 
 	    public zaldaNia.jalsaTro.Algorithms.SW g() { return B; }
