@@ -132,6 +132,7 @@ namespace m
                 this.H.rq(edge);
                 edges.L();
             }
+            this.addedEdges = new Ws();
         }
 
         [SpecialName]
