@@ -131,8 +131,7 @@ namespace H
 		public void M()
 		{
 			// Each replacement's original goes back through Pt before the replacement is passed to
-			// q. bpf itself is not cleared, so running M a second time repeats this on the same
-			// edges.
+			// q; bpf then starts empty.
 			YU cursor = this.bpf.f();
 			while (cursor.g)
 			{
@@ -142,6 +141,7 @@ namespace H
 				this.u.q(replacement);
 				cursor.e();
 			}
+			bpf = new YP();
 		}
 
 		public YP g()
