@@ -105,8 +105,8 @@ cursor.G();
 }
 }
 /// <summary>
-/// Restores each original edge and permanently removes its auxiliary edge. The auxiliary list is
-/// not cleared.
+/// Restores each original edge and permanently removes its auxiliary edge, then starts a fresh
+/// auxiliary list.
 /// </summary>
 public virtual void S()
 {
@@ -118,6 +118,7 @@ axu.OE((ABE)originalEdges.Q(v));
 axu.ME(v);
 cursor.G();
 }
+auxiliaryEdges = new UBE();
 }
 [System.Runtime.CompilerServices.SpecialName]
 public virtual UBE Z()
