@@ -286,7 +286,7 @@ namespace zaldaNia.Layout.Tree
 			if (localRoot.OutDegree == 0)
 			{
 				AdaptPortConstraint(localRoot, parentConnectorDirection, result);
-				return childrenShape;
+				return result;
 			}
 			// True for children of a branch root; their first child on each side is pulled closer,
 			// as set below.
