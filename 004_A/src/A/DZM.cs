@@ -90,10 +90,10 @@ namespace A
 		protected override KZM EC(DBC node, ATM placement) {
 			KZM shape = KC(node);
 			KZM emptyShape = KC(node);
-			// For a leaf, ports are assigned on the real shape but an empty shape is returned.
+			// For a leaf, ports are assigned on its shape, which is returned.
 			if (node.DC == 0) {
 				this.AssignPorts(node, (sbyte) placement, shape);
-				return emptyShape;
+				return shape;
 			}
 			KGC firstEdge = node.FC;
 			if (firstEdge == null) {
