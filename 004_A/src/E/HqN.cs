@@ -167,7 +167,7 @@ namespace E
                 Sl insets = SC.ET(insetsProvider.q(groupNode));
                 if (hasUpper && hasLower)
                 {
-                    center = ((lower - upper) / 2);
+                    center = (upper + (lower - upper) / 2);
                 }
                 else if (hasUpper)
                 {
