@@ -168,7 +168,7 @@ namespace i
                 Bg insets = NP.Fi(insetsMap.N(node));
                 if (hasAbove && hasBelow)
                 {
-                    y = (upper - lower) / 2;
+                    y = lower + (upper - lower) / 2;
                 }
                 else if (hasAbove)
                 {
