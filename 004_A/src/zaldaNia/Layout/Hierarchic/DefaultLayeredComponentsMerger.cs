@@ -118,11 +118,11 @@ namespace zaldaNia.Layout.Hierarchic
         private void MergeLayersPreserveOrder(ILayers srcLayers, ILayers targetLayers, int startLayer, bool leftToRight)
         {
             var cr0 = 0;
-            // Each negative step inserts a new layer at the top, typed like the matching source
-            // layer. The indexes then shift until startLayer reaches 0.
+            // Each negative step inserts a new layer above the existing ones, typed like the
+            // matching source layer. The indexes then shift until startLayer reaches 0.
             for (; startLayer < 0; startLayer++)
             {
-                targetLayers.Insert(srcLayers.GetLayer(cr0).Type, 0);
+                targetLayers.Insert(srcLayers.GetLayer(cr0).Type, cr0);
                 cr0++;
             }
 
