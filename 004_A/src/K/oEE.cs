@@ -38,7 +38,7 @@ internal abstract class oEE : tw {
         if (count < 1) {
             return J;
         }
-        return J + l + (count - 1) * E;
+        return J + l + (count - 1) * U;
     }
     [System.Runtime.CompilerServices.SpecialName]
     public virtual double f2() {
