@@ -37,7 +37,7 @@ int count = this.SV();
 if (count < 1) {
 return y;
 }
-return y + H + (count - 1) * C;
+return y + H + (count - 1) * r;
 }
 [System.Runtime.CompilerServices.SpecialName]
 public virtual double f2() {
