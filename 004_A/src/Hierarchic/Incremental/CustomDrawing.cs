@@ -46,7 +46,7 @@ namespace Hierarchic.Incremental
 				int numberOfEdges = edgeCount();
 				if (numberOfEdges < 1)
 					return drawingOffset;
-				return drawingOffset + xOffset + (numberOfEdges - 1) * laneOffset;
+				return drawingOffset + xOffset + (numberOfEdges - 1) * minimumEdgeDistance;
 			}
 		}
 		
