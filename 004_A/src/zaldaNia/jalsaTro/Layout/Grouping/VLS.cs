@@ -44,7 +44,7 @@ namespace zaldaNia.jalsaTro.Layout.Grouping
 			int counter = BE();
 			if (counter < 1)
 				return aei;
-			return aei + aek + (counter - 1) * R;
+			return aei + aek + (counter - 1) * aej;
 		}
 		///<inheritdoc cref="FLS.KE"/>
 		public virtual double KE()
@@ -60,7 +60,7 @@ namespace zaldaNia.jalsaTro.Layout.Grouping
 			int counter = BE();
 			if (counter < 1)
 				return aei;
-			// Unlike LE, this uses aej as the per-node step, then adds V.
+			// Like LE, this uses aej as the per-node step, then adds V.
 			return aei + aek + (counter - 1) * aej + V;
 		}
 		
