@@ -59,9 +59,7 @@ namespace O
 			{
 				return topOffset;
 			}
-			// The step here is xSpacing, not ySpacing, so the result matches the NextY sequence
-			// only when both spacings are equal.
-			return topOffset + firstYOffset + (count - 1) * xSpacing;
+			return topOffset + firstYOffset + (count - 1) * ySpacing;
 		}
 
 		public virtual double GetWidth()
