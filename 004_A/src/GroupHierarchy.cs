@@ -1338,7 +1338,7 @@ internal partial class GroupHierarchy
             else if (!top && groupInfo.BottomBorderLayer == layer)
             {
                 groupInfo.BottomPosition = position + distance;
-                groupInfo.BottomSpace = position - distance - layoutGraph.GetY(node);
+                groupInfo.BottomSpace = position + distance - layoutGraph.GetY(node);
                 if (borderLine != null)
                 {
                     FrontierPacker.LabelItem item = packer.GetItem(groupInfo);
@@ -2963,7 +2963,7 @@ internal partial class GroupHierarchy
                             shift++;
                         }
                     }
-                    else if (minPositions[((GroupNodeInfo)previous).Id] == maxPositions[childInfo.Id])
+                    else if (maxPositions[((GroupNodeInfo)previous).Id] == minPositions[childInfo.Id])
                     {
                         shift++;
                     }
