@@ -370,7 +370,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 						}
 					}
 				}
-				int count = maxIndex - minIndex + 1;
+				int count = minIndex > maxIndex ? 0 : maxIndex - minIndex + 1;
 				MBE[] innerAbove = new MBE[count];
 				MBE[] innerBelow = new MBE[count];
 				for (int i = 0; i < count; i++)
@@ -1182,7 +1182,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 				else if (!first && entry.KE == layer)
 				{
 					entry.IE = coordinate + distance;
-					entry.LE = coordinate - distance - graph.BN(node);
+					entry.LE = coordinate + distance - graph.BN(node);
 					if (targets != null)
 					{
 						KKS.RKS range = positions.F((object)entry);
@@ -1838,7 +1838,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 						continue;
 					}
 					DVE.OKE nodeData = (DVE.OKE)data;
-					YBE nodeEdges = node.ME();
+					YBE nodeEdges = new UBE(node.ME()).DS();
 					while (nodeEdges.O)
 					{
 						ABE edge = nodeEdges.PE;
@@ -2450,7 +2450,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 			while (edges.O)
 			{
 				ABE edge = edges.PE;
-				if (IsGroupNode(edge.O) || IsGroupNode(edge.G))
+				if (IsGroupNode(edge.O))
 				{
 					UVE data = itemData.L(edge);
 					if (data is DVE.XFE)
@@ -2465,7 +2465,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 						simpleData.I(true, null);
 					}
 				}
-				if (IsGroupNode(edge.G) || IsGroupNode(edge.O))
+				if (IsGroupNode(edge.G))
 				{
 					UVE current = itemData.L(edge);
 					if (current is DVE.XFE)
@@ -2561,7 +2561,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 								offset++;
 							}
 						}
-						else if (mins[((IRS)previous).SE] == maxs[child.SE])
+						else if (maxs[((IRS)previous).SE] == mins[child.SE])
 						{
 							offset++;
 						}
