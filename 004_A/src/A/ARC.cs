@@ -364,7 +364,7 @@ namespace A
                     }
                 }
 
-                int outerCount = outerLast - outerFirst + 1;
+                int outerCount = outerFirst > outerLast ? 0 : outerLast - outerFirst + 1;
                 TGC[] outerBefore = new TGC[outerCount];
                 TGC[] outerAfter = new TGC[outerCount];
                 for (int i = 0; i < outerCount; i++)
@@ -1754,7 +1754,7 @@ namespace A
                         continue;
                     }
                     ZHC.GLC connector = (ZHC.GLC)(object)data;
-                    for (VGC edges = node.NC(); edges.J; edges.Q())
+                    for (VGC edges = new XGC(node.NC()).WB(); edges.J; edges.Q())
                     {
                         KGC edge = edges.EC;
                         bool leading = HasLeadingPortSide(node, edge, P);
@@ -2490,7 +2490,7 @@ namespace A
                             count++;
                         }
                     }
-                    else if (minPositions[((ZUB)previous).YC] == maxPositions[child.YC])
+                    else if (maxPositions[((ZUB)previous).YC] == minPositions[child.YC])
                     {
                         count++;
                     }
