@@ -1402,7 +1402,7 @@ namespace zaldaNia.Layout.Genealogy
 						groupFlags.SetBool(node, true);
 						parentIds.Set(node, parentIdProvider.Get(node));
 						nodeIds.Set(node, nodeIdProvider.Get(node));
-						groupInsets.Set(node, insetsProvider.Get(node));
+						groupInsets.Set(node, insetsProvider != null ? insetsProvider.Get(node) : null);
 					}
 					nodeCursor.Next();
 				}
