@@ -367,6 +367,7 @@ namespace A
 					this.RemoveSeparatedPairs(overlaps, distance);
 					currentRadius = nextRadius;
 				}
+				radius = currentRadius;
 			}
 			return radius;
 		}
