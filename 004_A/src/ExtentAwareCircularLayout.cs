@@ -449,8 +449,8 @@ internal class ExtentAwareCircularLayout : SingleCycleLayout
 				removeToCloseNodes(nodes, spacing);
 				radius = newRadius;
 			}
+			finalRadius = radius;
 		}
-		// The returned value is the radius before the overlap steps, not the enlarged one.
 		return finalRadius;
 	}
 
