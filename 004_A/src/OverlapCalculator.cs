@@ -142,8 +142,8 @@ internal class OverlapCalculator
 		}
 		else if (rectangle.UpX == -1.0 && rectangle.UpY == 0.0)
 		{
-			bounds.X = rectangle.AnchorX - rectangle.Width;
-			bounds.Y = rectangle.AnchorY - rectangle.Height;
+			bounds.X = rectangle.AnchorX - rectangle.Height;
+			bounds.Y = rectangle.AnchorY - rectangle.Width;
 			bounds.Height = rectangle.Width;
 			bounds.Width = rectangle.Height;
 		}
