@@ -50,8 +50,8 @@ namespace Hierarchic.Incremental
 			}
 			else if (rect.UpX == -1 && rect.UpY == 0)
 			{
-				x = rect.AnchorX - rect.Width;
-				y = rect.AnchorY - rect.Height;
+				x = rect.AnchorX - rect.Height;
+				y = rect.AnchorY - rect.Width;
 				width = rect.Height;
 				height = rect.Width;
 			}
