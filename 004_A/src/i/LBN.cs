@@ -51,8 +51,8 @@ namespace i
 			}
 			if (shape.t == -1 && shape.L == 0)
 			{
-				double x = shape.y - shape.a;
-				double y = shape.u - shape.N;
+				double x = shape.y - shape.N;
+				double y = shape.u - shape.a;
 				double width = shape.N;
 				double height = shape.a;
 				return new Lk(x, y, width, height);
