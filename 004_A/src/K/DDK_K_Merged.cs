@@ -38,8 +38,8 @@ namespace K {
 				width = box.M;
 			}
 			else if (box.U == -1 && box.Y == 0) {
-				x = box.V - box.B;
-				y = box.s - box.M;
+				x = box.V - box.M;
+				y = box.s - box.B;
 				height = box.B;
 				width = box.M;
 			}
