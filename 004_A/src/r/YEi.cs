@@ -37,8 +37,8 @@ namespace r
 			}
 			if (shape.S == -1.0 && shape.n == 0.0)
 			{
-				double x = shape.g - shape.o;
-				double y = shape.B - shape.H;
+				double x = shape.g - shape.H;
+				double y = shape.B - shape.o;
 				double width = shape.H;
 				double height = shape.o;
 				return new Yq(x, y, width, height);
