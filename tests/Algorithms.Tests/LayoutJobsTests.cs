@@ -131,6 +131,16 @@ namespace Algorithms.Tests
 			Assert.Same(InteriorLabelModel.Center, first.LayoutParameter);
 			Assert.Same(InteriorLabelModel.Center, second.LayoutParameter);
 		}
+
+		[Fact]
+		public void LabelBoxTurnedToTheLeftFullyOverlapsItsOwnBounds()
+		{
+			// up (-1, 0): the 40 x 10 box spans x -10..0 and y -40..0 from its anchor (0, 0)
+			var box = new zaldaNia.Algorithms.Geometry.YOrientedRectangle(0, 0, 40, 10, -1, 0);
+
+			Assert.Equal(1.0, OverlapCalculator.ComputeOverlapWithRectangle(box, box.BoundingBox), 6);
+		}
+
 		/// <summary>Whether the segment from p to q meets the rectangle (Liang-Barsky clipping).</summary>
 		private static bool Crosses(PointD p, PointD q, RectD r)
 		{
