@@ -498,7 +498,7 @@ namespace zaldaNia.jalsaTro.Layout.Organic {
 						factor = 1d / length;
 						break;
 					default:
-						factor = Math.Pow(distance / length, exponent) / distance;
+						factor = Math.Pow(distance / length, currentExponent) / distance;
 						break;
 					}
 					force.Add(dx * factor, dy * factor, dz * factor);
