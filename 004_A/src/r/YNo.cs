@@ -606,9 +606,7 @@ namespace r
 							factor = distance / (length * length);
 							break;
 						default:
-							// The default case uses this.exponent even when power came from
-							// linkedExponent.
-							factor = YEx.s(distance / length, this.exponent) / distance;
+							factor = YEx.s(distance / length, power) / distance;
 							break;
 					}
 					force.ky(dx * factor, dy * factor, dz * factor);
