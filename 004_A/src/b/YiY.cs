@@ -486,7 +486,7 @@ namespace b {
 										factor = distance / (length * length);
 										break;
 									default:
-										factor = YUY.Q(distance / length, exponent) / distance;
+										factor = YUY.Q(distance / length, power) / distance;
 										break;
 								}
 								force.bO(dx * factor, dy * factor, dz * factor);
