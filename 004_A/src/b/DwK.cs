@@ -739,7 +739,7 @@ namespace B
 
                                     default:
                                         {
-                                            factor = DDi.E(distance / length, exponent) / distance;
+                                            factor = DDi.E(distance / length, mode) / distance;
                                             break;
                                         }
                                 }
