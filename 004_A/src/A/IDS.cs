@@ -2176,7 +2176,7 @@ namespace A
               factor = distance / (length * length);
               break;
             default:
-              factor = JJS.S(distance / length, exponent) / distance;
+              factor = JJS.S(distance / length, edgeExponent) / distance;
               break;
           }
           force.U(dx * factor, dy * factor, dz * factor);
