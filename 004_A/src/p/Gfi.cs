@@ -533,7 +533,7 @@ namespace p
 									factor = 1.0 / length;
 									break;
 								default:
-									factor = Gcs.u(distance / length, exponent) / distance;
+									factor = Gcs.u(distance / length, edgeExponent) / distance;
 									break;
 								}
 								l.Xe(dx * factor, dy * factor, dz * factor);
