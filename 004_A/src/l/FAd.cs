@@ -595,9 +595,7 @@ namespace l
 							factor = 1d / length;
 							break;
 						default:
-							// The default branch uses exponent, not power; this only matters when
-							// the two differ.
-							factor = Fcl.H(distance / length, exponent) / distance;
+							factor = Fcl.H(distance / length, power) / distance;
 							break;
 					}
 					force.Yh(dx * factor, dy * factor, dz * factor);
