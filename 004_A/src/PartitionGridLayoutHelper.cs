@@ -173,11 +173,11 @@ internal class PartitionGridLayoutHelper {
             }
             nodeCursor.Next();
         }
-        // Fast rejection before building the graph. From index 1 on, each track that holds
-        // filtered nodes must start no earlier than the previous such track ends, or no ordering
-        // of tracks can contain the nodes without moving them.
+        // Fast rejection before building the graph. Each track that holds filtered nodes must
+        // start no earlier than the previous such track ends, or no ordering of tracks can
+        // contain the nodes without moving them.
         double lastMax = double.MinValue;
-        for (int i = 1; i < tracks.Length; i++) {
+        for (int i = 0; i < tracks.Length; i++) {
             // double.MaxValue still in minBounds means no filtered node lies in this track, so it
             // places no constraint.
             if ((minBounds[i] < double.MaxValue)) {
