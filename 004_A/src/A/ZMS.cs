@@ -219,9 +219,9 @@ namespace A
 				nodes.G();
 			}
 			// Node extents in consecutive occupied stripes must not overlap, because the stripes
-			// cannot interleave. The loop starts at 1, so stripe 0's extent is never compared.
+			// cannot interleave.
 			double lastMax = double.MinValue;
-			for (int i = 1; i < stripes.Length; i++)
+			for (int i = 0; i < stripes.Length; i++)
 			{
 				if (minima[i] < double.MaxValue)
 				{
