@@ -187,6 +187,7 @@ namespace DualGraphs
 			graph.k();
 
 			dualNodes.nw();
+			dualEdges = MapFactory.A();
 
 			NodeCursor nodes = primalGraph.t();
 			while (nodes.r)
