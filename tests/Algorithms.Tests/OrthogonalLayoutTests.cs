@@ -27,6 +27,28 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void DualGraphComputedAgainLinksEachDualEdgeWithItsNewReverse()
+		{
+			// a triangle with its reverse edges has two faces, so its dual has two nodes
+			var graph = new Graph();
+			Node a = graph.CreateNode(), b = graph.CreateNode(), c = graph.CreateNode();
+			Edge[] edges = { graph.CreateEdge(a, b), graph.CreateEdge(b, c), graph.CreateEdge(c, a) };
+			var embedding = new PlanarEmbedding(graph);
+			foreach (Edge e in edges)
+			{
+				embedding.CreateMirrorEdge(e);
+			}
+			embedding.TraceFaces();
+			var dual = new Triangulator3(embedding);
+
+			dual.ComputeDualGraph();
+
+			Edge ab = dual.GetDualEdge(edges[0]);
+			Assert.Same(dual.GetDualEdge(embedding.GetLinkedEdge(edges[0])), dual.GetLinkedEdge(ab));
+			Assert.Same(dual.Graph(), ab.Graph);
+		}
+
+		[Fact]
 		public void StraightLineEdgeRouterStraightensTheAffectedEdgeOnly()
 		{
 			var graph = new DefaultGraph();
