@@ -69,6 +69,8 @@ namespace S
 		private void Prepare(KX graph) {
 			currentGraph = graph;
 			graphListener = null;
+			stepper = null;
+			evaluator = null;
 			if (graph is wC) {
 				wC wrapper = (wC)graph;
 				Rz source = wrapper.E;
@@ -127,8 +129,6 @@ namespace S
 			}
 
 			if (currentGraph != null) {
-				// The stepper and evaluator are created once and keep the first graph they saw,
-				// even if currentGraph later changes.
 				if (stepper == null) {
 					stepper = new DKT.NiO(layout, currentGraph);
 				}
