@@ -77,6 +77,8 @@ namespace T
         {
             this.currentGraph = b;
             this.graphListener = null;
+            this.commitHelper = null;
+            this.evaluator = null;
             if (b is Rw)
             {
                 Rw copied = (Rw) b;
