@@ -2002,7 +2002,7 @@ namespace A {
 				bool adjust = true;
 				if (cells.Length == 1)
 				{
-					split = negative ? 0 : 1;
+					split = negative ? 1 : 0;
 					adjust = false;
 				}
 				else if (negative)
@@ -2047,7 +2047,7 @@ namespace A {
 								high = middle;
 							}
 						}
-						split = low;
+						split = high;
 					}
 				}
 
