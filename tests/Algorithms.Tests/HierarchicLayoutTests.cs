@@ -243,6 +243,20 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void MergingAboveKeepsTheSourceLayerTypesInOrder()
+		{
+			var source = new LayerAssigner.LayerList(null);
+			source.Insert(LayerType.Normal, 0);
+			source.Insert(LayerType.Label, 1);
+			var target = new LayerAssigner.LayerList(null);
+			target.Insert(LayerType.Normal, 0);
+
+			new DefaultLayeredComponentsMerger(MergingPolicy.AddAbove).Merge(null, null, source, target);
+
+			Assert.Equal(new[] { LayerType.Normal, LayerType.Label, LayerType.Normal }, Enumerable.Range(0, target.Size()).Select(i => target.GetLayer(i).Type));
+		}
+
+		[Fact]
 		public void GroupNodeEnclosesItsChildren()
 		{
 			var graph = new DefaultGraph();
