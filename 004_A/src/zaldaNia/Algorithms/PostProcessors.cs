@@ -818,7 +818,7 @@ namespace zaldaNia.Algorithms
 	        // cell is straight and its enter and exit ranges differ.
 	        if (cellInfo == null || cellInfo.Type != EdgeCellType.Straight || cellInfo.EnterInterval.HasSameRange(cellInfo.ExitInterval))
 	        {
-	            crossings = countCrossings(entrance, cellInfo, cellInfo.EnterInterval.Range, cellInfo.ExitInterval.Range, true);
+	            crossings = cellInfo == null ? 0 : countCrossings(entrance, cellInfo, cellInfo.EnterInterval.Range, cellInfo.ExitInterval.Range, true);
 	        }
 	        else
 	        {
