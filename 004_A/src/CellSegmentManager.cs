@@ -733,13 +733,13 @@ internal class CellSegmentManager
                 {
                     // A vertical segment limits how far the Left and Right sides may reach: its
                     // position plus or minus one spacing.
-                    this.manager.UpdateBoundary(0, locationRange.Min + this.manager.spacing, false);
-                    this.manager.UpdateBoundary(2, locationRange.Max - this.manager.spacing, false);
+                    this.manager.UpdateBoundary(0, locationRange.Max + this.manager.spacing, false);
+                    this.manager.UpdateBoundary(2, locationRange.Min - this.manager.spacing, false);
                 }
                 else
                 {
-                    this.manager.UpdateBoundary(1, locationRange.Min + this.manager.spacing, false);
-                    this.manager.UpdateBoundary(3, locationRange.Max - this.manager.spacing, false);
+                    this.manager.UpdateBoundary(1, locationRange.Max + this.manager.spacing, false);
+                    this.manager.UpdateBoundary(3, locationRange.Min - this.manager.spacing, false);
                 }
                 if (cellSegmentInfo.Vertical)
                 {
