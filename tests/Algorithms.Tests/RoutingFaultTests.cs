@@ -234,5 +234,31 @@ namespace Algorithms.Tests
 			// the box's one free interval, closed at the end of the sweep
 			Assert.Equal(1, sweepline.VerticalPatches.Count);
 		}
+
+		/// <summary>
+		/// A self-loop with directed candidates at both ends must not spare a later self-loop the
+		/// single-side self-loop penalty: that loop leaves and re-enters its node on two sides.
+		/// </summary>
+		[Fact]
+		public void EdgeRouterSelfLoopAfterDirectedCandidatesUsesTwoSides()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+			IEdge directed = graph.CreateEdge(a, a);
+			INode c = graph.CreateNode(new RectD(100, 200, 30, 30));
+			IEdge loop = graph.CreateEdge(c, c);
+			var data = new PolylineEdgeRouterData();
+			data.SourcePortCandidates.Mapper[directed] = new List<PortCandidate> { PortCandidate.CreateCandidate(PortDirections.East) };
+			data.TargetPortCandidates.Mapper[directed] = new List<PortCandidate> { PortCandidate.CreateCandidate(PortDirections.West) };
+
+			var router = new EdgeRouter();
+			router.DefaultEdgeLayoutDescriptor.PenaltySettings.SingleSideSelfLoopPenalty = 100;
+
+			LayoutGraphAdapter.ApplyLayout(graph, router, data);
+
+			List<PointD> path = Path(loop);
+			string Side(PointD p) => p.X <= 100 ? "W" : p.X >= 130 ? "E" : p.Y <= 200 ? "N" : "S";
+			Assert.NotEqual(Side(path[0]), Side(path[path.Count - 1]));
+		}
 	}
 }
