@@ -1485,11 +1485,10 @@ namespace zaldaNia.Layout.Genealogy
 										zaldaNia.Algorithms.Node otherGroup = (zaldaNia.Algorithms.Node)groupsById.Get(parentIdProvider.Get(members[k]));
 										// Removes members whose group is the parent of another
 										// member's group, leaving only the deepest groups.
-										// Removing at k while k advances skips the element that
-										// moves into slot k.
 										if (nodeIdProvider.Get(otherGroup).Equals(parentIdProvider.Get(parentGroup)))
 										{
 											members.RemoveAt(k);
+											k--;
 										}
 									}
 								}
