@@ -211,6 +211,21 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void LeftRightNodePlacerLeadsALeafsEdgeToItsTargetPortSide()
+		{
+			// children[1] is a leaf; its edge is to come in from the east, as its port constraint asks
+			DefaultGraph graph = Tree(out INode root, out INode[] children, out INode[] grandChildren);
+			IEdge edge = graph.InEdgesAt(children[1]).First();
+			var data = new TreeLayoutData();
+			data.NodePlacers.Delegate = node => new LeftRightNodePlacer();
+			data.TargetPortConstraints.Mapper[edge] = PortConstraint.Create(PortSide.East, true);
+
+			LayoutGraphAdapter.ApplyLayout(graph, new TreeLayout(), data);
+
+			Assert.True(edge.Bends.Last().Location.X >= children[1].Layout.X + children[1].Layout.Width, string.Join("; ", edge.Bends.Select(bend => bend.Location.ToString())));
+		}
+
+		[Fact]
 		public void DefaultNodePlacerVerticalPlacementsStackTheChildrenDownwardsBesideTheRoot()
 		{
 			// issue 19 item 1: r -> a, b, c, d stacked to the right, then to the left of r
