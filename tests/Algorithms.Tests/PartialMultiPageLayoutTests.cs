@@ -441,5 +441,17 @@ namespace Algorithms.Tests
 			Assert.True(c.Layout.ToRectD().Contains(path[path.Count - 1]));
 		}
 
+		/// <summary>
+		/// The partial layout's node placer marks the grid cells a sloped edge segment passes: from
+		/// (1, 0) to (31, 19.5) on 10 by 10 cells the segment enters row 1 while still in column 1.
+		/// </summary>
+		[Fact]
+		public void PartialLayoutNodePlacerMarksEveryCellASlopedSegmentCrosses()
+		{
+			var grid = new GridNodePlacer2.OccupancyGrid(null, 0, 0, 4, 2);
+			GridNodePlacer2.MarkSegmentCells(grid, 1, 0, 31, 19.5, 10);
+			Assert.True(grid.IsCellSet(1, 1));
+		}
+
 	}
 }
