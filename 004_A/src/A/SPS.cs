@@ -10,7 +10,7 @@ if(!L()){hiddenEdges=PEE.P(graph);}
 if(!P()){hiddenEdges.BS(PEE.V(graph));}
 VSE cycle=this.S();
 while(!hiddenEdges.G){graph.ME(hiddenEdges.US());}
-return cycle.OS();}[System.Runtime.CompilerServices.SpecialName]public virtual bool L(){return preserveEdges;}
+return cycle.OS();}[System.Runtime.CompilerServices.SpecialName]public virtual bool L(){return preserveEdgesAllowed;}
 /// <summary>
 /// Turning the permission off also clears preserveEdges; turning preserveEdges on sets the
 /// permission.
