@@ -200,6 +200,33 @@ namespace Algorithms.Tests
     }
 
     [Fact]
+    public void FastEdgeBetweennessClusteringSplitsARingOfTrianglesIntoTheTriangles()
+    {
+      // three triangles in a ring, each joined to the next by two edges; ratio 0.1 is the local mode
+      zaldaNia.Algorithms.LicenseChecker.Result = new zaldaNia.Algorithms.LicenseChecker.LicenseResult(zaldaNia.Algorithms.LicenseChecker.LicenseStatus.Valid);
+      var graph = new zaldaNia.Algorithms.Graph();
+      var n = Enumerable.Range(0, 9).Select(i => graph.CreateNode()).ToArray();
+      for (int t = 0; t < 9; t += 3)
+      {
+        graph.CreateEdge(n[t], n[t + 1]);
+        graph.CreateEdge(n[t], n[t + 2]);
+        graph.CreateEdge(n[t + 1], n[t + 2]);
+      }
+      for (int t = 0; t < 9; t += 3)
+      {
+        graph.CreateEdge(n[t], n[(t + 5) % 9]);
+        graph.CreateEdge(n[t + 1], n[(t + 4) % 9]);
+      }
+      var ids = graph.CreateNodeMap();
+      Assert.Equal(3, zaldaNia.Algorithms.Groups.EdgeBetweennessClustering(graph, ids, 0.1, 1, 9, false));
+      Assert.Equal(3, n.Select(ids.GetInt).Distinct().Count());
+      for (int i = 0; i < 9; i++)
+      {
+        Assert.Equal(ids.GetInt(n[i - i % 3]), ids.GetInt(n[i]));
+      }
+    }
+
+    [Fact]
     public void KMeansClusteringGroupsNearNodes()
     {
       var g = new G("ab bc cd de");
