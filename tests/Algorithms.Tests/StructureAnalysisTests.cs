@@ -190,6 +190,7 @@ namespace Algorithms.Tests
     public void EdgeBetweennessClusteringCutsAPathInTheMiddle()
     {
       // a-b-c-d: two clusters {a, b}, {c, d} have modularity 1/6, one cluster 0
+      zaldaNia.Algorithms.LicenseChecker.Result = new zaldaNia.Algorithms.LicenseChecker.LicenseResult(zaldaNia.Algorithms.LicenseChecker.LicenseStatus.Valid);
       var graph = new zaldaNia.Algorithms.Graph();
       var n = new[] { graph.CreateNode(), graph.CreateNode(), graph.CreateNode(), graph.CreateNode() };
       for (int i = 0; i < 3; i++)
