@@ -1031,7 +1031,7 @@ namespace b
 					// nextY is the y where the line reaches the next column boundary. The segment
 					// is always walked left to right: the else branch swaps the ends, so the
 					// column index only ever grows.
-					double nextY = (YCL.I (x1 / cellSize, 'ϵ', 990) + 1d - startColumn) * slope + y1;
+					double nextY = ((YCL.I (x1 / cellSize, 'ϵ', 990) + 1d) * cellSize - x1) * slope + y1;
 					double stepY = cellSize * slope;
 					int column = startColumn;
 					while (column < endColumn)
@@ -1060,7 +1060,7 @@ namespace b
 				{
 					double slope = dy / dx;
 					double currentY = y2;
-					double nextY = (YCL.I (x2 / cellSize, '͡', 842) + 1d - endColumn) * slope + y2;
+					double nextY = ((YCL.I (x2 / cellSize, '͡', 842) + 1d) * cellSize - x2) * slope + y2;
 					double stepY = cellSize * slope;
 					int column = endColumn;
 					while (column < startColumn)
@@ -1090,7 +1090,7 @@ namespace b
 				{
 					double slope = dx / dy;
 					double currentX = x1;
-					double nextX = (Math.Floor (y1 / cellSize) + 1d - startRow) * slope + x1;
+					double nextX = ((Math.Floor (y1 / cellSize) + 1d) * cellSize - y1) * slope + x1;
 					double stepX = cellSize * slope;
 					int row = startRow;
 					while (row < endRow)
@@ -1117,7 +1117,7 @@ namespace b
 				{
 					double slope = dx / dy;
 					double currentX = x2;
-					double nextX = (YCL.I (y2 / cellSize, 'ǀ', 491) + 1d - endRow) * slope + x2;
+					double nextX = ((YCL.I (y2 / cellSize, 'ǀ', 491) + 1d) * cellSize - y2) * slope + x2;
 					double stepX = cellSize * slope;
 					int row = endRow;
 					while (row < startRow)
