@@ -135,14 +135,7 @@ internal class AssistantNodeStrategy : SegmentPlacer {
         zaldaNia.Algorithms.Edge dummyEdge;
         // Every child of the dummy is moved back to the parent before the dummy edge and the dummy
         // node are removed.
-        zaldaNia.Algorithms.IEdgeCursor cursor = dummyNode.GetOutEdgeCursor(null);
-        zaldaNia.Algorithms.EdgeList movedEdges = new zaldaNia.Algorithms.EdgeList();
-        while (cursor.Ok) {
-            zaldaNia.Algorithms.Edge edge = cursor.Edge;
-            movedEdges.Add(edge);
-            cursor.Next();
-        }
-        zaldaNia.Algorithms.Edge[] edges = movedEdges.ToEdgeArray();
+        zaldaNia.Algorithms.Edge[] edges = new zaldaNia.Algorithms.EdgeList(dummyNode.GetOutEdgeCursor(null)).ToEdgeArray();
         for (int i = 0; i < edges.Length; i++) {
             context.GetLayoutGraph().ChangeEdge(edges[i], parentNode, edges[i].Target);
         }
