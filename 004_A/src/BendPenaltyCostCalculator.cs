@@ -58,13 +58,13 @@ internal class BendPenaltyCostCalculator : PathSearchExtension
         _selfLoopPenalty = ps.SingleSideSelfLoopPenalty;
         _combinedTargetCell = context.CombinedTargetCell;
         var pc = context.CurrentRequest.GetPortCandidateInfo();
+        // The flag is reset for each request so it does not carry over from an earlier request
+        // on the same instance.
+        _nonDirectedPortCandidatesAtCommonSideOfSourceAndTargetNodes = false;
         IList<object> list;
         if (pc != null)
         {
             list = pc.GetCandidates(false);
-            // The flag is reset for each request so it does not carry over from an earlier request
-            // on the same instance.
-            _nonDirectedPortCandidatesAtCommonSideOfSourceAndTargetNodes = false;
             if (HasDirectedCandidates(list) && HasDirectedCandidates(pc.GetCandidates(true)))
             {
                 _nonDirectedPortCandidatesAtCommonSideOfSourceAndTargetNodes = true;
@@ -73,7 +73,6 @@ internal class BendPenaltyCostCalculator : PathSearchExtension
         else
         {
             list = null;
-            _nonDirectedPortCandidatesAtCommonSideOfSourceAndTargetNodes = false;
         }
         _sourcePortTargetAreaInfos = null;
         if (list != null && !CollectionExtensions.IsEmptyCollection(list))
