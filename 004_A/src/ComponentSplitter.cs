@@ -506,6 +506,16 @@ internal class ComponentSplitter
 
       internal override NodeList[] SplitComponent(NodeList pComp, INodeMap pCompMap)
       {
+        this.AddBackScores(pComp);
+        return base.SplitComponent(pComp, pCompMap);
+      }
+
+      /// <summary>
+      /// Adds back, rescored within pComp, the scores DequeueEdge subtracted, and queues the
+      /// collected edges again.
+      /// </summary>
+      private void AddBackScores(NodeList pComp)
+      {
         this.addBackPending = false;
         this.owner.betweennessCalculator.CalculateWithNodeFilter(this.graph, pComp, this.collectedIndex, this.edgeMarks);
         ComponentSplitter.AddDoubleValues(this.collectedEdges.Edges(), this.edgeWeights, this.edgeMarks);
@@ -515,7 +525,6 @@ internal class ComponentSplitter
           this.QueueEdge(edgeCursor.Edge);
           edgeCursor.Next();
         }
-        return base.SplitComponent(pComp, pCompMap);
       }
 
       /// <summary>
@@ -531,13 +540,7 @@ internal class ComponentSplitter
         // Without a split, the scores subtracted in DequeueEdge are added back here.
         if (this.addBackPending)
         {
-          this.addBackPending = false;
-          this.owner.betweennessCalculator.CalculateWithNodeFilter(this.graph, pComp, this.collectedIndex, this.edgeMarks);
-          ComponentSplitter.AddDoubleValues(this.collectedEdges.Edges(), this.edgeWeights, this.edgeMarks);
-          for (IEdgeCursor edgeCursor = this.collectedEdges.Edges(); edgeCursor.Ok; edgeCursor.Next())
-          {
-            this.QueueEdge(edgeCursor.Edge);
-          }
+          this.AddBackScores(pComp);
         }
         base.StoreComponent(pComp);
       }
