@@ -304,7 +304,7 @@ using zaldaNia.Algorithms;
 
     /**
     * Moves an existing object from one list to another
-    * if the new key is smaller than its current key.<br/>
+    * if the new key differs from its current key.<br/>
     **/
     public virtual void UpdatePriority(Node node, int key) {
       int k = IndexOf(node);
