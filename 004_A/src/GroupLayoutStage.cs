@@ -87,17 +87,6 @@ internal class GroupLayoutStage : ILayerAssigner
 				WeightedCalculator outerCalculator = new WeightedCalculator(new RoundedRectangleForce(graph.GetX(node) - margin, graph.GetY(node) - margin, graph.GetWidth(node) + 2.0 * margin, graph.GetHeight(node) + 2.0 * margin, margin), WeightedCalculator.DefaultCurve, 0.0, 1.0);
 				outerCalculator.TimeModel = WeightedCalculator.SteepCurve;
 				outerCalculator.Factor = 10.0;
-				// Fixed groups with no fixed ancestor feed the list shared by nodes that have no
-				// fixed ancestor.
-				Node outerAncestor = grouping.GetParent(node);
-				while (outerAncestor != grouping.Root && !fixedGroups.GetBool(outerAncestor))
-				{
-					outerAncestor = grouping.GetParent(outerAncestor);
-				}
-				if (outerAncestor == grouping.Root)
-				{
-					rootCalculators.Add(outerCalculator);
-				}
 				outerCalculators.Set(node, outerCalculator);
 				// Fixed groups get full energy and are flagged fixed, so the member pass below
 				// skips them.
@@ -107,8 +96,8 @@ internal class GroupLayoutStage : ILayerAssigner
 			nodeCursor.Next();
 		}
 		// Second pass: a fixed group's outer force joins the inner list of its nearest fixed
-		// ancestor. Nested groups then repel each other inside the parent. This needs every
-		// group's calculators from the first pass.
+		// ancestor, or the root list shared by nodes that have none. Nested groups then repel
+		// each other inside the parent. This needs every group's calculators from the first pass.
 		if (fixedGroupCount > 0)
 		{
 			INodeCursor groupCursor = graph.GetNodeCursor();
@@ -130,6 +119,10 @@ internal class GroupLayoutStage : ILayerAssigner
 					if (ancestor != grouping.Root)
 					{
 						((ObjectArrayList)innerCalculators.Get(ancestor)).Add(outerCalculators.Get(group));
+					}
+					else
+					{
+						rootCalculators.Add(outerCalculators.Get(group));
 					}
 				}
 				groupCursor.Next();
