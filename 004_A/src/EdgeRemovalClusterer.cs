@@ -146,14 +146,10 @@ internal class EdgeRemovalClusterer
 			{
 				int sourceCluster = clusterIds.GetInt(edges[i].Source);
 				int targetCluster = clusterIds.GetInt(edges[i].Target);
-				counts[sourceCluster][targetCluster] = counts[sourceCluster][targetCluster] + (sourceCluster == targetCluster ? 1d : 0.5d);
-				counts[targetCluster][sourceCluster] = counts[targetCluster][sourceCluster] + (sourceCluster == targetCluster ? 1d : 0.5d);
-			}
-			// Each undirected intra-cluster edge was added to the diagonal twice above, so halving
-			// restores one count per edge.
-			for (int i = clusterCount - 1; i >= 0; i--)
-			{
-				counts[i][i] = counts[i][i] / 2d;
+				// An undirected edge adds a half in each direction: an intra-cluster edge counts
+				// once on the diagonal, a cross-cluster edge a half to each of its two clusters.
+				counts[sourceCluster][targetCluster] = counts[sourceCluster][targetCluster] + 0.5d;
+				counts[targetCluster][sourceCluster] = counts[targetCluster][sourceCluster] + 0.5d;
 			}
 		}
 		inner = 0d;
