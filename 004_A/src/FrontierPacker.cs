@@ -2402,11 +2402,8 @@ internal class FrontierPacker
 			LabelItem value = LabelItem.CreateFull(group, halfSize * 2, start, startOpen, end, endOpen, double.MinValue, double.MaxValue, leftSpacing, rightSpacing, lowerSpacing, upperSpacing, false, 0);
 			value.minBound = minBound;
 			value.maxBound = maxBound;
-			object previousGroupItem;
-			if (items.TryGetValue(group, out previousGroupItem))
-			{
-				itemList.Remove(previousGroupItem);
-			}
+			// The item of an earlier pass is replaced; items yields null for a new group.
+			itemList.Remove(items[group]);
 			items[group] = value;
 			itemList.Add(value);
 		}
