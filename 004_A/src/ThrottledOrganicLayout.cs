@@ -53,7 +53,7 @@ internal class ThrottledOrganicLayout : OrganicLayouter {
         }
     }
     private void ThrottleIfNeeded() {
-        // Sleeps SleepMillis when active time exceeds the ratio of active plus slept time.
+        // Sleeps SleepMillis when active time exceeds timeSliceRatio times active plus slept time.
         if (activeTime * (1d - timeSliceRatio) > sleptTime * timeSliceRatio) {
             long start = LangSupport.GetFixedTimeMillis();
             try {
