@@ -1876,9 +1876,8 @@ namespace zaldaNia.Layout.Router
 		{
 			if (gridRouting && gridSpacing > 0.0)
 			{
-				double origin = useX ? rotatedGridOrigin.X : rotatedGridOrigin.Y;
-				double lowerOffset = Math.Floor((coordinate - origin) / gridSpacing) * gridSpacing + origin - coordinate;
-				double upperOffset = Math.Ceiling((coordinate - origin) / gridSpacing) * gridSpacing + origin - coordinate;
+				double lowerOffset = SnapToGrid(coordinate, false, useX) - coordinate;
+				double upperOffset = SnapToGrid(coordinate, true, useX) - coordinate;
 				if (Math.Abs(lowerOffset) < Math.Abs(upperOffset))
 				{
 					return lowerOffset;
