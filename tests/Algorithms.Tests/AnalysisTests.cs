@@ -354,8 +354,7 @@ namespace Algorithms.Tests
     {
       // undirected, a and b are joined by ab (1) and ba (5): ba lies on no shortest path
       var g = new G("ab ba bc");
-      var weights = new zaldaNia.Layout.ItemMapping<IEdge, double> { Delegate = Costs(g, "ab:1 ba:5 bc:1") };
-      var betweenness = new BetweennessCentrality { Directed = false, Weights = weights }.Run(g.Graph);
+      var betweenness = new BetweennessCentrality { Directed = false, Weights = { Delegate = Costs(g, "ab:1 ba:5 bc:1") } }.Run(g.Graph);
       Assert.Equal(0.0, betweenness.EdgeCentrality[g.E("ba")]);
     }
   }
