@@ -180,13 +180,9 @@ namespace Algorithms.Tests
 		{
 			License();
 			var graph = new Graph();
-			Node s = graph.CreateNode();
-			Node b = graph.CreateNode();
-			Node c = graph.CreateNode();
-			Node a = graph.CreateNode();
-			Node t = graph.CreateNode();
+			Node s = graph.CreateNode(), a = graph.CreateNode(), t = graph.CreateNode();
 			IEdgeMap costs = graph.CreateEdgeMap();
-			foreach (var (from, to, cost) in new[] { (a, s, 5.0), (a, t, 7.0), (c, s, 4.0), (t, s, 6.0), (t, a, 7.0), (t, a, 5.0), (t, a, 1.0), (s, a, 9.0) })
+			foreach (var (from, to, cost) in new[] { (a, s, 5.0), (a, t, 7.0), (t, s, 6.0), (t, a, 7.0), (t, a, 5.0), (t, a, 1.0), (s, a, 9.0) })
 			{
 				costs.SetDouble(graph.CreateEdge(from, to), cost);
 			}
