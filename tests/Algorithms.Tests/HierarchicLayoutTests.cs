@@ -133,12 +133,14 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
-		public void LayerConstraintsPassOverNodeComparablesWithNothingSet()
+		public void ConstraintsAndCriticalEdgesPassOverMappingsWithNothingSet()
 		{
 			var graph = Graph(2, out var n);
 			graph.CreateEdge(n[0], n[1]);
-			var data = new HierarchicLayoutData();
+			var data = new HierarchicLayoutData { ReduceCriticalEdgeCrossings = true };
 			data.LayerConstraints.NodeComparables.Delegate = null;
+			data.SequenceConstraints.ItemComparables.Delegate = null;
+			data.CriticalEdgePriorities.Delegate = null;
 
 			Run(graph, data);
 
@@ -201,19 +203,6 @@ namespace Algorithms.Tests
 
 			Assert.Equal(new[] { n[4], n[3], n[2], n[1] }, n.Skip(1).OrderBy(CenterX).ToArray());
 			Assert.Single(n.Skip(1).Select(CenterY).Distinct());
-		}
-
-		[Fact]
-		public void SequenceConstraintsPassOverItemComparablesWithNothingSet()
-		{
-			var graph = Graph(2, out var n);
-			graph.CreateEdge(n[0], n[1]);
-			var data = new HierarchicLayoutData();
-			data.SequenceConstraints.ItemComparables.Delegate = null;
-
-			Run(graph, data);
-
-			Assert.True(CenterY(n[0]) < CenterY(n[1]));
 		}
 
 		[Fact]
@@ -463,19 +452,6 @@ namespace Algorithms.Tests
 			// only the edge of lowest priority points upwards
 			Assert.True(CenterY(n[0]) > CenterY(n[1]));
 			Assert.True(CenterY(n[1]) < CenterY(n[2]) && CenterY(n[2]) < CenterY(n[0]));
-		}
-
-		[Fact]
-		public void ReducingCriticalEdgeCrossingsPassesOverPrioritiesWithNothingSet()
-		{
-			var graph = Graph(2, out var n);
-			graph.CreateEdge(n[0], n[1]);
-			var data = new HierarchicLayoutData { ReduceCriticalEdgeCrossings = true };
-			data.CriticalEdgePriorities.Delegate = null;
-
-			Run(graph, data);
-
-			Assert.True(CenterY(n[0]) < CenterY(n[1]));
 		}
 
 		[Fact]
