@@ -232,7 +232,7 @@ namespace Algorithms.Tests
 			sweepline.RunSweep();
 
 			// the box's one free interval, closed at the end of the sweep
-			Assert.Equal(1, sweepline.VerticalPatches.Count);
+			Assert.Single(sweepline.VerticalPatches);
 		}
 
 		/// <summary>
