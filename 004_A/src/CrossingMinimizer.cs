@@ -35,9 +35,9 @@ internal class CrossingMinimizer : ILabelAligner
     }
     set
     {
-      // The setter ignores value and always stores long.MaxValue, which turns off the time check
+      // The setter stores value; long.MaxValue turns off the time check
       // in CanContinue.
-      this.timeBudget = long.MaxValue;
+      this.timeBudget = value;
     }
   }
 
