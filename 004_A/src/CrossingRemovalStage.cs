@@ -93,9 +93,9 @@ internal class CrossingRemovalStage : LayoutStageBase
                 double minX = Math.Min(horizontal.FirstEndPoint.X, horizontal.SecondEndPoint.X);
                 double maxX = Math.Max(horizontal.FirstEndPoint.X, horizontal.SecondEndPoint.X);
                 double y = horizontal.FirstEndPoint.Y;
-                // The comparisons are strict. The crossing must lie strictly inside the vertical
-                // span or the horizontal span, and touching at an end does not count.
-                if (minY < y && maxY > y || minX < x && maxX > x)
+                // The comparisons are strict. The crossing must lie strictly inside both the vertical
+                // span and the horizontal span, and touching at an end does not count.
+                if (minY < y && maxY > y && minX < x && maxX > x)
                 {
                     YList path = new YList();
                     // Keeps points 0..i, drops i+1 and i+2, and joins i to i+3 through the new

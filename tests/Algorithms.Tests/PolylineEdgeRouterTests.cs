@@ -152,6 +152,23 @@ namespace Algorithms.Tests
     }
 
     [Fact]
+    public void DetourShorteningKeepsSegmentsThatDoNotCross()
+    {
+      // the vertical segment x = 0 ends at y = 50, above the horizontal one at y = 100
+      var graph = new DefaultLayoutGraph();
+      Node a = graph.CreateNode(), b = graph.CreateNode();
+      graph.SetCenter(a, 0, 0);
+      graph.SetCenter(b, 100, 100);
+      Edge e = graph.CreateEdge(a, b);
+      var bends = new[] { new zaldaNia.Algorithms.Geometry.YPoint(0, 50), new zaldaNia.Algorithms.Geometry.YPoint(-50, 100) };
+      graph.SetPath(e, new YList(new object[] { new zaldaNia.Algorithms.Geometry.YPoint(0, 0), bends[0], bends[1], new zaldaNia.Algorithms.Geometry.YPoint(100, 100) }));
+
+      new CrossingRemovalStage(true).ApplyLayout(graph);
+
+      Assert.Equal(bends, graph.GetPoints(e).ToArray());
+    }
+
+    [Fact]
     public void PolylineRoutingRoutesAroundTheNodesInTheWay()
     {
       var graph = new DefaultGraph();
