@@ -418,6 +418,7 @@ internal class CycleLayoutStage {
 	public virtual void Reset() {
 		cycleGroups = null;
 		graphHider = null;
+		singleCycle = false;
 	}
 
 	private static void ReverseEdges(LayoutGraph graph, zaldaNia.Algorithms.EdgeList edges) {
