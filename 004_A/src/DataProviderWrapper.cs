@@ -248,7 +248,7 @@ class DataProviderWrapper : IDataProvider
     }
 
     /// <summary>
-    /// Reads here ask the previous provider first and the wrapped one second, the reverse of the
+    /// Reads here ask the wrapped provider first and the previous one second, like the
     /// wrapper's own Get, while writes go only to the wrapped provider.
     /// </summary>
     private sealed class WrapperDataMap : IDataMap, IDataProvider, IDataAcceptor
@@ -265,15 +265,12 @@ class DataProviderWrapper : IDataProvider
             // The field is read on every call, so a later Attach that changes the previous
             // provider also changes this view.
             IDataProvider previous = wrapper.previousProvider;
-            if (previous != null)
+            System.Object value = wrapper.wrappedProvider.Get(dataHolder);
+            if (value != null || previous == null)
             {
-                System.Object value = previous.Get(dataHolder);
-                if (value != null)
-                {
-                    return value;
-                }
+                return value;
             }
-            return wrapper.wrappedProvider.Get(dataHolder);
+            return previous.Get(dataHolder);
         }
 
         public int GetInt(System.Object dataHolder)

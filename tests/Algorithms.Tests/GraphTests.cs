@@ -150,6 +150,22 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void WrappedNodeMapReadsBackWhatItsDataMapWrote()
+		{
+			License();
+			var graph = new Graph();
+			Node a = graph.CreateNode();
+			INodeMap previous = graph.CreateNodeMap();
+			previous.Set(a, "old");
+			graph.AddDataProvider("key", previous);
+			DataProviderWrapper wrapper = DataProviderWrapper.CreateForNodes(graph, "key");
+
+			wrapper.DataMap.Set(a, "new");
+
+			Assert.Equal("new", wrapper.DataMap.Get(a));
+		}
+
+		[Fact]
 		public void RemovedNodeTakesItsEdges()
 		{
 			License();
