@@ -158,9 +158,8 @@ internal class DrawingDistanceCalculator : IDrawingDistanceCalculator
                             {
                                 double existingDistance = distances.GetDouble(node2);
                                 num3 = Math.Max(num3, existingDistance);
-                                // After Math.Max num3 is never below existingDistance, so this
-                                // branch never runs and the first stored value stays.
-                                if (num3 < existingDistance)
+                                // The larger of the source-side and target-side gaps is kept.
+                                if (num3 > existingDistance)
                                 {
                                     distances.SetDouble(node2, num3);
                                 }
