@@ -331,6 +331,7 @@ namespace DualGraphs
 				MapEdge(part, dualPart);
 				MapEdge(partReverse, dualPartReverse);
 				previous = dualPart;
+				previousReverse = dualPartReverse;
 			}
 			// The old mappings are cleared before the old dual edges are deleted, so no lookup
 			// returns a deleted edge.
