@@ -202,6 +202,10 @@ namespace E {
 		/// </summary>
 		public virtual void bx() {
 			this.t.Clear();
+			this.r.SF(this.bzh);
+			this.r.SF(this.E);
+			this.E = this.r.SP();
+			this.bzh = this.r.SP();
 			this.X = 0;
 		}
 		
@@ -210,8 +214,9 @@ namespace E {
 		/// </summary>
 		/// <param name="node">the Node that should be removed</param>
 		public virtual void U(YG node) {
-			// The node must be in the set. The count is not lowered here, so it no longer matches
-			// the held nodes.
+			// The node must be in the set. The count is lowered here so it keeps matching the held
+			// nodes.
+			this.X--;
 			Ao b = (Ao)this.E.E(node);
 			Ao c = (Ao)this.bzh.E(node);
 			this.E.v(node, null);
