@@ -751,13 +751,13 @@ namespace E
 		}
 		public virtual bool M(int index, jE collection)
 		{
-			Ao cell = j(index);
-			if (cell.N != null)
+			Ao cell = index == cg ? null : j(index);
+			if (cell != null)
 			{
 				jM iterator = collection.M();
 				while (iterator.P)
 				{
-					cell = S(iterator.g(), cell);
+					N(iterator.g(), cell);
 				}
 			}
 			else
@@ -837,6 +837,10 @@ namespace E
 			if (index != cg)
 			{
 				return new AI.Sm(this, index, j(index));
+			}
+			if (cg == 0)
+			{
+				return new AI.Sm(this, 0, null);
 			}
 			Qt iterator = new AI.Sm(this, index - 1, ch);
 			iterator.g();
@@ -1121,6 +1125,10 @@ namespace E
 					{
 						index--;
 					}
+					if (lastReturned == next)
+					{
+						next = lastReturned.N;
+					}
 					list.o(lastReturned);
 					lastReturned = null;
 					expectedModCount = list.ci;
@@ -1146,6 +1154,7 @@ namespace E
 					next = list.ch;
 					if (next != null)
 					{
+						lastReturned = next;
 						index--;
 						return next.S;
 					}
