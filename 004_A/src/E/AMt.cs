@@ -373,7 +373,7 @@ namespace E
 			}
 			bool done = false;
 			// Moving down, the segment is inserted before removing the old cell, so the later
-			// search for the same edge finds the old cell after the insert point.
+			// search for the segment finds its old cell after the insert point.
 			if (coordinate < segment.X)
 			{
 				Ao cell = this.i.S;
@@ -402,7 +402,7 @@ namespace E
 				done = false;
 				while (cell != null && !done)
 				{
-					if (((AMt.Spm)cell.W).t != segment.t)
+					if ((AMt.Spm)cell.W != segment)
 					{
 						cell = this.i.F(cell);
 					}
@@ -684,6 +684,10 @@ namespace E
 			if (this.cachedCount != -1)
 			{
 				return this.cachedCount;
+			}
+			if (this.i == null)
+			{
+				return 0;
 			}
 			int num = 0;
 			double num2 = this.z() - 1.0;
