@@ -104,9 +104,9 @@ namespace E
 		}
 		private void Throttle()
 		{
-			// A sleep happens only when computeTime * (1 - cpuShare) exceeds sleepTime +
-			// computeTime.
-			if (computeTime * (1D - cpuShare) > sleepTime + computeTime)
+			// A sleep happens only when computeTime * (1 - cpuShare) exceeds sleepTime *
+			// cpuShare.
+			if (computeTime * (1D - cpuShare) > sleepTime * cpuShare)
 			{
 				long sleepStart = jA.A();
 				try
