@@ -818,8 +818,8 @@ namespace E
 				Az edge = reverseIter.l;
 				string shape = qO(edge);
 				string reversed = K(shape);
-				// The shape is compared with the reverse of itself.
-				if (!Acp.SAq.a<string, string>(reversed, K(shape), 'Ǚ', 431))
+				// The reversed shape is compared with the shape of the reverse edge.
+				if (!Acp.SAq.a<string, string>(reversed, qO(qf(edge)), 'Ǚ', 431))
 				{
 					throw new System.Exception(QI.b<object, object, object>("Shapes are not compatible for ", edge, " !", 822, 843));
 				}
