@@ -71,6 +71,8 @@ namespace E
         {
             this.graph = b;
             this.graphListener = null;
+            this.crossingOptimizer = null;
+            this.crossingStatistics = null;
             if (b is st)
             {
                 // copied graph layout
@@ -154,8 +156,8 @@ namespace E
             }
             if (this.crossingOptimizer == null)
             {
-                // Created lazily once and reused for later calls, bound to the graph current at
-                // first use.
+                // Created lazily and reused for later calls, bound to the graph current at
+                // first use after each attach.
                 this.crossingOptimizer = new Ajx.SVp(this.core, this.graph);
             }
             this.crossingOptimizer.G();
