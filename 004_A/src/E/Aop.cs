@@ -98,14 +98,14 @@ namespace E
 			}
 		}
 		/// <summary>
-		/// Expects at least two parts, since parts[1] is read. The merged edge and its reverse take
+		/// Expects at least two parts. The merged edge and its reverse take
 		/// over any first-edge roles the outer parts held.
 		/// </summary>
 		public void RS(Az[] parts, Az merged)
 		{
 			Az reverse = this.planarInfo.A(merged);
 			Az firstPart = parts[0];
-			Az secondPartReverse = this.planarInfo.A(parts[1]);
+			Az secondPartReverse = this.planarInfo.A(parts[parts.Length - 1]);
 			if (this.P(firstPart.m) == firstPart)
 			{
 				this.P(firstPart.m, merged);
