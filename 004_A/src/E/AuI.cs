@@ -53,8 +53,10 @@ namespace E
 				while(items.P)
 				{
 					object item=items.g();
-					Remove(item);
-					changed=true;
+					if(Remove(item))
+					{
+						changed=true;
+					}
 				}
 			}
 			else
