@@ -41,8 +41,9 @@ namespace E {
 			return bww;
 		}
 		public virtual void  I() {
-			// Only the root is dropped; the count t is not reset here.
+			// The root is dropped and the count t is reset.
 			bww = null;
+			t = 0;
 		}
 		/// <summary> 
 		/// Indicates, whether the tree is empty. 
