@@ -180,7 +180,7 @@ namespace E
             }
             {
                 SI iterator = horizontalCandidates.g();
-                while (iterator.F)
+                while (iterator.HasNext)
                 {
                     Ha point = (Ha) iterator.F();
                     if ((point.m >= origin.m) && (point.m <= origin.m + size.B))
@@ -212,7 +212,7 @@ namespace E
                     }
                 }
                 SI iterator = verticalCandidates.g();
-                while (iterator.F)
+                while (iterator.HasNext)
                 {
                     Ha point = (Ha) iterator.F();
                     if ((point.t >= origin.t) && (point.t <= origin.t + size.H))
