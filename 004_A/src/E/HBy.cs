@@ -61,7 +61,7 @@ namespace E{
       public void e(){
         // The iterator has already moved past the returned value, so the node to remove is the one
         // before the current position.
-        list.ab(list.ac(current));
+        list.ab(current == null ? list.lp() : list.ac(current));
       }
     }
 
@@ -521,7 +521,7 @@ namespace E{
       result.Append("; ");
       var iterator = lH();
       // The loop uses HasNext to end iterating.
-      while (iterator.F) {
+      while (iterator.HasNext) {
         var node = iterator.F();
         result.Append(node).Append(", ");
       }
