@@ -174,7 +174,7 @@ namespace E
 			this.j = 0;
 		}
 		/// <summary>
-		/// Unlinks the node from its bucket but leaves the count j unchanged.
+		/// Unlinks the node from its bucket and decrements the count j.
 		/// </summary>
 		public virtual void L(SN a)
 		{
@@ -184,6 +184,7 @@ namespace E
 			this.g.q(a, null);
 			SS bucket = (SS)cell.i;
 			bucket.HW(entry);
+			this.j--;
 		}
 		public virtual SN HX()
 		{
