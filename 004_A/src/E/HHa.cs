@@ -131,6 +131,7 @@ namespace E {
             }
         }
         protected virtual void m(Sk f, rd o) {
+            this.savedDistance = o.s;
             if (this.adjustStage)
             {
                 if (this.scope == 0)
@@ -157,10 +158,9 @@ namespace E {
                     }
                 }
             }
-            this.savedDistance = o.s;
             // The distance is widened for the run by combining it with the minimal distance
-            // through HHM.d; the original value is saved just above so t can put it back.
-            o.s = HHM.d(this.savedDistance, this.minimalDistance, 197, 183);
+            // through HHM.d; the original value is saved at the start so t can put it back.
+            o.s = HHM.d(o.s, this.minimalDistance, 197, 183);
         }
         
         private sealed class NonFixedMarker : oS {
