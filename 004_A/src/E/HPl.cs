@@ -268,8 +268,12 @@ namespace E
 					return defaultProvider.V(original);
 				}
 
-				// For non-dummy keys this needs a previously registered provider; when there was
-				// none this call has nothing to delegate to.
+				// For non-dummy keys this asks a previously registered provider; when there was
+				// none the answer is false.
+				if(fallbackProvider == null)
+				{
+					return false;
+				}
 				return fallbackProvider.V(key);
 			}
 		}
