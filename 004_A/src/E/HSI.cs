@@ -115,7 +115,7 @@ internal sealed class HSI : HBZ {
 	private void Idle() {
 		// Sleeps in 50 ms slices while busy time is too large a share. A sleep interrupted by an
 		// exception aborts the algorithm.
-		if (busyTime * (1.0 - idleRatio) > idleTime + busyTime) {
+		if (busyTime * (1.0 - idleRatio) > idleTime * idleRatio) {
 			long num = SC.Q();
 			try {
 				SC.EC(50L);
