@@ -261,10 +261,11 @@ private void initSegments(int type, Hoj graphInfo) {
 		Sd.J();
 	}
 	segments = new HWC[segmentCount];
-	SI og = byn.g();
-	while (og.F) {
-		HWC a = (HWC)og.F();
+	HI og = byn.f();
+	while (og.m) {
+		HWC a = (HWC)og.G;
 		segments[a.Q()] = a;
+		og.J();
 	}
 	edgeDist = graph.Rf();
 	edgeWeight = graph.Rf();
