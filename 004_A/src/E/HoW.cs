@@ -320,6 +320,10 @@ namespace E {
               this.SetRandomForce(node, force);
               this.AddGravity(node, force);
               this.AddDepthGravity(node, force);
+            } else {
+              force.X = 0;
+              force.Y = 0;
+              force.Z = 0;
             }
             // Repulsion and attraction are added on top of the random force set first, so
             // SetRandomForce must run before them whenever it runs.
