@@ -518,9 +518,9 @@ namespace E
 							extraRef = SC.Eb( FN.K( (double)extraRefSumme / (double)graphScale, 963, 899 ) );
 							extraVert = SC.Eb( FN.K( (double)extraVertSumme / (double)graphScale, 1000, 936 ) );
 						}
-						// Half of what is left after both extras; may be negative if the extras
+						// Half of what is left after both extras; zero if the extras
 						// exceed xdir.
-						int offset = SC.Eb( Hor.pOp.B( ( xdir - extraRef - extraVert ) * 0.5, 'Ź', 279 ) );
+						int offset = Math.Max( 0, SC.Eb( Hor.pOp.B( ( xdir - extraRef - extraVert ) * 0.5, 'Ź', 279 ) ) );
 						DistributeBends( firstCoords, wd, xdir, offset, graphScale, extraVertSumme + extraRefSumme, extraRef, true );
 						if( le != null )
 						{
