@@ -127,10 +127,10 @@ namespace E
 		{
 			string text = "[";
 			SI iterator = this.D();
-			while (iterator.F)
+			while (iterator.HasNext)
 			{
 				text = text + "(" + iterator.F() + ")";
-				if (iterator.F)
+				if (iterator.HasNext)
 				{
 					text += ", ";
 				}
