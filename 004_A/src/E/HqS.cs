@@ -1944,11 +1944,10 @@ namespace E
         HqS.pUJ best = null;
         for (int radius = 0; radius < threshold; radius += step)
         {
-          // Once the time limit is reached, the remaining radii are skipped instead of leaving the
-          // loop, so the fallback below still runs.
+          // Once the time limit is reached, the loop is left, so the fallback below still runs.
           if (!router.w())
           {
-            continue;
+            break;
           }
 
           best = this.y(obstacles, radius, hints, segments, countOverlaps, horizontalOnly);
@@ -2037,9 +2036,13 @@ namespace E
 
         for (int radius = 0; radius < threshold; radius += step)
         {
-          // After the time limit, w() is false and every remaining ring is skipped, so the search
-          // falls through to the fallback below.
-          if (router.w() && i(obstacles, 0, 0, radius, hints, countOverlaps))
+          // After the time limit, w() is false and the loop is left, so the search falls through
+          // to the fallback below.
+          if (!router.w())
+          {
+            break;
+          }
+          if (i(obstacles, 0, 0, radius, hints, countOverlaps))
           {
             // Radius 0 means the region already sits free, so it reports false and the caller
             // applies no shift.
