@@ -50,7 +50,7 @@ namespace E
                 }
                 else if (((He)size).B <= ((He)this.I).B)
                 {
-                    Hj bottom = new Hj(this.I.M + halfWidth, this.I.b_ + this.I.H, ((He)this.I).B - ((He)size).B, 0);
+                    Hj bottom = new Hj(this.I.M + halfWidth, this.I.b_ + this.I.H / 2, ((He)this.I).B - ((He)size).B, 0);
                     this.area = L(bottom, cellSize, false);
                 }
                 else if (size.H <= this.I.H)
