@@ -53,7 +53,6 @@ using System.Collections.Generic;
 			}
 
 			internal VR(SW list) : base(list) {
-				G = list;
 			}
 		}
 	}
