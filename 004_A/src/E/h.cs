@@ -283,6 +283,7 @@ namespace E {
         public override void Rx() {
             c(false);
             nodeEdges = brz.SP();
+            partnerEdges = brz.SU();
             if (presetValues == null) {
                 Yj values = brz.SU();
                 c(values);
