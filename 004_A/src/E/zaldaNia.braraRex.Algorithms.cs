@@ -997,9 +997,9 @@ namespace E
 		
 		public override int GetHashCode()
 		{
-			int hash = Fh.wk.W<object>(x, 905, 'α');
-			hash = 31 * hash + Fh.wk.W<object>(y, 769, '̹');
-			hash = 31 * hash + w.GetHashCode();
+			// w is stored positive, so the signs of x and y stay the same under scaling.
+			int hash = x.RE();
+			hash = 31 * hash + y.RE();
 			return hash;
 		}
 		
