@@ -245,7 +245,7 @@ internal class EdgeCellRouter
 
   public virtual RouteCost GetRouteCost(zaldaNia.Layout.Router.Polyline.EdgeCellInfo nextInfo, SideLabel label, zaldaNia.Layout.Router.Polyline.Interval enterRange, zaldaNia.Layout.Router.Polyline.Interval exitRange)
   {
-    if (isUnconstrained || nextInfo.EnterDirection == null) {
+    if (isUnconstrained || nextInfo.EnterDirection == null || nextInfo.ExitDirection == null) {
       return new RouteCost(0);
     }
     zaldaNia.Layout.Router.Polyline.Interval intersection = null;
