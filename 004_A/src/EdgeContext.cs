@@ -120,7 +120,7 @@ internal class EdgeContext
 		{
 			return null;
 		}
-		return (EdgeList)GetEdgeData(edge).Payload;
+		return GetEdgeData(edge).Payload as EdgeList;
 	}
 
 	public virtual void SetPartner(Edge edge, Edge partner)
@@ -374,7 +374,7 @@ internal class EdgeContext
 		{
 			return null;
 		}
-		return (EdgeList)GetEdgeData(edge).Payload;
+		return GetEdgeData(edge).Payload as EdgeList;
 	}
 
 	public virtual void IncrementCounter(Edge edge)
