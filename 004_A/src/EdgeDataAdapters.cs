@@ -73,7 +73,7 @@ internal class EdgeDataAdapters {
 	internal class CopiedEdgeData : EdgeDataBase {
 		readonly Edge associatedEdge;
 		internal CopiedEdgeData(Edge edge,IEdgeData data)
-:base(data.EdgeLayoutDescriptor,data.Thickness,data.SourcePortGroup,data.TargetPortGroup,data.CrossingCost,data.CriticalEdgePriority){
+:base(data.EdgeLayoutDescriptor,data.Thickness,data.Reversed ? data.TargetPortGroup : data.SourcePortGroup,data.Reversed ? data.SourcePortGroup : data.TargetPortGroup,data.CrossingCost,data.CriticalEdgePriority){
 			associatedEdge=edge;
 			SetReversed(data.Reversed);
 		}
@@ -184,15 +184,16 @@ internal class EdgeDataAdapters {
 		}
 		/// <summary>
 		/// Builds a new port-constrained copy instead of mutating this one. When reversed, the
-		/// groups, port groups and the constraint side are passed in stored (unreversed) order.
-		/// SetReversed(true) then flips them back, so the views the caller sees stay the same.
+		/// port groups and the constraint side are passed in stored (unreversed) order, and the
+		/// groups are passed as they are with the reversed flag set directly, so the views the
+		/// caller sees stay the same.
 		/// </summary>
 		public override IEdgeData WithPortConstraint(Boolean atSource,PortConstraint portConstraint) {
 			GroupedPortEdgeData edgeData;
 			if(Reversed) {
-				// The atSource swap is needed because the new object starts unreversed. A source
+				// The atSource swap is needed because the constraints go in stored order. A source
 				// constraint given in the reversed view belongs to the stored target slot.
-				edgeData=new GroupedPortEdgeData(AssociatedEdge, EdgeLayoutDescriptor, TargetGroup, SourceGroup, atSource ? null : portConstraint, this.SourcePortCandidates, atSource ? portConstraint : null, this.TargetPortCandidates, this.TargetPortGroup, this.SourcePortGroup, Thickness, CrossingCost, CriticalEdgePriority);
+				edgeData=new GroupedPortEdgeData(AssociatedEdge, EdgeLayoutDescriptor, SourceGroup, TargetGroup, atSource ? null : portConstraint, this.SourcePortCandidates, atSource ? portConstraint : null, this.TargetPortCandidates, this.TargetPortGroup, this.SourcePortGroup, Thickness, CrossingCost, CriticalEdgePriority, true, true);
 				edgeData.SetReversed(true);
 			}
 			else {
