@@ -106,9 +106,8 @@ internal class EdgeGroupProcessor
     {
         IDataProvider dataProvider = graph.GetDataProvider(HierarchicLayoutCore.GroupingSupportDpKey);
         GroupHierarchy groupHierarchy = (dataProvider != null) ? ((GroupHierarchy)dataProvider.Get(graph)) : null;
-        // Throws if no group hierarchy is registered under GroupingSupportDpKey, because
-        // groupHierarchy is used here without a null check.
-        bool swimlanes = groupHierarchy.HasSwimlaneData() && swimlaneAssigner != null;
+        // Without a group hierarchy registered under GroupingSupportDpKey no swimlane data is used.
+        bool swimlanes = groupHierarchy != null && groupHierarchy.HasSwimlaneData() && swimlaneAssigner != null;
         RecursiveEdgeStage edgeSpanAnalysis = RecursiveEdgeStage.GetRecursiveEdgeStage(graph);
         // Recursive dummy edges are left out of the groups only when the graph actually contains
         // recursive edges.
@@ -645,21 +644,12 @@ internal class EdgeGroupProcessor
                         Node source2 = edge8.Source;
                         Edge edge9 = itemFactory.CreateDummyEdge(source2, current.GroupNode,
                             edge8, true, false);
-                        // Walks the in-edges of the current group node, so each edge created so
-                        // far, including the one just added, is absorbed into the new helper
-                        // edge's values and mapping.
-                        IEdgeCursor inEdgeCursor1 = current.GroupNode.GetInEdgeCursor(null);
-                        while (inEdgeCursor1.Ok) 
-                        {
-                            AdoptThickness(edge9, inEdgeCursor1.Edge,
-                                layoutDataProvider, itemFactory);
-                            AdoptCrossingCost(edge9, inEdgeCursor1.Edge,
-                                layoutDataProvider, itemFactory);
-                            AdoptCriticalEdgePriority(edge9, inEdgeCursor1.Edge,
-                                layoutDataProvider, itemFactory);
-                            MapEdge(edge9, inEdgeCursor1.Edge);
-                            inEdgeCursor1.Next();
-                        }
+                        // The new helper edge takes the values and mapping of the original edge
+                        // it represents.
+                        AdoptThickness(edge9, edge8, layoutDataProvider, itemFactory);
+                        AdoptCrossingCost(edge9, edge8, layoutDataProvider, itemFactory);
+                        AdoptCriticalEdgePriority(edge9, edge8, layoutDataProvider, itemFactory);
+                        MapEdge(edge9, edge8);
                         if (hintProvider != null) 
                         {
                             hintProvider.SetHint(edge9,
