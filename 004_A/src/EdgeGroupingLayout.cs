@@ -256,10 +256,9 @@ internal class EdgeGroupingLayout
                                 this.dummyEdges.Add(edge5);
                                 this.dummyEdgeFlags.SetBool(edge5, true);
                                 this.sourceGroupInfos.Set(edge5, info);
-                                // This loop walks all target edges of the group, not only
-                                // edgeList1, so with rerouting, edges outside the largest bundle
-                                // are also attached to the dummy.
-                                zaldaNia.Algorithms.IEdgeCursor edges1 = item.GetTargetEdges();
+                                // This loop walks only the edges of edgeList1, so with rerouting,
+                                // edges outside the largest bundle keep their own ends.
+                                zaldaNia.Algorithms.IEdgeCursor edges1 = edgeList1.Edges();
                                 while (edges1.Ok)
                                 {
                                     zaldaNia.Algorithms.Edge edge6 = edges1.Edge;
@@ -506,13 +505,14 @@ internal class EdgeGroupingLayout
             zaldaNia.Algorithms.Geometry.YPoint yPoint = (zaldaNia.Algorithms.Geometry.YPoint)sortedCursor.Current;
             ObjectArrayList pointEdges = (ObjectArrayList)edgesByPoint[yPoint];
             int num = pointEdges.Count;
-            // Each new leader is appended without clearing the list, so the bundle also holds
-            // edges of earlier leaders. With counts 1, 3, 2 the bundle ends with the 1 + 3 edges
-            // of the first two points.
+            // Each new leader replaces the list, so the bundle only holds the edges of the
+            // returned point. With counts 1, 3, 2 the bundle ends with the 3 edges of the second
+            // point.
             if (num > count)
             {
                 origin = yPoint;
                 count = num;
+                bundle.Clear();
                 bundle.AddAll((ICollection<object>)pointEdges);
             }
             sortedCursor.Next();
