@@ -15,7 +15,7 @@ internal class EdgeRouteRestorer
 		public virtual void Visit(IIterator item)
 		{
 			// Each visited group node is unhidden and fitted to the points of its sorted edges;
-			// with no points, the min and max values stay at their extremes.
+			// with no points, it keeps its size and location.
 			if (!item.HasNext() && !item.IsAtEnd())
 			{
 				Node node = ((GroupTreeNode)item).GetNode();
@@ -53,8 +53,11 @@ internal class EdgeRouteRestorer
 					}
 					edgeCursor.Next();
 				}
-				restorer.graph.SetSize(node, maxX - minX, maxY - minY);
-				restorer.graph.SetLocation(node, minX, minY);
+				if (minX <= maxX)
+				{
+					restorer.graph.SetSize(node, maxX - minX, maxY - minY);
+					restorer.graph.SetLocation(node, minX, minY);
+				}
 			}
 		}
 
