@@ -70,7 +70,7 @@ internal class EdgeSequenceBuilder: IOwnedItem
         Node sink = flowGraph.CreateNode();
         nodeFlowEdges = workingGraph.CreateEdgeMap();
         faceFlowEdges = workingGraph.CreateEdgeMap();
-        INodeMap yModeling = flowGraph.CreateNodeMap();
+        INodeMap yModeling = workingGraph.CreateNodeMap();
         IBendDataProvider dictionary = layoutContext.GetIndexMap();
         IDataProvider idataProvider = workingGraph.GetDataProvider(NodeFaceKeys.NodeFacesDpKey);
         INodeCursor nodeCursor = workingGraph.GetNodeCursor();
@@ -175,7 +175,7 @@ internal class EdgeSequenceBuilder: IOwnedItem
             adjacentFaceCursor.Next();
         }
 
-        flowGraph.DisposeNodeMap(yModeling);
+        workingGraph.DisposeNodeMap(yModeling);
 
         // The source supply is the sum of its out-arc capacities and the sink takes the same
         // amount back, keeping the network balanced.
