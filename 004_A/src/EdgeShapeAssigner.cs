@@ -931,14 +931,14 @@ internal class EdgeShapeAssigner : IOwnedItem, IOffsetProvider
         // This assumes the shape set just before is not empty; an empty string would fail here.
         char c = this.Graph.GetEdgeShape(key)[0];
         PlanarEmbedding embedding = this.Graph.GetBaseGraph();
-        Edge prevEdge = embedding.GetPrevEdgeAroundNode(edge);
+        Edge prevEdge = embedding.GetPrevEdgeAroundNode(key);
         string text = this.Graph.GetEdgeShape(prevEdge);
         if (text != null && c == text[0])
         {
             flexibleMap.SetBool(prevEdge, true);
         }
 
-        Edge nextEdge = embedding.GetNextEdgeAroundNode(edge);
+        Edge nextEdge = embedding.GetNextEdgeAroundNode(key);
         string text2 = this.Graph.GetEdgeShape(nextEdge);
         if (text2 != null && c == text2[0])
         {
@@ -982,7 +982,7 @@ internal class EdgeShapeAssigner : IOwnedItem, IOffsetProvider
             }
         }
 
-        return true;
+        return flexibleMap.GetBool(edge);
     }
 
     private bool AreNeighborsCompatible(string shape, Edge prevEdge, Edge nextEdge, IEdgeMap flexibleMap)
