@@ -192,7 +192,7 @@ internal class EmbeddingTracker : IEdgeRouter
 	{
 		Edge mirror = OwnerEmbedding.GetLinkedEdge(edge);
 		Edge firstPart = parts[0];
-		Edge secondMirror = OwnerEmbedding.GetLinkedEdge(parts[1]);
+		Edge secondMirror = OwnerEmbedding.GetLinkedEdge(parts[parts.Length - 1]);
 		if (GetFirstOutgoing(firstPart.Source) == firstPart)
 		{
 			SetFirstOutgoing(firstPart.Source, edge);
@@ -201,7 +201,7 @@ internal class EmbeddingTracker : IEdgeRouter
 		{
 			SetFirstIncoming(firstPart.Source, edge);
 		}
-		// The twin of the second part leaves the far end, so that node's first edge becomes the
+		// The twin of the last part leaves the far end, so that node's first edge becomes the
 		// twin of the merged edge.
 		if (GetFirstOutgoing(secondMirror.Source) == secondMirror)
 		{
