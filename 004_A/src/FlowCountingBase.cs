@@ -76,7 +76,7 @@ internal class FlowCountingBase : NodeSequencer
       // once.
       if (!this.Visited[index2])
       {
-        if (this.edgeWeights.GetInt((object) edge) == 1)
+        if (this.edgeWeights.GetInt((object) edge) == 1 && edge.Target.Index == index2)
           --this.flowInDegrees[index2];
         --this.Degrees[index2];
         ready.Add((object) other);
