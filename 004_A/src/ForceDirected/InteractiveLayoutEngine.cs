@@ -76,6 +76,7 @@ namespace ForceDirected
         running = true;
         finished = false;
       }
+      BeginCalculation();
       try
       {
         base.Run(graph);
@@ -95,7 +96,7 @@ namespace ForceDirected
     private void Throttle()
     {
       // Sleeps in 50 ms steps while measured calculation time exceeds its share of the run.
-      if (activeTime * (1d - cpuShare) > sleptTime + activeTime)
+      if (activeTime * (1d - cpuShare) > sleptTime * cpuShare)
       {
         long sleepStart = SystemTime.Now();
         try
@@ -244,6 +245,7 @@ namespace ForceDirected
         EndCalculation();
         base.OnStepCompleted();
         Throttle();
+        BeginCalculation();
         return;
       }
       stepsSinceCheck++;
