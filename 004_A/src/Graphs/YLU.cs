@@ -2244,7 +2244,7 @@ public partial class PartialLayouter : EG {
 
 			RouteWithCustomRouter(graph);
 
-		} else if (edgeStyle == OrthogonalStyle) {
+		} else if (edgeStyle == OrthogonalStyle || edgeStyle == OctilinearStyle) {
 
 			Ib(graph, selected);
 
