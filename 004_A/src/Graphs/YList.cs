@@ -289,7 +289,7 @@ namespace Graphs
 
       internal EdgeCursor(EdgeCollection list) : base(list) {
         // Holds the list with its typed reference next to the one passed to the base.
-        _edgeList = list;
+        _list = list;
       }
     }
   }
