@@ -58,8 +58,8 @@ abstract class GridLayoutBase : IGraphNetwork
 		{
 			return OriginX;
 		}
-		// This uses Spacing, not ColumnPitch, unlike Tension.
-		return OriginX + ItemWidth + (double)(count - 1) * Spacing;
+		// This uses ColumnPitch, like Tension.
+		return OriginX + ItemWidth + (double)(count - 1) * ColumnPitch;
 	}
 
 	[SpecialName]
