@@ -22,8 +22,8 @@ internal class GridPlacer : SegmentPlacer
                 totalHeight = (int) (totalHeight + dimension.Height);
                 childHeight = LangSupport.TruncateToInt(dimension.Height);
                 // Each row has two children, so the width is reset before every even index.
-                // Because the maximum is taken before adding, the last row's width is never
-                // counted.
+                // Because the maximum is taken before adding, the last row's width is
+                // counted after the loop.
                 if ((count%2) == 0)
                 {
                     maxRowWidth = Math.Max(maxRowWidth, rowWidth);
@@ -32,11 +32,12 @@ internal class GridPlacer : SegmentPlacer
                 rowWidth = (int) (rowWidth + dimension.Width);
                 count++;
             }
+            maxRowWidth = Math.Max(maxRowWidth, rowWidth);
             YDimension nodeSize = context.GetScaledSize(node);
             totalHeight = LangSupport.TruncateToInt(Math.Ceiling(totalHeight*0.5));
-            // When there are no successors, childHeight stays 0 and this modulo throws. A last
+            // When there are no successors, childHeight stays 0 and no rounding is done. A last
             // child whose height truncates to 0 has the same effect.
-            while ((totalHeight%childHeight) != 0)
+            while (childHeight != 0 && (totalHeight%childHeight) != 0)
             {
                 totalHeight++;
             }
