@@ -616,6 +616,7 @@ internal class GroupConstraintBuilder
 				node = this.sequenceGraph.CreateNode();
 				this.createdNodes.Add(node);
 				this.idToNode[id] = node;
+				this.createdIds.Add(id);
 			}
 			return node;
 		}
@@ -692,6 +693,10 @@ internal class GroupConstraintBuilder
 					this.sequenceGraph.RemoveNode(nodeCursor.Node);
 					nodeCursor.Next();
 				}
+				foreach (object createdId in this.createdIds)
+				{
+					this.idToNode[createdId] = null;
+				}
 			}
 			this.sequenceGraph = null;
 		}
@@ -709,6 +714,8 @@ internal class GroupConstraintBuilder
 		private Graph sequenceGraph;
 
 		private HashMap idToNode;
+
+		private List<object> createdIds = new List<object>();
 
 		private NodeList createdNodes;
 
