@@ -950,7 +950,7 @@ internal class GroupNodeExpander
         if (parent != null)
         {
             parentIdMapData.Set(node, nodeIds.Get(parent));
-            nodeToParent.Set(node, nodeIds.Get(parent));
+            nodeToParent.Set(node, parent);
         }
         groupingValid = false;
     }
