@@ -564,7 +564,7 @@ namespace H
 				for (YU edgeCursor = bendNode.G(); edgeCursor.g; edgeCursor.e())
 				{
 					YC reversedEdge = r.uJ(edgeCursor.v);
-					if (!bendSides.Pk(reversedEdge))
+					if (bendSides == null || !bendSides.Pk(reversedEdge))
 					{
 						continue;
 					}
