@@ -266,7 +266,7 @@ namespace H {
 					K.Add(sourceConnector);
 					dummyEdges.n(sourceConnector, true);
 					sourceGroupIds.I(sourceConnector, groupId);
-					YU outCursor = group.i();
+					YU outCursor = outgoing.f();
 					for (; outCursor.g; outCursor.e()) {
 						YC trace = outCursor.v;
 						CUC.KJM info = (CUC.KJM)edgeInfos.D(trace);
@@ -436,6 +436,7 @@ namespace H {
 				}
 			}
 			int maxCount = 0;
+			YE bestEdges = null;
 			for (CU portIterator=edgesByPort.PW().k(); portIterator.t; ) {
 				CG candidate = (CG)portIterator.v();
 				YE candidateEdges = (YE)edgesByPort.tA(candidate);
@@ -443,10 +444,13 @@ namespace H {
 				if (count > maxCount) {
 					port = candidate;
 					maxCount = count;
-					// Each time a larger set is found its edges are appended to the list, so the
-					// list can hold edges from earlier, smaller sets as well.
-					largest.k((CY)candidateEdges);
+					// The largest set found so far is remembered; only its edges are added to
+					// the list.
+					bestEdges = candidateEdges;
 				}
+			}
+			if (bestEdges != null) {
+				largest.k((CY)bestEdges);
 			}
 			// With no edges or only empty paths the default point is returned.
 			return port;
