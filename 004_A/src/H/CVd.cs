@@ -349,11 +349,11 @@ namespace H
 					}
 				}
 				
-				// This loop removes the first later entry whose edge matches the segment's edge.
+				// This loop removes the segment's old entry, found by reference further on.
 				inserted = false;
 				while (elem != null && ! inserted)
 				{
-					if (((KNJ) elem.V).A == segment.A)
+					if (elem.V == segment)
 					{
 						G.g(elem);
 						inserted = true;
@@ -662,6 +662,8 @@ namespace H
 		{
 			if (trackCount != - 1)
 				return trackCount;
+			if (G == null)
+				return 0;
 			
 			int count = 0;
 			// The starting value lies below z(), so the first segment is always counted. Equal
