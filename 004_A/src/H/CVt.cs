@@ -87,6 +87,13 @@ namespace H
 					return index < owner.r.Length;
 				}
 			}
+			public bool t
+			{
+				get
+				{
+					return HasNext;
+				}
+			}
 			public object v()
 			{
 				// Post-increment via index-1 so the cursor returns element index then moves on.
