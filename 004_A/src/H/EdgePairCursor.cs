@@ -13,7 +13,7 @@ namespace H
 		{
 			cursor = edges;
 			cursor.I();
-			// Validity is cached from the underlying cursor and refreshed only by e and g.
+			// Validity is cached from the underlying cursor and refreshed after every move.
 			valid = cursor.g;
 		}
 		/// <summary>
@@ -59,10 +59,12 @@ namespace H
 		public void I()
 		{
 			cursor.I();
+			valid = cursor.g;
 		}
 		public void n()
 		{
 			cursor.n();
+			valid = cursor.g;
 		}
 		public object Current
 		{
