@@ -36,9 +36,8 @@ groupBounds.SetFrame(groupBounds.X - halo.left,groupBounds.Y - halo.Top,groupBou
 // rectangle.
 nodeLayout.SetRectangle(groupBounds.X,groupBounds.Y,groupBounds.Width,groupBounds.Height);
 graph.SetSize(this.groupNode,groupBounds.Width,groupBounds.Height);
-// The location is stored relative to the box's left and top, so this runs after SetRectangle has
-// updated them.
-graph.SetLocation(this.groupNode,groupBounds.X - nodeLayout.Left(),groupBounds.Y - nodeLayout.Top());
+// The location is the outer rectangle's left and top, the same as the layout box's.
+graph.SetLocation(this.groupNode,groupBounds.X,groupBounds.Y);
 return nodeLayout;
 }
 private static Insets GetInsets(LayoutGraph graph,Node node)
