@@ -504,11 +504,11 @@ internal class HashMap : AbstractMap, ICloneable
 			return false;
 		}
 		/// <summary>
-		/// The entry is removed by key alone. Its value is never compared with the one in the pair.
+		/// The entry is removed only when both its key and its value match the pair.
 		/// </summary>
 		public override bool Remove(object item)
 		{
-			if (item is IKeyValuePair)
+			if (item is IKeyValuePair && this.Contains(item))
 			{
 				IKeyValuePair pair = (IKeyValuePair)item;
 				// Success is judged by a change in size, because RemoveKey returns null both for a
