@@ -1649,8 +1649,15 @@ internal class HierarchicEdgeRouter : ILayeringStage {
 								if (targetPoint.X != centerX)
 								{
 									double position = packer.GetPosition(outEdge);
-									graph.SetSourcePointAbs(outEdge, new YPoint(targetPoint.X, position));
-									lowerBorder.MergeWithMax(new BorderLine(Math.Min(targetPoint.X, centerX), Math.Max(targetPoint.X, centerX), position));
+									if (!double.IsNaN(position))
+									{
+										graph.SetSourcePointAbs(outEdge, new YPoint(targetPoint.X, position));
+										lowerBorder.MergeWithMax(new BorderLine(Math.Min(targetPoint.X, centerX), Math.Max(targetPoint.X, centerX), position));
+									}
+									else
+									{
+										graph.SetSourcePointAbs(outEdge, new YPoint(targetPoint.X, groupPosition));
+									}
 								}
 								else
 								{
