@@ -1495,7 +1495,7 @@ namespace JalsaTro.Algorithms
         Fex.TEZ found = null;
         for (int radius = 0; radius < maximumRadius; radius += step) {
           if (!owner.Q()) {
-            continue;
+            break;
           }
           found = M(obstacles, radius, area, lines, minimizeOverlaps, markedLinesOnly);
           if (found == null) {
@@ -1564,7 +1564,10 @@ namespace JalsaTro.Algorithms
         int currentY = n + cnb / 2;
         d(centerX - currentX, centerY - currentY);
         for (int radius = 0; radius < maximumRadius; radius += step) {
-          if (owner.Q() && Q(obstacles, 0, 0, radius, area, minimizeOverlaps)) {
+          if (!owner.Q()) {
+            break;
+          }
+          if (Q(obstacles, 0, 0, radius, area, minimizeOverlaps)) {
             // Success at radius zero returns false, so the caller applies no shift.
             return radius != 0;
           }
