@@ -617,10 +617,12 @@ namespace k
 					// Every entry equal to the label is dropped, and the remaining labels keep
 					// their order.
 					if(Equals(labelArray[i], label))
+					{
+						changed = true;
 						continue;
+					}
 
 					remaining.Add(labelArray[i]);
-					changed = true;
 				}
 
 				iX[] newLabelArray = new iX[remaining.j];
