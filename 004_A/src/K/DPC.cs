@@ -690,6 +690,7 @@ namespace K
             // Time counters restart for each run so the work ratio only reflects this run.
             calculationTime = 0L;
             pauseTime = 0L;
+            StartMeasurement();
             base.IF(graph);
         }
 
@@ -742,7 +743,7 @@ namespace K
 
         private void Throttle()
         {
-            if (calculationTime * (1d - workRatio) > pauseTime + calculationTime)
+            if ((pauseTime + calculationTime) * (1d - workRatio) > pauseTime)
             {
                 long sleepStart = AM.v();
                 try
@@ -914,6 +915,7 @@ namespace K
                 this.StopMeasurement();
                 base.IF();
                 Throttle();
+                this.StartMeasurement();
                 return;
             }
             stepsSinceCheck++;
