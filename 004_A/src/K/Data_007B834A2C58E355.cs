@@ -305,14 +305,12 @@ namespace k
 		}
 
 		/// <summary>
-		/// Equal points with different scaling, such as (2,4,2) and (1,2,1), may produce different
-		/// hash codes, because the hash uses the raw components.
+		/// Equal points with different scaling, such as (2,4,2) and (1,2,1), share the signs of X
+		/// and Y because W is never negative, so the hash uses only those signs.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			int hash = tX.xG.q<object>(this.x, 919, 902);
-			hash = 31 * hash + tX.xG.q<object>(this.y, 846, 863);
-			return 31 * hash + this.w.GetHashCode();
+			return 31 * this.x.SF() + this.y.SF();
 		}
 
 		public override string ToString()
