@@ -1455,12 +1455,11 @@ namespace k
                 centerY = Top + Height / 2;
                 Intersection found = null;
                 // Rings are tried outward in steps of step cells until radius is reached; once the
-                // time budget is spent every remaining ring is skipped, not broken out of, so the
-                // loop still ends at radius.
+                // time budget is spent the search stops and the remaining rings are not tried.
                 for (int distance = 0; distance < radius; distance += step)
                 {
                     if (!owner.HasTimeLeft())
-                        continue;
+                        break;
                     found = FindOnLines(obstacles, distance, restriction, segments, allowOverlaps, onlyMarkedLines);
                     if (found == null)
                         continue;
