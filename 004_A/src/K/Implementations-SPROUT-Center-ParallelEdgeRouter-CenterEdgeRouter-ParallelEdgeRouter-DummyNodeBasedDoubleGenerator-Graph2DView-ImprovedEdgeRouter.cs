@@ -176,7 +176,7 @@ namespace K {
         private void Throttle() {
             // Sleeps 50 units only when this inequality holds; every slept interval is added to
             // sleepTime, which feeds back into the comparison.
-            if (runTime * (1 - runRatio) > sleepTime + runTime) {
+            if ((runTime + sleepTime) * (1 - runRatio) > sleepTime) {
                 long start = Bv.K();
                 try {
                     Bv.HA(50);
