@@ -165,9 +165,8 @@ internal sealed partial class InteractiveOrganicLayouter
                 double y = GetLayerCoordinate(layer);
                 lines.Add(new NC(new NH(left, y), new NH(right, y)));
             }
-            // Without predecessors the list's last element is dropped; this runs only after the
-            // loop, which may have added no line at all.
-            if (predecessorCount == 0) {
+            // Without predecessors the list's last element is dropped, unless it is the only line.
+            if (predecessorCount == 0 && minSuccessorLayer - maxPredecessorLayer > 2) {
                 lines.HC();
             }
         }
