@@ -923,7 +923,10 @@ namespace K
             if (index == size) {
                 // Index equal to size: the iterator starts at the last cell and one Next moves it
                 // past the end. m_next then becomes null and the index becomes size. On an empty
-                // list last is null, so Next throws.
+                // list the iterator starts past the end at position 0.
+                if (last == null) {
+                    return new ListIteratorImpl(this, index, null);
+                }
                 IListIterator iterator = new ListIteratorImpl(this, index - 1, last);
                 iterator.Next();
                 return iterator;
@@ -1225,6 +1228,8 @@ namespace K
                     // is.
                     if (m_lastReturned.Successor == m_next) {
                         m_index--;
+                    } else {
+                        m_next = m_lastReturned.Successor;
                     }
                     m_list.RemoveCell(m_lastReturned);
                     m_lastReturned = null;
