@@ -891,8 +891,8 @@ namespace K
 				}
 				double innerWidth = this.width - 2.0d * this.margin;
 				double innerHeight = this.height - 2.0d * this.margin;
-				double dx = position.ex() - this.centerX - node.ia();
-				double dy = position.ez() - this.centerY - node.ia();
+				double dx = position.ex() - this.centerX;
+				double dy = position.ez() - this.centerY;
 				// A node outside the rectangle gets zero force.
 				if (NUJ.H(dx, '\u001F', '8') > this.width / 2.0d || NUJ.H(dy, '\u02C9', '\u02EE') > this.height / 2.0d)
 				{
