@@ -242,7 +242,7 @@ namespace K
             }
             else 
             {
-                edge = (NLY)P.T();
+                edge = (NLY)P.T;
             }
             return edge;
         }
