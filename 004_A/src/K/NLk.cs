@@ -166,6 +166,13 @@ namespace K
                 }
             }
 
+            bool AP.X
+            {
+                get {
+                    return HasNext;
+                }
+            }
+
             public object x()
             {
                 current = current.q;
