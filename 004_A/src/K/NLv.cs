@@ -276,6 +276,13 @@ namespace K
                 }
             }
 
+            public bool X
+            {
+                get {
+                    return HasNext;
+                }
+            }
+
             public object x()
             {
                 NLb last = current;
