@@ -161,10 +161,10 @@ namespace K {
 		/// Returns the number of positive (n times 90 degree) rotations needed.
 		internal int yF(NUt dir) {
 			// Counts rotations from this direction to dir. For example, from 3 to 1 gives -2+4=2.
-			// Equal directions also give 2.
+			// Equal directions give 0.
 			int d = dir.ordinal - ordinal;
 			if (d == 4 || d == 0) {
-				d = 2;
+				d = 0;
 			} else if (d < 0) {
 				d += 4;
 			}
