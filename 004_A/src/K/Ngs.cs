@@ -660,8 +660,8 @@ namespace K
 			}
 			public void y()
 			{
-				// Removes the item before current, which is the one x() last returned.
-				list.AN(list.Ag(current));
+				// Removes the one x() last returned: the item before current, or the last item once current is null.
+				list.AN(current != null ? list.Ag(current) : list.w());
 			}
 		}
 	}
