@@ -439,6 +439,7 @@ namespace K
 			{
 				AW node = nodes.I;
 				Ngv.OaZ layout = (Ngv.OaZ) nodeLayouts.Q(node);
+				bool created = layout == null;
 				// A node added since the last step gets a layout now. Its constructor calls
 				// SetCenter, which already adds it to spanSum.
 				if (layout == null)
@@ -450,15 +451,18 @@ namespace K
 				bendSum += speed;
 				squaredBendSum += speed * speed;
 				Ngb d = layout.Center;
-				spanSum.Ay(d);
-				double xd = d.ex();
-				// Sum of squares per axis, which the NAH.f spread measures read together with
-				// spanSum.
-				squaredSpanSum.ey(squaredSpanSum.ex() + xd * xd);
-				double yd = d.ez();
-				squaredSpanSum.e0(squaredSpanSum.ez() + yd * yd);
-				double zd = d.e1();
-				squaredSpanSum.e2(squaredSpanSum.e1() + zd * zd);
+				if (!created)
+				{
+					spanSum.Ay(d);
+					double xd = d.ex();
+					// Sum of squares per axis, which the NAH.f spread measures read together with
+					// spanSum.
+					squaredSpanSum.ey(squaredSpanSum.ex() + xd * xd);
+					double yd = d.ez();
+					squaredSpanSum.e0(squaredSpanSum.ez() + yd * yd);
+					double zd = d.e1();
+					squaredSpanSum.e2(squaredSpanSum.e1() + zd * zd);
+				}
 				nodes.u();
 			}
 			UpdateAverageBend();
