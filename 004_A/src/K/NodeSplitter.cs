@@ -140,8 +140,7 @@ namespace k
 				Hg group = groupItem.a();
 				owner.layout.NU(group);
 				// The bounds start at the opposite extremes, so the first point sets all four. A
-				// group with no edge points keeps these values, and its width and height come out
-				// negative.
+				// group with no edge points keeps these values, and is then left without new bounds.
 				double minX = double.MaxValue;
 				double maxX = double.MinValue;
 				double minY = double.MaxValue;
@@ -174,6 +173,10 @@ namespace k
 						points.G();
 					}
 					edges.G();
+				}
+				if (minX > maxX || minY > maxY)
+				{
+					return;
 				}
 				// The size is set before the position, and the position is the top left corner of
 				// the bounds.
