@@ -186,6 +186,7 @@ void um(bool compact){
   bxx.e(byg);
   bxx.b(true);
   bxx.c(int.MaxValue);
+  bxx.a(byf);
   if(compact){
     bxx.d(200);
   }
