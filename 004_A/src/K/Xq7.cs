@@ -60,7 +60,7 @@ namespace K {
             if (count < 1) {
                 return bwg;
             }
-            return bwg + L + (count - 1)*X;
+            return bwg + L + (count - 1)*y;
         }
 
         public virtual double f2() {
@@ -1222,6 +1222,9 @@ namespace K {
                 edge = (BM)item;
             } else {
                 edge = w(item);
+            }
+            if (edge == null) {
+                return null;
             }
             return layout.gr(edge);
         }
