@@ -170,7 +170,7 @@ namespace k
 		{
 			string result = "[";
 			Tk c = l();
-			while (c.A)
+			while (c.HasNext)
 			{
 				if (result != "[")
 					result = result + ", ";
