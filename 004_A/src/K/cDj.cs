@@ -60,11 +60,13 @@ namespace k
 		public void F()
 		{ //positions the cursor at the first position of the list
 			cursor.F();
+			valid = cursor.o;
 		}
 
 		public void Y()
 		{ // sets the Cursor to the last element of the list
 			cursor.Y();
+			valid = cursor.o;
 		}
 
 		public object Current
