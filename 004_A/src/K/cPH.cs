@@ -130,8 +130,8 @@ namespace k
 					}
 					edges.s();
 				}
-				// The rotation is skipped when either direction part is zero.
-				if (directionX != 0.0 && directionY != 0.0)
+				// The rotation is skipped when both direction parts are zero.
+				if (directionX != 0.0 || directionY != 0.0)
 				{
 					double length = cHV.g(directionX * directionX + directionY * directionY, '˱', 676);
 					directionX /= length;
