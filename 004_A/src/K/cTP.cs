@@ -119,7 +119,7 @@ namespace k
 		/// </summary>
 		private void R()
 		{
-			if (workTime * (1d - workRatio) <= sleepTime + workTime)
+			if (workTime * (1d - workRatio) <= sleepTime * workRatio)
 			{
 				return;
 			}
