@@ -122,6 +122,7 @@ namespace k
 			}
 			
 			int bestCount = 0;
+			Xc bestList = null;
 			cQ cursor = points.y();
 			while (cursor.j)
 			{
@@ -133,10 +134,14 @@ namespace k
 				{
 					bestPoint = point;
 					bestCount = count;
-					// Runs again for every new leader, not only for the final best point.
-					result.U((XW) list);
+					// Only the edges of the final best point are added to the result.
+					bestList = list;
 				}
 				cursor.G();
+			}
+			if (bestList != null)
+			{
+				result.U((XW) bestList);
 			}
 			return bestPoint;
 		}
