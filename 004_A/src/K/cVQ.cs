@@ -1891,7 +1891,7 @@ namespace k
 			{
 				// The right end x2 is excluded from the range set, matching u which fills columns
 				// x1 to x2 - 1.
-				if (x1 >= G && x2 < G + csp && y >= t && y < t + I)
+				if (x1 >= G && x2 <= G + csp && y >= t && y < t + I)
 				{
 					int start = (y - t) * csp + x1 - G;
 					int end = (y - t) * csp + x2 - G;
