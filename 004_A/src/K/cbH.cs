@@ -174,8 +174,8 @@ namespace k
 			public override void vj(Ty a)
 			{
 				base.vj(a);
-				// Placement only happens when e is true, after the base translator has run.
-				if (!this.e)
+				// Placement only happens when r is true, after the base translator has run.
+				if (!this.r)
 				{
 					return;
 				}
