@@ -137,6 +137,7 @@ namespace k
 			object routing = this.aq(d);
 			for (Mr children = d.oD(); children.o; children.s())
 			{
+				info.childCount++;
 				this.ComputeNodeInfo(children.A);
 			}
 			MS childArea = this.D(d, this.P(d));
