@@ -359,12 +359,16 @@ namespace k
 							}
 							// AddJitter overwrites the force rather than adding to it, so it must
 							// run first to reset the vector for each step. When it is skipped, the
-							// force left over from the previous node is kept.
+							// vector is cleared to zero instead.
 							if (this._edgeLengthEvaluation != 1 || node.Fixed)
 							{
 								this.AddJitter(node, force);
 								this.AddCenterGravity(node, force);
 								this.AddDepthForce(node, force);
+							}
+							else
+							{
+								force.X = force.Y = force.Z = 0.0;
 							}
 							if (this._combinedForces)
 							{
