@@ -388,7 +388,7 @@ namespace k {
         while (tmpHead != null && !found) {
           cjF.DCK temp;
           temp = (cjF.DCK) (tmpHead.N);
-          if (temp.h == reg.h) {
+          if (temp == reg) {
             h.u(tmpHead);
             found = true;
           } else {
