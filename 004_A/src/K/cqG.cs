@@ -307,10 +307,10 @@ namespace k
                     edges.nL();
                     MU next = edges.j;
                     edges.nd();
-                    MU reverse = ro(next);
-                    // Consistent with rT: the current edge must be the cyclic successor of the
-                    // reverse of the edge that follows it.
-                    if ((object)rh(reverse) != (object)current)
+                    MU reverse = ro(current);
+                    // Consistent with rT: the edge that follows must be the cyclic successor of
+                    // the reverse of the current edge.
+                    if ((object)rh(reverse) != (object)next)
                     {
                         TN.G("Edge " + current + " in wrong order !");
                         return false;
