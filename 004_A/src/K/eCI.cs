@@ -107,6 +107,8 @@ namespace K
                 ((zaldaNia.jalsaTro.Algorithms.Graph) ((nC) graph).b).UK(this.changeListener);
                 this.changeListener = null;
             }
+            this.updater = null;
+            this.stepper = null;
             this.graph = null;
         }
         
