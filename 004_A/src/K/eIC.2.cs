@@ -587,6 +587,7 @@ namespace K {
             edgeCosts = base.k().vj();
             faceVectors = original.t();
             faceNodes = original.t();
+            faceValues = original.t();
             edgeOrigins = base.k().vj();
         }
         [System.Runtime.CompilerServices.SpecialName]
@@ -698,9 +699,15 @@ namespace K {
                 levels.t(nodes.m, -1);
                 nodes.Q();
             }
+            // The order lists successors first, so it is walked backwards through a stack.
+            Bt reversed = new Bt();
             Bp ordered = order.p();
             while (ordered.b) {
-                BW node = ordered.m;
+                reversed.Z(ordered.m);
+                ordered.Q();
+            }
+            while (!reversed.B) {
+                BW node = (BW)reversed.Q();
                 int level = -1;
                 Bp predecessors = node.Fy();
                 while (predecessors.b) {
@@ -709,7 +716,6 @@ namespace K {
                 }
                 levels.t(node, level + 1);
                 maxLevel = Math.Max(maxLevel, level + 1);
-                ordered.Q();
             }
             return maxLevel;
         }
