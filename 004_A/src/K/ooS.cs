@@ -385,11 +385,12 @@ namespace K
         /// </summary>
         private of XH(kJ b)
         {
+            cbr = null;
             Yk partialNodes = b.py(c);
             for (Yg nodes = b.wo(); nodes.D; nodes.h())
             {
                 YM node = nodes.x;
-                if (!partialNodes.X(node))
+                if (partialNodes == null || !partialNodes.X(node))
                 {
                     cbr = node;
                     break;
@@ -465,7 +466,7 @@ namespace K
             for (Yg nodes = b.wo(); nodes.D; nodes.h())
             {
                 YM node = nodes.x;
-                if (partialNodes.X(node))
+                if (partialNodes != null && partialNodes.X(node))
                 {
                     cay.Add(node);
                     if (cbq.u(node))
@@ -1543,7 +1544,7 @@ namespace K
             // implied by the routing style.
             if (cby)
                 am(b);
-            else if (X == 0)
+            else if (X == 0 || X == 4)
                 Oh(b, selection);
             else if (X == 1)
                 aH(b);
