@@ -650,6 +650,8 @@ namespace k
                 ((zaldaNia.jalsaTro.Algorithms.Graph) ((rl) a).A).vU(graphListener);
                 graphListener = null;
             }
+            singleStep = null;
+            timedStep = null;
             graph = null;
         }
 
@@ -691,8 +693,8 @@ namespace k
             {
                 return;
             }
-            // The stepper is created on first use and reused after that. It stays bound to the
-            // graph that was current at that first call.
+            // The stepper is created on first use and reused after that, until EndLayout drops it
+            // with the graph.
             if (singleStep == null)
             {
                 singleStep = new cPT.LKN(layouter, graph);
