@@ -127,9 +127,10 @@ internal class LabelPlacer {
 				foreach (zaldaNia.Layout.INodeLabelLayout label in this.graph.GetNodeLabelLayout(node)) {
 					zaldaNia.Algorithms.Geometry.YOrientedRectangle box = label.OrientedBox;
 					if (box.Width > 0.0 && box.Height > 0.0) {
-						// A node label is movable only when it uses the free model, the movable
-						// provider does not exclude it, and it is not already fully inside its
-						// node. Labels with zero width or height are not collected at all.
+						// A node label is movable only when it uses the free model and the movable
+						// provider does not exclude it; as in LabelingBase, a free-model label is
+						// never held by lying inside its node. Labels with zero width or height are
+						// not collected at all.
 						bool movable = (movableProvider == null || movableProvider.GetBool(label)) && this.HasFreeNodeLabelModel(label) && !this.IsInsideNode(node, label);
 						this.items.Add(new LabelPlacer.PlacementItem(this, label, node, LabelPlacer.PlacementItem.KindNodeLabel, movable));
 					}
