@@ -236,9 +236,9 @@ internal class MaxFlowSolver {
                         labels[i] = nodeCount;
                     }
                     ComputeSinkDistances();
-                    // Phase 2 starts early only if nodes remain queued. Otherwise the loop finds
-                    // the queue empty and does the switch itself.
-                    if (nodeIterator.HasNext()) {
+                    // Phase 2 starts early only if no nodes remain queued. Otherwise phase 1 goes
+                    // on and the loop does the switch itself once the queue is empty.
+                    if (!nodeIterator.HasNext()) {
                         for (int j = 0; j < nodeCount; j++) {
                             if (labels[j] == nodeCount) {
                                 sourceSideNodes.Add(nodes[j]);
