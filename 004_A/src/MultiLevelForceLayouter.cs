@@ -209,6 +209,7 @@ internal class MultiLevelForceLayouter:zaldaNia.Layout.MultiStageLayout
             else
             {
                 this.nodes = graph.GetNodeArray();
+                int originalEdgeLength = this.preferredEdgeLength;
                 if (this.adjustForNodeSize)
                 {
                     // Mean of (width + height) / 4, for example 10 for a 30 by 10 node. The
@@ -286,7 +287,7 @@ internal class MultiLevelForceLayouter:zaldaNia.Layout.MultiStageLayout
                 }
                 if (this.adjustForNodeSize)
                 {
-                    this.preferredEdgeLength = (int)(this.preferredEdgeLength - (2.0 * this.averageNodeSize));
+                    this.preferredEdgeLength = originalEdgeLength;
                 }
                 for (int i = this.nodeCount - 1; i >= 0; i--)
                 {
