@@ -16,7 +16,7 @@ internal interface INodeIterator
 	/// <summary>Puts the node into the given bucket without making that bucket the highest one.</summary>
 	void ReplaceAt(Node node, int bucket);
 
-	/// <summary>Whether the queue holds no node.</summary>
+	/// <summary>Whether the queue holds a node.</summary>
 	bool HasNext();
 
 	/// <summary>Empties every bucket.</summary>

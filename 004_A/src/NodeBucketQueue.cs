@@ -70,7 +70,7 @@ internal class NodeBucketQueue : INodeIterator
 			}
 			topBucket--;
 		}
-		return topBucket < 0;
+		return topBucket >= 0;
 	}
 
 	/// <summary>
