@@ -137,7 +137,7 @@ internal class NodeCollapser {
             zaldaNia.Algorithms.INodeCursor groupCursor = groupNodes.Nodes();
             while (groupCursor.Ok) {
                 if (sequenceGraph != null) {
-                    idToNode.Remove(groupCursor.Node);
+                    idToNode.Remove(GetNodeId(groupCursor.Node, graph.GetDataProvider(zaldaNia.Layout.LayoutKeys.NodeIdDpKey)));
                 }
                 groupCursor.Next();
             }
@@ -180,6 +180,7 @@ internal class NodeCollapser {
                     headTail.Set(createdNode, null);
                     createdCursor.Next();
                 }
+                createdGroupNodes = null;
             }
         }
         sequenceGraph = null;
