@@ -520,7 +520,7 @@ internal class NodeDataTypes
         {
             if (sameLayerEdges != null)
             {
-                sameLayerEdges.Remove(cell);
+                sameLayerEdges.RemoveCell(cell);
                 if (sameLayerEdges.IsEmpty())
                 {
                     sameLayerEdges = null;

@@ -509,5 +509,25 @@ namespace Algorithms.Tests
 				Assert.False(l.X < r.X + r.Width && r.X < l.X + l.Width && l.Y < r.Y + r.Height && r.Y < l.Y + l.Height, $"label {l} over node {r}");
 			}
 		}
+
+		[Fact]
+		public void ARecursiveEdgeDummyLetsGoOfASameLayerEdgeItHandsOn()
+		{
+			LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+			try
+			{
+				var graph = new zaldaNia.Algorithms.Graph();
+				Edge edge = graph.CreateEdge(graph.CreateNode(), graph.CreateNode());
+				var dummy = new NodeDataTypes.RecursiveEdgeDummyNodeData(edge, null);
+
+				dummy.SetCell(dummy.GetCell(edge));
+
+				Assert.Equal(0, dummy.SameLayerEdgeCount());
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
 	}
 }
