@@ -59,8 +59,8 @@ public virtual void OrderEdgesForward(Node node)
 }
 
 /// <summary>
-/// Primary edges that are alternates of secondary edges go in front in secondary order. Remaining
-/// primary edges follow in their current order.
+/// Primary edges that are alternates of secondary edges go in front, each added with AddFirst, so
+/// they end up in reverse secondary order. Remaining primary edges follow in their current order.
 /// </summary>
 public virtual void AppendRemainingEdges(Node node)
 {
