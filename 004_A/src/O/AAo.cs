@@ -87,9 +87,14 @@ namespace O
 					oG outer = new oG(new AAo.muC(graph.j(node) - radius, graph.g(node) - radius, graph.A(node) + 2.0 * radius, graph.L(node) + 2.0 * radius, radius), oG.E, 0.0, 1.0);
 					outer.a(oG.B);
 					outer.b(10.0);
-					// Only top-level groups go into the list applied to nodes that sit directly at
-					// the root.
-					if (hierarchy.q(node) == hierarchy.S)
+					// Only groups with no included ancestor go into the list applied to nodes that
+					// sit at the root.
+					ag outerParent = hierarchy.q(node);
+					while (outerParent != hierarchy.S && !included.z(outerParent))
+					{
+						outerParent = hierarchy.q(outerParent);
+					}
+					if (outerParent == hierarchy.S)
 					{
 						rootCosts.Add(outer);
 					}
