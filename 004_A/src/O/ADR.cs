@@ -238,8 +238,8 @@ namespace O
 
 			public void MR(DA[] parts, DA merged)
 			{
-				// A merged edge takes parts[0] itself as its value, not the value mapped for it.
-				map.u(merged, parts[0]);
+				// A merged edge takes the value mapped for parts[0].
+				map.u(merged, map.p(parts[0]));
 			}
 
 			public void DK(DA edge, ADl[] first, ADl[] second)
@@ -272,7 +272,7 @@ namespace O
 
 			public void MR(DA[] parts, DA merged)
 			{
-				map.u(merged, parts[0]);
+				map.u(merged, map.p(parts[0]));
 			}
 
 			public void DK(DA edge, ADl[] first, ADl[] second)
