@@ -570,8 +570,10 @@ namespace O {
 			}
 			int count = 0;
 			double last = z() - 1;
-			// Unlike the other methods, this one dereferences F without a null check, so F must
-			// already exist.
+			// A missing list has no coordinates to count.
+			if (F == null) {
+				return count;
+			}
 			for (AV cursor = F.J(); cursor.S; cursor.R()) {
 				AWD.mIZ segment = (AWD.mIZ) cursor.m;
 				if (segment.u > last) {
