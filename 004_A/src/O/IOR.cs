@@ -524,16 +524,24 @@ namespace O
 
         public virtual void Tl()
         {
+            Do nodes = bfw.po();
+            while (nodes.S)
+            {
+                u.u(nodes.C, null);
+                bfv.u(nodes.C, null);
+                nodes.R();
+            }
             base.F.Clear();
             bfx = 0;
         }
 
         /// <summary>
-        /// Removes a from its bucket and clears both of its map entries. The count bfx is not
+        /// Removes a from its bucket and clears both of its map entries. The count bfx is
         /// decremented here.
         /// </summary>
         public virtual void Y(ag a)
         {
+            bfx--;
             AG entry = (AG)u.p(a);
             AG cell = (AG)bfv.p(a);
             u.u(a, null);
