@@ -217,19 +217,15 @@ namespace zaldaNia.jalsaTro.Algorithms.Util
 
       public object Get(object key)
       {
-        // Unlike Get on the owner, the fallback is asked first and the source only when the
-        // fallback yields null, so writes made through Set are hidden by any non-null fallback
-        // value.
+        // Like Get on the owner, the source is asked first and the fallback only when the
+        // source yields null.
         DataProvider fallback = owner.target;
-        if (fallback != null)
+        object value = owner.src.Get(key);
+        if (value != null || fallback == null)
         {
-          object value = fallback.Get(key);
-          if (value != null)
-          {
-            return value;
-          }
+          return value;
         }
-        return owner.src.Get(key);
+        return fallback.Get(key);
       }
 
       public int GetInt(object key)
