@@ -480,22 +480,17 @@ namespace A
 				owner = R;
 			}
 			/// <summary>
-			/// This path checks the fallback first and the provider second, the reverse of O on the
-			/// wrapper.
+			/// This path checks the provider first and the fallback second, like O on the wrapper.
 			/// </summary>
 			public object O(object R)
 			{
 				BXR fallback = owner.fallback;
-				if (fallback == null)
-				{
-					return owner.provider.O(R);
-				}
-				object value;
-				while ((value = fallback.O(R)) != null)
+				object value = owner.provider.O(R);
+				if (value != null || fallback == null)
 				{
 					return value;
 				}
-				return owner.provider.O(R);
+				return fallback.O(R);
 			}
 			public int F(object R)
 			{
