@@ -247,8 +247,8 @@ internal class Triangulator3 : PlanarEmbedding, IEdgeRouter
                 GraphElementInsertion.After
             );
             
-            // Every target-side edge goes before the same old reverse dual edge, so these also
-            // line up in newEdges order, ahead of it.
+            // Each target-side edge goes before the previous new one, so around targetNode the
+            // new dual edges run in the reverse order, as the other end of parallel edges must.
             Edge newTargetEdge = InputGraph.CreateEdge(
                 targetNode, 
                 currentTargetEdge, 
@@ -263,6 +263,7 @@ internal class Triangulator3 : PlanarEmbedding, IEdgeRouter
             MapEdge(oppositeEdge, newTargetEdge);
             
             currentSourceEdge = newSourceEdge;
+            currentTargetEdge = newTargetEdge;
         }
 
         // The old dual pair is unmapped and removed only after the loop, because the new edges are
