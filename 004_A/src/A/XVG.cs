@@ -230,6 +230,7 @@ namespace A
 				this.MapEdge(newEdge, newDual);
 				this.MapEdge(newReverse, newDualReverse);
 				previous = newDual;
+				previousReverse = newDualReverse;
 			}
 			// The old edges are unmapped before their dual edges are removed, so no lookup returns
 			// a removed edge.
