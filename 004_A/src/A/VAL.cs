@@ -168,18 +168,19 @@ namespace A {
             VAR reverseFaceNode = R(reverseFace);
             OXR reverseDualEdge = L(reverseEdge);
             OXR previous = dualEdge;
+            OXR previousReverse = reverseDualEdge;
             for (int i = 0; i < newEdges.Length; i++) {
                 OXR newEdge = newEdges[i];
                 OXR newReverseEdge = primal.Z(newEdge);
                 // Each new dual edge is inserted after the one before it, so the new dual edges
-                // follow the order of newEdges; the reverse ones are all placed relative to the
-                // old reverse dual edge.
+                // follow the order of newEdges; each reverse one goes before the one before it.
                 OXR newDualEdge = azc.GR(faceNode, previous, reverseFaceNode, (OXR)null, RRR.L, RRR.L);
-                OXR newReverseDualEdge = azc.GR(reverseFaceNode, reverseDualEdge, faceNode, (OXR)null, RRR.R, RRR.R);
+                OXR newReverseDualEdge = azc.GR(reverseFaceNode, previousReverse, faceNode, (OXR)null, RRR.R, RRR.R);
                 S(newDualEdge, newReverseDualEdge);
                 MapEdge(newEdge, newDualEdge);
                 MapEdge(newReverseEdge, newReverseDualEdge);
                 previous = newDualEdge;
+                previousReverse = newReverseDualEdge;
             }
             // The old dual edges are removed only after the loop, because they serve as insertion
             // anchors while the new edges are created.
