@@ -247,8 +247,7 @@ namespace A
 			KSE df2 = S(f2);
 			ABE pre_gl = P(pre);
 
-			// prev_gl moves to each new dual edge in turn, while every twin is created against
-			// pre_gl.
+			// prev_gl moves to each new dual edge in turn, and e_gl to each new twin.
 			ABE prev_gl = u;
 			ABE e_gl = pre_gl;
 			for (int i = 0; i < edges.Length; i++)
@@ -264,6 +263,7 @@ namespace A
 				MapEdge(et, newGlTwin);
 
 				prev_gl = newGlEdge;
+				e_gl = newGlTwin;
 			}
 
 			// The mappings are cleared before the old dual edges go to ME. A repeated call then
