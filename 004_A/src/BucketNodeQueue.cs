@@ -178,9 +178,11 @@ internal class BucketNodeQueue : INodeStack
 	}
 	public virtual void Flush()
 	{
-		// Only the bucket list is cleared; node map entries keep their old cells, so Contains can
-		// still report true for flushed nodes.
+		// The node maps are replaced too, so Contains reports false for flushed nodes.
 		this.buckets.Clear();
+		this.Reset();
+		this.nodeCells = this.graph.CreateNodeMap();
+		this.nodeBuckets = this.graph.CreateNodeMap();
 		this.count = 0;
 	}
 	public virtual void Remove(Node node)
