@@ -164,6 +164,9 @@ namespace zaldaNia.jalsaTro.Algorithms {
 
 		public virtual void rZ() {
 			byj.Clear();
+			BK();
+			nodeCells = graph.gn();
+			bucketCells = graph.gn();
 			count = 0;
 		}
 
