@@ -241,6 +241,9 @@ namespace B {
     /// </summary>
     public virtual void JR() {
       N.Clear();
+      Jz();
+      this.w = G.OQ();
+      this.B = G.OQ();
       x = 0;
     }
 
@@ -252,8 +255,8 @@ namespace B {
       Dj c = (Dj)this.B.m(a);
       this.w.m(a, null);
       this.B.m(a, null);
-      // The count x is not decreased here, unlike X and S, so n and j go on including nodes
-      // removed this way.
+      // The count x is decreased here, like in X and S.
+      x--;
       ww b = (ww)c.l;
       b.@as(d);
     }
