@@ -273,6 +273,9 @@ namespace m {
 		/// <summary> Removes all nodes in the bucket bin.</summary>
 		public virtual void gz() {
 			this.L.Clear();
+			this.hO();
+			this.F = this.E.VP();
+			this.h = this.E.VP();
 			this.W = 0;
 		}
 		/// <summary> Removes a node from the bucket bin.
@@ -281,7 +284,8 @@ namespace m {
 		/// <param name="n">Node to be removed.
 		/// </param>
 		public virtual void q(WC n) {
-			// Unlike Y and U, this does not decrease the node count W.
+			// Like Y and U, this decreases the node count W.
+			this.W--;
 			eO node = (eO) this.F.U(n);
 			eO bs = (eO) this.h.U(n);
 			this.F.U(n, null);
