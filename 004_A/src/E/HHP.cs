@@ -171,6 +171,9 @@ namespace E
 		public virtual void HT()
 		{
 			this.bsl.Clear();
+			this.Hc();
+			this.P = this.V.RY();
+			this.g = this.V.RY();
 			this.j = 0;
 		}
 		/// <summary>
