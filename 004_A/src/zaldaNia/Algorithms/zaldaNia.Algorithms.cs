@@ -844,6 +844,7 @@ namespace zaldaNia.Algorithms {
                 if (next == null) {
                     throw new System.InvalidOperationException();
                 }
+                lastReturned = next;
                 index--;
                 return next.info;
             }
