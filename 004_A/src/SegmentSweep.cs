@@ -328,7 +328,7 @@ internal class SegmentSweep : OrthogonalSegment
                     else
                     {
                         // If the same edge already sits at the target coordinate nothing is
-                        // inserted, yet the scan below can still remove a later cell of that edge.
+                        // inserted, and the scan below removes the interval's old cell.
                         flag = true;
                     }
                 }
@@ -341,12 +341,11 @@ internal class SegmentSweep : OrthogonalSegment
                     flag = true;
                 }
             }
-            // Removes the first later cell of the same edge, taken to be the interval's old
-            // position.
+            // Removes the interval's old cell, which lies after the insertion point.
             flag = false;
             while (listCell != null && !flag)
             {
-                if (((SegmentSweep.EdgeInterval)listCell.Info).Edge == interval.Edge)
+                if ((SegmentSweep.EdgeInterval)listCell.Info == interval)
                 {
                     this.intervals.RemoveCell(listCell);
                     flag = true;

@@ -260,5 +260,24 @@ namespace Algorithms.Tests
 			string Side(PointD p) => p.X <= 100 ? "W" : p.X >= 130 ? "E" : p.Y <= 200 ? "N" : "S";
 			Assert.NotEqual(Side(path[0]), Side(path[path.Count - 1]));
 		}
+
+		[Fact]
+		public void SegmentSweepMovesAnIntervalPastAnotherIntervalOfItsEdge()
+		{
+			var graph = new DefaultLayoutGraph();
+			Edge edge = graph.CreateEdge(graph.CreateNode(), graph.CreateNode());
+			var sweep = new SegmentSweep(0, 0, 10, 10, true);
+			sweep.AddInterval(edge, 5, 0, 10);
+			sweep.AddInterval(edge, 8, 0, 10);
+
+			sweep.MoveInterval(sweep.FindLastInterval(edge), 2);
+
+			var coordinates = new List<double>();
+			for (ICursor cursor = sweep.GetCursor(); cursor.Ok; cursor.Next())
+			{
+				coordinates.Add(((SegmentSweep.EdgeInterval)cursor.Current).Coordinate);
+			}
+			Assert.Equal(new[] { 2.0, 5.0 }, coordinates);
+		}
 	}
 }
