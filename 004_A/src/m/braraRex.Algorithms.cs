@@ -235,11 +235,11 @@ namespace M {
                         cell = n.O(cell);
                     }
                 }
-                // Reset so the second loop looks for the cell holding this segment's edge,
+                // Reset so the second loop looks for the cell holding this segment,
                 // starting where the insertion stopped.
                 done = false;
                 while (cell != null && !done) {
-                    if (((Segment)cell.a).Edge != segment.Edge) {
+                    if ((Segment)cell.a != segment) {
                         cell = n.O(cell);
                     } else {
                         n.j(cell);
@@ -462,6 +462,9 @@ namespace M {
         public int CountDistinctCoordinates(Bx providerA, Bx providerB) {
             if (cachedCoordinateCount != -1) {
                 return cachedCoordinateCount;
+            }
+            if (n == null) {
+                return 0;
             }
             int count = 0;
             double last = z() - 1d;
