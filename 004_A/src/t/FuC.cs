@@ -385,7 +385,7 @@ namespace t
 					while (cell != null)
 					{
 						GLA current = (GLA) cell.b;
-						if (current.Q == segment.Q)
+						if (current == segment)
 						{
 							cfv.ax(cell);
 							return;
@@ -666,6 +666,10 @@ namespace t
 		/// <summary>Returns the number of segments whose coordinates rise strictly from the lower border on.</summary>
 		public int tA(FJ first, FJ second)
 		{
+			if (cfv == null)
+			{
+				return 0;
+			}
 			if (segmentCount == -1)
 			{
 				int count = 0;
