@@ -343,7 +343,7 @@ namespace b
 			bool done = false;
 			// Moving toward smaller coordinates: the segment is inserted at its new place first.
 			// Its old cell lies further on, so the scan continues from the insertion point and
-			// removes the first later cell of the same edge.
+			// removes the segment's old cell.
 			if (coord < seg.U)
 			{
 				Yi cell = w.U;
@@ -373,7 +373,7 @@ namespace b
 				while (cell != null && !done)
 				{
 					YGY.Fbc other = (YGY.Fbc) cell.C;
-					if (other.h != seg.h)
+					if (other != seg)
 					{
 						cell = w.Q(cell);
 					}
@@ -670,7 +670,10 @@ namespace b
 			// Starting one below z() makes the first coordinate count, as long as coordinates are
 			// at least z(). Equal coordinates count once, so 1, 1, 3 gives 2.
 			double last = z() - 1d;
-			// w is used without a null check, so this needs at least one added segment.
+			if (w == null)
+			{
+				return 0;
+			}
 			Yk pr = w.v();
 			while (pr.h)
 			{
