@@ -308,10 +308,10 @@ namespace B
 						under = B.ar(under);
 					}
 
-					// remove the next entry of the same edge from the current position on
+					// remove the old entry from the current position on
 					bool removed = false;
 					while(under != null && !removed) {
-						if(((Dxi.VTW)under.l).k == old.k) {
+						if((Dxi.VTW)under.l == old) {
 							B.@as(under);
 							removed = true;
 							continue;
@@ -535,10 +535,11 @@ namespace B
 	
 		/// <summary>
 		/// Counts distinct coordinates above z() - 1 by skipping any entry not larger than the last
-		/// one counted; for example, coordinates 2, 2 and 5 give 2. It requires B to be non-null.
+		/// one counted; for example, coordinates 2, 2 and 5 give 2.
 		/// </summary>
 		public int Bs(DS optionalMarker, DS GWES) {
 			if(this.cachedCount != -1) { return this.cachedCount; }
+			if(this.B == null) { return 0; }
 			
 			int ind = 0;
 			double _ma = z() - 1d;
