@@ -390,12 +390,11 @@ namespace S
 					x_done = true;
 				}
 
-				// The old entry lies behind the insertion point. This removes the first node found
-				// there that has the same path, so it assumes one entry per path.
+				// The old entry lies behind the insertion point and is removed there.
 				x_done = false;
 				while (x != null && !x_done)
 				{
-					if (((Nri)x.a).n == pSgmt.n)
+					if ((Nri)x.a == pSgmt)
 					{
 						crn.C(x);
 						x_done = true;
@@ -761,12 +760,13 @@ namespace S
 		}
 
 		/// <summary>
-		/// crn must be non-null here. Counts the distinct coordinates by relying on the sort order.
+		/// Counts the distinct coordinates by relying on the sort order.
 		/// For example, coordinates 1, 1, 3 give 2. The start value z() - 1 makes the first entry
 		/// count, since A only stores coordinates &gt;= z().
 		/// </summary>
 		public int Oe(Db pStart, Db pEnd)
 		{
+			if (crn == null) return 0;
 			if (m_count == -1)
 			{
 				int x_cnt = 0;
