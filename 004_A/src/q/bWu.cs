@@ -236,8 +236,8 @@ namespace q {
             }
             bool done = false;
             // When moving down, the entry is inserted first and the later old cell is unlinked
-            // afterwards. The second scan starts from the insertion point and looks for the edge's
-            // cell beyond it.
+            // afterwards. The second scan starts from the insertion point and looks for the entry's
+            // old cell beyond it.
             if (coord < entry.C) {
                 bE cell = o.a;
                 while (cell != null && !done) {
@@ -256,11 +256,9 @@ namespace q {
                 }
                 done = false;
                 while (cell != null && !done) {
-                    if (((bWu.CSn) cell.I).m != entry.m) {
+                    if ((bWu.CSn) cell.I != entry) {
                         cell = o.e(cell);
                     } else {
-                        // This removes by edge, not by reference, so it drops the first later cell
-                        // of the same edge.
                         o.q(cell);
                         done = true;
                     }
@@ -470,9 +468,12 @@ namespace q {
         /// <summary>
         /// Counts distinct coordinates, because equal coordinates are adjacent in the sorted list.
         /// Starting "last" at z()-1 makes the first entry count. For example, coordinates 2, 2, 5
-        /// give 2. This assumes the list is not null.
+        /// give 2.
         /// </summary>
         public int NK(Pk first, Pk second) {
+            if (o == null) {
+                return 0;
+            }
             if (trackCount == -1) {
                 int count = 0;
                 double last = z() - 1d;
