@@ -280,9 +280,9 @@ namespace T
 				return;
 			}
 			bool done = false;
-			// Moving down: insert at the new place first, then remove the old entry further on,
-			// found by its edge. If another entry with the same edge and coordinate exists, that
-			// one stands and only the later entry is dropped.
+			// Moving down: insert at the new place first, then remove the old entry further on.
+			// If another entry with the same edge and coordinate exists, that one stands and only
+			// the old entry is dropped.
 			if (coord < segment.n) {
 				YN node = T.k;
 				while (node != null && !done) {
@@ -302,7 +302,7 @@ namespace T
 				done = false;
 				while (node != null && !done) {
 					Ytc.bVT other = (Ytc.bVT)node.a;
-					if (other.p != segment.p) {
+					if (other != segment) {
 						node = T.O(node);
 					} else {
 						T.l(node);
@@ -521,6 +521,9 @@ namespace T
 		/// count is not stored, so each call rescans while segmentCount stays -1.
 		/// </summary>
 		public int mJ(Yl first, Yl second) {
+			if (T == null) {
+				return 0;
+			}
 			if (segmentCount == -1) {
 				int count = 0;
 				// Starting one below z() lets the first segment at z() count.
