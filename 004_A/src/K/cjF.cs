@@ -747,7 +747,9 @@ namespace k {
       // Starting below z() makes the first reg always count, because stored coordinates are at
       // least z().
       coord = z() - 1d;
-      // The list must exist here; unlike the other methods, there is no null check.
+      if (h == null) {
+        return 0;
+      }
       c = h.y();
       while (c.j) {
         cjF.DCK reg;
