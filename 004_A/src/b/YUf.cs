@@ -103,9 +103,9 @@ namespace b
 		}
 		private void Throttle()
 		{
-			// The condition is true only when the sleep and step times are negative or loadFactor
-			// is above 1. It sleeps in 50 ms slices and adds the time actually slept.
-			if (this.stepTime * (1.0 - this.loadFactor) > this.sleepTime + this.stepTime)
+			// The condition is true while the step time exceeds the share loadFactor allows. It
+			// sleeps in 50 ms slices and adds the time actually slept.
+			if (this.stepTime * (1.0 - this.loadFactor) > this.sleepTime * this.loadFactor)
 			{
 				long sleepStart = global::b.RO.H();
 				try
