@@ -111,7 +111,7 @@ namespace S
 
 		private void Throttle()
 		{
-			if (busyTime * (1d - workRatio) > sleepTime + busyTime)
+			if (busyTime * (1d - workRatio) > sleepTime * workRatio)
 			{
 				long start = eC.L();
 				try
