@@ -143,7 +143,7 @@ namespace i
 		}
 		private void Throttle()
 		{
-			if (runTime * (1.0 - cpuShare) > sleepTime + runTime)
+			if (runTime * (1.0 - cpuShare) > sleepTime * cpuShare)
 			{
 				long sleepStart = NP.r();
 				try
