@@ -840,8 +840,7 @@ namespace k
 		private void H()
 		{
 			// Sleeps in 50 ms slices while the busy time exceeds the share allowed by timeRatio.
-			// With ratio 0.9 this condition is never true for non-negative times.
-			if ((busyTime * (1.0 - timeRatio) > sleepTime + busyTime))
+			if ((busyTime * (1.0 - timeRatio) > sleepTime * timeRatio))
 			{
 				long tempTime = Hr.H();
 				try
