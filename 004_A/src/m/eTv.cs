@@ -95,9 +95,9 @@ namespace m {
 		}
 
 		void SlowDown() {
-			// systemTime * (1 - factor) can only exceed suspendTime + systemTime when the factor
-			// is above 1, so sleeps of 50 ms are added only in that case.
-			if (systemTime * (1.0 - slowdownFactor) > suspendTime + systemTime) {
+			// Sleeps of 50 ms are added while systemTime * (1 - factor) exceeds
+			// suspendTime * factor.
+			if (systemTime * (1.0 - slowdownFactor) > suspendTime * slowdownFactor) {
 				long start = Wi.w();
 				try {
 					try {
