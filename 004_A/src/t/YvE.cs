@@ -121,7 +121,7 @@ namespace T
 		{
 			// Sleeps 50 ms only while this inequality holds; an interrupted sleep aborts the
 			// algorithm, and slept time is always added to sleepTime.
-			if (activeTime * (1.0 - sleepRatio) > sleepTime + activeTime)
+			if (activeTime * (1.0 - sleepRatio) > sleepTime * sleepRatio)
 			{
 				long sleepStart = fR.k();
 				try
