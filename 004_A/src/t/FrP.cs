@@ -383,9 +383,8 @@ namespace t
 		
 		private void Throttle()
 		{
-			// Sleeps only when workTime * (1 - workShare) exceeds sleepTime + workTime. For a
-			// workShare between 0 and 1 this never holds while sleepTime is non-negative.
-			if ((double) workTime * (1d - workShare) > (double) sleepTime + (double) workTime)
+			// Sleeps only when workTime * (1 - workShare) exceeds sleepTime * workShare.
+			if ((double) workTime * (1d - workShare) > (double) sleepTime * workShare)
 			{
 				long n = ru.G();
 				try
