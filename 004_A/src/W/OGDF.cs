@@ -327,7 +327,7 @@ namespace W
 		
 		private void Throttle()
 		{
-			if (runningTime * (1.0 - maxLoad) > (sleepTime + runningTime))
+			if (runningTime * (1.0 - maxLoad) > (sleepTime * maxLoad))
 			{
 				long start = sf.F();
 				try
