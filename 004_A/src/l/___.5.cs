@@ -19,7 +19,7 @@ try{base.xn(graph);}finally{object finishLock;uA.Od.K<object>(finishLock=stateLo
 /// Sleeps 50 ms at a time to keep work near cpuShare of the wall time. A failed sleep aborts the
 /// algorithm.
 /// </summary>
-private void Throttle(){if((double)runningTime*(1-cpuShare)>(double)sleepTime+(double)runningTime){long sleepStart=ui.l();try{try{ui.t(50);}catch(System.Exception){zaldaNia.jalsaTro.Algorithms.AlgorithmAbortedException.R();}}finally{sleepTime+=ui.l()-sleepStart;}
+private void Throttle(){if((double)runningTime*(1-cpuShare)>(double)sleepTime*cpuShare){long sleepStart=ui.l();try{try{ui.t(50);}catch(System.Exception){zaldaNia.jalsaTro.Algorithms.AlgorithmAbortedException.R();}}finally{sleepTime+=ui.l()-sleepStart;}
 }}
 /// <summary>
 /// Returns true to stop stepping. Cancellation wins first, and pending handler work keeps the run
