@@ -1036,7 +1036,7 @@ namespace B
 				Dz e = reverseCursor.b;
 				String shape = getEdgeStrValue(e);
 				String reverse = reverseStrValue(shape);
-				if (reverse != reverseStrValue(shape))
+				if (reverse != getEdgeStrValue(getReverseEdge(e)))
 				{
 					throw new Exception("Shapes are not compatible for " + e + " !");
 				}
