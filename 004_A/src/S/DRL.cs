@@ -845,7 +845,7 @@ namespace S
 				Dz edge = edges.h;
 				System.String shape = this.CG(edge);
 				System.String reversed = W(shape);
-				if (!DC.NM.J<System.String, System.String>(reversed, W(shape), 64, 'u'))
+				if (!DC.NM.J<System.String, System.String>(reversed, this.CG(Cd(edge)), 64, 'u'))
 				{
 					throw new System.Exception(DLP.NXB.c<object, object, object>("Shapes are not compatible for ", edge, " !", 445, 434));
 				}
