@@ -913,8 +913,7 @@ namespace t
                 FZ edge = reverseCheck.J;
                 string shape = eQ(edge);
                 string reversed = ma(shape);
-                // This compares one value with itself, so it never throws.
-                if (!string.Equals(reversed, ma(shape)))
+                if (!string.Equals(reversed, eQ(fJ(edge))))
                 {
                     throw new Exception("Shapes are not compatible for " + edge + " !");
                 }
