@@ -633,9 +633,7 @@ namespace T
 				YZ edge = reverseEdges.k;
 				string shape = Ny(edge);
 				string reversed = X(shape);
-				// This compares X(shape) with itself, so it is not the shape of the reverse edge
-				// that is checked.
-				if (!tN.s<string, string>(reversed, X(shape), 356, 263))
+				if (!tN.s<string, string>(reversed, Ny(Ng(edge)), 356, 263))
 				{
 					throw new System.Exception("Shapes are not compatible for " + edge + " !");
 				}
