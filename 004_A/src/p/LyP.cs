@@ -974,8 +974,7 @@ namespace p {
                 LZ d=o.X;
                 string shape=this.xu(d);
                 string inverted=LyP.Dl(shape);
-                // Compares two inversions of the same shape string.
-                if(!Wc.U<string, string>(inverted, LyP.Dl(shape), 760, 666))
+                if(!Wc.U<string, string>(inverted, this.xu(this.xh(d)), 760, 666))
                     throw new System.Exception(jQ.K<object, object, object>("Shapes are not compatible for ", d, " !", '\u0001', '@'));
             }
             nr.V(this, 0, "Check if sum of angles around a node is four..");
