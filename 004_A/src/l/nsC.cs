@@ -906,7 +906,7 @@ namespace l
                 string shape = this.Qa(edge);
                 string reverse = E(shape);
 
-                if (!string.Equals(reverse, E(shape)))
+                if (!string.Equals(reverse, this.Qa(QO(edge))))
                 {
                     throw new Exception("Shapes are not compatible for " + edge + " !");
                 }
