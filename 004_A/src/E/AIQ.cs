@@ -1818,10 +1818,10 @@ namespace E
                 for (int distance = 0; distance < radius; distance += step)
                 {
                     // Once the time budget is spent, the remaining rings are skipped without
-                    // trying any cell, so the loop ends quickly with no match.
+                    // trying any cell, so the loop ends with no match.
                     if (!owner.F())
                     {
-                        continue;
+                        break;
                     }
                     match = W(obstacles, distance, bounds, lines, allowOverlaps, preferredLinesOnly);
                     if (match == null)
@@ -1900,11 +1900,10 @@ namespace E
                 int centerX = R + ckc / 2;
                 int centerY = B + ckd / 2;
                 t(targetX - centerX, targetY - centerY);
-                for (int distance = 0; distance < radius; distance += step)
+                for (int distance = 0; distance < radius && owner.F(); distance += step)
                 {
                     // The time check comes first, so after the budget is spent no ring is tested
-                    // and the loop only counts up to the radius. With radius int.MaxValue and step
-                    // 1 that is still a long empty loop.
+                    // and the loop ends.
                     if (owner.F() && O(obstacles, 0, 0, distance, bounds, allowOverlaps))
                     {
                         if (distance == 0)
