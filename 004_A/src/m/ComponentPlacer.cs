@@ -1669,14 +1669,13 @@ namespace M
 				centerX = left + width / 2;
 				centerY = top + height / 2;
 				Candidate found = null;
-				// Rings grow outward by step cells. When time runs out the loop keeps running
-				// without testing positions, so it still ends at radius, and allowOverlaps can
-				// then apply the best partial result.
+				// Rings grow outward by step cells. When time runs out the loop ends, and
+				// allowOverlaps can then apply the best partial result.
 				for (int distance = 0; distance < radius; distance += step)
 				{
 					if (!placer.HasTimeLeft())
 					{
-						continue;
+						break;
 					}
 					found = FindPositionOnLines(obstacles, distance, area, lines, allowOverlaps, strictLines);
 					if (found == null)
@@ -1746,7 +1745,7 @@ namespace M
 				int centerX = left + width / 2;
 				int centerY = top + height / 2;
 				Translate(cellX - centerX, cellY - centerY);
-				for (int distance = 0; distance < radius; distance += step)
+				for (int distance = 0; distance < radius && placer.HasTimeLeft(); distance += step)
 				{
 					if (placer.HasTimeLeft() && SearchRing(obstacles, 0, 0, distance, area, allowOverlaps))
 					{
