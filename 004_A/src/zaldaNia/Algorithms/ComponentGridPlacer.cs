@@ -1576,7 +1576,7 @@ namespace zaldaNia.Algorithms
 				for (int distance = 0; distance < radius; distance += step)
 				{
 					if (!placer.HasTimeLeft())
-						continue;
+						break;
 					candidate = FindPositionOnLines(obstacles, distance, area, lines, allowOverlaps, preferredLinesOnly);
 					if (candidate == null)
 						continue;
@@ -1644,7 +1644,7 @@ namespace zaldaNia.Algorithms
 				int centerX = left + width / 2;
 				int centerY = top + height / 2;
 				Translate(x - centerX, y - centerY);
-				for (int distance = 0; distance < radius; distance += step)
+				for (int distance = 0; distance < radius && placer.HasTimeLeft(); distance += step)
 				{
 					if (placer.HasTimeLeft() && TryCircle(obstacles, 0, 0, distance, area, allowOverlaps))
 						return distance != 0;
