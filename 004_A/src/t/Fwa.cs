@@ -1855,7 +1855,7 @@ namespace t
                 {
                     if (!owner.HasTimeLeft())
                     {
-                        continue;
+                        break;
                     }
                     candidate = FindOnLines(obstacles, distance, area, lines, allowOverlaps, restricted);
                     if (candidate == null)
@@ -1930,7 +1930,7 @@ namespace t
                 // Centers the grid on (column, row); the rings are then tried relative to that
                 // position.
                 C(column - centerX, row - centerY);
-                for (int distance = 0; distance < radius; distance += step)
+                for (int distance = 0; distance < radius && owner.HasTimeLeft(); distance += step)
                 {
                     if (owner.HasTimeLeft() && TryCircle(obstacles, 0, 0, distance, area, allowOverlaps))
                     {
