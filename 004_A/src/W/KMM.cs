@@ -1757,13 +1757,13 @@ namespace W
 				midX = F + D / 2;
 				midY = R + E / 2;
 				Obq found = null;
-				// Once the time limit is hit, the loop spins through the remaining radii without
-				// testing, so the search ends by falling through to the keepBest handling.
+				// Once the time limit is hit, the loop ends, so the search falls through to the
+				// keepBest handling.
 				for (int radius = 0; radius < maxRadius; radius += step)
 				{
 					if (!owner.F())
 					{
-						continue;
+						break;
 					}
 					found = w(obstacles, radius, region, segments, keepBest, strictSegments);
 					if (found == null)
@@ -1841,7 +1841,7 @@ namespace W
 				int midX = F + D / 2;
 				int midY = R + E / 2;
 				N(centerX - midX, centerY - midY);
-				for (int radius = 0; radius < maxRadius; radius += step)
+				for (int radius = 0; radius < maxRadius && owner.F(); radius += step)
 				{
 					// The time check comes first, so after the limit no more offsets are tested
 					// and only the keepBest fallback can still apply.
