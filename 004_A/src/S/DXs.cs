@@ -1422,11 +1422,11 @@ namespace S {
                 centerY = m + T/2;
                 NVV spanner = null;
                 // Steps the search radius from 0 by u cells up to v; the first radius that yields
-                // a spanner ends the loop. Once the time limit has passed, every remaining
-                // iteration is skipped, so the loop falls through to the best-overlap fallback.
+                // a spanner ends the loop. Once the time limit has passed, the loop ends and
+                // falls through to the best-overlap fallback.
                 for (int radius = 0; radius < v; radius += u) {
                     if (!owner.H()) {
-                        continue;
+                        break;
                     }
                     spanner = Q(p, radius, x, z, w, ab);
                     if (spanner == null) {
@@ -1499,7 +1499,7 @@ namespace S {
                 // nothing. Any other hit reports a real move.
                 for (int i = 0; i < v; i += u) {
                     if (!owner.H()) {
-                        continue;
+                        break;
                     }
                     if (N(p, 0, 0, i, w, x)) {
                         return i != 0;
