@@ -1530,7 +1530,7 @@ namespace k
                 // Same centring as in FindPlacementOnLines; integer division makes the centre of
                 // an even width the right-hand middle cell, e.g. Left 3, Width 4 gives 5.
                 Translate(x - centerX, y - centerY);
-                for (int distance = 0; distance < radius; distance += step)
+                for (int distance = 0; distance < radius && owner.HasTimeLeft(); distance += step)
                 {
                     if (owner.HasTimeLeft() && TryCircle(obstacles, 0, 0, distance, restriction, allowOverlaps))
                         return distance != 0;
