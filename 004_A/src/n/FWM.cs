@@ -79,6 +79,8 @@ namespace n
 		{
 			this.currentGraph = a;
 			this.graphListener = null;
+			this.committer = null;
+			this.smoothCommitter = null;
 			if (a is JK)
 			{
 				JK copiedGraph = (JK) a;
@@ -139,8 +141,8 @@ namespace n
 		{
 			if (this.core.r() && this.currentGraph != null)
 			{
-				// The committer is created lazily once and bound to the graph current at that
-				// moment. A later swap does not rebuild it.
+				// The committer is created lazily and bound to the graph current at that
+				// moment; each attach drops it, so it is rebuilt for a new graph.
 				if (this.committer == null)
 				{
 					this.committer = new FWE.dwt(this.core, this.currentGraph);
