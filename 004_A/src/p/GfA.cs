@@ -158,6 +158,8 @@ namespace p
 		{
 			this.graph = a;
 			this.graphListener = null;
+			this.stepHelper = null;
+			this.measureHelper = null;
 			// Graph change events are followed only for Oc-based graphs whose W is a Graph and
 			// only when listening is on.
 			if (a is Oc)
@@ -219,8 +221,8 @@ namespace p
 		}
 
 		/// <summary>
-		/// Does nothing unless the engine reports r(); the helper is created once and kept for
-		/// later calls.
+		/// Does nothing unless the engine reports r(); the helper is created once per attached graph
+		/// and kept for later calls.
 		/// </summary>
 		public virtual void G()
 		{
