@@ -83,6 +83,8 @@ namespace r
 		{
 			this.graph = graph;
 			this.graphListener = null;
+			this.synchronizer = null;
+			this.evaluator = null;
 
 			ax copiedGraph = graph as ax;
 			if (copiedGraph != null) 
@@ -150,7 +152,7 @@ namespace r
 
 		/// <summary>
 		/// Does nothing unless the engine is running and a graph is attached. The synchronizer is
-		/// created once and reused across calls.
+		/// created once per attached graph and reused across calls.
 		/// </summary>
 		virtual public void w() 
 		{
