@@ -209,11 +209,11 @@ namespace b
 		/// </summary>
 		public void sP(Yh[] c, Yh d)
 		{
-			// d stands for first followed by c[1]. Roles at first's start node move to d, and
-			// roles at the far end, held by c[1]'s reverse, move to d's reverse.
+			// d stands for the chain c. Roles at first's start node move to d, and roles at the
+			// far end, held by the last part's reverse, move to d's reverse.
 			Yh reverse = this.planarInformation.u(d);
 			Yh first = c[0];
-			Yh secondReverse = this.planarInformation.u(c[1]);
+			Yh secondReverse = this.planarInformation.u(c[c.Length - 1]);
 			if (this.Y(first.R) == first)
 			{
 				this.Y(first.R, d);
