@@ -189,7 +189,7 @@ namespace B
 		{
 			Dz vOpNewEdge = ((zx)embedding).U(pNewEdge);
 			Dz vFirst = pPath[0];
-			Dz vSecond = ((zx)embedding).U(pPath[1]);
+			Dz vSecond = ((zx)embedding).U(pPath[pPath.Length - 1]);
 
 			// The path's two outer ends keep their first-edge roles by passing them to the new
 			// edge at the first end and to its reverse at the second end.
