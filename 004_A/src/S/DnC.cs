@@ -85,11 +85,11 @@ namespace S {
 
 		public void wf(Dz[] edges, Dz edge) {
 			// Opposite of the split: the given chain collapses back into one edge, so first-edge
-			// entries that pointed at the chain's first piece or at the second piece's reverse
+			// entries that pointed at the chain's first piece or at the last piece's reverse
 			// move to the edge or its reverse.
 			Dz reverse = ((DLq) planarInformation).H(edge);
 			Dz first = edges[0];
-			Dz secondReverse = ((DLq) planarInformation).H(edges[1]);
+			Dz secondReverse = ((DLq) planarInformation).H(edges[edges.Length - 1]);
 			if (first == J(first.c))
 				E(first.c, edge);
 			if (first == a(first.c))
