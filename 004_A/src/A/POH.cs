@@ -106,14 +106,14 @@ namespace A
 		}
 
 		/// <summary>
-		/// Expects exactly two parts: parts[0] starts at one end node and the twin of parts[1]
-		/// starts at the other.
+		/// Expects at least two parts: parts[0] starts at one end node and the twin of the last
+		/// part starts at the other.
 		/// </summary>
 		public virtual void EE(ABE[] parts, ABE merged)
 		{
 			ABE reversedMerged = K.U(merged);
 			ABE first = parts[0];
-			ABE lastReversed = K.U(parts[1]);
+			ABE lastReversed = K.U(parts[parts.Length - 1]);
 			if (P(first.O) == first)
 				P(first.O, merged);
 			if (S(first.O) == first)
