@@ -144,7 +144,7 @@ namespace l
 			Dp firstPart;
 			firstPart = parts[0];
 			Dp reverseSecondPart;
-			reverseSecondPart = planarInformation.G(parts[1]);
+			reverseSecondPart = planarInformation.G(parts[parts.Length - 1]);
 
 			if (u(firstPart.d) == firstPart)
 			{
