@@ -56,10 +56,7 @@ namespace b
 				Rk otherItems = other.y();
 				while (otherItems.H) {
 					object otherItem = otherItems.M();
-					// changed is set even when the item was absent here, so true only means the
-					// other set was non-empty.
-					Remove(otherItem);
-					if (!changed) {
+					if (Remove(otherItem) && !changed) {
 						changed = true;
 					}
 				}
