@@ -40,8 +40,7 @@ namespace E
 		}
 
 		/// <summary>
-		/// Iterates over the smaller set. In the else branch the result is true whenever the other
-		/// set is not empty, even if nothing was removed.
+		/// Iterates over the smaller set.
 		/// </summary>
 		public override bool g(Sv other)
 		{
@@ -68,8 +67,7 @@ namespace E
 				while (otherCursor.F)
 				{
 					object otherElement = otherCursor.F();
-					Remove(otherElement);
-					if (!changed)
+					if (Remove(otherElement) && !changed)
 					{
 						changed = true;
 					}
