@@ -117,9 +117,7 @@ internal abstract class GiG : Wn, uu
     }
     /// <summary>
     /// The set to walk is chosen by size. The argument is iterated when this set is at least as
-    /// large; otherwise this set is walked and matching items are removed through the iterator. On
-    /// the first path changed becomes true for any non-empty argument, even when nothing was
-    /// present.
+    /// large; otherwise this set is walked and matching items are removed through the iterator.
     /// </summary>
     public override bool l(WP a)
     {
@@ -130,8 +128,10 @@ internal abstract class GiG : Wn, uu
             while (others.d)
             {
                 object item = others.m();
-                Remove(item);
-                changed = true;
+                if (Remove(item))
+                {
+                    changed = true;
+                }
             }
         }
         else
