@@ -26,11 +26,12 @@ namespace K
 		}
 
 		/// <summary>
-		/// Resets the root only. m_count is not reset here.
+		/// Resets the root and m_count.
 		/// </summary>
 		public virtual void @clear()
 		{
 			m_root = null;
+			m_count = 0;
 		}
 
 		public virtual bool Empty
