@@ -29,11 +29,12 @@ namespace m
 		}
 
 		/// <summary>
-		/// Only the root is dropped; size_ is not reset here.
+		/// The root is dropped and size_ is reset.
 		/// </summary>
 		public virtual void Clear() 
 		{
 			this.root_ = null;
+			this.size_ = 0;
 		}
 
 		public virtual bool IsEmpty 
