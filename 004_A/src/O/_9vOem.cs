@@ -48,10 +48,6 @@ namespace O
 		{
 			lock (listeners)
 			{
-				if (listeners.d)
-				{
-					return;
-				}
 				Ay cursor = listeners.E();
 				while (cursor.V)
 				{
