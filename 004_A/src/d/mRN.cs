@@ -41,9 +41,6 @@ namespace d
     {
       lock (listeners)
       {
-        // With no listeners the method returns here and the layout call at the end is skipped.
-        if (listeners.Y)
-          return;
         var iterator = listeners.T();
         while (iterator.F)
         {
