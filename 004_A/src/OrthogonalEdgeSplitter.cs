@@ -53,7 +53,7 @@ internal class OrthogonalEdgeSplitter : IResettable, IOffsetProvider {
 
 	[System.Runtime.CompilerServices.SpecialName]
 	public virtual void SetOffset(long offset) {
-		this.timeLimit = long.MaxValue;
+		this.timeLimit = offset;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
