@@ -65,6 +65,8 @@ namespace p
             // The listener is cleared first, so o only removes a listener added in this call.
             this.currentGraph = graph;
             this.graphListener = null;
+            this.stepper = null;
+            this.timedStepper = null;
             if (graph is WA)
             {
                 WA copy = (WA)graph;
@@ -139,7 +141,7 @@ namespace p
 
         /// <summary>
         /// Does nothing unless the core reports r() and a graph is bound. The stepper is built
-        /// once, the first time, on the graph bound at that moment.
+        /// the first time after each bind, on the graph bound at that moment.
         /// </summary>
         public virtual void l()
         {
