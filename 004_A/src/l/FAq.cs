@@ -81,6 +81,8 @@ namespace l
 		{
 			currentGraph = graph;
 			graphListener = null;
+			distanceProbe = null;
+			rangeProbe = null;
 			if (graph is Kl)
 			{
 				Kl copiedGraph = (Kl)graph;
@@ -149,8 +151,7 @@ namespace l
 				return;
 			}
 
-			// The probes are created lazily once and then kept, so they remain bound to the first
-			// currentGraph they saw.
+			// The probes are created lazily and kept until the next graph is prepared.
 			if (distanceProbe == null)
 			{
 				distanceProbe = new FAM.TUO(layouter, currentGraph);
