@@ -819,6 +819,8 @@ public class KeJ : Hc
   {
     currentGraph = graph;
     graphListener = null;
+    applier = null;
+    partialApplier = null;
 
     // Only an aB graph is bound to a diagram it was copied from. Only it gets the KHd stage and
     // the optional listener; any other graph gets Kee.
@@ -888,7 +890,7 @@ public class KeJ : Hc
   public virtual void c()
   {
     // With no result from the engine or no current graph there is nothing to copy, so this does
-    // nothing. The applier is created once and reused on later calls.
+    // nothing. The applier is created once per graph and reused on later calls.
     if (!engine.r())
     {
       return;
