@@ -1649,7 +1649,7 @@ internal sealed class HierarchicItemFactory : IItemFactory
         ICollection<object> sourcePorts = oldData.Reversed ? oldData.TargetPortCandidates : oldData.SourcePortCandidates;
         ICollection<object> targetPorts = oldData.Reversed ? oldData.SourcePortCandidates : oldData.TargetPortCandidates;
         EdgeDataAdapters.GroupedPortEdgeData data = new EdgeDataAdapters.GroupedPortEdgeData(edge, oldData.EdgeLayoutDescriptor, sgId, tgId, source, sourcePorts, target, targetPorts, 
-            oldData.SourcePortGroup, oldData.TargetPortGroup, oldData.Thickness, oldData.CrossingCost, oldData.CriticalEdgePriority, false, oldData.Reversed);
+            oldData.Reversed ? oldData.TargetPortGroup : oldData.SourcePortGroup, oldData.Reversed ? oldData.SourcePortGroup : oldData.TargetPortGroup, oldData.Thickness, oldData.CrossingCost, oldData.CriticalEdgePriority, false, oldData.Reversed);
         edgeDataMap.Set(edge, data);
         return data;
     }
