@@ -193,7 +193,7 @@ namespace A
 			{
 				return new ILC.ALC(0);
 			}
-			if (other.AE == null)
+			if (other.AE == null || other.IE == null)
 			{
 				return new ILC.ALC(0);
 			}
