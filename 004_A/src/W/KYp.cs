@@ -149,7 +149,7 @@ namespace W
 			{
 				return null;
 			}
-			return (W.se)this.GetEdgeInfo(edge).Payload;
+			return this.GetEdgeInfo(edge).Payload as W.se;
 		}
 
 
@@ -436,7 +436,7 @@ namespace W
 			{
 				return null;
 			}
-			return (W.se)this.GetEdgeInfo(edge).Payload;
+			return this.GetEdgeInfo(edge).Payload as W.se;
 		}
 
 
