@@ -117,7 +117,7 @@ namespace t {
                 edge = K.N(edge);
             }
             if (eU(edge)) {
-                return (rs) GetEdgeInfo(edge).Payload;
+                return GetEdgeInfo(edge).Payload as rs;
             }
             return null;
         }
@@ -326,7 +326,7 @@ namespace t {
             if (!GetEdgeInfo(edge).HasPath) {
                 return null;
             }
-            return (rs) GetEdgeInfo(edge).Payload;
+            return GetEdgeInfo(edge).Payload as rs;
         }
 
         public void TE(FZ edge) {
