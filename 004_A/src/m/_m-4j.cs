@@ -476,8 +476,7 @@ namespace m
 		}
 		/// <summary>
 		/// Sizes each group node to the bounding box of its incident edge points; leaves and one
-		/// other kind of item are skipped. A group with no points would get MaxValue/MinValue
-		/// bounds.
+		/// other kind of item are skipped. A group with no points keeps its size and location.
 		/// </summary>
 		private sealed class GroupBoundsVisitor:exv
 		{
@@ -526,6 +525,10 @@ namespace m
 						points.L();
 					}
 					edgeCursor.L();
+				}
+				if (minX > maxX)
+				{
+					return ;
 				}
 				owner.layout.R(node, maxX - minX, maxY - minY);
 				owner.layout.e(node, minX, minY);
