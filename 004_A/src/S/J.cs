@@ -942,14 +942,13 @@ namespace S
 		}
 
 		/// <summary>
-		/// Hash uses the raw coordinates, so equal points scaled differently, e.g. (1,1,1) and
-		/// (2,2,2), are Equal yet may hash differently.
+		/// Hashes only the signs of x and y, which do not depend on the scale since w is positive,
+		/// so equal points such as (1,1,1) and (2,2,2) hash alike.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			int hash = this.x.GetHashCode();
-			hash = 31 * hash + this.y.GetHashCode();
-			hash = 31 * hash + this.w.GetHashCode();
+			int hash = this.x.wu();
+			hash = 31 * hash + this.y.wu();
 			return hash;
 		}
 
