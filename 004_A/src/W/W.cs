@@ -994,11 +994,10 @@ namespace W
         /// <returns>The hash code.</returns>
         public override int GetHashCode()
         {
-            // This hashes the raw coordinates. Points that Equals treats as equal but store
-            // different multiples can get different hashes.
-            int hash = X.GetHashCode();
-            hash = 31*hash+y.GetHashCode();
-            hash = 31*hash+w.GetHashCode();
+            // This hashes only the signs of x and y, which do not depend on the scale since w is
+            // positive, so points that Equals treats as equal get the same hash.
+            int hash = x.XD();
+            hash = 31*hash+y.XD();
             return hash;
         }
 
