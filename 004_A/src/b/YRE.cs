@@ -137,11 +137,10 @@ internal sealed class YRE
     /// <returns>the hash code</returns>
     public override int GetHashCode()
     {
-        // The hash uses raw coordinates, so two vertices equal under Equals with different scaling
-        // may hash differently.
-        int hash = YRC.I<object>(xCoordinate, 529, 'Ȯ');
-        hash = (31*hash) + (YRC.I<object>(yCoordinate, 865, '͞'));
-        hash = (31*hash) + (wCoordinate.GetHashCode());
+        // The hash uses only the signs of x and y, which do not depend on the scale since w is
+        // positive, so two vertices equal under Equals hash alike.
+        int hash = xCoordinate.RR();
+        hash = (31*hash) + (yCoordinate.RR());
         return hash;
     }
 
