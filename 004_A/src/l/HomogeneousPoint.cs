@@ -58,16 +58,15 @@ namespace l
 			}
 			HomogeneousPoint point = (HomogeneousPoint)other;
 			// Compares x1*w2 with x2*w1, so scaled representations of the same point are equal.
-			// GetHashCode hashes the raw coordinates, so such equal points can still hash
-			// differently.
 			int xComparison = this.x.jq(point.W).jF(point.X.jq(this.w));
 			int yComparison = this.y.jq(point.W).jF(point.Y.jq(this.w));
 			return xComparison == 0 && yComparison == 0;
 		}
 		public override int GetHashCode() {
-			int hash = this.x.GetHashCode();
-			hash = 31 * hash + this.y.GetHashCode();
-			return 31 * hash + this.w.GetHashCode();
+			// Only the signs of x and y, which do not depend on the scale since w is positive, so
+			// equal points hash alike.
+			int hash = this.x.eU();
+			return 31 * hash + this.y.eU();
 		}
 		public override string ToString() {
 			return "X: " + this.x + " Y: " + this.y + " W: " + this.w;
