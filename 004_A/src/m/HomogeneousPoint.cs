@@ -65,13 +65,12 @@ namespace m {
             return yComparison == 0;
         }
         /// <summary>
-        /// Built from the raw coordinates, so points equal under Equals but scaled differently may
-        /// get different hashes.
+        /// Built from the signs of x and y only, which do not depend on the scale since w is
+        /// positive, so points equal under Equals get the same hash.
         /// </summary>
         public override int GetHashCode() {
-            int hash = eev.RcW.q<object>(x, 'ς', 1009);
-            hash = 31 * hash + eev.RcW.q<object>(y, 'ī', 280);
-            hash = 31 * hash + w.GetHashCode();
+            int hash = x.RB();
+            hash = 31 * hash + y.RB();
             return hash;
         }
         public override string ToString() {
