@@ -77,9 +77,10 @@ namespace p
 
         public override int GetHashCode()
         {
-            int result = x.GetHashCode();
-            result = 31 * result + y.GetHashCode();
-            result = 31 * result + w.GetHashCode();
+            // Only the signs of x and y, which do not depend on the scale since w is positive, so
+            // equal points hash alike.
+            int result = x.ig();
+            result = 31 * result + y.ig();
             return result;
         }
 
