@@ -88,14 +88,13 @@ namespace p
 		}
 
 		/// <summary>
-		/// Hashes the raw coordinates, so two points that Equals calls equal but that use different
-		/// weights can hash differently.
+		/// Hashes only the signs of the coordinates, which do not depend on the weight since it is
+		/// positive, so two points that Equals calls equal hash alike.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			int result = (xCoordinate == null ? 0 : xCoordinate.GetHashCode());
-			result = 31 * result + (yCoordinate == null ? 0 : yCoordinate.GetHashCode());
-			result = 31 * result + (weight == null ? 0 : weight.GetHashCode());
+			int result = (xCoordinate == null ? 0 : xCoordinate.GD());
+			result = 31 * result + (yCoordinate == null ? 0 : yCoordinate.GD());
 			return result;
 		}
 
