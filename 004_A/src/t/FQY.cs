@@ -62,10 +62,10 @@ namespace t
 		
 		public override int GetHashCode()
 		{
-			int h = Kh.R<object>(this.x, 'Ȏ', 548);
-			h = 31 * h + Kh.R<object>(this.y, '˷', 733);
-			// The three parts are combined the usual way, with 31 as the multiplier.
-			h = 31 * h + this.w.GetHashCode();
+			// Only the signs of x and y, which do not depend on the scale since w is positive, so
+			// equal points such as (2,4,2) and (1,2,1) hash alike.
+			int h = this.x.AA();
+			h = 31 * h + this.y.AA();
 			return h;
 		}
 		
