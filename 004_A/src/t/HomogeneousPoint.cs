@@ -97,15 +97,13 @@ namespace T {
         }
         
         /// <summary>
-        /// This hashes the raw coordinates, so points that Equals treats as the same but that have
-        /// different scaling can hash differently.
+        /// This hashes only the signs of x and y, which do not depend on the scaling since w is
+        /// positive, so points that Equals treats as the same hash alike.
         /// </summary>
         public override int GetHashCode() {
-            int hash = vZ.sn.s<object>(this.x, '\u0099', 'Ý');
+            int hash = this.x.LS();
             hash = ((31 * hash) 
-                        + vZ.sn.s<object>(this.y, 'Ȉ', 'Ɍ'));
-            hash = ((31 * hash) 
-                        + this.w.GetHashCode());
+                        + this.y.LS());
             return hash;
         }
         
