@@ -105,14 +105,13 @@ namespace zaldaNia.Algorithms.Geometry
 		}
 
 		/// <summary>
-		/// The hash uses the raw coordinates, so two points that Equals treats as equal but with
-		/// different scaling can hash differently.
+		/// The hash uses only the signs of x and y, which do not depend on the scale since w is
+		/// positive, so two points that Equals treats as equal hash alike.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			int hash = _x.GetHashCode();
-			hash = 31 * hash + _y.GetHashCode();
-			hash = 31 * hash + _w.GetHashCode();
+			int hash = _x.hL();
+			hash = 31 * hash + _y.hL();
 			return hash;
 		}
 
