@@ -84,14 +84,13 @@ namespace zaldaNia.Algorithms
 
         public override int GetHashCode()
         {
-            // Hashes the raw coordinates, so points that Equals treats as equal but with different
-            // scaling, such as (2,4,2) and (1,2,1), can hash differently.
+            // Hashes only the signs of x and y, which do not depend on the scale since the weight is
+            // positive, so equal points such as (2,4,2) and (1,2,1) hash alike.
             int result;
             unchecked
             {
-                result = nx.GetHashCode();
-                result = 31*result + ny.GetHashCode();
-                result = 31*result + nz.GetHashCode();
+                result = nx.Qn();
+                result = 31*result + ny.Qn();
                 return result;
             }
         }
