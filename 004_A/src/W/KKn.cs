@@ -60,7 +60,7 @@ namespace W{
 			sH sink = network.q();
 			nodeArcs = graph.Jq();
 			faceArcs = graph.Jq();
-			si nodeToNetwork = network.Jh();
+			si nodeToNetwork = graph.Jh();
 			Kwu faceToNetwork = planarInfo.J();
 			Kg blocked = graph.Hj(Kfz.k);
 
@@ -138,6 +138,7 @@ namespace W{
 				}
 				faces.V();
 			}
+			graph.OJ(nodeToNetwork);
 
 			// Source supply equals the total capacity of its arcs and the sink takes the same
 			// amount, so the network balances.
