@@ -94,7 +94,7 @@ namespace A
 			KSE b = solverGraph.IE();
 			this.vType = graph.BC();
 			this.coeff = graph.BC();
-			IEE yNodes = solverGraph.XS();
+			IEE yNodes = graph.XS();
 			YSC dummyEdges = this.source.G();
 			OBE ye = graph.RE(NGS.S);
 			REE nIt = graph.IS();
@@ -180,7 +180,7 @@ namespace A
 				}
 				outIt2.G();
 			}
-			solverGraph.EC(yNodes);
+			graph.EC(yNodes);
 			// yConstant is the sum of all highDummy values on arcs leaving a; a gets it and b gets
 			// its negative, so the two values add to zero.
 			int yConstant = 0;
