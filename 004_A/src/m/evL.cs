@@ -219,7 +219,7 @@ namespace m {
 									groupEdges.Add(groupEdge);
 									groupEdgeMarks.O(groupEdge, true);
 									sourceGroupIds.U(groupEdge, groupId);
-									Wm oc = group.i();
+									Wm oc = outEdges.m();
 									while (oc.Q) {
 										Wv outEdge = oc.M;
 										evL.RlW trace = (evL.RlW) traces.U(outEdge);
@@ -432,6 +432,7 @@ namespace m {
 			}
 			eU pc = points.L();
 			int max = 0;
+			Wz bestList = null;
 			while (pc.Q) {
 				ex point = (ex) pc.F;
 				Wz list = (Wz) edgesAtPoint.Pz(point);
@@ -439,9 +440,12 @@ namespace m {
 				if (count > max) {
 					best = point;
 					max = count;
-					result.g((WG) list);
+					bestList = list;
 				}
 				pc.L();
+			}
+			if (bestList != null) {
+				result.g((WG) bestList);
 			}
 			return best;
 		}
