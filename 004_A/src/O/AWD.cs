@@ -272,7 +272,7 @@ namespace O {
 				// old cell that follows.
 				done = false;
 				while (cell != null && !done) {
-					if (((AWD.mIZ)cell.Y).F == segment.F) {
+					if (cell.Y == segment) {
 						F.e(cell);
 						done = true;
 					} else {
