@@ -235,7 +235,7 @@ namespace W {
 			bool done = false;
 			Kw cell;
 			// Moving toward lower coordinates: insert the segment at its new sorted place first,
-			// then drop the later cell that still holds the same edge. The insertion comes earlier
+			// then drop the later cell that still holds the segment. The insertion comes earlier
 			// in the list, so the scan for the old cell starts from there.
 			if (coord < segment.t) {
 				cell = V.y;
@@ -253,12 +253,11 @@ namespace W {
 						cell = V.D(cell);
 					}
 				}
-				// This scan assumes the old cell comes after the insertion point. If the insert
-				// loop stopped at an existing entry for this edge, the scan deletes that entry.
+				// The old cell comes after the insertion point and is found by reference.
 				done = false;
 				while (cell != null && !done) {
 					Obz other = (Obz) cell.w;
-					if ((object) other.x != (object) segment.x) {
+					if ((object) other != (object) segment) {
 						cell = V.D(cell);
 					} else {
 						V.U(cell);
@@ -567,6 +566,9 @@ namespace W {
 			// The start value is below the lower bound, so the first segment is always counted
 			// when its coordinate lies within range.
 			double last = z() - 1d;
+			if (V == null) {
+				return count;
+			}
 			KB cursor = V.h();
 			while (cursor.W) {
 				Obz segment = (Obz) cursor.l;
