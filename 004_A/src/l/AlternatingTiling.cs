@@ -378,7 +378,7 @@ namespace l
             
             bool done = false;
             // When moving down, the new place comes before the old one, so the copy is inserted
-            // first and the later entry for the same edge is then removed.
+            // first and the segment's later, old entry is then removed.
             if (coord < segment.I)
             {
                 nC cell = y.E;
@@ -409,12 +409,12 @@ namespace l
                 }
                 
                 done = false;
-                // The search continues from the insertion point, so the first later entry with the
-                // same edge is the old position that must go.
+                // The search continues from the insertion point to the segment's old entry, found
+                // by reference.
                 while (cell != null && !done)
                 {
                     nHz.AEw other = (nHz.AEw) cell.I;
-                    if (other.S != segment.S)
+                    if (other != segment)
                     {
                         cell = y.c(cell);
                     }
@@ -829,6 +829,10 @@ namespace l
             }
             
             int count = 0;
+            if (y == null)
+            {
+                return count;
+            }
             double last = z() - 1d;
             for (ng cursor = y.K(); cursor.r; )
             {
