@@ -363,8 +363,8 @@ namespace l
 			
 			bool done = false;
 			
-			// Moving down: insert at the new place first, then remove the later cell of the same
-			// edge, which is the old entry.
+			// Moving down: insert at the new place first, then remove the segment's old cell,
+			// found by reference further on.
 			if (coordinate < segment.U)
 			{
 				FJ cell = l.f;
@@ -400,7 +400,7 @@ namespace l
 				while (cell != null && !done)
 				{
 					TdN current = (TdN) cell.M;
-					if (current.h == segment.h)
+					if (current == segment)
 					{
 						l.u(cell);
 						
@@ -795,6 +795,10 @@ namespace l
 			{
 				int count = 0;
 				double last = z() - 1d;
+				if (l == null)
+				{
+					return count;
+				}
 				
 				Fp cursor = l.o();
 				
