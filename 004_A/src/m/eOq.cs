@@ -819,13 +819,13 @@ namespace m
 					}
 				}
 				
-				// This removes the first cell after the insertion point that belongs to the same
-				// edge.
+				// This removes the segment's old cell, found by reference after the insertion
+				// point.
 				done = false;
 				while (cell != null && !done)
 				{
 					emW.RAh currRegSeg = (emW.RAh) cell.E;
-					if ((object) currRegSeg.j != (object) old.j)
+					if ((object) currRegSeg != (object) old)
 					{
 						cell = regEdgeSegs.m(cell);
 					}
@@ -1124,6 +1124,10 @@ namespace m
 			// than the last one counted. For example, coordinates 1, 1, 3 give 2. The start value
 			// below z() makes the first segment count.
 			double last = z() - 1d;
+			if (regEdgeSegs == null)
+			{
+				return count;
+			}
 			for (eU c = regEdgeSegs.L(); c.Q; c.L())
 			{
 				emW.RAh seg = (emW.RAh) c.F;
