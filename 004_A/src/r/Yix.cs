@@ -293,12 +293,11 @@ namespace r {
                         node = base.K.z(node);
                     }
                 }
-                // Resumes from the insert point; the first later node of the same edge is taken as
-                // the old entry.
+                // Resumes from the insert point to the segment's old entry, found by reference.
                 found = false;
                 while (((node != null) && !found)) {
                     Yix.qTV other = ((Yix.qTV)(node.Y));
-                    if ((other.Q != segment.Q)) {
+                    if ((other != segment)) {
                         node = base.K.z(node);
                     }
                     else {
@@ -595,6 +594,9 @@ namespace r {
             }
             int count = 0;
             double last = (z() - 1);
+            if ((base.K == null)) {
+                return count;
+            }
             YG cursor = K.K();
             while (cursor.I) {
                 Yix.qTV segment = ((Yix.qTV)(cursor.D));
