@@ -576,6 +576,10 @@ namespace i
 			if (this.segmentCount == - 1)
 			{
 				int i = 0;
+				if (this.Y == null)
+				{
+					return i;
+				}
 				double oldBC = z() - 1.0D;
 				for (LY cur = this.Y.p(); cur.D; cur.Ph())
 				{
