@@ -148,6 +148,13 @@ namespace H
 					return !(current.next == list.sentinel);
 				}
 			}
+			public bool t
+			{
+				get
+				{
+					return HasNext;
+				}
+			}
 			public object v()
 			{
 				current = current.next;
