@@ -248,6 +248,13 @@ namespace H
 					return !(current.Other(previous) == list.tail);
 				}
 			}
+			public bool t
+			{
+				get
+				{
+					return HasNext;
+				}
+			}
 			public object v()
 			{
 				EdgeLink left = current;
