@@ -41,6 +41,13 @@ namespace H
 					return edges.g;
 				}
 			}
+			public bool t
+			{
+				get
+				{
+					return HasNext;
+				}
+			}
 			/// <summary>
 			/// Reads the current edge before advancing, so each call yields the next edge once.
 			/// </summary>
@@ -72,6 +79,13 @@ namespace H
 				get
 				{
 					return nodes.g;
+				}
+			}
+			public bool t
+			{
+				get
+				{
+					return HasNext;
 				}
 			}
 			/// <summary>
