@@ -161,10 +161,12 @@ namespace S
 
 		public void y() {
 			cursor.y();
+			valid = cursor.L;
 		}
 
 		public void G() {
 			cursor.G();
+			valid = cursor.L;
 		}
 
 		public object Current {
