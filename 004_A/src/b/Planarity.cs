@@ -151,10 +151,12 @@ namespace b {
 
 		public void C() {
 			edgeCursor.C();
+			valid = edgeCursor.h;
 		}
 
 		public void v() {
 			edgeCursor.v();
+			valid = edgeCursor.h;
 		}
 
 		public object Current {
