@@ -148,10 +148,12 @@ namespace B
 		public void R()
 		{
 			cursor.R();
+			valid = cursor.C;
 		}
 		public void z()
 		{
 			cursor.z();
+			valid = cursor.C;
 		}
 		public object Current
 		{
