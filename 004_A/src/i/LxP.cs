@@ -155,10 +155,12 @@ namespace i {
 
         public void Pk() {
             Q.Pk();
+            J = Q.D;
         }
 
         public void PV() {
             Q.PV();
+            J = Q.D;
         }
 
         /// <summary>
