@@ -210,11 +210,13 @@ namespace M {
 			public void k ()
 			{
 				cursor.k ();
+				valid = cursor.I;
 			}
 
 			public void A ()
 			{
 				cursor.A ();
+				valid = cursor.I;
 			}
 
 			/// <summary>
