@@ -53,7 +53,7 @@ internal sealed class eOO:eKq
     }
 
     /// <summary>
-    /// L and K move the cursor, so they refresh the cached validity; n and x do not.
+    /// L, K, n and x move the cursor, so they refresh the cached validity.
     /// </summary>
     public void L()
     {
@@ -70,11 +70,13 @@ internal sealed class eOO:eKq
     public void n()
     {
         this.cursor.n();
+        this.valid=this.cursor.Q;
     }
 
     public void x()
     {
         this.cursor.x();
+        this.valid=this.cursor.Q;
     }
 
     /// <summary>
