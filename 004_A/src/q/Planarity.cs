@@ -141,8 +141,7 @@ namespace q
 		public bWb(Py it)
 		{
 			iit = it;
-			// The validity is captured once at construction. It is refreshed by X and W only, not
-			// by j or v.
+			// The validity is captured at construction and refreshed after every move.
 			iit.j();
 			mit = iit.x;
 		}
@@ -191,11 +190,13 @@ namespace q
 		public void j()
 		{
 			iit.j();
+			mit = iit.x;
 		}
 
 		public void v()
 		{
 			iit.v();
+			mit = iit.x;
 		}
 
 		public object Current
