@@ -130,14 +130,15 @@ namespace t {
             this.valid = this.cursor.V;
         }
         /// <summary>
-        /// r and U move the underlying cursor but do not refresh valid. Ok can be stale until l or
-        /// X is called.
+        /// r and U move the underlying cursor and refresh valid, like l and X.
         /// </summary>
         public void r() {
             this.cursor.r();
+            this.valid = this.cursor.V;
         }
         public void U() {
             this.cursor.U();
+            this.valid = this.cursor.V;
         }
         public object Current {
             get {
