@@ -236,7 +236,7 @@ namespace S
 								x.Add(dummyEdge);
 								dummyEdgeMarks.C(dummyEdge, true);
 								sourceGroups.h(dummyEdge, group);
-								for (eD edges = entry.i(); edges.L; ((Df) edges).h())
+								for (eD edges = outEdges.c(); edges.L; ((Df) edges).h())
 								{
 									Dz edge = edges.h;
 									NtS trace = (NtS) edgeTraces.u(edge);
@@ -473,6 +473,7 @@ namespace S
 				}
 			}
 			int bestCount = 0;
+			KD bestSharing = null;
 			for (Df cursor = points.H(); cursor.L; cursor.h())
 			{
 				DR point = (DR) cursor.N;
@@ -484,8 +485,12 @@ namespace S
 				{
 					best = point;
 					bestCount = count;
-					result.p((KL) sharing);
+					bestSharing = sharing;
 				}
+			}
+			if (bestSharing != null)
+			{
+				result.p((KL) bestSharing);
 			}
 			return best;
 		}
