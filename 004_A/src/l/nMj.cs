@@ -473,7 +473,7 @@ namespace l
 									m.Add(dummyEdge);
 									edgeLevels.Q(dummyEdge, true);
 									sourceGroups.U(dummyEdge, key);
-									Di edgeCursor = group.i();
+									Di edgeCursor = outgoing.u();
 									while (edgeCursor.r)
 									{
 										Dp edge = edgeCursor.T;
@@ -732,9 +732,9 @@ namespace l
 				cursor.e();
 			}
 			// Only a count strictly greater than the best replaces it, so on a tie the point seen
-			// first wins. Each new leader's edges are appended to result on top of the earlier
-			// ones, so result can hold edges of several points.
+			// first wins. Only the final leader's edges are added to result.
 			int bestCount = 0;
+			DB bestSharing = null;
 			ng pointCursor = points.K();
 			while (pointCursor.r)
 			{
@@ -745,9 +745,13 @@ namespace l
 				{
 					best = point;
 					bestCount = count;
-					result.f((Dy)sharing);
+					bestSharing = sharing;
 				}
 				pointCursor.e();
+			}
+			if (bestSharing != null)
+			{
+				result.f((Dy)bestSharing);
 			}
 			return best;
 		}
