@@ -250,9 +250,8 @@ namespace y.layout.orthogonal.mixed
                 dummyEdges_.Add(dummyEdge);
                 dummyEdgeMap_.L((object) dummyEdge, true);
                 sourceGroupMap_.n((object) dummyEdge, (object) group);
-                // The new edges come from info.OutEdges, all outgoing edges of the group, not only
-                // the ones collected in outEdges; incoming edges use inEdges instead.
-                for (nL ec = info.OutEdges; ec.u; ec.s())
+                // The new edges come from outEdges, as incoming edges use inEdges.
+                for (nL ec = outEdges.e(); ec.u; ec.s())
                 {
                   LZ edge = ec.X;
                   Tuple trace = (Tuple) edgeTraceMap_.n((object) edge);
@@ -490,20 +489,23 @@ namespace y.layout.orthogonal.mixed
       }
 
       int max = 0;
+      nx bestList = null;
       for (LU pc = points.s(); pc.u; pc.s())
       {
         Ly point = (Ly) pc.K;
         nx list = (nx) edgesAtPoint.rK((object) point);
         int count = list.Count;
-        // Ties go to the point found first. Each time a larger group is found its edges are added
-        // to result; result is not cleared in between, so it can hold edges of earlier, smaller
-        // groups too.
+        // Ties go to the point found first. Only the largest group's edges are added to result.
         if (count > max)
         {
           best = point;
           max = count;
-          result.K((nP) list);
+          bestList = list;
         }
+      }
+      if (bestList != null)
+      {
+        result.K((nP) bestList);
       }
       return best;
     }
