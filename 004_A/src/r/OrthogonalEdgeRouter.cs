@@ -1312,6 +1312,7 @@ namespace r
                 edges.X();
             }
             int maxCount = 0;
+            tB bestList = null;
             for (YG cursor = points.K(); cursor.I; cursor.X())
             {
                 YN candidate = (YN) cursor.D;
@@ -1322,8 +1323,12 @@ namespace r
                 {
                     best = candidate;
                     maxCount = count;
-                    result.P((tf) list);
+                    bestList = list;
                 }
+            }
+            if (bestList != null)
+            {
+                result.P((tf) bestList);
             }
             return best;
         }
