@@ -124,6 +124,9 @@ namespace p
 					if (!Gsy.jTf.G<object, object>(labels[i], label, 395, 504))
 					{
 						remaining.Add(labels[i]);
+					}
+					else
+					{
 						anyRemaining = true;
 					}
 				}
@@ -135,7 +138,7 @@ namespace p
 				}
 				((uk) node.t).U(node, result);
 			}
-			// True only when at least one other label is left, not whether any label was removed.
+			// True when at least one label was removed.
 			return anyRemaining;
 		}
 
@@ -151,6 +154,9 @@ namespace p
 					if (!Gsy.jTf.G<object, object>(labels[i], label, 212, 167))
 					{
 						remaining.Add(labels[i]);
+					}
+					else
+					{
 						anyRemaining = true;
 					}
 				}
