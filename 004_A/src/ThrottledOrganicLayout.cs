@@ -24,6 +24,7 @@ internal class ThrottledOrganicLayout : OrganicLayouter {
         // The throttling counters start from zero for each run.
         activeTime = 0L;
         sleptTime = 0L;
+        StartTiming();
         base.ApplyLayoutCore(graph);
     }
     public override void ApplyLayout(zaldaNia.Layout.LayoutGraph layoutGraph) {
@@ -166,6 +167,7 @@ internal class ThrottledOrganicLayout : OrganicLayouter {
             StopTiming();
             base.OnIterationEnd();
             ThrottleIfNeeded();
+            StartTiming();
             return;
         }
         iterationsSinceCheck++;
