@@ -50,6 +50,7 @@ namespace A
 			this.G(false);
 			this.workTime = 0L;
 			this.sleepTime = 0L;
+			this.StartTiming();
 			base.ER(graph);
 		}
 		public override void YL(OFC graph)
@@ -228,6 +229,7 @@ namespace A
 				this.StopTiming();
 				base.FI();
 				this.Throttle();
+				this.StartTiming();
 				return;
 			}
 			this.iterationCount++;
