@@ -144,6 +144,7 @@ namespace K {
             a(false);
             runTime = 0L;
             sleepTime = 0L;
+            StartRunClock();
             base.MI(graph);
             return ;
         }
@@ -296,6 +297,7 @@ namespace K {
                 StopRunClock();
                 base.MA();
                 Throttle();
+                StartRunClock();
             } else {
                 stepsSinceCheck++;
             }
