@@ -63,6 +63,7 @@ namespace k
 			a(false);
 			workTime = 0L;
 			sleepTime = 0L;
+			LM();
 			base.CI(graph);
 		}
 		public override void vj(Ty graph)
@@ -279,6 +280,7 @@ namespace k
 				O();
 				base.CL();
 				R();
+				LM();
 			}
 			else
 			{
