@@ -397,7 +397,7 @@ namespace K {
 			lock (pendingUpdates) {
 				// Node pairs count as pending only when not empty, while the other maps are
 				// checked by their count.
-				result = (pendingNodePairs.Q || pendingEdgeValues.ss() > 0 || pendingNodeValues.ss() > 0 || pendingSecondNodeValues.ss() > 0 || pendingThirdNodeValues.ss() > 0 || pendingFourthNodeValues.ss() > 0 || pendingFifthNodeValues.ss() > 0 || pendingSixthNodeValues.ss() > 0 || pendingNodes.A > 0 || pendingNodeGeometries.ss() > 0);
+				result = (!pendingNodePairs.Q || pendingEdgeValues.ss() > 0 || pendingNodeValues.ss() > 0 || pendingSecondNodeValues.ss() > 0 || pendingThirdNodeValues.ss() > 0 || pendingFourthNodeValues.ss() > 0 || pendingFifthNodeValues.ss() > 0 || pendingSixthNodeValues.ss() > 0 || pendingNodes.A > 0 || pendingNodeGeometries.ss() > 0);
 			}
 			return result;
 		}
