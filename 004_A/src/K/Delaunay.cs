@@ -218,8 +218,7 @@ namespace K {
         // @param second the second long
         // @return gcd(first,second)
         internal static long n(long first, long second) {
-            // Euclid's algorithm; the sign of the result follows the inputs, so a negative input
-            // can give a negative divisor.
+            // Euclid's algorithm; the result is returned as a non-negative value.
             long tmp;
             long x = first, y = second;
             while (true) {
@@ -230,7 +229,7 @@ namespace K {
                 x = y;
                 y = tmp % y;
             }
-            return x;
+            return Math.Abs(x);
         }
         
         // Converts the given double value to a fraction with the given
