@@ -183,7 +183,7 @@ namespace b
 
 		/// <summary>
 		/// Euclid's algorithm; with a zero second argument the first is returned, and the result
-		/// can be negative when the inputs are.
+		/// is returned as a non-negative value.
 		/// </summary>
 		internal static long K(long first, long second)
 		{
@@ -195,7 +195,7 @@ namespace b
 				num = num2;
 				num2 = num3 % num2;
 			}
-			return num;
+			return System.Math.Abs(num);
 		}
 
 		private static long[] Q(double value, int denominator)
