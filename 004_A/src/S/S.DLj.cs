@@ -196,7 +196,7 @@ namespace S
 
 		/// <summary>
 		/// Euclidean greatest common divisor; c(12, 18) is 6, and a zero second argument returns
-		/// the first unchanged.
+		/// the first as a non-negative value.
 		/// </summary>
 		internal static long c(long o, long r)
 		{
@@ -210,7 +210,7 @@ namespace S
 					o9 = p % o9;
 					continue;
 				}
-				return m;
+				return System.Math.Abs(m);
 			}
 		}
 
