@@ -588,7 +588,7 @@ namespace E
 				res0 = res1;
 				res1 = rest % res1;
 			}
-			return res0;
+			return Math.Abs(res0);
 		}
 
 		/// <summary>
