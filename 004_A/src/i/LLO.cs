@@ -197,8 +197,8 @@ namespace i
 		}
 		
 		/// <summary>
-		/// Euclid's algorithm. If the second value is zero the first is returned unchanged. The
-		/// result's sign follows the inputs.
+		/// Euclid's algorithm. If the second value is zero the first is returned. The result is
+		/// non-negative.
 		/// </summary>
 		internal static long o(long first, long second)
 		{
@@ -213,7 +213,7 @@ namespace i
 				next = remainder % next;
 			}
 			
-			return current;
+			return System.Math.Abs(current);
 		}
 		
 		private static long[] ToFraction(double value, int denominator)
