@@ -759,8 +759,7 @@ namespace k
 		}
 
 		/// <summary>
-		/// This is the Euclidean algorithm. Gcd(a, 0) returns a, and the result can be negative
-		/// when the inputs are negative.
+		/// This is the Euclidean algorithm. Gcd(a, 0) returns |a|; the result is never negative.
 		/// </summary>
 		internal static long Gcd(long first, long second)
 		{
@@ -778,7 +777,7 @@ namespace k
 				next = previous % next;
 			}
 
-			return current;
+			return Math.Abs(current);
 		}
 
 
