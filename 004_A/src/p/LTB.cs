@@ -206,12 +206,12 @@ namespace p
 			{
 				 temp = x;
 				 x = y;
-				 // The sign of the result follows the inputs, so a negative numerator yields a
-				 // negative divisor; dividing by it leaves the ratio's value unchanged.
+				 // The sign of the remainders follows the inputs; the result is returned as a
+				 // non-negative divisor.
 				 y = temp % y;
 			}
 
-			return x;
+			return Math.Abs(x);
 		}
 
 		/// 
