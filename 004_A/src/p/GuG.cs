@@ -149,8 +149,7 @@ namespace p
         }
 
         /// <summary>
-        /// Euclid's algorithm on longs; F(x, 0) returns x, and a negative input may yield a
-        /// negative result.
+        /// Euclid's algorithm on longs; F(x, 0) returns |x|, and the result is never negative.
         /// </summary>
         internal static long F(long first, long second)
         {
@@ -164,7 +163,7 @@ namespace p
                 current = next;
                 next = remainder % next;
             }
-            return current;
+            return System.Math.Abs(current);
         }
 
         private static long[] I(double value, int scale)
