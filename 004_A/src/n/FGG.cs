@@ -294,14 +294,14 @@ namespace n
 			long a0 = a;
 			long a1 = b;
 
-			// Euclid's algorithm; the sign of the result follows the inputs, and Gcd(0, 0) is 0.
+			// Euclid's algorithm; the result is non-negative, and Gcd(0, 0) is 0.
 			while (a1 != 0)
 			{
 				tmp = a0;
 				a0 = a1;
 				a1 = tmp % a1;
 			}
-			return a0;
+			return System.Math.Abs(a0);
 		}
 
 		/// <summary>
