@@ -186,8 +186,8 @@ namespace l
 		}
 
 		/// <summary>
-		/// Euclid's algorithm; with a negative input the result may be negative, and a result of 0
-		/// for (0, 0) would make a division by it fail.
+		/// Euclid's algorithm; the result is non-negative, and a result of 0 for (0, 0) would make
+		/// a division by it fail.
 		/// </summary>
 		internal static long Gcd(long first, long second)
 		{
@@ -199,7 +199,7 @@ namespace l
 				a = b;
 				b = t % b;
 			}
-			return a;
+			return System.Math.Abs(a);
 		}
 
 		private static long[] ToFraction(double value, int denominator)
