@@ -288,15 +288,15 @@ namespace r
 		{
 			// Get greatest common divisor of numerator and denominator
 			long divisor = i(fraction[0], fraction[1]);
-			// The gcd may be negative when the numerator is negative, which flips both signs; a
-			// zero numerator gives divisor equal to the denominator, leaving 0/1.
+			// The gcd is never negative; a zero numerator gives divisor equal to the denominator,
+			// leaving 0/1.
 			fraction[0] /= divisor;
 			fraction[1] /= divisor;
 			return fraction;
 		}
 
 		/// <summary>
-		/// Euclid's algorithm; the result carries the sign of the operands' remainders, and i(0, 0)
+		/// Euclid's algorithm; the result is returned as a non-negative value, and i(0, 0)
 		/// returns 0.
 		/// </summary>
 		internal static long i(long first, long second)
@@ -315,7 +315,7 @@ namespace r
 				y = temp % y;
 			}
 
-			return x;
+			return Math.Abs(x);
 		}
 
 		/*
