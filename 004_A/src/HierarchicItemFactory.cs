@@ -441,7 +441,7 @@ internal sealed class HierarchicItemFactory : IItemFactory
                 throw new System.ArgumentException();
             }
             ILayer layer = layers.Insert(LayerType.SourceGroupNodes, index);
-            CollectLayerEdges(layers.GetLayer(index - 1), false, layer);
+            CollectLayerEdges(layers.GetLayer(index - 1), true, layer);
             return layer;
         }
         else
@@ -453,7 +453,7 @@ internal sealed class HierarchicItemFactory : IItemFactory
                 throw new System.ArgumentException();
             }
             ILayer layer = layers.Insert(LayerType.TargetGroupNodes, index);
-            CollectLayerEdges(layers.GetLayer(index + 2), true, layer);
+            CollectLayerEdges(layers.GetLayer(index + 2), false, layer);
             return layer;
         }
     }
@@ -1580,8 +1580,8 @@ internal sealed class HierarchicItemFactory : IItemFactory
             data = ((IMutableEdgeData) data).WithPortConstraint(source, portConstraint);
         } else if (data != null)
         {
-            data = new EdgeDataAdapters.GroupedPortEdgeData(edge, data.EdgeLayoutDescriptor, data.SourceGroup, data.TargetGroup, data.SourcePortConstraint,
-                data.SourcePortCandidates, data.TargetPortConstraint, data.TargetPortCandidates, data.SourcePortGroup,
+            data = new EdgeDataAdapters.GroupedPortEdgeData(edge, data.EdgeLayoutDescriptor, data.SourceGroup, data.TargetGroup, source ? portConstraint : data.SourcePortConstraint,
+                data.SourcePortCandidates, source ? data.TargetPortConstraint : portConstraint, data.TargetPortCandidates, data.SourcePortGroup,
                 data.TargetPortGroup, data.Thickness, data.CrossingCost, data.CriticalEdgePriority);
         }
         else
