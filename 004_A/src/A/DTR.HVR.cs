@@ -182,7 +182,7 @@ namespace A
 						throw new ArgumentException();
 					}
 					NTR upperLayer = W.M(BIR.S, index);
-					R(W.W(index - 1), false, upperLayer);
+					R(W.W(index - 1), true, upperLayer);
 					return upperLayer;
 				}
 				if (index >= W.V())
@@ -192,7 +192,7 @@ namespace A
 				NTR lowerLayer = W.M(BIR.U, index);
 				// index + 2 is read after W.M has inserted the new layer, so it names the layer
 				// that was at index + 1 before the insert.
-				R(W.W(index + 2), true, lowerLayer);
+				R(W.W(index + 2), false, lowerLayer);
 				return lowerLayer;
 			}
 
@@ -986,7 +986,7 @@ namespace A
 					Console.Error.WriteLine("warning : unidentified edge type " + edgeData + " for " + edge);
 					if (edgeData != null)
 					{
-						edgeData = new DTR.XTR(edge, edgeData.T, edgeData.Z, edgeData.H, edgeData.F, edgeData.D, edgeData.Q, edgeData.P);
+						edgeData = new DTR.XTR(edge, edgeData.T, edgeData.Z, edgeData.H, atSource ? constraint : edgeData.F, edgeData.D, atSource ? edgeData.Q : constraint, edgeData.P);
 					}
 					else if (XR != null && XR.O(edge) is ZIR)
 					{
