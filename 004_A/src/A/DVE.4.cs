@@ -184,7 +184,7 @@ namespace A
 						throw new System.ArgumentException();
 					}
 					XVE layer = R.K(ORE.L, index);
-					this.SplitLayerEdges(R.R(index - 1), false, layer);
+					this.SplitLayerEdges(R.R(index - 1), true, layer);
 					return layer;
 				}
 				
@@ -193,7 +193,7 @@ namespace A
 					throw new System.ArgumentException();
 				}
 				XVE newLayer = R.K(ORE.T, index);
-				this.SplitLayerEdges(R.R(index + 2), true, newLayer);
+				this.SplitLayerEdges(R.R(index + 2), false, newLayer);
 				return newLayer;
 			}
 			
@@ -1039,7 +1039,7 @@ namespace A
 					System.Console.Error.WriteLine("warning : unidentified edge type " + edgeData + " for " + edge);
 					if (edgeData != null)
 					{
-						edgeData = new DVE.BVE(edge, edgeData.Z, edgeData.U, edgeData.W, edgeData.J, edgeData.H, edgeData.O, edgeData.G);
+						edgeData = new DVE.BVE(edge, edgeData.Z, edgeData.U, edgeData.W, atSource ? label : edgeData.J, edgeData.H, atSource ? edgeData.O : label, edgeData.G);
 					}
 					else if (BE != null && BE.Q(edge) is JRE)
 					{
