@@ -149,14 +149,14 @@ namespace A
 					MIT group = G.I(FQT.Q, index);
 					// Positions such as index - 1 and index + 2 are read after G.I has inserted
 					// the new group, so they refer to the updated list.
-					S(G.G(index - 1), false, group);
+					S(G.G(index - 1), true, group);
 					return group;
 				}
 				if (index >= G.H()) {
 					throw new ArgumentException();
 				}
 				MIT newGroup = G.I(FQT.Z, index);
-				S(G.G(index + 2), true, newGroup);
+				S(G.G(index + 2), false, newGroup);
 				return newGroup;
 			}
 
@@ -824,7 +824,7 @@ namespace A
 					// continue. A warning goes to standard error.
 					Console.Error.WriteLine("warning : unidentified edge type " + info + " for " + edge);
 					if (info != null) {
-						info = new HIT.YGT(edge, info.O, info.D, info.V, info.P, info.R, info.L, info.J);
+						info = new HIT.YGT(edge, info.O, info.D, info.V, atSource ? port : info.P, info.R, atSource ? info.L : port, info.J);
 					} else if (ST != null && ST.K(edge) is WQT) {
 						info = new HIT.BGT(edge, (WQT)ST.K(edge), atSource ? port : null, (WET)null, atSource ? null : port, (WET)null);
 					} else {
