@@ -141,9 +141,9 @@ namespace B
 
 		private void Throttle()
 		{
-			// With fading degree 0.9 this reads 0.1·D > W + D, which never holds for non-negative
-			// durations, so no sleep takes place.
-			if(fDurationSoFar*(1-myFadingDegree) > fWaitedDuration+fDurationSoFar)
+			// With fading degree 0.9 this reads 0.1·D > 0.9·W: it sleeps while the run takes more
+			// than 90% of the time.
+			if(fDurationSoFar*(1-myFadingDegree) > fWaitedDuration*myFadingDegree)
 			{
 				long vSleepStart=wF.h();
 				try
