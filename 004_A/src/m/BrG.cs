@@ -111,7 +111,7 @@ namespace M
       {
          // Sleeps 50 ms when time spent working is too large for workRatio. A failed sleep aborts
          // the algorithm.
-         if ( runningTime * ( 1 - workRatio ) > sleepTime + runningTime )
+         if ( runningTime * ( 1 - workRatio ) > sleepTime * workRatio )
          {
             long start = re.W();
             try
