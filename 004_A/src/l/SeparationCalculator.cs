@@ -321,10 +321,10 @@ namespace l
 					double position = RowPosition(row);
 					lines.Add(new nw(new ni(left, position), new ni(right, position)));
 				}
-				if (predecessorCount == 0)
+				if (predecessorCount == 0 && firstSuccessorRow - lastPredecessorRow > 2)
 				{
 					// With only successors the last free row is dropped, so the lines stop one row
-					// above the first successor row.
+					// above the first successor row, unless it is the only free row.
 					lines.h();
 				}
 				return lines;
