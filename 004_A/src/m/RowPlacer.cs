@@ -299,8 +299,8 @@ namespace M
           double y = re.U((IConvertible) rowCenters.B(row));
           lines.Add(new BW(new BS(left, y), new BS(right, y)));
         }
-        // Without placed successors the first line is dropped.
-        if (successorCount == 0)
+        // Without placed successors the first line is dropped, unless it is the only one.
+        if (successorCount == 0 && minRow - maxRow > 2)
           lines.P();
       }
       else
