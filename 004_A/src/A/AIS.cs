@@ -360,10 +360,9 @@ namespace A
 				}
 				double innerWidth = width - 2 * margin;
 				double innerHeight = height - 2 * margin;
-				// Both offsets subtract QE(). For a node whose QE() is zero, this is its offset
-				// from the rectangle centre.
-				double dx = position.Z() - centerX - node.QE();
-				double dy = position.Q() - centerY - node.QE();
+				// The node's offset from the rectangle centre.
+				double dx = position.Z() - centerX;
+				double dy = position.Q() - centerY;
 				// A node outside the rectangle gets no push, because J() clears the force.
 				if (Math.Abs(dx) > width / 2 || Math.Abs(dy) > height / 2)
 				{
