@@ -454,8 +454,8 @@ namespace E {
 				// an inner width of 80.
 				double innerWidth=width-2d*strength;
 				double innerHeight=height-2d*strength;
-				double dx=center.ex()-centerX-node.ia();
-				double dy=center.ez()-centerY-node.ia();
+				double dx=center.ex()-centerX;
+				double dy=center.ez()-centerY;
 				// Nodes outside the field get a reset result.
 				if(HNu.pRD.J(dx,'Ø',186) > width/2d || HNu.pRD.J(dy,'Ž',287) > height/2d) {
 					result.Fk();
