@@ -182,8 +182,8 @@ namespace k
                 // width of 200 with a radius of 50 gives an inner width of 100.
                 double innerWidth = width - 2 * radius;
                 double innerHeight = height - 2 * radius;
-                double dx = position.ex() - centerX - node.ia();
-                double dy = position.ez() - centerY - node.ia();
+                double dx = position.ex() - centerX;
+                double dy = position.ez() - centerY;
                 // Nodes outside the rectangle get their force reset and returned.
                 if (cjA.C(dx, 443, 405) > width / 2 ||
                     cjA.C(dy, 129, 175) > height / 2)
