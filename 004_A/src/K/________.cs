@@ -518,8 +518,8 @@ namespace K
 				{
 					double innerWidth = (double) (width - 2 * margin);
 					double innerHeight = (double) (height - 2 * margin);
-					double dx = (double) (position.ex() - centerX - node.ia());
-					double dy = (double) (position.ez() - centerY - node.ia());
+					double dx = (double) (position.ex() - centerX);
+					double dy = (double) (position.ez() - centerY);
 					if (eBh.x(dx, 920, 'ϔ') > width / 2)
 					{
 						result.MI();
