@@ -217,8 +217,7 @@ namespace K
             }
 
             /// <summary>
-            /// Pushes a node toward the border of the rectangle. Offsets from the centre are
-            /// reduced by the node's ia().
+            /// Pushes a node toward the border of the rectangle. Offsets are taken from the centre.
             /// </summary>
             public okg ww(okB node, okw context, okM result)
             {
@@ -230,8 +229,8 @@ namespace K
 
                 double innerWidth = width - 2 * margin;
                 double innerHeight = height - 2 * margin;
-                double dx = position.ex() - centerX - node.ia();
-                double dy = position.ez() - centerY - node.ia();
+                double dx = position.ex() - centerX;
+                double dy = position.ez() - centerY;
                 // Outside the outer rectangle, the result is cleared to zero.
                 if (dC.w(dx, 694, 701) > width / 2 || dC.w(dy, 697, 690) > height / 2)
                 {
