@@ -440,9 +440,9 @@ namespace O
 				// flat.
 				double innerWidth = width - 2.0 * radius;
 				double innerHeight = height - 2.0 * radius;
-				double dx = location.gh() - centerX - item.gz();
-				double dy = location.gi() - centerY - item.gz();
-				// Items whose adjusted offset from the centre falls outside the box are reset and
+				double dx = location.gh() - centerX;
+				double dy = location.gi() - centerY;
+				// Items whose offset from the centre falls outside the box are reset and
 				// get no cost.
 				if (WA.G(dx, 81, 92) > width / 2.0 || WA.G(dy, 442, 439) > height / 2.0)
 				{
