@@ -243,8 +243,8 @@ namespace S {
                 }
                 double innerWidth = width - 2 * margin;
                 double innerHeight = height - 2 * margin;
-                double dx = position.ex() - centerX - nodeData.ia();
-                double dy = position.ez() - centerY - nodeData.ia();
+                double dx = position.ex() - centerX;
+                double dy = position.ez() - centerY;
                 if (DLP.NXB.b(dx, 402, 413) > width / 2) {
                     result.ei();
                     return result;
