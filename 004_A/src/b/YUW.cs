@@ -210,8 +210,8 @@ namespace b
 				double height = boxHeight - (2*radius);
 
 				// Only the x and y components are used; the z component of the force is always 0.
-				double dx = nodeCenter.ex() - centerX - param0.ia();
-				double dy = nodeCenter.ez() - centerY - param0.ia();
+				double dx = nodeCenter.ex() - centerX;
+				double dy = nodeCenter.ez() - centerY;
 
 				// Nodes outside the box get no force at all, so this force never pulls a node back
 				// in.
