@@ -151,8 +151,8 @@ namespace d
 				}
 				double innerWidth = width - 2 * margin;
 				double innerHeight = height - 2 * margin;
-				double dx = position.ex() - centerX - node.ia();
-				double dy = position.ez() - centerY - node.ia();
+				double dx = position.ex() - centerX;
+				double dy = position.ez() - centerY;
 				// A node outside the full rectangle gets a cleared result.
 				if (Vg.GL.R(dx, 805, 797) > width / 2 || Vg.GL.R(dy, 453, 509) > height / 2)
 				{
