@@ -285,9 +285,9 @@ namespace i {
 				}
 				double innerWidth = width - 2 * buffer;
 				double innerHeight = height - 2 * buffer;
-				// Offsets are measured from the center and reduced by the node's ia() value.
-				double dx = pos.ex() - centerX - node.ia();
-				double dy = pos.ez() - centerY - node.ia();
+				// Offsets are measured from the center.
+				double dx = pos.ex() - centerX;
+				double dy = pos.ez() - centerY;
 				// Nodes outside the whole box are not affected and get an empty vector.
 				if (Lwc.Y(dx, 816, 866) > width/2) {
 					vec.QT();
