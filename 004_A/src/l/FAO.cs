@@ -171,8 +171,8 @@ namespace l
 				}
 				double innerWidth = width - 2 * margin;
 				double innerHeight = height - 2 * margin;
-				double dx = position.ex() - centerX - info.ia();
-				double dy = position.ez() - centerY - info.ia();
+				double dx = position.ex() - centerX;
+				double dy = position.ez() - centerY;
 				// A node beyond the outer half size gets a zero force.
 				if (FYd.Q(dx, 340, 'ĭ') > width / 2 || FYd.Q(dy, 365, 'Ĕ') > height / 2)
 				{
