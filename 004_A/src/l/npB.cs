@@ -339,8 +339,8 @@ namespace l
 				}
 				double innerWidth = this.width - 2 * this.radius;
 				double innerHeight = this.height - 2 * this.radius;
-				double dx = location.ex() - this.centerX - node.ia();
-				double dy = location.ez() - this.centerY - node.ia();
+				double dx = location.ex() - this.centerX;
+				double dy = location.ez() - this.centerY;
 				// Positions farther than half the box size from the center are outside and yield a
 				// cleared result.
 				if (nfX.ATh.E(dx, '̀', 791) > this.width / 2)
