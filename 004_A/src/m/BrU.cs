@@ -339,10 +339,9 @@ namespace M {
             double innerWidth = width - 2*repelWidth;
             double innerHeight = height - 2*repelWidth;
         
-            // m.ia() is subtracted from both axes, so the position is relative to the center and
-            // shifted by that amount.
-            double dx = k.ex() - centerX - m.ia();
-            double dy = k.ez() - centerY - m.ia();
+            // The position relative to the center.
+            double dx = k.ex() - centerX;
+            double dy = k.ez() - centerY;
             
             // A point outside the whole rectangle gets no force.
             if (Math.Abs(dx) > width/2 || Math.Abs(dy) > height/2) {
