@@ -292,8 +292,8 @@ namespace m {
                 }
                 double shell_width = this.width - 2 * this.margin;
                 double shell_height = this.height - 2 * this.margin;
-                double distx = position.ex() - this.centerX - f.ia();
-                double disty = position.ez() - this.centerY - f.ia();
+                double distx = position.ex() - this.centerX;
+                double disty = position.ez() - this.centerY;
                 if (iB.Wj.W(distx, '\u00A3', 202) > this.width / 2 || iB.Wj.W(disty, 'a', 8) > this.height / 2) {
                     h.RK();
                     return h;
