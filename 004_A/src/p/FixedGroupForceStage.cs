@@ -313,8 +313,8 @@ namespace p {
 
                 double innerWidth = this.width - 2d * this.margin;
                 double innerHeight = this.height - 2d * this.margin;
-                double dx = position.ex() - this.centerX - nodeInfo.ia();
-                double dy = position.ez() - this.centerY - nodeInfo.ia();
+                double dx = position.ex() - this.centerX;
+                double dy = position.ez() - this.centerY;
 
                 if (nh.N(dx, 366, 292) > this.width / 2d || nh.N(dy, 710, 652) > this.height / 2d) {
                     result.qH();
