@@ -282,10 +282,8 @@ internal sealed class LyL : LLx {
 			if (width > 0 && height > 0) {
 				double innerWidth = width - 2 * radius;
 				double innerHeight = height - 2 * radius;
-				// The label offset is subtracted so the distance is taken from the label position,
-				// not from the node.
-				double xDiff = graphInfo.ex() - centerX - aLabel.ia();
-				double yDiff = graphInfo.ez() - centerY - aLabel.ia();
+				double xDiff = graphInfo.ex() - centerX;
+				double yDiff = graphInfo.ez() - centerY;
 				if (vE.oU.K(xDiff , 'ě' , 350) > width / 2 || vE.oU.K(yDiff , '\u001F' , 90) > height / 2) {
 					//outside of the template, nothing to do
 					result.Gv();
