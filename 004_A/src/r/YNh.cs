@@ -87,8 +87,8 @@ namespace r {
                 // margin 50 the inner half-width is 100.
                 double innerWidth = width - 2.0d * margin;
                 double innerHeight = height - 2.0d * margin;
-                double dx = position.ex() - centerX - node.ia();
-                double dy = position.ez() - centerY - node.ia();
+                double dx = position.ex() - centerX;
+                double dy = position.ez() - centerY;
                 // A node outside the full box is cleared, not pulled back.
                 if (Rq.J(dx, 576, 593) > width / 2.0d || Rq.J(dy, 1005, 1020) > height / 2.0d) {
                     result.hJ();
