@@ -382,11 +382,9 @@ namespace t
                 // zero-strength offset.
                 double innerWidth = this.width - 2 * this.radius;
                 double innerHeight = this.height - 2 * this.radius;
-                // The offset is taken from the box center after subtracting node.ia() on both
-                // axes, so the test is made against that shifted point rather than the raw
-                // position.
-                double dx = position.ex() - this.centerX - node.ia();
-                double dy = position.ez() - this.centerY - node.ia();
+                // The offset is taken from the box center.
+                double dx = position.ex() - this.centerX;
+                double dy = position.ez() - this.centerY;
                 // Points beyond the half-width or half-height are outside the whole shape and get
                 // a cleared result.
                 if (FQt.i(dx, 203, 228) > this.width / 2 || FQt.i(dy, 897, 942) > this.height / 2)
