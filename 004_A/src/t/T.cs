@@ -732,8 +732,8 @@ namespace T
                 }
                 double innerWidth = this.width - (2.0*this.margin);
                 double innerHeight = this.height - (2.0*this.margin);
-                double dx = (position.ex() - this.centerX) - layout.ia();
-                double dy = (position.ez() - this.centerY) - layout.ia();
+                double dx = (position.ex() - this.centerX);
+                double dy = (position.ez() - this.centerY);
                 if (Yts.U(dx, 891, '͔') > (this.width/2.0) || Yts.U(dy, 657, 'ʾ') > (this.height/2.0))
                 {
                     result.JK();
