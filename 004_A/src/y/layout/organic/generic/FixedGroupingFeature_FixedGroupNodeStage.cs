@@ -177,10 +177,8 @@ namespace y.layout.organic.generic {
                 }
                 double innerWidth = width - 2d * margin;
                 double innerHeight = height - 2d * margin;
-                // Both offsets subtract the node's radius value, so dx and dy are not symmetric
-                // about the node centre.
-                double dx = position.ex() - centerX - node.ia();
-                double dy = position.ez() - centerY - node.ia();
+                double dx = position.ex() - centerX;
+                double dy = position.ez() - centerY;
                 if (Math.Abs(dx) > width / 2d) {
                     result.XV();
                     return result;
