@@ -321,9 +321,9 @@ namespace zaldaNia.Layout.LabelLayout
 
 				double innerWidth = width - 2d * margin;
 				double innerHeight = height - 2d * margin;
-				// The offset from the center is reduced by item.ia() on both axes.
-				double dx = position.ex() - centerX - item.ia();
-				double dy = position.ez() - centerY - item.ia();
+				// The offset from the center.
+				double dx = position.ex() - centerX;
+				double dy = position.ez() - centerY;
 				// Items outside the full rectangle are rejected with gk.
 				if (Bz.V(dx, 725, 645) > width / 2d || Bz.V(dy, 838, 790) > height / 2d)
 				{
