@@ -49,6 +49,13 @@ namespace K
                 }
             }
 
+            public bool X
+            {
+                get {
+                    return HasNext;
+                }
+            }
+
             public object x()
             {
                 Nz edge = cursor.H;
@@ -81,6 +88,13 @@ namespace K
             {
                 get {
                     return cursor.U;
+                }
+            }
+
+            public bool X
+            {
+                get {
+                    return HasNext;
                 }
             }
 
