@@ -86,6 +86,13 @@ namespace K
                 }
             }
 
+            public bool X
+            {
+                get {
+                    return HasNext;
+                }
+            }
+
             public object x()
             {
                 return ordering.s[position++];
