@@ -652,6 +652,13 @@ namespace K
 					return current != null;
 				}
 			}
+			public bool X
+			{
+				get
+				{
+					return HasNext;
+				}
+			}
 			public object x()
 			{
 				object value = current.A;
