@@ -278,12 +278,11 @@ namespace A
 		
 		internal virtual int L(SGS other)
 		{
-			// Number of clockwise steps from this direction to other; equal directions give 2, not
-			// 0.
+			// Number of clockwise steps from this direction to other; equal directions give 0.
 			int s = other.index - index;
 			if (s == 4 || s == 0)
 			{
-				s = 2;
+				s = 0;
 			}
 			else if (s < 0)
 			{
