@@ -210,15 +210,15 @@ namespace O
 			return Symbols[index];
 		}
 		/// <summary>
-		/// Clockwise turns from this direction to other, 0 to 3, except that equal directions give
-		/// 2, e.g. 3 to 1 gives 2 and 1 to 0 gives 3.
+		/// Clockwise turns from this direction to other, 0 to 3, equal directions giving 0, e.g. 3
+		/// to 1 gives 2 and 1 to 0 gives 3.
 		/// </summary>
 		internal int lT(ADy other)
 		{
 			int turns = other.index - index;
 			if (turns == 4 || turns == 0)
 			{
-				turns = 2;
+				turns = 0;
 			}
 			else if (turns < 0)
 			{
