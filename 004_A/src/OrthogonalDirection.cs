@@ -306,10 +306,8 @@ internal class OrthogonalDirection {
 
 	internal virtual int CountTurnsTo(OrthogonalDirection other) {
 		var num = other.code - code;
-		// A difference of 0 counts as two turns, the same as an opposite direction, instead of
-		// zero.
 		if (num == 4 || num == 0) {
-			return 2;
+			return 0;
 		}
 
 		// A negative difference is taken modulo 4, so Left to Up gives -3 + 4 = 1.
