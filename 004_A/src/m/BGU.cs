@@ -260,13 +260,12 @@ namespace M {
 		}
 
 		/// <summary>
-		/// Gives the clockwise steps from this direction to other in 0..3, but equal directions
-		/// give 2, not 0.
+		/// Gives the clockwise steps from this direction to other in 0..3; equal directions give 0.
 		/// </summary>
 		internal int kI(BGU other) {
 			int difference = other.code - code;
 			if (difference == 4 || difference == 0) {
-				difference = 2;
+				difference = 0;
 			} else if (difference < 0) {
 				difference += 4;
 			}
