@@ -262,15 +262,15 @@ namespace p
       }
       
       /// <summary>
-      /// Clockwise turns from this to other, in 0..3, except that equal directions give 2; for
-      /// example up to left gives 3.
+      /// Clockwise turns from this to other, in 0..3, equal directions giving 0; for example up
+      /// to left gives 3.
       /// </summary>
       internal int Yg(Gkf other)
       {
          int difference = other.index - this.index;
          if(difference == 4 || difference == 0)
          {
-            difference = 2;
+            difference = 0;
          }
          else if(difference < 0)
          {
