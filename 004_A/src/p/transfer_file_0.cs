@@ -544,7 +544,7 @@ namespace p {
         internal int TurnsTo(Direction other) {
             int result = other.value - this.value;
             if (result == 4 || result == 0) {
-                result = 2;
+                result = 0;
             } else if (result < 0) {
                 result += 4;
             }
