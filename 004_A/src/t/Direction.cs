@@ -248,7 +248,7 @@ namespace T
 		}
 
 		/// <summary>
-		/// A difference of 0 counts as two turns rather than zero, so the same direction returns 2.
+		/// A difference of 0 counts as zero turns, so the same direction returns 0.
 		/// Example: Left(3) to Up(0) gives -3, then +4 = 1 turn.
 		/// </summary>
 		internal int ClockwiseTurns(Direction other)
@@ -256,7 +256,7 @@ namespace T
 			int turns = other.index - index;
 			if (turns == 4 || turns == 0)
 			{
-				turns = 2;
+				turns = 0;
 			}
 			else if (turns < 0)
 			{
