@@ -162,12 +162,11 @@ namespace zaldaNia.Layout.Orthogonal {
 		}
 
 		/// <summary>
-		/// A same-direction pair counts as 2 turns rather than 0; otherwise the result is the
-		/// clockwise turn count, e.g. Left to Up is 0-3+4 = 1.
+		/// The clockwise turn count, e.g. Left to Up is 0-3+4 = 1; a same-direction pair gives 0.
 		/// </summary>
 		internal int TurnsTo(Direction other) {
 			int turns = other.value - value;
-			if (turns == 4 || turns == 0) return 2;
+			if (turns == 4 || turns == 0) return 0;
 			if (turns < 0) turns += 4;
 			return turns;
 		}
