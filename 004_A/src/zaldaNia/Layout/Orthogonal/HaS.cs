@@ -205,11 +205,11 @@ namespace zaldaNia.Layout.Orthogonal
 
 		/// <summary>
 		/// Gives the number of clockwise steps from this direction to other, for example NORTH to
-		/// WEST is 3. An equal direction gives 2 rather than 0.
+		/// WEST is 3. An equal direction gives 0.
 		/// </summary>
 		internal int Jo(HaS other) {
 			int bar = other.code - code;
-			if (bar == 4 || bar == 0) bar = 2;
+			if (bar == 4 || bar == 0) bar = 0;
 			else if (bar < 0) bar += 4;
 			return bar;
 		}
