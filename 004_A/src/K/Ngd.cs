@@ -216,10 +216,13 @@ namespace K
 				kA placement = new kA();
 				placement.K = false;
 				placement.Q = m;
-				AW first = W.w();
-				double angle = Rt.B(graph.G(first), graph.D(first), 515, 599);
-				placement.s = angle;
-				placement.RN(W.U(), angle);
+				if (placed > 0)
+				{
+					AW first = W.w();
+					double angle = Rt.B(graph.G(first), graph.D(first), 515, 599);
+					placement.s = angle;
+					placement.RN(W.U(), angle);
+				}
 			}
 			// Both maps come from graph.wl() and are handed back once the method is done with
 			// them.
