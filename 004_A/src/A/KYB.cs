@@ -216,12 +216,15 @@ namespace A
 				EFC circle = new EFC();
 				circle.OJ = false;
 				circle.AJ = S;
-				DBC first = placedNodes.VB();
-				// The circle starts at the current angle of the first sorted node so the layout
-				// does not rotate.
-				double startAngle = System.Math.Atan2(graph.GY(first), graph.VM(first));
-				circle.HJ = startAngle;
-				circle.ZJ(placedNodes.XB(), startAngle);
+				if (assignedCount > 0)
+				{
+					DBC first = placedNodes.VB();
+					// The circle starts at the current angle of the first sorted node so the layout
+					// does not rotate.
+					double startAngle = System.Math.Atan2(graph.GY(first), graph.VM(first));
+					circle.HJ = startAngle;
+					circle.ZJ(placedNodes.XB(), startAngle);
+				}
 			}
 			// Both temporary maps are released after use.
 			graph.MM(positions);
