@@ -459,12 +459,15 @@ namespace A
 				BZE bze = new BZE();
 				bze.DO = false;
 				bze.QO = I;
-				KSE first = placedNodes.GS();
-				// The start angle is measured from the first node in angular order, so the pass
-				// over placedNodes begins where that node now lies.
-				double angle = Math.Atan2(graph.BN(first), graph.XC(first));
-				bze.VO = angle;
-				bze.YO(placedNodes.OS(), angle);
+				if (count > 0)
+				{
+					KSE first = placedNodes.GS();
+					// The start angle is measured from the first node in angular order, so the pass
+					// over placedNodes begins where that node now lies.
+					double angle = Math.Atan2(graph.BN(first), graph.XC(first));
+					bze.VO = angle;
+					bze.YO(placedNodes.OS(), angle);
+				}
 			}
 			// Both maps come from graph.XS() and are handed back through graph.EC once placement
 			// is done.
