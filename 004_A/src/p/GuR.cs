@@ -247,10 +247,13 @@ namespace p
 				tc arranger = new tc();
 				arranger.l = false;
 				arranger.v = this.N;
-				Wc first = this.cbe.G();
-				double startAngle = Gle.J(graph.t(first), graph.B(first), 'π', 968);
-				arranger.o = startAngle;
-				arranger.iX(this.cbe.s(), startAngle);
+				if (placed > 0)
+				{
+					Wc first = this.cbe.G();
+					double startAngle = Gle.J(graph.t(first), graph.B(first), 'π', 968);
+					arranger.o = startAngle;
+					arranger.iX(this.cbe.s(), startAngle);
+				}
 			}
 			// Both node maps were taken from the graph and are handed back here.
 			graph.Uj(positions);
