@@ -96,8 +96,7 @@ internal class RadialLayoutAlgorithm : ILayoutAlgorithm
   }
 
   /// <summary>
-  /// Scans every node, placed or not. A caller must skip the result if that node is already placed,
-  /// because this method does not consult the placed map.
+  /// Scans the nodes that the placed map does not mark as placed.
   /// </summary>
   private Node FindBestNode(YPoint position, LayoutGraph graph, Node[] nodes, INodeMap placedMap, double centerX, double centerY)
   {
@@ -111,7 +110,7 @@ internal class RadialLayoutAlgorithm : ILayoutAlgorithm
       // The angle is measured at the candidate, between the node and the circle center.
       double cosine = this.CosineOfAngle(position.X, position.Y, nodeCenterX, nodeCenterY, centerX, centerY);
       double distance = this.PenaltyForDistance(position.X, position.Y, nodeCenterX, nodeCenterY, cosine);
-      if (distance < num)
+      if (!placedMap.GetBool(node1) && distance < num)
       {
         num = distance;
         node = node1;
@@ -181,14 +180,13 @@ internal class RadialLayoutAlgorithm : ILayoutAlgorithm
     while (icursor.Ok)
     {
       fromGraph.Check();
-      // A candidate is used up even when its best node is already placed. Such a node is skipped
-      // and the candidate is not retried. Nodes that never win a candidate keep their old center.
+      // Each candidate takes the best node not yet placed. Nodes that never win a candidate keep
+      // their old center.
       if (num1 <= nodeArray.Length)
       {
         YPoint position = (YPoint) icursor.Current;
         Node node = this.FindBestNode(position, graph, nodeArray, nodeMap1, x, y);
-        // Only the first candidate that picks a node places it. Later candidates that pick the
-        // same node are ignored.
+        // A candidate places the node it picks; it picks none once no unplaced node is left.
         if (node != null && !nodeMap1.GetBool(node))
         {
           nodeMap2.Set(node, (object) position);

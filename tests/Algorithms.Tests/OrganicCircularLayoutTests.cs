@@ -350,6 +350,21 @@ namespace Algorithms.Tests
 			Assert.Contains(radii, r => r < radii.Max() / 2);
 		}
 
+		[Fact]
+		public void RadialPlacementGivesEveryNodeAPointWhenTwoNodesShareOneSpot()
+		{
+			// b and c stand on one spot, so b always ties with c and comes first
+			var graph = new DefaultLayoutGraph();
+			Node a = graph.CreateNode(), b = graph.CreateNode(), c = graph.CreateNode();
+			graph.SetCenter(b, 100, 0);
+			graph.SetCenter(c, 100, 0);
+			var placement = new RadialLayoutAlgorithm();
+
+			placement.ApplyLayout(graph);
+
+			Assert.Equal(3, placement.GetPlacedNodes().Count);
+		}
+
 		private sealed class FailingTask : IExecutable
 		{
 			public void Execute() { throw new InvalidOperationException("task failed"); }
