@@ -161,8 +161,9 @@ namespace l {
 			while (nodeCursor.r) {
 				DH node = nodeCursor.c;
 				nnU.AYY nb = (nnU.AYY)nodeDataMap.l(node);
+				bool created = nb == null;
 				// Nodes added after construction get their data lazily here; creating it places
-				// the node at the center of its layout.
+				// the node at the center of its layout, which already adds it to the position sums.
 				if (nb == null) {
 					nb = this.ey(node);
 					nodeDataMap.U(node, nb);
@@ -171,15 +172,17 @@ namespace l {
 				massSum += mass;
 				squaredMassSum += mass * mass;
 				nnT position = nb.h0();
-				positionSum.Un(position);
-				double x = position.ex();
-				// The squared sums are kept per axis, so each coordinate is squared and added on
-				// its own component.
-				squaredPositionSum.ey(squaredPositionSum.ex() + x * x);
-				double y = position.ez();
-				squaredPositionSum.e0(squaredPositionSum.ez() + y * y);
-				double z = position.e1();
-				squaredPositionSum.e2(squaredPositionSum.e1() + z * z);
+				if (!created) {
+					positionSum.Un(position);
+					double x = position.ex();
+					// The squared sums are kept per axis, so each coordinate is squared and added
+					// on its own component.
+					squaredPositionSum.ey(squaredPositionSum.ex() + x * x);
+					double y = position.ez();
+					squaredPositionSum.e0(squaredPositionSum.ez() + y * y);
+					double z = position.e1();
+					squaredPositionSum.e2(squaredPositionSum.e1() + z * z);
+				}
 				nodeCursor.e();
 			}
 			// Recomputes the mean mass from the fresh mass sum and node count.
