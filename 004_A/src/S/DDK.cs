@@ -111,6 +111,7 @@ namespace S{
       while(nodes.L){
         eP node=nodes.A;
         DDK.NXz particle=(DDK.NXz)nodeData.u(node);
+        bool created=particle==null;
         // A node added to the graph after construction gets a fresh particle here; its constructor
         // moves it to the node centre and already feeds the coordinate sums.
         if(particle==null){
@@ -123,13 +124,15 @@ namespace S{
         DDu position=particle.h0();
         // Coordinate sums are added component-wise; square sums are added per axis below, one axis
         // at a time.
-        coordinateSums.hp(position);
-        double x=position.ex();
-        squareSums.ey(squareSums.ex()+x*x);
-        double y=position.ez();
-        squareSums.e0(squareSums.ez()+y*y);
-        double z=position.e1();
-        squareSums.e2(squareSums.e1()+z*z);
+        if(!created){
+          coordinateSums.hp(position);
+          double x=position.ex();
+          squareSums.ey(squareSums.ex()+x*x);
+          double y=position.ez();
+          squareSums.e0(squareSums.ez()+y*y);
+          double z=position.e1();
+          squareSums.e2(squareSums.e1()+z*z);
+        }
         nodes.h();
       }
       // Must run after weightSum is final, because the average weight is derived from it.
