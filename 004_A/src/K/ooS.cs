@@ -373,6 +373,7 @@ namespace K
             cbs.e(ccd);
             cbs.b(true);
             cbs.c(int.MaxValue);
+            cbs.a(ccc);
             if (b)
                 cbs.d(200);
             else
