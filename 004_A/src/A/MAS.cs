@@ -154,7 +154,10 @@ namespace A
 			{
 				e = this.P(o);
 			}
-			// Unlike KE, there is no null check here, so a missing copy is passed to rt.P as null.
+			if (e == null)
+			{
+				return null;
+			}
 			return rt.P(e);
 		}
 
