@@ -91,6 +91,8 @@ internal class CopiedGraphMapper : ChangeRecorder
       edge = (zaldaNia.Algorithms.Edge) item;
     else
       edge = this.GetCopiedEdge(item);
+    if (edge == null)
+      return (OrganicLayoutState.EdgeData) null;
     return state.GetEdgeData(edge);
   }
 
