@@ -68,6 +68,9 @@ internal sealed class HSG : HHZ {
 		} else {
 			hZ = G(c);
 		}
+		if (hZ == null) {
+			return null;
+		}
 		return b.vg(hZ);
 	}
 }
