@@ -106,6 +106,10 @@ namespace k
 			{
 				edge = D(element);
 			}
+			if (edge == null)
+			{
+				return null;
+			}
 			return layout.Wv(edge);
 		}
 		public override cNk.LQi CK(cNk layout, object element)
