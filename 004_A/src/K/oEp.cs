@@ -123,7 +123,10 @@ namespace K
             {
                 original = n(edge);
             }
-
+            if (original == null)
+            {
+                return null;
+            }
             return layoutGraph.jw(original);
         }
 
