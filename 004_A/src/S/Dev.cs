@@ -103,6 +103,10 @@ namespace S
 			{
 				edge = H(element);
 			}
+			if (edge == null)
+			{
+				return null;
+			}
 			return data.Aj(edge);
 		}
 
