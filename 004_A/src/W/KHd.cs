@@ -86,6 +86,10 @@ namespace W
 			{
 				edge = y(item);
 			}
+			if (edge == null)
+			{
+				return null;
+			}
 			return graph.bO(edge);
 		}
 	}
