@@ -188,7 +188,10 @@ namespace B
 				vlNA = l(pItem);
 			}
 
-			// Unlike the node variant, a null mapped edge is passed on to the target unchanged.
+			if(vlNA == null)
+			{
+				return null;
+			}
 			return pTarget.IJ(vlNA);
 		}
 	}
