@@ -98,6 +98,10 @@ namespace b
 			{
 				edge = this.p(item);
 			}
+			if (edge == null)
+			{
+				return null;
+			}
 			return layout.kI(edge);
 		}
 		public override Ybk.FxP Rj(Ybk layout, object item)
