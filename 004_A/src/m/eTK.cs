@@ -81,6 +81,9 @@ namespace m {
 			} else {
 				edge2 = this.m(edge);
 			}
+			if (edge2 == null) {
+				return null;
+			}
 			return graph.aO(edge2);
 		}
 
@@ -91,7 +94,7 @@ namespace m {
 			} else {
 				node2 = this.IQ(node);
 			}
-			// Unlike the edge path, a node without a counterpart returns null rather than being
+			// As on the edge path, a node without a counterpart returns null rather than being
 			// passed on.
 			if (node2 == null) {
 				return null;
