@@ -104,6 +104,10 @@ namespace T
 			{
 				edge = V(c);
 			}
+			if (edge == null)
+			{
+				return null;
+			}
 			return b.vf(edge);
 		}
 
