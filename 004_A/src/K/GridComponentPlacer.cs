@@ -517,7 +517,7 @@ namespace k
             int horizontalCount = 0;
             int verticalCount = 0;
             Tk cursor = ((TS)lines).n();
-            while (cursor.A)
+            while (cursor.HasNext)
             {
                 MH line = (MH)cursor.A();
                 bool accepted;
