@@ -153,7 +153,7 @@ namespace k
 			if (X != null)
 			{
 				Tk c = X.n();
-				while (c.A)
+				while (c.HasNext)
 				{
 					cDU crossing = (cDU) c.A();
 					A.EW(((cDD)crossing).D());
