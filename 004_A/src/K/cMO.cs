@@ -71,7 +71,7 @@ namespace k
 				// An action that runs another action inside AQ cannot deadlock, because Monitor
 				// allows the same thread to take the lock again.
 				Tk iterator = ((TS)pendingActions).n();
-				while (iterator.A)
+				while (iterator.HasNext)
 				{
 					try
 					{
@@ -111,7 +111,7 @@ namespace k
 				if (!firstNodeValues.A)
 				{
 					Tk iterator = ((TS)firstNodeValues.vb()).n();
-					while (iterator.A)
+					while (iterator.HasNext)
 					{
 						wf entry = (wf)iterator.A();
 						cNk.LQi layout = CK(graph, (Mi)entry.U);
@@ -125,7 +125,7 @@ namespace k
 				if (!secondNodeValues.A)
 				{
 					Tk iterator = ((TS)secondNodeValues.vb()).n();
-					while (iterator.A)
+					while (iterator.HasNext)
 					{
 						wf entry = (wf)iterator.A();
 						cNk.LQi layout = CK(graph, (Mi)entry.U);
@@ -139,7 +139,7 @@ namespace k
 				if (!nodeXValues.A)
 				{
 					Tk iterator = ((TS)nodeXValues.vb()).n();
-					while (iterator.A)
+					while (iterator.HasNext)
 					{
 						wf entry = (wf)iterator.A();
 						cNk.LQi layout = CK(graph, (Mi)entry.U);
@@ -155,7 +155,7 @@ namespace k
 				if (!nodeLocations.A)
 				{
 					Tk iterator = ((TS)nodeLocations.vb()).n();
-					while (iterator.A)
+					while (iterator.HasNext)
 					{
 						wf entry = (wf)iterator.A();
 						cNk.LQi layout = CK(graph, (Mi)entry.U);
@@ -173,7 +173,7 @@ namespace k
 				if (!nodeYValues.A)
 				{
 					Tk iterator = ((TS)nodeYValues.vb()).n();
-					while (iterator.A)
+					while (iterator.HasNext)
 					{
 						wf entry = (wf)iterator.A();
 						cNk.LQi layout = CK(graph, (Mi)entry.U);
@@ -187,7 +187,7 @@ namespace k
 				if (!thirdNodeValues.A)
 				{
 					Tk iterator = ((TS)thirdNodeValues.vb()).n();
-					while (iterator.A)
+					while (iterator.HasNext)
 					{
 						wf entry = (wf)iterator.A();
 						cNk.LQi layout = CK(graph, (Mi)entry.U);
@@ -201,7 +201,7 @@ namespace k
 				if (!fourthNodeValues.A)
 				{
 					Tk iterator = ((TS)fourthNodeValues.vb()).n();
-					while (iterator.A)
+					while (iterator.HasNext)
 					{
 						wf entry = (wf)iterator.A();
 						cNk.LQi layout = CK(graph, (Mi)entry.U);
@@ -215,7 +215,7 @@ namespace k
 				if (!nodePoints.A)
 				{
 					Tk iterator = ((TS)nodePoints.vb()).n();
-					while (iterator.A)
+					while (iterator.HasNext)
 					{
 						wf entry = (wf)iterator.A();
 						cNk.LQi layout = CK(graph, (Mi)entry.U);
@@ -229,7 +229,7 @@ namespace k
 				if (!edgeValues.A)
 				{
 					Tk iterator = ((TS)edgeValues.vb()).n();
-					while (iterator.A)
+					while (iterator.HasNext)
 					{
 						wf entry = (wf)iterator.A();
 						cNk.LQO layout = Ch(graph, (MU)entry.U);
@@ -244,7 +244,7 @@ namespace k
 				if (!pendingNodes.O)
 				{
 					Tk iterator = ((TS)pendingNodes).n();
-					while (iterator.A)
+					while (iterator.HasNext)
 					{
 						Mi node = (Mi)iterator.A();
 						cNk.LQi layout = CK(graph, node);
