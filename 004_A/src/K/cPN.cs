@@ -28,7 +28,7 @@ namespace k
 		internal virtual cTc ho(cNO context)
 		{
 			Tk cursor = ((TS)context.ab()).n();
-			while (cursor.A)
+			while (cursor.HasNext)
 			{
 				cNi item = (cNi)cursor.A();
 				if (!(item is cTc))
