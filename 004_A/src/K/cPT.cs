@@ -52,7 +52,7 @@ namespace k
 					cursor = H.no();
 					layout = H;
 				}
-				while (cursor.A)
+				while (cursor.HasNext)
 				{
 					object node = cursor.A();
 					cNl info = g.a(node);
@@ -148,7 +148,7 @@ namespace k
 					cursor = H.no();
 					layout = H;
 				}
-				while (cursor.A)
+				while (cursor.HasNext)
 				{
 					object node = cursor.A();
 					cNl info = g.a(node);
