@@ -784,7 +784,7 @@ namespace k
             {
                 MM.Ai b = new MM.Ai(double.MaxValue, double.MaxValue, 0, 0);
                 Tk iterator = ((TS)a).n();
-                while (iterator.A)
+                while (iterator.HasNext)
                 {
                     ckx c = (ckx) iterator.A();
                     double n = c.CR();
