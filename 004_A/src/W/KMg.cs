@@ -50,7 +50,7 @@ namespace W
 		public void V()
 		{
 			cursor.V();
-			// valid is refreshed after each move; k and T move without updating it.
+			// valid is refreshed after each move.
 			valid = cursor.W;
 		}
 		public void i()
@@ -61,10 +61,12 @@ namespace W
 		public void k()
 		{
 			cursor.k();
+			valid = cursor.W;
 		}
 		public void T()
 		{
 			cursor.T();
+			valid = cursor.W;
 		}
 		public System.Object Current
 		{
