@@ -78,11 +78,13 @@ namespace d
 		public void ii()
 		{
 			cursor.ii();
+			valid = cursor.D;
 		}
 
 		public void iT()
 		{
 			cursor.iT();
+			valid = cursor.D;
 		}
 
 		public object Current
