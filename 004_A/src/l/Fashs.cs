@@ -168,11 +168,13 @@ namespace   l
       public void Q()
       {
          cursor.Q();
+         valid = cursor.r;
       }
 
       public void T()
       {
          ((ng)cursor).T();
+         valid = cursor.r;
       }
 
       /// <summary>
