@@ -101,9 +101,8 @@ namespace n
 		/// </summary>
 		public void n()
 		{
-			// Validity is not updated here, so Ok may still report the state from before the
-			// reset.
 			cursor.n();
+			valid = cursor.g;
 		}
 
 
@@ -113,6 +112,7 @@ namespace n
 		public void k()
 		{
 			cursor.k();
+			valid = cursor.g;
 		}
 
 
