@@ -154,7 +154,7 @@ namespace p
 {
 	/// <summary>
 	/// Cursor that yields consecutive pairs from the wrapped cursor. Validity is cached in e and
-	/// updated only by s() and h().
+	/// updated after every move.
 	/// </summary>
 	internal sealed class LSQ:LiL
 	{
@@ -212,10 +212,12 @@ namespace p
 		public void t()
 		{
 			R.t();
+			e=R.u;
 		}
 		public void nK()
 		{
 			R.nK();
+			e=R.u;
 		}
 		public object Current
 		{
