@@ -451,8 +451,8 @@ namespace W {
 					}
 					edges.V();
 				}
-				// Rotation happens only when both direction components are nonzero.
-				if (directionX != 0d && directionY != 0d) {
+				// Rotation is skipped only when both direction components are zero.
+				if (directionX != 0d || directionY != 0d) {
 					double length = Convert.ToDouble(Math.Sqrt(directionX * directionX + directionY * directionY));
 					directionX /= length;
 					directionY /= length;
