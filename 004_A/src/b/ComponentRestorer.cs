@@ -77,9 +77,8 @@ namespace b
                     }
                     edges.G();
                 }
-                // Rotation happens only when both sums are nonzero. A direction exactly along an
-                // axis, such as (1, 0), leaves the component unrotated.
-                if (directionX != 0d && directionY != 0d)
+                // Only a zero direction leaves the component unrotated.
+                if (directionX != 0d || directionY != 0d)
                 {
                     double length = YkR.FDY.h(directionX * directionX + directionY * directionY, 350, 333);
                     directionX /= length;
