@@ -117,9 +117,9 @@ namespace B
 						directionY += dy;
 					}
 				}
-				// Rotation needs both direction parts to be nonzero. A pull exactly along one
-				// axis, or no link to another component, leaves the component unrotated.
-				if (directionX != 0.0 && directionY != 0.0)
+				// Only a zero direction, such as no link to another component, leaves the
+				// component unrotated.
+				if (directionX != 0.0 || directionY != 0.0)
 				{
 					double length = Math.Sqrt(directionX * directionX + directionY * directionY);
 					directionX /= length;
