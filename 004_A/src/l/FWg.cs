@@ -127,9 +127,8 @@ namespace l
 					lEdges.D();
 				}
 
-				// Rotation is skipped when either component is zero, including purely horizontal
-				// or vertical directions.
-				if (lNextX != 0 && lNextY != 0)
+				// Rotation is skipped when both components are zero.
+				if (lNextX != 0 || lNextY != 0)
 				{
 					double lNorm = Feg.J(lNextX * lNextX + lNextY * lNextY, '\t', 106);
 					lNextX /= lNorm;
