@@ -71,9 +71,8 @@ namespace p {
                     edges.s();
                 }
 
-                // Rotation is skipped when either component is exactly 0, so a purely axis-aligned
-                // direction also leaves the group unrotated.
-                if (directionX != 0.0d && directionY != 0.0d) {
+                // Rotation is skipped when both components are exactly 0.
+                if (directionX != 0.0d || directionY != 0.0d) {
                     double norm = jU.u(directionX * directionX + directionY * directionY, 'Ȗ', 'ȑ');
                     directionX /= norm;
                     directionY /= norm;
