@@ -77,8 +77,8 @@ namespace t
                         }
                         octedges.l();
                     }
-                    // If either summed component is exactly 0, the rotation is skipped.
-                    if (sumAngleX != 0 && sumAngleY != 0)
+                    // If both summed components are exactly 0, the rotation is skipped.
+                    if (sumAngleX != 0 || sumAngleY != 0)
                     {
                         double slen = Ft.b(sumAngleX * sumAngleX + sumAngleY * sumAngleY, 767, 745);
                         sumAngleX /= slen;
