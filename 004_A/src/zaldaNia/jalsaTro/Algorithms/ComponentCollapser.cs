@@ -138,9 +138,8 @@ namespace zaldaNia.jalsaTro.Algorithms
 					directionX += offsetX;
 					directionY += offsetY;
 				}
-				// Rotation happens only when both direction parts are nonzero, so a purely
-				// horizontal or vertical pull leaves the component unrotated.
-				if(directionX != 0d && directionY != 0d)
+				// Only a zero direction leaves the component unrotated.
+				if(directionX != 0d || directionY != 0d)
 				{
 					double length = Math.Sqrt(directionX * directionX + directionY * directionY);
 					directionX /= length;
