@@ -102,7 +102,7 @@ namespace zaldaNia.jalsaTro.Algorithms.Layout
                     dirX += ex;
                     dirY += ey;
                 }
-                if (dirX != 0d && dirY != 0d) {
+                if (dirX != 0d || dirY != 0d) {
                     double length = Math.Sqrt(dirX * dirX + dirY * dirY);
                     // After normalising, dirX and dirY act as the cosine and sine of the turn
                     // angle.
