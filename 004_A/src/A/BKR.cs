@@ -1070,9 +1070,7 @@ namespace A {
 	  edgeAngles.Q(edge, edgeAngle);
 	}
 
-	// Both sums must be nonzero here, unlike the edge-angle test above, so a child whose attached
-	// nodes give a zero x or y sum keeps its previous circle angle.
-	if (childX != 0 && childY != 0) {
+	if (childX != 0 || childY != 0) {
 	  double childAngle = FY.V(System.Math.Atan2(childY, childX));
 	  if (childAngle < 0) {
 	    childAngle += 360.0;
