@@ -1245,9 +1245,7 @@ namespace A
 					edgeAngles.J(edge, edgeAngle);
 				}
 
-				// The child angle is set only when both sums are non-zero, unlike the edge angle
-				// above, which needs just one of them to be non-zero.
-				if (childX != 0 && childY != 0)
+				if (childX != 0 || childY != 0)
 				{
 					double childAngle = TT.H(System.Math.Atan2(childY, childX));
 					if (childAngle < 0)
