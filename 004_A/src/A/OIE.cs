@@ -1327,8 +1327,8 @@ namespace A
 					edgeAngles.O(edge, angle);
 				}
 				
-				// A child angle is only recorded when both sums are non-zero.
-				if (childSumX != 0d && childSumY != 0d)
+				// A child angle is only recorded when a sum is non-zero.
+				if (childSumX != 0d || childSumY != 0d)
 				{
 					double childAngle = MU.V(System.Math.Atan2(childSumY, childSumX));
 					if (childAngle < 0d)
