@@ -1205,8 +1205,7 @@ namespace zaldaNia.Layout.Circular
 					}
 					outAngleMap.SetDouble(edge, outAngle);
 				}
-				// Needs both sums to be nonzero, unlike the out-angle check above.
-				if (otherX != 0d && otherY != 0d) {
+				if (otherX != 0d || otherY != 0d) {
 					double inAngle = Geom.ToDegrees(Math.Atan2(otherY, otherX));
 					if (inAngle < 0d) {
 						inAngle += 360d;
