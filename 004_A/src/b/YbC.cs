@@ -601,8 +601,9 @@ namespace b
 
 			public void R()
 			{
-				// Removes the item last returned by M, the one just before the cursor.
-				this.list.Remove(this.list.GetPrevious(this.current));
+				// Removes the item last returned by M: the one just before the cursor, or the last
+				// item once the cursor is past the end.
+				this.list.Remove(this.current != null ? this.list.GetPrevious(this.current) : this.list.Last());
 			}
 
 			private YbC.Node current;
