@@ -676,8 +676,9 @@ namespace p
 
 			public void q()
 			{
-				// Removes the cell just before current, which is the one the last m() returned.
-				this.list.WJ(this.list.WN(this.current));
+				// Removes the cell the last m() returned: the one just before current, or the last cell
+				// once current is null.
+				this.list.WJ(this.current != null ? this.list.WN(this.current) : this.list.x());
 			}
 		}
 	}
