@@ -201,6 +201,7 @@ namespace S
                 return;
             }
             nodes = kx.ph();
+            int originalEdgeLength = desiredEdgeLength;
             // Each node adds a quarter of its J plus Y sizes, so for sizes 30 and 10 it adds 10.
             // The desired length is raised by twice the average and lowered again after the
             // layout.
@@ -318,7 +319,7 @@ namespace S
             // the caller set.
             if (considerNodeSizes)
             {
-                desiredEdgeLength = (int)(desiredEdgeLength - 2.0 * averageNodeSize);
+                desiredEdgeLength = originalEdgeLength;
             }
             for (int l = nodeCount - 1; l >= 0; l--)
             {
