@@ -141,6 +141,7 @@ namespace m {
                 return;
             }
             this.nodes = graph.Vk();
+            int originalEdgeLength = this.preferredEdgeLength;
             if (this.nodeSizeAware) {
                 this.averageNodeSize = 0.0;
                 int i = this.nodes.Length - 1;
@@ -239,7 +240,7 @@ namespace m {
                 level--;
             }
             if (this.nodeSizeAware) {
-                this.preferredEdgeLength = (int) ((double) this.preferredEdgeLength - 2.0 * this.averageNodeSize);
+                this.preferredEdgeLength = originalEdgeLength;
             }
             int n = this.nodeCount - 1;
             while (n >= 0) {
