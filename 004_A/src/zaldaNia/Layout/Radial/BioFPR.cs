@@ -214,6 +214,7 @@ namespace zaldaNia.Layout.Radial
             }
 
             nodes = graph.getNodeArray();
+            int originalEdgeLength = preferredEdgeLength;
             if (considerNodeSizes)
             {
                 averageNodeSize = 0d;
@@ -335,7 +336,7 @@ namespace zaldaNia.Layout.Radial
             // after the layout as before.
             if (considerNodeSizes)
             {
-                preferredEdgeLength = (int)(preferredEdgeLength - 2d * averageNodeSize);
+                preferredEdgeLength = originalEdgeLength;
             }
             // centerX and centerY are indexed by UniqueIDKey while nodes is indexed by array
             // position; writing back this way requires the two to match.
