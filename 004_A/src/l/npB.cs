@@ -79,9 +79,14 @@ namespace l
 					nnR outerStage = new nnR(new AOS(graph.G(node) - cornerRadius, graph.Y(node) - cornerRadius, graph.I(node) + 2.0 * cornerRadius, graph.t(node) + 2.0 * cornerRadius, cornerRadius), nnR.D, 0.0, 1.0);
 					outerStage.a(nnR.A);
 					outerStage.b(10.0);
-					// Only groups directly below the root add their outer stage to the set used
+					// Only groups with no active ancestor add their outer stage to the set used
 					// for top-level nodes.
-					if (hierarchy.G(node) == hierarchy.G)
+					DH outerParent = hierarchy.G(node);
+					while (outerParent != hierarchy.G && !activeGroups.K(outerParent))
+					{
+						outerParent = hierarchy.G(outerParent);
+					}
+					if (outerParent == hierarchy.G)
 					{
 						topLevelStages.Add(outerStage);
 					}
