@@ -120,9 +120,13 @@ namespace M {
           graph.Y(node) + 2*repelWidth, graph.K(node) + 2*repelWidth, repelWidth), Bap.D, 0, 1);
         outer.a(Bap.I);
         outer.b(10);
-        // Only the repulsion of top-level fixed groups is shared by nodes that have no fixed
-        // ancestor.
-        if (grouping.L(node) == grouping.k) {
+        // Only the repulsion of fixed groups with no fixed ancestor is shared by nodes that have
+        // no fixed ancestor.
+        rF outerParent = grouping.L(node);
+        while (outerParent != grouping.k && !fixedGroups.z(outerParent)) {
+          outerParent = grouping.L(outerParent);
+        }
+        if (outerParent == grouping.k) {
           topLevelRepulsion.Add(outer);
         }
         groupRepulsion.E(node, outer);
