@@ -76,9 +76,14 @@ namespace t
                 FFN outerShape = new FFN(new Fld.GFm(graph.N(node) - radius, graph.m(node) - radius, graph.YY(node) + 2 * radius, graph.YA(node) + 2 * radius, radius), FFN.bui, 0d, 1d);
                 outerShape.a(FFN.V);
                 outerShape.b(10);
-                // Only groups directly under the hierarchy root add their outer shape to the root
-                // list; nested ones are added to their nearest group ancestor's inner list below.
-                if (hierarchy.V(node) == hierarchy.o)
+                // Only groups with no group ancestor add their outer shape to the root list;
+                // nested ones are added to their nearest group ancestor's inner list below.
+                rB outerParent = hierarchy.V(node);
+                while (outerParent != hierarchy.o && !groupNodes.p(outerParent))
+                {
+                    outerParent = hierarchy.V(outerParent);
+                }
+                if (outerParent == hierarchy.o)
                 {
                     rootShapes.Add(outerShape);
                 }
