@@ -82,9 +82,13 @@ namespace p {
                 outerForce.a(GQe.S);
                 outerForce.b(10d);
 
-                // Outer forces of top-level fixed groups go into one shared list for nodes that
-                // have no fixed ancestor.
-                if (hierarchy.G(node) == hierarchy.N) {
+                // Outer forces of fixed groups with no fixed ancestor go into one shared list for
+                // nodes that have no fixed ancestor.
+                Wc outerParent = hierarchy.G(node);
+                while (outerParent != hierarchy.N && !fixedGroups.z(outerParent)) {
+                    outerParent = hierarchy.G(outerParent);
+                }
+                if (outerParent == hierarchy.N) {
                     topLevelForces.Add(outerForce);
                 } 
 
