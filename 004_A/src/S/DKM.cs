@@ -62,9 +62,13 @@ namespace S {
                 DDf border = new DDf(new NFP(graph.g(node) - margin, graph.M(node) - margin, graph.J(node) + 2d * margin, graph.Y(node) + 2d * margin, margin), DDf.E, 0d, 1d);
                 border.a(DDf.x);
                 border.b(10d);
-                // Only borders of top-level fixed groups go into the shared list used for nodes
-                // outside every fixed group.
-                if (grouping.K(node) == grouping.o) {
+                // Only borders of fixed groups with no fixed ancestor go into the shared list used
+                // for nodes outside every fixed group.
+                eP outerParent = grouping.K(node);
+                while (outerParent != grouping.o && !fixedGroups.q(outerParent)) {
+                    outerParent = grouping.K(outerParent);
+                }
+                if (outerParent == grouping.o) {
                     topLevelBorders.Add(border);
                 }
                 groupBorders.h(node, border);
