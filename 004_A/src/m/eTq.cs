@@ -67,10 +67,14 @@ namespace m {
                     eez borderForce = new eez(new RGx(graph.wy(group) - margin, graph.ww(group) - margin, graph.wd(group) + 2 * margin, graph.wu(group) + 2 * margin, margin), eez.Y, 0d, 1d);
                     borderForce.a(eez.I);
                     borderForce.b(10d);
-                    // Only border forces of top-level fixed groups go into the list shared by
-                    // ungrouped nodes. A nested group's border force is added to its nearest fixed
-                    // ancestor's list in the next pass.
-                    if (grouping.p(group) == grouping.J) {
+                    // Only border forces of fixed groups with no fixed ancestor go into the list
+                    // shared by ungrouped nodes. A nested group's border force is added to its
+                    // nearest fixed ancestor's list in the next pass.
+                    WC outerParent = grouping.p(group);
+                    while (outerParent != grouping.J && !fixedGroups.O(outerParent)) {
+                        outerParent = grouping.p(outerParent);
+                    }
+                    if (outerParent == grouping.J) {
                         topLevelForces.Add(borderForce);
                     }
                     borderForces.U(group, borderForce);
