@@ -87,9 +87,13 @@ namespace zaldaNia.Layout.LabelLayout
 					graph.A(group) + 2d * margin, graph.m(group) + 2d * margin, margin), AAW.E, 0d, 1d);
 				boundaryHandler.a(AAW.R);
 				boundaryHandler.b(10d);
-				// Only boundaries of groups without a parent go into the shared top-level list;
-				// nested ones are added to their nearest selected ancestor in the next pass.
-				if (groupings.V(group) == groupings.N)
+				// Only boundaries of groups without a selected ancestor go into the shared
+				// top-level list; nested ones are added to their nearest selected ancestor in the
+				// next pass.
+				YG outerParent = groupings.V(group);
+				while (outerParent != groupings.N && !groupSelection.Z(outerParent))
+					outerParent = groupings.V(outerParent);
+				if (outerParent == groupings.N)
 				{
 					topLevelHandlers.Add(boundaryHandler);
 				}
