@@ -108,7 +108,7 @@ namespace K {
 			/// throws.
 			/// </summary>
 			public void Rp(Nz[] nT, Nz nU) {
-				n.Q(nU, nT[0]);
+				n.Q(nU, n.Q(nT[0]));
 			}
 			public void sI(Nz nT, NHW[] nU, NHW[] nV) {
 			}
@@ -130,7 +130,7 @@ namespace K {
 				}
 			}
 			public void Rp(Nz[] nT, Nz nU) {
-				E.Q(nU, nT[0]);
+				E.Q(nU, E.Q(nT[0]));
 			}
 			public void sI(Nz nT, NHW[] nU, NHW[] nV) {
 			}
