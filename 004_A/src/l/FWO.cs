@@ -129,8 +129,8 @@ namespace l
 
             public void eI(Fz[] parts, Fz merged)
             {
-                // Stores the first part edge object, not its value, under the merged edge.
-                this.R.S(merged, parts[0]);
+                // Stores the first part's value under the merged edge.
+                this.R.S(merged, this.R.U(parts[0]));
             }
 
             public void YM(Fz edge, FWd[] oldFaces, FWd[] newFaces)
@@ -160,7 +160,7 @@ namespace l
 
             public void eI(Fz[] parts, Fz merged)
             {
-                this.u.S(merged, parts[0]);
+                this.u.S(merged, this.u.U(parts[0]));
             }
 
             public void YM(Fz edge, FWd[] oldFaces, FWd[] newFaces)
