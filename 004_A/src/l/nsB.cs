@@ -188,7 +188,7 @@ namespace l {
 			}
 			/// <summary>
 			/// Edge parts produced by a split copy the original's mapped value. A merged edge takes
-			/// the first part itself as its value, not that part's mapped value.
+			/// the first part's mapped value.
 			/// </summary>
 			public void sO(Dp original, Dp[] parts) {
 				for (int index = 0; index < parts.Length; index++) {
@@ -196,7 +196,7 @@ namespace l {
 				}
 			}
 			public void sM(Dp[] parts, Dp merged) {
-				W.U(merged, parts[0]);
+				W.U(merged, W.l(parts[0]));
 			}
 			public void Di(Dp edge, nif[] first, nif[] second) {
 			}
@@ -214,7 +214,7 @@ namespace l {
 				}
 			}
 			public void sM(Dp[] parts, Dp merged) {
-				S.U(merged, parts[0]);
+				S.U(merged, S.l(parts[0]));
 			}
 			public void Di(Dp edge, nif[] first, nif[] second) {
 			}
