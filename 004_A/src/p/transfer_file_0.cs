@@ -766,7 +766,7 @@ namespace p {
             }
 
             public void cD(LZ[] parts, LZ merged) {
-                this.map.n(merged, parts[0]);
+                this.map.n(merged, this.map.n(parts[0]));
             }
 
             public void rG(LZ a, LDi[] b, LDi[] c) {
@@ -790,7 +790,7 @@ namespace p {
             }
 
             public void cD(LZ[] parts, LZ merged) {
-                this.map.n(merged, parts[0]);
+                this.map.n(merged, this.map.n(parts[0]));
             }
 
             public void rG(LZ a, LDi[] b, LDi[] c) {
