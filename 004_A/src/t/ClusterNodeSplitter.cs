@@ -144,12 +144,11 @@ namespace T
 			}
 
 			/// <summary>
-			/// The merged node is mapped to the first part node itself, not to that part's stored
-			/// value.
+			/// The merged node takes the value stored for the first part node.
 			/// </summary>
 			public void LH(YZ[] parts, YZ merged)
 			{
-				map.U(merged, parts[0]);
+				map.U(merged, map.S(parts[0]));
 			}
 
 			public void xJ(YZ node, Face[] before, Face[] after)
@@ -180,7 +179,7 @@ namespace T
 
 			public void LH(YZ[] parts, YZ merged)
 			{
-				map.U(merged, parts[0]);
+				map.U(merged, map.S(parts[0]));
 			}
 
 			public void xJ(YZ node, Face[] before, Face[] after)
