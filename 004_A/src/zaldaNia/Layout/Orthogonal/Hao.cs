@@ -139,7 +139,7 @@ namespace zaldaNia.Layout.Orthogonal
 			/// not the value of the part itself.
 			/// </summary>
 			public void oM(HZ[] edges, HZ edge) {
-				map.q(edge, edges[0]);
+				map.q(edge, map.q(edges[0]));
 			}
 			public void HF(HZ edge, HaC[] first, HaC[] second) {}
 			public void HI(HZ edge, HaC[] first, HaC[] second) {}
@@ -156,7 +156,7 @@ namespace zaldaNia.Layout.Orthogonal
 				}
 			}
 			public void oM(HZ[] edges, HZ edge) {
-				map.q(edge, edges[0]);
+				map.q(edge, map.q(edges[0]));
 			}
 			public void HF(HZ edge, HaC[] first, HaC[] second) {}
 			public void HI(HZ edge, HaC[] first, HaC[] second) {}
