@@ -214,8 +214,8 @@ namespace m
 
 			public void dF(Wv[] parts, Wv merged)
 			{
-				// A merged edge takes the first part itself as its value.
-				this.t.U((object) merged, (object) parts[0]);
+				// A merged edge takes the value mapped for the first part.
+				this.t.U((object) merged, this.t.U((object) parts[0]));
 			}
 
 			public void gR(Wv edge, exT[] first, exT[] second)
@@ -244,7 +244,7 @@ namespace m
 
 			public void dF(Wv[] parts, Wv merged)
 			{
-				this.W.U((object) merged, (object) parts[0]);
+				this.W.U((object) merged, this.W.U((object) parts[0]));
 			}
 
 			public void gR(Wv edge, exT[] first, exT[] second)
