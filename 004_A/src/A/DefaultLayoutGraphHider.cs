@@ -191,10 +191,15 @@ namespace A
 			}
 		}
 		/// <summary>
-		/// Only the bucket list and the count are reset; node maps keep their old cells.
+		/// The node maps, the bucket list and the count are all reset.
 		/// </summary>
 		public virtual void D()
 		{
+			for (IRR nodes = S.CA(); nodes.Q; nodes.P())
+			{
+				chf.D(nodes.IR, null);
+				L.D(nodes.IR, null);
+			}
 			U.Clear();
 			W = 0;
 		}
