@@ -129,6 +129,7 @@ namespace T
 			}
 
 		  int maxCount= 0;
+		  vv bestEdges= null;
 		  YB pointCursor= points.f(); 
 		  while(pointCursor.X)
 		  {
@@ -136,15 +137,18 @@ namespace T
 			vv edges= (vv) edgesByPoint.mq(point);
 			int count= edges.get_Count();
 			// A strictly greater count is needed, so on ties the earliest point in insertion order
-			// wins; result is appended to at every new best, so it can hold edges from earlier,
-			// weaker candidates too.
+			// wins; only the edges of the final best point are added to result.
 			if(count > maxCount)
 			{
 				best= point;
 				maxCount= count;
-				result.p((vf) edges);
+				bestEdges= edges;
 			}
 			pointCursor.v();
+		  }
+		  if(bestEdges != null)
+		  {
+			result.p((vf) bestEdges);
 		  }
 		  return best;
 		}
