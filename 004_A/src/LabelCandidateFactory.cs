@@ -145,6 +145,9 @@ using NodeLayoutBase = zaldaNia.Layout.INodeLayout;
         }
 
         static NodeLabelCandidate AdaptCandidate(NodeLabelCandidate candidate, LayoutBase label, LayoutModelBase model, NodeLayoutBase nodeLayout) {
+            if (model == null) {
+                return new NodeLabelCandidate(candidate.Box, null, label, false);
+            }
             object param = model.CreateModelParameter(candidate.Box, nodeLayout);
             return new NodeLabelCandidate(model.GetLabelPlacement(candidate.Box.Size, nodeLayout, param), param, label, false);
         }

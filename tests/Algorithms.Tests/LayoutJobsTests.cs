@@ -119,6 +119,24 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void GenericLabelingPlacesANodeLabelWithoutItsOwnModelByTheGivenModel()
+		{
+			// the label has no model of its own; the labeling gets one through LabelModelDpKey
+			var graph = new DefaultLayoutGraph();
+			Node node = graph.CreateNode();
+			graph.SetSize(node, 100, 60);
+			var label = new NodeLabelLayout { OrientedBox = new zaldaNia.Algorithms.Geometry.YOrientedRectangle(200, 200, 40, 12) };
+			graph.SetLabelLayout(node, label);
+			graph.AddDataProvider(LabelingBase.LabelModelDpKey, zaldaNia.Algorithms.Util.DataProviders.CreateConstantDataProvider(new DiscreteNodeLabelLayoutModel()));
+
+			new zaldaNia.Layout.Labeling.GenericLabeling().ApplyLayout(graph);
+
+			// the interior candidates of the given model put the label inside the node
+			var box = label.BoundingBox;
+			Assert.True(Inside(new RectD(box.X, box.Y, box.Width, box.Height), new RectD(0, 0, 100, 60)), box.ToString());
+		}
+
+		[Fact]
 		public void GenericLabelingLeavesInternalNodeLabelsUnlessAskedToMoveThem()
 		{
 			var graph = new DefaultGraph();
