@@ -167,6 +167,10 @@ namespace A
 
 		private static NJE ConvertCandidate(NJE candidate, RQE parameter, QQE model, FQE ownerBox)
 		{
+			if (model == null)
+			{
+				return new NJE(candidate.VS, null, parameter, false);
+			}
 			object modelParameter = model.Q(candidate.VS, ownerBox);
 			TY box = model.I(candidate.VS.DE, ownerBox, modelParameter);
 			return new NJE(box, modelParameter, parameter, false);
