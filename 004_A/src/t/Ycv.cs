@@ -1508,7 +1508,7 @@ namespace T
 			public void i(int startColumn, int endColumn, int row, bool value)
 			{
 				// The end column is exclusive in the bit range.
-				if (startColumn >= G && endColumn < G + L && row >= q && row < q + cni)
+				if (startColumn >= G && endColumn <= G + L && row >= q && row < q + cni)
 				{
 					int start = (row - q) * L + startColumn - G;
 					int end = (row - q) * L + endColumn - G;
