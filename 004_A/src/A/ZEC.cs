@@ -1806,13 +1806,13 @@ namespace A
 
 
             /// <summary>
-            /// Sets the half-open range [x1, x2) in row y. The bounds check rejects x2 equal to the
-            /// right edge, even though that end is exclusive.
+            /// Sets the half-open range [x1, x2) in row y. The bounds check accepts x2 equal to the
+            /// right edge, as that end is exclusive.
             /// </summary>
             public void S(int x1, int x2, int y, bool value)
             {
                 if (x1 < bnf
-                    || x2 >= bnf + bnd
+                    || x2 > bnf + bnd
                     || y < T
                     || y >= T + bne)
                     throw new System.IndexOutOfRangeException();
