@@ -1161,9 +1161,9 @@ internal class GridNodePlacer2
 
 		public void SetRowRange(int fromX, int toX, int y, bool value)
 		{
-			// toX is exclusive but must still be below X+Width, so a range can never reach the
-			// grid's last column.
-			if (fromX < X || toX >= X + Width || y < Y || y >= Y + Height)
+			// toX is exclusive, so it may equal X+Width and a range can reach the grid's last
+			// column.
+			if (fromX < X || toX > X + Width || y < Y || y >= Y + Height)
 			{
 				throw new IndexOutOfRangeException();
 			}
