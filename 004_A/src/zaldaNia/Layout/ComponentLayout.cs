@@ -1727,9 +1727,8 @@ namespace zaldaNia.Layout
 			{
 				int start;
 				int end;
-				// toX is exclusive, yet it is checked against the last column with <, so a range
-				// that reaches the right edge throws.
-				if (fromX >= originX && toX < originX + width && y >= originY && y < originY + height)
+				// toX is exclusive, so a range may reach the right edge.
+				if (fromX >= originX && toX <= originX + width && y >= originY && y < originY + height)
 				{
 					start = (y - originY) * width + fromX - originX;
 					end = (y - originY) * width + toX - originX;
