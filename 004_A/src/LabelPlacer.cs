@@ -933,9 +933,9 @@ internal class LabelPlacer {
 		public void SetRowSpan(int startX, int endX, int y, bool value) {
 			int from;
 			int to;
-			// endX is exclusive, yet it must still lie inside the grid width, so a span cannot
-			// reach the last column. Any out-of-range part throws instead of being clipped.
-			if (startX >= this.OriginX && endX < this.OriginX + this.Width && y >= this.OriginY && y < this.OriginY + this.Height) {
+			// endX is exclusive, so a span may reach the last column. Any out-of-range part throws
+			// instead of being clipped.
+			if (startX >= this.OriginX && endX <= this.OriginX + this.Width && y >= this.OriginY && y < this.OriginY + this.Height) {
 				from = (y - this.OriginY) * this.Width + startX - this.OriginX;
 				to = (y - this.OriginY) * this.Width + endX - this.OriginX;
 				if (value) {
