@@ -2170,9 +2170,8 @@ namespace B
 
 			public void P(int startX, int endX, int y, bool value)
 			{
-				// The end column is exclusive in cells but is still checked against the width, so
-				// a row may not reach the last column.
-				if (startX < this.q || (endX >= this.q + this.o || (y < this.cdf || y >= this.cdf + this.cde)))
+				// The end column is exclusive in cells, so a row may reach the last column.
+				if (startX < this.q || (endX > this.q + this.o || (y < this.cdf || y >= this.cdf + this.cde)))
 				{
 					throw new IndexOutOfRangeException();
 				}
