@@ -1693,7 +1693,7 @@ namespace S {
                 // Bounds check for a horizontal run from column p (inclusive) to s (exclusive) in
                 // row t. Here s is compared with the exclusive end, so a run ending exactly at the
                 // right edge is allowed.
-                if (p < cqo || s >= cqo + X || t < m || t >= m + T) {
+                if (p < cqo || s > cqo + X || t < m || t >= m + T) {
                     throw new System.IndexOutOfRangeException();
                 }
                 int v = (t - m)*X + p - cqo;
