@@ -2321,7 +2321,7 @@ namespace E
       {
         // The x range check tests p against the left edge and t against the right edge, because p
         // and t are the start and end columns of the row span.
-        if (p < this.l | t >= this.l + this.cbb)
+        if (p < this.l | t > this.l + this.cbb)
         {
           // x out of range
           throw new System.IndexOutOfRangeException();
