@@ -2187,12 +2187,12 @@ namespace E
 
             /// <summary>
             /// Sets or clears a run of cells on one row. The range must lie inside the grid, or
-            /// IndexOutOfRangeException is thrown. The right bound is checked with &gt;=, so right
-            /// must stay strictly inside the grid.
+            /// IndexOutOfRangeException is thrown. The right bound is exclusive, so right may
+            /// equal the grid's right edge.
             /// </summary>
             public void U(int left, int right, int y, bool value)
             {
-                if (left < R || right >= R + ckc || y < B || y >= B + ckd)
+                if (left < R || right > R + ckc || y < B || y >= B + ckd)
                 {
                     throw new IndexOutOfRangeException();
                 }
