@@ -1745,12 +1745,12 @@ namespace k
             }
 
             /// <summary>
-            /// toX is inclusive of the bounds check only up to Left+Width-1, while FillRectangle
-            /// passes an exclusive end; cells.O is given [from, to).
+            /// toX is an exclusive end, as FillRectangle passes it, so it may equal Left+Width;
+            /// cells.O is given [from, to).
             /// </summary>
             public void SetRange(int fromX, int toX, int y, bool value)
             {
-                if (fromX >= Left && toX < Left + Width && y >= Top && y < Top + Height)
+                if (fromX >= Left && toX <= Left + Width && y >= Top && y < Top + Height)
                 {
                     int from = (y - Top) * Width + fromX - Left;
                     int to = (y - Top) * Width + toX - Left;
