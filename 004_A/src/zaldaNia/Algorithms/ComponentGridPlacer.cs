@@ -1864,11 +1864,11 @@ namespace zaldaNia.Algorithms
 			}
 
 			/// <summary>
-			/// toX is an exclusive end, but it must still be less than left + width.
+			/// toX is an exclusive end, so it may equal left + width.
 			/// </summary>
 			public void SetRow(int fromX, int toX, int y, bool value)
 			{
-				if (fromX < left || toX >= left + width || y < top || y >= top + height)
+				if (fromX < left || toX > left + width || y < top || y >= top + height)
 					throw new IndexOutOfRangeException();
 				int fromIndex = (y - top) * width + fromX - left;
 				int toIndex = (y - top) * width + toX - left;
