@@ -1794,9 +1794,8 @@ namespace JalsaTro.Algorithms
 
       public void s(int startColumn, int endColumn, int row, bool value)
       {
-        // The end column must also lie inside the grid. Callers that pass an exclusive end (last
-        // cell + 1) depend on the margin.
-        if (startColumn < cnc || endColumn >= cnc + cna || row < n || row >= n + cnb) {
+        // The end column is exclusive (last cell + 1), so it may equal the grid's right edge.
+        if (startColumn < cnc || endColumn > cnc + cna || row < n || row >= n + cnb) {
           throw new System.IndexOutOfRangeException();
         }
         int from = (row - n) * cna + startColumn - cnc;
