@@ -1479,7 +1479,7 @@ namespace A
 
 			public void SetRow(int x1, int x2, int y, bool value)
 			{
-				if (x1 < this.X || x2 >= this.X + this.Width || y < this.Y || y >= this.Y + this.Height)
+				if (x1 < this.X || x2 > this.X + this.Width || y < this.Y || y >= this.Y + this.Height)
 				{
 					throw new System.IndexOutOfRangeException();
 				}
