@@ -2117,12 +2117,12 @@ namespace W
 			}
 
 			/// <summary>
-			/// Sets or clears tiles fromX up to, but not including, toX in one row; the bounds
-			/// check asks for toX &lt; F + D, so the full width can never be filled.
+			/// Sets or clears tiles fromX up to, but not including, toX in one row; toX may equal
+			/// F + D, so the full width can be filled.
 			/// </summary>
 			public void u(int fromX, int toX, int y, bool value)
 			{
-				if (fromX >= F && toX < F + D && y >= R && y < R + E)
+				if (fromX >= F && toX <= F + D && y >= R && y < R + E)
 				{
 					int from = (y - R) * D + fromX - F;
 					int to = (y - R) * D + toX - F;
