@@ -1996,9 +1996,8 @@ namespace M
 
 			public void SetRow(int x1, int x2, int y, bool value)
 			{
-				// x2 is exclusive in the bit range but is checked with < left + width, so a row
-				// that ends exactly at the right edge throws.
-				if (x1 >= left && x2 < left + width && y >= top && y < top + height)
+				// x2 is exclusive in the bit range, so a row may end exactly at the right edge.
+				if (x1 >= left && x2 <= left + width && y >= top && y < top + height)
 				{
 					int from = (y - top) * width + x1 - left;
 					int to = (y - top) * width + x2 - left;
