@@ -2179,7 +2179,7 @@ namespace t
 
             public void m(int fromColumn, int toColumn, int row, bool value)
             {
-                if (fromColumn >= left && toColumn < left + width && row >= top && row < top + height)
+                if (fromColumn >= left && toColumn <= left + width && row >= top && row < top + height)
                 {
                     int from = (row - top) * width + fromColumn - left;
                     int to = (row - top) * width + toColumn - left;
