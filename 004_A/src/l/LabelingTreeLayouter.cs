@@ -180,9 +180,9 @@ namespace l
 			public override void xn(uM graph)
 			{
 				base.xn(graph);
-				// The extra placement step runs only when flag a is set and o is non-null. It
+				// The extra placement step runs only when flag U is set and o is non-null. It
 				// collects the xG results of every edge whose j flag is set.
-				if (a && o != null)
+				if (U && o != null)
 				{
 					Ft items = new Ft();
 					uF cursor = graph.Oi();
