@@ -59,7 +59,7 @@ object routing = M ( ( object ) node ) ;
 sc children = node . Jt ( ) ;
 // Children are measured first, post-order, so the child area built next can use their finished
 // sizes.
-while ( children . W ) { sH child = children . I ; Measure ( child ) ; children . V ( ) ; }
+while ( children . W ) { sH child = children . I ; info . childCount ++ ; Measure ( child ) ; children . V ( ) ; }
 KQ area = null ; area = y ( node , q ( node ) ) ;
 if ( Ke . v ( bsu , placement , 408 , 439 ) ) {
 info . height = D . c ( node ) + 2d * spacing + area . R ;
