@@ -146,6 +146,7 @@ namespace b {
       RR children = node.yX();
       while (children.h) {
         RL child = children.d;
+        info.bls++;
         this.PV(child);
         children.G();
       }
