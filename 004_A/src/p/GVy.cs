@@ -89,6 +89,7 @@ namespace p
             Wu children = c.wq();
             while (children.e)
             {
+                d.t++;
                 this.P(children.h);
                 children.V();
             }
