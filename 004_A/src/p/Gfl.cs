@@ -370,6 +370,10 @@ namespace p
 								this.AddGravity(node, force);
 								this.AddDepthCorrection(node, force);
 							}
+							else
+							{
+								force.X = force.Y = force.Z = 0.0;
+							}
 							if (!this.useDefaultExponents)
 							{
 								this.t((int) this.attraction, node, force);
