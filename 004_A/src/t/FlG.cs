@@ -330,6 +330,10 @@ namespace t
                             AddGravity(node, force);
                             AddDepthGravity(node, force);
                         }
+                        else
+                        {
+                            force.U = force.d = force.M = 0d;
+                        }
 
                         // bxc picks the edge-typed model with fixed exponents. Otherwise the
                         // exponents come from the Attraction (bxl) and Repulsion (bxm) settings.
