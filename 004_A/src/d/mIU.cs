@@ -379,14 +379,17 @@ namespace d
 							zaldaNia.jalsaTro.Algorithms.AlgorithmAbortedException.B();
 							checkCounter = checkInterval;
 						}
-						// With sphere of action 1, unselected nodes keep the force from the
-						// previous iteration instead of a fresh random start, so their earlier
-						// forces carry over; this relies on the same force object being reused.
+						// With sphere of action 1, unselected nodes get no random start; their
+						// force is cleared to zero instead.
 						if (sphereOfAction != 1 || node.buc)
 						{
 							ResetForce(node, force);
 							AddGravity(node, force);
 							AddFlatteningForce(node, force);
+						}
+						else
+						{
+							force.g = force.s = force.P = 0.0;
 						}
 
 						// calculate forces
