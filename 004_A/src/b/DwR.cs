@@ -327,6 +327,10 @@ namespace B
 								AddGravity(node, force);
 								AddFlatteningForce(node, force);
 							}
+							else
+							{
+								force.X = force.Y = force.Z = 0d;
+							}
 							if (useEdgeFactors)
 							{
 								AddEdgeFactorAttraction(node, force);
