@@ -537,14 +537,17 @@ namespace S
 								zaldaNia.jalsaTro.Algorithms.AlgorithmAbortedException.P();
 								countdown = checkInterval;
 							}
-							// When initialPlacement is 1, a free node keeps the force left from
-							// the previous step, because the shared Force object is not reset. No
-							// jitter, gravity or plane pull is added for it.
+							// When initialPlacement is 1, a free node gets no jitter, gravity or
+							// plane pull; its force is cleared to zero instead.
 							if (initialPlacement != 1 || info.Fixed)
 							{
 								ResetForce(info, force);
 								AddGravity(info, force);
 								PullTowardsPlane(info, force);
+							}
+							else
+							{
+								force.X = force.Y = force.Z = 0.0;
 							}
 							if (useDefaultForces)
 							{
