@@ -289,14 +289,14 @@ namespace A
                         cell = segments.RE(cell);
                     }
                 }
-                // This pass removes the first later cell that holds this edge, which is taken to
-                // be the old position. If the edge already sat at the target coordinate, that
-                // existing entry is kept and the first later cell of the edge is removed.
+                // This pass removes the later cell that holds this segment, its old position. If
+                // the edge already sat at the target coordinate, that existing entry is kept and
+                // the segment's old cell is removed.
                 done = false;
                 while (cell != null && !done)
                 {
                     Segment current = (Segment)cell.K;
-                    if (current.Edge == segment.Edge)
+                    if (current == segment)
                     {
                         segments.ME(cell);
                         done = true;
