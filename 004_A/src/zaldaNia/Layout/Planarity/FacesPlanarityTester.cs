@@ -241,8 +241,8 @@ namespace zaldaNia.Layout.Planarity
                     fc.Next();
                 }
 
-                // For consecutive face edges (e, f), e must follow reverse(f) in the cyclic
-                // out-edge order at f's source, which is exactly the rule nextFaceEdge uses to
+                // For consecutive face edges (e, f), f must follow reverse(e) in the cyclic
+                // out-edge order at e's target, which is exactly the rule nextFaceEdge uses to
                 // build faces.
                 fc = faceCursor();
                 while (fc.Ok) {
@@ -255,8 +255,8 @@ namespace zaldaNia.Layout.Planarity
                         ec.CyclicNext();
                         Edge following = ec.Edge;
                         ec.CyclicPrev();
-                        Edge reverse = getReverse(following);
-                        if (cyclicNextEdge(reverse) != edge) {
+                        Edge reverse = getReverse(edge);
+                        if (cyclicNextEdge(reverse) != following) {
                             YDebug.Write("Edge " + edge + " in wrong order !");
                             return false;
                         }
