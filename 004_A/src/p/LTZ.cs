@@ -389,8 +389,8 @@ namespace p
 						walk.nO();
 						LZ nextEdge = walk.X;
 						walk.ny();
-						LZ mirrored = getMirroredEdge(nextEdge);
-						if (successor(mirrored) != edge)
+						LZ mirrored = getMirroredEdge(edge);
+						if (successor(mirrored) != nextEdge)
 						{
 							nr.nP(jQ.K<object, object, object>("Edge ", edge, " in wrong order !", '˹', 'ʸ'));
 							return false;
