@@ -261,9 +261,9 @@ namespace t
 						FZ next = edgeIter.J;
 						edgeIter.tU();
 						// The edge after E in its face must be the one reached from E through the
-						// same rule that initFace used to build the face: getSourcePrev(next) ==
-						// E.
-						if (getTargetNext(getCounterPart(next)) != E)
+						// same rule that initFace used to build the face: getSourcePrev(E) ==
+						// next.
+						if (getTargetNext(getCounterPart(E)) != next)
 						{
 							rw.b("Edge " + E + " in wrong order !");
 							return false;
