@@ -109,6 +109,8 @@ namespace B
                 structureListener = null;
             }
 
+            committer = null;
+            smoothCommitter = null;
             currentGraph = null;
         }
 
