@@ -153,6 +153,31 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void PartialLayoutReusedOnAGraphOfOnlyAffectedNodesKeepsItsFirstNodeInPlace()
+		{
+			var layout = new PartialLayout();
+			var first = new DefaultGraph();
+			INode a = first.CreateNode(new RectD(0, 0, 40, 40));
+			INode added = first.CreateNode(new RectD(10, 10, 40, 40));
+			first.CreateEdge(a, added);
+			var data = new PartialLayoutData();
+			data.AffectedNodes.Items.Add(added);
+			LayoutGraphAdapter.ApplyLayout(first, layout, data);
+
+			// every node of the second graph is affected, so its first node is the anchor
+			var second = new DefaultGraph();
+			INode b = second.CreateNode(new RectD(300, 300, 40, 40));
+			INode c = second.CreateNode(new RectD(310, 310, 40, 40));
+			second.CreateEdge(b, c);
+			var secondData = new PartialLayoutData();
+			secondData.AffectedNodes.Items.Add(b);
+			secondData.AffectedNodes.Items.Add(c);
+			LayoutGraphAdapter.ApplyLayout(second, layout, secondData);
+
+			Assert.Equal(new PointD(320, 320), b.Layout.GetCenter());
+		}
+
+		[Fact]
 		public void PartialLayoutFromSketchKeepsNewNodesWhereDrawnAndRoutesOrthogonally()
 		{
 			var graph = new DefaultGraph();

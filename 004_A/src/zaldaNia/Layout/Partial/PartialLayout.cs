@@ -483,6 +483,7 @@ namespace zaldaNia.Layout.Partial {
         /// </summary>
         private YPoint DetermineAnchorCenter(LayoutGraph graph)
         {
+            this.anchorNode = null;
             IDataProvider affectedNodes = graph.GetDataProvider(AffectedNodesDpKey);
             INodeCursor nodeCursor = graph.GetNodeCursor();
             while (nodeCursor.Ok)
