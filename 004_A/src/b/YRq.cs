@@ -2067,7 +2067,7 @@ namespace b
 			{
 				RouteCustom(graph);
 			}
-			else if (edgeRoutingStrategy == 0)
+			else if (edgeRoutingStrategy == 0 || edgeRoutingStrategy == 4)
 			{
 				RouteOrthogonally(graph, selection);
 			}
