@@ -181,11 +181,12 @@ namespace zaldaNia.jalsaTro.Algorithms {
         /// </summary>
         private YPoint GetReferencePoint(LayoutGraph graph)
         {
+            referenceNode = null;
             IDataProvider dpComponents = graph.GetDataProvider(PARTIAL_NODES_DPKEY);
             for (INodeCursor nc = graph.GetNodeCursor(); nc.Ok; nc.Next())
             {
                 Node node = nc.Node;
-                if (!dpComponents.GetBool(node))
+                if (dpComponents == null || !dpComponents.GetBool(node))
                 {
                     referenceNode = node;
                     break;
@@ -267,7 +268,7 @@ namespace zaldaNia.jalsaTro.Algorithms {
             for (INodeCursor nc = graph.GetNodeCursor(); nc.Ok; nc.Next())
             {
                 Node node = nc.Node;
-                if (!dpComponents.GetBool(node))
+                if (dpComponents == null || !dpComponents.GetBool(node))
                 {
                     fixedNodes.Add(node);
                     // The first fixed node's location becomes the default start for components
@@ -2021,7 +2022,7 @@ namespace zaldaNia.jalsaTro.Algorithms {
             {
                 RouteWithCustomRouter(graph);
             }
-            else if (edgeRoutingStrategy == 0)
+            else if (edgeRoutingStrategy == 0 || edgeRoutingStrategy == 4)
             {
                 RouteOrthogonal(graph, selection);
             }
