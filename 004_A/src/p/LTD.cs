@@ -171,13 +171,14 @@ namespace p
 
         private Ly GetReferenceLocation(aq graph)
         {
+            this.bue = null;
             Lc partialNodes = graph.nh(btg);
             // The first non-partial node becomes the reference. Without one, the graph's own
             // reference node is used if there is one.
             for (ng nodes = graph.gp(); ((LU) nodes).u; nodes.s())
             {
                 nD node = nodes.u;
-                if (!partialNodes.L(node))
+                if (partialNodes == null || !partialNodes.L(node))
                 {
                     this.bue = node;
                     break;
@@ -261,7 +262,7 @@ namespace p
             for (ng nodes = graph.gp(); ((LU) nodes).u; nodes.s())
             {
                 nD node = nodes.u;
-                if (partialNodes.L(node))
+                if (partialNodes != null && partialNodes.L(node))
                 {
                     this.btl.Add(node);
                     if (this.bud.F(node))
@@ -1963,7 +1964,7 @@ namespace p
             {
                 this.RouteWithCustomRouter(graph);
             }
-            else if (this.c == 0)
+            else if (this.c == 0 || this.c == 4)
             {
                 this.RouteOrthogonal(graph, selectedEdges);
             }
