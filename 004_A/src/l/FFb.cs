@@ -417,12 +417,13 @@ namespace l
         /// </summary>
         private Fc ty(uM graph)
         {
+            this.byj = null;
             Fs partialNodes = graph.xB(bxo);
             uY nodes = graph.OF();
             while (nodes.l)
             {
                 uA node = nodes.t;
-                if (!partialNodes.r(node))
+                if (partialNodes == null || !partialNodes.r(node))
                 {
                     this.byj = node;
                     break;
@@ -515,7 +516,7 @@ namespace l
             while (nodes.l)
             {
                 uA node = nodes.t;
-                if (!partialNodes.r(node))
+                if (partialNodes == null || !partialNodes.r(node))
                 {
                     this.bxs.Add(node);
                     if (this.byr == null)
@@ -1958,7 +1959,7 @@ namespace l
             {
                 this.tJ(graph);
             }
-            else if (this.bxx == 0)
+            else if (this.bxx == 0 || this.bxx == 4)
             {
                 this.Ag(graph, selection);
             }
