@@ -292,12 +292,13 @@ namespace W
 
         private Ki GetAnchorPosition(sv graph)
         {
+            anchorNode = null;
             Kg partialNodes = graph.Hj(bvw);
             sc nodes = graph.S();
             while (nodes.W)
             {
                 sH node = nodes.I;
-                if (!partialNodes.C(node))
+                if (partialNodes == null || !partialNodes.C(node))
                 {
                     anchorNode = node;
                     break;
@@ -395,7 +396,7 @@ namespace W
             for (sc nodes = graph.S(); nodes.W; nodes.V())
             {
                 sH node = nodes.I;
-                if (!partialNodes.C(node))
+                if (partialNodes == null || !partialNodes.C(node))
                 {
                     T.Add(node);
                     if (lastPosition == null)
@@ -2110,7 +2111,7 @@ namespace W
             {
                 RouteWithCustomRouter(graph);
             }
-            else if (edgeRoutingStrategy == 0)
+            else if (edgeRoutingStrategy == 0 || edgeRoutingStrategy == 4)
             {
                 RouteOrthogonal(graph, selection);
             }
