@@ -200,11 +200,12 @@ void um(bool compact){
 /// after layout. When every node is partial, graph.y is used if present.
 /// </summary>
 private cF uW(Xa graph){
+  X=null;
   HV partialNodes=graph.Nc(U);
   HN nodes=graph.Hg();
   while(nodes.j){ 
     Hg node=nodes.W;
-    if(!partialNodes.J(node)){
+    if(partialNodes==null || !partialNodes.J(node)){
       X=node;
       break;
     }
@@ -286,7 +287,7 @@ void ud(Xa graph){
   HN nodes=graph.Hg();
   while(nodes.j){
     Hg node=nodes.W;
-    if(partialNodes.J(node)){
+    if(partialNodes!=null && partialNodes.J(node)){
       bxd.Add(node);
       if(bxw.k(node)){
         bxv.h(node, true);
