@@ -344,11 +344,12 @@ namespace m
 
         private ex GetReferenceLocation(TK d)
         {
+            referenceNode = null;
             WH partial = d.Pt(PartialNodesDpKey);
             for (WB g = d.VD(); g.Q; g.L())
             {
                 WC node = g.f;
-                if (!partial.O(node))
+                if (partial == null || !partial.O(node))
                 {
                     referenceNode = node;
                     break;
@@ -433,7 +434,7 @@ namespace m
             for (WB g = d.VD(); g.Q; g.L())
             {
                 WC node = g.f;
-                if (!partial.O(node))
+                if (partial == null || !partial.O(node))
                 {
                     fixedNodes.Add(node);
                     // Only the first fixed node in graph order sets fixedNodeReference.
