@@ -371,6 +371,7 @@ namespace A
 
 		private RY CalculateReferencePosition(FZE graph)
 		{
+			referenceNode = null;
 			OBE partialNodesData = graph.RE(DR);
 			REE nodes = graph.IS();
 			while (nodes.O)
