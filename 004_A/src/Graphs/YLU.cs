@@ -361,6 +361,7 @@ public partial class PartialLayouter : EG {
 	/// </summary>
 	private YN GetReferenceLocation(tx graph) {
 
+		referenceNode = null;
 		Yo partialNodes = graph.QA(PartialNodesKey);
 
 		tE cursor = graph.xh();
@@ -369,7 +370,7 @@ public partial class PartialLayouter : EG {
 
 			tK node = cursor.J;
 
-			if (!partialNodes.w(node)) {
+			if (partialNodes == null || !partialNodes.w(node)) {
 
 				referenceNode = node;
 
@@ -485,7 +486,7 @@ public partial class PartialLayouter : EG {
 
 			tK node = cursor.J;
 
-			if (partialNodes.w(node)) {
+			if (partialNodes != null && partialNodes.w(node)) {
 
 				C.Add(node);
 
