@@ -141,6 +141,10 @@ internal class EdgeLabelCandidateFactory
     /// </summary>
     private static EdgeLabelCandidate CopyCandidate(EdgeLabelCandidate candidate, IEdgeLabelLayout labelLayout, IEdgeLabelLayoutModel labelModel, IEdgeLayout edgeLayout, INodeLayout sourceLayout, INodeLayout targetLayout)
 	{
+		if (labelModel == null)
+		{
+			return new EdgeLabelCandidate(candidate.Box, null, labelLayout, candidate.Internal);
+		}
 		object overlapFree = labelModel.CreateModelParameter (candidate.Box, edgeLayout, sourceLayout, targetLayout);
 		YOrientedRectangle orientedBoundingBox = labelModel.GetLabelPlacement (candidate.Box.Size, edgeLayout, sourceLayout, targetLayout, overlapFree);
 		return new EdgeLabelCandidate(orientedBoundingBox, overlapFree, labelLayout, candidate.Internal);
@@ -250,7 +254,7 @@ internal class EdgeLabelCandidateFactory
 						YOrientedRectangle orientedBoundingBox = discreteEdgeLabelLayoutModel.GetLabelPlacement (orientedBox.Size, edgeLayout, source,target, overlapFree);
 						// The candidate keeps a parameter of the label's own model, created from
 						// the placement the discrete model returned.
-						object originalParameter = labelLayout.LabelModel.CreateModelParameter(orientedBoundingBox, edgeLayout, source, target);
+						object originalParameter = labelLayout.LabelModel != null ? labelLayout.LabelModel.CreateModelParameter(orientedBoundingBox, edgeLayout, source, target) : null;
 						EdgeLabelCandidate candidate = new EdgeLabelCandidate(orientedBoundingBox, originalParameter, labelLayout,descriptor.IsOnEdge);
 						list.Add(candidate);
 						candidate.CustomProfit =ComputeCustomProfitValue(descriptor, position);
@@ -280,7 +284,7 @@ internal class EdgeLabelCandidateFactory
 						discreteEdgeLabelLayoutModel.Angle = angle;
 						object overlapFree = discreteEdgeLabelLayoutModel.CreateModelParameter (orientedBox, edgeLayout, source, target);
 						YOrientedRectangle orientedBoundingBox = discreteEdgeLabelLayoutModel.GetLabelPlacement (orientedBox.Size, edgeLayout, source,target, overlapFree);
-						object originalParameter = labelLayout.LabelModel.CreateModelParameter(orientedBoundingBox, edgeLayout, source, target);
+						object originalParameter = labelLayout.LabelModel != null ? labelLayout.LabelModel.CreateModelParameter(orientedBoundingBox, edgeLayout, source, target) : null;
 						EdgeLabelCandidate candidate = new EdgeLabelCandidate(orientedBoundingBox, originalParameter, labelLayout, descriptor.IsOnEdge);
 						list.Add(candidate);
 						candidate.CustomProfit =ComputeCustomProfitValue(descriptor, position);
@@ -344,7 +348,7 @@ internal class EdgeLabelCandidateFactory
 
 							if (atNodePortOrCenter)
 							{
-								object obj2 = labelLayout.LabelModel.CreateModelParameter(currentOrientedBox, edgeLayout, source, target);
+								object obj2 = labelLayout.LabelModel != null ? labelLayout.LabelModel.CreateModelParameter(currentOrientedBox, edgeLayout, source, target) : null;
 								EdgeLabelCandidate candidate = new EdgeLabelCandidate(currentOrientedBox, obj2, labelLayout, descriptor.IsOnEdge);
 								candidate.CustomProfit = ComputeCustomProfitValue(descriptor, position);
 								list.Add(candidate);

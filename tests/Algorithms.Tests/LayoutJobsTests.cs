@@ -137,6 +137,44 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void GenericLabelingPlacesAnEdgeLabelWithoutItsOwnModelByTheGivenModel()
+		{
+			// the label has no model of its own; the labeling gets one through LabelModelDpKey
+			var graph = new DefaultLayoutGraph();
+			Node a = graph.CreateNode(), b = graph.CreateNode();
+			graph.SetSize(a, 30, 30);
+			graph.SetSize(b, 30, 30);
+			graph.SetLocation(b, 200, 0);
+			Edge edge = graph.CreateEdge(a, b);
+			var label = new EdgeLabelLayout { OrientedBox = new zaldaNia.Algorithms.Geometry.YOrientedRectangle(100, 300, 20, 10) };
+			graph.SetLabelLayout(edge, new IEdgeLabelLayout[] { label });
+			graph.AddDataProvider(LabelingBase.LabelModelDpKey, zaldaNia.Algorithms.Util.DataProviders.CreateConstantDataProvider(new DiscreteEdgeLabelLayoutModel()));
+
+			new zaldaNia.Layout.Labeling.GenericLabeling().ApplyLayout(graph);
+
+			// the given model's candidates lie along the edge, far above where the label was drawn
+			Assert.True(label.BoundingBox.Y < 100, label.BoundingBox.ToString());
+		}
+
+		[Fact]
+		public void GenericLabelingPlacesAnEdgeLabelWithoutAnyModelAlongTheEdge()
+		{
+			// neither the label nor the labeling gives a model
+			var graph = new DefaultLayoutGraph();
+			Node a = graph.CreateNode(), b = graph.CreateNode();
+			graph.SetSize(a, 30, 30);
+			graph.SetSize(b, 30, 30);
+			graph.SetLocation(b, 200, 0);
+			Edge edge = graph.CreateEdge(a, b);
+			var label = new EdgeLabelLayout { OrientedBox = new zaldaNia.Algorithms.Geometry.YOrientedRectangle(100, 300, 20, 10) };
+			graph.SetLabelLayout(edge, new IEdgeLabelLayout[] { label });
+
+			new zaldaNia.Layout.Labeling.GenericLabeling().ApplyLayout(graph);
+
+			Assert.True(label.BoundingBox.Y < 100, label.BoundingBox.ToString());
+		}
+
+		[Fact]
 		public void GenericLabelingLeavesInternalNodeLabelsUnlessAskedToMoveThem()
 		{
 			var graph = new DefaultGraph();
