@@ -104,6 +104,10 @@ namespace A
 		
 		private static JQE ConvertCandidate(JQE candidate, UQE label, IQE model, NQE edgeLayout, FQE sourceLayout, FQE targetLayout)
 		{
+			if (model == null)
+			{
+				return new JQE(candidate.VS, null, label, candidate.IS);
+			}
 			object param = model.G(candidate.VS, edgeLayout, sourceLayout, targetLayout);
 			TY box = model.U(candidate.VS.DE, edgeLayout, sourceLayout, targetLayout, param);
 			return new JQE(box, param, label, candidate.IS);
@@ -205,7 +209,7 @@ namespace A
 							// the chosen node bounds.
 							if (accept || distance < 100d)
 							{
-								object param = label.V.G(candidateBox, edgeLayout, sourceLayout, targetLayout);
+								object param = label.V != null ? label.V.G(candidateBox, edgeLayout, sourceLayout, targetLayout) : null;
 								JQE candidate = new JQE(candidateBox, param, label, preferences.RE);
 								double profit = GetProfit(candidate, preferences, side);
 								candidate.LS = profit;
