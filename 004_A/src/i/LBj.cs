@@ -94,6 +94,7 @@ namespace i
 			a(false);
 			runTime = 0L;
 			sleepTime = 0L;
+			StartTiming();
 			base.Qe(graph);
 		}
 		public override void kn(BI graph)
@@ -303,6 +304,7 @@ namespace i
 				StopTiming();
 				base.QZ();
 				Throttle();
+				StartTiming();
 				return;
 			}
 			stepCount++;
