@@ -61,6 +61,7 @@ namespace S
 			a(false);
 			busyTime = 0L;
 			sleepTime = 0L;
+			BeginRun();
 			base.eh(graph);
 		}
 
@@ -277,6 +278,7 @@ namespace S
 				EndRun();
 				base.eA();
 				Throttle();
+				BeginRun();
 				return;
 			}
 			skippedSteps++;
