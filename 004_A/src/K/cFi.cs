@@ -784,6 +784,7 @@ namespace k
 			a(false);
 			busyTime = 0;
 			sleepTime = 0;
+			Z();
 			base.XD(g);
 		}
 
@@ -1021,6 +1022,7 @@ namespace k
 				R();
 				base.XG();
 				H();
+				Z();
 			}
 			else
 			{
