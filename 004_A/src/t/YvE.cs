@@ -80,6 +80,7 @@ namespace T
 			a(false);
 			activeTime = 0L;
 			sleepTime = 0L;
+			StartActiveClock();
 			base.JU(g);
 		}
 
@@ -267,6 +268,7 @@ namespace T
 				StopActiveClock();
 				base.Jv();
 				Throttle();
+				StartActiveClock();
 			}
 			else
 			{
