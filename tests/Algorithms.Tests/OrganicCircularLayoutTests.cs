@@ -251,6 +251,28 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void OrganicLayoutKeepsTheComponentSpacingAfterASubsetRun()
+		{
+			var graph = new DefaultGraph();
+			INode first = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode second = graph.CreateNode(new RectD(35, 0, 30, 30));
+			var layout = new OrganicLayout { Deterministic = true, SmartComponentLayout = true, Scope = Scope.Subset };
+			((ComponentLayout) layout.ComponentLayout).ComponentSpacing = 100;
+			var data = new OrganicLayoutData();
+			data.AffectedNodes.Items.Add(second);
+
+			LayoutGraphAdapter.ApplyLayout(graph, layout, data);
+			layout.Scope = Scope.All;
+			LayoutGraphAdapter.ApplyLayout(graph, layout, new OrganicLayoutData());
+
+			// the subset run sets the spacing to the minimum node distance (0) for its own use only;
+			// the second run places the two one-node components 100 apart again
+			RectD a = first.Layout.ToRectD(), b = second.Layout.ToRectD();
+			double gap = Math.Max(Math.Max(a.X - b.X - b.Width, b.X - a.X - a.Width), Math.Max(a.Y - b.Y - b.Height, b.Y - a.Y - a.Height));
+			Assert.True(gap >= 99, "gap " + gap);
+		}
+
+		[Fact]
 		public void RadialLayoutPutsTheCenterInTheMiddleAndTheOthersOnCirclesByDistance()
 		{
 			var graph = new DefaultGraph();

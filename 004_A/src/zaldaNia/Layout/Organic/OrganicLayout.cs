@@ -247,6 +247,7 @@ namespace zaldaNia.Layout.Organic
 		/// <param name="layouter">the layouter.</param>
 		protected virtual void configureComponentLayout(LayoutGraph graph, ComponentLayout layouter)
         {
+            originalComponentSpacing = layouter.ComponentSpacing;
             if (smartComponentLayout)
             {
                 if (scope != 0)
@@ -270,8 +271,7 @@ namespace zaldaNia.Layout.Organic
                     layouter.Style = style & ~ComponentArrangementStyles.ModifierAsIs;
                 }
             }
-            originalComponentSpacing = layouter.ComponentSpacing;
-            layouter.ComponentSpacing = System.Math.Max(originalComponentSpacing, minimumNodeDistance);
+            layouter.ComponentSpacing = System.Math.Max(layouter.ComponentSpacing, minimumNodeDistance);
             layouter.ConsiderLabels = ConsiderNodeLabels;
         }
 
