@@ -521,6 +521,9 @@ namespace p
 
 		protected virtual void Gm(aq b, UB g)
 		{
+			// The spacing is saved here and restored in GD, so the two calls must always be
+			// paired.
+			savedComponentSpacing = g.K;
 			// With smart component layout, scope 0 clears flag 32; any other scope sets flag 32
 			// and, unless spacing is kept, flag 64.
 			if (smartComponentLayout)
@@ -546,10 +549,7 @@ namespace p
 					}
 				}
 			}
-			// The spacing is saved here and restored in GD, so the two calls must always be
-			// paired.
-			savedComponentSpacing = g.K;
-			g.K = vE.oU.n(savedComponentSpacing, minimalNodeDistance, '˙', 671);
+			g.K = vE.oU.n(g.K, minimalNodeDistance, '˙', 671);
 		}
 
 		/// <summary>
