@@ -102,6 +102,8 @@ namespace A {
         /// under UC.
         /// </summary>
         protected virtual void WRE(FZE graph, JZE data) {
+            // Saved so XRE can put back the caller's distance.
+            savedMinimalDistance = data.IG;
             if (handleMarkedNodes) {
                 if (scope == 0) data.QG = data.QG & ~LME.EB;
                 else {
@@ -115,10 +117,8 @@ namespace A {
                     }
                 }
             }
-            // Saved so XRE can put back the caller's distance. The core stage works with at least
-            // minimalNodeDistance.
-            savedMinimalDistance = data.IG;
-            data.IG = System.Math.Max(savedMinimalDistance, minimalNodeDistance);
+            // The core stage works with at least minimalNodeDistance.
+            data.IG = System.Math.Max(data.IG, minimalNodeDistance);
             data.RG = NK;
         }
         /// <summary>
