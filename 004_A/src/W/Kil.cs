@@ -64,6 +64,7 @@ namespace W {
 										removeOverlaps = value;
 								} }
 				protected virtual void PrepareComponentLayouter(sv graph, ro layouter) {
+						savedComponentDistance = layouter.a;
 						if (adjustComponentLayouter) {
 								if (scope != 0) {
 										short baseStyle = 32;
@@ -77,8 +78,7 @@ namespace W {
 										layouter.F = (gJ)((sbyte)layouter.F & ~32);
 								}
 						}
-						savedComponentDistance = layouter.a;
-						layouter.a = Qf.aI.m(savedComponentDistance, componentDistance, '\u009C', 242);
+						layouter.a = Qf.aI.m(layouter.a, componentDistance, '\u009C', 242);
 				}
 				protected virtual void RestoreComponentLayouter(sv graph, ro layouter) {
 						if (adjustComponentLayouter)
