@@ -130,6 +130,8 @@ namespace m
 
 
 		protected virtual void ConfigureScope(TK graph, CT settings) {
+			// The incoming value is saved so RestoreScope can put it back exactly.
+			savedValue = settings.V;
 			if (restrictToScope) {
 				if (scope != 0) {
 					// Scope bits: 32 is always set and 64 is added only when the scope is not
@@ -149,10 +151,8 @@ namespace m
 					settings.j = (UH) ((sbyte) settings.j & -33);
 				}
 			}
-			// The incoming value is saved so RestoreScope can put it back exactly. Until then the
-			// settings value is raised to at least lowerBound.
-			savedValue = settings.V;
-			settings.V = eWG.L(savedValue, lowerBound, 489, 388);
+			// Until RestoreScope the settings value is raised to at least lowerBound.
+			settings.V = eWG.L(settings.V, lowerBound, 489, 388);
 		}
 
 
