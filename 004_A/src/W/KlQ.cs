@@ -267,7 +267,7 @@ namespace W
 				{
 					return mappedProvider != null && mappedProvider.C(original);
 				}
-				return fallbackProvider.C(key);
+				return fallbackProvider != null && fallbackProvider.C(key);
 			}
 		}
 	}
