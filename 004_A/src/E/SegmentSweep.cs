@@ -68,7 +68,7 @@ namespace E
             // borders lie at y = ±8.
             double bound = 1d;
             SI cursor = segments.g();
-            while (cursor.F)
+            while (cursor.HasNext)
             {
                 ZT segment = (ZT)cursor.F();
                 ZM first = segment.d();
