@@ -94,7 +94,7 @@ namespace E
 		internal void kJ(HqM element)
 		{
 			SI iterator = this.L();
-			while (iterator.F)
+			while (iterator.HasNext)
 			{
 				if (iterator.F() == (object)element)
 				{
@@ -209,10 +209,10 @@ namespace E
 		{
 			string text = "[";
 			SI iterator = this.L();
-			while (iterator.F)
+			while (iterator.HasNext)
 			{
 				text = text + "(" + iterator.F() + ")";
-				if (iterator.F)
+				if (iterator.HasNext)
 				{
 					text += ", ";
 				}
