@@ -348,7 +348,7 @@ namespace E
 		internal virtual void WI(Sr shapes)
 		{
 			SI cursor = ((Sv)shapes).g();
-			while (cursor.F)
+			while (cursor.HasNext)
 			{
 				HCj shape = (HCj)cursor.F();
 				WI(shape);
