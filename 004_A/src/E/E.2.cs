@@ -220,7 +220,7 @@ namespace E
 		internal virtual HSC sJ(HBZ layout)
 		{
 			SI cursor = layout.ab().g();
-			while (cursor.F)
+			while (cursor.HasNext)
 			{
 				HHW next = (HHW) cursor.F();
 				if (next is HSC)
@@ -406,7 +406,7 @@ namespace E
 					groupConstraints = P;
 				}
 				
-				while (nit.F)
+				while (nit.HasNext)
 				{
 					object node = nit.F();
 					HBk info = s.a(node);
@@ -449,7 +449,7 @@ namespace E
 				}
 				
 				var result = 0d;
-				while (nit.F)
+				while (nit.HasNext)
 				{
 					object node = nit.F();
 					HBk info = s.a(node);
