@@ -31,7 +31,7 @@ namespace E
 		{
 			int hash = 23;
 			SI cursor = g();
-			while (cursor.F)
+			while (cursor.HasNext)
 			{
 				object element = cursor.F();
 				hash += element.GetHashCode();
@@ -48,7 +48,7 @@ namespace E
 			if (get_Count() < other.i)
 			{
 				SI cursor = g();
-				while (cursor.F)
+				while (cursor.HasNext)
 				{
 					object element = cursor.F();
 					if (other.Contains(element))
@@ -64,7 +64,7 @@ namespace E
 			else
 			{
 				SI otherCursor = other.g();
-				while (otherCursor.F)
+				while (otherCursor.HasNext)
 				{
 					object otherElement = otherCursor.F();
 					if (Remove(otherElement) && !changed)
