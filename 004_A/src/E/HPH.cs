@@ -230,7 +230,7 @@ namespace E
             SB markedEdges = g.Rf();
 
             SI sourceEdges = ((Sv)originalSources.gl()).g();
-            while (sourceEdges.F)
+            while (sourceEdges.HasNext)
             {
                 HZ edge = (HZ)sourceEdges.F();
                 Ha sourcePoint = g.wg(edge);
@@ -240,7 +240,7 @@ namespace E
             }
 
             SI targetEdges = ((Sv)originalTargets.gl()).g();
-            while (targetEdges.F)
+            while (targetEdges.HasNext)
             {
                 HZ edge = (HZ)targetEdges.F();
                 Ha targetPoint = g.wM(edge);
@@ -279,7 +279,7 @@ namespace E
             {
                 HF routes = g.gJ(Nd.e);
                 SI edges = ((Sv)originalSources.gl()).g();
-                while (edges.F)
+                while (edges.HasNext)
                 {
                     HZ edge = (HZ)edges.F();
                     if (!i(edge, routes))
@@ -290,7 +290,7 @@ namespace E
 
                 routes = g.gJ(Nd.d);
                 edges = ((Sv)originalTargets.gl()).g();
-                while (edges.F)
+                while (edges.HasNext)
                 {
                     HZ edge = (HZ)edges.F();
                     if (!i(edge, routes))
