@@ -27,7 +27,7 @@ namespace E
 			if (nodePorts != null)
 			{
 				SI cursor = nodePorts.f;
-				while (cursor.F)
+				while (cursor.HasNext)
 				{
 					oy.nB entry = (oy.nB) cursor.F();
 					oj node = entry.D;
@@ -54,7 +54,7 @@ namespace E
 			if (nodePorts != null)
 			{
 				SI cursor = nodePorts.f;
-				while (cursor.F)
+				while (cursor.HasNext)
 				{
 					oy.nB entry = (oy.nB) cursor.F();
 					oj node = entry.D;
