@@ -743,7 +743,7 @@ namespace E
       int verIndex = 0;
 
       SI segmentIterator = ((Sv)segments).g();
-      while (segmentIterator.F)
+      while (segmentIterator.HasNext)
       {
         Hv pt = (Hv)segmentIterator.F();
 
