@@ -268,7 +268,7 @@ namespace E
 			{
 				Hl.Xl bounds = new Hl.Xl(double.MaxValue, double.MaxValue, 0.0, 0.0);
 				SI cursor = ((Sv) group).g();
-				while (cursor.F)
+				while (cursor.HasNext)
 				{
 					HCj path = (HCj) cursor.F();
 					double minX = path.tJ();
