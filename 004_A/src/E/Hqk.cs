@@ -128,7 +128,7 @@ namespace E
 			if (this.L != null)
 			{
 				SI iterator = this.L.g();
-				while (iterator.F)
+				while (iterator.HasNext)
 				{
 					HCB root = (HCB)iterator.F();
 					this.M.ka(((HqX)root).G());
