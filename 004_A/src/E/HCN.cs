@@ -39,7 +39,7 @@ namespace E
 			if (candidates != null)
 			{
 				SI iterator = candidates.g();
-				while (iterator.F)
+				while (iterator.HasNext)
 				{
 					oj candidate = (oj)iterator.F();
 					// A candidate with C set weighs -16, otherwise -4. Each of the four flags adds
