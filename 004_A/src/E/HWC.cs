@@ -86,7 +86,7 @@ public override System.String ToString() {
 	System.Text.StringBuilder r = new System.Text.StringBuilder();
 	System.String space = System.String.Empty;
 	SI s = P.g();
-	while (s.F) {
+	while (s.HasNext) {
 		r.Append(space);
 		r.Append(s.F());
 		space = "-";
