@@ -391,14 +391,19 @@ namespace b
                             zaldaNia.jalsaTro.Algorithms.AlgorithmAbortedException.t();
                             timeCheck = timeCheckInterval;
                         }
-                        // For a scope of 1, nodes outside the chosen set keep the force left over
-                        // from the previous pick, because the reset, gravity and depth pull are
-                        // skipped for them.
+                        // For a scope of 1, nodes outside the chosen set start from a zero force,
+                        // because the reset, gravity and depth pull are skipped for them.
                         if (scope != 1 || info.Movable)
                         {
                             ResetForce(info, force);
                             AddGravity(info, force);
                             AddDepthGravity(info, force);
+                        }
+                        else
+                        {
+                            force.X = 0;
+                            force.Y = 0;
+                            force.Z = 0;
                         }
                         if (useEdgeLengths)
                         {
