@@ -1560,7 +1560,7 @@ namespace zaldaNia.Algorithms
 			/// <summary>
 			/// Moves the grid centre to cell (x, y) and then searches rings of growing radius, in
 			/// steps of step, for a line point the grid can occupy. When the time limit is reached,
-			/// the remaining radii are skipped.
+			/// the search ends.
 			/// </summary>
 			internal GridCandidate FindPositionNearLines(CollisionGrid obstacles, int x, int y, int step, int radius, bool allowOverlaps, Gbk area, Gd lines, Gd intersections, bool preferredLinesOnly)
 			{
