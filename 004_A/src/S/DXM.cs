@@ -42,8 +42,8 @@ namespace S
                 else if (fitsWidth)
                 {
                     // The box fits only across, so its center can move along a zero-height strip
-                    // at O's bottom edge.
-                    Da o = new Da(O.c_ + halfWidth, O.D + ((Dy) O).D, ((Dy) O).L - ((Dy) boundingBox).L, 0);
+                    // at O's vertical middle.
+                    Da o = new Da(O.c_ + halfWidth, O.D + ((Dy) O).D / 2, ((Dy) O).L - ((Dy) boundingBox).L, 0);
                     freeArea = H(o, minPageSize, false);
                 }
                 else if (fitsHeight)
