@@ -50,7 +50,7 @@ namespace i
                     }
                     else
                     {
-                        Lk bottomLine = new Lk(Bounds.m + halfWidth, Bounds.R + Bounds.d, ((LP)Bounds).r - ((LP)size).r, 0);
+                        Lk bottomLine = new Lk(Bounds.m + halfWidth, Bounds.R + Bounds.d / 2, ((LP)Bounds).r - ((LP)size).r, 0);
 
                         target = ToGrid(bottomLine, gridSize, false);
                     }
