@@ -25,7 +25,7 @@ namespace W {
                     this.allowedArea = KMn.J(area, cellSize, false);
                 }
                 else if (((KQ) size).J <= ((KQ) this.cle).J) {
-                    KT area = new KT(this.cle.J + halfWidth, this.cle.R + ((KQ) this.cle).R, ((KQ) this.cle).J - ((KQ) size).J, 0);
+                    KT area = new KT(this.cle.J + halfWidth, this.cle.R + ((KQ) this.cle).R / 2, ((KQ) this.cle).J - ((KQ) size).J, 0);
                     this.allowedArea = KMn.J(area, cellSize, false);
                 }
                 else if (((KQ) size).R <= ((KQ) this.cle).R) {
