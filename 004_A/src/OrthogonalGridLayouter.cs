@@ -1081,9 +1081,9 @@ internal class OrthogonalGridLayouter
                         }
 
                         // Whatever degree is left after the start and end rows is split evenly,
-                        // with the floor taken, as a margin on both sides. The result can be
-                        // negative when degree is smaller than the rows.
-                        int margin = LangSupport.TruncateToInt(Math.Floor((degree - startRows - endRows) * 0.5));
+                        // with the floor taken, as a margin on both sides, and is zero when degree
+                        // is smaller than the rows.
+                        int margin = Math.Max(0, LangSupport.TruncateToInt(Math.Floor((degree - startRows - endRows) * 0.5)));
                         var bundle = new ParallelEdgeBundle(before, middle, after, parallelEdgeRouter, WrappedGraph.GetBaseGraph());
                         // Before edges are placed forward from startRows. Centring applies only
                         // when there is no middle edge to occupy the midpoint.
