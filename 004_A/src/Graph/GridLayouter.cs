@@ -719,7 +719,7 @@ namespace Graph
 						}
 						
 						// Start is the free length halved: length 6 with both offsets 1 gives 2.
-						int start = nS.Ep(LyB.TcN.h((length - lowOffset - highOffset) * 0.5, 678, '˹'));
+						int start = Math.Max(0, nS.Ep(LyB.TcN.h((length - lowOffset - highOffset) * 0.5, 678, '˹')));
 						DistributeEdges(before, portSet, length, start, unit, highExtent + lowExtent, lowOffset, true);
 						
 						if (middle != null)
