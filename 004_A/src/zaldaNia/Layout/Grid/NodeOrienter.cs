@@ -663,7 +663,7 @@ namespace zaldaNia.Layout.Grid {
 
 					// offset is half of the side left over after both paddings; for example a side
 					// length of 10 with paddings 2 and 2 gives 3.
-					int offset = RO.HC(YCL.I((sideLength - startPadding - endPadding) * 0.5, '˦', 717));
+					int offset = Math.Max(0, RO.HC(YCL.I((sideLength - startPadding - endPadding) * 0.5, '˦', 717)));
 					SpreadPaths(paths, refInfo, sideLength, offset, scale, endInset + startInset, startPadding, true);
 
 					if (middleEdge != null) {
