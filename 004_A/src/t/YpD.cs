@@ -483,7 +483,7 @@ namespace T {
                     }
                     // Half the leftover free length; for example size 10 with borders 2 and 2
                     // gives offset 3.
-                    int offset = fR.G(Yts.U((size - startBorder - endBorder) * 0.5, 74, '{'));
+                    int offset = Math.Max(0, fR.G(Yts.U((size - startBorder - endBorder) * 0.5, 74, '{')));
                     s(head, ports, size, offset, unit, endInset + startInset, startBorder, true);
                     if (middle != null)
                     {
