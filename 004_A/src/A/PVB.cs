@@ -760,7 +760,7 @@ namespace A
                   }
                   // Free slots on each side of the middle. For example, sideLength 10 with margins
                   // 3 and 3 gives floor(4 * 0.5) = 2.
-                  int offset = A.VSM.G(System.Math.Floor((sideLength - startMargin - endMargin) * 0.5));
+                  int offset = System.Math.Max(0, A.VSM.G(System.Math.Floor((sideLength - startMargin - endMargin) * 0.5)));
                   this.DistributeEdges(before, corners, sideLength, offset, subdivision, endSpace + startSpace, startMargin, true);
                   if (middle != null)
                   {
