@@ -790,7 +790,7 @@ namespace A
 						// The middle port sits at the center of the side once both inset slot
 						// counts are removed. Example: length 10 with 2 slots on each side gives
 						// start 3.
-						int start = MAC.S(Math.Floor((length - firstSlots - secondSlots) * 0.5));
+						int start = Math.Max(0, MAC.S(Math.Floor((length - firstSlots - secondSlots) * 0.5)));
 						this.DistributeEdges(firstHalf, proxy, length, start, resolution, secondInset + firstInset, firstSlots, true);
 						if (middleEdge != null)
 						{
