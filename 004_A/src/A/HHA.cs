@@ -698,7 +698,7 @@ namespace A
 							// The middle edge sits halfway along the side after the before and
 							// after reserves are removed; for length 10 and both reserves 2 the
 							// offset is 3.
-							int offset = DOL.R(System.Math.Floor((length - beforeGrid - afterGrid) * 0.5));
+							int offset = System.Math.Max(0, DOL.R(System.Math.Floor((length - beforeGrid - afterGrid) * 0.5)));
 							DistributeEdges(firstHalf, mapping, length, offset, gridFactor, after + before, beforeGrid, true);
 							if (middleEdge != null)
 							{
