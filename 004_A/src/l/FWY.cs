@@ -558,7 +558,7 @@ namespace l
                         }
                         // an is the free space on one side after both margins; for example ac 10,
                         // aj 2 and ak 2 gives an 3.
-                        int an = ui.wf(FWi.j((ac - aj - ak) * 0.5, '[', 42));
+                        int an = Math.Max(0, ui.wf(FWi.j((ac - aj - ak) * 0.5, '[', 42)));
                         w(y, n, ac, an, ae, ah + ag, aj, true);
                         if (ab != null)
                         {
