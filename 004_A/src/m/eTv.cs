@@ -52,6 +52,7 @@ namespace m {
 			a(false);
 			systemTime = 0;
 			suspendTime = 0;
+			StartDrawing();
 			base.RW(context);
 		}
 
@@ -222,6 +223,7 @@ namespace m {
 				StopDrawing();
 				base.Rc();
 				this.SlowDown();
+				StartDrawing();
 			} else {
 				this.sleepWatch += 1;
 			}
