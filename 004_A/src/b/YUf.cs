@@ -56,6 +56,7 @@ namespace b
 			this.a(false);
 			this.stepTime = 0L;
 			this.sleepTime = 0L;
+			this.BeginStep();
 			base.RG(graph);
 		}
 		public override void bL(RW graph)
@@ -259,6 +260,7 @@ namespace b
 				this.EndStep();
 				base.Ra();
 				this.Throttle();
+				this.BeginStep();
 				return;
 			}
 			this.stepCount++;
