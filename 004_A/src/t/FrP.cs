@@ -332,6 +332,7 @@ namespace t
 			this.a(false);
 			workTime = 0L;
 			sleepTime = 0L;
+			this.StartWorkTimer();
 			base.AU(g);
 		}
 		
@@ -541,6 +542,7 @@ namespace t
 				this.StopWorkTimer();
 				base.AB();
 				this.Throttle();
+				this.StartWorkTimer();
 				return;
 			}
 			stepCount++;
