@@ -59,6 +59,7 @@ namespace E
 			a(false);
 			computeTime = 0L;
 			sleepTime = 0L;
+			BeginStep();
 			base.gv(graph);
 		}
 		public override void ML(hY graph)
@@ -266,6 +267,7 @@ namespace E
 			EndStep();
 			base.gv();
 			Throttle();
+			BeginStep();
 		}
 		private void EndStep()
 		{
