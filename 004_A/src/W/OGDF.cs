@@ -258,6 +258,7 @@ namespace W
 				StopRunning();
 				base.Yb();
 				Throttle();
+				StartRunning();
 			}
 			else
 				iterationsSinceCheck++;
@@ -275,6 +276,7 @@ namespace W
 			a(false);
 			runningTime = 0;
 			sleepTime = 0;
+			StartRunning();
 			base.YV(g);
 		}
 
