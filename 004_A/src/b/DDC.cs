@@ -85,6 +85,7 @@ namespace B
 
 			this.fDurationSoFar=0;
 			fWaitedDuration=0;
+			PauseTimer();
 			base.ve(graph);
 		}
 
@@ -309,6 +310,7 @@ namespace B
 				UpdateDuration();
 				base.ve();
 				Throttle();
+				PauseTimer();
 				return;
 			}
 			fInvocationsSinceLastMoveStep++;
