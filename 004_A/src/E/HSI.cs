@@ -76,6 +76,7 @@ internal sealed class HSI : HBZ {
 		a(false);
 		busyTime = 0L;
 		idleTime = 0L;
+		BeginBusy();
 		base.FU(o);
 	}
 
@@ -234,6 +235,7 @@ internal sealed class HSI : HBZ {
 			EndBusy();
 			base.Fy();
 			Idle();
+			BeginBusy();
 		} else {
 			skippedSteps++;
 		}
