@@ -8,7 +8,7 @@ private double cpuShare=0.9;private bool updateEveryStep=true;private long steps
 /// counters are reset.
 /// </summary>
 public override void MS(uM graph){startTime=ui.l();object lockTaken;uA.Od.K<object>(lockTaken=stateLock,906,911);try{if(stopRequested){return;}}finally{System.Threading.Monitor.Exit(lockTaken);}
-a(false);runningTime=0;sleepTime=0;base.MS(graph);}
+a(false);runningTime=0;sleepTime=0;StartClock();base.MS(graph);}
 public override void xn(uM graph){startTime=ui.l();object lockTaken;uA.Od.K<object>(lockTaken=stateLock,668,665);
 // layoutActive and finished are flipped under stateLock, and waiters are notified, so vv can block
 // until the run ends even if it throws.
@@ -44,7 +44,7 @@ private bool IsTimeSliceOver(){if(f()){return true;}if(skippedSteps<=stepsBetwee
 private void UpdateStepsBetweenChecks(long now,long deadline){if(!f()){long stepDuration=(now-lastCheckTime)/skippedSteps;long remaining=deadline-now;if(stepDuration>0&&remaining>0){stepsBetweenChecks=remaining/stepDuration+1;}}
 }protected override void SB(int iteration){base.SB(iteration);if(handler.Mk()){handler.SW(L);((FYi)this).m();}if(handler.MG()){handler.SL(L);}}
 public void X(){object lockTaken;uA.Od.K<object>(lockTaken=pauseLock,199,194);try{if(paused){paused=false;FiJ.o(pauseLock,'é',154);}}finally{System.Threading.Monitor.Exit(lockTaken);}startTime=ui.l();}
-protected override void MD(){if(e()){StopClock();base.MD();Throttle();return;}skippedSteps++;}
+protected override void MD(){if(e()){StopClock();base.MD();Throttle();StartClock();return;}skippedSteps++;}
 private void StopClock(){runningTime+=ui.l()-runStart;calculating=false;}
 private void StartClock(){runStart=ui.l();calculating=true;}
 [System.Runtime.CompilerServices.SpecialName]public FcJ h(){return handler;}
