@@ -90,6 +90,7 @@ namespace A
 			this.S(false);
 			this.computeTime = 0L;
 			this.sleepTime = 0L;
+			this.BeginComputing();
 			base.TK(graph);
 		}
 
@@ -280,6 +281,7 @@ namespace A
 				this.EndComputing();
 				base.ZP();
 				this.Throttle();
+				this.BeginComputing();
 			}
 			else
 			{
