@@ -111,7 +111,7 @@ namespace S
 				// stay fixed.
 				if (!cmi[index])
 				{
-					if (cpi.m(edge) == 1)
+					if (cpi.m(edge) == 1 && edge.J.K == index)
 					{
 						cpj[index]--;
 					}
