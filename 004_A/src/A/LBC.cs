@@ -108,7 +108,7 @@ namespace A
 				int index = opposite.U;
 				if (!baa[index])
 				{
-					if (bkm.J(edge) == 1)
+					if (bkm.J(edge) == 1 && edge.G.U == index)
 					{
 						bkn[index]--;
 					}
