@@ -110,7 +110,7 @@ namespace l
                 // pending.
                 if (!X[neighborIndex])
                 {
-                    if (D.R(edge) == 1)
+                    if (D.R(edge) == 1 && edge.A.k == neighborIndex)
                     {
                         chb[neighborIndex]--;
                     }
