@@ -98,9 +98,9 @@ namespace W
 				if (L[id])
 					continue;
 
-				// Keeps i in step with V: a removed edge of value 1 releases one blocking count on
-				// its neighbor, just as it lowers the neighbor's degree.
-				if (this.W.U(edge) == 1)
+				// Keeps i in step with V: a removed edge of value 1 into the neighbor releases one
+				// blocking count on it, just as it lowers the neighbor's degree.
+				if (this.W.U(edge) == 1 && edge.j.X == id)
 					i[id]--;
 
 				V[id]--;
