@@ -3186,7 +3186,7 @@ internal class FrontierPacker
 			if (!fallReached)
 			{
 				double atFallStart = SlopedLevel(previous, fallStart, label);
-				fallFloor = Math.Max(endLevel + rise, atFallStart);
+				fallFloor = Math.Max(baseLevel + rise, atFallStart);
 			}
 			double plateauLevel = gridSnapper.SnapUp(Math.Max(baseLevel + rise, fallFloor));
 			double plateauStart = label.Start + (plateauLevel - baseLevel);
