@@ -2387,7 +2387,7 @@ namespace A
 			{
 				if (!bent)
 				{
-					level = Math.Max(endY + bend, limit(previous, bendX, patch));
+					level = Math.Max(baseY + bend, limit(previous, bendX, patch));
 				}
 				double peakY = Math.Max(baseY + bend, level);
 				double peakX = startX + (peakY - baseY);
