@@ -2581,7 +2581,7 @@ namespace A
 			{
 				if (!limitReached)
 				{
-					top = System.Math.Max(level + inset, DistanceAt(previous, limit, region));
+					top = System.Math.Max(baseLevel + inset, DistanceAt(previous, limit, region));
 				}
 
 				double peakLevel = System.Math.Max(baseLevel + inset, top);
