@@ -107,12 +107,13 @@ namespace Graph
             if (!this.IsRoot())
             {
                 TreeNode parentNode = (TreeNode)this.GetParent();
-                // The Parent field is left set, so the node still reports itself as non-root and
-                // keeps its depth.
+                // The Parent field is cleared, so the node reports itself as root; it keeps its
+                // depth.
                 if (parentNode.S != null)
                 {
                     parentNode.S.Remove(this);
                 }
+                this.Parent = null;
             }
         }
     }
