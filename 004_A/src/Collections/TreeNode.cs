@@ -104,6 +104,7 @@ namespace Collections
 				{
 					node.cgg.Remove(this);
 				}
+				this.parent = null;
 			}
 		}
 	}
