@@ -66,7 +66,7 @@ namespace DualGraphs {
             m.Add(child);
         }
         /// <summary>
-        /// Parent and Depth stay as they were after removal.
+        /// Parent is cleared and Depth stays as it was after removal.
         /// </summary>
         public virtual void Detach() {
             if (!IsRoot()) {
@@ -74,6 +74,7 @@ namespace DualGraphs {
                 if (parent.m != null) {
                     parent.m.Remove((object)this);
                 }
+                Parent = null;
             }
         }
     }
