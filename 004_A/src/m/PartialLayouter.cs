@@ -2080,6 +2080,7 @@ namespace m
                 switch (edgeRoutingStrategy)
                 {
                     case 0:
+                    case 4:
                         this.RouteOrthogonally(d, g);
                         break;
                     case 1:
