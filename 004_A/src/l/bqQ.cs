@@ -472,9 +472,7 @@ namespace l {
           continue;
         for (Di darts = node.WM(); darts.r; darts.e()) {
           Dp dart = H.QO(darts.T);
-          // kandinskyEdges is used here without a null check. Reaching this point expects it to be
-          // set whenever an H.QQ node exists.
-          if (!kandinskyEdges.K(dart))
+          if (kandinskyEdges == null || !kandinskyEdges.K(dart))
             continue;
           Dp bendEdge = (Dp)nodeEdge.l(node);
           Dp bendArc = (Dp)arcByEdge.l(dart);
