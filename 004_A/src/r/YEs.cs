@@ -27,7 +27,7 @@ namespace r
 		public virtual double f1()
 		{
 			int count = this.OJ();
-			return checked((count < 1) ? this.B : (this.B + this.L + (double)(count - 1) * this.r));
+			return checked((count < 1) ? this.B : (this.B + this.L + (double)(count - 1) * this.x));
 		}
 		public virtual double f2()
 		{
