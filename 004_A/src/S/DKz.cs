@@ -112,9 +112,8 @@ namespace S
 					}
 					((Df) edges).h();
 				}
-				// Both components of the summed direction must be non-zero to rotate, so a purely
-				// horizontal or vertical direction causes no turn.
-				if (directionX != 0.0D && directionY != 0.0D)
+				// The rotation is skipped only when both direction components are zero.
+				if (directionX != 0.0D || directionY != 0.0D)
 				{
 					double length = aL.S(directionX * directionX + directionY * directionY, 645, 737);
 					directionX /= length;
