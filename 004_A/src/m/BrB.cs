@@ -83,6 +83,8 @@ namespace M
             copy = (Bz) edge;
          else
             copy = Y( edge );
+         if ( copy == null )
+            return null;
          return data.XH( copy );
       }
       public override Bae.WVT ot( Bae data, object node )
