@@ -16,5 +16,5 @@ public FYJ op(uA node){uA copied=op((object)node);if(copied!=null&&copied.N!=nul
 return null;}public Fcb op(Fz edge){Fz copied=N(edge);if(copied!=null&&copied.N!=null){Fcn layoutGraph=u.ac();try{return layoutGraph.DU(copied);}catch(System.NullReferenceException){return null;}}
 // An item that already belongs to the copied graph is used directly. Anything else is mapped
 // first.
-return null;}public override FYc.TVL MG(FYc layoutGraph,object item){Fz edge;if(item is Fz&&(object)((Fz)item).N==(object)a()){edge=(Fz)item;}else{edge=N(item);}return layoutGraph.DF(edge);}
+return null;}public override FYc.TVL MG(FYc layoutGraph,object item){Fz edge;if(item is Fz&&(object)((Fz)item).N==(object)a()){edge=(Fz)item;}else{edge=N(item);}if(edge==null){return null;}return layoutGraph.DF(edge);}
 public override FYc.TVd Mk(FYc layoutGraph,object item){uA node;if(item is uA&&(object)((uA)item).N==(object)a()){node=(uA)item;}else{node=op(item);}if(node==null){return null;}return layoutGraph.DF(node);}}}
