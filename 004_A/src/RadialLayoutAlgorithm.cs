@@ -187,7 +187,7 @@ internal class RadialLayoutAlgorithm : ILayoutAlgorithm
         YPoint position = (YPoint) icursor.Current;
         Node node = this.FindBestNode(position, graph, nodeArray, nodeMap1, x, y);
         // A candidate places the node it picks; it picks none once no unplaced node is left.
-        if (node != null && !nodeMap1.GetBool(node))
+        if (node != null)
         {
           nodeMap2.Set(node, (object) position);
           this.placedNodes.Add((object) node);
