@@ -248,8 +248,8 @@ class DataProviderWrapper : IDataProvider
     }
 
     /// <summary>
-    /// Reads here ask the wrapped provider first and the previous one second, like the
-    /// wrapper's own Get, while writes go only to the wrapped provider.
+    /// Reads here go through the wrapper's own Get (wrapped provider first, previous one
+    /// second), while writes go only to the wrapped provider.
     /// </summary>
     private sealed class WrapperDataMap : IDataMap, IDataProvider, IDataAcceptor
     {
@@ -264,13 +264,7 @@ class DataProviderWrapper : IDataProvider
         {
             // The field is read on every call, so a later Attach that changes the previous
             // provider also changes this view.
-            IDataProvider previous = wrapper.previousProvider;
-            System.Object value = wrapper.wrappedProvider.Get(dataHolder);
-            if (value != null || previous == null)
-            {
-                return value;
-            }
-            return previous.Get(dataHolder);
+            return wrapper.Get(dataHolder);
         }
 
         public int GetInt(System.Object dataHolder)
