@@ -646,12 +646,12 @@ internal class SegmentSweep : OrthogonalSegment
         {
             return this.cachedCoordinateCount;
         }
-        int count = 0;
-        double last = this.GetStartCoordinate() - 1.0;
         if (this.intervals == null)
         {
-            return count;
+            return 0;
         }
+        int count = 0;
+        double last = this.GetStartCoordinate() - 1.0;
         ICursor cursor = this.intervals.Cursor();
         while (cursor.Ok)
         {
