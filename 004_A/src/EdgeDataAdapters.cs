@@ -194,7 +194,6 @@ internal class EdgeDataAdapters {
 				// The atSource swap is needed because the constraints go in stored order. A source
 				// constraint given in the reversed view belongs to the stored target slot.
 				edgeData=new GroupedPortEdgeData(AssociatedEdge, EdgeLayoutDescriptor, SourceGroup, TargetGroup, atSource ? null : portConstraint, this.SourcePortCandidates, atSource ? portConstraint : null, this.TargetPortCandidates, this.TargetPortGroup, this.SourcePortGroup, Thickness, CrossingCost, CriticalEdgePriority, true, true);
-				edgeData.SetReversed(true);
 			}
 			else {
 				edgeData=new GroupedPortEdgeData(AssociatedEdge, EdgeLayoutDescriptor, SourceGroup, TargetGroup, atSource ? portConstraint : null, this.SourcePortCandidates, atSource ? null : portConstraint, this.TargetPortCandidates, this.SourcePortGroup, this.TargetPortGroup, Thickness, CrossingCost, CriticalEdgePriority);
