@@ -157,7 +157,6 @@ internal class DrawingDistanceCalculator : IDrawingDistanceCalculator
                             if (flag)
                             {
                                 double existingDistance = distances.GetDouble(node2);
-                                num3 = Math.Max(num3, existingDistance);
                                 // The larger of the source-side and target-side gaps is kept.
                                 if (num3 > existingDistance)
                                 {
