@@ -508,7 +508,7 @@ internal class HashMap : AbstractMap, ICloneable
 		/// </summary>
 		public override bool Remove(object item)
 		{
-			if (item is IKeyValuePair && this.Contains(item))
+			if (this.Contains(item))
 			{
 				IKeyValuePair pair = (IKeyValuePair)item;
 				// Success is judged by a change in size, because RemoveKey returns null both for a
