@@ -134,10 +134,11 @@ internal class NodeCollapser {
         layerConstraints = null;
         if (!groupNodes.IsEmpty() && sequenceGraph != null) {
             System.Collections.Generic.IDictionary<object, object> idToNode = (System.Collections.Generic.IDictionary<object, object>)sequenceGraph.GetDataProvider(SequenceConstraintKeys.IdToNodeKey).Get(null);
+            zaldaNia.Algorithms.IDataProvider nodeIds = graph.GetDataProvider(zaldaNia.Layout.LayoutKeys.NodeIdDpKey);
             zaldaNia.Algorithms.INodeCursor groupCursor = groupNodes.Nodes();
             while (groupCursor.Ok) {
                 if (sequenceGraph != null) {
-                    idToNode.Remove(GetNodeId(groupCursor.Node, graph.GetDataProvider(zaldaNia.Layout.LayoutKeys.NodeIdDpKey)));
+                    idToNode.Remove(GetNodeId(groupCursor.Node, nodeIds));
                 }
                 groupCursor.Next();
             }
