@@ -1642,8 +1642,8 @@ internal sealed class HierarchicItemFactory : IItemFactory
     public IEdgeData SetTemporaryEdgeGroups(Edge edge, object sgId, object tgId)
     {
         IEdgeData oldData = (IEdgeData) edgeDataMap.Get(edge);
-        // When the old data is reversed, source and target constraints and candidates are swapped
-        // before they are passed on, together with the reversed flag.
+        // When the old data is reversed, source and target constraints, candidates and port groups
+        // are swapped before they are passed on, together with the reversed flag.
         PortConstraint source = oldData.Reversed ? oldData.TargetPortConstraint : oldData.SourcePortConstraint;
         PortConstraint target = oldData.Reversed ? oldData.SourcePortConstraint : oldData.TargetPortConstraint;
         ICollection<object> sourcePorts = oldData.Reversed ? oldData.TargetPortCandidates : oldData.SourcePortCandidates;
