@@ -213,8 +213,8 @@ internal class MultiLevelForceLayouter:zaldaNia.Layout.MultiStageLayout
                 if (this.adjustForNodeSize)
                 {
                     // Mean of (width + height) / 4, for example 10 for a 30 by 10 node. The
-                    // preferred length is widened by twice this for the run and narrowed again at
-                    // the end.
+                    // preferred length is widened by twice this for the run and set back to its
+                    // original value at the end.
                     this.averageNodeSize = 0.0;
                     for (int i = this.nodes.Length - 1; i >= 0; i--)
                     {
