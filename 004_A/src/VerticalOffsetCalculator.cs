@@ -72,8 +72,8 @@ internal class VerticalOffsetCalculator {
       EdgeList edgesGoingOut = groupingSupport.GetEdgesGoingOut(node) ?? new EdgeList();
       // When the grouping support finds no edges either way, the node's own in and out edges are
       // used instead.
-      if (edgesGoingIn == null || edgesGoingIn.Count == 0) {
-        if (edgesGoingOut == null || edgesGoingOut.Count == 0) {
+      if (edgesGoingIn.Count == 0) {
+        if (edgesGoingOut.Count == 0) {
           edgesGoingIn.AddAll(node.GetInEdgeCursor(null));
           edgesGoingOut.AddAll(node.GetOutEdgeCursor(null));
         }
