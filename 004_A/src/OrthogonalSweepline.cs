@@ -759,11 +759,10 @@ internal class OrthogonalSweepline {
         // obstacles, ordered by range start, plus one from the highest upper bound up to the top
         // edge.
         if (freeItems.Size == 0) {
-            double upperBound = 0.0;
             while (cursor.Ok) {
                 closeEvent = (EndpointEvent)cursor.Current;
                 double lowerBound = closeEvent.RangeStart;
-                upperBound = closeEvent.RangeEnd;
+                double upperBound = closeEvent.RangeEnd;
                 if (lowerBound <= sweepY) {
                     if (upperBound > sweepY) {
                         sweepY = upperBound;
