@@ -89,9 +89,8 @@ internal abstract class AbstractSet : AbstractCollection, IEnumerable, ICollecti
             while (it.IsEnabled())
             {
                 object element = it.GetValue();
-                bool removed = Remove(element);
                 // In this branch changed becomes true only when an element was actually removed.
-                if (removed && !changed)
+                if (Remove(element) && !changed)
                 {
                     changed = true;
                 }
