@@ -619,13 +619,14 @@ internal static class CentralityAlgorithms
           throw new ArithmeticException(
             "Edge weight between " + source + " and " + targetNode + " overflows double" );
         }
-        if( System.Math.Abs( GetEdgeWeight( dataProvider, currentEdge ) - nodeIndex4Map.GetDouble( targetNode ) ) < delta ) {
+        double weight = GetEdgeWeight( dataProvider, currentEdge );
+        if( System.Math.Abs( weight - nodeIndex4Map.GetDouble( targetNode ) ) < delta ) {
           ( (ObjectArrayList)nodeIndex2Map.Get( targetNode ) ).Add( currentEdge );
           continue;
         }
-        if( GetEdgeWeight( dataProvider, currentEdge ) > nodeIndex4Map.GetDouble( targetNode ) ) continue;
+        if( weight > nodeIndex4Map.GetDouble( targetNode ) ) continue;
         ( (ObjectArrayList)nodeIndex2Map.Get( targetNode ) ).Clear();
-        nodeIndex4Map.SetDouble( targetNode, GetEdgeWeight( dataProvider, currentEdge ) );
+        nodeIndex4Map.SetDouble( targetNode, weight );
 
         if( !q.Contains( targetNode ) )
           q.Add( targetNode, nodeIndex4Map.GetDouble( targetNode ) );
@@ -640,13 +641,14 @@ internal static class CentralityAlgorithms
       if( !directed ) {
         for( currentEdge = source.FirstInEdge; currentEdge != null; currentEdge = currentEdge.NextInEdge ) {
           targetNode = currentEdge.Source;
-          if( System.Math.Abs( GetEdgeWeight( dataProvider, currentEdge ) - nodeIndex4Map.GetDouble( targetNode ) ) < delta ) {
+          double weight = GetEdgeWeight( dataProvider, currentEdge );
+          if( System.Math.Abs( weight - nodeIndex4Map.GetDouble( targetNode ) ) < delta ) {
             ( (ObjectArrayList)nodeIndex2Map.Get( targetNode ) ).Add( currentEdge );
             continue;
           }
-          if( GetEdgeWeight( dataProvider, currentEdge ) > nodeIndex4Map.GetDouble( targetNode ) ) continue;
+          if( weight > nodeIndex4Map.GetDouble( targetNode ) ) continue;
           ( (ObjectArrayList)nodeIndex2Map.Get( targetNode ) ).Clear();
-          nodeIndex4Map.SetDouble( targetNode, GetEdgeWeight( dataProvider, currentEdge ) );
+          nodeIndex4Map.SetDouble( targetNode, weight );
 
           if( !q.Contains( targetNode ) )
             q.Add( targetNode, nodeIndex4Map.GetDouble( targetNode ) );
@@ -1024,13 +1026,14 @@ internal static class CentralityAlgorithms
           throw new ArithmeticException(
             "Edge weight between " + source + " and " + targetNode + " overflows double" );
         }
-        if( System.Math.Abs( GetEdgeWeight( dataProvider, currentEdge ) - nodeIndex5Map.GetDouble( targetNode ) ) < delta ) {
+        double weight = GetEdgeWeight( dataProvider, currentEdge );
+        if( System.Math.Abs( weight - nodeIndex5Map.GetDouble( targetNode ) ) < delta ) {
           ( (ObjectArrayList)nodeIndex3Map.Get( targetNode ) ).Add( currentEdge );
           continue;
         }
-        if( GetEdgeWeight( dataProvider, currentEdge ) > nodeIndex5Map.GetDouble( targetNode ) ) continue;
+        if( weight > nodeIndex5Map.GetDouble( targetNode ) ) continue;
         ( (ObjectArrayList)nodeIndex3Map.Get( targetNode ) ).Clear();
-        nodeIndex5Map.SetDouble( targetNode, GetEdgeWeight( dataProvider, currentEdge ) );
+        nodeIndex5Map.SetDouble( targetNode, weight );
 
         if( !q.Contains( targetNode ) )
           q.Add( targetNode, nodeIndex5Map.GetDouble( targetNode ) );
@@ -1045,13 +1048,14 @@ internal static class CentralityAlgorithms
       if( !directed ) {
         for( Edge currentEdge = source.FirstInEdge; currentEdge != null; currentEdge = currentEdge.NextInEdge ) {
           Node targetNode = currentEdge.Source;
-          if( System.Math.Abs( GetEdgeWeight( dataProvider, currentEdge ) - nodeIndex5Map.GetDouble( targetNode ) ) < delta ) {
+          double weight = GetEdgeWeight( dataProvider, currentEdge );
+          if( System.Math.Abs( weight - nodeIndex5Map.GetDouble( targetNode ) ) < delta ) {
             ( (ObjectArrayList)nodeIndex3Map.Get( targetNode ) ).Add( currentEdge );
             continue;
           }
-          if( GetEdgeWeight( dataProvider, currentEdge ) > nodeIndex5Map.GetDouble( targetNode ) ) continue;
+          if( weight > nodeIndex5Map.GetDouble( targetNode ) ) continue;
           ( (ObjectArrayList)nodeIndex3Map.Get( targetNode ) ).Clear();
-          nodeIndex5Map.SetDouble( targetNode, GetEdgeWeight( dataProvider, currentEdge ) );
+          nodeIndex5Map.SetDouble( targetNode, weight );
 
           if( !q.Contains( targetNode ) )
             q.Add( targetNode, nodeIndex5Map.GetDouble( targetNode ) );
