@@ -74,12 +74,11 @@ internal class HomogeneousPoint
     }
 
     /// <summary>
-    /// Hashes what does not depend on the scale, so points that are Equals hash alike.
+    /// Hashes only the signs of x and y, which do not depend on the scale since w is positive, so
+    /// points that are Equals, such as (2,4,2) and (1,2,1), hash alike.
     /// </summary>
     public override int GetHashCode()
     {
-        // Only the signs of x and y, which do not depend on the scale since w is positive, so
-        // equal points such as (2,4,2) and (1,2,1) hash alike.
         int hashCode = this.x.GetCount();
         return hashCode*31 + this.y.GetCount();
     }
