@@ -1904,7 +1904,7 @@ namespace E
                 {
                     // The time check comes first, so after the budget is spent no ring is tested
                     // and the loop ends.
-                    if (owner.F() && O(obstacles, 0, 0, distance, bounds, allowOverlaps))
+                    if (O(obstacles, 0, 0, distance, bounds, allowOverlaps))
                     {
                         if (distance == 0)
                         {
