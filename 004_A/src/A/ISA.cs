@@ -181,7 +181,7 @@ namespace A
 				}
 				IP point = (IP)pointCursor.AR;
 				VAR closest = this.FindClosestNode(point, graph, nodes, usedNodes, centerX, centerY);
-				if (closest != null && !usedNodes.K(closest))
+				if (closest != null)
 				{
 					positions.D(closest, point);
 					this.placedNodes.K(closest);
