@@ -184,7 +184,7 @@ namespace A
 				// The closest node is one not yet assigned; when none is left, this candidate
 				// point stays unused.
 				DBC node = FindClosestNode(point, graph, nodes, assigned, centerX, centerY);
-				if (node != null && !assigned.K(node))
+				if (node != null)
 				{
 					positions.T(node, point);
 					placedNodes.K(node);
