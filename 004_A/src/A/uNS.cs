@@ -425,9 +425,9 @@ namespace A
 				}
 				RY point = (RY) ju.SE;
 				KSE kse = FindClosestNode(point, graph, array, assigned, d, d2);
-				// Skips nodes that already got a point; a later, less fitting sample point does
-				// not move them again.
-				if (kse != null && !assigned.M(kse))
+				// FindClosestNode skips nodes that already got a point, so a later, less fitting
+				// sample point does not move them again.
+				if (kse != null)
 				{
 					positions.H(kse, point);
 					placedNodes.M(kse);
