@@ -187,7 +187,7 @@ namespace K
 					break;
 				NH point = (NH)cursor.q;
 				AW node = FindClosestNode(point, graph, nodes, assigned, centerX, centerY);
-				if (node != null && !assigned.j((object)node))
+				if (node != null)
 				{
 					positions.Q((object)node, (object)point);
 					this.W.Add(node);
