@@ -214,8 +214,8 @@ namespace p
 				}
 				GQ point = (GQ)cursor.s;
 				Wc node = this.FindClosestNode(point, graph, nodes, assigned, centerX, centerY);
-				// Nodes already placed are skipped, so each node gets at most one sample point.
-				if (node != null && !assigned.z(node))
+				// FindClosestNode skips nodes already placed, so each node gets at most one sample point.
+				if (node != null)
 				{
 					positions.V(node, point);
 					this.cbe.Add(node);
