@@ -1532,7 +1532,7 @@ namespace k
                 Translate(x - centerX, y - centerY);
                 for (int distance = 0; distance < radius && owner.HasTimeLeft(); distance += step)
                 {
-                    if (owner.HasTimeLeft() && TryCircle(obstacles, 0, 0, distance, restriction, allowOverlaps))
+                    if (TryCircle(obstacles, 0, 0, distance, restriction, allowOverlaps))
                         return distance != 0;
                 }
 
