@@ -1845,7 +1845,7 @@ namespace W
 				{
 					// The time check comes first, so after the limit no more offsets are tested
 					// and only the keepBest fallback can still apply.
-					if (owner.F() && u(obstacles, 0, 0, radius, region, keepBest))
+					if (u(obstacles, 0, 0, radius, region, keepBest))
 					{
 						// Radius 0 means the component already fits where it is; false tells the
 						// caller not to move it.
