@@ -1747,7 +1747,7 @@ namespace M
 				Translate(cellX - centerX, cellY - centerY);
 				for (int distance = 0; distance < radius && placer.HasTimeLeft(); distance += step)
 				{
-					if (placer.HasTimeLeft() && SearchRing(obstacles, 0, 0, distance, area, allowOverlaps))
+					if (SearchRing(obstacles, 0, 0, distance, area, allowOverlaps))
 					{
 						// Returns false when the first free spot is at distance 0. The caller
 						// reads false as "not moved" and does not shift the component.
