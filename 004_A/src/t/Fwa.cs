@@ -1932,7 +1932,7 @@ namespace t
                 C(column - centerX, row - centerY);
                 for (int distance = 0; distance < radius && owner.HasTimeLeft(); distance += step)
                 {
-                    if (owner.HasTimeLeft() && TryCircle(obstacles, 0, 0, distance, area, allowOverlaps))
+                    if (TryCircle(obstacles, 0, 0, distance, area, allowOverlaps))
                     {
                         if (distance == 0)
                         {
