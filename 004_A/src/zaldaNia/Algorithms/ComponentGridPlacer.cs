@@ -1646,7 +1646,7 @@ namespace zaldaNia.Algorithms
 				Translate(x - centerX, y - centerY);
 				for (int distance = 0; distance < radius && placer.HasTimeLeft(); distance += step)
 				{
-					if (placer.HasTimeLeft() && TryCircle(obstacles, 0, 0, distance, area, allowOverlaps))
+					if (TryCircle(obstacles, 0, 0, distance, area, allowOverlaps))
 						return distance != 0;
 				}
 				if (!allowOverlaps)
