@@ -196,8 +196,8 @@ namespace E{
         Ha point = (Ha)iter.G;
         SN child = this.findClosestChild(point, d, children, used, g, h);
 
-        // A child already placed is skipped, so each child gets at most one position.
-        if(child != null && !used.V(child)) {
+        // findClosestChild skips children already placed, so each child gets at most one position.
+        if(child != null) {
           positions.q(child, point);
           bqo.Add(child);
 
