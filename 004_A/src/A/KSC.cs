@@ -46,7 +46,6 @@ namespace A
 			// Set up dual graph node mappers.
 			faceToDualNode = new VAC();
 			dualToPrimalEdge = base.Q().BC();
-			primalToDualEdge = TJC.R();
 			dualNodeToFace = base.Q().XS();
 
 			if (edges != null)
