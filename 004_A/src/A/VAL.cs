@@ -34,7 +34,6 @@ namespace A {
             }
             this.faceToNode = new OOL();
             this.dualToPrimalEdge = base.O().RL();
-            this.primalToDualEdge = UZL.W();
             this.nodeToFace = base.O().XL();
             if (edges != null) {
                 for (PXR cursor = edges.ZA(); cursor.Q; cursor.P()) {
