@@ -32,7 +32,6 @@ namespace A
 			}
 			this.faceToDualNode = new TQT();
 			this.dualToPrimalEdge = base.Z().XT();
-			this.primalToDualEdge = VAT.S();
 			this.dualNodeToFace = base.Z().IG();
 			if (extraGraph != null)
 			{
