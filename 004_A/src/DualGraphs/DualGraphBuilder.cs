@@ -55,7 +55,6 @@ namespace DualGraphs
 			}
 			dualNodes = new DefaultNodeMap();
 			primalEdges = base.k().EM();
-			dualEdges = MapFactory.A();
 			primalNodes = base.k().EX();
 			// The maps above are created between the two passes over the listed edges, so they are
 			// created while the first pass's effect on those edges is still in place.
