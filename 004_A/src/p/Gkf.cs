@@ -268,7 +268,7 @@ namespace p
       internal int Yg(Gkf other)
       {
          int difference = other.index - this.index;
-         if(difference == 4 || difference == 0)
+         if(difference == 4)
          {
             difference = 0;
          }

@@ -543,7 +543,7 @@ namespace p {
 
         internal int TurnsTo(Direction other) {
             int result = other.value - this.value;
-            if (result == 4 || result == 0) {
+            if (result == 4) {
                 result = 0;
             } else if (result < 0) {
                 result += 4;

@@ -254,7 +254,7 @@ namespace T
 		internal int ClockwiseTurns(Direction other)
 		{
 			int turns = other.index - index;
-			if (turns == 4 || turns == 0)
+			if (turns == 4)
 			{
 				turns = 0;
 			}

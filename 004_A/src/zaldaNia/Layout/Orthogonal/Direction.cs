@@ -166,7 +166,7 @@ namespace zaldaNia.Layout.Orthogonal {
 		/// </summary>
 		internal int TurnsTo(Direction other) {
 			int turns = other.value - value;
-			if (turns == 4 || turns == 0) return 0;
+			if (turns == 4) return 0;
 			if (turns < 0) turns += 4;
 			return turns;
 		}

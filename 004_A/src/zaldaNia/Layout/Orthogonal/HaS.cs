@@ -209,7 +209,7 @@ namespace zaldaNia.Layout.Orthogonal
 		/// </summary>
 		internal int Jo(HaS other) {
 			int bar = other.code - code;
-			if (bar == 4 || bar == 0) bar = 0;
+			if (bar == 4) bar = 0;
 			else if (bar < 0) bar += 4;
 			return bar;
 		}
