@@ -217,15 +217,9 @@ namespace zaldaNia.jalsaTro.Algorithms.Util
 
       public object Get(object key)
       {
-        // Like Get on the owner, the source is asked first and the fallback only when the
-        // source yields null.
-        DataProvider fallback = owner.target;
-        object value = owner.src.Get(key);
-        if (value != null || fallback == null)
-        {
-          return value;
-        }
-        return fallback.Get(key);
+        // Reads like Get on the owner: the source first, the fallback only when the source
+        // yields null.
+        return owner.Get(key);
       }
 
       public int GetInt(object key)
