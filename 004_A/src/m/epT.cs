@@ -152,8 +152,8 @@ namespace m {
                 }
                 this.averageNodeSize /= (double) this.nodes.Length;
                 // In size-aware mode the edge length is temporarily widened by twice the average
-                // quarter-perimeter. The same amount is subtracted at the end so the public
-                // property keeps its configured value.
+                // quarter-perimeter. The configured value is put back at the end so the public
+                // property keeps it.
                 this.preferredEdgeLength = (int) ((double) this.preferredEdgeLength + 2.0 * this.averageNodeSize);
             }
             this.Initialize(graph);
