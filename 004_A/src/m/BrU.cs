@@ -120,15 +120,6 @@ namespace M {
           graph.Y(node) + 2*repelWidth, graph.K(node) + 2*repelWidth, repelWidth), Bap.D, 0, 1);
         outer.a(Bap.I);
         outer.b(10);
-        // Only the repulsion of fixed groups with no fixed ancestor is shared by nodes that have
-        // no fixed ancestor.
-        rF outerParent = grouping.L(node);
-        while (outerParent != grouping.k && !fixedGroups.z(outerParent)) {
-          outerParent = grouping.L(outerParent);
-        }
-        if (outerParent == grouping.k) {
-          topLevelRepulsion.Add(outer);
-        }
         groupRepulsion.E(node, outer);
         // The group node itself is marked as fixed, so the core layout does not move it.
         G.XH(node).d(1);
@@ -136,7 +127,8 @@ namespace M {
       }
       
       if (fixedGroupCount > 0) {
-          // Nested fixed groups are kept away from each other within their nearest fixed ancestor.
+          // Nested fixed groups are kept away from each other within their nearest fixed ancestor;
+          // the repulsion of fixed groups with no fixed ancestor is shared by nodes that have none.
         for (rG i = graph.Mg(); i.I; i.X()) {
           rF node = i.a;
           if (!grouping.j(node)) {
@@ -153,6 +145,8 @@ namespace M {
           }
           if (parent != grouping.k) {
             ((rv) groupConstraints.I(parent)).Add(groupRepulsion.I(node));
+          } else {
+            topLevelRepulsion.Add(groupRepulsion.I(node));
           }
         }
 

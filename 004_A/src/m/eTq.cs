@@ -67,16 +67,8 @@ namespace m {
                     eez borderForce = new eez(new RGx(graph.wy(group) - margin, graph.ww(group) - margin, graph.wd(group) + 2 * margin, graph.wu(group) + 2 * margin, margin), eez.Y, 0d, 1d);
                     borderForce.a(eez.I);
                     borderForce.b(10d);
-                    // Only border forces of fixed groups with no fixed ancestor go into the list
-                    // shared by ungrouped nodes. A nested group's border force is added to its
-                    // nearest fixed ancestor's list in the next pass.
-                    WC outerParent = grouping.p(group);
-                    while (outerParent != grouping.J && !fixedGroups.O(outerParent)) {
-                        outerParent = grouping.p(outerParent);
-                    }
-                    if (outerParent == grouping.J) {
-                        topLevelForces.Add(borderForce);
-                    }
+                    // A group's border force is added to its nearest fixed ancestor's list, or to
+                    // the list shared by ungrouped nodes, in the next pass.
                     borderForces.U(group, borderForce);
                     // The fixed group node itself is given the values 1 and true through its RFp.
                     data.aO(group).d(1d);
@@ -97,6 +89,9 @@ namespace m {
                         }
                         if (parent != grouping.J) {
                             ((Wz) groupForces.U(parent)).Add(borderForces.U(group));
+                        }
+                        else {
+                            topLevelForces.Add(borderForces.U(group));
                         }
                     }
                     groups.L();

@@ -82,16 +82,6 @@ namespace p {
                 outerForce.a(GQe.S);
                 outerForce.b(10d);
 
-                // Outer forces of fixed groups with no fixed ancestor go into one shared list for
-                // nodes that have no fixed ancestor.
-                Wc outerParent = hierarchy.G(node);
-                while (outerParent != hierarchy.N && !fixedGroups.z(outerParent)) {
-                    outerParent = hierarchy.G(outerParent);
-                }
-                if (outerParent == hierarchy.N) {
-                    topLevelForces.Add(outerForce);
-                } 
-
                 outerForces.V(node, outerForce);
                 // The group node itself is marked fixed, so the iteration stage skips moving it.
                 graphInfo.WK(node).d(1d);
@@ -110,13 +100,16 @@ namespace p {
 
                     // Intermediate groups that are not fixed are skipped. A fixed group nested in
                     // another fixed group adds its outer force to its nearest fixed ancestor's
-                    // list, so its siblings get pushed out of it.
+                    // list, so its siblings get pushed out of it. Outer forces of fixed groups with
+                    // no fixed ancestor go into one shared list for nodes without a fixed ancestor.
                     while (ancestor != hierarchy.N && !fixedGroups.z(ancestor)) {
                         ancestor = hierarchy.G(ancestor);
                     }
 
                     if (ancestor != hierarchy.N) {
                         ((WX) innerForces.g(ancestor)).Add(outerForces.g(node));
+                    } else {
+                        topLevelForces.Add(outerForces.g(node));
                     } 
                 }
 

@@ -76,17 +76,8 @@ namespace t
                 FFN outerShape = new FFN(new Fld.GFm(graph.N(node) - radius, graph.m(node) - radius, graph.YY(node) + 2 * radius, graph.YA(node) + 2 * radius, radius), FFN.bui, 0d, 1d);
                 outerShape.a(FFN.V);
                 outerShape.b(10);
-                // Only groups with no group ancestor add their outer shape to the root list;
-                // nested ones are added to their nearest group ancestor's inner list below.
-                rB outerParent = hierarchy.V(node);
-                while (outerParent != hierarchy.o && !groupNodes.p(outerParent))
-                {
-                    outerParent = hierarchy.V(outerParent);
-                }
-                if (outerParent == hierarchy.o)
-                {
-                    rootShapes.Add(outerShape);
-                }
+                // The pass below adds the outer shape to the inner list of the nearest group
+                // ancestor, or to the root list when there is none.
                 outerShapes.t(node, outerShape);
                 // Group nodes themselves are marked here; the node pass below skips marked groups
                 // so they get no containing shape of their own.
@@ -112,6 +103,10 @@ namespace t
                         if (parent != hierarchy.o)
                         {
                             ((rM)innerShapes.t(parent)).Add(outerShapes.t(group));
+                        }
+                        else
+                        {
+                            rootShapes.Add(outerShapes.t(group));
                         }
                     }
                     groupCursor.l();

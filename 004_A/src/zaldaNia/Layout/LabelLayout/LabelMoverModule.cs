@@ -87,16 +87,8 @@ namespace zaldaNia.Layout.LabelLayout
 					graph.A(group) + 2d * margin, graph.m(group) + 2d * margin, margin), AAW.E, 0d, 1d);
 				boundaryHandler.a(AAW.R);
 				boundaryHandler.b(10d);
-				// Only boundaries of groups without a selected ancestor go into the shared
-				// top-level list; nested ones are added to their nearest selected ancestor in the
-				// next pass.
-				YG outerParent = groupings.V(group);
-				while (outerParent != groupings.N && !groupSelection.Z(outerParent))
-					outerParent = groupings.V(outerParent);
-				if (outerParent == groupings.N)
-				{
-					topLevelHandlers.Add(boundaryHandler);
-				}
+				// The boundary goes to the nearest selected ancestor, or into the shared top-level
+				// list when there is none, in the next pass.
 				boundaryHandlers.v(group, boundaryHandler);
 				// Selected groups get the value 1 here, which makes SearchTree skip the handlers
 				// for them and treat them differently.
@@ -121,6 +113,10 @@ namespace zaldaNia.Layout.LabelLayout
 					if (parent != groupings.N)
 					{
 						((jQ)groupHandlers.E(parent)).Add(boundaryHandlers.E(group));
+					}
+					else
+					{
+						topLevelHandlers.Add(boundaryHandlers.E(group));
 					}
 				}
 			}
