@@ -202,8 +202,7 @@ namespace E {
 		/// </summary>
 		public virtual void bx() {
 			this.t.Clear();
-			this.r.SF(this.bzh);
-			this.r.SF(this.E);
+			this.bO();
 			this.E = this.r.SP();
 			this.bzh = this.r.SP();
 			this.X = 0;
