@@ -67,7 +67,7 @@ namespace E
 				while (otherCursor.HasNext)
 				{
 					object otherElement = otherCursor.F();
-					if (Remove(otherElement) && !changed)
+					if (Remove(otherElement))
 					{
 						changed = true;
 					}
