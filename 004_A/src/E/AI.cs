@@ -751,9 +751,9 @@ namespace E
 		}
 		public virtual bool M(int index, jE collection)
 		{
-			Ao cell = index == cg ? null : j(index);
-			if (cell != null)
+			if (index != cg)
 			{
+				Ao cell = j(index);
 				jM iterator = collection.M();
 				while (iterator.P)
 				{
