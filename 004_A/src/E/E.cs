@@ -100,20 +100,18 @@ namespace E
 		{
 			//lock synchronization
 			lock ( listeners ) {
-				if ( !((Sv)listeners).g ) {
-					// Each listener is removed from the set before its callback runs, so every
-					// listener is notified at most once and the set is empty once the loop finishes.
-					SI listenerIterator = ((Sv)listeners).g();
-					while ( listenerIterator.F ) {
-						try {
-							HHF listener = (HHF)listenerIterator.F();
-							listenerIterator.e();
-							listener.Fd();
-						} catch ( System.Exception ex ) {
-							// Any exception thrown by a listener is wrapped and rethrown; the
-							// remaining listeners stay registered and are not notified.
-							throw new System.Exception(uG.U<System.Exception>(ex, 970, 'Ϲ'));
-						}
+				// Each listener is removed from the set before its callback runs, so every
+				// listener is notified at most once and the set is empty once the loop finishes.
+				SI listenerIterator = ((Sv)listeners).g();
+				while ( listenerIterator.F ) {
+					try {
+						HHF listener = (HHF)listenerIterator.F();
+						listenerIterator.e();
+						listener.Fd();
+					} catch ( System.Exception ex ) {
+						// Any exception thrown by a listener is wrapped and rethrown; the
+						// remaining listeners stay registered and are not notified.
+						throw new System.Exception(uG.U<System.Exception>(ex, 970, 'Ϲ'));
 					}
 				}
 			}
