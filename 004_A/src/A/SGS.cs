@@ -280,7 +280,7 @@ namespace A
 		{
 			// Number of clockwise steps from this direction to other; equal directions give 0.
 			int s = other.index - index;
-			if (s == 4 || s == 0)
+			if (s == 4)
 			{
 				s = 0;
 			}

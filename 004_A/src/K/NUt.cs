@@ -163,7 +163,7 @@ namespace K {
 			// Counts rotations from this direction to dir. For example, from 3 to 1 gives -2+4=2.
 			// Equal directions give 0.
 			int d = dir.ordinal - ordinal;
-			if (d == 4 || d == 0) {
+			if (d == 4) {
 				d = 0;
 			} else if (d < 0) {
 				d += 4;
