@@ -87,17 +87,6 @@ namespace O
 					oG outer = new oG(new AAo.muC(graph.j(node) - radius, graph.g(node) - radius, graph.A(node) + 2.0 * radius, graph.L(node) + 2.0 * radius, radius), oG.E, 0.0, 1.0);
 					outer.a(oG.B);
 					outer.b(10.0);
-					// Only groups with no included ancestor go into the list applied to nodes that
-					// sit at the root.
-					ag outerParent = hierarchy.q(node);
-					while (outerParent != hierarchy.S && !included.z(outerParent))
-					{
-						outerParent = hierarchy.q(outerParent);
-					}
-					if (outerParent == hierarchy.S)
-					{
-						rootCosts.Add(outer);
-					}
 					outerCosts.u(node, outer);
 					// Group nodes are marked here so the next pass gives their own content
 					// constraints only to non-group nodes and excluded groups.
@@ -118,8 +107,9 @@ namespace O
 					if (hierarchy.o(group) && included.z(group))
 					{
 						ag parent = hierarchy.q(group);
-						// Skips excluded ancestors so a nested group is constrained by the nearest
-						// included group above it, or by nothing at the root.
+						// Skips excluded ancestors so a nested group's outer rule goes to the nearest
+						// included group above it, or to the list applied to nodes that sit at the
+						// root when there is none.
 						while (parent != hierarchy.S && !included.z(parent))
 						{
 							parent = hierarchy.q(parent);
@@ -127,6 +117,10 @@ namespace O
 						if (parent != hierarchy.S)
 						{
 							((yx)innerCosts.p(parent)).Add(outerCosts.p(group));
+						}
+						else
+						{
+							rootCosts.Add(outerCosts.p(group));
 						}
 					}
 					groupCursor.R();
