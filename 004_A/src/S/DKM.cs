@@ -62,15 +62,6 @@ namespace S {
                 DDf border = new DDf(new NFP(graph.g(node) - margin, graph.M(node) - margin, graph.J(node) + 2d * margin, graph.Y(node) + 2d * margin, margin), DDf.E, 0d, 1d);
                 border.a(DDf.x);
                 border.b(10d);
-                // Only borders of fixed groups with no fixed ancestor go into the shared list used
-                // for nodes outside every fixed group.
-                eP outerParent = grouping.K(node);
-                while (outerParent != grouping.o && !fixedGroups.q(outerParent)) {
-                    outerParent = grouping.K(outerParent);
-                }
-                if (outerParent == grouping.o) {
-                    topLevelBorders.Add(border);
-                }
                 groupBorders.h(node, border);
                 // The group node itself is marked fixed so it keeps its place.
                 layoutData.Aj(node).d(1d);
@@ -83,13 +74,16 @@ namespace S {
                         continue;
                     }
                     // Each fixed group's border is added to the force list of its nearest fixed
-                    // ancestor, so sibling groups repel each other inside it.
+                    // ancestor, so sibling groups repel each other inside it, or, with no fixed
+                    // ancestor, to the shared list used for nodes outside every fixed group.
                     eP ancestor = grouping.K(group);
                     while (ancestor != grouping.o && !fixedGroups.q(ancestor)) {
                         ancestor = grouping.K(ancestor);
                     }
                     if (ancestor != grouping.o) {
                         ((KD)groupForces.u(ancestor)).Add(groupBorders.u(group));
+                    } else {
+                        topLevelBorders.Add(groupBorders.u(group));
                     }
                 }
                 for (eR nodes = graph.pL(); nodes.L; nodes.h()) {
