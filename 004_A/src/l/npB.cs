@@ -79,17 +79,6 @@ namespace l
 					nnR outerStage = new nnR(new AOS(graph.G(node) - cornerRadius, graph.Y(node) - cornerRadius, graph.I(node) + 2.0 * cornerRadius, graph.t(node) + 2.0 * cornerRadius, cornerRadius), nnR.D, 0.0, 1.0);
 					outerStage.a(nnR.A);
 					outerStage.b(10.0);
-					// Only groups with no active ancestor add their outer stage to the set used
-					// for top-level nodes.
-					DH outerParent = hierarchy.G(node);
-					while (outerParent != hierarchy.G && !activeGroups.K(outerParent))
-					{
-						outerParent = hierarchy.G(outerParent);
-					}
-					if (outerParent == hierarchy.G)
-					{
-						topLevelStages.Add(outerStage);
-					}
 					outerStages.U(node, outerStage);
 					// The group node itself gets these settings so it can take part as a whole.
 					layout.eV(node).d(1.0);
@@ -115,6 +104,10 @@ namespace l
 						if (parent != hierarchy.G)
 						{
 							((DB)innerStages.l(parent)).Add(outerStages.l(groupNode));
+						}
+						else
+						{
+							topLevelStages.Add(outerStages.l(groupNode));
 						}
 					}
 					groupNodes.e();
