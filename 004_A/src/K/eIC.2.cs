@@ -692,19 +692,15 @@ namespace K {
             BU filter = new epS(this);
             Bt order = egR.n(originalGraph, filter);
             int maxLevel = 0;
+            // The order lists successors first, so it is walked backwards through a stack.
+            Bt reversed = new Bt();
             Bp nodes = order.p();
             while (nodes.b) {
                 // Initialises to -1 so a node whose predecessors have no level yet contributes
                 // level 0.
                 levels.t(nodes.m, -1);
+                reversed.Z(nodes.m);
                 nodes.Q();
-            }
-            // The order lists successors first, so it is walked backwards through a stack.
-            Bt reversed = new Bt();
-            Bp ordered = order.p();
-            while (ordered.b) {
-                reversed.Z(ordered.m);
-                ordered.Q();
             }
             while (!reversed.B) {
                 BW node = (BW)reversed.Q();
