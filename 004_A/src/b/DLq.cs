@@ -180,7 +180,7 @@ namespace B
 		}
 
 		/// <summary>
-		/// Replaces the two given edges <paramref name="pPath"/> with a given new
+		/// Replaces the edges of the given path <paramref name="pPath"/> with a given new
 		/// edge <paramref name="pNewEdge"/>.
 		/// <b>Note:</b> Anything else than edges from a path yields undefined 
 		/// behaviour !
