@@ -204,8 +204,8 @@ namespace b
 		}
 
 		/// <summary>
-		/// Replaces the two specified edges by the given edge. It takes over their roles as first
-		/// incoming or outgoing edge and gets the direction of the first of them.
+		/// Replaces the specified chain of edges by the given edge. It takes over their roles as
+		/// first incoming or outgoing edge and gets the direction of the first of them.
 		/// </summary>
 		public void sP(Yh[] c, Yh d)
 		{
