@@ -391,8 +391,8 @@ namespace b
                             zaldaNia.jalsaTro.Algorithms.AlgorithmAbortedException.t();
                             timeCheck = timeCheckInterval;
                         }
-                        // For a scope of 1, nodes outside the chosen set start from a zero force,
-                        // because the reset, gravity and depth pull are skipped for them.
+                        // For a scope of 1, nodes outside the chosen set skip the reset, gravity and
+                        // depth pull and start from a zero force instead.
                         if (scope != 1 || info.Movable)
                         {
                             ResetForce(info, force);
