@@ -1902,8 +1902,8 @@ namespace E
                 t(targetX - centerX, targetY - centerY);
                 for (int distance = 0; distance < radius && owner.F(); distance += step)
                 {
-                    // The time check comes first, so after the budget is spent no ring is tested
-                    // and the loop ends.
+                    // The time check in the loop condition comes first, so after the budget is
+                    // spent no ring is tested and the loop ends.
                     if (O(obstacles, 0, 0, distance, bounds, allowOverlaps))
                     {
                         if (distance == 0)
