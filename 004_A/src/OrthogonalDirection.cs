@@ -306,7 +306,7 @@ internal class OrthogonalDirection {
 
 	internal virtual int CountTurnsTo(OrthogonalDirection other) {
 		var num = other.code - code;
-		if (num == 4 || num == 0) {
+		if (num == 4) {
 			return 0;
 		}
 

@@ -216,7 +216,7 @@ namespace O
 		internal int lT(ADy other)
 		{
 			int turns = other.index - index;
-			if (turns == 4 || turns == 0)
+			if (turns == 4)
 			{
 				turns = 0;
 			}

@@ -264,7 +264,7 @@ namespace M {
 		/// </summary>
 		internal int kI(BGU other) {
 			int difference = other.code - code;
-			if (difference == 4 || difference == 0) {
+			if (difference == 4) {
 				difference = 0;
 			} else if (difference < 0) {
 				difference += 4;
