@@ -85,7 +85,7 @@ internal class DEC{
             UBE lowerEdges=helper.O(node) ?? new UBE();
             // When neither side has edges, each list is filled from the node's own cursors so that
             // the limit scans below still have edges to read.
-            if ((upperEdges == null || upperEdges.Count == 0) && (lowerEdges == null || lowerEdges.Count == 0)){
+            if (upperEdges.Count == 0 && lowerEdges.Count == 0){
                 // no edges above or below
                 upperEdges.D((JU)node.DE());
                 lowerEdges.D((JU)node.JE());
