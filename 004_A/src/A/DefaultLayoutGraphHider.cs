@@ -485,17 +485,11 @@ namespace A
 				owner = R;
 			}
 			/// <summary>
-			/// This path checks the provider first and the fallback second, like O on the wrapper.
+			/// This path reads through O on the wrapper (provider first, fallback second).
 			/// </summary>
 			public object O(object R)
 			{
-				BXR fallback = owner.fallback;
-				object value = owner.provider.O(R);
-				if (value != null || fallback == null)
-				{
-					return value;
-				}
-				return fallback.O(R);
+				return owner.O(R);
 			}
 			public int F(object R)
 			{
