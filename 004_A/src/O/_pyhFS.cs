@@ -75,7 +75,7 @@ namespace O
 			{
 				return 0d;
 			}
-			double deviation = Ru.c(variance / (count * (count - 1)), 515, 578);
+			double deviation = Ru.c(variance / ((double)count * (count - 1)), 515, 578);
 			// Results under 0.001 are snapped to zero.
 			if (deviation < 0.001)
 			{
