@@ -453,9 +453,9 @@ namespace O
                 {
                     AWl shape = (AWl)cursor.M();
                     double left = shape.A();
-                    if (left < bounds.bp) bounds.bp = left;
+                    if (left < bounds.bp) { if (bounds.bp != global::System.Double.MaxValue) bounds.e += bounds.bp - left; bounds.bp = left; }
                     double top = shape.FW();
-                    if (top < bounds.P) bounds.P = top;
+                    if (top < bounds.P) { if (bounds.P != global::System.Double.MaxValue) bounds.bq += bounds.P - top; bounds.P = top; }
                     double bottom = shape.B();
                     if (bottom > bounds.P + bounds.bq) bounds.bq = bottom - bounds.P;
                     double right = shape.P();
