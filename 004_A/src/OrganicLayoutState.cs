@@ -537,8 +537,8 @@ internal class OrganicLayoutState : ILayoutGraphView
 
 		public virtual bool IsSelected()
 		{
-			// True only when both the fixed and selected bits are set, not for selected alone.
-			return state == FixedSelected;
+			// Compares the whole state, so a collapsed or locked node never counts as selected.
+			return state == SelectedFlag || state == FixedSelected;
 		}
 
 		public virtual void SetSelected(bool selected)
