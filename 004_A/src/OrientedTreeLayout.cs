@@ -391,6 +391,7 @@ internal class OrientedTreeLayout : TreeLayoutBase {
 			if (considerNodeLabels || integratedEdgeLabeling) {
 				labelLocations = SaveLabelLocations(graph);
 			}
+			originalSelectedRoots = graph.GetDataProvider(TreeLayout.SelectedRootDpKey);
 			graph.AddDataProvider(TreeLayout.SelectedRootDpKey, new SelectedNodeProvider(root));
 			// Orientation 4 stands for "any": the subtree is laid out in all four orientations,
 			// and the orientation chosen by ApplyLayout is applied later. The last run (3) keeps

@@ -153,6 +153,33 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void OrthogonalLayoutWithTreeStyleGivesBackTheCallersSelectedRoots()
+		{
+			// a cycle with a subtree hanging off it: the subtree is laid out on its own
+			var graph = new DefaultLayoutGraph();
+			Node[] n = Enumerable.Range(0, 8).Select(i => graph.CreateNode()).ToArray();
+			foreach (Node node in n)
+			{
+				graph.SetSize(node, 30, 30);
+			}
+			for (int i = 0; i < 4; i++)
+			{
+				graph.CreateEdge(n[i], n[(i + 1) % 4]);
+			}
+			graph.CreateEdge(n[0], n[4]);
+			for (int i = 5; i < 8; i++)
+			{
+				graph.CreateEdge(n[4], n[i]);
+			}
+			INodeMap selectedRoots = graph.CreateNodeMap();
+			graph.AddDataProvider(TreeLayout.SelectedRootDpKey, selectedRoots);
+
+			new OrthogonalLayout { TreeStyle = TreeLayoutStyle.Default }.ApplyLayout(graph);
+
+			Assert.Same(selectedRoots, graph.GetDataProvider(TreeLayout.SelectedRootDpKey));
+		}
+
+		[Fact]
 		public void TreeLayoutPutsEachChildBelowItsParentWithoutOverlaps()
 		{
 			INode root;
