@@ -55,7 +55,7 @@ internal class OrthogonalEdgeCosts : IEdgeRouter {
 		if (maxBend == 0.0) {
 			bendFactor = 0.0;
 		} else if (maxBend < 100.0 && maxBend / minBend < 100.0) {
-			bendFactor = maxBend / minBend;
+			bendFactor = 1.0 / minBend;
 		} else {
 			bendFactor = 100.0 / maxBend;
 		}
@@ -63,7 +63,7 @@ internal class OrthogonalEdgeCosts : IEdgeRouter {
 		if (maxCrossing == 0.0) {
 			crossingFactor = 0.0;
 		} else if (maxCrossing < 100.0 && maxCrossing / minCrossing < 100.0) {
-			crossingFactor = maxCrossing / minCrossing;
+			crossingFactor = 1.0 / minCrossing;
 		} else {
 			crossingFactor = 100.0 / maxCrossing;
 		}
