@@ -185,9 +185,10 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 						continue;
 					}
 					double cost = sourceDistance + edgeCosts.GetDouble(adjacent);
-					// The stored extra cost is reused unless a centre term is computed now. That
-					// term replaces it rather than adding to it, so the length and index terms are
-					// always added to a fresh value.
+					// The stored extra cost is reused only when no centre term is computed now and
+					// the length and index terms are off. A centre term replaces it rather than
+					// adding to it, and otherwise it restarts at zero, so the length and index
+					// terms are always added to a fresh value.
 					double extraCost = edgeCostMap.GetDouble(adjacent);
 					if (containsDistance && segment != null && neighborSegment != null)
 					{
@@ -195,6 +196,10 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 						double centerCoordinate = segmentVertical ? center.Y : center.X;
 						double neighborCenter = segmentVertical ? neighborSegment.GetCenterY() : neighborSegment.GetCenterX();
 						extraCost = centerWeight * (Math.Abs(centerCoordinate - neighborCenter) / (2.0 * span + 1.0));
+					}
+					else if (shortDistance || flagTwentyFour)
+					{
+						extraCost = 0.0;
 					}
 					if (shortDistance && segment != null && neighborSegment != null)
 					{
@@ -362,6 +367,10 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 						double centerCoordinate = segmentVertical ? center.Y : center.X;
 						double neighborCenter = segmentVertical ? neighborSegment.GetCenterY() : neighborSegment.GetCenterX();
 						extraCost = centerWeight * (Math.Abs(centerCoordinate - neighborCenter) / (2.0 * span + 1.0));
+					}
+					else if (shortDistance || flagTwentyFour)
+					{
+						extraCost = 0.0;
 					}
 					if (shortDistance && segment != null && neighborSegment != null)
 					{
@@ -580,7 +589,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 	{
 		// The buffer is sized at twice the edge count to hold any node's in-edges plus out-edges
 		// together. Edges are copied first because ChangeEdge alters the lists being walked.
-		Edge[] buffer = GetEdgeBuffer(2 * layoutGraph.E);
+		Edge[] buffer = GetEdgeBuffer(2 * graph.E);
 		INodeCursor nodeCursor = graph.GetNodeCursor();
 		while (nodeCursor.Ok)
 		{
@@ -779,9 +788,14 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 				IEdgeCursor adjacentEdges = null;
 				if (HasEdgeDataKey(edge.Source))
 				{
-					adjacentEdges = edge.Source.GetEdgeCursor();
+					IEdgeCursor sourceEdges = edge.Source.GetEdgeCursor();
+					while (sourceEdges.Ok)
+					{
+						edgeMap.SetBool(sourceEdges.Edge, true);
+						sourceEdges.Next();
+					}
 				}
-				else if (HasEdgeDataKey(edge.Target))
+				if (HasEdgeDataKey(edge.Target))
 				{
 					adjacentEdges = edge.Target.GetEdgeCursor();
 				}
