@@ -100,10 +100,9 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 			if (isGridRouting) {
 				if (isStyleConstant1) {
 					if (alignToNodeCenter) {
-						// In grid mode, horizontal segments with center alignment use the
-						// segment's own grid line, while non-aligned horizontal segments use the
-						// node centre; this is the opposite of the vertical case.
-						y = GetGridLineForSegment(segment);
+						// In grid mode, horizontal segments with center alignment use the grid
+						// line nearest the node centre, as in the vertical case.
+						y = SelectGridLine(segment, layoutGraph.GetCenterY(node));
 					} else if (Math.Abs(segment.startPoint.Y - referencePoint.Y) <= Math.Abs(segment.endPoint.Y - referencePoint.Y)) {
 						y = SnapToGridLine(segment, false, true);
 					} else {
@@ -112,9 +111,9 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 				} else if (!(avoidBends || isStyleConstant3)) {
 					y = SnapToGridLine(segment, false, true);
 				} else if (alignToNodeCenter) {
-					y = GetGridLineForSegment(segment);
-				} else {
 					y = SelectGridLine(segment, layoutGraph.GetCenterY(node));
+				} else {
+					y = GetGridLineForSegment(segment);
 				}
 			} else if (isStyleConstant1) {
 				if (alignToNodeCenter) {
