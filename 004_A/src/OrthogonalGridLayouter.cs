@@ -725,7 +725,7 @@ internal class OrthogonalGridLayouter
 
                 if (WrappedGraph.IsConvex(node))
                 {
-                    Output.MarkFlat(routedNode);
+                    Output.MarkConvex(routedNode);
                 }
 
                 if (WrappedGraph.IsBend(node))
