@@ -431,12 +431,9 @@ internal class OrthogonalLayout2: MultiStageLayout
 			layoutGraph.RemoveDataProvider(OrthogonalLayoutPipeline.EdgeDescriptorKey);
 		}
 		layoutGraph.RemoveDataProvider(BoxAssignmentStage.nodeDpKey_0);
-		if (dataProvider2 == null)
-		{
-			// The label map is only disposed here when there was no label provider; otherwise the
-			// labels it holds stay with the graph.
-			layoutGraph.DisposeEdgeMap(edgeMap2);
-		}
+		// The label map is disposed once layout is done, whether or not there was a label
+		// provider.
+		layoutGraph.DisposeEdgeMap(edgeMap2);
 		if (edgeLabelOrientationSupport != null)
 		{
 			edgeLabelOrientationSupport.ResetAmbiguousLabelDescriptors(layoutGraph);
