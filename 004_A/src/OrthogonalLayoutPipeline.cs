@@ -200,10 +200,12 @@ internal class OrthogonalLayoutPipeline : zaldaNia.Layout.MultiStageLayout {
         }
     }
     public override void ApplyLayoutCore(zaldaNia.Layout.LayoutGraph graph) {
-        // A graph without edges is only centred on its first node. A graph without nodes would
-        // make the cursor yield no node here.
+        // A graph without edges is only centred on its first node; a graph without nodes needs
+        // no layout.
         if (graph.EdgeCount == 0) {
-            graph.SetCenter(graph.GetNodeCursor().Node, 0d, 0d);
+            if (graph.NodeCount > 0) {
+                graph.SetCenter(graph.GetNodeCursor().Node, 0d, 0d);
+            }
             return;
         }
         // A single node with edges has only self-loops; this case is passed to a standard
