@@ -1320,7 +1320,7 @@ sealed class OrthogonalRouting
                         }
                         else
                         {
-                            layoutGraph.ChangeEdge(e1, e1.Target, edges.LastEdge().Opposite(v));
+                            layoutGraph.ChangeEdge(e1, e1.Source, edges.LastEdge().Opposite(v));
                         }
 
                         layoutGraph.RemoveEdge(e2);
@@ -1366,12 +1366,11 @@ sealed class OrthogonalRouting
         {
             // With zero or one edge the graph has no inner node from which to orient. One edge is
             // split by a new middle node with two edges pointing outward.
-            if (layoutGraph.E > 1)
+            if (layoutGraph.E != 1)
             {
                 return;
             }
-            // This assumes exactly one edge is left. On an empty graph FirstEdge has nothing to
-            // return.
+            // Exactly one edge is left here, so FirstEdge returns it.
             zaldaNia.Algorithms.Edge singleEdge = layoutGraph.FirstEdge;
             layoutGraph.RemoveEdge(singleEdge);
             zaldaNia.Algorithms.Node middleNode = layoutGraph.CreateNode();
@@ -1511,6 +1510,10 @@ sealed class OrthogonalRouting
             // outgoing edges, so all edges end up pointing away from the root. The recursion goes
             // as deep as the tree.
             zaldaNia.Algorithms.Node w = edge == null ? FindInnerNode() : edge.Target;
+            if (w == null)
+            {
+                return;
+            }
             // The incoming edges are copied before the loop, because reversing edges changes the
             // node's incoming edge list.
             zaldaNia.Algorithms.EdgeList incomingEdges = new zaldaNia.Algorithms.EdgeList(w.GetInEdgeCursor(null)); // "copy" intended
