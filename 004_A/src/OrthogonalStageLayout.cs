@@ -381,7 +381,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
                     pathRefiner.Route(graph);
                 }
 
-                if (treeLayouter is TreeRouter)
+                if (treeLayouter is TreeRouter && labelLayouter != null)
                 {
                     labelLayouter.ClearEdgeLabelFlags(((TreeRouter) treeLayouter).GetTreeEdges());
                 }
