@@ -21,11 +21,11 @@ internal class OuterFaceGraph : PlanarEmbedding2
 
 		public override int GetInt(object dataHolder)
 		{
-			if (!owner.fixedEdges.GetBool(dataHolder))
+			if (owner.fixedEdges == null || !owner.fixedEdges.GetBool(dataHolder))
 			{
 				// Edges not marked fixed weigh 1 in the rank assignment and fixed ones weigh 0, so
-				// only non-fixed edges pull layers together. fixedEdges must be set before layers
-				// are assigned.
+				// only non-fixed edges pull layers together. When fixedEdges is not set, every edge
+				// counts as non-fixed.
 				return 1;
 			}
 			return 0;
