@@ -467,14 +467,14 @@ internal class ParallelEdgeRouter2 : IEdgeRouter {
     }
 
     /// <summary>
-    /// Checks the target of every path edge, including the last one, whose target is the bundle's
+    /// Checks the target of every path edge except the last one, whose target is the bundle's
     /// target node.
     /// </summary>
     private static bool HasFlatNode(EdgeList path, OrthogonalShapeGraph shapes) {
         IEdgeCursor cursor = path.Edges();
         while (cursor.Ok) {
             Edge edge = cursor.Edge;
-            if (shapes.IsFlat(edge.Target)) {
+            if (shapes.IsFlat(edge.Target) && (edge != path.LastEdge())) {
                 return true;
             }
             cursor.Next();
@@ -627,7 +627,7 @@ internal class ParallelEdgeRouter2 : IEdgeRouter {
                     last = isReversed ? shapeGraph.GetDualEdge(pathCursor.Edge) : pathCursor.Edge;
                     shape = shape + shapeGraph.GetEdgeShape(last);
                 }
-                Node flatNode = shapeGraph.IsFlat(newEdge.Target) ? newEdge.Target : null;
+                Node flatNode = (shapeGraph.IsFlat(newEdge.Target) && (newEdge != newPath.LastEdge())) ? newEdge.Target : null;
                 if (flatNode != null) {
                     flatNodes.TryAdd(flatNode);
                 }
