@@ -707,14 +707,14 @@ internal class PartitionGridLayoutHelper {
                 // is placed at the insets' ratio. For example, left 10, right 30 and width 20 give
                 // a ratio of 0.25, so x = position + 5.
                 if ((width == 0)) {
-                    double ratio = (column.LeftInset / (column.LeftInset + column.RightInset));
+                    double ratio = (((column.LeftInset + column.RightInset) == 0) ? 0.5 : (column.LeftInset / (column.LeftInset + column.RightInset)));
                     x = (column.ComputedPosition + (column.ComputedWidth * ratio));
                 }
                 else {
                     x = (column.ComputedPosition + column.LeftInset);
                 }
                 if ((height == 0)) {
-                    double ratio = (row.TopInset / (row.TopInset + row.BottomInset));
+                    double ratio = (((row.TopInset + row.BottomInset) == 0) ? 0.5 : (row.TopInset / (row.TopInset + row.BottomInset)));
                     y = (row.ComputedPosition + (row.ComputedHeight * ratio));
                 }
                 else {
