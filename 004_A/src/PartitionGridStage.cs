@@ -2031,7 +2031,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 					INodeView otherView = graphView.GetNodeView(other);
 					if (!otherView.IsSelected() && !PartitionGridStage.IsSpanNode(otherView))
 					{
-						if (!PartitionGridStage.IsAncestorOf(view, otherView) || !PartitionGridStage.IsAncestorOf(otherView, view))
+						if (!PartitionGridStage.IsAncestorOf(view, otherView) && !PartitionGridStage.IsAncestorOf(otherView, view))
 						{
 							ISegmentMetrics otherPosition = otherView.GetTarget();
 							double dx = position.Minimum() - otherPosition.Minimum();
