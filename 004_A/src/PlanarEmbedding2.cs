@@ -654,7 +654,7 @@ internal class PlanarEmbedding2:PlanarEmbedding
 				cursor.CyclicNext(); 
 			}
 			// An empty part is dropped. When both parts are empty, the face held only this pair,
-			// and the outer face falls back to the first face left.
+			// and if it was the outer face, the outer face falls back to the first face left.
 			if (firstPart.GetEdgeCursor().Size > 0)
 			{
 				if ((System.Object)face == (System.Object)this.OuterFace())
@@ -671,7 +671,7 @@ internal class PlanarEmbedding2:PlanarEmbedding
 				}
 				this.Faces.Add(secondPart); 
 			}
-			if (firstPart.GetEdgeCursor().Size == 0 && secondPart.GetEdgeCursor().Size == 0)
+			if (firstPart.GetEdgeCursor().Size == 0 && secondPart.GetEdgeCursor().Size == 0 && (System.Object)face == (System.Object)this.OuterFace())
 			{
 				this.OuterFace(this.GetFaceCursor().imethod_0()); 
 			}
