@@ -91,11 +91,12 @@ internal class PointRegionClassifier
     /// </summary>
     public virtual int RegionOf(HomogeneousPoint point)
     {
-        IComparer<object> comparer = this.geometry.XComparer();
+        IComparer<object> comparer = this.geometry.YComparer();
+        IComparer<object> secondaryComparer = this.geometry.DistanceComparer();
         int num = comparer.Compare(point, this.minPrimary);
         int num2 = comparer.Compare(point, this.maxPrimary);
-        int num3 = comparer.Compare(point, this.minSecondary);
-        int num4 = comparer.Compare(point, this.maxSecondary);
+        int num3 = secondaryComparer.Compare(point, this.minSecondary);
+        int num4 = secondaryComparer.Compare(point, this.maxSecondary);
         if (num >= 0 && num2 <= 0 && num3 >= 0 && num4 <= 0)
         {
             for (int i = 0; i < this.segments.Length; i++)

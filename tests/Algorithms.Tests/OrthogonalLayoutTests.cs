@@ -102,5 +102,15 @@ namespace Algorithms.Tests
 			PointD source = ab.SourcePort.GetLocation();
 			Assert.True((source.X - 5) % 10 == 0 || (source.Y - 5) % 10 == 0, "source port " + source + " is off the grid");
 		}
+
+		[Fact]
+		public void PointRegionClassifierFindsAnInnerPointLeftOfTheLowestCorner()
+		{
+			// the lowest corner (100, 0) lies right of the point (10, 50) inside the quadrilateral
+			GeometryPredicates geometry = GeometryPredicates.Instance();
+			HomogeneousPoint[] polygon = { geometry.CreatePoint(0, 20), geometry.CreatePoint(100, 0), geometry.CreatePoint(100, 100), geometry.CreatePoint(0, 100) };
+
+			Assert.Equal(PointRegionClassifier.InteriorRegion, new PointRegionClassifier(polygon, false, geometry).RegionOf(geometry.CreatePoint(10, 50)));
+		}
 	}
 }
