@@ -101,6 +101,7 @@ internal class PolylineRouterStage : ILayoutRunner
         }
         else
           layoutDescriptor3 = flag ? layoutDescriptor1 : layoutDescriptor2;
+        data1.Set((object) edge, (object) layoutDescriptor3);
         // The vertical gap must fit both minimum segment lengths, plus 5, plus the halos on the
         // facing sides. For example, segments of 10 and 10 with halos 3 and 2 need 30.
         double requiredGap = layoutDescriptor3.MinimumFirstSegmentLength + layoutDescriptor3.MinimumLastSegmentLength + 5.0;
