@@ -206,10 +206,13 @@ internal class PolylineRoutingContext
                     this.originalBusPoints = new HashMap();
                 }
                 // Only the first path seen for a descriptor is what RestoreGraph should bring
-                // back. A second call for the same descriptor would overwrite it with the already
-                // modified path.
-                this.originalBusPoints[busDescriptor] = busPoints;
-                this.modifiedBusDescriptors.Add(busDescriptor);
+                // back. A second call for the same descriptor keeps it rather than storing the
+                // already modified path.
+                if (this.originalBusPoints[busDescriptor] == null)
+                {
+                    this.originalBusPoints[busDescriptor] = busPoints;
+                    this.modifiedBusDescriptors.Add(busDescriptor);
+                }
                 busDescriptor.BusPoints = new YPointPath(list);
             }
         }
