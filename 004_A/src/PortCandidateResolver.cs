@@ -292,14 +292,17 @@ class PortCandidateResolver {
 			// search below looks for the nearest gap with room on either side.
 			if (end >= preferred && blockedIndex == -1) {
 				if (hasRoom[i]) {
-					// Clamps preferred so it stays spacing away from both gap ends. For example,
-					// with min 0, max 100, occupied {40, 60}, spacing 10 and preferred 50, the
-					// inner gap is exactly 20 wide and 50 is returned.
-					if (start + spacing > preferred) {
-						return start + spacing;
+					// Clamps preferred so it stays spacing away from each gap end that is an
+					// occupied port; a corner end needs no spacing. For example, with min 0,
+					// max 100, occupied {40, 60}, spacing 10 and preferred 50, the inner gap is
+					// exactly 20 wide and 50 is returned.
+					double low = (i == 0) ? start : start + spacing;
+					double high = (i >= occupied.Length) ? end : end - spacing;
+					if (low > preferred) {
+						return low;
 					}
-					if (preferred > end - spacing) {
-						return end - spacing;
+					if (preferred > high) {
+						return high;
 					}
 					return preferred;
 				} else {
