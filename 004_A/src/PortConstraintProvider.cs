@@ -20,6 +20,8 @@ internal class PortConstraintProvider
 
     private readonly IDataProvider portCandidateSetProvider;
 
+    private readonly Dictionary<Node, PortSelector> selectorsByOwner = new Dictionary<Node, PortSelector>();
+
     public PortConstraintProvider(sbyte orientation, int mirror, ILayoutDataProvider dataProvider,
         IDataProvider candidateSetProvider)
     {
@@ -33,8 +35,8 @@ internal class PortConstraintProvider
         bool source)
     {
         Node node = source ? edge.Source : edge.Target;
-        // A new selector is built per call, so candidate capacities are counted per edge end, not
-        // across edges.
+        // One selector is kept per owning node, so candidate capacities are counted across
+        // edges.
         PortSelector selector = CreatePortSelector(node);
         PortConstraint portConstraint = ResolvePortConstraint(edge, graph, selector, source);
         // Without an item factory the constraint is only returned, not stored on the edge.
@@ -108,16 +110,26 @@ internal class PortConstraintProvider
         INodeData nodeData = layoutDataProvider.GetNodeData(node);
         // A proxy for an edge at a group borrows the group node's candidate set.
         Node owner = nodeData.Type == NodeDataType.ProxyForEdgeAtGroup ? nodeData.GroupNode : node;
+        PortSelector selector;
+        if (selectorsByOwner.TryGetValue(owner, out selector))
+        {
+            return selector;
+        }
+
         if (portCandidateSetProvider != null)
         {
             PortCandidateSet portCandidateSet = (PortCandidateSet)portCandidateSetProvider.Get(owner);
             if (portCandidateSet != null)
             {
-                return new PortSelector(this, portCandidateSet.EntriesI);
+                selector = new PortSelector(this, portCandidateSet.EntriesI);
+                selectorsByOwner[owner] = selector;
+                return selector;
             }
         }
 
-        return new PortSelector(this);
+        selector = new PortSelector(this);
+        selectorsByOwner[owner] = selector;
+        return selector;
     }
 
     /// <summary>
@@ -342,6 +354,13 @@ internal class PortConstraintProvider
                     }
 
                     PortCandidate candidate = TakeCheapestCandidate(collection2);
+                    // When every candidate's capacity is used up by earlier edges, the edge keeps
+                    // its own constraint, if any.
+                    if (candidate == null)
+                    {
+                        return portConstraint;
+                    }
+
                     return owner.CreatePortConstraintForCandidate(graph, edge, candidate, source);
                 }
             }
