@@ -2309,7 +2309,7 @@ internal class RecursiveEdgeStage {
                 YPoint bottomCenter = new YPoint(bounds.X + bounds.Width * 0.5, bounds.Y + bounds.Height);
                 double centerY = bounds.Y + bounds.Height * 0.5;
                 double x = first.X + (bottomCenter.X - first.X) * ((centerY - first.Y) / (bottomCenter.Y - first.Y));
-                path.LastCell.Info = new YPoint(x, bounds.Y);
+                path.FirstCell.Info = new YPoint(x, bounds.Y);
             }
         } else {
             YPoint last = (YPoint)path.Last;
