@@ -34,7 +34,7 @@ internal class RegionFinder
 				else if (boundingBox.Width <= this.convexHull.Width)
 				{
 					// it fits into the convex hull if moved closer vertically
-					YRectangle hole = new YRectangle(this.convexHull.X + w, this.convexHull.Y + this.convexHull.Height, this.convexHull.Width - boundingBox.Width, 0.0);
+					YRectangle hole = new YRectangle(this.convexHull.X + w, this.convexHull.Y + this.convexHull.Height / 2.0, this.convexHull.Width - boundingBox.Width, 0.0);
 					zoomedConvexHull = SnapToGrid(hole, zoom, false);
 				}
 				else if (boundingBox.Height <= this.convexHull.Height)
