@@ -68,19 +68,19 @@ namespace S
 		/// 
 		internal void Ai(zaldaNia.jalsaTro.Algorithms.Graph graph)
 		{
-			// Edges are restored before nodes; this only works if the nodes the edges attach to
-			// are already in the graph.
-			eD edges = h.c();
-			while (edges.L)
-			{
-				graph.z(edges.h);
-				((Df)edges).h();
-			}
+			// Nodes are restored before edges, so the nodes the edges attach to are already in the
+			// graph.
 			eR nodes = A.H();
 			while (nodes.L)
 			{
 				graph.z(nodes.A);
 				nodes.h();
+			}
+			eD edges = h.c();
+			while (edges.L)
+			{
+				graph.z(edges.h);
+				((Df)edges).h();
 			}
 		}
 
@@ -89,7 +89,7 @@ namespace S
 		/// 
 		internal void Af(zaldaNia.jalsaTro.Algorithms.Graph graph)
 		{
-			// Nodes are hidden before edges, the reverse of the restore order.
+			// Nodes are hidden before edges, in the same order as they are restored.
 			eR nodes = A.H();
 			while (nodes.L)
 			{
@@ -110,9 +110,9 @@ namespace S
 		/// 
 		internal bool E()
 		{
-			// Compares node count plus one with edge count, e.g. 4 nodes give true only with 5
+			// Compares node count with edge count plus one, e.g. 4 nodes give true only with 3
 			// edges.
-			return A.c + 1 == ((DX)h).c;
+			return A.c == ((DX)h).c + 1;
 		}
 
 		///
