@@ -222,7 +222,7 @@ namespace S
 					}
 					it4.h();
 				}
-				portMap.N(node, m);
+				portMap.N(parent, m);
 			}
 			// Example: cached value 5 gives 5 / 2 = 2 in integer division, so the node needs
 			// general placement from 3 children on.
