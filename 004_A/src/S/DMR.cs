@@ -102,9 +102,10 @@ namespace S
 				double dx = point.H - center.S;
 				double dy = point.c - center.J;
 				double dist = DLP.NXB.b(dx, 954, 949);
-				if (dist == 0d) return;
 				double scaled;
-				if (dist < innerRadius)
+				if (dist == 0d)
+					scaled = 0d;
+				else if (dist < innerRadius)
 					scaled = dist * scale;
 				else if (dist < outerRadius)
 					scaled = dist * scale - (dist - innerRadius) * (dist - innerRadius) * falloff;
