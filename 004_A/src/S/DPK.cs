@@ -277,6 +277,10 @@ namespace S
 			/// <summary>
 			/// Returns true as long as the enumerator did not traverse over the last entry of the list.
 			/// </summary>
+			public bool L {
+				get { return HasNext; }
+			}
+
 			public bool HasNext {
 				get {
 					// Links store no direction, so the previous link is needed to decide which
