@@ -189,6 +189,10 @@ namespace S
 			/// <summary>
 			/// Returns true as long as not all elements are traversed.
 			/// </summary>
+			public bool L {
+				get { return HasNext; }
+			}
+
 			public bool HasNext {
 				get {
 					return current.u != list.c;
