@@ -56,7 +56,8 @@ internal sealed partial class DXL
                         }
                         else
                         {
-                            replace = !preferredEdges.q( known ) && preferredEdges.q( edge );
+                            replace = !preferredEdges.q( known ) && preferredEdges.q( edge )
+                                && ( IsPrimary( edge ) || !IsPrimary( known ) );
                         }
                         if ( replace )
                         {
