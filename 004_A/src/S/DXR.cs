@@ -79,7 +79,7 @@ namespace S
 				if (((DX) cph).E)
 				{
 					N = false;
-					while (!A.Empty && !N)
+					do
 					{
 						db(K, T);
 						if (T.E)
@@ -92,6 +92,7 @@ namespace S
 						}
 						this.Oy(A, T, K, c);
 					}
+					while (!A.Empty && !N);
 					continue;
 				}
 
