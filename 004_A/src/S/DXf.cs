@@ -160,7 +160,7 @@ namespace S
                 ey inset = eC.DR(insets.u(connector));
                 if (hasSource && hasTarget)
                 {
-                    centerY = (minTarget - maxSource) / 2;
+                    centerY = maxSource + (minTarget - maxSource) / 2;
                 }
                 else if (hasSource)
                 {
