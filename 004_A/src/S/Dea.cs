@@ -71,7 +71,7 @@ namespace S
 			{
 				return 0.0;
 			}
-			double deviation = aL.S(variance / (double)(i * (i - 1)), 178, 214);
+			double deviation = aL.S(variance / ((double)i * (double)(i - 1)), 178, 214);
 			if (deviation < 0.001)
 			{
 				return 0.0;
