@@ -153,8 +153,8 @@ namespace S
 					// Distance from the bounds corner to the grid, e.g. c=10, corner 23 gives
 					// 20-23=-3; the box is then widened by 2*|ac| on the side the corner moves,
 					// keeping the size in step with the grid.
-					double ac = eC.I(ab.N / c) * c - ab.N;
-					double ad = eC.I(ab.E / c) * c - ab.E;
+					double ac = c > 0d ? eC.I(ab.N / c) * c - ab.N : 0d;
+					double ad = c > 0d ? eC.I(ab.E / c) * c - ab.E : 0d;
 					if (ac < 0d)
 					{
 						ab.p(ab.K + 2d * ac, ab.R, ab.u - 2d * ac, ab.G);
