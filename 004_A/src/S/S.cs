@@ -91,10 +91,10 @@ namespace S {
 		/// <summary>
 		/// Cells where iw() is true are left untouched.
 		/// </summary>
-		public sealed class NHS: DRI {private readonly DuH owner;public void Cm( DRb cell) {if(cell.iw()) {return;}var data = (Duf)(object)cell;data.a(owner.graph);}internal NHS(DuH owner) {this.owner=owner;}}
+		public sealed class NHS: DRI {private readonly DuH owner;public void Cm( DRb cell) {if(cell.iw()) {return;}var data = (Duf)(owner.cellData.yh((Duu)(object)(cell)));data.a(owner.graph);}internal NHS(DuH owner) {this.owner=owner;}}
 		/// <summary>
 		/// Same skip rule as NHS, but the cell's contents are restored instead of hidden.
 		/// </summary>
-		public sealed class NHK: DRI {private readonly DuH owner;public void Cm( DRb cell) {if(cell.iw()) {return;}var data = (Duf)(object)cell;data.yC(owner.graph);}internal NHK(DuH owner) {this.owner=owner;}}
+		public sealed class NHK: DRI {private readonly DuH owner;public void Cm( DRb cell) {if(cell.iw()) {return;}var data = (Duf)(owner.cellData.yh((Duu)(object)(cell)));data.yC(owner.graph);}internal NHK(DuH owner) {this.owner=owner;}}
 	}
 }
