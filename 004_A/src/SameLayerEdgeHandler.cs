@@ -783,10 +783,10 @@ class SameLayerEdgeHandler
 					sY = (tgtLayout.Y + tgtLayout.Height*0.5) + s.Y;
 					tY = (srcLayout.Y + srcLayout.Height*0.5) + t.Y;
 				}
-				// Ends at equal height with no label need no detour; this exits the whole loop, so
-				// later edges in the list get no bends either.
+				// Ends at equal height with no label need no detour, so this edge gets no bends and
+				// the loop goes on with the next edge.
 				if (sY == tY && !HasConnectorLabel(edge, graph))
-					break;
+					continue;
 				double edgeNodeMinDist = (srcNode == edge.Source) ? GetStubLength(ldp, edge, true)
 					: GetStubLength(ldp, edge, false);
 
