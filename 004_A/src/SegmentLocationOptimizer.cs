@@ -501,8 +501,8 @@ internal class SegmentLocationOptimizer
 				}
 			}
 			// Rank grows with the strictness of the phase: 0 without bend offsets, 1 with default
-			// offsets, 2 with the grid, 3 with edge distances but no grid.
-			int phaseResult = !useBendOffsets ? 0 : !useEdgeDistances ? 1 : activeGrid != null ? 2 : 3;
+			// offsets, 2 with edge distances but no grid, 3 with the grid.
+			int phaseResult = !useBendOffsets ? 0 : !useEdgeDistances ? 1 : activeGrid != null ? 3 : 2;
 			// The feasible argument receives true exactly when some placement overlaps, so
 			// IsFeasible reports overlaps rather than their absence.
 			return new CandidateLayout(calculationInfos, phaseResult, penalty, fixedSegmentMoved, conflicts);
