@@ -908,8 +908,8 @@ internal class SelfLoopRouter3
 				{
 					if (startX < endX)
 					{
-						startX -= offset;
-						maxY += offset;
+						endX += offset;
+						minY -= offset;
 					}
 					else
 					{
