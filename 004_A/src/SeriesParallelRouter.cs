@@ -457,7 +457,7 @@ internal abstract class SeriesParallelRouter : INodeLocator
         // Connectors in the same column get a single straight segment and no bends.
         segmentBounds.AddSegment(x1, y1, x2, y2);
       }
-      else if (context.UsesForkAtNode(edge.Source))
+      else if (context.UsesForkAtNode(router.GetTargetNode(edge)))
       {
         Node t = router.GetTargetNode(edge);
         EdgeLayoutDescriptor edgeLayoutDescriptor = context.GetEdgeLayoutDescriptor(edge);

@@ -72,6 +72,25 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void SeriesParallelOctilinearEdgesIntoASinkWithForksAtTheNodeLeadDownwards()
+		{
+			// a -> b -> d and a -> c -> d; only d has its forks at the node
+			var graph = new DefaultGraph();
+			INode[] n = Enumerable.Range(0, 4).Select(i => graph.CreateNode(new RectD(i * 40, 0, 30, 30))).ToArray();
+			IEdge[] edges = { graph.CreateEdge(n[0], n[1]), graph.CreateEdge(n[0], n[2]), graph.CreateEdge(n[1], n[3]), graph.CreateEdge(n[2], n[3]) };
+			var data = new SeriesParallelLayoutData();
+			data.PortAssignments.Mapper[n[3]] = new zaldaNia.Layout.SeriesParallel.DefaultPortAssignment { ForkStyle = ForkStyle.AtNode };
+
+			LayoutGraphAdapter.ApplyLayout(graph, new SeriesParallelLayout { RoutingStyle = zaldaNia.Layout.SeriesParallel.RoutingStyle.Octilinear }, data);
+
+			foreach (IEdge e in edges)
+			{
+				List<PointD> path = Path(e);
+				Assert.True(path.Zip(path.Skip(1), (p, q) => q.Y >= p.Y - 1e-6).All(down => down), e + " turns upwards: " + string.Join(" ", path));
+			}
+		}
+
+		[Fact]
 		public void SeriesParallelLayoutRejectsAGraphThatIsNotSeriesParallel()
 		{
 			// the bridge a -> b between two parallel branches makes it no series-parallel graph
