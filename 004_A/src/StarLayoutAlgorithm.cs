@@ -81,6 +81,10 @@ internal class StarLayoutAlgorithm : ILayoutAlgorithm
             center = leaves.PopNode();
         }
         graph.SetCenter(center, 0.0, 0.0);
+        if (leaves.IsEmpty())
+        {
+            return;
+        }
         double nodeDistance = Math.Max(5.0, minimumNodeDistance);
         SingleCycleLayout singleCycleLayout = new SingleCycleLayout();
         singleCycleLayout.ComponentLayoutEnabled = false;
@@ -88,7 +92,7 @@ internal class StarLayoutAlgorithm : ILayoutAlgorithm
         singleCycleLayout.MinimumNodeDistance = LangSupport.TruncateToInt(nodeDistance);
         LayoutGraphHider layoutGraphHider = new LayoutGraphHider(graph);
         double centerDiagonal = GetDiagonal(graph, center);
-        // Fails if the graph has only the centre, since there is no first leaf.
+        // At least one leaf remains here, so there is a first leaf.
         double leafDiagonal = GetDiagonal(graph, leaves.FirstNode());
         double halfSum = (centerDiagonal + leafDiagonal) * 0.5;
         // Radius clears half of both diagonals plus the larger of node distance and minimum
