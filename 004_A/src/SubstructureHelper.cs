@@ -446,7 +446,7 @@ internal class SubstructureHelper {
             // Mirroring is done on a copy at the origin, so the nodes are moved back to keep the
             // original center.
             if (centerX != mirroredCenterX || centerY != mirroredCenterY) {
-                zaldaNia.Layout.LayoutGraphUtilities.MoveSubgraph(Graph, Nodes.Nodes(), mirroredCenterX - centerX, mirroredCenterY - centerY);
+                zaldaNia.Layout.LayoutGraphUtilities.MoveSubgraph(Graph, Nodes.Nodes(), centerX - mirroredCenterX, centerY - mirroredCenterY);
             }
         }
     }
