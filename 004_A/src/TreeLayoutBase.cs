@@ -160,7 +160,7 @@ abstract class TreeLayoutBase
     // Orientation 4 means no orientation. Any other value outside 0..3 makes
     // DirectionFromOrientation throw.
     bool hasOrientation = orientation != 4;
-    OrthogonalDirection direction = DirectionFromOrientation(orientation);
+    OrthogonalDirection direction = hasOrientation ? DirectionFromOrientation(orientation) : default(OrthogonalDirection);
     // Nothing is selected and both result slots still get filled when the embedding has no outer
     // face or the node has no out-edges. In that case the orientation direction is reported as
     // fixed.
@@ -512,9 +512,8 @@ abstract class TreeLayoutBase
   }
 
   /// <summary>
-  /// Returns null when the whole graph is one tree. In that case the edges reversed for
-  /// directedness stay reversed and EdgesReversed records this. Otherwise the reversals are undone
-  /// and the tree node groups are returned.
+  /// Returns null when the whole graph is one tree, and EdgesReversed records this. Otherwise the
+  /// tree node groups are returned. In both cases the reversals made for directedness are undone.
   /// </summary>
   internal virtual ObjectArrayList PrepareTrees(LayoutGraph graph)
   {
