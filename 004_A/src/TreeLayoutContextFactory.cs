@@ -166,6 +166,7 @@ internal class TreeLayoutContextFactory {
 				layoutGraph.RemoveNode(node);
 				nodeCursor.Next();
 			}
+			dummyNodes.Clear();
 		}
 	}
 
