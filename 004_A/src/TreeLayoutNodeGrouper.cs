@@ -55,6 +55,8 @@ internal class TreeLayoutNodeGrouper
 	/// </summary>
 	private Node dummyRoot;
 
+	private readonly NodeList dummyRoots = new NodeList();
+
 	private IDataProvider originalNodeIdProvider;
 
 	public TreeLayoutNodeGrouper(LayoutGraph graph)
@@ -136,6 +138,7 @@ internal class TreeLayoutNodeGrouper
 				if (source.InDegree == 0)
 				{
 					dummyRoot = graph.CreateNode();
+					dummyRoots.Add(dummyRoot);
 					INodeCursor rootCursor = node.GetPredecessorCursor();
 					while (rootCursor.Ok)
 					{
@@ -144,7 +147,7 @@ internal class TreeLayoutNodeGrouper
 						rootCursor.Next();
 					}
 					visited.TryAdd(dummyRoot);
-					if (graph.GetDataProvider(GroupingKeys.NodeIdDpKey) != null)
+					if (originalNodeIdProvider == null && graph.GetDataProvider(GroupingKeys.NodeIdDpKey) != null)
 					{
 						originalNodeIdProvider = graph.GetDataProvider(GroupingKeys.NodeIdDpKey);
 						// Node IDs are looked up through a wrapper so the dummy root, which has no
@@ -502,11 +505,14 @@ internal class TreeLayoutNodeGrouper
 	public virtual void RestoreGraph(LayoutGraph graph)
 	{
 		hider.UnhideAll();
-		if (dummyRoot != null)
+		INodeCursor dummyCursor = dummyRoots.Nodes();
+		while (dummyCursor.Ok)
 		{
-			graph.RemoveNode(dummyRoot);
-			dummyRoot = null;
+			graph.RemoveNode(dummyCursor.Node);
+			dummyCursor.Next();
 		}
+		dummyRoots.Clear();
+		dummyRoot = null;
 		groupedParents.Clear();
 		collapsedNodes.Clear();
 		nodeShapes.Clear();
@@ -595,13 +601,11 @@ internal class TreeLayoutNodeGrouper
 		{
 			if (downward)
 			{
-				// The guard tests in-degree but then reads the first out-edge. A node with
-				// in-edges and no out-edges therefore has a null FirstOutEdge here.
-				result = ((node.InDegree <= 0) ? node : node.FirstOutEdge.Target);
+				result = ((node.OutDegree <= 0) ? node : node.FirstOutEdge.Target);
 			}
 			else
 			{
-				result = ((node.OutDegree <= 0) ? node : node.FirstInEdge.Source);
+				result = ((node.InDegree <= 0) ? node : node.FirstInEdge.Source);
 			}
 		}
 		return result;
@@ -641,12 +645,12 @@ internal class TreeLayoutNodeGrouper
 		}
 
 		/// <summary>
-		/// Only the dummy root bypasses the saved provider. It uses itself as ID, which keeps IDs
+		/// Only the dummy roots bypass the saved provider. Each uses itself as ID, which keeps IDs
 		/// unique within the graph.
 		/// </summary>
 		public override object Get(object dataHolder)
 		{
-			if (!object.Equals(dataHolder, grouper.dummyRoot))
+			if (!grouper.dummyRoots.Contains(dataHolder))
 			{
 				return grouper.originalNodeIdProvider.Get(dataHolder);
 			}
