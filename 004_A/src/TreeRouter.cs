@@ -556,6 +556,7 @@ internal class TreeRouter : TreeLayoutBase
 					previousNode = node5;
 					edgeCursor2.Next();
 				}
+				zaldaNia.Algorithms.Edge orderEdge = edgeList.FirstEdge();
 				if (edgeList.Count > 1)
 				{
 					zaldaNia.Algorithms.Node branchNode = CreateBranchNode(graph, node2, subtree, null, direction, true);
@@ -563,6 +564,7 @@ internal class TreeRouter : TreeLayoutBase
 					// segment length of the children, while the children's own minimums become 0,
 					// so the spacing is kept once on the shared trunk.
 					zaldaNia.Algorithms.Edge firstInEdge = branchNode.FirstInEdge;
+					orderEdge = firstInEdge;
 					// A helper node gets its parent's level, so FindParentEdge from the children
 					// finds the helper one level above them.
 					levels.SetInt(branchNode, childLevel - 1);
@@ -605,7 +607,7 @@ internal class TreeRouter : TreeLayoutBase
 				AssignBranchShapes(subtree, edgeList, direction, true, null);
 				if (parentEdge != null)
 				{
-					OrderOutEdges(node2, parentEdge, edgeList.FirstEdge(), false);
+					OrderOutEdges(node2, parentEdge, orderEdge, false);
 				}
 			}
 		}
