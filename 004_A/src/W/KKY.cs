@@ -154,8 +154,12 @@ namespace W {
                         graph.HW(embedding.v(testEdge));
                         graph.g(embedding.v(testEdge));
                     }
-                    // bestEdge is null when no face had a usable anchor edge. This line then
-                    // dereferences it.
+                    // bestEdge is null when no face had a usable anchor edge. The node's edges are
+                    // then routed without a temporary anchor edge.
+                    if (bestEdge == null) {
+                        router.J(nodeEdges);
+                        continue;
+                    }
                     Kz edge = graph.c(bestEdge.j, node);
                     embedding.pR(edge, bestEdge, (Kz)null);
                     // Routing happens while the temporary edge is still in place. That keeps the
@@ -466,9 +470,9 @@ namespace W {
                 }
                 if (secondDx == 0d) {
                     if (secondDy < 0d) {
-                        return -sign;
+                        return sign;
                     }
-                    return sign;
+                    return -sign;
                 }
                 return Kd.N(firstDy / firstDx, secondDy / secondDx);
             }
