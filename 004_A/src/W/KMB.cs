@@ -134,7 +134,7 @@ namespace W {
                 Kg insets = graph.Hj(HQ.P);
                 sM inset = sf.CP(insets.D(root));
                 if (hasUpper && hasLower) {
-                    center = (lower - upper) / 2;
+                    center = upper + (lower - upper) / 2;
                 } else if (hasUpper) {
                     center = upper + newSize.R / 2 + this.spacing + inset.V;
                 } else if (hasLower) {
