@@ -110,8 +110,8 @@ namespace W
 	    {
 	        Kz outgoing = planarInfo.v(joiningEdge);
 	        Kz firstEdge = newEdges[0];
-	        // newEdges needs at least two entries, because index 1 is read without a check.
-	        Kz secondEdge = planarInfo.v(newEdges[1]);
+	        // The reverse of the last chain edge is the one the target's slots may point at.
+	        Kz secondEdge = planarInfo.v(newEdges[newEdges.Length - 1]);
 	        if(L(firstEdge.F) == firstEdge)
 	        {
 	            S(firstEdge.F, joiningEdge);
