@@ -130,6 +130,7 @@ namespace W
 			{
 				this.jX(edge, true);
 			}
+			this.GetEdgeInfo(edge).HasEdgePayload = false;
 			this.GetEdgeInfo(edge).Payload = list;
 		}
 
@@ -390,6 +391,7 @@ namespace W
 			{
 				this.GetEdgeInfo(edge).HasEdgePayload = true;
 			}
+			this.GetEdgeInfo(edge).HasPrimaryList = false;
 			this.GetEdgeInfo(edge).Payload = target;
 		}
 
@@ -426,6 +428,7 @@ namespace W
 			{
 				this.GetEdgeInfo(edge).HasSecondaryList = true;
 			}
+			this.GetEdgeInfo(edge).HasEdgePayload = false;
 			this.GetEdgeInfo(edge).Payload = list;
 		}
 
