@@ -318,8 +318,8 @@ namespace W {
 			sc scaled = graph.S();
 			while (scaled.W) {
 				Kic.OnT nodeLayout = layout.bO(scaled.I);
-				double distanceX = Convert.ToDouble(Math.Sqrt(box.k - nodeLayout.h1()));
-				double distanceY = Convert.ToDouble(Math.Sqrt(box.F - nodeLayout.h2()));
+				double distanceX = Convert.ToDouble(Math.Abs(box.k - nodeLayout.h1()));
+				double distanceY = Convert.ToDouble(Math.Abs(box.F - nodeLayout.h2()));
 				double spaceX = halfWidth - nodeLayout.h5() / 2d;
 				double spaceY = halfHeight - nodeLayout.h4() / 2d;
 				scaleX = Math.Min(scaleX, spaceX / distanceX);
