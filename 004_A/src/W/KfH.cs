@@ -42,6 +42,9 @@ internal class KfH {
         for (sc cursor = A.S(); cursor.W; cursor.V()) {
             B.Add(cursor.I);
         }
+        if (B.h) {
+            return;
+        }
         jE(B, s);
         // An empty candidate set with nodes left means no start could be found, reported as a
         // cycle.
