@@ -153,6 +153,7 @@ namespace W
 			}
 			
 			cns = graph.r();
+			int originalLength = cnf;
 			// When cog is set, the ideal length grows by twice the average quarter of node width
 			// plus height. For example, R = 10 turns cnf 40 into 60. It is reduced again after
 			// placement.
@@ -266,7 +267,7 @@ namespace W
 			
 			if (cog)
 			{
-				cnf = (int) (cnf - 2d * R);
+				cnf = originalLength;
 			}
 			// Positions must be written back before N releases the arrays.
 			for (int n = E - 1; n >= 0; n--)
