@@ -55,7 +55,7 @@ namespace W
 				current = owner.k;
 			}
 	
-			public bool HasNext
+			public bool g
 			{
 				get
 				{
