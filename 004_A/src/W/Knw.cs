@@ -29,6 +29,13 @@ namespace W
 				current = owner.l;
 			}
 
+			public bool g
+			{
+				get
+				{
+					return HasNext;
+				}
+			}
 			public bool HasNext
 			{
 				get
