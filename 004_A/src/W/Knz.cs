@@ -738,11 +738,19 @@ namespace W
 					double minX = path.P();
 					if (minX < bounds.A)
 					{
+						if (bounds.A != double.MaxValue)
+						{
+							bounds.w += bounds.A - minX;
+						}
 						bounds.A = minX;
 					}
 					double minY = path.y();
 					if (minY < bounds.cx)
 					{
+						if (bounds.cx != double.MaxValue)
+						{
+							bounds.g += bounds.cx - minY;
+						}
 						bounds.cx = minY;
 					}
 					double maxX = path.L();
