@@ -105,6 +105,9 @@ namespace W {
 				}
 				return false;
 			}
+			set {
+				considerNodeLabels = value;
+			}
 		}
 
 		public virtual bool UseFaceMaximization {
