@@ -67,6 +67,9 @@ namespace W {
 				}
 				return false;
 			}
+			set {
+				considerNodeLabels = value;
+			}
 		}
 
 		/// <summary> Sets the grid spacing.</summary>
@@ -133,7 +136,7 @@ namespace W {
 			bool keepDirection = KeepEdgeDirection(graph);
 			if (!keepDirection) {
 				// Node label handling runs before the edges are reversed, and the stored
-				// parameters are applied again only after they are reversed back.
+				// parameters are applied again just before they are reversed back.
 				if (considerNodeLabels) {
 					L(graph);
 				}
