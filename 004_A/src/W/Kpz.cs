@@ -67,7 +67,7 @@ namespace W
             set
             {
                 this.considerLabels = value;
-                base.c = this.integratedLabeling;
+                base.c = this.integratedLabeling || this.considerLabels;
             }
         }
 
