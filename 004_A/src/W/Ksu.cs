@@ -772,10 +772,10 @@ namespace W
             {
                 return first;
             }
-            double minX = Qf.aI.m(first.J, second.J, '\u0081', 239);
-            double minY = Qf.aI.m(first.R, second.R, 'ę', 375);
-            double maxX = ni.YK.C(first.J + ((KQ)first).J, second.J + ((KQ)second).J, 118, 97);
-            double maxY = ni.YK.C(first.R + ((KQ)first).R, second.R + ((KQ)second).R, 884, 867);
+            double minX = System.Math.Min(first.J, second.J);
+            double minY = System.Math.Min(first.R, second.R);
+            double maxX = System.Math.Max(first.J + ((KQ)first).J, second.J + ((KQ)second).J);
+            double maxY = System.Math.Max(first.R + ((KQ)first).R, second.R + ((KQ)second).R);
             return new KT(minX, minY, maxX - minX, maxY - minY);
         }
 
