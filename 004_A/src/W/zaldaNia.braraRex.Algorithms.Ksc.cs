@@ -978,7 +978,7 @@ namespace W
 			// The new connector gets a U one higher than the split node's. When copies are merged
 			// later, MergePages keeps the copy with the lowest U as the representative.
 			int minPage = ((Ksc.Off) context.EV(splitNode)).U;
-			((Ksc.Off) context.EV(connector)).U = minPage + 1;
+			((Ksc.Off) context.EV(connector)).U = minPage == System.Int32.MaxValue ? minPage : minPage + 1;
 			ss[] parts = SplitAlternating(connectors);
 			parts[0].Add(splitNode);
 			parts[0].Add(proxy);
