@@ -156,7 +156,8 @@ E {
         public virtual bool P(Sv collection) {
             bool flag = false;
             if (collection is ai) {
-                for (Hu entry = ((ai)collection).FirstEntry; entry != null; entry = entry.R()) {
+                Hu last = ((ai)collection).V;
+                for (Hu entry = ((ai)collection).FirstEntry; entry != null; entry = entry == last ? null : entry.R()) {
                     if (Add(entry.i)) {
                         flag = true;
                     }
@@ -707,10 +708,13 @@ E {
 
         /// <summary>
         /// An index equal to bw gives a cursor positioned after the tail. The cursor is created on
-        /// the last entry and advanced once, which needs a non-empty list.
+        /// the last entry and advanced once; on an empty list it is created past the end at once.
         /// </summary>
         public virtual Ga s(int index) {
             if (index == bw) {
+                if (bz == null) {
+                    return new ai.XS(this, 0, null);
+                }
                 Ga li = new ai.XS(this, index - 1, bz);
                 li.F();
                 return li;
@@ -991,6 +995,8 @@ E {
                 if (X != null) {
                     if (X.M == G) {
                         l--;
+                    } else if (X == G) {
+                        G = X.M;
                     }
                     P.HW(X);
                     X = null;
