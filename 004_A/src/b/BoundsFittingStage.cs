@@ -71,6 +71,8 @@ namespace b
             }
 
             Yn current = calculateBounds(context, layout);
+            double centerX = current.k + ((Yn.RG)current).H / 2d;
+            double centerY = current.i + ((Yn.RG)current).I / 2d;
             double halfWidth = this._bounds.H / 2d;
             double halfHeight = this._bounds.I / 2d;
             double scaleX = 1d;
@@ -83,8 +85,8 @@ namespace b
                 // node 20 wide then has room 90, and if it lies 180 from the reference, scaleX
                 // falls to 0.5. A distance of 0 with room above zero gives infinity, which leaves
                 // the factor as it is.
-                double distX = RV.C(current.k - nodeLayout.h1(), '\u009C', 176);
-                double distY = RV.C(current.i - nodeLayout.h2(), 'Ľ', 273);
+                double distX = RV.C(centerX - nodeLayout.h1(), '\u009C', 176);
+                double distY = RV.C(centerY - nodeLayout.h2(), 'Ľ', 273);
                 double roomX = halfWidth - nodeLayout.h5() / 2d;
                 double roomY = halfHeight - nodeLayout.h4() / 2d;
                 scaleX = Eq.U(scaleX, roomX / distX, 676, 'ʢ');
@@ -94,14 +96,16 @@ namespace b
             // The factors start at 1, so a placement is shrunk but never enlarged.
             if (scaleX < 1d || scaleY < 1d)
             {
-                scale(context, layout, current.k, current.i, scaleX, scaleY);
+                scale(context, layout, centerX, centerY, scaleX, scaleY);
             }
 
             // Computed again because scaling moved the centers.
             current = calculateBounds(context, layout);
-            // The shift puts the k/i corner of the center rectangle onto that of the bounds.
-            double shiftX = this._bounds.k - current.k;
-            double shiftY = this._bounds.i - current.i;
+            centerX = current.k + ((Yn.RG)current).H / 2d;
+            centerY = current.i + ((Yn.RG)current).I / 2d;
+            // The shift puts the middle of the center rectangle onto that of the bounds.
+            double shiftX = this._bounds.k + halfWidth - centerX;
+            double shiftY = this._bounds.i + halfHeight - centerY;
             if (this._bounds.I(current))
             {
                 return;
