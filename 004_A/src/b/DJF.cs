@@ -1889,6 +1889,10 @@ namespace B
 							return found;
 						}
 					}
+					else
+					{
+						break;
+					}
 					radius += step;
 				}
 				// When no free spot was found within the radius, the grid moves to the position
@@ -1915,7 +1919,11 @@ namespace B
 				int radius = 0;
 				while (radius < maxRadius)
 				{
-					if (this.owner.Y() && this.l( other, 0, 0, radius, hint, minimizeOverlap ))
+					if (!this.owner.Y())
+					{
+						break;
+					}
+					if (this.l( other, 0, 0, radius, hint, minimizeOverlap ))
 					{
 						// A fit at radius 0 counts as not moved, so PlaceFreely applies no offset.
 						return radius != 0;
