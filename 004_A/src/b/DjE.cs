@@ -180,11 +180,11 @@ namespace B
 			{
 				Ga edgeHelper = new Ga(graph);
 				wG node = nodes.X();
-				wL upperEdges = edgeHelper.Yl(node);
-				wL lowerEdges = edgeHelper.YF(node);
+				wL upperEdges = edgeHelper.Yl(node) ?? new wL();
+				wL lowerEdges = edgeHelper.YF(node) ?? new wL();
 				// Falls back to the node's own edges when the helper finds no neighbours on either
 				// side.
-				if ((upperEdges == null || upperEdges.C == 0) && (lowerEdges == null || lowerEdges.C == 0))
+				if (upperEdges.C == 0 && lowerEdges.C == 0)
 				{
 					upperEdges.G((Dq) node.rO());
 					lowerEdges.G((Dq) node.rY());
@@ -229,10 +229,10 @@ namespace B
 				double position = 0.0;
 				DS insetsProvider = graph.BF(VK.f);
 				wb insets = wF.Lf(insetsProvider.m(node));
-				// With neighbours on both sides this is half the gap, not an absolute coordinate.
+				// With neighbours on both sides this is the midpoint between them.
 				if (hasUpper && hasLower)
 				{
-					position = (lowerLimit - upperLimit) / 2.0;
+					position = upperLimit + (lowerLimit - upperLimit) / 2.0;
 				}
 				else if (hasUpper)
 				{
@@ -399,8 +399,8 @@ namespace B
 						Di line = new Di(new DV(minX, lineY), new DV(maxX, lineY));
 						lines.Add(line);
 					}
-					// With only lower neighbours, the last line, nearest them, is removed.
-					if (upperCount == 0)
+					// With only lower neighbours, the last line, nearest them, is removed unless it is the only one.
+					if (upperCount == 0 && minLowerIndex - maxUpperIndex > 2)
 					{
 						lines.U();
 					}
