@@ -42,7 +42,7 @@ namespace B
 					}
 					else
 					{
-						DP row = new DP(y.U + halfWidth, y.Q + y.O, y.L - size.L, 0.0);
+						DP row = new DP(y.U + halfWidth, y.Q + y.O / 2.0, y.L - size.L, 0.0);
 						gridArea = l(row, gridSize, false);
 					}
 				}
