@@ -448,7 +448,7 @@ namespace B
                         // Finished is set and signalled under the same lock the waiter holds,
                         // which keeps the wait loop in DF consistent.
                         Finished = true;
-                        DjM.n(this, 527, 570);
+                        System.Threading.Monitor.PulseAll(this);
                     }
                     finally
                     {
