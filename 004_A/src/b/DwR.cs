@@ -279,6 +279,10 @@ namespace B
 			}
 			if (!initialized)
 			{
+				if (!grouped && e)
+				{
+					preparation.h();
+				}
 				return;
 			}
 			try
@@ -546,13 +550,21 @@ namespace B
 			}
 			groupAttraction = Sz.G(preferredEdgeLength, -(groupAttractionExponent + 1), 792, 842);
 			groupCompactness = compactness * Sz.G(preferredEdgeLength, -(compactnessExponent + 1), 143, 221);
-			// If Initialize fails, the grouping is disposed and any hidden edges are reinserted
-			// here, because the main loop's finally block will not run.
+			// If Initialize fails, the grouping is disposed, the helper edges are removed and any
+			// hidden edges are reinserted here, because the main loop's finally block will not run.
 			if (!this.Initialize(graph, distances))
 			{
 				if (grouping != null)
 				{
 					grouping.h();
+				}
+				for (int index = 0; index < groupEdges.C; index++)
+				{
+					Dz edge = (Dz) groupEdges.k(index);
+					if (graph.Bx(edge))
+					{
+						graph.S(edge);
+					}
 				}
 				if (hiddenEdges == null)
 				{
