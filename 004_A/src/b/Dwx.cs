@@ -66,7 +66,7 @@ namespace B{
 			
 			// A factor of 1 means every corner already fits, so nothing is moved; 0 would collapse
 			// all nodes onto the center.
-			if(scaleFactor < 1d){
+			if(scaleFactor > 0d && scaleFactor < 1d){
 				wU it2 = baseGraph.OT();
 				while(it2.C){
 					DMD.VGG nodeLayout = graph.IJ(it2.f);
