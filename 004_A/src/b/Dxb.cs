@@ -19,7 +19,7 @@ namespace B{
 
 			internal int n;
 
-			public bool HasNext
+			public bool M
 			{
 				get
 				{
