@@ -668,8 +668,8 @@ namespace B {
             return DVF.j(this);
         }
         /// <summary>
-        /// A node whose x is not null causes continue, skipping b.C(), so the loop may not move on
-        /// from that node.
+        /// m() steps the cursor on; a node whose x is not null is kept, every other node is removed
+        /// through b.C().
         /// </summary>
         public void X() {
             wq b = ((wi)G.JJ()).B();
@@ -861,8 +861,8 @@ namespace B {
                     // af is how far the width is from a whole number of cells: width 23 with grid
                     // 10 gives 20 - 23 = -3, and the width becomes 23 + 6 = 29. The x stays at its
                     // value when af is 0 or more.
-                    double af = wF.Lo(ae.D / c) * c - ae.D;
-                    double ag = wF.Lo(ae.s / c) * c - ae.s;
+                    double af = c > 0 ? wF.Lo(ae.D / c) * c - ae.D : 0;
+                    double ag = c > 0 ? wF.Lo(ae.s / c) * c - ae.s : 0;
                     if (af < 0) {
                         ae.G(ae.U + 2 * af, ae.O, ae.L - 2 * af, ae.d);
                     } else {
