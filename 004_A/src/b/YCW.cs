@@ -61,6 +61,7 @@ namespace b
             this.graph.kX(this.targetPoints);
             this.graph.kR(YCW.W);
             this.graph.kv(this.enlargements);
+            this.enlargements = null;
         }
         
         /// <summary>
