@@ -41,10 +41,10 @@ innerRadius=innerRadius;this.outerRadius=outerRadius;this.verticalScale=vertical
 // The same ring formula as the elliptic lens, but x and y are each distorted on their own axis.
 falloff=(magnification-1.0)/(2.0*(outerRadius-innerRadius));outerOffset=magnification*outerRadius-falloff*(outerRadius-
 innerRadius)*(outerRadius-innerRadius);}public void Oq(RV.II point){double dx=point.T-center.bt;double dy=point.v-
-center.Y;double distance=RV.C(dx,'̣',783);if(distance==0.0){return;}double shifted;if(distance<innerRadius){shifted=
+center.Y;double distance=RV.C(dx,'̣',783);double shifted;if(distance==0.0){shifted=0.0;}else if(distance<innerRadius){shifted=
 distance*magnification;}else if(distance<outerRadius){shifted=distance*magnification-(distance-innerRadius)*(distance-
 innerRadius)*falloff;}else{shifted=outerOffset+distance-outerRadius;}point.T=center.bt+(dx>0?shifted:-shifted);distance=
 RV.C(dy,'ͮ',834)*verticalScale;if(distance<innerRadius){shifted=distance*magnification;}else if(distance<outerRadius)
 {shifted=distance*magnification-(distance-innerRadius)*(distance-innerRadius)*falloff;}else{shifted=outerOffset+distance-
-outerRadius;}point.v=center.Y+(dy>0?shifted:-shifted);}}public interface FqS
+outerRadius;}point.v=center.Y+(dy>0?shifted:-shifted)/verticalScale;}}public interface FqS
 {void Oq(RV.II a);}}}
