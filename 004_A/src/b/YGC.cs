@@ -630,14 +630,14 @@ namespace b {
 						bb.g = curMinY;
 					}
 
-					// The x extent is measured from the minimum y, and the y extent from the
-					// minimum x.
-					if (curMaxX > bb.g + bb.U) {
-						bb.U = curMaxX - bb.g;
+					// The x extent is measured from the minimum x, and the y extent from the
+					// minimum y.
+					if (curMaxX > bb.F + bb.U) {
+						bb.U = curMaxX - bb.F;
 					}
 
-					if (curMaxY > bb.F + bb.cn) {
-						bb.cn = curMaxY - bb.F;
+					if (curMaxY > bb.g + bb.cn) {
+						bb.cn = curMaxY - bb.g;
 
 					}
 				}
