@@ -1079,6 +1079,7 @@ namespace b
 						open.U(info.bundleKey, info.node);
 						continue;
 					}
+					open.yI(info.bundleKey);
 					NodeInfo partnerInfo = (NodeInfo)context.qG(partner);
 					partnerInfo.referencingId = info.Id;
 					info.referencingId = partnerInfo.Id;
@@ -1730,6 +1731,7 @@ namespace b
 					}
 					else
 					{
+						bundles.yI(key);
 						JoinConnectors(partner, node, merged, false);
 					}
 				}
@@ -2285,9 +2287,11 @@ namespace b
 			private Rh overrides;
 			private readonly Yx inner;
 			private readonly YYk owner;
+			private readonly YYj context;
 			internal OverlayDataProvider(YYk d, Yx e)
 			{
 				owner = d;
+				context = d.context;
 				if (e is OverlayDataProvider)
 				{
 					// Wrapping another overlay reuses its inner provider, so overlays never nest.
@@ -2354,10 +2358,10 @@ namespace b
 			}
 			protected object ToOriginalElement(object d)
 			{
-				object e = owner.context.CE(d);
+				object e = context.CE(d);
 				if (e == null)
 				{
-					e = owner.context.Cq(d);
+					e = context.Cq(d);
 				}
 				return e;
 			}
@@ -2365,11 +2369,11 @@ namespace b
 			{
 				if (d is RL)
 				{
-					return owner.context.Ca((RL)d);
+					return context.Ca((RL)d);
 				}
 				if (d is Yh)
 				{
-					return owner.context.qh((Yh)d).H;
+					return context.qh((Yh)d).H;
 				}
 				return null;
 			}
@@ -2400,9 +2404,9 @@ namespace b
 			private object MapToOriginal(object d)
 			{
 				object e = GetId(d);
-				if (owner.context.Y(e) != null)
+				if (context.Y(e) != null)
 				{
-					e = owner.context.Y(e);
+					e = context.Y(e);
 				}
 				return ToOriginalElement(e);
 			}
