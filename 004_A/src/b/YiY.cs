@@ -555,6 +555,8 @@ namespace b {
 		private void Attach(RW graph) {
 			currentGraph = graph;
 			graphObserver = null;
+			committer = null;
+			evaluator = null;
 			if(graph is WG) {
 				WG copiedLayout = (WG)graph;
 				Uq original = copiedLayout.D;
@@ -603,7 +605,7 @@ namespace b {
 		}
 		/// <summary>
 		/// Does nothing until the engine reports r() and a graph is attached; the committer is
-		/// created once and reused afterwards.
+		/// created once per attached graph and reused afterwards.
 		/// </summary>
 		public virtual void uC() {
 			if(!engine.r())
