@@ -76,7 +76,7 @@ namespace B
 			{
 				return 0.0;
 			}
-			double deviation = jK.L(variance / (double)(count * (count - 1)), 822, '̤');
+			double deviation = jK.L(variance / ((double)count * (count - 1)), 822, '̤');
 			if (deviation < 0.001)
 			{
 				return 0.0;
