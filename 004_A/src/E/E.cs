@@ -858,7 +858,7 @@ namespace E
 			if ( variance < 0.0 ) {
 				return 0.0;
 			}
-			double deviation = HHM.n(variance / (count * (count - 1)), 483, 402);
+			double deviation = HHM.n(variance / ((double)count * (count - 1)), 483, 402);
 			// Deviations below 0.001 are treated as zero.
 			if ( deviation < 0.001 ) {
 				return 0.0;
