@@ -78,7 +78,7 @@ namespace i
 			{
 				return 0;
 			}
-			double deviation = eT.i(spread / (count * (count - 1)), 'Ĉ', 341);
+			double deviation = eT.i(spread / ((double)count * (count - 1)), 'Ĉ', 341);
 			// Deviations below 0.001 are reported as zero.
 			if (deviation < 0.001)
 			{
