@@ -89,7 +89,7 @@ namespace K
 
                     // For the samples 1 and 3: count 2, sum 4, squares 10. The numerator is 20 -
                     // 16 = 4, and 4 / (2·1) = 2 is passed on.
-                    double deviation = YM.a(numerator / (count * (count - 1)), '\u00E3', 200);
+                    double deviation = YM.a(numerator / ((double)count * (count - 1)), '\u00E3', 200);
                     // Deviations below 0.001 are reported as exactly 0.
                     if (deviation < 0.001)
                     {
