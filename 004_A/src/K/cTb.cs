@@ -90,7 +90,7 @@ namespace k
 						}
 						else
 						{
-							double deviation = cHV.g(variance / (double)(count * (count - 1)), '\u00AE', 251);
+							double deviation = cHV.g(variance / ((double)count * (count - 1)), '\u00AE', 251);
 							if (deviation < 0.001)
 							{
 								return 0;
