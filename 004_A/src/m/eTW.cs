@@ -78,7 +78,7 @@ namespace m
 			{
 				return 0.0;
 			}
-			double deviation = vU.x(numerator / (count * (count - 1)), 'ȅ', 538);
+			double deviation = vU.x(numerator / ((double)count * (count - 1)), 'ȅ', 538);
 			// Results below 0.001 are reported as 0.
 			if (deviation < 0.001)
 			{
