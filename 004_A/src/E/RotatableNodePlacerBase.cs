@@ -598,11 +598,19 @@ namespace E
 					double minX = shape.GetMinX();
 					if (minX < bounds.K)
 					{
+						if (bounds.K != double.MaxValue)
+						{
+							bounds.cn += bounds.K - minX;
+						}
 						bounds.K = minX;
 					}
 					double minY = shape.c();
 					if (minY < bounds.S)
 					{
+						if (bounds.S != double.MaxValue)
+						{
+							bounds.y += bounds.S - minY;
+						}
 						bounds.S = minY;
 					}
 					double maxX = shape.h();
