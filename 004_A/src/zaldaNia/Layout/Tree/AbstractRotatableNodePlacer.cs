@@ -627,10 +627,16 @@ namespace zaldaNia.Layout.Tree {
                     RotatedSubtreeShape shape = (RotatedSubtreeShape)iterator.Next();
                     double minX = shape.GetMinX();
                     if (minX < bounds.MinX) {
+                        if (bounds.MinX != double.MaxValue) {
+                            bounds.Width += bounds.MinX - minX;
+                        }
                         bounds.MinX = minX;
                     }
                     double minY = shape.GetMinY();
                     if (minY < bounds.MinY) {
+                        if (bounds.MinY != double.MaxValue) {
+                            bounds.Height += bounds.MinY - minY;
+                        }
                         bounds.MinY = minY;
                     }
                     double maxX = shape.GetMaxX();
