@@ -749,16 +749,24 @@ namespace n {
           double minX = child.xG();
           if (minX < bounds.bp)
           {
+            if (bounds.bp != double.MaxValue)
+            {
+              bounds.g += bounds.bp - minX;
+            }
             bounds.bp = minX;
           }
           double minY = child.xs();
           if (minY < bounds.bq)
           {
+            if (bounds.bq != double.MaxValue)
+            {
+              bounds.N += bounds.bq - minY;
+            }
             bounds.bq = minY;
           }
           double maxX = child.xR();
-          // Width is measured from the current left edge. If a later child moves the left edge
-          // further left, the width is not enlarged to match.
+          // Width is measured from the current left edge; the width was already widened above
+          // when a later child moved the left edge further left.
           if (maxX > bounds.bp + bounds.g)
           {
             bounds.g = maxX - bounds.bp;
