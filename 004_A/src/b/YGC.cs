@@ -624,9 +624,15 @@ namespace b {
 					YGn el = (YGn) it.M();
 					double curMinX = el.Rg(), curMinY = el.Rw(), curMaxX = el.t(), curMaxY = el.Ri();
 					if (curMinX < bb.F) {
+						if (bb.F != double.MaxValue) {
+							bb.U += bb.F - curMinX;
+						}
 						bb.F = curMinX;
 					}
 					if (curMinY < bb.g) {
+						if (bb.g != double.MaxValue) {
+							bb.cn += bb.g - curMinY;
+						}
 						bb.g = curMinY;
 					}
 
