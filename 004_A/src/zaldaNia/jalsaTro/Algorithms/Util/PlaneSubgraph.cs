@@ -410,9 +410,9 @@ namespace zaldaNia.jalsaTro.Algorithms.Util
           faces.Add(secondFace);
         }
 
-        // When both parts are empty the edge was the only edge on its face, so the first remaining
-        // face becomes the outer face.
-        if (firstFace.Edges().Size == 0 && secondFace.Edges().Size == 0)
+        // When both parts are empty the edge was the only edge on its face; if that was the outer
+        // face, the first remaining face becomes the outer face.
+        if (firstFace.Edges().Size == 0 && secondFace.Edges().Size == 0 && face == GetOuterFace())
         {
           SetOuterFace(GetFaces().First());
         }
