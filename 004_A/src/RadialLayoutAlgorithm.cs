@@ -218,7 +218,7 @@ internal class RadialLayoutAlgorithm : ILayoutAlgorithm
       this.placedNodes.Sort((IComparer<object>) new RadialLayoutAlgorithm.NodeDistanceComparer(nodeMap2, x - (this.radius + this.nodeSpacing), y));
       Node node1 = this.placedNodes.FirstNode();
       INodeCursor nodes = this.placedNodes.Nodes();
-      double a = Math.Atan2(graph.GetY(node1), graph.GetX(node1));
+      double a = Math.Atan2(graph.GetCenterY(node1) - y, graph.GetCenterX(node1) - x);
       // The angular step is equal for all placed nodes. For example, 4 placed nodes are set 90
       // degrees apart, starting at the angle of the first node in the sorted order.
       double radians = Geom.ToRadians(360.0 / (double) nodes.Size);
@@ -228,7 +228,7 @@ internal class RadialLayoutAlgorithm : ILayoutAlgorithm
       {
         double num3 = Math.Cos(num2) * this.radius;
         double num4 = Math.Sin(num2) * this.radius;
-        graph.SetCenter(nodes.Node, num3, num4);
+        graph.SetCenter(nodes.Node, x + num3, y + num4);
         num2 += radians;
         nodes.Next();
       }
