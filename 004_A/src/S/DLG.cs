@@ -156,9 +156,13 @@ namespace S
 		public virtual void OA(eP node, int value)
 		{
 			int index = node.K;
+			// A node that is already queued is removed first, so its entries are not added twice.
+			if (entries[index].e)
+			{
+				Y(node);
+			}
 			valueKey.G(node, value);
 			entries[index].e = true;
-			// Inserting a node that is already queued adds its entries to the lists again.
 			DX bucket = L(value);
 			bucket.u(entries[index].A);
 			cce.u(entries[index].H);
