@@ -39,7 +39,7 @@ namespace b
 					}
 					else
 					{
-						ccy = t(new Yd(D.a_ + halfWidth, D.y + D.T, D.U - labelBox.U, 0.0), cellSize, false);
+						ccy = t(new Yd(D.a_ + halfWidth, D.y + D.T/2, D.U - labelBox.U, 0.0), cellSize, false);
 					}
 				}
 				else
