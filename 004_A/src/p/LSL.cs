@@ -35,7 +35,7 @@ namespace p
       if (u != null)
       {
         // The allowed centres shrink by the mover's size; if it is wider or taller than the region
-        // only the centre column or edge row is left, and if both, nothing.
+        // only the centre column or centre row is left, and if both, nothing.
         if (c.K <= u.K)
         {
           if (c.n <= u.n)
@@ -45,7 +45,7 @@ namespace p
           }
           else
           {
-            LM bottomRow = new LM(u.b_ + halfWidth, u.c_ + u.n, u.K - c.K, 0.0);
+            LM bottomRow = new LM(u.b_ + halfWidth, u.c_ + u.n / 2.0, u.K - c.K, 0.0);
             region = LSL.F(bottomRow, d, false);
           }
         }
