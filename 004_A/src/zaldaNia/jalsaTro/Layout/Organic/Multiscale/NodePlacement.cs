@@ -640,7 +640,7 @@ namespace zaldaNia.jalsaTro.Layout.Organic.Multiscale
       if (Bounds != null)
       {
         // The feasible area is the set of centers at which the item fits; if it fits only in one
-        // direction, that direction collapses to a line at the bottom edge or vertical center.
+        // direction, that direction collapses to a line at the horizontal or vertical center.
         if (size.Width <= Bounds.Width && size.Height <= Bounds.Height)
         {
           var area = new YRectangle(Bounds.X + halfWidth, Bounds.Y + halfHeight,
@@ -649,7 +649,7 @@ namespace zaldaNia.jalsaTro.Layout.Organic.Multiscale
         }
         else if (size.Width <= Bounds.Width)
         {
-          var area = new YRectangle(Bounds.X + halfWidth, Bounds.Y + Bounds.Height, Bounds.Width - size.Width, 0d);
+          var area = new YRectangle(Bounds.X + halfWidth, Bounds.Y + Bounds.Height / 2d, Bounds.Width - size.Width, 0d);
           feasibleArea = ToGrid(area, gridSize, false);
         }
         else if (size.Height <= Bounds.Height)
