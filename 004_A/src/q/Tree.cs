@@ -801,7 +801,7 @@ namespace q
 				double dy = a.Q - this.m_center.C;
 				double dy2;
 				double d = bbW.p(dx, 162, 162);
-				if (d == 0.0)
+				if (d == 0.0 && dy == 0.0)
 				{
 					return;
 				}
