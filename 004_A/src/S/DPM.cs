@@ -36,6 +36,10 @@ namespace S{
 			edges = owner.a();
 		    }
 
+		    public bool L {
+		    	get { return HasNext; }
+		    }
+
 		    public bool HasNext {
 				get {
 					return edges.L;
@@ -67,6 +71,10 @@ namespace S{
 		    public NodeEnumerator(DPM owner) {
               ordering = owner;
               nodes = owner.L.pL();
+		    }
+
+		    public bool L {
+		    	get { return HasNext; }
 		    }
 
 		    public bool HasNext {
