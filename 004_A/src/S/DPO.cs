@@ -106,6 +106,10 @@ namespace S{
                       index = 0;
 		}
 
+		public bool L {
+			get { return HasNext; }
+		}
+
 		public bool HasNext {
 					get {
 						return index < ordering.N.Length;
