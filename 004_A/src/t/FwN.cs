@@ -101,7 +101,7 @@ namespace t {
 				
 				// When bounded on only one side, the center sits a half height plus spacing plus
 				// the inset of that side away from the neighbor.
-				if (hasUpper && hasLower) center = (lower - upper) / 2d;
+				if (hasUpper && hasLower) center = upper + (lower - upper) / 2d;
 				else if (hasUpper) center = upper + newSize.N / 2d + spacing + insets.I;
 				else if (hasLower) center = lower - newSize.N / 2d - spacing - insets.gq;
 				
