@@ -72,7 +72,7 @@ namespace A
 				{
 					return 0;
 				}
-				double deviation = System.Math.Sqrt(numerator / ((double) (count * (count - 1))));
+				double deviation = System.Math.Sqrt(numerator / ((double)count * (count - 1)));
 				// Deviations below 0.001 are reported as 0.
 				if (deviation < 0.001)
 				{
