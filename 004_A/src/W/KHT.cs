@@ -75,7 +75,7 @@ namespace W
 			{
 				return 0d;
 			}
-			double deviation = KlY.W(numerator / (count * (count - 1)), 466, 447);
+			double deviation = KlY.W(numerator / ((double)count * (count - 1)), 466, 447);
 			if (deviation < 0.001)
 			{
 				return 0d;
