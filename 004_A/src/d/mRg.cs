@@ -64,7 +64,7 @@ namespace d
           var variance = count * sumOfSquares - sum * sum;
           if (variance < 0.0)
             return 0.0;
-          var deviation = Vg.GL.R(variance / (count * (count - 1)), 884, 834);
+          var deviation = Vg.GL.R(variance / ((double)count * (count - 1)), 884, 834);
           if (deviation < 0.001)
             return 0.0;
           if (mOm.W(deviation, 821, 821))
