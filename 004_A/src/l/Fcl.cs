@@ -74,8 +74,7 @@ namespace l
             if (z < 0.0) {
                 return 0.0;
             }
-            // count*(count-1) is int arithmetic and overflows for counts above about 46340.
-            double z2 = Feg.J(z / (double) (count * (count - 1)), '\u03f5', 918);
+            double z2 = Feg.J(z / ((double)count * (count - 1)), '\u03f5', 918);
             if (double.IsNaN(z2)) {
                 throw new System.ArgumentException("deviation is NaN");
             }
