@@ -58,7 +58,7 @@ namespace @l
 			double numerator = count * sumOfSquares - sum * sum;
 			if (numerator < 0d)
 				return 0d;
-			double deviation = DH.NT.I(numerator / (count * (count - 1)), 84, 'p');
+			double deviation = DH.NT.I(numerator / ((double)count * (count - 1)), 84, 'p');
 			if (deviation < 0.001)
 				return 0d;
 			if (Tw.d(deviation, 'Ɇ', 561))
