@@ -79,7 +79,7 @@ namespace M
 			{
 				return 0.0;
 			}
-			double num2 = pI.B(num / (double)(i * (i - 1)), 'í', 159);
+			double num2 = pI.B(num / ((double)i * (i - 1)), 'í', 159);
 			if (num2 < 0.001)
 			{
 				return 0.0;
