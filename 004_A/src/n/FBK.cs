@@ -76,7 +76,7 @@ namespace n
             {
                 return 0.0;
             }
-            double deviation = FGW.dVw.J(variance / (count * (count - 1)), 343, 'ĺ');
+            double deviation = FGW.dVw.J(variance / ((double)count * (count - 1)), 343, 'ĺ');
             // Results under 0.001 are reported as exactly 0.
             if (deviation < 0.001)
             {
