@@ -74,7 +74,7 @@ namespace q
 			double det = a * c - b * b;
 			if (det < 0)
 				return 0;
-			double result = iJ.u(det / (a * (a - 1)), '\u036B', 821);
+			double result = iJ.u(det / ((double)a * (a - 1)), '\u036B', 821);
 			if (result < 0.001)
 				return 0;
 			if (bPr.m(result, 880, 861))
