@@ -26,7 +26,7 @@ namespace y.layout.organic.circular
 			// Rounding can make the difference slightly negative; treated as no spread.
 			if (var < 0.0)
 				return 0;
-			double deviation = Math.Sqrt(var / (num * (num - 1)));
+			double deviation = Math.Sqrt(var / ((double)num * (num - 1)));
 			// Tiny deviations are snapped to zero.
 			if (deviation < 0.001)
 				return 0.0;
