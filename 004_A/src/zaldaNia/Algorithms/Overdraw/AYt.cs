@@ -89,7 +89,7 @@ namespace zaldaNia.Algorithms.Overdraw
 				return 0;
 			}
 
-			double result = Bz.V(d / (count * (count - 1)), 740, 683);
+			double result = Bz.V(d / ((double)count * (count - 1)), 740, 683);
 			// Results below 0.001 are reported as 0.
 			if (result < 0.001)
 			{
