@@ -2320,7 +2320,7 @@ internal class SubgraphLayerSequencer : ISequencer
 		}
 		if (transpositionEnabled && (!groupHierarchy.IsGroupingEnabled() || groupTranspositionEnabled))
 		{
-			SortLayerEdges(currentLayer, null, outEdgePortComparer);
+			SortLayerEdges(currentLayer, null, outEdgeSideComparer);
 			Transpose(layer, currentLayer, false, true, nodePositions);
 			SortLayerEdges(lowerLayer, inEdgePortComparer, null);
 		}
