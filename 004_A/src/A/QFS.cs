@@ -2302,7 +2302,7 @@ namespace A
 			}
 			if (transpositionEnabled && !sequenceSupport.BC)
 			{
-				this.SortAdjacency(layer, null, outEdgeDataOrder);
+				this.SortAdjacency(layer, null, outEdgeOrder);
 				this.TransposeLayer(index, layer, false, true, positions);
 				this.SortAdjacency(lower, inEdgeDataOrder, null);
 			}
