@@ -1049,8 +1049,8 @@ namespace t {
                     Fa groupBounds = boundsCalculator.n(graph, componentGroups[index], grouping.N(componentGroups[index]));
                     // Each offset is the gap between a grid multiple and the group's current
                     // corner. With a grid multiple of 20 and a corner x of 23, offsetX is -3.
-                    double offsetX = ru.vL(groupBounds.t / gridSpacing) * gridSpacing - groupBounds.t;
-                    double offsetY = ru.vL(groupBounds.I / gridSpacing) * gridSpacing - groupBounds.I;
+                    double offsetX = gridSpacing > 0d ? ru.vL(groupBounds.t / gridSpacing) * gridSpacing - groupBounds.t : 0d;
+                    double offsetY = gridSpacing > 0d ? ru.vL(groupBounds.I / gridSpacing) * gridSpacing - groupBounds.I : 0d;
                     // A negative offset moves the corner back by twice the offset and widens the
                     // box by the same amount. In the example, x becomes 17 and the width grows by
                     // 6. A non-negative offset only widens the box, so its size moves toward whole
