@@ -165,8 +165,8 @@ namespace A
 					JY bounds = this.boundsProvider.I(graph, representatives[i], this.hierarchy.Q(representatives[i]));
 					// Example with grid 10 and left 23: dx is round(2.3)*10-23 = -3, so the box is
 					// widened by 6 and shifted left by 3, giving left 17 and keeping it centred.
-					double dx = MAC.T(bounds.LE / grid) * grid - bounds.LE;
-					double dy = MAC.T(bounds.TE / grid) * grid - bounds.TE;
+					double dx = grid > 0.0 ? MAC.T(bounds.LE / grid) * grid - bounds.LE : 0.0;
+					double dy = grid > 0.0 ? MAC.T(bounds.TE / grid) * grid - bounds.TE : 0.0;
 					if (dx < 0.0)
 					{
 						bounds.V(bounds.O + 2.0 * dx, bounds.G, bounds.W - 2.0 * dx, bounds.BE);
