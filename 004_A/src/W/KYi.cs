@@ -150,8 +150,8 @@ namespace W
 					// Grows the box to the next multiple of the spacing. For example, width 25
 					// with spacing 10 gives CO(2.5)*10-25, which is 5 when CO rounds up, and the
 					// width then goes up by 10.
-					double widthPadding = sf.CO(bounds.k / spacing) * spacing - bounds.k;
-					double heightPadding = sf.CO(bounds.F / spacing) * spacing - bounds.F;
+					double widthPadding = spacing > 0.0 ? sf.CO(bounds.k / spacing) * spacing - bounds.k : 0.0;
+					double heightPadding = spacing > 0.0 ? sf.CO(bounds.F / spacing) * spacing - bounds.F : 0.0;
 					if (widthPadding < 0.0)
 					{
 						bounds.W(bounds.m + (2.0 * widthPadding), bounds.c, bounds.Q - (2.0 * widthPadding), bounds.p);
