@@ -201,11 +201,11 @@ namespace A
 			}
 			else if (sketch != null)
 			{
-				sizes = 2;
+				sizes = 3;
 			}
 			else
 			{
-				sizes = 3;
+				sizes = 2;
 			}
 			YRC bestLayout = new YRC(layouts, sizes, width, allEquals1Size, list);
 			return bestLayout;
