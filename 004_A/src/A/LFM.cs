@@ -147,8 +147,8 @@ namespace A
 					JZ box = groupBounds.S( graph, levelGroups[i], hierarchy.F( levelGroups[i] ) );
 					// Rounds the group's size up to the grid; for example, width 45 on grid 10
 					// gives dx 5, so 10 is added to the width.
-					double dx = VSM.P( box.UC / grid ) * grid - box.UC;
-					double dy = VSM.P( box.RC / grid ) * grid - box.RC;
+					double dx = grid > 0 ? VSM.P( box.UC / grid ) * grid - box.UC : 0;
+					double dy = grid > 0 ? VSM.P( box.RC / grid ) * grid - box.RC : 0;
 
 					if ( dx < 0 )
 					{
