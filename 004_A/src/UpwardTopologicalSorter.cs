@@ -104,6 +104,8 @@ internal class UpwardTopologicalSorter : FlowCountingBase
         else
           break;
       }
+      if (this.sourceStack.IsEmpty() && this.pendingNodes.IsEmpty() && result.Count < this.Graph.NodeCount)
+        throw new System.Exception("UpwardGT: Graph contains a directed circle");
     }
     result.Reverse();
     return result;
