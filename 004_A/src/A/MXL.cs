@@ -112,6 +112,8 @@ namespace A
 						throw new System.Exception("UpwardGT: Graph contains a directed circle");
 					F(M, bad, bac, result);
 				}
+				if (V.P && M.P && result.Count < azx.RA)
+					throw new System.Exception("UpwardGT: Graph contains a directed circle");
 			}
 			result.NR();
 			return result;
