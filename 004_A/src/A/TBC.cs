@@ -129,6 +129,10 @@ namespace A
 					}
 					J(K, bad, bac, S);
 				}
+				if (V.G && K.get_G() && S.Count < azx.BS)
+				{
+					throw new System.Exception("UpwardGT: Graph contains a directed circle");
+				}
 			}
 			S.WE();
 			return S;
