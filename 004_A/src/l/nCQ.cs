@@ -126,6 +126,8 @@ namespace l
                         throw new System.Exception("UpwardGT: Graph contains a directed circle");
                     this.nT(H, cel, cek, result);
                 }
+                if (this.S.S && H.get_Empty() && result.i < this.r.R)
+                    throw new System.Exception("UpwardGT: Graph contains a directed circle");
             }
             result.h();
             return result;
