@@ -229,6 +229,14 @@ namespace A
 							}
 							faceCursor.G();
 						}
+						// bestEdge is null when no face had a usable anchor edge. The node's edges are
+						// then routed without a temporary anchor edge.
+						if (bestEdge == null)
+						{
+							router.P(edges);
+							nodeCursor.G();
+							continue;
+						}
 						// The connector is kept only while the node's edges are routed, and then
 						// removed like the probe.
 						ABE connector = graph.ZE(bestEdge.G, node);
