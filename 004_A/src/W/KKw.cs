@@ -174,10 +174,10 @@ namespace W{
 					horizontalFirst=KlY.W(source.L-target.L,82,60)>KlY.W(source.t-target.t,247,153);
 				}
 				iJ dummyLayout=graph.HV(info.DummyNode);
-				// The box's top-left corner is mapped onto the dummy's center. Example:
+				// The box's center is mapped onto the dummy's center. Example:
 				// originX=10, centerX=100, posX=30 gives 120, or 80 when mirrored.
-				double originX=info.Bounds.k;
-				double originY=info.Bounds.F;
+				double originX=info.Bounds.k+dummyLayout.I/2d;
+				double originY=info.Bounds.F+dummyLayout.c/2d;
 				double centerX=dummyLayout.d+dummyLayout.I/2d;
 				double centerY=dummyLayout.V+dummyLayout.c/2d;
 				sc nodes=info.Component.F();
