@@ -261,8 +261,8 @@ namespace p
 					horizontal = (nh.N(start.bo - end.bo, 977, 923) > nh.N(start.Y - end.Y, 512, 586));
 				}
 				uh dummyLayout = a.lV(info.Dummy);
-				double originX = info.Bounds.a;
-				double originY = info.Bounds.b;
+				double originX = info.Bounds.a + dummyLayout.J / 2d;
+				double originY = info.Bounds.b + dummyLayout.w / 2d;
 				double centerX = dummyLayout.s + dummyLayout.J / 2d;
 				double centerY = dummyLayout.W + dummyLayout.w / 2d;
 				Wu nodes = info.Nodes.s();
@@ -281,7 +281,7 @@ namespace p
 					uh layout = a.lV(nodes.h);
 					double x = layout.s + layout.J / 2d;
 					double y = layout.W + layout.w / 2d;
-					// Each point keeps its offset from the tree's original corner, measured from
+					// Each point keeps its offset from the tree's original center, measured from
 					// the dummy's center, with the sign flipped when mirrored.
 					x = (mirrorX ? (centerX - (x - originX)) : (centerX + (x - originX)));
 					y = (mirrorY ? (centerY - (y - originY)) : (centerY + (y - originY)));
