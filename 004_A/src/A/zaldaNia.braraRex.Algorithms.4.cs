@@ -211,11 +211,11 @@ namespace A
                     horizontal = System.Math.Abs(source.R - target.R) > System.Math.Abs(source.L - target.L);
                 }
                 JGR dummyLayout = graph.KL(info.Node);
-                // Positions are mapped relative to the bounds origin and then placed around the
+                // Positions are mapped relative to the bounds center and then placed around the
                 // dummy's center. With originX 10, centerX 200 and a node center x of 30, the
                 // result is 220, or 180 when flipped.
-                double originX = info.Bounds.WR;
-                double originY = info.Bounds.MR;
+                double originX = info.Bounds.WR + dummyLayout.I / 2;
+                double originY = info.Bounds.MR + dummyLayout.V / 2;
                 double centerX = dummyLayout.W + dummyLayout.I / 2;
                 double centerY = dummyLayout.M + dummyLayout.V / 2;
                 IRR nodeCursor = info.Nodes.EA();
