@@ -152,8 +152,8 @@ namespace b {
               horizontalEntry = (Math.Abs(start.bt - end.bt) > Math.Abs(start.Y - end.Y));
             }
             LU placedLayout = graph.yG(info.dummyNode);
-            double originX = info.bounds.k;
-            double originY = info.bounds.i;
+            double originX = info.bounds.k + placedLayout.G / 2.0;
+            double originY = info.bounds.i + placedLayout.x / 2.0;
             double centerX = placedLayout.D + placedLayout.G / 2.0;
             double centerY = placedLayout.i + placedLayout.x / 2.0;
             RR members = info.component.H();
@@ -173,7 +173,7 @@ namespace b {
               double memberX = memberLayout.D + memberLayout.G / 2.0;
               double memberY = memberLayout.i + memberLayout.x / 2.0;
               if (mirrorX) {
-                // Offsets are measured from the bounds origin and added to the dummy's centre. For
+                // Offsets are measured from the bounds centre and added to the dummy's centre. For
                 // example, with origin 0, centre 200 and a node at 30, the node goes to 170 when
                 // mirrored and to 230 when not.
                 memberX = centerX - (memberX - originX);
@@ -239,6 +239,8 @@ namespace b {
               } else {
                 Yb port = path.H;
                 path.H = new Yb((!mirrorX) ? port.bt : (-port.bt), (!mirrorY) ? port.Y : (-port.Y));
+                port = path.D;
+                path.D = new Yb((!mirrorX) ? port.bt : (-port.bt), (!mirrorY) ? port.Y : (-port.Y));
               }
               edges.G();
             }
