@@ -1009,9 +1009,9 @@ internal class EdgeCostProvider : IResettable, IOffsetProvider {
             }
             if (dx2 == 0d) {
                 if (!(dy2 < 0d)) {
-                    return sign;
+                    return -sign;
                 }
-                return -sign;
+                return sign;
             }
             return zaldaNia.Algorithms.Util.Comparers.Compare(dy1 / dx1, dy2 / dx2);
         }
