@@ -198,11 +198,11 @@ namespace E
 		/// <param name="newEdge"></param>
 		public void oM(HZ[] newEdges, HZ newEdge)
 		{
-			// Edges 0 and 1 of newEdges are read without a length check, so the array must hold at
-			// least two edges.
+			// The first and the last edge of newEdges are read without a length check, so the array
+			// must not be empty.
 			HZ edgeTowardsNewnode = this.m_redge.HC(newEdge);
 			HZ edgeOutOfNewnode = newEdges[0];
-			HZ edgeToOldnode = this.m_redge.HC(newEdges[1]);
+			HZ edgeToOldnode = this.m_redge.HC(newEdges[newEdges.Length - 1]);
 
 			// in case the source nodes of the edges are pointed to by the 
 			// first in/first out edge of the nodes, correct these values.
