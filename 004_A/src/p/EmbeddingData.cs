@@ -137,7 +137,7 @@ sealed class LrD : LkP
   }
 
   /// <summary>
-  /// Replaces the edges <c>edges[0]</c> and <c>edges[1]</c> by edge <c>replacement</c>.
+  /// Replaces the chain of edges <c>edges[0]</c> to <c>edges[edges.Length - 1]</c> by edge <c>replacement</c>.
   /// </summary>
   /// <param name="edges">edges of a graph</param>
   /// <param name="replacement">edge of a graph</param>
@@ -145,9 +145,9 @@ sealed class LrD : LkP
   {
     LZ e1 = info.N(replacement);
     LZ first = edges[0];
-    // edges[0] starts at the chain's first node; the reverse of edges[1] starts at the chain's
+    // edges[0] starts at the chain's first node; the reverse of the last edge starts at the chain's
     // last node. Those nodes' first edges are redirected to the replacement and its reverse.
-    LZ last = info.N(edges[1]);
+    LZ last = info.N(edges[edges.Length - 1]);
 
     if ((object) this.p(first.b) == (object) first)
     {
