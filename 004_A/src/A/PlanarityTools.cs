@@ -194,7 +194,7 @@ namespace A
         {
             KV reverseEdge = F.J(edge);
             KV first = edges[0];
-            KV second = F.J(edges[1]);
+            KV second = F.J(edges[edges.Length - 1]);
             if (this.Z(first.M) == first)
             {
                 this.Z(first.M, edge);
