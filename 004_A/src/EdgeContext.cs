@@ -342,7 +342,7 @@ internal class EdgeContext
 		{
 			return null;
 		}
-		return (Edge)GetEdgeData(edge).Payload;
+		return GetEdgeData(edge).Payload as Edge;
 	}
 
 	public virtual void SetHasSecondaryList(Edge edge, bool value)
