@@ -153,6 +153,7 @@ namespace K
 				}
 
 				cin = graph.vW();
+				int originalLength = cif;
 				if (cjb)
 				{
 					cio = 0;
@@ -263,7 +264,7 @@ namespace K
 
 				if (cjb)
 				{
-					cif = (int)(cif - 2 * cio);
+					cif = originalLength;
 				}
 
 				// Positions are written back to the graph only after cif has been restored, and
