@@ -53,8 +53,8 @@ class NodeSequencer
 
     /// <summary>
     /// After the first pick, candidates come from the neighbours of the last emitted node, falling
-    /// back to all remaining nodes. Any non-empty remaining list yields candidates, so the throws
-    /// only trigger on an empty graph.
+    /// back to all remaining nodes. Any non-empty remaining list yields candidates, and an empty
+    /// graph gives an empty order.
     /// </summary>
     public virtual void Sequence(NodeList order)
     {
@@ -66,6 +66,10 @@ class NodeSequencer
         {
             this.Nodes3.Add(nodeCursor.Node);
             nodeCursor.Next();
+        }
+        if (this.Nodes3.IsEmpty())
+        {
+            return;
         }
         this.CollectMinimumDegree(this.Nodes3, this.Candidates);
         if (this.Candidates.IsEmpty())
