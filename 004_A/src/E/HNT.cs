@@ -61,6 +61,9 @@ namespace E {
 				bxt.Add (cursor.w) ;
 				cursor.J () ;
 			}
+			if (((Sv)bxt).g) {
+				return ;
+			}
 			this.IN (bxt, C) ;
 			// If the first selection from all nodes comes back empty, no node qualifies to start
 			// the order, and the exception treats the graph as consisting only of directed cycles.
