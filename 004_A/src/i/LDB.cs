@@ -41,6 +41,9 @@ namespace i
 			for (NM nm = cbh.xm(); nm.D; nm.Ph()) 
 				W.Add(nm.O);
 
+			if ((W).H) 
+				return;
+
 			this.Ix(W,q);
 			if ((q).H) 
 				throw new Exception("Graph consists only of directed circles");
