@@ -49,6 +49,9 @@ namespace k {
 		   H.Add(nodes.W);
 		  nodes.G();
 	   }
+	  if (H.H) {
+		return;
+	  }
 	  cr(H, C);
 	  // If the first pass over all nodes yields nothing, every node has a predecessor, so the
 	  // graph can hold only cycles.
