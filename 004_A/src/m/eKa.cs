@@ -49,9 +49,13 @@ namespace m
                 remainingNodes.Add(nit.f);
                 nit.L();
             }
+            if (remainingNodes.k)
+            {
+                return;
+            }
             selectMinimalPotential(remainingNodes, candidates);
-            // This list is empty only when the graph has no nodes, because a nonempty list always
-            // yields at least one candidate.
+            // A nonempty list always yields at least one candidate, so this list is not empty
+            // here.
             if (candidates.k)
             {
                 throw new Exception("Graph consists only of directed circles");
