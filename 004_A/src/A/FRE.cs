@@ -89,6 +89,9 @@ namespace A {
 				bab.G(ec.JU);
 				ec.L();
 			}
+			if (bab.L) {
+				return;
+			}
 			// The first node is one of minimal degree over all nodes; an empty candidate list ends
 			// with an exception.
 			F(bab, bad);
