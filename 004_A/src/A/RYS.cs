@@ -63,7 +63,10 @@ namespace A {
 				node_it.G();
 			}
 			
-			// Throws when the graph has no nodes, because then there are no candidates.
+			// A graph with no nodes gives an empty order.
+			if (remaining.G) {
+				return;
+			}
 			D(remaining, candidates);
 			if (candidates.G) {
 				throw new System.Exception("Graph consists only of directed circles");
