@@ -81,6 +81,10 @@ namespace l
                 closestSinks.Add(nodes.c);
                 nodes.e();
             }
+            if (closestSinks.S)
+            {
+                return;
+            }
             // The first pick comes from all nodes; an empty candidate list here means there was no
             // node to pick.
             fillClosestSinks(closestSinks, innerSinks);
