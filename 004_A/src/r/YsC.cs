@@ -36,6 +36,8 @@ namespace r
          this.L.Clear();
          for (tE nodes = this.cas.xh(); nodes.I; nodes.X())
             this.L.Add(nodes.J);
+         if (((tf) this.L).W)
+            return;
          this.LL(this.L, this.caw);
          if (((tf) this.caw).W)
             throw new Exception("Graph consists only of directed circles");
