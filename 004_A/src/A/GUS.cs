@@ -87,6 +87,7 @@ namespace A
 				// The flag is set before Data is stored because D returns Data only while the flag
 				// is true; null clears the flag.
 				this.S(edge, true); GetEdgeInfo(edge).Data = list;
+				GetEdgeInfo(edge).HasEdge = false;
 			}
 			else
 			{
@@ -316,6 +317,7 @@ namespace A
 			if (list != null)
 			{
 				GetEdgeInfo(edge).HasMarkedList = true; GetEdgeInfo(edge).Data = list;
+				GetEdgeInfo(edge).HasEdge = false;
 			}
 			else
 			{
