@@ -121,7 +121,7 @@ namespace S
 			}
 			if (!yd(b))
 				return null;
-			return (eM) GetEdgeInfo(b).Path;
+			return GetEdgeInfo(b).Path as eM;
 		}
 		
 		public void dS(Dz b, Dz c)
@@ -337,7 +337,7 @@ namespace S
 			{
 				return null;
 			}
-			return (Dz) GetEdgeInfo(b).Path;
+			return GetEdgeInfo(b).Path as Dz;
 		}
 		
 		public void de(Dz b, bool c)
@@ -365,7 +365,7 @@ namespace S
 			{
 				return null;
 			}
-			return (eM) GetEdgeInfo(b).Path;
+			return GetEdgeInfo(b).Path as eM;
 		}
 		
 		public void mQ(Dz b)
