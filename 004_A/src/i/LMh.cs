@@ -125,7 +125,7 @@ namespace i
 			{
 				return null;
 			}
-			return (NY) GetEdgeInfo(pEdge).Data;
+			return GetEdgeInfo(pEdge).Data as NY;
 		}
 
 		public void Ih(Lz pDpEdge, Lz pDpSucceedingFaceRepresentant)
@@ -358,7 +358,7 @@ namespace i
 			{
 				return null;
 			}
-			return (Lz) GetEdgeInfo(pDpEdge).Data;
+			return GetEdgeInfo(pDpEdge).Data as Lz;
 		}
 
 		public void IV(Lz pEdge, bool pBool)
@@ -390,7 +390,7 @@ namespace i
 			{
 				return null;
 			}
-			return (NY) GetEdgeInfo(pEdge).Data;
+			return GetEdgeInfo(pEdge).Data as NY;
 		}
 
 		public void Tx(Lz pEdge)
