@@ -121,7 +121,7 @@ namespace M
             // something else.
             if (AJ(edge))
             {
-                return (rK)GetEdgeInfo(edge).payload;
+                return GetEdgeInfo(edge).payload as rK;
             }
 
             return null;
@@ -382,7 +382,7 @@ namespace M
                 return null;
             }
 
-            return (Bz)GetEdgeInfo(edge).payload;
+            return GetEdgeInfo(edge).payload as Bz;
         }
 
         public void Jo(Bz edge, bool value)
@@ -420,7 +420,7 @@ namespace M
                 return null;
             }
 
-            return (rK)GetEdgeInfo(edge).payload;
+            return GetEdgeInfo(edge).payload as rK;
         }
 
         public void Qi(Bz edge)
