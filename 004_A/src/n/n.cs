@@ -652,7 +652,7 @@ namespace n
                 b = this.K.Gn(b);
             if (!this.Is(b))
                 return (Bv)null;
-            return (Bv)this.GetEdgeData(b).payload;
+            return this.GetEdgeData(b).payload as Bv;
         }
 
         public void pd(Fz b, Fz c)
@@ -836,7 +836,7 @@ namespace n
         {
             if (!this.GetEdgeData(b).hasLinkedEdge)
                 return (Fz)null;
-            return (Fz)this.GetEdgeData(b).payload;
+            return this.GetEdgeData(b).payload as Fz;
         }
 
         public void pt(Fz b, bool c)
@@ -862,7 +862,7 @@ namespace n
         {
             if (!this.GetEdgeData(b).hasSecondList)
                 return (Bv)null;
-            return (Bv)this.GetEdgeData(b).payload;
+            return this.GetEdgeData(b).payload as Bv;
         }
 
         public void AH(Fz b)
