@@ -142,7 +142,7 @@ namespace p
 			{
 				return null;
 			}
-			return (nk)this.GetEdgeData(edge).value;
+			return this.GetEdgeData(edge).value as nk;
 		}
 		
 		internal void mr(LZ edge, LZ linked)
@@ -351,7 +351,7 @@ namespace p
 			{
 				return null;
 			}
-			return (LZ)this.GetEdgeData(edge).value;
+			return this.GetEdgeData(edge).value as LZ;
 		}
 		
 		internal void mG(LZ edge, bool value)
@@ -381,7 +381,7 @@ namespace p
 			{
 				return null;
 			}
-			return (nk)this.GetEdgeData(edge).value;
+			return this.GetEdgeData(edge).value as nk;
 		}
 		
 		internal void eD(LZ edge)
