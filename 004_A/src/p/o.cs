@@ -295,7 +295,7 @@ namespace p
             }
             // data is shared by lists and single edges; holdsEdgeList guards which kind it is
             // before the cast.
-            return !Nm(edge) ? null : (Wf) GetEdgeInfo(edge).data;
+            return !Nm(edge) ? null : GetEdgeInfo(edge).data as Wf;
         }
 
         public void mX(GZ edge, GZ linked)
@@ -506,7 +506,7 @@ namespace p
 
         public GZ Nr(GZ edge)
         {
-            return !GetEdgeInfo(edge).holdsEdge ? null : (GZ) GetEdgeInfo(edge).data;
+            return !GetEdgeInfo(edge).holdsEdge ? null : GetEdgeInfo(edge).data as GZ;
         }
         
         public void mq(GZ edge, bool flag)
@@ -536,7 +536,7 @@ namespace p
 
         public Wf UY(GZ edge)
         {
-            return !GetEdgeInfo(edge).holdsOtherList ? null : (Wf) GetEdgeInfo(edge).data;
+            return !GetEdgeInfo(edge).holdsOtherList ? null : GetEdgeInfo(edge).data as Wf;
         }
 
         public void Uk(GZ edge)
