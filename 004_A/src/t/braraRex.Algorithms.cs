@@ -299,7 +299,7 @@ namespace t {
             if (!GetEdgeInfo(edge).HasEdge) {
                 return null;
             }
-            return (FZ) GetEdgeInfo(edge).Payload;
+            return GetEdgeInfo(edge).Payload as FZ;
         }
 
         public void sA(FZ edge, bool value) {
