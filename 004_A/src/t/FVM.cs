@@ -141,14 +141,14 @@ namespace t
 			}
 		}
 
-		/** Called when a new edge replaces the given pair of edges. */
+		/** Called when a new edge replaces the given chain of edges. */
 		public void Pg(FZ[] edge, FZ newEdge)
 		{
 			FZ backEdge = m_planarMap.N(newEdge);
 			FZ edge1 = edge[0];
-			// The second old edge is handled through its reverse, so the ends of edge1 and edge2
+			// The last old edge is handled through its reverse, so the ends of edge1 and edge2
 			// are the two ends of the merged edge.
-			FZ edge2 = m_planarMap.N(edge[1]);
+			FZ edge2 = m_planarMap.N(edge[edge.Length - 1]);
 
 			if (G(edge1.o) == edge1)
 			{
