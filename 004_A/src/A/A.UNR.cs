@@ -1187,7 +1187,7 @@ namespace A
 				VAR proxy = CreateProxyNode(graph, target);
 				VAR reference = CreateProxyReferenceNode(graph, proxy);
 				int depth = ((UNR.QHR) layoutContext.K(target)).V;
-				((UNR.QHR) layoutContext.K(proxy)).V = depth + 1;
+				((UNR.QHR) layoutContext.K(proxy)).V = depth == int.MaxValue ? depth : depth + 1;
 				TAR[] halves = SplitAlternating(candidates);
 				halves[0].K(target);
 				// The target and its reference marker stay together in the first half; the proxy
