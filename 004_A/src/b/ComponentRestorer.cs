@@ -64,16 +64,19 @@ namespace b
                     RL opposite = edge.H(representative);
                     // Only neighbours outside this component count. The direction sums unit
                     // vectors from each of them toward the old center. A neighbour on the center
-                    // gives length 0.
+                    // gives length 0 and is left out.
                     if (componentIds[opposite.U] != componentId)
                     {
                         double edgeX = center.D - this.graph.l(opposite);
                         double edgeY = center.i - this.graph.Q(opposite);
                         double edgeLength = YkR.FDY.h(edgeX * edgeX + edgeY * edgeY, 290, 305);
-                        edgeX /= edgeLength;
-                        edgeY /= edgeLength;
-                        directionX += edgeX;
-                        directionY += edgeY;
+                        if (edgeLength > 0d)
+                        {
+                            edgeX /= edgeLength;
+                            edgeY /= edgeLength;
+                            directionX += edgeX;
+                            directionY += edgeY;
+                        }
                     }
                     edges.G();
                 }
