@@ -1289,10 +1289,10 @@ namespace T
 				int radius;
 				for (radius = 0; radius < maxRadius; radius += step)
 				{
-					// Once the time budget is spent, the rest of the loop runs without searching,
-					// so the overlap fallback below applies.
+					// Once the time budget is spent, the search stops, so the overlap fallback
+					// below applies.
 					if (!F.w())
-						continue;
+						break;
 					found = h(obstacles, radius, region, lineCandidates, allowOverlap, exact);
 					if (found == null)
 						continue;
@@ -1359,7 +1359,9 @@ namespace T
 				int radius;
 				for (radius = 0; radius < maxRadius; radius += step)
 				{
-					if (F.w() && A(obstacles, 0, 0, radius, region, allowOverlap))
+					if (!F.w())
+						break;
+					if (A(obstacles, 0, 0, radius, region, allowOverlap))
 						return radius != 0;
 				}
 				if (!allowOverlap)
