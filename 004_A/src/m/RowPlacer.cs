@@ -89,9 +89,9 @@ namespace M
       {
         FH helper = new FH(graph);
         rF node = group.e();
-        rK inEdges = helper.G(node);
-        rK outEdges = helper.K(node);
-        if ((inEdges == null || inEdges.l == 0) && (outEdges == null || outEdges.l == 0))
+        rK inEdges = helper.G(node) ?? new rK();
+        rK outEdges = helper.K(node) ?? new rK();
+        if (inEdges.l == 0 && outEdges.l == 0)
         {
           inEdges.s((Bt) node.e());
           outEdges.s((Bt) node.m());
