@@ -102,11 +102,11 @@ namespace l
 			{
 				Oj edgeFinder = new Oj(graph);
 				DH node = nodes.I();
-				De inEdges = edgeFinder.P(node);
-				De outEdges = edgeFinder.m(node);
+				De inEdges = edgeFinder.P(node) ?? new De();
+				De outEdges = edgeFinder.m(node) ?? new De();
 				// When the node has no in or out edges, the edge lists fall back to those from WR
 				// and WM.
-				if ((inEdges == null || inEdges.i == 0) && (outEdges == null || outEdges.i == 0))
+				if (inEdges.i == 0 && outEdges.i == 0)
 				{
 					inEdges.f((ng)node.WR());
 					outEdges.f((ng)node.WM());
