@@ -104,10 +104,10 @@ namespace S
             {
                 jH edgeFinder = new jH(graph);
                 eP connector = nodes.M();
-                eM incoming = edgeFinder.H(connector);
-                eM outgoing = edgeFinder.v(connector);
+                eM incoming = edgeFinder.H(connector) ?? new eM();
+                eM outgoing = edgeFinder.v(connector) ?? new eM();
                 // A connector with no edges found is given its own incoming and outgoing lists.
-                if ((incoming == null || ((DX) incoming).c == 0) && (outgoing == null || ((DX) outgoing).c == 0))
+                if (((DX) incoming).c == 0 && ((DX) outgoing).c == 0)
                 {
                     incoming.p((Df) connector.v());
                     outgoing.p((Df) connector.I());
