@@ -426,7 +426,11 @@ namespace A
 				if (TRE)
 					backup.P();
 				if (!Initialize(S, null))
+				{
+					if (TRE)
+						backup.S();
 					return;
+				}
 			}
 
 			// Threads are used only from 20 active nodes on; below that the sequential loop with
