@@ -238,6 +238,9 @@ namespace p {
           stage.N();
         }
         if (!Initialize(b, null)) {
+          if (D) {
+            stage.F();
+          }
           return;
         }
       }
@@ -274,8 +277,11 @@ namespace p {
                 AddGravity(info, force);
                 AddPlanarForce(info, force);
               }
+              else {
+                force.X = force.Y = force.Z = 0d;
+              }
               // SetJitter overwrites the force components, so it must run before any force is
-              // added; when it is skipped, the force carries over from the previous step.
+              // added; when it is skipped, the force starts from zero.
               if (useEdgeData) {
                 AddEdgeForces(info, force);
                 AddRepulsion(info, force);
@@ -424,6 +430,12 @@ namespace p {
       if (!Initialize(input, distances)) {
         if (grouping != null) {
           grouping.l();
+        }
+        for (int i = 0; i < groupEdges.A; i++) {
+          LZ edge = (LZ) groupEdges.x(i);
+          if (input.nx(edge)) {
+            input.e(edge);
+          }
         }
         if (hiddenEdges == null) {
           return false;
