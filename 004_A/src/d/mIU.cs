@@ -348,7 +348,11 @@ namespace d
 				// If no node is movable, return before the loop; movableNodes.Length is used as a
 				// divisor later, so the loop must never run on an empty set.
 				if (!Initialize(graph, null))
+				{
+					if (m)
+						adapter.w();
 					return ;
+				}
 			}
 
 			try
