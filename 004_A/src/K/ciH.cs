@@ -309,10 +309,14 @@ namespace k
 				{
 					arranger.Arrange();
 				}
-				// If setup returns false, the method returns before the outer try, so neither
-				// finally block runs and nothing is restored.
+				// If setup returns false, the method returns before the outer try, so the
+				// arrangement is undone here.
 				if (!this.m(c, (int[])null))
 				{
+					if (this.PreferredNodeDistanceEnabled)
+					{
+						arranger.n();
+					}
 					return;
 				}
 			}
