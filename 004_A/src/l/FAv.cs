@@ -97,8 +97,9 @@ namespace l
 				}
 				nodes.D();
 			}
-			// A factor of 1 means every corner already lies inside the ellipse and nothing moves.
-			if (factor < 1)
+			// A factor of 1 means every corner already lies inside the ellipse and nothing moves;
+			// 0 would collapse all nodes onto the center.
+			if (factor > 0 && factor < 1)
 			{
 				uY cursor = graph.OF();
 				while (cursor.l)
