@@ -43,7 +43,7 @@ namespace W
 				node = start;
 				cursor = start.K();
 			}
-			public bool HasNext
+			public bool g
 			{
 				get
 				{
@@ -74,7 +74,7 @@ namespace W
 				owner = ordering;
 				cursor = owner.G.S();
 			}
-			public bool HasNext
+			public bool g
 			{
 				get
 				{
@@ -181,7 +181,7 @@ namespace W
 				owner = ordering;
 				index = 0;
 			}
-			public bool HasNext
+			public bool g
 			{
 				get
 				{
