@@ -26,7 +26,7 @@ namespace B{
 
 			internal wD G;
 
-			public bool HasNext
+			public bool M
 			{
 				get
 				{
@@ -36,7 +36,7 @@ namespace B{
 
 			/// <summary>
 			/// Reads the current element before advancing, so each call returns a different element
-			/// until HasNext is false.
+			/// until M is false.
 			/// </summary>
 			public object m()
 			{
@@ -61,7 +61,7 @@ namespace B{
 			private readonly DxH owner;
 			
 
-			public bool HasNext
+			public bool M
 			{
 				get	{return this.w.C;}
 			}
