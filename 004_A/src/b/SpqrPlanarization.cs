@@ -621,7 +621,7 @@ namespace B
 				k = null;
 				cdt = this.list.head;
 			}
-			public bool HasNext
+			public bool M
 			{
 				get
 				{
@@ -1401,7 +1401,7 @@ namespace B
 				this.list = list;
 				cdz = this.list.f;
 			}
-			public bool HasNext
+			public bool M
 			{
 				get
 				{
