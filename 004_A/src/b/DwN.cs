@@ -57,15 +57,17 @@ namespace B
 			Db bounds = this.d(context, data);
 			double halfWidth = this.cage.L / 2.0;
 			double halfHeight = this.cage.d / 2.0;
+			double centerX = bounds.D + ((Db.dR) bounds).L / 2.0;
+			double centerY = bounds.s + ((Db.dR) bounds).d / 2.0;
 			double scaleX = 1.0;
 			double scaleY = 1.0;
 			for (cursor = graph.OT(); cursor.C; cursor.T())
 			{
 				DMD.VGG node = data.IJ(cursor.f);
-				// The d() result is built from node centers only, so its D and s are taken here as
+				// The d() result is built from node centers only, so its middle is taken here as
 				// the reference point for distances.
-				double distanceX = Math.Abs(bounds.D - node.h1());
-				double distanceY = Math.Abs(bounds.s - node.h2());
+				double distanceX = Math.Abs(centerX - node.h1());
+				double distanceY = Math.Abs(centerY - node.h2());
 				double roomX = halfWidth - node.h5() / 2.0;
 				double roomY = halfHeight - node.h4() / 2.0;
 				// Each axis scale is set from the room each node has left inside half the cage,
@@ -77,11 +79,11 @@ namespace B
 			// above 1, because both start at 1.0.
 			if (scaleX < 1.0 || scaleY < 1.0)
 			{
-				this.t(context, data, bounds.D, bounds.s, scaleX, scaleY);
+				this.t(context, data, centerX, centerY, scaleX, scaleY);
 			}
 			bounds = this.d(context, data);
-			double shiftX = this.cage.D - bounds.D;
-			double shiftY = this.cage.s - bounds.s;
+			double shiftX = this.cage.D + halfWidth - (bounds.D + ((Db.dR) bounds).L / 2.0);
+			double shiftY = this.cage.s + halfHeight - (bounds.s + ((Db.dR) bounds).d / 2.0);
 			// The shift is skipped when the recomputed bounds already lie inside the cage.
 			if (this.cage.By(bounds))
 			{
