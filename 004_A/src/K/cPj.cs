@@ -7,7 +7,7 @@ using y;
 namespace k
 {
 	/// <summary>
-	/// Keeps node centers inside a rectangle by shrinking about the bounds corner, then shifting
+	/// Keeps node centers inside a rectangle by shrinking about the bounds middle, then shifting
 	/// when needed.
 	/// </summary>
 	internal sealed class cPj : cNV
@@ -68,18 +68,20 @@ namespace k
 			MM bounds = i(context, layout);
 			double halfWidth = cage.V / 2.0;
 			double halfHeight = cage.H / 2.0;
+			double centerX = bounds.a + ((MM.Ai) bounds).V / 2.0;
+			double centerY = bounds.t + ((MM.Ai) bounds).H / 2.0;
 			double scaleX = 1.0;
 			double scaleY = 1.0;
 			Mr scaleNodes = graph.Rs();
 			while (scaleNodes.o)
 			{
 				cNk.LQi info = layout.Wv(scaleNodes.A);
-				double distanceX = cjA.C(bounds.a - info.h1(), 832, 878);
-				double distanceY = cjA.C(bounds.t - info.h2(), 47, 1);
+				double distanceX = cjA.C(centerX - info.h1(), 832, 878);
+				double distanceY = cjA.C(centerY - info.h2(), 47, 1);
 				double spaceX = halfWidth - info.h5() / 2.0;
 				double spaceY = halfHeight - info.h4() / 2.0;
 				// Keeps the smallest ratio of free half-space to the node's distance from the
-				// corner, never above 1.0; e.g. space 40 at distance 80 gives 0.5.
+				// middle, never above 1.0; e.g. space 40 at distance 80 gives 0.5.
 				scaleX = cjA.V(scaleX, spaceX / distanceX, 785, 831);
 				scaleY = cjA.V(scaleY, spaceY / distanceY, 246, 216);
 				scaleNodes.s();
@@ -87,11 +89,11 @@ namespace k
 			// Only shrinks, never enlarges.
 			if (scaleX < 1.0 || scaleY < 1.0)
 			{
-				U(context, layout, bounds.a, bounds.t, scaleX, scaleY);
+				U(context, layout, centerX, centerY, scaleX, scaleY);
 			}
 			MM newBounds = i(context, layout);
-			double dx = cage.a - newBounds.a;
-			double dy = cage.t - newBounds.t;
+			double dx = cage.a + halfWidth - (newBounds.a + ((MM.Ai) newBounds).V / 2.0);
+			double dy = cage.t + halfHeight - (newBounds.t + ((MM.Ai) newBounds).H / 2.0);
 			// When the bounds already lie inside the cage, no shift is made.
 			if (cage.nv(newBounds))
 			{
@@ -136,7 +138,7 @@ namespace k
 			Ty graph = layout.@do();
 			MT transform = new MT();
 			TO point = new TO.rr();
-			// Moves the origin to the corner, scales, and moves back, so the corner stays fixed.
+			// Moves the given point to the origin, scales, and moves back, so that point stays fixed.
 			transform.y(originX, originY);
 			transform.D(scaleX, scaleY);
 			transform.y(0.0 - originX, 0.0 - originY);
