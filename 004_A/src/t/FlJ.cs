@@ -85,6 +85,8 @@ namespace t
 			// compute scale factor
 			double startX = imageWidth / 2;
 			double startY = imageHeight / 2;
+			double centerX = layoutBox.t + ((Fa.sK)layoutBox).G / 2;
+			double centerY = layoutBox.I + ((Fa.sK)layoutBox).b / 2;
 			scaleX = 1.0;
 			scaleY = 1.0;
 
@@ -92,8 +94,8 @@ namespace t
 			while (nodes.V)
 			{
 				FFl.Gjp np = ploti.ch(nodes.D);
-				double dx = FQt.i(layoutBox.t - np.h1(), 967, 1000);
-				double dy = FQt.i(layoutBox.I - np.h2(), 92, 115);
+				double dx = FQt.i(centerX - np.h1(), 967, 1000);
+				double dy = FQt.i(centerY - np.h2(), 92, 115);
 				double deltaX = startX - np.h5() / 2;
 				double deltaY = startY - np.h4() / 2;
 				// Takes the smallest ratio over all nodes and starts at 1.0, so the layout is only
@@ -106,17 +108,17 @@ namespace t
 			if (scaleX < 1.0 || scaleY < 1.0)
 			{
 				// scale to fit into box
-				v(dag, ploti, layoutBox.t, layoutBox.I, scaleX, scaleY);
+				v(dag, ploti, centerX, centerY, scaleX, scaleY);
 			}
 
 			// recompute actual layout bounds
 			layoutBox = E(dag, ploti);
 
-			double offsetX = ((Fa)box).t - layoutBox.t;
-			double offsetY = box.I - layoutBox.I;
+			double offsetX = ((Fa)box).t + startX - (layoutBox.t + ((Fa.sK)layoutBox).G / 2);
+			double offsetY = box.I + startY - (layoutBox.I + ((Fa.sK)layoutBox).b / 2);
 
-			// Only layouts that stick out are translated, moving their top-left corner onto the
-			// box corner.
+			// Only layouts that stick out are translated, moving their middle onto the box
+			// middle.
 			if (!box.tQ(layoutBox))
 			{
 				// bounds not inside layout box
