@@ -769,16 +769,18 @@ namespace E
 			Hl box = t(curController, data);
 			double halfWidth = bounds.R / 2;
 			double halfHeight = bounds.S / 2;
+			double centerX = box.B + ((Hl.Xl) box).R / 2;
+			double centerY = box.h + ((Hl.Xl) box).S / 2;
 			double scaleX = 1;
 			double scaleY = 1;
 			it = graph.Rt();
 			while (it.m)
 			{
 				HBe.pFR info = data.vg(it.w);
-				double dx = HNu.pRD.J(box.B - info.h1(), '\u01D9', 443);
-				double dy = HNu.pRD.J(box.h - info.h2(), '\u015A', 312);
+				double dx = HNu.pRD.J(centerX - info.h1(), '\u01D9', 443);
+				double dy = HNu.pRD.J(centerY - info.h2(), '\u015A', 312);
 				// The room left for this node is half the bounds minus half the node; dividing by
-				// its distance from the box corner gives the scale that keeps it inside.
+				// its distance from the box middle gives the scale that keeps it inside.
 				double spaceX = halfWidth - info.h5() / 2;
 				double spaceY = halfHeight - info.h4() / 2;
 				scaleX = HHM.d(scaleX, spaceX / dx, 117, 4);
@@ -789,16 +791,16 @@ namespace E
 			// drawing that is already small enough is never enlarged.
 			if (scaleX < 1 || scaleY < 1)
 			{
-				d(curController, data, box.B, box.h, scaleX, scaleY);
+				d(curController, data, centerX, centerY, scaleX, scaleY);
 			}
 			
-			// The box is measured again after scaling, because scaling about the old corner
+			// The box is measured again after scaling, because scaling about the old middle
 			// changes its size.
 			box = t(curController, data);
-			double shiftX = ((Hl) bounds).B - box.B;
-			double shiftY = bounds.h - box.h;
+			double shiftX = ((Hl) bounds).B + halfWidth - (box.B + ((Hl.Xl) box).R / 2);
+			double shiftY = bounds.h + halfHeight - (box.h + ((Hl.Xl) box).S / 2);
 			// If the bounds already contain the box, nodes are not shifted; otherwise every node
-			// moves by the same offset so the box's corner lands on the bounds' corner.
+			// moves by the same offset so the box's middle lands on the bounds' middle.
 			if (bounds.gP(box))
 			{
 				return ;
