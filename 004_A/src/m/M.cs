@@ -828,14 +828,16 @@ namespace M
 			Bd box = K(context, layout);
 			double halfWidth = bounds.R / 2;
 			double halfHeight = bounds.Y / 2;
+			double centerX = box.h + ((Bd.Ws) box).R / 2;
+			double centerY = box.I + ((Bd.Ws) box).Y / 2;
 			double scaleX = 1;
 			double scaleY = 1;
 			rG scaleCursor = graph.Mg();
 			while (scaleCursor.I)
 			{
 				Bae.WVT node = layout.XH(scaleCursor.a);
-				double distanceX = pI.B(box.h - node.h1(), 'ɩ', 538);
-				double distanceY = pI.B(box.I - node.h2(), 'Ƙ', 491);
+				double distanceX = pI.B(centerX - node.h1(), 'ɩ', 538);
+				double distanceY = pI.B(centerY - node.h2(), 'Ƙ', 491);
 				// Room on each side for a node is half the bounds minus half the node's size.
 				double roomX = halfWidth - node.h5() / 2;
 				double roomY = halfHeight - node.h4() / 2;
@@ -847,12 +849,12 @@ namespace M
 			// enlarges the layout.
 			if (scaleX < 1 || scaleY < 1)
 			{
-				p(context, layout, box.h, box.I, scaleX, scaleY);
+				p(context, layout, centerX, centerY, scaleX, scaleY);
 			}
 			// The box must be measured again because scaling moved the nodes.
 			box = K(context, layout);
-			double shiftX = bounds.h - box.h;
-			double shiftY = ((Bd) bounds).I - box.I;
+			double shiftX = bounds.h + halfWidth - (box.h + ((Bd.Ws) box).R / 2);
+			double shiftY = ((Bd) bounds).I + halfHeight - (box.I + ((Bd.Ws) box).Y / 2);
 			// When the bounds already contain the box, no shift is applied.
 			if (bounds.D(box))
 			{
@@ -895,7 +897,7 @@ namespace M
 			Bq transform = new Bq();
 			rL point = new rL.eJ();
 			// The transform is a translate by the origin, a scale, then a translate by the negated
-			// origin, so the scaling is anchored at the box corner passed in.
+			// origin, so the scaling is anchored at the box center passed in.
 			transform.W(originX, originY);
 			transform.q(scaleX, scaleY);
 			transform.W(-originX, -originY);
