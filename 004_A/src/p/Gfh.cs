@@ -54,6 +54,8 @@ namespace p {
 		Gb bounds = this.x(layouter, graph);
 		double halfWidth = this.cage.J / 2.0;
 		double halfHeight = this.cage.u / 2.0;
+		double centerX = bounds.a + ((Gb.jH) bounds).J / 2.0;
+		double centerY = bounds.b + ((Gb.jH) bounds).u / 2.0;
 
 		double scaleX = 1.0;
 		double scaleY = 1.0;
@@ -62,8 +64,8 @@ namespace p {
 		while (nc.e)
 		{
 			Gut.jvC nodeLayout = graph.WK(nc.h);
-			double distX = nh.N(bounds.a - nodeLayout.h1(), 210, 152);
-			double distY = nh.N(bounds.b - nodeLayout.h2(), 20, 94);
+			double distX = nh.N(centerX - nodeLayout.h1(), 210, 152);
+			double distY = nh.N(centerY - nodeLayout.h2(), 20, 94);
 			double roomX = halfWidth - nodeLayout.h5() / 2;
 			double roomY = halfHeight - nodeLayout.h4() / 2;
 			// The scale is the smallest room/distance ratio over all nodes. Example: cage
@@ -74,13 +76,13 @@ namespace p {
 		}
 		// Scaling only ever shrinks; factors of 1 or more leave positions alone.
 		if (scaleX < 1 || scaleY < 1) {
-			J(layouter, graph, bounds.a, bounds.b, scaleX, scaleY);
+			J(layouter, graph, centerX, centerY, scaleX, scaleY);
 		}
 
 		// Bounds are measured again because scaling moved the nodes.
 		bounds = this.x(layouter, graph);
-		double dx = this.cage.a - bounds.a;
-		double dy = this.cage.b - bounds.b;
+		double dx = this.cage.a + halfWidth - (bounds.a + ((Gb.jH) bounds).J / 2.0);
+		double dy = this.cage.b + halfHeight - (bounds.b + ((Gb.jH) bounds).u / 2.0);
 		// Layouts already inside the cage are not shifted.
 		if (this.cage.O(bounds)) {
 			return;
