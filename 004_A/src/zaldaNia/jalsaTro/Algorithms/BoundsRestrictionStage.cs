@@ -60,15 +60,16 @@ namespace zaldaNia.jalsaTro.Algorithms
 			Rectangle2D current = GetBounds(context, data);
 			double halfWidth = bounds.Width / 2d;
 			double halfHeight = bounds.Height / 2d;
+			double centerX = current.X + current.Width / 2d;
+			double centerY = current.Y + current.Height / 2d;
 			double scaleX = 1d;
 			double scaleY = 1d;
 			for(INodeCursor nc = graph.GetNodeCursor(); nc.Ok; nc.Next())
 			{
 				LayoutData.NodeInfo info = data.GetNodeInfo(nc.Node);
-				// Distances are measured from the top-left corner of the centre span, not from its
-				// middle.
-				double distanceX = Math.Abs(current.X - info.GetX());
-				double distanceY = Math.Abs(current.Y - info.GetY());
+				// Distances are measured from the middle of the centre span.
+				double distanceX = Math.Abs(centerX - info.GetX());
+				double distanceY = Math.Abs(centerY - info.GetY());
 				double spaceX = halfWidth - info.GetWidth() / 2d;
 				double spaceY = halfHeight - info.GetHeight() / 2d;
 				// The scale is the smallest ratio of free half-extent to distance, never above 1;
@@ -79,14 +80,14 @@ namespace zaldaNia.jalsaTro.Algorithms
 			}
 			if(scaleX < 1d || scaleY < 1d)
 			{
-				Scale(context, data, current.X, current.Y, scaleX, scaleY);
+				Scale(context, data, centerX, centerY, scaleX, scaleY);
 			}
 
 			current = GetBounds(context, data);
-			// The shift moves the top-left of the centre span onto the bounds origin, and it is
-			// applied only when the bounds do not already contain that span.
-			double dx = bounds.X - current.X;
-			double dy = bounds.Y - current.Y;
+			// The shift moves the middle of the centre span onto the middle of the bounds, and it
+			// is applied only when the bounds do not already contain that span.
+			double dx = bounds.X + halfWidth - (current.X + current.Width / 2d);
+			double dy = bounds.Y + halfHeight - (current.Y + current.Height / 2d);
 			if(bounds.Contains(current))
 			{
 				return;
