@@ -57,17 +57,19 @@ namespace zaldaNia.jalsaTro.Algorithms.Router.Polyline
             Rectangle2D box = GetBounds(graph, layout);
             double halfWidth = bounds.Width / 2.0;
             double halfHeight = bounds.Height / 2.0;
+            double centerX = box.X + box.Width / 2.0;
+            double centerY = box.Y + box.Height / 2.0;
             double scaleX = 1.0;
             double scaleY = 1.0;
             nodes = layoutGraph.GetNodes();
             while (nodes.ok)
             {
                 YLayout.NodeInfo info = layout.GetNodeLayout(nodes.Node);
-                // The distance is measured from the box's minimum corner, not its center, and is
-                // paired with half the target size. A node lying on that corner has a distance of
-                // 0, which gives an infinite ratio, so Min keeps the current scale.
-                double dx = Math.Abs(box.X - info.GetCenterX());
-                double dy = Math.Abs(box.Y - info.GetCenterY());
+                // The distance is measured from the box's center and is paired with half the
+                // target size. A node lying on that center has a distance of 0, which gives an
+                // infinite ratio, so Min keeps the current scale.
+                double dx = Math.Abs(centerX - info.GetCenterX());
+                double dy = Math.Abs(centerY - info.GetCenterY());
                 double roomX = halfWidth - info.GetWidth() / 2.0;
                 double roomY = halfHeight - info.GetHeight() / 2.0;
                 scaleX = Math.Min(scaleX, roomX / dx);
@@ -77,15 +79,15 @@ namespace zaldaNia.jalsaTro.Algorithms.Router.Polyline
             // Scales only shrink (both start at 1.0), so a layout that fits is never enlarged.
             if (scaleX < 1.0 || scaleY < 1.0)
             {
-                ScaleNodes(graph, layout, box.X, box.Y, scaleX, scaleY);
+                ScaleNodes(graph, layout, centerX, centerY, scaleX, scaleY);
             }
 
             // The box is measured again because scaling moved the centers.
             box = GetBounds(graph, layout);
-            double shiftX = bounds.X - box.X;
-            double shiftY = bounds.Y - box.Y;
-            // The shift moves the box's minimum corner onto the rectangle's corner, and is skipped
-            // when the box already fits inside.
+            double shiftX = bounds.X + halfWidth - (box.X + box.Width / 2.0);
+            double shiftY = bounds.Y + halfHeight - (box.Y + box.Height / 2.0);
+            // The shift moves the box's center onto the rectangle's center, and is skipped when
+            // the box already fits inside.
             if (bounds.Contains(box))
                 return;
             nodes = layoutGraph.GetNodes();
