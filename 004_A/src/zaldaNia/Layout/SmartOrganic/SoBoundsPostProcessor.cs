@@ -65,15 +65,17 @@ namespace zaldaNia.Layout.SmartOrganic
 			Rectangle2D layoutBounds = GetLayoutBounds(context, layoutData);
 			double halfWidth = bounds.Width / 2d;
 			double halfHeight = bounds.Height / 2d;
+			double centerX = layoutBounds.X + layoutBounds.Width / 2d;
+			double centerY = layoutBounds.Y + layoutBounds.Height / 2d;
 			double scaleX = 1d;
 			double scaleY = 1d;
 			for (INodeCursor cursor = graph.GetNodeCursor(); cursor.Ok; cursor.Next())
 			{
 				SoLayoutData.NodeData nodeData = layoutData.GetNodeData(cursor.Node);
-				// Distance of the node centre from the layout's minimum corner. A distance of 0
-				// gives an infinite ratio, which Math.Min then ignores.
-				double dx = Math.Abs(layoutBounds.X - nodeData.X);
-				double dy = Math.Abs(layoutBounds.Y - nodeData.Y);
+				// Distance of the node centre from the layout's middle. A distance of 0 gives an
+				// infinite ratio, which Math.Min then ignores.
+				double dx = Math.Abs(centerX - nodeData.X);
+				double dy = Math.Abs(centerY - nodeData.Y);
 				// Room left for the centre on this axis once half the node size is subtracted from
 				// half the bounds size. For example, bounds 100 wide and a node 20 wide leave 40.
 				double availableX = halfWidth - nodeData.Width / 2d;
@@ -81,17 +83,17 @@ namespace zaldaNia.Layout.SmartOrganic
 				scaleX = Math.Min(scaleX, availableX / dx);
 				scaleY = Math.Min(scaleY, availableY / dy);
 			}
-			// The layout is only shrunk toward its minimum corner, never enlarged.
+			// The layout is only shrunk toward its middle, never enlarged.
 			if (scaleX < 1d || scaleY < 1d)
 			{
-				ScaleLayout(context, layoutData, layoutBounds.X, layoutBounds.Y, scaleX, scaleY);
+				ScaleLayout(context, layoutData, centerX, centerY, scaleX, scaleY);
 			}
 
 			layoutBounds = GetLayoutBounds(context, layoutData);
-			double shiftX = bounds.X - layoutBounds.X;
-			double shiftY = bounds.Y - layoutBounds.Y;
+			double shiftX = bounds.X + halfWidth - (layoutBounds.X + layoutBounds.Width / 2d);
+			double shiftY = bounds.Y + halfHeight - (layoutBounds.Y + layoutBounds.Height / 2d);
 			// Bounds are recomputed after scaling. A layout already inside the bounds is not
-			// moved; otherwise its minimum corner is shifted onto the bounds origin.
+			// moved; otherwise its middle is shifted onto the middle of the bounds.
 			if (bounds.Contains(layoutBounds))
 			{
 				return;
