@@ -113,10 +113,13 @@ namespace A
 						double deltaX = center.T - avz.YC(opposite);
 						double deltaY = center.R - avz.OC(opposite);
 						double distance = Math.Sqrt(deltaX * deltaX + deltaY * deltaY);
-						deltaX /= distance;
-						deltaY /= distance;
-						directionX += deltaX;
-						directionY += deltaY;
+						if (distance > 0)
+						{
+							deltaX /= distance;
+							deltaY /= distance;
+							directionX += deltaX;
+							directionY += deltaY;
+						}
 					}
 					edges.G();
 				}
