@@ -140,16 +140,19 @@ internal class BalloonTreeLayouter
 			{
 				Node opposite = edgeCursor.Edge.Opposite(root);
 				// Only edges to nodes outside this tree count. Each adds a unit vector pointing
-				// from that neighbour towards the root.
+				// from that neighbour towards the root; a neighbour on the root's centre adds none.
 				if (treeIds[opposite.Index] != treeId)
 				{
 					double vx = center.X - Graph.GetCenterX(opposite);
 					double vy = center.Y - Graph.GetCenterY(opposite);
 					double length = Math.Sqrt(vx * vx + vy * vy);
-					vx /= length;
-					vy /= length;
-					dirX += vx;
-					dirY += vy;
+					if (length > 0.0)
+					{
+						vx /= length;
+						vy /= length;
+						dirX += vx;
+						dirY += vy;
+					}
 				}
 				edgeCursor.Next();
 			}
