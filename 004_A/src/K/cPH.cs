@@ -123,10 +123,13 @@ namespace k
 						double offsetX = center.m - A.m(other);
 						double offsetY = center.N - A.G(other);
 						double length = cHV.g(offsetX * offsetX + offsetY * offsetY, '˕', 640);
-						offsetX /= length;
-						offsetY /= length;
-						directionX += offsetX;
-						directionY += offsetY;
+						if (length > 0.0)
+						{
+							offsetX /= length;
+							offsetY /= length;
+							directionX += offsetX;
+							directionY += offsetY;
+						}
 					}
 					edges.s();
 				}
