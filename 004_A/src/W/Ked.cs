@@ -444,10 +444,12 @@ namespace W {
 						double vectorX = center.w - A.t(opposite);
 						double vectorY = center.u - A.B(opposite);
 						double length = Convert.ToDouble(Math.Sqrt(vectorX * vectorX + vectorY * vectorY));
-						vectorX /= length;
-						vectorY /= length;
-						directionX += vectorX;
-						directionY += vectorY;
+						if (length > 0d) {
+							vectorX /= length;
+							vectorY /= length;
+							directionX += vectorX;
+							directionY += vectorY;
+						}
 					}
 					edges.V();
 				}
