@@ -111,10 +111,13 @@ namespace B
 						double dx = center.V - this.C.P(other);
 						double dy = center.b - this.C.U(other);
 						double length = Math.Sqrt(dx * dx + dy * dy);
-						dx /= length;
-						dy /= length;
-						directionX += dx;
-						directionY += dy;
+						if (length > 0.0)
+						{
+							dx /= length;
+							dy /= length;
+							directionX += dx;
+							directionY += dy;
+						}
 					}
 				}
 				// Only a zero direction, such as no link to another component, leaves the
