@@ -62,10 +62,12 @@ namespace p {
                         double dx = center.u - this.u.V(neighbor);
                         double dy = center.E - this.u.i(neighbor);
                         double distance = jU.u(dx * dx + dy * dy, 'ƍ', 'Ɗ');
-                        dx /= distance;
-                        dy /= distance;
-                        directionX += dx;
-                        directionY += dy;
+                        if (distance > 0.0d) {
+                            dx /= distance;
+                            dy /= distance;
+                            directionX += dx;
+                            directionY += dy;
+                        }
                     }
 
                     edges.s();
