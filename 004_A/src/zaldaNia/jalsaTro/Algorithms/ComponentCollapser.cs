@@ -133,10 +133,13 @@ namespace zaldaNia.jalsaTro.Algorithms
 					double offsetX = center.X - graph.GetCenterX(opposite);
 					double offsetY = center.Y - graph.GetCenterY(opposite);
 					double offsetLength = Math.Sqrt(offsetX * offsetX + offsetY * offsetY);
-					offsetX /= offsetLength;
-					offsetY /= offsetLength;
-					directionX += offsetX;
-					directionY += offsetY;
+					if (offsetLength > 0d)
+					{
+						offsetX /= offsetLength;
+						offsetY /= offsetLength;
+						directionX += offsetX;
+						directionY += offsetY;
+					}
 				}
 				// Only a zero direction leaves the component unrotated.
 				if(directionX != 0d || directionY != 0d)
