@@ -97,10 +97,12 @@ namespace zaldaNia.jalsaTro.Algorithms.Layout
                     double ex = center.X - graph.GetCenterX(opposite);
                     double ey = center.Y - graph.GetCenterY(opposite);
                     double length = Math.Sqrt(ex * ex + ey * ey);
-                    ex /= length;
-                    ey /= length;
-                    dirX += ex;
-                    dirY += ey;
+                    if (length > 0d) {
+                        ex /= length;
+                        ey /= length;
+                        dirX += ex;
+                        dirY += ey;
+                    }
                 }
                 if (dirX != 0d || dirY != 0d) {
                     double length = Math.Sqrt(dirX * dirX + dirY * dirY);
