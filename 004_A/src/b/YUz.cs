@@ -343,6 +343,10 @@ namespace b
                 }
                 if (!Initialize(g, null))
                 {
+                    if (X)
+                    {
+                        preprocessor.H();
+                    }
                     return;
                 }
             }
