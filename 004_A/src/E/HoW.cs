@@ -284,6 +284,9 @@ namespace E {
           helper.i();
         }
         if (!this.D(graph, null)) {
+          if (this.UseNodeOffsets) {
+            helper.L();
+          }
           return;
         }
       }
