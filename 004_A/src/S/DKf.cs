@@ -499,6 +499,10 @@ namespace S
 				}
 				if (!r(layoutGraph, null))
 				{
+					if (PreserveData)
+					{
+						layoutData.Y();
+					}
 					return;
 				}
 			}
