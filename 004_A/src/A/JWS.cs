@@ -58,6 +58,7 @@ namespace A
 			graph.SC(targetPorts);
 			graph.TC(bgs);
 			graph.EC(enlargements);
+			enlargements = null;
 		}
 
 		/// <summary>
@@ -119,8 +120,8 @@ namespace A
 				enlargement.R();
 				nodes.G();
 			}
-			// The per-edge maps and the registered key are released after the last node, so P is
-			// meant to run once per constructor.
+			// The per-edge maps and the registered key are released after the last node, so a
+			// second call of P does nothing.
 			ReleaseMaps();
 		}
 
