@@ -46,8 +46,7 @@ namespace B {
     }
 
     /// <summary>
-    /// Releases every map and the registered key. Afterwards, S and Y must not use this instance
-    /// again.
+    /// Releases every map and the registered key. Afterwards, S returns null and Y does nothing.
     /// </summary>
     private void U() {
       graph.Tm(sourceSides);
@@ -56,6 +55,7 @@ namespace B {
       graph.Tm(targetPoints);
       graph.TO(W);
       graph.TG(variablesMap);
+      variablesMap = null;
     }
     
     private DUF f(Dz edge, bool source) {
