@@ -41,8 +41,7 @@ namespace E{
 		public Aov.SGH m(YG node, double nodeHX, 
 			double nodeHY, double width, double height)
 		{
-			// After c has run the maps are released, but this field stays set; the null check only
-			// covers a spacer that never got its map.
+			// After c has run the maps are released and this field is null.
 			if (this.spacingInfos == null)
 			{
 				return null;
@@ -68,6 +67,7 @@ namespace E{
 			graph.Sw(targetPoints);
 			graph.SA(i);
 			graph.SF(spacingInfos);
+			spacingInfos = null;
 		}
 	
 
