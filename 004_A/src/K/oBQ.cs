@@ -60,6 +60,7 @@ namespace K
 			this.graph.ch(this.endPoints);
 			this.graph.cn(j);
 			this.graph.cR(this.marginMap);
+			this.marginMap = null;
 		}
 
 		/// <summary>
