@@ -85,6 +85,7 @@ namespace zaldaNia.jalsaTro.Algorithms.Heuristic {
 			graph.rD(targetPoints);
 			graph.rI(MinDistDpKey);
 			graph.ra(trackers);
+			trackers = null;
 		}
 
 		/**
