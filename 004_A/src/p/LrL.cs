@@ -59,6 +59,7 @@ namespace p
 			graph.RY(targetPoints);
 			graph.RI(p);
 			graph.RS(marginMap);
+			marginMap = null;
 		}
 
 		/// <summary>
