@@ -50,6 +50,7 @@ namespace S
       graph.DQ(targetPoints);
       graph.DH(A);
       graph.DX(minDistances);
+      minDistances=null;
     }
 
     /// <summary>
