@@ -64,6 +64,7 @@ namespace T
 	
 			graph.WO(cko);
 			graph.WX(minDistMap);
+			minDistMap = null;
 		}
 		
 		/// <summary>
@@ -105,8 +106,8 @@ namespace T
 
 		public void M()
 		{
-			// Once DisposeMaps has run the maps are released, so M should be called only once per
-			// manager.
+			// Once DisposeMaps has run the maps are released and minDistMap is null, so a second
+			// call does nothing.
 			if(minDistMap!=null)
 			{
 				fp edgeCursor= graph.xx();
