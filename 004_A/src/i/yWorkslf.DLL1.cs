@@ -514,6 +514,7 @@ namespace i
 			geometricGraph.Kh(targetPointMap);
 			geometricGraph.KO(ccr);
 			geometricGraph.KQ(portConstraints);
+			portConstraints = null;
 		}
 		
 		/// <summary>
