@@ -288,6 +288,32 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void MultiPageLayoutResultPagesStillReadTheInputGraphsOwnData()
+		{
+			// a data provider of the input graph is handed on to the pages and read after the layout
+			var graph = new DefaultLayoutGraph();
+			Node[] n = Enumerable.Range(0, 10).Select(i => graph.CreateNode()).ToArray();
+			foreach (Node x in n) graph.SetSize(x, 150, 150);
+			for (int i = 0; i + 1 < n.Length; i++) graph.CreateEdge(n[i], n[i + 1]);
+			graph.AddDataProvider(MultiPageLayout.NodeIdDpKey, zaldaNia.Algorithms.Util.DataProviders.CreateNodeDataProvider(n.Cast<object>().ToArray()));
+			graph.AddDataProvider(MultiPageLayout.EdgeIdDpKey, zaldaNia.Algorithms.Util.DataProviders.CreateEdgeDataProvider(graph.GetEdgeArray().Cast<object>().ToArray()));
+			graph.AddDataProvider(MultiPageLayout.NodeLabelIdDpKey, zaldaNia.Algorithms.Util.DataProviders.CreateConstantDataProvider(null));
+			graph.AddDataProvider(MultiPageLayout.EdgeLabelIdDpKey, zaldaNia.Algorithms.Util.DataProviders.CreateConstantDataProvider(null));
+			graph.AddDataProvider("weight", zaldaNia.Algorithms.Util.DataProviders.CreateNodeDataProvider(n.Select((x, i) => (object) ("w" + i)).ToArray()));
+			var callback = new Callback();
+			new MultiPageLayout(new HierarchicLayout())
+			{
+				MaximumPageSize = new zaldaNia.Algorithms.Geometry.YDimension(400, 400),
+				LayoutCallback = callback,
+			}.ApplyLayout(graph);
+
+			MultiPageLayoutResult result = callback.Result;
+			Assert.True(result.PageCount() > 1);
+			var normal = Nodes(result, 0).First(x => x.Info.Type == NodeType.Normal);
+			Assert.Equal("w" + Array.IndexOf(n, normal.Info.Id), result.GetPage(0).GetDataProvider("weight").Get(normal.Node));
+		}
+
+		[Fact]
 		public void MultiPageLayoutKeepsASmallGraphOnOnePageWithoutConnectors()
 		{
 			var graph = new DefaultGraph();

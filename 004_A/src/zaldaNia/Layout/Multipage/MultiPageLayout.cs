@@ -2705,10 +2705,12 @@ namespace zaldaNia.Layout.Multipage
             private Algorithms.IDataMap localValues;
             private readonly Algorithms.IDataProvider originalProvider;
             private readonly MultiPageLayout layout;
+            private readonly LayoutContext layoutContext;
 
             internal CopiedDataProvider(MultiPageLayout layout, Algorithms.IDataProvider provider) 
             {
                 this.layout = layout;
+                layoutContext = layout.layoutContext;
                 // Wrapping a copied provider points back to the true original, so chains of copies
                 // never stack up.
                 if (provider is CopiedDataProvider)
@@ -2785,10 +2787,10 @@ namespace zaldaNia.Layout.Multipage
 
             protected virtual object GetOriginalObject(object id)
             {
-                object original = layout.layoutContext.GetOriginalEdge(id);
+                object original = layoutContext.GetOriginalEdge(id);
                 if (original == null)
                 {
-                    original = layout.layoutContext.GetOriginalNode(id);
+                    original = layoutContext.GetOriginalNode(id);
                 }
                 return original;
             }
@@ -2797,11 +2799,11 @@ namespace zaldaNia.Layout.Multipage
             {
                 if (dataHolder is Algorithms.Node)
                 {
-                    return layout.layoutContext.GetId((Algorithms.Node) dataHolder);
+                    return layoutContext.GetId((Algorithms.Node) dataHolder);
                 }
                 if (dataHolder is Algorithms.Edge)
                 {
-                    IEdgeInfo edgeInfo = layout.layoutContext.GetEdgeInfo((Algorithms.Edge) dataHolder);
+                    IEdgeInfo edgeInfo = layoutContext.GetEdgeInfo((Algorithms.Edge) dataHolder);
                     if (edgeInfo != null)
                     {
                         return edgeInfo.Id;
@@ -2847,9 +2849,9 @@ namespace zaldaNia.Layout.Multipage
                 object id = GetIdOf(dataHolder);
                 // An id can be redirected through GetSameDataAs, so a derived element reads the
                 // data of the element it mirrors.
-                if (layout.layoutContext.GetSameDataAs(id) != null)
+                if (layoutContext.GetSameDataAs(id) != null)
                 {
-                    id = layout.layoutContext.GetSameDataAs(id);
+                    id = layoutContext.GetSameDataAs(id);
                 }
                 return GetOriginalObject(id);
             }
