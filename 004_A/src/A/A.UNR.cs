@@ -2484,10 +2484,12 @@ namespace A
 	        private HXR localValues;
 	        private readonly BXR inner;
 	        private readonly UNR owner;
+	        private readonly MHR layoutContext;
 	        
 	        internal JHR(UNR R, BXR L)
 	        {
 	            owner = R;
+	            layoutContext = R.layoutContext;
 	            // Wrapping a JHR takes its inner provider directly, so chains of copies never nest
 	            // wrappers; local values are not carried over here.
 	            if (L is UNR.JHR)
@@ -2562,10 +2564,10 @@ namespace A
 	        
 	        protected virtual object I(object R)
 	        {
-	            object original = owner.layoutContext.OR(R);
+	            object original = layoutContext.OR(R);
 	            if (original == null)
 	            {
-	                original = owner.layoutContext.TR(R);
+	                original = layoutContext.TR(R);
 	            }
 	            return original;
 	        }
@@ -2574,11 +2576,11 @@ namespace A
 	        {
 	            if (R is VAR)
 	            {
-	                return owner.layoutContext.JR((VAR) R);
+	                return layoutContext.JR((VAR) R);
 	            }
 	            if (R is OXR)
 	            {
-	                return owner.layoutContext.G((OXR) R).M;
+	                return layoutContext.G((OXR) R).M;
 	            }
 	            return null;
 	        }
@@ -2618,9 +2620,9 @@ namespace A
 	            }
 	            object id = V(item);
 	            // An id with a remapped entry is resolved through that first.
-	            if (owner.layoutContext.LR(id) != null)
+	            if (layoutContext.LR(id) != null)
 	            {
-	                id = owner.layoutContext.LR(id);
+	                id = layoutContext.LR(id);
 	            }
 	            return I(id);
 	        }
