@@ -1754,9 +1754,11 @@ namespace r
 
 			private readonly Yo source;
 			private readonly YLP owner;
+			private readonly YLs model;
 			internal LayeredDataMap(YLP owner, Yo source)
 			{
 				this.owner = owner;
+				model = owner.model;
 				// Wrapping another layered map takes its source, so chains never grow deeper than
 				// one level. The own values of the wrapped map are not inherited.
 				if(source is LayeredDataMap) {
@@ -1815,19 +1817,19 @@ namespace r
 			}
 			protected object LookupOriginal(object id)
 			{
-				object original = owner.model.BH(id);
+				object original = model.BH(id);
 				if(original == null) {
-					original = owner.model.Bo(id);
+					original = model.Bo(id);
 				}
 				return original;
 			}
 			protected object GetId(object item)
 			{
 				if(item is tK) {
-					return owner.model.BB((tK) item);
+					return model.BB((tK) item);
 				}
 				if(item is Yz) {
-					return owner.model.IM((Yz) item).Y;
+					return model.IM((Yz) item).Y;
 				}
 				return null;
 			}
@@ -1860,8 +1862,8 @@ namespace r
 			private object ResolveKey(object key)
 			{
 				object id = GetId(key);
-				if(owner.model.r(id) != null) {
-					id = owner.model.r(id);
+				if(model.r(id) != null) {
+					id = model.r(id);
 				}
 				return LookupOriginal(id);
 			}
