@@ -2110,10 +2110,12 @@ namespace W
 			private sz overrides;
 			private readonly Kg fallback;
 			private readonly Ksc owner;
+			private readonly KsK context;
 			
 			internal Ofp(Ksc owner, Kg provider)
 			{
 				this.owner = owner;
+				context = owner.context;
 				// Wrapping an existing Ofp reuses its fallback, so the provider chain stays one
 				// level deep. Overrides of the wrapped provider are not carried over.
 				if (provider is Ksc.Ofp)
@@ -2196,9 +2198,9 @@ namespace W
 			protected object ResolveElement(object id)
 			{
 				object element;
-				if ((element = owner.context.K(id)) == null)
+				if ((element = context.K(id)) == null)
 				{
-					element = owner.context.F(id);
+					element = context.F(id);
 				}
 				
 				return element;
@@ -2208,12 +2210,12 @@ namespace W
 			{
 				if (element is sH)
 				{
-					return owner.context.u((sH) element);
+					return context.u((sH) element);
 				}
 				
 				if (element is Kz)
 				{
-					return owner.context.Ei((Kz) element).G;
+					return context.Ei((Kz) element).G;
 				}
 				
 				return null;
@@ -2253,9 +2255,9 @@ namespace W
 				object id = GetElementId(key);
 				// A copied element's id is first mapped to its registered original, and that id is
 				// then resolved back to an edge or node of the input graph.
-				if (owner.context.o(id) != null)
+				if (context.o(id) != null)
 				{
-					id = owner.context.o(id);
+					id = context.o(id);
 				}
 
 				return ResolveElement(id);
