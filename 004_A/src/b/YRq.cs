@@ -370,6 +370,7 @@ namespace b
 		{
 			bow = new RY();
 			box = new RY();
+			partialGroups = bE.H();
 			Yx partialNodes = graph.yT(bor);
 			RR nodes = graph.fu();
 			while (nodes.h)
