@@ -623,6 +623,7 @@ namespace zaldaNia.Layout.Partial {
         {
             this.partialNodes = new NodeList();
             this.fixedNodes = new NodeList();
+            this.partialGroupNodes = Maps.CreateHashedNodeMap();
             IDataProvider affectedNodes = graph.GetDataProvider(AffectedNodesDpKey);
             INodeCursor nodeCursor = graph.GetNodeCursor();
             while (nodeCursor.Ok)
