@@ -455,6 +455,7 @@ namespace A
 		{
 			partialNodes = new VSE();
 			fixedNodes = new VSE();
+			partialGroupNodes = TJC.L();
 			OBE partialNodesData = graph.RE(DR);
 			REE nodes = graph.IS();
 			while (nodes.O)
