@@ -478,6 +478,8 @@ public partial class PartialLayouter : EG {
 
 		bqd = new tt();
 
+		partialGroups = ER.m();
+
 		Yo partialNodes = graph.QA(PartialNodesKey);
 
 		tE cursor = graph.xh();
