@@ -392,6 +392,7 @@ namespace W
         {
             bvy = new ss();
             T = new ss();
+            partialGroups = cJ.h();
             Kg partialNodes = graph.Hj(bvw);
             for (sc nodes = graph.S(); nodes.W; nodes.V())
             {
