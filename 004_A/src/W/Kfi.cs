@@ -137,8 +137,8 @@ internal partial class Kfi : Kfc {
                         best.h((object)cursor.I);
                     }
                 }
-                // Edges hidden by a try are removed from the working graph, so later tries run on
-                // fewer edges.
+                // Edges hidden by a try are put back into the working graph, so every try runs on
+                // all edges.
                 for (sK hidden = cgx.d(); hidden.W; hidden.V()) {
                     cgv.HW(hidden.D);
                 }
