@@ -182,8 +182,8 @@ namespace b {
         
         public Yh Ki (Yh edge)
         {
-            // The value read from G.u is overwritten straight away. The new edge runs in the same
-            // direction between the same nodes and is recorded as the reverse.
+            // The value read from G.u is overwritten straight away. The new edge runs the other way
+            // between the same nodes and is recorded as the reverse.
             Yh created = G.u(edge);
             created = byp.o(edge.e, edge.R);
             G.u(edge, created);
