@@ -604,7 +604,7 @@ namespace S
 				{
 					em(part, 2);
 				}
-				// Every new split node is marked as a bend.
+				// Every new split node is marked convex, not as a bend.
 				if (part.J != edge.J)
 				{
 					Ch(part.J);
