@@ -198,8 +198,8 @@ namespace S
 					{
 						border = eC.De(Pn.I(DXH.S(innerWidth, innerHeight, 'Õ', 208), 828, '͜'));
 					}
-					// The offset is half the node's size in cells minus its inner half extent in
-					// cells, the space left between the grid box and the inner area.
+					// The offset is half the node's size in cells minus its half size less the
+					// border, in cells; the inner half extent only caps the border above.
 					int sublayerStartSizeX = eC.De(nodeWidth*cellCount/2 - Pn.I((halfWidth-border) / gridSnapFactor, 126, '\u001E'));
 					int sublayerStartSizeY = eC.De(nodeHeight*cellCount/2 - Pn.I((halfHeight-border) / gridSnapFactor, 880, '̐'));
 					offsetMap.h(node,new DnP(sublayerStartSizeX,sublayerStartSizeY));
