@@ -431,10 +431,10 @@ internal class SkipList {
 	}
 
 	/// <summary>
-	/// Returns the node of the first element with the maximum valid key that is less
-	/// than or equal to our search key. </summary>
-	/// <returns>returns <tt>null</tt> if there is no element with the
-	/// specified key in this list.</returns>
+	/// Returns the node of the last element with a key strictly less
+	/// than our search key. </summary>
+	/// <returns>returns <tt>null</tt> if there is no element with a
+	/// smaller key in this list.</returns>
 	public virtual SkipNode FindFloor(object key) {
 		SkipNode node;
 		for (node = topHead; CompareWith(key, node.Next) > 0; node = node.Next) {
@@ -451,10 +451,10 @@ internal class SkipList {
 	}
 
 	/// <summary>
-	/// Returns the node of the first element with the minimum comparable key that is
-	/// greater than or equal to our search key. </summary>
-	/// <returns>returns <tt>null</tt> if there is no element with the
-	/// specified key in this list.</returns>
+	/// Returns the node of the first element with a key strictly greater
+	/// than our search key. </summary>
+	/// <returns>returns <tt>null</tt> if there is no element with a
+	/// greater key in this list.</returns>
 	public virtual SkipNode FindCeiling(object key) {
 		SkipNode node;
 		// Mirrors FindFloor: it starts from the top tail and moves left past nodes larger than the
