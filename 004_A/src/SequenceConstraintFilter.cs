@@ -546,8 +546,8 @@ internal class SequenceConstraintFilter:SequenceConstraintKeys, INodeOrdering
 	}
 
 	/// <summary>
-	/// Merges the helper graph of the previous run into the new one, so the new graph keeps the old
-	/// nodes and edges. The all-pairs reachability matrix is dropped once the layering step no
+	/// Merges the new helper graph into the one of the previous run, so the previous graph is kept
+	/// and gains the new nodes and edges. The all-pairs reachability matrix is dropped once the layering step no
 	/// longer needs it.
 	/// </summary>
 	public virtual void ApplyPriorities(Graph graph, ILayoutDataProvider layoutData, bool incremental)
