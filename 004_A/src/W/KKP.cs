@@ -142,8 +142,8 @@ namespace W
         private void SplitEdges(sp edgeMap, sp spacingMap)
         {
             sK edges = this.graph.A();
-            // The cursor is moved to the start first so the walk covers every edge, including
-            // those checked in an earlier pass.
+            // The cursor is moved to the last edge and walks backwards, so parts added during the
+            // walk are not visited.
             edges.T();
             while (edges.W)
             {
