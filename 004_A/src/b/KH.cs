@@ -487,9 +487,9 @@ namespace B
 		/// <summary>
 		/// With no candidates (u == 0) and a complete stored result from the flow step, the stored
 		/// candidates are spread over the four sides: the surplus on one side is filled from the
-		/// flexible ones or borrowed from sides 1 and 3. Otherwise the candidate graph is used when
-		/// any edge has several candidates or some edges have none. If neither applies, each edge
-		/// takes its first candidate.
+		/// flexible ones or borrowed from sides 1 and 3. An incomplete stored result assigns nothing.
+		/// Otherwise the candidate graph is used when any edge has several candidates or some edges
+		/// have none. If neither applies, each edge takes its first candidate.
 		/// </summary>
 		protected override void G(wG b, IComparer g, IComparer j, wa n, qG o, PG r)
 		{
