@@ -313,13 +313,15 @@ namespace W {
 			KM box = u(context, layout);
 			double halfWidth = bounds.Q / 2d;
 			double halfHeight = bounds.p / 2d;
+			double centerX = box.k + ((KM.OX) box).Q / 2d;
+			double centerY = box.F + ((KM.OX) box).p / 2d;
 			double scaleX = 1d;
 			double scaleY = 1d;
 			sc scaled = graph.S();
 			while (scaled.W) {
 				Kic.OnT nodeLayout = layout.bO(scaled.I);
-				double distanceX = Convert.ToDouble(Math.Abs(box.k - nodeLayout.h1()));
-				double distanceY = Convert.ToDouble(Math.Abs(box.F - nodeLayout.h2()));
+				double distanceX = Convert.ToDouble(Math.Abs(centerX - nodeLayout.h1()));
+				double distanceY = Convert.ToDouble(Math.Abs(centerY - nodeLayout.h2()));
 				double spaceX = halfWidth - nodeLayout.h5() / 2d;
 				double spaceY = halfHeight - nodeLayout.h4() / 2d;
 				scaleX = Math.Min(scaleX, spaceX / distanceX);
@@ -329,11 +331,11 @@ namespace W {
 			// Scaling is applied only when needed, around the center of the current box; the box
 			// is measured again because scaling moves it.
 			if (scaleX < 1d || scaleY < 1d) {
-				f(context, layout, box.k, box.F, scaleX, scaleY);
+				f(context, layout, centerX, centerY, scaleX, scaleY);
 			}
 			KM moved = u(context, layout);
-			double dx = bounds.k - moved.k;
-			double dy = bounds.F - moved.F;
+			double dx = bounds.k + halfWidth - (moved.k + ((KM.OX) moved).Q / 2d);
+			double dy = bounds.F + halfHeight - (moved.F + ((KM.OX) moved).p / 2d);
 			// If the bounds already contain the box, no translation is done.
 			if (bounds.T(moved)) {
 				return;
