@@ -70,10 +70,13 @@ namespace t
                             double angleX = nodeLayout.b - i.G(opposite);
                             double angleY = nodeLayout.a_ - i.q(opposite);
                             double alen = Ft.b(angleX * angleX + angleY * angleY, 712, 734);
-                            angleX /= alen;
-                            angleY /= alen;
-                            sumAngleX += angleX;
-                            sumAngleY += angleY;
+                            if (alen > 0)
+                            {
+                                angleX /= alen;
+                                angleY /= alen;
+                                sumAngleX += angleX;
+                                sumAngleY += angleY;
+                            }
                         }
                         octedges.l();
                     }
