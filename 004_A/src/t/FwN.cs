@@ -60,11 +60,11 @@ namespace t {
 			if (singleNodeMarker.p(group.j())) {
 				var helper = new ss(graph);
 				var node = group.j();
-				var inEdges = helper.YI(node);
-				var outEdges = helper.YP(node);
+				var inEdges = helper.YI(node) ?? new rs();
+				var outEdges = helper.YP(node) ?? new rs();
 				// With no edges found through the helper, the node's own first in and out edges
 				// are used instead.
-				if ((inEdges == null || inEdges.I == 0) && (outEdges == null || outEdges.I == 0)) {
+				if (inEdges.I == 0 && outEdges.I == 0) {
 					inEdges.y((FN)node.jR());
 					outEdges.y((FN)node.jC());
 				}
