@@ -470,8 +470,8 @@ internal class ComponentSplitter
 
     /// <summary>
     /// Updates betweenness only near each removed edge. Before the edge is hidden, the scores
-    /// inside its pMax neighbourhood are subtracted. After the split they are recomputed without it
-    /// and added back. Large components are never rescored in full.
+    /// inside its pMax neighbourhood are subtracted. After the removal, split or not, they are
+    /// recomputed without it and added back. Large components are never rescored in full.
     /// </summary>
     internal class LocalPartitionStrategy : PartitionStrategy
     {
