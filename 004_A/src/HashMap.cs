@@ -510,12 +510,8 @@ internal class HashMap : AbstractMap, ICloneable
 		{
 			if (this.Contains(item))
 			{
-				IKeyValuePair pair = (IKeyValuePair)item;
-				// Success is judged by a change in size, because RemoveKey returns null both for a
-				// missing key and for a stored null value.
-				int count = this.Count;
-				this.map.RemoveKey(pair.Key());
-				return count != this.Count;
+				this.map.RemoveKey(((IKeyValuePair)item).Key());
+				return true;
 			}
 			return false;
 		}
