@@ -50,11 +50,8 @@ internal class TreeLayoutNodeGrouper
 	private readonly IDictionary<object, object> nodeOffsets;
 
 	/// <summary>
-	/// Created only when a group's representative has no in-edge. If several such groups exist,
-	/// this field keeps only the last dummy root created.
+	/// Created only when a group's representative has no in-edge, one for each such group.
 	/// </summary>
-	private Node dummyRoot;
-
 	private readonly NodeList dummyRoots = new NodeList();
 
 	private IDataProvider originalNodeIdProvider;
@@ -66,7 +63,6 @@ internal class TreeLayoutNodeGrouper
 		nodeShapes = new HashMap();
 		originalNodes = new HashMap();
 		hider = new LayoutGraphHider(graph);
-		dummyRoot = null;
 		nodeOffsets = new HashMap();
 		GroupMultiParentNodes(graph);
 	}
@@ -137,7 +133,7 @@ internal class TreeLayoutNodeGrouper
 				// The whole group then hangs under one common parent.
 				if (source.InDegree == 0)
 				{
-					dummyRoot = graph.CreateNode();
+					Node dummyRoot = graph.CreateNode();
 					dummyRoots.Add(dummyRoot);
 					INodeCursor rootCursor = node.GetPredecessorCursor();
 					while (rootCursor.Ok)
@@ -512,7 +508,6 @@ internal class TreeLayoutNodeGrouper
 			dummyCursor.Next();
 		}
 		dummyRoots.Clear();
-		dummyRoot = null;
 		groupedParents.Clear();
 		collapsedNodes.Clear();
 		nodeShapes.Clear();
