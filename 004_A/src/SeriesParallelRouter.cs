@@ -451,15 +451,15 @@ internal abstract class SeriesParallelRouter : INodeLocator
       double y2 = connector2.Y;
       double bendY = router.EdgeCost(connector1, connector2, edge);
       double dx = Math.Abs(x1 - x2);
+      Node t = router.GetTargetNode(edge);
       // case that both connectors are in the same column
       if (dx < Tolerance)
       {
         // Connectors in the same column get a single straight segment and no bends.
         segmentBounds.AddSegment(x1, y1, x2, y2);
       }
-      else if (context.UsesForkAtNode(router.GetTargetNode(edge)))
+      else if (context.UsesForkAtNode(t))
       {
-        Node t = router.GetTargetNode(edge);
         EdgeLayoutDescriptor edgeLayoutDescriptor = context.GetEdgeLayoutDescriptor(edge);
 
         if (!expander.IsInDummy(t) && !expander.IsOutDummy(t) && router.CanRoute(x1, x2, edgeLayoutDescriptor))
