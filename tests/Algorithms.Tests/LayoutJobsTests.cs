@@ -133,7 +133,7 @@ namespace Algorithms.Tests
 
 			// the interior candidates of the given model put the label inside the node
 			var box = label.BoundingBox;
-			Assert.True(Inside(new RectD(box.X, box.Y, box.Width, box.Height), new RectD(0, 0, 100, 60)), box.ToString());
+			Assert.True(Inside(box.ToRectD(), new RectD(0, 0, 100, 60)), box.ToString());
 		}
 
 		[Fact]
