@@ -113,7 +113,7 @@ namespace A
 		/// <summary>
 		/// Modularity is the fraction of edges inside clusters minus the expected fraction.
 		/// Directed example: edges 0→0, 1→1 and 0→1 give 2/3 − (2·1 + 1·2)/9 ≈ 0.22. Undirected, an
-		/// inner edge is counted twice on the diagonal, hence the halving.
+		/// edge adds a half in each direction, so an inner edge counts once on the diagonal.
 		/// </summary>
 		private double ComputeModularity(OXR[] edges, KRR clusterIds, int clusterCount, bool directed)
 		{
@@ -134,12 +134,8 @@ namespace A
 				{
 					int source = clusterIds.F(edges[i].Q);
 					int target = clusterIds.F(edges[i].P);
-					matrix[source][target] = matrix[source][target] + (source == target ? 1.0 : 0.5);
-					matrix[target][source] = matrix[target][source] + (source == target ? 1.0 : 0.5);
-				}
-				for (int i = clusterCount - 1; i >= 0; i--)
-				{
-					matrix[i][i] = matrix[i][i] / 2.0;
+					matrix[source][target] = matrix[source][target] + 0.5;
+					matrix[target][source] = matrix[target][source] + 0.5;
 				}
 			}
 			double inside = 0.0;
