@@ -525,14 +525,15 @@ namespace A
 					{
 						throw new System.ArithmeticException("Edge weight between " + source + " and " + w + " overflows double");
 					}
+					double cost = FRT.S(edgeCosts, edge);
 					double oldDistance = tentativeDistance.M(w);
-					if (System.Math.Abs(FRT.S(edgeCosts, edge) - oldDistance) >= epsilon)
+					if (System.Math.Abs(cost - oldDistance) >= epsilon)
 					{
-						if (FRT.S(edgeCosts, edge) > oldDistance)
+						if (cost > oldDistance)
 						{
 							continue;
 						}
-						tentativeDistance.L(w, FRT.S(edgeCosts, edge));
+						tentativeDistance.L(w, cost);
 						((GET) predecessors.K(w)).Clear();
 					}
 					FRT.S(queue, w, tentativeDistance.M(w));
@@ -545,14 +546,15 @@ namespace A
 					for (TD edge = source.CT; edge != null; edge = edge.ZT)
 					{
 						VE w = edge.L;
+						double cost = FRT.S(edgeCosts, edge);
 						double oldDistance = tentativeDistance.M(w);
-						if (System.Math.Abs(FRT.S(edgeCosts, edge) - oldDistance) >= epsilon)
+						if (System.Math.Abs(cost - oldDistance) >= epsilon)
 						{
-							if (FRT.S(edgeCosts, edge) > oldDistance)
+							if (cost > oldDistance)
 							{
 								continue;
 							}
-							tentativeDistance.L(w, FRT.S(edgeCosts, edge));
+							tentativeDistance.L(w, cost);
 							((GET) predecessors.K(w)).Clear();
 						}
 						FRT.S(queue, w, tentativeDistance.M(w));
@@ -867,14 +869,15 @@ namespace A
 					{
 						throw new System.ArithmeticException("Edge weight between " + source + " and " + w + " overflows double");
 					}
+					double cost = FRT.S(edgeCosts, edge);
 					double oldDistance = tentativeDistance.M(w);
-					if (System.Math.Abs(FRT.S(edgeCosts, edge) - oldDistance) >= epsilon)
+					if (System.Math.Abs(cost - oldDistance) >= epsilon)
 					{
-						if (FRT.S(edgeCosts, edge) > oldDistance)
+						if (cost > oldDistance)
 						{
 							continue;
 						}
-						tentativeDistance.L(w, FRT.S(edgeCosts, edge));
+						tentativeDistance.L(w, cost);
 						((GET) predecessors.K(w)).Clear();
 					}
 					FRT.S(queue, w, tentativeDistance.M(w));
@@ -887,14 +890,15 @@ namespace A
 					for (TD edge = source.CT; edge != null; edge = edge.ZT)
 					{
 						VE w = edge.L;
+						double cost = FRT.S(edgeCosts, edge);
 						double oldDistance = tentativeDistance.M(w);
-						if (System.Math.Abs(FRT.S(edgeCosts, edge) - oldDistance) >= epsilon)
+						if (System.Math.Abs(cost - oldDistance) >= epsilon)
 						{
-							if (FRT.S(edgeCosts, edge) > oldDistance)
+							if (cost > oldDistance)
 							{
 								continue;
 							}
-							tentativeDistance.L(w, FRT.S(edgeCosts, edge));
+							tentativeDistance.L(w, cost);
 							((GET) predecessors.K(w)).Clear();
 						}
 						FRT.S(queue, w, tentativeDistance.M(w));
