@@ -248,14 +248,15 @@ namespace A
 						throw new System.ArithmeticException(string.Concat("Edge weight between ", source, " and ", target, " overflows double"));
 					}
 
+					double weight = weights.D(edge);
 					double oldDistance = tentativeDistance.D(target);
-					if (System.Math.Abs(weights.D(edge) - oldDistance) >= epsilon)
+					if (System.Math.Abs(weight - oldDistance) >= epsilon)
 					{
-						if (weights.D(edge) > oldDistance)
+						if (weight > oldDistance)
 						{
 							continue;
 						}
-						tentativeDistance.O(target, weights.D(edge));
+						tentativeDistance.O(target, weight);
 						((IES)predecessors.Q(target)).Clear();
 					}
 
@@ -278,14 +279,15 @@ namespace A
 					for (ABE edge = source.IE; edge != null; edge = edge.CE)
 					{
 						KSE neighbor = edge.O;
+						double weight = weights.D(edge);
 						double oldDistance = tentativeDistance.D(neighbor);
-						if (System.Math.Abs(weights.D(edge) - oldDistance) >= epsilon)
+						if (System.Math.Abs(weight - oldDistance) >= epsilon)
 						{
-							if (weights.D(edge) > oldDistance)
+							if (weight > oldDistance)
 							{
 								continue;
 							}
-							tentativeDistance.O(neighbor, weights.D(edge));
+							tentativeDistance.O(neighbor, weight);
 							((IES)predecessors.Q(neighbor)).Clear();
 						}
 
