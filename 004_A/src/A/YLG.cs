@@ -245,14 +245,15 @@ namespace A
 					{
 						throw new ArithmeticException("Edge weight between " + source + " and " + target + " overflows double");
 					}
+					double weight = weights.O(edge);
 					double oldDistance = tentativeDistance.O(target);
-					if (Math.Abs(weights.O(edge) - oldDistance) >= epsilon)
+					if (Math.Abs(weight - oldDistance) >= epsilon)
 					{
-						if (weights.O(edge) > oldDistance)
+						if (weight > oldDistance)
 						{
 							continue;
 						}
-						tentativeDistance.Z(target, weights.O(edge));
+						tentativeDistance.Z(target, weight);
 						((BGM)predecessors.J(target)).Clear();
 					}
 					if (queue.I(target))
@@ -272,14 +273,15 @@ namespace A
 					for (OSG edge = source.OG; edge != null; edge = edge.TG)
 					{
 						VMG neighbour = edge.Z;
+						double weight = weights.O(edge);
 						double oldDistance = tentativeDistance.O(neighbour);
-						if (Math.Abs(weights.O(edge) - oldDistance) >= epsilon)
+						if (Math.Abs(weight - oldDistance) >= epsilon)
 						{
-							if (weights.O(edge) > oldDistance)
+							if (weight > oldDistance)
 							{
 								continue;
 							}
-							tentativeDistance.Z(neighbour, weights.O(edge));
+							tentativeDistance.Z(neighbour, weight);
 							((BGM)predecessors.J(neighbour)).Clear();
 						}
 						if (queue.I(neighbour))
