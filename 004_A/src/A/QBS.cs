@@ -989,8 +989,17 @@ namespace A
 
 			internal override VSE[] splitComponent(VSE component, IEE labels)
 			{
-				// This reuses the distances filled by the last nextEdge, so it must run after
-				// nextEdge for the same edge.
+				addBackScores(component);
+				return base.splitComponent(component, labels);
+			}
+
+			/// <summary>
+			/// Adds back, rescored within component, the scores nextEdge subtracted, and queues the
+			/// local edges again. This reuses the distances filled by the last nextEdge, so it must
+			/// run after nextEdge for the same edge.
+			/// </summary>
+			private void addBackScores(VSE component)
+			{
 				addBackPending = false;
 				owner.scoreCalculator.S(graph, component, distances, localScores);
 				addValues((JU) localEdges.DS(), (WBE) weights, (OBE) localScores);
@@ -998,7 +1007,6 @@ namespace A
 				{
 					updatePriority(cursor.PE);
 				}
-				return base.splitComponent(component, labels);
 			}
 
 			/// <summary>
@@ -1014,13 +1022,7 @@ namespace A
 				// Without a split, the neighbourhood scores subtracted in nextEdge are added back here.
 				if (addBackPending)
 				{
-					addBackPending = false;
-					owner.scoreCalculator.S(graph, component, distances, localScores);
-					addValues((JU) localEdges.DS(), (WBE) weights, (OBE) localScores);
-					for (YBE cursor = localEdges.DS(); cursor.O; cursor.G())
-					{
-						updatePriority(cursor.PE);
-					}
+					addBackScores(component);
 				}
 				base.updateComponent(component);
 			}
