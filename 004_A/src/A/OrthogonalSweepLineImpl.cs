@@ -927,12 +927,11 @@ namespace A
 			// starting at 0, leave a single gap [8,20].
 			if (sit2.CE == 0)
 			{
-				double upper = 0;
 				for (; oit.O; oit.G())
 				{
 					ZFC obstacle = (ZFC) oit.SE;
 					double lower = obstacle.P();
-					upper = obstacle.K();
+					double upper = obstacle.K();
 					if (lower <= covered)
 					{
 						if (upper > covered)
