@@ -140,14 +140,10 @@ namespace A
 				{
 					int sourceCluster = clusters.P(edges[i].Z);
 					int targetCluster = clusters.P(edges[i].R);
-					matrix[sourceCluster][targetCluster] = matrix[sourceCluster][targetCluster] + 1.0;
-					matrix[targetCluster][sourceCluster] = matrix[targetCluster][sourceCluster] + 1.0;
-				}
-				for (int i = clusterCount - 1; i >= 0; i--)
-				{
-					// Both loops add an intra-cluster edge to the diagonal twice, so it is halved
-					// here.
-					matrix[i][i] = matrix[i][i] / 2.0;
+					// An undirected edge adds a half in each direction: an intra-cluster edge counts
+					// once on the diagonal, a cross-cluster edge a half to each of its two clusters.
+					matrix[sourceCluster][targetCluster] = matrix[sourceCluster][targetCluster] + 0.5;
+					matrix[targetCluster][sourceCluster] = matrix[targetCluster][sourceCluster] + 0.5;
 				}
 			}
 			double within = 0.0;
@@ -159,8 +155,8 @@ namespace A
 				double columnSum = 0.0;
 				for (int j = clusterCount - 1; j >= 0; j--)
 				{
-					rowSum += (directed || i == j) ? matrix[i][j] : matrix[i][j] / 2.0;
-					columnSum += (directed || i == j) ? matrix[j][i] : matrix[j][i] / 2.0;
+					rowSum += matrix[i][j];
+					columnSum += matrix[j][i];
 				}
 				expected += rowSum * columnSum;
 			}
