@@ -992,8 +992,6 @@ namespace A
                     {
                         improved = false;
                     }
-                    // bestcrossings keeps the best count. A worse count ends the loop and the
-                    // restore puts back the stored positions.
                 }
                 RestorePositions(best);
                 ApplyPositions();
