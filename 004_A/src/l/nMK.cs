@@ -133,9 +133,8 @@ namespace l
 		}
 
 		/// <summary>
-		/// Called when parts are merged back into one edge, so at least two parts are required. Any
-		/// first in or first out that referenced the outer parts is redirected to the merged edge
-		/// or its reverse.
+		/// Called when parts are merged back into one edge. Any first in or first out that
+		/// referenced the outer parts is redirected to the merged edge or its reverse.
 		/// </summary>
 		public void sM(Dp[] parts, Dp edge)
 		{
