@@ -107,8 +107,8 @@ namespace p
 		private Wc FindClosestNode(GQ point, WO graph, Wc[] nodes, WQ assigned, double centerX, double centerY)
 		{
 			Wc result = null;
-			// Starts at double.MaxValue, so any finite cost wins and the first node is never
-			// skipped.
+			// Starts at double.MaxValue, so any finite cost wins and the first unassigned node
+			// is never skipped.
 			double num = 1.7976931348623157E+308;
 			int i = 0;
 			while (i < nodes.Length)
