@@ -110,10 +110,10 @@ namespace b {
     }
     
     /// <summary>
-    /// The argument is ignored: R becomes true whatever value is passed.
+    /// R takes the value that is passed.
     /// </summary>
     public void b(bool value) {
-      this.R = true;
+      this.R = value;
     }
     
     public Yqk i() {
