@@ -724,9 +724,10 @@ namespace com.zaldania.algorithms
 				CheckModCounts();
 				int start = fromIndex + offset;
 				int stop = toIndex + offset;
-				// A from index at or beyond the view's end throws. The to index is not checked
-				// against the view, so stop may reach past end in the backing list.
-				if (start >= end)
+				// A from index beyond the view's end throws, as does one at the end unless the range
+				// is empty. The to index is not checked against the view, so stop may reach past end
+				// in the backing list.
+				if (start > end || (start == end && start != stop))
 				{
 					throw new System.IndexOutOfRangeException("Index value out of range: " + fromIndex);
 				}
