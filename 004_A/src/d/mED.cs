@@ -293,7 +293,7 @@ namespace d
 				current = list.head;
 			}
 
-			public bool HasNext
+			public bool F
 			{
 				get
 				{
