@@ -194,7 +194,7 @@ namespace d
 				x = list.R;
 			}
 
-			public bool HasNext
+			public bool F
 			{
 				get
 				{
