@@ -245,6 +245,9 @@ base.w(new YSd(this));
 						this.z(v1, norm);
 						this.q(v1, norm);
 					}
+					else {
+						norm.X=norm.e=norm.w=0;
+					}
 					if (this.bxq) {
 						this.B(v1, norm);
 						this.A(v1, norm);
