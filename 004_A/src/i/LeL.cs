@@ -265,7 +265,7 @@ namespace i
 				current = owner.head;
 			}
 
-			public bool HasNext
+			public bool l
 			{
 				get
 				{
