@@ -171,6 +171,14 @@ namespace i
 				}
 			}
 
+			public bool l
+			{
+				get
+				{
+					return HasNext;
+				}
+			}
+
 			public object u()
 			{
 				current = current.D;
