@@ -721,11 +721,11 @@ namespace i {
                     if (miny < myActual.f) {
                         myActual.f = miny;
                     }
-                    if (maxy > myActual.cb + myActual.cd) {
-                        myActual.cd = maxy - myActual.cb;
+                    if (maxx > myActual.cb + myActual.cd) {
+                        myActual.cd = maxx - myActual.cb;
                     }
-                    if (maxx > myActual.f + myActual.x) {
-                        myActual.x = maxx - myActual.f;
+                    if (maxy > myActual.f + myActual.x) {
+                        myActual.x = maxy - myActual.f;
                     }
                 }
                 return myActual;
