@@ -85,6 +85,7 @@ namespace l{
 		    else {
 		        Be(w, true);
 		    }
+			GetEdgeData(w).J=false;
 	 		GetEdgeData(w).M=yi;
  		}
 
@@ -239,6 +240,8 @@ namespace l{
     		else {
 				GetEdgeData(a).J=true;
 			}
+			GetEdgeData(a).B=false;
+			GetEdgeData(a).X=false;
 			GetEdgeData(a).M=b;
 		}
 
@@ -264,6 +267,7 @@ namespace l{
     		else {
 				GetEdgeData(a).B=true;
 			}
+			GetEdgeData(a).J=false;
 			GetEdgeData(a).M=b;
 		}
 
