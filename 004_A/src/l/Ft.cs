@@ -176,7 +176,8 @@ namespace l
 			bool flag = false;
 			if (c is Ft)
 			{
-				for (FJ fj = ((Ft)c).f; fj != null; fj = fj.J())
+				int n = ((Ft)c).bp;
+				for (FJ fj = ((Ft)c).f; n > 0; fj = fj.J(), --n)
 				{
 					if (this.Add(fj.M))
 						flag = true;
@@ -718,8 +719,8 @@ namespace l
 		/// </summary>
 		public virtual bool x(int i, un c)
 		{
-			FJ at = this.r(i);
-			if (at.f == null)
+			FJ at = (i == 0 && bp == 0) ? null : this.r(i);
+			if (at == null || at.f == null)
 			{
 				up ValIter = c.x();
 				while (ValIter.J)
@@ -800,6 +801,8 @@ namespace l
 		{
 			if (i == bp)
 			{
+				if (bp == 0)
+					return new Ft.Tr(this, 0, null);
 				Ol iterator = new Ft.Tr(this, i - 1, this.br);
 				iterator.M();
 				return iterator;
@@ -1083,6 +1086,8 @@ namespace l
 				// If the removed node sat just before the cursor, the index shifts down by one.
 				if (this.N.f == this.v)
 					--this.bw;
+				else if (this.N == this.v)
+					this.v = this.N.f;
 				this.f.u(this.N);
 				this.N = null;
 				this.w = this.f.bt;
@@ -1102,6 +1107,7 @@ namespace l
 					this.v = this.f.br;
 					if (this.v == null)
 						throw new System.InvalidOperationException();
+					this.N = this.v;
 					--this.bw;
 					return this.v.x;
 				}
