@@ -124,6 +124,12 @@ namespace l
 					return owner.mapper.TU(item);
 				}
 			}
+
+			bool ng.r { get { return Ok; } }
+
+			int ng.V { get { return Size; } }
+
+			object ng.t { get { return Current; } }
 		}
 	}
 }
