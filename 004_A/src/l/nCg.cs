@@ -379,6 +379,7 @@ namespace l
 			graph.nr(edgeWeights);
 			((nfV)source).a(faceNodes);
 			((nfV)source).a(faceMinLayers);
+			((nfV)source).a(faceDummies);
 			graph.nr(edgeOrigins);
 			base.iD();
 		}
