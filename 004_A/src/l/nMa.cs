@@ -122,6 +122,10 @@ namespace l
 		      if (node == edge.A)
 		      {
 		        available = residual[index];
+		        if (edgeGroups[index].Y - edgeGroups[index].R < available)
+		        {
+		          available = edgeGroups[index].Y - edgeGroups[index].R;
+		        }
 		        node = edge.d;
 		      }
 		      else
@@ -216,7 +220,7 @@ namespace l
 		      }
 		      // A group whose counter R has reached its limit Y blocks every one of its edges,
 		      // even those that still have residual capacity.
-		      if (edgeGroups[edgeIndex].R == edgeGroups[edgeIndex].Y)
+		      if (edgeGroups[edgeIndex].R >= edgeGroups[edgeIndex].Y)
 		      {
 		        continue;
 		      }
