@@ -158,7 +158,7 @@ namespace l {
 					}
 					eit.e();
 				}
-				cc.B(node,(object)iPos);
+				cc.B(root,(object)iPos);
 			}
 			if(node.H>iPos/2) {
 				return true;
