@@ -74,7 +74,7 @@ namespace l {
 			if(map==null) {
 				return true;
 			}
-			return map.l(node)==cme;
+			return map.l(node)!=g;
 		}
 		internal virtual void Y(DH node) {
 			if(L(node)) {
