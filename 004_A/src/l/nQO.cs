@@ -261,8 +261,8 @@ namespace l {
 			}
 			/// <summary>
 			/// Orders children by grid index first, then by the transformed center X coordinate
-			/// within a row. It never returns 0 for children in the same row, so ties are treated
-			/// as greater.
+			/// within a row. Children in the same row with equal center X coordinates compare as
+			/// equal.
 			/// </summary>
 			public int Compare(object a,object b) {
 				DH node1=((Dp)a).A;
@@ -288,7 +288,10 @@ namespace l {
 				if(center1.bc<center2.bc) {
 					return -1;
 				}
-				return 1;
+				if(center1.bc>center2.bc) {
+					return 1;
+				}
+				return 0;
 			}
 		}
 		/// <summary>
