@@ -282,7 +282,7 @@ namespace l
 		/// <returns>The negative opposite of this number.</returns>
 		public nfC sR()
 		{
-			if (!q)
+			if (!q || bug == long.MinValue)
 			{
 				return new nfH(Y().x());
 			}
