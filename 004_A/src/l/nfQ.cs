@@ -110,11 +110,12 @@ namespace l
 		/// <returns>The hash code</returns>
 		public override int GetHashCode()
 		{
-			// The hash uses the raw numerators and denominator, so equal vectors with different
-			// scale can hash differently.
-			int hc = UV.n<object>(numeratorX, 'Ε', 908);
-			hc = 31 * hc + UV.n<object>(numeratorY, 'Ƙ', 385);
-			hc = 31 * hc + denominator.GetHashCode();
+			// The hash uses only the signs of the numerators, which do not depend on scale,
+			// so equal vectors with different scale hash the same.
+			if (denominator.sl() == 0)
+				return 0;
+			int hc = numeratorX.sl();
+			hc = 31 * hc + numeratorY.sl();
 			return hc;
 		}
 
