@@ -814,8 +814,11 @@ namespace M
 		    for (rt cursor = a.g(); cursor.R;)
 		    {
 		        object o = cursor.o();
-		        this.Remove(o);
-		        modified = true;
+		        if (this.Contains(o))
+		        {
+		            this.Remove(o);
+		            modified = true;
+		        }
 		    }
 			return modified;
 		}
