@@ -74,6 +74,14 @@ internal sealed class eOC
             }
         }
 
+        public bool s
+        {
+            get
+            {
+                return this.HasNext;
+            }
+        }
+
         public object y()
         {
             eOa last;
