@@ -394,6 +394,10 @@ public partial class eBv : emm {
         }
 
         public void du() {
+            if (layerMap != null) {
+                this.graph.ra(layerMap);
+                this.graph.rI(eBv.J);
+            }
         }
         #endregion
         #region setter/getter
@@ -554,13 +558,13 @@ public class eBO : emm {
             ex p2 = new ex(gE.wy(n2), gE.ww(n2));
             p1 = emm.m(owner.ccr, p1);
             p2 = emm.m(owner.ccr, p2);
-            // The result is never 0, so equal positions compare as greater either way, including
-            // when a node is compared with itself.
+            // Equal positions compare as 0, including when a node is compared with itself.
             if (p1.y < p2.y) {
                 return -1;
-            } else {
+            } else if (p1.y > p2.y) {
                 return 1;
             }
+            return 0;
         }
     }
     private sealed class ZeroOrderMap : Tp {
