@@ -147,11 +147,11 @@ namespace m
                     // Adds the fraction of all edges that lie inside this cluster.
                     result += counts[0][cluster] / (edges.Length);
 
-                    double sum = counts[0][cluster] + counts[1][cluster];
+                    double sum = 2 * counts[0][cluster] + counts[1][cluster];
                     // Subtracts the squared share of edge endpoints in this cluster. counts[0] is
-                    // doubled implicitly: an intra edge adds two endpoints but is counted once, so
-                    // the sum is endpoints minus intra edges. With 10 edges, 3 intra and 2
-                    // crossing gives (5/20)^2 = 0.0625.
+                    // doubled: an intra edge adds two endpoints but is counted once, so the sum
+                    // is the endpoint count. With 10 edges, 3 intra and 2 crossing gives
+                    // (8/20)^2 = 0.16.
                     result -= sum * sum / (4 * edges.Length * (double)(edges.Length));
                 }
 
