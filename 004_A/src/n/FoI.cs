@@ -50,7 +50,7 @@ namespace n {
                     this.placementArea = FoI.i(area, d, false);
                 }
                 else if (widthFits) {
-                    Fs area = new Fs((this.cid.k + halfWidth), (this.cid.S + this.cid.Y), (this.cid.R - c.R), 0);
+                    Fs area = new Fs((this.cid.k + halfWidth), (this.cid.S + (this.cid.Y / 2)), (this.cid.R - c.R), 0);
                     this.placementArea = FoI.i(area, d, false);
                 }
                 else if (heightFits) {
