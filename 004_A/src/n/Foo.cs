@@ -98,8 +98,8 @@ namespace n {
             if (h.H(c.u())) {
                 IL neighbors = new IL(b);
                 BI node = c.u();
-                Bv upperEdges = neighbors.yU(node);
-                Bv lowerEdges = neighbors.yb(node);
+                Bv upperEdges = (neighbors.yU(node) ?? new Bv());
+                Bv lowerEdges = (neighbors.yb(node) ?? new Bv());
                 // With no edges on either side, the node's own edge lists are used in their place.
                 if ((((upperEdges == null) || (upperEdges.D == 0)) 
                             && ((lowerEdges == null) || (lowerEdges.D == 0)))) {
@@ -152,7 +152,7 @@ namespace n {
                 }
                 // The band spans three diagram widths starting one width to the left, so it covers
                 // the diagram with room on both sides.
-                return new Foo.dBF((left - (right - left)), center, ((right - left) * 3), newHeight, new Ft(f.v, center));
+                return new Foo.dBF((left - (right - left)), (center - (newHeight / 2)), ((right - left) * 3), newHeight, new Ft(f.v, center));
             }
             // Offsets of each layer node from the layer top, so candidates refer to the layer top
             // and not to a single node.
