@@ -172,9 +172,11 @@ namespace n
 			while (it.c)
 			{
 				if (it.d() == o)
-					break;
+				{
+					it.c();
+					return;
+				}
 			}
-			it.c();
 		}
 
 		
