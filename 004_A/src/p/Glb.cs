@@ -110,7 +110,7 @@ internal sealed class Glb : GdR {
   }
 
   /// <summary>
-  /// The reverse of path[1] is the edge that starts at the far node, which is why it is used as the
+  /// The reverse of the last path edge is the edge that starts at the far node, which is why it is used as the
   /// second anchor.
   /// </summary>
   public void ir(GZ[] path, GZ e) {
@@ -118,7 +118,7 @@ internal sealed class Glb : GdR {
     GZ reverseEdge = planarInfo.x(e);
 
     GZ from = path[0];
-    GZ to = planarInfo.x(path[1]);
+    GZ to = planarInfo.x(path[path.Length-1]);
 
     if (E(from.X) == from) {
       F(from.X, e);
