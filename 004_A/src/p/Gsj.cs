@@ -302,13 +302,15 @@ for(;cursor.d;){
 GsR shape=(GsR)cursor.m();
 double minX=shape.I();
 if (minX<bounds.co) {
+if (bounds.co!=double.MaxValue) {bounds.x+=bounds.co-minX;}
 bounds.co=minX;}
 double minY=shape.x();
 if (minY<bounds.cp) {
+if (bounds.cp!=double.MaxValue) {bounds.cq+=bounds.cp-minY;}
 bounds.cp=minY;}
 double maxY=shape.Q();
 // The height is grown against the current top. If a later shape lowers the top, a height already
-// stored is not made larger.
+// stored is made larger by the same amount.
 if (maxY>(bounds.cp + bounds.cq)) {bounds.cq=maxY-bounds.cp;}
 double maxX=shape.k();
 if (maxX>(bounds.co + bounds.x)) {bounds.x=maxX-bounds.co;}}
