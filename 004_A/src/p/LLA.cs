@@ -347,7 +347,7 @@ namespace p
 		
 		
 		/// <summary>
-		/// Removes the node holding key if one is found; the count drops even when nothing was
+		/// Removes the node holding key if one is found; the count drops only when a node was
 		/// found.
 		/// </summary>
 		public override void  ft(object key)
@@ -356,8 +356,10 @@ namespace p
 			
 			t = fy(key);
 			if (t != null)
+			{
 				Lg(t);
-			bwg--;
+				bwg--;
+			}
 		}
 		
 		// Foundations of Data Structures, by Ellis Horowitz and Sartaj Sahni
