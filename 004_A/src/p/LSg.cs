@@ -135,10 +135,10 @@ namespace p
         double y = 0.0;
         Lc nodeInfoMap = b.nh(yZ.x);
         nj nodeInfo = nS.EK(nodeInfoMap.n(node));
-        // With edges on both sides the guide sits at half the free gap; with one side it sits a
+        // With edges on both sides the guide sits at the middle of the free gap; with one side it sits a
         // node half-height plus distance past that side.
         if (f && g)
-          y = (ey - ex) / 2.0;
+          y = ex + (ey - ex) / 2.0;
         else if (f)
           y = ex + t.n / 2.0 + this.distance + nodeInfo.W;
         else if (g)
