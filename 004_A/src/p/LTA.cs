@@ -86,7 +86,7 @@ namespace p
 				for(int cluster = 0; cluster < clusterCount; cluster++)
 				{
 					result += counts[0][cluster] / edges.Length;
-					double sum = (counts[0][cluster] + counts[1][cluster]);
+					double sum = (2.0d * counts[0][cluster] + counts[1][cluster]);
 					result -= sum * sum / (4.0d * edges.Length * edges.Length);
 				}
 				return result;
