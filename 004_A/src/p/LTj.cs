@@ -98,7 +98,7 @@ namespace p
 					{
 						LZ edge = edgeCursor.X;
 						nD neighbor = edge.nL(current);
-						if(!wO(neighbor))
+						if(!wO(neighbor) || infos[neighbor.Q] == null)
 						{
 							continue;
 						}
