@@ -108,6 +108,8 @@ internal sealed class LyL : LLx {
 				}
 				if ((object)owner != (object)hierarchy.b) {
 					((nx)innerTemplateMap.n(owner)).Add(replacementMap.n(v));
+				} else if ((object)hierarchy.l(v) != (object)hierarchy.b) {
+					topLevelReplacements.Add(replacementMap.n(v));
 				}
 			}
 			//every node gets the templates of its nearest fixed group
