@@ -436,7 +436,7 @@ namespace b
 
 			// With a gap of at least one layer between the lowest predecessor layer and the
 			// highest successor layer, every layer in that gap is a candidate. When there are only
-			// successors, the last candidate is dropped by O().
+			// successors, the last candidate is dropped by O(), unless it is the only one.
 			if (upperLayer < lowerLayer - 1)
 			{
 				if (predecessorCount != 0 || successorCount != 0)
@@ -446,7 +446,7 @@ namespace b
 						double position = RO.Q((IConvertible)layerPositions.f(layer));
 						lines.Add(new YE(new Yb(left, position), new Yb(right, position)));
 					}
-					if (predecessorCount == 0)
+					if (predecessorCount == 0 && lowerLayer - upperLayer > 2)
 					{
 						lines.O();
 					}
