@@ -288,7 +288,7 @@ namespace W {
                         Kr levelLine = new Kr(new Ki(left, levelPosition), new Ki(right, levelPosition));
                         lines.Add(levelLine);
                     }
-                    if (predecessorCount == 0) {
+                    if (predecessorCount == 0 && minSuccessorLevel - maxPredecessorLevel > 2) {
                         lines.D();
                     }
                 }
