@@ -357,7 +357,7 @@ namespace S
                     list.Add(heightInterval);
                 }
 
-                if (predecessorCount == 0)
+                if (predecessorCount == 0 && firstSuccessorRow - lastPredecessorRow > 2)
                 {
                     list.L();
                 }
