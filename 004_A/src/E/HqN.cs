@@ -363,8 +363,9 @@ namespace E
                     Hv line = new Hv(new Ha(left, position), new Ha(right, position));
                     lines.Add(line);
                 }
-                // Without predecessors, lines.q() is applied to the list of gap lines.
-                if ((predecessorCount == 0))
+                // Without predecessors, lines.q() is applied to the list of gap lines, unless it holds
+                // only one.
+                if ((predecessorCount == 0) && (minLayer - maxLayer > 2))
                 {
                     lines.q();
                 }
