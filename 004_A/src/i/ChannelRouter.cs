@@ -364,7 +364,7 @@ namespace i
                         lines.Add(line);
                     }
 
-                    if (predecessorCount == 0)
+                    if (predecessorCount == 0 && lowestAfter - highestBefore > 2)
                     {
                         lines.o();
                     }
