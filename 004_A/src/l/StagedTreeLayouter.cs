@@ -94,8 +94,7 @@ namespace l
 
 		public void SetForced(bool value)
 		{
-			// The passed value is ignored: calling this always sets forced to true.
-			this.forced = true;
+			this.forced = value;
 		}
 
 		public Fgc GetPrimaryStage()
