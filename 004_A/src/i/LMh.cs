@@ -236,7 +236,7 @@ namespace i
 		}
 
 		/// <summary>
-		/// Takes the inner list of the source node when the target's tree node is the parent of the
+		/// Takes the inner list of the target node (c) when the target's tree node is the parent of the
 		/// source's tree node, otherwise the outer list, then returns the entry after the mirror in
 		/// that list.
 		/// </summary>
