@@ -16,7 +16,7 @@ namespace i {
 		private LNM localForce;
 
 		/// <summary>
-		/// Creates a new instance of <tt>LOI</tt> that does not randomize the order.
+		/// Creates a new instance of <tt>LOI</tt> without heat ordering, so the order is shuffled at random.
 		/// </summary>
 		internal LOI() : this(false) {
 		} 
