@@ -418,6 +418,10 @@ namespace K
 								k(node, force);
 								W(node, force);
 							}
+							else
+							{
+								force.t = force.W = force.U = 0.0;
+							}
 							if (chu)
 							{
 								P(node, force);
