@@ -110,7 +110,7 @@ namespace i {
         public LxQ(NL a) {
             Q = a;
             Q.Pk();
-            // J only follows Q.D in the constructor, Ph and PP.
+            // J follows Q.D after every cursor move.
             J = Q.D;
         }
 
