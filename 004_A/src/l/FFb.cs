@@ -511,6 +511,7 @@ namespace l
         {
             this.bxr = new uu();
             this.bxs = new uu();
+            this.byi = Yv.w();
             Fs partialNodes = graph.xB(bxo);
             uY nodes = graph.OF();
             while (nodes.l)
