@@ -282,6 +282,7 @@ void ud(Xa graph){
   bxd = new Ht();
   
   a = new Ht();
+  bxv = XO.i();
   
   HV partialNodes=graph.Nc(U);
   HN nodes=graph.Hg();
