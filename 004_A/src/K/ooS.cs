@@ -463,6 +463,7 @@ namespace K
         {
             cay = new YJ();
             caz = new YJ();
+            cbp = Ek.u();
             Yk partialNodes = b.py(c);
             for (Yg nodes = b.wo(); nodes.D; nodes.h())
             {
