@@ -111,8 +111,8 @@ namespace   l
    }
 
    /// <summary>
-   /// Reads the cursor in pairs. Tz consumes two edges per call, so the edge count is expected to
-   /// be even.
+   /// Reads the cursor in pairs: Tz gives the current edge and its cyclic successor, then steps
+   /// back, so the position is unchanged.
    /// </summary>
    internal sealed class nHO : nOB
    {
@@ -137,8 +137,8 @@ namespace   l
         {
             throw new Exception("Cursor is not valid");
         }
-        // nH() and ne() advance the cursor between reads. valid is not refreshed here, so Ok may
-        // be stale after Tz.
+        // nH() steps to the cyclic successor and ne() steps back, so the position and valid are
+        // unchanged after Tz.
         pair[0] = cursor.T;
         cursor.nH();
          pair[1] = cursor.T;
@@ -178,7 +178,8 @@ namespace   l
       }
 
       /// <summary>
-      /// Each read through Current consumes two edges from the cursor.
+      /// Each read through Current gives the current edge and its cyclic successor; the cursor
+      /// does not move.
       /// </summary>
       public object Current
       {
