@@ -110,7 +110,7 @@ namespace S
 			{
 				return true;
 			}
-			return subtreePolicy.u(node) == N;
+			return subtreePolicy.u(node) != r;
 		}
 
 		public override bool eA(KX graph)
