@@ -122,8 +122,8 @@ namespace k
 		}
 
 		/// <summary>
-		/// With no provider at all, every node counts as horizontal. A node whose provider value is
-		/// neither constant gets no extent.
+		/// With no provider at all, every node counts as horizontal, and so does every node whose
+		/// provider value is not VERTICAL.
 		/// </summary>
 		protected virtual bool L(Hg node)
 		{
@@ -132,7 +132,7 @@ namespace k
 			{
 				return true;
 			}
-			return provider.F(node) == (object) ctK.S;
+			return provider.F(node) != (object) ctK.cxu;
 		}
 
 		internal virtual void n(Hg node)
