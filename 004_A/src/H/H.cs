@@ -68,7 +68,7 @@ namespace H
 		protected virtual bool U(Ya a)
 		{
 			YM orientationMap = this.bvb.PF(CGj.L);
-			return orientationMap == null || orientationMap.D(a) == CGj.P;
+			return orientationMap == null || orientationMap.D(a) != CGj.buy;
 		}
 		internal virtual void V(Ya a)
 		{
