@@ -761,12 +761,11 @@ public class eBm : RJ {
         return orientations != null && orientations.U(v) == eBm.B;
     }
     /// <summary>
-    /// A node that the map marks with neither value is neither vertical nor horizontal, so Measure
-    /// and Place skip it and its subtree.
+    /// Every node that the map does not mark B counts as horizontal, as with no map at all.
     /// </summary>
     protected virtual bool ww(WC v) {
         WH orientations = this.K.Pt(eBm.u);
-        return orientations == null || orientations.U(v) == eBm.cfq;
+        return orientations == null || orientations.U(v) != eBm.B;
     }
     internal virtual void PlaceSubtree(WC v) {
         if (wy(v)) {
