@@ -226,7 +226,7 @@ namespace A
 		{
 			// Reduces by the gcd. A zero denominator together with a zero numerator would divide
 			// by zero.
-			long d = S(fraction[0], fraction[1]);
+			long d = Math.Abs(S(fraction[0], fraction[1]));
 			fraction[0] = fraction[0] / d;
 			fraction[1] = fraction[1] / d;
 			return fraction;
