@@ -387,6 +387,7 @@ namespace S
 			graph.DQ(edgeValues);
 			((DLq) original).a(faceVectors);
 			((DLq) original).a(faceLevels);
+			((DLq) original).a(faceNodes);
 			graph.DQ(edgeOrigins);
 			base.eO();
 		}
