@@ -378,6 +378,7 @@ namespace Algorithm.Layout.Tree.Radial
 			dual.DisposeEdgeMap(costs);
 			((IFaceMapFactory)embedding).DisposeFaceMap(faceColumns);
 			((IFaceMapFactory)embedding).DisposeFaceMap(faceLayers);
+			((IFaceMapFactory)embedding).DisposeFaceMap(faceNodes);
 			dual.DisposeEdgeMap(originalEdges);
 			base.Dispose();
 		}
