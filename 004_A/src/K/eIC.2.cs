@@ -721,6 +721,7 @@ namespace K {
             graph.UA(edgeCosts);
             original.a(faceVectors);
             original.a(faceValues);
+            original.a(faceNodes);
             graph.UA(edgeOrigins);
             base.MS();
         }
