@@ -664,6 +664,7 @@ namespace A
 			routingGraph.SC(edgeCosts);
 			((EYS)router).S(faceNodeLists);
 			((EYS)router).S(faceLayers);
+			((EYS)router).S(faceNodeMap);
 			routingGraph.SC(originalEdges);
 			routingGraph.EC(nodeLabels);
 			base.LE();
