@@ -333,6 +333,7 @@ namespace W
 			helperGraph.Of(edgeCosts);
 			((KcX)this.inner).a(faceChains);
 			((KcX)this.inner).a(faceMinLayers);
+			((KcX)this.inner).a(faceNodes);
 			helperGraph.Of(originalEdges);
 			base.YH();
 		}
