@@ -403,6 +403,7 @@ internal class OuterFaceGraph : PlanarEmbedding2
 		graph.DisposeEdgeMap(edgeWeights);
 		embedding.ReleaseTraversalState(faceNodeLists);
 		embedding.ReleaseTraversalState(faceLevels);
+		embedding.ReleaseTraversalState(faceNodes);
 		graph.DisposeEdgeMap(edgeOrigins);
 		graph.DisposeNodeMap(nodeLabels);
 		base.RemoveFlaggedEdges();
