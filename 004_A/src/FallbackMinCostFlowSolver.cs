@@ -136,11 +136,15 @@ internal class FallbackMinCostFlowSolver : IEdgeLayoutAlgorithm
 				int pathIndex = pathEdge.Index;
 				int available;
 				// Reaching a node through an edge's target means the edge is used forward, limited
-				// by its residual capacity. Otherwise the existing flow is cancelled, limited by
-				// that flow.
+				// by its residual capacity and by what its chain may still carry. Otherwise the
+				// existing flow is cancelled, limited by that flow.
 				if (node == pathEdge.Target)
 				{
 					available = residuals[pathIndex];
+					if (this.chainOfEdge[pathIndex].MaxFlow - this.chainOfEdge[pathIndex].Flow < available)
+					{
+						available = this.chainOfEdge[pathIndex].MaxFlow - this.chainOfEdge[pathIndex].Flow;
+					}
 					node = pathEdge.Source;
 				}
 				else
@@ -222,7 +226,7 @@ internal class FallbackMinCostFlowSolver : IEdgeLayoutAlgorithm
 			while (edge != null)
 			{
 				int outIndex = edge.Index;
-				if (residuals[outIndex] >= 1 && this.chainOfEdge[outIndex].Flow != this.chainOfEdge[outIndex].MaxFlow)
+				if (residuals[outIndex] >= 1 && this.chainOfEdge[outIndex].Flow < this.chainOfEdge[outIndex].MaxFlow)
 				{
 					Node target = edge.Target;
 					int targetIndex = target.Index;

@@ -279,5 +279,35 @@ namespace Algorithms.Tests
 			}
 			Assert.Equal(new[] { 2.0, 5.0 }, coordinates);
 		}
+
+		/// <summary>
+		/// All edges of a flow chain share its capacity. The fallback min-cost-flow solver limited
+		/// each push only by the edge's own residual, so a second edge of a chain that already
+		/// carried flow could take more than the chain had left.
+		/// </summary>
+		[Fact]
+		public void FallbackMinCostFlowKeepsChainFlowWithinCapacity()
+		{
+			var graph = new zaldaNia.Algorithms.Graph();
+			Node s = graph.CreateNode(), a = graph.CreateNode(), b = graph.CreateNode(), c = graph.CreateNode(), t = graph.CreateNode();
+			Edge sa = graph.CreateEdge(s, a), sb = graph.CreateEdge(s, b), at = graph.CreateEdge(a, t);
+			Edge bt = graph.CreateEdge(b, t), sc = graph.CreateEdge(s, c), ct = graph.CreateEdge(c, t);
+			IEdgeMap costs = graph.CreateEdgeMap();
+			costs.SetInt(sa, 1);
+			costs.SetInt(sb, 2);
+			costs.SetInt(sc, 3);
+			var shared = new FlowEdgeChain(sa, 5);
+			shared.AddEdge(sb);
+			var chains = new ObjectArrayList();
+			chains.Add(shared);
+			chains.Add(new FlowEdgeChain(at, 3));
+			chains.Add(new FlowEdgeChain(bt, 100));
+			chains.Add(new FlowEdgeChain(sc, 100));
+			chains.Add(new FlowEdgeChain(ct, 100));
+			IEdgeMap flows = graph.CreateEdgeMap();
+			new FallbackMinCostFlowSolver().ComputeEdgePath(graph, s, t, costs, flows, 8, chains, new ObjectArrayList(), graph.CreateEdgeMap(), graph.CreateEdgeMap());
+			Assert.Equal(5, flows.GetInt(sa) + flows.GetInt(sb));
+			Assert.Equal(8, flows.GetInt(at) + flows.GetInt(bt) + flows.GetInt(ct));
+		}
 	}
 }
