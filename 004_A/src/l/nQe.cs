@@ -31,7 +31,7 @@ namespace l {
 			hiddenEdges.n((Dy)otherEdges);
 			Di cursor=directedEdges.u();
 			while(cursor.r) {
-				// Edges in directedEdges are reversed before the core layout runs.
+				// The edges added to connect the graph are removed before the core layout runs.
 				graph.G(cursor.T);
 				cursor.e();
 			}
