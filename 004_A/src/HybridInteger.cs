@@ -170,7 +170,7 @@ internal class HybridInteger : IChainable {
     }
 
     public virtual IChainable Negate() {
-        if (!IsSmall) {
+        if (!IsSmall || SmallValue == long.MinValue) {
             return new HybridInteger(ToLarge().Negate());
         }
         return new HybridInteger(-SmallValue);

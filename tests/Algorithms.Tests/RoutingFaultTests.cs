@@ -309,5 +309,12 @@ namespace Algorithms.Tests
 			Assert.Equal(5, flows.GetInt(sa) + flows.GetInt(sb));
 			Assert.Equal(8, flows.GetInt(at) + flows.GetInt(bt) + flows.GetInt(ct));
 		}
+
+		[Fact]
+		public void NegatingTheSmallestLongGivesAPositiveHybridInteger()
+		{
+			var negated = (HybridInteger)new HybridInteger(long.MinValue).Negate();
+			Assert.Equal(1, negated.GetSign());
+		}
 	}
 }
