@@ -197,7 +197,7 @@ namespace S
 
 		public DLL wm()
 		{
-			if (!this.isSmall)
+			if (!this.isSmall || this.value == long.MinValue)
 			{
 				return new ExactInteger(this.ToLarge().Negate());
 			}
