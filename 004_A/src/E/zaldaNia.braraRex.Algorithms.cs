@@ -198,7 +198,7 @@ namespace E
 		
 		public AcY RC()
 		{
-			if (!W)
+			if (!W || U == long.MinValue)
 				return new Acj(Big().o());
 			else
 				return new Acj(- U);
