@@ -1162,7 +1162,7 @@ namespace k
 		/// </summary>
 		public cct SM()
 		{
-			if (!this.isLong)
+			if (!this.isLong || this.longValue == long.MinValue)
 			{
 				return new ExactInteger(this.ToBig().j());
 			}
