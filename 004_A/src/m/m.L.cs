@@ -1000,12 +1000,11 @@ namespace m
         }
         public eLp Ry()
         {
-            if (!L)
+            if (!L || M == long.MinValue)
             {
                 return new eLB(Big().s());
             }
 
-            // Negating long.MinValue overflows and wraps around.
             return new eLB(-M);
         }
         public int Jz(object other)
