@@ -123,7 +123,7 @@ namespace T {
             return !j ? h().M() : S;
         }
         public Yks LT() {
-            return !j ? new YkR(h().n()) : new YkR(-T);
+            return !j || T == long.MinValue ? new YkR(h().n()) : new YkR(-T);
         }
         public int Wq(object a) {
             YkR other = (YkR) a;
