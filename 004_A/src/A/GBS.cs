@@ -203,7 +203,7 @@ namespace A
 
 		public virtual OBS M()
 		{
-			if (isSmall)
+			if (isSmall && smallValue != long.MinValue)
 			{
 				return new GBS(-smallValue);
 			}
