@@ -581,15 +581,14 @@ namespace M {
 			return last.tB (null).V ();
 		}
 		/// <summary>
-		/// Returns the second element's edge; on an empty list this reaches the last sentinel,
-		/// whose edge is null.
+		/// Returns the second element's edge, or null when there is none.
 		/// </summary>
 		internal BMC tv () {
 			BMd element = first.tB (null);
 			if (element != null) {
 				element = element.tB (first);
 			}
-			return element.V ();
+			return element != null ? element.V () : null;
 		}
 		internal BMd te () {
 			BMd element = first.tB (null);
