@@ -143,14 +143,13 @@ namespace i
 		}
 
 		/// <summary>
-		/// This throws on an empty list, since the entry it reaches is the tail sentinel, whose
-		/// edge is null; the null check never applies.
+		/// Returns the second entry's edge, or null when there is none.
 		/// </summary>
 		internal LeN Hs()
 		{
 			LeB entry = head.y(null);
 			entry = ((entry != null) ? entry.y(head) : null);
-			return entry.w();
+			return (entry != null) ? entry.w() : null;
 		}
 
 		internal LeB Ho()
