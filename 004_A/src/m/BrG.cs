@@ -62,6 +62,7 @@ namespace M
          // Clears any stop request left from an earlier run before the run begins.
          this.a( false );
          runningTime = sleepTime = 0;
+         StartTimer();
          base.oE( graph );
       }
       public override void gr( rH graph )
@@ -246,6 +247,7 @@ namespace M
             StopTimer();
             base.oX();
             Throttle();
+            StartTimer();
             return;
          }
          iterationCount++;
