@@ -2223,7 +2223,7 @@ namespace m
             {
                 Hf f = (Hf)d;
                 f.X = 4d;
-                f.I = edgeRoutingStrategy == 4;
+                f.I = edgeRoutingStrategy == 4 || (edgeRoutingStrategy == 2 && f.I);
                 HN g = f.i;
                 g.M = 5d;
                 if (orientationRotated)
