@@ -2255,7 +2255,8 @@ namespace b
 		protected virtual void HS(Lj router)
 		{
 			// A router set through P is used exactly as given. Built-in orthogonal routers get J
-			// true only for strategy 4, which is the sole difference between strategies 0 and 4.
+			// true for strategy 4, which is the sole difference between strategies 0 and 4;
+			// strategy 2 keeps the J that RouteAutomatically chose.
 			if (customEdgeRouter)
 			{
 				return;
@@ -2264,7 +2265,7 @@ namespace b
 			{
 				Oz orthogonalRouter = (Oz) router;
 				orthogonalRouter.E = 4d;
-				orthogonalRouter.J = edgeRoutingStrategy == 4;
+				orthogonalRouter.J = edgeRoutingStrategy == 4 || (edgeRoutingStrategy == 2 && orthogonalRouter.J);
 				Oh settings = orthogonalRouter.L;
 				settings.q = 5d;
 				settings.E = orientationEnabled ? Uj.H : Uj.I;
