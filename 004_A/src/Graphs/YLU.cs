@@ -2441,7 +2441,7 @@ public partial class PartialLayouter : EG {
 
 			orthogonalRouter.Y = 4.0D;
 
-			orthogonalRouter.u = edgeStyle == OctilinearStyle;
+			orthogonalRouter.u = edgeStyle == OctilinearStyle || (edgeStyle == AutomaticStyle && orthogonalRouter.u);
 
 			sx routingSettings = orthogonalRouter.l;
 
