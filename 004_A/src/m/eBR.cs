@@ -34,8 +34,8 @@ namespace m
                }
             }
          }
-         // These edges are reversed before the tree pass, so the tree layout sees them with
-         // swapped direction.
+         // pO.m adds these edges only to connect the graph for the spanning tree; they are
+         // removed again before the tree pass.
          Ws selectedEdges = pO.m((zaldaNia.jalsaTro.Algorithms.Graph) graph);
          Ws treeEdges = TN.A(graph);
          Ws nonTreeEdges = new Ws(graph.VA());
