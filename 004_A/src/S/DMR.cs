@@ -121,7 +121,7 @@ namespace S
 				else
 					scaled = offset + dist - outerRadius;
 
-				point.c = center.J + ((dy > 0d) ? scaled : (-scaled));
+				point.c = center.J + ((dy > 0d) ? scaled : (-scaled)) / yFactor;
 			}
 		}
 
