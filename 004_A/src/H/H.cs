@@ -989,7 +989,7 @@ namespace H
 						shift = -scaledY;
 					}
 				}
-				yTarget.d = centerY + shift;
+				yTarget.d = centerY + shift / this.yScale;
 			}
 		}
 		public interface KEY
