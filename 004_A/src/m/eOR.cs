@@ -148,8 +148,8 @@ internal abstract class eOR
     }
 
     /// <summary>
-    /// Inserts edge next to neighbor, which must be at one end. At the head end it goes to the tail
-    /// if the ends differ or side is nonzero, and to the head otherwise.
+    /// Inserts edge next to neighbor, which must be at one end. At the head end it goes to the head
+    /// if the ends differ, else to the tail if side is nonzero and to the head otherwise.
     /// </summary>
     internal virtual void gz(eOs edge,eOs neighbor,int side)
     {
