@@ -197,8 +197,6 @@ namespace m
 				if (dy > halfInnerHeight)
 				{
 					result.e0((dy - halfInnerHeight) / margin);
-					// Returns before the y-axis clear is reached, so a y value left in the result
-					// from before is not reset here.
 					return result;
 				}
 				result.e0(0.0);
