@@ -112,8 +112,7 @@ namespace K
         }
 
         /// <summary>
-        /// Removes the first link holding the element. If it is absent, the iterator still removes
-        /// whatever it last returned.
+        /// Removes the first link holding the element. If it is absent, nothing is removed.
         /// </summary>
         internal void dy(NLY element) 
         {
@@ -122,10 +121,10 @@ namespace K
             {
                 if (iterator.x() == element)
                 {
-                    break;
+                    iterator.y();
+                    return;
                 }
             }
-            iterator.y();
         }
 
         internal NLb v()
