@@ -92,7 +92,7 @@ namespace H
 			PrependAll(other);
 		}
 		/// <summary>
-		/// Walks to the matching edge, then unlinks the element the iterator last returned.
+		/// Walks to the matching edge and unlinks it; an absent edge leaves the list unchanged.
 		/// </summary>
 		internal void Remove(EmbeddingEdge edge)
 		{
@@ -101,10 +101,10 @@ namespace H
 			{
 				if (iterator.v() == edge)
 				{
-					break;
+					iterator.O();
+					return;
 				}
 			}
-			iterator.O();
 		}
 		internal EdgeLink FirstLink()
 		{
