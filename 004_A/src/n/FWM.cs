@@ -71,7 +71,7 @@ namespace n
 			}
 			finally
 			{
-				this.Detach(a);
+				this.Detach(this.currentGraph);
 			}
 		}
 
