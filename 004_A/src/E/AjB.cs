@@ -63,7 +63,7 @@ namespace E
             }
             finally
             {
-                this.Detach(b);
+                this.Detach(this.graph);
             }
         }
 
