@@ -69,7 +69,7 @@ namespace K
             }
             finally
             {
-                this.Detach(graph);
+                this.Detach(this.graph);
             }
         }
         
