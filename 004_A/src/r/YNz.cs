@@ -70,7 +70,7 @@ namespace r
 			}
 			finally 
 			{
-				this.Detach(graph);
+				this.Detach(this.graph);
 			}
 		}
 
