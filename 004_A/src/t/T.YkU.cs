@@ -72,10 +72,10 @@ namespace T {
                     double[][] counts = YkU.w(edges, partition, partitionCount);
                     for (int i = 0; i < partitionCount; i++) {
                         // For each group this adds counts[0][i]/m and subtracts
-                        // ((counts[0][i]+counts[1][i])/(2m))^2. For example, with m=4 and counts 2
-                        // and 2: 0.5 - 16/64 = 0.25.
+                        // ((2*counts[0][i]+counts[1][i])/(2m))^2. For example, with m=4 and counts 2
+                        // and 2: 0.5 - 36/64 = -0.0625.
                         result += counts[0][i] / edges.Length;
-                        double val = counts[0][i] + counts[1][i];
+                        double val = 2 * counts[0][i] + counts[1][i];
                         result -= (val * val) / (4d * edges.Length * edges.Length);
                     }
                     return result;
