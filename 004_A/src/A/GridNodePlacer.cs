@@ -307,8 +307,9 @@ public class GridNodePlacer : NHC {
 				layoutGraph.IC(second);
 				RY firstLocation = NHC.SC(placer.Q, new RY(layoutGraph.XC(first), layoutGraph.BN(first)));
 				RY secondLocation = NHC.SC(placer.Q, new RY(layoutGraph.XC(second), layoutGraph.BN(second)));
-				// Never returns 0, even for equal positions, so the result is not symmetric for
-				// children that overlap.
+				// Equal positions compare as 0, including when a node is compared with itself.
+				if (firstLocation.S == secondLocation.S)
+					return 0;
 				return firstLocation.S < secondLocation.S ? -1 : 1;
 			}
 		}
