@@ -325,5 +325,18 @@ namespace Algorithms.Tests
 
 			Assert.Equal(father.Layout.GetCenter().Y, mother.Layout.GetCenter().Y, 6);
 		}
+
+		[Fact]
+		public void GridNodePlacerSketchOrderCallsChildrenAtOnePlaceEqual()
+		{
+			// two children of one root, both at the origin and in the same row
+			var graph = new DefaultLayoutGraph();
+			Node root = graph.CreateNode(), a = graph.CreateNode(), b = graph.CreateNode();
+			Edge ea = graph.CreateEdge(root, a), eb = graph.CreateEdge(root, b);
+			IComparer<object> order = new GridNodePlacer().CreateFromSketchComparer();
+
+			Assert.Equal(0, order.Compare(ea, ea));
+			Assert.Equal(0, order.Compare(ea, eb));
+		}
 	}
 }

@@ -720,8 +720,8 @@ namespace zaldaNia.Layout.Tree
 					YPoint center1 = RotatableNodePlacerBase.TranslatePoint(gridNodePlacer.matrix, new YPoint(g.GetX(s1), g.GetY(s1)));
 					YPoint center2 = RotatableNodePlacerBase.TranslatePoint(gridNodePlacer.matrix, new YPoint(g.GetX(s2), g.GetY(s2)));
 					// Children in the same row are ordered by their x coordinate after rotation;
-					// equal x never yields 0, so ties depend on argument order.
-					result = center1.X < center2.X?-1:1;
+					// equal x yields 0.
+					result = center1.X < center2.X?-1:(center1.X > center2.X?1:0);
 				}
 				else
 				{
