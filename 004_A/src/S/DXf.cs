@@ -177,7 +177,7 @@ namespace S
 
                 // The band spans three graph widths, from left - width. Example: left 0 and right
                 // 100 give x -100 and width 300.
-                return new DXf.NVK(left - (right - left), centerY, (right - left) * 3, connectorHeight, new DR(location.a_, centerY));
+                return new DXf.NVK(left - (right - left), centerY - connectorHeight / 2, (right - left) * 3, connectorHeight, new DR(location.a_, centerY));
             }
 
             // Records each node's offset from the group's top. Slot positions are measured against
