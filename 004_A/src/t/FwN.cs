@@ -105,7 +105,7 @@ namespace t {
 				else if (hasUpper) center = upper + newSize.N / 2d + spacing + insets.I;
 				else if (hasLower) center = lower - newSize.N / 2d - spacing - insets.gq;
 				
-				return new GLc(left - (right - left), center, (right - left) * 3d, newHeight, new FY(reference.b, center));
+				return new GLc(left - (right - left), center - newHeight / 2d, (right - left) * 3d, newHeight, new FY(reference.b, center));
 			}
 			var offsets = graph.ah();
 			for (var nodes = group.m(); nodes.V; nodes.l()) {
