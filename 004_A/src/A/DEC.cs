@@ -158,7 +158,7 @@ internal class DEC{
             helper.W();
             // The x range is three graph widths starting one width left of the bounds, which
             // matches the line built in S.
-            DEC.MEC slice=new DEC.MEC(left - (right - left),position,(right - left) * 3,newHeight,new RY(location.T,position));
+            DEC.MEC slice=new DEC.MEC(left - (right - left),position - newHeight / 2,(right - left) * 3,newHeight,new RY(location.T,position));
             return slice;
         } else{
             IEE offsets=graph.XS();
