@@ -134,7 +134,7 @@ internal class VerticalOffsetCalculator {
       else if (!hasDirectedInEdge && hasDirectedOutEdge)
         anchorY = upperBound - yDimension.Height / 2.0 - this.nodeSpacing - insets.bottom;
       double rectX = minX - (maxX - minX);
-      double rectY = anchorY;
+      double rectY = anchorY - newHeight / 2.0;
       double rectWidth = (maxX - minX) * 3.0;
       double rectHeight = newHeight;
       // Dispose the grouping support before returning, because it was built over this graph.

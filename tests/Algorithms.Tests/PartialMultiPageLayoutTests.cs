@@ -493,6 +493,33 @@ namespace Algorithms.Tests
 		}
 
 		/// <summary>
+		/// A new group between a directed predecessor (centre y 20) and successor (centre y 320)
+		/// gets the band 20..320 around their midpoint, so with node alignment it takes the row of
+		/// h (centre y 70), the nearest one in the band, and not the successor's row.
+		/// </summary>
+		[Fact]
+		public void PartialLayoutPlacesANewGroupInTheBandBetweenItsDirectedNeighbours()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 40, 40));
+			INode c = graph.CreateNode(new RectD(0, 300, 40, 40));
+			INode h = graph.CreateNode(new RectD(300, 50, 40, 40));
+			graph.CreateEdge(a, c);
+			INode group = graph.CreateGroupNode(null, new RectD(500, 500, 100, 100));
+			INode k = graph.CreateNode(group, new RectD(530, 530, 40, 40));
+
+			var data = new PartialLayoutData();
+			data.AffectedNodes.Items.Add(group);
+			data.AffectedNodes.Items.Add(k);
+			data.DirectedEdges.Items.Add(graph.CreateEdge(a, group));
+			data.DirectedEdges.Items.Add(graph.CreateEdge(group, c));
+			LayoutGraphAdapter.ApplyLayout(graph, new PartialLayout { LayoutOrientation = LayoutOrientation.TopToBottom, ConsiderNodeAlignment = true }, data);
+
+			Assert.Equal(h.Layout.GetCenter().Y, group.Layout.GetCenter().Y);
+			Assert.True(a.Layout.Y + a.Layout.Height < group.Layout.Y && group.Layout.Y + group.Layout.Height < c.Layout.Y, group.Layout.ToRectD().ToString());
+		}
+
+		/// <summary>
 		/// The partial layout's node placer marks the grid cells a sloped edge segment passes: from
 		/// (1, 0) to (31, 19.5) on 10 by 10 cells the segment enters row 1 while still in column 1.
 		/// </summary>
