@@ -244,7 +244,7 @@ namespace B
 				}
 				double areaX = left - (right - left);
 				double areaWidth = (right - left) * 3.0;
-				return new DjE.VTC(areaX, position, areaWidth, newHeight, new DV(origin.V, position));
+				return new DjE.VTC(areaX, position - newHeight / 2.0, areaWidth, newHeight, new DV(origin.V, position));
 			}
 
 			// Offsets are measured from the group top, so a value for one node becomes a top
