@@ -87,8 +87,8 @@ namespace W {
             if (rootMarks.C(subtree.P())) {
                 wT neighbours = new wT(graph);
                 sH root = subtree.P();
-                se above = neighbours.v(root);
-                se below = neighbours.h(root);
+                se above = neighbours.v(root) ?? new se();
+                se below = neighbours.h(root) ?? new se();
                 if ((above == null || above.W == 0) && (below == null || below.W == 0)) {
                     above.W((KB) root.Jl());
                     below.W((KB) root.JJ());
@@ -143,7 +143,7 @@ namespace W {
                 // The band spans three diagram widths, starting one width left of the bounds, so
                 // horizontal position is never constrained.
                 double rootAreaLeft = left - (right - left);
-                double rootAreaTop = center;
+                double rootAreaTop = center - newHeight / 2;
                 double rootAreaWidth = (right - left) * 3;
                 double rootAreaHeight = newHeight;
                 KMB.Obb rootArea = new KMB.Obb(rootAreaLeft, rootAreaTop, rootAreaWidth, rootAreaHeight, new Ki(location.w, center));
