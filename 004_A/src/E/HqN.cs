@@ -110,8 +110,8 @@ namespace E
             {
                 Wq edgeFinder = new Wq(graph);
                 SN groupNode = group.B();
-                SW inEdges = edgeFinder.tt(groupNode);
-                SW outEdges = edgeFinder.tn(groupNode);
+                SW inEdges = edgeFinder.tt(groupNode) ?? new SW();
+                SW outEdges = edgeFinder.tn(groupNode) ?? new SW();
                 // When the group node itself has no edges, those of the node handles returned by
                 // pK() and pu() are used in their place.
                 if (((inEdges == null) || (inEdges.i == 0)) 
@@ -177,7 +177,7 @@ namespace E
                 {
                     center = (lower - (newSize.H / 2) - this.distance - insets.X);
                 }
-                HqN.pKF labelBox = new HqN.pKF((minX - (maxX - minX)), center, ((maxX - minX) * 3), newHeight, new Ha(origin.m, center));
+                HqN.pKF labelBox = new HqN.pKF((minX - (maxX - minX)), (center - (newHeight / 2)), ((maxX - minX) * 3), newHeight, new Ha(origin.m, center));
                 return labelBox;
             }
             // Records each node's vertical offset from the group top, so that candidate positions
