@@ -156,6 +156,10 @@ namespace p
 
 		private void Attach(WO a)
 		{
+			if (this.graphListener != null)
+			{
+				((Graph)((Oc)this.graph).W).UU(this.graphListener);
+			}
 			this.graph = a;
 			this.graphListener = null;
 			this.stepHelper = null;
