@@ -62,7 +62,11 @@ namespace p
 
         private void U(aq graph)
         {
-            // The listener is cleared first, so o only removes a listener added in this call.
+            // A listener left by an earlier U is removed first, so o only removes one added in this call.
+            if (this.graphListener != null)
+            {
+                ((zaldaNia.jalsaTro.Algorithms.Graph)(object)((WA)this.currentGraph).x).RA(this.graphListener);
+            }
             this.currentGraph = graph;
             this.graphListener = null;
             this.stepper = null;
