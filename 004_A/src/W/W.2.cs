@@ -817,6 +817,10 @@ public class KeJ : Hc
 
   private void Prepare(sv graph)
   {
+    if (graphListener != null)
+    {
+      ((Graph) ((aB) currentGraph).a).z(graphListener);
+    }
     currentGraph = graph;
     graphListener = null;
     applier = null;
