@@ -69,6 +69,10 @@ namespace E
 
         private void Attach(hY b)
         {
+            if (this.graphListener != null)
+            {
+                ((zaldaNia.jalsaTro.Algorithms.Graph) ((st) this.graph).i).z((QG) this.graphListener);
+            }
             this.graph = b;
             this.graphListener = null;
             this.crossingOptimizer = null;
