@@ -229,8 +229,8 @@ namespace p
     }
 
     /// <summary>
-    /// Needs at least two characters; the second is searched from the index of the first, so a
-    /// first character missing from the pattern makes num1 -1 and the search starts at 0.
+    /// Needs at least two characters, both from the pattern; the second is searched from the index
+    /// of the first, so the offset is never negative.
     /// </summary>
     private bool B(int mode, string tag)
     {
