@@ -716,9 +716,11 @@ namespace i {
                     double maxx = cur.d();
                     double maxy = cur.xS();
                     if (minx < myActual.cb) {
+                        if (myActual.cb != double.MaxValue) {myActual.cd += myActual.cb - minx;}
                         myActual.cb = minx;
                     }
                     if (miny < myActual.f) {
+                        if (myActual.f != double.MaxValue) {myActual.x += myActual.f - miny;}
                         myActual.f = miny;
                     }
                     if (maxx > myActual.cb + myActual.cd) {
