@@ -67,6 +67,9 @@ namespace S
 		/// source is a Graph.
 		/// </summary>
 		private void Prepare(KX graph) {
+			if (graphListener != null) {
+				((zaldaNia.jalsaTro.Algorithms.Graph)((wC)currentGraph).E).Z((Me)graphListener);
+			}
 			currentGraph = graph;
 			graphListener = null;
 			stepper = null;
