@@ -64,6 +64,10 @@ namespace E
 
 		private void Prepare(Sk graph)
 		{
+			if (graphListener != null)
+			{
+				((zaldaNia.jalsaTro.Algorithms.Graph)((Xl)currentGraph).P).og(graphListener);
+			}
 			// Commit and sync calls only act while this is non-null, which is from Prepare until
 			// Cleanup.
 			currentGraph = graph;
