@@ -616,6 +616,10 @@ namespace k
         /// </summary>
         private void BeginLayout(Ty a)
         {
+            if (graphListener != null)
+            {
+                ((zaldaNia.jalsaTro.Algorithms.Graph) ((rl) graph).A).vU(graphListener);
+            }
             graph = a;
             graphListener = null;
             if (a is rl)
