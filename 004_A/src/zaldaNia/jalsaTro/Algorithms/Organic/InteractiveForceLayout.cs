@@ -64,6 +64,10 @@ namespace zaldaNia.jalsaTro.Algorithms.Organic
 
         private void Prepare(LayoutGraph graph)
         {
+            if (graphListener != null)
+            {
+                ((zaldaNia.jalsaTro.Algorithms.Graph) ((CopiedLayoutGraph) this.graph).OriginalGraph).RemoveGraphListener(graphListener);
+            }
             this.graph = graph;
             immediateCommit = null;
             smoothCommit = null;
