@@ -64,6 +64,10 @@ namespace t
         /// </summary>
         private void Prepare(rt graph)
         {
+            if (graphListener != null)
+            {
+                ((zaldaNia.jalsaTro.Algorithms.Graph)(object)((eN)currentGraph).J).sa(graphListener);
+            }
             currentGraph = graph;
             positionCommitter = null;
             smoothCommitter = null;
