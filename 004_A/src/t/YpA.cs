@@ -75,6 +75,10 @@ namespace T
 
         private void Prepare(vt b)
         {
+            if (this.graphListener != null)
+            {
+                ((zaldaNia.jalsaTro.Algorithms.Graph) ((Rw) this.currentGraph).t).s(this.graphListener);
+            }
             this.currentGraph = b;
             this.graphListener = null;
             this.commitHelper = null;
