@@ -47,6 +47,9 @@ namespace A {
       this.Cleanup(W);
     }
     private void Prepare(A.WEN graph) {
+      if (this.graphListener!=null) {
+        ((zaldaNia.jalsaTro.Algorithms.Graph)((AEN)this.currentGraph).MK).JS(this.graphListener);
+      }
       this.currentGraph=graph;
       this.graphListener=null;
       this.updater=null;
