@@ -47,6 +47,9 @@ namespace A {
         }
 
         private void Prepare(FZE graph) {
+            if (graphListener != null) {
+                ((Graph) ((CQE) currentGraph).VP).US(graphListener);
+            }
             this.currentGraph = graph;
             this.positionSynchronizer = null;
             this.positionMover = null;
