@@ -1250,12 +1250,14 @@ namespace p {
                 LZ first=null;
                 for(nL k=h.ss(); k.u; k.s()) {
                     // Starts at an edge with a positive angle; if the node has none, first stays
-                    // null and the cyclic walk below starts from null.
+                    // null and the node is skipped.
                     if(this.xE(k.X)>0) {
                         first=k.X;
                         break;
                     }
                 }
+                if(first==null)
+                    continue;
                 LZ m=first;
                 do {
                     m=this.embedding.fj(m);
