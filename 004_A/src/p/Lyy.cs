@@ -437,6 +437,8 @@ namespace p {
             input.e(edge);
           }
         }
+        fixedGroupIds = null;
+        edgeKinds = null;
         if (hiddenEdges == null) {
           return false;
         }
@@ -783,7 +785,7 @@ namespace p {
       Lc marked = graph.nh(cam);
       for (ng nodes = graph.gp(); ((LU) nodes).u; nodes.s()) {
         nD node = nodes.u;
-        if (!marked.L(node)) {
+        if (marked.L(node)) {
           continue;
         }
         for (ng neighbors = node.so(); ((LU) neighbors).u; neighbors.s()) {
@@ -803,9 +805,9 @@ namespace p {
             states.n(neighbor, queued);
             queue.c(neighbor);
           }
-          // Only marked neighbours and neighbours already averaged count toward the average; a
+          // Only unmarked neighbours and neighbours already averaged count toward the average; a
           // node with none keeps its position.
-          if (marked.L(neighbor) || states.n(neighbor) == done) {
+          if (!marked.L(neighbor) || states.n(neighbor) == done) {
             // The sums are truncated to int, so averaged positions lose their fractional part.
             sumX = (int) (sumX + nodeInfos[neighbor.Q].X);
             sumY = (int) (sumY + nodeInfos[neighbor.Q].Y);
