@@ -575,6 +575,7 @@ namespace p {
         private nT insetsMap;
         private nT borderInfoMap;
         private LkP insetsListener;
+        private LkP borderInfoListener;
 
         public NodeSplitter(LDP data, nk edges) {
             this.data = data;
@@ -627,7 +628,8 @@ namespace p {
                 insetsListener = new InsetsListener(insetsMap);
                 this.edgeSplitter.b(insetsListener);
             }
-            this.edgeSplitter.b(new BorderInfoListener(borderInfoMap));
+            borderInfoListener = new BorderInfoListener(borderInfoMap);
+            this.edgeSplitter.b(borderInfoListener);
             LDU root = (LDU)tree.gy().it().K;
             LZ firstEdge = data.qL(root.a()).e().X;
             this.edgeSplitter.d(this.edgeSplitter.F(firstEdge));
@@ -639,7 +641,7 @@ namespace p {
         }
 
         /// <summary>
-        /// Undoes Gn: maps are released and the insets listener is detached before the splitter is
+        /// Undoes Gn: maps are released and the listeners are detached before the splitter is
         /// undone and the original edges are restored.
         /// </summary>
         public void Gr() {
@@ -648,6 +650,9 @@ namespace p {
             }
             if (insetsListener != null) {
                 this.edgeSplitter.a(insetsListener);
+            }
+            if (borderInfoListener != null) {
+                this.edgeSplitter.a(borderInfoListener);
             }
             graph.RY(borderInfoMap);
             this.edgeSplitter.U();
