@@ -265,7 +265,7 @@ namespace m
                     {
                         Wv edge = edges.M;
                         WC neighbor = edge.q(current);
-                        if (!Jn(neighbor))
+                        if (!Jn(neighbor) || data[neighbor.s] == null)
                         {
                             continue;
                         }
