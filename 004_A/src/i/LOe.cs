@@ -78,8 +78,8 @@ namespace i {
 				LNI part2 = new LNI(new LOe.YSn(graph.X(node) - defInsets, graph.K(node) - defInsets, graph.uu(node) + 2d * defInsets, graph.ua(node) + 2d * defInsets, defInsets), LNI.T, 0d, 1d);
 				part2.a(LNI.K);
 				part2.b(10d);
-				// Only outer boundaries of groups directly under the root apply to top-level
-				// nodes.
+				// Outer boundaries of groups directly under the root apply to top-level nodes;
+				// those of groups with no fixed ancestor deeper down are added below.
 				if ((object)hierarchy.X(node) == (object)hierarchy.w) {
 					topLevelBoundaries.Add(part2);
 				}
@@ -104,6 +104,8 @@ namespace i {
 					}
 					if ((object)outerGroup != (object)hierarchy.w) {
 						((BM)innerBoundaries.N((object)outerGroup)).Add(outerBoundaries.N((object)group));
+					} else if ((object)hierarchy.X(group) != (object)hierarchy.w) {
+						topLevelBoundaries.Add(outerBoundaries.N((object)group));
 					}
 				}
 
