@@ -525,8 +525,8 @@ namespace b {
         }
         
         /// <summary>
-        /// Rebuilds both lists from the incoming edges. An edge goes to the inner list when this
-        /// node's tree node is the parent of the source's tree node, and to the outer list
+        /// Rebuilds both lists from the outgoing edges. An edge goes to the inner list when this
+        /// node's tree node is the parent of the target's tree node, and to the outer list
         /// otherwise.
         /// </summary>
         public void WD (RL node)
