@@ -566,6 +566,8 @@ namespace B
 						graph.S(edge);
 					}
 				}
+				fixedGroupIndex = null;
+				edgeKinds = null;
 				if (hiddenEdges == null)
 				{
 					return false;
@@ -969,9 +971,9 @@ namespace B
 
 		private void InitializeSphereOfAction()
 		{
-			// Breadth-first search outward from the sphere nodes' neighbours. Each node taken from
-			// the queue is moved to the mean position of its neighbours that are in the sphere or
-			// already placed. The marks map must be released at the end.
+			// Breadth-first search outward from the sphere nodes next to nodes outside it. Each node
+			// taken from the queue is moved to the mean position of its neighbours that are outside
+			// the sphere or already placed. The marks map must be released at the end.
 			Dx queue = new Dx();
 			wV marks = this.currentGraph.OQ();
 			object queued = new object();
@@ -980,7 +982,7 @@ namespace B
 			for (wU nodes = this.currentGraph.OT(); nodes.C; nodes.T())
 			{
 				wG node = nodes.f;
-				if (!sphere.p(node))
+				if (sphere.p(node))
 				{
 					continue;
 				}
@@ -1008,7 +1010,7 @@ namespace B
 						marks.m(neighbor, queued);
 						queue.X(neighbor);
 					}
-					if (sphere.p(neighbor) || marks.m(neighbor) == placed)
+					if (!sphere.p(neighbor) || marks.m(neighbor) == placed)
 					{
 						// The sums are kept as ints, so fractional coordinates are truncated
 						// before the average is taken.
