@@ -737,6 +737,8 @@ namespace A
 				if (layoutGraph.PS(edge))
 					layoutGraph.ME(edge);
 			}
+			fixedGroupOf = null;
+			edgeTypes = null;
 
 			if (hiddenEdges == null)
 				return false;
@@ -1060,8 +1062,8 @@ namespace A
 		}
 
 		/// <summary>
-		/// Moves each marked node to the average position of its marked or already placed neighbors,
-		/// spreading outwards from the marked nodes.
+		/// Moves each marked node to the average position of its unmarked or already placed
+		/// neighbors, spreading outwards from the unmarked nodes.
 		/// </summary>
 		private void PlaceMarkedNodes()
 		{
@@ -1073,7 +1075,7 @@ namespace A
 			for (REE nodes = graph.IS(); nodes.O; nodes.G())
 			{
 				KSE node = nodes.RE;
-				if (!marked.M(node))
+				if (marked.M(node))
 					continue;
 				for (REE neighbors = node.HE(); neighbors.O; neighbors.G())
 				{
@@ -1101,7 +1103,7 @@ namespace A
 						queue.I(neighbor);
 					}
 
-					if (marked.M(neighbor) || state.Q(neighbor) == placed)
+					if (!marked.M(neighbor) || state.Q(neighbor) == placed)
 					{
 						// Sums are kept as integers, so positions are truncated and the average
 						// rounds towards zero.
