@@ -777,7 +777,8 @@ namespace d
 			return movableNodes.Length > 0;
 		}
 
-		// Places the nodes reached from the selection at the average position of their neighbors.
+		// Places the selected nodes, reached outward from the unselected ones, at the average position
+		// of their neighbors.
 		private void PlaceSelectedNodes()
 		{
 			mQ queue = new mQ();
@@ -789,7 +790,7 @@ namespace d
 			while (nodes.D)
 			{
 				RX node = nodes.u;
-				if (selection.v(node))
+				if (!selection.v(node))
 				{
 					RQ neighbors = node.qn();
 					while (neighbors.D)
@@ -821,10 +822,10 @@ namespace d
 						state.J(neighbor, queued);
 						queue.Q(neighbor);
 					}
-					// A node averages only over selected neighbors or ones already placed, so
+					// A node averages only over unselected neighbors or ones already placed, so
 					// positions spread outward from what is known. Sums are ints, so fractions are
 					// dropped.
-					if (selection.v(neighbor) || state.J(neighbor) == placed)
+					if (!selection.v(neighbor) || state.J(neighbor) == placed)
 					{
 						sumX = (int) (sumX + nodeData[neighbor.L].F);
 						sumY = (int) (sumY + nodeData[neighbor.L].I);
