@@ -723,6 +723,7 @@ namespace b {
 					}
 					cyclesIt.G();
 				}
+				if (cycle == null) {continue;}
 				Yh endnode = cycle;
 				do {
 					endnode = planarInfo.kM(endnode);
