@@ -1218,6 +1218,10 @@ namespace S
 				}
 				// The walk starts after an edge with a positive angle, so edges sharing a
 				// direction are grouped together.
+				if (start == null)
+				{
+					continue;
+				}
 				Dz edge = start;
 				do 
 				{
