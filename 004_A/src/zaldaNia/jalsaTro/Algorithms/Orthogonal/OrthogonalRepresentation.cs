@@ -1113,6 +1113,10 @@ namespace zaldaNia.jalsaTro.Algorithms.Orthogonal
                     }
                     ec.Next();
                 }
+                if (first == null)
+                {
+                    continue;
+                }
                 Edge edge = first;
                 do
                 {
