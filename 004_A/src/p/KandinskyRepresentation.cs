@@ -1034,9 +1034,13 @@ internal partial class KandinskyRepresentation
           break;
         }
       }
+      if (start == null)
+      {
+        continue;
+      }
       GZ current = start;
       // The walk around the node starts at an edge with a positive angle; a node without one
-      // leaves start null.
+      // is skipped.
       do
       {
         current = this.embedding.WX(current);
