@@ -294,7 +294,7 @@ namespace b
 				}
 				// The region is three graph widths wide, starting one width left of the graph, so
 				// horizontal placement is never limited by it.
-				return new Ynh.Fbl(minX - (maxX - minX), center, (maxX - minX)*3.0, newHeight, new Yb(anchor.D, center));
+				return new Ynh.Fbl(minX - (maxX - minX), center - newHeight/2.0, (maxX - minX)*3.0, newHeight, new Yb(anchor.D, center));
 			}
 
 			Rb offsets = graph.fY();
