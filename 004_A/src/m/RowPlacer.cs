@@ -143,7 +143,7 @@ namespace M
         else if (hasLower)
           center = lower - newSize.J / 2d - spacing - insets.p;
         // The band spans three layout widths, starting one width left of the graph.
-        return new AnchoredRect(minX - (maxX - minX), center, (maxX - minX) * 3d, newHeight, new BS(anchor.c, center));
+        return new AnchoredRect(minX - (maxX - minX), center - newHeight / 2d, (maxX - minX) * 3d, newHeight, new BS(anchor.c, center));
       }
 
       rS offsets = graph.Mr();
