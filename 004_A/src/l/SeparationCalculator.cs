@@ -173,7 +173,7 @@ namespace l
 				}
 				// The band spans three graph widths starting one width left of the graph, so
 				// horizontal position never limits it.
-				return new SeparationCalculator.FreeArea(minX - (maxX - minX), centerY, (maxX - minX) * 3d, newHeight, new ni(anchor.a_, centerY));
+				return new SeparationCalculator.FreeArea(minX - (maxX - minX), centerY - newHeight / 2d, (maxX - minX) * 3d, newHeight, new ni(anchor.a_, centerY));
 			}
 
 			DC offsets = graph.EX();
