@@ -146,7 +146,7 @@ namespace A {
                 edgeLists.Q();
                 // Lane is three graph widths wide, starting one width left of the graph, matching
                 // the span used for the segment above.
-                return new TRC.SRC(minX - (maxX - minX), y, (maxX - minX) * 3.0, newHeight, new JH(O.U, y));
+                return new TRC.SRC(minX - (maxX - minX), y - newHeight / 2.0, (maxX - minX) * 3.0, newHeight, new JH(O.U, y));
             }
             ZR offsets = K.CZ();
             MV nodes = Z.QC();
