@@ -144,7 +144,7 @@ namespace p
         else if (g)
           y = ey - t.n / 2.0 - this.distance - nodeInfo.L;
         // The rectangle starts one graph width left of the left edge and spans three widths.
-        return new LSg.TWp(xCenter - (yCenter - xCenter), y, (yCenter - xCenter) * 3.0, newHeight, new Ly(center.u, y));
+        return new LSg.TWp(xCenter - (yCenter - xCenter), y - newHeight / 2.0, (yCenter - xCenter) * 3.0, newHeight, new Ly(center.u, y));
       }
 
       ny offsets = b.gn();
