@@ -183,7 +183,7 @@ namespace i
                 // width 300.
                 double x = minX - (maxX - minX);
                 double width = (maxX - minX) * 3;
-                ChannelRouter.Region region = new ChannelRouter.Region(x, y, width, newHeight, new LO(point.m, y));
+                ChannelRouter.Region region = new ChannelRouter.Region(x, y - newHeight / 2, width, newHeight, new LO(point.m, y));
                 return region;
             }
             else
