@@ -195,7 +195,7 @@ namespace zaldaNia.jalsaTro.Layout.Organic.Multiscale
         }
         // The area is three graph widths wide, starting one width left of the graph, e.g. bounds
         // 100..300 give x -100 and width 600.
-        return new PlacementArea(minX - (maxX - minX), y, (maxX - minX) * 3d, newHeight, new YPoint(reference.X, y));
+        return new PlacementArea(minX - (maxX - minX), y - newHeight / 2d, (maxX - minX) * 3d, newHeight, new YPoint(reference.X, y));
       }
 
       // vertical offsets of the group's nodes relative to the top of the group
