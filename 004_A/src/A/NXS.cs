@@ -143,6 +143,10 @@ namespace A
 					if (x == edge.G)
 					{
 						available = residual[edgeID];
+						if (groups[edgeID].K - groups[edgeID].V < available)
+						{
+							available = groups[edgeID].K - groups[edgeID].V;
+						}
 						x = edge.O;
 					}
 					else
@@ -240,7 +244,7 @@ namespace A
 				while (cq != null)
 				{
 					int bs = cq.U;
-					if (residual[bs] >= 1 && groups[bs].V != groups[bs].K)
+					if (residual[bs] >= 1 && groups[bs].V < groups[bs].K)
 					{
 						KSE opposite = cq.G;
 						int oppositeId = opposite.U;
