@@ -289,8 +289,8 @@ namespace H
                 statistics.Augmentations++;
                 FindShortestPath(source, sink, costs, residuals, flows, predecessors);
 
-                // The bottleneck is the smallest residual on forward edges and the smallest flow
-                // on edges used backwards, capped by the remaining supply.
+                // The bottleneck is the smallest residual, or room left in the group, on forward
+                // edges and the smallest flow on edges used backwards, capped by the remaining supply.
                 int amount = remaining;
                 Ya node = sink;
                 while (node != source)
@@ -310,6 +310,7 @@ namespace H
                     else
                     {
                         limit = residuals[edge.U];
+                        if (groupOf[edge.U].t - groupOf[edge.U].v < limit) limit = groupOf[edge.U].t - groupOf[edge.U].v;
                         node = edge.J;
                     }
                     if (limit < amount) amount = limit;
@@ -386,7 +387,7 @@ namespace H
                     if (residuals[index] < 1) continue;
                     // A group whose total flow v has reached its bound t admits no more forward
                     // flow.
-                    if (groupOf[index].v == groupOf[index].t) continue;
+                    if (groupOf[index].v >= groupOf[index].t) continue;
                     Ya target = e.R;
                     int w = target.U;
                     int num = reducedBase - potentials[w] + edgeCosts[index];
