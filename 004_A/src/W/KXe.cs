@@ -117,8 +117,9 @@ namespace W
         sH node = sink;
         while (node != source)
         {
-          // A node reached through the edge target is a forward arc limited by residual capacity;
-          // otherwise it is a backward arc limited by current flow.
+          // A node reached through the edge target is a forward arc limited by residual capacity
+          // and by what its group may still carry; otherwise it is a backward arc limited by
+          // current flow.
           object predecessor = predecessorEdges[node.X];
           if (!(predecessor is Kz))
           {
@@ -130,6 +131,10 @@ namespace W
           if (node == edge.j)
           {
             available = residuals[edgeIndex];
+            if (this.edgeGroups[edgeIndex].b() - this.edgeGroups[edgeIndex].N < available)
+            {
+              available = this.edgeGroups[edgeIndex].b() - this.edgeGroups[edgeIndex].N;
+            }
             node = edge.F;
           }
           else
