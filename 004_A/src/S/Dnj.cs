@@ -93,10 +93,13 @@ internal sealed partial class Dnj: DRf {
         int index=edge.h;
         int available;
         // Arriving at the edge's target means the edge is used forward, so forward residual
-        // applies. Arriving at its source means existing flow is cancelled, so the flow R bounds
-        // the push.
+        // applies, capped by what the edge's group may still carry. Arriving at its source means
+        // existing flow is cancelled, so the flow R bounds the push.
         if(node==edge.J){
           available=residual[index];
+          if(cnr[index].b()-cnr[index].P<available){
+            available=cnr[index].b()-cnr[index].P;
+          }
           node=edge.c;
         }else{
           available=R[index];
