@@ -1438,6 +1438,11 @@ namespace B
 					ec.T();
 				}
 
+				if (start == null)
+				{
+					nc.T();
+					continue;
+				}
 				Dz current = start;
 				do
 				{
