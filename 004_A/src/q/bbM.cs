@@ -1036,6 +1036,11 @@ namespace q
 					}
 					edges.X();
 				}
+				if (start == null)
+				{
+					nodes.X();
+					continue;
+				}
 				PP edge = start;
 				do
 				{
