@@ -1139,6 +1139,11 @@ namespace E
 					}
 					iter.v();
 				}
+				if (firstEdge == null)
+				{
+					niter.v();
+					continue;
+				}
 				Az edge = firstEdge;
 				do
 				{
