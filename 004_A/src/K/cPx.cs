@@ -968,6 +968,10 @@ namespace k {
 					}
 					edges.s();
 				}
+				if (start == null) {
+					nodes.s();
+					continue;
+				}
 				MU current = start;
 				do {
 					current = graphData.rh(current);
