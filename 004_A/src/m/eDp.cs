@@ -961,6 +961,10 @@ namespace m {
                         edges.L();
                     }
                 }
+                if (start == null) {
+                    nodes.L();
+                    continue;
+                }
                 Wv edge = start;
                 do {
                     edge = orientedGraph.QQ(edge);
