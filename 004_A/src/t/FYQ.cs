@@ -1193,6 +1193,11 @@ namespace t
                     edges.l();
                 }
 
+                if (start == null)
+                {
+                    nodes.l();
+                    continue;
+                }
                 // The walk starts at an edge with a positive angle, so that each side's list of
                 // edges starts after a gap. A node where every outgoing angle is 0 leaves start
                 // null.
