@@ -861,6 +861,11 @@ namespace T
 					}
 					edges.v();
 				}
+				if (first == null)
+				{
+					nodes.v();
+					continue;
+				}
 				YZ current = first;
 				do
 				{
