@@ -1052,6 +1052,11 @@ namespace n
           edges.x();
         }
         
+        if (first == null)
+        {
+          nodes.x();
+          continue;
+        }
         Fz edge = first;
         do
         {
