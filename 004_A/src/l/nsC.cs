@@ -1290,6 +1290,11 @@ namespace l
                     inedges.e();
                 }
 
+                if (reducedEdge == null)
+                {
+                    faces.e();
+                    continue;
+                }
                 Dp edge = reducedEdge;
                 do
                 {
