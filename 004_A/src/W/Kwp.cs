@@ -888,8 +888,8 @@ namespace W
 
 		/// <summary>
 		/// Validation: at each node, at most one edge per direction may be outside the set from
-		/// kL(). Each mark-2 node may have at most one such edge among its Jl() edges. The start
-		/// search assumes some edge at the node has a positive angle.
+		/// kL(). Each mark-2 node may have at most one such edge among its Jl() edges. A node with
+		/// no edge of positive angle is skipped.
 		/// </summary>
 		public virtual void kb()
 		{
@@ -917,6 +917,11 @@ namespace W
 						break;
 					}
 					edges.V();
+				}
+				if (start == null)
+				{
+					nodes.V();
+					continue;
 				}
 				Kz edge = start;
 				do
