@@ -19,6 +19,7 @@ namespace zaldaNia.Layout.Orthogonal {
 		private tL insetsMap;
 		private tL borderInfoMap;
 		private Ysd insetsListener;
+		private Ysd borderInfoListener;
 
 		/// <summary>
 		/// Registers the insets map only when the graph provides NB.h insets; the border info map
@@ -75,7 +76,8 @@ namespace zaldaNia.Layout.Orthogonal {
 				insetsListener = new InsetsCopier(insetsMap);
 				splitGraph.b(insetsListener);
 			}
-			splitGraph.b(new BorderInfoCopier(borderInfoMap));
+			borderInfoListener = new BorderInfoCopier(borderInfoMap);
+			splitGraph.b(borderInfoListener);
 
 			YdK root = (YdK)decomposition.gy().it().D;
 			Yz firstEdge = hierarchy.vR(root.a()).t().C;
@@ -84,11 +86,12 @@ namespace zaldaNia.Layout.Orthogonal {
 		}
 
 		/// <summary>
-		/// Undoes hP: removes the maps and listener before YsM.i restores the hierarchy edges.
+		/// Undoes hP: removes the maps and listeners before YsM.i restores the hierarchy edges.
 		/// </summary>
 		public void hQ() {
 			if (insetsMap != null) graph.PE(insetsMap);
 			if (insetsListener != null) splitGraph.a(insetsListener);
+			if (borderInfoListener != null) splitGraph.a(borderInfoListener);
 			graph.PE(borderInfoMap);
 			splitGraph.K();
 			YsM.i(hierarchy, bzh);
