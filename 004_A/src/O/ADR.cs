@@ -11,6 +11,7 @@ namespace O
 		private Dc insetsMap;
 		private Dc borderInfoMap;
 		private AyN insetsListener;
+		private AyN borderInfoListener;
 		/// <summary>
 		/// Registers the insets and border-info maps under the keys below so later steps can read
 		/// them by key; the insets map exists only when the graph provides insets.
@@ -81,7 +82,8 @@ namespace O
 				this.insetsListener = new InsetsListener(this, this.insetsMap);
 				this.compactionGraph.b(this.insetsListener);
 			}
-			this.compactionGraph.b(new BorderInfoListener(this, this.borderInfoMap));
+			this.borderInfoListener = new BorderInfoListener(this, this.borderInfoMap);
+			this.compactionGraph.b(this.borderInfoListener);
 			// Compaction starts from the first edge around the first cluster change's node.
 			ADE first = (ADE)this.representation.ex().eq().m;
 			DA startEdge = this.source.lI(first.a()).j().g;
@@ -93,7 +95,7 @@ namespace O
 			return this.compactionGraph;
 		}
 		/// <summary>
-		/// Undoes My: removes the maps and the listener, and releases the compaction graph before
+		/// Undoes My: removes the maps and the listeners, and releases the compaction graph before
 		/// ARW.U acts on the same edges.
 		/// </summary>
 		public void MW()
@@ -105,6 +107,10 @@ namespace O
 			if (this.insetsListener != null)
 			{
 				this.compactionGraph.a(this.insetsListener);
+			}
+			if (this.borderInfoListener != null)
+			{
+				this.compactionGraph.a(this.borderInfoListener);
 			}
 			graph.Gv(this.borderInfoMap);
 			this.compactionGraph.v();
