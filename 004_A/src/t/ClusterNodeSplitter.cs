@@ -13,6 +13,7 @@ namespace T
 		private fY insetsMap;
 		private fY borderInfoMap;
 		private YGs insetsListener;
+		private YGs borderInfoListener;
 
 		/// <summary>
 		/// The insets map is registered only when the graph has an insets provider, while the
@@ -78,7 +79,8 @@ namespace T
 				insetsListener = new InsetsCopier(insetsMap);
 				splitter.b(insetsListener);
 			}
-			splitter.b(new BorderInfoCopier(borderInfoMap));
+			borderInfoListener = new BorderInfoCopier(borderInfoMap);
+			splitter.b(borderInfoListener);
 			// The split starts from the representative of the root's first node in the partition.
 			Yxh root = (Yxh)partition.gy().it().h;
 			YZ rootNode = clusterGraph.NZ(root.a()).X().k;
@@ -91,7 +93,7 @@ namespace T
 		}
 
 		/// <summary>
-		/// Undoes LI by releasing the maps, detaching the listener and restoring the nodes through
+		/// Undoes LI by releasing the maps, detaching the listeners and restoring the nodes through
 		/// YNN.k.
 		/// </summary>
 		public void LC()
@@ -103,6 +105,10 @@ namespace T
 			if (insetsListener != null)
 			{
 				splitter.a(insetsListener);
+			}
+			if (borderInfoListener != null)
+			{
+				splitter.a(borderInfoListener);
 			}
 			graph.WK(borderInfoMap);
 			splitter.P();
