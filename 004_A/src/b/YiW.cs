@@ -95,7 +95,8 @@ namespace b
 				splitter.b(insetsListener);
 			}
 
-			splitter.b(new OwnerListener(edgeOwners));
+			ownerListener = new OwnerListener(edgeOwners);
+			splitter.b(ownerListener);
 		
 			// Only the first constraint is read, to pick the edge passed to splitter.d.
 			YfC constraint = (YfC)constraints.gy().it().U;
@@ -125,6 +126,11 @@ namespace b
 			{
 				splitter.a(insetsListener);
 			}
+
+			if (ownerListener != null)
+			{
+				splitter.a(ownerListener);
+			}
 		
 			graph.kX(edgeOwners);
 		
@@ -145,6 +151,7 @@ namespace b
 		private Yz edgeOwners;
 
 		private YOn insetsListener;
+		private YOn ownerListener;
 
 		private sealed class NodeSplitHandler : Yff
 		{
