@@ -17,6 +17,7 @@ namespace S
         eL insetsMap;
         eL borderInfoMap;
         DjL insetsListener;
+        DjL borderInfoListener;
 
         /// <summary>
         /// A border-info map is always registered. An insets map is registered only when the graph
@@ -94,7 +95,8 @@ namespace S
 
             // The copiers keep each edge's data through splits and merges. A merged edge takes the
             // entry of the first part.
-            result.b(new BorderInfoCopier(borderInfoMap));
+            borderInfoListener = new BorderInfoCopier(borderInfoMap);
+            result.b(borderInfoListener);
             DRz bc = (DRz) representation.gy().it().N;
             Dz kx = splitGraph.Cz( bc.a() ).c().h;
             result.d( result.v(kx) );
@@ -115,6 +117,8 @@ namespace S
                 graph.DQ(insetsMap);
             if (insetsListener != null)
                 result.a(insetsListener);
+            if (borderInfoListener != null)
+                result.a(borderInfoListener);
             graph.DQ(borderInfoMap);
             result.E();
             DjH.L( splitGraph, ckp );
