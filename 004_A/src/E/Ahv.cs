@@ -20,6 +20,7 @@ namespace E
 		private Yj insetsMap;
 		private Yj borderInfoMap;
 		private AnY insetsListener;
+		private AnY borderInfoListener;
 
 		public Ahv(AFY orthogonalLayouter, YW edgeList)
 		{
@@ -84,7 +85,8 @@ namespace E
 			}
 			// The border map listener is always attached, while the insets listener only exists
 			// when insets were given.
-			resultMapper.b(new Ahv.Snm(borderInfoMap));
+			borderInfoListener = new Ahv.Snm(borderInfoMap);
+			resultMapper.b(borderInfoListener);
 			AFA rootElement = (AFA)layout.gy().it().P;
 			Az firstEdge = layouter.qZ(rootElement.a()).s().l;
 			resultMapper.d(resultMapper.W(firstEdge));
@@ -108,6 +110,10 @@ namespace E
 			if (insetsListener != null)
 			{
 				resultMapper.a(insetsListener);
+			}
+			if (borderInfoListener != null)
+			{
+				resultMapper.a(borderInfoListener);
 			}
 			graph.Sw(borderInfoMap);
 			resultMapper.Q();
