@@ -31,6 +31,7 @@ namespace K {
 		private Ag insetsMap;
 		private Ag borderInfoMap;
 		private NWd insetsHandler;
+		private NWd borderInfoHandler;
 		/// <summary>
 		/// The order matters: the nodes are prepared, the splitter is given its nodes and edges,
 		/// the handlers are attached, and then the first partition cell picks the starting node.
@@ -65,7 +66,8 @@ namespace K {
 				insetsHandler = new OvY(insetsMap);
 				splitter.b(insetsHandler);
 			}
-			splitter.b(new Ova(borderInfoMap));
+			borderInfoHandler = new Ova(borderInfoMap);
+			splitter.b(borderInfoHandler);
 			NHs first = (NHs) partition.gy().it().q;
 			Nz node1 = gridding.os(first.a()).U().H;
 			splitter.d(splitter.D(node1));
@@ -74,7 +76,7 @@ namespace K {
 			return splitter;
 		}
 		/// <summary>
-		/// Undoes Ik: the maps are released, the insets handler is detached and the splitter is
+		/// Undoes Ik: the maps are released, the handlers are detached and the splitter is
 		/// cleared before NIA.q runs.
 		/// </summary>
 		public void IR() {
@@ -83,6 +85,9 @@ namespace K {
 			}
 			if (insetsHandler != null) {
 				splitter.a(insetsHandler);
+			}
+			if (borderInfoHandler != null) {
+				splitter.a(borderInfoHandler);
 			}
 			graph.uv(borderInfoMap);
 			splitter.D();
