@@ -21,6 +21,7 @@ namespace M {
 		private ra borderInfoMap;
 
 		private BFK insetsListener;
+		private BFK borderInfoListener;
 
 		public void s(BSy value) {
 		}
@@ -77,7 +78,8 @@ namespace M {
 				insetsListener = new BGO.Wqu(insetsMap);
 				embedding.b(insetsListener);
 			}
-			embedding.b(new BGO.Wqe(borderInfoMap));
+			borderInfoListener = new BGO.Wqe(borderInfoMap);
+			embedding.b(borderInfoListener);
 			// The first edge at the first leaf of the tree picks the face handed to embedding.d.
 			BSF leaf = (BSF)tree.gy().it().t;
 			Bz firstEdge = representation.kz(leaf.a()).m().x;
@@ -89,7 +91,7 @@ namespace M {
 		}
 
 		/// <summary>
-		/// Undoes Ft: removes the maps and the inset listener, releases the embedding, and hands
+		/// Undoes Ft: removes the maps and the listeners, releases the embedding, and hands
 		/// the representation back through BFj.
 		/// </summary>
 		public void Fw() {
@@ -98,6 +100,9 @@ namespace M {
 			}
 			if (insetsListener != null) {
 				embedding.a(insetsListener);
+			}
+			if (borderInfoListener != null) {
+				embedding.a(borderInfoListener);
 			}
 			graph.NV(borderInfoMap);
 			embedding.N();
