@@ -19,6 +19,7 @@ namespace m
 		private WO edgeInsets;
 		private WO borderInfo;
 		private eKp insetsListener;
+		private eKp borderInfoListener;
 
 		public eDq(exp layout, Ws nodes)
 		{
@@ -81,7 +82,8 @@ namespace m
 				this.insetsListener = new eDq.ROl(this.edgeInsets);
 				this.network.b(this.insetsListener);
 			}
-			this.network.b(new eDq.ROh(this.borderInfo));
+			this.borderInfoListener = new eDq.ROh(this.borderInfo);
+			this.network.b(this.borderInfoListener);
 			exm first = (exm)this.representation.gy().it().F;
 			Wv startEdge = this.layout.eQ(first.a()).m().M;
 			this.network.d(this.network.MK(startEdge));
@@ -94,7 +96,7 @@ namespace m
 		}
 
 		/// <summary>
-		/// Undoes RP in reverse: removes the maps and the listener, disposes the network, then runs
+		/// Undoes RP in reverse: removes the maps and the listeners, disposes the network, then runs
 		/// eHL.C on the layout.
 		/// </summary>
 		public void Rg()
@@ -103,6 +105,8 @@ namespace m
 				this.graph.rD(this.edgeInsets);
 			if (this.insetsListener != null)
 				this.network.a(this.insetsListener);
+			if (this.borderInfoListener != null)
+				this.network.a(this.borderInfoListener);
 			this.graph.rD(this.borderInfo);
 			this.network.w();
 			eHL.C(this.layout, this.nodes);
