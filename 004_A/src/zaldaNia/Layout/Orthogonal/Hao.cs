@@ -26,6 +26,7 @@ namespace zaldaNia.Layout.Orthogonal
 		private SB splitInsets;
 		private SB borderInfo;
 		private HNj insetsListener;
+		private HNj borderInfoListener;
 
 		public Hao(Haj layout, SW clusterNodes) {
 			this.layout = layout;
@@ -89,7 +90,8 @@ namespace zaldaNia.Layout.Orthogonal
 				structure.b(insetsListener);
 			}
 
-			structure.b(new pOT(borderInfo));
+			borderInfoListener = new pOT(borderInfo);
+			structure.b(borderInfoListener);
 
 			// Takes the last edge at the node of the first child of the tree root and uses its
 			// face as the structure's starting face.
@@ -113,6 +115,9 @@ namespace zaldaNia.Layout.Orthogonal
 			}
 			if (insetsListener != null) {
 				structure.a(insetsListener);
+			}
+			if (borderInfoListener != null) {
+				structure.a(borderInfoListener);
 			}
 			graph.oX(borderInfo);
 
