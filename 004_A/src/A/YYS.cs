@@ -39,6 +39,8 @@ namespace A
 		
 		EUS HaloPaddingHandler2;
 		
+		EUS NodeLayoutHandler2;
+		
 		/// <summary> Constructor</summary>
 		public YYS(GUS S, UBE P)
 		{
@@ -125,7 +127,8 @@ namespace A
 				HaloPaddingHandler2 = new JYS(HaloPaddings);
 				modifier.P(HaloPaddingHandler2);
 			}
-			modifier.P((EUS) new HYS(nodeLayouts));
+			NodeLayoutHandler2 = new HYS(nodeLayouts);
+			modifier.P(NodeLayoutHandler2);
 			
 			BOS cct_root = (BOS) scct.F().R().SE;
 			// The first border edge of the root cluster's node is the starting point of the
@@ -166,6 +169,10 @@ namespace A
 			if (HaloPaddingHandler2 != null)
 			{
 				modifier.S(HaloPaddingHandler2);
+			}
+			if (NodeLayoutHandler2 != null)
+			{
+				modifier.S(NodeLayoutHandler2);
 			}
 			bg.TC(L);
 			bg.SC(nodeLayouts);
