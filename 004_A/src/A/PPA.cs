@@ -21,6 +21,7 @@ namespace A
         private NXR borderInfoMap;
         private RYA insetsListener;
         private RYA haloListener;
+        private RYA borderInfoListener;
         public PPA(EYA layout, YXR edges)
         {
             this.layout = layout;
@@ -100,7 +101,8 @@ namespace A
                 haloListener = new PPA.ZPA(haloMap);
                 splitter.L(haloListener);
             }
-            splitter.L((RYA)new PPA.QPA(borderInfoMap));
+            borderInfoListener = new PPA.QPA(borderInfoMap);
+            splitter.L(borderInfoListener);
             // Starts the splitter from the edge that the first segment of the first child of the
             // root maps to.
             XBA firstChild = (XBA)tree.I().W().AR;
@@ -137,6 +139,10 @@ namespace A
             if (haloListener != null)
             {
                 splitter.R(haloListener);
+            }
+            if (borderInfoListener != null)
+            {
+                splitter.R(borderInfoListener);
             }
             graph.ML(S);
             graph.LL(borderInfoMap);
