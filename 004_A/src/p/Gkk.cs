@@ -14,6 +14,7 @@ namespace p
       private WV insetsMap;
       private WV borderMap;
       private GdR insetsListener;
+      private GdR borderListener;
       
       public Gkk(GkR layout, Wf elements)
       {
@@ -80,7 +81,8 @@ namespace p
             this.insetsListener = new Gkk.jao(this.insetsMap);
             this.splitter.b(this.insetsListener);
          }
-         this.splitter.b(new Gkk.jae(this.borderMap));
+         this.borderListener = new Gkk.jae(this.borderMap);
+         this.splitter.b(this.borderListener);
          Gkj first;
          first = (Gkj) this.tree.gy().it().s;
          GZ start;
@@ -96,7 +98,7 @@ namespace p
       }
       
       /// <summary>
-      /// Undoes the setup in reverse: frees the maps, removes the listener, and restores the
+      /// Undoes the setup in reverse: frees the maps, removes the listeners, and restores the
       /// splitter state before calling into Gel.
       /// </summary>
       public void ie()
@@ -108,6 +110,10 @@ namespace p
          if(this.insetsListener != null)
          {
             this.splitter.a(this.insetsListener);
+         }
+         if(this.borderListener != null)
+         {
+            this.splitter.a(this.borderListener);
          }
          this.graph.UY(this.borderMap);
          this.splitter.E();
