@@ -12,6 +12,7 @@ namespace l
         ug w;
         ug cgy;
         FtF cgz;
+        FtF borderInfoListener;
         public FWO(FJF props, uW address)
         {
             this.cgx = props;
@@ -70,7 +71,8 @@ namespace l
                 // or merged.
                 this.U.b(this.cgz);
             }
-            this.U.b(new FWO.TUN(this.cgy));
+            this.borderInfoListener = new FWO.TUN(this.cgy);
+            this.U.b(this.borderInfoListener);
             FJg root = (FJg)this.T.gy().it().C;
             Fz firstEdge = this.cgx.oZ(root.a()).Q().W;
             // The start face is the one on the first edge of the root node.
@@ -81,8 +83,8 @@ namespace l
             return this.U;
         }
         /// <summary>
-        /// Tears down in reverse: maps are released and the listener is removed before R and Fth.l
-        /// run.
+        /// Tears down in reverse: maps are released and the listeners are removed before R and
+        /// Fth.l run.
         /// </summary>
         public void eh()
         {
@@ -90,6 +92,8 @@ namespace l
                 this.L.wt(this.w);
             if (this.cgz != null)
                 this.U.a(this.cgz);
+            if (this.borderInfoListener != null)
+                this.U.a(this.borderInfoListener);
             this.L.wt(this.cgy);
             this.U.R();
             Fth.l(this.cgx, this.r);
