@@ -13,6 +13,7 @@ namespace l {
 		private DD insetsProvider;
 		private Ds insetsMap, ownerMap;
 		private nOC insetsListener;
+		private nOC ownerListener;
 		/// <summary>
 		/// The insets map is only created and registered under G when the graph provides insets.
 		/// The owner map is always registered under r.
@@ -68,7 +69,8 @@ namespace l {
 				insetsListener = new Avb(insetsMap);
 				result.b(insetsListener);
 			}
-			result.b(new Avw(ownerMap));
+			ownerListener = new Avw(ownerMap);
+			result.b(ownerListener);
 			// The result's starting edge is taken from the first edge around the tree root's node.
 			niM root = (niM) tree.gy().it().t;
 			Dp first = planar.Qz(root.a()).u().T;
@@ -86,6 +88,9 @@ namespace l {
 			}
 			if (insetsListener != null) {
 				result.a(insetsListener);
+			}
+			if (ownerListener != null) {
+				result.a(ownerListener);
 			}
 			graph.nr(ownerMap);
 			result.G();
