@@ -49,6 +49,14 @@ namespace i
 				}
 			}
 
+			public bool l
+			{
+				get
+				{
+					return HasNext;
+				}
+			}
+
 			public object u()
 			{
 				Lz item = cursor.Y;
@@ -79,6 +87,14 @@ namespace i
 				get
 				{
 					return cursor.D;
+				}
+			}
+
+			public bool l
+			{
+				get
+				{
+					return HasNext;
 				}
 			}
 
