@@ -45,6 +45,14 @@ namespace i
 				}
 			}
 
+			public bool l
+			{
+				get
+				{
+					return HasNext;
+				}
+			}
+
 			public object u()
 			{
 				index++;
