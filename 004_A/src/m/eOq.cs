@@ -41,6 +41,10 @@ namespace m
 			{
 				get { return cursor.Q; }
 			}
+			public bool s
+			{
+				get { return HasNext; }
+			}
 			public object y()
 			{
 				Wv result = cursor.M;
@@ -73,6 +77,10 @@ namespace m
 			public bool HasNext
 			{
 				get { return cursor.Q; }
+			}
+			public bool s
+			{
+				get { return HasNext; }
 			}
 			public object y()
 			{
@@ -126,6 +134,10 @@ namespace m
 			{
 				// This needs L to be non-null. FV only creates this iterator in that case.
 				get { return index < owner.L.Length; }
+			}
+			public bool s
+			{
+				get { return HasNext; }
 			}
 			public object y()
 			{
