@@ -838,6 +838,15 @@ namespace m
 			}
 
 			
+			public bool s
+			{
+				get
+				{
+					return this.HasNext;
+				}
+			}
+
+			
 			public object y()
 			{
 				if (this.removed)
