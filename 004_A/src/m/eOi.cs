@@ -42,6 +42,14 @@ internal sealed class eOi
             }
         }
 
+        public bool s
+        {
+            get
+            {
+                return this.HasNext;
+            }
+        }
+
         public object y()
         {
             this.current=this.current.O;
