@@ -278,7 +278,7 @@ namespace p
                 edges.s();
             }
 
-            // Average edge length; a graph with no nodes divides by zero.
+            // Average edge length; a graph with no edges divides by zero.
             return total / ((zaldaNia.jalsaTro.Algorithms.Graph)graph).t;
         }
 
