@@ -622,8 +622,8 @@ namespace H
 					edges.e();
 				}
 			}
-			// Edges are reversed so the tree stage gets a consistently directed tree; they are
-			// reversed back by the same call below.
+			// aY.N adds edges that connect the graph for the spanning tree; they are removed again
+			// below.
 			YP reversedEdges = aY.N(graph);
 			YP treeEdges = Wq.R(graph);
 			// Non-tree edges are every edge not chosen for the spanning tree, and this includes
