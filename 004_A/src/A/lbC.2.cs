@@ -19,7 +19,8 @@ namespace A
 
 		/// <summary>
 		/// Order matters: marked edges are hidden before the tree is computed so they can never
-		/// become tree edges, and reversed edges are turned back before the core layout runs.
+		/// become tree edges, and the edges added to connect the graph are removed before the core
+		/// layout runs.
 		/// </summary>
 		public override void lSw(lm graph)
 		{
