@@ -102,8 +102,7 @@ namespace A
 			XGC treeEdges = YMC.U(graph);
 			XGC nonTreeEdges = new XGC(graph.KB());
 			nonTreeEdges.KC(treeEdges);
-			// Reversed edges are turned back before edge lookup, so the lookup matches their
-			// original direction.
+			// The edges RCC.M added to connect the graph are removed before the edge lookup.
 			for (VGC cursor = reversedEdges.WB(); cursor.J; cursor.Q()) {
 				graph.NC(cursor.EC);
 			}
