@@ -161,7 +161,7 @@ namespace b {
         double height = this.w.lT(node);
         // Corner placement compares the area of both shapes. For example, with a 30x20 node, y =
         // 20 and a 100x50 arrangement, stacking gives max(30,140)*(20+50+40) = 15400 and placing
-        // beside gives (30+40+100)*max(20,90) = 11700.
+        // beside gives (30+40+100)*max(20,90) = 15300.
         double stackedArea = System.Math.Max(width, arrangement.U + 2.0 * this.y) * (height + arrangement.T + 2.0 * this.y);
         double besideArea = (width + 2.0 * this.y + arrangement.U) * System.Math.Max(height, arrangement.T + 2.0 * this.y);
         double totalHeight;
