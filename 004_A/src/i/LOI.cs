@@ -73,7 +73,7 @@ namespace i {
 			double average = data.d().dp();
 			double heat = node.h6();
 			if(!randomized) {
-				// Without randomization, the node swaps with a random position below index + 1.
+				// Without heat ordering, the node swaps with a random position below index + 1.
 				Swap(index, data.j().VI(index + 1));
 				return;
 			}
