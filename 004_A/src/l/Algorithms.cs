@@ -176,8 +176,8 @@ namespace l {
             return reverse;
         }
         /// <summary>
-        /// Successor used while walking a face. The node's inner list is used when the source's
-        /// tree node is the parent of the target's, and the outer list otherwise. The edge after
+        /// Successor used while walking a face. The target's inner list is used when the target's
+        /// tree node is the parent of the source's, and its outer list otherwise. The edge after
         /// the reverse edge in that list is the next one on the face.
         /// </summary>
         public Dp GetNextFaceEdge(Dp edge) {
@@ -457,7 +457,7 @@ namespace l {
             return faces;
         }
         /// <summary>
-        /// The edge is turned so that it points into the node. From that edge's cell in the node's
+        /// The edge is turned so that it starts at the node. From that edge's cell in the node's
         /// outer list, the next cell gives the reverse of the first edge, and the cell two steps
         /// further gives the second edge.
         /// </summary>
@@ -474,8 +474,8 @@ namespace l {
             Dp second = (Dp)cell.I;
             Dp match = null;
             Di faceEdges = face.r();
-            // This searches the face for an edge that runs from the first edge's target to the
-            // second edge's source.
+            // This searches the face for an edge that runs from the second edge's target to the
+            // first edge's source.
             while (faceEdges.r) {
                 match = faceEdges.T;
                 if (match.d == second.A && match.A == first.d) {
