@@ -543,8 +543,9 @@ public class Brj : M.Iy
 		}
 		
 		/// <summary>
-		/// Places nodes adjacent to sphere-of-action nodes. A breadth-first pass moves each reached
-		/// node to the average position of its neighbours that are in the set or already placed.
+		/// Places the sphere-of-action nodes that have a neighbour in the set. A breadth-first pass
+		/// moves each reached node to the average position of its neighbours that are in the set or
+		/// already placed.
 		/// </summary>
 		private void  extendSphereOfAction()
 		{
