@@ -253,7 +253,7 @@ namespace p
 		}
 		
 		/// <summary>
-		/// The next edge around a face is the successor of the reverse edge in the source node's
+		/// The next edge around a face is the successor of the reverse edge in the target node's
 		/// outer list. If the target's group is the parent of the source's group, the inner list is
 		/// used instead.
 		/// </summary>
@@ -601,10 +601,10 @@ namespace p
 		}
 		
 		/// <summary>
-		/// The two edges that follow the start edge in the outer list of the node are found. Then
-		/// the face edge running from the second one's source to the first one's target is searched
-		/// for. A new face is built from its reverse and those two edges before the face is split
-		/// along the edge.
+		/// From the start edge's cell in the node's outer list, the next cell gives the reverse of
+		/// the first edge and the cell two further gives the second. Then the face edge running from
+		/// the second one's target to the first one's source is searched for. Its reverse's face
+		/// takes the two edges before the face is split along the edge.
 		/// </summary>
 		internal LDi[] ry(LDi face, LZ edge, nD node)
 		{
