@@ -408,7 +408,7 @@ namespace p
 					hider.Xl(edges.e);
 				}
 			}
-			// Marks the first visible edge that leaves each source node.
+			// Marks the first visible edge that enters each target node.
 			WV firstEdges = ud.F(new bool[graph.q]);
 			WQ markedNodes = ud.h(new bool[graph.l]);
 			for(WG edges = graph.Ue(); ((GA) edges).e; edges.V())
