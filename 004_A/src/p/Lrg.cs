@@ -52,7 +52,7 @@ namespace p
 						int low = ranges[k][0];
 						int high = ranges[k][2];
 						// When the range is not a single value, the larger bound is used, reduced
-						// by one less than ranges[k][1] and clamped at zero.
+						// by 1 - ranges[k][1] and clamped at zero.
 						if (low == high)
 						{
 							extents[k] = low;
