@@ -64,7 +64,7 @@ namespace d
 				cursor = node.qT();
 			}
 
-			public bool HasNext
+			public bool F
 			{
 				get
 				{
@@ -100,7 +100,7 @@ namespace d
 				cursor = this.owner.R.oA();
 			}
 
-			public bool HasNext
+			public bool F
 			{
 				get
 				{
