@@ -173,8 +173,7 @@ internal sealed class eOC
     }
 
     /// <summary>
-    /// Removes the first element that holds edge. If edge is absent the walk ends at the last
-    /// element, and that element is removed instead.
+    /// Removes the first element that holds edge. If edge is absent nothing is removed.
     /// </summary>
     internal void LL(eOs edge)
     {
@@ -184,10 +183,10 @@ internal sealed class eOC
         {
             if(iterator.y()==edge)
             {
-                break;
+                iterator.F();
+                return;
             }
         }
-        iterator.F();
     }
 
     internal eOa xx()
