@@ -121,17 +121,16 @@ namespace d
 
 		internal void Hk(mEE obj)
 		{
-			// Stops at the first match. If obj is not found, the iterator ends on the last entry
-			// and o() removes that entry.
+			// Removes the first match. If obj is not found, nothing is removed.
 			IR it = iQ();
 			while (it.F)
 			{
 				if ((mEE)it.J() == obj)
 				{
-					break;
+					it.o();
+					return;
 				}
 			}
-			it.o();
 		}
 
 		/// <returns> first link (adjacent to head - not data-link) </returns>
