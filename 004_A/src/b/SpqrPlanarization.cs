@@ -486,17 +486,16 @@ namespace B
 		}
 		internal void qD(Dxw edge)
 		{
-			// The loop stops at the first matching edge; the removal afterwards then drops that
-			// link, or the last visited one when no edge matched.
+			// The first link holding edge is removed; when no edge matches, nothing is removed.
 			wq iterator = this.qa();
 			while (iterator.M)
 			{
 				if (iterator.m() == edge)
 				{
-					break;
+					iterator.C();
+					return;
 				}
 			}
-			iterator.C();
 		}
 		internal DxU qq()
 		{
