@@ -576,15 +576,16 @@ namespace q
 
 		internal void remove(bWr edg)
 		{
-			// The loop stops on the first node that holds edg. If edg is absent, the cursor runs
-			// to the end, and f then removes whatever node it points at.
+			// The first node that holds edg is removed. If edg is absent, nothing is removed.
 			bN it = elements();
 			while (it.W)
 			{
 				if (it.D() == edg)
-					break;
+				{
+					it.f();
+					return;
+				}
 			}
-			it.f();
 		}
 
 		internal bWt getFirstElementRef()
