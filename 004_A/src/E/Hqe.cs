@@ -98,10 +98,10 @@ namespace E
 			{
 				if (iterator.F() == (object)element)
 				{
-					break;
+					iterator.e();
+					return;
 				}
 			}
-			iterator.e();
 		}
 		internal HqT dd()
 		{
