@@ -90,7 +90,7 @@ internal abstract class AbstractSet : AbstractCollection, IEnumerable, ICollecti
             {
                 object element = it.GetValue();
                 // In this branch changed becomes true only when an element was actually removed.
-                if (Remove(element) && !changed)
+                if (Remove(element))
                 {
                     changed = true;
                 }
