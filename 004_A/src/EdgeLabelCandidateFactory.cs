@@ -254,7 +254,7 @@ internal class EdgeLabelCandidateFactory
 						YOrientedRectangle orientedBoundingBox = discreteEdgeLabelLayoutModel.GetLabelPlacement (orientedBox.Size, edgeLayout, source,target, overlapFree);
 						// The candidate keeps a parameter of the label's own model, created from
 						// the placement the discrete model returned.
-						object originalParameter = labelLayout.LabelModel != null ? labelLayout.LabelModel.CreateModelParameter(orientedBoundingBox, edgeLayout, source, target) : null;
+						object originalParameter = labelLayout.LabelModel?.CreateModelParameter(orientedBoundingBox, edgeLayout, source, target);
 						EdgeLabelCandidate candidate = new EdgeLabelCandidate(orientedBoundingBox, originalParameter, labelLayout,descriptor.IsOnEdge);
 						list.Add(candidate);
 						candidate.CustomProfit =ComputeCustomProfitValue(descriptor, position);
@@ -284,7 +284,7 @@ internal class EdgeLabelCandidateFactory
 						discreteEdgeLabelLayoutModel.Angle = angle;
 						object overlapFree = discreteEdgeLabelLayoutModel.CreateModelParameter (orientedBox, edgeLayout, source, target);
 						YOrientedRectangle orientedBoundingBox = discreteEdgeLabelLayoutModel.GetLabelPlacement (orientedBox.Size, edgeLayout, source,target, overlapFree);
-						object originalParameter = labelLayout.LabelModel != null ? labelLayout.LabelModel.CreateModelParameter(orientedBoundingBox, edgeLayout, source, target) : null;
+						object originalParameter = labelLayout.LabelModel?.CreateModelParameter(orientedBoundingBox, edgeLayout, source, target);
 						EdgeLabelCandidate candidate = new EdgeLabelCandidate(orientedBoundingBox, originalParameter, labelLayout, descriptor.IsOnEdge);
 						list.Add(candidate);
 						candidate.CustomProfit =ComputeCustomProfitValue(descriptor, position);
@@ -348,7 +348,7 @@ internal class EdgeLabelCandidateFactory
 
 							if (atNodePortOrCenter)
 							{
-								object obj2 = labelLayout.LabelModel != null ? labelLayout.LabelModel.CreateModelParameter(currentOrientedBox, edgeLayout, source, target) : null;
+								object obj2 = labelLayout.LabelModel?.CreateModelParameter(currentOrientedBox, edgeLayout, source, target);
 								EdgeLabelCandidate candidate = new EdgeLabelCandidate(currentOrientedBox, obj2, labelLayout, descriptor.IsOnEdge);
 								candidate.CustomProfit = ComputeCustomProfitValue(descriptor, position);
 								list.Add(candidate);
