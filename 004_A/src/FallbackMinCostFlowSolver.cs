@@ -140,11 +140,7 @@ internal class FallbackMinCostFlowSolver : IEdgeLayoutAlgorithm
 				// existing flow is cancelled, limited by that flow.
 				if (node == pathEdge.Target)
 				{
-					available = residuals[pathIndex];
-					if (this.chainOfEdge[pathIndex].MaxFlow - this.chainOfEdge[pathIndex].Flow < available)
-					{
-						available = this.chainOfEdge[pathIndex].MaxFlow - this.chainOfEdge[pathIndex].Flow;
-					}
+					available = Math.Min(residuals[pathIndex], this.chainOfEdge[pathIndex].MaxFlow - this.chainOfEdge[pathIndex].Flow);
 					node = pathEdge.Source;
 				}
 				else
