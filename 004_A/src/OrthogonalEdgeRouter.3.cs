@@ -785,24 +785,17 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 			Edge edge = allEdges.Edge;
 			if (edgeMap.GetBool(edge))
 			{
-				IEdgeCursor adjacentEdges = null;
-				if (HasEdgeDataKey(edge.Source))
+				foreach (Node end in new Node[] { edge.Source, edge.Target })
 				{
-					IEdgeCursor sourceEdges = edge.Source.GetEdgeCursor();
-					while (sourceEdges.Ok)
+					if (HasEdgeDataKey(end))
 					{
-						edgeMap.SetBool(sourceEdges.Edge, true);
-						sourceEdges.Next();
+						IEdgeCursor adjacentEdges = end.GetEdgeCursor();
+						while (adjacentEdges.Ok)
+						{
+							edgeMap.SetBool(adjacentEdges.Edge, true);
+							adjacentEdges.Next();
+						}
 					}
-				}
-				if (HasEdgeDataKey(edge.Target))
-				{
-					adjacentEdges = edge.Target.GetEdgeCursor();
-				}
-				while (adjacentEdges != null && adjacentEdges.Ok)
-				{
-					edgeMap.SetBool(adjacentEdges.Edge, true);
-					adjacentEdges.Next();
 				}
 			}
 			allEdges.Next();
