@@ -122,12 +122,10 @@ internal class PortConstraintProvider
             if (portCandidateSet != null)
             {
                 selector = new PortSelector(this, portCandidateSet.EntriesI);
-                selectorsByOwner[owner] = selector;
-                return selector;
             }
         }
 
-        selector = new PortSelector(this);
+        selector = selector ?? new PortSelector(this);
         selectorsByOwner[owner] = selector;
         return selector;
     }
