@@ -146,9 +146,9 @@ internal class TreeLayoutNodeGrouper
 					if (originalNodeIdProvider == null && graph.GetDataProvider(GroupingKeys.NodeIdDpKey) != null)
 					{
 						originalNodeIdProvider = graph.GetDataProvider(GroupingKeys.NodeIdDpKey);
-						// Node IDs are looked up through a wrapper so the dummy root, which has no
-						// original ID, answers with itself. The previous provider is put back in
-						// RestoreGraph.
+						// Node IDs are looked up through a wrapper, installed once, so each dummy
+						// root, which has no original ID, answers with itself. The previous provider
+						// is put back in RestoreGraph.
 						graph.AddDataProvider(GroupingKeys.NodeIdDpKey, new RootIdDataProvider(this));
 					}
 				}
@@ -495,8 +495,8 @@ internal class TreeLayoutNodeGrouper
 	}
 
 	/// <summary>
-	/// Undoes the grouping. Everything is unhidden first, so the dummy root can be removed together
-	/// with its edges. The node ID provider is put back if it was replaced.
+	/// Undoes the grouping. Everything is unhidden first, so the dummy roots can be removed together
+	/// with their edges. The node ID provider is put back if it was replaced.
 	/// </summary>
 	public virtual void RestoreGraph(LayoutGraph graph)
 	{
