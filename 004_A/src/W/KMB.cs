@@ -89,7 +89,7 @@ namespace W {
                 sH root = subtree.P();
                 se above = neighbours.v(root) ?? new se();
                 se below = neighbours.h(root) ?? new se();
-                if ((above == null || above.W == 0) && (below == null || below.W == 0)) {
+                if (above.W == 0 && below.W == 0) {
                     above.W((KB) root.Jl());
                     below.W((KB) root.JJ());
                 }
