@@ -33,13 +33,6 @@ namespace W
 			{
 				get
 				{
-					return HasNext;
-				}
-			}
-			public bool HasNext
-			{
-				get
-				{
 					return !(current.D == owner.l);
 				}
 			}
