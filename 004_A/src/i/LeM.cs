@@ -163,19 +163,11 @@ namespace i
 				current = owner.f;
 			}
 
-			public bool HasNext
-			{
-				get
-				{
-					return current.D != owner.f;
-				}
-			}
-
 			public bool l
 			{
 				get
 				{
-					return HasNext;
+					return current.D != owner.f;
 				}
 			}
 
