@@ -37,19 +37,11 @@ namespace i
 				index = 0;
 			}
 
-			public bool HasNext
-			{
-				get
-				{
-					return index < owner.i.Length;
-				}
-			}
-
 			public bool l
 			{
 				get
 				{
-					return HasNext;
+					return index < owner.i.Length;
 				}
 			}
 
