@@ -41,19 +41,11 @@ namespace i
 				cursor = node.z();
 			}
 
-			public bool HasNext
-			{
-				get
-				{
-					return cursor.D;
-				}
-			}
-
 			public bool l
 			{
 				get
 				{
-					return HasNext;
+					return cursor.D;
 				}
 			}
 
@@ -82,19 +74,11 @@ namespace i
 				cursor = owner.E.xm();
 			}
 
-			public bool HasNext
-			{
-				get
-				{
-					return cursor.D;
-				}
-			}
-
 			public bool l
 			{
 				get
 				{
-					return HasNext;
+					return cursor.D;
 				}
 			}
 
