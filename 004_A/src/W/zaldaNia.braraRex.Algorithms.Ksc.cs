@@ -2109,12 +2109,10 @@ namespace W
 		{
 			private sz overrides;
 			private readonly Kg fallback;
-			private readonly Ksc owner;
 			private readonly KsK context;
 			
 			internal Ofp(Ksc owner, Kg provider)
 			{
-				this.owner = owner;
 				context = owner.context;
 				// Wrapping an existing Ofp reuses its fallback, so the provider chain stays one
 				// level deep. Overrides of the wrapped provider are not carried over.
