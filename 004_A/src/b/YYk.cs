@@ -2286,11 +2286,9 @@ namespace b
 		{
 			private Rh overrides;
 			private readonly Yx inner;
-			private readonly YYk owner;
 			private readonly YYj context;
 			internal OverlayDataProvider(YYk d, Yx e)
 			{
-				owner = d;
 				context = d.context;
 				if (e is OverlayDataProvider)
 				{
