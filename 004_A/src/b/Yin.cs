@@ -714,8 +714,8 @@ namespace b {
 				}
 				Rq cyclesIt = edge.yI();
 				Yh cycle = null;
-				// This assumes some edge with a positive angle exists at the node, else cycle
-				// stays null.
+				// With no edge of positive angle at the node, cycle stays null and the node is
+				// skipped.
 				while(cyclesIt.h) {
 					if (TE(cyclesIt.S)>0) {
 						cycle = cyclesIt.S;
