@@ -101,8 +101,7 @@ namespace n {
                 Bv upperEdges = (neighbors.yU(node) ?? new Bv());
                 Bv lowerEdges = (neighbors.yb(node) ?? new Bv());
                 // With no edges on either side, the node's own edge lists are used in their place.
-                if ((((upperEdges == null) || (upperEdges.D == 0)) 
-                            && ((lowerEdges == null) || (lowerEdges.D == 0)))) {
+                if (((upperEdges.D == 0) && (lowerEdges.D == 0))) {
                     upperEdges.B(((Fc)(node.QH())));
                     lowerEdges.B(((Fc)(node.Qu())));
                 }
