@@ -85,8 +85,8 @@ namespace l
             {
                 return;
             }
-            // The first pick comes from all nodes; an empty candidate list here means there was no
-            // node to pick.
+            // The first pick comes from all nodes; a nonempty list always yields at least one
+            // candidate, so the candidate list is not empty here.
             fillClosestSinks(closestSinks, innerSinks);
             if (innerSinks.S)
             {
