@@ -107,8 +107,8 @@ namespace l
 		    FindShortestPath(c, d, cost, residual, flow, predecessors);
 		    int amount = remaining;
 		    l.DH node = d;
-		    // The first walk finds the bottleneck: forward edges limit it by residual capacity,
-		    // reverse steps by the flow that can be taken back.
+		    // The first walk finds the bottleneck: forward edges limit it by residual capacity and
+		    // the room left in their group, reverse steps by the flow that can be taken back.
 		    while(node != c)
 		    {
 		      object predecessor = predecessors[node.k];
