@@ -113,7 +113,7 @@ namespace p
 
 		public virtual bool B(Qn label, Wc node)
 		{
-			bool anyRemaining = false;
+			bool anyRemoved = false;
 			if (node.t is uk)
 			{
 				Qn[] labels = ((uk) node.t).lb(node);
@@ -127,7 +127,7 @@ namespace p
 					}
 					else
 					{
-						anyRemaining = true;
+						anyRemoved = true;
 					}
 				}
 				Qn[] result = new Qn[remaining.w];
@@ -139,12 +139,12 @@ namespace p
 				((uk) node.t).U(node, result);
 			}
 			// True when at least one label was removed.
-			return anyRemaining;
+			return anyRemoved;
 		}
 
 		public virtual bool j(iZ label, GZ edge)
 		{
-			bool anyRemaining = false;
+			bool anyRemoved = false;
 			if (edge.t is uk)
 			{
 				iZ[] labels = ((uk) edge.t).lb(edge);
@@ -157,7 +157,7 @@ namespace p
 					}
 					else
 					{
-						anyRemaining = true;
+						anyRemoved = true;
 					}
 				}
 				iZ[] result = new iZ[remaining.w];
@@ -168,7 +168,7 @@ namespace p
 				}
 				((uk) edge.t).U(edge, result);
 			}
-			return anyRemaining;
+			return anyRemoved;
 		}
 
 		internal virtual void iV(Wc node, object data)
