@@ -241,18 +241,15 @@ namespace t
 				while (true)
 				{
 					int current = distances.sf(from.G(), to.G());
+					int required = distances.sf(from.G(), first.G()) + distances.sf(second.G(), to.G()) + 1;
 					if (current == int.MaxValue)
 					{
 						FZ edge = graph.Y(from.f(), to.f());
-						distances.W(from.G(), to.G(), distances.sf(from.G(), first.G()) + distances.sf(second.G(), to.G()) + 1);
+						distances.W(from.G(), to.G(), required);
 						SetEdgeCost(edge, 0);
 					}
-					else
-					{
-						int required = distances.sf(from.G(), first.G()) + distances.sf(second.G(), to.G()) + 1;
-						if (required > current)
-							distances.W(from.G(), to.G(), required);
-					}
+					else if (required > current)
+						distances.W(from.G(), to.G(), required);
 
 					if (!successors.V)
 						break;
