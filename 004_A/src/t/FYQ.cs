@@ -1200,7 +1200,7 @@ namespace t
                 }
                 // The walk starts at an edge with a positive angle, so that each side's list of
                 // edges starts after a gap. A node where every outgoing angle is 0 leaves start
-                // null.
+                // null and is skipped above.
                 FZ outer = start;
                 do
                 {
