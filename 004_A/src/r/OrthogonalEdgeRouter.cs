@@ -1263,8 +1263,8 @@ namespace r
         /// <summary>
         /// This groups the group's edges by their first path point (useFirstPoint) or their last
         /// path point, and returns the point that the most edges share. Edges with empty paths are
-        /// skipped. The result list receives the edge list each time a new maximum is found, so
-        /// earlier, smaller lists are appended as well. If no edge has a point, YN.bi is returned.
+        /// skipped. Only the edge list of the returned point is added to the result list. If no
+        /// edge has a point, YN.bi is returned.
         /// </summary>
         internal YN V(tx graph, qMA group, td result, bool useFirstPoint)
         {
