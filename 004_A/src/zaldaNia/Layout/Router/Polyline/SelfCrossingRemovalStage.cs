@@ -85,7 +85,7 @@ namespace zaldaNia.Layout.Router.Polyline
 				
 				// Strict comparisons: segments that only touch at an end point are not treated as
 				// overlapping.
-				if ((minY < y && maxY > y) && (minX < x && maxX > x))
+				if (minY < y && maxY > y && minX < x && maxX > x)
 				{
 					YList path = new YList();
 					for (int j = 0; j <= i; j++)
