@@ -114,8 +114,7 @@ namespace E
                 SW outEdges = edgeFinder.tn(groupNode) ?? new SW();
                 // When the group node itself has no edges, those of the node handles returned by
                 // pK() and pu() are used in their place.
-                if (((inEdges == null) || (inEdges.i == 0)) 
-                            && ((outEdges == null) || (outEdges.i == 0)))
+                if ((inEdges.i == 0) && (outEdges.i == 0))
                 {
                     inEdges.P(((HI)(groupNode.pK())));
                     outEdges.P(((HI)(groupNode.pu())));
