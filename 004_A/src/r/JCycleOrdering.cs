@@ -149,6 +149,8 @@ namespace r {
         }
       }
 
+      public bool C { get { return HasNext; } }
+
       public System.Object d() {
         current = current.Next;
         return current.GetData();
@@ -379,6 +381,8 @@ namespace r {
         }
       }
 
+      public bool C { get { return HasNext; } }
+
       public System.Object d() {
         Yz edge = cursor.C;
         cursor.X();
@@ -406,6 +410,8 @@ namespace r {
           return cursor.I;
         }
       }
+
+      public bool C { get { return HasNext; } }
 
       public System.Object d() {
         tK node = cursor.J;
@@ -459,6 +465,8 @@ namespace r {
           return index < this.ordering.Nodes.Length;
         }
       }
+
+      public bool C { get { return HasNext; } }
 
       /// <summary>
       /// Advances first and then returns the previous slot, so index always counts the nodes
