@@ -400,12 +400,14 @@ namespace r
 			Yz reverse;
 			// Where the helper already has edges, the reverse is inserted relative to its second
 			// edge to keep a fixed cyclic order at the helper. If the helper has only one edge,
-			// the iterator is already exhausted when its edge is read.
+			// the reverse is simply added.
 			tY edgeIter = helper.SI();
 			
 			// insert the reverse line behind the second edge of the helper, if there is one
 			if (edgeIter.I) {
 				edgeIter.X();
+			}
+			if (edgeIter.I) {
 				Yz next = edgeIter.C;
 				reverse = m_pResult.C(helper, next, v, null, ts.l, ts.I);
 			} else {
