@@ -132,7 +132,7 @@ namespace t
             {
                 if (!(value >= 0d && value <= 1d))
                 {
-                    throw new System.ArgumentException(c.b<object, object>(value, " not in [0,1]", 'õ', 234));
+                    throw new System.ArgumentException(global::lN.YY.YR.b<object, object>(value, " not in [0,1]", 'õ', 234));
                 }
 
                 this.pO = value;
@@ -273,6 +273,11 @@ namespace t
 
                 if (!q(graph, null))
                 {
+                    if (this.v)
+                    {
+                        hider.W();
+                    }
+
                     return;
                 }
             }
