@@ -60,7 +60,7 @@ namespace t
 				cursor = owner.jY();
 			}
 
-			public bool HasNext
+			public bool V
 			{
 				get
 				{
@@ -100,7 +100,7 @@ namespace t
 				cursor = list.Q.aL();
 			}
 
-			public bool HasNext
+			public bool V
 			{
 				get
 				{
