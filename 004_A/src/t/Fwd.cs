@@ -23,14 +23,14 @@ namespace t {
 			double halfWidth = ((Fe)size).G / 2d, halfHeight = size.N / 2d;
 			if (r != null) {
 				// If the node is wider than r, the allowed region collapses to a vertical line at
-				// r's center; if taller, to a horizontal line at r's bottom; if both, no position
+				// r's center; if taller, to a horizontal line at r's center; if both, no position
 				// fits and gridArea becomes null.
 				if (((Fe)size).G <= ((Fe)r).G) {
 					if (size.N <= r.N) {
 						var inner = new FC(r.b_ + halfWidth, r.c_ + halfHeight, ((Fe)r).G - ((Fe)size).G, r.N - size.N);
 						gridArea = m(inner, gridSize, false);
 					} else {
-						var horizontal = new FC(r.b_ + halfWidth, r.c_ + r.N, ((Fe)r).G - ((Fe)size).G, 0d);
+						var horizontal = new FC(r.b_ + halfWidth, r.c_ + r.N / 2d, ((Fe)r).G - ((Fe)size).G, 0d);
 						gridArea = m(horizontal, gridSize, false);
 					}
 				} else if (size.N <= r.N) {
