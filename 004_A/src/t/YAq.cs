@@ -170,7 +170,7 @@ namespace T
 					}
 					return primary.A(mapped);
 				}
-				return fallback.A(item);
+				return fallback != null && fallback.A(item);
 			}
 		}
 	}
