@@ -162,6 +162,7 @@ namespace T
 				MapNodes(next, node);
 				MapNodes(original, origNode);
 				current = node;
+				currentOrig = origNode;
 			}
 
 			// v and origV are unmapped only after their replacement nodes have been mapped in the
