@@ -785,17 +785,25 @@ namespace T
                     double innermostDis = lnode.Y();
                     if (innermostDis < result.cj)
                     {
+                        if (result.cj != double.MaxValue)
+                        {
+                            result.cm = result.cm + (result.cj - innermostDis);
+                        }
                         result.cj = innermostDis;
                     }
                     double yStart = lnode.d();
                     if (yStart < result.ck)
                     {
+                        if (result.ck != double.MaxValue)
+                        {
+                            result.cn = result.cn + (result.ck - yStart);
+                        }
                         result.ck = yStart;
                     }
                     double outmostDis = lnode.V();
                     // cm and cn are kept as extents measured from the current minimum, not as
-                    // maxima. When the minimum drops later, an extent already stored is not grown
-                    // again, so the result depends on the order of iteration.
+                    // maxima. When the minimum drops later, an extent already stored is grown by
+                    // the same amount, so the far edge is kept.
                     if (outmostDis > result.cj + result.cm)
                     {
                         result.cm = outmostDis - result.cj;
