@@ -72,6 +72,7 @@ namespace y.algo
 				// cannot fail.
 				data[index] = JavaCompat.ToDouble((IConvertible) (double?) iterator.Next());
 			}
+			Array.Sort(data);
 			values = null;
 			JavaCompat.Gc();
 			nodeCount = 0;
