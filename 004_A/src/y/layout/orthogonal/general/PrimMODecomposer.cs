@@ -807,7 +807,7 @@ namespace y.layout.orthogonal.general
 				// directions.
 				if (gridSpacing > 0d) {
 					representation.FixLength(edge);
-					Edge connection = splitNode.FirstOutEdge.Target.GetEdgeTo(node);
+					Edge connection = splitNode.GetEdgeTo(node);
 					int length = MathHelper.ToInt(MathHelper.Round(offset / gridSpacing));
 					representation.SetLength(connection, length);
 					representation.SetLength(planar.GetReverse(connection), length);
