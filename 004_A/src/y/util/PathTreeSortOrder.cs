@@ -30,9 +30,9 @@ namespace Y.util {
 				paths.Next();
 			}
 			order = graph.GetNodeArray();
-			// One bucket per length; a path length must stay below twice the edge count or
+			// One bucket per length; a path length must not exceed twice the edge count or
 			// indexing throws.
-			ObjectList[] buckets = new ObjectList[graph.EdgeCount * 2];
+			ObjectList[] buckets = new ObjectList[graph.EdgeCount * 2 + 1];
 			for (int i = 0; i < pathLengths.Length; i++) {
 				if (buckets[pathLengths[i]] == null) {
 					buckets[pathLengths[i]] = new ObjectList();
