@@ -1603,9 +1603,9 @@ else
 {
 zaldaNia.Algorithms.Edge[] edgeArray = centerEdges.ToEdgeArray();
 double height = this.graph.GetHeight(node);
-// The space budget is the node height plus what the existing side edges already need. It shrinks
+// The space budget is the node height minus what the existing side edges already need. It shrinks
 // by each moved edge's height, plus 3 when the side already holds an edge.
-double westSpace = height + this.placer.ComputeEdgeListHeight(this.leftEdges, labelData, this.layoutData, atSource, true);
+double westSpace = height - this.placer.ComputeEdgeListHeight(this.leftEdges, labelData, this.layoutData, atSource, true);
 int firstIndex = 0;
 // First pass: move edges from the west end of the row only while they are same-layer edges
 // pointing west. The east pass below does the same from the other end.
@@ -1626,7 +1626,7 @@ this.leftEdges.AddFirst(westCandidate);
 centerEdges.Pop();
 firstIndex++;
 }
-double eastSpace = height + this.placer.ComputeEdgeListHeight(this.rightEdges, labelData, this.layoutData, atSource, false);
+double eastSpace = height - this.placer.ComputeEdgeListHeight(this.rightEdges, labelData, this.layoutData, atSource, false);
 int lastIndex = edgeArray.Length - 1;
 while (!(eastSpace <= 0) && lastIndex >= firstIndex)
 {
