@@ -32,7 +32,7 @@ namespace zaldaNia.Algorithms
           oC free=new oC(Bounds.b_+halfWidth,Bounds.U+halfHeight,((oz)Bounds).n-((oz)size).n,((oz)Bounds).U-((oz)size).U);
           gridBounds=ToGrid(free,cellSize,false);
         }else if(((oz)size).n<=((oz)Bounds).n){
-          oC free=new oC(Bounds.b_+halfWidth,Bounds.U+((oz)Bounds).U,((oz)Bounds).n-((oz)size).n,0);
+          oC free=new oC(Bounds.b_+halfWidth,Bounds.U+((oz)Bounds).U/2,((oz)Bounds).n-((oz)size).n,0);
           gridBounds=ToGrid(free,cellSize,false);
         }else if(((oz)size).U<=((oz)Bounds).U){
           oC free=new oC(Bounds.b_+((oz)Bounds).n/2,Bounds.U+halfHeight,0,((oz)Bounds).U-((oz)size).U);
