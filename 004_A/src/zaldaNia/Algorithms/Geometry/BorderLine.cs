@@ -100,11 +100,11 @@ namespace zaldaNia.Algorithms.Geometry
 					{
 						// When values are negated as well as positions, the two sign flips cancel
 						// out, so the slope keeps its sign.
-						s = Segment.Create(- GetMax(cell), - GetValue(cell), GetSlope(cell));
+						s = Segment.Create(- GetMax(cell), - GetValueAt(cell, GetMax(cell)), GetSlope(cell));
 					}
 					else
 					{
-						s = Segment.Create(- GetMax(cell), GetValue(cell), - GetSlope(cell));
+						s = Segment.Create(- GetMax(cell), GetValueAt(cell, GetMax(cell)), - GetSlope(cell));
 					}
 					s.cell = copyList.AddLast(s);
 				}
