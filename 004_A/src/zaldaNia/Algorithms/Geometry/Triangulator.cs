@@ -255,13 +255,13 @@ namespace zaldaNia.Algorithms.Geometry
 			INodeCursor nc = nl.Nodes();
 			while (nc.Ok) {
 				Edge end = n0.LastOutEdge;
-				n0 = nc.Node;
-				YPoint p0 = (YPoint)pointData.Get(n0);
+				YPoint p0 = (YPoint)pointData.Get(nc.Node);
 				// A duplicate point is logged and skipped; it stays in the graph with no edges.
 				if (p0.Equals(lastPoint)) {
 					Logger.WriteLineError("PRECONDITION VIOLATED! Identical points given to Triangulator!");
 				}
 				else {
+					n0 = nc.Node;
 					lastPoint = p0;
 					// Walks backward around the hull until the new point no longer sees the edge,
 					// finding where the visible chain begins.
