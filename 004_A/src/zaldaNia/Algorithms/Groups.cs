@@ -712,7 +712,7 @@ public static class Groups {
 
 		/// <summary>
 		/// The linkage code must be one of the LINKAGE_* constants. The resulting dendrogram has
-		/// the n input leaves on levels 0 to n-1 and n-1 merge nodes above them.
+		/// the n input leaves on level 0 and n-1 merge nodes above them.
 		/// </summary>
 		internal static Dendrogram BuildDendrogram(Graph graph, INodeDistanceProvider distances, sbyte linkage) {
 			if (!(linkage == LINKAGE_AVERAGE || linkage == LINKAGE_SINGLE || linkage == LINKAGE_COMPLETE)) {
@@ -769,7 +769,7 @@ public static class Groups {
 				index2MyNodelists[i] = mynl;
 				Node den = dendogram.CreateNode();
 
-				dendogram.SetLevel(den, i);
+				dendogram.SetLevel(den, index);
 				dendogram.SetDissimilarity(den, originalDist[i]);
 				dendogram.SetOriginalNode(den, originalNode);
 				NodeList[] clusters = new NodeList[1];
@@ -825,7 +825,7 @@ public static class Groups {
 
 				Node parent = dendogram.CreateNode();
 				dendogram.SetDissimilarity(parent, levelValue);
-				// Merge nodes get levels n to 2n-2. Since SetLevel also records the node under
+				// Merge nodes get levels 1 to n-1. Since SetLevel also records the node under
 				// that level, the last merge is the highest level.
 				dendogram.SetLevel(parent, index);
 				dendogram.CreateEdge(parent, dendMin);
