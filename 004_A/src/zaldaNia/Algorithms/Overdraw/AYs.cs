@@ -153,10 +153,10 @@ namespace zaldaNia.Algorithms.Overdraw
 
 			ringShape.b(thickness);
 			ringShape.a(new AAs(x + width * 0.5, y + height * 0.5, 0));
-			// The radii are reduced by the thickness so that the ring lies inside the given
+			// The radii grow by the thickness, so the ring's band lies outside the given
 			// bounds.
-			ringShape.c(width * 0.5 - thickness);
-			ringShape.a(height * 0.5 - thickness);
+			ringShape.c(width * 0.5 + thickness);
+			ringShape.a(height * 0.5 + thickness);
 
 			AAW ege;
 
