@@ -168,16 +168,16 @@ namespace zaldaNia.Algorithms {
                 var node = enumerator2.Node;
                 var obj2 = copyToOriginalNodes.Get(node);
                 var source = (Node) obj2;
-                IList<object> queue = new ObjectCollection();
+                List<Dart> queue = new List<Dart>();
                 // The list is stored as a read-only wrapper before it is filled. Adding to the
                 // underlying collection afterwards still shows through the stored view.
-                nodesToRotationCounter.Set(source, ListUtilities.AsUnmodifiableList(queue));
+                nodesToRotationCounter.Set(source, queue.AsReadOnly());
                 for (var enumerator3 = node.GetOutEdgeCursor(null); enumerator3.Ok; enumerator3.Next())
                 {
                     var edge = enumerator3.Edge;
                     // Out-edges of the copy are stored in the order the solver left them, and that
                     // order is what GetOutgoingDarts returns.
-                    queue.Add(edgesToDart2.Get(edge));
+                    queue.Add((Dart) edgesToDart2.Get(edge));
                 }
             }
         }
