@@ -300,7 +300,7 @@ namespace zaldaNia.Layout
     /// </summary>
     private bool RedirectEdgeGroups(Edge edge, IDictionary<object, object> dummyEdges)
     {
-      return edge.Target.InDegree != 1 || dummyEdges[edge.Target.FirstOutEdge] == null;
+      return edge.Target.OutDegree != 1 || dummyEdges[edge.Target.FirstOutEdge] == null;
     }
 
     /// <summary>
