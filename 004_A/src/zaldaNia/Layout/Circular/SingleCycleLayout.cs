@@ -161,8 +161,8 @@ namespace zaldaNia.Layout.Circular
 				{
 					return customNodeSequencer;
 				}
-				// The default sequencer is cached until FromSketchMode, bundling or a null
-				// assignment clears it. Bundling wins over from-sketch mode, which wins over the
+				// The default sequencer is cached until FromSketchMode, bundling, a null
+				// assignment or a bundled layout run clears it. Bundling wins over from-sketch mode, which wins over the
 				// biconnected default.
 				if (defaultNodeSequencer == null)
 				{
@@ -222,6 +222,10 @@ namespace zaldaNia.Layout.Circular
 		{
 			layoutGraph = graph;
 			LayoutGraphUtilities.ResetPaths(graph, true);
+			if (bundledEdgesEnabled)
+			{
+				defaultNodeSequencer = null;
+			}
 
 			INodeSequencer sequencer =  NodeSequencer;
 			
