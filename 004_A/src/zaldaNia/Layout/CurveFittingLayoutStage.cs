@@ -411,9 +411,9 @@ namespace zaldaNia.Layout
 							break;
 						}
 					}
-					// Only the inner points go into the straight segment, and the curved
-					// neighbours share its end points.
-					newList.Add(ToCurveSegment(pointsArray, m+1, n-1, true));
+					// Only the inner points go into the straight segment, except the source port
+					// at index zero, and the curved neighbours share its end points.
+					newList.Add(ToCurveSegment(pointsArray, (m == 0) ? m : m+1, n-1, true));
 					// Resumes at the run's last collinear point so the next segment starts there.
 					i = n - 1;
 					if (i < minusThreeLen)
