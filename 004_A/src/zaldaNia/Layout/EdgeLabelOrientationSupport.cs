@@ -245,7 +245,7 @@ namespace zaldaNia.Layout
           // The right-side angle conventions are folded into the angle itself, so the result can
           // use the plain clockwise, no-offset convention set below without changing where the
           // label ends up.
-          angle = System.Math.PI - angle;
+          angle = -angle;
         }
         if (result.IsAngleOffsetOnRightSide180)
         {
