@@ -99,8 +99,14 @@ namespace zaldaNia.Layout.Grid
                 if (this.SplitMultiCellComponents)
                 {
                     enclosedComponents = GetEnclosedComponents(graph, dataProvider);
-                    // The result of this call is discarded, so it changes nothing.
-                    fakeGroups.ContainsAll(enclosedComponents);
+                    // Enclosed groups join the set, so they get minimum-size bounds and their
+                    // edges count as inter edges.
+                    INodeCursor enclosedCursor = enclosedComponents.Nodes();
+                    while (enclosedCursor.Ok)
+                    {
+                        fakeGroups.TryAdd(enclosedCursor.Node);
+                        enclosedCursor.Next();
+                    }
                     componentHider.Hide(enclosedComponents);
                 }
                 IDataProvider gridProvider = graph.GetDataProvider(PartitionGrid.PartitionGridDpKey);
@@ -399,10 +405,9 @@ namespace zaldaNia.Layout.Grid
                     }
                     if (skippedSpanningParent)
                     {
-                        // An override of null, meaning a top-level node, is not told apart from a
-                        // missing override. ParentNodeDataProvider then falls back to the original
-                        // parent, which is the spanning group.
-                        parentOverrides.Set(node, GetNodeId(parent, nodeIdProvider));
+                        // A top-level override is stored as a marker, so ParentNodeDataProvider
+                        // can tell it apart from a missing override.
+                        parentOverrides.Set(node, (parent == null) ? ParentNodeDataProvider.TopLevelParent : GetNodeId(parent, nodeIdProvider));
                     }
                 }
                 cursor.Next();
@@ -1033,6 +1038,7 @@ namespace zaldaNia.Layout.Grid
 
         private sealed class ParentNodeDataProvider : DataProviderAdapter
         {
+            internal static readonly object TopLevelParent = new object();
             private readonly INodeMap parentOverrides;
             private readonly IDataProvider parentIdProvider;
 
@@ -1045,6 +1051,10 @@ namespace zaldaNia.Layout.Grid
             public override object Get(object dataHolder)
             {
                 object parentId = this.parentOverrides.Get(dataHolder);
+                if (parentId == TopLevelParent)
+                {
+                    return null;
+                }
                 if (parentId != null)
                 {
                     return parentId;
