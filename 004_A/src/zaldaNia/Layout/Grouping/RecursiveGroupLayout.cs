@@ -1973,7 +1973,7 @@ namespace zaldaNia.Layout.Grouping
 				while (entries.IsEnabled())
 				{
 					var portCandidate = ((PortCandidateSet.IEntry)entries.GetValue()).PortCandidate;
-					if (portCandidate.XOffset == halfWidth || portCandidate.YOffset == halfHeight)
+					if (Math.Abs(portCandidate.XOffset) == halfWidth || Math.Abs(portCandidate.YOffset) == halfHeight)
 					{
 						list.Add(portCandidate);
 					}
