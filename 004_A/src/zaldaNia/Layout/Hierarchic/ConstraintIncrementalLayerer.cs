@@ -473,7 +473,7 @@ namespace zaldaNia.Layout.Hierarchic
 			}
 			IDataProvider dataProvider = graph.GetDataProvider(LayerConstraintsKeys.LayerConstraintsKey);
 			IDataProvider constraints = ((dataProvider == null) ? null : ((IDataProvider)dataProvider.Get(graph)));
-			if (dataProvider != null)
+			if (constraints != null)
 			{
 				IDataProvider nodeIds = graph.GetDataProvider(LayoutKeys.NodeIdDpKey);
 				INodeCursor nodeCursor = graph.GetNodeCursor();
