@@ -177,7 +177,7 @@ namespace zaldaNia.Layout.Hierarchic
 		public virtual EdgeLayoutDescriptor CreateCopy()
 		{
 			// The copy shares the same RoutingStyle instance rather than a new one.
-			// DirectGroupContentEdgeRouting is not set, so the copy keeps the default false.
+			// DirectGroupContentEdgeRouting is copied along with the other settings.
 			return new EdgeLayoutDescriptor
 			{
 				RoutingStyle = this.RoutingStyle,
@@ -189,7 +189,8 @@ namespace zaldaNia.Layout.Hierarchic
 				MinimumLastSegmentLength = this.MinimumLastSegmentLength,
 				SourcePortOptimization = this.SourcePortOptimization,
 				TargetPortOptimization = this.TargetPortOptimization,
-				RecursiveEdgeStyle = this.RecursiveEdgeStyle
+				RecursiveEdgeStyle = this.RecursiveEdgeStyle,
+				DirectGroupContentEdgeRouting = this.DirectGroupContentEdgeRouting
 			};
 		}
 
