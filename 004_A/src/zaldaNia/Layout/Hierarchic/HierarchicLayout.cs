@@ -74,9 +74,12 @@ namespace zaldaNia.Layout.Hierarchic
 				}
 				componentArrangementPolicy = (sbyte)value;
 				// Reapplying the current strategy rebuilds the layerer wrapper so it matches the
-				// new policy. This replaces a custom FromScratchLayerer with a built-in one, and
-				// gives Unknown for unrecognised strategies.
-				FromScratchLayeringStrategy = FromScratchLayeringStrategy;
+				// new policy. A custom FromScratchLayerer whose strategy is Unknown is left as is.
+				LayeringStrategy currentStrategy = FromScratchLayeringStrategy;
+				if (currentStrategy != LayeringStrategy.Unknown)
+				{
+					FromScratchLayeringStrategy = currentStrategy;
+				}
 			}
 			get
 			{
@@ -841,12 +844,11 @@ namespace zaldaNia.Layout.Hierarchic
 		/// </summary>
 		protected virtual void ConfigureCoreLayout(LayoutGraph graph, HierarchicLayoutCore coreLayouter)
 		{
-			// An optimizer is only created when the core has none. The ownership flag is never
-			// reset, so after the first creation DisposeCoreLayout clears the core's optimizer on
-			// every later run.
+			// An optimizer is only created when the core has none. The ownership flag is set only
+			// when this layout creates one, so DisposeCoreLayout clears only that optimizer.
+			ownsPortConstraintOptimizer = false;
 			if (coreLayouter.PortConstraintOptimizer == null)
 			{
-				ownsPortConstraintOptimizer = true;
 				// A port candidate optimizer is needed only when the graph carries port candidates
 				// or edge labels that prefer a source or target port.
 				if (graph.GetDataProvider(PortCandidateSet.NodePortCandidateSetDpKey) != null || graph.GetDataProvider(PortCandidate.SourcePortCandidateCollectionDpKey) != null || graph.GetDataProvider(PortCandidate.TargetPortCandidateCollectionDpKey) != null || HasPortLabelPreferences(graph))
@@ -855,6 +857,7 @@ namespace zaldaNia.Layout.Hierarchic
 					portCandidateOptimizer.LayoutOrientation = LayoutOrientation;
 					portCandidateOptimizer.MirrorMode = GetMirrorMode();
 					coreLayouter.PortConstraintOptimizer = portCandidateOptimizer;
+					ownsPortConstraintOptimizer = true;
 				}
 			}
 			coreLayouter.OrientationLayout = OrientationLayout;
