@@ -1288,6 +1288,9 @@ namespace zaldaNia.Layout.Hierarchic
 						zaldaNia.Algorithms.Edge edge = g.CreateEdge(n, e_node);
 						double cost = target.Cost;
 						assignmentCosts.SetDouble(edge, cost);
+						assignment[i] = edge;
+						minCost = cost;
+						nodeCapacity[n.Index]++;
 					}
 				}
 				
