@@ -122,6 +122,8 @@ namespace zaldaNia.Layout.Hierarchic
 					// and 0 (NORTH) for the target.
 					d.SourceSide = HierarchicEdgeRouter.GetSideIndex((PortConstraint) sourcePortConstraints.Get(edge), 3);
 					d.TargetSide = HierarchicEdgeRouter.GetSideIndex((PortConstraint) targetPortConstraints.Get(edge), 0);
+					d.Flipped = SelfLoopRouter3.HasIncrementalHint(edge, routeFromScratch, graph.GetDataProvider(HierarchicLayout.IncrementalHintsDpKey));
+					d.Code = GetSelfLoopCode(d, graph);
 					++count;
 				}
 			}
@@ -554,8 +556,8 @@ namespace zaldaNia.Layout.Hierarchic
 					pathCursor.Next();
 				}
 			} // end for (int i = 0; i < count; i++)
-			// The node layout is moved by the negative offset. This changes the node's location as
-			// stored in the graph.
+			// GetGridReference moved the node by the offset; moving it back by the negative offset
+			// restores the node's location as stored in the graph.
 			nodeLayout.SetLocation(nodeLayout.X - offsetX, nodeLayout.Y - offsetY);
 			// These are the same border shifts as at the top of the method, reversed, so the
 			// caller gets its borders back unchanged.
