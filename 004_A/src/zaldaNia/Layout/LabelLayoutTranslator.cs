@@ -137,9 +137,9 @@ namespace zaldaNia.Layout
 		                    bounds.Center = anchor;
 		                }
 
-		                // Edge label bounds are stored relative to the source node center; a
-		                // source at (100,50) with size 40x20 shifts bounds by (-120,-60).
-		                YOrientedRectangle translatedBounds = bounds.GetMovedInstance(-(ls.X + ls.Width * 0.5), -(ls.Y + ls.Height * 0.5));
+		                // Edge label bounds are stored relative to the source node center when relative
+		                // write-back is on; a source at (100,50) with size 40x20 shifts bounds by (-120,-60).
+		                YOrientedRectangle translatedBounds = WriteBackRelativeEdgeLabelLocation ? bounds.GetMovedInstance(-(ls.X + ls.Width * 0.5), -(ls.Y + ls.Height * 0.5)) : bounds;
 
 		                lll.Add(new LabelLayoutData(translatedBounds, lbls[i].PreferredPlacementDescriptor));
 		            }
@@ -169,8 +169,8 @@ namespace zaldaNia.Layout
 		                    bounds.Center = anchor;
 		                }
 		                // Node label data uses the default Anywhere placement, and bounds are
-		                // relative to the node center.
-		                lll.Add(new LabelLayoutData(bounds.GetMovedInstance(-(ls.X + ls.Width * 0.5), -(ls.Y + ls.Height * 0.5)), null));
+		                // relative to the node center when relative write-back is on.
+		                lll.Add(new LabelLayoutData(WriteBackRelativeNodeLabelLocation ? bounds.GetMovedInstance(-(ls.X + ls.Width * 0.5), -(ls.Y + ls.Height * 0.5)) : bounds, null));
 		            }
 		            nmap.Set(n, lll.ToArray());
 		            nc.Next();
@@ -253,7 +253,7 @@ namespace zaldaNia.Layout
 		                    // The layout data cursor moves only for labels that are not ignored,
 		                    // matching the compact arrays built during preparation.
 		                    int layoutDataCursor = 0;
-		                    for (; c < lbl.Length; ++c) {
+		                    for (; c < lbl.Length && layoutDataCursor < ll.Length; ++c) {
 		                        if (dpIgnore.GetBool(lbl[c])) {
 		                            continue;
 		                        }
@@ -280,7 +280,7 @@ namespace zaldaNia.Layout
 		                        // the number of labels returned by the core layout algorithm may be smaller than the number of labels at the actual graph
 		                        int c = 0;
 		                        int layoutDataCursor = 0;
-		                        for (; c < lbl.Length; ++c) {
+		                        for (; c < lbl.Length && layoutDataCursor < ll.Length; ++c) {
 		                            if (dpIgnore.GetBool(lbl[c])) {
 		                                continue;
 		                            }
