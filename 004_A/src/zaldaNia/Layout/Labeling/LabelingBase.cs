@@ -1141,11 +1141,11 @@ namespace zaldaNia.Layout.Labeling
 					// When group overlaps are allowed, a label may cross segments of edges that
 					// share its own edge's source or target port group id. A null group id never
 					// matches.
-					if (respectPortGroups && segment.GetEdge() != null)
+					if (respectPortGroups && segment.GetEdge() != null && labelCandidate.Owner is IEdgeLabelLayout)
 					{
 						Edge edge = segment.GetEdge();
 						IDataProvider sourceProvider = graph.GetDataProvider(PortConstraintKeys.SourceGroupIdDpKey);
-						object sourceId = sourceProvider.Get(edge);
+						object sourceId = sourceProvider != null ? sourceProvider.Get(edge) : null;
 						if (sourceId != null && sourceId.Equals(
 							sourceProvider.Get(graph.GetOwner(
 							(IEdgeLabelLayout) labelCandidate.Owner))))
@@ -1153,7 +1153,7 @@ namespace zaldaNia.Layout.Labeling
 							return;
 						}
 						IDataProvider targetProvider = graph.GetDataProvider(PortConstraintKeys.TargetGroupIdDpKey);
-						object targetId = targetProvider.Get(edge);
+						object targetId = targetProvider != null ? targetProvider.Get(edge) : null;
 						if (targetId != null && targetId.Equals(
 							targetProvider.Get(graph.GetOwner(
 							(IEdgeLabelLayout) labelCandidate.Owner))))
