@@ -197,7 +197,7 @@ namespace zaldaNia.Layout
 		private static sbyte determineEdgeFlow(int[] subEdgeCounter, int edgeCount)
 		{
 			// The candidate is the larger of the down/up counts, and the larger horizontal count
-			// replaces it if it beats the current competitor. Each index keeps its opposite
+			// replaces it if it beats the current candidate. Each index keeps its opposite
 			// direction as the competitor. In the end the candidate must exceed 30 percent of all
 			// segments and five times its competitor.
 			sbyte competitor = 2;
@@ -207,12 +207,12 @@ namespace zaldaNia.Layout
 				competitor = 0;
 				candidate = 2;
 			}
-			if (subEdgeCounter[competitor] > subEdgeCounter[3])
+			if (subEdgeCounter[1] > subEdgeCounter[candidate])
 			{
 				competitor = 3;
 				candidate = 1;
 			}
-			if (subEdgeCounter[competitor] > subEdgeCounter[1])
+			if (subEdgeCounter[3] > subEdgeCounter[candidate])
 			{
 				competitor = 1;
 				candidate = 3;
@@ -1661,7 +1661,7 @@ namespace zaldaNia.Layout
 			var gridHeight = System.Math.Sqrt(totalArea / aspectRatio);
 			var gridWidth = totalArea / gridHeight;
 			
-			var columnsFloor = LangSupport.TruncateToInt(System.Math.Floor(gridWidth / cellWidth));
+			var columnsFloor = System.Math.Max(1, LangSupport.TruncateToInt(System.Math.Floor(gridWidth / cellWidth)));
 			var columnsCeiling = LangSupport.TruncateToInt(System.Math.Ceiling(gridWidth / cellWidth));
 			var rowsFloor = LangSupport.TruncateToInt(System.Math.Ceiling((double) rectangles.Length / columnsFloor));
 			var rowsCeiling = LangSupport.TruncateToInt(System.Math.Ceiling((double) rectangles.Length / columnsCeiling));
