@@ -198,7 +198,7 @@ namespace zaldaNia.Layout.Multipage
                 for (int j = 0; j < sourceLabels.Length; j++)
                 {
                     INodeLabelLayout inodeLabelLayout = CloneNodeLabel(sourceLabels[j], target, context);
-                    YOrientedRectangle orientedBox = sourceLabels[j].OrientedBox;
+                    YOrientedRectangle orientedBox = new YOrientedRectangle(sourceLabels[j].OrientedBox);
                     // Each label is first centred on the target node. Its model parameter is then
                     // derived from that box, so the copy sits in a valid model position relative
                     // to the new node.
@@ -224,7 +224,7 @@ namespace zaldaNia.Layout.Multipage
         internal static INodeLabelLayout CloneNodeLabel(INodeLabelLayout label, Node node, LayoutContext context)
         {
             NodeLabelLayout nodeLabelLayout = new NodeLabelLayout();
-            nodeLabelLayout.OrientedBox = label.OrientedBox;
+            nodeLabelLayout.OrientedBox = new YOrientedRectangle(label.OrientedBox);
             nodeLabelLayout.ModelParameter = label.ModelParameter;
             nodeLabelLayout.SetLabelModel(label.LabelModel);
 
