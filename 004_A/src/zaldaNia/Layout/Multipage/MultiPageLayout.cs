@@ -2489,10 +2489,15 @@ namespace zaldaNia.Layout.Multipage
                     target.AddDataProvider(zaldaNia.Layout.Grouping.GroupingKeys.NodeIdDpKey, new IdentityProviderAlt());
                 }
                 HashSet groupIds = (HashSet) groupIdsByPage[source];
-                // A target that already has a group set keeps its own set.
+                // A target that already has a group set gets the source's group ids added to it.
                 if (groupIdsByPage.ContainsKey(target))
                 {
-                    ((HashSet) groupIdsByPage[target]).ContainsAll(groupIds);
+                    HashSet targetGroupIds = (HashSet) groupIdsByPage[target];
+                    IToggleable groupIterator = groupIds.AsObjectCollection();
+                    while (groupIterator.IsEnabled())
+                    {
+                        targetGroupIds.TryAdd(groupIterator.GetValue());
+                    }
                 }
                 else
                 {
