@@ -1356,11 +1356,13 @@ namespace zaldaNia.Layout.Orthogonal.General
 				Node node = nodes.Node;
 				if(marked != null && marked.GetBool(node))
 				{
-					// A node with no incoming edge keeps its first outgoing edge instead;
-					// reinsertion treats the stored edge's target as the hidden node.
+					// A node with no incoming edge keeps its first outgoing edge instead, reversed,
+					// because reinsertion treats the stored edge's target as the hidden node.
 					if(node.InDegree <= 0)
 					{
-						m_edges.Add(node.FirstOutEdge);
+						Edge outEdge = node.FirstOutEdge;
+						graph.ReverseEdge(outEdge);
+						m_edges.Add(outEdge);
 					}
 					else
 					{
