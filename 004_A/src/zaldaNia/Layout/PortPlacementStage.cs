@@ -266,8 +266,11 @@ namespace zaldaNia.Layout
 									Point portPos = e.Source == node ? graph.GetSourcePointRel(e) : graph.GetTargetPointRel(e);
 									Point nodeLoc = ComputeEndPointOnBorder(e, graph, e.Source == node);
 									// ComputeEndPointOnBorder may return null if the path never
-									// meets the padded bounds. GetSideOfPoint does not check for
-									// null.
+									// meets the padded bounds. The end point is used in that case.
+									if (nodeLoc == null)
+									{
+										nodeLoc = e.Source == node ? graph.GetSourcePointAbs(e) : graph.GetTargetPointAbs(e);
+									}
 									int direction = GetSideOfPoint(graph.GetBoundingBox(node), nodeLoc);
 									candidate = PortCandidate.CreateCandidate(portPos.X, portPos.Y, (PortDirections)direction, 0);
 								} 
