@@ -620,7 +620,7 @@ namespace zaldaNia.Layout.Radial
 							{
 								currentDistance = childLocation.DistanceTo(graph.GetCenter(currentParent));
 							}
-							if (childCenter + childWidth <= parentCenter + parentWidth && (currentParent == null || currentDistance > childLocation.DistanceTo(parentLocation) && componentMap.GetInt(parent) == componentMap.GetInt(child)))
+							if (childCenter + childWidth <= parentCenter + parentWidth && componentMap.GetInt(parent) == componentMap.GetInt(child) && (currentParent == null || currentDistance > childLocation.DistanceTo(parentLocation)))
 							{
 								bundleParentMap.Set(child, parent);
 							}
