@@ -335,6 +335,7 @@ namespace zaldaNia.Layout.Router
 		}
 
 		public OrganicEdgeRouter(ILayoutAlgorithm core)
+			: this(10.0)
 		{
 			coreLayout = core;
 		}
