@@ -202,6 +202,19 @@ namespace zaldaNia.Layout.SeriesParallel
 				// The group expansion is undone before throwing, so the caller's graph is not left
 				// modified.
 				expander.Revert(graph);
+				context.Cleanup();
+				nodeLocators = null;
+				if (!dummyNodes.IsEmpty())
+				{
+					for (INodeCursor dummyCursor = dummyNodes.Nodes(); dummyCursor.Ok; dummyCursor.Next())
+					{
+						graph.RemoveNode(dummyCursor.Node);
+					}
+					if (oldNodeIds != null)
+					{
+						graph.AddDataProvider(GroupingKeys.NodeIdDpKey, oldNodeIds);
+					}
+				}
 				throw new InvalidGraphStructureException("Graph is not series-parallel");
 			}
 			abortHandler = AbortHandler.GetFromGraph(graph);
@@ -1192,7 +1205,7 @@ namespace zaldaNia.Layout.SeriesParallel
 									if (lower.X != upper.X)
 									{
 										double slope = (lower.Y - upper.Y) / (lower.X - upper.X);
-										crossingX = upper.X - (minY - upper.Y) / slope;
+										crossingX = upper.X + (minY - upper.Y) / slope;
 									}
 									else
 									{
