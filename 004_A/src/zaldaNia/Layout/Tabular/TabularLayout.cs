@@ -262,10 +262,6 @@ namespace zaldaNia.Layout.Tabular
 	  // Contents are restored before spanning groups, reversing the order in which they were
 	  // hidden.
 	  RestoreGroupContents(graph, contentsHider, grpContentsMap);
-	  RestoreSpanningGroups(graph, spanningGroupHider);
-
-	  // reset all edge paths
-	  LayoutGraphUtilities.ResetPaths(graph, true);
 
 	  // The temporary cell id provider from CreateGridFromSketch is removed, and the original one
 	  // restored if there was one.
@@ -277,6 +273,11 @@ namespace zaldaNia.Layout.Tabular
 		  graph.AddDataProvider(PartitionGrid.PartitionCellIdDpKey, originalCellIdProvider);
 		}
 	  }
+
+	  RestoreSpanningGroups(graph, spanningGroupHider);
+
+	  // reset all edge paths
+	  LayoutGraphUtilities.ResetPaths(graph, true);
 
 	  // clean up
 	  if (xOffsets != null)
@@ -881,6 +882,7 @@ namespace zaldaNia.Layout.Tabular
 	  if (!grid)
 	  {
 		// ok there is no grid like layout or we produced an ugly structure.
+		nodeOrder = new ReferenceDictionary();
 		int rowDistortion = Math.Abs(rows.Count - maxRowSize);
 		int columnDistortion = Math.Abs(columns.Count - maxColumnSize);
 		maxRowWidth = 0;
