@@ -139,9 +139,9 @@ namespace zaldaNia.Layout
                     object component_id = componentIdParent.Get(node);
                     if (component_id != null) {
                         object component_parent_id = componentIdParent.Get(parent);
-                        // The ids are compared by reference here, not with Equals.
+                        // The ids are compared with Equals, not by reference.
                         if (component_parent_id != null &&
-                                component_parent_id == component_id) {
+                                component_parent_id.Equals(component_id)) {
                             // parent is the sought node level
                             return true;
                         }
