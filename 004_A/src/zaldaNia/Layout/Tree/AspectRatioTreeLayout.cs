@@ -469,7 +469,7 @@ namespace zaldaNia.Layout.Tree
 			if (RootPlacement.Top.Equals(placement))
 			{
 				posy = graph.GetY(node) + graph.GetHeight(node) + 2*bendDistance;
-				posx = graph.GetCenterX(node) - info.extent.Width/2;
+				posx = graph.GetCenterX(node) - (info.extent != null ? info.extent.Width/2 : 0);
 			} 
 			else
 			{
