@@ -288,8 +288,8 @@ namespace zaldaNia.Layout.Tree
             double maxX2 = thirdQuarterShape.GetMaxX();
             double minX2 = fourthQuarterShape.GetMinX();
             if (maxX2 < minX2) {
-              // This gap line is also measured from the first bus and not the second.
-              BorderLine line2 = new BorderLine(maxX2, minX2, busLine1.MaxValue + spacing);
+              // This gap line is measured from the second bus.
+              BorderLine line2 = new BorderLine(maxX2, minX2, busLine2.MaxValue + spacing);
               subtreeShape.MergeWithSouth(line2);
             }
           }
