@@ -98,10 +98,12 @@ namespace zaldaNia.Layout.Tree
             double centerX = bounds.GetCenterX();
             double centerY = bounds.GetCenterY();
 
-            // The children are computed again here in the same way as in PreProcess. By this point
-            // they are the helper nodes carrying the delegated subtrees.
-            NodeList primaryNodes = PrimaryChildren(localRoot, graph);
-            NodeList secondaryNodes = SecondaryChildren(localRoot, graph);
+            // By this point the children are the helper nodes carrying the delegated subtrees:
+            // the first out edge leads to the primary helper, the last to the secondary helper.
+            NodeList primaryNodes = new NodeList();
+            primaryNodes.Add(localRoot.FirstOutEdge.Target);
+            NodeList secondaryNodes = new NodeList();
+            secondaryNodes.Add(localRoot.LastOutEdge.Target);
 
             // align the shape of the primary children ...
             for (int i = 0; i < primaryNodes.Count; i++)
