@@ -1528,8 +1528,8 @@ namespace zaldaNia.Layout.Tree
 				// without a constraint stays without one.
 				SourcePortConstraintDataAcceptor.Set(edge, tpc);
 				TargetPortConstraintDataAcceptor.Set(edge, spc);
-				// A missing group id is not written, so the other side keeps whatever value it
-				// already had.
+				// A missing group id is written as null, so the other side does not keep the
+				// value it had before the swap.
 				if (sourceGroupId != null)
 				{
 					// Group ids are wrapped in GroupIdValue. Two wrappers are equal when their ids
@@ -1538,9 +1538,17 @@ namespace zaldaNia.Layout.Tree
 					TargetGroupDataAcceptor.Set(edge, new GroupIdValue(this, sourceGroupId
 					                                                       ));
 				}
+				else
+				{
+					TargetGroupDataAcceptor.Set(edge, null);
+				}
 				if (targetGroupId != null)
 				{
 					SourceGroupDataAcceptor.Set(edge, new GroupIdValue(this, targetGroupId));
+				}
+				else
+				{
+					SourceGroupDataAcceptor.Set(edge, null);
 				}
 			}
 		}
