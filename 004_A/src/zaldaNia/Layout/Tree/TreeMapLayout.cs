@@ -430,10 +430,12 @@ namespace zaldaNia.Layout.Tree
 					graph.RemoveEdge(tempEdges_.Edge);
 					tempEdges_.Next();
 				}
+				this.tempEdges = null;
 			}
 			if (this.helpNode != null)
 			{
 				graph.RemoveNode(this.helpNode);
+				this.helpNode = null;
 			}
 			if (this.nodeWeights != null)
 			{
@@ -450,6 +452,7 @@ namespace zaldaNia.Layout.Tree
 			if (this.hider != null)
 			{
 				this.hider.UnhideAll();
+				this.hider = null;
 			}
 			LayoutGraphUtilities.ResetPaths(graph, true);
 		}
