@@ -226,7 +226,7 @@ namespace zaldaNia.Layout.TubularDrawer {
         return new TrackInterval(snapped, coordinate, vertical);
       }
       if (grid.Covers(target)) {
-        double snappedValue = grid.Snap(from.Min, target);
+        double snappedValue = grid.Snap(overlap.Clamp(from.Min), target);
         return new TrackInterval(snappedValue, snappedValue, coordinate, vertical);
       }
       return new TrackInterval(overlap, coordinate, vertical);
@@ -241,7 +241,7 @@ namespace zaldaNia.Layout.TubularDrawer {
     }
 
     private TrackInterval GetEntryBorder(TrackCell cell, bool vertical) {
-      TrackCell.Side side = vertical ? TrackCell.Side.North : TrackCell.Side.South;
+      TrackCell.Side side = vertical ? TrackCell.Side.North : TrackCell.Side.West;
       return cell.GetBorder(side);
     }
   }
