@@ -111,6 +111,7 @@ namespace zaldaNia.jalsaTro.Algorithms.Compat
 		{
 			this.embedding = embedding;
 			graph = embedding.GetGraph();
+			outerEdge = null;
 
 			// With no nodes or no edges there is nothing to order or embed; an empty hidden list
 			// is published and the state is marked calculated so the getters do not throw.
