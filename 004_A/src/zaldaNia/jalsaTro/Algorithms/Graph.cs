@@ -104,9 +104,8 @@ for(YBE edges=graph.ZS();edges.O;edges.G()){
 if(graph.structureListeners!=null){
     this.structureListeners=(IES)graph.structureListeners.Clone();
 }
-// The clone is assigned back to the source graph; the new graph keeps the empty provider table
-// created by this().
-graph.dataProviders=(VAC)graph.dataProviders.Clone();
+// The new graph receives a clone of the source graph's provider table.
+this.dataProviders=(VAC)graph.dataProviders.Clone();
 // Hands the node-mapping owner back to the source graph after copying.
 graph.EC(nodeOwner);
 }
