@@ -303,7 +303,7 @@ namespace zaldaNia.jalsaTro.Algorithms
 				if (edge.Source.Degree == 0){
 					graph.Remove(edge.Source);
 				}
-				if (edge.Target.Degree == 0){
+				if (!edge.IsSelfLoop && edge.Target.Degree == 0){
 					graph.Remove(edge.Target);
 				}
 				edges.Next();
