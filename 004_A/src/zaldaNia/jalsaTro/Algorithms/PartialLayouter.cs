@@ -1345,9 +1345,9 @@ namespace zaldaNia.jalsaTro.Algorithms {
             EdgeList edges = (EdgeList)internalEdges[component];
             Rectangle2D box = LayoutTool.GetBoundingBox(graph, component.Nodes());
             // Moves the box to the origin, negates the chosen coordinate, then shifts back by the
-            // old corner. For a box at X=100 with width 40, it becomes [0,40], then [-40,0], then
-            // [60,100]. The mirrored box therefore ends at the old left edge rather than covering
-            // the old span.
+            // old far corner on the mirrored axis. For a box at X=100 with width 40, it becomes
+            // [0,40], then [-40,0], then [100,140]. The mirrored box therefore covers the old
+            // span.
             double dx = 0d - box.X;
             double dy = 0d - box.Y;
             LayoutTool.MoveSubgraph(graph, component.Nodes(), dx, dy);
@@ -1403,8 +1403,8 @@ namespace zaldaNia.jalsaTro.Algorithms {
                     graph.SetTargetPointRel(edge, new YPoint(tp.X, -tp.Y));
                 }
             }
-            dx = box.X;
-            dy = box.Y;
+            dx = horizontally ? box.X + box.Width : box.X;
+            dy = horizontally ? box.Y : box.Y + box.Height;
             LayoutTool.MoveSubgraph(graph, component.Nodes(), dx, dy);
         }
 
