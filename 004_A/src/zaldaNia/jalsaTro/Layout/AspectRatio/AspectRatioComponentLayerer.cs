@@ -491,8 +491,11 @@ namespace zaldaNia.jalsaTro.Layout.AspectRatio
 				height += insets.S + insets.L;
 				// The top inset is added to the first row and the bottom inset to the last, so an
 				// enclosing group sees the group's full height in those layers.
-				layerSizes[0][0] += insets.S;
-				layerSizes[lastLayer - firstLayer][0] += insets.L;
+				if (firstLayer <= lastLayer)
+				{
+					layerSizes[0][0] += insets.S;
+					layerSizes[lastLayer - firstLayer][0] += insets.L;
+				}
 			}
 
 			private void PlaceComponent(Component component, int offset, IEE layerMap)
