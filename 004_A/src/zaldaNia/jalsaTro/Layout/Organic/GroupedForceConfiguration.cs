@@ -391,10 +391,10 @@ namespace zaldaNia.jalsaTro.Layout.Organic {
 					}
 					// Nodes do not repel their own ancestors or descendants, so a group does not
 					// push its children out.
-					if (particle.HasParent() && IsAncestor(particle, other)) {
+					if (IsAncestor(particle, other)) {
 						continue;
 					}
-					if (other.HasParent() && IsAncestor(other, particle)) {
+					if (IsAncestor(other, particle)) {
 						continue;
 					}
 					Vector otherPosition = other.GetPosition();
