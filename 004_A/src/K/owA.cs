@@ -376,6 +376,10 @@ namespace K
 				}
 				if (!M(graph, null))
 				{
+					if (ActivateTreeBeautifier)
+					{
+						treeHelper.T();
+					}
 					return;
 				}
 			}
