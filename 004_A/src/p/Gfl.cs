@@ -316,6 +316,10 @@ namespace p
 				}
 				if (!this.x(graph, (int[]) null))
 				{
+					if (this.q)
+					{
+						grouping.Q();
+					}
 					return;
 				}
 			}
