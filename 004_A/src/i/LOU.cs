@@ -208,7 +208,10 @@ base.w(new YSd(this));
 		else {
 			helper=new LOS(graph);
 			if (this.R) helper.w();
-			if (!base.v(graph, null)) return;
+			if (!base.v(graph, null)) {
+				if (this.R) helper.s();
+				return;
+			}
 		}
   
 		try {
