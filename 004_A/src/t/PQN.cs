@@ -553,7 +553,7 @@ namespace t {
                 this.previous = null;
                 this.current = this.list.head;
             }
-            public bool HasNext {
+            public bool V {
                 get {
                     return !(this.current.G(this.previous) == this.list.tail);
                 }
@@ -1152,7 +1152,7 @@ namespace t {
                 this.list = owner;
                 this.current = this.list.cfr;
             }
-            public bool HasNext {
+            public bool V {
                 get {
                     return !(this.current.cfs == this.list.cfr);
                 }
