@@ -93,7 +93,7 @@ namespace t
 				position = 0;
 			}
 
-			public bool HasNext
+			public bool V
 			{
 				get
 				{
