@@ -402,7 +402,7 @@ namespace T
                 current = this.list.head;
             }
 
-            public bool HasNext
+            public bool T
             {
                 get
                 {
@@ -1191,7 +1191,7 @@ namespace T
                 this.list = list;
                 this.current = list.sentinel;
             }
-            public bool HasNext
+            public bool T
             {
                 get
                 {
@@ -1432,7 +1432,7 @@ namespace T
                 cursor = node.t();
             }
 
-            public bool HasNext
+            public bool T
             {
                 get
                 {
@@ -1462,7 +1462,7 @@ namespace T
                 cursor = this.ordering.h.xG();
             }
 
-            public bool HasNext
+            public bool T
             {
                 get
                 {
@@ -1515,7 +1515,7 @@ namespace T
                 index = 0;
             }
 
-            public bool HasNext
+            public bool T
             {
                 get
                 {
