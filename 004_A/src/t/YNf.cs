@@ -129,8 +129,8 @@ namespace T
 			fN nodes = graph.xG();
 			while (nodes.X) 
 			{
-				// Reorders each node's neighbours with DegreeComparer, using the values gathered
-				// over every face above.
+				// Reorders each node's neighbours with DegreeComparer, using the values set above:
+				// each value is the position within its face, restarting at 0 for every face.
 				nodes.T.j(new DegreeComparer(indegrees));
 				nodes.v();
 			}
