@@ -992,8 +992,8 @@ namespace t {
             // top-level component is counted last, so it holds the highest index.
             int componentCount = E(graph, componentMap);
             rr[] componentNodes = new rr[componentCount];
-            // Edges go to the component of their target node; an edge whose ends lie in different
-            // components is shown and laid out only with its target's component.
+            // Edges go to the component of their target node. Only groups with no edge crossing
+            // their border form a component, so both ends of an edge lie in the same one.
             rs[] componentEdges = new rs[componentCount];
             FC[] componentBounds = new FC[componentCount];
             rB[] componentGroups = new rB[componentCount];
