@@ -338,5 +338,18 @@ namespace Algorithms.Tests
 			Assert.Equal(0, order.Compare(ea, ea));
 			Assert.Equal(0, order.Compare(ea, eb));
 		}
+
+		[Fact]
+		public void BorderLineMirroredOnXKeepsTheValuesOfASlopedSegment()
+		{
+			// rises from 0 at x 0 to 10 at x 10; the mirror runs from x -10 down to x 0
+			var line = new zaldaNia.Algorithms.Geometry.BorderLine(0, 10, 0, 10);
+
+			var mirror = line.CreateCopy(false, true);
+
+			Assert.Equal(10, mirror.GetValueAt(-10), 6);
+			Assert.Equal(3, mirror.GetValueAt(-3), 6);
+			Assert.Equal(0, mirror.GetValueAt(0), 6);
+		}
 	}
 }
