@@ -141,8 +141,8 @@ namespace m
 				Wv nv = nvp[j];
 				Wv nnu = _storage.MM(nv);
 
-				// nvPrev advances each round, so each new pair is placed after the one made before
-				// it. nvNext stays nvm throughout.
+				// nvPrev and nvNext advance each round, so each new pair is placed next to the one
+				// made before it.
 				Wv nnv0 = bpb.y(f0, nvPrev, f1, null, Wa.H, Wa.H);
 				Wv nnvm = bpb.y(f1, nvNext, f0, null, Wa.l, Wa.l);
 
@@ -151,6 +151,7 @@ namespace m
 				LinkEdge(nnu, nnvm);
 
 				nvPrev = nnv0;
+				nvNext = nnvm;
 			}
 
 			// reset reverse edges
