@@ -1461,7 +1461,7 @@ namespace zaldaNia.Layout.Orthogonal.General
 				if(m_gridSpacing > 0d)
 				{
 					m_representation.RemoveBends(edge);
-					Edge connection = node.FirstOutEdge.Target.GetEdgeTo(neighbour);
+					Edge connection = node.GetEdgeTo(neighbour);
 					int length = SupportClass.ToInt32(Math.Ceiling(distance / m_gridSpacing));
 					m_representation.SetMinimumLength(connection, length);
 					m_representation.SetMinimumLength(planar.GetReverse(connection), length);
