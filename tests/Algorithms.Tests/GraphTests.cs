@@ -243,6 +243,28 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void TriangulatorSkipsARepeatedPointAfterTheFirstTwo()
+		{
+			License();
+			var graph = new Graph();
+			INodeMap points = graph.CreateNodeMap();
+			double[][] xy = { new[] { 0d, 0d }, new[] { 1d, 0d }, new[] { 1d, 0d }, new[] { 2d, 1d } };
+			var nodes = new List<Node>();
+			foreach (double[] p in xy)
+			{
+				Node n = graph.CreateNode();
+				points.Set(n, new zaldaNia.Algorithms.Geometry.YPoint(p[0], p[1]));
+				nodes.Add(n);
+			}
+
+			zaldaNia.Algorithms.Geometry.Triangulator.TriangulatePoints(graph, points, graph.CreateEdgeMap());
+
+			// the three distinct points form one triangle, each side as two twin edges
+			Assert.Equal(6, graph.EdgeCount);
+			Assert.Single(nodes.FindAll(n => n.Degree == 0));
+		}
+
+		[Fact]
 		public void MakeBiconnectedOfTwoSeparateTrianglesAddsNoEdge()
 		{
 			License();
