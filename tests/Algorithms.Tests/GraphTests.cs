@@ -265,6 +265,23 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void PlanarEmbeddingListsTheDartsLeavingANode()
+		{
+			License();
+			var graph = new Graph();
+			Node a = graph.CreateNode(), b = graph.CreateNode(), c = graph.CreateNode();
+			graph.CreateEdge(a, b);
+			graph.CreateEdge(b, c);
+			graph.CreateEdge(c, a);
+
+			var embedding = new zaldaNia.Algorithms.PlanarEmbedding(graph);
+
+			IList<Dart> darts = embedding.GetOutgoingDarts(a);
+			Assert.Equal(2, darts.Count);
+			Assert.All(darts, d => Assert.Same(a, d.Reversed ? d.AssociatedEdge.Target : d.AssociatedEdge.Source));
+		}
+
+		[Fact]
 		public void MakeBiconnectedOfTwoSeparateTrianglesAddsNoEdge()
 		{
 			License();
