@@ -178,6 +178,18 @@ namespace Algorithms.Tests
     }
 
     [Fact]
+    public void HierarchicalClusteringPutsEveryLeafOnLevelZero()
+    {
+      // three nodes give two merges on levels 1 and 2 above the leaves
+      var g = new G("ab bc");
+      double[] x = { 0, 1, 3 };
+      Func<INode, double> pos = n => x["abc".IndexOf((string)n.Tag)];
+      var h = new HierarchicalClustering { ClusterCount = 2, Metric = (p, q) => Math.Abs(pos(p) - pos(q)) }.Run(g.Graph);
+      Assert.Equal(new[] { 0, 0, 0 }, g.Graph.Nodes.Select(n => h.GetDendrogramNode(n).Level));
+      Assert.Equal(2, h.DendrogramRoot.Level);
+    }
+
+    [Fact]
     public void AverageLinkageKeepsTheWholeAverageDistance()
     {
       var g = new G("ab");
