@@ -291,9 +291,8 @@ namespace A
         { 
           if (path.IE) 
           { 
-            // Mirrors the angle across the vertical axis; for example, PI/6 becomes 5PI/6. Adding
-            // PI then reverses the direction.
-            angle = System.Math.PI - angle; 
+            // A counter-rotating right-side angle turns the other way, so it is negated.
+            angle = -angle; 
           } 
           if (path.QE) 
           { 
