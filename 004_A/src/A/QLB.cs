@@ -454,7 +454,7 @@ namespace A
                         sbyte flags = TransposeLayer(index, layer, true, true, order);
                         // Bit 4 of the result means that nodes were swapped; only this bit drives
                         // another pass.
-                        changed = (flags & 4) != 0;
+                        changed |= (flags & 4) != 0;
                         result |= flags;
                     }
                 }
@@ -475,7 +475,7 @@ namespace A
                         TGC layer = layers[index];
                         SortEdges(layer, inEdgeSideComparer, outEdgeSideComparer);
                         sbyte flags = TransposeLayer(index, layer, true, true, order);
-                        changed = (flags & 4) != 0;
+                        changed |= (flags & 4) != 0;
                         result |= flags;
                     }
                 }
