@@ -186,6 +186,35 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void LayerConstraintKeyWithoutConstraintsDoesNotStopAMixedDirectednessLayout()
+		{
+			LicenseChecker.Result = new LicenseChecker.LicenseResult(LicenseChecker.LicenseStatus.Valid);
+			try
+			{
+				var graph = new DefaultLayoutGraph();
+				Node a = graph.CreateNode(), b = graph.CreateNode(), c = graph.CreateNode();
+				foreach (Node node in new[] { a, b, c })
+				{
+					graph.SetSize(node, 30, 30);
+				}
+				IEdgeMap directedness = graph.CreateEdgeMap();
+				directedness.SetDouble(graph.CreateEdge(a, b), 1);
+				directedness.SetDouble(graph.CreateEdge(b, c), -1);
+				graph.AddDataProvider(HierarchicLayout.EdgeDirectednessDpKey, directedness);
+				// the key is registered, but its provider gives no constraint lookup for the graph
+				graph.AddDataProvider(LayerConstraintsKeys.LayerConstraintsKey, zaldaNia.Algorithms.Util.DataProviders.CreateConstantDataProvider(null));
+
+				new HierarchicLayout().ApplyLayout(graph);
+
+				Assert.True(graph.GetCenterY(b) > graph.GetCenterY(a), graph.GetCenter(a) + " " + graph.GetCenter(b));
+			}
+			finally
+			{
+				LicenseChecker.Result = null;
+			}
+		}
+
+		[Fact]
 		public void SequenceConstraintsAreHonoured()
 		{
 			var graph = Graph(5, out var n);
