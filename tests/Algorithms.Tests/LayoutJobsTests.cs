@@ -197,6 +197,27 @@ namespace Algorithms.Tests
 			Assert.Equal(1.0, OverlapCalculator.ComputeOverlapWithRectangle(box, box.BoundingBox), 6);
 		}
 
+		[Fact]
+		public void CurveFittingKeepsTheSourcePointOfAPathThatStartsStraight()
+		{
+			var graph = new DefaultLayoutGraph();
+			Node a = graph.CreateNode(), b = graph.CreateNode();
+			graph.SetSize(a, 30, 30);
+			graph.SetSize(b, 30, 30);
+			graph.SetLocation(b, 200, 100);
+			Edge edge = graph.CreateEdge(a, b);
+			// the source point (15, 15) and the first three bends lie on one line
+			IEdgeLayout layout = graph.GetLayout(edge);
+			layout.AddPoint(60, 15);
+			layout.AddPoint(100, 15);
+			layout.AddPoint(140, 15);
+			layout.AddPoint(215, 60);
+
+			new CurveFittingLayoutStage().ApplyLayout(graph);
+
+			Assert.Equal(new zaldaNia.Algorithms.Geometry.YPoint(15, 15), graph.GetSourcePointAbs(edge));
+		}
+
 		/// <summary>Whether the segment from p to q meets the rectangle (Liang-Barsky clipping).</summary>
 		private static bool Crosses(PointD p, PointD q, RectD r)
 		{
