@@ -409,6 +409,24 @@ namespace Algorithms.Tests
 			Assert.True(Cell(grid, 1, 0).Y >= Cell(grid, 0, 0).Y + Cell(grid, 0, 0).Height);
 			Assert.False(Overlap(a, b));
 		}
+
+		[Fact]
+		public void GenericPartitionGridStageFitsAGroupWhoseChildrenLieInTwoCellsAroundThem()
+		{
+			var graph = new DefaultGraph();
+			INode group = graph.CreateGroupNode(null, new RectD(500, 500, 100, 100));
+			INode a = graph.CreateNode(group, new RectD(510, 510, 30, 30));
+			INode b = graph.CreateNode(group, new RectD(550, 550, 30, 30));
+			graph.CreateEdge(a, b);
+			var data = new GenericPartitionGridStageData();
+			data.PartitionGridData.Grid = new PartitionGrid(2, 2);
+			data.PartitionGridData.RowIndices.Mapper[b] = 1;
+			data.PartitionGridData.ColumnIndices.Mapper[b] = 1;
+
+			LayoutGraphAdapter.ApplyLayout(graph, new GenericPartitionGridStage(new TabularLayout()) { SplitMultiCellComponents = true }, data);
+
+			Assert.True(Inside(a.Layout.ToRectD(), group.Layout.ToRectD()) && Inside(b.Layout.ToRectD(), group.Layout.ToRectD()), group.Layout.ToString());
+		}
 			[Fact]
 		public void TableLayoutConfiguratorPlacesNodesInTheirTableCellsAndRestoresTheStripes()
 		{
