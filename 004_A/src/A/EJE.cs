@@ -81,9 +81,9 @@ namespace A {
 			return matchingCount > 0.5 * edgeCount;
 		}
 		/// <summary>
-		/// Picks the smallest of the four direction counts and checks its opposite. That direction
-		/// is reported only if it holds more than 30% of all segments and more than five times the
-		/// smallest count. Otherwise it returns -1.
+		/// Picks the largest of the four direction counts (opposite) and checks it against the count
+		/// of its reverse direction (minIndex). That direction is reported only if it holds more than
+		/// 30% of all segments and more than five times the reverse count. Otherwise it returns -1.
 		/// </summary>
 		private static sbyte DominantDirection(int[] counts, int segmentCount) {
 			sbyte minIndex = 2;
@@ -92,11 +92,11 @@ namespace A {
 				minIndex = 0;
 				opposite = 2;
 			}
-			if (counts[minIndex] > counts[3]) {
+			if (counts[1] > counts[opposite]) {
 				minIndex = 3;
 				opposite = 1;
 			}
-			if (counts[minIndex] > counts[1]) {
+			if (counts[3] > counts[opposite]) {
 				minIndex = 1;
 				opposite = 3;
 			}
@@ -903,7 +903,7 @@ namespace A {
 			double area = maxWidth * maxHeight * S.Length;
 			double height = Math.Sqrt(area / L);
 			double width = area / height;
-			int fewerColumns = MAC.S(Math.Floor(width / maxWidth));
+			int fewerColumns = Math.Max(1, MAC.S(Math.Floor(width / maxWidth)));
 			int moreColumns = MAC.S(Math.Ceiling(width / maxWidth));
 			int rowsForFewer = MAC.S(Math.Ceiling((double) S.Length / (double) fewerColumns));
 			int rowsForMore = MAC.S(Math.Ceiling((double) S.Length / (double) moreColumns));
