@@ -175,6 +175,24 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void GenericLabelingAllowingEdgeGroupOverlapsRunsWithoutPortGroupIds()
+		{
+			// edge group overlaps are allowed, but the graph has no source or target group ids
+			var graph = new DefaultLayoutGraph();
+			Node a = graph.CreateNode(), b = graph.CreateNode();
+			graph.SetSize(a, 30, 30);
+			graph.SetSize(b, 30, 30);
+			graph.SetLocation(b, 200, 0);
+			Edge edge = graph.CreateEdge(a, b);
+			var label = new EdgeLabelLayout { OrientedBox = new zaldaNia.Algorithms.Geometry.YOrientedRectangle(100, 300, 20, 10) };
+			graph.SetLabelLayout(edge, new IEdgeLabelLayout[] { label });
+
+			new zaldaNia.Layout.Labeling.GenericLabeling { RemoveEdgeOverlaps = true, EdgeGroupOverlapAllowed = true }.ApplyLayout(graph);
+
+			Assert.True(label.BoundingBox.Y < 100, label.BoundingBox.ToString());
+		}
+
+		[Fact]
 		public void GenericLabelingLeavesInternalNodeLabelsUnlessAskedToMoveThem()
 		{
 			var graph = new DefaultGraph();
