@@ -192,6 +192,37 @@ namespace Algorithms.Tests
 			Assert.True(label.BoundingBox.Y < 100, label.BoundingBox.ToString());
 		}
 
+		private sealed class UnchangedLayout : ILayoutAlgorithm
+		{
+			public void ApplyLayout(LayoutGraph graph) { }
+		}
+
+		[Fact]
+		public void LabelLayoutTranslatorWritesBackAnUnchangedEdgeLabelWhereItWas()
+		{
+			// default settings: absolute write-back, and a core that keeps the label data
+			var graph = new DefaultLayoutGraph();
+			Node a = graph.CreateNode(), b = graph.CreateNode();
+			graph.SetSize(a, 40, 20);
+			graph.SetLocation(a, 100, 50);
+			graph.SetSize(b, 40, 20);
+			graph.SetLocation(b, 300, 50);
+			Edge edge = graph.CreateEdge(a, b);
+			var model = new FreeEdgeLabelLayoutModel();
+			var label = new EdgeLabelLayout();
+			label.SetLabelModel(model);
+			var box = new zaldaNia.Algorithms.Geometry.YOrientedRectangle(200, 40, 20, 10);
+			label.ModelParameter = model.CreateModelParameter(box, graph.GetEdgeLayout(edge), graph.GetNodeLayout(a), graph.GetNodeLayout(b));
+			label.OrientedBox = model.GetLabelPlacement(box.Size, graph.GetEdgeLayout(edge), graph.GetNodeLayout(a), graph.GetNodeLayout(b), label.ModelParameter);
+			graph.SetLabelLayout(edge, new IEdgeLabelLayout[] { label });
+			var before = label.BoundingBox;
+
+			new LabelLayoutTranslator { CoreLayout = new UnchangedLayout() }.ApplyLayout(graph);
+
+			Assert.Equal(before.X, label.BoundingBox.X, 6);
+			Assert.Equal(before.Y, label.BoundingBox.Y, 6);
+		}
+
 		[Fact]
 		public void GenericLabelingLeavesInternalNodeLabelsUnlessAskedToMoveThem()
 		{
