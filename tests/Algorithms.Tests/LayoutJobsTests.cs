@@ -224,6 +224,19 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void EdgesPointingRightGiveALeftToRightFlow()
+		{
+			var graph = new DefaultLayoutGraph();
+			Node a = graph.CreateNode(), b = graph.CreateNode(), c = graph.CreateNode();
+			graph.SetLocation(b, 200, 0);
+			graph.SetLocation(c, 400, 0);
+			graph.CreateEdge(a, b);
+			graph.CreateEdge(b, c);
+
+			Assert.Equal(EdgeFlow.LeftToRight, LayoutGraphUtilities.DetermineEdgeFlowDirection(graph, null));
+		}
+
+		[Fact]
 		public void GenericLabelingLeavesInternalNodeLabelsUnlessAskedToMoveThem()
 		{
 			var graph = new DefaultGraph();
