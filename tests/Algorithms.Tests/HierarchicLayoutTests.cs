@@ -351,6 +351,21 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void PortOptimizerInstalledBetweenRunsIsKeptByTheNextRun()
+		{
+			var graph = Graph(2, out var n);
+			graph.CreateEdge(n[0], n[1]);
+			var layout = new HierarchicLayout { OrthogonalRouting = true };
+			Run(graph, null, layout);
+			var optimizer = new PortCandidateOptimizer();
+			layout.HierarchicLayoutCore.PortConstraintOptimizer = optimizer;
+
+			Run(graph, null, layout);
+
+			Assert.Same(optimizer, layout.HierarchicLayoutCore.PortConstraintOptimizer);
+		}
+
+		[Fact]
 		public void PortConstraintsPutTheEdgeEndsOnTheGivenSides()
 		{
 			var graph = Graph(2, out var n);
