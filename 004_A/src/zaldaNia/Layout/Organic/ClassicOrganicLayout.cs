@@ -676,7 +676,10 @@ namespace zaldaNia.Layout.Organic {
       if (!Prepare(graph, layers)) {
         if (this.grouping != null) {
           this.grouping.Dispose();
+          this.grouping = null;
         }
+        this.fixedGroupOwners = null;
+        this.edgeTypes = null;
         if (this.hiddenEdges != null) {
           for (int k = 0; k<this.hiddenEdges.Count; k++) {
             graph.Unhide((Edge) this.hiddenEdges[k]);
