@@ -430,6 +430,7 @@ namespace p {
       if (!Initialize(input, distances)) {
         if (grouping != null) {
           grouping.l();
+          grouping = null;
         }
         for (int i = 0; i < groupEdges.A; i++) {
           LZ edge = (LZ) groupEdges.x(i);
