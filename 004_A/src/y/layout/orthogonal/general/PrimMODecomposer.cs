@@ -719,8 +719,9 @@ namespace y.layout.orthogonal.general
 		}
 
 		/// <summary>
-		/// Exactly one edge is stored per split node: its first out-edge when it has no in-edges,
-		/// otherwise its first in-edge. Restore treats the stored edge's target as the split node.
+		/// Exactly one edge is stored per split node: its first out-edge, reversed, when it has no
+		/// in-edges, otherwise its first in-edge. Restore treats the stored edge's target as the
+		/// split node.
 		/// </summary>
 		public void HideSplitNodes(Graph graph) {
 			IDataProvider splitNodes = graph.GetDataProvider(NodeSplitKeys.SplitNodeKey);
@@ -731,7 +732,9 @@ namespace y.layout.orthogonal.general
 				Node node = nc.Node;
 				if (splitNodes != null && splitNodes.GetBool(node)) {
 					if (node.InDegree <= 0) {
-						splitEdges.Add(node.FirstOutEdge);
+						Edge outEdge = node.FirstOutEdge;
+						graph.ReverseEdge(outEdge);
+						splitEdges.Add(outEdge);
 					} else {
 						splitEdges.Add(node.FirstInEdge);
 					}
