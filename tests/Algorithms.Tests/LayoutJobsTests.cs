@@ -328,6 +328,20 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void OrganicEdgeRouterWithACoreLayoutStillRoutesAroundANodeInTheWay()
+		{
+			var graph = new DefaultGraph();
+			INode a = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode b = graph.CreateNode(new RectD(300, 0, 30, 30));
+			INode c = graph.CreateNode(new RectD(135, -15, 60, 60));
+			IEdge ab = graph.CreateEdge(a, b);
+
+			LayoutGraphAdapter.ApplyLayout(graph, new OrganicEdgeRouter(new UnchangedLayout()), new OrganicEdgeRouterData());
+
+			Assert.False(PathCrosses(ab, c.Layout.ToRectD()));
+		}
+
+		[Fact]
 		public void ParallelEdgeRouterSpreadsParallelEdgesAlongsideTheLeadingEdge()
 		{
 			var graph = new DefaultGraph();
