@@ -387,6 +387,33 @@ namespace Algorithms.Tests
 			Assert.Equal(3, placement.GetPlacedNodes().Count);
 		}
 
+		[Fact]
+		public void ClassicOrganicLayoutLaysOutAFlatGraphAfterAGroupedRunWithNothingToMove()
+		{
+			// no node is affected, so the grouped run stops before moving anything
+			var layout = new ClassicOrganicLayout { Scope = Scope.Subset };
+			var grouped = new DefaultLayoutGraph();
+			Node group = grouped.CreateNode(), a = grouped.CreateNode(), b = grouped.CreateNode();
+			grouped.CreateEdge(a, b);
+			grouped.AddDataProvider(zaldaNia.Layout.Grouping.GroupingKeys.GroupDpKey, zaldaNia.Algorithms.Util.DataProviders.CreateNodeDataProvider(new[] { true, false, false }));
+			grouped.AddDataProvider(zaldaNia.Layout.Grouping.GroupingKeys.NodeIdDpKey, zaldaNia.Algorithms.Util.DataProviders.CreateNodeDataProvider(new object[] { group, a, b }));
+			grouped.AddDataProvider(zaldaNia.Layout.Grouping.GroupingKeys.ParentNodeIdDpKey, zaldaNia.Algorithms.Util.DataProviders.CreateNodeDataProvider(new object[] { null, group, group }));
+			grouped.AddDataProvider(ClassicOrganicLayout.AffectedNodesDpKey, zaldaNia.Algorithms.Util.DataProviders.CreateConstantDataProvider(false));
+			layout.ApplyLayout(grouped);
+
+			var flat = new DefaultLayoutGraph();
+			Node[] chain = Enumerable.Range(0, 6).Select(i => flat.CreateNode()).ToArray();
+			for (int i = 0; i < 5; i++)
+			{
+				flat.SetSize(chain[i], 30, 30);
+				flat.CreateEdge(chain[i], chain[i + 1]);
+			}
+			layout.Scope = Scope.All;
+			layout.ApplyLayout(flat);
+
+			Assert.True(flat.GetCenter(chain[0]).DistanceTo(flat.GetCenter(chain[5])) > 0);
+		}
+
 		private sealed class FailingTask : IExecutable
 		{
 			public void Execute() { throw new InvalidOperationException("task failed"); }
