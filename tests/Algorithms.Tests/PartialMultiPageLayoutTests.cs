@@ -274,6 +274,29 @@ namespace Algorithms.Tests
 			}
 			return t0 < t1;
 		}
+
+		[Fact]
+		public void MultiPageLayoutLeavesTheNodeLabelsAConnectorCopies()
+		{
+			var graph = new DefaultGraph();
+			INode[] n = Enumerable.Range(0, 10).Select(i => graph.CreateNode(new RectD(0, 0, 150, 150))).ToArray();
+			foreach (INode x in n) graph.AddLabel(x, "label", new SizeD(40, 12));
+			for (int i = 0; i + 1 < n.Length; i++) graph.CreateEdge(n[i], n[i + 1]);
+
+			MultiPageLayoutResult result = RunMultiPage(graph, IdData());
+
+			for (int p = 0; p < result.PageCount(); p++)
+			{
+				LayoutGraph page = result.GetPage(p);
+				foreach (var x in Nodes(result, p).Where(x => x.Info.Type == NodeType.Normal))
+				{
+					// the connectors copy this label; the original keeps the box of the input label
+					PointD center = page.GetNodeLabelLayout(x.Node)[0].BoundingBox.ToRectD().GetCenter();
+					Assert.Equal(((INode) x.Info.Id).Labels[0].GetLayout().GetBounds().GetCenter(), center);
+				}
+			}
+		}
+
 			[Fact]
 		public void MultiPageLayoutNeedsIdsForLabelsToo()
 		{
