@@ -204,6 +204,21 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void AspectRatioTreeLayoutLaysOutASingleTopPlacedRoot()
+		{
+			// the lone root is a leaf, so it has no extent of its own children
+			var graph = new DefaultGraph();
+			INode root = graph.CreateNode(new RectD(0, 0, 30, 30));
+			var data = new AspectRatioTreeLayoutData();
+			data.RootPlacements.Delegate = v => RootPlacement.Top;
+
+			LayoutGraphAdapter.ApplyLayout(graph, new AspectRatioTreeLayout(), data);
+
+			Assert.Equal(30, root.Layout.Width, 6);
+			Assert.Equal(30, root.Layout.Height, 6);
+		}
+
+		[Fact]
 		public void TreeMapLayoutNestsRectanglesSizedByWeight()
 		{
 			DefaultGraph graph = SmallTree(out INode root, out INode[] leaves);
