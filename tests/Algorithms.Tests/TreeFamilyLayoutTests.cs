@@ -72,6 +72,31 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void SeriesParallelLayoutRemovesItsDummyNodesWhenItRejectsTheGraph()
+		{
+			// one edge, from a group node with a child: padded with a dummy sink, still not decomposable
+			var graph = new DefaultLayoutGraph();
+			Node group = graph.CreateNode(), child = graph.CreateNode(), x = graph.CreateNode();
+			graph.CreateEdge(group, x);
+			INodeMap groups = zaldaNia.Algorithms.Util.Maps.CreateHashedNodeMap(), ids = zaldaNia.Algorithms.Util.Maps.CreateHashedNodeMap(), parents = zaldaNia.Algorithms.Util.Maps.CreateHashedNodeMap();
+			groups.SetBool(group, true);
+			foreach (Node v in new[] { group, child, x })
+			{
+				ids.Set(v, v);
+			}
+			parents.Set(child, group);
+			graph.AddDataProvider(zaldaNia.Layout.Grouping.GroupingKeys.GroupDpKey, groups);
+			graph.AddDataProvider(zaldaNia.Layout.Grouping.GroupingKeys.NodeIdDpKey, ids);
+			graph.AddDataProvider(zaldaNia.Layout.Grouping.GroupingKeys.ParentNodeIdDpKey, parents);
+
+			Assert.Throws<InvalidGraphStructureException>(() => new SeriesParallelLayout().ApplyLayout(graph));
+
+			Assert.Equal(3, graph.NodeCount);
+			Assert.Equal(1, graph.EdgeCount);
+			Assert.Same(ids, graph.GetDataProvider(zaldaNia.Layout.Grouping.GroupingKeys.NodeIdDpKey));
+		}
+
+		[Fact]
 		public void SeriesParallelOctilinearEdgesIntoASinkWithForksAtTheNodeLeadDownwards()
 		{
 			// a -> b -> d and a -> c -> d; only d has its forks at the node
