@@ -47,6 +47,13 @@ namespace zaldaNia.jalsaTro.Algorithms
 			{
 				EdgeList edges = componentEdges[i];
 				ReInsertEdges(edges.Edges());
+				for(INodeCursor nc = components[i].Nodes(); nc.Ok; nc.Next())
+				{
+					if(!graph.Contains(nc.Node))
+					{
+						graph.ReInsertNode(nc.Node);
+					}
+				}
 				layouter.DoLayout(graph);
 				// The first node of each component stands for the whole component; it takes the
 				// component's bounding size, and its own old size is kept in the stored box.
