@@ -48,6 +48,15 @@ namespace k
 			{
 				Mz edges = bvb[index];
 				i(edges.O());
+				Mr members = bvc[index].D();
+				while (members.o)
+				{
+					if (!A.nK(members.A))
+					{
+						A.nr(members.A);
+					}
+					members.s();
+				}
 				componentLayouter.CI(A);
 				Mi first = bvc[index].R();
 				MS size = A.w(first);
