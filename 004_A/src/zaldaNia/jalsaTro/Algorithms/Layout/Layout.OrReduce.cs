@@ -33,6 +33,10 @@ namespace zaldaNia.jalsaTro.Algorithms.Layout
             for (int i = 0; i < componentEdges.Length; i++) {
                 EdgeList edges = componentEdges[i];
                 ReInsertEdges(edges.Edges());
+                for (INodeCursor nc = components[i].Nodes(); nc.Ok; nc.Next()) {
+                    if (!graph.Contains(nc.Node))
+                        graph.ReInsertNode(nc.Node);
+                }
                 layouter.DoLayout(graph);
                 Node representative = components[i].FirstNode();
                 YDimension size = graph.GetSize(representative);
