@@ -43,6 +43,15 @@ namespace E
 				// The group is restored, laid out, and its first node's size is set from the
 				// layout bounds; then the graph is emptied again before the next group.
 				Q(c.s());
+				Yu members = J[b].r();
+				while (members.r)
+				{
+					if (!m.MJ(members.y))
+					{
+						m.Mw(members.y);
+					}
+					members.v();
+				}
 				a.gv(m);
 				YG d = J[b].P();
 				As e = m.y(d);
