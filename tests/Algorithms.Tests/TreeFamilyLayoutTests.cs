@@ -284,6 +284,24 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void TreeMapLayoutCanBeReusedAfterAGraphWithSeveralTopLevelNodes()
+		{
+			// the first run adds and removes a helper root and its edges, the second must not
+			// remove them again
+			var layout = new TreeMapLayout { Spacing = 0 };
+			var forest = new DefaultGraph();
+			forest.CreateNode(new RectD(0, 0, 30, 30));
+			forest.CreateNode(new RectD(50, 0, 30, 30));
+			LayoutGraphAdapter.ApplyLayout(forest, layout, new TreeMapLayoutData());
+			DefaultGraph graph = SmallTree(out INode root, out INode[] leaves);
+			INode inner = graph.Nodes.First(v => v != root && !leaves.Contains(v));
+
+			LayoutGraphAdapter.ApplyLayout(graph, layout, new TreeMapLayoutData());
+
+			Assert.Equal(3.0, inner.Layout.Width * inner.Layout.Height / (leaves[3].Layout.Width * leaves[3].Layout.Height), 1);
+		}
+
+		[Fact]
 		public void TreeMapLayoutRejectsALeafOfWeightZero()
 		{
 			DefaultGraph graph = SmallTree(out INode root, out INode[] leaves);
