@@ -709,9 +709,9 @@ private void uY(Xa graph){
 
 
 /// <summary>
-/// Mirrors the component's nodes, bends and ports about the left or top edge of its bounding box.
-/// The component is moved to the origin, negated and moved back by the same offset. Example: nodes
-/// spanning x from 100 to 160 end up spanning 40 to 100. Only edges stored for the component in bxu
+/// Mirrors the component's nodes, bends and ports within its bounding box. The component is moved
+/// to the origin, negated, and its mirrored box is moved back onto the old one. Example: nodes
+/// spanning x from 100 to 160 still span 100 to 160. Only edges stored for the component in bxu
 /// are changed.
 /// </summary>
 private void H(Xa graph, Ht component, bool horizontal){
@@ -779,8 +779,9 @@ private void H(Xa graph, Ht component, bool horizontal){
         edgeCursor.G();
       }
     }
-    dx=box.N;
-    dy=box.U;
+    cO mirroredBox=FS.H(graph, component.R());
+    dx=box.N-mirroredBox.N;
+    dy=box.U-mirroredBox.U;
     FS.h(graph, component.R(), dx, dy);
 }
 
