@@ -1503,8 +1503,9 @@ namespace m
 
         /// <summary>
         /// The component is shifted so its bounding box corner sits at the origin, then negated,
-        /// then shifted back by the same corner. The result is a reflection about the box's left
-        /// (or top) edge: a node 30 to the right of that edge ends 30 to the left of it.
+        /// then its mirrored box is shifted back onto the old one. The result is a reflection
+        /// within the box: a node 30 to the right of its left edge ends 30 to the left of its
+        /// right edge.
         /// </summary>
         private void Mirror(TK d, Wp f, bool g)
         {
@@ -1565,8 +1566,9 @@ namespace m
                     d.k(edge, new ex(target.f, -target.a_));
                 }
             }
-            k = i.K;
-            n = i.D;
+            eJ mirroredBox = Da.A(d, f.r());
+            k = i.K - mirroredBox.K;
+            n = i.D - mirroredBox.D;
             Da.I(d, f.r(), k, n);
         }
 
