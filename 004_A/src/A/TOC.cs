@@ -1664,9 +1664,8 @@ namespace A
 		{
 			UBE innerEdges = (UBE) internalEdges.M(component);
 			JY box = EJE.PE(graph, component.OS());
-			// The component is moved to the origin, flipped about an axis, and moved back by the
-			// same box corner. Its box then keeps its top-left corner only approximately: the flip
-			// negates coordinates, so the box's position ends up shifted by its extent.
+			// The component is moved to the origin, flipped about an axis, and its flipped box is
+			// moved back onto the old one, so the box keeps its position.
 			double dx = 0d - box.LE;
 			double dy = 0d - box.TE;
 			EJE.NE(graph, component.OS(), dx, dy);
@@ -1732,8 +1731,9 @@ namespace A
 					edges.G();
 				}
 			}
-			dx = box.LE;
-			dy = box.TE;
+			JY mirroredBox = EJE.PE(graph, component.OS());
+			dx = box.LE - mirroredBox.LE;
+			dy = box.TE - mirroredBox.TE;
 			EJE.NE(graph, component.OS(), dx, dy);
 		}
 
