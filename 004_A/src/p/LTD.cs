@@ -1298,8 +1298,7 @@ namespace p
             nk internalEdges = (nk) this.bub.rK(component);
             Lj bounds = yx.d(graph, component.p());
             // The component is moved so its bounds corner is at the origin, mirrored around the
-            // axes, then moved back. The mirrored content therefore ends up in a different place
-            // than its first bounds; the rest of the layout corrects this.
+            // axes, then its mirrored bounds are moved back onto its first bounds.
             double xTrans = 0d - bounds.t;
             double yTrans = 0d - bounds.V;
             yx.W(graph, component.p(), xTrans, yTrans);
@@ -1354,8 +1353,9 @@ namespace p
                     graph.e(edge, new Ly(targetPort.u, -targetPort.E));
                 }
             }
-            xTrans = bounds.t;
-            yTrans = bounds.V;
+            Lj mirroredBounds = yx.d(graph, component.p());
+            xTrans = bounds.t - mirroredBounds.t;
+            yTrans = bounds.V - mirroredBounds.V;
             yx.W(graph, component.p(), xTrans, yTrans);
         }
 
