@@ -1466,10 +1466,9 @@ namespace W
         }
 
         /// <summary>
-        /// Mirrors about the bounds' reference corner. The component is moved so that corner
-        /// (bounds.k, bounds.F) sits at the origin, coordinates and inner edge bends and ports are
-        /// negated, and it is moved back. The corner stays put, while the extent flips to the other
-        /// side of it.
+        /// Mirrors within the bounds. The component is moved so that corner (bounds.k, bounds.F)
+        /// sits at the origin, coordinates and inner edge bends and ports are negated, and the
+        /// mirrored bounds are moved back onto the old ones, so the component keeps its extent.
         /// </summary>
         private void Mirror(sv graph, ss component, bool horizontal)
         {
@@ -1528,8 +1527,9 @@ namespace W
                     graph.v(edge, new Ki(targetPoint.w, -targetPoint.u));
                 }
             }
-            dx = bounds.k;
-            dy = bounds.F;
+            KM mirroredBounds = HM.WW(graph, component.F());
+            dx = bounds.k - mirroredBounds.k;
+            dy = bounds.F - mirroredBounds.F;
             HM.m(graph, component.F(), dx, dy);
         }
 
