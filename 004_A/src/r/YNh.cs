@@ -54,8 +54,9 @@ namespace r {
         #endregion
         #region Nested class: qVT
         /// <summary>
-        /// Kernel that keeps a node inside a rectangle: no effect in the inner area, a growing push
-        /// within the margin band, and no result outside.
+        /// Kernel of a rectangle with a margin band: in the inner area the result is the unit vector
+        /// of the node's offset from the centre, within the band a push that grows toward the inner
+        /// area, and outside the box the result is cleared.
         /// </summary>
         internal sealed class qVT : YtM {
             double margin = 50.0d;
