@@ -39,9 +39,10 @@ namespace y.layout.orthogonal.general
         }
 
         /// <summary>
-        /// For each face, it first looks, within list.Count + 3 steps, for an edge with flow whose
-        /// hop also carries flow. The walk then alternates sides to collect intervals. Only a face
-        /// with exactly four intervals gets the 10000 cost on the hops inside them.
+        /// For each face, it first looks, within list.Count + 3 steps, for an edge whose hop carries
+        /// flow once some edge with flow has been passed; that hop is the start. The walk then
+        /// alternates sides to collect intervals. Only a face with exactly four intervals gets the
+        /// 10000 cost on the hops inside them.
         /// </summary>
         public void PenalizeIntervals()
         {
