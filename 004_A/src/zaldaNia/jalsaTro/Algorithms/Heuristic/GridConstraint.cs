@@ -308,8 +308,8 @@ namespace zaldaNia.jalsaTro.Algorithms.Heuristic {
 
 				ex a = owner.graph.wH(node);
 				ex mx = new ex(a.f+GetRight(),a.a_+GetLeft());
-				// The node goes back to its saved position before the new position is set, so the
-				// shift is not applied twice.
+				// Constrain enlarged the node by the distances; it gets its original size back and
+				// is moved by the right and left distances, so it sits inside the enlarged box.
 				owner.graph.E(node,originalPosition);
 				owner.graph.m(node,mx);
 			
