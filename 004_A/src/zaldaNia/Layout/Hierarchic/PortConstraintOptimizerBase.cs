@@ -220,8 +220,9 @@ namespace zaldaNia.Layout.Hierarchic
 			// after every node has been optimized.
 			PortConstraintOptimizerBase.SameLayerData sameLayerData = InsertSameLayerStructures(graph, layers, layoutDataProvider, itemFactory);
 			IComparer<object>[] incmr = CreateEdgeOrderComparers(sameLayerData, graph, layers, layoutDataProvider);
-			// The comparers come back as out-edge order then in-edge order, so index 0 is passed
-			// as the in-edge argument and index 1 as the out-edge argument.
+			// The comparers come back as in-edge order (edges compared by their sources) then
+			// out-edge order (compared by their targets), so index 0 is the in-edge argument and
+			// index 1 the out-edge argument, as DefaultLayerSequencer sorts them.
 			OptimizeAfterSequencing(incmr[0], incmr[1], graph, layers, layoutDataProvider, itemFactory);
 			RemoveSameLayerStructures(sameLayerData, graph, layoutDataProvider, itemFactory);
 		}
