@@ -249,8 +249,8 @@ namespace zaldaNia.Layout.Router.Polyline
 				YPoint intersection = LineSegment.GetIntersection(a, b);
 				if (intersection != null)
 				{
-					// Adjacent segments sharing an end point also count here, with distance 1, so
-					// moreCrossings may be set by them as well.
+					// GetIntersection reports no point at a segment's ends, so adjacent segments,
+					// which meet only at their shared end point, never count here.
 					int distance = Math.Abs(b.Index - a.Index);
 					if (crossing != null)
 					{
