@@ -1499,7 +1499,8 @@ namespace zaldaNia.Layout.Tree
                 {
                     YOrientedRectangle box = labels[i].OrientedBox;
                     // The stored position is in the node's local frame: y is the side offset along
-                    // the normal, and -x is the distance along the direction to the parent.
+                    // the normal, and x is the distance toward the parent. toParent points from the
+                    // parent to this node, so the label is moved by -x along it.
                     double sideOffset = labelData.GetLabelPosition(i).Y;
                     YPoint anchor;
                     if (sideOffset == 0d)
