@@ -353,7 +353,7 @@ namespace zaldaNia.Layout.Multipage
                 for (int i = 0; i < edgeLabelLayout.Length; i++)
                 {
                     EdgeLabelLayout label = new EdgeLabelLayout();
-                    label.OrientedBox = edgeLabelLayout[i].OrientedBox;
+                    label.OrientedBox = new Algorithms.Geometry.YOrientedRectangle(edgeLabelLayout[i].OrientedBox);
                     label.ModelParameter = edgeLabelLayout[i].ModelParameter;
                     label.SetLabelModel(edgeLabelLayout[i].LabelModel);
                     label.SetPreferredPlacementDescriptor(edgeLabelLayout[i].PreferredPlacementDescriptor);
