@@ -590,9 +590,10 @@ namespace r
                     return;
                 }
                 YN center = owner.graph.CT(node);
-                // The center is moved by the left and top distances. The node was enlarged by top
-                // plus bottom and by left plus right, so the original box sits offset inside the
-                // enlarged one.
+                // CT gives the node's location (its upper-left corner), not its centre. The node
+                // was enlarged at that corner by top plus bottom and by left plus right, so the
+                // original box sits the left and top distances inside the enlarged one, and the
+                // location is moved by exactly those.
                 YN newCenter = new YN(center.V + c(), center.S + a());
                 owner.graph.r(node, originalSize);
                 owner.graph.c(node, newCenter);
