@@ -67,7 +67,8 @@ namespace zaldaNia.jalsaTro.Algorithms.Heuristic {
 			}
             GridTracker tracker = new GridTracker(this, node, left, above, right, below);
 			trackers.U(node, tracker);
-			// Moves the node right away to its position shifted by the rounded distances.
+			// Enlarges the node right away: GetPosition gives its size grown by the rounded
+			// distances, and Relocate later restores the original size.
 			graph.E(node, tracker.GetPosition());
 
 			return tracker;
@@ -250,7 +251,7 @@ namespace zaldaNia.jalsaTro.Algorithms.Heuristic {
 				distances[2] = tmpRight+rightPad;
 				distances[3] = tmpDown+downPad;
 				
-				// save original lower left corner
+				// save the original size, which Relocate restores
 				this.originalPosition = owner.graph.wm(theNode);
 			}
 
@@ -277,7 +278,7 @@ namespace zaldaNia.jalsaTro.Algorithms.Heuristic {
 				return distances[3];
 			}
 		
-			//@return The position of the node shifted by the minimum distances.
+			//@return The size of the node grown by the minimum distances (not a position).
 			[System.Runtime.CompilerServices.SpecialName]
 			public WT GetPosition() {
 
@@ -352,7 +353,7 @@ namespace zaldaNia.jalsaTro.Algorithms.Heuristic {
 				}
 			}
 			
-			//@return The original position of the current node.
+			//@return The original size of the current node.
 			[System.Runtime.CompilerServices.SpecialName]
 			public WT GetOriginalPosition() {
 				return originalPosition;
