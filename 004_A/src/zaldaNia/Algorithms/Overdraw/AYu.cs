@@ -47,7 +47,7 @@ namespace zaldaNia.Algorithms.Overdraw
 		/// The height steps of the nodes. </summary>
 		private hF heightSteps;
 		/// <summary>
-		/// The vertical and horizontal steps of the nodes. </summary>
+		/// The x and y coordinates of the nodes, set through bY. </summary>
 		private hF moveSteps;
 		/// <summary>
 		/// The new positions of the nodes. </summary>
@@ -273,10 +273,11 @@ namespace zaldaNia.Algorithms.Overdraw
 		}
 
 		/// <summary>
-		/// Set the vertical and horizontal step of the specified node. </summary>
-		/// <param name="node"> the node whose steps are to be set. </param>
-		/// <param name="verticalStep"> the vertical step to move the node iteratively. </param>
-		/// <param name="horizontalStep"> the horizontal step to move the node iteratively. </param>
+		/// Sets the x and y coordinates of the specified node; vH hands them to the layout's x
+		/// setter g and y setter f. </summary>
+		/// <param name="node"> the node whose coordinates are to be set. </param>
+		/// <param name="verticalStep"> the x coordinate of the node. </param>
+		/// <param name="horizontalStep"> the y coordinate of the node. </param>
 		public virtual void bY(YG node, double verticalStep, double horizontalStep)
 		{
 			lock (nodes)
@@ -391,8 +392,8 @@ namespace zaldaNia.Algorithms.Overdraw
 						AAF.SAl layout = gi(output, (YG)entry.S);
 						if (layout != null)
 						{
-							// Each step is stored as one pair. J is passed to g and O is passed to
-							// f.
+							// Each pair holds the coordinates: J is passed to the x setter g and O
+							// to the y setter f.
 							jB.FB step = (jB.FB)entry.A;
 							layout.g(step.J);
 							layout.f(step.O);
