@@ -793,7 +793,7 @@ namespace q
 			/// <summary>
 			/// Each axis is distorted on its own, using the same piecewise curve as the radial
 			/// case. Only the vertical distance is multiplied by m_verticalScale before the curve
-			/// is applied.
+			/// is applied, and the result is divided by it again.
 			/// </summary>
 			public void vo(Wl.MP a)
 			{
@@ -837,7 +837,7 @@ namespace q
 				{
 					dy2 = this.m_offset + d - this.m_outerRadius;
 				}
-				a.Q = this.m_center.C + ((dy > 0 ? dy2 : - dy2));
+				a.Q = this.m_center.C + ((dy > 0 ? dy2 : - dy2))/this.m_verticalScale;
 			}
 		}
 
