@@ -183,7 +183,7 @@ namespace zaldaNia.Layout.Grouping
                     IntRectangle _localRect = graph.GetBoundingBoxInternal();
                     /* component */
                     Rectangle2D cbb = minimumSizeGroupBoundsCalculator.CalculateBounds(graph, CompGnodes[c], groupingSupport.GetChildren(CompGnodes[c]));
-                    // now map this to grid, ALWAYS use grid spacing grid and align the center with the grid
+                    // now map this to grid if a grid spacing is set and align the center with the grid
                     double dx = gridSpacing > 0 ? (LangSupport.RoundToLong(cbb.CenterX / gridSpacing) * gridSpacing) - cbb.CenterX : 0;
                     // dx and dy move the bounds center onto the nearest grid point. The bounds
                     // grow by twice the shift on one side so the center lands there. Example:
