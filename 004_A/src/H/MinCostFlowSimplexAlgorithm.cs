@@ -309,8 +309,7 @@ namespace H
                     }
                     else
                     {
-                        limit = residuals[edge.U];
-                        if (groupOf[edge.U].t - groupOf[edge.U].v < limit) limit = groupOf[edge.U].t - groupOf[edge.U].v;
+                        limit = Math.Min(residuals[edge.U], groupOf[edge.U].t - groupOf[edge.U].v);
                         node = edge.J;
                     }
                     if (limit < amount) amount = limit;
