@@ -203,8 +203,8 @@ namespace S
             nodes = kx.ph();
             int originalEdgeLength = desiredEdgeLength;
             // Each node adds a quarter of its J plus Y sizes, so for sizes 30 and 10 it adds 10.
-            // The desired length is raised by twice the average and lowered again after the
-            // layout.
+            // The desired length is raised by twice the average and set back to its original
+            // value after the layout.
             if (considerNodeSizes)
             {
                 averageNodeSize = 0.0;
