@@ -1759,12 +1759,8 @@ namespace W
 				Obq found = null;
 				// Once the time limit is hit, the loop ends, so the search falls through to the
 				// keepBest handling.
-				for (int radius = 0; radius < maxRadius; radius += step)
+				for (int radius = 0; radius < maxRadius && owner.F(); radius += step)
 				{
-					if (!owner.F())
-					{
-						break;
-					}
 					found = w(obstacles, radius, region, segments, keepBest, strictSegments);
 					if (found == null)
 					{
