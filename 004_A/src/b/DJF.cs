@@ -1917,12 +1917,8 @@ namespace B
 				int centerY = this.cdf + this.cde/2;
 				this.V(x - centerX, y - centerY);
 				int radius = 0;
-				while (radius < maxRadius)
+				while (radius < maxRadius && this.owner.Y())
 				{
-					if (!this.owner.Y())
-					{
-						break;
-					}
 					if (this.l( other, 0, 0, radius, hint, minimizeOverlap ))
 					{
 						// A fit at radius 0 counts as not moved, so PlaceFreely applies no offset.
