@@ -65,20 +65,12 @@ internal sealed class eOC
             this.current=this.owner.head;
         }
 
-        public bool HasNext
+        public bool s
         {
             get
             {
                 // Stops before the tail sentinel; previous tells the walk which link leads onward.
                 return this.current.p(this.previous)!=this.owner.tail;
-            }
-        }
-
-        public bool s
-        {
-            get
-            {
-                return this.HasNext;
             }
         }
 
