@@ -34,19 +34,11 @@ internal sealed class eOi
             this.current=this.owner.T;
         }
 
-        public bool HasNext
-        {
-            get
-            {
-                return this.current.O!=this.owner.T;
-            }
-        }
-
         public bool s
         {
             get
             {
-                return this.HasNext;
+                return this.current.O!=this.owner.T;
             }
         }
 
