@@ -37,13 +37,9 @@ namespace m
 				node = v;
 				cursor = v.YV();
 			}
-			public bool HasNext
-			{
-				get { return cursor.Q; }
-			}
 			public bool s
 			{
-				get { return HasNext; }
+				get { return cursor.Q; }
 			}
 			public object y()
 			{
@@ -74,13 +70,9 @@ namespace m
 				owner = enclosing;
 				cursor = owner.Y.VD();
 			}
-			public bool HasNext
-			{
-				get { return cursor.Q; }
-			}
 			public bool s
 			{
-				get { return HasNext; }
+				get { return cursor.Q; }
 			}
 			public object y()
 			{
@@ -130,14 +122,10 @@ namespace m
 				owner = enclosing;
 				index = 0;
 			}
-			public bool HasNext
+			public bool s
 			{
 				// This needs L to be non-null. FV only creates this iterator in that case.
 				get { return index < owner.L.Length; }
-			}
-			public bool s
-			{
-				get { return HasNext; }
 			}
 			public object y()
 			{
