@@ -829,20 +829,11 @@ namespace m
 			}
 
 			
-			public bool HasNext
-			{
-				get
-				{
-					return !this.stack.k;
-				}
-			}
-
-			
 			public bool s
 			{
 				get
 				{
-					return this.HasNext;
+					return !this.stack.k;
 				}
 			}
 
@@ -853,7 +844,7 @@ namespace m
 				{
 					this.removed = false;
 				}
-				if (!this.HasNext)
+				if (!this.s)
 				{
 					throw new InvalidOperationException();
 				}
