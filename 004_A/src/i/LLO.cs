@@ -197,8 +197,8 @@ namespace i
 		}
 		
 		/// <summary>
-		/// Euclid's algorithm. If the second value is zero the first is returned. The result is
-		/// non-negative.
+		/// Euclid's algorithm. The result is non-negative; if the second value is zero it is the
+		/// first value's absolute value.
 		/// </summary>
 		internal static long o(long first, long second)
 		{
