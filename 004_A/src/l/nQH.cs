@@ -135,8 +135,8 @@ namespace l {
 		}
 		/// <summary>
 		/// A node is treated as lying on the far side when it has more children than half of iPos.
-		/// iPos is cached per node in cc and is computed from how many leaf children its siblings
-		/// have.
+		/// iPos is cached in cc under the node's parent and is computed from how many leaf children
+		/// its siblings have.
 		/// </summary>
 		private bool u(DH node,pD cc) {
 			if(node.w>1) {
