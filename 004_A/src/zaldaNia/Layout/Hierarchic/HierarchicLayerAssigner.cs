@@ -1538,10 +1538,10 @@ namespace zaldaNia.Layout.Hierarchic
 							}
 							cursor.Next();
 						}
-						// A representative that is already a sentinel cannot be moved to the
-						// opposite sentinel. When both a top and a bottom constraint apply, the
-						// one with the higher priority wins, and a tie goes to the bottom.
-						if ((bottomConstraint == null || representative != topNode) && (topConstraint == null || representative != bottomNode) && representative != topNode && representative != bottomNode)
+						// A representative that is already a sentinel is not moved. When both a
+						// top and a bottom constraint apply, the one with the higher priority
+						// wins, and a tie goes to the bottom.
+						if (representative != topNode && representative != bottomNode)
 						{
 							zaldaNia.Algorithms.NodeList members = (zaldaNia.Algorithms.NodeList)groupMembers.Get(representative);
 							zaldaNia.Algorithms.Node sentinel = null;
