@@ -2492,12 +2492,7 @@ namespace zaldaNia.Layout.Multipage
                 // A target that already has a group set gets the source's group ids added to it.
                 if (groupIdsByPage.ContainsKey(target))
                 {
-                    HashSet targetGroupIds = (HashSet) groupIdsByPage[target];
-                    IToggleable groupIterator = groupIds.AsObjectCollection();
-                    while (groupIterator.IsEnabled())
-                    {
-                        targetGroupIds.TryAdd(groupIterator.GetValue());
-                    }
+                    ((HashSet) groupIdsByPage[target]).AddAll(groupIds);
                 }
                 else
                 {
