@@ -101,12 +101,7 @@ namespace zaldaNia.Layout.Grid
                     enclosedComponents = GetEnclosedComponents(graph, dataProvider);
                     // Enclosed groups join the set, so they get minimum-size bounds and their
                     // edges count as inter edges.
-                    INodeCursor enclosedCursor = enclosedComponents.Nodes();
-                    while (enclosedCursor.Ok)
-                    {
-                        fakeGroups.TryAdd(enclosedCursor.Node);
-                        enclosedCursor.Next();
-                    }
+                    fakeGroups.AddAll(enclosedComponents);
                     componentHider.Hide(enclosedComponents);
                 }
                 IDataProvider gridProvider = graph.GetDataProvider(PartitionGrid.PartitionGridDpKey);
