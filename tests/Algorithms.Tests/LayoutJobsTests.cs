@@ -501,7 +501,7 @@ namespace Algorithms.Tests
 
 			LayoutGraphAdapter.ApplyLayout(graph, new GenericPartitionGridStage(new TabularLayout()) { SplitMultiCellComponents = true }, data);
 
-			Assert.True(Inside(a.Layout.ToRectD(), group.Layout.ToRectD()) && Inside(b.Layout.ToRectD(), group.Layout.ToRectD()), group.Layout.ToString());
+			Assert.True(Inside(a, group) && Inside(b, group), group.Layout.ToString());
 		}
 			[Fact]
 		public void TableLayoutConfiguratorPlacesNodesInTheirTableCellsAndRestoresTheStripes()
