@@ -700,7 +700,7 @@ namespace zaldaNia.jalsaTro.Layout.Organic
 			for (Mr nodeCursor = layoutGraph.Rs(); nodeCursor.o; nodeCursor.s())
 			{
 				Mi node = nodeCursor.A;
-				if (sphere.l(node))
+				if (!sphere.l(node))
 				{
 					for (Mr neighbours = node.oX(); neighbours.o; neighbours.s())
 					{
@@ -730,9 +730,9 @@ namespace zaldaNia.jalsaTro.Layout.Organic
 						nodeMap.k((object) neighbour, QUEUED);
 						stack.u((object) neighbour);
 					}
-					// Sphere neighbours count toward the average even before they are placed, so
-					// their current coordinates are used as they stand.
-					if (sphere.l(neighbour) || nodeMap.k((object) neighbour) == PLACED)
+					// Neighbours outside the sphere and sphere neighbours that are already placed
+					// count toward the average.
+					if (!sphere.l(neighbour) || nodeMap.k((object) neighbour) == PLACED)
 					{
 						sumX = (int) (sumX + nodeInfos[neighbour.w].X);
 						sumY = (int) (sumY + nodeInfos[neighbour.w].Y);
