@@ -828,7 +828,7 @@ namespace b
             while (nodes.h)
             {
                 RL node = nodes.d;
-                if (sphere.V(node))
+                if (!sphere.V(node))
                 {
                     RR neighbors = node.yg();
                     while (neighbors.h)
@@ -844,9 +844,9 @@ namespace b
                 }
                 nodes.G();
             }
-            // Breadth-first pass outward from the chosen set: each queued node is moved to the
-            // mean position of its neighbours that are in the sphere or already placed; sums are
-            // truncated to int, so the placement uses whole coordinates.
+            // Breadth-first pass outward from the nodes outside the sphere: each queued node is
+            // moved to the mean position of its neighbours that are outside the sphere or already
+            // placed; sums are truncated to int, so the placement uses whole coordinates.
             while (!queue.l)
             {
                 RL current = (RL)queue.n();
@@ -862,7 +862,7 @@ namespace b
                         marks.j((object)neighbor, queued);
                         queue.Y((object)neighbor);
                     }
-                    if (sphere.V(neighbor) || marks.j((object)neighbor) == placed)
+                    if (!sphere.V(neighbor) || marks.j((object)neighbor) == placed)
                     {
                         refX = (int)(refX + nodeInfos[neighbor.U].PosX);
                         refY = (int)(refY + nodeInfos[neighbor.U].PosY);
