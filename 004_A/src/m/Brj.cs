@@ -543,9 +543,9 @@ public class Brj : M.Iy
 		}
 		
 		/// <summary>
-		/// Places the sphere-of-action nodes that have a neighbour in the set. A breadth-first pass
-		/// moves each reached node to the average position of its neighbours that are in the set or
-		/// already placed.
+		/// Places the sphere-of-action nodes, starting from those that have a neighbour outside the
+		/// set. A breadth-first pass moves each reached node to the average position of its
+		/// neighbours that are outside the set or already placed.
 		/// </summary>
 		private void  extendSphereOfAction()
 		{
@@ -560,7 +560,7 @@ public class Brj : M.Iy
 			while (ne.I)
 			{
 				rF s = ne.a;
-				if (nodes.z(s))
+				if (!nodes.z(s))
 				{
 					for (rG cab = s.x(); cab.I; cab.X())
 					{
@@ -592,7 +592,7 @@ public class Brj : M.Iy
 						edgemap.E(d, tempval);
 						nr.x(d);
 					}
-					if (nodes.z(d) || edgemap.I(d) == fixpoints)
+					if (!nodes.z(d) || edgemap.I(d) == fixpoints)
 					{
 						// Sums are accumulated in int, so each partial sum is truncated toward
 						// zero. The resulting positions are whole numbers.
