@@ -683,9 +683,10 @@ namespace S
 		}
 
 		/// <summary>
-		/// Breadth-first pass starting from the sphere nodes' sphere neighbours. Each sphere node
-		/// dequeued is placed at the integer-truncated average of its sphere neighbours and already
-		/// finished neighbours. Nodes are marked when queued so that none is enqueued twice.
+		/// Breadth-first pass starting from the sphere neighbours of the nodes outside the sphere.
+		/// Each sphere node dequeued is placed at the integer-truncated average of its neighbours
+		/// outside the sphere and its already finished neighbours. Nodes are marked when queued so
+		/// that none is enqueued twice.
 		/// </summary>
 		private void AlignSphereNodes()
 		{
@@ -697,7 +698,7 @@ namespace S
 			for (eR nodes = graph.pL(); nodes.L; nodes.h())
 			{
 				eP node = nodes.A;
-				if (!sphere.q(node))
+				if (sphere.q(node))
 				{
 					continue;
 				}
@@ -725,7 +726,7 @@ namespace S
 						marks.h(neighbor, queued);
 						queue.K(neighbor);
 					}
-					if (sphere.q(neighbor) || marks.u(neighbor) == done)
+					if (!sphere.q(neighbor) || marks.u(neighbor) == done)
 					{
 						sumX = (int)(sumX + nodeInfos[neighbor.K].X);
 						sumY = (int)(sumY + nodeInfos[neighbor.K].Y);
