@@ -489,8 +489,8 @@ namespace t
         }
 
         /// <summary>
-        /// Places nodes marked with bws at the mean of their marked or already placed neighbours.
-        /// The walk goes breadth-first and starts from marked nodes that have marked neighbours.
+        /// Places nodes marked with bws at the mean of their unmarked or already placed neighbours.
+        /// The walk goes breadth-first and starts from marked nodes that have unmarked neighbours.
         /// Sums are ints, so mean positions are truncated, and a node whose neighbours all fail the
         /// test keeps its place.
         /// </summary>
@@ -504,7 +504,7 @@ namespace t
             for (rl nodes = bwy.aL(); nodes.V; nodes.l())
             {
                 rB node = nodes.D;
-                if (!marked.p(node))
+                if (marked.p(node))
                 {
                     continue;
                 }
@@ -536,7 +536,7 @@ namespace t
                         queue.m(neighbour);
                     }
 
-                    if (marked.p(neighbour) || state.t(neighbour) == placed)
+                    if (!marked.p(neighbour) || state.t(neighbour) == placed)
                     {
                         sumX = (int)(sumX + bwz[neighbour.H].I);
                         sumY = (int)(sumY + bwz[neighbour.H].v);
