@@ -147,8 +147,7 @@ namespace i
 		/// </summary>
 		internal LeN Hs()
 		{
-			LeB entry = head.y(null);
-			entry = ((entry != null) ? entry.y(head) : null);
+			LeB entry = Ho();
 			return (entry != null) ? entry.w() : null;
 		}
 
