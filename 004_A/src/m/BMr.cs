@@ -584,10 +584,7 @@ namespace M {
 		/// Returns the second element's edge, or null when there is none.
 		/// </summary>
 		internal BMC tv () {
-			BMd element = first.tB (null);
-			if (element != null) {
-				element = element.tB (first);
-			}
+			BMd element = te ();
 			return element != null ? element.V () : null;
 		}
 		internal BMd te () {
