@@ -182,8 +182,8 @@ namespace b
 		}
 
 		/// <summary>
-		/// Euclid's algorithm; with a zero second argument the first is returned, and the result
-		/// is returned as a non-negative value.
+		/// Euclid's algorithm. The result is non-negative; if the second value is zero it is the
+		/// first value's absolute value.
 		/// </summary>
 		internal static long K(long first, long second)
 		{
