@@ -142,11 +142,7 @@ namespace A
 					// reverse edge, which cancels flow.
 					if (x == edge.G)
 					{
-						available = residual[edgeID];
-						if (groups[edgeID].K - groups[edgeID].V < available)
-						{
-							available = groups[edgeID].K - groups[edgeID].V;
-						}
+						available = System.Math.Min(residual[edgeID], groups[edgeID].K - groups[edgeID].V);
 						x = edge.O;
 					}
 					else
