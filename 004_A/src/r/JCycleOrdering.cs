@@ -143,13 +143,12 @@ namespace r {
         current = this.list.Head;
       }
 
-      public bool HasNext {
+      public bool C {
         get {
           return current.Next != list.Head;
         }
       }
 
-      public bool C { get { return HasNext; } }
 
       public System.Object d() {
         current = current.Next;
@@ -375,13 +374,12 @@ namespace r {
         cursor = node.SB();
       }
 
-      public bool HasNext {
+      public bool C {
         get {
           return cursor.I;
         }
       }
 
-      public bool C { get { return HasNext; } }
 
       public System.Object d() {
         Yz edge = cursor.C;
@@ -405,13 +403,12 @@ namespace r {
         cursor = this.ordering.M.xh();
       }
 
-      public bool HasNext {
+      public bool C {
         get {
           return cursor.I;
         }
       }
 
-      public bool C { get { return HasNext; } }
 
       public System.Object d() {
         tK node = cursor.J;
@@ -460,13 +457,12 @@ namespace r {
         index = 0;
       }
 
-      public bool HasNext {
+      public bool C {
         get {
           return index < this.ordering.Nodes.Length;
         }
       }
 
-      public bool C { get { return HasNext; } }
 
       /// <summary>
       /// Advances first and then returns the previous slot, so index always counts the nodes
