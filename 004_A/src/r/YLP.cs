@@ -1753,11 +1753,9 @@ namespace r
 			private tz ownValues;
 
 			private readonly Yo source;
-			private readonly YLP owner;
 			private readonly YLs model;
 			internal LayeredDataMap(YLP owner, Yo source)
 			{
-				this.owner = owner;
 				model = owner.model;
 				// Wrapping another layered map takes its source, so chains never grow deeper than
 				// one level. The own values of the wrapped map are not inherited.
