@@ -100,10 +100,8 @@ namespace zaldaNia.Layout.Tree
 
             // By this point the children are the helper nodes carrying the delegated subtrees:
             // the first out edge leads to the primary helper, the last to the secondary helper.
-            NodeList primaryNodes = new NodeList();
-            primaryNodes.Add(localRoot.FirstOutEdge.Target);
-            NodeList secondaryNodes = new NodeList();
-            secondaryNodes.Add(localRoot.LastOutEdge.Target);
+            NodeList primaryNodes = new NodeList(localRoot.FirstOutEdge.Target);
+            NodeList secondaryNodes = new NodeList(localRoot.LastOutEdge.Target);
 
             // align the shape of the primary children ...
             for (int i = 0; i < primaryNodes.Count; i++)
