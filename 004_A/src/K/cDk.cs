@@ -117,7 +117,7 @@ namespace k
 		internal void Eo(cDS element)
 		{
             Tk l = G();
-			while (((LeQ) l).HasNext)
+			while (l.HasNext)
 			{
 				if (l.A() == element)
 				{
@@ -259,7 +259,7 @@ namespace k
 		{
 			string result = "[";
 			Tk c = G();
-			while (((LeQ) c).HasNext)
+			while (c.HasNext)
 			{
 				if (result != "[")
 					result = result + ", ";
