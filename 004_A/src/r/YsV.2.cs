@@ -1,4 +1,0 @@
-namespace r
-{
-   using zaldaNia.jalsaTro.Algorithms;
-}
