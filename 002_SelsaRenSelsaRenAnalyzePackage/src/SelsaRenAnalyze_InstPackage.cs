@@ -59,7 +59,7 @@ namespace SelsaRen.SelsaRenAnalyze_Package
     // to register some menus.
     [ProvideMenuResource("Menus.ctmenu", 1)]
 
-    [ProvideAutoLoad("{ADFC4E64-0397-11D1-9F4E-00A0C911004F}")]
+    [ProvideAutoLoad(VSConstants.UICONTEXT.NoSolution_string)]
     [Guid(GuidList.guidSelsaRenAnalyze_PackagePkgString)]
     public sealed class SelsaRenAnalyze_InstPackage : Microsoft.VisualStudio.Shell.Package, ILocalServiceProvider
     {
