@@ -155,9 +155,9 @@ namespace SelsaRen.SelsaRenAnalyze_Package
         #endregion
 
 
-        public void OnToolWindowCreated(object w)
+        public void OnToolWindowCreated(object window)
         {
-            loader.OnToolWindowCreated(w);
+            loader.OnToolWindowCreated(window);
 
         }
 
