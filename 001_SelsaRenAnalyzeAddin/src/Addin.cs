@@ -314,22 +314,22 @@ namespace SelsaRen.Analyze.Addin
             item.Visible = (objectType == ServerObjectType.Database);
         }
 
-        private void OnServerConnected(EFCurrentSession obj)
+        private void OnServerConnected(EFCurrentSession session)
         {
-			EFServerConnected?.Invoke(obj.Session);
+			EFServerConnected?.Invoke(session.Session);
 
             //Set Azure tenant options
             if (AzureInteractiveClientId == string.Empty
-                && obj.Session.AuthenticationMethod == SqlAuthenticationMethod.ActiveDirectoryIntegrated)
+                && session.Session.AuthenticationMethod == SqlAuthenticationMethod.ActiveDirectoryIntegrated)
             {
                 SelsaRen.Analyze.AnalyzeAppOptions.Instance.AzureInteractiveClientId =
-                    obj.Session.AzureInteractive.ClientId;
+                    session.Session.AzureInteractive.ClientId;
                 SelsaRen.Analyze.AnalyzeAppOptions.Instance.AzureInteractiveRedirectUrl =
-                    obj.Session.AzureInteractive.RedirectUrl;
+                    session.Session.AzureInteractive.RedirectUrl;
                 SelsaRen.Analyze.AnalyzeAppOptions.Instance.SaveUpdaterOptions();
                 //Initialize provider customized updater Azure tenant options
-                AzureInteractiveClientId = obj.Session.AzureInteractive.ClientId;
-                AzureInteractiveRedirectUrl = obj.Session.AzureInteractive.RedirectUrl;
+                AzureInteractiveClientId = session.Session.AzureInteractive.ClientId;
+                AzureInteractiveRedirectUrl = session.Session.AzureInteractive.RedirectUrl;
             }
         }
 
