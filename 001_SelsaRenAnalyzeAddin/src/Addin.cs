@@ -274,14 +274,14 @@ namespace SelsaRen.Analyze.Addin
             MetroMessage.Warning(MainWindow, message, MessageBoxButtons.OK);
         }
 
-        private void OnQueryStatus(object s, EventArgs eventArgs)
+        private void OnQueryStatus(object sender, EventArgs eventArgs)
         {
             ServerObjectType objectType = ServerObjectType.None;
 
-            if (s == null || ObjectExplorer == null)
+            if (sender == null || ObjectExplorer == null)
                 return;
 
-            var item = s as Item;
+            var item = sender as Item;
 
             if (item == null)
                 return;
