@@ -256,7 +256,7 @@ namespace SelsaRen.Analyze.Addin
             return IDE + Version.ToString();
         }
 
-        private string GetSettingsFolder()
+        private string GetLogsFolder()
         {
             string logFilesName = $"{CompanyName}\\{"SelsaRenAddinsLogs"}";
             return
