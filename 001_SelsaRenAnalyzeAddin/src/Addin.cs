@@ -93,8 +93,8 @@ namespace SelsaRen.Analyze.Addin
                 SelsaRen.Analyze.AnalyzeAppOptions.Instance);
             Telemetry.Instance.Start(false);
 
-            OnThemeChanged -= new Action<Theme>(Addin_OnThemeChanged);
-            OnThemeChanged += new Action<Theme>(Addin_OnThemeChanged);
+            OnThemeChanged -= Addin_OnThemeChanged;
+            OnThemeChanged += Addin_OnThemeChanged;
             SelsaRen.Common.Db.BaseConnection.MvoAddinCheck = true;
             OnShutdown += Addin_OnShutdown;
             OnMainWindowShow += Addin_OnMainWindowShow;
@@ -114,7 +114,7 @@ namespace SelsaRen.Analyze.Addin
         {
             ProductInfo.Instance.Initialize(ProductId, Assembly.GetExecutingAssembly().GetName().Version);
 
-            m_launch = new Item(Resources.Launch, UI.Icons.Run.Menu(), x => RunAnalyzeApplication(x));
+            m_launch = new Item(Resources.Launch, UI.Icons.Run.Menu(), RunAnalyzeApplication);
             m_resources = new Item(Resources.ResourcesMenu);
             m_help = new Item(Resources.Hellp, UI.Icons.HelpOnline.RibbonSmall(), Help);
             m_sendLogs = new Item(Resources.SendLogs, UI.Icons.SendFeedback.RibbonSmall(), SendLogs);
@@ -144,7 +144,7 @@ namespace SelsaRen.Analyze.Addin
             m_dependencyExplorerCreator = new Item(
                 Resources.ShowDependencies,
                 UI.Icons.Dependencies.Small(backColor: UI.BackColorType.Transparent),
-                x => ShowDependencies(x)
+                ShowDependencies
             );
 
             m_dependencyExplorerCreator.OnQueryStatus += OnQueryStatus;
