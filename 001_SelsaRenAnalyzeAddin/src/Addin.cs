@@ -198,8 +198,7 @@ namespace SelsaRen.Analyze.Addin
             try
             {
                 Ping myPing = new Ping();
-                String host = "8.8.8.8";
-                PingReply reply = myPing.Send(host);
+                PingReply reply = myPing.Send("8.8.8.8");
 
                 return (reply.Status == IPStatus.Success);
 
