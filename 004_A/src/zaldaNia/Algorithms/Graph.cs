@@ -113,19 +113,19 @@ namespace zaldaNia.Algorithms
 			return new Node(this);
 		}
 
-		public virtual Edge CreateEdge(Node node_0, Node node_1)
+		public virtual Edge CreateEdge(Node source, Node target)
 		{
-			return CreateEdge(node_0, null, node_1, null, GraphElementInsertion.After, GraphElementInsertion.After);
+			return CreateEdge(source, null, target, null, GraphElementInsertion.After, GraphElementInsertion.After);
 		}
 
-		public virtual Edge CreateEdge(Node node_0, Edge edge_0, Node node_1, Edge edge_1, GraphElementInsertion graphElementInsertion_0, GraphElementInsertion graphElementInsertion_1)
+		public virtual Edge CreateEdge(Node source, Edge sourceReference, Node target, Edge targetReference, GraphElementInsertion sourceInsertion, GraphElementInsertion targetInsertion)
 		{
-			return new Edge(this, node_0, edge_0, node_1, edge_1, graphElementInsertion_0, graphElementInsertion_1);
+			return new Edge(this, source, sourceReference, target, targetReference, sourceInsertion, targetInsertion);
 		}
 
-		public virtual void RemoveNode(Node node_0)
+		public virtual void RemoveNode(Node node)
 		{
-			RemoveNodeInternal(node_0);
+			RemoveNodeInternal(node);
 		}
 
 		private void RemoveNodeInternal(Node node)
@@ -147,9 +147,9 @@ namespace zaldaNia.Algorithms
 			nodeOrderDirty = true;
 		}
 
-		public virtual void RemoveEdge(Edge edge_0)
+		public virtual void RemoveEdge(Edge edge)
 		{
-			RemoveEdgeInternal(edge_0);
+			RemoveEdgeInternal(edge);
 		}
 
 		private void RemoveEdgeInternal(Edge edge)
@@ -166,189 +166,189 @@ namespace zaldaNia.Algorithms
 			edgeOrderDirty = true;
 		}
 
-		public virtual void ReInsertNode(Node node_0)
+		public virtual void ReInsertNode(Node node)
 		{
-			if (node_0.Graph != null)
+			if (node.Graph != null)
 			{
-				throw new ArgumentException("Node " + (node_0 == null ? null : node_0) + " already in a graph!!!");
+				throw new ArgumentException("Node " + (node == null ? null : node) + " already in a graph!!!");
 			}
-			node_0.IndexCache = nodeList.GetCount();
-			node_0.AttachGraph(this);
-			node_0.ClearEdges();
-			if (node_0.slots.Length < nodeMapRegistry.SlotCount)
+			node.IndexCache = nodeList.GetCount();
+			node.AttachGraph(this);
+			node.ClearEdges();
+			if (node.slots.Length < nodeMapRegistry.SlotCount)
 			{
-				nodeMapRegistry.ResizeMap(node_0, node_0.slots.Length, nodeMapRegistry.SlotCount);
+				nodeMapRegistry.ResizeMap(node, node.slots.Length, nodeMapRegistry.SlotCount);
 			}
-			nodeList.AddLast(node_0);
+			nodeList.AddLast(node);
 			nodeOrderDirty = true;
 		}
 
-		public virtual void ReInsertEdge(Edge edge_0)
+		public virtual void ReInsertEdge(Edge edge)
 		{
-			if (edge_0.Graph != null)
+			if (edge.Graph != null)
 			{
-				throw new ArgumentException("Edge " + (edge_0 == null ? null : edge_0) + " already in a graph!!!");
+				throw new ArgumentException("Edge " + (edge == null ? null : edge) + " already in a graph!!!");
 			}
-			if (edge_0.Source.Graph != this)
+			if (edge.Source.Graph != this)
 			{
-				throw new ArgumentException("Source of edge " + (edge_0 == null ? null : edge_0) + " not in graph");
+				throw new ArgumentException("Source of edge " + (edge == null ? null : edge) + " not in graph");
 			}
-			if (edge_0.Target.Graph != this)
+			if (edge.Target.Graph != this)
 			{
-				throw new ArgumentException("Target of edge " + (edge_0 == null ? null : edge_0) + " not in graph");
+				throw new ArgumentException("Target of edge " + (edge == null ? null : edge) + " not in graph");
 			}
-			if (edge_0.slots.Length < edgeMapRegistry.SlotCount)
+			if (edge.slots.Length < edgeMapRegistry.SlotCount)
 			{
-				edgeMapRegistry.ResizeMap(edge_0, edge_0.slots.Length, edgeMapRegistry.SlotCount);
+				edgeMapRegistry.ResizeMap(edge, edge.slots.Length, edgeMapRegistry.SlotCount);
 			}
-			if (edge_0.GetPreviousObject() != null)
+			if (edge.GetPreviousObject() != null)
 			{
-				if (((Edge) edge_0.GetPreviousObject()).Graph == this)
+				if (((Edge) edge.GetPreviousObject()).Graph == this)
 				{
-					edgeList.InsertRelative(edge_0, edge_0.GetPreviousObject(), 1);
+					edgeList.InsertRelative(edge, edge.GetPreviousObject(), 1);
 				}
 				else
 				{
-					edgeList.AddLast(edge_0);
+					edgeList.AddLast(edge);
 				}
 			}
 			else
 			{
-				edgeList.AddLast(edge_0);
+				edgeList.AddLast(edge);
 			}
-			edge_0.AttachGraph(this);
-			edge_0.OnReinsert();
-			LinkEdge(edge_0, edge_0.Source, null, edge_0.Target, null, 0, 0);
+			edge.AttachGraph(this);
+			edge.OnReinsert();
+			LinkEdge(edge, edge.Source, null, edge.Target, null, 0, 0);
 			edgeOrderDirty = true;
 		}
 
-		public virtual void ChangeEdge(Edge edge_0, Edge edge_1, Edge edge_2, GraphElementInsertion graphElementInsertion_0, GraphElementInsertion graphElementInsertion_1)
+		public virtual void ChangeEdge(Edge edge, Edge sourceReference, Edge targetReference, GraphElementInsertion sourceInsertion, GraphElementInsertion targetInsertion)
 		{
-			ChangeEdge(edge_0, edge_0.Source, edge_1, graphElementInsertion_0, edge_0.Target, edge_2, graphElementInsertion_1);
+			ChangeEdge(edge, edge.Source, sourceReference, sourceInsertion, edge.Target, targetReference, targetInsertion);
 		}
 
-		public virtual void ChangeEdge(Edge edge_0, Node newSource, Edge sourceReference, GraphElementInsertion sourceD, Node newTarget, Edge targetReference, GraphElementInsertion targetD)
+		public virtual void ChangeEdge(Edge edge, Node newSource, Edge sourceReference, GraphElementInsertion sourceD, Node newTarget, Edge targetReference, GraphElementInsertion targetD)
 		{
-			Node oldSource = edge_0.Source;
-			Node oldTarget = edge_0.Target;
-			if (edge_0 == sourceReference)
+			Node oldSource = edge.Source;
+			Node oldTarget = edge.Target;
+			if (edge == sourceReference)
 			{
 				sourceReference = (sourceD == GraphElementInsertion.Before) ? sourceReference.PrevOutEdge : sourceReference.NextOutEdge;
 			}
-			if (edge_0 == targetReference)
+			if (edge == targetReference)
 			{
 				targetReference = (targetD == GraphElementInsertion.Before) ? targetReference.PrevInEdge : targetReference.NextInEdge;
 			}
-			UnlinkEdge(edge_0, oldSource, oldTarget);
+			UnlinkEdge(edge, oldSource, oldTarget);
 			if (sourceReference == null)
 			{
-				edge_0.SourceNode = newSource;
+				edge.SourceNode = newSource;
 			}
 			else
 			{
-				edge_0.SourceNode = sourceReference.Source;
+				edge.SourceNode = sourceReference.Source;
 			}
 			if (targetReference == null)
 			{
-				edge_0.TargetNode = newTarget;
+				edge.TargetNode = newTarget;
 			}
 			else
 			{
-				edge_0.TargetNode = targetReference.Target;
+				edge.TargetNode = targetReference.Target;
 			}
-			LinkEdge(edge_0, edge_0.SourceNode, sourceReference, edge_0.TargetNode, targetReference, (int) sourceD, (int) targetD);
+			LinkEdge(edge, edge.SourceNode, sourceReference, edge.TargetNode, targetReference, (int) sourceD, (int) targetD);
 		}
 
-		public virtual void ChangeEdge(Edge edge_0, Node newSource, Node newTarget)
+		public virtual void ChangeEdge(Edge edge, Node newSource, Node newTarget)
 		{
-			Node oldSource = edge_0.Source;
-			Node oldTarget = edge_0.Target;
-			if (edge_0.Graph == null)
+			Node oldSource = edge.Source;
+			Node oldTarget = edge.Target;
+			if (edge.Graph == null)
 			{
-				edge_0.SourceNode = newSource;
-				edge_0.TargetNode = newTarget;
+				edge.SourceNode = newSource;
+				edge.TargetNode = newTarget;
 				return;
 			}
 			if (oldSource != newSource)
 			{
-				oldSource.RemoveOutEdge(edge_0);
-				edge_0.SourceNode = newSource;
-				newSource.AddOutEdgeLast(edge_0);
+				oldSource.RemoveOutEdge(edge);
+				edge.SourceNode = newSource;
+				newSource.AddOutEdgeLast(edge);
 			}
 			if (oldTarget != newTarget)
 			{
-				oldTarget.RemoveInEdge(edge_0);
-				edge_0.TargetNode = newTarget;
-				newTarget.AddInEdgeLast(edge_0);
+				oldTarget.RemoveInEdge(edge);
+				edge.TargetNode = newTarget;
+				newTarget.AddInEdgeLast(edge);
 			}
 		}
 
-		public virtual void ReverseEdge(Edge edge_0)
+		public virtual void ReverseEdge(Edge edge)
 		{
-			ChangeEdge(edge_0, edge_0.Target, edge_0.Source);
+			ChangeEdge(edge, edge.Target, edge.Source);
 		}
 
-		public virtual void Hide([NotNull] Edge edge_0)
+		public virtual void Hide([NotNull] Edge edge)
 		{
-			RemoveEdgeInternal(edge_0);
+			RemoveEdgeInternal(edge);
 		}
 
-		public virtual void Unhide([NotNull] Edge edge_0)
+		public virtual void Unhide([NotNull] Edge edge)
 		{
-			ReInsertEdge(edge_0);
+			ReInsertEdge(edge);
 		}
 
-		public virtual void Hide([NotNull] Node node_0)
+		public virtual void Hide([NotNull] Node node)
 		{
-			RemoveNode(node_0);
+			RemoveNode(node);
 		}
 
-		public virtual void Unhide([NotNull] Node node_0)
+		public virtual void Unhide([NotNull] Node node)
 		{
-			ReInsertNode(node_0);
+			ReInsertNode(node);
 		}
 
-		public virtual void MoveToLast([NotNull] Node node_0)
+		public virtual void MoveToLast([NotNull] Node node)
 		{
-			if (node_0.Graph != this)
+			if (node.Graph != this)
 			{
 				throw new ArgumentException("Node not in this graph.");
 			}
-			nodeList.Remove(node_0);
-			nodeList.AddLast(node_0);
+			nodeList.Remove(node);
+			nodeList.AddLast(node);
 			nodeOrderDirty = true;
 		}
 
-		public virtual void MoveToFirst([NotNull] Node node_0)
+		public virtual void MoveToFirst([NotNull] Node node)
 		{
-			if (node_0.Graph != this)
+			if (node.Graph != this)
 			{
 				throw new ArgumentException("Node not in this graph.");
 			}
-			nodeList.Remove(node_0);
-			nodeList.InsertRelative(node_0, nodeList.GetFirst(), 1);
+			nodeList.Remove(node);
+			nodeList.InsertRelative(node, nodeList.GetFirst(), 1);
 			nodeOrderDirty = true;
 		}
 
-		public virtual void MoveToLast([NotNull] Edge edge_0)
+		public virtual void MoveToLast([NotNull] Edge edge)
 		{
-			if (edge_0.Graph != this)
+			if (edge.Graph != this)
 			{
 				throw new ArgumentException("Edge not in this graph.");
 			}
-			edgeList.Remove(edge_0);
-			edgeList.AddLast(edge_0);
+			edgeList.Remove(edge);
+			edgeList.AddLast(edge);
 			edgeOrderDirty = true;
 		}
 
-		public virtual void MoveToFirst([NotNull] Edge edge_0)
+		public virtual void MoveToFirst([NotNull] Edge edge)
 		{
-			if (edge_0.Graph != this)
+			if (edge.Graph != this)
 			{
 				throw new ArgumentException("Edge not in this graph.");
 			}
-			edgeList.Remove(edge_0);
-			edgeList.InsertRelative(edge_0, edgeList.GetFirst(), 1);
+			edgeList.Remove(edge);
+			edgeList.InsertRelative(edge, edgeList.GetFirst(), 1);
 			edgeOrderDirty = true;
 		}
 
@@ -370,14 +370,14 @@ namespace zaldaNia.Algorithms
 			}
 		}
 
-		public virtual bool Contains([NotNull] Node node_0)
+		public virtual bool Contains([NotNull] Node node)
 		{
-			return node_0.Graph == this;
+			return node.Graph == this;
 		}
 
-		public virtual bool Contains([NotNull] Edge edge_0)
+		public virtual bool Contains([NotNull] Edge edge)
 		{
-			return edge_0.Graph == this;
+			return edge.Graph == this;
 		}
 
 		public virtual bool ContainsEdge(Node source, Node target)
@@ -521,14 +521,14 @@ namespace zaldaNia.Algorithms
 			return edgeMapRegistry.CreateEdgeMap(edgeList, "ANONYMOUS");
 		}
 
-		public virtual void DisposeNodeMap(INodeMap inodeMap_0)
+		public virtual void DisposeNodeMap(INodeMap map)
 		{
-			nodeMapRegistry.DisposeNodeMap(inodeMap_0, nodeList);
+			nodeMapRegistry.DisposeNodeMap(map, nodeList);
 		}
 
-		public virtual void DisposeEdgeMap(IEdgeMap iedgeMap_0)
+		public virtual void DisposeEdgeMap(IEdgeMap map)
 		{
-			edgeMapRegistry.DisposeEdgeMap(iedgeMap_0, edgeList);
+			edgeMapRegistry.DisposeEdgeMap(map, edgeList);
 		}
 
 		public virtual INodeMap[] RegisteredNodeMaps => nodeMapRegistry.GetNodeMaps();
@@ -603,9 +603,9 @@ namespace zaldaNia.Algorithms
 
 		object[] IGraphAdapter.DataProviderKeys => DataProviderKeys;
 
-		protected static Edge FirstOutEdge(Node node_0)
+		protected static Edge FirstOutEdge(Node node)
 		{
-			return node_0.OutEdgesHead;
+			return node.OutEdgesHead;
 		}
 
 		private void LinkEdge(Edge edge, Node source, Edge sourceReference, Node target, Edge targetReference, int sourceDirection, int targetDirection)
