@@ -18,9 +18,9 @@ namespace zaldaNia.Algorithms.Util
 		/// <summary>
 		/// Instantiates a new LayoutGraphHider for the given graph.
 		/// </summary>
-		public LayoutGraphHider(Graph graph_1)
+		public LayoutGraphHider(Graph graph)
 		{
-			graph_ = graph_1;
+			graph_ = graph;
 			hiddenEdges = new EdgeList();
 			hiddenNodes = new NodeList();
 		}
@@ -191,13 +191,13 @@ namespace zaldaNia.Algorithms.Util
 		/// <summary>
 		/// Hides the specified node including all its incident edges.
 		/// </summary>
-		/// <param name="node_0">the node that should be hidden</param>
-		public virtual void Hide([NotNull] Node node_0)
+		/// <param name="node">the node that should be hidden</param>
+		public virtual void Hide([NotNull] Node node)
 		{
 			// Edges are removed before the node itself, each pushed onto hiddenEdges so they can
 			// be restored after the node is back.
 			Edge edge;
-			Edge e = node_0.FirstInEdge;
+			Edge e = node.FirstInEdge;
 			while (e != null)
 			{
 				edge = e;
@@ -215,7 +215,7 @@ namespace zaldaNia.Algorithms.Util
 				}
 			}
 
-			e = node_0.FirstOutEdge;
+			e = node.FirstOutEdge;
 			while (e != null)
 			{
 				edge = e;
@@ -231,41 +231,41 @@ namespace zaldaNia.Algorithms.Util
 				}
 			}
 
-			hiddenNodes.Push(node_0);
+			hiddenNodes.Push(node);
 			if (fireGraphEvents_)
 			{
-				graph_.Hide(node_0);
+				graph_.Hide(node);
 			}
 			else
 			{
-				graph_.RemoveNode(node_0);
+				graph_.RemoveNode(node);
 			}
 		}
 
 		/// <summary>
 		/// Hides the specified edge.
 		/// </summary>
-		/// <param name="edge_0">the edge which should be hidden</param>
-		public virtual void Hide([NotNull] Edge edge_0)
+		/// <param name="edge">the edge which should be hidden</param>
+		public virtual void Hide([NotNull] Edge edge)
 		{
-			hiddenEdges.Push(edge_0);
+			hiddenEdges.Push(edge);
 			if (fireGraphEvents_)
 			{
-				graph_.Hide(edge_0);
+				graph_.Hide(edge);
 			}
 			else
 			{
-				graph_.RemoveEdge(edge_0);
+				graph_.RemoveEdge(edge);
 			}
 		}
 
 		/// <summary>
 		/// Hides each edge in the given EdgeList.
 		/// </summary>
-		/// <param name="edgeList_0">the list of edges which should be hidden</param>
-		public virtual void Hide([NotNull] EdgeList edgeList_0)
+		/// <param name="edges">the list of edges which should be hidden</param>
+		public virtual void Hide([NotNull] EdgeList edges)
 		{
-			for (ListCell cell = edgeList_0.FirstCell; cell != null; cell = cell.Succ())
+			for (ListCell cell = edges.FirstCell; cell != null; cell = cell.Succ())
 			{
 				Hide((Edge) cell.Info);
 			}
@@ -274,30 +274,30 @@ namespace zaldaNia.Algorithms.Util
 		/// <summary>
 		/// Hides each node in the given NodeList.
 		/// </summary>
-		/// <param name="nodeList_0">the list of nodes which should be hidden</param>
-		public virtual void Hide([NotNull] NodeList nodeList_0)
+		/// <param name="nodes">the list of nodes which should be hidden</param>
+		public virtual void Hide([NotNull] NodeList nodes)
 		{
-			for (ListCell cell = nodeList_0.FirstCell; cell != null; cell = cell.Succ())
+			for (ListCell cell = nodes.FirstCell; cell != null; cell = cell.Succ())
 			{
 				Hide((Node) cell.Info);
 			}
 		}
 
-		public virtual void Hide(IEdgeCursor iedgeCursor_0)
+		public virtual void Hide(IEdgeCursor edges)
 		{
-			while (iedgeCursor_0.Ok)
+			while (edges.Ok)
 			{
-				Hide(iedgeCursor_0.Edge);
-				iedgeCursor_0.Next();
+				Hide(edges.Edge);
+				edges.Next();
 			}
 		}
 
-		public virtual void Hide(INodeCursor inodeCursor_0)
+		public virtual void Hide(INodeCursor nodes)
 		{
-			while (inodeCursor_0.Ok)
+			while (nodes.Ok)
 			{
-				Hide(inodeCursor_0.Node);
-				inodeCursor_0.Next();
+				Hide(nodes.Node);
+				nodes.Next();
 			}
 		}
 
@@ -334,15 +334,15 @@ namespace zaldaNia.Algorithms.Util
 		/// This method unhides all nodes and edges that are incident to any of the given hidden edges.<br/>
 		/// </remarks>
 		/// <param name="graph">The graph whose elements should be unhidden.</param>
-		/// <param name="iedgeCursor_0">The bipartite subgraph which should be unhidden.</param>
-		public static void UnhideSubgraph(Graph graph, IEdgeCursor iedgeCursor_0)
+		/// <param name="edges">The bipartite subgraph which should be unhidden.</param>
+		public static void UnhideSubgraph(Graph graph, IEdgeCursor edges)
 		{
 			// Rewinds the cursor first, so the whole cursor is processed whatever its current
 			// position.
-			iedgeCursor_0.ToFirst();
-			while (iedgeCursor_0.Ok)
+			edges.ToFirst();
+			while (edges.Ok)
 			{
-				Edge e = iedgeCursor_0.Edge;
+				Edge e = edges.Edge;
 				// End nodes are restored before the edge so that the edge has nodes to attach to.
 				if (!graph.Contains(e.Source))
 				{
@@ -359,7 +359,7 @@ namespace zaldaNia.Algorithms.Util
 					graph.Unhide(e);
 				}
 
-				iedgeCursor_0.Next();
+				edges.Next();
 			}
 		}
 
@@ -369,12 +369,12 @@ namespace zaldaNia.Algorithms.Util
 		/// <remarks>
 		/// This method hides all nodes and edges that are incident only to edges of the given bipartite subgraph.<br/>
 		/// </remarks>
-		public static void HideSubgraph(Graph graph, IEdgeCursor iedgeCursor_0)
+		public static void HideSubgraph(Graph graph, IEdgeCursor edges)
 		{
-			iedgeCursor_0.ToFirst();
-			while (iedgeCursor_0.Ok)
+			edges.ToFirst();
+			while (edges.Ok)
 			{
-				Edge e = iedgeCursor_0.Edge;
+				Edge e = edges.Edge;
 				// Edges hidden earlier in the same pass are skipped; an end node is hidden only
 				// once its degree drops to zero, so nodes still joined to other visible edges stay
 				// in the graph.
@@ -393,7 +393,7 @@ namespace zaldaNia.Algorithms.Util
 					graph.Hide(e.Target);
 				}
 
-				iedgeCursor_0.Next();
+				edges.Next();
 			}
 		}
 
@@ -406,16 +406,16 @@ namespace zaldaNia.Algorithms.Util
 		/// This implementation only reinserts the edge into the graph; the internal
 		/// lists of hidden elements are left unchanged.
 		/// </remarks>
-		/// <param name="edge_0">The edge which should be unhidden.</param>
-		protected virtual void Unhide([NotNull] Edge edge_0)
+		/// <param name="edge">The edge which should be unhidden.</param>
+		protected virtual void Unhide([NotNull] Edge edge)
 		{
 			if (fireGraphEvents_)
 			{
-				graph_.Unhide(edge_0);
+				graph_.Unhide(edge);
 			}
 			else
 			{
-				graph_.ReInsertEdge(edge_0);
+				graph_.ReInsertEdge(edge);
 			}
 		}
 
@@ -428,17 +428,17 @@ namespace zaldaNia.Algorithms.Util
 		/// hidden edges.
 		/// </p>
 		/// </remarks>
-		/// <param name="edge_0">the edge to be unhidden</param>
-		public virtual void UnhideEdge(Edge edge_0)
+		/// <param name="edge">the edge to be unhidden</param>
+		public virtual void UnhideEdge(Edge edge)
 		{
 			// A null Graph marks an edge that is currently outside the graph; only such an edge is
 			// reinserted, but it is removed from hiddenEdges either way.
-			if (edge_0.Graph == null)
+			if (edge.Graph == null)
 			{
-				Unhide(edge_0);
+				Unhide(edge);
 			}
 
-			hiddenEdges.Remove(edge_0);
+			hiddenEdges.Remove(edge);
 		}
 
 		/// <summary>
@@ -553,18 +553,18 @@ namespace zaldaNia.Algorithms.Util
 		/// adjacent to the node and their other end node is in the graph.
 		/// </p>
 		/// </remarks>
-		/// <param name="node_0">the node to be unhidden</param>
-		/// <param name="unhideAdjacentEdges">unhides all edges adjacent to <code>node_0</code> if true</param>
-		public virtual void UnhideNode(Node node_0, bool unhideAdjacentEdges)
+		/// <param name="node">the node to be unhidden</param>
+		/// <param name="unhideAdjacentEdges">unhides all edges adjacent to <code>node</code> if true</param>
+		public virtual void UnhideNode(Node node, bool unhideAdjacentEdges)
 		{
 			// Only a node that is outside the graph is reinserted; the list entry is removed in
 			// either case.
-			if (node_0.Graph == null)
+			if (node.Graph == null)
 			{
-				Unhide(node_0);
+				Unhide(node);
 			}
 
-			hiddenNodes.Remove(node_0);
+			hiddenNodes.Remove(node);
 			if (unhideAdjacentEdges)
 			{
 				for (ListCell cell = hiddenEdges.FirstCell; cell != null; cell = cell.Succ())
@@ -573,7 +573,7 @@ namespace zaldaNia.Algorithms.Util
 					// A hidden edge is restored only if this node is one end and the other end is
 					// already in the graph; edges whose other end is still hidden stay in
 					// hiddenEdges.
-					if ((e.Source == node_0 && e.Target.Graph == graph_) || (e.Target == node_0 && e.Source.Graph == graph_))
+					if ((e.Source == node && e.Target.Graph == graph_) || (e.Target == node && e.Source.Graph == graph_))
 					{
 						hiddenEdges.RemoveCell(cell);
 						Unhide(e);
@@ -589,16 +589,16 @@ namespace zaldaNia.Algorithms.Util
 		/// This implementation only reinserts the node into the graph; the internal
 		/// lists of hidden elements are left unchanged.
 		/// </remarks>
-		/// <param name="node_0">The node which should be unhidden.</param>
-		protected virtual void Unhide([NotNull] Node node_0)
+		/// <param name="node">The node which should be unhidden.</param>
+		protected virtual void Unhide([NotNull] Node node)
 		{
 			if (fireGraphEvents_)
 			{
-				graph_.Unhide(node_0);
+				graph_.Unhide(node);
 			}
 			else
 			{
-				graph_.ReInsertNode(node_0);
+				graph_.ReInsertNode(node);
 			}
 		}
 
