@@ -68,8 +68,8 @@ internal class EdgeEndComparer : IComparer<object>
             {
                 return 0;
             }
-            var num = flag4 ? ypoint.double_0 : ypoint.double_1;
-            var num2 = flag7 ? ypoint4.double_0 : ypoint4.double_1;
+            var num = flag4 ? ypoint.XValue : ypoint.YValue;
+            var num2 = flag7 ? ypoint4.XValue : ypoint4.YValue;
             if (num < num2)
             {
                 return -1;
@@ -137,9 +137,9 @@ internal class EdgeEndComparer : IComparer<object>
     {
         if (vertical)
         {
-            return Math.Abs(point.double_1 - Graph.GetCenterY(PivotNode));
+            return Math.Abs(point.YValue - Graph.GetCenterY(PivotNode));
         }
-        return Math.Abs(point.double_0 - Graph.GetCenterX(PivotNode));
+        return Math.Abs(point.XValue - Graph.GetCenterX(PivotNode));
     }
 
     /// <summary>
@@ -148,15 +148,15 @@ internal class EdgeEndComparer : IComparer<object>
     /// </summary>
     private bool BendsTowardLowerSide(YPoint first, YPoint second, YPoint third)
     {
-        if (Math.Abs(first.double_0 - second.double_0) < Math.Abs(first.double_1 - second.double_1))
+        if (Math.Abs(first.XValue - second.XValue) < Math.Abs(first.YValue - second.YValue))
         {
-            return third.double_0 <= second.double_0;
+            return third.XValue <= second.XValue;
         }
-        return third.double_1 <= second.double_1;
+        return third.YValue <= second.YValue;
     }
 
     private bool IsVertical(YPoint first, YPoint second)
     {
-        return Math.Abs(first.double_0 - second.double_0) < Math.Abs(first.double_1 - second.double_1);
+        return Math.Abs(first.XValue - second.XValue) < Math.Abs(first.YValue - second.YValue);
     }
 }

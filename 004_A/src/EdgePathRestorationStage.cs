@@ -111,7 +111,7 @@ internal class EdgePathRestorationStage : LayoutStageBase
                     // Each stored value is a fraction of D to E. Because insertion happens before
                     // E, ascending fractions keep the path order.
                     var num2 = Convert.ToDouble(info);
-                    var point = new YPoint(point2DD.double_0 + num2 * (point2DE.double_0 - point2DD.double_0), point2DD.double_1 + num2 * (point2DE.double_1 - point2DD.double_1));
+                    var point = new YPoint(point2DD.XValue + num2 * (point2DE.XValue - point2DD.XValue), point2DD.YValue + num2 * (point2DE.YValue - point2DD.YValue));
                     pathListOriginal.InsertBefore(point, listCell2);
                 }
                 graph.SetPath(segment.Edge, pathListOriginal);

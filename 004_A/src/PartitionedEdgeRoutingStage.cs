@@ -224,7 +224,7 @@ internal class PartitionedEdgeRoutingStage : LayoutStageBase
 			while (cursor.Ok)
 			{
 				YPoint point = (YPoint)cursor.Current;
-				if (boundingBox.Contains(point.double_0, point.double_1))
+				if (boundingBox.Contains(point.XValue, point.YValue))
 				{
 					passesPartition = true;
 					break;

@@ -109,13 +109,13 @@ using Graph = zaldaNia.Algorithms.Graph;
 						nextPoint = graph.GetTargetPointAbs(edge);
 					}
 					YPoint org = graph.GetSourcePointAbs(edge);
-					tx = org.double_0;
-					ty = org.double_1;
+					tx = org.XValue;
+					ty = org.YValue;
 					// The vector points from the neighbouring point toward the current port, into
 					// the node. For example, port (10,0) and next point (0,0) give (1,0) after
 					// normalising.
-					dx = tx - nextPoint.double_0;
-					dy = ty - nextPoint.double_1;
+					dx = tx - nextPoint.XValue;
+					dy = ty - nextPoint.YValue;
 					double length = Math.Sqrt(dx*dx + dy*dy);
 					if (length > MIN_LENGTH)
 					{
@@ -123,29 +123,29 @@ using Graph = zaldaNia.Algorithms.Graph;
 						dy /= length;
 						YPoint nodeCenter = graph.GetCenter(node);
 						//calculate intersection point
-						YPoint ip = calc.CalculateIntersectionPoint(graph.GetNodeLayout(node), tx - nodeCenter.double_0, ty - nodeCenter.double_1, dx, dy);
+						YPoint ip = calc.CalculateIntersectionPoint(graph.GetNodeLayout(node), tx - nodeCenter.XValue, ty - nodeCenter.YValue, dx, dy);
 						if (ip != null)
 						{
 							// If the intersection lies within Eps of the current port, nothing
 							// changes, so labels are not touched for tiny moves.
-							if (!EqualsEps(nodeCenter.double_0 + ip.double_0, nodeCenter.double_1 + ip.double_1, tx, ty))
+							if (!EqualsEps(nodeCenter.XValue + ip.XValue, nodeCenter.YValue + ip.YValue, tx, ty))
 							{
 								// Because the direction has unit length, this cross product is the
 								// distance of the intersection from the line through the old
 								// segment. If it is off that line, the old port is kept as a new
 								// bend so the segment keeps its direction.
-								if (Math.Abs(dy * (nodeCenter.double_0 + ip.double_0 - nextPoint.double_0) - dx * (nodeCenter.double_1 + ip.double_1 - nextPoint.double_1)) > MIN_LENGTH)
+								if (Math.Abs(dy * (nodeCenter.XValue + ip.XValue - nextPoint.XValue) - dx * (nodeCenter.YValue + ip.YValue - nextPoint.YValue)) > MIN_LENGTH)
 								{
 									// AddPoint appends at the end, so the loop shifts every bend
 									// back one place and the old port lands at index 0.
-									el.AddPoint(org.double_0, org.double_1);
+									el.AddPoint(org.XValue, org.YValue);
 									//shift points
 									for (int i = el.PointCount() - 1; i > 0; --i)
 									{
 										YPoint pp = el.GetPoint(i - 1);
-										el.SetPoint(i, pp.double_0, pp.double_1);
+										el.SetPoint(i, pp.XValue, pp.YValue);
 									}
-									el.SetPoint(0, org.double_0, org.double_1);
+									el.SetPoint(0, org.XValue, org.YValue);
 								}
 								// Labels are captured before the port moves, so the stored boxes
 								// describe the old geometry. Only the first capture per edge
@@ -179,10 +179,10 @@ using Graph = zaldaNia.Algorithms.Graph;
 						nextPoint = graph.GetSourcePointAbs(edge);
 					}
 					YPoint org = graph.GetTargetPointAbs(edge);
-					tx = org.double_0;
-					ty = org.double_1;
-					dx = tx - nextPoint.double_0;
-					dy = ty - nextPoint.double_1;
+					tx = org.XValue;
+					ty = org.YValue;
+					dx = tx - nextPoint.XValue;
+					dy = ty - nextPoint.YValue;
 					double length = Math.Sqrt(dx*dx + dy*dy);
 					if (length > MIN_LENGTH)
 					{
@@ -191,16 +191,16 @@ using Graph = zaldaNia.Algorithms.Graph;
 						Node node = edge.Target;
 						YPoint nodeCenter = graph.GetCenter(node);
 						//calculate intersection point
-						YPoint ip = calc.CalculateIntersectionPoint(graph.GetNodeLayout(node), tx - nodeCenter.double_0, ty - nodeCenter.double_1, dx, dy);
+						YPoint ip = calc.CalculateIntersectionPoint(graph.GetNodeLayout(node), tx - nodeCenter.XValue, ty - nodeCenter.YValue, dx, dy);
 						if (ip != null)
 						{
-							if (!EqualsEps(nodeCenter.double_0 + ip.double_0, nodeCenter.double_1 + ip.double_1, tx, ty))
+							if (!EqualsEps(nodeCenter.XValue + ip.XValue, nodeCenter.YValue + ip.YValue, tx, ty))
 							{
 								// Appending already makes the old target port the last bend, so no
 								// shift is needed here.
-								if (Math.Abs(dy * (nodeCenter.double_0 + ip.double_0 - nextPoint.double_0) - dx * (nodeCenter.double_1 + ip.double_1 - nextPoint.double_1)) > MIN_LENGTH)
+								if (Math.Abs(dy * (nodeCenter.XValue + ip.XValue - nextPoint.XValue) - dx * (nodeCenter.YValue + ip.YValue - nextPoint.YValue)) > MIN_LENGTH)
 								{
-									el.AddPoint(org.double_0, org.double_1);
+									el.AddPoint(org.XValue, org.YValue);
 								}
 								UpdateEdgeLabels(graph, edge);
 								graph.SetTargetPointRel(edge, ip);

@@ -71,19 +71,19 @@ namespace zaldaNia.Layout
 			YPoint p2 = segment.SecondEndPoint;
 			// The test order decides ties: West, North, South, then East. A segment crossing two
 			// sides, such as near a corner, gets the first match.
-			if (Geom.LinesIntersect(xLeft, yTop, xLeft, yBottom, p1.double_0, p1.double_1, p2.double_0, p2.double_1))
+			if (Geom.LinesIntersect(xLeft, yTop, xLeft, yBottom, p1.XValue, p1.YValue, p2.XValue, p2.YValue))
 			{
 				return PortConstraint.Create(PortSide.West, strong);
 			}
-			if (Geom.LinesIntersect(xLeft, yTop, xRight, yTop, p1.double_0, p1.double_1, p2.double_0, p2.double_1))
+			if (Geom.LinesIntersect(xLeft, yTop, xRight, yTop, p1.XValue, p1.YValue, p2.XValue, p2.YValue))
 			{
 				return PortConstraint.Create(PortSide.North, strong);
 			}
-			if (Geom.LinesIntersect(xRight, yBottom, xLeft, yBottom, p1.double_0, p1.double_1, p2.double_0, p2.double_1))
+			if (Geom.LinesIntersect(xRight, yBottom, xLeft, yBottom, p1.XValue, p1.YValue, p2.XValue, p2.YValue))
 			{
 				return PortConstraint.Create(PortSide.South, strong);
 			}
-			if (Geom.LinesIntersect(xRight, yBottom, xRight, yTop, p1.double_0, p1.double_1, p2.double_0, p2.double_1))
+			if (Geom.LinesIntersect(xRight, yBottom, xRight, yTop, p1.XValue, p1.YValue, p2.XValue, p2.YValue))
 			{
 				return PortConstraint.Create(PortSide.East, strong);
 			}

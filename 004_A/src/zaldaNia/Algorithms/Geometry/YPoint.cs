@@ -16,9 +16,9 @@ namespace zaldaNia.Algorithms.Geometry
 		public static readonly YPoint Origin = new YPoint(0d, 0d);
 
 		// The coordinates; X/Y and the older names x/y read them.
-		internal readonly double double_0;
+		internal readonly double XValue;
 
-		internal readonly double double_1;
+		internal readonly double YValue;
 
 		/// <summary>Creates the point (0,0).</summary>
 		public YPoint() : this(0d, 0d)
@@ -28,42 +28,42 @@ namespace zaldaNia.Algorithms.Geometry
 		/// <summary>Creates the point (x,y).</summary>
 		public YPoint(double x, double y)
 		{
-			this.double_0 = x;
-			this.double_1 = y;
+			this.XValue = x;
+			this.YValue = y;
 		}
 
 		/// <summary>The x coordinate.</summary>
-		public double X { get { return this.double_0; } }
+		public double X { get { return this.XValue; } }
 
 		/// <summary>The y coordinate.</summary>
-		public double Y { get { return this.double_1; } }
+		public double Y { get { return this.YValue; } }
 
-		internal double x { get { return this.double_0; } }
+		internal double x { get { return this.XValue; } }
 
-		internal double y { get { return this.double_1; } }
+		internal double y { get { return this.YValue; } }
 
 		/// <summary>Returns a new point moved by the given offsets; this point stays as it is.</summary>
 		public virtual YPoint MoveBy(double dx, double dy)
 		{
-			return new YPoint(this.double_0 + dx, this.double_1 + dy);
+			return new YPoint(this.XValue + dx, this.YValue + dy);
 		}
 
 		/// <summary>The euclidean distance of this point to the point (x,y).</summary>
 		public virtual double DistanceTo(double x, double y)
 		{
-			return YPoint.Distance(this.double_0, this.double_1, x, y);
+			return YPoint.Distance(this.XValue, this.YValue, x, y);
 		}
 
 		/// <summary>The euclidean distance of this point to the given point.</summary>
 		public virtual double DistanceTo(YPoint point)
 		{
-			return YPoint.Distance(this.double_0, this.double_1, point.double_0, point.double_1);
+			return YPoint.Distance(this.XValue, this.YValue, point.XValue, point.YValue);
 		}
 
 		/// <summary>The euclidean distance of the two points.</summary>
 		public static double Distance(YPoint first, YPoint second)
 		{
-			return YPoint.Distance(first.double_0, first.double_1, second.double_0, second.double_1);
+			return YPoint.Distance(first.XValue, first.YValue, second.XValue, second.YValue);
 		}
 
 		/// <summary>The euclidean distance of the points (x1,y1) and (x2,y2).</summary>
@@ -77,38 +77,38 @@ namespace zaldaNia.Algorithms.Geometry
 		/// <summary>The point halfway between the two points.</summary>
 		public static YPoint MidPoint(YPoint first, YPoint second)
 		{
-			return new YPoint((first.double_0 + second.double_0) * 0.5d, (first.double_1 + second.double_1) * 0.5d);
+			return new YPoint((first.XValue + second.XValue) * 0.5d, (first.YValue + second.YValue) * 0.5d);
 		}
 
 		/// <summary>The sum of the two points taken as vectors.</summary>
 		public static YPoint Add(YPoint first, YPoint second)
 		{
-			return new YPoint(first.double_0 + second.double_0, first.double_1 + second.double_1);
+			return new YPoint(first.XValue + second.XValue, first.YValue + second.YValue);
 		}
 
 		/// <summary>The point with x and y exchanged: (x,y) gives (y,x).</summary>
 		public static YPoint Swap(YPoint point)
 		{
-			return new YPoint(point.double_1, point.double_0);
+			return new YPoint(point.YValue, point.XValue);
 		}
 
 		/// <summary>Orders points by x, then by y.</summary>
 		public virtual int CompareTo(object other)
 		{
 			YPoint point = (YPoint)other;
-			if (this.double_0 < point.double_0)
+			if (this.XValue < point.XValue)
 			{
 				return -1;
 			}
-			if (this.double_0 > point.double_0)
+			if (this.XValue > point.XValue)
 			{
 				return 1;
 			}
-			if (this.double_1 < point.double_1)
+			if (this.YValue < point.YValue)
 			{
 				return -1;
 			}
-			if (this.double_1 > point.double_1)
+			if (this.YValue > point.YValue)
 			{
 				return 1;
 			}
@@ -122,18 +122,18 @@ namespace zaldaNia.Algorithms.Geometry
 				return true;
 			}
 			YPoint point = other as YPoint;
-			return point != null && this.double_0 == point.double_0 && this.double_1 == point.double_1;
+			return point != null && this.XValue == point.XValue && this.YValue == point.YValue;
 		}
 
 		public override int GetHashCode()
 		{
-			long bits = LangSupport.DoubleToLongBits(this.double_0) ^ LangSupport.DoubleToLongBits(this.double_1) * 31L;
+			long bits = LangSupport.DoubleToLongBits(this.XValue) ^ LangSupport.DoubleToLongBits(this.YValue) * 31L;
 			return (int)(bits ^ (bits >> 32));
 		}
 
 		public override string ToString()
 		{
-			return "X: " + this.double_0.ToString() + " Y: " + this.double_1.ToString();
+			return "X: " + this.XValue.ToString() + " Y: " + this.YValue.ToString();
 		}
 	}
 }

@@ -25,8 +25,8 @@ namespace zaldaNia.Algorithms.Geometry
 		/// </summary>
 		public YRectangle(YPoint location, YDimension size) : base(size.WidthValue, size.HeightValue)
 		{
-			this.OriginX = location.double_0;
-			this.OriginY = location.double_1;
+			this.OriginX = location.XValue;
+			this.OriginY = location.YValue;
 			this.location = location;
 		}
 
@@ -191,7 +191,7 @@ namespace zaldaNia.Algorithms.Geometry
 		/// <code>YRectangle</code>, <code>false</code> otherwise. </returns>
 		public virtual bool Contains([NotNull] YPoint point)
 		{
-			return this.Contains(point.double_0, point.double_1);
+			return this.Contains(point.XValue, point.YValue);
 		}
 
 		/// <summary>

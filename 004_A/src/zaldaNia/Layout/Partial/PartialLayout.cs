@@ -963,7 +963,7 @@ namespace zaldaNia.Layout.Partial {
 
                     Rectangle2D bounds = this.GetBounds(graph, component);
                     YPoint center = new YPoint(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2);
-                    LayoutGraphUtilities.MoveSubgraph(graph, component.GetNodes().Nodes(), barycenter.double_0 - center.double_0, barycenter.double_1 - center.double_1);
+                    LayoutGraphUtilities.MoveSubgraph(graph, component.GetNodes().Nodes(), barycenter.XValue - center.XValue, barycenter.YValue - center.YValue);
 
                     layoutGraphHider.UnhideAll();
                 }
@@ -1858,8 +1858,8 @@ namespace zaldaNia.Layout.Partial {
                         RegionFinder region = this.CreateRegion(component, graph, placedNodes, null, useLayerBands);
                         YPoint position = this.ComputePosition(graph, placedList, placedNodes, component, region, !fromSketch, this.groupSizes, useLayerBands);
                         Rectangle2D boundingBox = this.GetBounds(graph, component);
-                        double offsetX = -(boundingBox.CenterX - position.double_0);
-                        double offsetY = -(boundingBox.CenterY - position.double_1);
+                        double offsetX = -(boundingBox.CenterX - position.XValue);
+                        double offsetY = -(boundingBox.CenterY - position.YValue);
                         LayoutGraphUtilities.MoveSubgraph(graph, component.GetNodes().Nodes(), offsetX, offsetY);
 
                         this.nodePlacer.RetainAssignments(this.ConsiderNodeAlignment);
@@ -2830,8 +2830,8 @@ namespace zaldaNia.Layout.Partial {
                 YPoint sourcePoint = PartialLayout.GetPortLocation(edge, true, graph);
                 YPoint targetPoint = PartialLayout.GetPortLocation(edge, false, graph);
                 bool isSource = componentOfNode.Get(edge.Source) == component;
-                double dx = isSource ? targetPoint.double_0 - sourcePoint.double_0 : sourcePoint.double_0 - targetPoint.double_0;
-                double dy = isSource ? targetPoint.double_1 - sourcePoint.double_1 : sourcePoint.double_1 - targetPoint.double_1;
+                double dx = isSource ? targetPoint.XValue - sourcePoint.XValue : sourcePoint.XValue - targetPoint.XValue;
+                double dy = isSource ? targetPoint.YValue - sourcePoint.YValue : sourcePoint.YValue - targetPoint.YValue;
                 sumX += componentCenter.X + dx;
                 sumY += componentCenter.Y + dy;
                 edgeCursor.Next();
@@ -2926,8 +2926,8 @@ namespace zaldaNia.Layout.Partial {
                     if (nearest.IsEmpty())
                     {
 
-                        x = lastPosition != null ? lastPosition.double_0 : 0;
-                        y = lastPosition != null ? lastPosition.double_1 : 0;
+                        x = lastPosition != null ? lastPosition.XValue : 0;
+                        y = lastPosition != null ? lastPosition.YValue : 0;
 
                     }
                     else

@@ -116,10 +116,10 @@ namespace zaldaNia.Layout.Tree
 							for (int j = 0; j < edgeLayout.PointCount(); j++)
 							{
 								YPoint point = edgeLayout.GetPoint(j);
-								x1 = Math.Min(x1,point.double_0);
-								y2 = Math.Min(y2,point.double_1);
-								y1 = Math.Max(y1,point.double_0);
-								y2D = Math.Max(y2D,point.double_1);
+								x1 = Math.Min(x1,point.XValue);
+								y2 = Math.Min(y2,point.YValue);
+								y1 = Math.Max(y1,point.XValue);
+								y2D = Math.Max(y2D,point.YValue);
 							}
 							cursor.Next();
 						}
@@ -179,13 +179,13 @@ namespace zaldaNia.Layout.Tree
 					{
 						YPoint sourcePointAbs = graph.GetSourcePointAbs(subGraph.ConnectorEdge);
 						YPoint point3 = edgeLayout.GetPoint(0);
-						horizontalConnector = Math.Abs(sourcePointAbs.double_0 - point3.double_0) > Math.Abs(sourcePointAbs.double_1 - point3.double_1);
+						horizontalConnector = Math.Abs(sourcePointAbs.XValue - point3.XValue) > Math.Abs(sourcePointAbs.YValue - point3.YValue);
 					}
 					else
 					{
 						YPoint sourcePointAbs2 = graph.GetSourcePointAbs(subGraph.ConnectorEdge);
 						YPoint targetPointAbs = graph.GetTargetPointAbs(subGraph.ConnectorEdge);
-						horizontalConnector = Math.Abs(sourcePointAbs2.double_0 - targetPointAbs.double_0) > Math.Abs(sourcePointAbs2.double_1 - targetPointAbs.double_1);
+						horizontalConnector = Math.Abs(sourcePointAbs2.XValue - targetPointAbs.XValue) > Math.Abs(sourcePointAbs2.YValue - targetPointAbs.YValue);
 					}
 					INodeLayout nodeLayout = graph.GetNodeLayout(subGraph.DummyNode);
 					double oldCenterX = subGraph.Bounds.CenterX;
@@ -194,8 +194,8 @@ namespace zaldaNia.Layout.Tree
 					double newCenterY = nodeLayout.Y + nodeLayout.Height / 2;
 					// The tree is mirrored on an axis when the placeholder ended up left of, or
 					// above, the attachment node, so the tree grows away from that node.
-					bool mirrorX = graph.GetTargetPointAbs(subGraph.ConnectorEdge).double_0 < graph.GetSourcePointAbs(subGraph.ConnectorEdge).double_0;
-					bool mirrorY = graph.GetTargetPointAbs(subGraph.ConnectorEdge).double_1 < graph.GetSourcePointAbs(subGraph.ConnectorEdge).double_1;
+					bool mirrorX = graph.GetTargetPointAbs(subGraph.ConnectorEdge).XValue < graph.GetSourcePointAbs(subGraph.ConnectorEdge).XValue;
+					bool mirrorY = graph.GetTargetPointAbs(subGraph.ConnectorEdge).YValue < graph.GetSourcePointAbs(subGraph.ConnectorEdge).YValue;
 					graph.RemoveEdge(subGraph.ConnectorEdge);
 					// Each tree adds its node count to the balance, or subtracts it when mirrored.
 					// A negative sum means that most tree nodes face left or up.
@@ -241,8 +241,8 @@ namespace zaldaNia.Layout.Tree
 						for (int l = 0; l < layout2.PointCount(); l++)
 						{
 							YPoint point2 = layout2.GetPoint(l);
-							double x = point2.double_0;
-							double y = point2.double_1;
+							double x = point2.XValue;
+							double y = point2.YValue;
 							if (mirrorX)
 							{
 								x = newCenterX - (x - oldCenterX);
@@ -267,14 +267,14 @@ namespace zaldaNia.Layout.Tree
 						for (int m = 0; m < list.Count; m++)
 						{
 							YPoint yPoint = (YPoint)list[m];
-							layout2.AddPoint(yPoint.double_0,yPoint.double_1);
+							layout2.AddPoint(yPoint.XValue,yPoint.YValue);
 						}
 						if (edge.Source == subGraph.ComponentNodes.FirstNode())
 						{
 							YPoint targetPoint = layout2.TargetPoint;
 							// Port offsets are relative to the node center, so mirroring only
 							// flips their signs. The root end takes the port the connector used.
-							layout2.TargetPoint = new YPoint(mirrorX ? -targetPoint.double_0 : targetPoint.double_0,mirrorY ? -targetPoint.double_1 : targetPoint.double_1);
+							layout2.TargetPoint = new YPoint(mirrorX ? -targetPoint.XValue : targetPoint.XValue,mirrorY ? -targetPoint.YValue : targetPoint.YValue);
 							layout2.SourcePoint = sourcePoint;
 							YPoint sourcePointAbs3 = graph.GetSourcePointAbs(edge);
 							YPoint targetPointAbs2 = layout2.PointCount() > 0 ? layout2.GetPoint(0) : graph.GetTargetPointAbs(edge);
@@ -284,38 +284,38 @@ namespace zaldaNia.Layout.Tree
 							// an orthogonal elbow.
 							if (horizontalConnector)
 							{
-								pointList.AddFirst(new YPoint(targetPointAbs2.double_0,sourcePointAbs3.double_1));
+								pointList.AddFirst(new YPoint(targetPointAbs2.XValue,sourcePointAbs3.YValue));
 							}
 							else
 							{
-								pointList.AddFirst(new YPoint(sourcePointAbs3.double_0,targetPointAbs2.double_1));
+								pointList.AddFirst(new YPoint(sourcePointAbs3.XValue,targetPointAbs2.YValue));
 							}
 							graph.SetPoints(edge,pointList);
 						}
 						else if (edge.Target == subGraph.ComponentNodes.FirstNode())
 						{
 							YPoint yPoint2 = layout2.SourcePoint;
-							layout2.SourcePoint = new YPoint(mirrorX ? -yPoint2.double_0 : yPoint2.double_0,mirrorY ? -yPoint2.double_1 : yPoint2.double_1);
+							layout2.SourcePoint = new YPoint(mirrorX ? -yPoint2.XValue : yPoint2.XValue,mirrorY ? -yPoint2.YValue : yPoint2.YValue);
 							layout2.TargetPoint = sourcePoint;
 							YPoint targetPointAbs3 = graph.GetTargetPointAbs(edge);
 							YPoint sourcePointAbs4 = layout2.PointCount() > 0 ? layout2.GetPoint(layout2.PointCount() - 1) : graph.GetSourcePointAbs(edge);
 							YList pointList2 = graph.GetPointList(edge);
 							if (horizontalConnector)
 							{
-								pointList2.AddLast(new YPoint(sourcePointAbs4.double_0,targetPointAbs3.double_1));
+								pointList2.AddLast(new YPoint(sourcePointAbs4.XValue,targetPointAbs3.YValue));
 							}
 							else
 							{
-								pointList2.AddLast(new YPoint(targetPointAbs3.double_0,sourcePointAbs4.double_1));
+								pointList2.AddLast(new YPoint(targetPointAbs3.XValue,sourcePointAbs4.YValue));
 							}
 							graph.SetPoints(edge,pointList2);
 						}
 						else
 						{
 							YPoint yPoint3 = layout2.SourcePoint;
-							layout2.SourcePoint = new YPoint(mirrorX ? -yPoint3.double_0 : yPoint3.double_0,mirrorY ? -yPoint3.double_1 : yPoint3.double_1);
+							layout2.SourcePoint = new YPoint(mirrorX ? -yPoint3.XValue : yPoint3.XValue,mirrorY ? -yPoint3.YValue : yPoint3.YValue);
 							YPoint yPoint4 = layout2.TargetPoint;
-							layout2.TargetPoint = new YPoint(mirrorX ? -yPoint4.double_0 : yPoint4.double_0,mirrorY ? -yPoint4.double_1 : yPoint4.double_1);
+							layout2.TargetPoint = new YPoint(mirrorX ? -yPoint4.XValue : yPoint4.XValue,mirrorY ? -yPoint4.YValue : yPoint4.YValue);
 						}
 						cursor.Next();
 					}
@@ -346,14 +346,14 @@ namespace zaldaNia.Layout.Tree
 							Edge edge2 = seCursor2.Edge;
 							IEdgeLayout edgeLayout2 = graph.GetEdgeLayout(edge2);
 							YPoint sourcePoint2 = edgeLayout2.SourcePoint;
-							edgeLayout2.SourcePoint = new YPoint(horizontalBalance < 0 ? -sourcePoint2.double_0 : sourcePoint2.double_0,verticalBalance < 0 ? -sourcePoint2.double_1 : sourcePoint2.double_1);
+							edgeLayout2.SourcePoint = new YPoint(horizontalBalance < 0 ? -sourcePoint2.XValue : sourcePoint2.XValue,verticalBalance < 0 ? -sourcePoint2.YValue : sourcePoint2.YValue);
 							sourcePoint2 = edgeLayout2.TargetPoint;
-							edgeLayout2.TargetPoint = new YPoint(horizontalBalance < 0 ? -sourcePoint2.double_0 : sourcePoint2.double_0,verticalBalance < 0 ? -sourcePoint2.double_1 : sourcePoint2.double_1);
+							edgeLayout2.TargetPoint = new YPoint(horizontalBalance < 0 ? -sourcePoint2.XValue : sourcePoint2.XValue,verticalBalance < 0 ? -sourcePoint2.YValue : sourcePoint2.YValue);
 							YList pointList = graph.GetPointList(edge2);
 							for (ListCell cell = pointList.FirstCell; cell != null; cell = cell.Succ())
 							{
 								YPoint yPoint3 = (YPoint)cell.Info;
-								cell.Info = new YPoint(horizontalBalance < 0 ? -yPoint3.double_0 : yPoint3.double_0,verticalBalance < 0 ? -yPoint3.double_1 : yPoint3.double_1);
+								cell.Info = new YPoint(horizontalBalance < 0 ? -yPoint3.XValue : yPoint3.XValue,verticalBalance < 0 ? -yPoint3.YValue : yPoint3.YValue);
 							}
 							graph.SetPoints(edge2,pointList);
 							seCursor2.Next();
