@@ -139,10 +139,8 @@ internal class RegionFinder
 		internal YList OuterRegion { get { return convexHulls; } set { convexHulls = value; } }
 		internal bool IsStrict { get { return restricted; } }
 		internal bool AllowsFallback { get { return !restricted; } }
-		internal YRectangle yrectangle_0 { get { return convexHull; } set { convexHull = value; } }
-		internal YList ylist_0 { get { return convexHulls; } set { convexHulls = value; } }
-		internal bool bool_0 { get { return restricted; } set { restricted = value; } }
-		internal bool bool_2 { get { return grabNodes; } set { grabNodes = value; } }
+		internal bool Restricted { get { return restricted; } set { restricted = value; } }
+		internal bool GrabNodes { get { return grabNodes; } set { grabNodes = value; } }
 
 		public RegionFinder()
 		{

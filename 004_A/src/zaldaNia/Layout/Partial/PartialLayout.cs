@@ -1314,13 +1314,13 @@ namespace zaldaNia.Layout.Partial {
             System.Collections.Generic.IList<object> blockedRegions = this.GetBlockedRegions(component.GetNodes());
             if (cage != null)
             {
-                region.bool_2 = true;
-                region.yrectangle_0 = cage;
+                region.GrabNodes = true;
+                region.Region = cage;
                 if (blockedRegions != null)
                 {
                     for (int i = 0; i < blockedRegions.Count; i++)
                     {
-                        region.ylist_0.Add(blockedRegions[i]);
+                        region.OuterRegion.Add(blockedRegions[i]);
                     }
                 }
                 return region;
@@ -1331,16 +1331,16 @@ namespace zaldaNia.Layout.Partial {
             {
                 YRectangle parentBounds = graph.GetBoundingBox(parent);
                 Insets insets = this.GetInsets(parent, graph);
-                region.yrectangle_0 = new YRectangle(parentBounds.OriginX + insets.left, parentBounds.OriginY + insets.Top, parentBounds.WidthValue - insets.left - insets.right, parentBounds.HeightValue - insets.Top - insets.bottom);
-                region.bool_0 = (this.partialGroupNodes.GetBool(parent) || !this.resizeFixedGroups) ? this.nodePlacer.PreserveLayout() : true;
+                region.Region = new YRectangle(parentBounds.OriginX + insets.left, parentBounds.OriginY + insets.Top, parentBounds.WidthValue - insets.left - insets.right, parentBounds.HeightValue - insets.Top - insets.bottom);
+                region.Restricted = (this.partialGroupNodes.GetBool(parent) || !this.resizeFixedGroups) ? this.nodePlacer.PreserveLayout() : true;
             }
 
             if (area != null)
             {
-                region.yrectangle_0 = Intersect(region.yrectangle_0, area);
+                region.Region = Intersect(region.Region, area);
             }
 
-            if (region.bool_0)
+            if (region.Restricted)
             {
                 YRectangle firstBounds = graph.GetBoundingBox(firstNode);
                 INodeCursor groupCursor = fixedGroupNodes.Nodes();
@@ -1352,7 +1352,7 @@ namespace zaldaNia.Layout.Partial {
                     if (fixedGroup != parent && !groupBounds.Contains(firstBounds) && !firstBounds.Contains(groupBounds))
                     {
                         YRectangle blocked = new YRectangle(groupBounds.OriginX - minimumNodeDistance, groupBounds.OriginY - minimumNodeDistance, groupBounds.Width + 2 * minimumNodeDistance, groupBounds.Height + 2 * minimumNodeDistance);
-                        region.ylist_0.Add(blocked);
+                        region.OuterRegion.Add(blocked);
                     }
 
                     groupCursor.Next();
@@ -1371,7 +1371,7 @@ namespace zaldaNia.Layout.Partial {
                     {
                         YRectangle siblingBounds = graph.GetBoundingBox(sibling);
                         YRectangle blocked = new YRectangle(siblingBounds.OriginX - minimumNodeDistance, siblingBounds.OriginY - minimumNodeDistance, siblingBounds.Width + 2 * minimumNodeDistance, siblingBounds.Height + 2 * minimumNodeDistance);
-                        region.ylist_0.Add(blocked);
+                        region.OuterRegion.Add(blocked);
                     }
 
                 }
@@ -1382,7 +1382,7 @@ namespace zaldaNia.Layout.Partial {
             YRectangle cellBounds = this.GetPartitionCellBounds(graph, firstNode);
             if (cellBounds != null)
             {
-                region.yrectangle_0 = Intersect(region.yrectangle_0, cellBounds);
+                region.Region = Intersect(region.Region, cellBounds);
             }
 
             if (useLayerBands && layerBandPlacer != null)
@@ -1390,10 +1390,10 @@ namespace zaldaNia.Layout.Partial {
                 YRectangle layerBounds = this.layerBandPlacer.GetLayerBounds(firstNode, graph, placedNodes);
                 if (layerBounds != null)
                 {
-                    YRectangle restricted = Intersect(region.yrectangle_0, layerBounds);
+                    YRectangle restricted = Intersect(region.Region, layerBounds);
                     if (restricted.WidthValue > 0 && restricted.HeightValue > 0)
                     {
-                        region.yrectangle_0 = restricted;
+                        region.Region = restricted;
                     }
 
                 }
@@ -2954,9 +2954,9 @@ namespace zaldaNia.Layout.Partial {
                 y = bounds.CenterY;
             }
 
-            if (region != null && region.yrectangle_0 != null)
+            if (region != null && region.Region != null)
             {
-                YPoint ypoint = this.MoveIntoArea(x, y, bounds, region.yrectangle_0);
+                YPoint ypoint = this.MoveIntoArea(x, y, bounds, region.Region);
                 x = ypoint.X;
                 y = ypoint.Y;
             }
@@ -2973,10 +2973,10 @@ namespace zaldaNia.Layout.Partial {
                     if (firstSegment != null)
                     {
                         y = firstSegment.FirstEndPoint.Y;
-                        if (region != null && region.yrectangle_0 != null)
+                        if (region != null && region.Region != null)
                         {
-                            double minY = region.yrectangle_0.OriginY + bounds.Height / 2;
-                            double maxY = region.yrectangle_0.OriginY + region.yrectangle_0.HeightValue - bounds.Height / 2;
+                            double minY = region.Region.OriginY + bounds.Height / 2;
+                            double maxY = region.Region.OriginY + region.Region.HeightValue - bounds.Height / 2;
                             if (minY > y)
                             {
                                 y = minY;
@@ -2995,9 +2995,9 @@ namespace zaldaNia.Layout.Partial {
                 YPoint position = new YPoint(x, y);
 
                 VerticalOffsetCalculator.AnchoredRectangle anchoredArea = null;
-                if (region != null && region.yrectangle_0 != null)
+                if (region != null && region.Region != null)
                 {
-                    anchoredArea = new VerticalOffsetCalculator.AnchoredRectangle(region.yrectangle_0.X, region.yrectangle_0.Y, region.yrectangle_0.Width, region.yrectangle_0.Height, position);
+                    anchoredArea = new VerticalOffsetCalculator.AnchoredRectangle(region.Region.X, region.Region.Y, region.Region.Width, region.Region.Height, position);
                 }
                 else
                 {
