@@ -198,26 +198,26 @@ internal class EdgeRouter2
 	/// Adds two opposite helper edges between ring nodes and links them as a pair. Returns the
 	/// reverse edge, or null when both ends are the same node.
 	/// </summary>
-	private Edge CreateEdgePair(Node node_0, Node node_1)
+	private Edge CreateEdgePair(Node source, Node target)
 	{
-		if (node_0.Equals(node_1))
+		if (source.Equals(target))
 		{
 			return null;
 		}
-		Edge edge = this.auxGraph.CreateEdge(node_0, node_1);
-		IEdgeCursor iedgeCursor = node_1.GetOutEdgeCursor(null);
+		Edge edge = this.auxGraph.CreateEdge(source, target);
+		IEdgeCursor iedgeCursor = target.GetOutEdgeCursor(null);
 		Edge reverseEdge;
 		if (iedgeCursor.Ok)
 		{
-			// The reverse edge is inserted before node_1's second out-edge. This places it at a
-			// set spot in node_1's cyclic edge order, which face tracing relies on.
+			// The reverse edge is inserted before target's second out-edge. This places it at a
+			// set spot in target's cyclic edge order, which face tracing relies on.
 			iedgeCursor.Next();
 			Edge edge2 = iedgeCursor.Edge;
-			reverseEdge = this.auxGraph.CreateEdge(node_1, edge2, node_0, null, GraphElementInsertion.Before, GraphElementInsertion.After);
+			reverseEdge = this.auxGraph.CreateEdge(target, edge2, source, null, GraphElementInsertion.Before, GraphElementInsertion.After);
 		}
 		else
 		{
-			reverseEdge = this.auxGraph.CreateEdge(node_1, node_0);
+			reverseEdge = this.auxGraph.CreateEdge(target, source);
 		}
 		this.auxEmbedding.LinkEdges(edge, reverseEdge);
 		return reverseEdge;
@@ -257,17 +257,17 @@ internal class EdgeRouter2
 	/// A busy source gets a fresh helper node for each out-edge. A light source reuses its single
 	/// helper node.
 	/// </summary>
-	private Node GetSourceNode(Edge edge_0)
+	private Node GetSourceNode(Edge edge)
 	{
 		Node node;
-		if (edge_0.Source.OutDegree > this.degreeThreshold)
+		if (edge.Source.OutDegree > this.degreeThreshold)
 		{
 			Node node2 = this.auxGraph.CreateNode();
 			node = node2;
 		}
 		else
 		{
-			Node node3 = (Node)this.nodeMapping.Get(edge_0.Source);
+			Node node3 = (Node)this.nodeMapping.Get(edge.Source);
 			node = node3;
 		}
 		return node;
@@ -783,19 +783,19 @@ internal class EdgeRouter2
 	/// Sets the path on the edge and the reversed path on its linked edge. The list passed in is
 	/// reversed in place, so callers must not reuse it afterwards.
 	/// </summary>
-	internal virtual void SetEdgePath(Edge edge_0, YList ylist_0)
+	internal virtual void SetEdgePath(Edge edge, YList path)
 	{
-		this.graph.SetPath(edge_0, ylist_0);
-		edge_0 = this.embedding.GetLinkedEdge(edge_0);
-		ylist_0.Reverse();
-		this.graph.SetPath(edge_0, ylist_0);
+		this.graph.SetPath(edge, path);
+		edge = this.embedding.GetLinkedEdge(edge);
+		path.Reverse();
+		this.graph.SetPath(edge, path);
 	}
 
-	private int Median(YList ylist_0, YList ylist_1, int low, int high)
+	private int Median(YList lowSidePoints, YList highSidePoints, int low, int high)
 	{
 		YList yList = new YList();
-		yList.AddAll(ylist_0);
-		yList.AddAll(ylist_1);
+		yList.AddAll(lowSidePoints);
+		yList.AddAll(highSidePoints);
 		if (yList.Count == 0)
 		{
 			// With no points on either side, the middle of the span is used. Integer division
@@ -811,13 +811,13 @@ internal class EdgeRouter2
 	/// but never past either bound. For example, low 0, high 100, extent 40 and a median of 10 give
 	/// 20. If the extent is at least the span, the result is low + extent/2.
 	/// </summary>
-	private int ComputeCenter(YList ylist_0, YList ylist_1, int low, int high, int extent)
+	private int ComputeCenter(YList lowSidePoints, YList highSidePoints, int low, int high, int extent)
 	{
 		if (extent >= high - low)
 		{
 			return low + extent / 2;
 		}
-		int num = this.Median(ylist_0, ylist_1, low, high);
+		int num = this.Median(lowSidePoints, highSidePoints, low, high);
 		if (num - extent / 2 < low)
 		{
 			num = low + extent / 2;
@@ -829,13 +829,13 @@ internal class EdgeRouter2
 		return num;
 	}
 
-	private int GetMedian(YList ylist_0)
+	private int GetMedian(YList values)
 	{
-		ylist_0.Sort(new EdgeRouter2.NullableIntComparer(this));
-		ICursor cursor = ylist_0.Cursor();
+		values.Sort(new EdgeRouter2.NullableIntComparer(this));
+		ICursor cursor = values.Cursor();
 		// Takes element Count/2 after sorting, which is the upper middle for an even count. For
 		// example, [3, 5, 8, 9] gives 8.
-		for (int i = 0; i < ylist_0.Count / 2; i++)
+		for (int i = 0; i < values.Count / 2; i++)
 		{
 			cursor.Next();
 		}
