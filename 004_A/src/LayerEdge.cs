@@ -22,7 +22,7 @@ internal class LayerEdge
   /// Set false once a rewrite has consumed this turn, so other candidates of the same round skip
   /// it.
   /// </summary>
-  internal bool bool_2 = true;
+  internal bool available = true;
 
   public LayerEdge(SegmentList sourceList, SegmentList targetList, int kind, OrthogonalDirection direction, int cornerType)
     : this(sourceList, targetList, kind, direction, cornerType, 0.0)

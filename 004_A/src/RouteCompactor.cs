@@ -718,7 +718,7 @@ internal class RouteCompactor : ILabelPlacer {
 		///  </summary>
 		internal virtual void Apply(zaldaNia.Algorithms.YList snake) {
 			//here that conditions are checked
-			if (first.bool_2 && second.bool_2 && third.bool_2 && fourth.bool_2) {
+			if (first.available && second.available && third.available && fourth.available) {
 				//effect the side-effect
 				rule.ApplyCandidate(this, snake);
 			}
@@ -755,8 +755,8 @@ internal class RouteCompactor : ILabelPlacer {
 			snake.RemoveCell(level2);
 			snake.RemoveCell(RouteCompactor.GetPredecessorCell(level2, snake));
 			// The consumed elements are flagged so that other candidates of this round skip them.
-			candidate.second.bool_2 =
-				candidate.third.bool_2 = candidate.fourth.bool_2 = false;
+			candidate.second.available =
+				candidate.third.available = candidate.fourth.available = false;
 			//3. apply the canceling side effect
 			SegmentList sourceS = candidate.fourth.vmethod_6();
 			SegmentList targetS = candidate.fourth.vmethod_7();
@@ -880,8 +880,8 @@ internal class RouteCompactor : ILabelPlacer {
 			zaldaNia.Algorithms.ListCell level2 = RouteCompactor.GetPredecessorCell(level, snake);
 			snake.RemoveCell(level2);
 			snake.RemoveCell(RouteCompactor.GetPredecessorCell(level2, snake));
-			candidate.second.bool_2 =
-				candidate.third.bool_2 = candidate.fourth.bool_2 = false;
+			candidate.second.available =
+				candidate.third.available = candidate.fourth.available = false;
 			//3. apply the canceling side effect
 			SegmentList sourceS = candidate.fourth.vmethod_6();
 			SegmentList targetS = candidate.fourth.vmethod_7();
@@ -1001,8 +1001,8 @@ internal class RouteCompactor : ILabelPlacer {
 			zaldaNia.Algorithms.ListCell level2 = RouteCompactor.GetPredecessorCell(level, snake);
 			snake.RemoveCell(level2);
 			snake.RemoveCell(RouteCompactor.GetPredecessorCell(level2, snake));
-			candidate.second.bool_2 =
-				candidate.third.bool_2 = candidate.fourth.bool_2 = false;
+			candidate.second.available =
+				candidate.third.available = candidate.fourth.available = false;
 			//3. apply the canceling side effect
 			SegmentList sourceS = candidate.fourth.vmethod_6();
 			SegmentList targetS = candidate.fourth.vmethod_7();
