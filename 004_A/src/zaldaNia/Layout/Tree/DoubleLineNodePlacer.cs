@@ -92,9 +92,9 @@ namespace zaldaNia.Layout.Tree
 			RotatedSubtreeShape childShape = GetSubtreeShape(child.Target);
 			childShape.UpdateConnectorShape();
 			// the children have to be placed under the node (under all siblings respectively)
-			childShape.ApproachNorth(topLine, double_0);
+			childShape.ApproachNorth(topLine, spacing);
 			// update the boundary of the space that can not be used by unrelated children
-			childShape.ApproachWest(col1RightLine, double_0 / 2.0);
+			childShape.ApproachWest(col1RightLine, spacing / 2.0);
 			// create and place the edge
 			RoutingBoundCollection.EdgeRoutingBounds firstEdgeRouter = CreateChildEdgeRouter(child, childShape);
 			firstEdgeRouter.AddMinYTarget(0);
@@ -122,7 +122,7 @@ namespace zaldaNia.Layout.Tree
 			RotatedSubtreeShape leftSubGraph = childShape;
 
 			// loop over all nodes of the first child layer
-			double lineSpacing1 = double_0 * DoubleLineSpacingRatio;
+			double lineSpacing1 = spacing * DoubleLineSpacingRatio;
 			Edge left = localRoot.FirstOutEdge;
 			// Each pass consumes two edges. "right" goes to the first column and "rightmost" goes
 			// beside it. An odd remaining child ends the loop, and so does the case where "right"
@@ -146,7 +146,7 @@ namespace zaldaNia.Layout.Tree
 
 				if (rightShape != null)
 				{
-					rightShape.ApproachNorth(topLine, double_0);
+					rightShape.ApproachNorth(topLine, spacing);
 					// we have two subtrees to place under one of different size
 					// keep the bottom line of the lower subtree
 					topLine2 = new BorderLine(System.Math.Max(leftSubGraph.GetMaxY(), rightShape.GetMaxY()));
@@ -167,7 +167,7 @@ namespace zaldaNia.Layout.Tree
 
 				// The smaller of the two distances, minus half the spacing, is the largest shift
 				// west that still overlaps nothing.
-				leftShape.MoveWest(System.Math.Min(boundingLine1DistanceToLeft,boundingLine2DistanceToLeft) - double_0 / 2.0);
+				leftShape.MoveWest(System.Math.Min(boundingLine1DistanceToLeft,boundingLine2DistanceToLeft) - spacing / 2.0);
 				// The first column's boundary is widened to this child's connector x, over the y
 				// range it now occupies.
 				col1RightLine.SetMaxValue(topLine.MaxValue, topLine2.MaxValue, leftShape.GetConnectorX());
@@ -176,7 +176,7 @@ namespace zaldaNia.Layout.Tree
 				{
 					// place it beside the son node with the other son node as a separator
 					// then route the edge to the node
-					rightShape.ApproachWest(col1RightLine, double_0 / 2.0);
+					rightShape.ApproachWest(col1RightLine, spacing / 2.0);
 					RoutingBoundCollection.EdgeRoutingBounds nodeEdgeRouter = CreateChildEdgeRouter(rightmost, rightShape);
 					nodeEdgeRouter.AddMinYTarget(0);
 					nodeEdgeRouter.AppendTargetPoints2();
@@ -218,11 +218,11 @@ namespace zaldaNia.Layout.Tree
 			{
 				// When a critical out-edge is present, this alignment and the full spacing
 				// override the configured rootAlignment.
-				RotatableNodePlacerBase.RootAlignment.rootAlignment_0.method_0(nodeShape, createdChildren, double_0);
+				RotatableNodePlacerBase.RootAlignment.CriticalAlignment.method_0(nodeShape, createdChildren, spacing);
 			}
 			else
 			{
-				rootAlignment.method_0(nodeShape, createdChildren, double_0 / 2.0);
+				rootAlignment.method_0(nodeShape, createdChildren, spacing / 2.0);
 			}
 
 			// The root's own extent is included, so the connector line is never narrower than the

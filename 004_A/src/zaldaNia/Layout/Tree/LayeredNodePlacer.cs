@@ -185,10 +185,10 @@ namespace zaldaNia.Layout.Tree
           childShape.AddLineSegment(nodeX, current.GetMaxY(), nodeX, childShape.GetMinY());
 
           BorderLine LA = refSegment.CreateCopy(false, false);
-          LA.Grow(double_0, double_0, true);
+          LA.Grow(spacing, spacing, true);
           // The grown copy keeps at least the configured spacing between siblings; the returned
           // offset is the horizontal move actually made.
-          ApproachResult subtreeProfile = childShape.ApproachWest(LA, double_0);
+          ApproachResult subtreeProfile = childShape.ApproachWest(LA, spacing);
           ShiftBorderLines(borders, subtreeProfile.vmethod_1(0));
 
           // Restore correct borders after moving
@@ -216,11 +216,11 @@ namespace zaldaNia.Layout.Tree
       // Align the parent node with its children
       if (TreeLayout.HasCriticalOutEdge(localRoot, graph))
       {
-        RotatableNodePlacerBase.RootAlignment.rootAlignment_0.method_0(current, createdChildren, double_0);
+        RotatableNodePlacerBase.RootAlignment.CriticalAlignment.method_0(current, createdChildren, spacing);
       }
       else
       {
-        this.rootAlignment.method_0(current, createdChildren, this.double_0);
+        this.rootAlignment.method_0(current, createdChildren, this.spacing);
       }
 
       current.UpdateOriginalShape();
@@ -497,13 +497,13 @@ namespace zaldaNia.Layout.Tree
       if (dendrogramStyle == false)
       {
         StandardProcessor layerBuilder = new StandardProcessor(this, layouter, graph, currentRoot);
-        layerBuilder.SetLayerSpacing(double_0);
+        layerBuilder.SetLayerSpacing(spacing);
         layering = layerBuilder;
       }
       else
       {
         DendrogramProcessor t = new DendrogramProcessor(this, layouter, graph, currentRoot);
-        t.SetLayerSpacing(double_0);
+        t.SetLayerSpacing(spacing);
         layering = t;
       }
       return layering;
@@ -871,9 +871,9 @@ namespace zaldaNia.Layout.Tree
 
           // calculate subtree shape
           TreeLayout.SubtreeShape currentNodeShape = layouter.CreateNodeShape(node);
-          RotatedSubtreeShape currentRSS = new RotatedSubtreeShape(layeredNodePlacer.matrix_0, currentNodeShape);
+          RotatedSubtreeShape currentRSS = new RotatedSubtreeShape(layeredNodePlacer.matrix, currentNodeShape);
 
-          actualLayer.AddNode(node, currentRSS, layeredNodePlacer.matrix_0);
+          actualLayer.AddNode(node, currentRSS, layeredNodePlacer.matrix);
 
           ((IDataAcceptor)nodeShapeProvider).Set(node, actualLayer);
 
@@ -1015,8 +1015,8 @@ namespace zaldaNia.Layout.Tree
             actualLayer = tLayer[maxDepth - 1];
             // calculate subtree shape
             TreeLayout.SubtreeShape currentNodeShape = layouter.CreateNodeShape(currentNode);
-            RotatedSubtreeShape currentRSS = new RotatedSubtreeShape(layeredNodePlacer.matrix_0, currentNodeShape);
-            actualLayer.AddNode(currentNode, currentRSS, layeredNodePlacer.matrix_0);
+            RotatedSubtreeShape currentRSS = new RotatedSubtreeShape(layeredNodePlacer.matrix, currentNodeShape);
+            actualLayer.AddNode(currentNode, currentRSS, layeredNodePlacer.matrix);
             ((IDataAcceptor)nodeShapeProvider).Set(currentNode, actualLayer);
           }
           else if (currentNode == root)
@@ -1024,8 +1024,8 @@ namespace zaldaNia.Layout.Tree
             actualLayer = tLayer[0];
             // calculate subtree shape
             TreeLayout.SubtreeShape currentNodeShape = layouter.CreateNodeShape(currentNode);
-            RotatedSubtreeShape currentRSS = new RotatedSubtreeShape(layeredNodePlacer.matrix_0, currentNodeShape);
-            actualLayer.AddNode(currentNode, currentRSS, layeredNodePlacer.matrix_0);
+            RotatedSubtreeShape currentRSS = new RotatedSubtreeShape(layeredNodePlacer.matrix, currentNodeShape);
+            actualLayer.AddNode(currentNode, currentRSS, layeredNodePlacer.matrix);
             ((IDataAcceptor)nodeShapeProvider).Set(currentNode, actualLayer);
           }
           else
@@ -1044,8 +1044,8 @@ namespace zaldaNia.Layout.Tree
             }
             actualLayer = tLayer[iMax - 1];
             TreeLayout.SubtreeShape currentNodeShape = layouter.CreateNodeShape(currentNode);
-            RotatedSubtreeShape currentRSS = new RotatedSubtreeShape(layeredNodePlacer.matrix_0, currentNodeShape);
-            actualLayer.AddNode(currentNode, currentRSS, layeredNodePlacer.matrix_0);
+            RotatedSubtreeShape currentRSS = new RotatedSubtreeShape(layeredNodePlacer.matrix, currentNodeShape);
+            actualLayer.AddNode(currentNode, currentRSS, layeredNodePlacer.matrix);
             ((IDataAcceptor)nodeShapeProvider).Set(currentNode, actualLayer);
           }
           cursor.Next();

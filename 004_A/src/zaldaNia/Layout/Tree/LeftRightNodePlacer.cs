@@ -453,10 +453,10 @@ namespace zaldaNia.Layout.Tree
 				// side.
 				childSubtreeShape.GetBorderLine(3).SetMinValue(0.0, childSubtreeShape.GetConnectorY(), childSubtreeShape.GetConnectorX());
 				BorderLine borderGrown = border.CreateCopy(false,false);
-				borderGrown.Grow(double_0, double_0, true);
-				childSubtreeShape.ApproachWest(borderGrown, double_0);
+				borderGrown.Grow(spacing, spacing, true);
+				childSubtreeShape.ApproachWest(borderGrown, spacing);
 				// The border records each placed branch's right edge so the next one is put to its
-				// right with double_0 spacing.
+				// right with the spacing between them.
 				border.SetMaxValue(0.0, childSubtreeShape.GetConnectorY(), childSubtreeShape.GetConnectorX());
 				childSubtreeShape.MergeToEast(border);
 				childSubtreeShape.UpdateOriginalShape();
@@ -464,7 +464,7 @@ namespace zaldaNia.Layout.Tree
 			}
 			// The root is centred over all branches after they are placed, so alignment needs the
 			// final branch positions.
-			RootAlignment.CenterOverChildren.DoAlign(rootShape, createdChildren, double_0);
+			RootAlignment.CenterOverChildren.DoAlign(rootShape, createdChildren, spacing);
 			rootShape.UpdateOriginalShape();
 			corridor.SetValue(System.Double.MinValue, System.Double.MaxValue, 0.0);
 			RoutingBoundCollection.RoutingBound allChildrenPointOfView = new RoutingBoundCollection.RoutingBound(new YPoint(0.0, corridor.MaxValue));
@@ -668,7 +668,7 @@ namespace zaldaNia.Layout.Tree
 				// The vector from the first child to the second, after the rotation matrix,
 				// decides the order by its Y component.
 				zaldaNia.Algorithms.Geometry.YPoint direction = new zaldaNia.Algorithms.Geometry.YPoint(graph.GetCenterX(child2) - graph.GetCenterX(child1), graph.GetCenterY(child2) - graph.GetCenterY(child1));
-				direction = RotatableNodePlacerBase.TranslatePoint(placer.matrix_0, direction);
+				direction = RotatableNodePlacerBase.TranslatePoint(placer.matrix, direction);
 				if (direction.Y == 0.0)
 				{
 					return 0;

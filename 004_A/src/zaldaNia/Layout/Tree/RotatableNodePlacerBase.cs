@@ -41,20 +41,8 @@ namespace zaldaNia.Layout.Tree
 		/// </summary>
 		internal double spacing = 20d;
 
-		/// <summary>The spacing under the name some placers use.</summary>
-		internal double double_0
-		{
-			get { return spacing; }
-			set { spacing = value; }
-		}
-
-		/// <summary>The modification matrix under the names some placers use.</summary>
+		/// <summary>The modification matrix under the name some placers use.</summary>
 		internal Matrix matrix
-		{
-			get { return modificationMatrix; }
-		}
-
-		internal Matrix matrix_0
 		{
 			get { return modificationMatrix; }
 		}
@@ -754,8 +742,6 @@ namespace zaldaNia.Layout.Tree
 			/// (TreeLayout.CriticalEdgeDpKey) leads to, so that a critical path runs straight.
 			/// </summary>
 			public static readonly RootAlignment CriticalAlignment = new CriticalEdgeAlignment();
-
-			public static readonly RootAlignment rootAlignment_0 = CriticalAlignment;
 
 			public static readonly RootAlignment[] All = new RootAlignment[] { Center, CenterOverChildren, LeadingOffset, Leading, Trailing, TrailingOffset, Median };
 
