@@ -1589,40 +1589,40 @@ namespace zaldaNia.Algorithms.Geometry
         /// Returns null if the segments are parallel or if they do not meet at or after the
         /// later of their start positions (unless one of them is horizontal).
         /// </summary>
-        /// <param name="segment_0">the first segment.</param>
-        /// <param name="segment_1">the second segment.</param>
+        /// <param name="first">the first segment.</param>
+        /// <param name="second">the second segment.</param>
         /// <returns>the intersection point or null.</returns>
-        private static YPoint GetIntersectionPoint(Segment segment_0, Segment segment_1)
+        private static YPoint GetIntersectionPoint(Segment first, Segment second)
         {
-            if (segment_0.slope == segment_1.slope)
+            if (first.slope == second.slope)
             {
                 return null;
             }
             double intersectionX;
-            if (segment_0.slope == 0)
+            if (first.slope == 0)
             {
-                double intersectionY = segment_0.startValue;
-                double min = segment_1.startPosition;
-                double value = segment_1.startValue;
-                double slope = segment_1.slope;
+                double intersectionY = first.startValue;
+                double min = second.startPosition;
+                double value = second.startValue;
+                double slope = second.slope;
                 // The intersection with a horizontal line is computed without regard to segment
                 // bounds, so the crossing may lie before either segment's start.
                 intersectionX = min + (intersectionY - value) / slope;
                 return new YPoint(intersectionX, intersectionY);
             }
-            if (segment_1.slope == 0)
+            if (second.slope == 0)
             {
-                double intersectionY2 = segment_1.startValue;
-                double min2 = segment_0.startPosition;
-                double value2 = segment_0.startValue;
-                double slope2 = segment_0.slope;
+                double intersectionY2 = second.startValue;
+                double min2 = first.startPosition;
+                double value2 = first.startValue;
+                double slope2 = first.slope;
                 intersectionX = min2 + (intersectionY2 - value2) / slope2;
                 return new YPoint(intersectionX, intersectionY2);
             }
-            double positionStart = Math.Max(segment_0.startPosition, segment_1.startPosition);
-            double valueAtPosStart = segment_0.GetValueAt(positionStart);
-            double valueDiffAtPosStart = segment_1.GetValueAt(positionStart) - valueAtPosStart;
-            double slopeDiff = segment_0.slope - segment_1.slope;
+            double positionStart = Math.Max(first.startPosition, second.startPosition);
+            double valueAtPosStart = first.GetValueAt(positionStart);
+            double valueDiffAtPosStart = second.GetValueAt(positionStart) - valueAtPosStart;
+            double slopeDiff = first.slope - second.slope;
             if (valueDiffAtPosStart == 0)
             {
                 return new YPoint(positionStart, valueAtPosStart);
@@ -1634,7 +1634,7 @@ namespace zaldaNia.Algorithms.Geometry
                 return null;
             }
             intersectionX = positionStart + valueDiffAtPosStart / slopeDiff;
-            return new YPoint(intersectionX, segment_0.GetValueAt(intersectionX));
+            return new YPoint(intersectionX, first.GetValueAt(intersectionX));
         }
         public class Segment
         {
