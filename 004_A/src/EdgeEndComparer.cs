@@ -36,14 +36,14 @@ internal class EdgeEndComparer : IComparer<object>
         var index = flag ? 0 : count - 1;
         var ypoint = (YPoint) yList.ElementAt(index);
         index += flag ? 1 : -1;
-        var ypoint_2 = (YPoint) yList.ElementAt(index);
-        var flag4 = IsVertical(ypoint, ypoint_2);
+        var ypoint2 = (YPoint) yList.ElementAt(index);
+        var flag4 = IsVertical(ypoint, ypoint2);
         var flag5 = false;
         if (!flag3)
         {
             index += flag ? 1 : -1;
-            var ypoint_3 = (YPoint) yList.ElementAt(index);
-            flag5 = BendsTowardLowerSide(ypoint, ypoint_2, ypoint_3);
+            var ypoint3 = (YPoint) yList.ElementAt(index);
+            flag5 = BendsTowardLowerSide(ypoint, ypoint2, ypoint3);
         }
         var yList2 = Graph.GetPathList(secondEdge);
         var count2 = yList2.Count;
@@ -108,7 +108,7 @@ internal class EdgeEndComparer : IComparer<object>
         }
         // When both edges turn the same way, the first bend's distance from the pivot centre
         // decides. Toward lower sides the nearer bend comes first; otherwise the farther one does.
-        var num3 = GetDistanceToPivotCenter(ypoint_2, flag4);
+        var num3 = GetDistanceToPivotCenter(ypoint2, flag4);
         var num4 = GetDistanceToPivotCenter(ypoint5, flag7);
         if (flag5)
         {
