@@ -234,7 +234,7 @@ namespace zaldaNia.Algorithms.Geometry {
 		}
 
 		public interface IIntersectionHandler {
-			void CheckIntersection(object object_0, object object_1);
+			void CheckIntersection(object first, object second);
 		}
 
 		internal const int LevelCount = 15;
