@@ -45,9 +45,9 @@ internal class PlaneBackboneSelector : BusRouterBase {
 	}
 
 	private class CrossingCounter : IntersectionAlgorithm.IIntersectionHandler {
-		public virtual void CheckIntersection(object object_0, object object_1) {
-			PlaneLineSegment first = (PlaneLineSegment)object_0;
-			PlaneLineSegment second = (PlaneLineSegment)object_1;
+		public virtual void CheckIntersection(object object1, object object2) {
+			PlaneLineSegment first = (PlaneLineSegment)object1;
+			PlaneLineSegment second = (PlaneLineSegment)object2;
 			// A pair counts as a crossing only when at least one side has no backbone segment,
 			// that is, when it is an existing edge segment.
 			if (!first.HasSegment() || !second.HasSegment()) {
@@ -64,9 +64,9 @@ internal class PlaneBackboneSelector : BusRouterBase {
 			graph = intersectionGraph;
 		}
 
-		public virtual void CheckIntersection(object object_0, object object_1) {
-			PlaneLineSegment first = (PlaneLineSegment)object_0;
-			PlaneLineSegment second = (PlaneLineSegment)object_1;
+		public virtual void CheckIntersection(object object1, object object2) {
+			PlaneLineSegment first = (PlaneLineSegment)object1;
+			PlaneLineSegment second = (PlaneLineSegment)object2;
 			// The sweep can report the same pair more than once, so the edge check keeps at most
 			// one edge per pair.
 			if (first.node.GetEdge(second.node) == null) {
