@@ -36,10 +36,10 @@ namespace zaldaNia.Layout.Organic
 				return hasOverlap;
 			}
 
-			public virtual void CheckIntersection(object object_0, object object_1)
+			public virtual void CheckIntersection(object object1, object object2)
 			{
-				NodeBox first = (NodeBox)object_0;
-				NodeBox second = (NodeBox)object_1;
+				NodeBox first = (NodeBox)object1;
+				NodeBox second = (NodeBox)object2;
 				if (NodeBox.Overlaps(first, second))
 				{
 					// Two fixed boxes that overlap do not count, so the outer loop can end even
