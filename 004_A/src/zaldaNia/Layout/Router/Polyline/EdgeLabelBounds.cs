@@ -7,13 +7,13 @@ namespace zaldaNia.Layout.Router.Polyline
   /// <summary>
   /// Puts the labels of the edges that keep their routes into the partition as obstacles when the
   /// router considers edge labels, so the path search can charge the edge label crossing penalty
-  /// for routes through them. The labels in the provider registered under <see cref="object_0" />
+  /// for routes through them. The labels in the provider registered under <see cref="IgnoredLabelsDpKey" />
   /// (the router's copy of the ignored labels) are left out.
   /// </summary>
   internal class EdgeLabelBounds : GraphPartitionExtensionAdapter
   {
     /// <summary>The key under which the router registers the ignored labels while it routes.</summary>
-    internal static readonly object object_0 = "zaldaNia.Layout.Router.Polyline.EdgeLabelBounds.IgnoredLabelsDpKey";
+    internal static readonly object IgnoredLabelsDpKey = "zaldaNia.Layout.Router.Polyline.EdgeLabelBounds.IgnoredLabelsDpKey";
 
     public override void PreparePartition(PathSearchConfiguration configuration, GraphPartition graphPartition)
     {
@@ -25,7 +25,7 @@ namespace zaldaNia.Layout.Router.Polyline
       }
       LayoutGraph graph = configuration.Graph;
       PolylineRoutingContext context = configuration.GetLayoutDataProvider();
-      IDataProvider ignored = graph.GetDataProvider(object_0);
+      IDataProvider ignored = graph.GetDataProvider(IgnoredLabelsDpKey);
       IDataProvider factors = graph.GetDataProvider(EdgeRouter.LabelCrossingPenaltyFactorDpKey);
       for (IEdgeCursor ec = graph.GetEdgeCursor(); ec.Ok; ec.Next())
       {

@@ -1165,7 +1165,7 @@ namespace zaldaNia.Layout.Router.Polyline
 			IDataProvider ignoredLabels = graph.GetDataProvider(LabelLayoutKeys.IgnoredLabelsDpKey);
 			if (ignoredLabels != null)
 			{
-				graph.AddDataProvider(EdgeLabelBounds.object_0, ignoredLabels);
+				graph.AddDataProvider(EdgeLabelBounds.IgnoredLabelsDpKey, ignoredLabels);
 			}
 
 			try 
@@ -1188,7 +1188,7 @@ namespace zaldaNia.Layout.Router.Polyline
 			{
 				if (ignoredLabels != null)
 				{
-					graph.RemoveDataProvider(EdgeLabelBounds.object_0);
+					graph.RemoveDataProvider(EdgeLabelBounds.IgnoredLabelsDpKey);
 				}
 				graph.DisposeEdgeMap(affectedEdges);
 				graph.DisposeEdgeMap(edgesToRoute);
