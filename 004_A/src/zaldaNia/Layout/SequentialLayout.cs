@@ -8,7 +8,7 @@ public class SequentialLayout : ILayoutAlgorithm {
     /// <summary>
     /// Order matters: each algorithm sees the result of the one before it.
     /// </summary>
-    internal IList<ILayoutAlgorithm> ilist_0 = new List<ILayoutAlgorithm>();
+    internal IList<ILayoutAlgorithm> layouts = new List<ILayoutAlgorithm>();
 
     /// <summary>
     /// Applies the managed algorithms sequentially to the graph. This method is called by the framework and should be called
@@ -17,8 +17,8 @@ public class SequentialLayout : ILayoutAlgorithm {
     /// <param name="graph">The graph to process.</param>
     public virtual void ApplyLayout(LayoutGraph graph) {
       // The list may be replaced through Layouts; a null list would throw here.
-      if (ilist_0.Count > 0) {
-        foreach (ILayoutAlgorithm layouter in ilist_0) {
+      if (layouts.Count > 0) {
+        foreach (ILayoutAlgorithm layouter in layouts) {
           layouter.ApplyLayout(graph);
         }
       }
@@ -29,7 +29,7 @@ public class SequentialLayout : ILayoutAlgorithm {
     /// </summary>
     /// <param name="layouter">The layout algorithm to add.</param>
     public virtual void AppendLayout(ILayoutAlgorithm layouter) {
-      ilist_0.Insert(ilist_0.Count, layouter);
+      layouts.Insert(layouts.Count, layouter);
     }
 
     /// <summary>
@@ -38,7 +38,7 @@ public class SequentialLayout : ILayoutAlgorithm {
     /// <param name="layouters">The <see cref="System.Collections.Generic.ICollection{ILayoutAlgorithm}"/>of layout algorithms to be added.</param>
     public virtual void AppendLayouts(ICollection<ILayoutAlgorithm> layouters) {
       foreach (ILayoutAlgorithm layouter in layouters) {
-        ilist_0.Insert(ilist_0.Count, layouter);
+        layouts.Insert(layouts.Count, layouter);
       }
     }
 
@@ -48,11 +48,11 @@ public class SequentialLayout : ILayoutAlgorithm {
     /// <value>The collection of layout algorithms that are applied by this stage.</value>
     public virtual IList<ILayoutAlgorithm> Layouts {
       get {
-        return ilist_0;
+        return layouts;
       }
       set {
         // The given list is stored, not copied, so later changes by the caller affect this layout.
-        ilist_0 = value;
+        layouts = value;
       }
 
     }
@@ -61,7 +61,7 @@ public class SequentialLayout : ILayoutAlgorithm {
     /// Removes all layout algorithms from the managed collection.
     /// </summary>
     public virtual void RemoveAll() {
-      ilist_0.Clear();
+      layouts.Clear();
     }
 }
 }
