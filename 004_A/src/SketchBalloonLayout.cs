@@ -135,11 +135,11 @@ class SketchBalloonLayout : BalloonLayout {
 		double compactness = CompactnessFactor;
 
 		INodeMap outerDistances = Maps.CreateHashedNodeMap();
-		INodeCursor nc_2 = root.GetSuccessorCursor();
-		while (nc_2.Ok) {
-			Node node = nc_2.Node;
+		INodeCursor nc2 = root.GetSuccessorCursor();
+		while (nc2.Ok) {
+			Node node = nc2.Node;
 			outerDistances.SetDouble(node, GetInfo(node).dist);
-			nc_2.Next();
+			nc2.Next();
 		}
 
 		/* 
@@ -210,14 +210,14 @@ class SketchBalloonLayout : BalloonLayout {
 
 			// Expanding the arcs just enough to let all nodes go apart.
 			if (nodelength <= iterations)	{
-				INodeCursor nc_4 = root.GetSuccessorCursor();
-				while (nc_4.Ok) {
-					Node node = nc_4.Node;
+				INodeCursor nc4 = root.GetSuccessorCursor();
+				while (nc4.Ok) {
+					Node node = nc4.Node;
 					double d1 = GetInfo(node).dist;
 					double d2 = (1 + compactness)*d1;
 					nodelength = System.Math.Max(nodelength, d2);
 					GetInfo(node).dist = d2;
-					nc_4.Next();
+					nc4.Next();
 				}
 			}
 			else {
@@ -226,11 +226,11 @@ class SketchBalloonLayout : BalloonLayout {
 				nodelength = MinimumEdgeLength;
 
 				// Restore radi with distances in sketch.
-				INodeCursor nc_6 = root.GetSuccessorCursor();
-				while (nc_6.Ok) {
-					Node node = nc_6.Node;
+				INodeCursor nc6 = root.GetSuccessorCursor();
+				while (nc6.Ok) {
+					Node node = nc6.Node;
 					GetInfo(node).dist = outerDistances.GetDouble(node);
-					nc_6.Next();
+					nc6.Next();
 				}
 
 				/* 
