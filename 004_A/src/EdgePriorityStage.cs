@@ -29,11 +29,11 @@ internal class EdgePriorityStage: LayoutStageBase2
 
 	public override void ApplyEdgePriorities()
 	{
-		IEdgeMap edgeMap = class940_0.vmethod_0().CreateEdgeMap();
-		PlanarEmbedding2 embedding = (PlanarEmbedding2)class940_0.vmethod_1();
+		IEdgeMap edgeMap = ShapeGraph.vmethod_0().CreateEdgeMap();
+		PlanarEmbedding2 embedding = (PlanarEmbedding2)ShapeGraph.vmethod_1();
 		// Holds the largest cost seen, so group edges can be ranked above every ordinary edge.
 		int maxPriority = 0;
-		IEdgeCursor edgeCursor = class940_0.vmethod_0().GetEdgeCursor();
+		IEdgeCursor edgeCursor = ShapeGraph.vmethod_0().GetEdgeCursor();
 		while (edgeCursor.Ok)
 		{
 			Edge edge = edgeCursor.Edge;
@@ -49,19 +49,19 @@ internal class EdgePriorityStage: LayoutStageBase2
 			Edge edge2 = edgeCursor2.Edge;
 			// 50000 plus the largest cost keeps these edges above all ordinary ones; with a
 			// largest cost of 7 they get 50007.
-			edgeMap.SetInt(class940_0.vmethod_2(edge2), 50000 + maxPriority);
+			edgeMap.SetInt(ShapeGraph.vmethod_2(edge2), 50000 + maxPriority);
 			edgeMap2.SetBool(edge2, true);
 			edgeCursor2.Next();
 		}
 		vmethod_20(edgeMap);
 		// Group edges are flagged under this key only while the base stage runs, and the key is
 		// removed right after.
-		graph_0.AddDataProvider(PathCompactor.edgeDpKey_0, edgeMap2);
+		LayoutGraph.AddDataProvider(PathCompactor.edgeDpKey_0, edgeMap2);
 		base.ApplyEdgePriorities();
-		graph_0.RemoveDataProvider(PathCompactor.edgeDpKey_0);
+		LayoutGraph.RemoveDataProvider(PathCompactor.edgeDpKey_0);
 		// The priority map came from the graph's own factory, so it is handed back to it once the
 		// base stage has used it.
-		class940_0.vmethod_0().DisposeEdgeMap(edgeMap);
+		ShapeGraph.vmethod_0().DisposeEdgeMap(edgeMap);
 	}
 
 	private EdgeList CollectGroupEdges()

@@ -33,13 +33,13 @@ internal class LayoutStageBase2 : OrthogonalEdgeDirector
   private const int HeldBendCost = 50000;
 
   /// <summary>The shape graph the step is attached to.</summary>
-  protected OrthogonalShapeGraph class940_0
+  protected OrthogonalShapeGraph ShapeGraph
   {
     get { return RoutingState; }
   }
 
   /// <summary>The layout graph of the shape graph.</summary>
-  protected LayoutGraph graph_0
+  protected LayoutGraph LayoutGraph
   {
     get { return (LayoutGraph) graph; }
   }
