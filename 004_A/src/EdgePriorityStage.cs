@@ -56,9 +56,9 @@ internal class EdgePriorityStage: LayoutStageBase2
 		vmethod_20(edgeMap);
 		// Group edges are flagged under this key only while the base stage runs, and the key is
 		// removed right after.
-		LayoutGraph.AddDataProvider(PathCompactor.edgeDpKey_0, edgeMap2);
+		LayoutGraph.AddDataProvider(PathCompactor.FixedPathsDpKey, edgeMap2);
 		base.ApplyEdgePriorities();
-		LayoutGraph.RemoveDataProvider(PathCompactor.edgeDpKey_0);
+		LayoutGraph.RemoveDataProvider(PathCompactor.FixedPathsDpKey);
 		// The priority map came from the graph's own factory, so it is handed back to it once the
 		// base stage has used it.
 		ShapeGraph.vmethod_0().DisposeEdgeMap(edgeMap);

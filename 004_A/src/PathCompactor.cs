@@ -8,7 +8,7 @@ using zaldaNia.Algorithms;
 /// nodes and the turn sums of the faces do not change.
 /// </summary>
 /// <remarks>
-/// Edges flagged under <see cref="edgeDpKey_0"/> on the graph, such as the edges of edge groups,
+/// Edges flagged under <see cref="FixedPathsDpKey"/> on the graph, such as the edges of edge groups,
 /// keep their shapes.
 /// </remarks>
 internal static class PathCompactor
@@ -16,12 +16,12 @@ internal static class PathCompactor
   /// <summary>
   /// Flags the edges whose shapes must stay as they are.
   /// </summary>
-  public static readonly EdgeDpKey<bool> edgeDpKey_0 = new EdgeDpKey<bool>(typeof (PathCompactor), "FixedPathsDpKey");
+  public static readonly EdgeDpKey<bool> FixedPathsDpKey = new EdgeDpKey<bool>(typeof (PathCompactor), "FixedPathsDpKey");
 
   public static void Compact(OrthogonalShapeGraph shapeGraph)
   {
     Graph graph = shapeGraph.GetGraph();
-    IDataProvider fixedEdges = graph.GetDataProvider((object) edgeDpKey_0);
+    IDataProvider fixedEdges = graph.GetDataProvider((object) FixedPathsDpKey);
     IEdgeCursor edgeCursor = graph.GetEdgeCursor();
     while (edgeCursor.Ok)
     {
