@@ -25,9 +25,6 @@ internal class BoxAssignmentStage : IPropertyHolder
   /// <summary>The key above, under the name the orthogonal layout registers it with.</summary>
   public static readonly NodeDpKey<int> NodeSpacingDpKey = NodeInsetKey;
 
-  /// <summary>The key above, under the name the other layouts register it with.</summary>
-  public static readonly NodeDpKey<int> nodeDpKey_0 = NodeInsetKey;
-
   protected OrthogonalShapeGraph shapeGraph;
   protected LayoutGraph layoutGraph;
   private int gridSpacing = 10;

@@ -355,7 +355,7 @@ using OrientationLayout=zaldaNia.Layout.OrientationLayout;
 				nodePlacer.HideOtherCycleNodes();
 			}
 			INodeMap nodeMap = graph.CreateNodeMap();
-			graph.AddDataProvider(BoxAssignmentStage.nodeDpKey_0, nodeMap);
+			graph.AddDataProvider(BoxAssignmentStage.NodeInsetKey, nodeMap);
 			INodeCursor nodeCursor = graph.GetNodeCursor();
 			// Every node starts with the value 5 in the map that BoxAssignmentStage reads.
 			while (nodeCursor.Ok)
@@ -482,7 +482,7 @@ using OrientationLayout=zaldaNia.Layout.OrientationLayout;
 			}
 			graph.DisposeNodeMap(groupNodeMap);
 			grouping.DisposeMaps(graph);
-			graph.RemoveDataProvider(BoxAssignmentStage.nodeDpKey_0);
+			graph.RemoveDataProvider(BoxAssignmentStage.NodeInsetKey);
 			graph.DisposeNodeMap(nodeMap);
 			// The previous orientation is reinstated as a constant provider, not by removing the
 			// temporary one.

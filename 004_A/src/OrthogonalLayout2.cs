@@ -399,7 +399,7 @@ internal class OrthogonalLayout2: MultiStageLayout
 		SpacingPreprocessor spacingPreprocessor = new SpacingPreprocessor();
 		spacingPreprocessor.vmethod_5(parallelRouter);
 		// Every node gets the constant 5 under this key, and the key is removed after layout.
-		layoutGraph.AddDataProvider(BoxAssignmentStage.nodeDpKey_0, DataProviders.CreateConstantDataProvider(5));
+		layoutGraph.AddDataProvider(BoxAssignmentStage.NodeInsetKey, DataProviders.CreateConstantDataProvider(5));
 		// 2 with label optimization, otherwise 3.
 		spacingPreprocessor.vmethod_12(optimizeLabels ? 2 : 3);
 		stageLayout.TertiaryRouter = spacingPreprocessor;
@@ -430,7 +430,7 @@ internal class OrthogonalLayout2: MultiStageLayout
 		{
 			layoutGraph.RemoveDataProvider(OrthogonalLayoutPipeline.EdgeDescriptorKey);
 		}
-		layoutGraph.RemoveDataProvider(BoxAssignmentStage.nodeDpKey_0);
+		layoutGraph.RemoveDataProvider(BoxAssignmentStage.NodeInsetKey);
 		// The label map is disposed once layout is done, whether or not there was a label
 		// provider.
 		layoutGraph.DisposeEdgeMap(edgeMap2);
