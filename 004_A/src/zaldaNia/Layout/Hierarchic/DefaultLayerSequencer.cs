@@ -1234,8 +1234,8 @@ namespace zaldaNia.Layout.Hierarchic
         /// <summary>
         /// Ask algorithm to compute order of nodes within layers.
         /// </summary>
-        /// <param name="graph"> Graph to be layouted.</param><param name="glayers"> Layering the graph.</param><param name="ilayoutDataProvider_1">The layout data provider used to query features for edges or nodes of the graph.</param><param name="itemFactory"> ItemFactory for getting ordering information.</param>
-        public virtual void SequenceNodeLayers(LayoutGraph graph, ILayers glayers, ILayoutDataProvider ilayoutDataProvider_1, IItemFactory itemFactory)
+        /// <param name="graph"> Graph to be layouted.</param><param name="glayers"> Layering the graph.</param><param name="layoutDataProvider">The layout data provider used to query features for edges or nodes of the graph.</param><param name="itemFactory"> ItemFactory for getting ordering information.</param>
+        public virtual void SequenceNodeLayers(LayoutGraph graph, ILayers glayers, ILayoutDataProvider layoutDataProvider, IItemFactory itemFactory)
         {
             groupHierarchy = (GroupHierarchy)graph.GetDataProvider(HierarchicLayoutCore.GroupingSupportDpKey).Get(graph);
             nodeOrdering = (INodeOrdering)graph.GetDataProvider(HierarchicLayoutCore.ConstraintSupportDpKey).Get(graph);
@@ -1250,7 +1250,7 @@ namespace zaldaNia.Layout.Hierarchic
 
             int sameLayerEdgeCount = 0;
             for (var iNodeCursor = graph.GetNodeCursor(); iNodeCursor.Ok; iNodeCursor.Next())
-                sameLayerEdgeCount += ilayoutDataProvider_1.GetNodeData(iNodeCursor.Node).SameLayerEdgeCount();
+                sameLayerEdgeCount += layoutDataProvider.GetNodeData(iNodeCursor.Node).SameLayerEdgeCount();
             // One dummy node is created for each same-layer edge, so index arrays are sized for
             // graph.N plus those dummies. Each same-layer edge is counted once at each end, so the
             // sum is halved. For example, 3 such edges give a sum of 6, which means 3 extra slots.
@@ -1262,7 +1262,7 @@ namespace zaldaNia.Layout.Hierarchic
                 INodeCursor iNodeCursor = graph.GetNodeCursor();
                 while (iNodeCursor.Ok)
                 {
-                    nodeData[iNodeCursor.Node.Index] = ilayoutDataProvider_1.GetNodeData(iNodeCursor.Node);
+                    nodeData[iNodeCursor.Node.Index] = layoutDataProvider.GetNodeData(iNodeCursor.Node);
                     iNodeCursor.Next();
                 }
             }
@@ -1275,13 +1275,13 @@ namespace zaldaNia.Layout.Hierarchic
                 for (var listCell = glayers.GetLayer(index).List.FirstCell; listCell != null; listCell = listCell.Succ())
                 {
                     var node = (zaldaNia.Algorithms.Node)listCell.Info;
-                    var iNodeData = ilayoutDataProvider_1.GetNodeData(node);
+                    var iNodeData = layoutDataProvider.GetNodeData(node);
                     if (iNodeData.SameLayerEdgeCount() > 0)
                     {
                         for (ListCell edgeCell = iNodeData.FirstSameLayerEdgeCell; edgeCell != null; edgeCell = edgeCell.Succ())
                         {
                             zaldaNia.Algorithms.Edge edge = (zaldaNia.Algorithms.Edge)edgeCell.Info;
-                            IEdgeData edgeData = ilayoutDataProvider_1.GetEdgeData(edge);
+                            IEdgeData edgeData = layoutDataProvider.GetEdgeData(edge);
                             if (edge.Source == node)
                             {
                                 // The dummy is created only when this node is the edge's source,
@@ -1349,7 +1349,7 @@ namespace zaldaNia.Layout.Hierarchic
             {
                 zaldaNia.Algorithms.Edge edge = edgeCursor.Edge;
                 this.edgeCrossingCosts[edge.Index] =
-                    ilayoutDataProvider_1.GetEdgeData(edge).CrossingCost;
+                    layoutDataProvider.GetEdgeData(edge).CrossingCost;
                 this.edgeCells[cellIndex] = cellPool.AddFirst(null);
                 cellPool.Pop();
                 --cellIndex;
@@ -1361,7 +1361,7 @@ namespace zaldaNia.Layout.Hierarchic
 
             // The side and rank arrays filled here must exist before SortBySameLayerSide and every
             // comparer built from edgeOrder, so this call has to come first.
-            var edgeOrder = PrepareEdgeOrder(graph, glayers, ilayoutDataProvider_1, nodePositions, nodeLayers);
+            var edgeOrder = PrepareEdgeOrder(graph, glayers, layoutDataProvider, nodePositions, nodeLayers);
             // This sort runs before any constraint or swimlane sort. Those later sorts are given
             // the final say.
             this.SortBySameLayerSide(graph, layers, nodePositions);
@@ -1372,14 +1372,14 @@ namespace zaldaNia.Layout.Hierarchic
                 // The layers provider is registered only for the duration of AssignLayers and
                 // removed right after, so it does not stay on the graph.
                 graph.AddDataProvider(SequenceConstraintFilter.LayersDpKey, zaldaNia.Algorithms.Util.DataProviders.CreateConstantDataProvider(glayers));
-                this.nodeOrdering.AssignLayers(graph, ilayoutDataProvider_1, false);
+                this.nodeOrdering.AssignLayers(graph, layoutDataProvider, false);
                 graph.RemoveDataProvider(SequenceConstraintFilter.LayersDpKey);
                 this.nodeOrdering.SortOrders(graph, this.constraintOrderStart, this.constraintOrderRange);
                 System.Collections.Generic.IComparer<object> comparer = this.nodeOrdering.CreateComparer(graph, this.layers, this.nodePositions);
                 for (int layerIndex = 0; layerIndex < this.layers.Length; ++layerIndex)
                     this.SortLayer(this.layers[layerIndex], this.nodePositions, comparer);
             }
-            else if (this.InitSwimLaneData(graph, this.layers, ilayoutDataProvider_1))
+            else if (this.InitSwimLaneData(graph, this.layers, layoutDataProvider))
             {
                 // When swimlanes are active, every initial ordering is grouped by lane. Swimlanes
                 // are not used when ordering constraints exist.
@@ -1388,11 +1388,11 @@ namespace zaldaNia.Layout.Hierarchic
                     this.SortLayer(this.layers[layerIndex], this.nodePositions, this.swimLaneComparer);
             }
             this.graph = graph;
-            this.layoutDataProvider = ilayoutDataProvider_1;
+            this.layoutDataProvider = layoutDataProvider;
             try
             {
-                this.inEdgePortComparer = edgeOrder.CreatePortComparer(false, ilayoutDataProvider_1);
-                this.outEdgePortComparer = edgeOrder.CreatePortComparer(true, ilayoutDataProvider_1);
+                this.inEdgePortComparer = edgeOrder.CreatePortComparer(false, layoutDataProvider);
+                this.outEdgePortComparer = edgeOrder.CreatePortComparer(true, layoutDataProvider);
                 this.outEdgeSideComparer = edgeOrder.CreateSideComparer(true);
                 this.inEdgeSideComparer = edgeOrder.CreateSideComparer(false);
                 // Crossing counts use the port comparers, while transposition uses the side
@@ -1410,7 +1410,7 @@ namespace zaldaNia.Layout.Hierarchic
                 var bestPositions = new int[this.nodePositions.Length];
                 // The first sweep series runs on the DFS-based start. Its result is the baseline
                 // that the randomized rounds must beat.
-                var bestCost = RunSweeps(random, ilayoutDataProvider_1);
+                var bestCost = RunSweeps(random, layoutDataProvider);
                 this.CopyPositions(nodePositions, bestPositions);
                 // Restarts are skipped when the time budget is already used up or the layout has
                 // no crossings.
@@ -1543,7 +1543,7 @@ namespace zaldaNia.Layout.Hierarchic
                         this.groupHierarchy.SortLayerNodes(this.layers, this.nodePositions, true);
                         if (this.busSupport != null)
                             this.busSupport.OrderLayers(this.layers, this.nodePositions);
-                        var cost = this.RunSweeps(random, ilayoutDataProvider_1);
+                        var cost = this.RunSweeps(random, layoutDataProvider);
                         // Only a strict improvement replaces the best ordering, so a tie keeps the
                         // earlier result.
                         if (cost < bestCost)
@@ -1559,7 +1559,7 @@ namespace zaldaNia.Layout.Hierarchic
                 }
                 if (this.recursiveEdgeStage != null)
                 {
-                    this.recursiveEdgeStage.AssignRecursivePorts(ilayoutDataProvider_1,
+                    this.recursiveEdgeStage.AssignRecursivePorts(layoutDataProvider,
                         nodePositions, layers, null);
                 }
                 // A final transposition runs only when crossings remain.
@@ -1575,7 +1575,7 @@ namespace zaldaNia.Layout.Hierarchic
                     System.Collections.Generic.IComparer<object> comparer = this.nodeOrdering.CreateComparer(graph, this.layers, this.nodePositions);
                     for (int layerIndex = 0; layerIndex < this.layers.Length; ++layerIndex)
                         this.SortLayer(this.layers[layerIndex], this.nodePositions, comparer);
-                    this.nodeOrdering.ApplyPriorities(graph, ilayoutDataProvider_1, false);
+                    this.nodeOrdering.ApplyPriorities(graph, layoutDataProvider, false);
                 }
                 else if (this.swimLaneComparer != null)
                 {
