@@ -1109,10 +1109,10 @@ namespace zaldaNia.Layout.Multipage
             Algorithms.NodeList nodeList = new Algorithms.NodeList();
             Algorithms.NodeList nodeList2 = new Algorithms.NodeList();
 
-            Algorithms.INodeCursor nodeCursor_0 = nodes.Nodes();
-            while (nodeCursor_0.Ok)
+            Algorithms.INodeCursor nodeCursor = nodes.Nodes();
+            while (nodeCursor.Ok)
             {
-                Algorithms.Node node = nodeCursor_0.Node;
+                Algorithms.Node node = nodeCursor.Node;
                 // Nodes with incoming edges are dealt out alternately first, then the rest, so
                 // both halves get a similar share of each kind.
                 if (node.InDegree > 0)
@@ -1123,26 +1123,26 @@ namespace zaldaNia.Layout.Multipage
                 {
                     nodeList2.Add(node);
                 }
-                nodeCursor_0.Next();
+                nodeCursor.Next();
             }
 
             // Counting starts at 1, so the first node goes to array[1], which is the half that
             // gets moved behind the proxy.
             int num = 1;
-            Algorithms.INodeCursor nodeCursor_1 = nodeList.Nodes();
-            while (nodeCursor_1.Ok)
+            Algorithms.INodeCursor nodeCursor2 = nodeList.Nodes();
+            while (nodeCursor2.Ok)
             {
-                Algorithms.Node node2 = nodeCursor_1.Node;
+                Algorithms.Node node2 = nodeCursor2.Node;
                 array[num % 2].Add(node2);
-                nodeCursor_1.Next();
+                nodeCursor2.Next();
                 num++;
             }
-            Algorithms.INodeCursor nodeCursor_2 = nodeList2.Nodes();
-            while (nodeCursor_2.Ok)
+            Algorithms.INodeCursor nodeCursor3 = nodeList2.Nodes();
+            while (nodeCursor3.Ok)
             {
-                Algorithms.Node node3 = nodeCursor_2.Node;
+                Algorithms.Node node3 = nodeCursor3.Node;
                 array[num % 2].Add(node3);
-                nodeCursor_2.Next();
+                nodeCursor3.Next();
                 num++;
             }
             return array;
@@ -1154,16 +1154,16 @@ namespace zaldaNia.Layout.Multipage
             // group nodes after copying.
             RemoveGroupNodes(page);
             Algorithms.NodeList nodeList = new Algorithms.NodeList();
-            Algorithms.INodeCursor nodeCursor_0 = page.GetNodeCursor();
+            Algorithms.INodeCursor nodeCursor = page.GetNodeCursor();
             Algorithms.Node node;
-            while (nodeCursor_0.Ok)
+            while (nodeCursor.Ok)
             {
-                node = nodeCursor_0.Node;
+                node = nodeCursor.Node;
                 if (node != pageNode)
                 {
                     nodeList.Add(node);
                 }
-                nodeCursor_0.Next();
+                nodeCursor.Next();
             }
             Algorithms.Node node2 = CreateProxyNode(page, pageNode);
             Algorithms.Node node3;
@@ -1177,13 +1177,13 @@ namespace zaldaNia.Layout.Multipage
                 NodeInfo2 info = (NodeInfo2) layoutContext.GetNodeInfo(pageNode);
                 ((NodeInfo2) layoutContext.GetNodeInfo(node2)).referencingNodeId = info.Id;
             }
-            Algorithms.INodeCursor nodeCursor_1 = nodeList.Nodes();
+            Algorithms.INodeCursor nodeCursor2 = nodeList.Nodes();
             Algorithms.Node node4;
             Algorithms.IEdgeCursor edgeCursor;
             Algorithms.Edge edge;
-            while (nodeCursor_1.Ok)
+            while (nodeCursor2.Ok)
             {
-                node4 = nodeCursor_1.Node;
+                node4 = nodeCursor2.Node;
                 // The edge list is copied before proxy edges are created, because creating edges
                 // changes the adjacency being walked.
                 edgeCursor = new Algorithms.EdgeList(node4.GetEdgeCursor()).Edges();
@@ -1195,7 +1195,7 @@ namespace zaldaNia.Layout.Multipage
                     edgeCursor.Next();
                 }
 
-                nodeCursor_1.Next();
+                nodeCursor2.Next();
             }
             nodeList.Add(node2);
             if (node3 != null)
@@ -1208,13 +1208,13 @@ namespace zaldaNia.Layout.Multipage
             InsertGroupNodes(subgraph);
             ApplyPageLayout(subgraph);
 
-            Algorithms.INodeCursor nodeCursor_2 = nodeList.Nodes();
+            Algorithms.INodeCursor nodeCursor3 = nodeList.Nodes();
             Algorithms.Node node5;
-            while (nodeCursor_2.Ok)
+            while (nodeCursor3.Ok)
             {
-                node5 = nodeCursor_2.Node;
+                node5 = nodeCursor3.Node;
                 page.RemoveNode(node5);
-                nodeCursor_2.Next();
+                nodeCursor3.Next();
             }
             // The proxy's id maps to its copy on the new page, which is the node returned.
             return layoutContext.GetPageNode(node2);
@@ -1232,16 +1232,16 @@ namespace zaldaNia.Layout.Multipage
             RemoveGroupNodes(page);
             Algorithms.NodeList nodeList = new Algorithms.NodeList();
 
-            Algorithms.INodeCursor nodeCursor_0 = page.GetNodeCursor();
+            Algorithms.INodeCursor nodeCursor = page.GetNodeCursor();
             NodeInfo2 info;
-            while (nodeCursor_0.Ok)
+            while (nodeCursor.Ok)
             {
-                info = (NodeInfo2) layoutContext.GetNodeInfo(nodeCursor_0.Node);
+                info = (NodeInfo2) layoutContext.GetNodeInfo(nodeCursor.Node);
                 if (info.Type == NodeType.Connector)
                 {
                     nodeList.Add(info.node);
                 }
-                nodeCursor_0.Next();
+                nodeCursor.Next();
             }
             LayoutGraph layoutGraph = (LayoutGraph) centerNode.Graph;
             Algorithms.Node pageNode = layoutContext.GetPageNode(pageNodeId);
@@ -1263,13 +1263,13 @@ namespace zaldaNia.Layout.Multipage
             // pageNode here is the proxy that stands for the centre, so the first half stays
             // joined to the centre through it.
             array[0].Add(pageNode);
-            Algorithms.INodeCursor nodeCursor_1 = array[1].Nodes();
+            Algorithms.INodeCursor nodeCursor2 = array[1].Nodes();
             Algorithms.Node node4;
             Algorithms.IEdgeCursor edgeCursor;
             Algorithms.Edge edge;
-            while (nodeCursor_1.Ok)
+            while (nodeCursor2.Ok)
             {
-                node4 = nodeCursor_1.Node;
+                node4 = nodeCursor2.Node;
                 edgeCursor = new Algorithms.EdgeList(node4.GetEdgeCursor()).Edges();
 
                 while (edgeCursor.Ok)
@@ -1279,7 +1279,7 @@ namespace zaldaNia.Layout.Multipage
                     edgeCursor.Next();
                 }
 
-                nodeCursor_1.Next();
+                nodeCursor2.Next();
             }
             array[1].Add(node2);
             if (node3 != null)
@@ -1312,18 +1312,18 @@ namespace zaldaNia.Layout.Multipage
             RemoveGroupNodes(page);
             Algorithms.NodeList nodeList = new Algorithms.NodeList();
 
-            Algorithms.INodeCursor nodeCursor_0 = page.GetNodeCursor();
+            Algorithms.INodeCursor nodeCursor = page.GetNodeCursor();
             Algorithms.Node node;
             INodeInfo inodeInfo;
-            while (nodeCursor_0.Ok)
+            while (nodeCursor.Ok)
             {
-                node = nodeCursor_0.Node;
+                node = nodeCursor.Node;
                 inodeInfo = layoutContext.GetNodeInfo(node);
                 if (inodeInfo.Type == NodeType.Connector || inodeInfo.Type == NodeType.ProxyReference)
                 {
                     nodeList.Add(node);
                 }
-                nodeCursor_0.Next();
+                nodeCursor.Next();
             }
             Algorithms.Node pageNode = layoutContext.GetPageNode(pageNodeId);
             Algorithms.Node node2 = CreateProxyNode(page, pageNode);
@@ -1345,13 +1345,13 @@ namespace zaldaNia.Layout.Multipage
             {
                 array[0].Add(node3);
             }
-            Algorithms.INodeCursor nodeCursor_1 = array[1].Nodes();
+            Algorithms.INodeCursor nodeCursor2 = array[1].Nodes();
             Algorithms.Node node4;
             Algorithms.IEdgeCursor edgeCursor;
             Algorithms.Edge edge;
-            while (nodeCursor_1.Ok)
+            while (nodeCursor2.Ok)
             {
-                node4 = nodeCursor_1.Node;
+                node4 = nodeCursor2.Node;
                 edgeCursor = new Algorithms.EdgeList(node4.GetEdgeCursor()).Edges();
                 while (edgeCursor.Ok)
                 {
@@ -1359,7 +1359,7 @@ namespace zaldaNia.Layout.Multipage
                     CreateProxyEdge(page, node2, node4, edge, pageNode);
                     edgeCursor.Next();
                 }
-                nodeCursor_1.Next();
+                nodeCursor2.Next();
             }
             array[1].Add(node2);
             if (node3 != null)
