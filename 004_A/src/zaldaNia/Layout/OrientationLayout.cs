@@ -610,23 +610,23 @@ namespace zaldaNia.Layout
             // recomputed from the new center. For example, a 10 by 4 label at (0, 0) has center
             // (5, 2). With orientation 1 unmirrored the center becomes (-2, 5), and the new
             // location is (-7, 3).
-            YPoint ypoint1_1 = Transform(new YPoint((double)label.X + label.Width / 2.0, (double)label.Y + label.Height / 2.0), prepare);
+            YPoint center = Transform(new YPoint((double)label.X + label.Width / 2.0, (double)label.Y + label.Height / 2.0), prepare);
             // The up vector is a direction, so it goes through the same linear map as the points.
             // Because the transforms contain no translation, this is valid.
-            YPoint ypoint1_2 = Transform(new YPoint(label.Bounds.UpX, label.Bounds.UpY), prepare);
-            label.Bounds.SetUpVector(ypoint1_2.X, ypoint1_2.Y);
-            double num1 = ypoint1_1.X - label.Width / 2.0;
-            double num2 = ypoint1_1.Y - label.Height / 2.0;
+            YPoint upVector = Transform(new YPoint(label.Bounds.UpX, label.Bounds.UpY), prepare);
+            label.Bounds.SetUpVector(upVector.X, upVector.Y);
+            double num1 = center.X - label.Width / 2.0;
+            double num2 = center.Y - label.Height / 2.0;
             label.SetLocation(num1, num2);
         }
 
         private void TransformEdgeLabel(LabelLayoutData label, bool prepare)
         {
-            YPoint ypoint1_1 = Transform(new YPoint((double)label.X + label.Width / 2.0, (double)label.Y + label.Height / 2.0), prepare);
-            YPoint ypoint1_2 = Transform(new YPoint(label.Bounds.UpX, label.Bounds.UpY), prepare);
-            label.Bounds.SetUpVector(ypoint1_2.X, ypoint1_2.Y);
-            double num1 = ypoint1_1.X - label.Width / 2.0;
-            double num2 = ypoint1_1.Y - label.Height / 2.0;
+            YPoint center = Transform(new YPoint((double)label.X + label.Width / 2.0, (double)label.Y + label.Height / 2.0), prepare);
+            YPoint upVector = Transform(new YPoint(label.Bounds.UpX, label.Bounds.UpY), prepare);
+            label.Bounds.SetUpVector(upVector.X, upVector.Y);
+            double num1 = center.X - label.Width / 2.0;
+            double num2 = center.Y - label.Height / 2.0;
             label.SetLocation(num1, num2);
             // The preferred side of an edge only needs changing when the drawing is mirrored.
             // Plain rotations keep the meaning of left and right.
