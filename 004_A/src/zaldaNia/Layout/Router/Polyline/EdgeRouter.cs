@@ -883,7 +883,7 @@ namespace zaldaNia.Layout.Router.Polyline
 					pathSearchExtensions.Add(new GroupNodeCrossingExtension());
 					pathSearchExtensions.Add(new GroupNodeDistanceExtension());
 					pathSearchExtensions.Add(new Class582());
-					pathSearchExtensions.Add(new Class565());
+					pathSearchExtensions.Add(new EdgeLabelCrossingExtension());
 					pathSearchExtensions.Add(new BendsInNodeToEdgeDistanceExtension());
 					TargetIntervalExtension targetIntervalExtension = new TargetIntervalExtension();
 					pathSearchExtensions.Add(new BendPenaltyCostCalculator(targetIntervalExtension));

@@ -6,7 +6,7 @@ using zaldaNia.Layout.Router.Polyline;
 /// that lies in an edge label obstacle (labels of fixed edges and labels already placed by the
 /// integrated labeling).
 /// </summary>
-internal class Class565 : PathSearchExtension
+internal class EdgeLabelCrossingExtension : PathSearchExtension
 {
 	private double penalty;
 
