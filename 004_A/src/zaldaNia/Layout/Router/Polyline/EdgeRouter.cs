@@ -895,7 +895,7 @@ namespace zaldaNia.Layout.Router.Polyline
 					pathSearchExtensions.Add(new Class583());
 					pathSearchExtensions.Add(new NodeCornerDistanceExtension());
 					pathSearchExtensions.Add(new CrossingCostExtension());
-					pathSearchExtensions.Add(new Class575());
+					pathSearchExtensions.Add(new MinimumFirstLastSegmentLengthExtension());
 					pathSearchExtensions.Add(new Class576());
 					pathSearchExtensions.Add(targetIntervalExtension);
 					pathSearchExtensions.Add(new SelfLoopPenaltySearchExtension());

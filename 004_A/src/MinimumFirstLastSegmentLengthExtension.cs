@@ -9,7 +9,7 @@ using zaldaNia.Layout.Router.Polyline;
 /// first segment length, or that turns into a target cell nearer to the target node than the
 /// minimum last segment length.
 /// </summary>
-internal class Class575 : PathSearchExtension
+internal class MinimumFirstLastSegmentLengthExtension : PathSearchExtension
 {
 	private double penalty;
 	private double firstLength;
