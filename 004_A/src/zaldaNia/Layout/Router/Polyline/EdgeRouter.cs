@@ -896,7 +896,7 @@ namespace zaldaNia.Layout.Router.Polyline
 					pathSearchExtensions.Add(new NodeCornerDistanceExtension());
 					pathSearchExtensions.Add(new CrossingCostExtension());
 					pathSearchExtensions.Add(new MinimumFirstLastSegmentLengthExtension());
-					pathSearchExtensions.Add(new Class576());
+					pathSearchExtensions.Add(new EdgeToEdgeDistanceExtension());
 					pathSearchExtensions.Add(targetIntervalExtension);
 					pathSearchExtensions.Add(new SelfLoopPenaltySearchExtension());
 					pathSearchExtensions.Add(new Class584());

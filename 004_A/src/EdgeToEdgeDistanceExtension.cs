@@ -5,7 +5,7 @@ using zaldaNia.Layout.Router.Polyline;
 /// room at the minimum edge to edge distance from the segments already routed through the entered
 /// cell. At the edge's ends (source and target cells) the test is the looser one for ends.
 /// </summary>
-internal class Class576 : PathSearchExtension
+internal class EdgeToEdgeDistanceExtension : PathSearchExtension
 {
 	private double penalty;
 
