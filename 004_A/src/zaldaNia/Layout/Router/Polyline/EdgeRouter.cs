@@ -887,7 +887,7 @@ namespace zaldaNia.Layout.Router.Polyline
 					pathSearchExtensions.Add(new BendsInNodeToEdgeDistanceExtension());
 					TargetIntervalExtension targetIntervalExtension = new TargetIntervalExtension();
 					pathSearchExtensions.Add(new BendPenaltyCostCalculator(targetIntervalExtension));
-					pathSearchExtensions.Add(new Class580());
+					pathSearchExtensions.Add(new MonotonyViolationExtension());
 					pathSearchExtensions.Add(new DistancePenaltyExtension());
 					pathSearchExtensions.Add(new Class585());
 					pathSearchExtensions.Add(new PortPenaltyExtension());

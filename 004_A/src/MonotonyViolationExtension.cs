@@ -9,7 +9,7 @@ using zaldaNia.Layout.Router.Polyline;
 /// left while the target lies to the right (or the other way round), with a vertical one a step up
 /// or down against the target, with both restrictions either.
 /// </summary>
-internal class Class580 : PathSearchExtension
+internal class MonotonyViolationExtension : PathSearchExtension
 {
 	private double penalty;
 	private bool horizontal;
