@@ -878,7 +878,7 @@ namespace zaldaNia.Layout.Router.Polyline
 					pathSearchExtensions.Add(new DirectContentPathSearchExtension());
 					pathSearchExtensions.Add(new IntermediatePointPathSearch());
 					pathSearchExtensions.Add(new EdgeAlignmentExtension());
-					pathSearchExtensions.Add(new Class581());
+					pathSearchExtensions.Add(new NodeCrossingExtension());
 					pathSearchExtensions.Add(new NodeDistanceExtension());
 					pathSearchExtensions.Add(new GroupNodeCrossingExtension());
 					pathSearchExtensions.Add(new GroupNodeDistanceExtension());

@@ -7,7 +7,7 @@ using zaldaNia.Layout.Router.Polyline;
 /// the edge's own end nodes. Group nodes are left to the group node crossing costs, virtual nodes
 /// of the router to their own extensions.
 /// </summary>
-internal class Class581 : PathSearchExtension
+internal class NodeCrossingExtension : PathSearchExtension
 {
 	private double penalty;
 	private object sourceNode;
