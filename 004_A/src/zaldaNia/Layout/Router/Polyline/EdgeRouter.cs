@@ -882,7 +882,7 @@ namespace zaldaNia.Layout.Router.Polyline
 					pathSearchExtensions.Add(new NodeDistanceExtension());
 					pathSearchExtensions.Add(new GroupNodeCrossingExtension());
 					pathSearchExtensions.Add(new GroupNodeDistanceExtension());
-					pathSearchExtensions.Add(new Class582());
+					pathSearchExtensions.Add(new NodeLabelCrossingExtension());
 					pathSearchExtensions.Add(new EdgeLabelCrossingExtension());
 					pathSearchExtensions.Add(new BendsInNodeToEdgeDistanceExtension());
 					TargetIntervalExtension targetIntervalExtension = new TargetIntervalExtension();

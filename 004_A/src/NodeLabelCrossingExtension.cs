@@ -5,7 +5,7 @@ using zaldaNia.Layout.Router.Polyline;
 /// Charges the node label crossing penalty, times the label's factor, for every step into a cell
 /// that lies in a node label obstacle. The labels of the edge's own end nodes count as well.
 /// </summary>
-internal class Class582 : PathSearchExtension
+internal class NodeLabelCrossingExtension : PathSearchExtension
 {
 	private double penalty;
 
