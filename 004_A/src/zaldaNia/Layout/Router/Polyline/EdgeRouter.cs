@@ -892,7 +892,7 @@ namespace zaldaNia.Layout.Router.Polyline
 					pathSearchExtensions.Add(new Class585());
 					pathSearchExtensions.Add(new PortPenaltyExtension());
 					pathSearchExtensions.Add(new SharedPortPathSearchExtension());
-					pathSearchExtensions.Add(new Class583());
+					pathSearchExtensions.Add(new SourceNodeReentranceExtension());
 					pathSearchExtensions.Add(new NodeCornerDistanceExtension());
 					pathSearchExtensions.Add(new CrossingCostExtension());
 					pathSearchExtensions.Add(new MinimumFirstLastSegmentLengthExtension());

@@ -4,7 +4,7 @@ using zaldaNia.Layout.Router.Polyline;
 /// Charges the node crossing penalty when a route, after it has left the cells of its source node,
 /// enters them again: a route that passes back through its own source node.
 /// </summary>
-internal class Class583 : PathSearchExtension
+internal class SourceNodeReentranceExtension : PathSearchExtension
 {
 	private double penalty;
 
