@@ -889,7 +889,7 @@ namespace zaldaNia.Layout.Router.Polyline
 					pathSearchExtensions.Add(new BendPenaltyCostCalculator(targetIntervalExtension));
 					pathSearchExtensions.Add(new MonotonyViolationExtension());
 					pathSearchExtensions.Add(new DistancePenaltyExtension());
-					pathSearchExtensions.Add(new Class585());
+					pathSearchExtensions.Add(new PartitionGridCellReentranceExtension());
 					pathSearchExtensions.Add(new PortPenaltyExtension());
 					pathSearchExtensions.Add(new SharedPortPathSearchExtension());
 					pathSearchExtensions.Add(new SourceNodeReentranceExtension());

@@ -5,7 +5,7 @@ using zaldaNia.Layout.Router.Polyline;
 /// (<see cref="PartitionCellKeys.PartitionGridCellIdKey" />) that the route has already been in
 /// and left before.
 /// </summary>
-internal class Class585 : PathSearchExtension
+internal class PartitionGridCellReentranceExtension : PathSearchExtension
 {
 	private double penalty;
 
