@@ -899,7 +899,7 @@ namespace zaldaNia.Layout.Router.Polyline
 					pathSearchExtensions.Add(new EdgeToEdgeDistanceExtension());
 					pathSearchExtensions.Add(targetIntervalExtension);
 					pathSearchExtensions.Add(new SelfLoopPenaltySearchExtension());
-					pathSearchExtensions.Add(new Class584());
+					pathSearchExtensions.Add(new EdgeGroupingExtension());
 				}
 				return pathSearchExtensions;
 			}

@@ -17,7 +17,7 @@ using zaldaNia.Layout.Router.Polyline;
 /// The group ids themselves cannot be read here: the blocks clear them in the routing context when
 /// they claim an edge end. The block of the edge stands for its group.
 /// </remarks>
-internal class Class584 : PathSearchExtension
+internal class EdgeGroupingExtension : PathSearchExtension
 {
 	private double penalty;
 	private NodeRoutingState currentBlock;
