@@ -833,7 +833,7 @@ namespace zaldaNia.Layout.Router.Polyline
 					partitionExtensions.Add(new Class644());
 					partitionExtensions.Add(new LabelHolder());
 					partitionExtensions.Add(new EdgeLabelBounds());
-					partitionExtensions.Add(new Class640());
+					partitionExtensions.Add(new PartitionGridCellMarker());
 					partitionExtensions.Add(new PortObstacleAdapter());
 				}
 				return partitionExtensions;

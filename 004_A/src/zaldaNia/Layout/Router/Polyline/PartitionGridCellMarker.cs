@@ -11,7 +11,7 @@ namespace zaldaNia.Layout.Router.Polyline
   /// <see cref="PartitionCellKeys.PartitionGridColumnIndexKey" />, and both together (row, column)
   /// under <see cref="PartitionCellKeys.PartitionGridCellIdKey" />.
   /// </summary>
-  internal class Class640 : GraphPartitionExtensionAdapter
+  internal class PartitionGridCellMarker : GraphPartitionExtensionAdapter
   {
     private PartitionGrid grid;
 
