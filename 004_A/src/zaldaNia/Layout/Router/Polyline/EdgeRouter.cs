@@ -830,7 +830,7 @@ namespace zaldaNia.Layout.Router.Polyline
 					partitionExtensions = new ObjectArrayList();
 					partitionExtensions.Add(new PartitionChangeListener());
 					partitionExtensions.Add(new ObstacleChangeListener());
-					partitionExtensions.Add(new Class644());
+					partitionExtensions.Add(new NodeObstacleAdapter());
 					partitionExtensions.Add(new LabelHolder());
 					partitionExtensions.Add(new EdgeLabelBounds());
 					partitionExtensions.Add(new PartitionGridCellMarker());

@@ -4,11 +4,11 @@ using zaldaNia.Algorithms;
 namespace zaldaNia.Layout.Router.Polyline
 {
   /// <summary>
-  /// Puts the node obstacles into the partition (as <see cref="Class644" /> does) and stores with every
+  /// Puts the node obstacles into the partition (as <see cref="NodeObstacleAdapter" /> does) and stores with every
   /// new cell of the partition the nodes whose obstacles lie in it, under
   /// <see cref="PartitionCellKeys.NodesKey" />.
   /// </summary>
-  internal class PartitionChangeListener : Class644
+  internal class PartitionChangeListener : NodeObstacleAdapter
   {
     public override void OnCellCreated(PartitionCell createdCell)
     {

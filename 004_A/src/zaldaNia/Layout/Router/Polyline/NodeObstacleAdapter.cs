@@ -8,7 +8,7 @@ namespace zaldaNia.Layout.Router.Polyline
   /// node as its data, so the partition can find a node's cells and the path search the nodes in a
   /// cell.
   /// </summary>
-  internal class Class644 : GraphPartitionExtensionAdapter
+  internal class NodeObstacleAdapter : GraphPartitionExtensionAdapter
   {
     public override void PreparePartition(PathSearchConfiguration configuration, GraphPartition graphPartition)
     {
