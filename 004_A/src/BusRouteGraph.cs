@@ -960,33 +960,29 @@ internal class BusRouteGraph {
 
 	private class BoxSegmentIntersector : zaldaNia.Algorithms.Geometry.IntersectionAlgorithm.IIntersectionHandler {
 		public virtual void CheckIntersection(object first, object second) {
-			BusRouteGraph.NodeBoundsObject class2;
-			BusRouteGraph.SegmentPlaneObject class3;
+			BusRouteGraph.NodeBoundsObject nodeBounds;
+			BusRouteGraph.SegmentPlaneObject segmentObject;
 			if ((first is BusRouteGraph.NodeBoundsObject) && (second is BusRouteGraph.SegmentPlaneObject)) {
-				class2 = (BusRouteGraph.NodeBoundsObject)first;
-				class3 = (BusRouteGraph.SegmentPlaneObject)second;
+				nodeBounds = (BusRouteGraph.NodeBoundsObject)first;
+				segmentObject = (BusRouteGraph.SegmentPlaneObject)second;
 			} else if ((first is BusRouteGraph.SegmentPlaneObject) && (second is BusRouteGraph.NodeBoundsObject)) {
-				class2 = (BusRouteGraph.NodeBoundsObject)second;
-				class3 = (BusRouteGraph.SegmentPlaneObject)first;
+				nodeBounds = (BusRouteGraph.NodeBoundsObject)second;
+				segmentObject = (BusRouteGraph.SegmentPlaneObject)first;
 			} else {
 				return;
 			}
-			YRectangle boundingBox = class2.BoundingBox;
-			LineSegment segment = class3.GetSegment();
+			YRectangle boundingBox = nodeBounds.BoundingBox;
+			LineSegment segment = segmentObject.GetSegment();
 			if (segment.IsHorizontal) {
-				SegmentPlaneObject item = class3;
 				LineSegment line = new LineSegment(new YPoint(boundingBox.X, boundingBox.Y), new YPoint(boundingBox.X, boundingBox.Y + boundingBox.Height));
-				item.AddHitPoint(LineSegment.GetIntersection(line, segment));
-				SegmentPlaneObject class5 = class3;
+				segmentObject.AddHitPoint(LineSegment.GetIntersection(line, segment));
 				LineSegment segment3 = new LineSegment(new YPoint(boundingBox.X + boundingBox.Width, boundingBox.Y), new YPoint(boundingBox.X + boundingBox.Width, boundingBox.Y + boundingBox.Height));
-				class5.AddHitPoint(LineSegment.GetIntersection(segment3, segment));
+				segmentObject.AddHitPoint(LineSegment.GetIntersection(segment3, segment));
 			} else {
-				SegmentPlaneObject class6 = class3;
 				LineSegment segment5 = new LineSegment(new YPoint(boundingBox.X, boundingBox.Y), new YPoint(boundingBox.X + boundingBox.Width, boundingBox.Y));
-				class6.AddHitPoint(LineSegment.GetIntersection(segment5, segment));
-				SegmentPlaneObject class7 = class3;
+				segmentObject.AddHitPoint(LineSegment.GetIntersection(segment5, segment));
 				LineSegment segment6 = new LineSegment(new YPoint(boundingBox.X, boundingBox.Y + boundingBox.Height), new YPoint(boundingBox.X + boundingBox.Width, boundingBox.Y + boundingBox.Height));
-				class7.AddHitPoint(LineSegment.GetIntersection(segment6, segment));
+				segmentObject.AddHitPoint(LineSegment.GetIntersection(segment6, segment));
 			}
 		}
 	}
