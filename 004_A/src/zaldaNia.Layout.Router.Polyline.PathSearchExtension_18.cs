@@ -87,51 +87,51 @@ internal class EdgeAlignmentExtension : PathSearchExtension
   private void AlignGroups(ObjectArrayList segmentInfos, int segmentIndex) {
     IToggleable enumerator = GroupBySegment(segmentInfos, segmentIndex).GetIterator();
     while (enumerator.IsEnabled()) {
-      ObjectArrayList class2 = (ObjectArrayList) enumerator.GetValue();
-      UnifyIntervals(class2, segmentIndex);
-      AlignGroups(class2, segmentIndex + 1);
+      ObjectArrayList group = (ObjectArrayList) enumerator.GetValue();
+      UnifyIntervals(group, segmentIndex);
+      AlignGroups(group, segmentIndex + 1);
     }
   }
 
   private ObjectArrayList GroupBySegment(ObjectArrayList segmentInfos, int segmentIndex) {
-    ObjectArrayList class2 = new ObjectArrayList(segmentInfos.Count);
+    ObjectArrayList infos = new ObjectArrayList(segmentInfos.Count);
     int num = 0;
     while (num < segmentInfos.Count) {
       EdgeSegmentInfo @class = (EdgeSegmentInfo) segmentInfos[num];
       // Edges with too few segments drop out of this level and of every deeper level.
       if (@class.Segments.Length > segmentIndex) {
-        class2.Add(@class);
+        infos.Add(@class);
       }
       num++;
     }
-    ListUtilities.SortWithComparer(class2, new SegmentComparer(segmentIndex));
-    ObjectArrayList class3 = new ObjectArrayList();
-    EdgeSegmentInfo class4 = null;
-    ObjectArrayList class5 = new ObjectArrayList();
-    IToggleable enumerator = class2.GetIterator();
+    ListUtilities.SortWithComparer(infos, new SegmentComparer(segmentIndex));
+    ObjectArrayList groups = new ObjectArrayList();
+    EdgeSegmentInfo previous = null;
+    ObjectArrayList group = new ObjectArrayList();
+    IToggleable enumerator = infos.GetIterator();
     while (enumerator.IsEnabled()) {
-      EdgeSegmentInfo class6 = (EdgeSegmentInfo) enumerator.GetValue();
-      if (class4 != null) {
+      EdgeSegmentInfo info = (EdgeSegmentInfo) enumerator.GetValue();
+      if (previous != null) {
         // After sorting by orientation and then coordinate, a new group begins wherever either
         // value changes. Coordinates count as equal when they differ by less than 1e-6.
-        bool flag = class6.Orientations[segmentIndex] != class4.Orientations[segmentIndex] || System.Math.Abs(class6.Coordinates[segmentIndex] - class4.Coordinates[segmentIndex]) >= 1E-06;
+        bool flag = info.Orientations[segmentIndex] != previous.Orientations[segmentIndex] || System.Math.Abs(info.Coordinates[segmentIndex] - previous.Coordinates[segmentIndex]) >= 1E-06;
         if (flag) {
           // Groups of one are dropped, because alignment only matters for two or more edges.
-          if (class5.Count >= 2) {
-            class3.Add(class5);
-            class5 = new ObjectArrayList();
+          if (group.Count >= 2) {
+            groups.Add(group);
+            group = new ObjectArrayList();
           } else {
-            class5.Clear();
+            group.Clear();
           }
         }
       }
-      class5.Add(class6);
-      class4 = class6;
+      group.Add(info);
+      previous = info;
     }
-    if (class5.Count >= 2) {
-      class3.Add(class5);
+    if (group.Count >= 2) {
+      groups.Add(group);
     }
-    return class3;
+    return groups;
   }
 
   private void UnifyIntervals(ObjectArrayList segmentInfos, int segmentIndex) {
