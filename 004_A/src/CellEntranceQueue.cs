@@ -11,19 +11,19 @@ internal class CellEntranceQueue
 {
 	private const double Epsilon = 1e-6;
 	private const int InitialCapacity = 4096;
-	private BinaryHeap2 heap;
+	private KeyedBinaryHeap heap;
 	private int order;
 
 	public CellEntranceQueue()
 	{
-		heap = new BinaryHeap2(InitialCapacity, new EntranceComparer());
+		heap = new KeyedBinaryHeap(InitialCapacity, new EntranceComparer());
 	}
 
 	public virtual void Enqueue(CellEntrance entrance, double cost)
 	{
 		// Every insert takes the next order number, and the comparer ranks a higher order first
 		// when costs are equal. routeState links the entrance to its heap node.
-		BinaryHeap2.HeapNode node = heap.Add(new CostEntry(cost, order++), entrance);
+		KeyedBinaryHeap.HeapNode node = heap.Add(new CostEntry(cost, order++), entrance);
 		entrance.routeState = node;
 	}
 
@@ -50,7 +50,7 @@ internal class CellEntranceQueue
 
 	public virtual CellEntrance Dequeue()
 	{
-		BinaryHeap2.HeapNode node = heap.GetMin();
+		KeyedBinaryHeap.HeapNode node = heap.GetMin();
 		heap.Remove(node);
 		var entrance = (CellEntrance)node.Value;
 		entrance.routeState = null;

@@ -907,13 +907,13 @@ internal class SegmentLocationOptimizer
 			}
 			abortHandler.Check();
 
-			BinaryHeap2.HeapNode[] queueEntries = new BinaryHeap2.HeapNode[channel.SegmentCount()];
+			KeyedBinaryHeap.HeapNode[] queueEntries = new KeyedBinaryHeap.HeapNode[channel.SegmentCount()];
 			// The queue orders by remaining slack, so the most constrained segments are placed
 			// first while their neighbors can still adjust.
-			BinaryHeap2 priorityQueue = CreateQueue(neighborDist, queueEntries);
+			KeyedBinaryHeap priorityQueue = CreateQueue(neighborDist, queueEntries);
 			while (!priorityQueue.IsEmpty)
 			{
-				BinaryHeap2.HeapNode entry = priorityQueue.GetMin();
+				KeyedBinaryHeap.HeapNode entry = priorityQueue.GetMin();
 				priorityQueue.Remove(entry);
 				int curIdx = LangSupport.ConvertToInt32((IConvertible) entry.Key);
 				queueEntries[curIdx] = null;
@@ -1123,9 +1123,9 @@ internal class SegmentLocationOptimizer
 			return value;
 		}
 
-		private BinaryHeap2 CreateQueue(double[] distances, BinaryHeap2.HeapNode[] entries)
+		private KeyedBinaryHeap CreateQueue(double[] distances, KeyedBinaryHeap.HeapNode[] entries)
 		{
-			BinaryHeap2 queue = new BinaryHeap2(channel.SegmentCount(), new LocationComparer(distances)); // index
+			KeyedBinaryHeap queue = new KeyedBinaryHeap(channel.SegmentCount(), new LocationComparer(distances)); // index
 			for (int i = 0; i < channel.SegmentCount(); i++)
 			{
 				entries[i] = queue.Add(i, channel.GetSegment(i));

@@ -15,7 +15,7 @@ namespace zaldaNia.Layout.Router.Polyline
 		/// </summary>
 		internal bool marked;
 		internal ObjectArrayList entranceSegments;
-		internal BinaryHeap2.HeapNode routeState;
+		internal KeyedBinaryHeap.HeapNode routeState;
 		internal CellEntrance linkedEntrance;
 		internal HashMap locationMap;
 		internal ObjectArrayList pendingSegments;

@@ -5,7 +5,7 @@ using zaldaNia.Algorithms.Util;
 /// <summary>
 /// An array-backed min-heap that starts at index 1, so the children of slot k are 2k and 2k+1.
 /// </summary>
-internal class BinaryHeap2
+internal class KeyedBinaryHeap
 {
 	public class HeapNode
 	{
@@ -42,7 +42,7 @@ internal class BinaryHeap2
 	private int maxsize;
 	private IComparer<object> comparer;
 
-	public BinaryHeap2(int num, IComparer<object> comparer)
+	public KeyedBinaryHeap(int num, IComparer<object> comparer)
 	{
 		// There are two extra slots: slot 0 is the sentinel for SiftUp and slot size+1 is a copy
 		// used by SiftDown.
