@@ -270,7 +270,7 @@ internal class EdgeLabelPlacer2 {
             double             deltaY;
             if (outsideDirections) 
             {
-                currentLine = BorderLines2.GetLeftBorder(labelBox);
+                currentLine = LabelBoxBorderLines.GetLeftBorder(labelBox);
                 // For the downward stack, deltaY moves the label so its left border clears the
                 // accumulated border line by BaseSpacing. The sign is reversed relative to the
                 // upward case because GetDistanceTo is measured from the border line toward the
@@ -279,7 +279,7 @@ internal class EdgeLabelPlacer2 {
             }
             else 
             {
-                currentLine = BorderLines2.GetBottomBorder(labelBox);
+                currentLine = LabelBoxBorderLines.GetBottomBorder(labelBox);
                 // For the upward stack, deltaY moves the label so its bottom border sits
                 // BaseSpacing above the accumulated border line.
                 deltaY      = currentLine.GetDistanceTo(borderLine) - distanceLabelEdge;
@@ -291,12 +291,12 @@ internal class EdgeLabelPlacer2 {
                 // labelBox was read before the Y shift on the previous line; the border is merged
                 // from that box. Moving the shift after the merge would change how far later
                 // labels are pushed.
-                borderLine.MergeWithMax(BorderLines2.GetBottomBorder(labelBox));
+                borderLine.MergeWithMax(LabelBoxBorderLines.GetBottomBorder(labelBox));
                 labelBorderMinNodePos = borderLine.MaxValue;
             }
             else 
             {
-                borderLine.MergeWithMin(BorderLines2.GetLeftBorder(labelBox));
+                borderLine.MergeWithMin(LabelBoxBorderLines.GetLeftBorder(labelBox));
                 labelBorderMaxNodePos = borderLine.MinValue;
             }
             preferredPlacementOld = preferredPlacement;

@@ -5,7 +5,7 @@ using zaldaNia.Algorithms.Geometry;
 /// the upper one gives for each x the smallest y of the box, the lower one the largest. A rotated
 /// box gives sloped lines along its sides (<see cref="BorderLines"/>).
 /// </summary>
-internal static class BorderLines2
+internal static class LabelBoxBorderLines
 {
 	/// <summary>
 	/// Returns the line of the smallest y of the box over its x-range (the side that faces up).
