@@ -882,7 +882,7 @@ internal class OrthogonalEdgeLayouter : IResettable, IOffsetProvider, IStartable
         private readonly IEdgeMap ranks;
     }
 
-    internal class EdgeCostMap : EdgeDataMap2
+    internal class EdgeCostMap : EdgeMapBase
     {
         public EdgeCostMap(IEdgeMap fixedEdges, PlanarEmbedding2 embedding)
         {

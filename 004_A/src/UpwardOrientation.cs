@@ -118,7 +118,7 @@ internal class UpwardOrientation : UpwardPlanarizer, IEdgeSource, IEdgeList
       this.nodeOrderer.UseRandomSelection = this.Randomized;
       ((UpwardTopologicalSorter) this.nodeOrderer).SetEdgeCosts(this.edgeCosts);
       int[] ranks = new int[this.graph.N];
-      EdgeDataMap2 edgeWeights = (EdgeDataMap2) new UpwardOrientation.EdgeWeightAdapter(this);
+      EdgeMapBase edgeWeights = (EdgeMapBase) new UpwardOrientation.EdgeWeightAdapter(this);
       MinCutSolver minCut = new MinCutSolver(this.graph, edgeWeights);
       zaldaNia.Algorithms.NodeList nodeList = this.ComputeNodeOrder(ranks, minCut);
       // ComputeNodeOrder fills ranks, which the cut computation and all later steps read.
@@ -514,7 +514,7 @@ internal class UpwardOrientation : UpwardPlanarizer, IEdgeSource, IEdgeList
     }
   }
 
-  private sealed class EdgeWeightAdapter : EdgeDataMap2
+  private sealed class EdgeWeightAdapter : EdgeMapBase
   {
     private readonly UpwardOrientation owner;
 

@@ -90,7 +90,7 @@ internal class UpwardPlanarizer : IEdgeSource
 			nodeOrderer.Graph = graph;
 			nodeOrderer.UseRandomSelection = randomized;
 			int[] order = new int[graph.N];
-			EdgeDataMap2 weights = new UpwardPlanarizer.PlanarEdgeWeights(this);
+			EdgeMapBase weights = new UpwardPlanarizer.PlanarEdgeWeights(this);
 			MinCutSolver solver = new MinCutSolver(graph, weights);
 			// The solver is passed in so that randomized trials can score each candidate order by
 			// its number of cut edges.
@@ -560,7 +560,7 @@ internal class UpwardPlanarizer : IEdgeSource
 
 	private int iterations = 50;
 
-	private sealed class PlanarEdgeWeights : EdgeDataMap2
+	private sealed class PlanarEdgeWeights : EdgeMapBase
 	{
 		public PlanarEdgeWeights(UpwardPlanarizer planarizer)
 		{

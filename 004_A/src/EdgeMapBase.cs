@@ -2,7 +2,7 @@
 /// Base map whose setters ignore their input and whose getters return null, false, 0.0 or 0.
 /// Subclasses override only the accessors they serve.
 /// </summary>
-internal abstract class EdgeDataMap2 : zaldaNia.Algorithms.IDataMap, zaldaNia.Algorithms.IDataProvider, zaldaNia.Algorithms.IDataAcceptor, zaldaNia.Algorithms.IEdgeMap
+internal abstract class EdgeMapBase : zaldaNia.Algorithms.IDataMap, zaldaNia.Algorithms.IDataProvider, zaldaNia.Algorithms.IDataAcceptor, zaldaNia.Algorithms.IEdgeMap
 {
 	public virtual void Set(object edge, object value)
 	{
@@ -40,7 +40,7 @@ internal abstract class EdgeDataMap2 : zaldaNia.Algorithms.IDataMap, zaldaNia.Al
 		return 0;
 	}
 
-	protected EdgeDataMap2()
+	protected EdgeMapBase()
 	{
 	}
 }
