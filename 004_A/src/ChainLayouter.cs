@@ -42,7 +42,7 @@ internal class ChainLayouter : SeriesParallelRouter
 		AssignPortsAndRestore(middle, upper, lower, context);
 		if (context.IsIntegratedEdgeLabeling())
 		{
-			new EdgeLabelPlacer2(middle, graph, context.NodeInfoMap(), context.EdgeInfos())
+			new SeriesParallelEdgeLabelPlacer(middle, graph, context.NodeInfoMap(), context.EdgeInfos())
 				.ArrangeEdgeLabels(middleBounds, context, lower.SourceEndPoints(), upper.TargetEndPoints());
 		}
 

@@ -1,7 +1,7 @@
 using zaldaNia.Algorithms.Geometry;
 
 /// <summary>
-/// The border lines of a label box along the x-axis, under the names EdgeLabelPlacer2 calls:
+/// The border lines of a label box along the x-axis, under the names SeriesParallelEdgeLabelPlacer calls:
 /// the upper one gives for each x the smallest y of the box, the lower one the largest. A rotated
 /// box gives sloped lines along its sides (<see cref="BorderLines"/>).
 /// </summary>

@@ -83,7 +83,7 @@ internal class SeriesParallelContext {
         zaldaNia.Layout.LayoutGraph layoutGraph = Graph();
         EdgeGroupBounds bounds = new EdgeGroupBounds();
         bounds.SetBounds(layoutGraph.GetBoundingBox(node));
-        EdgeLabelPlacer2 labelPlacer = new EdgeLabelPlacer2(node, layoutGraph, NodeInfoMap(), EdgeInfos());
+        SeriesParallelEdgeLabelPlacer labelPlacer = new SeriesParallelEdgeLabelPlacer(node, layoutGraph, NodeInfoMap(), EdgeInfos());
         if (ConsiderNodeLabels()) {
             labelPlacer.CollectNodeLabelBounds(bounds);
         }

@@ -40,7 +40,7 @@ internal class SeriesParallelLayouter : SeriesParallelRouter
 				markerBounds.TargetEndPoints().Add(new EdgeGroupBounds.EdgeEndPoint(marker.FirstOutEdge, graph.GetSourcePointAbs(marker.FirstOutEdge)));
 				if (context.IsIntegratedEdgeLabeling())
 				{
-					new EdgeLabelPlacer2(marker, graph, context.NodeInfoMap(), context.EdgeInfos()).ArrangeEdgeLabels(markerBounds, context, null, null);
+					new SeriesParallelEdgeLabelPlacer(marker, graph, context.NodeInfoMap(), context.EdgeInfos()).ArrangeEdgeLabels(markerBounds, context, null, null);
 				}
 				parts.Add(markerBounds);
 			}

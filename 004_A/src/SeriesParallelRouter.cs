@@ -151,7 +151,7 @@ internal abstract class SeriesParallelRouter : INodeLocator
     // place edge labels
     if (integratedLabeling)
     {
-      EdgeLabelPlacer2 labelPlacer = new EdgeLabelPlacer2(node1, graph, context.NodeInfoMap(), context.EdgeInfos());
+      SeriesParallelEdgeLabelPlacer labelPlacer = new SeriesParallelEdgeLabelPlacer(node1, graph, context.NodeInfoMap(), context.EdgeInfos());
       labelPlacer.ArrangeEdgeLabels(info1, context, port_constraints.SourceEndPoints(), null);
     }
     // compute desired edge length
@@ -169,7 +169,7 @@ internal abstract class SeriesParallelRouter : INodeLocator
     AssignPortsAndRestore(node2, port_constraints, null, context);
     if (integratedLabeling)
     {
-      EdgeLabelPlacer2 labelPlacer = new EdgeLabelPlacer2(node2, graph, context.NodeInfoMap(), context.EdgeInfos());
+      SeriesParallelEdgeLabelPlacer labelPlacer = new SeriesParallelEdgeLabelPlacer(node2, graph, context.NodeInfoMap(), context.EdgeInfos());
       labelPlacer.ArrangeEdgeLabels(info2, context, null, port_constraints.TargetEndPoints());
     }
     // compute desired edge length

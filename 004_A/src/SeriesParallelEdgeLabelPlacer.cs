@@ -8,7 +8,7 @@ using zaldaNia.Algorithms.Util;
 using zaldaNia.Layout;
 using zaldaNia.Layout.SeriesParallel;
 
-internal class EdgeLabelPlacer2 {
+internal class SeriesParallelEdgeLabelPlacer {
     private const int LEFT   = 0;
     private const int RIGHT  = 1;
     private const int TOP    = 2;
@@ -25,7 +25,7 @@ internal class EdgeLabelPlacer2 {
     private readonly IDataProvider nodeInfo;
     private readonly IEdgeMap edgeInfo;
 
-    internal EdgeLabelPlacer2(Node node, LayoutGraph graph, IDataProvider nodeInfo, IEdgeMap edgeInfo)
+    internal SeriesParallelEdgeLabelPlacer(Node node, LayoutGraph graph, IDataProvider nodeInfo, IEdgeMap edgeInfo)
     {
         this.node = node;
         this.graph = graph;
