@@ -88,7 +88,7 @@ namespace zaldaNia.Layout.Router.Polyline
     /// The data of the obstacle of a bundle of labels that the integrated labeling placed; the
     /// penalty factor is the largest of its labels'.
     /// </summary>
-    internal static EdgeLabelData CreateLabelData(EdgeLabelPlacer3.LabelBundle bundle, IDataProvider factors)
+    internal static EdgeLabelData CreateLabelData(PolylineEdgeLabelPlacer.LabelBundle bundle, IDataProvider factors)
     {
       IList<object> labels = bundle.Labels;
       double factor = labels.Count == 0 ? 1.0 : 0.0;

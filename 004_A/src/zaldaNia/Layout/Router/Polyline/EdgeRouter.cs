@@ -1522,7 +1522,7 @@ namespace zaldaNia.Layout.Router.Polyline
 			if (flag)
 			{
 				support = new EdgeLabelOrientationSupport();
-				EdgeLabelPlacer3.PlaceEdgeLabels(config, support);
+				PolylineEdgeLabelPlacer.PlaceEdgeLabels(config, support);
 			}
 
 			DirectContentPathSearchExtension.InsertContentEdgeObstacles(graph, grouping, this, routingContext, map);
@@ -1643,7 +1643,7 @@ namespace zaldaNia.Layout.Router.Polyline
 				}
 				if (flag && (support != null))
 				{
-					EdgeLabelPlacer3.PostProcessEdgeLabels(config, support);
+					PolylineEdgeLabelPlacer.PostProcessEdgeLabels(config, support);
 				}
 				SharedPortPathSearchExtension.RemoveBundleHubNodes(graph, routingContext);
 				RestoreOriginalPaths(graph, originalPaths);

@@ -14,7 +14,7 @@ using zaldaNia.Layout.Router.Polyline;
 /// <remarks>
 /// This class is solely used by the <see cref="T:zaldaNia.Layout.Router.Polyline.EdgeRouter" />.
 /// </remarks>
-internal class EdgeLabelPlacer3
+internal class PolylineEdgeLabelPlacer
 {
 	/// <summary>
 	/// Placement codes that Normalize maps label descriptors to; ScheduleLabels lays out one code
@@ -30,7 +30,7 @@ internal class EdgeLabelPlacer3
 	/// </summary>
 	private static readonly double PROPORTION = Math.Sqrt(2d);
 
-	private EdgeLabelPlacer3()
+	private PolylineEdgeLabelPlacer()
 	{
 	}
 
@@ -1059,7 +1059,7 @@ internal class EdgeLabelPlacer3
 	/// Generates the path segments along which labels are placed.
 	/// </summary>
 	/// <param name="path">The search <c>Path</c> that provides the cell entrances.</param>
-	/// <returns>A list of <see cref="T:EdgeLabelPlacer3.PathSegment" /> instances that represent the parts of the <c>path</c>.</returns>
+	/// <returns>A list of <see cref="T:PolylineEdgeLabelPlacer.PathSegment" /> instances that represent the parts of the <c>path</c>.</returns>
 	private static IList<object> GetPathStubs(Path path)
 	{
 		// generate path segments from path entrances
