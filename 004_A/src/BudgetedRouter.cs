@@ -9,7 +9,7 @@ using zaldaNia.Layout.Orthogonal;
 internal class BudgetedRouter
 {
   private PlanarEmbedding2 embedding;
-  private EdgeRerouter2 rerouter;
+  private EmbeddingEdgeRerouter rerouter;
   internal BudgetedRouter.HeapQueue Queue;
   internal BudgetedRouter.HeapEntry[] Entries;
   private int[] edgeCosts;
@@ -27,7 +27,7 @@ internal class BudgetedRouter
     // Sized from the primal node count. The dual graph can be larger, so FindRoute doubles the
     // arrays until they fit.
     int num = 2 * this.embedding.Graph().N;
-    this.rerouter = new EdgeRerouter2(embedding);
+    this.rerouter = new EmbeddingEdgeRerouter(embedding);
     this.edgeCosts = new int[2 * this.embedding.Graph().E];
     this.distances = new int[num];
     this.predecessors = new Edge[num];

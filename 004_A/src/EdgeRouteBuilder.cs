@@ -113,7 +113,7 @@ internal class EdgeRouteBuilder
 				route.Add(origin);
 			}
 		}
-		EdgeRerouter2 rerouter = new EdgeRerouter2(embedding);
+		EmbeddingEdgeRerouter rerouter = new EmbeddingEdgeRerouter(embedding);
 		Edge anchorEdge = (Edge)originalEdges.Get(path.FirstEdge());
 		// The face entered first is found from the out edge before the anchor in cyclic order; its
 		// linked twin borders that face.

@@ -556,7 +556,7 @@ internal class ParallelEdgeRouter2 : IEdgeRouter {
             index++;
         }
         bool reversed = false;
-        EdgeRerouter2 rerouter = new EdgeRerouter2(embedding);
+        EmbeddingEdgeRerouter rerouter = new EmbeddingEdgeRerouter(embedding);
         int position = 0;
         EdgeList bundleEdges = bundle.GetEdges();
         // The middle edge keeps the straight end shape. Example: 4 bundle edges give middle 1; 5

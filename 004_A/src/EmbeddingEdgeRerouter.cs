@@ -7,7 +7,7 @@ using zaldaNia.Algorithms;
 /// This class enables path insertion for the internal 
 /// maintained data structures (faces, embedding).
 /// </summary>
-internal class EdgeRerouter2
+internal class EmbeddingEdgeRerouter
 {
 	private PlanarEmbedding2 embedding;
 	
@@ -16,7 +16,7 @@ internal class EdgeRerouter2
 	/// <summary> Creates a new instance working on the given embedding.
 	/// </summary>
 	/// <param name="embedding">The embedding to be modified.</param>
-	public EdgeRerouter2(PlanarEmbedding2 embedding) 
+	public EmbeddingEdgeRerouter(PlanarEmbedding2 embedding) 
 	{
 		this.embedding = embedding;
 		graph = embedding.Graph();
