@@ -314,7 +314,7 @@ internal class ConstrainedLayerer : ILayerAssigner2, ILayerer
 							 INodeMap layerID,
 							 EdgeList reversedEdges)
 	{
-		reversedEdges.AddAll(EdgeReverser2.ReverseBackEdges(graph, layerID));
+		reversedEdges.AddAll(BackEdgeReverser.ReverseBackEdges(graph, layerID));
 	}
 
 	/// <summary>

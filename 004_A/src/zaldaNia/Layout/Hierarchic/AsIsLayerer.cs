@@ -108,7 +108,7 @@ namespace zaldaNia.Layout.Hierarchic
                 layerID.SetInt(node, layer);
             }
             // fix back edge direction
-            reversedEdges.Splice(EdgeReverser2.ReverseBackEdges(graph, layerID));
+            reversedEdges.Splice(BackEdgeReverser.ReverseBackEdges(graph, layerID));
             // Layers are numbered from 0, so the count is one more than the last index.
             return layer + 1;
         }

@@ -50,7 +50,7 @@ namespace zaldaNia.Layout.Hierarchic
 			}
 			int result = this.Normalize(graph, dataProvider, layerID);
 			// Edges that now point to an earlier layer are reversed and added to reversedEdges.
-			reversedEdges.Splice(EdgeReverser2.ReverseBackEdges(graph, layerID));
+			reversedEdges.Splice(BackEdgeReverser.ReverseBackEdges(graph, layerID));
 			return result;
 		}
 

@@ -129,7 +129,7 @@ namespace zaldaNia.Layout.Hierarchic
 
 		private void SplitSelfloopEdges(Graph graph, INodeMap layerIds, EdgeList reversedEdges)
 		{
-			reversedEdges.Splice(EdgeReverser2.ReverseBackEdges(graph, layerIds));
+			reversedEdges.Splice(BackEdgeReverser.ReverseBackEdges(graph, layerIds));
 		}
 
 		private void DownShift(Graph graph, INodeMap layerIds, int layerCount)

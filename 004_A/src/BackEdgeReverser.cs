@@ -1,9 +1,9 @@
 /// <summary>
 /// Static helpers that flip edges running against a node order and later flip the same edges back.
 /// </summary>
-internal class EdgeReverser2
+internal class BackEdgeReverser
 {
-    private EdgeReverser2()
+    private BackEdgeReverser()
     {
     }
 
