@@ -2,7 +2,7 @@
 /// A preprocessing step of the orthogonal layout (<see cref="OrthogonalStageLayout.Preprocessor"/>)
 /// that replaces the planar embedding by one the later steps can handle better, and afterwards
 /// carries the layout found for it back to the original graph: <see cref="DegreeReducer"/>,
-/// <see cref="EdgeRouter2"/> and <see cref="GroupFlattener"/>.
+/// <see cref="FixedSizeDegreeReducer"/> and <see cref="GroupFlattener"/>.
 /// </summary>
 /// <remarks>
 /// The steps are called in this order: <see cref="SetCapacity"/>, <see cref="AddItem"/>,

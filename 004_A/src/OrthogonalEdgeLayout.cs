@@ -114,7 +114,7 @@ internal class OrthogonalEdgeLayout : IPropertyHolder
             }
 
             // Without node sizes the whole reshaping step is skipped and only compaction runs.
-            iDataProvider2 = layoutGraph.GetDataProvider(EdgeRouter2.NodeSizeDpKey);
+            iDataProvider2 = layoutGraph.GetDataProvider(FixedSizeDegreeReducer.NodeSizeDpKey);
 
             if (iDataProvider2 != null)
             {
@@ -336,7 +336,7 @@ internal class OrthogonalEdgeLayout : IPropertyHolder
                     zaldaNia.Algorithms.Node node = nc.Node;
                     // This reuses the face-provider variable for node sizes. It happens only after
                     // both face passes, so they are not affected.
-                    iDataProvider = layoutGraph.GetDataProvider(EdgeRouter2.NodeSizeDpKey);
+                    iDataProvider = layoutGraph.GetDataProvider(FixedSizeDegreeReducer.NodeSizeDpKey);
                     zaldaNia.Algorithms.Geometry.YDimension nodeDimension = (zaldaNia.Algorithms.Geometry.YDimension) iDataProvider.Get(node);
                     if (nodeDimension != null)
                     {

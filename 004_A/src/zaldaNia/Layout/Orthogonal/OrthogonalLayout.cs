@@ -912,7 +912,7 @@ namespace zaldaNia.Layout.Orthogonal
                 }
                 else if (LayoutStyle == LayoutStyle.FixedBox || LayoutStyle == LayoutStyle.FixedMixed)
                 {
-                    EdgeRouter2 router = new EdgeRouter2();
+                    FixedSizeDegreeReducer router = new FixedSizeDegreeReducer();
                     if (LayoutStyle == LayoutStyle.FixedMixed)
                     {
                         router.SetMode(2);

@@ -5,7 +5,7 @@ using zaldaNia.Algorithms.Geometry;
 using zaldaNia.Algorithms.Util;
 using zaldaNia.Layout;
 
-internal class EdgeRouter2
+internal class FixedSizeDegreeReducer
 	: IItemCollection
 {
 	public virtual void AddItem(PlanarEmbedding2 source)
@@ -124,9 +124,9 @@ internal class EdgeRouter2
 		IBendDataProvider faceFlags = this.auxEmbedding.CreateTraversalState();
 		this.auxGraph.AddDataProvider(NodeFaceKeys.NodeFacesDpKey, faceFlags);
 		IBendDataProvider faceSizes = this.auxEmbedding.CreateTraversalState();
-		this.auxGraph.AddDataProvider(EdgeRouter2.NodeSizeDpKey, faceSizes);
+		this.auxGraph.AddDataProvider(FixedSizeDegreeReducer.NodeSizeDpKey, faceSizes);
 		this.nodeSizes = this.auxEmbedding.Graph().CreateNodeMap();
-		this.auxGraph.AddDataProvider(EdgeRouter2.NodeSizeDpKey, new EdgeRouter2.NodeDataProvider(faceSizes, this.nodeSizes));
+		this.auxGraph.AddDataProvider(FixedSizeDegreeReducer.NodeSizeDpKey, new FixedSizeDegreeReducer.NodeDataProvider(faceSizes, this.nodeSizes));
 		// Faces exist only after tracing. All face lookups below depend on this call.
 		this.auxEmbedding.TraceFaces();
 		Edge item3 = (Edge)this.edgeMapping.Get(item);
@@ -471,7 +471,7 @@ internal class EdgeRouter2
 				}
 				edgeCursor4.Next();
 			}
-			EdgeRouter2.EdgeSourceComparer comparer = new EdgeRouter2.EdgeSourceComparer(this);
+			FixedSizeDegreeReducer.EdgeSourceComparer comparer = new FixedSizeDegreeReducer.EdgeSourceComparer(this);
 			comparer.graph = this.graph;
 			INodeCursor nodeCursor4 = this.graph.GetNodeCursor();
 			while (nodeCursor4.Ok)
@@ -831,7 +831,7 @@ internal class EdgeRouter2
 
 	private int GetMedian(YList values)
 	{
-		values.Sort(new EdgeRouter2.NullableIntComparer(this));
+		values.Sort(new FixedSizeDegreeReducer.NullableIntComparer(this));
 		ICursor cursor = values.Cursor();
 		// Takes element Count/2 after sorting, which is the upper middle for an even count. For
 		// example, [3, 5, 8, 9] gives 8.
@@ -842,7 +842,7 @@ internal class EdgeRouter2
 		return LangSupport.ConvertToInt32((IConvertible)(int?)cursor.Current);
 	}
 
-	public EdgeRouter2()
+	public FixedSizeDegreeReducer()
 	{
 	}
 
@@ -854,7 +854,7 @@ internal class EdgeRouter2
 
 	public const short ModeEdgePaths = 3;
 
-	public static readonly NodeDpKey<object> NodeSizeDpKey = new NodeDpKey<object>(typeof(EdgeRouter2), "NodeSizeDpKey");
+	public static readonly NodeDpKey<object> NodeSizeDpKey = new NodeDpKey<object>(typeof(FixedSizeDegreeReducer), "NodeSizeDpKey");
 
 	private LayoutGraph graph;
 
@@ -949,7 +949,7 @@ internal class EdgeRouter2
 			return result;
 		}
 
-		internal EdgeSourceComparer(EdgeRouter2 owner)
+		internal EdgeSourceComparer(FixedSizeDegreeReducer owner)
 		{
 			this.owner = owner;
 		}
@@ -958,7 +958,7 @@ internal class EdgeRouter2
 
 		internal int sortMode;
 
-		private readonly EdgeRouter2 owner;
+		private readonly FixedSizeDegreeReducer owner;
 	}
 
 	internal class NullableIntComparer : IComparer<object>
@@ -970,11 +970,11 @@ internal class EdgeRouter2
 			return Comparers.CompareInts(LangSupport.ConvertToInt32((IConvertible)num), LangSupport.ConvertToInt32((IConvertible)num2));
 		}
 
-		internal NullableIntComparer(EdgeRouter2 owner)
+		internal NullableIntComparer(FixedSizeDegreeReducer owner)
 		{
 			this.owner = owner;
 		}
 
-		private readonly EdgeRouter2 owner;
+		private readonly FixedSizeDegreeReducer owner;
 	}
 }
