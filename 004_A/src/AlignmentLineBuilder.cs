@@ -16,7 +16,7 @@ class AlignmentLineBuilder
     {
         Rectangle2D rootary = LayoutGraphUtilities.GetBoundingBox(graph, main.GetNodes().Nodes());
         Rectangle2D helpersary = LayoutGraphUtilities.GetBoundingBox(graph, helpers.Nodes());
-        IOrderedObjectSet locations = new SortedObjectSet(GridNodePlacer2.PrioritizedSegment.OrderComparer);
+        IOrderedObjectSet locations = new SortedObjectSet(PartialGridNodePlacer.PrioritizedSegment.OrderComparer);
         // then "locate" Node by computing a Node (Position, Distance)-Tupel
         // for each Position on one of the side lines
         // This position is a possible Position of our main node
@@ -65,7 +65,7 @@ class AlignmentLineBuilder
                         // compute posible candidate locations of the mainnode on the
                         // left ...
                         isPossibleLocation = true;
-                        locations.TryAdd(new GridNodePlacer2.PrioritizedSegment(new YPoint(leftXBorder, yValue), new YPoint(rightXBorder, yValue), distancesquare));
+                        locations.TryAdd(new PartialGridNodePlacer.PrioritizedSegment(new YPoint(leftXBorder, yValue), new YPoint(rightXBorder, yValue), distancesquare));
                     }
                 }
                 double xdiff = (double)(graph.GetCenterX(helperNode) - graph.GetCenterX(mainNode));
@@ -80,7 +80,7 @@ class AlignmentLineBuilder
 
                         // compute posible candidate locations of the mainnode on the
                         // top and bottom of the foeignnode
-                        locations.TryAdd(new GridNodePlacer2.PrioritizedSegment(new YPoint(yValue, upYBorder), new YPoint(yValue, downYBorder), distance));
+                        locations.TryAdd(new PartialGridNodePlacer.PrioritizedSegment(new YPoint(yValue, upYBorder), new YPoint(yValue, downYBorder), distance));
                     }
                 }
                 helperNodes.Next();
@@ -93,7 +93,7 @@ class AlignmentLineBuilder
         {
             double yvalue = box.Anchor().Y;
             int distancesquare = LangSupport.TruncateToInt(System.Math.Abs(yvalue - spot.Y));
-            locations.TryAdd(new GridNodePlacer2.PrioritizedSegment(new YPoint(leftXBorder, yvalue), new YPoint(rightXBorder, yvalue), distancesquare));
+            locations.TryAdd(new PartialGridNodePlacer.PrioritizedSegment(new YPoint(leftXBorder, yvalue), new YPoint(rightXBorder, yvalue), distancesquare));
         }
         return locations;
     }

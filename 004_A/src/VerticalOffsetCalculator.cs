@@ -41,13 +41,13 @@ internal class VerticalOffsetCalculator {
     if (useAlignmentLines) {
       segments = AlignmentLineBuilder.BuildAlignmentLines(graph, nodes, groupInfo, rectangle, origin, true, this.nodeSpacing);
     } else {
-      System.Collections.Generic.IComparer<object> comparer = GridNodePlacer2.PrioritizedSegment.OrderComparer;
+      System.Collections.Generic.IComparer<object> comparer = PartialGridNodePlacer.PrioritizedSegment.OrderComparer;
       segments = new SortedObjectSet(comparer);
       IntRectangle boundingBoxInternal = graph.GetBoundingBoxInternal();
       double minX = boundingBoxInternal.MinX;
       double maxX = boundingBoxInternal.MaxX;
       // The segment spans three graph widths, e.g. X from 0 to 100 gives -100 to 200.
-      GridNodePlacer2.PrioritizedSegment segment = new GridNodePlacer2.PrioritizedSegment(new YPoint(minX - (maxX - minX), rectangle.Anchor().Y), new YPoint(maxX + (maxX - minX), rectangle.Anchor().Y), 0);
+      PartialGridNodePlacer.PrioritizedSegment segment = new PartialGridNodePlacer.PrioritizedSegment(new YPoint(minX - (maxX - minX), rectangle.Anchor().Y), new YPoint(maxX + (maxX - minX), rectangle.Anchor().Y), 0);
       segments.TryAdd(segment);
     }
     return segments;

@@ -549,8 +549,8 @@ namespace Algorithms.Tests
 		[Fact]
 		public void PartialLayoutNodePlacerMarksEveryCellASlopedSegmentCrosses()
 		{
-			var grid = new GridNodePlacer2.OccupancyGrid(null, 0, 0, 4, 2);
-			GridNodePlacer2.MarkSegmentCells(grid, 1, 0, 31, 19.5, 10);
+			var grid = new PartialGridNodePlacer.OccupancyGrid(null, 0, 0, 4, 2);
+			PartialGridNodePlacer.MarkSegmentCells(grid, 1, 0, 31, 19.5, 10);
 			Assert.True(grid.IsCellSet(1, 1));
 		}
 

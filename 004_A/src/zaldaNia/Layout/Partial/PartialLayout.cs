@@ -49,7 +49,7 @@ namespace zaldaNia.Layout.Partial {
         private bool componentCompaction = true;
         private GroupingSupport grouping;
         private Node anchorNode;
-        private GridNodePlacer2 nodePlacer;
+        private PartialGridNodePlacer nodePlacer;
         private bool considerNodeAlignment;
         private double preferredDistance;
         private ILayoutRunner edgeRouterStep;
@@ -69,7 +69,7 @@ namespace zaldaNia.Layout.Partial {
             this.componentAssignmentStrategy = 0;
             this.layoutOrientation = -1;
             this.MinimumNodeDistance = 15;
-            this.nodePlacer = new GridNodePlacer2();
+            this.nodePlacer = new PartialGridNodePlacer();
             this.orientationKnown = false;
             this.allowMirroring = false;
             this.optimizeOrientation = false;
@@ -3018,7 +3018,7 @@ namespace zaldaNia.Layout.Partial {
 
                     int maxLines = 100;
 
-                    IOrderedObjectSet segments = new SortedObjectSet(GridNodePlacer2.PrioritizedSegment.OrderComparer);
+                    IOrderedObjectSet segments = new SortedObjectSet(PartialGridNodePlacer.PrioritizedSegment.OrderComparer);
 
                     double minX = cage.X;
                     double maxX = cage.X + cage.Width;
@@ -3037,7 +3037,7 @@ namespace zaldaNia.Layout.Partial {
 
                             int priority = LangSupport.TruncateToInt(Math.Abs(y - lineY));
 
-                            segments.TryAdd(new GridNodePlacer2.PrioritizedSegment (new YPoint(minX, lineY), new YPoint(maxX, lineY), priority));
+                            segments.TryAdd(new PartialGridNodePlacer.PrioritizedSegment (new YPoint(minX, lineY), new YPoint(maxX, lineY), priority));
                             lineY -= step;
 
                         }
@@ -3048,7 +3048,7 @@ namespace zaldaNia.Layout.Partial {
                         {
 
                             int priority = LangSupport.TruncateToInt(Math.Abs(y - lineY));
-                            segments.TryAdd(new GridNodePlacer2.PrioritizedSegment (new YPoint(minX, lineY), new YPoint(maxX, lineY), priority));
+                            segments.TryAdd(new PartialGridNodePlacer.PrioritizedSegment (new YPoint(minX, lineY), new YPoint(maxX, lineY), priority));
                             lineY += step;
 
                         }
@@ -3067,7 +3067,7 @@ namespace zaldaNia.Layout.Partial {
 
                             int priority = LangSupport.TruncateToInt(Math.Abs(x - lineX));
 
-                            segments.TryAdd(new GridNodePlacer2.PrioritizedSegment (new YPoint(lineX, minY), new YPoint(lineX, maxY), priority));
+                            segments.TryAdd(new PartialGridNodePlacer.PrioritizedSegment (new YPoint(lineX, minY), new YPoint(lineX, maxY), priority));
                             lineX -= step;
 
                         }
@@ -3078,7 +3078,7 @@ namespace zaldaNia.Layout.Partial {
                         {
 
                             int priority = LangSupport.TruncateToInt(Math.Abs(x - lineX));
-                            segments.TryAdd(new GridNodePlacer2.PrioritizedSegment (new YPoint(lineX, minY), new YPoint(lineX, maxY), priority));
+                            segments.TryAdd(new PartialGridNodePlacer.PrioritizedSegment (new YPoint(lineX, minY), new YPoint(lineX, maxY), priority));
                             lineX += step;
 
                         }

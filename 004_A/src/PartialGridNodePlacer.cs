@@ -8,7 +8,7 @@ using zaldaNia.Algorithms.Util;
 using zaldaNia.Layout;
 using zaldaNia.Layout.Grouping;
 
-internal class GridNodePlacer2
+internal class PartialGridNodePlacer
 {
 	private const int MinCellCount = 150;
 
@@ -270,15 +270,15 @@ internal class GridNodePlacer2
 	{
 		private YPoint reference;
 
-		private readonly GridNodePlacer2 placer;
+		private readonly PartialGridNodePlacer placer;
 
-		internal CandidateComparer(GridNodePlacer2 owner)
+		internal CandidateComparer(PartialGridNodePlacer owner)
 		{
 			placer = owner;
 			reference = null;
 		}
 
-		internal CandidateComparer(GridNodePlacer2 owner, double x, double y)
+		internal CandidateComparer(PartialGridNodePlacer owner, double x, double y)
 		{
 			placer = owner;
 			reference = new YPoint(x, y);
@@ -461,9 +461,9 @@ internal class GridNodePlacer2
 
 		private object key;
 
-		private readonly GridNodePlacer2 placer;
+		private readonly PartialGridNodePlacer placer;
 
-		internal NodeGroup(GridNodePlacer2 owner, object groupKey, NodeList nodeList, bool nodeGroup, IDataProvider edgeFilter)
+		internal NodeGroup(PartialGridNodePlacer owner, object groupKey, NodeList nodeList, bool nodeGroup, IDataProvider edgeFilter)
 		{
 			placer = owner;
 			key = groupKey;
@@ -606,7 +606,7 @@ internal class GridNodePlacer2
 
 		internal sbyte kind;
 
-		private readonly GridNodePlacer2 placer;
+		private readonly PartialGridNodePlacer placer;
 
 		public virtual YRectangle BoundingBox
 		{
@@ -649,7 +649,7 @@ internal class GridNodePlacer2
 			}
 		}
 
-		internal LayoutItem(GridNodePlacer2 owner, object element, object context, sbyte kind)
+		internal LayoutItem(PartialGridNodePlacer owner, object element, object context, sbyte kind)
 		{
 			placer = owner;
 			this.element = element;
@@ -735,9 +735,9 @@ internal class GridNodePlacer2
 
 		private int bestDy;
 
-		private readonly GridNodePlacer2 placer;
+		private readonly PartialGridNodePlacer placer;
 
-		internal OccupancyGrid(GridNodePlacer2 owner, int x, int y, int width, int height)
+		internal OccupancyGrid(PartialGridNodePlacer owner, int x, int y, int width, int height)
 		{
 			placer = owner;
 			Width = width;
