@@ -310,7 +310,7 @@ internal class OrganicLayouter : MultiStageLayout
 	{
 		for (int i = 0; i < layoutHooks.Count; i++)
 		{
-			((ILayoutStage2)layoutHooks[i]).Prepare(graph);
+			((ILayoutHook)layoutHooks[i]).Prepare(graph);
 		}
 	}
 
@@ -318,7 +318,7 @@ internal class OrganicLayouter : MultiStageLayout
 	{
 		for (int i = 0; i < layoutHooks.Count; i++)
 		{
-			((ILayoutStage2)layoutHooks[i]).Finalize(graph);
+			((ILayoutHook)layoutHooks[i]).Finalize(graph);
 		}
 	}
 
@@ -539,12 +539,12 @@ internal class OrganicLayouter : MultiStageLayout
 		global::CollectionExtensions.TakeAt(preStages, index);
 	}
 
-	public virtual void AddLayoutHook(ILayoutStage2 hook)
+	public virtual void AddLayoutHook(ILayoutHook hook)
 	{
 		layoutHooks.Add(hook);
 	}
 
-	public virtual void RemoveLayoutHook(ILayoutStage2 hook)
+	public virtual void RemoveLayoutHook(ILayoutHook hook)
 	{
 		int index = layoutHooks.IndexOf(hook);
 		if (index < 0)

@@ -161,7 +161,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 			return this.nodeInserter;
 		}
 
-		public ILayoutStage2 GetPostLayoutStage()
+		public ILayoutHook GetPostLayoutStage()
 		{
 			return this.nodeInserter;
 		}
@@ -730,7 +730,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 			}
 		}
 
-		internal sealed class GridNodeInserter : ILayerAssigner, ILayoutStage2
+		internal sealed class GridNodeInserter : ILayerAssigner, ILayoutHook
 		{
 			private Node[] rowNodes;
 

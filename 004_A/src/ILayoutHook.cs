@@ -4,7 +4,7 @@ using zaldaNia.Layout;
 /// A hook around a force-directed layout run: called on the graph before the run starts and after
 /// it has ended.
 /// </summary>
-internal interface ILayoutStage2
+internal interface ILayoutHook
 {
     /// <summary>
     /// Called before the layout run.
