@@ -5,7 +5,7 @@ using zaldaNia.Algorithms.Util;
 
 using zaldaNia.Layout;
 
-internal class CompactGridStrategy : INodeCursor2
+internal class CompactGridStrategy : IGridStrategy
 {
 	private OrthogonalShapeGraph owner;
 

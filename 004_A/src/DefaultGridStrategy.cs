@@ -6,7 +6,7 @@ using zaldaNia.Layout;
 /// Grid strategy that gives every node zero size and zero offset, uses a grid weight of 1, and
 /// treats convex nodes as both adjacent and connected.
 /// </summary>
-internal class DefaultGridStrategy : INodeCursor2
+internal class DefaultGridStrategy : IGridStrategy
 {
 	private OrthogonalShapeGraph owner;
 

@@ -5,7 +5,7 @@ using zaldaNia.Algorithms.Geometry;
 /// Fixed cursor over an OrthogonalShapeGraph; only IsAdjacent consults the owner, every other
 /// member returns a constant.
 /// </summary>
-internal class DefaultNodeProvider : INodeCursor2 
+internal class DefaultNodeProvider : IGridStrategy 
 {
     private OrthogonalShapeGraph model;
 

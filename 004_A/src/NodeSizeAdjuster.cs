@@ -2,7 +2,7 @@
 /// Per-graph sizing and side-count source: SetOwner must run before any query, since the degree,
 /// rank, depth and weight values are only set there.
 /// </summary>
-internal class NodeSizeAdjuster : INodeCursor2 {
+internal class NodeSizeAdjuster : IGridStrategy {
     private OrthogonalShapeGraph owner;
     private int degree;
     private int nodeSize;

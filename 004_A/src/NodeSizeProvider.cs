@@ -2,7 +2,7 @@
 /// Sizes convex corner nodes on the grid from how many edges leave them in each of the four
 /// directions.
 /// </summary>
-internal class NodeSizeProvider : INodeCursor2 {
+internal class NodeSizeProvider : IGridStrategy {
     private OrthogonalShapeGraph owner;
     private zaldaNia.Algorithms.INodeMap nodeSizes;
     private int gridSpacing;

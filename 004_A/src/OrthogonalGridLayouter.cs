@@ -406,7 +406,7 @@ internal class OrthogonalGridLayouter
 
     protected OrthogonalShapeGraph WrappedGraph;
 
-    protected INodeCursor2 nodeModel;
+    protected IGridStrategy nodeModel;
 
     protected Graph RoutedGraph;
 
@@ -464,7 +464,7 @@ internal class OrthogonalGridLayouter
         preferMidpoints = value;
     }
 
-    protected virtual INodeCursor2 CreateNodeModel(short modelKey)
+    protected virtual IGridStrategy CreateNodeModel(short modelKey)
     {
         switch (modelKey)
         {

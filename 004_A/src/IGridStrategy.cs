@@ -8,7 +8,7 @@ using zaldaNia.Algorithms;
 /// <see cref="DefaultGridStrategy"/>, <see cref="CompactGridStrategy"/>,
 /// <see cref="DefaultNodeProvider"/> and <see cref="NodeSizeAdjuster"/> implement it.
 /// </remarks>
-internal interface INodeCursor2
+internal interface IGridStrategy
 {
     /// <summary>Attaches the strategy to the shape graph it serves.</summary>
     void SetOwner(OrthogonalShapeGraph owner);
