@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// An abstract base implementation of a set whose equality and hash code
 /// are defined by its elements.
 /// </summary>
-internal abstract class AbstractSet : AbstractCollection, IEnumerable, ICollection<object>, IEnumerable<object>, IObjectSet, IObjectSet2
+internal abstract class AbstractSet : AbstractCollection, IEnumerable, ICollection<object>, IEnumerable<object>, IObjectSet, IBulkRemovableSet
 {
     public override bool Equals(object other)
     {

@@ -1120,7 +1120,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 /// <summary>
 /// A set whose elements are kept sorted in a red-black tree.
 /// </summary>
-internal class SortedObjectSet : AbstractSet, System.Collections.IEnumerable, ICollection<object>, IEnumerable<object>, ICloneable, IObjectSet, IObjectSet2, IOrderedObjectSet
+internal class SortedObjectSet : AbstractSet, System.Collections.IEnumerable, ICollection<object>, IEnumerable<object>, ICloneable, IObjectSet, IBulkRemovableSet, IOrderedObjectSet
 {
 	private RedBlackTreeMap map;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// A set that can remove a whole collection of elements at once.
 /// </summary>
-internal interface IObjectSet2 : IObjectSet
+internal interface IBulkRemovableSet : IObjectSet
 {
     /// <summary>
     /// Removes every element of the given collection from this set.
