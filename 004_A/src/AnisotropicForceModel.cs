@@ -33,7 +33,7 @@ internal class AnisotropicForceModel : IMetric
         ReversePositiveWeight = reversePositive;
     }
 
-    public virtual double Evaluate(INodeView nodeView, LayoutContext2 context)
+    public virtual double Evaluate(INodeView nodeView, OrganicLayoutContext context)
     {
         if (nodeView.GetMinX() == 1d)
         {

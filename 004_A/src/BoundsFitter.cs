@@ -16,7 +16,7 @@ internal class BoundsFitter : ILayerAssigner
         this.bounds = bounds;
     }
 
-    public virtual void AssignLayer(LayoutContext2 context, OrganicLayoutState state)
+    public virtual void AssignLayer(OrganicLayoutContext context, OrganicLayoutState state)
     {
         LayoutGraph layoutGraph = state.GetLayoutGraph();
         LayoutGraphHider layoutGraphHider = new LayoutGraphHider(layoutGraph);
@@ -36,7 +36,7 @@ internal class BoundsFitter : ILayerAssigner
         layoutGraphHider.UnhideAll();
     }
 
-    internal virtual void FitNodes(LayoutContext2 context, OrganicLayoutState state)
+    internal virtual void FitNodes(OrganicLayoutContext context, OrganicLayoutState state)
     {
         LayoutGraph layoutGraph = state.GetLayoutGraph();
         if (layoutGraph.N != 0)
@@ -116,7 +116,7 @@ internal class BoundsFitter : ILayerAssigner
     /// These are bounds of node centres, not node extents. For an empty graph the result would be
     /// inverted, but FitNodes only calls this when N != 0.
     /// </summary>
-    internal virtual Rectangle2D ComputeBounds(LayoutContext2 context, OrganicLayoutState state)
+    internal virtual Rectangle2D ComputeBounds(OrganicLayoutContext context, OrganicLayoutState state)
     {
         double num = double.MaxValue;
         double num2 = double.MaxValue;
@@ -133,7 +133,7 @@ internal class BoundsFitter : ILayerAssigner
         return new Rectangle2D(num, num2, num3 - num, num4 - num2);
     }
 
-    internal virtual void ScaleNodes(LayoutContext2 context, OrganicLayoutState state, double centerX, double centerY, double scaleX, double scaleY)
+    internal virtual void ScaleNodes(OrganicLayoutContext context, OrganicLayoutState state, double centerX, double centerY, double scaleX, double scaleY)
     {
         AffineTransform transform = new AffineTransform();
         Point2D point2D = new Point2D();

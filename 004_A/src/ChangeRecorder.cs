@@ -50,7 +50,7 @@ internal abstract class ChangeRecorder : object, IGraphBuilder
 	/// Runs the queued commands while holding the lock. The rebuild happens after the lock is
 	/// released.
 	/// </summary>
-	public virtual void SetLayer(LayoutContext2 layoutContext)
+	public virtual void SetLayer(OrganicLayoutContext layoutContext)
 	{
 		lock (commands)
 		{
@@ -227,7 +227,7 @@ internal abstract class ChangeRecorder : object, IGraphBuilder
 		}
 	}
 
-	public virtual void RemoveLayer(LayoutContext2 layoutContext)
+	public virtual void RemoveLayer(OrganicLayoutContext layoutContext)
 	{
 		lock (commands)
 		{

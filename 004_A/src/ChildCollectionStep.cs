@@ -4,7 +4,7 @@
 /// </summary>
 internal abstract class ChildCollectionStep : IPathCalculator
 {
-    public virtual ISegmentMetrics CalculatePath(INodeView nodeView, LayoutContext2 context, ILayoutTarget target)
+    public virtual ISegmentMetrics CalculatePath(INodeView nodeView, OrganicLayoutContext context, ILayoutTarget target)
     {
         System.Collections.Generic.IList<object> list = GetItems(nodeView, context);
         if (list != null && !CollectionExtensions.IsEmptyCollection<object>(list))
@@ -25,5 +25,5 @@ internal abstract class ChildCollectionStep : IPathCalculator
         return target;
     }
 
-    protected abstract System.Collections.Generic.IList<object> GetItems(INodeView nodeView, LayoutContext2 context);
+    protected abstract System.Collections.Generic.IList<object> GetItems(INodeView nodeView, OrganicLayoutContext context);
 }

@@ -53,7 +53,7 @@ internal class CircleRegion : IPathCalculator
     this.centerPoint = value;
   }
 
-  public virtual ISegmentMetrics CalculatePath(INodeView nodeView, LayoutContext2 context, ILayoutTarget target)
+  public virtual ISegmentMetrics CalculatePath(INodeView nodeView, OrganicLayoutContext context, ILayoutTarget target)
   {
     ISegmentMetrics position = nodeView.GetTarget();
     double num1 = this.centerPoint.Minimum() - position.Minimum();

@@ -72,7 +72,7 @@ internal class ConvergenceCriteria : ILayerTester
   /// Returns 1 only when the run is done. Otherwise it returns the largest of padding progress,
   /// iteration fraction and time fraction, clamped below 1.
   /// </summary>
-  public virtual double GetLayerWeight(LayoutContext2 context)
+  public virtual double GetLayerWeight(OrganicLayoutContext context)
   {
     if (this.IsLayerValid(context))
       return 1.0;
@@ -97,7 +97,7 @@ internal class ConvergenceCriteria : ILayerTester
     return num7;
   }
 
-  public virtual bool IsLayerValid(LayoutContext2 context)
+  public virtual bool IsLayerValid(OrganicLayoutContext context)
   {
     // The run is done with fewer than 2 nodes, when time or iterations run out, or when both
     // measures fall below their thresholds.

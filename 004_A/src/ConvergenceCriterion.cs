@@ -87,7 +87,7 @@ internal class ConvergenceCriterion : ILayerTester
         }
     }
 
-    public virtual double GetLayerWeight(LayoutContext2 context)
+    public virtual double GetLayerWeight(OrganicLayoutContext context)
     {
         if (IsLayerValid(context))
         {
@@ -138,7 +138,7 @@ internal class ConvergenceCriterion : ILayerTester
         return progress;
     }
 
-    public virtual bool IsLayerValid(LayoutContext2 context)
+    public virtual bool IsLayerValid(OrganicLayoutContext context)
     {
         // Graphs with fewer than two nodes are done at once; otherwise the limits or both
         // tolerances end the run.

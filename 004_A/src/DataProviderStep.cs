@@ -1,6 +1,6 @@
 internal abstract class DataProviderStep : ChildCollectionStep
 {
-    protected override System.Collections.Generic.IList<object> GetItems(INodeView nodeView, LayoutContext2 context)
+    protected override System.Collections.Generic.IList<object> GetItems(INodeView nodeView, OrganicLayoutContext context)
     {
         // Resolves the data provider against the current layout graph, so each call sees the
         // provider the subclass builds for that graph.

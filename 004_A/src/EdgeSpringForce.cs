@@ -11,7 +11,7 @@ internal class EdgeSpringForce : IPathCalculator {
     exponent = value;
   }
 
-  public virtual ISegmentMetrics CalculatePath(INodeView nodeView, LayoutContext2 context, ILayoutTarget target) {
+  public virtual ISegmentMetrics CalculatePath(INodeView nodeView, OrganicLayoutContext context, ILayoutTarget target) {
     Node node = nodeView.GetNode();
     ISegmentMetrics position = nodeView.GetTarget();
     // The target is reset before the spring contributions of the node's edges are added.

@@ -11,7 +11,7 @@ internal class EdgeWeightAssigner : ILayerAssigner
         layouter = organicLayouter;
     }
 
-    public virtual void AssignLayer(LayoutContext2 context, OrganicLayoutState state)
+    public virtual void AssignLayer(OrganicLayoutContext context, OrganicLayoutState state)
     {
         var lengthProvider = state.GetLayoutGraph().GetDataProvider(OrganicLayouter.PreferredEdgeLengthKey);
         var edgeCursor = state.GetLayoutGraph().GetEdgeCursor();

@@ -75,7 +75,7 @@ internal class ElasticEdgeForce : IPathCalculator
         }
     }
 
-    public virtual ISegmentMetrics CalculatePath(INodeView nodeView, LayoutContext2 context, ILayoutTarget target)
+    public virtual ISegmentMetrics CalculatePath(INodeView nodeView, OrganicLayoutContext context, ILayoutTarget target)
     {
         var position = nodeView.GetTarget();
         // A zero ideal length or aspect value makes this division produce infinity, zero or NaN.

@@ -1164,7 +1164,7 @@ internal class ExtentAwareCircularLayout : SingleCycleLayout
 	/// </summary>
 	internal class NodeSizeSetter : ILayerAssigner
 	{
-		public virtual void AssignLayer(LayoutContext2 context, OrganicLayoutState state)
+		public virtual void AssignLayer(OrganicLayoutContext context, OrganicLayoutState state)
 		{
 			LayoutGraph graph = state.GetLayoutGraph();
 			INodeCursor ic = graph.GetNodeCursor();
@@ -1184,7 +1184,7 @@ internal class ExtentAwareCircularLayout : SingleCycleLayout
 	internal class PeripheralNodeSizer : ILayerAssigner
 	{
 		private readonly ExtentAwareCircularLayout layout;
-		public virtual void AssignLayer(LayoutContext2 context, OrganicLayoutState state)
+		public virtual void AssignLayer(OrganicLayoutContext context, OrganicLayoutState state)
 		{
 			INodeCursor nc = layout.coreNodes.Nodes();
 			while (nc.Ok)
@@ -1205,7 +1205,7 @@ internal class ExtentAwareCircularLayout : SingleCycleLayout
 	internal class DistanceTrackingStrategy : CircleRegion
 	{
 		private readonly ExtentAwareCircularLayout layout;
-		public override ISegmentMetrics CalculatePath(INodeView view, LayoutContext2 context, ILayoutTarget target)
+		public override ISegmentMetrics CalculatePath(INodeView view, OrganicLayoutContext context, ILayoutTarget target)
 		{
 			base.CalculatePath(view, context, target);
 
@@ -1243,7 +1243,7 @@ internal class ExtentAwareCircularLayout : SingleCycleLayout
 			}
 		}
 		private readonly ExtentAwareCircularLayout layout;
-		public virtual void AssignLayer(LayoutContext2 context, OrganicLayoutState state)
+		public virtual void AssignLayer(OrganicLayoutContext context, OrganicLayoutState state)
 		{
 			Graph graph = state.GetLayoutGraph();
 			// Without inner nodes there is nothing to relax, and the division below would be by

@@ -24,7 +24,7 @@ internal class FixedGroupLayout : LayoutFeature
         {
             groupStage = stage;
         }
-        public void AssignLayer(LayoutContext2 context, OrganicLayoutState state)
+        public void AssignLayer(OrganicLayoutContext context, OrganicLayoutState state)
         {
             // The same GroupLayoutStage instance that ran as the pre-stage releases its state here
             // at the end of the run.

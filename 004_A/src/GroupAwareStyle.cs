@@ -104,7 +104,7 @@ internal class GroupAwareStyle : ScaledLayoutBase {
             public GroupCleanupStage(GroupAwareStyle.GroupingContext owner) {
                 this.owner = owner;
             }
-            public void AssignLayer(LayoutContext2 context, OrganicLayoutState state) {
+            public void AssignLayer(OrganicLayoutContext context, OrganicLayoutState state) {
                 if (owner.Grouping != null) {
                     owner.Grouping.Dispose();
                     owner.Grouping = null;
@@ -118,7 +118,7 @@ internal class GroupAwareStyle : ScaledLayoutBase {
         /// the group radius.
         /// </summary>
         internal sealed class GroupRepulsionForce : IPathCalculator {
-            public ISegmentMetrics CalculatePath(INodeView view, LayoutContext2 context, ILayoutTarget target) {
+            public ISegmentMetrics CalculatePath(INodeView view, OrganicLayoutContext context, ILayoutTarget target) {
                 zaldaNia.Layout.Grouping.GroupingSupport support = owner.Grouping;
                 zaldaNia.Algorithms.Node node = view.GetNode();
                 if (support != null && support.IsGroupNode(node)) {
@@ -168,7 +168,7 @@ internal class GroupAwareStyle : ScaledLayoutBase {
         /// children: 40% old value plus 60% new value. For example, old 100 and new 200 give 160.
         /// </summary>
         internal sealed class GroupSizeStage : ILayerAssigner {
-            public void AssignLayer(LayoutContext2 context, OrganicLayoutState state) {
+            public void AssignLayer(OrganicLayoutContext context, OrganicLayoutState state) {
                 zaldaNia.Layout.Grouping.GroupingSupport support = owner.Grouping;
                 if (support != null) {
                     // Walks the descendant order backwards so that inner groups are resized before
@@ -221,7 +221,7 @@ internal class GroupAwareStyle : ScaledLayoutBase {
         /// child view to its parent's view, and gives each group a starting mass and radius.
         /// </summary>
         internal sealed class GroupSetupStage : ILayerAssigner {
-            public void AssignLayer(LayoutContext2 context, OrganicLayoutState state) {
+            public void AssignLayer(OrganicLayoutContext context, OrganicLayoutState state) {
                 // Both fields are cleared first so that an ungrouped graph leaves no grouping from
                 // an earlier run.
                 owner.Grouping = null;
@@ -309,7 +309,7 @@ internal class GroupAwareStyle : ScaledLayoutBase {
         /// value. Inside that distance no force is added.
         /// </summary>
         internal sealed class ParentSpringForce : IPathCalculator {
-            public ISegmentMetrics CalculatePath(INodeView view, LayoutContext2 context, ILayoutTarget target) {
+            public ISegmentMetrics CalculatePath(INodeView view, OrganicLayoutContext context, ILayoutTarget target) {
                 INodeView parent = view.GetNextView();
                 if (parent != null && !parent.IsSelected()) {
                     ISegmentMetrics position = view.GetTarget();
@@ -368,7 +368,7 @@ internal class GroupAwareStyle : ScaledLayoutBase {
                 exponent = value;
             }
         }
-        public ISegmentMetrics CalculatePath(INodeView view, LayoutContext2 context, ILayoutTarget target) {
+        public ISegmentMetrics CalculatePath(INodeView view, OrganicLayoutContext context, ILayoutTarget target) {
             zaldaNia.Algorithms.Node node = view.GetNode();
             ISegmentMetrics position = view.GetTarget();
             ILayoutGraphView graphView = context.GetGraphInterface();
@@ -466,7 +466,7 @@ internal class GroupAwareStyle : ScaledLayoutBase {
                 treeEdgeFactor = value;
             }
         }
-        public ISegmentMetrics CalculatePath(INodeView view, LayoutContext2 context, ILayoutTarget target) {
+        public ISegmentMetrics CalculatePath(INodeView view, OrganicLayoutContext context, ILayoutTarget target) {
             zaldaNia.Algorithms.Node node = view.GetNode();
             ISegmentMetrics position = view.GetTarget();
             INodeView parent = view.GetNextView();

@@ -6,7 +6,7 @@ internal class GroupFlagsFeature : LayoutFeature
 {
 	internal class GroupFlagsUpdater : ILayerAssigner
 	{
-		public virtual void AssignLayer(LayoutContext2 layoutContext, OrganicLayoutState state)
+		public virtual void AssignLayer(OrganicLayoutContext layoutContext, OrganicLayoutState state)
 		{
 			LayoutGraph layoutGraph = state.GetLayoutGraph();
 			// A graph without groups needs no flags.

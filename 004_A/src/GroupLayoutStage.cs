@@ -35,7 +35,7 @@ internal class GroupLayoutStage : ILayerAssigner
 		return result;
 	}
 
-	public virtual void AssignLayer(LayoutContext2 context, OrganicLayoutState state)
+	public virtual void AssignLayer(OrganicLayoutContext context, OrganicLayoutState state)
 	{
 		LayoutGraph graph = state.GetLayoutGraph();
 		if (GroupingSupport.IsFlat(graph))
@@ -354,7 +354,7 @@ internal class GroupLayoutStage : ILayerAssigner
 			this.cornerRadius = cornerRadius;
 		}
 
-		public virtual ISegmentMetrics CalculatePath(INodeView node, LayoutContext2 context, ILayoutTarget target)
+		public virtual ISegmentMetrics CalculatePath(INodeView node, OrganicLayoutContext context, ILayoutTarget target)
 		{
 			ISegmentMetrics position = node.GetTarget();
 			// A box with zero or negative width or height leaves the target unchanged.

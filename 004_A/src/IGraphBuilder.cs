@@ -20,12 +20,12 @@ internal interface IGraphBuilder
     /// <summary>
     /// Runs the queued commands on the layout state.
     /// </summary>
-    void SetLayer(LayoutContext2 layoutContext);
+    void SetLayer(OrganicLayoutContext layoutContext);
 
     /// <summary>
     /// Writes the queued values into the layout state.
     /// </summary>
-    void RemoveLayer(LayoutContext2 layoutContext);
+    void RemoveLayer(OrganicLayoutContext layoutContext);
 
     /// <summary>
     /// Returns whether commands are queued (the implementer's name says the opposite).

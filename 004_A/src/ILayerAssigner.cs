@@ -7,5 +7,5 @@ internal interface ILayerAssigner
     /// <summary>
     /// Runs this stage on the layout state.
     /// </summary>
-    void AssignLayer(LayoutContext2 context, OrganicLayoutState state);
+    void AssignLayer(OrganicLayoutContext context, OrganicLayoutState state);
 }

@@ -8,5 +8,5 @@ internal interface ILayerHandler
     /// Moves the node by the force held in its data; <paramref name="target"/> is scratch space for
     /// the displacement.
     /// </summary>
-    void Apply(OrganicLayoutState.NodeData nodeData, LayoutContext2 context, ILayoutTarget target);
+    void Apply(OrganicLayoutState.NodeData nodeData, OrganicLayoutContext context, ILayoutTarget target);
 }

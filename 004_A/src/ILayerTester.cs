@@ -6,10 +6,10 @@ internal interface ILayerTester
     /// <summary>
     /// Returns how far the run has come, from 0 (start) to 1 (done).
     /// </summary>
-    double GetLayerWeight(LayoutContext2 context);
+    double GetLayerWeight(OrganicLayoutContext context);
 
     /// <summary>
     /// Returns whether the run has converged and should stop.
     /// </summary>
-    bool IsLayerValid(LayoutContext2 context);
+    bool IsLayerValid(OrganicLayoutContext context);
 }

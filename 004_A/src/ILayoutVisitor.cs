@@ -9,7 +9,7 @@ internal interface ILayoutVisitor
     /// <summary>
     /// Performs one iteration: sums up the forces and moves the nodes.
     /// </summary>
-    void VisitLayer(LayoutContext2 layoutContext);
+    void VisitLayer(OrganicLayoutContext layoutContext);
 
     /// <summary>
     /// Sets the force models (<see cref="IPathCalculator"/>s) to sum up.

@@ -6,5 +6,5 @@ internal interface IMetric
     /// <summary>
     /// Returns the rating of the node that the view stands for.
     /// </summary>
-    double Evaluate(INodeView view, LayoutContext2 context);
+    double Evaluate(INodeView view, OrganicLayoutContext context);
 }

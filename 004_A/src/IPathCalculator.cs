@@ -15,5 +15,5 @@ internal interface IPathCalculator
     /// <param name="context">the state of the running layout</param>
     /// <param name="target">the vector to write the result into</param>
     /// <returns>the displacement, usually <paramref name="target"/> itself</returns>
-    ISegmentMetrics CalculatePath(INodeView view, LayoutContext2 context, ILayoutTarget target);
+    ISegmentMetrics CalculatePath(INodeView view, OrganicLayoutContext context, ILayoutTarget target);
 }

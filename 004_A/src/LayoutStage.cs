@@ -12,7 +12,7 @@ internal abstract class LayoutStage : object, ILayoutVisitor
 
 	protected IMetric metric;
 
-	public abstract void VisitLayer(LayoutContext2 layoutContext);
+	public abstract void VisitLayer(OrganicLayoutContext layoutContext);
 
 	/// <summary>
 	/// Read-only view; changes go through VisitList.

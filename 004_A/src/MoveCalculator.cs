@@ -3,7 +3,7 @@
 /// </summary>
 internal class MoveCalculator : IPathCalculator
 {
-	public virtual ISegmentMetrics CalculatePath(INodeView view, LayoutContext2 context, ILayoutTarget result)
+	public virtual ISegmentMetrics CalculatePath(INodeView view, OrganicLayoutContext context, ILayoutTarget result)
 	{
 		// The result holds the difference between the layout's mean position and this node's
 		// position; the passed vector is filled and returned.

@@ -14,7 +14,7 @@ internal class NodeMobilityStage : ILayerAssigner
 		this.mobilityKey = mobilityKey;
 	}
 
-	public virtual void AssignLayer(LayoutContext2 context, OrganicLayoutState state)
+	public virtual void AssignLayer(OrganicLayoutContext context, OrganicLayoutState state)
 	{
 		LayoutGraph graph = state.GetLayoutGraph();
 		IDataProvider mobility = graph.GetDataProvider(mobilityKey);

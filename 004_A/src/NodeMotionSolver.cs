@@ -65,7 +65,7 @@ internal class NodeMotionSolver : LayoutStage
         levelCount = -1;
     }
 
-    public override void VisitLayer(LayoutContext2 context)
+    public override void VisitLayer(OrganicLayoutContext context)
     {
         OrganicLayoutState state = context.GetGraphInternal();
         // The array is also rebuilt when the level count changes. This keeps batchSize in step
@@ -145,7 +145,7 @@ internal class NodeMotionSolver : LayoutStage
         }
     }
 
-    private void ReorderNodes(int start, int end, LayoutContext2 context)
+    private void ReorderNodes(int start, int end, OrganicLayoutContext context)
     {
         ILayoutGraphView view = context.GetGraphInterface();
         double padding = view.GetPadding();
@@ -186,7 +186,7 @@ internal class NodeMotionSolver : LayoutStage
         }
     }
 
-    protected internal virtual void SolveNode(OrganicLayoutState.NodeData node, LayoutContext2 context)
+    protected internal virtual void SolveNode(OrganicLayoutState.NodeData node, OrganicLayoutContext context)
     {
         node.ResetForce();
         // A single scratch vector is reused by every calculator and reset before each one. A
@@ -203,7 +203,7 @@ internal class NodeMotionSolver : LayoutStage
         }
     }
 
-    private void MoveNode(OrganicLayoutState.NodeData node, LayoutContext2 context)
+    private void MoveNode(OrganicLayoutState.NodeData node, OrganicLayoutContext context)
     {
         node.SetMetric(metric.Evaluate(node, context));
         target.Reset();
@@ -246,11 +246,11 @@ internal class NodeMotionSolver : LayoutStage
     {
         private OrganicLayoutState.NodeData node;
 
-        private LayoutContext2 context;
+        private OrganicLayoutContext context;
 
         private readonly NodeMotionSolver solver;
 
-        internal NodeMoveTask(NodeMotionSolver solver, OrganicLayoutState.NodeData node, LayoutContext2 context)
+        internal NodeMoveTask(NodeMotionSolver solver, OrganicLayoutState.NodeData node, OrganicLayoutContext context)
         {
             this.solver = solver;
             this.node = node;
@@ -275,13 +275,13 @@ internal class NodeMotionSolver : LayoutStage
     /// Forwards every call to the inner context except GetRandom, which returns a generator seeded
     /// once from the inner one.
     /// </summary>
-    internal class DelegatingLayoutContext : LayoutContext2
+    internal class DelegatingLayoutContext : OrganicLayoutContext
     {
-        private readonly LayoutContext2 inner;
+        private readonly OrganicLayoutContext inner;
 
         private RandomSampler random;
 
-        internal DelegatingLayoutContext(LayoutContext2 inner)
+        internal DelegatingLayoutContext(OrganicLayoutContext inner)
         {
             this.inner = inner;
             // Seeding draws from the inner generator at construction. The number of tasks created

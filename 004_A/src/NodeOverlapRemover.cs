@@ -17,7 +17,7 @@ internal class NodeOverlapRemover : ILayerAssigner
         radiusY = verticalRadius;
     }
 
-    public virtual void AssignLayer(LayoutContext2 context, OrganicLayoutState state)
+    public virtual void AssignLayer(OrganicLayoutContext context, OrganicLayoutState state)
     {
         var graph = state.GetLayoutGraph();
         var layoutGraphHider = new zaldaNia.Algorithms.Util.LayoutGraphHider(graph);
@@ -39,7 +39,7 @@ internal class NodeOverlapRemover : ILayerAssigner
         layoutGraphHider.UnhideAll();
     }
 
-    private void ScaleIntoBounds(LayoutContext2 context, OrganicLayoutState state)
+    private void ScaleIntoBounds(OrganicLayoutContext context, OrganicLayoutState state)
     {
         var scale = 1.0d;
         var graph = state.GetLayoutGraph();

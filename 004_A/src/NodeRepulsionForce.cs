@@ -11,7 +11,7 @@ internal class NodeRepulsionForce : IPathCalculator {
     exponent = value;
   }
 
-  public virtual ISegmentMetrics CalculatePath(INodeView nodeView, LayoutContext2 context, ILayoutTarget target) {
+  public virtual ISegmentMetrics CalculatePath(INodeView nodeView, OrganicLayoutContext context, ILayoutTarget target) {
     Node node = nodeView.GetNode();
     ISegmentMetrics position = nodeView.GetTarget();
     ILayoutGraphView graphView = context.GetGraphInterface();

@@ -38,7 +38,7 @@ internal class OrganicLayouter : MultiStageLayout
 
 	private IList<object> iterationStages;
 
-	protected LayoutContext2 layoutContext;
+	protected OrganicLayoutContext layoutContext;
 
 	private OrganicLayoutState layoutData;
 
@@ -270,7 +270,7 @@ internal class OrganicLayouter : MultiStageLayout
 		}
 	}
 
-	public virtual LayoutContext2 LayoutContext
+	public virtual OrganicLayoutContext LayoutContext
 	{
 		get
 		{
@@ -278,12 +278,12 @@ internal class OrganicLayouter : MultiStageLayout
 		}
 	}
 
-	internal virtual LayoutContext2 GetLayoutContext()
+	internal virtual OrganicLayoutContext GetLayoutContext()
 	{
 		return layoutContext;
 	}
 
-	internal virtual void SetLayoutContext(LayoutContext2 context)
+	internal virtual void SetLayoutContext(OrganicLayoutContext context)
 	{
 		layoutContext = context;
 	}
@@ -322,9 +322,9 @@ internal class OrganicLayouter : MultiStageLayout
 		}
 	}
 
-	protected virtual LayoutContext2 CreateLayoutContext()
+	protected virtual OrganicLayoutContext CreateLayoutContext()
 	{
-		return new LayoutContext2(layoutData, this, useRandomOrder, useGroupBounds);
+		return new OrganicLayoutContext(layoutData, this, useRandomOrder, useGroupBounds);
 	}
 
 	public virtual double NodeDistance

@@ -567,7 +567,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 				weightMap.SetInt(targetEdge, 1);
 			}
 
-			public void AssignLayer(LayoutContext2 context, OrganicLayoutState layoutState)
+			public void AssignLayer(OrganicLayoutContext context, OrganicLayoutState layoutState)
 			{
 				if (this.state.partitionGrid == null)
 				{
@@ -866,7 +866,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 				}
 			}
 
-			public void AssignLayer(LayoutContext2 context, OrganicLayoutState layoutState)
+			public void AssignLayer(OrganicLayoutContext context, OrganicLayoutState layoutState)
 			{
 				if (this.state.partitionGrid == null)
 				{
@@ -1007,7 +1007,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 				return force;
 			}
 
-			public ISegmentMetrics CalculatePath(INodeView view, LayoutContext2 context, ILayoutTarget target)
+			public ISegmentMetrics CalculatePath(INodeView view, OrganicLayoutContext context, ILayoutTarget target)
 			{
 				if (view.IsCollapsed())
 				{
@@ -1120,7 +1120,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 				return force;
 			}
 
-			public ISegmentMetrics CalculatePath(INodeView view, LayoutContext2 context, ILayoutTarget target)
+			public ISegmentMetrics CalculatePath(INodeView view, OrganicLayoutContext context, ILayoutTarget target)
 			{
 				if (view.IsCollapsed())
 				{
@@ -1203,7 +1203,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 				}
 			}
 
-			public ISegmentMetrics CalculatePath(INodeView view, LayoutContext2 context, ILayoutTarget target)
+			public ISegmentMetrics CalculatePath(INodeView view, OrganicLayoutContext context, ILayoutTarget target)
 			{
 				// Fixed nodes and runs without a grid get no cell force.
 				if (this.state.partitionGrid != null && !view.IsFixed())
@@ -1685,7 +1685,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 				this.model = model;
 			}
 
-			public void AssignLayer(LayoutContext2 context, OrganicLayoutState layoutState)
+			public void AssignLayer(OrganicLayoutContext context, OrganicLayoutState layoutState)
 			{
 				if (this.model.groupingSupport != null)
 				{
@@ -1713,7 +1713,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 				}
 			}
 
-			public ISegmentMetrics CalculatePath(INodeView view, LayoutContext2 context, ILayoutTarget target)
+			public ISegmentMetrics CalculatePath(INodeView view, OrganicLayoutContext context, ILayoutTarget target)
 			{
 				Node node = view.GetNode();
 				if (this.model.groupingSupport != null && this.model.groupingSupport.IsGroupNode(node))
@@ -1776,7 +1776,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 		{
 			private readonly PartitionGridStage.GroupingModel model;
 
-			public void AssignLayer(LayoutContext2 context, OrganicLayoutState layoutState)
+			public void AssignLayer(OrganicLayoutContext context, OrganicLayoutState layoutState)
 			{
 				GroupingSupport groupingSupport = this.model.groupingSupport;
 				if (groupingSupport != null)
@@ -1839,7 +1839,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 		{
 			private readonly PartitionGridStage.GroupingModel model;
 
-			public void AssignLayer(LayoutContext2 context, OrganicLayoutState layoutState)
+			public void AssignLayer(OrganicLayoutContext context, OrganicLayoutState layoutState)
 			{
 				// The state from a previous run is cleared first, so an ungrouped graph leaves
 				// grouping inactive.
@@ -1943,7 +1943,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 				}
 			}
 
-			public ISegmentMetrics CalculatePath(INodeView view, LayoutContext2 context, ILayoutTarget target)
+			public ISegmentMetrics CalculatePath(INodeView view, OrganicLayoutContext context, ILayoutTarget target)
 			{
 				INodeView parent = view.GetNextView();
 				if (parent != null && !parent.IsSelected())
@@ -2011,7 +2011,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 			}
 		}
 
-		public ISegmentMetrics CalculatePath(INodeView view, LayoutContext2 context, ILayoutTarget target)
+		public ISegmentMetrics CalculatePath(INodeView view, OrganicLayoutContext context, ILayoutTarget target)
 		{
 			// Span nodes neither feel nor cause node repulsion.
 			if (PartitionGridStage.IsSpanNode(view))
@@ -2198,7 +2198,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 			return 0.0;
 		}
 
-		public ISegmentMetrics CalculatePath(INodeView view, LayoutContext2 context, ILayoutTarget target)
+		public ISegmentMetrics CalculatePath(INodeView view, OrganicLayoutContext context, ILayoutTarget target)
 		{
 			Node node = view.GetNode();
 			ISegmentMetrics position = view.GetTarget();

@@ -3,7 +3,7 @@
 /// </summary>
 internal class RandomPerturbation : IPathCalculator
 {
-    public virtual ISegmentMetrics CalculatePath(INodeView node, LayoutContext2 context, ILayoutTarget target)
+    public virtual ISegmentMetrics CalculatePath(INodeView node, OrganicLayoutContext context, ILayoutTarget target)
     {
         target.SetPosition(context.GetRandom().NextDoubleInRange(-1.0, 1.0), context.GetRandom().NextDoubleInRange(-1.0, 1.0), context.GetRandom().NextDoubleInRange(-1.0, 1.0));
         return target;

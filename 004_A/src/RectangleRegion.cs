@@ -104,7 +104,7 @@ internal class RectangleRegion : IPathCalculator, ILayerAssigner
     this.centerY = value + this.sizeY / 2.0;
   }
 
-  public virtual ISegmentMetrics CalculatePath(INodeView nodeView, LayoutContext2 context, ILayoutTarget target)
+  public virtual ISegmentMetrics CalculatePath(INodeView nodeView, OrganicLayoutContext context, ILayoutTarget target)
   {
     // An empty or negative-sized region exerts no force.
     if (this.sizeX <= 0.0 || this.sizeY <= 0.0)
@@ -220,7 +220,7 @@ internal class RectangleRegion : IPathCalculator, ILayerAssigner
   /// Translates all nodes by the same offset, so the state's minimum corner lands on the region
   /// center.
   /// </summary>
-  public virtual void AssignLayer(LayoutContext2 context, OrganicLayoutState state)
+  public virtual void AssignLayer(OrganicLayoutContext context, OrganicLayoutState state)
   {
     double num1 = this.centerX - state.GetMinX();
     double num2 = this.centerY - state.GetMinY();

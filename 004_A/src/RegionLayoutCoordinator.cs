@@ -64,7 +64,7 @@ internal class RegionLayoutCoordinator : IPathCalculator
     this.activeCalculator = (IPathCalculator) null;
   }
 
-  public virtual ISegmentMetrics CalculatePath(INodeView nodeView, LayoutContext2 context, ILayoutTarget target)
+  public virtual ISegmentMetrics CalculatePath(INodeView nodeView, OrganicLayoutContext context, ILayoutTarget target)
   {
     if (this.activeCalculator != null)
       return this.activeCalculator.CalculatePath(nodeView, context, target);

@@ -35,7 +35,7 @@ internal class RepulsiveForceStep : IPathCalculator
     {
     }
 
-    public virtual ISegmentMetrics CalculatePath(INodeView nodeView, LayoutContext2 context, ILayoutTarget target)
+    public virtual ISegmentMetrics CalculatePath(INodeView nodeView, OrganicLayoutContext context, ILayoutTarget target)
     {
         var node = nodeView.GetNode();
         var view = context.GetGraphInterface();

@@ -20,7 +20,7 @@ internal class ScalingStrategy : object, IPathCalculator
 	{
 	}
 
-	public virtual ISegmentMetrics CalculatePath(INodeView nodeView, LayoutContext2 layoutContext, ILayoutTarget target)
+	public virtual ISegmentMetrics CalculatePath(INodeView nodeView, OrganicLayoutContext layoutContext, ILayoutTarget target)
 	{
 		ISegmentMetrics metrics = nodeView.GetTarget();
 		double scale = ComputeScale(layoutContext);
@@ -51,7 +51,7 @@ internal class ScalingStrategy : object, IPathCalculator
 	/// sqrt(factor * width / maxY). For example, a factor of 0.2 with maxY 200 and width 100 gives
 	/// a ratio of 2 and sqrt(0.1), about 0.316.
 	/// </summary>
-	internal virtual double ComputeScale(LayoutContext2 layoutContext)
+	internal virtual double ComputeScale(OrganicLayoutContext layoutContext)
 	{
 		double maxY = layoutContext.GetGraphInterface().GetMaxY();
 		double width = layoutContext.GetGraphInterface().GetWidth();

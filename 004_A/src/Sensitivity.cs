@@ -16,7 +16,7 @@ internal class Sensitivity : IPathCalculator
 
     public virtual ISegmentMetrics CalculatePath(
       INodeView nodeView,
-      LayoutContext2 context,
+      OrganicLayoutContext context,
       ILayoutTarget target)
     {
         ISegmentMetrics metrics = nodeView.GetTarget();
@@ -43,7 +43,7 @@ internal class Sensitivity : IPathCalculator
 
         public override ISegmentMetrics CalculatePath(
           INodeView nodeView,
-          LayoutContext2 context,
+          OrganicLayoutContext context,
           ILayoutTarget target)
         {
             // The height is set first, and the weight is set only for visible elements, so hidden

@@ -28,7 +28,7 @@ internal class SquareRootForceModel : ILayerHandler
         }
     }
 
-    public virtual void Apply(OrganicLayoutState.NodeData nodeData, LayoutContext2 context, ILayoutTarget target)
+    public virtual void Apply(OrganicLayoutState.NodeData nodeData, OrganicLayoutContext context, ILayoutTarget target)
     {
         // A zero top value gives no push, so the method returns early before the square root is
         // taken.

@@ -131,7 +131,7 @@ internal class WeightedCalculator : IPathCalculator
         }
     }
 
-    public virtual ISegmentMetrics CalculatePath(INodeView node, LayoutContext2 context, ILayoutTarget target)
+    public virtual ISegmentMetrics CalculatePath(INodeView node, OrganicLayoutContext context, ILayoutTarget target)
     {
         // When skipped, the target goes back as the caller passed it. The core calculator is not
         // called.
@@ -147,12 +147,12 @@ internal class WeightedCalculator : IPathCalculator
         return result;
     }
 
-    private void ApplyTimeWeight(LayoutContext2 context, ILayoutTarget target)
+    private void ApplyTimeWeight(OrganicLayoutContext context, ILayoutTarget target)
     {
         target.SetWeight(MapTime(context.GetProgress()));
     }
 
-    private bool IsSkipped(LayoutContext2 context)
+    private bool IsSkipped(OrganicLayoutContext context)
     {
         return timeModel.IsClamped(context.GetProgress()) || factor == 0.0;
     }

@@ -1,7 +1,7 @@
 /// <summary>
 /// Holds per-run state: the start time, randomness, iteration count, progress and the executors.
 /// </summary>
-internal class LayoutContext2
+internal class OrganicLayoutContext
 {
   private RandomSampler random;
   private long startTicks;
@@ -12,16 +12,16 @@ internal class LayoutContext2
   private IBatchProcessor primaryTimer;
   private IBatchProcessor secondaryTimer;
 
-  protected LayoutContext2()
+  protected OrganicLayoutContext()
   {
   }
 
-  internal LayoutContext2(OrganicLayoutState state, OrganicLayouter layouter)
+  internal OrganicLayoutContext(OrganicLayoutState state, OrganicLayouter layouter)
     : this(state, layouter, true, true)
   {
   }
 
-  internal LayoutContext2(OrganicLayoutState state, OrganicLayouter layouter, bool fixedSeed, bool useActiveStrategy)
+  internal OrganicLayoutContext(OrganicLayoutState state, OrganicLayouter layouter, bool fixedSeed, bool useActiveStrategy)
   {
     this.state = state;
     this.layouter = layouter;
