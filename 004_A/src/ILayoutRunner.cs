@@ -7,10 +7,10 @@ using zaldaNia.Layout;
 internal interface ILayoutRunner
 {
     /// <summary>Sets the step up for the given context.</summary>
-    void Configure(LayoutContext4 context);
+    void Configure(PartialRoutingContext context);
 
     /// <summary>Sets the step up for the given context and the items the provider marks.</summary>
-    void ConfigureWithData(LayoutContext4 context, IDataProvider dataProvider);
+    void ConfigureWithData(PartialRoutingContext context, IDataProvider dataProvider);
 
     /// <summary>Returns the algorithm to run, or <c>null</c> for none.</summary>
     ILayoutAlgorithm CreateAlgorithm();

@@ -22,22 +22,22 @@ class LayoutAlgorithmSelector: ILayoutRunner
 	private const double Tolerance = 0.001;
 	private ILayoutRunner selectedRunner;
 
-	public virtual void Configure(LayoutContext4 context)
+	public virtual void Configure(PartialRoutingContext context)
 	{
-		var runnerContext = new LayoutContext4(context);
+		var runnerContext = new PartialRoutingContext(context);
 		// The selected runner is configured on a copy of the context, so the mode set during
 		// selection does not touch the caller's context.
 		selectedRunner = SelectRunner(context.Graph(), runnerContext);
 		selectedRunner.Configure(runnerContext);
 	}
 
-	public virtual void ConfigureWithData(LayoutContext4 context, IDataProvider dataProvider)
+	public virtual void ConfigureWithData(PartialRoutingContext context, IDataProvider dataProvider)
 	{
 		// Configure must run first; otherwise selectedRunner is still null.
 		selectedRunner.ConfigureWithData(context, dataProvider);
 	}
 
-	private static ILayoutRunner SelectRunner(LayoutGraph graph, LayoutContext4 context)
+	private static ILayoutRunner SelectRunner(LayoutGraph graph, PartialRoutingContext context)
 	{
 		var affectedNodes = graph.GetDataProvider(PartialLayout.AffectedNodesDpKey);
 		var affectedEdges = graph.GetDataProvider(PartialLayout.AffectedEdgesDpKey);

@@ -5,10 +5,10 @@ using zaldaNia.Layout;
 /// Placeholder step that runs nothing and offers no algorithm.
 /// </summary>
 internal class NoOpAlgorithmStep : ILayoutRunner {
-  public virtual void Configure(LayoutContext4 context) {
+  public virtual void Configure(PartialRoutingContext context) {
   }
 
-  public virtual void ConfigureWithData(LayoutContext4 context, IDataProvider dataProvider) {
+  public virtual void ConfigureWithData(PartialRoutingContext context, IDataProvider dataProvider) {
   }
 
   public virtual ILayoutAlgorithm CreateAlgorithm() {

@@ -5,14 +5,14 @@ using zaldaNia.Layout.Router;
 internal class OrganicRoutingStep : ILayoutRunner {
   private readonly OrganicEdgeRouter organicEdgeRouter;
 
-  public virtual void Configure(LayoutContext4 context) {
+  public virtual void Configure(PartialRoutingContext context) {
   }
 
   /// <summary>
   /// Affected edges are installed only for this run; any provider that was registered before is put
   /// back afterwards.
   /// </summary>
-  public virtual void ConfigureWithData(LayoutContext4 context, IDataProvider affectedEdges) {
+  public virtual void ConfigureWithData(PartialRoutingContext context, IDataProvider affectedEdges) {
     LayoutGraph layoutGraph = context.Graph();
     IDataProvider dataProvider = layoutGraph.GetDataProvider(OrganicEdgeRouter.AffectedEdgesDpKey);
     layoutGraph.AddDataProvider(OrganicEdgeRouter.AffectedEdgesDpKey, affectedEdges);

@@ -19,7 +19,7 @@ internal class PolylineRouterStage : ILayoutRunner
     AffectedEdgesDpKey = zaldaNia.Layout.Partial.PartialLayout.RouteEdgeDpKey
   };
 
-  public virtual void Configure(LayoutContext4 context)
+  public virtual void Configure(PartialRoutingContext context)
   {
     this.router.MinimumNodeToEdgeDistance = 4.0;
     // Only modes 0 and 4 change polyline routing; any other mode keeps the previous setting.
@@ -34,7 +34,7 @@ internal class PolylineRouterStage : ILayoutRunner
 
   public virtual ILayoutAlgorithm CreateAlgorithm() => (ILayoutAlgorithm) this.router;
 
-  public virtual void ConfigureWithData(LayoutContext4 context, IDataProvider routedEdges)
+  public virtual void ConfigureWithData(PartialRoutingContext context, IDataProvider routedEdges)
   {
     LayoutGraph graph = context.Graph();
     IDataProvider dataProvider1 = graph.GetDataProvider(PortConstraintKeys.SourcePortConstraintDpKey);

@@ -10,14 +10,14 @@ internal class StraightLineRouterStage : ILayoutRunner
 		router.Scope = zaldaNia.Layout.Router.Scope.RouteAffectedEdges;
 	}
 
-	public virtual void Configure(LayoutContext4 context)
+	public virtual void Configure(PartialRoutingContext context)
 	{
 	}
 
 	/// <summary>
 	/// Routing runs here, on the context graph; Configure does nothing.
 	/// </summary>
-	public virtual void ConfigureWithData(LayoutContext4 context, zaldaNia.Algorithms.IDataProvider dataProvider)
+	public virtual void ConfigureWithData(PartialRoutingContext context, zaldaNia.Algorithms.IDataProvider dataProvider)
 	{
 		router.ApplyLayout(context.Graph());
 	}

@@ -53,7 +53,7 @@ namespace zaldaNia.Layout.Partial {
         private bool considerNodeAlignment;
         private double preferredDistance;
         private ILayoutRunner edgeRouterStep;
-        private LayoutContext4 routingContext;
+        private PartialRoutingContext routingContext;
         private YPoint lastPosition;
         private bool optimizeOrientation;
         private bool allowMirroring;
@@ -593,7 +593,7 @@ namespace zaldaNia.Layout.Partial {
         private void InitDataStructures(LayoutGraph graph)
         {
             this.grouping = new GroupingSupport(graph);
-            this.routingContext = new LayoutContext4(graph, edgeRoutingStrategy, orientationKnown);
+            this.routingContext = new PartialRoutingContext(graph, edgeRoutingStrategy, orientationKnown);
             this.CollectNodes(graph);
             this.InitLayerBands(graph);
             this.AssignComponents(graph);

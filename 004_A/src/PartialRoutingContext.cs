@@ -5,7 +5,7 @@ using zaldaNia.Layout;
 /// Carries the graph, a mode flag and the incremental flag for one layout run; only the mode can
 /// change after construction.
 /// </summary>
-internal class LayoutContext4 {
+internal class PartialRoutingContext {
   private sbyte mode;
 
   private readonly bool incremental;
@@ -31,7 +31,7 @@ internal class LayoutContext4 {
     return this.graph;
   }
 
-  internal LayoutContext4(LayoutGraph graph, sbyte mode, bool incremental) {
+  internal PartialRoutingContext(LayoutGraph graph, sbyte mode, bool incremental) {
     this.graph = graph;
     this.mode = mode;
     this.incremental = incremental;
@@ -41,6 +41,6 @@ internal class LayoutContext4 {
   /// Copies the graph reference, mode and incremental flag, so the copy's mode can change without
   /// touching the source.
   /// </summary>
-  internal LayoutContext4(LayoutContext4 other) : this(other.Graph(), other.Mode(), other.IsIncremental()) {
+  internal PartialRoutingContext(PartialRoutingContext other) : this(other.Graph(), other.Mode(), other.IsIncremental()) {
   }
 }
