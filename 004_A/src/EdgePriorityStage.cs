@@ -5,7 +5,7 @@ using zaldaNia.Algorithms.Util;
 /// Layout stage that gives every edge a priority before the base stage runs, and puts edges
 /// collected from groups above all others.
 /// </summary>
-internal class EdgePriorityStage: LayoutStageBase2
+internal class EdgePriorityStage: PortAwareEdgeDirector
 {
 	private EdgeContext layoutContext;
 

@@ -171,7 +171,7 @@ internal class EdgeShapeAssigner : IOwnedItem, IOffsetProvider
         groupBuilder.SetEdgeProvider(this.edgeClassifier);
         INodeMap iNodeMap = this.LayoutGraph.CreateNodeMap();
         groupBuilder.CalculateEdgeGroups(iNodeMap);
-        LayoutStageBase2 stage = new LayoutStageBase2();
+        PortAwareEdgeDirector stage = new PortAwareEdgeDirector();
         stage.set_IsCompact(this.isCompact);
         stage.SetOwner(this.Graph);
         stage.set_WeightMap(weightMap);

@@ -132,7 +132,7 @@ internal class PortAssignmentLayout : IOwnedItem, IOffsetProvider {
             iedgeMap3.SetInt(edgeCursor.Edge, num);
             edgeCursor.Next();
         }
-        LayoutStageBase2 stage = new LayoutStageBase2();
+        PortAwareEdgeDirector stage = new PortAwareEdgeDirector();
         stage.SetOwner(this.model);
         stage.vmethod_21(inodeMap);
         stage.SetOffset(this.maxLength);

@@ -20,7 +20,7 @@ using zaldaNia.Layout;
 /// from the bends of their shapes, so those angles need no bend of the flow and those edges stay
 /// held.
 /// </remarks>
-internal class LayoutStageBase2 : OrthogonalEdgeDirector
+internal class PortAwareEdgeDirector : OrthogonalEdgeDirector
 {
   private IEdgeMap resultMap;
   private IEdgeMap weightMap;
