@@ -55,7 +55,7 @@ internal class EdgeShapeAssigner : IOwnedItem, IOffsetProvider
     {
         this.orientation = OrthogonalDirection.Up;
         this.ShapeMap = null;
-        this.settings = new MinCostFlowSolver2();
+        this.settings = new ChainConflictMinCostFlowSolver();
     }
 
     [System.Runtime.CompilerServices.SpecialName]

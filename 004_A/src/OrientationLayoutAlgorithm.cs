@@ -71,7 +71,7 @@ using OrientationLayout=zaldaNia.Layout.OrientationLayout;
 
 		public OrientationLayoutAlgorithm(OrientationLayout orientationLayout)
 		{
-			costModel = new MinCostFlowSolver2();
+			costModel = new ChainConflictMinCostFlowSolver();
 			this.orientationLayout = orientationLayout;
 		}
 

@@ -141,7 +141,7 @@ internal class OrthogonalEdgeDirector : IOwnedItem, IOffsetProvider
 
     public OrthogonalEdgeDirector()
     {
-        routingStrategy = new MinCostFlowSolver2();
+        routingStrategy = new ChainConflictMinCostFlowSolver();
     }
 
     /// <summary>

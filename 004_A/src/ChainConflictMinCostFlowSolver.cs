@@ -2,7 +2,7 @@
 /// Solves min-cost flow over edge chains, then repeatedly forbids one branch of any chain whose
 /// both end edges carry flow, re-solving until no such conflict remains.
 /// </summary>
-internal class MinCostFlowSolver2 : IEdgeLayoutAlgorithm {
+internal class ChainConflictMinCostFlowSolver : IEdgeLayoutAlgorithm {
     protected FlowEdgeChain[] EdgeOwners;
     private zaldaNia.Algorithms.Graph graph;
     private int[] capacities;
@@ -32,7 +32,7 @@ internal class MinCostFlowSolver2 : IEdgeLayoutAlgorithm {
     public virtual int ComputeEdgePath(zaldaNia.Algorithms.Graph graph, zaldaNia.Algorithms.Node source, zaldaNia.Algorithms.Node target, zaldaNia.Algorithms.IEdgeMap costMap, zaldaNia.Algorithms.IEdgeMap flowMap, int requestedFlow, ObjectArrayList chains, ObjectArrayList chainGroups, zaldaNia.Algorithms.IEdgeMap nextEdgeMap, zaldaNia.Algorithms.IEdgeMap previousEdgeMap) {
         try {
             return SolveCore(graph, source, target, costMap, flowMap, requestedFlow, chains, chainGroups, nextEdgeMap, previousEdgeMap);
-        } catch (MinCostFlowSolver2.UnknownPredecessorException) {
+        } catch (ChainConflictMinCostFlowSolver.UnknownPredecessorException) {
             return new FallbackMinCostFlowSolver().ComputeEdgePath(graph, source, target, costMap, flowMap, requestedFlow, chains, chainGroups, nextEdgeMap, previousEdgeMap);
         }
     }
@@ -258,7 +258,7 @@ internal class MinCostFlowSolver2 : IEdgeLayoutAlgorithm {
             while (current != Source) {
                 predecessor = Predecessors[current.Index];
                 if (!(predecessor is zaldaNia.Algorithms.Edge)) {
-                    throw new MinCostFlowSolver2.UnknownPredecessorException();
+                    throw new ChainConflictMinCostFlowSolver.UnknownPredecessorException();
                 }
                 pathEdge = (zaldaNia.Algorithms.Edge)predecessor;
                 pathIndex = pathEdge.Index;
@@ -385,7 +385,7 @@ internal class MinCostFlowSolver2 : IEdgeLayoutAlgorithm {
             potentials[neighborIndex] += distances[neighborIndex] - endDistance;
         }
     }
-    public MinCostFlowSolver2() {
+    public ChainConflictMinCostFlowSolver() {
     }
     [System.Serializable]
     internal class UnknownPredecessorException : System.Exception {
