@@ -51,7 +51,7 @@ internal class FallbackMinCostFlowSolver : IEdgeLayoutAlgorithm
 		{
 			// Any failure, including the interval overflow in UpdateChainFlows, reruns the whole
 			// problem with the general solver.
-			return new MinCostFlowSolver3().ComputeEdgePath(graph, source, sink, costMap, flowMap, supply, chains, chainGroups, nextEdgeMap, previousEdgeMap);
+			return new ChainReducingMinCostFlowSolver().ComputeEdgePath(graph, source, sink, costMap, flowMap, supply, chains, chainGroups, nextEdgeMap, previousEdgeMap);
 		}
 	}
 

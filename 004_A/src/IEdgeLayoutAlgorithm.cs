@@ -5,7 +5,7 @@ using zaldaNia.Algorithms;
 /// carry their flow together.
 /// </summary>
 /// <remarks>
-/// <see cref="ChainConflictMinCostFlowSolver"/>, <see cref="MinCostFlowSolver3"/> and
+/// <see cref="ChainConflictMinCostFlowSolver"/>, <see cref="ChainReducingMinCostFlowSolver"/> and
 /// <see cref="FallbackMinCostFlowSolver"/> implement it.
 /// </remarks>
 internal interface IEdgeLayoutAlgorithm

@@ -1285,7 +1285,7 @@ internal class OrthogonalEdgeDirector : IOwnedItem, IOffsetProvider
 
     /// <summary>
     /// Solves the flow and turns it into per-edge shapes. The configured solver runs only while
-    /// within the time limit; otherwise a MinCostFlowSolver3 is used. Each original edge gets a
+    /// within the time limit; otherwise a ChainReducingMinCostFlowSolver is used. Each original edge gets a
     /// shape string of '&lt;' and '&gt;' bends and an angle at its source; all copy and partner
     /// maps built by BuildFlowNetwork are disposed here, so this must run once per
     /// BuildFlowNetwork.
@@ -1300,7 +1300,7 @@ internal class OrthogonalEdgeDirector : IOwnedItem, IOffsetProvider
         }
         else
         {
-            result = new MinCostFlowSolver3().ComputeEdgePath(flowGraph, terminals[0], terminals[1], costs, flow, supply, chains, nodeChains, LeftPartnerEdges, RightPartnerEdges);
+            result = new ChainReducingMinCostFlowSolver().ComputeEdgePath(flowGraph, terminals[0], terminals[1], costs, flow, supply, chains, nodeChains, LeftPartnerEdges, RightPartnerEdges);
         }
         StringBuilder shape = new StringBuilder(12);
         IEdgeCursor edgeCursor = graph.GetEdgeCursor();

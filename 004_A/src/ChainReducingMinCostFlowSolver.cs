@@ -3,7 +3,7 @@ using System;
 using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Util;
 
-internal class MinCostFlowSolver3 : IEdgeLayoutAlgorithm
+internal class ChainReducingMinCostFlowSolver : IEdgeLayoutAlgorithm
 {
 	/// <summary>
 	/// Solves the flow with the general routine. Each chain is reduced to its first edge carrying
