@@ -164,7 +164,7 @@ internal class CollapsedNodeGroup
 		// Kept so MoveContent can shift the content by however far the layout moved the group
 		// node.
 		placedLocation = new YPoint(x, y);
-		new NodeLabelPlacer2().ComputeNodeLabelLayouts(graph, groupNode, boundingBox);
+		new OccupiedRowLabelPlacer().ComputeNodeLabelLayouts(graph, groupNode, boundingBox);
 	}
 	/// <summary>
 	/// Each dummy's first edge is moved onto the group node; its old dummy end is stored by edge

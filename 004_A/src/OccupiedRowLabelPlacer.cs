@@ -3,9 +3,9 @@ using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Geometry;
 using zaldaNia.Layout;
 
-internal class NodeLabelPlacer2
+internal class OccupiedRowLabelPlacer
 {
-    public NodeLabelPlacer2() { }
+    public OccupiedRowLabelPlacer() { }
     /// <summary>
     /// Returns {minX, maxX} in layout coordinates for one grid row; occupied is indexed
     /// [column][row].
@@ -111,7 +111,7 @@ internal class NodeLabelPlacer2
         var labels = new ObjectArrayList();
         for (int row = 0; row < rowCount; row++)
         {
-            double[] range = NodeLabelPlacer2.GetOccupiedRowRange(occupied, row, origin);
+            double[] range = OccupiedRowLabelPlacer.GetOccupiedRowRange(occupied, row, origin);
             if (range[0] != double.MaxValue && range[1] != double.MinValue)
             {
                 // Each label is 30 high, runs from the first to the last occupied cell of its row,
