@@ -1482,7 +1482,7 @@ internal class OrthogonalSweepline {
         public virtual YList Items {
             get {
                 YList result = new YList();
-                NodeQueue2 stack = new NodeQueue2(count);
+                ObjectStack stack = new ObjectStack(count);
                 TreeNode current = root;
                 while (current != null || !stack.IsEmpty()) {
                     if (current != null) {

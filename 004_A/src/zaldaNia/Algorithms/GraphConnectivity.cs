@@ -56,7 +56,7 @@ namespace zaldaNia.Algorithms
             var cnt = 0;
             // A capacity of graph.N is enough because DFSRec marks a node before pushing it, so no
             // node is pushed twice.
-            var stack = new NodeQueue2(graph.N);
+            var stack = new ObjectStack(graph.N);
 
             // -1 marks a node that is not yet reached. The second loop relies on this to start a
             // new search only at such nodes, so any stale values in a reused map are cleared
@@ -171,7 +171,7 @@ namespace zaldaNia.Algorithms
         /// This method performs a depth-first-search (dfs) at the specified node and assigns each reached node
         /// the specified number. The dfs is performed along both the outEdges and inEdges for a directed graph.
         /// </remarks>
-        private static void DFSRec(Node start, NodeQueue2 stack, INodeMap compNum, int num)
+        private static void DFSRec(Node start, ObjectStack stack, INodeMap compNum, int num)
         {
             // The node is numbered when it is pushed, not when it is popped. This keeps each node
             // on the stack at most once and keeps the stack within graph.N.
@@ -695,12 +695,12 @@ namespace zaldaNia.Algorithms
             // there after a child finishes, without recursion.
             var edges = new Edge[graph.N];
 
-            var queue = new NodeQueue2(graph.N);
+            var queue = new ObjectStack(graph.N);
             // minab holds the discovered nodes that have no component yet. minbc holds the nodes
             // that may still be component roots, with ascending dfsnum from the bottom of the
             // stack.
-            var minab = new NodeQueue2(graph.N);
-            var minbc = new NodeQueue2(graph.N);
+            var minab = new ObjectStack(graph.N);
+            var minbc = new ObjectStack(graph.N);
 
             var cnt = 0;
 
@@ -803,7 +803,7 @@ namespace zaldaNia.Algorithms
         {
             internal int[] lowLinks;
             internal int[] dfsNumbers;
-            internal NodeQueue2 edgeStack;
+            internal ObjectStack edgeStack;
             internal IEdgeMap componentMap;
             internal INodeMap articulationMap;
             internal bool rootChildSeen;
@@ -837,7 +837,7 @@ namespace zaldaNia.Algorithms
                 lowLinks = new int[graph.NodeCount];
                 dfsNumbers = new int[graph.NodeCount];
                 // Each edge is pushed at most once, so a capacity of graph.E is enough.
-                edgeStack = new NodeQueue2(graph.E);
+                edgeStack = new ObjectStack(graph.E);
                 base.Start(graph);
             }
 

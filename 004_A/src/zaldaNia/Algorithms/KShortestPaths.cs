@@ -267,7 +267,7 @@ namespace zaldaNia.Algorithms
 						outer.pathTrees = new PathNode[Graph.N];
 						outer.reducedCosts = Util.Maps.CreateIndexEdgeMap(new double[Graph.E]);
 						outer.eligibleEdges = Util.Maps.CreateIndexEdgeMap(new bool[Graph.E]);
-						NodeQueue2 queue;
+						ObjectStack queue;
 						INodeCursor nodeCursor = Graph.GetNodeCursor();
 						while (nodeCursor.Ok)
 						{
@@ -290,7 +290,7 @@ namespace zaldaNia.Algorithms
 							}
 							nodeCursor.Next();
 						}
-						queue = new NodeQueue2(Graph.N);
+						queue = new ObjectStack(Graph.N);
 						// The traversal goes outward from the target along tree edges, so each
 						// node's parent tree exists before UpdateNode reads it.
 						queue.vmethod_2(TargetNode);

@@ -6,12 +6,12 @@ using System;
 /// <remarks>
 /// The capacity given to the constructor is a hint; the array grows when it is full.
 /// </remarks>
-internal class NodeQueue2
+internal class ObjectStack
 {
 	private object[] items;
 	private int size;
 
-	public NodeQueue2(int capacity)
+	public ObjectStack(int capacity)
 	{
 		this.items = new object[Math.Max(capacity, 1)];
 		this.size = 0;
