@@ -3,7 +3,7 @@
 /// orthogonal layout, and handles self-loops on group nodes itself.
 /// </summary>
 internal class OrthogonalLayoutPipeline : zaldaNia.Layout.MultiStageLayout {
-    private OrthogonalLayout2 coreLayout;
+    private GroupedOrthogonalLayout coreLayout;
     private double quality;
     private bool integratedEdgeLabeling;
     private bool considerNodeLabels;
@@ -13,7 +13,7 @@ internal class OrthogonalLayoutPipeline : zaldaNia.Layout.MultiStageLayout {
     private bool preferParallelRoutes = true;
     private long maximumDuration = long.MaxValue;
     public OrthogonalLayoutPipeline() {
-        coreLayout = new OrthogonalLayout2();
+        coreLayout = new GroupedOrthogonalLayout();
         labelLayoutTranslator = new zaldaNia.Layout.LabelLayoutTranslator();
         // Group hiding and self-loop routing are turned off here because ApplyLayout deals with
         // group-node self-loops itself.

@@ -6,7 +6,7 @@ using zaldaNia.Layout;
 using zaldaNia.Layout.Grouping;
 using zaldaNia.Layout.Orthogonal;
 
-internal class OrthogonalLayout2: MultiStageLayout
+internal class GroupedOrthogonalLayout: MultiStageLayout
 {
 	/// <summary>
 	/// Orders labels by preferred place along the edge: source first, then center, then target.
@@ -235,7 +235,7 @@ internal class OrthogonalLayout2: MultiStageLayout
 		}
 	}
 
-	public OrthogonalLayout2()
+	public GroupedOrthogonalLayout()
 	{
 		hierarchy = null;
 		HideGroupsStageEnabled = false;
