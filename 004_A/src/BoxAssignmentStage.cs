@@ -33,7 +33,7 @@ internal class BoxAssignmentStage : IPropertyHolder
   private short optimizationLevel = 3;
   private bool randomization;
   private bool uniformPorts;
-  private ParallelEdgeRouter2 parallelRouter;
+  private OrthogonalParallelEdgeRouter parallelRouter;
   private ILabelPlacer postPass;
 
   /// <summary>The distance between two grid lines.</summary>
@@ -90,7 +90,7 @@ internal class BoxAssignmentStage : IPropertyHolder
   }
 
   /// <summary>The router of parallel edges whose bundles the grid layouter keeps together.</summary>
-  public virtual void SetParallelRouter(ParallelEdgeRouter2 router)
+  public virtual void SetParallelRouter(OrthogonalParallelEdgeRouter router)
   {
     parallelRouter = router;
   }
@@ -107,7 +107,7 @@ internal class BoxAssignmentStage : IPropertyHolder
   // The layouts call these setters under the numbered names of their declaration order.
   internal void imethod_2(int gridSpacing) => SetCount(gridSpacing);
 
-  internal void vmethod_5(ParallelEdgeRouter2 router) => SetParallelRouter(router);
+  internal void vmethod_5(OrthogonalParallelEdgeRouter router) => SetParallelRouter(router);
 
   internal void vmethod_7(bool value) => SetRandomization(value);
 

@@ -19,13 +19,13 @@ internal class CompactGridStrategy : IGridStrategy
 
 	private int gridSpacing;
 
-	private readonly ParallelEdgeRouter2 edgeRouter;
+	private readonly OrthogonalParallelEdgeRouter edgeRouter;
 
 	/// <summary>
 	/// The spacing is the grid distance that node sizes are measured in; the router may be null,
 	/// and then bundles never force the factor to 1.
 	/// </summary>
-	public CompactGridStrategy(int spacing, ParallelEdgeRouter2 router)
+	public CompactGridStrategy(int spacing, OrthogonalParallelEdgeRouter router)
 	{
 		this.gridSpacing = spacing;
 		this.edgeRouter = router;

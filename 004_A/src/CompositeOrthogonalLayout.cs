@@ -439,7 +439,7 @@ internal class CompositeOrthogonalLayout : zaldaNia.Layout.MultiStageLayout
         graph.AddDataProvider(EdgeLayoutDescriptorKey, descriptors);
 
         zaldaNia.Algorithms.IDataProvider directedEdges = graph.GetDataProvider(DirectedEdgeKey);
-        ParallelEdgeRouter2 edgeRouter = disableAdvancedStages || !SimplifyBends ? null : new ParallelEdgeRouter2();
+        OrthogonalParallelEdgeRouter edgeRouter = disableAdvancedStages || !SimplifyBends ? null : new OrthogonalParallelEdgeRouter();
         if (edgeRouter != null)
         {
             edgeRouter.PreferMarkedEdge = true;

@@ -22,7 +22,7 @@ internal class DegreeReducer : IItemCollection {
 	private IEdgeMap edgeMapping;
 	private IEdgeMap sourceNodes;
 	private IEdgeMap targetNodes;
-	private ParallelEdgeRouter2 router;
+	private OrthogonalParallelEdgeRouter router;
 
 	[SpecialName]
 	public virtual void AddItem(PlanarEmbedding2 planarEmbedding) {
@@ -46,7 +46,7 @@ internal class DegreeReducer : IItemCollection {
 	}
 
 	[SpecialName]
-	public virtual void AddRange(ParallelEdgeRouter2 edgeRouter) {
+	public virtual void AddRange(OrthogonalParallelEdgeRouter edgeRouter) {
 		router = edgeRouter;
 	}
 

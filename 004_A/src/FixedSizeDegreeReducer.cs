@@ -14,7 +14,7 @@ internal class FixedSizeDegreeReducer
 		this.embedding = source;
 	}
 
-	public virtual void AddRange(ParallelEdgeRouter2 router)
+	public virtual void AddRange(OrthogonalParallelEdgeRouter router)
 	{
 		this.router = router;
 	}
@@ -883,7 +883,7 @@ internal class FixedSizeDegreeReducer
 
 	private INodeMap nodeSizes;
 
-	private ParallelEdgeRouter2 router;
+	private OrthogonalParallelEdgeRouter router;
 
 	internal class NodeDataProvider
 		: DataProviderAdapter

@@ -22,7 +22,7 @@ internal class GroupFlattener : IItemCollection
 	private IEdgeRouter insetsListener;
 	private IEdgeRouter haloListener;
 	private IEdgeRouter borderInfoListener;
-	private ParallelEdgeRouter2 edgeRouter;
+	private OrthogonalParallelEdgeRouter edgeRouter;
 
 	public GroupFlattener(EdgeContext spacingAdapter, zaldaNia.Algorithms.EdgeList hiddenEdges)
 	{
@@ -58,7 +58,7 @@ internal class GroupFlattener : IItemCollection
 		layoutTree = spacingAdapter.GetNodeGroups();
 	}
 	
-	public virtual void AddRange(ParallelEdgeRouter2 edgeRouter)
+	public virtual void AddRange(OrthogonalParallelEdgeRouter edgeRouter)
 	{
 		this.edgeRouter = edgeRouter;
 	}

@@ -357,10 +357,10 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 			edgeCursor4.Next();
 		}
 		EdgeRedirector.RedirectEdges(layoutContext, edgeMap2, edgeMap);
-		ParallelEdgeRouter2 parallelRouter;
+		OrthogonalParallelEdgeRouter parallelRouter;
 		if (CompactEdges2)
 		{
-			parallelRouter = new ParallelEdgeRouter2();
+			parallelRouter = new OrthogonalParallelEdgeRouter();
 		}
 		else
 		{

@@ -18,7 +18,7 @@ internal interface IItemCollection
     void AddItem(PlanarEmbedding2 embedding);
 
     /// <summary>Sets the router of parallel edges used by the layout, or <c>null</c>.</summary>
-    void AddRange(ParallelEdgeRouter2 router);
+    void AddRange(OrthogonalParallelEdgeRouter router);
 
     /// <summary>Builds the replacement embedding.</summary>
     void Clear();

@@ -6,9 +6,9 @@ internal class NodeSizeAdjuster : IGridStrategy {
     private OrthogonalShapeGraph owner;
     private int degree;
     private int nodeSize;
-    private readonly ParallelEdgeRouter2 router;
+    private readonly OrthogonalParallelEdgeRouter router;
     private int maxSideCount;
-    public NodeSizeAdjuster(int nodeSize, ParallelEdgeRouter2 router) {
+    public NodeSizeAdjuster(int nodeSize, OrthogonalParallelEdgeRouter router) {
         this.nodeSize = nodeSize;
         this.router = router;
     }

@@ -47,7 +47,7 @@ using OrientationLayout=zaldaNia.Layout.OrientationLayout;
 		
 		private bool routeAllEdges = false;
 		
-	    private ParallelEdgeRouter2 portConstraints;
+	    private OrthogonalParallelEdgeRouter portConstraints;
 		
 		/// <summary>
 		/// long.MaxValue, meaning no practical time limit by default.
@@ -322,13 +322,13 @@ using OrientationLayout=zaldaNia.Layout.OrientationLayout;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual ParallelEdgeRouter2 get_PortConstraints()
+		public virtual OrthogonalParallelEdgeRouter get_PortConstraints()
 		{
 			return portConstraints;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_PortConstraints(ParallelEdgeRouter2 value)
+		public virtual void set_PortConstraints(OrthogonalParallelEdgeRouter value)
 		{
 			portConstraints = value;
 		}

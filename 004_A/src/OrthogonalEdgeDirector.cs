@@ -42,20 +42,20 @@ internal class OrthogonalEdgeDirector : IOwnedItem, IOffsetProvider
 
     protected AbortHandler AbortMonitor;
 
-    private ParallelEdgeRouter2 edgeWeighting;
+    private OrthogonalParallelEdgeRouter edgeWeighting;
 
     private const int MinTreeSize = 5;
 
     private long timeLimit = 9223372036854775807L;
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual ParallelEdgeRouter2 EdgeWeighting()
+    public virtual OrthogonalParallelEdgeRouter EdgeWeighting()
     {
         return edgeWeighting;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual void EdgeWeighting(ParallelEdgeRouter2 value)
+    public virtual void EdgeWeighting(OrthogonalParallelEdgeRouter value)
     {
         edgeWeighting = value;
     }

@@ -35,7 +35,7 @@ internal class OrthogonalEdgeSplitter : IResettable, IOffsetProvider {
 
 	private AbortHandler abortHandler;
 
-	private ParallelEdgeRouter2 edgeCallback;
+	private OrthogonalParallelEdgeRouter edgeCallback;
 
 	public OrthogonalEdgeSplitter(EdgeContext context, zaldaNia.Algorithms.EdgeList originalEdges) {
 		this.EdgeLayout(context);
@@ -260,12 +260,12 @@ internal class OrthogonalEdgeSplitter : IResettable, IOffsetProvider {
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public virtual ParallelEdgeRouter2 EdgeCallback() {
+	public virtual OrthogonalParallelEdgeRouter EdgeCallback() {
 		return this.edgeCallback;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void EdgeCallback(ParallelEdgeRouter2 callback) {
+	public virtual void EdgeCallback(OrthogonalParallelEdgeRouter callback) {
 		this.edgeCallback = callback;
 	}
 }

@@ -52,7 +52,7 @@ internal class OrthogonalGridLayouter
 
         private EdgeSlot[] targetSlots;
 
-        private readonly ParallelEdgeRouter2 router;
+        private readonly OrthogonalParallelEdgeRouter router;
 
         private readonly System.Collections.Generic.IList<object> groups;
 
@@ -61,7 +61,7 @@ internal class OrthogonalGridLayouter
         /// edge's parallel bundle. Half of the bundle goes on the source side, rounded down, and
         /// the rest on the target side. For example size 5 gives 2 and 3.
         /// </summary>
-        internal ParallelEdgeBundle(EdgeList before, Edge middle, EdgeList after, ParallelEdgeRouter2 router, PlanarEmbedding embedding)
+        internal ParallelEdgeBundle(EdgeList before, Edge middle, EdgeList after, OrthogonalParallelEdgeRouter router, PlanarEmbedding embedding)
         {
             this.router = router;
             groups = new ObjectArrayList();
@@ -416,7 +416,7 @@ internal class OrthogonalGridLayouter
 
     protected int GridDistance;
 
-    private readonly ParallelEdgeRouter2 parallelEdgeRouter;
+    private readonly OrthogonalParallelEdgeRouter parallelEdgeRouter;
 
     private bool rerouteEnabled;
 
@@ -434,7 +434,7 @@ internal class OrthogonalGridLayouter
     /// gridDistance must be at least 1 and modelKey must be 0 to 4, otherwise ArgumentException is
     /// thrown.
     /// </summary>
-    public OrthogonalGridLayouter(OrthogonalShapeGraph shapeGraph, short modelKey, int gridDistance, ParallelEdgeRouter2 edgeRouter)
+    public OrthogonalGridLayouter(OrthogonalShapeGraph shapeGraph, short modelKey, int gridDistance, OrthogonalParallelEdgeRouter edgeRouter)
     {
         SourceGraph = shapeGraph.GetGraph();
         WrappedGraph = shapeGraph;

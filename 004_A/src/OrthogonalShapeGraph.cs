@@ -433,7 +433,7 @@ internal class OrthogonalShapeGraph
     /// <summary> Returns for each of the 4 directions of a given node three counters,
     /// weighted by the bundle sizes of the given router.
     /// </summary>
-    public virtual int[][] CountWeightedDirections(Node v, ParallelEdgeRouter2 m)
+    public virtual int[][] CountWeightedDirections(Node v, OrthogonalParallelEdgeRouter m)
     {
         int[][] r = new int[][]
         {

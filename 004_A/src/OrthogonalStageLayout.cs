@@ -109,7 +109,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
 
     private CycleLayoutStage portLayouter;
 
-    private ParallelEdgeRouter2 pathRefiner;
+    private OrthogonalParallelEdgeRouter pathRefiner;
 
     protected bool isSmoothing = true;
 
@@ -1149,7 +1149,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
         set { portLayouter = value; }
     }
 
-    public virtual ParallelEdgeRouter2 PathRefiner
+    public virtual OrthogonalParallelEdgeRouter PathRefiner
     {
         get { return pathRefiner; }
         set { pathRefiner = value; }

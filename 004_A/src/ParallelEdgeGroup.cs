@@ -3,7 +3,7 @@ using zaldaNia.Algorithms;
 using zaldaNia.Layout.Orthogonal;
 
 /// <summary>
-/// A bundle of parallel edges between two nodes, built by ParallelEdgeRouter2. The leading edge
+/// A bundle of parallel edges between two nodes, built by OrthogonalParallelEdgeRouter. The leading edge
 /// stays visible and is routed for the whole bundle; the other edges are hidden and kept in
 /// GetEdges in their offset order. GetGroupedEdges starts with the leading edge and also holds
 /// the edges that later replace it. The four segment values are offsets measured at the two ends

@@ -740,13 +740,13 @@ namespace zaldaNia.Layout.Orthogonal
                     coreLayouter.PortLayouter = null;
                 }
 
-                ParallelEdgeRouter2 compactionStage = null;
+                OrthogonalParallelEdgeRouter compactionStage = null;
                 // The parallel edge router routes the graph right here, before the core layout
                 // runs. Its results are later read by the label stage, the edge director and the
                 // box stage, and are applied after the layout.
                 if (doUniformLayout && !fromSketchMode && PreferParallelRoutes)
                 {
-                    compactionStage = new ParallelEdgeRouter2();
+                    compactionStage = new OrthogonalParallelEdgeRouter();
                     compactionStage.EdgeOrder = dphardEdgeWidthMap;
                     compactionStage.Route(graph);
                     coreLayouter.PathRefiner = compactionStage;

@@ -7,7 +7,7 @@ using zaldaNia.Layout;
 using zaldaNia.Layout.Grouping;
 using zaldaNia.Layout.Orthogonal;
 
-internal class ParallelEdgeRouter2 : IEdgeRouter {
+internal class OrthogonalParallelEdgeRouter : IEdgeRouter {
     private IEdgeMap bundleMap;
     private ObjectArrayList bundles;
     private bool hasBundles;
@@ -19,7 +19,7 @@ internal class ParallelEdgeRouter2 : IEdgeRouter {
     private HashMap sweepSegments;
     private HashMap labelPositions;
 
-    public ParallelEdgeRouter2() {
+    public OrthogonalParallelEdgeRouter() {
         labelPositions = new HashMap();
     }
 
@@ -1632,11 +1632,11 @@ internal class ParallelEdgeRouter2 : IEdgeRouter {
         /// A label on its own edge's segments is left where it is.
         /// </summary>
         public virtual void CheckIntersection(object first, object second) {
-            ParallelEdgeRouter2.LabelPlaneItem firstItem = (ParallelEdgeRouter2.LabelPlaneItem) first;
-            ParallelEdgeRouter2.LabelPlaneItem secondItem = (ParallelEdgeRouter2.LabelPlaneItem) second;
+            OrthogonalParallelEdgeRouter.LabelPlaneItem firstItem = (OrthogonalParallelEdgeRouter.LabelPlaneItem) first;
+            OrthogonalParallelEdgeRouter.LabelPlaneItem secondItem = (OrthogonalParallelEdgeRouter.LabelPlaneItem) second;
             if (firstItem.IsLabel != secondItem.IsLabel) {
-                ParallelEdgeRouter2.LabelPlaneItem label = firstItem.IsLabel ? firstItem : secondItem;
-                ParallelEdgeRouter2.LabelPlaneItem segment = firstItem.IsLabel ? secondItem : firstItem;
+                OrthogonalParallelEdgeRouter.LabelPlaneItem label = firstItem.IsLabel ? firstItem : secondItem;
+                OrthogonalParallelEdgeRouter.LabelPlaneItem segment = firstItem.IsLabel ? secondItem : firstItem;
                 if (label.edge != segment.edge) {
                     this.RestoreCenter(label.labelData);
                 }
@@ -1695,8 +1695,8 @@ internal class ParallelEdgeRouter2 : IEdgeRouter {
     /// </summary>
     private class SegmentCollisionHandler : IntersectionAlgorithm.IIntersectionHandler {
         public virtual void CheckIntersection(object first, object second) {
-            ParallelEdgeRouter2.SweepSegment firstSegment = (ParallelEdgeRouter2.SweepSegment) first;
-            ParallelEdgeRouter2.SweepSegment secondSegment = (ParallelEdgeRouter2.SweepSegment) second;
+            OrthogonalParallelEdgeRouter.SweepSegment firstSegment = (OrthogonalParallelEdgeRouter.SweepSegment) first;
+            OrthogonalParallelEdgeRouter.SweepSegment secondSegment = (OrthogonalParallelEdgeRouter.SweepSegment) second;
             int firstKind = firstSegment.kind;
             int secondKind = secondSegment.kind;
             if ((firstKind != SweepSegment.KindPlain) && (secondKind == SweepSegment.KindPlain)) {
@@ -1766,10 +1766,10 @@ internal class ParallelEdgeRouter2 : IEdgeRouter {
             YPoint point;
             double width;
             double height;
-            OrthogonalDirection middleDirection = ParallelEdgeRouter2.GetSegmentDirection(lineSegments[1]);
-            OrthogonalDirection lastDirection = ParallelEdgeRouter2.GetSegmentDirection(lineSegments[3]);
+            OrthogonalDirection middleDirection = OrthogonalParallelEdgeRouter.GetSegmentDirection(lineSegments[1]);
+            OrthogonalDirection lastDirection = OrthogonalParallelEdgeRouter.GetSegmentDirection(lineSegments[3]);
             if (middleDirection == lastDirection) {
-                OrthogonalDirection firstDirection = ParallelEdgeRouter2.GetSegmentDirection(lineSegments[0]);
+                OrthogonalDirection firstDirection = OrthogonalParallelEdgeRouter.GetSegmentDirection(lineSegments[0]);
                 if (OrthogonalDirection.Up == firstDirection) {
                     if (OrthogonalDirection.Right == middleDirection) {
                         point = new YPoint(lineSegments[1].FirstEndPoint.X, lineSegments[3].FirstEndPoint.Y);
@@ -1815,16 +1815,16 @@ internal class ParallelEdgeRouter2 : IEdgeRouter {
                     this.isLeftSide = false;
                 }
                 if (firstDirection.IsVertical()) {
-                    width = ParallelEdgeRouter2.GetSegmentLength(lineSegments[1]);
-                    height = ParallelEdgeRouter2.GetSegmentLength(lineSegments[2]);
+                    width = OrthogonalParallelEdgeRouter.GetSegmentLength(lineSegments[1]);
+                    height = OrthogonalParallelEdgeRouter.GetSegmentLength(lineSegments[2]);
                     this.cornerPoint = new YPoint(lineSegments[1].FirstEndPoint.X, lineSegments[3].FirstEndPoint.Y);
                 }
                 else {
-                    width = ParallelEdgeRouter2.GetSegmentLength(lineSegments[2]);
-                    height = ParallelEdgeRouter2.GetSegmentLength(lineSegments[1]);
+                    width = OrthogonalParallelEdgeRouter.GetSegmentLength(lineSegments[2]);
+                    height = OrthogonalParallelEdgeRouter.GetSegmentLength(lineSegments[1]);
                     this.cornerPoint = new YPoint(lineSegments[3].FirstEndPoint.X, lineSegments[1].FirstEndPoint.Y);
                 }
-                this.offset = ParallelEdgeRouter2.GetSegmentLength(lineSegments[1]);
+                this.offset = OrthogonalParallelEdgeRouter.GetSegmentLength(lineSegments[1]);
                 return new YRectangle(point, new YDimension(width, height));
             }
             return this.ComputeDetourBounds(lineSegments);
@@ -1838,11 +1838,11 @@ internal class ParallelEdgeRouter2 : IEdgeRouter {
         /// </summary>
         private YRectangle ComputeDetourBounds(LineSegment[] lineSegments) {
             YPoint point;
-            double firstLength = ParallelEdgeRouter2.GetSegmentLength(lineSegments[1]);
-            double lastLength = ParallelEdgeRouter2.GetSegmentLength(lineSegments[3]);
+            double firstLength = OrthogonalParallelEdgeRouter.GetSegmentLength(lineSegments[1]);
+            double lastLength = OrthogonalParallelEdgeRouter.GetSegmentLength(lineSegments[3]);
             bool sameLength = firstLength == lastLength;
             bool firstLonger = firstLength > lastLength;
-            OrthogonalDirection firstDirection = ParallelEdgeRouter2.GetSegmentDirection(lineSegments[0]);
+            OrthogonalDirection firstDirection = OrthogonalParallelEdgeRouter.GetSegmentDirection(lineSegments[0]);
             if (OrthogonalDirection.Up == firstDirection) {
                 if (lineSegments[1].FirstEndPoint.X < lineSegments[1].SecondEndPoint.X) {
                     // Which corner is the box origin depends on which leg is longer. Example:
@@ -1894,14 +1894,14 @@ internal class ParallelEdgeRouter2 : IEdgeRouter {
             double height;
             if (firstDirection.IsVertical()) {
                 width = System.Math.Min(firstLength, lastLength);
-                height = ParallelEdgeRouter2.GetSegmentLength(lineSegments[2]);
+                height = OrthogonalParallelEdgeRouter.GetSegmentLength(lineSegments[2]);
                 if (!sameLength) {
                     this.cornerPoint = firstLonger ? new YPoint(lineSegments[3].SecondEndPoint.X, lineSegments[1].SecondEndPoint.Y) : new YPoint(lineSegments[1].FirstEndPoint.X, lineSegments[3].FirstEndPoint.Y);
                 }
                 this.offset = width;
             }
             else {
-                width = ParallelEdgeRouter2.GetSegmentLength(lineSegments[2]);
+                width = OrthogonalParallelEdgeRouter.GetSegmentLength(lineSegments[2]);
                 height = System.Math.Min(firstLength, lastLength);
                 if (!sameLength) {
                     this.cornerPoint = firstLonger ? new YPoint(lineSegments[1].FirstEndPoint.X, lineSegments[3].SecondEndPoint.Y) : new YPoint(lineSegments[3].FirstEndPoint.X, lineSegments[1].FirstEndPoint.Y);
