@@ -13,7 +13,7 @@ internal class BackEdgeCollector : Dfs, IEdgeSource {
         graph = null;
     }
 
-    public virtual void Attach(PlanarEmbedding2 embedding) {
+    public virtual void Attach(PlanarizedEmbedding embedding) {
         graph = embedding.Graph();
         Start(graph);
         IEdgeCursor edgeCursor = graph.GetEdgeCursor();

@@ -16,7 +16,7 @@ internal class BendHandler : IEdgeRouter
   private const int SideNone = 4;
   public static readonly NodeDpKey<LabelLayoutData> EdgeLabelRefDpKey = new NodeDpKey<LabelLayoutData>(typeof (BendHandler), "EdgeLabelRefDpKey");
   protected OrthogonalShapeGraph EdgeInfo;
-  protected PlanarEmbedding2 LayoutContext;
+  protected PlanarizedEmbedding LayoutContext;
   protected LayoutGraph LayoutGraph;
   internal protected IEdgeMap EdgeLabelMap;
   protected INodeMap NodeLabelMap;
@@ -65,7 +65,7 @@ internal class BendHandler : IEdgeRouter
   /// Must run before any routing callback. It replaces ambiguous descriptors first, so the sorting
   /// below and later side lookups see resolved placements.
   /// </summary>
-  public virtual void Install(PlanarEmbedding2 layoutContext, IDataProvider labelProvider, int segmentUnit)
+  public virtual void Install(PlanarizedEmbedding layoutContext, IDataProvider labelProvider, int segmentUnit)
   {
     this.LayoutContext = layoutContext;
     this.SegmentUnit = segmentUnit;

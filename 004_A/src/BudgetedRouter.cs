@@ -8,7 +8,7 @@ using zaldaNia.Layout.Orthogonal;
 /// </summary>
 internal class BudgetedRouter
 {
-  private PlanarEmbedding2 embedding;
+  private PlanarizedEmbedding embedding;
   private EmbeddingEdgeRerouter rerouter;
   internal BudgetedRouter.HeapQueue Queue;
   internal BudgetedRouter.HeapEntry[] Entries;
@@ -20,7 +20,7 @@ internal class BudgetedRouter
   private readonly long startTime;
   private readonly zaldaNia.Algorithms.AbortHandler abortHandler;
 
-  public BudgetedRouter(PlanarEmbedding2 embedding, long maxDuration)
+  public BudgetedRouter(PlanarizedEmbedding embedding, long maxDuration)
   {
     this.costMap = (IEdgeMap) null;
     this.embedding = embedding;

@@ -23,7 +23,7 @@ internal class ChainContractor
     private int cycleMinLength;
     private TreeRouter settings;
     private OrthogonalShapeGraph shapeGraph;
-    private PlanarEmbedding2 embedding;
+    private PlanarizedEmbedding embedding;
     private IObjectSet excludedNodes;
 
     public ChainContractor(ChainLayoutStyle chainLayoutStyle, int minNodeCount)
@@ -409,7 +409,7 @@ internal class ChainContractor
       FindChains(graph);
     }
 
-    internal virtual void ApplyChainLayout(OrthogonalShapeGraph shapeGraph, PlanarEmbedding2 embedding)
+    internal virtual void ApplyChainLayout(OrthogonalShapeGraph shapeGraph, PlanarizedEmbedding embedding)
     {
       if (chains == null || CollectionExtensions.IsEmptyCollection(chains)) {
         return;

@@ -251,7 +251,7 @@ internal class CycleLayoutStage {
 		}
 	}
 
-	internal virtual void ApplyRouting(OrthogonalShapeGraph shapeGraph, PlanarEmbedding2 embedding) {
+	internal virtual void ApplyRouting(OrthogonalShapeGraph shapeGraph, PlanarizedEmbedding embedding) {
 		if (singleCycle) {
 			// In single-ring mode the whole graph was hidden apart from nothing routable, so
 			// everything is restored and the ring becomes the outer face.
@@ -309,7 +309,7 @@ internal class CycleLayoutStage {
 	/// Splits the cycle edges into four sides and gives each edge an orthogonal direction, so the
 	/// cycle is drawn as a rectangle.
 	/// </summary>
-	private void RouteCycle(CycleGroup group, PlanarEmbedding2 embedding, OrthogonalShapeGraph shapeGraph) {
+	private void RouteCycle(CycleGroup group, PlanarizedEmbedding embedding, OrthogonalShapeGraph shapeGraph) {
 		zaldaNia.Algorithms.Edge anchorEdge = null;
 		OrthogonalDirection startDirection;
 		if (singleCycle) {

@@ -15,7 +15,7 @@ internal class DegreeReducer : IItemCollection {
 	private LayoutGraph graph;
 	private PlanarEmbedding embedding;
 	private LayoutGraph reducedGraph;
-	private PlanarEmbedding2 reducedEmbedding;
+	private PlanarizedEmbedding reducedEmbedding;
 	private short mode;
 	private int capacity;
 	private INodeMap nodeMapping;
@@ -25,7 +25,7 @@ internal class DegreeReducer : IItemCollection {
 	private OrthogonalParallelEdgeRouter router;
 
 	[SpecialName]
-	public virtual void AddItem(PlanarEmbedding2 planarEmbedding) {
+	public virtual void AddItem(PlanarizedEmbedding planarEmbedding) {
 		graph = (LayoutGraph)planarEmbedding.Graph();
 		embedding = planarEmbedding;
 	}
@@ -41,7 +41,7 @@ internal class DegreeReducer : IItemCollection {
 	}
 
 	[SpecialName]
-	public virtual PlanarEmbedding2 GetFirst() {
+	public virtual PlanarizedEmbedding GetFirst() {
 		return reducedEmbedding;
 	}
 
@@ -58,7 +58,7 @@ internal class DegreeReducer : IItemCollection {
 		INodeCursor nodes;
 		Edge outerEdge = embedding.OuterFace().GetEdgeCursor().Edge;
 		reducedGraph = new DefaultLayoutGraph();
-		reducedEmbedding = new PlanarEmbedding2(reducedGraph);
+		reducedEmbedding = new PlanarizedEmbedding(reducedGraph);
 		nodeMapping = Maps.CreateIndexNodeMap(new object[graph.N]);
 		edgeMapping = Maps.CreateIndexEdgeMap(new object[graph.E]);
 		INodeCursor nodeCursor = graph.GetNodeCursor();

@@ -96,7 +96,7 @@ internal class EdgeCollapser
   /// Sorts the hidden edges into upward (state 1) and other edges; the embedding argument is not
   /// read.
   /// </summary>
-  public virtual void SplitEdges(PlanarEmbedding2 embedding, zaldaNia.Algorithms.EdgeList otherEdges, zaldaNia.Algorithms.EdgeList upwardEdges)
+  public virtual void SplitEdges(PlanarizedEmbedding embedding, zaldaNia.Algorithms.EdgeList otherEdges, zaldaNia.Algorithms.EdgeList upwardEdges)
   {
     for (zaldaNia.Algorithms.IEdgeCursor edgeCursor = this.hiddenEdges.Edges(); edgeCursor.Ok; edgeCursor.Next())
     {

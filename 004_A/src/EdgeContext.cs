@@ -12,7 +12,7 @@ internal class EdgeContext
 {
 	internal Graph Graph;
 
-	internal PlanarEmbedding2 EdgeFlags;
+	internal PlanarizedEmbedding EdgeFlags;
 
 	private GroupTree nodeGroups;
 
@@ -31,12 +31,12 @@ internal class EdgeContext
 		edgeDataMap = layoutGraph.CreateEdgeMap();
 	}
 
-	public virtual PlanarEmbedding2 GetFlags()
+	public virtual PlanarizedEmbedding GetFlags()
 	{
 		return EdgeFlags;
 	}
 
-	public virtual void SetFlags(PlanarEmbedding2 flags)
+	public virtual void SetFlags(PlanarizedEmbedding flags)
 	{
 		EdgeFlags = flags;
 	}

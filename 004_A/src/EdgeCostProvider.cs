@@ -8,7 +8,7 @@ using zaldaNia.Layout;
 /// and reinserts the hidden nodes into the cheapest faces. Start does nothing without a target.
 /// </summary>
 internal class EdgeCostProvider : IResettable, IOffsetProvider {
-    private PlanarEmbedding2 embedding;
+    private PlanarizedEmbedding embedding;
     private bool keepPorts;
     private IEdgeMap removedEdges;
     private INodeMap selectedNodes;
@@ -20,7 +20,7 @@ internal class EdgeCostProvider : IResettable, IOffsetProvider {
     public virtual void SetOffset(long offset) {
         timeLimit = offset;
     }
-    public virtual void SetTarget(PlanarEmbedding2 target) {
+    public virtual void SetTarget(PlanarizedEmbedding target) {
         embedding = target;
     }
     public virtual IEdgeMap RemovedEdges {

@@ -11,9 +11,9 @@ internal class EdgeFlagCopier : IEdgeRouter
 	private IEdgeMap sharedFlags;
 	private IEdgeMap flags3;
 	private IEdgeMap flags4;
-	private PlanarEmbedding2 embedding;
+	private PlanarizedEmbedding embedding;
 
-	public EdgeFlagCopier(PlanarEmbedding2 embedding, IEdgeMap flags1, IEdgeMap flags2, IEdgeMap sharedFlags, IEdgeMap flags3, IEdgeMap flags4)
+	public EdgeFlagCopier(PlanarizedEmbedding embedding, IEdgeMap flags1, IEdgeMap flags2, IEdgeMap sharedFlags, IEdgeMap flags3, IEdgeMap flags4)
 	{
 		this.flags1 = flags1;
 		this.flags2 = flags2;

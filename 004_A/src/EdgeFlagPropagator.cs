@@ -8,9 +8,9 @@ internal class EdgeFlagPropagator : IEdgeRouter
 
 	private zaldaNia.Algorithms.IEdgeMap edgeValues;
 
-	private PlanarEmbedding2 embedding;
+	private PlanarizedEmbedding embedding;
 
-	public EdgeFlagPropagator(PlanarEmbedding2 embedding, zaldaNia.Algorithms.IEdgeMap firstFlags, zaldaNia.Algorithms.IEdgeMap secondFlags, zaldaNia.Algorithms.IEdgeMap markedEdges, zaldaNia.Algorithms.IEdgeMap edgeValues)
+	public EdgeFlagPropagator(PlanarizedEmbedding embedding, zaldaNia.Algorithms.IEdgeMap firstFlags, zaldaNia.Algorithms.IEdgeMap secondFlags, zaldaNia.Algorithms.IEdgeMap markedEdges, zaldaNia.Algorithms.IEdgeMap edgeValues)
 	{
 		this.firstFlags = firstFlags;
 		this.secondFlags = secondFlags;

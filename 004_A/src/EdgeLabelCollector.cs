@@ -8,7 +8,7 @@ internal class EdgeLabelCollector : BendHandler {
 		this.EdgeLabelMap = edgeLabelMap;
 	}
 
-	public override void Install(PlanarEmbedding2 layoutContext, IDataProvider dataProvider, int segmentUnit) {
+	public override void Install(PlanarizedEmbedding layoutContext, IDataProvider dataProvider, int segmentUnit) {
 		this.LayoutContext = layoutContext;
 		this.SegmentUnit = segmentUnit;
 		this.LayoutGraph = (zaldaNia.Layout.LayoutGraph)layoutContext.Graph();
@@ -35,7 +35,7 @@ internal class EdgeLabelCollector : BendHandler {
 		this.OrientationSupport = this.CreateOrientationSupport();
 	}
 
-	public virtual void CollectLabels(EdgeContext edgeContext, PlanarEmbedding2 layoutContext, IDataProvider dataProvider, zaldaNia.Algorithms.EdgeList edges) {
+	public virtual void CollectLabels(EdgeContext edgeContext, PlanarizedEmbedding layoutContext, IDataProvider dataProvider, zaldaNia.Algorithms.EdgeList edges) {
 		this.LayoutContext = layoutContext;
 		this.LayoutGraph = (zaldaNia.Layout.LayoutGraph)layoutContext.Graph();
 		if (this.NodeLabelMap != null) {

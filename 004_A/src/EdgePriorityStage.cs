@@ -30,7 +30,7 @@ internal class EdgePriorityStage: PortAwareEdgeDirector
 	public override void ApplyEdgePriorities()
 	{
 		IEdgeMap edgeMap = ShapeGraph.vmethod_0().CreateEdgeMap();
-		PlanarEmbedding2 embedding = (PlanarEmbedding2)ShapeGraph.vmethod_1();
+		PlanarizedEmbedding embedding = (PlanarizedEmbedding)ShapeGraph.vmethod_1();
 		// Holds the largest cost seen, so group edges can be ranked above every ordinary edge.
 		int maxPriority = 0;
 		IEdgeCursor edgeCursor = ShapeGraph.vmethod_0().GetEdgeCursor();

@@ -7,7 +7,7 @@ using zaldaNia.Algorithms;
 /// </summary>
 internal class EdgeRouteBuilder
 {
-	private PlanarEmbedding2 embedding;
+	private PlanarizedEmbedding embedding;
 
 	private EmbeddingTracker tracker;
 
@@ -19,7 +19,7 @@ internal class EdgeRouteBuilder
 
 	private IEdgeMap fixedEdges;
 
-	public EdgeRouteBuilder(PlanarEmbedding2 sourceEmbedding, EmbeddingTracker sideTracker, Node source, Node sink)
+	public EdgeRouteBuilder(PlanarizedEmbedding sourceEmbedding, EmbeddingTracker sideTracker, Node source, Node sink)
 	{
 		heavyEdges = null;
 		fixedEdges = null;

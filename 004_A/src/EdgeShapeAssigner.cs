@@ -159,7 +159,7 @@ internal class EdgeShapeAssigner : IOwnedItem, IOffsetProvider
     {
         IEdgeMap flexibleMap = this.LayoutGraph.CreateEdgeMap();
         IEdgeMap weightMap = this.LayoutGraph.CreateEdgeMap();
-        PlanarEmbedding2 embedding = (PlanarEmbedding2)this.Graph.GetBaseGraph();
+        PlanarizedEmbedding embedding = (PlanarizedEmbedding)this.Graph.GetBaseGraph();
         // The router stays attached to the embedding while shapes and weights are computed and
         // compaction runs, and it is removed only after the results are copied out.
         IEdgeRouter router = new EdgeFlagPropagator(embedding, this.groupEdgeMap, this.excludedEdgeMap, flexibleMap, weightMap);
@@ -262,7 +262,7 @@ internal class EdgeShapeAssigner : IOwnedItem, IOffsetProvider
 
     private void AssignWeights(IEdgeMap weightMap)
     {
-        PlanarEmbedding2 embedding = (PlanarEmbedding2)this.Graph.GetBaseGraph();
+        PlanarizedEmbedding embedding = (PlanarizedEmbedding)this.Graph.GetBaseGraph();
         EdgeList edgeList = new EdgeList();
         int maxCost = 0;
         IEdgeCursor edgeCursor = this.LayoutGraph.GetEdgeCursor();
@@ -327,7 +327,7 @@ internal class EdgeShapeAssigner : IOwnedItem, IOffsetProvider
     {
         string[] shapes = new string[this.LayoutGraph.E];
         string[] reverseShapes = new string[this.LayoutGraph.E];
-        PlanarEmbedding2 embedding = (PlanarEmbedding2)this.Graph.GetBaseGraph();
+        PlanarizedEmbedding embedding = (PlanarizedEmbedding)this.Graph.GetBaseGraph();
         INodeCursor nodeCursor = this.LayoutGraph.GetNodeCursor();
         while (nodeCursor.Ok)
         {

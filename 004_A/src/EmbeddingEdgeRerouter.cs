@@ -9,14 +9,14 @@ using zaldaNia.Algorithms;
 /// </summary>
 internal class EmbeddingEdgeRerouter
 {
-	private PlanarEmbedding2 embedding;
+	private PlanarizedEmbedding embedding;
 	
 	private Graph graph;
 	
 	/// <summary> Creates a new instance working on the given embedding.
 	/// </summary>
 	/// <param name="embedding">The embedding to be modified.</param>
-	public EmbeddingEdgeRerouter(PlanarEmbedding2 embedding) 
+	public EmbeddingEdgeRerouter(PlanarizedEmbedding embedding) 
 	{
 		this.embedding = embedding;
 		graph = embedding.Graph();

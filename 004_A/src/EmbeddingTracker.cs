@@ -69,7 +69,7 @@ internal class EmbeddingTracker : IEdgeRouter
 
 	protected IEdgeMap EdgeSides;
 
-	protected PlanarEmbedding2 OwnerEmbedding;
+	protected PlanarizedEmbedding OwnerEmbedding;
 
 	protected Graph HostGraph;
 
@@ -86,20 +86,20 @@ internal class EmbeddingTracker : IEdgeRouter
 		EdgeSides = graph.CreateEdgeMap();
 	}
 
-	public EmbeddingTracker(PlanarEmbedding2 embedding)
+	public EmbeddingTracker(PlanarizedEmbedding embedding)
 		: this(embedding.Graph())
 	{
 		SetOwnerEmbedding(embedding);
 	}
 
 	[SpecialName]
-	public virtual void SetOwnerEmbedding(PlanarEmbedding2 embedding)
+	public virtual void SetOwnerEmbedding(PlanarizedEmbedding embedding)
 	{
 		OwnerEmbedding = embedding;
 		embedding.AddListener(this);
 	}
 
-	internal virtual PlanarEmbedding2 GetOwnerEmbedding()
+	internal virtual PlanarizedEmbedding GetOwnerEmbedding()
 	{
 		return OwnerEmbedding;
 	}

@@ -6,7 +6,7 @@ using zaldaNia.Algorithms;
 /// </summary>
 internal class FaceEdgeEditor 
 {
-	private PlanarEmbedding2 embedding;
+	private PlanarizedEmbedding embedding;
 	
 	/// <summary>
 	/// Int64.MaxValue leaves the router's budget effectively unbounded until Limit is set.
@@ -16,7 +16,7 @@ internal class FaceEdgeEditor
 	/// <summary> Creates a new instance working on the given embedding.
 	/// </summary>
 	/// <param name="embedding">The embedding to be modified.</param>
-	public FaceEdgeEditor(PlanarEmbedding2 embedding) 
+	public FaceEdgeEditor(PlanarizedEmbedding embedding) 
 	{
 		this.embedding = embedding;
 	}

@@ -8,7 +8,7 @@ using zaldaNia.Layout;
 internal class FixedSizeDegreeReducer
 	: IItemCollection
 {
-	public virtual void AddItem(PlanarEmbedding2 source)
+	public virtual void AddItem(PlanarizedEmbedding source)
 	{
 		this.graph = (LayoutGraph)source.Graph();
 		this.embedding = source;
@@ -29,7 +29,7 @@ internal class FixedSizeDegreeReducer
 		this.maxDegree = maxDeg;
 	}
 
-	public virtual PlanarEmbedding2 GetFirst()
+	public virtual PlanarizedEmbedding GetFirst()
 	{
 		return this.auxEmbedding;
 	}
@@ -44,7 +44,7 @@ internal class FixedSizeDegreeReducer
 	{
 		Edge item = this.embedding.OuterFace().GetEdgeCursor().Edge;
 		this.auxGraph = new DefaultLayoutGraph();
-		this.auxEmbedding = new PlanarEmbedding2(this.auxGraph);
+		this.auxEmbedding = new PlanarizedEmbedding(this.auxGraph);
 		this.nodeMapping = Maps.CreateIndexNodeMap(new object[this.graph.N]);
 		this.edgeMapping = Maps.CreateIndexEdgeMap(new object[this.graph.E]);
 		INodeCursor nodeCursor = this.graph.GetNodeCursor();
@@ -862,7 +862,7 @@ internal class FixedSizeDegreeReducer
 
 	private LayoutGraph auxGraph;
 
-	private PlanarEmbedding2 auxEmbedding;
+	private PlanarizedEmbedding auxEmbedding;
 
 	private short mode;
 

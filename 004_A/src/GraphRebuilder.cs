@@ -100,7 +100,7 @@ internal class GraphRebuilder
 		faceToNode.Clear();
 		// Faces are traced again here, so the face cursor reflects the current edge lists.
 		Context.ApplyResolver();
-		PlanarEmbedding2 embedding = Context.GetFlags();
+		PlanarizedEmbedding embedding = Context.GetFlags();
 		IBendCursor faceCursor = Context.GetBlockCursor();
 		// All face nodes must exist before any edge is created, because an edge may point to a
 		// face that comes later.

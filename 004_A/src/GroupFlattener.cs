@@ -13,7 +13,7 @@ internal class GroupFlattener : IItemCollection
 	private zaldaNia.Algorithms.Graph graph;
 	private GroupTree layoutTree;
 	private zaldaNia.Algorithms.EdgeList hiddenEdges;
-	private PlanarEmbedding2 hlayout;
+	private PlanarizedEmbedding hlayout;
 	private zaldaNia.Algorithms.IDataProvider groupInsetsDp;
 	private zaldaNia.Algorithms.IDataProvider haloDp;
 	private zaldaNia.Algorithms.IEdgeMap groupInsetsMap;
@@ -63,7 +63,7 @@ internal class GroupFlattener : IItemCollection
 		this.edgeRouter = edgeRouter;
 	}
 	
-	public virtual void AddItem(PlanarEmbedding2 embedding)
+	public virtual void AddItem(PlanarizedEmbedding embedding)
 	{
 	}
 	
@@ -86,7 +86,7 @@ internal class GroupFlattener : IItemCollection
 		spacingAdapter.SortAllNodes();
 		
 		//make new embedding
-		hlayout = new PlanarEmbedding2(spacingAdapter.GetGraph());
+		hlayout = new PlanarizedEmbedding(spacingAdapter.GetGraph());
 		hlayout.SetCostModel(spacingAdapter.GetFlags().CostModel());
 		
 		GroupTreeNode firstChild;
@@ -149,7 +149,7 @@ internal class GroupFlattener : IItemCollection
 		hlayout.OuterFace(hlayout.GetFace(firstEdge));
 	}
 	
-	public virtual PlanarEmbedding2 GetFirst()
+	public virtual PlanarizedEmbedding GetFirst()
 	{
 		return hlayout;
 	}

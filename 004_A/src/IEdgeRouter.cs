@@ -4,7 +4,7 @@ using zaldaNia.Algorithms;
 /// Listens to the changes of a planar embedding: edges split into segments or merged back, and
 /// faces split or merged by an edge. Listeners carry their own per-edge data across these changes.
 /// </summary>
-/// <seealso cref="PlanarEmbedding2"/>
+/// <seealso cref="PlanarizedEmbedding"/>
 internal interface IEdgeRouter
 {
 	/// <summary>The edge was split into the given segments.</summary>

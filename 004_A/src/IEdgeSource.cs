@@ -7,7 +7,7 @@ using zaldaNia.Algorithms;
 internal interface IEdgeSource
 {
     /// <summary>Sets the embedding the step works on.</summary>
-    void Attach(PlanarEmbedding2 embedding);
+    void Attach(PlanarizedEmbedding embedding);
 
     /// <summary>Returns the edges the step picked.</summary>
     EdgeList GetEdges();

@@ -15,7 +15,7 @@ internal interface IItemCollection
     void SetCapacity(int capacity);
 
     /// <summary>Sets the planar embedding of the graph to be laid out.</summary>
-    void AddItem(PlanarEmbedding2 embedding);
+    void AddItem(PlanarizedEmbedding embedding);
 
     /// <summary>Sets the router of parallel edges used by the layout, or <c>null</c>.</summary>
     void AddRange(OrthogonalParallelEdgeRouter router);
@@ -24,7 +24,7 @@ internal interface IItemCollection
     void Clear();
 
     /// <summary>Returns the embedding the later steps work on.</summary>
-    PlanarEmbedding2 GetFirst();
+    PlanarizedEmbedding GetFirst();
 
     /// <summary>Transfers the layout of the replacement back to the original graph.</summary>
     void Trim();

@@ -7,7 +7,7 @@ internal interface IResettable
     /// <summary>
     /// Sets the embedding the step works on.
     /// </summary>
-    void SetTarget(PlanarEmbedding2 target);
+    void SetTarget(PlanarizedEmbedding target);
 
     /// <summary>
     /// Runs the step.

@@ -5,9 +5,9 @@ using zaldaNia.Algorithms;
 internal class LayoutSession
 {
   private EdgeList selfLoops;
-  private PlanarEmbedding2 embedding;
+  private PlanarizedEmbedding embedding;
 
-  public LayoutSession(PlanarEmbedding2 embedding)
+  public LayoutSession(PlanarizedEmbedding embedding)
   {
     this.selfLoops = new EdgeList();
     this.embedding = embedding;

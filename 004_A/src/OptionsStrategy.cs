@@ -22,7 +22,7 @@ internal class OptionsStrategy : IEdgeSource
     this.tester = new PlanarityTester();
   }
 
-  public virtual void Attach(PlanarEmbedding2 embedding)
+  public virtual void Attach(PlanarizedEmbedding embedding)
   {
     if (this.tester.TestPlanarization(embedding))
     {

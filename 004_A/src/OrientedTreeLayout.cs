@@ -1106,7 +1106,7 @@ internal class OrientedTreeLayout : TreeLayoutBase {
 	/// tree direction, or with orientation "any" picks the placement that fits its direction, and
 	/// then sets the connector halo.
 	/// </summary>
-	public override void ApplyLayout(LayoutGraph graph, OrthogonalShapeGraph shapeGraph, PlanarEmbedding2 embedding) {
+	public override void ApplyLayout(LayoutGraph graph, OrthogonalShapeGraph shapeGraph, PlanarizedEmbedding embedding) {
 		if (GetHiddenElements() == null || CollectionExtensions.IsEmptyCollection(GetHiddenElements())) {
 			return;
 		}

@@ -6,7 +6,7 @@ using System;
 
 internal class OrthogonalEdgeCosts : IEdgeRouter {
 	private readonly OrthogonalEdgeCosts.EdgeCost defaultCost;
-	private readonly PlanarEmbedding2 embedding;
+	private readonly PlanarizedEmbedding embedding;
 	private readonly IEdgeMap costs;
 	private const double MaxCost = 1000.0;
 	private const double CostRange = 100.0;
@@ -16,7 +16,7 @@ internal class OrthogonalEdgeCosts : IEdgeRouter {
 	/// </summary>
 	/// <param name="graph">the graph to layout</param>
 	/// <param name="planarEmbedding">the embedding used to find the linked edge of an edge</param>
-	public OrthogonalEdgeCosts(LayoutGraph graph, PlanarEmbedding2 planarEmbedding) {
+	public OrthogonalEdgeCosts(LayoutGraph graph, PlanarizedEmbedding planarEmbedding) {
 		defaultCost = new OrthogonalEdgeCosts.EdgeCost(1.0, 1.0);
 		embedding = planarEmbedding;
 		costs = OrthogonalEdgeCosts.CreateCostMap(graph);

@@ -1065,7 +1065,7 @@ internal class OrthogonalEdgeDirector : IOwnedItem, IOffsetProvider
     /// </summary>
     protected virtual int GetEdgeCost(Edge edge)
     {
-        int cost = ((PlanarEmbedding2)RoutingState.GetBaseGraph()).TargetCost(edge);
+        int cost = ((PlanarizedEmbedding)RoutingState.GetBaseGraph()).TargetCost(edge);
         if (edgeWeighting == null)
         {
             return cost;

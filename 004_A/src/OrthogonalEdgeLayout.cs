@@ -18,7 +18,7 @@ internal class OrthogonalEdgeLayout : IPropertyHolder
 
     private zaldaNia.Layout.LayoutGraph layoutGraph;
 
-    internal PlanarEmbedding2 edgeMapper;
+    internal PlanarizedEmbedding edgeMapper;
 
     private short style;
 
@@ -91,7 +91,7 @@ internal class OrthogonalEdgeLayout : IPropertyHolder
         iDataProvider = layoutGraph.GetDataProvider(NodeFaceKeys.NodeFacesDpKey);
 
         {
-            edgeMapper = (PlanarEmbedding2) shapeGraph.GetBaseGraph();
+            edgeMapper = (PlanarizedEmbedding) shapeGraph.GetBaseGraph();
 
             zaldaNia.Algorithms.Node[] arrayNodes;
             zaldaNia.Algorithms.IEdgeCursor ec;

@@ -17,7 +17,7 @@ internal class OrthogonalEdgeLayouter : IResettable, IOffsetProvider, IStartable
         this.timeLimit = offset;
     }
 
-    public virtual void SetTarget(PlanarEmbedding2 embedding)
+    public virtual void SetTarget(PlanarizedEmbedding embedding)
     {
         this.embedding = embedding;
     }
@@ -475,7 +475,7 @@ internal class OrthogonalEdgeLayouter : IResettable, IOffsetProvider, IStartable
 
     private void LayoutTree(Graph graph, EmbeddingTracker sideTracker)
     {
-        PlanarEmbedding2 ownerEmbedding = sideTracker.GetOwnerEmbedding();
+        PlanarizedEmbedding ownerEmbedding = sideTracker.GetOwnerEmbedding();
 
         foreach (Edge edge in graph.GetEdgeArray())
         {
@@ -806,7 +806,7 @@ internal class OrthogonalEdgeLayouter : IResettable, IOffsetProvider, IStartable
         }
     }
 
-    private PlanarEmbedding2 embedding;
+    private PlanarizedEmbedding embedding;
 
     private EmbeddingTracker tracker;
 
@@ -884,7 +884,7 @@ internal class OrthogonalEdgeLayouter : IResettable, IOffsetProvider, IStartable
 
     internal class EdgeCostMap : EdgeMapBase
     {
-        public EdgeCostMap(IEdgeMap fixedEdges, PlanarEmbedding2 embedding)
+        public EdgeCostMap(IEdgeMap fixedEdges, PlanarizedEmbedding embedding)
         {
             this.fixedEdges = fixedEdges;
             this.embedding = embedding;
@@ -909,6 +909,6 @@ internal class OrthogonalEdgeLayouter : IResettable, IOffsetProvider, IStartable
 
         private readonly IEdgeMap fixedEdges;
 
-        private readonly PlanarEmbedding2 embedding;
+        private readonly PlanarizedEmbedding embedding;
     }
 }

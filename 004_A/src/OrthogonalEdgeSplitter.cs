@@ -8,7 +8,7 @@ internal class OrthogonalEdgeSplitter : IResettable, IOffsetProvider {
 
 	private GroupTree groupTree;
 
-	private PlanarEmbedding2 embedding;
+	private PlanarizedEmbedding embedding;
 
 	private EdgeContext context;
 
@@ -69,7 +69,7 @@ internal class OrthogonalEdgeSplitter : IResettable, IOffsetProvider {
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void SetTarget(PlanarEmbedding2 embedding) {
+	public virtual void SetTarget(PlanarizedEmbedding embedding) {
 		this.embedding = embedding;
 	}
 

@@ -1547,7 +1547,7 @@ internal class OrthogonalGridLayouter
     private void RemoveCollapsedEdges(LayoutGraph layoutGraph)
     {
         var candidates = new EdgeList();
-        var embedding = (PlanarEmbedding2)WrappedGraph.GetBaseGraph();
+        var embedding = (PlanarizedEmbedding)WrappedGraph.GetBaseGraph();
         for (IEdgeCursor cursor = SourceGraph.GetEdgeCursor(); cursor.Ok; cursor.Next())
         {
             Edge edge = cursor.Edge;

@@ -14,7 +14,7 @@ internal class OrthogonalParallelEdgeRouter : IEdgeRouter {
     private bool preferMarkedEdge;
     private IEdgeMap edgeOrder;
     private OrthogonalShapeGraph shapeGraph;
-    private PlanarEmbedding2 embedding;
+    private PlanarizedEmbedding embedding;
     private BendHandler bendHandler;
     private HashMap sweepSegments;
     private HashMap labelPositions;
@@ -433,7 +433,7 @@ internal class OrthogonalParallelEdgeRouter : IEdgeRouter {
     /// is made active when its leader path has more than one bend, when force is set, or when its
     /// edges or path carry labels. Inactive bundles are handled later by ApplyBundles.
     /// </summary>
-    public virtual void PrepareBundles(LayoutGraph graph, OrthogonalShapeGraph shapes, PlanarEmbedding2 planarEmbedding, BendHandler handler, bool force) {
+    public virtual void PrepareBundles(LayoutGraph graph, OrthogonalShapeGraph shapes, PlanarizedEmbedding planarEmbedding, BendHandler handler, bool force) {
         if (hasBundles) {
             shapeGraph = shapes;
             embedding = planarEmbedding;
@@ -1466,7 +1466,7 @@ internal class OrthogonalParallelEdgeRouter : IEdgeRouter {
     /// The third piece (index 2) gets all labels of the edge, and every other piece is cleared.
     /// Nothing changes for edges with fewer than three pieces or without labels.
     /// </summary>
-    private static void MergeLabels(BendHandler handler, Edge edge, PlanarEmbedding2 planarEmbedding) {
+    private static void MergeLabels(BendHandler handler, Edge edge, PlanarizedEmbedding planarEmbedding) {
         IEdgeCursor cursor = planarEmbedding.GetSegments(edge);
         int index = 0;
         Edge target = null;

@@ -153,11 +153,11 @@ internal class OrthogonalShapeGraph
 	/// <summary> Takes over the node states of the underlying embedding.</summary>
 	public virtual void ClassifyNodes()
 	{
-		if (!(embedding is PlanarEmbedding2))
+		if (!(embedding is PlanarizedEmbedding))
 		{
 			return ;
 		}
-		PlanarEmbedding2 pc = (PlanarEmbedding2) embedding;
+		PlanarizedEmbedding pc = (PlanarizedEmbedding) embedding;
 		INodeCursor nc = GetGraph().GetNodeCursor();
 		while (nc.Ok)
 		{
@@ -588,7 +588,7 @@ internal class OrthogonalShapeGraph
     /// </summary>
     public virtual EdgeList ExpandEdge(Edge e, int length)
     {
-        PlanarEmbedding2 pc = (PlanarEmbedding2) this.GetBaseGraph();
+        PlanarizedEmbedding pc = (PlanarizedEmbedding) this.GetBaseGraph();
         // Only one-symbol shapes can be split into straight segments. This check throws on a null
         // shape.
         if (this.GetEdgeShape(e).Length != 1)
@@ -649,7 +649,7 @@ internal class OrthogonalShapeGraph
         Edge rev = this.GetDualEdge(e);
         String stringRev = this.GetEdgeShape(rev);
 
-        PlanarEmbedding2 pc = (PlanarEmbedding2) this.GetBaseGraph();
+        PlanarizedEmbedding pc = (PlanarizedEmbedding) this.GetBaseGraph();
         // Segment idx takes symbol idx of the forward shape and, read from the end, symbol
         // length-1-idx of the reverse shape, so both shapes must have the same length.
         EdgeList chain = pc.SplitEdgeIntoSegments(e, @string.Length - 1);
@@ -713,7 +713,7 @@ internal class OrthogonalShapeGraph
 	public virtual void  RemoveFlatBends(BendHandler joiner)
 	{
 		Graph g = GetGraph();
-		PlanarEmbedding2 pc=(PlanarEmbedding2) GetBaseGraph();
+		PlanarizedEmbedding pc=(PlanarizedEmbedding) GetBaseGraph();
 		
 		INodeCursor nc = g.GetNodeCursor();
 		while(nc.Ok)
@@ -822,10 +822,10 @@ internal class OrthogonalShapeGraph
     /// <summary> Removes all bend nodes and restores the merged edges with their layout.</summary>
     public virtual void RemoveBends()
     {
-        // The graph must be a LayoutGraph and the embedding a PlanarEmbedding2, or these casts
+        // The graph must be a LayoutGraph and the embedding a PlanarizedEmbedding, or these casts
         // throw.
         LayoutGraph g = (LayoutGraph) this.GetGraph();
-        PlanarEmbedding2 pc = (PlanarEmbedding2) this.GetBaseGraph();
+        PlanarizedEmbedding pc = (PlanarizedEmbedding) this.GetBaseGraph();
 
         INodeCursor nc = g.GetNodeCursor();
         while (nc.Ok)
@@ -1482,7 +1482,7 @@ internal class OrthogonalShapeGraph
     /// <summary> Frees the memory.</summary>
     public virtual void Dispose()
     {
-        // The node map exists only when there is no PlanarEmbedding2, because node states
+        // The node map exists only when there is no PlanarizedEmbedding, because node states
         // otherwise live in the embedding.
         this.GetGraph().DisposeEdgeMap(this.edgeDataMap);
         if (this.embedding2 == null)
@@ -1591,7 +1591,7 @@ internal class OrthogonalShapeGraph
 
     /// <summary> Maps data to edges.
     /// </summary>
-    public class EdgeData:PlanarEmbedding2.EdgeInfo2
+    public class EdgeData:PlanarizedEmbedding.EdgeInfo2
 	{
 		/// <summary> The angle of the edge.</summary>
 		public virtual int GetAngle()
@@ -1696,14 +1696,14 @@ internal class OrthogonalShapeGraph
 	{
         embedding = graphPlanarizer;
 		
-		if (embedding is PlanarEmbedding2)
+		if (embedding is PlanarizedEmbedding)
 		{
-			embedding2 = (PlanarEmbedding2) embedding;
+			embedding2 = (PlanarizedEmbedding) embedding;
 		}
 		else
 		{
 			embedding2 = null;
-			// Without a PlanarEmbedding2, node states are kept in this map, and otherwise they are
+			// Without a PlanarizedEmbedding, node states are kept in this map, and otherwise they are
 			// delegated.
 			nodeDataMap = this.GetGraph().CreateNodeMap();
 		}
@@ -1711,12 +1711,12 @@ internal class OrthogonalShapeGraph
 		edgeDataMap = this.GetGraph().CreateEdgeMap();
 	}
 	
-	public OrthogonalShapeGraph(PlanarEmbedding2 pcPlanarizer) : this((PlanarEmbedding) pcPlanarizer)
+	public OrthogonalShapeGraph(PlanarizedEmbedding pcPlanarizer) : this((PlanarEmbedding) pcPlanarizer)
 	{
 	}
 
     private PlanarEmbedding embedding;
-    private PlanarEmbedding2 embedding2;
+    private PlanarizedEmbedding embedding2;
     private IEdgeMap edgeDataMap;
     private INodeMap nodeDataMap;
     private YList shapeList;

@@ -73,7 +73,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
         }
     }
 
-    protected PlanarEmbedding2 cachedGraph;
+    protected PlanarizedEmbedding cachedGraph;
 
     protected bool reuseGraph;
 
@@ -147,7 +147,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
         set { defaultEdgeDescriptor = value; }
     }
 
-    public virtual PlanarEmbedding2 RoutingGraph
+    public virtual PlanarizedEmbedding RoutingGraph
     {
         set { cachedGraph = value; }
     }
@@ -247,7 +247,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
 
     private zaldaNia.Layout.Orthogonal.EdgeLayoutDescriptor GetDescriptor(zaldaNia.Algorithms.Edge edge, OrthogonalShapeGraph shapeGraph)
     {
-        PlanarEmbedding2 embedding = (PlanarEmbedding2) shapeGraph.GetBaseGraph();
+        PlanarizedEmbedding embedding = (PlanarizedEmbedding) shapeGraph.GetBaseGraph();
         zaldaNia.Algorithms.Edge original = embedding.IsEdgeFlagged(edge)
             ? embedding.GetOriginalEdge(embedding.GetLinkedEdge(edge))
             : embedding.GetOriginalEdge(edge);
@@ -281,7 +281,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
         OrthogonalShapeGraph shapeGraph = null;
         // When reuseGraph is set, the embedding comes from RoutingGraph. That property must then
         // be assigned, or the cost model call below dereferences null.
-        PlanarEmbedding2 embedding = reuseGraph ? cachedGraph : new PlanarEmbedding2(graph);
+        PlanarizedEmbedding embedding = reuseGraph ? cachedGraph : new PlanarizedEmbedding(graph);
         OrthogonalEdgeCosts costs = new OrthogonalEdgeCosts(graph, embedding);
         embedding.SetCostModel(costs);
         if (LabelsEnabled)
@@ -990,7 +990,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
         // The connector runs from the second end node to the first and splits the face of the
         // second path, so the embedding stays planar. The angles at both ends are then reassigned.
         zaldaNia.Algorithms.Edge answer = shapeGraph.GetGraph().CreateEdge(second.EndNode, first.EndNode);
-        PlanarEmbedding2 subgraphFinder = (PlanarEmbedding2) shapeGraph.GetBaseGraph();
+        PlanarizedEmbedding subgraphFinder = (PlanarizedEmbedding) shapeGraph.GetBaseGraph();
         subgraphFinder.SplitFace(subgraphFinder.GetFace(second.SourceEdge), answer);
 
         OrthogonalDirection turn = second.EndSide;

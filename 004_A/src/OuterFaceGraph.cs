@@ -8,7 +8,7 @@ using zaldaNia.Algorithms.Util;
 /// Builds the routing graph: one node per layer spanned by each inner face, and two chains for the
 /// outer face, one per side. Crossing an original edge between layers becomes a weighted edge.
 /// </summary>
-internal class OuterFaceGraph : PlanarEmbedding2
+internal class OuterFaceGraph : PlanarizedEmbedding
 {
 	private sealed class NonFixedEdgeProvider : DataProviderAdapter
 	{
@@ -40,7 +40,7 @@ internal class OuterFaceGraph : PlanarEmbedding2
 
 	private INodeMap layers;
 
-	private PlanarEmbedding2 embedding;
+	private PlanarizedEmbedding embedding;
 
 	private Graph originalGraph;
 
@@ -68,7 +68,7 @@ internal class OuterFaceGraph : PlanarEmbedding2
 
 	protected int LayerCount;
 
-	public OuterFaceGraph(PlanarEmbedding2 sourceEmbedding, EmbeddingTracker sideTracker)
+	public OuterFaceGraph(PlanarizedEmbedding sourceEmbedding, EmbeddingTracker sideTracker)
 		: base(new Graph())
 	{
 		heavyEdges = null;

@@ -68,7 +68,7 @@ internal class ParallelEdgeCollapser
     /// Appends every hidden edge to edges; it does not unhide edges in the graph, and embedding is
     /// not used.
     /// </summary>
-    public virtual void RestoreEdges(PlanarEmbedding2 embedding, EdgeList edges)
+    public virtual void RestoreEdges(PlanarizedEmbedding embedding, EdgeList edges)
     {
         IEdgeCursor edgeCursor = this.hiddenEdges.Edges();
         while (edgeCursor.Ok)

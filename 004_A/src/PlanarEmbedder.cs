@@ -1,7 +1,7 @@
 using System;
 
 internal class PlanarEmbedder : IGraphFilter {
-    internal PlanarEmbedding2 embedding;
+    internal PlanarizedEmbedding embedding;
     internal zaldaNia.Algorithms.Graph graph;
     internal SearchNode[] nodes;
     protected ElementList[] pathEdges;
@@ -814,7 +814,7 @@ internal class PlanarEmbedder : IGraphFilter {
 #endregion
 
 #region embedding tools
-    private bool AcceptsEmbedding(PlanarEmbedding2 planarEmbedding) {
+    private bool AcceptsEmbedding(PlanarizedEmbedding planarEmbedding) {
         if (planarEmbedding == null) {
             return false;
         }
@@ -839,7 +839,7 @@ internal class PlanarEmbedder : IGraphFilter {
         return true;
     }
 
-    private bool EmbedWithEdgeRemoval(PlanarEmbedding2 planarEmbedding) {
+    private bool EmbedWithEdgeRemoval(PlanarizedEmbedding planarEmbedding) {
         if (planarEmbedding == null) {
             return false;
         }
@@ -884,7 +884,7 @@ internal class PlanarEmbedder : IGraphFilter {
     /// combinatorial embedding in it, using the largest face as outer face.
     /// </summary>
     /// <returns>true if the graph is planar</returns>
-    public virtual bool AcceptsItem(PlanarEmbedding2 planarEmbedding) {
+    public virtual bool AcceptsItem(PlanarizedEmbedding planarEmbedding) {
         // After a successful test, the largest face becomes the outer face. If there are no faces,
         // the result is true and no outer face is set.
         if (this.AcceptsEmbedding(planarEmbedding)) {
@@ -922,7 +922,7 @@ internal class PlanarEmbedder : IGraphFilter {
         return list;
     }
 
-    public virtual bool TryEmbed(PlanarEmbedding2 planarEmbedding) {
+    public virtual bool TryEmbed(PlanarizedEmbedding planarEmbedding) {
         // A graph without edges is reported as planar without building anything.
         if (planarEmbedding.Graph().EdgeCount == 0) {
             ClearLists();
@@ -947,7 +947,7 @@ internal virtual void Initialize(zaldaNia.Algorithms.Graph newGraph) {
 }
 }
 internal class FaceSizeNodeOrdering : TreeOrdering {
-    internal PlanarEmbedding2 embedding;
+    internal PlanarizedEmbedding embedding;
     /// <summary>
     /// The nodes sorted by the size of the largest face along their outgoing edges, largest first.
     /// </summary>
@@ -957,7 +957,7 @@ internal class FaceSizeNodeOrdering : TreeOrdering {
         this.nodeOrder = null;
     }
 
-    public FaceSizeNodeOrdering(PlanarEmbedding2 planarEmbedding) : base(planarEmbedding.Graph()) {
+    public FaceSizeNodeOrdering(PlanarizedEmbedding planarEmbedding) : base(planarEmbedding.Graph()) {
         this.nodeOrder = null;
         if (targetGraph.EdgeCount > 0) {
             // For each face, every edge's source gets the largest face size seen so far; an

@@ -7,7 +7,7 @@ using zaldaNia.Algorithms;
 /// Start.
 /// </summary>
 internal class PlanarSolver : IResettable, IOffsetProvider {
-    private PlanarEmbedding2 embedding;
+    private PlanarizedEmbedding embedding;
 
     private bool useHeuristic;
 
@@ -28,7 +28,7 @@ internal class PlanarSolver : IResettable, IOffsetProvider {
     private long timeLimit = long.MaxValue;
 
     [SpecialName]
-    public virtual void SetTarget(PlanarEmbedding2 target) {
+    public virtual void SetTarget(PlanarizedEmbedding target) {
         embedding = target;
     }
 

@@ -10,9 +10,9 @@ internal class PlanarityTester
 
   public virtual bool IsPlanar(zaldaNia.Algorithms.Graph graph) => this.Tester.AcceptsGraph(graph);
 
-  public virtual bool TestPlanarization(PlanarEmbedding2 embedding) => this.Tester.AcceptsItem(embedding);
+  public virtual bool TestPlanarization(PlanarizedEmbedding embedding) => this.Tester.AcceptsItem(embedding);
 
   public virtual EdgeList ExtractedEdges => this.Tester.Edges();
 
-  public virtual bool CanExtract(PlanarEmbedding2 embedding) => this.Tester.TryEmbed(embedding);
+  public virtual bool CanExtract(PlanarizedEmbedding embedding) => this.Tester.TryEmbed(embedding);
 }

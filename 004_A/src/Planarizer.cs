@@ -9,7 +9,7 @@ using System.Collections.Generic;
 /// </summary>
 internal class Planarizer : IEdgeSource {
 	private IEdgeSource innerPlanarizer = null;
-	private PlanarEmbedding2 embedding;
+	private PlanarizedEmbedding embedding;
 	private Graph graph;
 	private EdgeList removedEdges;
 	private bool planarized;
@@ -25,7 +25,7 @@ internal class Planarizer : IEdgeSource {
 		this.planarized = false;
 	}
 
-	public virtual void Attach(PlanarEmbedding2 planarEmbedding) {
+	public virtual void Attach(PlanarizedEmbedding planarEmbedding) {
 		EdgeList hiddenEdges = null;
 		EdgeList[] components = null;
 		NodeList isolatedNodes = new NodeList();

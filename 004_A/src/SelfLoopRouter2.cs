@@ -18,7 +18,7 @@ internal class SelfLoopRouter2
 
 	private EdgeList hiddenSelfLoops;
 
-	private PlanarEmbedding2 embedding;
+	private PlanarizedEmbedding embedding;
 
 	private OrthogonalShapeGraph shape;
 
@@ -59,7 +59,7 @@ internal class SelfLoopRouter2
 	public virtual void SetAngleData(OrthogonalShapeGraph shapeGraph)
 	{
 		shape = shapeGraph;
-		embedding = (PlanarEmbedding2)shape.GetBaseGraph();
+		embedding = (PlanarizedEmbedding)shape.GetBaseGraph();
 		graph = embedding.Graph();
 	}
 

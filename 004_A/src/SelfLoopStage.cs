@@ -24,7 +24,7 @@ internal class SelfLoopStage : UpwardPlanarizer, IEdgeGroup
 	public virtual void AddEdge(EdgeContext context)
 	{
 		workingGraph = context.GetGraph();
-		PlanarEmbedding2 embedding = new PlanarEmbedding2(workingGraph);
+		PlanarizedEmbedding embedding = new PlanarizedEmbedding(workingGraph);
 		embedding.SetCostModel(context.GetFlags().CostModel());
 		// The list is reused across calls, so entries from an earlier run are dropped first.
 		removedEdges.Clear();

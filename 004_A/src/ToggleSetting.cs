@@ -1,5 +1,5 @@
 /// <summary>
-/// A two-way mode switch. <see cref="PlanarEmbedding2.RecoverEdge"/> reads it as the kind of
+/// A two-way mode switch. <see cref="PlanarizedEmbedding.RecoverEdge"/> reads it as the kind of
 /// change to record: <see cref="Disabled"/> an edge split into segments, <see cref="Enabled"/>
 /// segments merged into an edge.
 /// </summary>

@@ -353,7 +353,7 @@ using Graph=zaldaNia.Algorithms.Graph;
 			/// The embedding must be accepted under the tree ordering first. Only then is it
 			/// checked again under the face-size ordering.
 			/// </summary>
-			public override bool AcceptsItem(PlanarEmbedding2 embedding)
+			public override bool AcceptsItem(PlanarizedEmbedding embedding)
 			{
 				ordering = new TreeOrdering();
 				if (base.AcceptsItem(embedding))
@@ -369,7 +369,7 @@ using Graph=zaldaNia.Algorithms.Graph;
 			{
 				graph = inputGraph;
 				ordering = new TreeOrdering();
-				PlanarEmbedding2 embedding = new PlanarEmbedding2(inputGraph);
+				PlanarizedEmbedding embedding = new PlanarizedEmbedding(inputGraph);
 				if (base.AcceptsItem(embedding))
 				{
 					ordering = new FaceSizeNodeOrdering(embedding);

@@ -63,7 +63,7 @@ abstract class TreeLayoutBase
 
   public abstract bool IsTreeShape(LayoutGraph graph);
 
-  public abstract void ApplyLayout(LayoutGraph graph, OrthogonalShapeGraph shapeGraph, PlanarEmbedding2 embedding);
+  public abstract void ApplyLayout(LayoutGraph graph, OrthogonalShapeGraph shapeGraph, PlanarizedEmbedding embedding);
 
   public abstract void PrepareEdges(LayoutGraph graph, OrthogonalShapeGraph shapeGraph);
 
@@ -146,12 +146,12 @@ abstract class TreeLayoutBase
     return defaultEdgeLayout;
   }
 
-  internal virtual Edge SelectOutEdge(Node node, OrthogonalShapeGraph shapeGraph, PlanarEmbedding2 embedding, OrthogonalDirection[] directionResult, bool[] fixedResult)
+  internal virtual Edge SelectOutEdge(Node node, OrthogonalShapeGraph shapeGraph, PlanarizedEmbedding embedding, OrthogonalDirection[] directionResult, bool[] fixedResult)
   {
     return SelectOutEdgeForOrientation(node, shapeGraph, embedding, directionResult, fixedResult, TreeOrientation, ChainEdgesEnabled);
   }
 
-  internal static Edge SelectOutEdgeForOrientation(Node node, OrthogonalShapeGraph shapeGraph, PlanarEmbedding2 embedding, OrthogonalDirection[] directionResult, bool[] fixedResult, sbyte orientation, bool reshapeEdges)
+  internal static Edge SelectOutEdgeForOrientation(Node node, OrthogonalShapeGraph shapeGraph, PlanarizedEmbedding embedding, OrthogonalDirection[] directionResult, bool[] fixedResult, sbyte orientation, bool reshapeEdges)
   {
     Edge selected = null;
     // Counts out-edges per direction code, so four slots are needed. When no orientation is set,
@@ -309,7 +309,7 @@ abstract class TreeLayoutBase
   /// It returns the edge whose angle now covers the freed side. Angles are kept consistent by
   /// taking one unit from the previous holder.
   /// </summary>
-  private static Edge ReshapeEdgesTowards(Node node, OrthogonalDirection direction, OrthogonalShapeGraph shapeGraph, PlanarEmbedding2 embedding)
+  private static Edge ReshapeEdgesTowards(Node node, OrthogonalDirection direction, OrthogonalShapeGraph shapeGraph, PlanarizedEmbedding embedding)
   {
     Edge otherEdge = null;
     IEdgeCursor outEdgeCursor = node.GetOutEdgeCursor(null);

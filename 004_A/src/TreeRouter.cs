@@ -52,7 +52,7 @@ internal class TreeRouter : TreeLayoutBase
 
 	private OrthogonalShapeGraph shapeGraph;
 
-	private PlanarEmbedding2 embedding;
+	private PlanarizedEmbedding embedding;
 
 	private EdgeList connectorEdges;
 
@@ -302,7 +302,7 @@ internal class TreeRouter : TreeLayoutBase
 	/// <summary>The subtree roots, under the name ChainContractor uses; chains must not hide them.</summary>
 	internal virtual IObjectSet vmethod_38() => RootNodes;
 
-	public override void ApplyLayout(LayoutGraph graph, OrthogonalShapeGraph orthogonalShapeGraph, PlanarEmbedding2 planarEmbedding)
+	public override void ApplyLayout(LayoutGraph graph, OrthogonalShapeGraph orthogonalShapeGraph, PlanarizedEmbedding planarEmbedding)
 	{
 		shapeGraph = orthogonalShapeGraph;
 		embedding = planarEmbedding;

@@ -48,18 +48,18 @@ internal class Triangulator3 : PlanarEmbedding, IEdgeRouter
 
 	public virtual void BeginUpdate()
 	{
-		// With any embedding other than PlanarEmbedding2, this call does nothing.
-		if (embedding is PlanarEmbedding2)
+		// With any embedding other than PlanarizedEmbedding, this call does nothing.
+		if (embedding is PlanarizedEmbedding)
 		{
-			((PlanarEmbedding2) embedding).AddListener(this);
+			((PlanarizedEmbedding) embedding).AddListener(this);
 		}
 	}
 
 	public virtual void EndUpdate()
 	{
-		if (embedding is PlanarEmbedding2)
+		if (embedding is PlanarizedEmbedding)
 		{
-			((PlanarEmbedding2) embedding).RemoveListener(this);
+			((PlanarizedEmbedding) embedding).RemoveListener(this);
 		}
 	}
 

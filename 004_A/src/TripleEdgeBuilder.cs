@@ -20,7 +20,7 @@ internal class TripleEdgeBuilder
 		this.triples = new ObjectArrayList();
 	}
 
-	public virtual void CollectTriples(PlanarEmbedding2 embedding)
+	public virtual void CollectTriples(PlanarizedEmbedding embedding)
 	{
 		IDataProvider groupProvider = embedding.Graph().GetDataProvider(EdgeGroupingLayout.DummyNodeGroupDpKey);
 		INodeCursor nodeCursor = embedding.Graph().GetNodeCursor();
@@ -85,7 +85,7 @@ internal class TripleEdgeBuilder
 		}
 	}
 	#region Helper
-	private int[] CountEdgeKinds(Node node, PlanarEmbedding2 embedding)
+	private int[] CountEdgeKinds(Node node, PlanarizedEmbedding embedding)
 	{
 		int[] array = new int[] { 0, 0 };
 		IEdgeCursor edgeCursor = node.GetOutEdgeCursor(null);
@@ -104,7 +104,7 @@ internal class TripleEdgeBuilder
 		return array;
 	}
 	#endregion
-	public virtual EdgeList CreateMissingEdges(PlanarEmbedding2 embedding)
+	public virtual EdgeList CreateMissingEdges(PlanarizedEmbedding embedding)
 	{
 		EdgeList edgeList = new EdgeList();
 		Graph graph = embedding.Graph();

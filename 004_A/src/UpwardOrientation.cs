@@ -102,7 +102,7 @@ internal class UpwardOrientation : UpwardPlanarizer, IEdgeSource, IEdgeList
     this.edgeCosts = (zaldaNia.Algorithms.IDataProvider) edgeMap;
   }
 
-  public override void Attach(PlanarEmbedding2 embedding)
+  public override void Attach(PlanarizedEmbedding embedding)
   {
     this.host = embedding;
     this.graph = embedding.Graph();

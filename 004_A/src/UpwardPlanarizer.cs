@@ -80,7 +80,7 @@ internal class UpwardPlanarizer : IEdgeSource
 	/// With no nodes or no edges, only an empty removed-edge list is stored and planarized is set.
 	/// First node, last node and start edge stay null and no faces are traced.
 	/// </summary>
-	public virtual void Attach(PlanarEmbedding2 embedding)
+	public virtual void Attach(PlanarizedEmbedding embedding)
 	{
 		host = embedding;
 		graph = embedding.Graph();
@@ -540,7 +540,7 @@ internal class UpwardPlanarizer : IEdgeSource
 
 	private bool randomized;
 
-	protected PlanarEmbedding2 host;
+	protected PlanarizedEmbedding host;
 
 	protected zaldaNia.Algorithms.Graph graph;
 

@@ -15,7 +15,7 @@ namespace zaldaNia.Algorithms {
         private readonly INodeMap nodesToRotationCounter;
         private readonly IEdgeMap originalEdgesToDart1;
         private readonly IEdgeMap edgesToDart2;
-        private PlanarEmbedding2 representation;
+        private PlanarizedEmbedding representation;
         private IList<Dart> outerFace;
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace zaldaNia.Algorithms {
             // maps lead back from copy elements to the originals.
             Graph realizerGraph = Utility(graph, graphBCopyStructure, edgesToParentEdges);
 
-            this.representation = new PlanarEmbedding2(realizerGraph);
+            this.representation = new PlanarizedEmbedding(realizerGraph);
             PlanarSolver solver = new PlanarSolver();
             solver.SetTarget(representation);
             solver.Start();
@@ -145,7 +145,7 @@ namespace zaldaNia.Algorithms {
             return graphB;
         }
 
-        void Transformation(Graph graph, IDataProvider copyToOriginalNodes, IDataProvider copyToOriginalEdges, PlanarEmbedding2 embedding) {
+        void Transformation(Graph graph, IDataProvider copyToOriginalNodes, IDataProvider copyToOriginalEdges, PlanarizedEmbedding embedding) {
             Face embeddingOuterFace = embedding.OuterFace();
             IBendCursor faceCursor = embedding.GetFaceCursor();
             while (faceCursor.Ok)
@@ -182,7 +182,7 @@ namespace zaldaNia.Algorithms {
             }
         }
 
-        IList<Dart> MakeFaceNodeMap(Face face, IDataProvider copyToOriginalEdges, PlanarEmbedding2 embedding, IEdgeMap edgesToDarts) {
+        IList<Dart> MakeFaceNodeMap(Face face, IDataProvider copyToOriginalEdges, PlanarizedEmbedding embedding, IEdgeMap edgesToDarts) {
             var ilist = new List<Dart>();
             // Each dart gets the read-only view of its face list, which fills up as darts are
             // appended below.

@@ -4,7 +4,7 @@ using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Util;
 using zaldaNia.Layout;
 
-internal class PlanarEmbedding2:PlanarEmbedding
+internal class PlanarizedEmbedding:PlanarEmbedding
 {
 	private zaldaNia.Algorithms.IEdgeMap segmentsMap; 
 	private zaldaNia.Algorithms.IEdgeMap originalEdgeMap; 
@@ -20,7 +20,7 @@ internal class PlanarEmbedding2:PlanarEmbedding
 	/// Every edge present at construction counts as original. Edges created later do not, unless
 	/// MarkAsOriginal is called.
 	/// </summary>
-	public PlanarEmbedding2(zaldaNia.Algorithms.Graph graph):base(graph)
+	public PlanarizedEmbedding(zaldaNia.Algorithms.Graph graph):base(graph)
 	{
 		nodeInfoMap=graph.CreateNodeMap(); 
 		segmentsMap=graph.CreateEdgeMap(); 
@@ -255,7 +255,7 @@ internal class PlanarEmbedding2:PlanarEmbedding
 		// The outer face goes to the part with more edges. On a tie the second face is chosen.
 		if ((System.Object)this.OuterFace() == (System.Object)face)
 		{
-			this.OuterFace(PlanarEmbedding2.LargerFace(firstFace, secondFace)); 
+			this.OuterFace(PlanarizedEmbedding.LargerFace(firstFace, secondFace)); 
 		}
 		// Reorders the adjacency at the endpoints so the new sides sit right after the reverse of
 		// the bordering edges, as the embedding requires.
