@@ -38,7 +38,7 @@ internal class CompactionRanker : ILabelAligner
       // compaction aborts with an exception.
       if (position > 100000.0)
         throw new Exception("Compaction did not terminate ...");
-      Segment2 segment = box.GetSegmentOfConstraintNode(node);
+      ShapeSegment segment = box.GetSegmentOfConstraintNode(node);
       SeparationConstraint constraint = box.GetSeparationConstraint(segment);
       if (constraint != null && (object) constraint.GetOwner() == (object) segment)
       {

@@ -30,7 +30,7 @@ internal class CrossingCounter
     ICursor cursor = box.GetSegmentCursor();
     while (cursor.Ok)
     {
-      Segment2 segment = (Segment2) cursor.Current;
+      ShapeSegment segment = (ShapeSegment) cursor.Current;
       segment.SetNeighbors(other.GetNodeSegment(segment.FirstNode), other.GetNodeSegment(segment.LastNode));
       cursor.Next();
     }

@@ -119,19 +119,19 @@ internal class CrossingMinimizer : ILabelAligner
           break;
         // Start event: the segment joins the active list, ordered by Layer.
         case 0:
-          Segment2 segment = sweepEvent.Segment;
+          ShapeSegment segment = sweepEvent.Segment;
           ListCell insertedCell = sweepList.Insert(segment);
           int startLayer = segment.Previous.Layer;
           ListCell predecessorCell = insertedCell.Pred();
           while (predecessorCell != null)
           {
-            Segment2 predecessor = (Segment2) predecessorCell.Info;
+            ShapeSegment predecessor = (ShapeSegment) predecessorCell.Info;
             // Skips neighbours in the same layer and those joined to the segment by a step, since
             // they get no constraint here.
             while (predecessor != null && (predecessor.Layer == segment.Layer || CrossingMinimizer.IsJoinedByStep(segment, predecessor)))
             {
               predecessorCell = predecessorCell.Pred();
-              predecessor = predecessorCell != null ? (Segment2) predecessorCell.Info : null;
+              predecessor = predecessorCell != null ? (ShapeSegment) predecessorCell.Info : null;
             }
             if (predecessor != null)
             {
@@ -155,11 +155,11 @@ internal class CrossingMinimizer : ILabelAligner
           ListCell successorCell = insertedCell.Succ();
           while (successorCell != null)
           {
-            Segment2 successor = (Segment2) successorCell.Info;
+            ShapeSegment successor = (ShapeSegment) successorCell.Info;
             while (successor != null && (successor.Layer == segment.Layer || CrossingMinimizer.IsJoinedByStep(segment, successor)))
             {
               successorCell = successorCell.Succ();
-              successor = successorCell != null ? (Segment2) successorCell.Info : null;
+              successor = successorCell != null ? (ShapeSegment) successorCell.Info : null;
             }
             if (successor != null)
             {
@@ -200,13 +200,13 @@ internal class CrossingMinimizer : ILabelAligner
   /// True when the two segments are linked by a two-node segment on each side that meet in the same
   /// layer and share the same outer neighbour, forming a one-step jog.
   /// </summary>
-  private static bool IsJoinedByStep(Segment2 first, Segment2 second)
+  private static bool IsJoinedByStep(ShapeSegment first, ShapeSegment second)
   {
     // On equal start layers second becomes lower, and upper then falls back to first.
-    Segment2 lower = first.Previous.Layer < second.Previous.Layer ? first : second;
-    Segment2 upper = (object) lower != (object) first ? first : second;
-    Segment2 lowerNext = lower.Next;
-    Segment2 upperPrevious = upper.Previous;
+    ShapeSegment lower = first.Previous.Layer < second.Previous.Layer ? first : second;
+    ShapeSegment upper = (object) lower != (object) first ? first : second;
+    ShapeSegment lowerNext = lower.Next;
+    ShapeSegment upperPrevious = upper.Previous;
     if (lowerNext.Layer != upperPrevious.Layer || (object) lowerNext == (object) upperPrevious || lowerNext.NodeCount != 2.0 || upperPrevious.NodeCount != 2.0)
       return false;
     Node lowerLast = lower.LastNode;
@@ -214,7 +214,7 @@ internal class CrossingMinimizer : ILabelAligner
     return (object) lowerNext.LastNode == (object) lowerLast && (object) upperPrevious.LastNode == (object) upperFirst && (object) lowerNext.Previous == (object) upperPrevious.Previous || (object) lowerNext.FirstNode == (object) lowerLast && (object) upperPrevious.FirstNode == (object) upperFirst && (object) lowerNext.Next == (object) upperPrevious.Next;
   }
 
-  private static bool SharesNeighbor(Segment2 first, Segment2 second)
+  private static bool SharesNeighbor(ShapeSegment first, ShapeSegment second)
   {
     return (object) first.Previous == (object) second.Previous || (object) first.Next == (object) second.Next;
   }
@@ -228,7 +228,7 @@ internal class CrossingMinimizer : ILabelAligner
     YList events = new YList();
     while (segmentCursor.Ok)
     {
-      Segment2 segment = (Segment2) segmentCursor.Current;
+      ShapeSegment segment = (ShapeSegment) segmentCursor.Current;
       events.Add((object) new CrossingMinimizer.SweepEvent(segment.Previous.Layer, 0, segment));
       events.Add((object) new CrossingMinimizer.SweepEvent(segment.Next.Layer, 1, segment));
       segmentCursor.Next();
@@ -241,7 +241,7 @@ internal class CrossingMinimizer : ILabelAligner
   /// True when one segment's Next is the other's Previous and the graph has an edge between their
   /// facing end nodes.
   /// </summary>
-  protected static bool HasConnectingEdge(OrthogonalShapeGraph shapeGraph, Segment2 first, Segment2 second)
+  protected static bool HasConnectingEdge(OrthogonalShapeGraph shapeGraph, ShapeSegment first, ShapeSegment second)
   {
     return (object) first.Next != (object) second.Previous ? (object) second.Next == (object) first.Previous && second.LastNode.GetEdgeTo(first.FirstNode) != null : first.LastNode.GetEdgeTo(second.FirstNode) != null;
   }
@@ -250,9 +250,9 @@ internal class CrossingMinimizer : ILabelAligner
   {
     private double position;
     private int kind;
-    private Segment2 segment;
+    private ShapeSegment segment;
 
-    public SweepEvent(double position, int kind, Segment2 segment)
+    public SweepEvent(double position, int kind, ShapeSegment segment)
     {
       this.segment = segment;
       this.position = position;
@@ -275,7 +275,7 @@ internal class CrossingMinimizer : ILabelAligner
       }
     }
 
-    public virtual Segment2 Segment
+    public virtual ShapeSegment Segment
     {
       get
       {
@@ -344,19 +344,19 @@ internal class CrossingMinimizer : ILabelAligner
     /// Keeps activeEdges sorted by Layer; a new segment goes before the first entry whose layer is
     /// equal or greater, or at the end.
     /// </summary>
-    public virtual ListCell Insert(Segment2 segment)
+    public virtual ListCell Insert(ShapeSegment segment)
     {
       ListCell cell = this.activeEdges.FirstCell;
       while (cell != null)
       {
-        if (((Segment2) this.activeEdges.GetInfo(cell)).Layer >= segment.Layer)
+        if (((ShapeSegment) this.activeEdges.GetInfo(cell)).Layer >= segment.Layer)
           break;
         cell = this.activeEdges.SuccCell(cell);
       }
       return this.activeEdges.InsertBefore((object) segment, cell);
     }
 
-    public virtual void Remove(Segment2 segment)
+    public virtual void Remove(ShapeSegment segment)
     {
       this.activeEdges.Remove((object) segment);
     }

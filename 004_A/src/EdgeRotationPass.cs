@@ -73,7 +73,7 @@ internal class EdgeRotationPass : ILabelPlacer
           nodeBox = this.horizontalBox;
           edgeBox = this.verticalBox;
         }
-        Segment2 edgeSegment = edgeBox.GetEdgeSegment(edge);
+        ShapeSegment edgeSegment = edgeBox.GetEdgeSegment(edge);
         Node source = edge.Source;
         SegmentList edgeSegments = new SegmentList(edgeSegment);
         SegmentList nodeSegments = new SegmentList(nodeBox.GetNodeSegment(source));

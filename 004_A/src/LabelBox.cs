@@ -2,7 +2,7 @@ using zaldaNia.Algorithms;
 
 /// <summary>
 /// The constraint graph of an orthogonal shape graph for one direction. Each of its nodes stands
-/// for a <see cref="Segment2"/>: a chain of shape nodes joined by edges across that direction, which
+/// for a <see cref="ShapeSegment"/>: a chain of shape nodes joined by edges across that direction, which
 /// therefore share one coordinate. Each of its edges is a minimum distance between two segments.
 /// </summary>
 /// <remarks>
@@ -73,12 +73,12 @@ internal class LabelBox
   /// <summary>
   /// The segment that the given node of the shape graph belongs to.
   /// </summary>
-  public virtual Segment2 GetNodeSegment(Node node)
+  public virtual ShapeSegment GetNodeSegment(Node node)
   {
-    return (Segment2) this.segmentOfNode.Get((object) node);
+    return (ShapeSegment) this.segmentOfNode.Get((object) node);
   }
 
-  public virtual Segment2 vmethod_6(Node node)
+  public virtual ShapeSegment vmethod_6(Node node)
   {
     return this.GetNodeSegment(node);
   }
@@ -86,12 +86,12 @@ internal class LabelBox
   /// <summary>
   /// The segment of the given edge's source node.
   /// </summary>
-  public virtual Segment2 GetEdgeSegment(Edge edge)
+  public virtual ShapeSegment GetEdgeSegment(Edge edge)
   {
     return this.GetNodeSegment(edge.Source);
   }
 
-  public virtual Segment2 vmethod_7(Edge edge)
+  public virtual ShapeSegment vmethod_7(Edge edge)
   {
     return this.GetEdgeSegment(edge);
   }
@@ -99,9 +99,9 @@ internal class LabelBox
   /// <summary>
   /// The segment that the given node of the constraint graph stands for.
   /// </summary>
-  public virtual Segment2 GetSegmentOfConstraintNode(Node node)
+  public virtual ShapeSegment GetSegmentOfConstraintNode(Node node)
   {
-    return (Segment2) this.segmentOfConstraintNode.Get((object) node);
+    return (ShapeSegment) this.segmentOfConstraintNode.Get((object) node);
   }
 
   /// <summary>
@@ -132,7 +132,7 @@ internal class LabelBox
   /// <paramref name="first"/>. The edge is created when missing; otherwise it keeps the larger
   /// distance.
   /// </summary>
-  public virtual Edge AddConstraint(Segment2 first, Segment2 second, int distance)
+  public virtual Edge AddConstraint(ShapeSegment first, ShapeSegment second, int distance)
   {
     Node source = first.SourceNode;
     Node target = second.SourceNode;
@@ -154,7 +154,7 @@ internal class LabelBox
   /// the right cost of the first and the left cost of the second are added, so a gap of 1 with
   /// costs 2 and 3 requires 6.
   /// </summary>
-  public virtual Edge vmethod_13(Segment2 first, Segment2 second, int distance)
+  public virtual Edge vmethod_13(ShapeSegment first, ShapeSegment second, int distance)
   {
     return this.AddConstraint(first, second, distance + first.RightCost + second.LeftCost);
   }
@@ -162,7 +162,7 @@ internal class LabelBox
   /// <summary>
   /// The separation constraint that the given segment takes part in, or null.
   /// </summary>
-  public virtual SeparationConstraint GetSeparationConstraint(Segment2 segment)
+  public virtual SeparationConstraint GetSeparationConstraint(ShapeSegment segment)
   {
     return (SeparationConstraint) this.separationConstraints.Get((object) segment.SourceNode);
   }
@@ -189,7 +189,7 @@ internal class LabelBox
     OrthogonalDirection forward;
     OrthogonalDirection backward;
     this.GetDirections(true, out forward, out backward);
-    short kind = this.type == (int) Horizontal ? Segment2.KindForward : Segment2.KindBackward;
+    short kind = this.type == (int) Horizontal ? ShapeSegment.KindForward : ShapeSegment.KindBackward;
     this.graph = new Graph();
     AbortHandler.CopyHandler(original, this.graph);
     this.segmentOfConstraintNode = this.graph.CreateNodeMap();
@@ -207,7 +207,7 @@ internal class LabelBox
       if (this.FindEdge(node, backward) != null)
         continue;
       Node constraintNode = this.graph.CreateNode();
-      Segment2 segment = new Segment2(constraintNode, count++, kind);
+      ShapeSegment segment = new ShapeSegment(constraintNode, count++, kind);
       this.segments.Add((object) segment);
       this.segmentOfConstraintNode.Set((object) constraintNode, (object) segment);
       this.segmentOfNode.Set((object) node, (object) segment);
@@ -243,8 +243,8 @@ internal class LabelBox
       edgeCursor.Next();
       if (!this.shapeGraph.HasEdgeTag(edge))
         continue;
-      Segment2 source = (Segment2) null;
-      Segment2 target = (Segment2) null;
+      ShapeSegment source = (ShapeSegment) null;
+      ShapeSegment target = (ShapeSegment) null;
       OrthogonalDirection direction = this.shapeGraph.GetEdgeDirectionSymbol(edge);
       if (direction.IsSameDirection(forward))
       {
@@ -272,8 +272,8 @@ internal class LabelBox
       // Connections of kind PortTarget only separate; the others also give a minimum distance.
       if (connection.TargetIndex() == PortConnection.PortTarget)
         continue;
-      Segment2 source;
-      Segment2 target;
+      ShapeSegment source;
+      ShapeSegment target;
       if (this.GetConnectionSegments(connection, forward, backward, out source, out target))
         this.vmethod_13(source, target, connection.SourceIndex());
     }
@@ -292,8 +292,8 @@ internal class LabelBox
       // Connections of kind PortSource are minimum distances only.
       if (connection.TargetIndex() == PortConnection.PortSource)
         continue;
-      Segment2 first;
-      Segment2 second;
+      ShapeSegment first;
+      ShapeSegment second;
       if (this.GetConnectionSegments(connection, forward, backward, out first, out second))
       {
         // The constraint is stored under both segments, so a segment in several of them keeps
@@ -305,10 +305,10 @@ internal class LabelBox
     }
   }
 
-  private bool GetConnectionSegments(PortConnection connection, OrthogonalDirection forward, OrthogonalDirection backward, out Segment2 first, out Segment2 second)
+  private bool GetConnectionSegments(PortConnection connection, OrthogonalDirection forward, OrthogonalDirection backward, out ShapeSegment first, out ShapeSegment second)
   {
-    first = (Segment2) null;
-    second = (Segment2) null;
+    first = (ShapeSegment) null;
+    second = (ShapeSegment) null;
     // Connections whose end nodes are missing (a face without a side) give nothing.
     if (connection.SourceNode() == null || connection.TargetNode() == null)
       return false;

@@ -110,7 +110,7 @@ internal class RouteCompactor : ILabelPlacer {
 					costs = this.secondBox;
 					amounts = this.firstBox;
 				}
-				Segment2 theArc = costs.vmethod_7(edge);
+				ShapeSegment theArc = costs.vmethod_7(edge);
 				zaldaNia.Algorithms.Node node = edge.Source;
 				SegmentList costsO = new SegmentList(theArc);
 				SegmentList amountsO = new SegmentList(amounts.vmethod_6(node));

@@ -3,8 +3,8 @@ using Algo = zaldaNia.Algorithms;
 using Geo = zaldaNia.Algorithms.Geometry;
 
 /// <summary>
-/// Holds Segment2 items in insertion order; every member casts items back to Segment2, so only
-/// Segment2 values may be added.
+/// Holds ShapeSegment items in insertion order; every member casts items back to ShapeSegment, so only
+/// ShapeSegment values may be added.
 /// </summary>
 internal class SegmentList {
     // Fields
@@ -17,13 +17,13 @@ internal class SegmentList {
         items = new Algo.YList();
     }
 
-    public SegmentList(Segment2 segment) : this() {
+    public SegmentList(ShapeSegment segment) : this() {
         AddItem(segment);
     }
 
     // Methods
 
-    public virtual void AddItem(Segment2 segment) {
+    public virtual void AddItem(ShapeSegment segment) {
         items.Add(segment);
     }
 
@@ -33,7 +33,7 @@ internal class SegmentList {
     public virtual double TotalLength() {
         double fWeight = 0;
         for (Algo.ListCell lc = items.FirstCell; lc != null; lc = lc.Succ()) {
-            Segment2 bs = (Segment2)lc.Info;
+            ShapeSegment bs = (ShapeSegment)lc.Info;
             fWeight += bs.NodeCount;
         }
         return fWeight;
@@ -43,8 +43,8 @@ internal class SegmentList {
         return items.Cursor();
     }
 
-    public virtual Segment2 FirstItem() {
-        return (Segment2)GetCursor().Current;
+    public virtual ShapeSegment FirstItem() {
+        return (ShapeSegment)GetCursor().Current;
     }
 
     // Other methods
@@ -55,10 +55,10 @@ internal class SegmentList {
         // the product of both sizes and either list being empty means no calls.
         Algo.ICursor ic0 = firstList.GetCursor();
         while (ic0.Ok) {
-            Segment2 first = (Segment2)ic0.Current;
+            ShapeSegment first = (ShapeSegment)ic0.Current;
             Algo.ICursor ic1 = secondList.GetCursor();
             while (ic1.Ok) {
-                Segment2 second = (Segment2)ic1.Current;
+                ShapeSegment second = (ShapeSegment)ic1.Current;
                 labelBox.vmethod_13(first, second, kind);
                 ic1.Next();
             }
@@ -70,7 +70,7 @@ internal class SegmentList {
         StringBuilder sb = new StringBuilder();
         Algo.ICursor c = GetCursor();
         while (c.Ok) {
-            Segment2 segment = (Segment2)c.Current;
+            ShapeSegment segment = (ShapeSegment)c.Current;
             sb.Append(segment.ToString() + "  ");
             c.Next();
         }

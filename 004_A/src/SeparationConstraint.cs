@@ -11,11 +11,11 @@
 /// </remarks>
 internal class SeparationConstraint
 {
-  private Segment2 first;
-  private Segment2 second;
+  private ShapeSegment first;
+  private ShapeSegment second;
   private double distance;
 
-  public SeparationConstraint(Segment2 first, Segment2 second, double distance)
+  public SeparationConstraint(ShapeSegment first, ShapeSegment second, double distance)
   {
     this.first = first;
     this.second = second;
@@ -25,7 +25,7 @@ internal class SeparationConstraint
   /// <summary>
   /// The second segment; the first may lie at most the distance before it.
   /// </summary>
-  public virtual Segment2 GetOwner()
+  public virtual ShapeSegment GetOwner()
   {
     return this.second;
   }
@@ -33,7 +33,7 @@ internal class SeparationConstraint
   /// <summary>
   /// The first segment.
   /// </summary>
-  public virtual Segment2 GetPartner()
+  public virtual ShapeSegment GetPartner()
   {
     return this.first;
   }
@@ -41,7 +41,7 @@ internal class SeparationConstraint
   /// <summary>
   /// The first segment, the source of the constraint edge to the second.
   /// </summary>
-  public virtual Segment2 OwnerSegment
+  public virtual ShapeSegment OwnerSegment
   {
     get
     {
@@ -52,7 +52,7 @@ internal class SeparationConstraint
   /// <summary>
   /// The second segment, the target of the constraint edge from the first.
   /// </summary>
-  public virtual Segment2 PartnerSegment
+  public virtual ShapeSegment PartnerSegment
   {
     get
     {

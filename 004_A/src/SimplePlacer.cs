@@ -58,7 +58,7 @@ internal class SimplePlacer : ILabelAligner
     while (nodeCursor.Ok)
     {
       Node node = nodeCursor.Node;
-      Segment2 segment = box.GetSegmentOfConstraintNode(node);
+      ShapeSegment segment = box.GetSegmentOfConstraintNode(node);
       SeparationConstraint constraint = box.GetSeparationConstraint(segment);
       if (constraint != null && (object) constraint.OwnerSegment == (object) segment)
       {

@@ -57,7 +57,7 @@ internal class SimplexRanker : ILabelAligner
     while (constraintCursor.Ok)
     {
       Node node = constraintCursor.Node;
-      Segment2 segment = box.GetSegmentOfConstraintNode(node);
+      ShapeSegment segment = box.GetSegmentOfConstraintNode(node);
       SeparationConstraint constraint = box.GetSeparationConstraint(segment);
       if (constraint != null && (object) constraint.OwnerSegment == (object) segment)
       {

@@ -5,7 +5,7 @@ using zaldaNia.Algorithms;
 /// A maximal run of nodes that share one coordinate, linked to neighbouring segments through
 /// Previous and Next. Layer holds its assigned coordinate.
 /// </summary>
-internal class Segment2
+internal class ShapeSegment
 {
   public const short KindForward = 0;
   public const short KindBackward = 1;
@@ -18,11 +18,11 @@ internal class Segment2
   private int position;
   private int leftCost;
   private int rightCost;
-  private Segment2 previous;
-  private Segment2 next;
+  private ShapeSegment previous;
+  private ShapeSegment next;
   private YList nodes;
 
-  public Segment2(Node source, int index, short kind)
+  public ShapeSegment(Node source, int index, short kind)
   {
     this.sourceNode = source;
     this.index = index;
@@ -90,13 +90,13 @@ internal class Segment2
     }
   }
 
-  public virtual void SetNeighbors(Segment2 previous, Segment2 next)
+  public virtual void SetNeighbors(ShapeSegment previous, ShapeSegment next)
   {
     this.previous = previous;
     this.next = next;
   }
 
-  public virtual Segment2 Previous
+  public virtual ShapeSegment Previous
   {
     get
     {
@@ -104,7 +104,7 @@ internal class Segment2
     }
   }
 
-  public virtual Segment2 Next
+  public virtual ShapeSegment Next
   {
     get
     {
