@@ -8,7 +8,7 @@ using zaldaNia.Layout.Router.Polyline;
 internal class BackboneSegment {
 	internal const double MinimumSize = 4d;
 
-	private readonly Segment4 segment;
+	private readonly DirectedSegment segment;
 
 	private readonly double length;
 
@@ -20,10 +20,10 @@ internal class BackboneSegment {
 
 	private zaldaNia.Algorithms.Node node;
 
-	internal BackboneSegment(Segment4 source) : this(source, false, null) {
+	internal BackboneSegment(DirectedSegment source) : this(source, false, null) {
 	}
 
-	internal BackboneSegment(Segment4 source, bool isPlaced, Rectangle2D bounds) {
+	internal BackboneSegment(DirectedSegment source, bool isPlaced, Rectangle2D bounds) {
 		segment = Normalize(source);
 		length = source.Start().DistanceTo(source.End());
 		// The box spans from start to end before Normalize is applied, so width or height can be
@@ -38,7 +38,7 @@ internal class BackboneSegment {
 		return horizontal;
 	}
 
-	internal virtual Segment4 GetSegment() {
+	internal virtual DirectedSegment GetSegment() {
 		return segment;
 	}
 
@@ -98,16 +98,16 @@ internal class BackboneSegment {
 	/// Orders the endpoints so that x increases, or y increases if x is equal; already ordered
 	/// segments are returned unchanged.
 	/// </summary>
-	internal static Segment4 Normalize(Segment4 source) {
+	internal static DirectedSegment Normalize(DirectedSegment source) {
 		if (source.StartX() < source.EndX()) {
 			return source;
 		}
 		if (source.StartX() > source.EndX()) {
-			return new Segment4(source.End(), source.Start());
+			return new DirectedSegment(source.End(), source.Start());
 		}
 		if (source.StartY() <= source.EndY()) {
 			return source;
 		}
-		return new Segment4(source.End(), source.Start());
+		return new DirectedSegment(source.End(), source.Start());
 	}
 }

@@ -100,7 +100,7 @@ internal abstract class BusRouterBase {
 
         // if free space is still missing, add a short segment at the center of the bounds
         if(AreAllEmpty(connected)) {
-            Segment4 l = new Segment4(graphBounds.CenterX - 10,
+            DirectedSegment l = new DirectedSegment(graphBounds.CenterX - 10,
                 graphBounds.CenterY, graphBounds.CenterX + 10,
                     graphBounds.CenterY);
             connected[0].Add(new BackboneSegment(l, true, graphBounds));
@@ -133,7 +133,7 @@ internal abstract class BusRouterBase {
                     }
                     YPoint s = segment.FirstEndPoint;
                     YPoint t = segment.SecondEndPoint;
-                    BackboneSegment line = new BackboneSegment(new Segment4(s.X, s.Y, t.X, t.Y));
+                    BackboneSegment line = new BackboneSegment(new DirectedSegment(s.X, s.Y, t.X, t.Y));
                     line.CreateNode(graph);
                     tracks.Add(line);
                     delSegments++;
@@ -173,7 +173,7 @@ internal abstract class BusRouterBase {
         IToggleable it = CollectionExtensions.AsIterator<object>(segments);
         while(it.IsEnabled()) {
             Rectangle2D gridrect = (Rectangle2D) it.GetValue();
-            Segment4 segm = CreateSideSegment(gridrect, 0, vert, grid, GetPivotPoint(), GetGridSpacing());
+            DirectedSegment segm = CreateSideSegment(gridrect, 0, vert, grid, GetPivotPoint(), GetGridSpacing());
             if(segm != null) {
                 // A rectangle that does not touch the bounding box of the nodes lies entirely in
                 // the margin and marks the segment as outer.
@@ -333,7 +333,7 @@ internal abstract class BusRouterBase {
     /// <param name="box"> the rectangle the line is cut against </param>
     /// <param name="c"> the position of the new segment within the rectangle </param>
     /// <param name="v"> true, if the new segment is to be horizontal </param>
-    internal static Segment4 CreateSideSegment(Rectangle2D box, sbyte c, bool v, bool grid, YPoint center,
+    internal static DirectedSegment CreateSideSegment(Rectangle2D box, sbyte c, bool v, bool grid, YPoint center,
         double minDist) {
         double x;
         bool vert;
@@ -392,9 +392,9 @@ internal abstract class BusRouterBase {
         }
 
         if(vert) {
-            return new Segment4(start, x, end, x);
+            return new DirectedSegment(start, x, end, x);
         } else {
-            return new Segment4(x, start, x, end);
+            return new DirectedSegment(x, start, x, end);
         }
     }
 
@@ -645,7 +645,7 @@ internal abstract class BusRouterBase {
             while(edges.Ok) {
                 YPoint[] bends = OrthogonalRouting.RoundPoints(graph.GetPath(edges.Edge).ToArray());
                 for(int i = 1; i < bends.Length; i++) {
-                    Segment4 curSeg = new Segment4(bends[i - 1].X, bends[i - 1].Y, bends[i].X, bends[i].Y);
+                    DirectedSegment curSeg = new DirectedSegment(bends[i - 1].X, bends[i - 1].Y, bends[i].X, bends[i].Y);
                     // With routing disabled every axis parallel segment is an obstacle; otherwise
                     // only segments parallel to the sweep line are.
                     if(!parent.cleanup && OrthogonalRouting.AreAxisAligned(curSeg.Start(), curSeg.End())) {
@@ -678,12 +678,12 @@ internal abstract class BusRouterBase {
                 // inside groups can be found.
                 if((dataProvider != null) && dataProvider.GetBool(node)) {
                     if(parent.allSides) {
-                        Segment4[] lSegs = OrthogonalRouting.GetNodeSides(nodeLayout);
-                        foreach(Segment4 ls in lSegs) {
+                        DirectedSegment[] lSegs = OrthogonalRouting.GetNodeSides(nodeLayout);
+                        foreach(DirectedSegment ls in lSegs) {
                             AddBounds(OrthogonalRouting.GetSegmentBounds(ls, parent.GetEdgeDistance()));
                         }
                     } else {
-                        Segment4[] lSegs = OrthogonalRouting.GetNodeSides(nodeLayout);
+                        DirectedSegment[] lSegs = OrthogonalRouting.GetNodeSides(nodeLayout);
                         if(vert) {
                             AddBounds(OrthogonalRouting.GetSegmentBounds(lSegs[0], parent.GetEdgeDistance()));
                             AddBounds(OrthogonalRouting.GetSegmentBounds(lSegs[2], parent.GetEdgeDistance()));

@@ -1665,7 +1665,7 @@ sealed class OrthogonalRouting
     private class EdgeSegment : zaldaNia.Algorithms.Geometry.IPlaneObject
     {
         private readonly zaldaNia.Algorithms.Edge edge;
-        private readonly Segment4 segment;
+        private readonly DirectedSegment segment;
         private readonly zaldaNia.Algorithms.Geometry.YRectangle boundingBox;
         private readonly IObjectSet crossingPoints;
         internal EdgeSegment(zaldaNia.Algorithms.Edge wrappedEdge)
@@ -1679,7 +1679,7 @@ sealed class OrthogonalRouting
             // more.
             ArrayUtilities.SortArray(copiedPath);
             edge = wrappedEdge;
-            segment = new Segment4(copiedPath[0].X, copiedPath[0].Y, copiedPath[1].X, copiedPath[1].Y);
+            segment = new DirectedSegment(copiedPath[0].X, copiedPath[0].Y, copiedPath[1].X, copiedPath[1].Y);
             boundingBox = new zaldaNia.Algorithms.Geometry.YRectangle(copiedPath[0].X, copiedPath[0].Y, copiedPath[1].X - copiedPath[0].X, copiedPath[1].Y - copiedPath[0].Y);
             crossingPoints = new HashSet();
         }
@@ -1692,7 +1692,7 @@ sealed class OrthogonalRouting
             }
         }
 
-        internal virtual Segment4 GetSegment()
+        internal virtual DirectedSegment GetSegment()
         {
             return segment;
         }
@@ -1864,12 +1864,12 @@ sealed class OrthogonalRouting
         return points;
     }
 
-    internal static Segment4 RoundSegment(Segment4 segment)
+    internal static DirectedSegment RoundSegment(DirectedSegment segment)
     {
-        return new Segment4(OrthogonalRouting.RoundCoordinate(segment.StartX()), OrthogonalRouting.RoundCoordinate(segment.StartY()), OrthogonalRouting.RoundCoordinate(segment.EndX()), OrthogonalRouting.RoundCoordinate(segment.EndY()));
+        return new DirectedSegment(OrthogonalRouting.RoundCoordinate(segment.StartX()), OrthogonalRouting.RoundCoordinate(segment.StartY()), OrthogonalRouting.RoundCoordinate(segment.EndX()), OrthogonalRouting.RoundCoordinate(segment.EndY()));
     }
 
-    internal static Segment4 CreateAxisSegment(zaldaNia.Algorithms.Geometry.YPoint[] points, bool atStart)
+    internal static DirectedSegment CreateAxisSegment(zaldaNia.Algorithms.Geometry.YPoint[] points, bool atStart)
     {
         zaldaNia.Algorithms.Geometry.YPoint p;
         zaldaNia.Algorithms.Geometry.YPoint q;
@@ -1889,10 +1889,10 @@ sealed class OrthogonalRouting
         {
             return null;
         }
-        return new Segment4(p, q);
+        return new DirectedSegment(p, q);
     }
 
-    internal static zaldaNia.Algorithms.Geometry.Rectangle2D GetSegmentBounds(Segment4 segment, double margin)
+    internal static zaldaNia.Algorithms.Geometry.Rectangle2D GetSegmentBounds(DirectedSegment segment, double margin)
     {
         return new zaldaNia.Algorithms.Geometry.Rectangle2D(System.Math.Min(segment.StartX(), segment.EndX()) - margin, System.Math.Min(segment.StartY(), segment.EndY()) - margin, System.Math.Abs(segment.EndX() - segment.StartX()) + 2 * margin, System.Math.Abs(segment.EndY() - segment.StartY()) + 2 * margin);
     }
@@ -1924,7 +1924,7 @@ sealed class OrthogonalRouting
         }
     }
 
-    internal static zaldaNia.Algorithms.Geometry.Point2D IntersectSegments(Segment4 segment1, Segment4 segment2, bool force)
+    internal static zaldaNia.Algorithms.Geometry.Point2D IntersectSegments(DirectedSegment segment1, DirectedSegment segment2, bool force)
     {
         if (!segment1.Intersects(segment2))
         {
@@ -1956,7 +1956,7 @@ sealed class OrthogonalRouting
         return new zaldaNia.Algorithms.Geometry.Point2D(segment1.StartX() + t * x, segment1.StartY() + t * y);
     }
 
-    internal static double[] GetPerpendicularIntersections(Segment4 segment, System.Collections.Generic.ICollection<object> segments)
+    internal static double[] GetPerpendicularIntersections(DirectedSegment segment, System.Collections.Generic.ICollection<object> segments)
     {
         bool flag = segment.StartY() == segment.EndY();
         bool flag2 = segment.StartX() == segment.EndX();
@@ -1968,7 +1968,7 @@ sealed class OrthogonalRouting
         IToggleable iterator = CollectionExtensions.AsIterator(segments);
         while (iterator.IsEnabled())
         {
-            Segment4 other = (Segment4)iterator.GetValue();
+            DirectedSegment other = (DirectedSegment)iterator.GetValue();
             bool flag3 = other.StartY() == other.EndY();
             bool flag4 = other.StartX() == other.EndX();
             // Only pairs where one segment is horizontal and the other vertical are intersected.
@@ -1985,7 +1985,7 @@ sealed class OrthogonalRouting
         return OrthogonalRouting.ToDoubleArray(list);
     }
 
-    internal static Segment4[] GetNodeSides(zaldaNia.Layout.INodeLayout nodeLayout)
+    internal static DirectedSegment[] GetNodeSides(zaldaNia.Layout.INodeLayout nodeLayout)
     {
         zaldaNia.Algorithms.Geometry.YPoint a = new zaldaNia.Algorithms.Geometry.YPoint(nodeLayout.X, nodeLayout.Y);
         zaldaNia.Algorithms.Geometry.YPoint b = new zaldaNia.Algorithms.Geometry.YPoint(nodeLayout.X + nodeLayout.Width, nodeLayout.Y);
@@ -1993,7 +1993,7 @@ sealed class OrthogonalRouting
         zaldaNia.Algorithms.Geometry.YPoint d = new zaldaNia.Algorithms.Geometry.YPoint(nodeLayout.X, nodeLayout.Y + nodeLayout.Height);
         // The sides are returned as top, right, bottom and left. Each runs from the lower to the
         // higher coordinate.
-        return new Segment4[] { new Segment4(a, b), new Segment4(b, c), new Segment4(d, c), new Segment4(a, d) };
+        return new DirectedSegment[] { new DirectedSegment(a, b), new DirectedSegment(b, c), new DirectedSegment(d, c), new DirectedSegment(a, d) };
     }
 
     internal static zaldaNia.Algorithms.Geometry.YPoint ShortenPoint(zaldaNia.Algorithms.Geometry.YPoint from, zaldaNia.Algorithms.Geometry.YPoint to, double distance)

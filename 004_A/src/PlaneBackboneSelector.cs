@@ -24,7 +24,7 @@ internal class PlaneBackboneSelector : BusRouterBase {
 
 		internal PlaneLineSegment(BackboneSegment backboneSegment) {
 			segment = backboneSegment;
-			Segment4 bounds = backboneSegment.GetSegment();
+			DirectedSegment bounds = backboneSegment.GetSegment();
 			lineSegment = new LineSegment(bounds.Start(), bounds.End());
 		}
 
@@ -355,7 +355,7 @@ internal class PlaneBackboneSelector : BusRouterBase {
 			if (backboneSegment.GetNode() != null) {
 				graph.RemoveNode(backboneSegment.GetNode());
 			}
-			Segment4 segment = backboneSegment.GetSegment();
+			DirectedSegment segment = backboneSegment.GetSegment();
 			result.Add(new LineSegment(segment.Start(), segment.End()));
 		}
 		return result;

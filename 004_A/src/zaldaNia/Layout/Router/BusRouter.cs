@@ -368,7 +368,7 @@ namespace zaldaNia.Layout.Router
                 IToggleable segmentIterator = CollectionExtensions.AsIterator<object>(segments);
                 while (segmentIterator.IsEnabled())
                 {
-                    Segment4 segment = ((BackboneSegment) segmentIterator.GetValue()).GetSegment();
+                    DirectedSegment segment = ((BackboneSegment) segmentIterator.GetValue()).GetSegment();
                     obstacles.Add((object) new zaldaNia.Algorithms.Geometry.LineSegment(new zaldaNia.Algorithms.Geometry.YPoint(segment.StartX(), segment.StartY()), new zaldaNia.Algorithms.Geometry.YPoint(segment.EndX(), segment.EndY())));
                 }
             }
@@ -979,7 +979,7 @@ namespace zaldaNia.Layout.Router
                 zaldaNia.Algorithms.Edge outEdge;
                 for (outEdge = node.FirstOutEdge; outEdge != null; outEdge = outEdge.NextOutEdge)
                 {
-                    Segment4 outSegment = OrthogonalRouting.CreateAxisSegment(graph.GetPath(outEdge).ToArray(), true);
+                    DirectedSegment outSegment = OrthogonalRouting.CreateAxisSegment(graph.GetPath(outEdge).ToArray(), true);
                     if (outSegment != null)
                     {
                         edgeSegments.Add((object) OrthogonalRouting.RoundSegment(outSegment));
@@ -987,10 +987,10 @@ namespace zaldaNia.Layout.Router
                 }
 
                 zaldaNia.Algorithms.Geometry.YPoint center;
-                Segment4[] sides;
+                DirectedSegment[] sides;
                 for (zaldaNia.Algorithms.Edge inEdge = node.FirstInEdge; inEdge != null; inEdge = inEdge.NextInEdge)
                 {
-                    Segment4 inSegment = OrthogonalRouting.CreateAxisSegment(graph.GetPath(inEdge).ToArray(), false);
+                    DirectedSegment inSegment = OrthogonalRouting.CreateAxisSegment(graph.GetPath(inEdge).ToArray(), false);
                     if (inSegment != null)
                     {
                         edgeSegments.Add((object) OrthogonalRouting.RoundSegment(inSegment));
@@ -1004,7 +1004,7 @@ namespace zaldaNia.Layout.Router
                 {
                     if ((BusRouter.SideDirections[i] & directions) != 0)
                     {
-                        Segment4 side = OrthogonalRouting.RoundSegment(sides[i]);
+                        DirectedSegment side = OrthogonalRouting.RoundSegment(sides[i]);
                         bool horizontal = (double) side.StartY() == (double) side.EndY();
                         // Offset is the fixed distance of this side from the node center, measured
                         // across the side. The track positions along the side vary, and this

@@ -3,17 +3,17 @@ using zaldaNia.Algorithms.Geometry;
 /// <summary>
 /// Line segment between two points, with direction kept, so Start and End stay as given.
 /// </summary>
-internal class Segment4
+internal class DirectedSegment
 {
     internal readonly YPoint start;
 
     internal readonly YPoint end;
 
-    internal Segment4(double startX, double startY, double endX, double endY) : this(new YPoint(startX, startY), new YPoint(endX, endY))
+    internal DirectedSegment(double startX, double startY, double endX, double endY) : this(new YPoint(startX, startY), new YPoint(endX, endY))
     {
     }
 
-    internal Segment4(YPoint start, YPoint end)
+    internal DirectedSegment(YPoint start, YPoint end)
     {
         this.start = start;
         this.end = end;
@@ -89,7 +89,7 @@ internal class Segment4
     /// <summary>
     /// The argument's coordinates are passed first; the test is symmetric either way.
     /// </summary>
-    internal virtual bool Intersects(Segment4 other)
+    internal virtual bool Intersects(DirectedSegment other)
     {
         return Geom.LinesIntersect(other.StartX(), other.StartY(), other.EndX(), other.EndY(), this.StartX(), this.StartY(), this.EndX(), this.EndY());
     }
