@@ -398,7 +398,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
             }
         }
 
-        SelfLoopRouter2 selfLoopRouter = new SelfLoopRouter2();
+        OrthogonalSelfLoopRouter selfLoopRouter = new OrthogonalSelfLoopRouter();
         handler.Check();
 
         if (pathRefiner != null)

@@ -1,6 +1,6 @@
 using zaldaNia.Algorithms;
 
-internal class SelfLoopRouter2
+internal class OrthogonalSelfLoopRouter
 {
 	private static readonly int UpCode;
 
@@ -24,7 +24,7 @@ internal class SelfLoopRouter2
 
 	private Graph graph;
 
-	static SelfLoopRouter2()
+	static OrthogonalSelfLoopRouter()
 	{
 		UpCode = OrthogonalDirection.Up.GetCode();
 		RightCode = OrthogonalDirection.Right.GetCode();
@@ -37,7 +37,7 @@ internal class SelfLoopRouter2
 		LoopShapes[LeftCode] = "<^>_";
 	}
 
-	public SelfLoopRouter2()
+	public OrthogonalSelfLoopRouter()
 	{
 		hiddenSelfLoops = new EdgeList();
 	}
