@@ -2197,7 +2197,7 @@ internal partial class GroupHierarchy
     /// each change for RestoreProxyEdges. It widens the border node's left or right reservation to
     /// fit, and hides proxies that no longer have any edge.
     /// </summary>
-    internal virtual void ResolveProxyEdges(ILayers layers, SelfLoopRouter3 selfLoopRouter)
+    internal virtual void ResolveProxyEdges(ILayers layers, HierarchicSelfLoopRouter selfLoopRouter)
     {
         if (!IsGroupingEnabled())
         {

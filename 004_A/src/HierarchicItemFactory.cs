@@ -50,7 +50,7 @@ internal sealed class HierarchicItemFactory : IItemFactory
     private LongEdgeRouter longEdgeRouter;
     private ILayeringStage layeringStage;
     private SameLayerEdgeHandler sameLayerEdgeHandler;
-    private SelfLoopRouter3 selfLoopRouter;
+    private HierarchicSelfLoopRouter selfLoopRouter;
     private GroupHierarchy groupHierarchy;
     private readonly IDataProvider sourcePortConstraints;
     private readonly IDataProvider targetPortConstraints;
@@ -139,12 +139,12 @@ internal sealed class HierarchicItemFactory : IItemFactory
         sameLayerEdgeHandler = handler;
     }
 
-    internal void SetLoopEdgeHandler(SelfLoopRouter3 router)
+    internal void SetLoopEdgeHandler(HierarchicSelfLoopRouter router)
     {
         selfLoopRouter = router;
     }
 
-    internal SelfLoopRouter3 GetLoopEdgeHandler()
+    internal HierarchicSelfLoopRouter GetLoopEdgeHandler()
     {
         return selfLoopRouter;
     }

@@ -86,7 +86,7 @@ private HashSet blockedEdges;
 internal virtual bool ApplyLayout(zaldaNia.Layout.LayoutGraph graph, ILayoutDataProvider layoutData, IItemFactory itemFactory)
 {
 labelPlacer = EdgeLabelPlacer.GetInstance(graph);
-SelfLoopRouter3 loopRouter = null;
+HierarchicSelfLoopRouter loopRouter = null;
 if (itemFactory is HierarchicItemFactory)
 {
 loopRouter = ((HierarchicItemFactory) itemFactory).GetLoopEdgeHandler();
@@ -327,7 +327,7 @@ internal virtual void InitializeDistributor(zaldaNia.Layout.LayoutGraph graph, I
 {
 if (itemFactory is HierarchicItemFactory)
 {
-SelfLoopRouter3 loopRouter = ((HierarchicItemFactory) itemFactory).GetLoopEdgeHandler();
+HierarchicSelfLoopRouter loopRouter = ((HierarchicItemFactory) itemFactory).GetLoopEdgeHandler();
 if (loopRouter != null)
 {
 loopRouter.RestoreSelfLoops(graph);
@@ -344,7 +344,7 @@ internal virtual void FinishLayout(zaldaNia.Layout.LayoutGraph graph, IItemFacto
 {
 if (itemFactory is HierarchicItemFactory)
 {
-SelfLoopRouter3 loopRouter = ((HierarchicItemFactory) itemFactory).GetLoopEdgeHandler();
+HierarchicSelfLoopRouter loopRouter = ((HierarchicItemFactory) itemFactory).GetLoopEdgeHandler();
 if (loopRouter != null)
 {
 loopRouter.RemoveSelfLoops(graph, false);
@@ -407,7 +407,7 @@ return selfLoops;
 /// Adds the two dummy edges of each self-loop to the sorted in-edge and out-edge lists. Where each
 /// one goes (the front or the back) decides which side and order the distributor gives them.
 /// </summary>
-private void AssignSelfLoopSides(ILayoutDataProvider layoutData, SelfLoopRouter3 loopRouter, ObjectArrayList selfLoops, EdgeList inEdges, EdgeList outEdges)
+private void AssignSelfLoopSides(ILayoutDataProvider layoutData, HierarchicSelfLoopRouter loopRouter, ObjectArrayList selfLoops, EdgeList inEdges, EdgeList outEdges)
 {
 IToggleable iterator = selfLoops.AsObjectCollection();
 while (iterator.IsEnabled())
@@ -649,7 +649,7 @@ this.selfLoopDataMap = Maps.CreateHashedEdgeMap();
 if (itemFactory is HierarchicItemFactory)
 {
 selfLoops = this.CreateSelfLoopData(node, graph, layoutData, itemFactory, this.selfLoopDataMap);
-SelfLoopRouter3 loopRouter = ((HierarchicItemFactory) itemFactory).GetLoopEdgeHandler();
+HierarchicSelfLoopRouter loopRouter = ((HierarchicItemFactory) itemFactory).GetLoopEdgeHandler();
 this.AssignSelfLoopSides(layoutData, loopRouter, selfLoops, inEdges, outEdges);
 }
 // The distributor is shared between nodes, so its side lists and halo must be reset for each node.

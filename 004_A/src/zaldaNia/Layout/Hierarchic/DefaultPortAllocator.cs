@@ -15,10 +15,10 @@ namespace zaldaNia.Layout.Hierarchic {
     /// </para>
     /// </remarks>
     public class DefaultPortAllocator : IPortAllocator {
-        private SelfLoopRouter3 selfloopSupport;
+        private HierarchicSelfLoopRouter selfloopSupport;
         private GridSnapper gridSupport;
 
-        internal virtual void SetSelfloopSupport(SelfLoopRouter3 selfloopSupport) {
+        internal virtual void SetSelfloopSupport(HierarchicSelfLoopRouter selfloopSupport) {
             this.selfloopSupport = selfloopSupport;
         }
 

@@ -131,7 +131,7 @@ namespace zaldaNia.Layout.Hierarchic
 			// itself, so the group is layered as one node at this level.
 			this.RedirectGroupEdges(graph, groupingSupport, groupingSupport.GetChildren(groupNode));
 			partitionManager.DisplayPartition(groupNode);
-			SelfLoopRouter3 selfLoopRouter = this.core.CreateSelfloopSupport(GridSnapper.GetInstance(graph), EdgeLabelPlacer.GetInstance(graph));
+			HierarchicSelfLoopRouter selfLoopRouter = this.core.CreateSelfloopSupport(GridSnapper.GetInstance(graph), EdgeLabelPlacer.GetInstance(graph));
 			selfLoopRouter.RemoveSelfLoops(graph);
 			// Fixed nodes and hinted edges are hidden so the core layerer sees only the rest; they
 			// are put back and layered incrementally afterwards.

@@ -725,7 +725,7 @@ namespace zaldaNia.Layout.Hierarchic
 
 				RecursiveEdgeStage recursiveEdgeSupport = new RecursiveEdgeStage(groupingSupport, labelLayoutMap, labelLayoutTemp, layoutOrientation, mirrorMask);
 
-				SelfLoopRouter3 selfLoopSupport = CreateSelfloopSupport(gridSupport, edgeLabelingSupport);
+				HierarchicSelfLoopRouter selfLoopSupport = CreateSelfloopSupport(gridSupport, edgeLabelingSupport);
 				SameLayerEdgeHandler sameLayerEdgeSupport
 					= CreateSameLayerEdgeSupport(layoutDataProvider,
 						layoutDataProviderImpl,
@@ -2328,13 +2328,13 @@ namespace zaldaNia.Layout.Hierarchic
 		/// <param name="gridSupport">the grid support used by the edge router.</param>
 		/// <param name="elSupport">the edge label support used by the edge router.</param>
 		/// <returns>A new self-loop router. May not return null.</returns>
-		internal virtual SelfLoopRouter3 CreateSelfloopSupport(GridSnapper gridSupport, EdgeLabelPlacer	elSupport)
+		internal virtual HierarchicSelfLoopRouter CreateSelfloopSupport(GridSnapper gridSupport, EdgeLabelPlacer	elSupport)
 		{
 			Object lo = GetAlgorithmProperty("y.layout.hierarchic.incremental.HierarchicLayouter.layoutOrientation");
 			sbyte layoutOrientation = lo is IConvertible ? LangSupport.ConvertToSByte((IConvertible)lo) : (sbyte)0;
 		    Object mirrorMask = GetAlgorithmProperty("y.layout.hierarchic.incremental.HierarchicLayouter.mirrorMask");
 			int mask = mirrorMask is IConvertible ? LangSupport.ConvertToInt32((IConvertible)mirrorMask) : 4;
-			SelfLoopRouter3 selfLoopSupport = new SelfLoopRouter3(layoutOrientation, mask, gridSupport, elSupport);
+			HierarchicSelfLoopRouter selfLoopSupport = new HierarchicSelfLoopRouter(layoutOrientation, mask, gridSupport, elSupport);
 
 			bool nonIncrementalOverride = true.Equals(GetAlgorithmProperty("y.layout.hierarchic.incremental.routeNonIncrementalSelfloopsFromScratch"));
 			bool deleteReversal = LangSupport.ConvertToSByte((IConvertible)(sbyte?)GetAlgorithmProperty("HierarchicLayouter.isIncrementalMode")) == 0;

@@ -700,7 +700,7 @@ namespace zaldaNia.Layout.Hierarchic
 		
 		private static bool AnyHasSelfLoopMode(LayoutGraph layoutGraph, ILayoutDataProvider ildp, IItemFactory itemFactory)
 		{
-			SelfLoopRouter3 selfLoopRouter = null;
+			HierarchicSelfLoopRouter selfLoopRouter = null;
 			if (itemFactory is HierarchicItemFactory)
 			{
 				selfLoopRouter = ((HierarchicItemFactory) itemFactory).GetLoopEdgeHandler();

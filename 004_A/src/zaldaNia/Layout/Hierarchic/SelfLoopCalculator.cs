@@ -122,7 +122,7 @@ namespace zaldaNia.Layout.Hierarchic
 					// and 0 (NORTH) for the target.
 					d.SourceSide = HierarchicEdgeRouter.GetSideIndex((PortConstraint) sourcePortConstraints.Get(edge), 3);
 					d.TargetSide = HierarchicEdgeRouter.GetSideIndex((PortConstraint) targetPortConstraints.Get(edge), 0);
-					d.Flipped = SelfLoopRouter3.HasIncrementalHint(edge, routeFromScratch, graph.GetDataProvider(HierarchicLayout.IncrementalHintsDpKey));
+					d.Flipped = HierarchicSelfLoopRouter.HasIncrementalHint(edge, routeFromScratch, graph.GetDataProvider(HierarchicLayout.IncrementalHintsDpKey));
 					d.Code = GetSelfLoopCode(d, graph);
 					++count;
 				}
@@ -184,7 +184,7 @@ namespace zaldaNia.Layout.Hierarchic
 						// Without constraint providers, both ends default to WEST.
 						d.SourceSide = sourcePortConstraints == null ? WEST : HierarchicEdgeRouter.GetSideIndex((PortConstraint) sourcePortConstraints.Get(edge), 3);
 						d.TargetSide = targetPortConstraints == null ? WEST : HierarchicEdgeRouter.GetSideIndex((PortConstraint) targetPortConstraints.Get(edge), 0);
-						d.Flipped = SelfLoopRouter3.HasIncrementalHint(edge, routeFromScratch, incrementalHints);
+						d.Flipped = HierarchicSelfLoopRouter.HasIncrementalHint(edge, routeFromScratch, incrementalHints);
 						d.Code = GetSelfLoopCode(d, graph);
 					}
 					++count;
@@ -213,8 +213,8 @@ namespace zaldaNia.Layout.Hierarchic
 			}
 			// The group bounds are inflated before clipping, so the crossing tests below work on
 			// the part of the path outside that enlarged rectangle.
-			YRectangle nodeLayout = SelfLoopRouter3.InflateRectangle(SelfLoopRouter3.GetGroupBounds(edge.Source, graph));
-			YPointPath spline = LayoutGraphUtilities.ClipPathOnBounds(SelfLoopRouter3.GetEdgePath(edge, graph), nodeLayout, nodeLayout);
+			YRectangle nodeLayout = HierarchicSelfLoopRouter.InflateRectangle(HierarchicSelfLoopRouter.GetGroupBounds(edge.Source, graph));
+			YPointPath spline = LayoutGraphUtilities.ClipPathOnBounds(HierarchicSelfLoopRouter.GetEdgePath(edge, graph), nodeLayout, nodeLayout);
 			// An empty clipped path has no direction to test, so the unsigned base code is used.
 			if (spline.Length() == 0)
 			{

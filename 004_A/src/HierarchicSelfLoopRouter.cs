@@ -6,12 +6,12 @@ using zaldaNia.Algorithms.Util;
 using zaldaNia.Layout;
 using zaldaNia.Layout.Hierarchic;
 
-internal class SelfLoopRouter3
+internal class HierarchicSelfLoopRouter
 	{
 		private sealed class SourcePortConstraintProvider : DataProviderAdapter
 		{
-			private readonly SelfLoopRouter3 router;
-			public SourcePortConstraintProvider(SelfLoopRouter3 router)
+			private readonly HierarchicSelfLoopRouter router;
+			public SourcePortConstraintProvider(HierarchicSelfLoopRouter router)
 			{
 				this.router = router;
 			}
@@ -24,8 +24,8 @@ internal class SelfLoopRouter3
 
 		private sealed class TargetPortConstraintProvider : DataProviderAdapter
 		{
-			private readonly SelfLoopRouter3 router;
-			public TargetPortConstraintProvider(SelfLoopRouter3 router)
+			private readonly HierarchicSelfLoopRouter router;
+			public TargetPortConstraintProvider(HierarchicSelfLoopRouter router)
 			{
 				this.router = router;
 			}
@@ -39,8 +39,8 @@ internal class SelfLoopRouter3
 		private sealed class FirstSegmentLengthProvider : DataProviderAdapter
 		{
 			private readonly ILayoutDataProvider layoutData;
-			private readonly SelfLoopRouter3 router;
-			public FirstSegmentLengthProvider(SelfLoopRouter3 router, ILayoutDataProvider layoutData)
+			private readonly HierarchicSelfLoopRouter router;
+			public FirstSegmentLengthProvider(HierarchicSelfLoopRouter router, ILayoutDataProvider layoutData)
 			{
 				this.router = router;
 				this.layoutData = layoutData;
@@ -60,8 +60,8 @@ internal class SelfLoopRouter3
 		private sealed class LastSegmentLengthProvider : DataProviderAdapter
 		{
 			private readonly ILayoutDataProvider layoutData;
-			private readonly SelfLoopRouter3 router;
-			public LastSegmentLengthProvider(SelfLoopRouter3 router, ILayoutDataProvider layoutData)
+			private readonly HierarchicSelfLoopRouter router;
+			public LastSegmentLengthProvider(HierarchicSelfLoopRouter router, ILayoutDataProvider layoutData)
 			{
 				this.router = router;
 				this.layoutData = layoutData;
@@ -81,8 +81,8 @@ internal class SelfLoopRouter3
 		private sealed class EdgeDistanceProvider : DataProviderAdapter
 		{
 			private readonly ILayoutDataProvider layoutData;
-			private readonly SelfLoopRouter3 router;
-			public EdgeDistanceProvider(SelfLoopRouter3 router, ILayoutDataProvider layoutData)
+			private readonly HierarchicSelfLoopRouter router;
+			public EdgeDistanceProvider(HierarchicSelfLoopRouter router, ILayoutDataProvider layoutData)
 			{
 				this.router = router;
 				this.layoutData = layoutData;
@@ -102,8 +102,8 @@ internal class SelfLoopRouter3
 		private sealed class NodeDistanceProvider : DataProviderAdapter
 		{
 			private readonly ILayoutDataProvider layoutData;
-			private readonly SelfLoopRouter3 router;
-			public NodeDistanceProvider(SelfLoopRouter3 router, ILayoutDataProvider layoutData)
+			private readonly HierarchicSelfLoopRouter router;
+			public NodeDistanceProvider(HierarchicSelfLoopRouter router, ILayoutDataProvider layoutData)
 			{
 				this.router = router;
 				this.layoutData = layoutData;
@@ -171,7 +171,7 @@ internal class SelfLoopRouter3
 		private sealed class PortSideComparer : IComparer<object>
 		{
 			private readonly int[] sideRanks;
-			private readonly SelfLoopRouter3 router;
+			private readonly HierarchicSelfLoopRouter router;
 			public int Compare(object edge1, object edge2)
 			{
 				int source1 = router.GetPortSide((Edge)edge1, true);
@@ -200,7 +200,7 @@ internal class SelfLoopRouter3
 				return Comparers.CompareInts(rank1, rank2);
 			}
 
-			public PortSideComparer(SelfLoopRouter3 router)
+			public PortSideComparer(HierarchicSelfLoopRouter router)
 			{
 				this.router = router;
 				sideRanks = new int[]
@@ -239,7 +239,7 @@ internal class SelfLoopRouter3
 
 		private double defaultDistance = 10.0;
 
-		public SelfLoopRouter3(sbyte orientation, int mirrorMask, GridSnapper gridSnapper, EdgeLabelPlacer labelPlacer)
+		public HierarchicSelfLoopRouter(sbyte orientation, int mirrorMask, GridSnapper gridSnapper, EdgeLabelPlacer labelPlacer)
 		{
 			nodeInfos = new HashMap();
 			this.gridSnapper = gridSnapper;
