@@ -83,11 +83,11 @@ internal abstract class BendAngleLayoutBase : IItemFilter
 	protected virtual YList BuildBendCandidates(IList<object> items, LayerSlot[] slots)
 	{
 		YList points = new YList();
-		TreeNode2 previous = null;
+		RadialTreeNode previous = null;
 		IToggleable iterator = CollectionExtensions.AsIterator(items);
 		while (iterator.IsEnabled())
 		{
-			TreeNode2 current = (TreeNode2)iterator.GetValue();
+			RadialTreeNode current = (RadialTreeNode)iterator.GetValue();
 			int layer = current.nodeIndex;
 			double radius = slots[layer].Position;
 			double angle = current.GetCenter();

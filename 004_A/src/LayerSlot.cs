@@ -83,7 +83,7 @@ internal class LayerSlot
 		return cell.Pred();
 	}
 
-	internal virtual void AddBend(TreeNode2 node)
+	internal virtual void AddBend(RadialTreeNode node)
 	{
 		this.cells.Add(node);
 	}

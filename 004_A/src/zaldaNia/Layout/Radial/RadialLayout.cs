@@ -576,7 +576,7 @@ namespace zaldaNia.Layout.Radial
 				{
 					for (ListCell listCell = layers[i].GetFirstCell(); listCell != null; listCell = listCell.Succ())
 					{
-						TreeNode2 treeNode = (TreeNode2)listCell.Info;
+						RadialTreeNode treeNode = (RadialTreeNode)listCell.Info;
 						if (treeNode is NodeTreeNode)
 						{
 							Node node = ((NodeTreeNode)treeNode).GetNode();
@@ -634,13 +634,13 @@ namespace zaldaNia.Layout.Radial
 		private void BuildTree(LayoutGraph graph, LayerSlot[] layers, INodeMap nodeInfos, IEdgeMap edgeInfos)
 		{
 			// The first layer holds a single root cell, which is the parent of all center nodes.
-			TreeNode2 root = (TreeNode2)layers[0].GetFirstCell().Info;
+			RadialTreeNode root = (RadialTreeNode)layers[0].GetFirstCell().Info;
 			for (int i = 0; i < layers.Length; i++)
 			{
 				LayerSlot layerInfo = layers[i];
 				for (ListCell listCell = layerInfo.GetFirstCell(); listCell != null; listCell = listCell.Succ())
 				{
-					TreeNode2 treeNode = (TreeNode2)listCell.Info;
+					RadialTreeNode treeNode = (RadialTreeNode)listCell.Info;
 					if (treeNode is NodeTreeNode)
 					{
 						NodeTreeNode nodeInfo = (NodeTreeNode)treeNode;
@@ -685,19 +685,19 @@ namespace zaldaNia.Layout.Radial
 			return diameter + MinimumNodeToNodeDistance;
 		}
 
-		private void LinkToParents(LayoutGraph graph, LayerSlot[] layers, INodeMap nodeInfos, IEdgeMap edgeInfos, TreeNode2 root)
+		private void LinkToParents(LayoutGraph graph, LayerSlot[] layers, INodeMap nodeInfos, IEdgeMap edgeInfos, RadialTreeNode root)
 		{
 			for (int i = 1; i < layers.Length; i++)
 			{
 				for (ListCell listCell = layers[i].GetFirstCell(); listCell != null; listCell = listCell.Succ())
 				{
-					TreeNode2 treeNode = (TreeNode2)listCell.Info;
+					RadialTreeNode treeNode = (RadialTreeNode)listCell.Info;
 					if (treeNode is NodeTreeNode)
 					{
 						NodeTreeNode nodeInfo = (NodeTreeNode)treeNode;
 						Node node = nodeInfo.GetNode();
 						YPoint center = graph.GetCenter(node);
-						TreeNode2 parent = root;
+						RadialTreeNode parent = root;
 						Edge parentEdge = null;
 						double minDistance = double.MaxValue;
 						IEdgeCursor edgeCursor = node.GetEdgeCursor();
@@ -729,7 +729,7 @@ namespace zaldaNia.Layout.Radial
 						if (nodeInfo.nodeIndex - parent.nodeIndex > 1 && parentEdge != null)
 						{
 							YList chain = (YList)edgeInfos.Get(parentEdge);
-							TreeNode2 current = parent;
+							RadialTreeNode current = parent;
 							IEnumerator enumerator = chain.GetEnumerator();
 							while (enumerator.MoveNext())
 							{
@@ -768,7 +768,7 @@ namespace zaldaNia.Layout.Radial
 					NodeTreeNode targetInfo = (NodeTreeNode)nodeInfos.Get(edge.Target);
 					NodeTreeNode innerInfo = ((sourceInfo.nodeIndex < targetInfo.nodeIndex) ? sourceInfo : targetInfo);
 					NodeTreeNode outerInfo = ((sourceInfo.nodeIndex < targetInfo.nodeIndex) ? targetInfo : sourceInfo);
-					TreeNode2 current = innerInfo;
+					RadialTreeNode current = innerInfo;
 					ListCell listCell = chain.FirstCell;
 					while (listCell != null)
 					{
@@ -791,18 +791,18 @@ namespace zaldaNia.Layout.Radial
 		/// </summary>
 		private void BalanceChildren(LayerSlot[] layers)
 		{
-			((TreeNode2)layers[0].GetFirstCell().Info).SortChildren();
+			((RadialTreeNode)layers[0].GetFirstCell().Info).SortChildren();
 			for (int i = 1; i < layers.Length; i++)
 			{
 				LayerSlot layerInfo = layers[i];
 				ListCell previousCell = null;
-				TreeNode2 previous = null;
+				RadialTreeNode previous = null;
 				int previousFirstDepth = -1;
 				int previousLastDepth = -1;
 				ListCell cell = layerInfo.GetFirstCell();
 				while (cell != null)
 				{
-					TreeNode2 current = (TreeNode2)cell.Info;
+					RadialTreeNode current = (RadialTreeNode)cell.Info;
 					if (current.HasChildren())
 					{
 						current.SortChildren();
@@ -810,7 +810,7 @@ namespace zaldaNia.Layout.Radial
 						ListCell nextCell = cell.Succ();
 						if (previous != null)
 						{
-							int firstDepth = ((TreeNode2)current.children.First).depth;
+							int firstDepth = ((RadialTreeNode)current.children.First).depth;
 							if (previousLastDepth > firstDepth)
 							{
 								bool nested = firstDepth < previousFirstDepth;
@@ -819,7 +819,7 @@ namespace zaldaNia.Layout.Radial
 								ListCell lastChildCell = previous.children.LastCell;
 								while (lastChildCell != null)
 								{
-									TreeNode2 child = (TreeNode2)lastChildCell.Info;
+									RadialTreeNode child = (RadialTreeNode)lastChildCell.Info;
 									if (child.depth <= firstDepth)
 									{
 										break;
@@ -831,7 +831,7 @@ namespace zaldaNia.Layout.Radial
 								ListCell firstChildCell = current.children.FirstCell;
 								while (firstChildCell != null)
 								{
-									TreeNode2 child = (TreeNode2)firstChildCell.Info;
+									RadialTreeNode child = (RadialTreeNode)firstChildCell.Info;
 									if (child.depth >= previousLastDepth)
 									{
 										break;
@@ -851,7 +851,7 @@ namespace zaldaNia.Layout.Radial
 								ListCell overlapCell = overlapping.FirstCell;
 								while (overlapCell != null)
 								{
-									TreeNode2 child = (TreeNode2)overlapCell.Info;
+									RadialTreeNode child = (RadialTreeNode)overlapCell.Info;
 									if (child.parent == current)
 									{
 										int imbalance = System.Math.Abs(remainingPrevious - currentCount);
@@ -879,7 +879,7 @@ namespace zaldaNia.Layout.Radial
 								ListCell moveCell = overlapping.FirstCell;
 								while (moveCell != null)
 								{
-									TreeNode2 child = (TreeNode2)moveCell.Info;
+									RadialTreeNode child = (RadialTreeNode)moveCell.Info;
 									if (child.depth < splitDepth && child.parent != previous)
 									{
 										current.children.Remove(child);
@@ -906,8 +906,8 @@ namespace zaldaNia.Layout.Radial
 								// threads up the chain until a node with children is met.
 								if (previous is EdgeTreeNode)
 								{
-									TreeNode2 chainNode = previous;
-									TreeNode2 chainParent = previous.parent;
+									RadialTreeNode chainNode = previous;
+									RadialTreeNode chainParent = previous.parent;
 									while (!chainNode.HasChildren() && chainNode is EdgeTreeNode)
 									{
 										chainParent.children.Remove(chainNode);
@@ -918,8 +918,8 @@ namespace zaldaNia.Layout.Radial
 								}
 								if (current is EdgeTreeNode)
 								{
-									TreeNode2 chainNode = current;
-									TreeNode2 chainParent = current.parent;
+									RadialTreeNode chainNode = current;
+									RadialTreeNode chainParent = current.parent;
 									while (!chainNode.HasChildren() && chainNode is EdgeTreeNode)
 									{
 										chainParent.children.Remove(chainNode);
@@ -938,7 +938,7 @@ namespace zaldaNia.Layout.Radial
 									ListCell predecessorCell = previousCell.Pred();
 									while (predecessorCell != null)
 									{
-										if (((TreeNode2)predecessorCell.Info).HasChildren())
+										if (((RadialTreeNode)predecessorCell.Info).HasChildren())
 										{
 											parentCell = predecessorCell;
 											break;
@@ -971,9 +971,9 @@ namespace zaldaNia.Layout.Radial
 						if (nextPreviousCell != previousCell)
 						{
 							previousCell = nextPreviousCell;
-							previous = (TreeNode2)nextPreviousCell.Info;
-							previousFirstDepth = ((TreeNode2)previous.children.First).depth;
-							previousLastDepth = ((TreeNode2)previous.children.Last).depth;
+							previous = (RadialTreeNode)nextPreviousCell.Info;
+							previousFirstDepth = ((RadialTreeNode)previous.children.First).depth;
+							previousLastDepth = ((RadialTreeNode)previous.children.Last).depth;
 						}
 						cell = nextCell;
 					}
@@ -988,7 +988,7 @@ namespace zaldaNia.Layout.Radial
 		private void ComputeSectors(LayerSlot[] layers)
 		{
 			ResetTreeNodes(layers);
-			TreeNode2 root = (TreeNode2)layers[0].GetFirstCell().Info;
+			RadialTreeNode root = (RadialTreeNode)layers[0].GetFirstCell().Info;
 			root.left = 0.0;
 			// The root owns the whole circle; all other sectors are derived from it top-down in
 			// the second pass.
@@ -1007,7 +1007,7 @@ namespace zaldaNia.Layout.Radial
 				ListCell listCell = layers[i].GetFirstCell();
 				while (listCell != null)
 				{
-					TreeNode2 treeNode = (TreeNode2)listCell.Info;
+					RadialTreeNode treeNode = (RadialTreeNode)listCell.Info;
 					// Angular share a node needs on its own circle, its extent divided by the
 					// radius; an extent of 50 at radius 200 needs 0.25 radians.
 					treeNode.shift = treeNode.extent / radius;
@@ -1038,7 +1038,7 @@ namespace zaldaNia.Layout.Radial
 				ListCell listCell = layers[j].GetFirstCell();
 				while (listCell != null)
 				{
-					TreeNode2 treeNode = (TreeNode2)listCell.Info;
+					RadialTreeNode treeNode = (RadialTreeNode)listCell.Info;
 					if (treeNode.HasChildren())
 					{
 						double requiredAngle = treeNode.modifier / nextRadius;
@@ -1053,7 +1053,7 @@ namespace zaldaNia.Layout.Radial
 							ListCell childCell = treeNode.children.FirstCell;
 							while (childCell != null)
 							{
-								TreeNode2 child = (TreeNode2)childCell.Info;
+								RadialTreeNode child = (RadialTreeNode)childCell.Info;
 								child.left = angle;
 								double childWidth = child.shift * scale;
 								child.width = childWidth;
@@ -1073,7 +1073,7 @@ namespace zaldaNia.Layout.Radial
 							ListCell sortedCell = sortedChildren.FirstCell;
 							while (sortedCell != null)
 							{
-								TreeNode2 child = (TreeNode2)sortedCell.Info;
+								RadialTreeNode child = (RadialTreeNode)sortedCell.Info;
 								remainingLength -= child.shift * nextRadius;
 								double childWidth = child.shift * scale;
 								if (childWidth > child.change)
@@ -1098,7 +1098,7 @@ namespace zaldaNia.Layout.Radial
 							ListCell orderedCell = treeNode.children.FirstCell;
 							while (orderedCell != null)
 							{
-								TreeNode2 child = (TreeNode2)orderedCell.Info;
+								RadialTreeNode child = (RadialTreeNode)orderedCell.Info;
 								start += gap;
 								child.left = start;
 								start += gap + child.width;
@@ -1117,7 +1117,7 @@ namespace zaldaNia.Layout.Radial
 			{
 				for (ListCell listCell = layers[i].GetFirstCell(); listCell != null; listCell = listCell.Succ())
 				{
-					((TreeNode2)listCell.Info).Reset();
+					((RadialTreeNode)listCell.Info).Reset();
 				}
 			}
 		}
@@ -1147,14 +1147,14 @@ namespace zaldaNia.Layout.Radial
 					ListCell listCell = layers[i].GetFirstCell();
 					while (listCell != null)
 					{
-						TreeNode2 treeNode = (TreeNode2)listCell.Info;
+						RadialTreeNode treeNode = (RadialTreeNode)listCell.Info;
 						if (treeNode.HasChildren())
 						{
 							double childExtents = 0.0;
 							ListCell childCell = treeNode.children.FirstCell;
 							while (childCell != null)
 							{
-								TreeNode2 child = (TreeNode2)childCell.Info;
+								RadialTreeNode child = (RadialTreeNode)childCell.Info;
 								childExtents += child.extent;
 								if (child.width > 0.0)
 								{
@@ -1257,7 +1257,7 @@ namespace zaldaNia.Layout.Radial
 				ListCell listCell = layers[i].GetFirstCell();
 				while (listCell != null)
 				{
-					TreeNode2 treeNode = (TreeNode2)listCell.Info;
+					RadialTreeNode treeNode = (RadialTreeNode)listCell.Info;
 					if (treeNode is NodeTreeNode)
 					{
 						PlaceNode(graph, layers, (NodeTreeNode)treeNode, nodeInfoProvider);
@@ -1333,7 +1333,7 @@ namespace zaldaNia.Layout.Radial
 				{
 					break;
 				}
-				TreeNode2 treeNode = (TreeNode2)listCell.Info;
+				RadialTreeNode treeNode = (RadialTreeNode)listCell.Info;
 				if (treeNode.width > 0.0)
 				{
 					previousCell = listCell;
@@ -1353,7 +1353,7 @@ namespace zaldaNia.Layout.Radial
 				{
 					break;
 				}
-				TreeNode2 treeNode = (TreeNode2)listCell.Info;
+				RadialTreeNode treeNode = (RadialTreeNode)listCell.Info;
 				if (treeNode.width > 0.0)
 				{
 					nextCell = listCell;
@@ -1366,8 +1366,8 @@ namespace zaldaNia.Layout.Radial
 				pointCount++;
 				listCell = layer.GetNextCell(listCell);
 			}
-			TreeNode2 previousNode = (TreeNode2)previousCell.Info;
-			TreeNode2 nextNode = (TreeNode2)nextCell.Info;
+			RadialTreeNode previousNode = (RadialTreeNode)previousCell.Info;
+			RadialTreeNode nextNode = (RadialTreeNode)nextCell.Info;
 			double spacing = defaultSpacing / (2 * radius);
 			double previousHalfAngle = ((previousNode is NodeTreeNode) ? (previousNode.extent / (2 * radius)) : spacing);
 			double nextHalfAngle = ((nextNode is NodeTreeNode) ? (nextNode.extent / (2 * radius)) : spacing);
@@ -1921,8 +1921,8 @@ namespace zaldaNia.Layout.Radial
 
 			public int Compare(object edge1, object edge2)
 			{
-				TreeNode2 first = (TreeNode2)edge1;
-				TreeNode2 second = (TreeNode2)edge2;
+				RadialTreeNode first = (RadialTreeNode)edge1;
+				RadialTreeNode second = (RadialTreeNode)edge2;
 				int difference = first.depth - second.depth;
 				int result;
 				if (difference < 0)
@@ -1949,8 +1949,8 @@ namespace zaldaNia.Layout.Radial
 
 			public int Compare(object edge1, object edge2)
 			{
-				TreeNode2 first = (TreeNode2)edge1;
-				TreeNode2 second = (TreeNode2)edge2;
+				RadialTreeNode first = (RadialTreeNode)edge1;
+				RadialTreeNode second = (RadialTreeNode)edge2;
 				double difference = first.shift - second.shift;
 				int result;
 				if (difference > 0.0)

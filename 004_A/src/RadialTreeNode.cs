@@ -11,7 +11,7 @@ using zaldaNia.Layout.Radial;
 /// Tree node for radial placement. left and width describe the node's angular span, and its centre
 /// lies halfway along that span.
 /// </summary>
-class TreeNode2
+class RadialTreeNode
 {
     internal double extent;
     internal double left;
@@ -21,11 +21,11 @@ class TreeNode2
     internal double change;
     internal int nodeIndex;
     internal int depth;
-    internal TreeNode2 parent;
+    internal RadialTreeNode parent;
     internal YList children;
     internal YList threads;
 
-    public TreeNode2(int depth, int nodeIndex)
+    public RadialTreeNode(int depth, int nodeIndex)
     {
         this.depth = depth;
         this.nodeIndex = nodeIndex;
@@ -48,7 +48,7 @@ class TreeNode2
         modifier = 0.0;
     }
 
-    public virtual void AddChild(TreeNode2 child)
+    public virtual void AddChild(RadialTreeNode child)
     {
         if (children == null)
         {
@@ -57,7 +57,7 @@ class TreeNode2
         children.Add(child);
     }
 
-    public virtual void AddThread(TreeNode2 thread)
+    public virtual void AddThread(RadialTreeNode thread)
     {
         if (threads == null)
         {
@@ -88,8 +88,8 @@ class TreeNode2
 
         public int Compare(object edge1, object edge2)
         {
-            TreeNode2 first = (TreeNode2)edge1;
-            TreeNode2 second = (TreeNode2)edge2;
+            RadialTreeNode first = (RadialTreeNode)edge1;
+            RadialTreeNode second = (RadialTreeNode)edge2;
             int difference = first.depth - second.depth;
             if (difference >= 0)
             {
@@ -104,7 +104,7 @@ class TreeNode2
     }
 }
 
-class TreeRootNode : TreeNode2
+class TreeRootNode : RadialTreeNode
 {
     public TreeRootNode() : base(0, 0)
     {
@@ -112,7 +112,7 @@ class TreeRootNode : TreeNode2
 }
 
 //Value class for an edge
-class EdgeTreeNode : TreeNode2
+class EdgeTreeNode : RadialTreeNode
 {
     private readonly Edge edge;
     private double angle;
@@ -138,10 +138,10 @@ class EdgeTreeNode : TreeNode2
         double position = layers[nodeIndex].Position;
         double parentCenter = parent.GetCenter();
         double parentPosition = layers[parent.nodeIndex].Position;
-        TreeNode2 bestOption = this;
+        RadialTreeNode bestOption = this;
         do
         {
-            bestOption = (TreeNode2)(bestOption.threads != null ? bestOption.threads.First : bestOption.children.First);
+            bestOption = (RadialTreeNode)(bestOption.threads != null ? bestOption.threads.First : bestOption.children.First);
         }
         while (bestOption.width == 0.0);
         double targetCenter = bestOption.GetCenter();
@@ -154,7 +154,7 @@ class EdgeTreeNode : TreeNode2
     }
 }
 
-class NodeTreeNode : TreeNode2
+class NodeTreeNode : RadialTreeNode
 {
     private readonly Node node;
 
