@@ -129,7 +129,7 @@ namespace zaldaNia.Layout.Organic
 				}
 				// The triangulation is rebuilt each round because the boxes moved during the last
 				// relaxation, so the neighbour links are out of date.
-				Triangulator2.Triangulate(context);
+				DelaunayTriangulator.Triangulate(context);
 				for (int i = 0; i < context.GetActiveLinkCount(); i++)
 				{
 					context.GetLink(i).Recompute();
@@ -140,7 +140,7 @@ namespace zaldaNia.Layout.Organic
 			// The handler is recreated each round so that its overlap flag starts out false.
 			while (!abortHandler.Check() && !aborted && hasOverlap)
 			{
-				Triangulator2.Triangulate(context);
+				DelaunayTriangulator.Triangulate(context);
 				OverlapIntersectionHandler handler = new OverlapIntersectionHandler(context);
 				IntersectionAlgorithm.Intersect(context.GetBoxList(), handler);
 				hasOverlap = handler.HasOverlap();

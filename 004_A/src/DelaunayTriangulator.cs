@@ -8,7 +8,7 @@ using zaldaNia.Layout;
 /// Builds a Delaunay triangulation of the node centres out of temporary edge pairs, stores it as
 /// links in the context, and then removes the edges.
 /// </summary>
-internal class Triangulator2 : object
+internal class DelaunayTriangulator : object
 {
 	/// <summary>
 	/// Sorts lexicographically: by x first, then by y.
@@ -39,14 +39,14 @@ internal class Triangulator2 : object
 		}
 	}
 
-	private Triangulator2() : base()
+	private DelaunayTriangulator() : base()
 	{
 	}
 
 	public static void Triangulate(OverlapRemovalContext context)
 	{
 		NodeBox[] boxes = context.GetNodeBoxes();
-		ArrayUtilities.SortArrayWithComparer(boxes, new Triangulator2.PointComparer());
+		ArrayUtilities.SortArrayWithComparer(boxes, new DelaunayTriangulator.PointComparer());
 		double lastX = double.MinValue;
 		double lastY = double.MinValue;
 		int i = 0;
