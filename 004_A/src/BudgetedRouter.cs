@@ -58,7 +58,7 @@ internal class BudgetedRouter
 
   public virtual void RouteEdges(EdgeList edges)
   {
-    Triangulator3 triangulator = new Triangulator3((PlanarEmbedding) this.embedding, edges);
+    DualEmbedding triangulator = new DualEmbedding((PlanarEmbedding) this.embedding, edges);
     triangulator.Prepare();
     IEdgeCursor cursor = edges.Edges();
     while (cursor.Ok)
@@ -75,7 +75,7 @@ internal class BudgetedRouter
   public virtual int CountRoutedEdges(EdgeList edges)
   {
     int num = 0;
-    Triangulator3 triangulator = new Triangulator3((PlanarEmbedding) this.embedding, edges);
+    DualEmbedding triangulator = new DualEmbedding((PlanarEmbedding) this.embedding, edges);
     triangulator.Prepare();
     IEdgeCursor cursor = edges.Edges();
     while (cursor.Ok)
@@ -93,7 +93,7 @@ internal class BudgetedRouter
 
   public virtual void RouteEdge(Edge edge)
   {
-    Triangulator3 triangulator = new Triangulator3((PlanarEmbedding) this.embedding);
+    DualEmbedding triangulator = new DualEmbedding((PlanarEmbedding) this.embedding);
     EdgeList route = this.FindRoute(edge, SideSetting.Maximum, triangulator, (Edge[]) null);
     this.rerouter.RerouteEdge(route, edge);
     triangulator.RemoveFlaggedEdges();
@@ -102,7 +102,7 @@ internal class BudgetedRouter
   protected virtual EdgeList FindRoute(
     Edge edge,
     SideSetting setting,
-    Triangulator3 triangulator,
+    DualEmbedding triangulator,
     Edge[] freeEdges)
   {
     this.abortHandler.Check();
@@ -205,7 +205,7 @@ internal class BudgetedRouter
   /// A null path stays null and an empty path gives an empty list. Walking backwards with AddFirst
   /// keeps the path order.
   /// </summary>
-  private EdgeList MapToPrimalEdges(Triangulator3 triangulator, EdgeList path)
+  private EdgeList MapToPrimalEdges(DualEmbedding triangulator, EdgeList path)
   {
     EdgeList edgeList = new EdgeList();
     if (path == null)
@@ -241,7 +241,7 @@ internal class BudgetedRouter
   {
     bool done = false;
     int rounds = 0;
-    Triangulator3 triangulator = new Triangulator3((PlanarEmbedding) this.embedding);
+    DualEmbedding triangulator = new DualEmbedding((PlanarEmbedding) this.embedding);
     triangulator.Prepare();
     while (!done && this.CanContinue(this.embedding.Graph()))
     {

@@ -62,11 +62,11 @@ internal class PlanarEmbedding
     => GetEdgeData(edge).SetFace(face);
 
     /// <summary>
-    /// Triangulator3 receives this embedding. Its two steps run in the order shown.
+    /// DualEmbedding receives this embedding. Its two steps run in the order shown.
     /// </summary>
     public virtual void Triangulate()
     {
-        var triangulator = new Triangulator3(this);
+        var triangulator = new DualEmbedding(this);
         triangulator.SortNodeEdges();
         triangulator.RemoveFlaggedEdges();
     }

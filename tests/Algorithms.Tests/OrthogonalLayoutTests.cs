@@ -39,7 +39,7 @@ namespace Algorithms.Tests
 				embedding.CreateMirrorEdge(e);
 			}
 			embedding.TraceFaces();
-			var dual = new Triangulator3(embedding);
+			var dual = new DualEmbedding(embedding);
 
 			dual.ComputeDualGraph();
 

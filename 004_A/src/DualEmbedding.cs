@@ -4,7 +4,7 @@ using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Util;
 
 
-internal class Triangulator3 : PlanarEmbedding, IEdgeRouter
+internal class DualEmbedding : PlanarEmbedding, IEdgeRouter
 {
 	private Graph primalGraph;
 	private IEdgeMap dualToPrimal;
@@ -14,11 +14,11 @@ internal class Triangulator3 : PlanarEmbedding, IEdgeRouter
 	private bool dualComputed;
 	private PlanarEmbedding embedding;
 
-	public Triangulator3(PlanarEmbedding primalEmbedding) : this(primalEmbedding, null)
+	public DualEmbedding(PlanarEmbedding primalEmbedding) : this(primalEmbedding, null)
 	{
 	}
 
-	public Triangulator3(PlanarEmbedding primalEmbedding, EdgeList hiddenEdges) : base(new Graph())
+	public DualEmbedding(PlanarEmbedding primalEmbedding, EdgeList hiddenEdges) : base(new Graph())
 	{
 		embedding = primalEmbedding;
 		primalGraph = embedding.Graph();
