@@ -7,7 +7,7 @@ using zaldaNia.Layout.Hierarchic;
 /// <summary>
 /// Layerer for the hierarchic layout style that respects layer constraints.
 /// </summary>
-internal class ConstrainedLayerer : ILayerAssigner2, ILayerer
+internal class ConstrainedLayerer : INodeLayerAssigner, ILayerer
 {
 	/// <summary>
 	/// Data provider key that is used to pass the layer constraints
@@ -26,7 +26,7 @@ internal class ConstrainedLayerer : ILayerAssigner2, ILayerer
 
 	bool noConstraints = true;
 
-	internal virtual ILayerAssigner2 Layerer
+	internal virtual INodeLayerAssigner Layerer
 	{
 		get
 		{
@@ -38,7 +38,7 @@ internal class ConstrainedLayerer : ILayerAssigner2, ILayerer
 		}
 	}
 
-	ILayerAssigner2 layerer = null;
+	INodeLayerAssigner layerer = null;
 
 	/// <summary>
 	/// Creates instance.
@@ -46,7 +46,7 @@ internal class ConstrainedLayerer : ILayerAssigner2, ILayerer
 	/// <param name="innerLayerer">
 	/// the layerer that should be used for the actual layering.
 	/// </param>
-	internal ConstrainedLayerer(ILayerAssigner2 innerLayerer)
+	internal ConstrainedLayerer(INodeLayerAssigner innerLayerer)
 	{
 		layerer = innerLayerer;
 	}
@@ -55,7 +55,7 @@ internal class ConstrainedLayerer : ILayerAssigner2, ILayerer
 	/// Creates instance.
 	/// </summary>
 	public ConstrainedLayerer()
-		: this((ILayerAssigner2)new TopologicalLayerer())
+		: this((INodeLayerAssigner)new TopologicalLayerer())
 	{
 		((TopologicalLayerer)layerer).RankingPolicy = RankingPolicy.TightTree;
 	}
@@ -180,7 +180,7 @@ internal class ConstrainedLayerer : ILayerAssigner2, ILayerer
 		}
 	}
 
-	int ILayerAssigner2.AssignNodeLayer(LayoutGraph graph,
+	int INodeLayerAssigner.AssignNodeLayer(LayoutGraph graph,
 							 INodeMap layerID,
 							 EdgeList reversedEdges)
 	{

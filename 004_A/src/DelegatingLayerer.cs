@@ -4,12 +4,12 @@ using zaldaNia.Layout;
 using zaldaNia.Layout.Hierarchic;
 
 /// <summary>
-/// Adapts an ILayerAssigner2 to ILayerer: builds the layers it reports and reverses the edges it
+/// Adapts an INodeLayerAssigner to ILayerer: builds the layers it reports and reverses the edges it
 /// reports.
 /// </summary>
 internal class DelegatingLayerer : ILayerer
 {
-    public DelegatingLayerer(ILayerAssigner2 assigner)
+    public DelegatingLayerer(INodeLayerAssigner assigner)
     {
         if (assigner == null)
         {
@@ -52,7 +52,7 @@ internal class DelegatingLayerer : ILayerer
         graph.DisposeNodeMap(nodeMap);
     }
 
-    public virtual ILayerAssigner2 LayerAssigner
+    public virtual INodeLayerAssigner LayerAssigner
     {
         get
         {
@@ -69,5 +69,5 @@ internal class DelegatingLayerer : ILayerer
         }
     }
 
-    private ILayerAssigner2 layerAssigner;
+    private INodeLayerAssigner layerAssigner;
 }

@@ -98,7 +98,7 @@ internal class GroupAwareLayerer {
 			graph.AddDataProvider(LayoutKeys.NodeIdDpKey, identityProvider);
 			int layerCount;
 			try {
-				layerCount = ((ILayerAssigner2)constrainedLayerer).AssignNodeLayer(graph, assignedLayers,
+				layerCount = ((INodeLayerAssigner)constrainedLayerer).AssignNodeLayer(graph, assignedLayers,
 				                                                                  reversedEdges);
 			} finally {
 				graph.RemoveDataProvider(LayoutKeys.NodeIdDpKey);

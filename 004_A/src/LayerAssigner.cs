@@ -9,11 +9,11 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// Adapts an ILayerer to ILayerAssigner2: it runs the layerer on throwaway per-node data, copies
+/// Adapts an ILayerer to INodeLayerAssigner: it runs the layerer on throwaway per-node data, copies
 /// each node's layer index into the caller's map, and turns every edge that points upward so all
 /// edges run top-down.
 /// </summary>
-internal class LayerAssigner : ILayerAssigner2
+internal class LayerAssigner : INodeLayerAssigner
 {
 	private ILayerer layerer;
 
@@ -78,7 +78,7 @@ internal class LayerAssigner : ILayerAssigner2
 		return iLayers.Size();
 	}
 
-	int ILayerAssigner2.AssignNodeLayer(LayoutGraph graph, INodeMap layerID, EdgeList reversedEdges)
+	int INodeLayerAssigner.AssignNodeLayer(LayoutGraph graph, INodeMap layerID, EdgeList reversedEdges)
 	{
 		return AssignNodeLayer(graph, layerID, reversedEdges);
 	}

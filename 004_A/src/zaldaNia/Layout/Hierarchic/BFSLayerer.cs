@@ -2,7 +2,7 @@ using zaldaNia.Algorithms;
 
 namespace zaldaNia.Layout.Hierarchic
 {
-	public class BFSLayerer : ILayerAssigner2, ILayerer
+	public class BFSLayerer : INodeLayerAssigner, ILayerer
 	{
 		/// <summary>
 		/// Nodes flagged true under this key become the BFS start set. If no node is flagged, the
@@ -82,7 +82,7 @@ namespace zaldaNia.Layout.Hierarchic
 			return layers.Length;
 		}
 
-		int ILayerAssigner2.AssignNodeLayer(LayoutGraph graph, INodeMap layerID, EdgeList reversedEdges)
+		int INodeLayerAssigner.AssignNodeLayer(LayoutGraph graph, INodeMap layerID, EdgeList reversedEdges)
 		{
 			return AssignNodeLayer(graph, layerID, reversedEdges);
 		}
@@ -90,7 +90,7 @@ namespace zaldaNia.Layout.Hierarchic
 		/// <inheritdoc/>
 		public virtual void AssignLayers(LayoutGraph graph, ILayers layers, ILayoutDataProvider layoutDataProvider)
 		{
-			// Routes ILayerer calls through the ILayerAssigner2 implementation above.
+			// Routes ILayerer calls through the INodeLayerAssigner implementation above.
 			new DelegatingLayerer(this).AssignLayers(graph, layers, layoutDataProvider);
 		}
 	}

@@ -6,7 +6,7 @@ namespace zaldaNia.Layout.Hierarchic
 {
 	/// Implementation of the layer assignment interface that computes an initial layering
 	/// with respect to the topology of the graph. The layering can be optimized for tree-like graphs.
-	public class TopologicalLayerer : ILayerAssigner2, ILayerer
+	public class TopologicalLayerer : INodeLayerAssigner, ILayerer
 	{
 		internal sbyte rankingPolicy;
 		
@@ -87,7 +87,7 @@ namespace zaldaNia.Layout.Hierarchic
 			return numberOfLayers;
 		}
 
-		int ILayerAssigner2.AssignNodeLayer(LayoutGraph graph, INodeMap layerID, EdgeList reversedEdges)
+		int INodeLayerAssigner.AssignNodeLayer(LayoutGraph graph, INodeMap layerID, EdgeList reversedEdges)
 		{
 			return AssignNodeLayer(graph, layerID, reversedEdges);
 		}

@@ -5,7 +5,7 @@ namespace zaldaNia.Layout.Hierarchic
   /// <summary>
   /// Assigns each node a layer number without building the layers.
   /// </summary>
-  public interface ILayerAssigner2
+  public interface INodeLayerAssigner
   {
     /// <summary>
     /// Writes each node's layer into layerID, adds the edges that must be reversed to
