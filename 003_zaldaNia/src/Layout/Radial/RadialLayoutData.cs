@@ -8,14 +8,14 @@ namespace zaldaNia.Layout.Radial
 	/// </summary>
 	public class RadialLayoutData : LayoutData
 	{
-		DpKeyItemCollection<INode> dpKeyItemCollection_0;
-		ItemMapping<INode, NodeHalo> itemMapping_0;
-		zaldaNia.Algorithms.AbortHandler abortHandler_0;
-		ItemMapping<IEdge, EdgeBundleDescriptor> itemMapping_1;
+		DpKeyItemCollection<INode> centerNodes;
+		ItemMapping<INode, NodeHalo> nodeHalos;
+		zaldaNia.Algorithms.AbortHandler abortHandler;
+		ItemMapping<IEdge, EdgeBundleDescriptor> edgeBundleDescriptors;
 		/// <summary>
 		/// NodeInfos is the only setting here without lazy creation; it stays null unless assigned.
 		/// </summary>
-		IMapper<INode, zaldaNia.Layout.Radial.RadialLayout.NodeInfo> imapper_0;
+		IMapper<INode, zaldaNia.Layout.Radial.RadialLayout.NodeInfo> nodeInfos;
 
 		/// <summary>
 		/// Gets the set of 'fixed' center nodes.
@@ -27,8 +27,8 @@ namespace zaldaNia.Layout.Radial
 		{
 			// Center nodes are stored under the affected-nodes key, so the radial layout reads its
 			// fixed centers from the same key other layouts use for affected nodes.
-			get { return dpKeyItemCollection_0 ?? (dpKeyItemCollection_0 = new DpKeyItemCollection<INode>() { DpKey = LayoutKeys.AffectedNodesDpKey }); }
-			set { dpKeyItemCollection_0 = value; }
+			get { return centerNodes ?? (centerNodes = new DpKeyItemCollection<INode>() { DpKey = LayoutKeys.AffectedNodesDpKey }); }
+			set { centerNodes = value; }
 		}
 
 		/// <summary>
@@ -39,8 +39,8 @@ namespace zaldaNia.Layout.Radial
 		[CanBeNull]
 		public IMapper<INode, zaldaNia.Layout.Radial.RadialLayout.NodeInfo> NodeInfos
 		{
-			get { return imapper_0; }
-			set { imapper_0 = value; }
+			get { return nodeInfos; }
+			set { nodeInfos = value; }
 		}
 
 		/// <summary>
@@ -51,8 +51,8 @@ namespace zaldaNia.Layout.Radial
 		[NotNull]
 		public ItemMapping<INode, NodeHalo> NodeHalos
 		{
-			get { return itemMapping_0 ?? (itemMapping_0 = new ItemMapping<INode, NodeHalo>()); }
-			set { itemMapping_0 = value; }
+			get { return nodeHalos ?? (nodeHalos = new ItemMapping<INode, NodeHalo>()); }
+			set { nodeHalos = value; }
 		}
 
 		/// <summary>
@@ -64,8 +64,8 @@ namespace zaldaNia.Layout.Radial
 		[CanBeNull]
 		public zaldaNia.Algorithms.AbortHandler AbortHandler
 		{
-			get { return abortHandler_0 ?? (abortHandler_0 = new zaldaNia.Algorithms.AbortHandler()); }
-			set { abortHandler_0 = value; }
+			get { return abortHandler ?? (abortHandler = new zaldaNia.Algorithms.AbortHandler()); }
+			set { abortHandler = value; }
 		}
 
 		/// <summary>
@@ -78,8 +78,8 @@ namespace zaldaNia.Layout.Radial
 		[NotNull]
 		public ItemMapping<IEdge, EdgeBundleDescriptor> EdgeBundleDescriptors
 		{
-			get { return itemMapping_1 ?? (itemMapping_1 = new ItemMapping<IEdge, EdgeBundleDescriptor>()); }
-			set { itemMapping_1 = value; }
+			get { return edgeBundleDescriptors ?? (edgeBundleDescriptors = new ItemMapping<IEdge, EdgeBundleDescriptor>()); }
+			set { edgeBundleDescriptors = value; }
 		}
 
 		/// <summary>
@@ -88,13 +88,13 @@ namespace zaldaNia.Layout.Radial
 		/// </summary>
 		protected internal override void Apply(zaldaNia.Layout.LayoutGraphAdapter adapter, zaldaNia.Layout.ILayoutAlgorithm layout, zaldaNia.Layout.CopiedLayoutGraph layoutGraph)
 		{
-			SetupItemMapping(adapter, layout, LayoutKeys.AffectedNodesDpKey, dpKeyItemCollection_0);
+			SetupItemMapping(adapter, layout, LayoutKeys.AffectedNodesDpKey, centerNodes);
 			// NodeInfos is handed over without the layout argument, unlike the other mappings, and
 			// may be null when never assigned.
 			SetupProvider(adapter, RadialLayout.NodeInfoDpKey, NodeInfos);
-			SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, itemMapping_0);
-			SetupItemMapping(adapter, layout, EdgeBundling.EdgeBundleDescriptorDpKey, itemMapping_1);
-			SetupConstant(adapter, zaldaNia.Algorithms.AbortHandler.AbortHandlerDpKey, abortHandler_0);
+			SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, nodeHalos);
+			SetupItemMapping(adapter, layout, EdgeBundling.EdgeBundleDescriptorDpKey, edgeBundleDescriptors);
+			SetupConstant(adapter, zaldaNia.Algorithms.AbortHandler.AbortHandlerDpKey, abortHandler);
 		}
 	}
 }

@@ -9,17 +9,17 @@ namespace zaldaNia.Layout.SeriesParallel
 	/// <seealso cref="SeriesParallelLayout"/>
 	public class SeriesParallelLayoutData : LayoutData
 	{
-		ItemMapping<IEdge, EdgeLayoutDescriptor> itemMapping_0;
-		ItemMapping<INode, IPortAssignment> itemMapping_1;
+		ItemMapping<IEdge, EdgeLayoutDescriptor> edgeLayoutDescriptors;
+		ItemMapping<INode, IPortAssignment> portAssignments;
 		/// <summary>
 		/// Comparers are keyed by node but compare edges, so the edges they receive must be
 		/// translated back to graph edges.
 		/// </summary>
-		ItemMapping<INode, Comparison<IEdge>> itemMapping_2;
-		ItemMapping<IEdge, object> itemMapping_3;
-		ItemMapping<IEdge, object> itemMapping_4;
-		zaldaNia.Algorithms.AbortHandler abortHandler_0;
-		ItemMapping<ILabel, zaldaNia.Layout.PreferredPlacementDescriptor> itemMapping_5;
+		ItemMapping<INode, Comparison<IEdge>> outEdgeComparers;
+		ItemMapping<IEdge, object> sourceGroupIds;
+		ItemMapping<IEdge, object> targetGroupIds;
+		zaldaNia.Algorithms.AbortHandler abortHandler;
+		ItemMapping<ILabel, zaldaNia.Layout.PreferredPlacementDescriptor> edgeLabelPreferredPlacement;
 
 		/// <summary>
 		/// Gets a mapping of edges to <see cref="EdgeLayoutDescriptor"/>s.
@@ -30,8 +30,8 @@ namespace zaldaNia.Layout.SeriesParallel
 		[NotNull]
 		public ItemMapping<IEdge, EdgeLayoutDescriptor> EdgeLayoutDescriptors
 		{
-			get { return itemMapping_0 ?? (itemMapping_0 = new ItemMapping<IEdge, EdgeLayoutDescriptor>()); }
-			set { itemMapping_0 = value; }
+			get { return edgeLayoutDescriptors ?? (edgeLayoutDescriptors = new ItemMapping<IEdge, EdgeLayoutDescriptor>()); }
+			set { edgeLayoutDescriptors = value; }
 		}
 
 		/// <summary>
@@ -42,8 +42,8 @@ namespace zaldaNia.Layout.SeriesParallel
 		[NotNull]
 		public ItemMapping<INode, IPortAssignment> PortAssignments
 		{
-			get { return itemMapping_1 ?? (itemMapping_1 = new ItemMapping<INode, IPortAssignment>()); }
-			set { itemMapping_1 = value; }
+			get { return portAssignments ?? (portAssignments = new ItemMapping<INode, IPortAssignment>()); }
+			set { portAssignments = value; }
 		}
 
 		/// <summary>
@@ -54,8 +54,8 @@ namespace zaldaNia.Layout.SeriesParallel
 		[NotNull]
 		public ItemMapping<INode, Comparison<IEdge>> OutEdgeComparers
 		{
-			get { return itemMapping_2 ?? (itemMapping_2 = new ItemMapping<INode, Comparison<IEdge>>()); }
-			set { itemMapping_2 = value; }
+			get { return outEdgeComparers ?? (outEdgeComparers = new ItemMapping<INode, Comparison<IEdge>>()); }
+			set { outEdgeComparers = value; }
 		}
 
 		/// <summary>
@@ -66,8 +66,8 @@ namespace zaldaNia.Layout.SeriesParallel
 		[NotNull]
 		public ItemMapping<IEdge, object> SourceGroupIds
 		{
-			get { return itemMapping_3 ?? (itemMapping_3 = new ItemMapping<IEdge, object>()); }
-			set { itemMapping_3 = value; }
+			get { return sourceGroupIds ?? (sourceGroupIds = new ItemMapping<IEdge, object>()); }
+			set { sourceGroupIds = value; }
 		}
 
 		/// <summary>
@@ -78,8 +78,8 @@ namespace zaldaNia.Layout.SeriesParallel
 		[NotNull]
 		public ItemMapping<IEdge, object> TargetGroupIds
 		{
-			get { return itemMapping_4 ?? (itemMapping_4 = new ItemMapping<IEdge, object>()); }
-			set { itemMapping_4 = value; }
+			get { return targetGroupIds ?? (targetGroupIds = new ItemMapping<IEdge, object>()); }
+			set { targetGroupIds = value; }
 		}
 
 		/// <summary>
@@ -91,8 +91,8 @@ namespace zaldaNia.Layout.SeriesParallel
 		[CanBeNull]
 		public zaldaNia.Algorithms.AbortHandler AbortHandler
 		{
-			get { return abortHandler_0 ?? (abortHandler_0 = new zaldaNia.Algorithms.AbortHandler()); }
-			set { abortHandler_0 = value; }
+			get { return abortHandler ?? (abortHandler = new zaldaNia.Algorithms.AbortHandler()); }
+			set { abortHandler = value; }
 		}
 
 		/// <summary>
@@ -102,8 +102,8 @@ namespace zaldaNia.Layout.SeriesParallel
 		[NotNull]
 		public ItemMapping<ILabel, zaldaNia.Layout.PreferredPlacementDescriptor> EdgeLabelPreferredPlacement
 		{
-			get { return itemMapping_5 ?? (itemMapping_5 = new ItemMapping<ILabel, zaldaNia.Layout.PreferredPlacementDescriptor>()); }
-			set { itemMapping_5 = value; }
+			get { return edgeLabelPreferredPlacement ?? (edgeLabelPreferredPlacement = new ItemMapping<ILabel, zaldaNia.Layout.PreferredPlacementDescriptor>()); }
+			set { edgeLabelPreferredPlacement = value; }
 		}
 
 		/// <summary>
@@ -112,16 +112,16 @@ namespace zaldaNia.Layout.SeriesParallel
 		/// </summary>
 		protected internal override void Apply(zaldaNia.Layout.LayoutGraphAdapter adapter, zaldaNia.Layout.ILayoutAlgorithm layout, zaldaNia.Layout.CopiedLayoutGraph layoutGraph)
 		{
-			SetupItemMapping(adapter, layout, SeriesParallelLayout.EdgeLayoutDescriptorDpKey, itemMapping_0);
-			SetupItemMapping(adapter, layout, SeriesParallelLayout.PortAssignmentDpKey, itemMapping_1);
+			SetupItemMapping(adapter, layout, SeriesParallelLayout.EdgeLayoutDescriptorDpKey, edgeLayoutDescriptors);
+			SetupItemMapping(adapter, layout, SeriesParallelLayout.PortAssignmentDpKey, portAssignments);
 			// The layout calls these comparers with layout-graph edges; the delegate maps each one
 			// back to its original IEdge so a comparer written against IEdge can be used. The "as"
 			// cast yields null for a non-edge argument.
-			SetupComparerMapping<INode, IEdge>(adapter, layout, SeriesParallelLayout.OutEdgeComparerDpKey, itemMapping_2, delegate(object o) { return (IEdge)layoutGraph.GetOriginalEdge(o as zaldaNia.Algorithms.Edge); });
-			SetupItemMapping(adapter, layout, PortConstraintKeys.SourceGroupIdDpKey, itemMapping_3);
-			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetGroupIdDpKey, itemMapping_4);
-			SetupConstant(adapter, zaldaNia.Algorithms.AbortHandler.AbortHandlerDpKey, abortHandler_0);
-			SetupItemMapping(adapter, layout, zaldaNia.Layout.LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey, itemMapping_5);
+			SetupComparerMapping<INode, IEdge>(adapter, layout, SeriesParallelLayout.OutEdgeComparerDpKey, outEdgeComparers, delegate(object o) { return (IEdge)layoutGraph.GetOriginalEdge(o as zaldaNia.Algorithms.Edge); });
+			SetupItemMapping(adapter, layout, PortConstraintKeys.SourceGroupIdDpKey, sourceGroupIds);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetGroupIdDpKey, targetGroupIds);
+			SetupConstant(adapter, zaldaNia.Algorithms.AbortHandler.AbortHandlerDpKey, abortHandler);
+			SetupItemMapping(adapter, layout, zaldaNia.Layout.LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey, edgeLabelPreferredPlacement);
 		}
 	}
 }

@@ -8,9 +8,9 @@ namespace zaldaNia.Layout.Tabular
 	/// </summary>
 	public class TabularLayoutData : LayoutData
 	{
-		ItemMapping<INode, NodeLayoutDescriptor> itemMapping_0;
-		zaldaNia.Layout.Grid.PartitionGridData partitionGridData_0;
-		ItemMapping<INode, NodeHalo> itemMapping_1;
+		ItemMapping<INode, NodeLayoutDescriptor> nodeLayoutDescriptors;
+		zaldaNia.Layout.Grid.PartitionGridData partitionGridData;
+		ItemMapping<INode, NodeHalo> nodeHalos;
 
 		/// <summary>
 		/// Gets a mapping of nodes to their <see cref="NodeLayoutDescriptor"/>s.
@@ -20,8 +20,8 @@ namespace zaldaNia.Layout.Tabular
 		[NotNull]
 		public ItemMapping<INode, NodeLayoutDescriptor> NodeLayoutDescriptors
 		{
-			get { return itemMapping_0 ?? (itemMapping_0 = new ItemMapping<INode, NodeLayoutDescriptor>()); }
-			set { itemMapping_0 = value; }
+			get { return nodeLayoutDescriptors ?? (nodeLayoutDescriptors = new ItemMapping<INode, NodeLayoutDescriptor>()); }
+			set { nodeLayoutDescriptors = value; }
 		}
 
 		/// <summary>
@@ -31,8 +31,8 @@ namespace zaldaNia.Layout.Tabular
 		[NotNull]
 		public zaldaNia.Layout.Grid.PartitionGridData PartitionGridData
 		{
-			get { return partitionGridData_0 ?? (partitionGridData_0 = new zaldaNia.Layout.Grid.PartitionGridData()); }
-			set { partitionGridData_0 = value; }
+			get { return partitionGridData ?? (partitionGridData = new zaldaNia.Layout.Grid.PartitionGridData()); }
+			set { partitionGridData = value; }
 		}
 
 		/// <summary>
@@ -43,8 +43,8 @@ namespace zaldaNia.Layout.Tabular
 		[NotNull]
 		public ItemMapping<INode, NodeHalo> NodeHalos
 		{
-			get { return itemMapping_1 ?? (itemMapping_1 = new ItemMapping<INode, NodeHalo>()); }
-			set { itemMapping_1 = value; }
+			get { return nodeHalos ?? (nodeHalos = new ItemMapping<INode, NodeHalo>()); }
+			set { nodeHalos = value; }
 		}
 
 		/// <summary>
@@ -53,13 +53,13 @@ namespace zaldaNia.Layout.Tabular
 		/// </summary>
 		protected internal override void Apply(zaldaNia.Layout.LayoutGraphAdapter adapter, zaldaNia.Layout.ILayoutAlgorithm layout, zaldaNia.Layout.CopiedLayoutGraph layoutGraph)
 		{
-			SetupItemMapping(adapter, layout, TabularLayout.NodeLayoutDescriptorDpKey, itemMapping_0);
-			SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, itemMapping_1);
+			SetupItemMapping(adapter, layout, TabularLayout.NodeLayoutDescriptorDpKey, nodeLayoutDescriptors);
+			SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, nodeHalos);
 			// Skipped when PartitionGridData was never read or assigned, so no grid settings reach
 			// the layout in that case.
-			if (partitionGridData_0 != null)
+			if (partitionGridData != null)
 			{
-				partitionGridData_0.Apply(adapter, layout, layoutGraph);
+				partitionGridData.Apply(adapter, layout, layoutGraph);
 			}
 		}
 	}

@@ -17,25 +17,25 @@ namespace zaldaNia.Layout.Router.Polyline
 		/// directly, so a setting never touched through its property is not registered with the
 		/// layout at all.
 		/// </summary>
-		DpKeyItemCollection<IEdge> dpKeyItemCollection_0;
-		DpKeyItemCollection<INode> dpKeyItemCollection_1;
-		ItemCollection<ILabel> itemCollection_0;
-		ItemMapping<IEdge, EdgeLayoutDescriptor> itemMapping_0;
-		ItemMapping<ILabel, double> itemMapping_1;
-		ItemMapping<INode, NodeHalo> itemMapping_2;
-		ItemMapping<IEdge, PortConstraint> itemMapping_3;
-		ItemMapping<IEdge, PortConstraint> itemMapping_4;
-		ItemMapping<IEdge, System.Collections.Generic.ICollection<zaldaNia.Layout.PortCandidate>> itemMapping_5;
-		ItemMapping<IEdge, System.Collections.Generic.ICollection<zaldaNia.Layout.PortCandidate>> itemMapping_6;
-		ItemMapping<INode, PortCandidateSet> itemMapping_7;
-		ItemMapping<IEdge, Object> itemMapping_8;
-		ItemMapping<IEdge, Object> itemMapping_9;
-		ItemMapping<IEdge, Object> itemMapping_10;
-		ItemMapping<IEdge, Object> itemMapping_11;
-		ItemCollectionMapping<IEdge, zaldaNia.Layout.Router.Polyline.BusDescriptor> itemCollectionMapping_0;
-		zaldaNia.Algorithms.AbortHandler abortHandler_0;
-		zaldaNia.Layout.Grid.PartitionGridData partitionGridData_0;
-		ItemMapping<ILabel, zaldaNia.Layout.PreferredPlacementDescriptor> itemMapping_12;
+		DpKeyItemCollection<IEdge> affectedEdges;
+		DpKeyItemCollection<INode> affectedNodes;
+		ItemCollection<ILabel> ignoredLabels;
+		ItemMapping<IEdge, EdgeLayoutDescriptor> edgeLayoutDescriptors;
+		ItemMapping<ILabel, double> labelCrossingPenaltyFactors;
+		ItemMapping<INode, NodeHalo> nodeHalos;
+		ItemMapping<IEdge, PortConstraint> sourcePortConstraints;
+		ItemMapping<IEdge, PortConstraint> targetPortConstraints;
+		ItemMapping<IEdge, System.Collections.Generic.ICollection<zaldaNia.Layout.PortCandidate>> sourcePortCandidates;
+		ItemMapping<IEdge, System.Collections.Generic.ICollection<zaldaNia.Layout.PortCandidate>> targetPortCandidates;
+		ItemMapping<INode, PortCandidateSet> nodePortCandidateSets;
+		ItemMapping<IEdge, Object> sourceGroupIds;
+		ItemMapping<IEdge, Object> sourcePortGroupIds;
+		ItemMapping<IEdge, Object> targetGroupIds;
+		ItemMapping<IEdge, Object> targetPortGroupIds;
+		ItemCollectionMapping<IEdge, zaldaNia.Layout.Router.Polyline.BusDescriptor> buses;
+		zaldaNia.Algorithms.AbortHandler abortHandler;
+		zaldaNia.Layout.Grid.PartitionGridData partitionGridData;
+		ItemMapping<ILabel, zaldaNia.Layout.PreferredPlacementDescriptor> edgeLabelPreferredPlacement;
 
 		/// <summary>
 		/// Gets a set of items that should be considered for layout calculation.
@@ -47,8 +47,8 @@ namespace zaldaNia.Layout.Router.Polyline
 		{
 			// The lazily created collection is bound to the affected-edges key; assigning a
 			// replacement through the setter keeps whatever key that replacement carries.
-			get { return dpKeyItemCollection_0 ?? (dpKeyItemCollection_0 = new DpKeyItemCollection<IEdge>() { DpKey = LayoutKeys.AffectedEdgesDpKey }); }
-			set { dpKeyItemCollection_0 = value; }
+			get { return affectedEdges ?? (affectedEdges = new DpKeyItemCollection<IEdge>() { DpKey = LayoutKeys.AffectedEdgesDpKey }); }
+			set { affectedEdges = value; }
 		}
 
 		/// <summary>
@@ -59,8 +59,8 @@ namespace zaldaNia.Layout.Router.Polyline
 		[NotNull]
 		public DpKeyItemCollection<INode> AffectedNodes
 		{
-			get { return dpKeyItemCollection_1 ?? (dpKeyItemCollection_1 = new DpKeyItemCollection<INode>() { DpKey = LayoutKeys.AffectedNodesDpKey }); }
-			set { dpKeyItemCollection_1 = value; }
+			get { return affectedNodes ?? (affectedNodes = new DpKeyItemCollection<INode>() { DpKey = LayoutKeys.AffectedNodesDpKey }); }
+			set { affectedNodes = value; }
 		}
 
 		/// <summary>
@@ -71,8 +71,8 @@ namespace zaldaNia.Layout.Router.Polyline
 		[NotNull]
 		public ItemCollection<ILabel> IgnoredLabels
 		{
-			get { return itemCollection_0 ?? (itemCollection_0 = new ItemCollection<ILabel>()); }
-			set { itemCollection_0 = value; }
+			get { return ignoredLabels ?? (ignoredLabels = new ItemCollection<ILabel>()); }
+			set { ignoredLabels = value; }
 		}
 
 		/// <summary>
@@ -83,8 +83,8 @@ namespace zaldaNia.Layout.Router.Polyline
 		[NotNull]
 		public ItemMapping<IEdge, EdgeLayoutDescriptor> EdgeLayoutDescriptors
 		{
-			get { return itemMapping_0 ?? (itemMapping_0 = new ItemMapping<IEdge, EdgeLayoutDescriptor>()); }
-			set { itemMapping_0 = value; }
+			get { return edgeLayoutDescriptors ?? (edgeLayoutDescriptors = new ItemMapping<IEdge, EdgeLayoutDescriptor>()); }
+			set { edgeLayoutDescriptors = value; }
 		}
 
 		/// <summary>
@@ -94,8 +94,8 @@ namespace zaldaNia.Layout.Router.Polyline
 		[NotNull]
 		public ItemMapping<ILabel, double> LabelCrossingPenaltyFactors
 		{
-			get { return itemMapping_1 ?? (itemMapping_1 = new ItemMapping<ILabel, double>()); }
-			set { itemMapping_1 = value; }
+			get { return labelCrossingPenaltyFactors ?? (labelCrossingPenaltyFactors = new ItemMapping<ILabel, double>()); }
+			set { labelCrossingPenaltyFactors = value; }
 		}
 
 		/// <summary>
@@ -106,80 +106,80 @@ namespace zaldaNia.Layout.Router.Polyline
 		[NotNull]
 		public ItemMapping<INode, NodeHalo> NodeHalos
 		{
-			get { return itemMapping_2 ?? (itemMapping_2 = new ItemMapping<INode, NodeHalo>()); }
-			set { itemMapping_2 = value; }
+			get { return nodeHalos ?? (nodeHalos = new ItemMapping<INode, NodeHalo>()); }
+			set { nodeHalos = value; }
 		}
 
 		/// <seealso cref="PortConstraintKeys.SourcePortConstraintDpKey"/>
 		[NotNull]
 		public ItemMapping<IEdge, PortConstraint> SourcePortConstraints
 		{
-			get { return itemMapping_3 ?? (itemMapping_3 = new ItemMapping<IEdge, PortConstraint>()); }
-			set { itemMapping_3 = value; }
+			get { return sourcePortConstraints ?? (sourcePortConstraints = new ItemMapping<IEdge, PortConstraint>()); }
+			set { sourcePortConstraints = value; }
 		}
 
 		/// <seealso cref="PortConstraintKeys.TargetPortConstraintDpKey"/>
 		[NotNull]
 		public ItemMapping<IEdge, PortConstraint> TargetPortConstraints
 		{
-			get { return itemMapping_4 ?? (itemMapping_4 = new ItemMapping<IEdge, PortConstraint>()); }
-			set { itemMapping_4 = value; }
+			get { return targetPortConstraints ?? (targetPortConstraints = new ItemMapping<IEdge, PortConstraint>()); }
+			set { targetPortConstraints = value; }
 		}
 
 		/// <seealso cref="PortCandidate.SourcePortCandidateCollectionDpKey"/>
 		[NotNull]
 		public ItemMapping<IEdge, ICollection<zaldaNia.Layout.PortCandidate>> SourcePortCandidates
 		{
-			get { return itemMapping_5 ?? (itemMapping_5 = new ItemMapping<IEdge, ICollection<zaldaNia.Layout.PortCandidate>>()); }
-			set { itemMapping_5 = value; }
+			get { return sourcePortCandidates ?? (sourcePortCandidates = new ItemMapping<IEdge, ICollection<zaldaNia.Layout.PortCandidate>>()); }
+			set { sourcePortCandidates = value; }
 		}
 
 		/// <seealso cref="PortCandidate.TargetPortCandidateCollectionDpKey"/>
 		[NotNull]
 		public ItemMapping<IEdge, ICollection<zaldaNia.Layout.PortCandidate>> TargetPortCandidates
 		{
-			get { return itemMapping_6 ?? (itemMapping_6 = new ItemMapping<IEdge, ICollection<zaldaNia.Layout.PortCandidate>>()); }
-			set { itemMapping_6 = value; }
+			get { return targetPortCandidates ?? (targetPortCandidates = new ItemMapping<IEdge, ICollection<zaldaNia.Layout.PortCandidate>>()); }
+			set { targetPortCandidates = value; }
 		}
 
 		/// <seealso cref="PortCandidateSet.NodePortCandidateSetDpKey"/>
 		[NotNull]
 		public ItemMapping<INode, PortCandidateSet> NodePortCandidateSets
 		{
-			get { return itemMapping_7 ?? (itemMapping_7 = new ItemMapping<INode, PortCandidateSet>()); }
-			set { itemMapping_7 = value; }
+			get { return nodePortCandidateSets ?? (nodePortCandidateSets = new ItemMapping<INode, PortCandidateSet>()); }
+			set { nodePortCandidateSets = value; }
 		}
 
 		/// <seealso cref="PortConstraintKeys.SourceGroupIdDpKey"/>
 		[NotNull]
 		public ItemMapping<IEdge, Object> SourceGroupIds
 		{
-			get { return itemMapping_8 ?? (itemMapping_8 = new ItemMapping<IEdge, Object>()); }
-			set { itemMapping_8 = value; }
+			get { return sourceGroupIds ?? (sourceGroupIds = new ItemMapping<IEdge, Object>()); }
+			set { sourceGroupIds = value; }
 		}
 
 		/// <seealso cref="PortConstraintKeys.SourcePortGroupIdDpKey"/>
 		[NotNull]
 		public ItemMapping<IEdge, Object> SourcePortGroupIds
 		{
-			get { return itemMapping_9 ?? (itemMapping_9 = new ItemMapping<IEdge, Object>()); }
-			set { itemMapping_9 = value; }
+			get { return sourcePortGroupIds ?? (sourcePortGroupIds = new ItemMapping<IEdge, Object>()); }
+			set { sourcePortGroupIds = value; }
 		}
 
 		/// <seealso cref="PortConstraintKeys.TargetGroupIdDpKey"/>
 		[NotNull]
 		public ItemMapping<IEdge, Object> TargetGroupIds
 		{
-			get { return itemMapping_10 ?? (itemMapping_10 = new ItemMapping<IEdge, Object>()); }
-			set { itemMapping_10 = value; }
+			get { return targetGroupIds ?? (targetGroupIds = new ItemMapping<IEdge, Object>()); }
+			set { targetGroupIds = value; }
 		}
 
 		/// <seealso cref="PortConstraintKeys.TargetPortGroupIdDpKey"/>
 		[NotNull]
 		public ItemMapping<IEdge, Object> TargetPortGroupIds
 		{
-			get { return itemMapping_11 ?? (itemMapping_11 = new ItemMapping<IEdge, Object>()); }
-			set { itemMapping_11 = value; }
+			get { return targetPortGroupIds ?? (targetPortGroupIds = new ItemMapping<IEdge, Object>()); }
+			set { targetPortGroupIds = value; }
 		}
 
 		/// <summary>
@@ -190,8 +190,8 @@ namespace zaldaNia.Layout.Router.Polyline
 		[NotNull]
 		public ItemCollectionMapping<IEdge, zaldaNia.Layout.Router.Polyline.BusDescriptor> Buses
 		{
-			get { return itemCollectionMapping_0 ?? (itemCollectionMapping_0 = new ItemCollectionMapping<IEdge, zaldaNia.Layout.Router.Polyline.BusDescriptor>()); }
-			set { itemCollectionMapping_0 = value; }
+			get { return buses ?? (buses = new ItemCollectionMapping<IEdge, zaldaNia.Layout.Router.Polyline.BusDescriptor>()); }
+			set { buses = value; }
 		}
 
 		/// <summary>
@@ -207,8 +207,8 @@ namespace zaldaNia.Layout.Router.Polyline
 			// The getter creates a handler on first read, so reading AbortHandler is enough to
 			// have one registered in Apply; setting it to null leaves the field null until the
 			// next read recreates it.
-			get { return abortHandler_0 ?? (abortHandler_0 = new zaldaNia.Algorithms.AbortHandler()); }
-			set { abortHandler_0 = value; }
+			get { return abortHandler ?? (abortHandler = new zaldaNia.Algorithms.AbortHandler()); }
+			set { abortHandler = value; }
 		}
 
 		/// <summary>
@@ -220,8 +220,8 @@ namespace zaldaNia.Layout.Router.Polyline
 		{
 			// The nested grid data is created lazily like the mappings, so its own Apply runs only
 			// if this getter was read or a value was assigned.
-			get { return partitionGridData_0 ?? (partitionGridData_0 = new zaldaNia.Layout.Grid.PartitionGridData()); }
-			set { partitionGridData_0 = value; }
+			get { return partitionGridData ?? (partitionGridData = new zaldaNia.Layout.Grid.PartitionGridData()); }
+			set { partitionGridData = value; }
 		}
 
 		/// <summary>
@@ -231,8 +231,8 @@ namespace zaldaNia.Layout.Router.Polyline
 		[NotNull]
 		public ItemMapping<ILabel, zaldaNia.Layout.PreferredPlacementDescriptor> EdgeLabelPreferredPlacement
 		{
-			get { return itemMapping_12 ?? (itemMapping_12 = new ItemMapping<ILabel, zaldaNia.Layout.PreferredPlacementDescriptor>()); }
-			set { itemMapping_12 = value; }
+			get { return edgeLabelPreferredPlacement ?? (edgeLabelPreferredPlacement = new ItemMapping<ILabel, zaldaNia.Layout.PreferredPlacementDescriptor>()); }
+			set { edgeLabelPreferredPlacement = value; }
 		}
 
 		/// <summary>
@@ -241,39 +241,39 @@ namespace zaldaNia.Layout.Router.Polyline
 		/// </summary>
 		protected internal override void Apply(zaldaNia.Layout.LayoutGraphAdapter adapter, zaldaNia.Layout.ILayoutAlgorithm layout, zaldaNia.Layout.CopiedLayoutGraph layoutGraph)
 		{
-			SetupItemMapping(adapter, layout, LayoutKeys.AffectedEdgesDpKey, dpKeyItemCollection_0);
-			SetupItemMapping(adapter, layout, LayoutKeys.AffectedNodesDpKey, dpKeyItemCollection_1);
-			SetupItemMapping(adapter, layout, LabelLayoutKeys.IgnoredLabelsDpKey, itemCollection_0);
-			SetupItemMapping(adapter, layout, zaldaNia.Layout.Router.Polyline.EdgeRouter.EdgeLayoutDescriptorDpKey, itemMapping_0);
-			SetupItemMapping(adapter, layout, zaldaNia.Layout.Router.Polyline.EdgeRouter.LabelCrossingPenaltyFactorDpKey, itemMapping_1);
-			SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, itemMapping_2);
-			SetupItemMapping(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, itemMapping_3);
-			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, itemMapping_4);
-			SetupItemMapping(adapter, layout, PortCandidate.SourcePortCandidateCollectionDpKey, itemMapping_5);
-			SetupItemMapping(adapter, layout, PortCandidate.TargetPortCandidateCollectionDpKey, itemMapping_6);
-			SetupItemMapping(adapter, layout, PortCandidateSet.NodePortCandidateSetDpKey, itemMapping_7);
-			SetupItemMapping(adapter, layout, PortConstraintKeys.SourceGroupIdDpKey, itemMapping_8);
+			SetupItemMapping(adapter, layout, LayoutKeys.AffectedEdgesDpKey, affectedEdges);
+			SetupItemMapping(adapter, layout, LayoutKeys.AffectedNodesDpKey, affectedNodes);
+			SetupItemMapping(adapter, layout, LabelLayoutKeys.IgnoredLabelsDpKey, ignoredLabels);
+			SetupItemMapping(adapter, layout, zaldaNia.Layout.Router.Polyline.EdgeRouter.EdgeLayoutDescriptorDpKey, edgeLayoutDescriptors);
+			SetupItemMapping(adapter, layout, zaldaNia.Layout.Router.Polyline.EdgeRouter.LabelCrossingPenaltyFactorDpKey, labelCrossingPenaltyFactors);
+			SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, nodeHalos);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
+			SetupItemMapping(adapter, layout, PortCandidate.SourcePortCandidateCollectionDpKey, sourcePortCandidates);
+			SetupItemMapping(adapter, layout, PortCandidate.TargetPortCandidateCollectionDpKey, targetPortCandidates);
+			SetupItemMapping(adapter, layout, PortCandidateSet.NodePortCandidateSetDpKey, nodePortCandidateSets);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.SourceGroupIdDpKey, sourceGroupIds);
 			// Target group ids are registered before the source port group ids, which differs from
 			// the field order; each call writes its own key, so the order only matters if
 			// AddItemMapping has side effects beyond the key.
-			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetGroupIdDpKey, itemMapping_10);
-			SetupItemMapping(adapter, layout, PortConstraintKeys.SourcePortGroupIdDpKey, itemMapping_9);
-			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetPortGroupIdDpKey, itemMapping_11);
-			SetupItemMapping(adapter, layout, zaldaNia.Layout.LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey, itemMapping_12);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetGroupIdDpKey, targetGroupIds);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.SourcePortGroupIdDpKey, sourcePortGroupIds);
+			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetPortGroupIdDpKey, targetPortGroupIds);
+			SetupItemMapping(adapter, layout, zaldaNia.Layout.LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey, edgeLabelPreferredPlacement);
 			// Buses are registered through the mapping object itself rather than AddItemMapping,
 			// so a null check is needed here to skip a bus mapping that was never created.
-			if (itemCollectionMapping_0 != null)
+			if (buses != null)
 			{
-				itemCollectionMapping_0.Apply(adapter, layout, null, zaldaNia.Layout.Router.Polyline.EdgeRouter.BusDescriptorDpKey);
+				buses.Apply(adapter, layout, null, zaldaNia.Layout.Router.Polyline.EdgeRouter.BusDescriptorDpKey);
 			}
 			// The abort handler goes in as a single graph-wide value under its key, not as a
 			// per-item mapping.
-			SetupConstant(adapter, zaldaNia.Algorithms.AbortHandler.AbortHandlerDpKey, abortHandler_0);
+			SetupConstant(adapter, zaldaNia.Algorithms.AbortHandler.AbortHandlerDpKey, abortHandler);
 			// Partition grid settings are applied by the nested data object against the same
 			// adapter and copied layout graph, after all item mappings of this object.
-			if (partitionGridData_0 != null)
+			if (partitionGridData != null)
 			{
-				partitionGridData_0.Apply(adapter, layout, layoutGraph);
+				partitionGridData.Apply(adapter, layout, layoutGraph);
 			}
 		}
 	}
