@@ -45,13 +45,13 @@ namespace zaldaNia.Analysis
     /// Runs the algorithm synchronously on the given graph and returns the result.
     /// </summary>
     [NotNull]
-    private static BiconnectedComponents.Result RunImpl([NotNull] IGraph igraph_0)
+    private static BiconnectedComponents.Result RunImpl([NotNull] IGraph graph)
     {
       try
       {
         // The adapter mirrors the graph into the algorithm's own graph type; maps created from it
         // write results back keyed by the original edges and nodes.
-        var graphAdapter = new TelriVanAdapter(igraph_0);
+        var graphAdapter = new TelriVanAdapter(graph);
 
         // create edge map
         DictionaryMapper<IEdge, int> componentIdEdgeMapper = new DictionaryMapper<IEdge, int>();
@@ -66,7 +66,7 @@ namespace zaldaNia.Analysis
 
         // Nodes with no edges other than self-loops are not covered by any component from the
         // algorithm, so each gets its own single-node component appended after the computed ones.
-        int noOfSingularComponents = igraph_0.Nodes.Count(iNode => IsIsolated(igraph_0, iNode));
+        int noOfSingularComponents = graph.Nodes.Count(iNode => IsIsolated(graph, iNode));
         // For example, 3 computed components and 2 isolated nodes give 5 slots, with the isolated
         // nodes at indices 3 and 4.
         int noOfBccs = noOfComponents + noOfSingularComponents;
@@ -82,7 +82,7 @@ namespace zaldaNia.Analysis
         var biconnectedComponentMapping = new DictionaryMapper<IEdge, BiconnectedComponent>();
 
         // add edges and nodes to all components which are not singulars
-        foreach (var edge in igraph_0.Edges)
+        foreach (var edge in graph.Edges)
         {
           // A negative id marks an edge outside every component, such as a self-loop, which is
           // handled separately below.
@@ -137,26 +137,26 @@ namespace zaldaNia.Analysis
 
         // Singular components take the indices directly after the computed components, in node
         // enumeration order, which matches the count from the IsIsolated check.
-        int tmp = noOfComponents; // now the index of singular components
+        int singularIndex = noOfComponents; // now the index of singular components
         // compute singulars
-        foreach (var node in igraph_0.Nodes)
+        foreach (var node in graph.Nodes)
         {
           // check if a node is not contained in any component
-          if (igraph_0.EdgesAt(node, AdjacencyTypes.All)
+          if (graph.EdgesAt(node, AdjacencyTypes.All)
             .All(x => x.IsSelfloop()))
           {
             // create a new component
-            components[tmp] = new BiconnectedComponent();
+            components[singularIndex] = new BiconnectedComponent();
 
             // add the node to the nodes list and node set of this component
-            nodeLists[tmp] = new List<INode>(1) { node };
+            nodeLists[singularIndex] = new List<INode>(1) { node };
             // Singular components get no articulation list, so that slot stays null and is turned
             // into an empty collection later.
-            nodeSets[tmp] = new HashSet<INode> { node };
+            nodeSets[singularIndex] = new HashSet<INode> { node };
             // add a new list for the edges of this single component
-            edgeLists[tmp] = new List<IEdge>();
-            // increment tmp
-            tmp++;
+            edgeLists[singularIndex] = new List<IEdge>();
+            // increment singularIndex
+            singularIndex++;
           }
         }
 
@@ -177,7 +177,7 @@ namespace zaldaNia.Analysis
           // evaluated again by the loop below.
           IEnumerable<IEdge> bccEdges = from node in nodes
                                         where !articulationMap[node]
-                                        from edge in igraph_0.EdgesAt(node, AdjacencyTypes.Incoming)
+                                        from edge in graph.EdgesAt(node, AdjacencyTypes.Incoming)
                                         where edge.IsSelfloop()
                                         select edge;
 

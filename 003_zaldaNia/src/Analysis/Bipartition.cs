@@ -43,12 +43,12 @@ namespace zaldaNia.Analysis
     /// Runs the algorithm synchronously on the given graph and returns the result.
     /// </summary>
     [NotNull]
-    private static Bipartition.Result RunImpl([NotNull] IGraph igraph_0)
+    private static Bipartition.Result RunImpl([NotNull] IGraph graph)
     {
       // get data
       try
       {
-        var graphAdapter = new TelriVanAdapter(igraph_0);
+        var graphAdapter = new TelriVanAdapter(graph);
         // The node map is filled by the bipartition algorithm with a color marker for each node of
         // the adapter graph.
         var nodeMap = graphAdapter.TelriVan.CreateNodeMap();
@@ -100,7 +100,7 @@ namespace zaldaNia.Analysis
             IsBipartite = true,
             FirstPartition = firstPartition,
             SecondPartition = secondPartition,
-            NodePartitions = new ResultItemMapping<INode, Partition>(partitionMapper, igraph_0.Nodes)
+            NodePartitions = new ResultItemMapping<INode, Partition>(partitionMapper, graph.Nodes)
           };
       }
       catch (Exception ex)
