@@ -62,27 +62,27 @@ namespace zaldaNia.braraRex.Adapter
 
 		private SimpleLabel CreateEdgeLabel(ILabel sourceLabel)
 		{
-            var simpleNode = new SimpleNode()
+            var sourceNode = new SimpleNode()
             {
                 Layout = new MutableRectangle(),
                 Ports = new ListEnumerable<IPort>()
             };
-		    var simpleNode2 = new SimpleNode()
+		    var targetNode = new SimpleNode()
             {
                 Layout = new MutableRectangle(),
                 Ports = new ListEnumerable<IPort>(),
             };
 		    // Ports start centre-anchored; CreateConfiguredLabel later moves them to the layout's
 		    // end points.
-		    var simplePort = new SimplePort(simpleNode, FreeNodePortLocationModel.NodeCenterAnchored);
-			var simplePort2 = new SimplePort(simpleNode2, FreeNodePortLocationModel.NodeCenterAnchored);
-			((List<IPort>)((ListEnumerable<IPort>)simpleNode.Ports).BackingEnumerable).Add(simplePort);
-			((List<IPort>)((ListEnumerable<IPort>)simpleNode2.Ports).BackingEnumerable).Add(simplePort2);
+		    var sourcePort = new SimplePort(sourceNode, FreeNodePortLocationModel.NodeCenterAnchored);
+			var targetPort = new SimplePort(targetNode, FreeNodePortLocationModel.NodeCenterAnchored);
+			((List<IPort>)((ListEnumerable<IPort>)sourceNode.Ports).BackingEnumerable).Add(sourcePort);
+			((List<IPort>)((ListEnumerable<IPort>)targetNode.Ports).BackingEnumerable).Add(targetPort);
 			// The label owner is cast to IEdge, so this path only serves labels owned by an edge.
 			var ownerEdge = (IEdge)this.label.Owner;
-			simplePort.Tag = ownerEdge.SourcePort.Tag;
-			simplePort2.Tag = ownerEdge.TargetPort.Tag;
-			var simpleEdge = new SimpleEdge(simplePort, simplePort2)
+			sourcePort.Tag = ownerEdge.SourcePort.Tag;
+			targetPort.Tag = ownerEdge.TargetPort.Tag;
+			var simpleEdge = new SimpleEdge(sourcePort, targetPort)
 			{
 				Bends = new ListEnumerable<IBend>()
 			};
@@ -94,10 +94,10 @@ namespace zaldaNia.braraRex.Adapter
             };
 			var iedge = (IEdge)sourceLabel.Owner;
 			simpleEdge.Style = this.edgeStyle;
-			simpleNode.Style = this.sourceNodeStyle;
-			simpleNode.Tag = ownerEdge.SourcePort.Owner.Tag;
-			simpleNode2.Style = this.targetNodeStyle;
-			simpleNode2.Tag = ownerEdge.TargetPort.Owner.Tag;
+			sourceNode.Style = this.sourceNodeStyle;
+			sourceNode.Tag = ownerEdge.SourcePort.Owner.Tag;
+			targetNode.Style = this.targetNodeStyle;
+			targetNode.Tag = ownerEdge.TargetPort.Owner.Tag;
 			((SimplePort)simpleEdge.SourcePort).Style = iedge.SourcePort.Style;
 			((SimplePort)simpleEdge.TargetPort).Style = iedge.TargetPort.Style;
 			return simpleLabel;
@@ -110,44 +110,44 @@ namespace zaldaNia.braraRex.Adapter
 		/// </summary>
 		private void CreatePortLabel(IPort port, ILabel sourceLabel, out SimpleLabel createdLabel, out SimpleEdge createdEdge)
         {
-            var list = new List<IPort>();
-            var simpleNode = new SimpleNode()
+            var sourcePorts = new List<IPort>();
+            var sourceNode = new SimpleNode()
             {
                 Layout = new MutableRectangle(),
                 Style = this.sourceNodeStyle,
                 Tag = this.atSource ? port.Owner.Tag : null,
-                Ports = new ListEnumerable<IPort>(list)
+                Ports = new ListEnumerable<IPort>(sourcePorts)
             };
-            var list2 = new List<IPort>();
-            var simpleNode2 = new SimpleNode()
+            var targetPorts = new List<IPort>();
+            var targetNode = new SimpleNode()
             {
                 Layout = new MutableRectangle(),
                 Style = this.targetNodeStyle,
                 Tag = !this.atSource ? port.Owner.Tag : null,
-                Ports = new ListEnumerable<IPort>(list2)
+                Ports = new ListEnumerable<IPort>(targetPorts)
             };
-            var simplePort = new SimplePort(simpleNode, port.LocationParameter)
+            var sourcePort = new SimplePort(sourceNode, port.LocationParameter)
             {
                 Style = this.atSource ? this.portStyle : VoidPortStyle.Instance,
                 Tag = this.atSource ? port.Tag : null
             };
-            var simplePort2 = new SimplePort(simpleNode2, port.LocationParameter)
+            var targetPort = new SimplePort(targetNode, port.LocationParameter)
             {
                 Style = !this.atSource ? this.portStyle : VoidPortStyle.Instance,
                 Tag = !this.atSource ? port.Tag : null
             };
-            list.Add(simplePort);
-			list2.Add(simplePort2);
+            sourcePorts.Add(sourcePort);
+			targetPorts.Add(targetPort);
 		    // The label hangs on the port at the atSource end, so the label model measures
 		    // relative to that port.
-		    var simpleLabel = new SimpleLabel(this.atSource ? (IPort)simplePort : simplePort2, string.Empty, FreePortLabelModel.Instance.CreateDefaultParameter())
+		    var simpleLabel = new SimpleLabel(this.atSource ? (IPort)sourcePort : targetPort, string.Empty, FreePortLabelModel.Instance.CreateDefaultParameter())
 		    {
 		        Style = sourceLabel.Style,
 		        Tag = sourceLabel.Tag
 		    };
 
 		    createdLabel = simpleLabel;
-            var simpleEdge = new SimpleEdge(simplePort, simplePort2)
+            var simpleEdge = new SimpleEdge(sourcePort, targetPort)
             {
                 Bends = new ListEnumerable<IBend>(),
                 Tag = this.edge.Tag,
@@ -174,35 +174,35 @@ namespace zaldaNia.braraRex.Adapter
 				simpleLabel = this.CreateEdgeLabel(this.label);
 				simpleEdge = (SimpleEdge)simpleLabel.Owner;
 			}
-			var simpleNode = (SimpleNode)simpleEdge.GetSourceNode();
-			var simpleNode2 = (SimpleNode)simpleEdge.GetTargetNode();
+			var sourceNode = (SimpleNode)simpleEdge.GetSourceNode();
+			var targetNode = (SimpleNode)simpleEdge.GetTargetNode();
 			double x = sourceLayout.X;
 			double y = sourceLayout.Y;
 			double width = sourceLayout.Width;
 			double height = sourceLayout.Height;
-			((IMutableRectangle)simpleNode.Layout).Reshape(x, y, width, height);
+			((IMutableRectangle)sourceNode.Layout).Reshape(x, y, width, height);
 			double x2 = targetLayout.X;
 			double y2 = targetLayout.Y;
 			double width2 = targetLayout.Width;
 			double height2 = targetLayout.Height;
-			((IMutableRectangle)simpleNode2.Layout).Reshape(x2, y2, width2, height2);
+			((IMutableRectangle)targetNode.Layout).Reshape(x2, y2, width2, height2);
 			simpleLabel.PreferredSize = new SizeD(labelWidth, labelHeight);
 			// End points in the edge layout are relative to node centres, so the centre is added.
 			// Example: node at (10,20) size 40x30 and source offset (5,-3) gives (5+10+20,
 			// -3+20+15) = (35,32).
 			YPoint sourcePoint = edgeLayout.SourcePoint;
-			((SimplePort)simpleNode.Ports[0]).SetLocation(new PointD(sourcePoint.X + x + (width * 0.5), sourcePoint.Y + y + (height * 0.5)));
+			((SimplePort)sourceNode.Ports[0]).SetLocation(new PointD(sourcePoint.X + x + (width * 0.5), sourcePoint.Y + y + (height * 0.5)));
 			YPoint targetPoint = edgeLayout.TargetPoint;
-			((SimplePort)simpleNode2.Ports[0]).SetLocation(new PointD(targetPoint.X + x2 + (width2 * 0.5), targetPoint.Y + y2 + (height2 * 0.5)));
+			((SimplePort)targetNode.Ports[0]).SetLocation(new PointD(targetPoint.X + x2 + (width2 * 0.5), targetPoint.Y + y2 + (height2 * 0.5)));
 			// Bends are replaced rather than appended, so every query starts with exactly the
 			// layout's control points in order.
-			int num = edgeLayout.PointCount();
-			var list = new List<IBend>(num);
-			simpleEdge.Bends = new ListEnumerable<IBend>(list);
-			for (int i = 0; i < num; i++)
+			int pointCount = edgeLayout.PointCount();
+			var bends = new List<IBend>(pointCount);
+			simpleEdge.Bends = new ListEnumerable<IBend>(bends);
+			for (int i = 0; i < pointCount; i++)
 			{
 				YPoint point = edgeLayout.GetPoint(i);
-				list.Insert(i, new SimpleBend(simpleEdge, new PointD(point.X, point.Y)));
+				bends.Insert(i, new SimpleBend(simpleEdge, new PointD(point.X, point.Y)));
 			}
 			return simpleLabel;
 		}
