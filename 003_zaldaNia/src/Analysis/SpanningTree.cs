@@ -85,24 +85,24 @@ namespace zaldaNia.Analysis
           // With uniform costs the total is the tree edge count times the shared cost. For
           // example, 4 tree edges at cost 2.5 give 10. With no cost map or no edges, each edge
           // counts as 1.
-          double num = ((data.costs == null) || (graph.Edges.Count <= 0)) ? 1.0 : data.costs[graph.Edges[0]];
-          return new Result { Edges = ResultItemCollection<IEdge>.FromListEnumerable(telrivanAdapter.CreateEdgeEnumerable(list)), TotalCost = ((YList) list).Count * num };
+          double uniformCost = ((data.costs == null) || (graph.Edges.Count <= 0)) ? 1.0 : data.costs[graph.Edges[0]];
+          return new Result { Edges = ResultItemCollection<IEdge>.FromListEnumerable(telrivanAdapter.CreateEdgeEnumerable(list)), TotalCost = ((YList) list).Count * uniformCost };
         }
         IEdgeMap weights = GraphAdapterMaps.CreateEdgeMap<double>(telrivanAdapter, data.costs);
         EdgeList minimum = SpanningTrees.Minimum(telrivanAdapter.TelriVan, (IDataProvider) weights);
         // The total is summed from the weight map over the edges the minimum tree actually chose.
-        double num2 = 0;
+        double totalCost = 0;
         using (IEnumerator<Edge> enumerator = minimum.GetEnumerator())
         {
           while (enumerator.MoveNext())
           {
-            num2 += weights.GetDouble((Object) enumerator.Current);
+            totalCost += weights.GetDouble((Object) enumerator.Current);
           }
         }
         return new Result
         {
           Edges = ResultItemCollection<IEdge>.FromListEnumerable(telrivanAdapter.CreateEdgeEnumerable(minimum)),
-          TotalCost = num2
+          TotalCost = totalCost
         };
       }
       catch (Exception exception)
