@@ -151,8 +151,8 @@ namespace zaldaNia.Analysis
 
     private Result Compute(IGraph graph, RunData data)
     {
-      List<INode> list = data.sourceNodes;
-      List<INode> list2 = data.sinkNodes;
+      List<INode> sourceNodes = data.sourceNodes;
+      List<INode> sinkNodes = data.sinkNodes;
       try
       {
         TelriVanAdapter telrivanAdapter = new TelriVanAdapter(graph);
@@ -162,11 +162,11 @@ namespace zaldaNia.Analysis
         DictionaryMapper<INode, ResultItemMapping<INode, IEdge>> predecessorsBySource = new DictionaryMapper<INode, ResultItemMapping<INode, IEdge>>();
         DictionaryMapper<INode, DictionaryMapper<INode, Path>> pathsBySource = new DictionaryMapper<INode, DictionaryMapper<INode, Path>>();
         List<Path> allPaths = new List<Path>();
-        using (List<INode>.Enumerator enumerator = list.GetEnumerator())
+        using (List<INode>.Enumerator enumerator = sourceNodes.GetEnumerator())
         {
           while (enumerator.MoveNext())
           {
-            INode current = enumerator.Current;
+            INode source = enumerator.Current;
             // Each source gets fresh distance and predecessor maps. Reusing them would leave
             // entries from the previous source's search in place.
             DictionaryMapper<INode, Path> pathsToSinks = new DictionaryMapper<INode, Path>();
@@ -174,7 +174,7 @@ namespace zaldaNia.Analysis
             INodeMap distances = telrivanAdapter.CreateNodeMap<double>(distancesMap);
             DictionaryMapper<INode, IEdge> predecessorsMap = new DictionaryMapper<INode, IEdge>();
             INodeMap predecessors = telrivanAdapter.CreateNodeMap<Edge>(new ShortestPath.CopiedEdgeMapper<INode>(predecessorsMap, telrivanAdapter));
-            Node node = telrivanAdapter.GetCopiedNode(current);
+            Node node = telrivanAdapter.GetCopiedNode(source);
             // Each source runs a full single-source search with the same algorithm choice. Any
             // negative cycle aborts the whole computation, not just that source.
             if (!SingleSourceShortestPaths.ComputeDistancesAndPredecessors(telrivanAdapter, node, this.Directed, costMap, distances, predecessors))
@@ -184,22 +184,22 @@ namespace zaldaNia.Analysis
             // Unlike the single-source result, this predecessor mapping is built together with the
             // graph's node collection.
             ResultItemMapping<INode, IEdge> predecessorsResult = new ResultItemMapping<INode, IEdge>(predecessorsMap, graph.Nodes);
-            foreach (INode node2 in list2)
+            foreach (INode sink in sinkNodes)
             {
-              ResultItemCollection<IEdge> resultItemCollection = ResultItemCollection<IEdge>.FromList(Path.CollectEdges(node2, predecessorsMap));
+              ResultItemCollection<IEdge> resultItemCollection = ResultItemCollection<IEdge>.FromList(Path.CollectEdges(sink, predecessorsMap));
               // Pairs with no path, including a sink that is the source itself, are left out of
               // pathsToSinks, so later lookups for them give null.
               if (0 < resultItemCollection.Count)
               {
-                Path path = new Path(distancesMap[node2], resultItemCollection, ResultItemCollection<INode>.FromList(Path.CollectNodes(node2, predecessorsMap)), current, node2);
-                pathsToSinks[node2] = path;
+                Path path = new Path(distancesMap[sink], resultItemCollection, ResultItemCollection<INode>.FromList(Path.CollectNodes(sink, predecessorsMap)), source, sink);
+                pathsToSinks[sink] = path;
                 allPaths.Add(path);
               }
             }
             // Every source gets an entry, even when none of its sinks is reachable. Only the inner
             // sink lookup can then be missing.
-            pathsBySource[current] = pathsToSinks;
-            predecessorsBySource[current] = predecessorsResult;
+            pathsBySource[source] = pathsToSinks;
+            predecessorsBySource[source] = predecessorsResult;
           }
         }
         return new Result
