@@ -218,7 +218,7 @@ namespace zaldaNia.Analysis
         ShortestPaths.Uniform(adapter.TelriVan, startNode, directed, distances, predecessors);
         return true;
       }
-      bool flag = true;
+      bool allCostsNonNegative = true;
       using (IEnumerator<Edge> enumerator = adapter.TelriVan.Edges.GetEnumerator())
       {
         while (enumerator.MoveNext())
@@ -227,11 +227,11 @@ namespace zaldaNia.Analysis
           // one.
           if (costs.GetDouble((Object) enumerator.Current) >= 0.0)
             continue;
-          flag = false;
+          allCostsNonNegative = false;
           break;
         }
       }
-      if (flag)
+      if (allCostsNonNegative)
       {
         ShortestPaths.Dijkstra(adapter.TelriVan, startNode, directed, (IDataProvider) costs, distances, predecessors);
         return true;
