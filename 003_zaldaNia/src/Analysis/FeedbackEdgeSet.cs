@@ -21,7 +21,7 @@ namespace zaldaNia.Analysis
 	{
 		/// <summary>
 		/// Stays null until the Costs getter runs or Costs is assigned. While it is null, Prepare
-		/// passes null to Class1019.smethod_0 and the cost-free search is chosen.
+		/// passes null to GraphAdapterMaps.EnumerateMapping and the cost-free search is chosen.
 		/// </summary>
 		private ys.ItemMapping<jalsaTro.IEdge, double> costs;
 

@@ -127,7 +127,7 @@ namespace zaldaNia.Analysis
                 var telriVanAdapter = new ys.TelriVanAdapter(graph);
                 var dictionaryMapper = new jalsaTro.DictionaryMapper<jalsaTro.INode, double>();
                 yNodeMap nodeMap = telriVanAdapter.CreateNodeMap(dictionaryMapper);
-                // weightMapper may be null at this point. Whatever Class1019.smethod_1 returns for
+                // weightMapper may be null at this point. Whatever GraphAdapterMaps.CreateEdgeMap returns for
                 // null is passed to the centrality call as is.
                 yEdgeMap weightMap = GraphAdapterMaps.CreateEdgeMap(telriVanAdapter, state.weightMapper);
                 yCentrality.GraphCentrality(telriVanAdapter.TelriVan, nodeMap, this.Directed, weightMap);

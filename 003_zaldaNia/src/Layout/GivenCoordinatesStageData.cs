@@ -71,7 +71,7 @@ namespace zaldaNia.Layout
         protected internal override void Apply(LayoutGraphAdapter adapter, ILayoutAlgorithm layout, CopiedLayoutGraph layoutGraph)
         {
             // Each mapping is registered under its own stage key together with its own conversion
-            // function from Class1025; this passes the fields, which may be null when the property
+            // function from GeometryConversions; this passes the fields, which may be null when the property
             // was never used.
             LayoutData.SetupMappedItemMapping(
                   adapter, 
