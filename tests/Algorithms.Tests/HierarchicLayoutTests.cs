@@ -11,7 +11,7 @@ namespace Algorithms.Tests
 {
 
 	/// <summary>
-	/// Issue 7: HierarchicLayout with HierarchicLayoutData runs on an IGraph of the project's graph
+	/// HierarchicLayout with HierarchicLayoutData runs on an IGraph of the project's graph
 	/// class through LayoutGraphAdapter.ApplyLayout, behind the licence check.
 	/// </summary>
 	[Collection("Licence")]

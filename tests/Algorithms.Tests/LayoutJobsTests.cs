@@ -19,7 +19,7 @@ namespace Algorithms.Tests
 {
 
 	/// <summary>
-	/// Issues 9 and 10: tabular, labeling, organic, parallel, bus and channel edge routing,
+	/// Tabular, labeling, organic, parallel, bus and channel edge routing,
 	/// recursive group and partition grid jobs run on an IGraph through
 	/// LayoutGraphAdapter.ApplyLayout, behind the licence check.
 	/// </summary>
@@ -741,7 +741,7 @@ namespace Algorithms.Tests
 			Assert.All(new[] { first, second }, l => Assert.False(Overlap(l.GetLayout().GetBounds(), c.Layout.ToRectD())));
 		}
 
-		// Issue 18: label-keyed layout data reaches the algorithms; free node labels get candidates.
+		// Label-keyed layout data reaches the algorithms; free node labels get candidates.
 		[Fact]
 		public void LabelingDataMovesOnlyTheAffectedLabels()
 		{

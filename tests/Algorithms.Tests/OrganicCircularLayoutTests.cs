@@ -14,7 +14,7 @@ using zaldaNia.Layout.Tree;
 namespace Algorithms.Tests
 {
 	/// <summary>
-	/// Issues 8 and 9: the balloon, circular, radial and organic layouts run on an IGraph of the
+	/// The balloon, circular, radial and organic layouts run on an IGraph of the
 	/// project's graph class through LayoutGraphAdapter.ApplyLayout, behind the licence check.
 	/// </summary>
 	[Collection("Licence")]

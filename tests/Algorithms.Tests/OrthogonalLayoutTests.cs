@@ -10,7 +10,7 @@ namespace Algorithms.Tests
 {
 
 	/// <summary>
-	/// Issue 10: the edge routers run on an IGraph of the project's graph class through
+	/// The edge routers run on an IGraph of the project's graph class through
 	/// LayoutGraphAdapter.ApplyLayout, behind the licence check.
 	/// </summary>
 	[Collection("Licence")]

@@ -12,7 +12,7 @@ namespace Algorithms.Tests
 {
 
 	/// <summary>
-	/// Issue 10 item 1 and issue 8 item 1: OrthogonalLayout and TreeLayout run on an IGraph of the
+	/// OrthogonalLayout and TreeLayout run on an IGraph of the
 	/// project's graph class through LayoutGraphAdapter.ApplyLayout, behind the licence check.
 	/// </summary>
 	[Collection("Licence")]
@@ -255,7 +255,7 @@ namespace Algorithms.Tests
 		[Fact]
 		public void DefaultNodePlacerVerticalPlacementsStackTheChildrenDownwardsBesideTheRoot()
 		{
-			// issue 19 item 1: r -> a, b, c, d stacked to the right, then to the left of r
+			// r -> a, b, c, d stacked to the right, then to the left of r
 			foreach (ChildPlacement placement in new[] { ChildPlacement.VerticalToRight, ChildPlacement.VerticalToLeft })
 			{
 				var graph = new DefaultGraph();

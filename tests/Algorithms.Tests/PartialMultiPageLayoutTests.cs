@@ -16,7 +16,7 @@ namespace Algorithms.Tests
 {
 
 	/// <summary>
-	/// Issue 9: multi-page, partial and fix-group layouts run on an IGraph through
+	/// Multi-page, partial and fix-group layouts run on an IGraph through
 	/// LayoutGraphAdapter.ApplyLayout, behind the licence check.
 	/// </summary>
 	[Collection("Licence")]

@@ -12,7 +12,7 @@ namespace Algorithms.Tests
 {
 
   /// <summary>
-  /// Issue 6, item 3: PartitionLayoutData hands its port constraints and port candidates to a layout
+  /// PartitionLayoutData hands its port constraints and port candidates to a layout
   /// that reads them (HierarchicLayout), behind the licence check.
   /// </summary>
   [Collection("Licence")]

@@ -13,7 +13,7 @@ namespace Algorithms.Tests
 {
 
 	/// <summary>
-	/// Faults found in the orthogonal layout and the polyline edge router (issue 10), each with a
+	/// Faults found in the orthogonal layout and the polyline edge router, each with a
 	/// test that failed before its mend.
 	/// </summary>
 	[Collection("Licence")]
@@ -62,7 +62,7 @@ namespace Algorithms.Tests
 		}
 
 		/// <summary>
-		/// Issue 20: the shapes that EdgeShapeAssigner gives the directed edges (upwards inside the
+		/// The shapes that EdgeShapeAssigner gives the directed edges (upwards inside the
 		/// composite layout, downwards after its orientation) are kept by the shape step, so on a
 		/// directed chain and on a small DAG every directed edge runs down from source to target.
 		/// </summary>
@@ -94,7 +94,7 @@ namespace Algorithms.Tests
 		}
 
 		/// <summary>
-		/// Issue 20: with a group node OrthogonalLayout runs the edge priority stage, whose shape step
+		/// With a group node OrthogonalLayout runs the edge priority stage, whose shape step
 		/// had no result map to write the shapes into and threw a NullReferenceException; it now
 		/// assigns the shapes itself, as the director does.
 		/// </summary>

@@ -8,7 +8,7 @@ using zaldaNia.Graph;
 namespace Algorithms.Tests
 {
   /// <summary>
-  /// Issue 5, second part: the structure tests of GraphStructureAnalyzer (through
+  /// The structure tests of GraphStructureAnalyzer (through
   /// IGraph.GetStructureAnalyzer), TreeAnalyzer, independent sets and the three clusterings, which
   /// reach 004's GraphChecker, Trees, PlanarityTester, IndependentSets and Groups.
   /// </summary>

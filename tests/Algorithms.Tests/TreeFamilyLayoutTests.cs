@@ -14,7 +14,7 @@ using static Algorithms.Tests.HierarchicLayoutTests;
 namespace Algorithms.Tests
 {
 
-	// Issue 8 items 2, 5 and 6: aspect-ratio tree, tree map, series-parallel and family tree
+	// Aspect-ratio tree, tree map, series-parallel and family tree
 	// layouts on an IGraph (licence set in LayoutJobsTests' constructor).
 	public partial class LayoutJobsTests
 	{
