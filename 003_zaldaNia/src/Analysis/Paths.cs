@@ -123,21 +123,21 @@ namespace zaldaNia.Analysis {
         /// </summary>
         internal class PathEnumerator : IEnumerable<Path> {
             private readonly TelriVanAdapter telrivanAdapter_;
-            private readonly Node node0_;
-            private readonly Node node1_;
+            private readonly Node startNode_;
+            private readonly Node endNode_;
             /// <summary>
             /// Holds the directed flag that is passed on to FindAllPathsCursor.
             /// </summary>
-            private readonly bool c_;
+            private readonly bool directedSearch_;
 
-            public PathEnumerator(TelriVanAdapter telrivanAdapter, Node node0, Node node1, bool directed) {
+            public PathEnumerator(TelriVanAdapter telrivanAdapter, Node startNode, Node endNode, bool directed) {
                 telrivanAdapter_ = telrivanAdapter;
-                node0_ = node0;
-                node1_ = node1;
-                c_ = directed;
+                startNode_ = startNode;
+                endNode_ = endNode;
+                directedSearch_ = directed;
             }
             public IEnumerator<Path> GetEnumerator() {
-                return new ConvertingEnum(Algorithms.Paths.FindAllPathsCursor(telrivanAdapter_.TelriVan, node0_, node1_, c_), telrivanAdapter_, node0_, node1_);
+                return new ConvertingEnum(Algorithms.Paths.FindAllPathsCursor(telrivanAdapter_.TelriVan, startNode_, endNode_, directedSearch_), telrivanAdapter_, startNode_, endNode_);
             }
 
             IEnumerator IEnumerable.GetEnumerator() {
@@ -146,13 +146,13 @@ namespace zaldaNia.Analysis {
             private class ConvertingEnum : IEnumerator<Path> {
                 private ICursor cursor_;
                 private readonly TelriVanAdapter telrivanAdapter_;
-                private readonly Node node0_;
-                private readonly Node node1_;
+                private readonly Node startNode_;
+                private readonly Node endNode_;
                 private bool moved_;
-                public ConvertingEnum(ICursor cursor, TelriVanAdapter telrivanAdapter_, Node n0, Node n1) {
+                public ConvertingEnum(ICursor cursor, TelriVanAdapter telrivanAdapter_, Node startNode, Node endNode) {
                     this.telrivanAdapter_ = telrivanAdapter_;
-                    this.node0_ = n0;
-                    this.node1_ = n1;
+                    this.startNode_ = startNode;
+                    this.endNode_ = endNode;
                     this.cursor_ = cursor;
                     Reset();
                 }
@@ -184,7 +184,7 @@ namespace zaldaNia.Analysis {
                 /// two separate Path objects.
                 /// </summary>
                 public Path Current {
-                    get { return ConvertPath(telrivanAdapter_, (EdgeList)cursor_.Current, telrivanAdapter_.GetOriginalNode(node0_), telrivanAdapter_.GetOriginalNode(node1_)); }
+                    get { return ConvertPath(telrivanAdapter_, (EdgeList)cursor_.Current, telrivanAdapter_.GetOriginalNode(startNode_), telrivanAdapter_.GetOriginalNode(endNode_)); }
                 }
 
                 object System.Collections.IEnumerator.Current {
@@ -196,11 +196,11 @@ namespace zaldaNia.Analysis {
         /// Returns null for a null or empty edge list. Distance is the number of edges, not a
         /// weighted length.
         /// </summary>
-        internal static Path ConvertPath(TelriVanAdapter telrivanAdapter_, EdgeList edgeList_, INode node0_, INode node1_) {
+        internal static Path ConvertPath(TelriVanAdapter telrivanAdapter_, EdgeList edgeList_, INode startNode_, INode endNode_) {
             if (edgeList_ != null && !edgeList_.IsEmpty()) {
                 var edgeCollection = telrivanAdapter_.CreateEdgeEnumerable(edgeList_);
-                var nodes = new Nodes(edgeCollection, node0_);
-                return new Path(edgeList_.Count, ResultItemCollection<IEdge>.Create(edgeCollection), ResultItemCollection<INode>.Create(nodes), node0_, node1_);
+                var nodes = new Nodes(edgeCollection, startNode_);
+                return new Path(edgeList_.Count, ResultItemCollection<IEdge>.Create(edgeCollection), ResultItemCollection<INode>.Create(nodes), startNode_, endNode_);
             }
             return null;
         }
