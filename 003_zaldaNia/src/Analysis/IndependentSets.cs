@@ -115,9 +115,9 @@ namespace zaldaNia.Analysis
 		///-
 		public sealed class Result
 		{
-			private ResultItemMapping<INode, int> _resultItemMapping;
-			private ResultItemMapping<INode, IndependentSet> _resultItemMapping1;
-			private ResultItemCollection<IndependentSet> _resultItemCollection;
+			private ResultItemMapping<INode, int> _nodeSetIds;
+			private ResultItemMapping<INode, IndependentSet> _nodeSets;
+			private ResultItemCollection<IndependentSet> _independentSets;
 
 			internal Result()
 			{
@@ -130,8 +130,8 @@ namespace zaldaNia.Analysis
 			[NotNull]
 			public ResultItemMapping<INode, int> NodeSetIds
 			{
-				get { return _resultItemMapping; }
-				internal set { _resultItemMapping = value; }
+				get { return _nodeSetIds; }
+				internal set { _nodeSetIds = value; }
 			}
 
 			///-
@@ -140,8 +140,8 @@ namespace zaldaNia.Analysis
 			[NotNull]
 			public ResultItemMapping<INode, IndependentSet> NodeSets
 			{
-				get { return _resultItemMapping1; }
-				internal set { _resultItemMapping1 = value; }
+				get { return _nodeSets; }
+				internal set { _nodeSets = value; }
 			}
 
 
@@ -151,8 +151,8 @@ namespace zaldaNia.Analysis
 			[NotNull]
 			public ResultItemCollection<IndependentSet> IndependentSets
 			{
-				get { return _resultItemCollection; }
-				internal set { _resultItemCollection = value; }
+				get { return _independentSets; }
+				internal set { _independentSets = value; }
 			}
 		}
 
@@ -162,7 +162,7 @@ namespace zaldaNia.Analysis
 		///-
 		public sealed class IndependentSet
 		{
-			private ResultItemCollection<INode> _resultItemCollection;
+			private ResultItemCollection<INode> _nodes;
 
 			internal IndependentSet()
 			{
@@ -175,8 +175,8 @@ namespace zaldaNia.Analysis
 			[NotNull]
 			public ResultItemCollection<INode> Nodes
 			{
-				get { return _resultItemCollection; }
-				internal set { _resultItemCollection = value; }
+				get { return _nodes; }
+				internal set { _nodes = value; }
 			}
 		}
 	}
