@@ -136,16 +136,16 @@ namespace zaldaNia.Analysis {
         NodeList ynodeList = telriVanAdapter.CreateNodeList(icoreNodes);
 
         // create temporary storage for results    
-        var nodeValueStore = new DictionaryMapper<INode, int>();
+        var nodeLayerIds = new DictionaryMapper<INode, int>();
         // With a positive LayerCount, the node map goes through FilteredMapper so nodes at layer
-        // LayerCount or beyond are recorded as -1 in nodeValueStore; with zero every layer index
+        // LayerCount or beyond are recorded as -1 in nodeLayerIds; with zero every layer index
         // is kept.
-        var nodeMap = telriVanAdapter.CreateNodeMap(LayerCount > 0 ? (IMapper<INode, int>)new FilteredMapper(nodeValueStore, layerCount) : nodeValueStore);
+        var nodeMap = telriVanAdapter.CreateNodeMap(LayerCount > 0 ? (IMapper<INode, int>)new FilteredMapper(nodeLayerIds, layerCount) : nodeLayerIds);
         // LayerCount is passed on as the layer limit, where zero means no limit.
         var nodeListArray = zaldaNia.Algorithms.Bfs.GetLayers(telriVanAdapter.TelriVan, ynodeList, GetBfsDirection(traversalDirection), nodeMap, LayerCount);
 
         var layers = new List<Layer>(nodeListArray.Length);
-        var nodeValueStore2 = new DictionaryMapper<INode, Layer>();
+        var nodeLayers = new DictionaryMapper<INode, Layer>();
 
         // build results that are independent of the used telriVan
         for (int i = 0; i < nodeListArray.Length; i++) {
@@ -154,17 +154,17 @@ namespace zaldaNia.Analysis {
           var layer = new Layer { Index = i, Nodes = ResultItemCollection<INode>.Create(nodes) };
           layers.Add(layer);
           foreach (var node in nodes) {
-            nodeValueStore2[node] = layer;
+            nodeLayers[node] = layer;
           }
         }
 
         var result = new Result();
-        result.NodeLayerIds = new ResultItemMapping<INode, int>(nodeValueStore, igraph.Nodes);
+        result.NodeLayerIds = new ResultItemMapping<INode, int>(nodeLayerIds, igraph.Nodes);
         result.Layers = ResultItemCollection<Layer>.Create(layers);
-        result.NodeLayers = new ResultItemMapping<INode, Layer>(nodeValueStore2, igraph.Nodes);
+        result.NodeLayers = new ResultItemMapping<INode, Layer>(nodeLayers, igraph.Nodes);
         // Unreachable means a stored value of -1; this covers only nodes present in
-        // nodeValueStore, so a node never written to it is not listed.
-        result.UnreachableNodes = ResultItemCollection<INode>.Create(nodeValueStore.Entries.Where(kvp => kvp.Value == -1).Select(kvp => kvp.Key).ToList());
+        // nodeLayerIds, so a node never written to it is not listed.
+        result.UnreachableNodes = ResultItemCollection<INode>.Create(nodeLayerIds.Entries.Where(kvp => kvp.Value == -1).Select(kvp => kvp.Key).ToList());
         return result;
       }
       catch (Exception e) {
