@@ -382,12 +382,12 @@ namespace zaldaNia.Analysis
         {
           foreach (INode node in graph.Nodes)
           {
-            Cluster cluster2 = (new Cluster
+            Cluster singleNodeCluster = (new Cluster
             {
               Nodes = ResultItemCollection<INode>.FromList(new[] { node })
             });
-            clusters.Add(cluster2);
-            nodeToClusterMapping[node] = cluster2;
+            clusters.Add(singleNodeCluster);
+            nodeToClusterMapping[node] = singleNodeCluster;
             // Cluster ids are indices into the clusters list, so the id of a node always matches
             // the position of its cluster in Clusters.
             mapping[node] = clusters.Count - 1;
@@ -471,8 +471,8 @@ namespace zaldaNia.Analysis
           }
         }
 
-        var mapping = new DictionaryMapper<INode, Cluster>();
-        var mapping2 = new DictionaryMapper<INode, int>();
+        var nodeClusters = new DictionaryMapper<INode, Cluster>();
+        var nodeClusterIds = new DictionaryMapper<INode, int>();
         // Ids are assigned only after the walk so that the id of a node equals the index of its
         // cluster in clusterList.
         for (int i = 0; i < clusterList.Count; i++)
@@ -480,13 +480,13 @@ namespace zaldaNia.Analysis
           Cluster cluster = clusterList[i];
           foreach (INode node in cluster.Nodes)
           {
-            mapping[node] = cluster;
-            mapping2[node] = i;
+            nodeClusters[node] = cluster;
+            nodeClusterIds[node] = i;
           }
         }
 
-        NodeClusterIds = new ResultItemMapping<INode, int>(mapping2);
-        NodeClusters = new ResultItemMapping<INode, Cluster>(mapping);
+        NodeClusterIds = new ResultItemMapping<INode, int>(nodeClusterIds);
+        NodeClusters = new ResultItemMapping<INode, Cluster>(nodeClusters);
         Clusters = ResultItemCollection<Cluster>.FromList(clusterList);
       }
     }
