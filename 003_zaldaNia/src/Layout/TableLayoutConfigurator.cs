@@ -359,14 +359,13 @@ namespace zaldaNia.Layout
       return stripe is IRow ? stripe.Insets.Bottom : stripe.Insets.Right;
     }
 
-    private static double GetLastInset(IStripe stripe)
+    private static double GetFarCrossInset(IStripe stripe)
     {
-      // Despite the name, this returns the far side across the stripe: right for a row, bottom for
-      // a column.
+      // Returns the far side across the stripe: right for a row, bottom for a column.
       return stripe is IRow ? stripe.Insets.Right : stripe.Insets.Bottom;
     }
 
-    private static double GetOtherInsets(IStripe stripe)
+    private static double GetNearCrossInset(IStripe stripe)
     {
       // Returns the near side across the stripe: left for a row, top for a column.
       return stripe is IRow ? stripe.Insets.Left : stripe.Insets.Top;
@@ -380,29 +379,29 @@ namespace zaldaNia.Layout
     /// </summary>
     private static InsetsD Accumulate(IStripe stripe, InsetsD insets, bool first, bool last)
     {
-      var relevantInset = GetFirstInset(stripe);
-      var irrelevantInset = GetSecondInset(stripe);
-      var otherInsets1 = GetOtherInsets(stripe);
-      var otherInsets2 = GetLastInset(stripe);
+      var firstInset = GetFirstInset(stripe);
+      var secondInset = GetSecondInset(stripe);
+      var nearCrossInset = GetNearCrossInset(stripe);
+      var farCrossInset = GetFarCrossInset(stripe);
       
       if (stripe is IRow)
       {
-        otherInsets1 += insets.Left;
-        otherInsets2 += insets.Right;
+        nearCrossInset += insets.Left;
+        farCrossInset += insets.Right;
         if (first)
-          relevantInset += insets.Top;
+          firstInset += insets.Top;
         if (last)
-          irrelevantInset += insets.Bottom;
-        return new InsetsD(otherInsets1, relevantInset, otherInsets2, irrelevantInset);
+          secondInset += insets.Bottom;
+        return new InsetsD(nearCrossInset, firstInset, farCrossInset, secondInset);
       }
 
-      otherInsets1 += insets.Top;
-      otherInsets2 += insets.Bottom;
+      nearCrossInset += insets.Top;
+      farCrossInset += insets.Bottom;
       if (first)
-        relevantInset += insets.Left;
+        firstInset += insets.Left;
       if (last)
-        irrelevantInset += insets.Right;
-      return new InsetsD(relevantInset, otherInsets1, irrelevantInset, otherInsets2);
+        secondInset += insets.Right;
+      return new InsetsD(firstInset, nearCrossInset, secondInset, farCrossInset);
     }
 
     /// <summary>
