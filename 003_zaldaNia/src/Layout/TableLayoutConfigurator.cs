@@ -306,9 +306,9 @@ namespace zaldaNia.Layout
         ++currentRow;
       }
       // Only the trailing extra row gets a position.
-      var rowDescriptor1 = Grid.GetRow(lc.Rows.Count);
-      rowDescriptor1.OriginalPosition = rowPosition;
-      rowDescriptor1.ComputedPosition = rowPosition;
+      var trailingRowDescriptor = Grid.GetRow(lc.Rows.Count);
+      trailingRowDescriptor.OriginalPosition = rowPosition;
+      trailingRowDescriptor.ComputedPosition = rowPosition;
     }
 
     /// <summary>
@@ -327,13 +327,13 @@ namespace zaldaNia.Layout
       }
       mapperRegistry.CreateConstantMapper<object, PartitionGrid>(dpKey, Grid);
 
-      var dpKey1 = PartitionGrid.PartitionCellIdDpKey;
-      cellSpanMapper = mapperRegistry.GetMapper<PartitionCellId>(dpKey1);
+      var cellIdDpKey = PartitionGrid.PartitionCellIdDpKey;
+      cellSpanMapper = mapperRegistry.GetMapper<PartitionCellId>(cellIdDpKey);
       if (cellSpanMapper != null)
       {
-        mapperRegistry.RemoveMapper(dpKey1);
+        mapperRegistry.RemoveMapper(cellIdDpKey);
       }
-      mapperRegistry.AddMapper(dpKey1, oldMapper);
+      mapperRegistry.AddMapper(cellIdDpKey, oldMapper);
     }
 
     /// <summary>
@@ -1108,9 +1108,9 @@ namespace zaldaNia.Layout
         foreach (var stripe in nestedTable.RootRow.ChildRows)
         {
           // In horizontal layout the table's rows start at the offset stored in ColumnsPerTable.
-          var descriptor1 = Grid.GetRow(counter + lc.ColumnsPerTable[nestedTable]);
+          var descriptor = Grid.GetRow(counter + lc.ColumnsPerTable[nestedTable]);
           var insets = lc.InsetsMapping[stripe];
-          var value = descriptor1.ComputedHeight - insets.VerticalInsets;
+          var value = descriptor.ComputedHeight - insets.VerticalInsets;
 
           if (counter == 0)
             value -= accumulatedInsets.Top;
