@@ -433,10 +433,10 @@ namespace zaldaNia.Layout
     /// Flattens a row hierarchy into leaf rows of the accumulated table, so every nesting level's
     /// insets end up on the leaf rows that touch that level's edge.
     /// </summary>
-    private void ConfigureRows(IRow monochromeRow, Table parentTable, InsetsD input)
+    private void ConfigureRows(IRow parentRow, Table parentTable, InsetsD input)
     {
       int counter = 0;
-      var children = monochromeRow.GetChildStripes();
+      var children = parentRow.GetChildStripes();
       int lastIndex = children.Count() - 1;
       foreach (IRow row in children)
       {
@@ -475,10 +475,10 @@ namespace zaldaNia.Layout
     /// Flattens a column hierarchy into leaf columns of the accumulated table, in the same way as
     /// ConfigureRows.
     /// </summary>
-    private void ConfigureColumns(IColumn monochromeColumn, Table parentTable, InsetsD input)
+    private void ConfigureColumns(IColumn parentColumn, Table parentTable, InsetsD input)
     {
       int counter = 0;
-      var children = monochromeColumn.GetChildStripes();
+      var children = parentColumn.GetChildStripes();
       int lastIndex = children.Count() - 1;
       foreach (IColumn column in children)
       {
@@ -592,12 +592,12 @@ namespace zaldaNia.Layout
         var children = table.RootRow.ChildRows;
         var count = children.Count();
         var lastRow = children.Last();
-        foreach (var monochromeRow in children)
+        foreach (var leafRow in children)
         {
-          var isLast = monochromeRow == lastRow;
+          var isLast = leafRow == lastRow;
           // Leaf row index counter of every table maps to shared row counter.
-          lc.AddIndex(lc.GetOldStripe(monochromeRow), counter);
-          var minSize = monochromeRow.MinimumSize;
+          lc.AddIndex(lc.GetOldStripe(leafRow), counter);
+          var minSize = leafRow.MinimumSize;
           if (counter < lc.Rows.Count)
           {
             var existingRow = lc.Rows.ElementAt(counter);
@@ -621,7 +621,7 @@ namespace zaldaNia.Layout
             {
               existingRow.MinimumSize = Math.Max(existingRow.MinimumSize, minSize + insets.Top);
               var old = existingRow.Insets.Top;
-              topInset = Math.Max(old, monochromeRow.Insets.Top + insets.Top);
+              topInset = Math.Max(old, leafRow.Insets.Top + insets.Top);
               // ExtraSize holds the table's top inset so the grid row height includes it, while
               // Size leaves it out for positioning.
               existingRow.ExtraSize = insets.Top;
@@ -629,14 +629,14 @@ namespace zaldaNia.Layout
             else
             {
               existingRow.MinimumSize = Math.Max(existingRow.MinimumSize, minSize);
-              topInset = Math.Max(existingRow.Insets.Top, monochromeRow.Insets.Top);
+              topInset = Math.Max(existingRow.Insets.Top, leafRow.Insets.Top);
             }
 
             existingRow.Insets = new InsetsD(
               existingRow.Insets.Left,
               topInset,
               existingRow.Insets.Right,
-              Math.Max(existingRow.Insets.Bottom, monochromeRow.Insets.Bottom)
+              Math.Max(existingRow.Insets.Bottom, leafRow.Insets.Bottom)
             );
           }
           else
@@ -644,8 +644,8 @@ namespace zaldaNia.Layout
             var row = new LocalConfiguration.Row
             {
               MinimumSize = minSize,
-              Insets = monochromeRow.Insets,
-              Size = monochromeRow.GetSize()
+              Insets = leafRow.Insets,
+              Size = leafRow.GetSize()
             };
             if (counter == 0)
             {
@@ -729,7 +729,7 @@ namespace zaldaNia.Layout
       var configs = lc.AccumulatedTables.ToList();
       // Sorted by column count in descending order, so the widest table creates the shared
       // columns.
-      configs.Sort((o1, o2) => o2.RootColumn.ChildColumns.Count().CompareTo(o1.RootColumn.ChildColumns.Count()));
+      configs.Sort((table1, table2) => table2.RootColumn.ChildColumns.Count().CompareTo(table1.RootColumn.ChildColumns.Count()));
 
       foreach (var table in configs)
       {
@@ -737,12 +737,12 @@ namespace zaldaNia.Layout
         int counter = 0;
         var children = table.RootColumn.ChildColumns;
         var count = children.Count();
-        var lastRow = children.Last();
-        foreach (var monochromeRow in children)
+        var lastColumn = children.Last();
+        foreach (var leafColumn in children)
         {
-          var isLast = monochromeRow == lastRow;
-          lc.AddIndex(lc.GetOldStripe(monochromeRow), counter);
-          var minSize = monochromeRow.MinimumSize;
+          var isLast = leafColumn == lastColumn;
+          lc.AddIndex(lc.GetOldStripe(leafColumn), counter);
+          var minSize = leafColumn.MinimumSize;
           if (counter < lc.Columns.Count)
           {
             var existingColumn = lc.Columns[counter];
@@ -765,20 +765,20 @@ namespace zaldaNia.Layout
             {
               existingColumn.MinimumSize = Math.Max(existingColumn.MinimumSize, minSize + insets.Left);
               var old = existingColumn.Insets.Left;
-              leftInset = Math.Max(old, monochromeRow.Insets.Left + insets.Left);
+              leftInset = Math.Max(old, leafColumn.Insets.Left + insets.Left);
               existingColumn.ExtraSize = insets.Left;
             }
             else
             {
               existingColumn.MinimumSize = Math.Max(existingColumn.MinimumSize, minSize);
 
-              leftInset = Math.Max(existingColumn.Insets.Left, monochromeRow.Insets.Left);
+              leftInset = Math.Max(existingColumn.Insets.Left, leafColumn.Insets.Left);
             }
 
             existingColumn.Insets = new InsetsD(
               leftInset,
               existingColumn.Insets.Top,
-              Math.Max(existingColumn.Insets.Right, monochromeRow.Insets.Right),
+              Math.Max(existingColumn.Insets.Right, leafColumn.Insets.Right),
               existingColumn.Insets.Bottom
             );
           }
@@ -787,8 +787,8 @@ namespace zaldaNia.Layout
             var column = new LocalConfiguration.Column
             {
               MinimumSize = minSize,
-              Insets = monochromeRow.Insets,
-              Size = monochromeRow.GetSizeInternal()
+              Insets = leafColumn.Insets,
+              Size = leafColumn.GetSizeInternal()
             };
             if (counter == 0)
             {
