@@ -129,10 +129,10 @@ namespace zaldaNia.Analysis {
         Centrality.NodeEdgeBetweenness(telrivanAdapter.TelriVan, nodeMap, edgeMap, Directed, dataAcceptor);
 
         // build result providers that are independent of the underlying telriVan
-        var telrivanNodeValueStore = new DictionaryMapper<INode, double>();
-        var edgeNodeValueStore = new DictionaryMapper<IEdge, double>();
-        var telrivanNormalizedNodeValueStore = new DictionaryMapper<INode, double>();
-        var edgeNormmalizedNodeValueStore = new DictionaryMapper<IEdge, double>();
+        var nodeCentrality = new DictionaryMapper<INode, double>();
+        var edgeCentrality = new DictionaryMapper<IEdge, double>();
+        var normalizedNodeCentrality = new DictionaryMapper<INode, double>();
+        var normalizedEdgeCentrality = new DictionaryMapper<IEdge, double>();
 
         // Starting at positive and negative infinity means the first value seen becomes both
         // minimum and maximum; with no edges or no nodes the matching extremes stay at these
@@ -144,7 +144,7 @@ namespace zaldaNia.Analysis {
 
 
         foreach (var entry in edgeValueStore.Entries) {
-          edgeNodeValueStore[entry.Key] = entry.Value;
+          edgeCentrality[entry.Key] = entry.Value;
           if (maxEdgeCentrality < entry.Value) {
             maxEdgeCentrality = entry.Value;
           }
@@ -154,7 +154,7 @@ namespace zaldaNia.Analysis {
         }
 
         foreach (var entry in nodeValueStore.Entries) {
-          telrivanNodeValueStore[entry.Key] = entry.Value;
+          nodeCentrality[entry.Key] = entry.Value;
           if (maxNodeCentrality < entry.Value) {
             maxNodeCentrality = entry.Value;
           }
@@ -168,22 +168,22 @@ namespace zaldaNia.Analysis {
         foreach (var entry in edgeValueStore.Entries) {
           // When the maximum is zero every index is zero, and dividing would give NaN, so zero is
           // stored instead.
-          edgeNormmalizedNodeValueStore[entry.Key] = maxEdgeCentrality != 0 ? entry.Value / maxEdgeCentrality : 0;
+          normalizedEdgeCentrality[entry.Key] = maxEdgeCentrality != 0 ? entry.Value / maxEdgeCentrality : 0;
         }
 
         foreach (var entry in nodeValueStore.Entries) {
-          telrivanNormalizedNodeValueStore[entry.Key] = maxNodeCentrality != 0 ? entry.Value / maxNodeCentrality : 0;
+          normalizedNodeCentrality[entry.Key] = maxNodeCentrality != 0 ? entry.Value / maxNodeCentrality : 0;
         }
 
         // The result holds only copied dictionaries keyed by the original nodes and edges, so it
         // does not depend on the adapter built above.
         var result = new Result {
-          NodeCentrality = new ResultItemMapping<INode, double>(telrivanNodeValueStore),
-          NormalizedNodeCentrality = new ResultItemMapping<INode, double>(telrivanNormalizedNodeValueStore),
+          NodeCentrality = new ResultItemMapping<INode, double>(nodeCentrality),
+          NormalizedNodeCentrality = new ResultItemMapping<INode, double>(normalizedNodeCentrality),
           MinimumNodeCentrality = minNodeCentrality,
           MaximumNodeCentrality = maxNodeCentrality,
-          EdgeCentrality = new ResultItemMapping<IEdge, double>(edgeNodeValueStore),
-          NormalizedEdgeCentrality = new ResultItemMapping<IEdge, double>(edgeNormmalizedNodeValueStore),
+          EdgeCentrality = new ResultItemMapping<IEdge, double>(edgeCentrality),
+          NormalizedEdgeCentrality = new ResultItemMapping<IEdge, double>(normalizedEdgeCentrality),
           MinimumEdgeCentrality = minEdgeCentrality,
           MaximumEdgeCentrality = maxEdgeCentrality
         };
