@@ -16,8 +16,8 @@ namespace zaldaNia.Layout.Hierarchic
     public class HierarchicLayoutData : LayoutData
 	{
         private HierarchicLayout _hierarchicLayout;
-        private ItemMapping<IEdge, IEnumerable<IPoint>> altenativeEdgePaths;
-        private ItemMapping<INode, IRectangle> altenativeGroupBounds;
+        private ItemMapping<IEdge, IEnumerable<IPoint>> alternativeEdgePaths;
+        private ItemMapping<INode, IRectangle> alternativeGroupBounds;
         private ItemMapping<IEdge, int> criticalEdgePriorities;
         private ItemCollection<INode> folderNodes;
         private ItemMapping<IEdge, EdgeLayoutDescriptor> edgeLayoutDescriptors;
@@ -79,17 +79,17 @@ namespace zaldaNia.Layout.Hierarchic
         {
             get
             {
-                return altenativeEdgePaths ??
-                       (altenativeEdgePaths = new ItemMapping<IEdge, IEnumerable<IPoint>>());
+                return alternativeEdgePaths ??
+                       (alternativeEdgePaths = new ItemMapping<IEdge, IEnumerable<IPoint>>());
             }
-            set { altenativeEdgePaths = value; }
+            set { alternativeEdgePaths = value; }
         }
 
         [NotNullAttribute]
         public ItemMapping<INode, IRectangle> AlternativeGroupBounds
         {
-            get { return altenativeGroupBounds ?? (altenativeGroupBounds = new ItemMapping<INode, IRectangle>()); }
-            set { altenativeGroupBounds = value; }
+            get { return alternativeGroupBounds ?? (alternativeGroupBounds = new ItemMapping<INode, IRectangle>()); }
+            set { alternativeGroupBounds = value; }
         }
 
 
@@ -489,8 +489,8 @@ namespace zaldaNia.Layout.Hierarchic
         {
             // Edge paths and group bounds are converted to the layout's point-path and rectangle
             // types when they are mapped.
-            SetupMappedItemMapping(adapter, layout, HierarchicLayout.AlternativeEdgePathDpKey, altenativeEdgePaths, points => points.ToYPointPath());
-            SetupMappedItemMapping(adapter, layout, HierarchicLayout.AlternativeGroupBoundsDpKey, altenativeGroupBounds, rect => rect.ToYRectangle());
+            SetupMappedItemMapping(adapter, layout, HierarchicLayout.AlternativeEdgePathDpKey, alternativeEdgePaths, points => points.ToYPointPath());
+            SetupMappedItemMapping(adapter, layout, HierarchicLayout.AlternativeGroupBoundsDpKey, alternativeGroupBounds, rect => rect.ToYRectangle());
             SetupItemMapping(adapter, layout, HierarchicLayout.FolderNodesDpKey, folderNodes);
             SetupItemMapping(adapter, layout, HierarchicLayout.CriticalEdgePriorityDpKey, criticalEdgePriorities);
             SetupItemMapping(adapter, layout, HierarchicLayout.GroupBorderCrossingCostDpKey, groupBorderCrossingCosts);
