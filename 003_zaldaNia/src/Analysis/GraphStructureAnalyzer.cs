@@ -232,32 +232,32 @@ namespace zaldaNia.Analysis
     /// </summary>
     [NotNull()]
     public IEnumerable<INode> GetTopologicalOrder() {
-      Dictionary<INode, int> cnt = new Dictionary<INode, int>();
+      Dictionary<INode, int> remainingInDegree = new Dictionary<INode, int>();
       Dictionary<INode, int> topOrder = new Dictionary<INode, int>();
       // This list is used as a stack of nodes whose remaining in-degree is zero.
       var orderStack = new List<INode>();
       foreach (INode v in _graph.Nodes) {
         // A self-loop counts toward the node's own in-degree and can only be released by the node
         // itself. Self-loops are therefore subtracted here and skipped when edges are consumed.
-        cnt[v] = _graph.InDegree(v);
+        remainingInDegree[v] = _graph.InDegree(v);
         foreach (var edge in _graph.OutEdgesAt(v)) {
           if (edge.IsSelfloop()) {
-            cnt[v]--;
+            remainingInDegree[v]--;
           }
         }
-        if (cnt[v] == 0) {
+        if (remainingInDegree[v] == 0) {
           orderStack.Add(v);
         }
         // A rank of -1 marks a node that has not been numbered yet.
         topOrder[v] = -1;
       }
-      int act = 0;
+      int nextRank = 0;
       while (orderStack.Count > 0) {
         INode v = orderStack[orderStack.Count - 1];
         orderStack.RemoveAt(orderStack.Count - 1);
         // The stack is LIFO, so among nodes that are ready together, the most recently freed node
         // is numbered first. The result is one valid order, not a breadth-first one.
-        topOrder[v] = act++;
+        topOrder[v] = nextRank++;
         foreach (var edge in _graph.OutEdgesAt(v)) {
           INode node = edge.GetTargetNode();
           if (node == null) {
@@ -269,14 +269,14 @@ namespace zaldaNia.Analysis
           // A node goes onto the stack only when its last incoming edge is consumed. With parallel
           // edges, in-degree counts each copy, so each copy decrements once and the count still
           // reaches zero exactly once.
-          if (0 == --cnt[node]) {
+          if (0 == --remainingInDegree[node]) {
             orderStack.Add(node);
           }
         }
       }
       // Nodes on a cycle never reach an in-degree of zero, so they are never numbered. For
-      // example, with 5 nodes of which 3 form a cycle, act stops at 2.
-      if (act != _graph.Nodes.Count) {
+      // example, with 5 nodes of which 3 form a cycle, nextRank stops at 2.
+      if (nextRank != _graph.Nodes.Count) {
         throw new InvalidOperationException("Graph must be acyclic.");
       }
       INode[] res = new INode[_graph.Nodes.Count];
