@@ -76,10 +76,10 @@ namespace zaldaNia.Analysis
         // Chains are searched on the adapter's graph, then mapped back to the caller's edges for
         // each chain.
         TelriVanAdapter telriVanAdapter = new TelriVanAdapter(igraph);
-        EdgeList[] ealist = zaldaNia.Algorithms.Paths.FindAllChains(telriVanAdapter.TelriVan, directed);
+        EdgeList[] chainEdgeLists = zaldaNia.Algorithms.Paths.FindAllChains(telriVanAdapter.TelriVan, directed);
         // There is one path for each chain found, so the list size is known up front.
-        List<Path> paths = new List<Path>(ealist.Length);
-        foreach (EdgeList edgeList in ealist)
+        List<Path> paths = new List<Path>(chainEdgeLists.Length);
+        foreach (EdgeList edgeList in chainEdgeLists)
         {
           var edgeEnumerable = telriVanAdapter.CreateEdgeEnumerable(edgeList);
           // Each ChainNodeEnumerable walks the edges again from the start, so the node list, the
