@@ -225,7 +225,7 @@ namespace zaldaNia.Analysis
         {
           // A single negative edge is enough to rule out Dijkstra. The scan stops at the first
           // one.
-          if (costs.GetDouble((Object) enumerator.Current) >= 0.0)
+          if (costs.GetDouble(enumerator.Current) >= 0.0)
             continue;
           allCostsNonNegative = false;
           break;
@@ -233,14 +233,14 @@ namespace zaldaNia.Analysis
       }
       if (allCostsNonNegative)
       {
-        ShortestPaths.Dijkstra(adapter.TelriVan, startNode, directed, (IDataProvider) costs, distances, predecessors);
+        ShortestPaths.Dijkstra(adapter.TelriVan, startNode, directed, costs, distances, predecessors);
         return true;
       }
       // In an undirected graph, a negative edge used in both directions already forms a negative
       // cycle, so no search is tried.
       if (!directed)
         return false;
-      return ShortestPaths.BellmanFord(adapter.TelriVan, startNode, directed, (IDataProvider) costs, distances, predecessors);
+      return ShortestPaths.BellmanFord(adapter.TelriVan, startNode, directed, costs, distances, predecessors);
     }
 
     private sealed class RunData

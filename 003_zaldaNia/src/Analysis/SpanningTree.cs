@@ -86,17 +86,17 @@ namespace zaldaNia.Analysis
           // example, 4 tree edges at cost 2.5 give 10. With no cost map or no edges, each edge
           // counts as 1.
           double uniformCost = ((data.costs == null) || (graph.Edges.Count <= 0)) ? 1.0 : data.costs[graph.Edges[0]];
-          return new Result { Edges = ResultItemCollection<IEdge>.FromListEnumerable(telrivanAdapter.CreateEdgeEnumerable(list)), TotalCost = ((YList) list).Count * uniformCost };
+          return new Result { Edges = ResultItemCollection<IEdge>.FromListEnumerable(telrivanAdapter.CreateEdgeEnumerable(list)), TotalCost = list.Count * uniformCost };
         }
         IEdgeMap weights = GraphAdapterMaps.CreateEdgeMap<double>(telrivanAdapter, data.costs);
-        EdgeList minimum = SpanningTrees.Minimum(telrivanAdapter.TelriVan, (IDataProvider) weights);
+        EdgeList minimum = SpanningTrees.Minimum(telrivanAdapter.TelriVan, weights);
         // The total is summed from the weight map over the edges the minimum tree actually chose.
         double totalCost = 0;
         using (IEnumerator<Edge> enumerator = minimum.GetEnumerator())
         {
           while (enumerator.MoveNext())
           {
-            totalCost += weights.GetDouble((Object) enumerator.Current);
+            totalCost += weights.GetDouble(enumerator.Current);
           }
         }
         return new Result

@@ -146,7 +146,7 @@ namespace zaldaNia.Layout
             if (owner is INode)
             {
                 INodeLayout nl = layout.GetNodeLayout(owner);
-                var dummyNode = new SimpleNode { Layout = new RectD(nl.X, nl.Y, nl.Width, nl.Height), Style = ((INode)owner).Style, Tag = ((ITagOwner)owner).Tag };
+                var dummyNode = new SimpleNode { Layout = new RectD(nl.X, nl.Y, nl.Width, nl.Height), Style = ((INode)owner).Style, Tag = owner.Tag };
                 return model.CreateParameter(dummyNode, point.ToPointD() + dummyNode.Layout.GetCenter());
             }
             if (owner is IEdge)
@@ -192,7 +192,7 @@ namespace zaldaNia.Layout
             if (owner is INode)
             {
                 INodeLayout nl = layout.GetNodeLayout(owner);
-                var dummyNode = new SimpleNode { Layout = new RectD(nl.X, nl.Y, nl.Width, nl.Height), Style = ((INode)owner).Style, Tag = ((ITagOwner)owner).Tag };
+                var dummyNode = new SimpleNode { Layout = new RectD(nl.X, nl.Y, nl.Width, nl.Height), Style = ((INode)owner).Style, Tag = owner.Tag };
                 return model.CreateParameter(dummyNode, point.ToPointD() + dummyNode.Layout.GetCenter());
             }
             if (owner is IEdge)

@@ -1227,7 +1227,7 @@ namespace zaldaNia.Layout
 			if (style is VoidNodeStyle)
 			{
 				// Void styles draw nothing, so a plain clone is enough.
-				return (VoidNodeStyle)((ICloneable)style).Clone();
+				return (VoidNodeStyle)style.Clone();
 			}
 			if (style is ShapeNodeStyle)
 			{
@@ -2230,22 +2230,22 @@ namespace zaldaNia.Layout
 
 			public double X
 			{
-				get { return ((IMutablePoint)rectangle).X; }
+				get { return rectangle.X; }
 			}
 
 			public double Y
 			{
-				get { return ((IMutablePoint)rectangle).Y; }
+				get { return rectangle.Y; }
 			}
 
 			public double Width
 			{
-				get { return ((IMutableSize)rectangle).Width; }
+				get { return rectangle.Width; }
 			}
 
 			public double Height
 			{
-				get { return ((IMutableSize)rectangle).Height; }
+				get { return rectangle.Height; }
 			}
 
 			/// <summary>
@@ -2254,14 +2254,14 @@ namespace zaldaNia.Layout
 			/// </summary>
 			public void SetLocation(double x, double y)
 			{
-				((IMutablePoint)rectangle).X = x;
-				((IMutablePoint)rectangle).Y = y;
+				rectangle.X = x;
+				rectangle.Y = y;
 			}
 
 			public void SetSize(double width, double height)
 			{
-				((IMutableSize)rectangle).Width = width;
-				((IMutableSize)rectangle).Height = height;
+				rectangle.Width = width;
+				rectangle.Height = height;
 			}
 		}
 

@@ -124,8 +124,8 @@ namespace zaldaNia.Layout
 			LayoutData.SetupItemMapping<IEdge, PortConstraint>(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
 			// The group id keys are cast to EdgeDpKey<object> so they match the object-typed
 			// mapping passed with them.
-			LayoutData.SetupItemMapping<IEdge, object>(adapter, layout, (EdgeDpKey<object>)PortConstraintKeys.SourceGroupIdDpKey, sourceGroupIds);
-			LayoutData.SetupItemMapping<IEdge, object>(adapter, layout, (EdgeDpKey<object>)PortConstraintKeys.TargetGroupIdDpKey, targetGroupIds);
+			LayoutData.SetupItemMapping<IEdge, object>(adapter, layout, PortConstraintKeys.SourceGroupIdDpKey, sourceGroupIds);
+			LayoutData.SetupItemMapping<IEdge, object>(adapter, layout, PortConstraintKeys.TargetGroupIdDpKey, targetGroupIds);
 		}
 	}
 }

@@ -90,7 +90,7 @@ namespace zaldaNia.Layout.Circular
 			LayoutData.SetupProvider(adapter, CircularLayout.CircleIdDpKey, circleIds);
 			// The cast to a node key of object matches the key's type to the object-valued
 			// mapping.
-			LayoutData.SetupItemMapping(adapter, layout, (NodeDpKey<object>)CircularLayout.CustomGroupsDpKey, customGroups);
+			LayoutData.SetupItemMapping(adapter, layout, CircularLayout.CustomGroupsDpKey, customGroups);
 			LayoutData.SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, nodeHalos);
 			LayoutData.SetupItemMapping(adapter, layout, EdgeBundling.EdgeBundleDescriptorDpKey, edgeBundleDescriptors);
 			LayoutData.SetupConstant(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);

@@ -333,7 +333,7 @@ namespace zaldaNia.Layout.Tree
 			// The layout compares edges of the copied graph, but user comparisons expect original
 			// edges, so each edge is mapped back through GetOriginalEdge first; the cast of the
 			// key fixes its value type to IComparer of object.
-			SetupComparerMapping<INode, IEdge>(adapter, layout, (NodeDpKey<IComparer<object>>) TreeLayout.OutEdgeComparerDpKey, outEdgeComparers, x => (IEdge)layoutGraph.GetOriginalEdge(x as Edge));
+			SetupComparerMapping<INode, IEdge>(adapter, layout, TreeLayout.OutEdgeComparerDpKey, outEdgeComparers, x => (IEdge)layoutGraph.GetOriginalEdge(x as Edge));
 			SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, nodeHalos);
 			SetupItemMapping(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
 			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
@@ -348,7 +348,7 @@ namespace zaldaNia.Layout.Tree
 			SetupItemMapping(adapter, layout, LayoutGraphAdapter.EdgeLabelLayoutPreferredPlacementDescriptorDpKey, edgeLabelPreferredPlacement);
 			// The memento mapper is passed as an IMapper directly, without the adapter's
 			// item-mapping step, so its keys must already be nodes this run accepts.
-			SetupProvider<INode, Key>(adapter, (NodeDpKey<Key>) CompactNodePlacer.StrategyMementoDpKey, CompactNodePlacerStrategyMementos);
+			SetupProvider<INode, Key>(adapter, CompactNodePlacer.StrategyMementoDpKey, CompactNodePlacerStrategyMementos);
 			SetupItemMapping(adapter, layout, TreeLayout.CriticalEdgeDpKey, criticalEdgePriorities);
 		}
 	}
