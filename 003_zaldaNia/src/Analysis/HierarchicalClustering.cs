@@ -691,8 +691,7 @@ namespace zaldaNia.Analysis
         dn.ClusterNodes = new ListEnumerable<INode>(dendrogram.GetClusterNodes(node).SelectMany<NodeList, INode>(adapter.CreateNodeEnumerable).ToList());
       }
       // The root keeps a null Parent, because no node lists it as a child.
-      DendrogramNode root = dictionary[dendrogram.Root];
-      return root;
+      return dictionary[dendrogram.Root];
     }
     #endregion
   }

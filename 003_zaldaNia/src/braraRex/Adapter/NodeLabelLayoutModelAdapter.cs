@@ -61,8 +61,7 @@ namespace zaldaNia.braraRex.Adapter
 			if (ilabelModelParameterFinder != null)
 			{
 				SimpleLabel simpleLabel = this.CreateConfiguredLabel(nodeLayout, labelBounds.Width, labelBounds.Height);
-				ILabelModelParameter labelModelParameter = ilabelModelParameterFinder.FindBestParameter(simpleLabel, this.label.LayoutParameter.Model, labelBounds.ToImmutableOrientedRectangle());
-				return labelModelParameter;
+				return ilabelModelParameterFinder.FindBestParameter(simpleLabel, this.label.LayoutParameter.Model, labelBounds.ToImmutableOrientedRectangle());
 			}
 			return this.DefaultParameter;
 		}
