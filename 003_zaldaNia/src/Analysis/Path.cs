@@ -19,12 +19,12 @@ namespace zaldaNia.Analysis {
         /// Distance is set from the caller's value. Paths passes the edge count, so a path made of
         /// 3 edges has Distance 3.
         /// </summary>
-        internal Path(double d, [NotNull] ResultItemCollection<IEdge> path, [NotNull] ResultItemCollection<INode> nodes, [NotNull] INode node0, [NotNull] INode node1) {
-            Distance = d;
-            Edges = path;
+        internal Path(double distance, [NotNull] ResultItemCollection<IEdge> edges, [NotNull] ResultItemCollection<INode> nodes, [NotNull] INode start, [NotNull] INode end) {
+            Distance = distance;
+            Edges = edges;
             Nodes = nodes;
-            Start = node0;
-            End = node1;
+            Start = start;
+            End = end;
         }
 
         /// <summary>
