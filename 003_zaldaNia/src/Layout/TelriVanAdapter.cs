@@ -53,13 +53,13 @@ namespace zaldaNia.Layout
 		/// kinds, so lookups rely on the casts in the getters.
 		/// </summary>
 		[NotNull]
-		private readonly IMapper<object, object> imapper_copy;
+		private readonly IMapper<object, object> originalToCopy;
 		/// <summary>
 		/// Maps copies back to originals; the data provider and data map adapters resolve every
 		/// layout graph key through this dictionary.
 		/// </summary>
 		[NotNull]
-		private readonly IMapper<object, object> imapper_inv;
+		private readonly IMapper<object, object> copyToOriginal;
 
 
 		#endregion
@@ -80,8 +80,8 @@ namespace zaldaNia.Layout
 			// The mappers and the layout graph must exist before CopyGraph, which writes into all
 			// three.
 			igraph = originalGraph;
-			imapper_copy = new DictionaryMapper<object, object>();
-			imapper_inv = new DictionaryMapper<object, object>();
+			originalToCopy = new DictionaryMapper<object, object>();
+			copyToOriginal = new DictionaryMapper<object, object>();
 			graph = new zaldaNia.Algorithms.Graph();
 
 			// On failure the constructor throws, so a partly copied graph is never exposed through
@@ -106,9 +106,9 @@ namespace zaldaNia.Layout
 			// Copy a graph.
 
 			// A mapping between the original and its copy.
-			imapper_inv[graph] = igraph;
+			copyToOriginal[graph] = igraph;
 			// A mapping between the copy and the original.
-			imapper_copy[igraph] = graph;
+			originalToCopy[igraph] = graph;
 
 			// Store all the nodes of the graph and build a hash table original node&gt;copy node
 			// and the other way around.
@@ -118,8 +118,8 @@ namespace zaldaNia.Layout
 				// Nodes are created in the enumeration order of the original graph, so the copy
 				// keeps that order.
 				Node yNode = graph.CreateNode();
-				imapper_inv[yNode] = node;
-				imapper_copy[node] = yNode;
+				copyToOriginal[yNode] = node;
+				originalToCopy[node] = yNode;
 			}
 
 			// Store all the edges of the graph and build a hash map original edge&gt;copy edge
@@ -140,8 +140,8 @@ namespace zaldaNia.Layout
 				Node targetYNode = GetCopiedNode(targetNode);
 
 				Edge yEdge = graph.CreateEdge(sourceYNode, targetYNode);
-				imapper_inv[yEdge] = edge;
-				imapper_copy[edge] = yEdge;
+				copyToOriginal[yEdge] = edge;
+				originalToCopy[edge] = yEdge;
 			}
 
 			return true;
@@ -161,7 +161,7 @@ namespace zaldaNia.Layout
 		{
 			// The as cast yields null for an unknown key or for a key that maps to a non-node
 			// item.
-			return imapper_inv[node] as INode;
+			return copyToOriginal[node] as INode;
 		}
 
 		/// <summary>
@@ -172,7 +172,7 @@ namespace zaldaNia.Layout
 		[CanBeNull]
 		public IEdge GetOriginalEdge([NotNull] Edge edge)
 		{
-			return imapper_inv[edge] as IEdge;
+			return copyToOriginal[edge] as IEdge;
 		}
 
 		/// <summary>
@@ -183,7 +183,7 @@ namespace zaldaNia.Layout
 		[CanBeNull]
 		public Node GetCopiedNode([NotNull] INode node)
 		{
-			return imapper_copy[node] as Node;
+			return originalToCopy[node] as Node;
 		}
 
 		/// <summary>
@@ -194,7 +194,7 @@ namespace zaldaNia.Layout
 		[CanBeNull]
 		public Edge GetCopiedEdge([NotNull] IEdge edge)
 		{
-			return imapper_copy[edge] as Edge;
+			return originalToCopy[edge] as Edge;
 		}
 
 		/// <summary>
@@ -705,22 +705,22 @@ namespace zaldaNia.Layout
 			public object Get(object dataHolder)
 			{
 				// A key without an original is looked up as null in the wrapped mapper.
-				return dataProvider.Get(adapter.imapper_inv[dataHolder]);
+				return dataProvider.Get(adapter.copyToOriginal[dataHolder]);
 			}
 
 			public int GetInt(object dataHolder)
 			{
-				return dataProvider.GetInt(adapter.imapper_inv[dataHolder]);
+				return dataProvider.GetInt(adapter.copyToOriginal[dataHolder]);
 			}
 
 			public double GetDouble(object dataHolder)
 			{
-				return dataProvider.GetDouble(adapter.imapper_inv[dataHolder]);
+				return dataProvider.GetDouble(adapter.copyToOriginal[dataHolder]);
 			}
 
 			public bool GetBool(object dataHolder)
 			{
-				return dataProvider.GetBool(adapter.imapper_inv[dataHolder]);
+				return dataProvider.GetBool(adapter.copyToOriginal[dataHolder]);
 			}
 		}
 
@@ -737,44 +737,44 @@ namespace zaldaNia.Layout
 
 			public object Get(object dataHolder)
 			{
-				return dataMap.Get(adapter.imapper_inv[dataHolder]);
+				return dataMap.Get(adapter.copyToOriginal[dataHolder]);
 			}
 
 			public int GetInt(object dataHolder)
 			{
-				return dataMap.GetInt(adapter.imapper_inv[dataHolder]);
+				return dataMap.GetInt(adapter.copyToOriginal[dataHolder]);
 			}
 
 			public double GetDouble(object dataHolder)
 			{
-				return dataMap.GetDouble(adapter.imapper_inv[dataHolder]);
+				return dataMap.GetDouble(adapter.copyToOriginal[dataHolder]);
 			}
 
 			public bool GetBool(object dataHolder)
 			{
-				return dataMap.GetBool(adapter.imapper_inv[dataHolder]);
+				return dataMap.GetBool(adapter.copyToOriginal[dataHolder]);
 			}
 
 			public void Set(object dataHolder, object value)
 			{
 				// Writes land on the original item, so values set by the layout algorithm become
 				// visible in the original mapper.
-				dataMap.Set(adapter.imapper_inv[dataHolder], value);
+				dataMap.Set(adapter.copyToOriginal[dataHolder], value);
 			}
 
 			public void SetInt(object dataHolder, int value)
 			{
-				dataMap.SetInt(adapter.imapper_inv[dataHolder], value);
+				dataMap.SetInt(adapter.copyToOriginal[dataHolder], value);
 			}
 
 			public void SetDouble(object dataHolder, double value)
 			{
-				dataMap.SetDouble(adapter.imapper_inv[dataHolder], value);
+				dataMap.SetDouble(adapter.copyToOriginal[dataHolder], value);
 			}
 
 			public void SetBool(object dataHolder, bool value)
 			{
-				dataMap.SetBool(adapter.imapper_inv[dataHolder], value);
+				dataMap.SetBool(adapter.copyToOriginal[dataHolder], value);
 			}
 		}
 
