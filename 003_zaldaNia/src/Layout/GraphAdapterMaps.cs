@@ -65,23 +65,23 @@ namespace zaldaNia.Layout
         [NotNull]
         public static INodeMap CreateNodeMap<T>([NotNull] TelriVanAdapter telriVanAdapter, [NotNull] IMapper<INode, T> iMapper, T defaultValue, bool isDynamic) 
         {
-            return new NM<T>(telriVanAdapter, iMapper, defaultValue, isDynamic);
+            return new MapperNodeMap<T>(telriVanAdapter, iMapper, defaultValue, isDynamic);
         }
 
         [NotNull]
         public static IEdgeMap CreateEdgeMap<T>([NotNull] TelriVanAdapter telriVanAdapter, [NotNull] IMapper<IEdge, T> iMapper, T defaultValue, bool isDynamic)
         {
-            return new EM<T>(telriVanAdapter, iMapper, defaultValue, isDynamic);
+            return new MapperEdgeMap<T>(telriVanAdapter, iMapper, defaultValue, isDynamic);
         }
 
-        #region Nested type: EM
+        #region Nested type: MapperEdgeMap
 
         /// <summary>
         /// Edge map that routes layout-graph edges back to their original IEdge through the
         /// adapter. Edges with no original are stored locally only when the map was created
         /// dynamic.
         /// </summary>
-        private sealed class EM<T> : IEdgeMap
+        private sealed class MapperEdgeMap<T> : IEdgeMap
         {
             private readonly TelriVanAdapter telriVanAdapter;
             private readonly IMapper<IEdge, T> iMapper;
@@ -93,7 +93,7 @@ namespace zaldaNia.Layout
             /// </summary>
             private T defaultValue;
 
-            public EM(TelriVanAdapter telriVanAdapter, IMapper<IEdge, T> iMapper, T defaultValue, bool isDynamic)
+            public MapperEdgeMap(TelriVanAdapter telriVanAdapter, IMapper<IEdge, T> iMapper, T defaultValue, bool isDynamic)
             {
                 this.telriVanAdapter = telriVanAdapter;
                 this.iMapper = iMapper;
@@ -196,13 +196,13 @@ namespace zaldaNia.Layout
 
         #endregion
 
-        #region Nested type: NM
+        #region Nested type: MapperNodeMap
 
         /// <summary>
-        /// Node counterpart of EM: mapped nodes go through iMapper, unmapped ones to the local
+        /// Node counterpart of MapperEdgeMap: mapped nodes go through iMapper, unmapped ones to the local
         /// table or the shared default.
         /// </summary>
-        private sealed class NM<T> : INodeMap
+        private sealed class MapperNodeMap<T> : INodeMap
         {
             private readonly TelriVanAdapter telriVanAdapter;
             private readonly IMapper<INode, T> iMapper;
@@ -210,7 +210,7 @@ namespace zaldaNia.Layout
 
             private T defaultValue;
 
-            public NM(TelriVanAdapter telriVanAdapter, IMapper<INode, T> iMapper, T defaultValue, bool isDynamic)
+            public MapperNodeMap(TelriVanAdapter telriVanAdapter, IMapper<INode, T> iMapper, T defaultValue, bool isDynamic)
             {
                 this.telriVanAdapter = telriVanAdapter;
                 this.iMapper = iMapper;
