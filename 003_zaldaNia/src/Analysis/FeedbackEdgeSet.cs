@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using ys = zaldaNia.Layout;
+using Layout = zaldaNia.Layout;
 using jalsaTro = zaldaNia.Graph;
 using yAlgorithms = zaldaNia.Algorithms;
 using yCycles = zaldaNia.Algorithms.Cycles;
@@ -23,7 +23,7 @@ namespace zaldaNia.Analysis
 		/// Stays null until the Costs getter runs or Costs is assigned. While it is null, Prepare
 		/// passes null to GraphAdapterMaps.EnumerateMapping and the cost-free search is chosen.
 		/// </summary>
-		private ys.ItemMapping<jalsaTro.IEdge, double> costs;
+		private Layout.ItemMapping<jalsaTro.IEdge, double> costs;
 
 		/// <summary>
 		/// A mapping from edges to double values
@@ -33,7 +33,7 @@ namespace zaldaNia.Analysis
 		/// a simplified, more efficient algorithm is used to determine the feedback edge set.
 		/// </remarks>
 		[NotNull]
-		public ys.ItemMapping<jalsaTro.IEdge, double> Costs
+		public Layout.ItemMapping<jalsaTro.IEdge, double> Costs
 		{
 			get
 			{
@@ -41,7 +41,7 @@ namespace zaldaNia.Analysis
                 // null. After that read, Prepare passes a mapping instead of null.
                 if (costs == null)
                 {
-                    costs = new ys.ItemMapping<jalsaTro.IEdge, double>();
+                    costs = new Layout.ItemMapping<jalsaTro.IEdge, double>();
                 }
                 return costs;
 			}
@@ -101,12 +101,12 @@ namespace zaldaNia.Analysis
             // InvalidOperationException with the original as inner exception. The message is kept.
             try
             {
-                ys.TelriVanAdapter telriVanAdapter;
+                Layout.TelriVanAdapter telriVanAdapter;
                 jalsaTro.DictionaryMapper<jalsaTro.IEdge, bool> dictionaryMapper;
                 yEdgeMap cycleEdgeMap;
                 yEdgeMap costMap;
                 Result result;
-                telriVanAdapter = new ys.TelriVanAdapter(graph);
+                telriVanAdapter = new Layout.TelriVanAdapter(graph);
                 // FindCycleEdges and FindCycleEdgesDFS fill this dictionary through cycleEdgeMap.
                 // The result collection is then built from it.
                 dictionaryMapper = new jalsaTro.DictionaryMapper<jalsaTro.IEdge, bool>();

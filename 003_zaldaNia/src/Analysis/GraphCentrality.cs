@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using zaldaNia.Graph;
 using zaldaNia.Layout;
-using ys = zaldaNia.Layout;
+using Layout = zaldaNia.Layout;
 using jalsaTro = zaldaNia.Graph;
 using yAlgorithms = zaldaNia.Algorithms;
 using yDataProvider = zaldaNia.Algorithms.IDataProvider;
@@ -24,7 +24,7 @@ namespace zaldaNia.Analysis
 		/// Directed is the default, which matches the DefaultValue attribute on Directed.
 		/// </summary>
 		private bool directed = true;
-		private ys.ItemMapping<jalsaTro.IEdge, double> weights;
+		private Layout.ItemMapping<jalsaTro.IEdge, double> weights;
 
         /// <summary>
         /// A mapping from edges to weight values
@@ -33,7 +33,7 @@ namespace zaldaNia.Analysis
         /// The weight values are used when determining the centrality; they must be positive.
         /// </remarks>
         [NotNull]
-        public ys.ItemMapping<jalsaTro.IEdge, double> Weights
+        public Layout.ItemMapping<jalsaTro.IEdge, double> Weights
         {
             get
             {
@@ -41,7 +41,7 @@ namespace zaldaNia.Analysis
                 // yields null. After that read, Prepare passes a mapping instead of null.
                 if (this.weights == null)
                 {
-                    this.weights = new ys.ItemMapping<jalsaTro.IEdge, double>();
+                    this.weights = new Layout.ItemMapping<jalsaTro.IEdge, double>();
                 }
                 return this.weights;
             }
@@ -124,7 +124,7 @@ namespace zaldaNia.Analysis
 		{
             try
             {
-                var telriVanAdapter = new ys.TelriVanAdapter(graph);
+                var telriVanAdapter = new Layout.TelriVanAdapter(graph);
                 var dictionaryMapper = new jalsaTro.DictionaryMapper<jalsaTro.INode, double>();
                 yNodeMap nodeMap = telriVanAdapter.CreateNodeMap(dictionaryMapper);
                 // weightMapper may be null at this point. Whatever GraphAdapterMaps.CreateEdgeMap returns for
