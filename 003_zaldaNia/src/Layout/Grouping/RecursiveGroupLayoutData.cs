@@ -351,14 +351,14 @@ namespace zaldaNia.Layout.Grouping
 				foreach (INode group_node in group_node_list) {
 					// The null entry takes the shared top-level data; every group takes its own
 					// entry from the mapping, and a group with no entry is skipped.
-					var pgd = (group_node == null) ? partitionGridData : group_node_partition_grids != null ? group_node_partition_grids[group_node] : null;
-					if (pgd != null) {
+					var gridData = (group_node == null) ? partitionGridData : group_node_partition_grids != null ? group_node_partition_grids[group_node] : null;
+					if (gridData != null) {
 						PartitionGrid out_partitionGrid;
 						IMapper<INode, PartitionCellId> out_mapping;
 						// Only the top-level pass may fall back to a grid registered under
 						// PartitionGrid.PartitionGridDpKey; group grids come only from their own
 						// data.
-						pgd.Apply(adapter, layout, graph.GetChildren(group_node),
+						gridData.Apply(adapter, layout, graph.GetChildren(group_node),
                             group_node == null, out out_partitionGrid, out out_mapping);
 
 						// Without a cell mapping the grid is dropped as well, so a group whose
