@@ -144,10 +144,10 @@ namespace zaldaNia.Analysis {
                     steps--;
                 }
 
-            } catch (Exception t) {
+            } catch (Exception ex) {
                 // Every failure, including the structure error above, reaches the caller as an
                 // InvalidOperationException that wraps the cause.
-                throw new InvalidOperationException(t.Message, t);
+                throw new InvalidOperationException(ex.Message, ex);
             }
             return new Result {Neighbors = ResultItemCollection<INode>.Create(neighbors)};
         }

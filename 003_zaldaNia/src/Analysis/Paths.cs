@@ -113,8 +113,8 @@ namespace zaldaNia.Analysis {
                 var result = new Result(dictionary);
                 result.Paths = ResultItemCollection<Path>.Create(allPaths);
                 return result;
-            } catch (Exception t) {
-                throw new InvalidOperationException(t.Message, t);
+            } catch (Exception ex) {
+                throw new InvalidOperationException(ex.Message, ex);
             }
         }
         /// <summary>

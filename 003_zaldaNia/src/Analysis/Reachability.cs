@@ -105,10 +105,10 @@ namespace zaldaNia.Analysis {
                 return new Result {
                     ReachableNodes = ResultItemCollection<INode>.Create(reachables)
                 };
-            } catch (Exception t) {
+            } catch (Exception ex) {
                 // Every failure in the search reaches the caller as an InvalidOperationException
                 // that wraps the cause.
-                throw new InvalidOperationException(t.Message, t);
+                throw new InvalidOperationException(ex.Message, ex);
             }
         }
     }
