@@ -4,7 +4,7 @@ namespace zaldaNia.Layout
   using zaldaNia.Annotations;
   using zaldaNia.Graph;
 
-  using mscorlib = System.Collections.Generic;
+  using Generic = System.Collections.Generic;
 
   #region —  class ComponentLayoutData  —
 
@@ -95,7 +95,7 @@ namespace zaldaNia.Layout
   /// </summary>
   public class CompositeLayoutData : LayoutData
   {
-    private mscorlib.ICollection<LayoutData> items;
+    private Generic.ICollection<LayoutData> items;
 
     /// <summary>
     /// Create a new <see cref="LayoutData"/> instance that will apply all given items.
@@ -104,7 +104,7 @@ namespace zaldaNia.Layout
     {
       if (items == null) throw new System.ArgumentNullException("items");
       // The array is copied, so later changes to the passed array are not seen.
-      this.items = new mscorlib.List<LayoutData>(items);
+      this.items = new Generic.List<LayoutData>(items);
     }
 
     /// <summary>
@@ -114,9 +114,9 @@ namespace zaldaNia.Layout
     /// One can also add additional layout data instances to this collection.
     /// </remarks>
     [NotNull]
-    public mscorlib.ICollection<LayoutData> Items
+    public Generic.ICollection<LayoutData> Items
     {
-      get { return items ?? (items = new mscorlib.List<LayoutData>()); }
+      get { return items ?? (items = new Generic.List<LayoutData>()); }
       set { items = value; }
     }
 
