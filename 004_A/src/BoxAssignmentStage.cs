@@ -128,8 +128,8 @@ internal class BoxAssignmentStage : IPropertyHolder
     gridLayouter.RouteEdges();
     MarkedLayoutModel routed = gridLayouter.GetOutput();
     OrthogonalRouter router = new OrthogonalRouter();
-    router.vmethod_6(optimizationLevel);
-    router.vmethod_3(CreateAligner());
+    router.SetPostProcessMode(optimizationLevel);
+    router.SetAligner(CreateAligner());
     ILabelPlacer placer = postPass;
     if (placer == null)
     {
@@ -139,11 +139,11 @@ internal class BoxAssignmentStage : IPropertyHolder
       compactor.SetRandomizer(randomization ? new RandomSampler(42L) : null);
       placer = compactor;
     }
-    router.vmethod_4(placer);
-    router.vmethod_2(routed);
+    router.SetPlacer(placer);
+    router.SetShapeGraph(routed);
     Graph routedGraph = routed.GetGraph();
     INodeMap positions = routedGraph.CreateNodeMap();
-    router.vmethod_11(positions);
+    router.ComputePositions(positions);
     gridLayouter.ApplyLayout(positions, layoutGraph);
     routedGraph.DisposeNodeMap(positions);
   }

@@ -146,31 +146,31 @@ internal class NodeSpacingStage: IPropertyHolder
                                 }
 
                                 OrthogonalRouter router = new OrthogonalRouter();
-                                router.vmethod_6(passCount);
+                                router.SetPostProcessMode(passCount);
                                 // Other style values leave the ranker and rotation pass unset on
                                 // the router.
                                 switch (styleMode)
                                 {
                                     case ModeDefault:
-                                        router.vmethod_3(new CompactionRanker());
-                                        router.vmethod_4(new EdgeRotationPass());
+                                        router.SetAligner(new CompactionRanker());
+                                        router.SetPlacer(new EdgeRotationPass());
                                         break;
                                     case ModeAlternate:
-                                        router.vmethod_3(new SimplePlacer());
-                                        router.vmethod_4(new EdgeRotationPass());
+                                        router.SetAligner(new SimplePlacer());
+                                        router.SetPlacer(new EdgeRotationPass());
                                         break;
                                     case ModeCompact:
-                                        router.vmethod_3(new SimplexRanker());
-                                        router.vmethod_4(new EdgeRotationPass());
+                                        router.SetAligner(new SimplexRanker());
+                                        router.SetPlacer(new EdgeRotationPass());
                                         break;
                                 }
 
                                 INodeMap positions = layoutGraph.CreateNodeMap();
                                 // The shape graph must be fully prepared, with splits and extra
                                 // shapes, before it is handed to the router.
-                                router.vmethod_2(shapeGraph);
-                                router.vmethod_10(invertLayout);
-                                router.vmethod_11(positions);
+                                router.SetShapeGraph(shapeGraph);
+                                router.SetInverted(invertLayout);
+                                router.ComputePositions(positions);
                                 int scaleX = ScaleFactor;
                                 int scaleY = ScaleFactor;
                                 {

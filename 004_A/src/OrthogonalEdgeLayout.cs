@@ -644,30 +644,30 @@ internal class OrthogonalEdgeLayout : IPropertyHolder
                     int oldRasterHeight;
 
                     // Depth is passed to the router before a style is chosen.
-                    orthogonalLayouter.vmethod_6(depth);
+                    orthogonalLayouter.SetPostProcessMode(depth);
 
                     switch (style)
                     {
                         case OrthogonalEdgeLayout.StyleDefault:
-                            orthogonalLayouter.vmethod_3(new CompactionRanker());
-                            orthogonalLayouter.vmethod_4(new EdgeRotationPass());
+                            orthogonalLayouter.SetAligner(new CompactionRanker());
+                            orthogonalLayouter.SetPlacer(new EdgeRotationPass());
                             break;
                         case OrthogonalEdgeLayout.StyleCompact:
-                            orthogonalLayouter.vmethod_3(new SimplePlacer());
-                            orthogonalLayouter.vmethod_4(new EdgeRotationPass());
+                            orthogonalLayouter.SetAligner(new SimplePlacer());
+                            orthogonalLayouter.SetPlacer(new EdgeRotationPass());
                             break;
                         case OrthogonalEdgeLayout.StyleBalanced:
-                            orthogonalLayouter.vmethod_3(new SimplexRanker());
-                            orthogonalLayouter.vmethod_4(new EdgeRotationPass());
+                            orthogonalLayouter.SetAligner(new SimplexRanker());
+                            orthogonalLayouter.SetPlacer(new EdgeRotationPass());
                             break;
                     }
 
                     // The router fills this map with node positions in grid units.
                     nodeMapOfOldOrigins = layoutGraph.CreateNodeMap();
 
-                    orthogonalLayouter.vmethod_2(shapeGraph);
-                    orthogonalLayouter.vmethod_10(enabled);
-                    orthogonalLayouter.vmethod_11(nodeMapOfOldOrigins);
+                    orthogonalLayouter.SetShapeGraph(shapeGraph);
+                    orthogonalLayouter.SetInverted(enabled);
+                    orthogonalLayouter.ComputePositions(nodeMapOfOldOrigins);
                     oldRasterWidth = GridSize;
                     oldRasterHeight = GridSize;
                     {

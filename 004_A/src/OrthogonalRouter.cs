@@ -16,7 +16,7 @@ internal class OrthogonalRouter
   private ILabelPlacer placer;
   private int postProcessMode = PostProcessNone;
 
-  public virtual void vmethod_2(OrthogonalShapeGraph shapeGraph)
+  public virtual void SetShapeGraph(OrthogonalShapeGraph shapeGraph)
   {
     this.shapeGraph = shapeGraph;
   }
@@ -24,7 +24,7 @@ internal class OrthogonalRouter
   /// <summary>
   /// The step that assigns the layers of the segments.
   /// </summary>
-  public virtual void vmethod_3(ILabelAligner aligner)
+  public virtual void SetAligner(ILabelAligner aligner)
   {
     this.aligner = aligner;
   }
@@ -32,12 +32,12 @@ internal class OrthogonalRouter
   /// <summary>
   /// The optional step that runs before the aligner and adds constraints.
   /// </summary>
-  public virtual void vmethod_4(ILabelPlacer placer)
+  public virtual void SetPlacer(ILabelPlacer placer)
   {
     this.placer = placer;
   }
 
-  public virtual void vmethod_6(int mode)
+  public virtual void SetPostProcessMode(int mode)
   {
     this.postProcessMode = mode;
   }
@@ -45,7 +45,7 @@ internal class OrthogonalRouter
   /// <summary>
   /// Taken for the callers that hand it over; the positions do not depend on it.
   /// </summary>
-  public virtual void vmethod_10(bool inverted)
+  public virtual void SetInverted(bool inverted)
   {
   }
 
@@ -53,7 +53,7 @@ internal class OrthogonalRouter
   /// Runs all steps and stores one <see cref="YPoint"/> per node of the shape graph in the map:
   /// x is the layer of the node's segment in the horizontal box, y the one in the vertical box.
   /// </summary>
-  public virtual void vmethod_11(INodeMap positions)
+  public virtual void ComputePositions(INodeMap positions)
   {
     LabelBox horizontalBox = new LabelBox((int) LabelBox.Horizontal, this.shapeGraph);
     LabelBox verticalBox = new LabelBox((int) LabelBox.Vertical, this.shapeGraph);
