@@ -44,17 +44,7 @@ internal class LayerEdge
     return this.kind;
   }
 
-  public virtual int vmethod_2()
-  {
-    return this.kind;
-  }
-
   public virtual OrthogonalDirection GetDirection()
-  {
-    return this.direction;
-  }
-
-  public virtual OrthogonalDirection vmethod_5()
   {
     return this.direction;
   }
@@ -64,27 +54,17 @@ internal class LayerEdge
     return this.sourceList;
   }
 
-  public virtual SegmentList vmethod_6()
-  {
-    return this.sourceList;
-  }
-
   public virtual SegmentList GetTargetList()
   {
     return this.targetList;
   }
 
-  public virtual SegmentList vmethod_7()
-  {
-    return this.targetList;
-  }
-
-  public virtual int vmethod_4()
+  public virtual int GetCornerType()
   {
     return this.cornerType;
   }
 
-  public virtual double vmethod_0()
+  public virtual double GetCost()
   {
     return this.cost;
   }
@@ -92,27 +72,27 @@ internal class LayerEdge
   /// <summary>
   /// Adds the given value to the cost; a negative value lowers it.
   /// </summary>
-  public virtual void vmethod_1(double value)
+  public virtual void AddCost(double value)
   {
     this.cost += value;
   }
 
-  public virtual bool vmethod_8()
+  public virtual bool IsSourceMarked()
   {
     return this.sourceMarked;
   }
 
-  public virtual void vmethod_9(bool value)
+  public virtual void SetSourceMarked(bool value)
   {
     this.sourceMarked = value;
   }
 
-  public virtual bool vmethod_10()
+  public virtual bool IsTargetMarked()
   {
     return this.targetMarked;
   }
 
-  public virtual void vmethod_11(bool value)
+  public virtual void SetTargetMarked(bool value)
   {
     this.targetMarked = value;
   }

@@ -135,10 +135,10 @@ internal class RouteCompactor : ILabelPlacer {
 								flowType);
 							if (model.IsBend(node)) {
 								if (model.IsEdgeMarked(model.GetDualEdge(edge))) {
-									arc1.vmethod_9(true);
+									arc1.SetSourceMarked(true);
 								}
 								if (model.IsEdgeMarked(model.GetDualEdge(model.GetBaseGraph().GetNextEdgeAroundNode(edge)))) {
-									arc1.vmethod_11(true);
+									arc1.SetTargetMarked(true);
 								}
 							}
 							snake.Add(arc1);
@@ -182,7 +182,7 @@ internal class RouteCompactor : ILabelPlacer {
 			RuleMatch theState;
 			// An element whose vmethod_4 is 2 is always a split state of kind 0, whatever the
 			// phase.
-			if (oneState.vmethod_4() == 2) {
+			if (oneState.GetCornerType() == 2) {
 				phase = 0;
 				theState = new RuleMatch(oneState, twoState, 0);
 				if (randomizer != null) {
@@ -195,7 +195,7 @@ internal class RouteCompactor : ILabelPlacer {
 			// 1 after the zero, then 2, 3, 4, 5 for each further one. A zero closes a match only
 			// after exactly one, three or four ones (phase 2, 4 or 5). For example, 0,1,0 matches
 			// at the second zero with kind 2.
-			if (oneState.vmethod_2() == 0 &&
+			if (oneState.GetKind() == 0 &&
 				(phase == 2 || phase == 4 || phase == 5)) {
 				theState = new RuleMatch(oneState, twoState, phase);
 				if (randomizer != null) {
@@ -206,11 +206,11 @@ internal class RouteCompactor : ILabelPlacer {
 				// The zero that closed the match also starts the next run, so phase restarts at 1
 				// rather than 0.
 				phase = 1;
-			} else if (oneState.vmethod_2() == 1 && phase == 4) phase = 5;
-			else if (oneState.vmethod_2() == 1 && phase == 3) phase = 4;
-			else if (oneState.vmethod_2() == 1 && phase == 2) phase = 3;
-			else if (oneState.vmethod_2() == 1 && phase == 1) phase = 2;
-			else if (oneState.vmethod_2() == 0) phase = 1;
+			} else if (oneState.GetKind() == 1 && phase == 4) phase = 5;
+			else if (oneState.GetKind() == 1 && phase == 3) phase = 4;
+			else if (oneState.GetKind() == 1 && phase == 2) phase = 3;
+			else if (oneState.GetKind() == 1 && phase == 1) phase = 2;
+			else if (oneState.GetKind() == 0) phase = 1;
 			else phase = 0;
 			twoState = oneState;
 			oneState = (LayerEdge)snake.ElementAt(0);
@@ -249,8 +249,8 @@ internal class RouteCompactor : ILabelPlacer {
 		SegmentList arc3C = new SegmentList();
 		// For a nonzero kind the first wrapper starts with the predecessor's source segment, so
 		// the cut includes the bend that precedes arc1.
-		if (arc1Action != 0) arc3C.AddItem(arc2.vmethod_6().FirstItem());
-		arc3C.AddItem(arc1.vmethod_7().FirstItem());
+		if (arc1Action != 0) arc3C.AddItem(arc2.GetSourceList().FirstItem());
+		arc3C.AddItem(arc1.GetTargetList().FirstItem());
 		//creates a new empty snake
 		zaldaNia.Algorithms.YList newSnake = new zaldaNia.Algorithms.YList();
 		int count = -1;
@@ -269,19 +269,19 @@ internal class RouteCompactor : ILabelPlacer {
 				arc2 = arc1;
 				arc1 = (LayerEdge)snake.ElementAt(0);
 				snake.Pop();
-				if (arc3CLast == null) arc3CLast = arc1.vmethod_7();
-				if (arc1.vmethod_4() == 2) {
+				if (arc3CLast == null) arc3CLast = arc1.GetTargetList();
+				if (arc1.GetCornerType() == 2) {
 					state = -1;
 					break;
 				}
 				int ps = state;
-				if (state == 0 && arc1.vmethod_2() == 0) state = 1;
-				else if (state == 1 && arc1.vmethod_2() == 1) {
-					arc3C.AddItem(arc1.vmethod_7().FirstItem());
+				if (state == 0 && arc1.GetKind() == 0) state = 1;
+				else if (state == 1 && arc1.GetKind() == 1) {
+					arc3C.AddItem(arc1.GetTargetList().FirstItem());
 					state = 2;
-				} else if (state == 2 && arc1.vmethod_2() == 1) state = 3;
-				else if (state == 3 && arc1.vmethod_2() == 0) {
-					arc3C.AddItem(arc1.vmethod_7().FirstItem());
+				} else if (state == 2 && arc1.GetKind() == 1) state = 3;
+				else if (state == 3 && arc1.GetKind() == 0) {
+					arc3C.AddItem(arc1.GetTargetList().FirstItem());
 					state = 0;
 				}
 				if (ps == state) break;
@@ -296,7 +296,7 @@ internal class RouteCompactor : ILabelPlacer {
 				newSnake.Add(arcCopy);
 				// Sides are aligned only when the run spanned more than one element, that is, when
 				// its first target list is not arc1's own.
-				if (arc3CLast != arc1.vmethod_7()) {
+				if (arc3CLast != arc1.GetTargetList()) {
 					//rotate the wrappers
 					this.ReflectSides(type, arcACs, arc3CLast);
 				}
@@ -306,40 +306,40 @@ internal class RouteCompactor : ILabelPlacer {
 			// The state after the run decides how the next wrapper starts, and its count and
 			// direction.
 			if (state == -1) {
-				arc3C.AddItem(arc1.vmethod_7().FirstItem());
-				type = arc1.vmethod_5();
-				count = arc1.vmethod_2();
+				arc3C.AddItem(arc1.GetTargetList().FirstItem());
+				type = arc1.GetDirection();
+				count = arc1.GetKind();
 			} else if (state == 0 || state == 1) {
 				// A run may only end in states -1, 2 or 3. Ending in 0 or 1 means the snake does
 				// not have the shape the split state promised.
 				throw new System.Exception("Consistency error: State == " + state.ToString());
 			} else if (state == 2) {
 				//in this case only arc1 should be canceled and reversed
-				arc3C.AddItem(arc2.vmethod_6().FirstItem());
-				arc3C.AddItem(arc1.vmethod_7().FirstItem());
-				type = arc1.vmethod_5();
+				arc3C.AddItem(arc2.GetSourceList().FirstItem());
+				arc3C.AddItem(arc1.GetTargetList().FirstItem());
+				type = arc1.GetDirection();
 				count = 0;
 			} else if (state == 3) {
-				arc3C.AddItem(arc1.vmethod_6().FirstItem());
+				arc3C.AddItem(arc1.GetSourceList().FirstItem());
 				LayerEdge tmpA = (LayerEdge)snake.ElementAt(0);
 				snake.Pop();
-				if (tmpA.vmethod_2() == 0) {
-					arc3C.AddItem(tmpA.vmethod_7().FirstItem());
+				if (tmpA.GetKind() == 0) {
+					arc3C.AddItem(tmpA.GetTargetList().FirstItem());
 					count = 1;
-					type = tmpA.vmethod_5();
+					type = tmpA.GetDirection();
 					arc1 = tmpA;
 				} else {
 					count = 1;
-					type = arc1.vmethod_5();
+					type = arc1.GetDirection();
 					OrthogonalDirection orgType = type.RotateCounterclockwise();
 					newSnake.Add(new LayerEdge(arcACs, arc3C, 1, orgType,
 						2)); //normalized arc set
 					arcACs = arc3C;
 					arc3C = new SegmentList();
-					arc3C.AddItem(arc1.vmethod_7().FirstItem());
+					arc3C.AddItem(arc1.GetTargetList().FirstItem());
 					LayerEdge tmpB = (LayerEdge)snake.ElementAt(0);
 					snake.Pop();
-					arc3C.AddItem(tmpB.vmethod_7().FirstItem());
+					arc3C.AddItem(tmpB.GetTargetList().FirstItem());
 					arc1 = tmpB;
 				}
 			}
@@ -399,18 +399,18 @@ internal class RouteCompactor : ILabelPlacer {
 			arcs[2] = (LayerEdge)snake.ElementAt(2);
 			arcs[3] = (LayerEdge)snake.ElementAt(3);
 			// Reflection applies only to a rectangle whose four elements all have count 0.
-			if (arcs[0].vmethod_2() == 0 && arcs[1].vmethod_2() == 0
-				&& arcs[2].vmethod_2() == 0 && arcs[3].vmethod_2() == 0) {
+			if (arcs[0].GetKind() == 0 && arcs[1].GetKind() == 0
+				&& arcs[2].GetKind() == 0 && arcs[3].GetKind() == 0) {
 				int index = 0;
 				//find the correct index
 				for (; index < 4; index++) {
-					if (arcs[index].vmethod_5().IsSameDirection(OrthogonalDirection.Up)) break;
+					if (arcs[index].GetDirection().IsSameDirection(OrthogonalDirection.Up)) break;
 				}
 
-				SegmentList.ApplyToPairs(secondBox, arcs[(index + 1) % 4].vmethod_7(),
-					arcs[index].vmethod_6(), 1);
-				SegmentList.ApplyToPairs(firstBox, arcs[(index + 3) % 4].vmethod_6(),
-					arcs[index].vmethod_7(), 1);
+				SegmentList.ApplyToPairs(secondBox, arcs[(index + 1) % 4].GetTargetList(),
+					arcs[index].GetSourceList(), 1);
+				SegmentList.ApplyToPairs(firstBox, arcs[(index + 3) % 4].GetSourceList(),
+					arcs[index].GetTargetList(), 1);
 			}
 		}
 	}
@@ -709,7 +709,7 @@ internal class RouteCompactor : ILabelPlacer {
 			this.fourth = fourth;
 			this.cell = cell;
 			this.rule = rule;
-			this.cost = second.vmethod_0() + third.vmethod_0();
+			this.cost = second.GetCost() + third.GetCost();
 		}
 
 		/// <summary>
@@ -740,12 +740,12 @@ internal class RouteCompactor : ILabelPlacer {
 		internal override void ApplyCandidate(RuleCandidate candidate, zaldaNia.Algorithms.YList snake) {
 			// The surviving first element absorbs the third element's value. Rule 001 below passes
 			// the negated value instead.
-			candidate.first.vmethod_1(candidate.third.vmethod_0());
+			candidate.first.AddCost(candidate.third.GetCost());
 			// The merged value is the sum. For example, 2 and 3 give 5.
-			double costum = candidate.second.vmethod_0() +
-							candidate.fourth.vmethod_0();
-			LayerEdge newArc = new LayerEdge(candidate.fourth.vmethod_6(),
-				candidate.second.vmethod_7(), 1, candidate.second.vmethod_5(), 2,
+			double costum = candidate.second.GetCost() +
+							candidate.fourth.GetCost();
+			LayerEdge newArc = new LayerEdge(candidate.fourth.GetSourceList(),
+				candidate.second.GetTargetList(), 1, candidate.second.GetDirection(), 2,
 				costum);
 			// The cell before the candidate's cell gets the merged element. The next two
 			// predecessors are removed, so four elements become two.
@@ -758,22 +758,22 @@ internal class RouteCompactor : ILabelPlacer {
 			candidate.second.available =
 				candidate.third.available = candidate.fourth.available = false;
 			//3. apply the canceling side effect
-			SegmentList sourceS = candidate.fourth.vmethod_6();
-			SegmentList targetS = candidate.fourth.vmethod_7();
-			SegmentList sourceC = candidate.third.vmethod_7();
-			SegmentList targetC = candidate.second.vmethod_7();
+			SegmentList sourceS = candidate.fourth.GetSourceList();
+			SegmentList targetS = candidate.fourth.GetTargetList();
+			SegmentList sourceC = candidate.third.GetTargetList();
+			SegmentList targetC = candidate.second.GetTargetList();
 			// The fourth element's direction picks which box aligns which pair of lists. Left and
 			// Right align targets in the second box, Up and Down in the first.
-			if (candidate.fourth.vmethod_5().IsSameDirection(OrthogonalDirection.Left)) {
+			if (candidate.fourth.GetDirection().IsSameDirection(OrthogonalDirection.Left)) {
 				SegmentList.ApplyToPairs(owner.secondBox, targetS, targetC, 1);
 				SegmentList.ApplyToPairs(owner.firstBox, sourceC, sourceS, 1);
-			} else if (candidate.fourth.vmethod_5().IsSameDirection(OrthogonalDirection.Right)) {
+			} else if (candidate.fourth.GetDirection().IsSameDirection(OrthogonalDirection.Right)) {
 				SegmentList.ApplyToPairs(owner.secondBox, targetC, targetS, 1);
 				SegmentList.ApplyToPairs(owner.firstBox, sourceS, sourceC, 1);
-			} else if (candidate.fourth.vmethod_5().IsSameDirection(OrthogonalDirection.Down)) {
+			} else if (candidate.fourth.GetDirection().IsSameDirection(OrthogonalDirection.Down)) {
 				SegmentList.ApplyToPairs(owner.firstBox, targetS, targetC, 1);
 				SegmentList.ApplyToPairs(owner.secondBox, sourceS, sourceC, 1);
-			} else if (candidate.fourth.vmethod_5().IsSameDirection(OrthogonalDirection.Up)) {
+			} else if (candidate.fourth.GetDirection().IsSameDirection(OrthogonalDirection.Up)) {
 				SegmentList.ApplyToPairs(owner.firstBox, targetC, targetS, 1);
 				SegmentList.ApplyToPairs(owner.secondBox, sourceC, sourceS, 1);
 			}
@@ -785,8 +785,8 @@ internal class RouteCompactor : ILabelPlacer {
 		/// return val[2] == 1 &amp;&amp; val[1] == 0 &amp;&amp; val[0] == 1;
 		/// </summary>
 		internal override bool MatchesSegments(LayerEdge first, LayerEdge second, LayerEdge third) {
-			return third.vmethod_2() == 1 && second.vmethod_2() == 0 &&
-				   first.vmethod_2() == 1;
+			return third.GetKind() == 1 && second.GetKind() == 0 &&
+				   first.GetKind() == 1;
 		}
 
 		/// <summary>
@@ -813,28 +813,28 @@ internal class RouteCompactor : ILabelPlacer {
 				snake.PopLast(); //pop the four last actions from the list
 				snake.PopLast(); //pop the four last actions from the list
 				//1. build the new element
-				LayerEdge newArc = new LayerEdge(quad2Last.vmethod_6(),
-					snd2Last.vmethod_7(), 1, snd2Last.vmethod_5(), 2);
+				LayerEdge newArc = new LayerEdge(quad2Last.GetSourceList(),
+					snd2Last.GetTargetList(), 1, snd2Last.GetDirection(), 2);
 				//2. push it to the end of the list
 				snake.Add(newArc);
 				// The kept last element is appended again so that it stays at the tail after the
 				// merge.
 				snake.Add(lastArc);
 				//3. align sides to each other
-				SegmentList srcS = quad2Last.vmethod_6();
-				SegmentList tarS = quad2Last.vmethod_7();
-				SegmentList srcC = trd2Last.vmethod_7();
-				SegmentList tarC = snd2Last.vmethod_7();
-				if (quad2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Left)) {
+				SegmentList srcS = quad2Last.GetSourceList();
+				SegmentList tarS = quad2Last.GetTargetList();
+				SegmentList srcC = trd2Last.GetTargetList();
+				SegmentList tarC = snd2Last.GetTargetList();
+				if (quad2Last.GetDirection().IsSameDirection(OrthogonalDirection.Left)) {
 					SegmentList.ApplyToPairs(owner.secondBox, tarS, tarC, 1);
 					SegmentList.ApplyToPairs(owner.firstBox, srcC, srcS, 1);
-				} else if (quad2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Right)) {
+				} else if (quad2Last.GetDirection().IsSameDirection(OrthogonalDirection.Right)) {
 					SegmentList.ApplyToPairs(owner.secondBox, tarC, tarS, 1);
 					SegmentList.ApplyToPairs(owner.firstBox, srcS, srcC, 1);
-				} else if (quad2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Down)) {
+				} else if (quad2Last.GetDirection().IsSameDirection(OrthogonalDirection.Down)) {
 					SegmentList.ApplyToPairs(owner.firstBox, tarS, tarC, 1);
 					SegmentList.ApplyToPairs(owner.secondBox, srcS, srcC, 1);
-				} else if (quad2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Up)) {
+				} else if (quad2Last.GetDirection().IsSameDirection(OrthogonalDirection.Up)) {
 					SegmentList.ApplyToPairs(owner.firstBox, tarC, tarS, 1);
 					SegmentList.ApplyToPairs(owner.secondBox, srcC, srcS, 1);
 				}
@@ -867,13 +867,13 @@ internal class RouteCompactor : ILabelPlacer {
 		/// or bends resulting from the argument match.
 		/// </summary>
 		internal override void ApplyCandidate(RuleCandidate candidate, zaldaNia.Algorithms.YList snake) {
-			candidate.first.vmethod_1(candidate.third.vmethod_0());
+			candidate.first.AddCost(candidate.third.GetCost());
 			// The merged value is the difference, clamped at zero. For example, 5 and 3 give 0,
 			// and 3 and 5 give 2.
-			double costum = System.Math.Max(0d, candidate.fourth.vmethod_0() -
-												candidate.second.vmethod_0());
-			LayerEdge newArc = new LayerEdge(candidate.fourth.vmethod_6(),
-				candidate.second.vmethod_7(), 0, candidate.second.vmethod_5(), 2,
+			double costum = System.Math.Max(0d, candidate.fourth.GetCost() -
+												candidate.second.GetCost());
+			LayerEdge newArc = new LayerEdge(candidate.fourth.GetSourceList(),
+				candidate.second.GetTargetList(), 0, candidate.second.GetDirection(), 2,
 				costum);
 			zaldaNia.Algorithms.ListCell level = RouteCompactor.GetPredecessorCell(candidate.cell, snake);
 			level.Info = newArc;
@@ -883,20 +883,20 @@ internal class RouteCompactor : ILabelPlacer {
 			candidate.second.available =
 				candidate.third.available = candidate.fourth.available = false;
 			//3. apply the canceling side effect
-			SegmentList sourceS = candidate.fourth.vmethod_6();
-			SegmentList targetS = candidate.fourth.vmethod_7();
-			SegmentList sourceC = candidate.third.vmethod_7();
-			SegmentList targetC = candidate.second.vmethod_7();
-			if (candidate.fourth.vmethod_5().IsSameDirection(OrthogonalDirection.Left)) {
+			SegmentList sourceS = candidate.fourth.GetSourceList();
+			SegmentList targetS = candidate.fourth.GetTargetList();
+			SegmentList sourceC = candidate.third.GetTargetList();
+			SegmentList targetC = candidate.second.GetTargetList();
+			if (candidate.fourth.GetDirection().IsSameDirection(OrthogonalDirection.Left)) {
 				SegmentList.ApplyToPairs(owner.secondBox, targetS, targetC, 1);
 				SegmentList.ApplyToPairs(owner.firstBox, sourceC, sourceS, 1);
-			} else if (candidate.fourth.vmethod_5().IsSameDirection(OrthogonalDirection.Right)) {
+			} else if (candidate.fourth.GetDirection().IsSameDirection(OrthogonalDirection.Right)) {
 				SegmentList.ApplyToPairs(owner.secondBox, targetC, targetS, 1);
 				SegmentList.ApplyToPairs(owner.firstBox, sourceS, sourceC, 1);
-			} else if (candidate.fourth.vmethod_5().IsSameDirection(OrthogonalDirection.Down)) {
+			} else if (candidate.fourth.GetDirection().IsSameDirection(OrthogonalDirection.Down)) {
 				SegmentList.ApplyToPairs(owner.firstBox, targetS, targetC, 1);
 				SegmentList.ApplyToPairs(owner.secondBox, sourceS, sourceC, 1);
-			} else if (candidate.fourth.vmethod_5().IsSameDirection(OrthogonalDirection.Up)) {
+			} else if (candidate.fourth.GetDirection().IsSameDirection(OrthogonalDirection.Up)) {
 				SegmentList.ApplyToPairs(owner.firstBox, targetC, targetS, 1);
 				SegmentList.ApplyToPairs(owner.secondBox, sourceC, sourceS, 1);
 			}
@@ -908,8 +908,8 @@ internal class RouteCompactor : ILabelPlacer {
 		/// return val[2] == 0 &amp;&amp; val[1] == 0 &amp;&amp; val[0] == 1;
 		/// </summary>
 		internal override bool MatchesSegments(LayerEdge first, LayerEdge second, LayerEdge third) {
-			return third.vmethod_2() == 0 && second.vmethod_2() == 0 &&
-				   first.vmethod_2() == 1;
+			return third.GetKind() == 0 && second.GetKind() == 0 &&
+				   first.GetKind() == 1;
 		}
 
 		/// <summary>
@@ -934,26 +934,26 @@ internal class RouteCompactor : ILabelPlacer {
 				snake.PopLast(); //pop the four last actions from the list
 				snake.PopLast(); //pop the four last actions from the list
 				//1. build the new element
-				LayerEdge newArc = new LayerEdge(quad2Last.vmethod_6(),
-					snd2Last.vmethod_7(), 0, snd2Last.vmethod_5(), 2);
+				LayerEdge newArc = new LayerEdge(quad2Last.GetSourceList(),
+					snd2Last.GetTargetList(), 0, snd2Last.GetDirection(), 2);
 				//2. push it to the end of the list
 				snake.Add(newArc);
 				snake.Add(lastArc);
 				//3. align sides to each other
-				SegmentList srcS = quad2Last.vmethod_6();
-				SegmentList tarS = quad2Last.vmethod_7();
-				SegmentList srcC = trd2Last.vmethod_7();
-				SegmentList tarC = snd2Last.vmethod_7();
-				if (quad2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Left)) {
+				SegmentList srcS = quad2Last.GetSourceList();
+				SegmentList tarS = quad2Last.GetTargetList();
+				SegmentList srcC = trd2Last.GetTargetList();
+				SegmentList tarC = snd2Last.GetTargetList();
+				if (quad2Last.GetDirection().IsSameDirection(OrthogonalDirection.Left)) {
 					SegmentList.ApplyToPairs(owner.secondBox, tarS, tarC, 1);
 					SegmentList.ApplyToPairs(owner.firstBox, srcC, srcS, 1);
-				} else if (quad2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Right)) {
+				} else if (quad2Last.GetDirection().IsSameDirection(OrthogonalDirection.Right)) {
 					SegmentList.ApplyToPairs(owner.secondBox, tarC, tarS, 1);
 					SegmentList.ApplyToPairs(owner.firstBox, srcS, srcC, 1);
-				} else if (quad2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Down)) {
+				} else if (quad2Last.GetDirection().IsSameDirection(OrthogonalDirection.Down)) {
 					SegmentList.ApplyToPairs(owner.firstBox, tarS, tarC, 1);
 					SegmentList.ApplyToPairs(owner.secondBox, srcS, srcC, 1);
-				} else if (quad2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Up)) {
+				} else if (quad2Last.GetDirection().IsSameDirection(OrthogonalDirection.Up)) {
 					SegmentList.ApplyToPairs(owner.firstBox, tarC, tarS, 1);
 					SegmentList.ApplyToPairs(owner.secondBox, srcC, srcS, 1);
 				}
@@ -990,11 +990,11 @@ internal class RouteCompactor : ILabelPlacer {
 		/// </summary>
 		internal override void ApplyCandidate(RuleCandidate candidate, zaldaNia.Algorithms.YList snake) {
 			// The third element's value is subtracted here, not added as in rules 101 and 100.
-			candidate.first.vmethod_1(-candidate.third.vmethod_0());
-			double costum = candidate.second.vmethod_0() +
-							candidate.fourth.vmethod_0();
-			LayerEdge newArc = new LayerEdge(candidate.fourth.vmethod_6(),
-				candidate.second.vmethod_7(), 0, candidate.second.vmethod_5(), 2,
+			candidate.first.AddCost(-candidate.third.GetCost());
+			double costum = candidate.second.GetCost() +
+							candidate.fourth.GetCost();
+			LayerEdge newArc = new LayerEdge(candidate.fourth.GetSourceList(),
+				candidate.second.GetTargetList(), 0, candidate.second.GetDirection(), 2,
 				costum);
 			zaldaNia.Algorithms.ListCell level = RouteCompactor.GetPredecessorCell(candidate.cell, snake);
 			level.Info = newArc;
@@ -1004,20 +1004,20 @@ internal class RouteCompactor : ILabelPlacer {
 			candidate.second.available =
 				candidate.third.available = candidate.fourth.available = false;
 			//3. apply the canceling side effect
-			SegmentList sourceS = candidate.fourth.vmethod_6();
-			SegmentList targetS = candidate.fourth.vmethod_7();
-			SegmentList sourceC = candidate.second.vmethod_7();
-			SegmentList targetC = candidate.third.vmethod_7();
-			if (candidate.fourth.vmethod_5().IsSameDirection(OrthogonalDirection.Left)) {
+			SegmentList sourceS = candidate.fourth.GetSourceList();
+			SegmentList targetS = candidate.fourth.GetTargetList();
+			SegmentList sourceC = candidate.second.GetTargetList();
+			SegmentList targetC = candidate.third.GetTargetList();
+			if (candidate.fourth.GetDirection().IsSameDirection(OrthogonalDirection.Left)) {
 				SegmentList.ApplyToPairs(owner.firstBox, targetC, sourceS, 1);
 				SegmentList.ApplyToPairs(owner.secondBox, targetS, sourceC, 1);
-			} else if (candidate.fourth.vmethod_5().IsSameDirection(OrthogonalDirection.Right)) {
+			} else if (candidate.fourth.GetDirection().IsSameDirection(OrthogonalDirection.Right)) {
 				SegmentList.ApplyToPairs(owner.firstBox, sourceS, targetC, 1);
 				SegmentList.ApplyToPairs(owner.secondBox, sourceC, targetS, 1);
-			} else if (candidate.fourth.vmethod_5().IsSameDirection(OrthogonalDirection.Down)) {
+			} else if (candidate.fourth.GetDirection().IsSameDirection(OrthogonalDirection.Down)) {
 				SegmentList.ApplyToPairs(owner.secondBox, sourceS, targetC, 1);
 				SegmentList.ApplyToPairs(owner.firstBox, targetS, sourceC, 1);
-			} else if (candidate.fourth.vmethod_5().IsSameDirection(OrthogonalDirection.Up)) {
+			} else if (candidate.fourth.GetDirection().IsSameDirection(OrthogonalDirection.Up)) {
 				SegmentList.ApplyToPairs(owner.secondBox, targetC, sourceS, 1);
 				SegmentList.ApplyToPairs(owner.firstBox, sourceC, targetS, 1);
 			}
@@ -1029,8 +1029,8 @@ internal class RouteCompactor : ILabelPlacer {
 		/// return val[2] == 1 &amp;&amp; val[1] == 0 &amp;&amp; val[0] == 0;
 		/// </summary>
 		internal override bool MatchesSegments(LayerEdge first, LayerEdge second, LayerEdge third) {
-			return third.vmethod_2() == 1 && second.vmethod_2() == 0 &&
-				   first.vmethod_2() == 0;
+			return third.GetKind() == 1 && second.GetKind() == 0 &&
+				   first.GetKind() == 0;
 		}
 
 		/// <summary>
@@ -1049,34 +1049,34 @@ internal class RouteCompactor : ILabelPlacer {
 			LayerEdge trd2Last = (LayerEdge)trdCell.Info;
 			LayerEdge quad2Last = (LayerEdge)trdCell.Pred().Info;
 			// The same test as MatchesSegments, written out.
-			if (quad2Last.vmethod_2() == 1 && trd2Last.vmethod_2() == 0 &&
-				snd2Last.vmethod_2() == 0) {
+			if (quad2Last.GetKind() == 1 && trd2Last.GetKind() == 0 &&
+				snd2Last.GetKind() == 0) {
 				//action
 				snake.PopLast(); //pop the four last actions from the list
 				snake.PopLast(); //pop the four last actions from the list
 				snake.PopLast(); //pop the four last actions from the list
 				snake.PopLast(); //pop the four last actions from the list
 				//1. build the new element
-				LayerEdge newArc = new LayerEdge(quad2Last.vmethod_6(),
-					snd2Last.vmethod_7(), 0, snd2Last.vmethod_5(), 2);
+				LayerEdge newArc = new LayerEdge(quad2Last.GetSourceList(),
+					snd2Last.GetTargetList(), 0, snd2Last.GetDirection(), 2);
 				//2. push it to the end of the list
 				snake.Add(newArc);
 				snake.Add(lastArc);
 				//3. align sides to each other
-				SegmentList srcS = quad2Last.vmethod_6();
-				SegmentList tarS = quad2Last.vmethod_7();
-				SegmentList srcC = snd2Last.vmethod_7();
-				SegmentList tarC = trd2Last.vmethod_7();
-				if (quad2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Left)) {
+				SegmentList srcS = quad2Last.GetSourceList();
+				SegmentList tarS = quad2Last.GetTargetList();
+				SegmentList srcC = snd2Last.GetTargetList();
+				SegmentList tarC = trd2Last.GetTargetList();
+				if (quad2Last.GetDirection().IsSameDirection(OrthogonalDirection.Left)) {
 					SegmentList.ApplyToPairs(owner.firstBox, tarC, srcS, 1);
 					SegmentList.ApplyToPairs(owner.secondBox, tarS, srcC, 1);
-				} else if (quad2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Right)) {
+				} else if (quad2Last.GetDirection().IsSameDirection(OrthogonalDirection.Right)) {
 					SegmentList.ApplyToPairs(owner.firstBox, srcS, tarC, 1);
 					SegmentList.ApplyToPairs(owner.secondBox, srcC, tarS, 1);
-				} else if (quad2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Down)) {
+				} else if (quad2Last.GetDirection().IsSameDirection(OrthogonalDirection.Down)) {
 					SegmentList.ApplyToPairs(owner.secondBox, srcS, tarC, 1);
 					SegmentList.ApplyToPairs(owner.firstBox, tarS, srcC, 1);
-				} else if (quad2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Up)) {
+				} else if (quad2Last.GetDirection().IsSameDirection(OrthogonalDirection.Up)) {
 					SegmentList.ApplyToPairs(owner.secondBox, tarC, srcS, 1);
 					SegmentList.ApplyToPairs(owner.firstBox, srcC, tarS, 1);
 				}
@@ -1119,33 +1119,33 @@ internal class RouteCompactor : ILabelPlacer {
 			LayerEdge snd2Last = (LayerEdge)sndCell.Info;
 			LayerEdge trd2Last = (LayerEdge)trdCell.Info;
 			LayerEdge quad2Last = (LayerEdge)trdCell.Pred().Info;
-			if (quad2Last.vmethod_2() == 1 && trd2Last.vmethod_2() == 0 &&
-				snd2Last.vmethod_2() == 0 && lastArc.vmethod_2() == 0 &&
-				quad2Last.vmethod_4() == 2 && trd2Last.vmethod_4() == 1 &&
-				snd2Last.vmethod_4() == 1) {
+			if (quad2Last.GetKind() == 1 && trd2Last.GetKind() == 0 &&
+				snd2Last.GetKind() == 0 && lastArc.GetKind() == 0 &&
+				quad2Last.GetCornerType() == 2 && trd2Last.GetCornerType() == 1 &&
+				snd2Last.GetCornerType() == 1) {
 				//action
 				snake.PopLast(); //pop the four last actions from the list
 				snake.PopLast(); //pop the four last actions from the list
 				snake.PopLast(); //pop the four last actions from the list
 				snake.PopLast(); //pop the four last actions from the list
 				//1. build the new element
-				LayerEdge newArc = new LayerEdge(quad2Last.vmethod_6(),
-					snd2Last.vmethod_7(), 0, snd2Last.vmethod_5(), 2);
+				LayerEdge newArc = new LayerEdge(quad2Last.GetSourceList(),
+					snd2Last.GetTargetList(), 0, snd2Last.GetDirection(), 2);
 				//2. push it to the end of the list
 				snake.Add(newArc);
 				snake.Add(lastArc);
 				// Only the first source list and the last target list are aligned. The middle
 				// lists drop out.
-				SegmentList srcQ = quad2Last.vmethod_6();
-				SegmentList tarL = lastArc.vmethod_7();
+				SegmentList srcQ = quad2Last.GetSourceList();
+				SegmentList tarL = lastArc.GetTargetList();
 				//3. align sides to each other
-				if (quad2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Left)) {
+				if (quad2Last.GetDirection().IsSameDirection(OrthogonalDirection.Left)) {
 					SegmentList.ApplyToPairs(owner.firstBox, srcQ, tarL, 1);
-				} else if (quad2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Right)) {
+				} else if (quad2Last.GetDirection().IsSameDirection(OrthogonalDirection.Right)) {
 					SegmentList.ApplyToPairs(owner.firstBox, tarL, srcQ, 1);
-				} else if (quad2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Down)) {
+				} else if (quad2Last.GetDirection().IsSameDirection(OrthogonalDirection.Down)) {
 					SegmentList.ApplyToPairs(owner.secondBox, tarL, srcQ, 1);
-				} else if (quad2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Up)) {
+				} else if (quad2Last.GetDirection().IsSameDirection(OrthogonalDirection.Up)) {
 					SegmentList.ApplyToPairs(owner.secondBox, srcQ, tarL, 1);
 				}
 				return true;
@@ -1179,31 +1179,31 @@ internal class RouteCompactor : ILabelPlacer {
 			LayerEdge snd2Last = (LayerEdge)sndCell.Info;
 			LayerEdge trd2Last = (LayerEdge)trdCell.Info;
 			LayerEdge quad2Last = (LayerEdge)trdCell.Pred().Info;
-			if (quad2Last.vmethod_2() == 0 && trd2Last.vmethod_2() == 0 &&
-				snd2Last.vmethod_2() == 0 && lastArc.vmethod_2() == 1 &&
-				lastArc.vmethod_4() == 2 && trd2Last.vmethod_4() == 1 &&
-				snd2Last.vmethod_4() == 1) {
+			if (quad2Last.GetKind() == 0 && trd2Last.GetKind() == 0 &&
+				snd2Last.GetKind() == 0 && lastArc.GetKind() == 1 &&
+				lastArc.GetCornerType() == 2 && trd2Last.GetCornerType() == 1 &&
+				snd2Last.GetCornerType() == 1) {
 				//action
 				snake.PopLast(); //pop the three last actions from the list
 				snake.PopLast(); //pop the three last actions from the list
 				snake.PopLast(); //pop the three last actions from the list
 				//1. build the new element
-				LayerEdge newArc = new LayerEdge(quad2Last.vmethod_7(),
-					lastArc.vmethod_7(), 0, lastArc.vmethod_5(), 2);
+				LayerEdge newArc = new LayerEdge(quad2Last.GetTargetList(),
+					lastArc.GetTargetList(), 0, lastArc.GetDirection(), 2);
 				//2. push it to the end of the list
 				snake.Add(newArc);
 				//3. align sides to each other
-				SegmentList srcQ = quad2Last.vmethod_6();
-				SegmentList tarL = lastArc.vmethod_7();
+				SegmentList srcQ = quad2Last.GetSourceList();
+				SegmentList tarL = lastArc.GetTargetList();
 				// Here the second-to-last element's direction picks the box, not the oldest
 				// element's direction as in rule 1000.
-				if (snd2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Left)) {
+				if (snd2Last.GetDirection().IsSameDirection(OrthogonalDirection.Left)) {
 					SegmentList.ApplyToPairs(owner.firstBox, srcQ, tarL, 1);
-				} else if (snd2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Right)) {
+				} else if (snd2Last.GetDirection().IsSameDirection(OrthogonalDirection.Right)) {
 					SegmentList.ApplyToPairs(owner.firstBox, tarL, srcQ, 1);
-				} else if (snd2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Down)) {
+				} else if (snd2Last.GetDirection().IsSameDirection(OrthogonalDirection.Down)) {
 					SegmentList.ApplyToPairs(owner.secondBox, tarL, srcQ, 1);
-				} else if (snd2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Up)) {
+				} else if (snd2Last.GetDirection().IsSameDirection(OrthogonalDirection.Up)) {
 					SegmentList.ApplyToPairs(owner.secondBox, srcQ, tarL, 1);
 				}
 				return true;
@@ -1237,17 +1237,17 @@ internal class RouteCompactor : ILabelPlacer {
 			LayerEdge snd2Last = (LayerEdge)sndCell.Info;
 			LayerEdge trd2Last = (LayerEdge)trdCell.Info;
 			LayerEdge quad2Last = (LayerEdge)trdCell.Pred().Info;
-			if (quad2Last.vmethod_2() == 1 && trd2Last.vmethod_2() == 0 &&
-				snd2Last.vmethod_2() == 0 && lastArc.vmethod_2() == 1 &&
-				quad2Last.vmethod_4() == 2 && trd2Last.vmethod_4() == 1 &&
-				snd2Last.vmethod_4() == 1) {
+			if (quad2Last.GetKind() == 1 && trd2Last.GetKind() == 0 &&
+				snd2Last.GetKind() == 0 && lastArc.GetKind() == 1 &&
+				quad2Last.GetCornerType() == 2 && trd2Last.GetCornerType() == 1 &&
+				snd2Last.GetCornerType() == 1) {
 				// Only a last element whose vmethod_4 is 2 is dispatched. Any other value is no
 				// match.
-				switch (lastArc.vmethod_4()) {
+				switch (lastArc.GetCornerType()) {
 					case 2: {
 							//both orientation are to be tested?
-							if (lastArc.vmethod_10()) return firstRule.TryApply(snake);
-							else if (quad2Last.vmethod_8())
+							if (lastArc.IsTargetMarked()) return firstRule.TryApply(snake);
+							else if (quad2Last.IsSourceMarked())
 								return secondRule.TryApply(snake);
 							else
 								throw new System.Exception(
@@ -1283,29 +1283,29 @@ internal class RouteCompactor : ILabelPlacer {
 			LayerEdge snd2Last = (LayerEdge)sndCell.Info;
 			LayerEdge trd2Last = (LayerEdge)trdCell.Info;
 			LayerEdge quad2Last = (LayerEdge)trdCell.Pred().Info;
-			if (quad2Last.vmethod_2() == 1 && trd2Last.vmethod_2() == 0 &&
-				snd2Last.vmethod_2() == 0 && lastArc.vmethod_2() == 1 &&
-				quad2Last.vmethod_4() == 2 && trd2Last.vmethod_4() == 1 &&
-				snd2Last.vmethod_4() == 1 && lastArc.vmethod_4() == 2) {
+			if (quad2Last.GetKind() == 1 && trd2Last.GetKind() == 0 &&
+				snd2Last.GetKind() == 0 && lastArc.GetKind() == 1 &&
+				quad2Last.GetCornerType() == 2 && trd2Last.GetCornerType() == 1 &&
+				snd2Last.GetCornerType() == 1 && lastArc.GetCornerType() == 2) {
 				//action
 				snake.PopLast(); //pop the three last actions from the list
 				snake.PopLast(); //pop the three last actions from the list
 				snake.PopLast(); //pop the three last actions from the list
 				//1. build the new element
-				LayerEdge newArc = new LayerEdge(quad2Last.vmethod_7(),
-					lastArc.vmethod_7(), 0, lastArc.vmethod_5(), 2);
+				LayerEdge newArc = new LayerEdge(quad2Last.GetTargetList(),
+					lastArc.GetTargetList(), 0, lastArc.GetDirection(), 2);
 				//2. push it to the end of the list
 				snake.Add(newArc);
 				//3. align sides to each other
-				SegmentList srcQ = quad2Last.vmethod_6();
-				SegmentList tarL = lastArc.vmethod_7();
-				if (snd2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Left)) {
+				SegmentList srcQ = quad2Last.GetSourceList();
+				SegmentList tarL = lastArc.GetTargetList();
+				if (snd2Last.GetDirection().IsSameDirection(OrthogonalDirection.Left)) {
 					SegmentList.ApplyToPairs(owner.firstBox, srcQ, tarL, 1);
-				} else if (snd2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Right)) {
+				} else if (snd2Last.GetDirection().IsSameDirection(OrthogonalDirection.Right)) {
 					SegmentList.ApplyToPairs(owner.firstBox, tarL, srcQ, 1);
-				} else if (snd2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Down)) {
+				} else if (snd2Last.GetDirection().IsSameDirection(OrthogonalDirection.Down)) {
 					SegmentList.ApplyToPairs(owner.secondBox, tarL, srcQ, 1);
-				} else if (snd2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Up)) {
+				} else if (snd2Last.GetDirection().IsSameDirection(OrthogonalDirection.Up)) {
 					SegmentList.ApplyToPairs(owner.secondBox, srcQ, tarL, 1);
 				}
 				return true;
@@ -1336,30 +1336,30 @@ internal class RouteCompactor : ILabelPlacer {
 			LayerEdge snd2Last = (LayerEdge)sndCell.Info;
 			LayerEdge trd2Last = (LayerEdge)trdCell.Info;
 			LayerEdge quad2Last = (LayerEdge)trdCell.Pred().Info;
-			if (quad2Last.vmethod_2() == 1 && trd2Last.vmethod_2() == 0 &&
-				snd2Last.vmethod_2() == 0 && lastArc.vmethod_2() == 1 &&
-				quad2Last.vmethod_4() == 2 && trd2Last.vmethod_4() == 1 &&
-				snd2Last.vmethod_4() == 1 && lastArc.vmethod_4() == 2) {
+			if (quad2Last.GetKind() == 1 && trd2Last.GetKind() == 0 &&
+				snd2Last.GetKind() == 0 && lastArc.GetKind() == 1 &&
+				quad2Last.GetCornerType() == 2 && trd2Last.GetCornerType() == 1 &&
+				snd2Last.GetCornerType() == 1 && lastArc.GetCornerType() == 2) {
 				//action
 				snake.PopLast(); //pop the four last actions from the list
 				snake.PopLast(); //pop the four last actions from the list
 				snake.PopLast(); //pop the four last actions from the list
 				snake.PopLast(); //pop the four last actions from the list
 				//1. build the new element
-				LayerEdge newArc = new LayerEdge(quad2Last.vmethod_6(),
-					snd2Last.vmethod_7(), 0, snd2Last.vmethod_5(), 2);
+				LayerEdge newArc = new LayerEdge(quad2Last.GetSourceList(),
+					snd2Last.GetTargetList(), 0, snd2Last.GetDirection(), 2);
 				//2. push it to the end of the list
 				snake.Add(newArc);
 				snake.Add(lastArc);
-				SegmentList srcQ = quad2Last.vmethod_6();
-				SegmentList tarL = lastArc.vmethod_7();
-				if (snd2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Left)) {
+				SegmentList srcQ = quad2Last.GetSourceList();
+				SegmentList tarL = lastArc.GetTargetList();
+				if (snd2Last.GetDirection().IsSameDirection(OrthogonalDirection.Left)) {
 					SegmentList.ApplyToPairs(owner.firstBox, tarL, srcQ, 1);
-				} else if (snd2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Right)) {
+				} else if (snd2Last.GetDirection().IsSameDirection(OrthogonalDirection.Right)) {
 					SegmentList.ApplyToPairs(owner.firstBox, srcQ, tarL, 1);
-				} else if (snd2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Down)) {
+				} else if (snd2Last.GetDirection().IsSameDirection(OrthogonalDirection.Down)) {
 					SegmentList.ApplyToPairs(owner.secondBox, srcQ, tarL, 1);
-				} else if (snd2Last.vmethod_5().IsSameDirection(OrthogonalDirection.Up)) {
+				} else if (snd2Last.GetDirection().IsSameDirection(OrthogonalDirection.Up)) {
 					SegmentList.ApplyToPairs(owner.secondBox, tarL, srcQ, 1);
 				}
 				return true;
