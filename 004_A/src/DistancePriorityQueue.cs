@@ -104,38 +104,4 @@ internal class DistancePriorityQueue
 			this.RemoveMin();
 		}
 	}
-
-	/// <summary>
-	/// Clear, Contains, Add, DecreasePriority, IsEmpty and RemoveMin under the names that some
-	/// callers use.
-	/// </summary>
-	public void vmethod_12()
-	{
-		this.Clear();
-	}
-
-	public bool vmethod_7(Node node)
-	{
-		return this.Contains(node);
-	}
-
-	public void vmethod_0(Node node, double key)
-	{
-		this.Add(node, key);
-	}
-
-	public void vmethod_3(Node node, double key)
-	{
-		this.DecreasePriority(node, key);
-	}
-
-	public bool vmethod_8()
-	{
-		return this.IsEmpty();
-	}
-
-	public Node vmethod_4()
-	{
-		return this.RemoveMin();
-	}
 }

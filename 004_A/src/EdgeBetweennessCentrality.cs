@@ -268,7 +268,7 @@ internal static class EdgeBetweennessCentrality
                     settled.SetBool(node, true);
                 }
             }
-            queue.vmethod_12();
+            queue.Clear();
             // The source's neighbours are seeded directly with the edge cost, so the main loop
             // never processes the source itself.
             for (outEdge = source.FirstOutEdge; outEdge != null; outEdge = outEdge.NextOutEdge)
@@ -292,13 +292,13 @@ internal static class EdgeBetweennessCentrality
                 }
                 ((ObjectArrayList)predecessorEdges.Get(target)).Clear();
                 tentativeDistances.SetDouble(target, edgeCosts.GetDouble(outEdge));
-                if (!queue.vmethod_7(target))
+                if (!queue.Contains(target))
                 {
-                    queue.vmethod_0(target, tentativeDistances.GetDouble(target));
+                    queue.Add(target, tentativeDistances.GetDouble(target));
                 }
                 else
                 {
-                    queue.vmethod_3(target, tentativeDistances.GetDouble(target));
+                    queue.DecreasePriority(target, tentativeDistances.GetDouble(target));
                 }
                 targetPredecessors = (ObjectArrayList)predecessorEdges.Get(target);
                 targetPredecessors.Add(outEdge);
@@ -320,13 +320,13 @@ internal static class EdgeBetweennessCentrality
                     }
                     ((ObjectArrayList)predecessorEdges.Get(neighbor)).Clear();
                     tentativeDistances.SetDouble(neighbor, edgeCosts.GetDouble(inEdge));
-                    if (!queue.vmethod_7(neighbor))
+                    if (!queue.Contains(neighbor))
                     {
-                        queue.vmethod_0(neighbor, tentativeDistances.GetDouble(neighbor));
+                        queue.Add(neighbor, tentativeDistances.GetDouble(neighbor));
                     }
                     else
                     {
-                        queue.vmethod_3(neighbor, tentativeDistances.GetDouble(neighbor));
+                        queue.DecreasePriority(neighbor, tentativeDistances.GetDouble(neighbor));
                     }
                     neighborPredecessors = (ObjectArrayList)predecessorEdges.Get(neighbor);
                     neighborPredecessors.Add(inEdge);
@@ -335,9 +335,9 @@ internal static class EdgeBetweennessCentrality
             }
             // The source is put first in visit order so the backward pass handles it last.
             visitOrder.Add(source);
-            while (!queue.vmethod_8())
+            while (!queue.IsEmpty())
             {
-                current = queue.vmethod_4();
+                current = queue.RemoveMin();
                 visitOrder.Add(current);
                 distances.SetDouble(current, tentativeDistances.GetDouble(current));
                 settled.SetBool(current, true);
@@ -376,13 +376,13 @@ internal static class EdgeBetweennessCentrality
                         else if (candidateDistance < currentDistance)
                         {
                             tentativeDistances.SetDouble(next, candidateDistance);
-                            if (!queue.vmethod_7(next))
+                            if (!queue.Contains(next))
                             {
-                                queue.vmethod_0(next, tentativeDistances.GetDouble(next));
+                                queue.Add(next, tentativeDistances.GetDouble(next));
                             }
                             else
                             {
-                                queue.vmethod_3(next, tentativeDistances.GetDouble(next));
+                                queue.DecreasePriority(next, tentativeDistances.GetDouble(next));
                             }
                             ObjectArrayList predecessors = (ObjectArrayList)predecessorEdges.Get(next);
                             predecessors.Clear();
@@ -413,13 +413,13 @@ internal static class EdgeBetweennessCentrality
                             else if (candidateDistance < currentDistance)
                             {
                                 tentativeDistances.SetDouble(adjacent, candidateDistance);
-                                if (!queue.vmethod_7(adjacent))
+                                if (!queue.Contains(adjacent))
                                 {
-                                    queue.vmethod_0(adjacent, tentativeDistances.GetDouble(adjacent));
+                                    queue.Add(adjacent, tentativeDistances.GetDouble(adjacent));
                                 }
                                 else
                                 {
-                                    queue.vmethod_3(adjacent, tentativeDistances.GetDouble(adjacent));
+                                    queue.DecreasePriority(adjacent, tentativeDistances.GetDouble(adjacent));
                                 }
                                 ObjectArrayList predecessors = (ObjectArrayList)predecessorEdges.Get(adjacent);
                                 predecessors.Clear();
