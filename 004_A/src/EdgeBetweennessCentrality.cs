@@ -100,10 +100,10 @@ internal static class EdgeBetweennessCentrality
                 }
             }
             queue = new NodeQueue(nodeCount);
-            queue.vmethod_3(source);
-            while (!queue.vmethod_8())
+            queue.Append(source);
+            while (!queue.IsEmpty())
             {
-                current = (zaldaNia.Algorithms.Node)queue.vmethod_2();
+                current = (zaldaNia.Algorithms.Node)queue.Pop();
                 visitOrder.Add(current);
                 for (outEdge = current.FirstOutEdge; outEdge != null; outEdge = outEdge.NextOutEdge)
                 {
@@ -113,7 +113,7 @@ internal static class EdgeBetweennessCentrality
                     // discovery.
                     if (distances.GetInt(target) < 0)
                     {
-                        queue.vmethod_3(target);
+                        queue.Append(target);
                         distances.SetInt(target, distances.GetInt(current) + 1);
                     }
                     // Every edge that reaches target at exactly one more hop is a shortest-path
@@ -142,7 +142,7 @@ internal static class EdgeBetweennessCentrality
                         neighbor = inEdge.Source;
                         if (distances.GetInt(neighbor) < 0)
                         {
-                            queue.vmethod_3(neighbor);
+                            queue.Append(neighbor);
                             distances.SetInt(neighbor, distances.GetInt(current) + 1);
                         }
                         if (distances.GetInt(neighbor) == distances.GetInt(current) + 1)

@@ -126,24 +126,6 @@ internal class NodeQueue
 	}
 
 	/// <summary>
-	/// Append, IsEmpty and Pop under the names that some callers use.
-	/// </summary>
-	public void vmethod_3(object item)
-	{
-		this.Append(item);
-	}
-
-	public bool vmethod_8()
-	{
-		return this.IsEmpty();
-	}
-
-	public object vmethod_2()
-	{
-		return this.Pop();
-	}
-
-	/// <summary>
 	/// Doubles the array and lays the items out again from index 0 in queue order.
 	/// </summary>
 	private void Grow()
