@@ -61,22 +61,4 @@ internal class ObjectStack
 	{
 		return this.size == 0;
 	}
-
-	/// <summary>
-	/// Push, Pop and IsEmpty under the names that some callers use.
-	/// </summary>
-	public void vmethod_2(object item)
-	{
-		this.Push(item);
-	}
-
-	public object vmethod_1()
-	{
-		return this.Pop();
-	}
-
-	public bool vmethod_6()
-	{
-		return this.IsEmpty();
-	}
 }

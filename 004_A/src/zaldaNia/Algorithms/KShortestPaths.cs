@@ -293,10 +293,10 @@ namespace zaldaNia.Algorithms
 						queue = new ObjectStack(Graph.N);
 						// The traversal goes outward from the target along tree edges, so each
 						// node's parent tree exists before UpdateNode reads it.
-						queue.vmethod_2(TargetNode);
-						while (!queue.vmethod_6())
+						queue.Push(TargetNode);
+						while (!queue.IsEmpty())
 						{
-							Node current = (Node) queue.vmethod_1();
+							Node current = (Node) queue.Pop();
 							Edge predecessor = (Edge) PredecessorEdges.Get(current);
 							outer.UpdateNode(current.Index, predecessor == null ? - 1 : predecessor.Target.Index);
 							for (Edge inEdge = current.FirstInEdge; inEdge != null; inEdge = inEdge.NextInEdge)
@@ -304,7 +304,7 @@ namespace zaldaNia.Algorithms
 								Node inSource = inEdge.Source;
 								if (PredecessorEdges.Get(inSource) == inEdge)
 								{
-									queue.vmethod_2(inSource);
+									queue.Push(inSource);
 								}
 							}
 						}
