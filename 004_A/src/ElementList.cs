@@ -275,15 +275,6 @@ internal class ElementList {
         return (!this.IsEmpty() && ((this.head.GetOtherLink(null)).GetEdge() != (this.tail.GetOtherLink(null)).GetEdge()));
     }
 
-    // The routers call these under the numbered names of their declaration order.
-    internal void vmethod_1() { Reset(); }
-    internal IToggleable vmethod_3() { return GetEnumerator(); }
-    internal ListElement vmethod_4(MergedEdge edge) { return AddLast(edge); }
-    internal void vmethod_8(ElementList other) { AppendList(other); }
-    internal void vmethod_9(ElementList other) { PrependList(other); }
-    internal void vmethod_10(ElementList other) { SwapAndAppend(other); }
-    internal void vmethod_11(ElementList other) { SwapAndPrepend(other); }
-
     /// <summary>
     /// The string representation of this doubly-linked list.
     /// </summary>

@@ -86,10 +86,10 @@ internal class SearchNode : Vertex {
         // Side 0 and side 1 merge the arc's edges through different calls, so the side decides
         // where they go in this node's edges.
         if (side == 0) {
-            edges.vmethod_9(arc.GetEdges());
+            edges.PrependList(arc.GetEdges());
             return connection;
         }
-        edges.vmethod_8(arc.GetEdges());
+        edges.AppendList(arc.GetEdges());
         return connection;
     }
     /// <summary>
@@ -106,7 +106,7 @@ internal class SearchNode : Vertex {
             IToggleable cursor = pendingArcs.GetForwardIterator();
             while (cursor.IsEnabled()) {
                 Arc arc = (Arc)cursor.GetValue();
-                edges.vmethod_8(arc.GetEdges());
+                edges.AppendList(arc.GetEdges());
                 arc.Detach();
             }
         }

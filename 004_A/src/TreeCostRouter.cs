@@ -104,10 +104,10 @@ using Graph=zaldaNia.Algorithms.Graph;
 				int anchorSide = 0;
 				// Clears the per-side path buffers and seeds the current path with the start edge,
 				// so nothing from a previous call carries over.
-				pathEdges[0].vmethod_1();
-				pathEdges[1].vmethod_1();
-				currentEdges.vmethod_1();
-				currentEdges.vmethod_4(startEdge);
+				pathEdges[0].Reset();
+				pathEdges[1].Reset();
+				currentEdges.Reset();
+				currentEdges.AddLast(startEdge);
 				int side = 0;
 				bool below = false;
 				bool foundBelow = false;
@@ -248,7 +248,7 @@ using Graph=zaldaNia.Algorithms.Graph;
 				                                node.GetElement(openLink);
 				                            }
 				                            edge = openLink;
-				                            pathEdges[dir].vmethod_4(openLink);
+				                            pathEdges[dir].AddLast(openLink);
 				                            if (below)
 				                            {
 				                                if (dir == 1 && !done[0])
@@ -284,11 +284,11 @@ using Graph=zaldaNia.Algorithms.Graph;
 							}
 							if (chosenSide == 0)
 							{
-								current.GetEdges().vmethod_9(previousArc.GetEdges());
+								current.GetEdges().PrependList(previousArc.GetEdges());
 							}
 							else
 							{
-								current.GetEdges().vmethod_8(previousArc.GetEdges());
+								current.GetEdges().AppendList(previousArc.GetEdges());
 							}
 						}
 						else
@@ -303,18 +303,18 @@ using Graph=zaldaNia.Algorithms.Graph;
 							}
 							current.PopOpenLink();
 						}
-						currentEdges.vmethod_8(pathEdges[chosenSide]);
+						currentEdges.AppendList(pathEdges[chosenSide]);
 						if (!below)
 						{
 							// Above the target, the unchosen side's edges are kept as well.
-							currentEdges.vmethod_11(pathEdges[chosenSide ^ 1]);
+							currentEdges.SwapAndPrepend(pathEdges[chosenSide ^ 1]);
 						}
 						// The target has been reached: the path edges are moved onto the arc and
 						// marked removed.
 						if (arc.GetDegree() == targetIndex)
 						{
 							embedded = true;
-							IToggleable cursor = currentEdges.vmethod_3();
+							IToggleable cursor = currentEdges.GetEnumerator();
 							while (cursor.IsEnabled())
 							{
 								MergedEdge pathEdge = (MergedEdge) cursor.GetValue();
@@ -323,13 +323,13 @@ using Graph=zaldaNia.Algorithms.Graph;
 							}
 							if (arcSide == 0)
 							{
-								arc.GetEdges().vmethod_9(currentEdges);
+								arc.GetEdges().PrependList(currentEdges);
 							}
 							else
 							{
-								arc.GetEdges().vmethod_10(currentEdges);
+								arc.GetEdges().SwapAndAppend(currentEdges);
 							}
-							currentEdges.vmethod_1();
+							currentEdges.Reset();
 						}
 						else
 						{
@@ -341,8 +341,8 @@ using Graph=zaldaNia.Algorithms.Graph;
 							current = arc.GetContractedVertex();
 							blockedCount = 0;
 						}
-						pathEdges[0].vmethod_1();
-						pathEdges[1].vmethod_1();
+						pathEdges[0].Reset();
+						pathEdges[1].Reset();
 					}
 				}
 				return embedded;
