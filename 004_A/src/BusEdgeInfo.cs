@@ -64,14 +64,6 @@ internal class BusEdgeInfo
 	// The names the edge router and the bus path search call these members by.
 	internal virtual bool IsActive() { return IsEnabled(); }
 
-	internal virtual void vmethod_1(bool value) { SetEnabled(value); }
-
-	internal virtual object vmethod_2() { return GetData(); }
-
-	internal virtual LineSegment vmethod_4() { return GetSegment(); }
-
-	internal virtual Node vmethod_5() { return GetNode(); }
-
 	internal virtual Node GetBusNode() { return GetNode(); }
 
 	internal virtual Edge GetBusEdge() { return GetEdge(); }

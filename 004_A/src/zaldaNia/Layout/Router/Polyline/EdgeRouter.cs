@@ -1369,8 +1369,8 @@ namespace zaldaNia.Layout.Router.Polyline
 			while (enumerator.IsEnabled())
 			{
 				BusEdgeInfo info = (BusEdgeInfo) enumerator.GetValue();
-				num2 += info.vmethod_4().Length();
-				IEdgeCursor cursor = info.vmethod_5().GetEdgeCursor();
+				num2 += info.GetSegment().Length();
+				IEdgeCursor cursor = info.GetNode().GetEdgeCursor();
 				while (cursor.Ok)
 				{
 					Edge edge2 = cursor.Edge;
@@ -1412,7 +1412,7 @@ namespace zaldaNia.Layout.Router.Polyline
 			IToggleable enumerator = CollectionExtensions.AsIterator<object>(bus.GetBusSegments());
 			while (enumerator.IsEnabled())
 			{
-				if (((BusEdgeInfo) enumerator.GetValue()).vmethod_2() == null)
+				if (((BusEdgeInfo) enumerator.GetValue()).GetData() == null)
 				{
 					return;
 				}
@@ -1423,7 +1423,7 @@ namespace zaldaNia.Layout.Router.Polyline
 			while (enumerator2.IsEnabled())
 			{
 				BusEdgeInfo info = (BusEdgeInfo) enumerator2.GetValue();
-				object key = info.vmethod_2();
+				object key = info.GetData();
 				EdgeBundle bundle = (EdgeBundle) lists[key];
 				if (bundle == null)
 				{
@@ -2394,7 +2394,7 @@ namespace zaldaNia.Layout.Router.Polyline
 			internal virtual void Add(BusEdgeInfo info)
 			{
 				this.segments.Add(info);
-				this.edges.AddAll((ICursor) info.vmethod_5().GetEdgeCursor());
+				this.edges.AddAll((ICursor) info.GetNode().GetEdgeCursor());
 			}
 			
 			internal virtual void SetEdgesFlag(bool flag, PolylineRoutingContext context)
@@ -2412,7 +2412,7 @@ namespace zaldaNia.Layout.Router.Polyline
 				IToggleable enumerator = this.segments.imethod_4();
 				while (enumerator.IsEnabled())
 				{
-					((BusEdgeInfo) enumerator.GetValue()).vmethod_1(state);
+					((BusEdgeInfo) enumerator.GetValue()).SetEnabled(state);
 				}
 			}
 		}
