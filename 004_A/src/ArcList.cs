@@ -94,8 +94,6 @@ internal class ArcList {
             entry = entry.GetNext();
         } while ((object)entry != (object)sentinel);
     }
-    // TreeCostRouter calls PeekLast under the numbered name of its declaration order.
-    internal Arc vmethod_15() { return PeekLast(); }
     public override string ToString() {
         string text = "[";
         IToggleable cursor = GetCursor();

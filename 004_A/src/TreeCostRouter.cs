@@ -80,7 +80,7 @@ using Graph=zaldaNia.Algorithms.Graph;
 			{
 				while (node.HasIncomingArcAt(index))
 				{
-					((WeightedLink) node.Connect(node.GetArcs().vmethod_15(), side ^ 1, side)).SetWeight(2 + ComputeSubtreeCost(node));
+					((WeightedLink) node.Connect(node.GetArcs().PeekLast(), side ^ 1, side)).SetWeight(2 + ComputeSubtreeCost(node));
 				}
 			}
 
