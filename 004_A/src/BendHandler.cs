@@ -56,10 +56,8 @@ internal class BendHandler : IEdgeRouter
     this.labelPoints = points;
   }
 
-  // The layouts hand the router's label positions over under these names.
+  // The layouts hand the router's label positions over under this name.
   public virtual void SetLabelPositions(IDictionary<object, object> points) => this.SetLabelPoints(points);
-
-  internal void vmethod_1(IDictionary<object, object> points) => this.SetLabelPoints(points);
 
   /// <summary>
   /// Must run before any routing callback. It replaces ambiguous descriptors first, so the sorting

@@ -409,7 +409,7 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 		stageLayout.LabelLayouter = labelCollector;
 		if (parallelRouter != null)
 		{
-			labelCollector.vmethod_1(parallelRouter.LabelPositions);
+			labelCollector.SetLabelPoints(parallelRouter.LabelPositions);
 		}
 		stageLayout.TreeLayouter = null;
 		stageLayout.GroupLayouter = null;

@@ -453,7 +453,7 @@ using OrientationLayout=zaldaNia.Layout.OrientationLayout;
 			stage.LabelLayouter = labelStage;
 			if (portConstraints != null)
 			{
-			    labelStage.vmethod_1(portConstraints.LabelPositions);
+			    labelStage.SetLabelPoints(portConstraints.LabelPositions);
 			}
 			stage.LabelsEnabled = graph.GetDataProvider(zaldaNia.Layout.LabelLayoutKeys.EdgeLabelLayoutDpKey) != null;
 			stage.PostProcessingEnabled = compactEdges;
