@@ -46,13 +46,6 @@ internal class BudgetedRouter
   /// <summary>The layouters set the cost map under this name.</summary>
   public virtual void SetCostMap(IEdgeMap costMap) => this.CostMap = costMap;
 
-  // The face editor calls the routing methods under the numbered names of their declaration order.
-  internal void vmethod_1(EdgeList edges) => this.RouteEdges(edges);
-
-  internal int vmethod_2(EdgeList edges) => this.CountRoutedEdges(edges);
-
-  internal void vmethod_5(int maxRounds, EdgeList edges) => this.RouteEdgesWithLimit(maxRounds, edges);
-
   /// <summary>The improvement pass of the layouters: reroutes edges while that lowers their crossings.</summary>
   public virtual void ImproveRoutes(int maxRounds, EdgeList edges) => this.RouteEdgesWithLimit(maxRounds, edges);
 

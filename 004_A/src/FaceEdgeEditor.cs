@@ -42,7 +42,7 @@ internal class FaceEdgeEditor
 	{
 		// Each call builds a new router with the current limit, so changes to Limit apply to later
 		// calls only.
-		new BudgetedRouter(embedding, limit).vmethod_1(edgeList);
+		new BudgetedRouter(embedding, limit).RouteEdges(edgeList);
 	}
 	
 	/// <summary> Changes the embedding of the plane graph for the given edges.
@@ -51,7 +51,7 @@ internal class FaceEdgeEditor
 	/// <returns>The integer value computed by the router.</returns>
 	public virtual int GetEdgeCount(EdgeList edgeList)
 	{
-		return new BudgetedRouter(embedding, limit).vmethod_2(edgeList);
+		return new BudgetedRouter(embedding, limit).CountRoutedEdges(edgeList);
 	}
 	
 	
@@ -60,7 +60,7 @@ internal class FaceEdgeEditor
 	/// </summary>
 	public virtual void InsertAt(int index, EdgeList edgeList)
 	{
-		new BudgetedRouter(embedding, limit).vmethod_5(index, edgeList);
+		new BudgetedRouter(embedding, limit).RouteEdgesWithLimit(index, edgeList);
 	}
 	
 	/// <summary> Changes the embedding of the plane graph for the given edges. 
