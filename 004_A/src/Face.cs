@@ -40,9 +40,6 @@ internal class Face
 		}
 		return false;
 	}
-	
-	/// <summary>The face's edge cursor, under the name OrientedTreeLayout uses.</summary>
-	public virtual IEdgeCursor vmethod_2() => GetEdgeCursor();
 
 	/// <summary> Get edge cursor.
 	/// </summary>

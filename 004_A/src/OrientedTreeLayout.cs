@@ -1127,7 +1127,7 @@ internal class OrientedTreeLayout : TreeLayoutBase {
 			// the connector.
 			OrthogonalDirection direction = OrthogonalDirection.FromSymbol(shape[shape.Length - 1]);
 			if (TreeOrientation != 4) {
-				Edge outerEdge = embedding.OuterFace().vmethod_2().Edge;
+				Edge outerEdge = embedding.OuterFace().GetEdgeCursor().Edge;
 				OrthogonalDirection preferred = TreeLayoutBase.DirectionFromOrientation(TreeOrientation);
 				if (preferred != direction) {
 					Node opposite = referenceEdge.Opposite(info.connectorNode);
