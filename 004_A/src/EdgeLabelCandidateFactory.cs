@@ -153,9 +153,9 @@ internal class EdgeLabelCandidateFactory
 	private static IEdgeLabelLayout CreateLabelLayout(YOrientedRectangle box, IEdgeLabelLayoutModel model, object parameter, PreferredPlacementDescriptor descriptor)
 	{
 		EdgeLabelLayout edgeLabelLayout = new EdgeLabelLayout ( );
-		edgeLabelLayout.vmethod_0(model);
+		edgeLabelLayout.SetLabelModel(model);
 		edgeLabelLayout.ModelParameter = parameter;
-		edgeLabelLayout.vmethod_1(descriptor);
+		edgeLabelLayout.SetPreferredPlacementDescriptor(descriptor);
 		edgeLabelLayout.OrientedBox = box;
 		return edgeLabelLayout;
 	}

@@ -28,8 +28,6 @@ internal class EdgeLabelLayout : LabelLayoutBase, IEdgeLabelLayout
     labelModel = model;
   }
 
-  internal void vmethod_0(IEdgeLabelLayoutModel model) { SetLabelModel(model); }
-
   public virtual PreferredPlacementDescriptor PreferredPlacementDescriptor
   {
     get
@@ -37,8 +35,6 @@ internal class EdgeLabelLayout : LabelLayoutBase, IEdgeLabelLayout
       return preferredPlacementDescriptor;
     }
   }
-
-  internal void vmethod_1(PreferredPlacementDescriptor value) { SetPreferredPlacementDescriptor(value); }
 
   public virtual void SetPreferredPlacementDescriptor(PreferredPlacementDescriptor value)
   {

@@ -154,7 +154,7 @@ using NodeLayoutBase = zaldaNia.Layout.INodeLayout;
 
         static LayoutBase CreateLabelLayout(YOrientedRectangle box, LayoutModelBase model, object parameter) {
             NodeLabelLayout labelLayout = new NodeLabelLayout();
-            labelLayout.vmethod_0(model);
+            labelLayout.SetLabelModel(model);
             labelLayout.ModelParameter = parameter;
             labelLayout.OrientedBox = box;
             return labelLayout;

@@ -48,7 +48,7 @@ internal class LayoutGraphCopier : GraphCopier.ICopyFactory
 	protected virtual INodeLabelLayout CopyNodeLabelLayout(INodeLabelLayout label)
 	{
 		NodeLabelLayout copy = new NodeLabelLayout();
-		copy.vmethod_0(label.LabelModel);
+		copy.SetLabelModel(label.LabelModel);
 		copy.ModelParameter = label.ModelParameter;
 		// The oriented box is assigned after the model and parameter so that it sets the final
 		// geometry.
@@ -109,9 +109,9 @@ internal class LayoutGraphCopier : GraphCopier.ICopyFactory
 	protected virtual IEdgeLabelLayout CopyEdgeLabelLayout(IEdgeLabelLayout label)
 	{
 		EdgeLabelLayout copy = new EdgeLabelLayout();
-		copy.vmethod_0(label.LabelModel);
+		copy.SetLabelModel(label.LabelModel);
 		copy.ModelParameter = label.ModelParameter;
-		copy.vmethod_1(label.PreferredPlacementDescriptor);
+		copy.SetPreferredPlacementDescriptor(label.PreferredPlacementDescriptor);
 		copy.OrientedBox = label.OrientedBox;
 		return copy;
 	}

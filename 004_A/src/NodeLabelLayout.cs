@@ -24,6 +24,4 @@ internal class NodeLabelLayout : LabelLayoutBase, INodeLabelLayout
   {
     labelModel = model;
   }
-
-  internal void vmethod_0(INodeLabelLayoutModel model) { SetLabelModel(model); }
 }
