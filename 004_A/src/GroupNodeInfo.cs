@@ -106,7 +106,6 @@ internal class GroupNodeInfo
 	internal bool IsFixed => HasAlternativeBounds;
 	internal void AddItem(object item) => AddMember(item);
 	internal void AddNode(object item) => AddMember(item);
-	internal void vmethod_0(object item) => AddMember(item);
 	internal void RemoveItem(object item) => RemoveMember(item);
 	internal ScoredList GetLayerList(int layerIndex) => GetLayerRow(layerIndex);
 	internal ScoredList GetLayerItems(int layerIndex) => GetLayerRow(layerIndex);

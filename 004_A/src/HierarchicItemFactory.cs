@@ -1080,7 +1080,7 @@ internal sealed class HierarchicItemFactory : IItemFactory
         }
         var data = new NodeDataTypes.TypedGroupNodeData(laneDescriptor, groupNode, layer, (sbyte) type);
         nodeDataMap.Set(borderNode, data);
-        groupHierarchy.GetGroupInfo(groupNode).vmethod_0(borderNode);
+        groupHierarchy.GetGroupInfo(groupNode).AddMember(borderNode);
 
         return borderNode;
     }
@@ -1213,7 +1213,7 @@ internal sealed class HierarchicItemFactory : IItemFactory
         // Bus nodes join the group's info only when grouping is enabled.
         if (groupHierarchy.IsGroupingEnabled())
         {
-            groupHierarchy.GetGroupInfo(groupNode).vmethod_0(busNode);
+            groupHierarchy.GetGroupInfo(groupNode).AddMember(busNode);
         }
         layer.Add(busNode);
         return busNode;
