@@ -29,11 +29,11 @@ internal class EdgePriorityStage: PortAwareEdgeDirector
 
 	public override void ApplyEdgePriorities()
 	{
-		IEdgeMap edgeMap = ShapeGraph.vmethod_0().CreateEdgeMap();
-		PlanarizedEmbedding embedding = (PlanarizedEmbedding)ShapeGraph.vmethod_1();
+		IEdgeMap edgeMap = ShapeGraph.GetGraph().CreateEdgeMap();
+		PlanarizedEmbedding embedding = (PlanarizedEmbedding)ShapeGraph.GetBaseGraph();
 		// Holds the largest cost seen, so group edges can be ranked above every ordinary edge.
 		int maxPriority = 0;
-		IEdgeCursor edgeCursor = ShapeGraph.vmethod_0().GetEdgeCursor();
+		IEdgeCursor edgeCursor = ShapeGraph.GetGraph().GetEdgeCursor();
 		while (edgeCursor.Ok)
 		{
 			Edge edge = edgeCursor.Edge;
@@ -49,7 +49,7 @@ internal class EdgePriorityStage: PortAwareEdgeDirector
 			Edge edge2 = edgeCursor2.Edge;
 			// 50000 plus the largest cost keeps these edges above all ordinary ones; with a
 			// largest cost of 7 they get 50007.
-			edgeMap.SetInt(ShapeGraph.vmethod_2(edge2), 50000 + maxPriority);
+			edgeMap.SetInt(ShapeGraph.GetDualEdge(edge2), 50000 + maxPriority);
 			edgeMap2.SetBool(edge2, true);
 			edgeCursor2.Next();
 		}
@@ -61,7 +61,7 @@ internal class EdgePriorityStage: PortAwareEdgeDirector
 		LayoutGraph.RemoveDataProvider(PathCompactor.FixedPathsDpKey);
 		// The priority map came from the graph's own factory, so it is handed back to it once the
 		// base stage has used it.
-		ShapeGraph.vmethod_0().DisposeEdgeMap(edgeMap);
+		ShapeGraph.GetGraph().DisposeEdgeMap(edgeMap);
 	}
 
 	private EdgeList CollectGroupEdges()

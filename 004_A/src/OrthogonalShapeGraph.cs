@@ -23,12 +23,6 @@ internal class OrthogonalShapeGraph
 	{
 		return embedding.GetLinkedEdge(edge);
 	}
-	// EdgePriorityStage calls the three methods above under the numbered names of their declaration order.
-	internal Graph vmethod_0() => GetGraph();
-
-	internal PlanarEmbedding vmethod_1() => GetBaseGraph();
-
-	internal Edge vmethod_2(Edge edge) => GetDualEdge(edge);
 
 	/// <summary> Links two edges in the embedding.</summary>
 	public virtual void LinkDualEdge(Edge edge0, Edge edge1)
