@@ -33,7 +33,7 @@ internal class GroupTreeBuilder
 
 				// Children are attached as they are created, so the parent's list keeps the order
 				// given by GetChildren.
-				parentNode.vmethod_3(node);
+				parentNode.AddChild(node);
 				if (groupSupport.IsGroupNode(currentNode))
 				{
 					// Only group nodes are queued; plain nodes stay leaves.

@@ -34,8 +34,6 @@ internal class GroupTreeNode : ComponentItem
 	
 	// The name the edge rerouter adds a new child group by.
 	public virtual void AddChildNode(GroupTreeNode child) => AddChild(child);
-	// The name the orthogonal layout and the tree builder attach a child by.
-	public virtual void vmethod_3(GroupTreeNode child) => AddChild(child);
 
 	///
 	/// Returns a print of this node.

@@ -504,7 +504,7 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 					Node node = layoutGraph.CreateNode();
 					layoutGraph.SetSize(node, 0.0, 0.0);
 					GroupTreeNode dummyItem = hierarchy.AddChild(parentItem, node);
-					parentItem.vmethod_3(dummyItem);
+					parentItem.AddChild(dummyItem);
 					Edge edge2 = layoutGraph.CreateEdge(edge.Source, node);
 					Edge edge3 = layoutGraph.CreateEdge(node, edge.Target);
 					EdgeList edgeList = new EdgeList();
@@ -523,7 +523,7 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 					Node node2 = layoutGraph.CreateNode();
 					layoutGraph.SetSize(node2, 0.0, 0.0);
 					GroupTreeNode dummyItem2 = hierarchy.AddChild(parentItem2, node2);
-					parentItem2.vmethod_3(dummyItem2);
+					parentItem2.AddChild(dummyItem2);
 					Edge edge4 = layoutGraph.CreateEdge(edge.Source, node2);
 					Edge edge5 = layoutGraph.CreateEdge(node2, edge.Target);
 					EdgeList edgeList2 = new EdgeList();
