@@ -550,7 +550,7 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 		{
 			ObjectArrayList firstLabels = new ObjectArrayList();
 			ObjectArrayList lastLabels = new ObjectArrayList();
-			IToggleable iterator = labels.imethod_4();
+			IToggleable iterator = labels.GetIterator();
 			while (iterator.IsEnabled())
 			{
 				LabelLayoutData labelLayoutData = (LabelLayoutData)iterator.GetValue();

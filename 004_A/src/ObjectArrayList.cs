@@ -353,11 +353,6 @@ internal class ObjectArrayList : AbstractList, ICloneable
         return GetIterator();
     }
 
-    public IToggleable imethod_4()
-    {
-        return GetIterator();
-    }
-
     public virtual object Clone()
     {
         ObjectArrayList clone = (ObjectArrayList)MemberwiseClone();

@@ -266,7 +266,7 @@ internal class PlaneBackboneSelector : BusRouterBase {
 						double penalty = ComputePenalty(triple, nodes, graph, penaltySettings, normalization);
 						if (penalty < bestPenalty) {
 							result.Clear();
-							IToggleable tripleIterator = triple.imethod_4();
+							IToggleable tripleIterator = triple.GetIterator();
 							while (tripleIterator.IsEnabled()) {
 								PlaneLineSegment member = (PlaneLineSegment)tripleIterator.GetValue();
 								result.Add(member.lineSegment);
@@ -329,7 +329,7 @@ internal class PlaneBackboneSelector : BusRouterBase {
 			// Each node adds its Manhattan distance to the nearest box of the chosen segments, not
 			// to all of them.
 			double minDistance = double.MaxValue;
-			IToggleable boxIterator = boxes.imethod_4();
+			IToggleable boxIterator = boxes.GetIterator();
 			while (boxIterator.IsEnabled()) {
 				YRectangle box = (YRectangle)boxIterator.GetValue();
 				minDistance = Math.Min(minDistance, nodeBox.GetManhattanDistance(box));

@@ -1434,7 +1434,7 @@ namespace zaldaNia.Layout.Router.Polyline
 				bundle.Add(info);
 			}
 			ObjectArrayList list2 = new ObjectArrayList();
-			IToggleable enumerator3 = list.imethod_4();
+			IToggleable enumerator3 = list.GetIterator();
 			while (enumerator3.IsEnabled())
 			{
 				EdgeBundle bundle2 = (EdgeBundle) enumerator3.GetValue();
@@ -1453,7 +1453,7 @@ namespace zaldaNia.Layout.Router.Polyline
 				context.SetContext(bus);
 				RouteEdges(graph, LangSupport.GetFixedTimeMillis());
 				context.SetContext(null);
-				IToggleable enumerator4 = list2.imethod_4();
+				IToggleable enumerator4 = list2.GetIterator();
 				while (enumerator4.IsEnabled())
 				{
 					((EdgeBundle) enumerator4.GetValue()).SetSegmentsState(true);
@@ -2409,7 +2409,7 @@ namespace zaldaNia.Layout.Router.Polyline
 
 			internal virtual void SetSegmentsState(bool state)
 			{
-				IToggleable enumerator = this.segments.imethod_4();
+				IToggleable enumerator = this.segments.GetIterator();
 				while (enumerator.IsEnabled())
 				{
 					((BusEdgeInfo) enumerator.GetValue()).SetEnabled(state);
