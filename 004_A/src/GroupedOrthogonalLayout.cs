@@ -391,8 +391,8 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 		GroupFlattener groupFlattener = new GroupFlattener(layoutContext, originalEdges);
 		stageLayout.Preprocessor = groupFlattener;
 		EdgePriorityStage priorityStage = new EdgePriorityStage();
-		priorityStage.vmethod_10(straighten);
-		priorityStage.vmethod_6(optimizeLabels);
+		priorityStage.UseDegreeThreshold2(straighten);
+		priorityStage.ApplyPostProcessing2(optimizeLabels);
 		priorityStage.Hierarchy = hierarchy;
 		priorityStage.LayoutContext = layoutContext;
 		stageLayout.SecondaryRouter = priorityStage;

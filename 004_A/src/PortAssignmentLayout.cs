@@ -134,13 +134,13 @@ internal class PortAssignmentLayout : IOwnedItem, IOffsetProvider {
         }
         PortAwareEdgeDirector stage = new PortAwareEdgeDirector();
         stage.SetOwner(this.model);
-        stage.vmethod_21(inodeMap);
+        stage.set_GroupNodeMap(inodeMap);
         stage.SetOffset(this.maxLength);
-        stage.vmethod_19(iedgeMap2);
-        stage.vmethod_20(iedgeMap3);
-        stage.vmethod_22(flag);
+        stage.set_FlexibleEdgeMap(iedgeMap2);
+        stage.set_WeightMap(iedgeMap3);
+        stage.set_KeepOrientation(flag);
         IEdgeMap iedgeMap4 = this.graph.CreateEdgeMap();
-        stage.vmethod_18(iedgeMap4);
+        stage.set_ResultMap(iedgeMap4);
         // The stage fills iedgeMap4 with shapes that ChooseOrientation then rotates, so this must
         // run before it.
         stage.Detach();

@@ -84,21 +84,6 @@ internal class PortAwareEdgeDirector : OrthogonalEdgeDirector
     resultMap = value;
   }
 
-  // The layouts call the setters under the numbered names of their declaration order.
-  internal void vmethod_6(bool value) => ApplyPostProcessing2(value);
-
-  internal void vmethod_10(bool value) => UseDegreeThreshold2(value);
-
-  internal void vmethod_18(IEdgeMap value) => set_ResultMap(value);
-
-  internal void vmethod_19(IEdgeMap value) => set_FlexibleEdgeMap(value);
-
-  internal void vmethod_20(IEdgeMap value) => set_WeightMap(value);
-
-  internal void vmethod_21(INodeMap value) => set_GroupNodeMap(value);
-
-  internal void vmethod_22(bool value) => set_KeepOrientation(value);
-
   /// <summary>
   /// SetOwner must have run; without a result map the shapes go to the shape graph. GetIndex
   /// reports the number of bends afterwards.
