@@ -104,19 +104,6 @@ internal class BoxAssignmentStage : IPropertyHolder
     postPass = pass;
   }
 
-  // The layouts call these setters under the numbered names of their declaration order.
-  internal void imethod_2(int gridSpacing) => SetCount(gridSpacing);
-
-  internal void vmethod_5(OrthogonalParallelEdgeRouter router) => SetParallelRouter(router);
-
-  internal void vmethod_7(bool value) => SetRandomization(value);
-
-  internal void vmethod_9(short value) => SetMode(value);
-
-  internal void vmethod_10(short value) => SetCompactionLevel(value);
-
-  internal void vmethod_12(int value) => SetOptimizationLevel((short) value);
-
   /// <summary>
   /// SetOwner and SetCount must have run. The routed graph of the grid layouter lives only during
   /// this call.

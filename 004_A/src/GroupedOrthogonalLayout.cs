@@ -397,11 +397,11 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 		priorityStage.LayoutContext = layoutContext;
 		stageLayout.SecondaryRouter = priorityStage;
 		SpacingPreprocessor spacingPreprocessor = new SpacingPreprocessor();
-		spacingPreprocessor.vmethod_5(parallelRouter);
+		spacingPreprocessor.SetParallelRouter(parallelRouter);
 		// Every node gets the constant 5 under this key, and the key is removed after layout.
 		layoutGraph.AddDataProvider(BoxAssignmentStage.NodeInsetKey, DataProviders.CreateConstantDataProvider(5));
 		// 2 with label optimization, otherwise 3.
-		spacingPreprocessor.vmethod_12(optimizeLabels ? 2 : 3);
+		spacingPreprocessor.SetOptimizationLevel((short) (optimizeLabels ? 2 : 3));
 		stageLayout.TertiaryRouter = spacingPreprocessor;
 		stageLayout.PostProcessingEnabled = layoutGraph.GetDataProvider(LabelLayoutKeys.NodeLabelLayoutDpKey) != null;
 		stageLayout.LabelsEnabled = layoutGraph.GetDataProvider(LabelLayoutKeys.EdgeLabelLayoutDpKey) != null;

@@ -440,12 +440,12 @@ using OrientationLayout=zaldaNia.Layout.OrientationLayout;
 
 			var router = new BoxAssignmentStage();
 
-			router.imethod_2(get_GridSpacing());
-			router.vmethod_9(leftPadding);
-			router.vmethod_10(rightPadding);
-			router.vmethod_12(groupMode);
-			router.vmethod_7(true);
-			router.vmethod_5(portConstraints);
+			router.SetCount(get_GridSpacing());
+			router.SetMode(leftPadding);
+			router.SetCompactionLevel(rightPadding);
+			router.SetOptimizationLevel(groupMode);
+			router.SetRandomization(true);
+			router.SetParallelRouter(portConstraints);
 			stage.PrimaryRouter = orderer;
 			stage.SecondaryRouter = shaper;
 			stage.TertiaryRouter = router;
