@@ -125,7 +125,7 @@ internal class ChainContractor
       if (graph.NodeCount < minCount) {
         return;
       }
-      IObjectSet blockedNodes = Settings != null ? Settings.vmethod_38() : null;
+      IObjectSet blockedNodes = Settings != null ? Settings.RootNodes : null;
       // Hidden branch nodes split the graph so that each remaining connected component is a path
       // or cycle of nodes with at most two visible neighbours.
       hider = new LayoutGraphHider(graph);

@@ -299,9 +299,6 @@ internal class TreeRouter : TreeLayoutBase
 	/// <summary>The branch edges, under the name OrthogonalStageLayout uses.</summary>
 	internal virtual EdgeList GetTreeEdges() => GetBranchEdges();
 
-	/// <summary>The subtree roots, under the name ChainContractor uses; chains must not hide them.</summary>
-	internal virtual IObjectSet vmethod_38() => RootNodes;
-
 	public override void ApplyLayout(LayoutGraph graph, OrthogonalShapeGraph orthogonalShapeGraph, PlanarizedEmbedding planarEmbedding)
 	{
 		shapeGraph = orthogonalShapeGraph;
