@@ -68,8 +68,8 @@ internal class ComponentItem : IIterator
     return (IIterator) this.parent;
   }
 
-  /// <summary>The parent item, under the name EdgeContext uses.</summary>
-  public virtual ComponentItem imethod_0() => this.parent;
+  /// <summary>The parent item.</summary>
+  public virtual ComponentItem GetParent() => this.parent;
 
   public virtual void SetParent(ComponentItem parentItem)
   {
@@ -103,13 +103,5 @@ internal class ComponentItem : IIterator
     if (this.HasNext())
       return;
     ((ComponentItem) this.Next2()).children.Remove((object) this);
-  }
-
-  /// <summary>
-  /// Detach under the name that TreeBase.ClearNode calls.
-  /// </summary>
-  public void vmethod_4()
-  {
-    this.Detach();
   }
 }

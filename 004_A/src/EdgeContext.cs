@@ -242,7 +242,7 @@ internal class EdgeContext
 		ComponentItem sourceItem = nodeGroups.GetItem(edge.Source);
 		Edge counterpart = EdgeFlags.GetLinkedEdge(edge);
 		EdgeList edgeList;
-		if ((object)targetItem == (object)sourceItem.imethod_0())
+		if ((object)targetItem == (object)sourceItem.GetParent())
 		{
 			edgeList = GetSecondaryEdges(edge.Target);
 		}
@@ -571,7 +571,7 @@ internal class EdgeContext
 		{
 			Node target = outEdgeCursor.Edge.Target;
 			ComponentItem targetItem = nodeGroups.GetItem(target);
-			if ((object)nodeGroups.GetItem(node) != (object)targetItem.imethod_0())
+			if ((object)nodeGroups.GetItem(node) != (object)targetItem.GetParent())
 			{
 				primaryEdges.AddLast(outEdgeCursor.Edge);
 			}

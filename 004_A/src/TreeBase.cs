@@ -38,7 +38,7 @@ internal class TreeBase : IIteratorSource
 	/// Resets the given node.
 	public virtual void ClearNode(ComponentItem n)
 	{
-		n.vmethod_4();
+		n.Detach();
 	}
 
 	///
