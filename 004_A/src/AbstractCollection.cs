@@ -312,7 +312,7 @@ internal abstract class AbstractCollection : IEnumerable, ICollection<object>, I
     /// Copies the elements of the collection, in enumeration order, into the array from the given
     /// index on; collections that implement <see cref="ICollection.CopyTo"/> use it.
     /// </summary>
-    internal static void smethod_0(IEnumerable collection, Array array, int index)
+    internal static void CopyToArray(IEnumerable collection, Array array, int index)
     {
         if (array == null)
         {

@@ -666,7 +666,7 @@ namespace zaldaNia.Algorithms {
             return GetEnumerator();
         }
         public virtual void CopyTo(System.Array array, int index) {
-            AbstractCollection.smethod_0(this, array, index);
+            AbstractCollection.CopyToArray(this, array, index);
         }
         public System.Collections.Generic.IEnumerator<object> GetEnumerator() {
             return new AbstractCollection.CursorEnumerator<object>(GetForwardIterator());
