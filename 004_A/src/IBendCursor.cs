@@ -23,9 +23,4 @@ internal static class BendCursorExtensions
     {
         return cursor.GetBend();
     }
-
-    public static Face imethod_0(this IBendCursor cursor)
-    {
-        return cursor.GetBend();
-    }
 }

@@ -673,7 +673,7 @@ internal class PlanarizedEmbedding:PlanarEmbedding
 			}
 			if (firstPart.GetEdgeCursor().Size == 0 && secondPart.GetEdgeCursor().Size == 0 && (System.Object)face == (System.Object)this.OuterFace())
 			{
-				this.OuterFace(this.GetFaceCursor().imethod_0()); 
+				this.OuterFace(this.GetFaceCursor().GetBend()); 
 			}
 			this.HideOrRemove(edge); 
 			this.HideOrRemove(mirror); 
