@@ -27,9 +27,4 @@ internal static class EdgeViewExtensions
     {
         return view.GetSourceX();
     }
-
-    public static double imethod_1(this IEdgeView view)
-    {
-        return view.GetSourceX();
-    }
 }
