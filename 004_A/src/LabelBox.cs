@@ -78,22 +78,12 @@ internal class LabelBox
     return (ShapeSegment) this.segmentOfNode.Get((object) node);
   }
 
-  public virtual ShapeSegment vmethod_6(Node node)
-  {
-    return this.GetNodeSegment(node);
-  }
-
   /// <summary>
   /// The segment of the given edge's source node.
   /// </summary>
   public virtual ShapeSegment GetEdgeSegment(Edge edge)
   {
     return this.GetNodeSegment(edge.Source);
-  }
-
-  public virtual ShapeSegment vmethod_7(Edge edge)
-  {
-    return this.GetEdgeSegment(edge);
   }
 
   /// <summary>
@@ -154,7 +144,7 @@ internal class LabelBox
   /// the right cost of the first and the left cost of the second are added, so a gap of 1 with
   /// costs 2 and 3 requires 6.
   /// </summary>
-  public virtual Edge vmethod_13(ShapeSegment first, ShapeSegment second, int distance)
+  public virtual Edge AddExtentConstraint(ShapeSegment first, ShapeSegment second, int distance)
   {
     return this.AddConstraint(first, second, distance + first.RightCost + second.LeftCost);
   }
@@ -258,7 +248,7 @@ internal class LabelBox
       }
       if (source == null || target == null)
         continue;
-      Edge constraint = this.vmethod_13(source, target, this.shapeGraph.GetEdgeTag(edge));
+      Edge constraint = this.AddExtentConstraint(source, target, this.shapeGraph.GetEdgeTag(edge));
       // A constraint merged from several edges keeps the highest weight among them.
       int weight = LangSupport.TruncateToInt(this.shapeGraph.GetEdgeWeight(edge));
       if (this.GetWeight(constraint) < weight)
@@ -275,7 +265,7 @@ internal class LabelBox
       ShapeSegment source;
       ShapeSegment target;
       if (this.GetConnectionSegments(connection, forward, backward, out source, out target))
-        this.vmethod_13(source, target, connection.SourceIndex());
+        this.AddExtentConstraint(source, target, connection.SourceIndex());
     }
   }
 

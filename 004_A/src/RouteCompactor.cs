@@ -110,10 +110,10 @@ internal class RouteCompactor : ILabelPlacer {
 					costs = this.secondBox;
 					amounts = this.firstBox;
 				}
-				ShapeSegment theArc = costs.vmethod_7(edge);
+				ShapeSegment theArc = costs.GetEdgeSegment(edge);
 				zaldaNia.Algorithms.Node node = edge.Source;
 				SegmentList costsO = new SegmentList(theArc);
-				SegmentList amountsO = new SegmentList(amounts.vmethod_6(node));
+				SegmentList amountsO = new SegmentList(amounts.GetNodeSegment(node));
 				// Default flow type is 2. A convex source node lowers it to 1. A marked node
 				// lowers it to 0, and the marked check runs last, so it wins over convexity.
 				int flowType = 2;

@@ -59,7 +59,7 @@ internal class SegmentList {
             Algo.ICursor ic1 = secondList.GetCursor();
             while (ic1.Ok) {
                 ShapeSegment second = (ShapeSegment)ic1.Current;
-                labelBox.vmethod_13(first, second, kind);
+                labelBox.AddExtentConstraint(first, second, kind);
                 ic1.Next();
             }
             ic0.Next();
