@@ -324,7 +324,7 @@ internal class BendPenaltyCostCalculator : PathSearchExtension
             numBends = sameBorderEntered ? 2 : alignOverallBorder ? 0 : 1;
             // The per-port count runs only when the pre-routing result reports zero for this
             // value.
-            if (Context.GetPreRoutingResult().vmethod_10() == 0)
+            if (Context.GetPreRoutingResult().GetReservedCellCount() == 0)
             {
                 numBends = CountBendsToSourcePorts(entrance, numBends);
             }

@@ -292,7 +292,7 @@ internal class PartitionCellState
 	}
 
 	/// <summary>The number of cells that pre-routing reserved for the current request.</summary>
-	public virtual int vmethod_10()
+	public virtual int GetReservedCellCount()
 	{
 		return reservedCells != null ? reservedCells.Count : 0;
 	}
