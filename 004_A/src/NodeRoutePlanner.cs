@@ -62,7 +62,7 @@ class NodeRoutePlanner {
 			CurrentEdge = edge
 		};
 		// A null path gives an empty list, so an edge without a fallback path adds no cells.
-		return NodeRoutePlanner.CollectCells(pathSearch.GetFallbackPathSearch().vmethod_2(context));
+		return NodeRoutePlanner.CollectCells(pathSearch.GetFallbackPathSearch().FindPath(context));
 	}
 
 	private static IList<Object> CollectCells(Path path) {

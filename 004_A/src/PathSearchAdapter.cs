@@ -136,12 +136,6 @@ internal class PathSearchAdapter
 		return Path.JoinFoundPaths(request, theCurrentPathSearchContext, graphPartition);
 	}
 
-	// The name the node route planner calls the fallback search by.
-	internal virtual Path vmethod_2(PathSearchContext context)
-	{
-		return FindPath(context);
-	}
-
 	internal virtual Path FindPathInDirection(PathSearchContext theCurrentPathSearchContext, Direction lockedMirroredTargetEnterDirection)
 	{
 		this.pathSearchContext = theCurrentPathSearchContext;

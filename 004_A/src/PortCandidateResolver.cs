@@ -116,7 +116,7 @@ class PortCandidateResolver {
 			// The fallback path search is a test route only. Its start or end direction is counted
 			// per side so that the side most test paths leave through can outvote or replace the
 			// candidates.
-			Direction direction = PortCandidateResolver.GetEndDirection(pathSearch.GetFallbackPathSearch().vmethod_2(pathSearchContext), atSource);
+			Direction direction = PortCandidateResolver.GetEndDirection(pathSearch.GetFallbackPathSearch().FindPath(pathSearchContext), atSource);
 			if (direction != null) {
 				// Direction.GetDirection() indexes directionCounts, so it must give 0 to 3 in the
 				// order North, East, South, West, the same order ToPortDirection maps back.
