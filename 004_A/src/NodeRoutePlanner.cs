@@ -646,7 +646,7 @@ class NodeRoutePlanner {
 						INodeLayout sourceLayout = graph.GetNodeLayout(edge.Source);
 						INodeLayout targetLayout = graph.GetNodeLayout(edge.Target);
 						for (int i = 0; i < edgeLabelLayout.Length; i++) {
-							YRectangle labelBox = EdgeLabelBounds.smethod_0(edgeLabelLayout[i], edgeLayout, sourceLayout, targetLayout, margin);
+							YRectangle labelBox = EdgeLabelBounds.CalculateLabelBounds(edgeLabelLayout[i], edgeLayout, sourceLayout, targetLayout, margin);
 							// Edge labels are hard obstacles.
 							list.Add(new NodeRoutePlanner.RouteObstacle(labelBox, true));
 						}

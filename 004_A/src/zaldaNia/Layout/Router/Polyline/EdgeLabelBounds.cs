@@ -79,11 +79,6 @@ namespace zaldaNia.Layout.Router.Polyline
       return new YRectangle(box.X - margin, box.Y - margin, box.Width + 2 * margin, box.Height + 2 * margin);
     }
 
-    internal static YRectangle smethod_0(IEdgeLabelLayout label, IEdgeLayout edgeLayout, INodeLayout sourceLayout, INodeLayout targetLayout, double margin)
-    {
-      return CalculateLabelBounds(label, edgeLayout, sourceLayout, targetLayout, margin);
-    }
-
     /// <summary>
     /// The data of the obstacle of a bundle of labels that the integrated labeling placed; the
     /// penalty factor is the largest of its labels'.
