@@ -111,7 +111,7 @@ namespace zaldaNia.Layout.Tree
       // The child connector y inside the node box: the box's value from vmethod_8 plus vmethod_3
       // scaled by the vertical alignment; for example 10 + 30 * 0.5 = 25. Children are measured
       // from this same reference, so layer distances stay consistent between parent and child.
-      double top = currentNodeBox.vmethod_8() + currentNodeBox.vmethod_3() * verticalAlignment;
+      double top = currentNodeBox.GetY() + currentNodeBox.GetHeight() * verticalAlignment;
 
       // The bus lies below the lowest extent of the parent's layer, not below this node, so all
       // buses in one layer end up at the same height.
@@ -144,7 +144,7 @@ namespace zaldaNia.Layout.Tree
 
         // Apply parent alignment by offsetting children accordingly
         NodeLayoutBox currentChildBox = new NodeLayoutBox(toLocalNodePlacerMatrix, graph.GetLayout(child));
-        double childTopBefore = currentChildBox.vmethod_8() + currentChildBox.vmethod_3() * verticalAlignment;
+        double childTopBefore = currentChildBox.GetY() + currentChildBox.GetHeight() * verticalAlignment;
         // Only the difference is applied, because the child subtree has already been laid out and
         // must move as a whole.
         double delta = childTop - childTopBefore;
@@ -628,7 +628,7 @@ namespace zaldaNia.Layout.Tree
         NodeLayoutBox rCurrentNodeBox = new NodeLayoutBox(toLocalNodePlacerMatrix, owner.GetLayoutGraph().GetNodeLayout(node));
         // Top and bottom extents are measured from the node's connector reference at the layer
         // alignment, so nodes of different heights line up on it.
-        double dTop = rCurrentNodeBox.vmethod_8() + rCurrentNodeBox.vmethod_3() * nodeAlignment;
+        double dTop = rCurrentNodeBox.GetY() + rCurrentNodeBox.GetHeight() * nodeAlignment;
         double dbCDistance = dTop - nodeShape.GetMinY();
         double atCDistance = nodeShape.GetMaxY() - dTop;
 
@@ -651,7 +651,7 @@ namespace zaldaNia.Layout.Tree
 
         Matrix toLocalNodePlacerMatrix = directionMatrix.Inverse();
         NodeLayoutBox currentNodeBox = new NodeLayoutBox(toLocalNodePlacerMatrix, owner.GetLayoutGraph().GetNodeLayout(node));
-        double top = currentNodeBox.vmethod_8() + currentNodeBox.vmethod_3() * nodeAlignment;
+        double top = currentNodeBox.GetY() + currentNodeBox.GetHeight() * nodeAlignment;
         // The padding is added on both sides before comparing, so a layer reserves extra room
         // beyond the node shape.
         double adistance = top - currentRSS.GetMinY() + aDistance;

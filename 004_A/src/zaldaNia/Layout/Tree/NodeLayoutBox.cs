@@ -54,15 +54,5 @@ namespace zaldaNia.Layout.Tree
 		{
 			return y + height * 0.5;
 		}
-
-		internal double vmethod_3()
-		{
-			return GetHeight();
-		}
-
-		internal double vmethod_8()
-		{
-			return GetY();
-		}
 	}
 }
