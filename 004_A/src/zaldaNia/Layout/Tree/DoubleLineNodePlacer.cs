@@ -218,11 +218,11 @@ namespace zaldaNia.Layout.Tree
 			{
 				// When a critical out-edge is present, this alignment and the full spacing
 				// override the configured rootAlignment.
-				RotatableNodePlacerBase.RootAlignment.CriticalAlignment.method_0(nodeShape, createdChildren, spacing);
+				RotatableNodePlacerBase.RootAlignment.CriticalAlignment.PerformAlignment(nodeShape, createdChildren, spacing);
 			}
 			else
 			{
-				rootAlignment.method_0(nodeShape, createdChildren, spacing / 2.0);
+				rootAlignment.PerformAlignment(nodeShape, createdChildren, spacing / 2.0);
 			}
 
 			// The root's own extent is included, so the connector line is never narrower than the

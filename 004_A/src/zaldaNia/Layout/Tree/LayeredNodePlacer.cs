@@ -189,7 +189,7 @@ namespace zaldaNia.Layout.Tree
           // The grown copy keeps at least the configured spacing between siblings; the returned
           // offset is the horizontal move actually made.
           ApproachResult subtreeProfile = childShape.ApproachWest(LA, spacing);
-          ShiftBorderLines(borders, subtreeProfile.vmethod_1(0));
+          ShiftBorderLines(borders, subtreeProfile.GetComponent(0));
 
           // Restore correct borders after moving
           ResetChildBorderLines(childShape, borders);
@@ -216,11 +216,11 @@ namespace zaldaNia.Layout.Tree
       // Align the parent node with its children
       if (TreeLayout.HasCriticalOutEdge(localRoot, graph))
       {
-        RotatableNodePlacerBase.RootAlignment.CriticalAlignment.method_0(current, createdChildren, spacing);
+        RotatableNodePlacerBase.RootAlignment.CriticalAlignment.PerformAlignment(current, createdChildren, spacing);
       }
       else
       {
-        this.rootAlignment.method_0(current, createdChildren, this.spacing);
+        this.rootAlignment.PerformAlignment(current, createdChildren, this.spacing);
       }
 
       current.UpdateOriginalShape();

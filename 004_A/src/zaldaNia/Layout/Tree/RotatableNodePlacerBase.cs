@@ -588,11 +588,6 @@ namespace zaldaNia.Layout.Tree
 				return index == 0 ? x : y;
 			}
 
-			public double vmethod_1(int index)
-			{
-				return GetComponent(index);
-			}
-
 			public double Dot(ApproachResult other)
 			{
 				return x * other.x + y * other.y;
@@ -659,11 +654,6 @@ namespace zaldaNia.Layout.Tree
 			}
 
 			internal void Call(RotatedSubtreeShape rootShape, IList<object> shapes, double spacing)
-			{
-				PerformAlignment(rootShape, shapes, spacing);
-			}
-
-			internal void method_0(RotatedSubtreeShape rootShape, IList<object> shapes, double spacing)
 			{
 				PerformAlignment(rootShape, shapes, spacing);
 			}
