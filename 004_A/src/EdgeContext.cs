@@ -557,7 +557,7 @@ internal class EdgeContext
 
 	/// <summary>
 	/// Splits out-edges by group. An edge goes to secondary when the node's item is the one
-	/// imethod_0 gives for the target's item, and to primary otherwise. Both lists are cleared
+	/// GetParent gives for the target's item, and to primary otherwise. Both lists are cleared
 	/// first, so the call is repeatable.
 	/// </summary>
 	public virtual void PartitionNodeEdges(Node node)

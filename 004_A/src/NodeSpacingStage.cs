@@ -182,7 +182,7 @@ internal class NodeSpacingStage: IPropertyHolder
                                             Node node = nodeCursor.Node;
 
                                             // Every layout node is expected to have a point after
-                                            // routing; the cast reads whatever vmethod_11 stored.
+                                            // routing; the cast reads whatever ComputePositions stored.
                                             YPoint point = (YPoint) positions.Get(node);
                                             YPoint point2 = new YPoint(point.X * scaleX, point.Y * scaleY);
                                             positions.Set(node, point2);

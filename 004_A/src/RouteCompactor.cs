@@ -180,7 +180,7 @@ internal class RouteCompactor : ILabelPlacer {
 			snake.Pop();
 			snake.Add(oneState);
 			RuleMatch theState;
-			// An element whose vmethod_4 is 2 is always a split state of kind 0, whatever the
+			// An element whose corner type is 2 is always a split state of kind 0, whatever the
 			// phase.
 			if (oneState.GetCornerType() == 2) {
 				phase = 0;
@@ -264,7 +264,7 @@ internal class RouteCompactor : ILabelPlacer {
 			// Inner automaton: state 0 on a zero goes to 1; on a one goes to 2 and collects a
 			// segment; on a further one goes to 3; a zero then returns to 0 and collects again. It
 			// stops as soon as an element leaves the state unchanged, or at once on an element
-			// whose vmethod_4 is 2 (state -1).
+			// whose corner type is 2 (state -1).
 			while (true) {
 				arc2 = arc1;
 				arc1 = (LayerEdge)snake.ElementAt(0);
@@ -1098,7 +1098,7 @@ internal class RouteCompactor : ILabelPlacer {
 	}
 
 	/// <summary>
-	/// Rule 1000 needs a one and then three zeros. It also needs a vmethod_4 of 2 on the one and 1
+	/// Rule 1000 needs a one and then three zeros. It also needs a corner type of 2 on the one and 1
 	/// on the two middle zeros.
 	/// </summary>
 	internal class Pattern1000Rule : CompactionRule {
@@ -1159,7 +1159,7 @@ internal class RouteCompactor : ILabelPlacer {
 	}
 
 	/// <summary>
-	/// Rule 0001 needs three zeros and then a one whose vmethod_4 is 2, with 1 on the middle two.
+	/// Rule 0001 needs three zeros and then a one whose corner type is 2, with 1 on the middle two.
 	/// </summary>
 	internal class Pattern0001Rule : CompactionRule {
 		private readonly RouteCompactor owner;
@@ -1241,7 +1241,7 @@ internal class RouteCompactor : ILabelPlacer {
 				snd2Last.GetKind() == 0 && lastArc.GetKind() == 1 &&
 				quad2Last.GetCornerType() == 2 && trd2Last.GetCornerType() == 1 &&
 				snd2Last.GetCornerType() == 1) {
-				// Only a last element whose vmethod_4 is 2 is dispatched. Any other value is no
+				// Only a last element whose corner type is 2 is dispatched. Any other value is no
 				// match.
 				switch (lastArc.GetCornerType()) {
 					case 2: {

@@ -108,7 +108,7 @@ namespace zaldaNia.Layout.Tree
       Layer layer = (Layer)distanceMap.Get(localRoot);
       Matrix toLocalNodePlacerMatrix = this.ModificationMatrix.Inverse();
       NodeLayoutBox currentNodeBox = new NodeLayoutBox(toLocalNodePlacerMatrix, graph.GetLayout(localRoot));
-      // The child connector y inside the node box: the box's value from vmethod_8 plus vmethod_3
+      // The child connector y inside the node box: the box's value from GetY plus GetHeight
       // scaled by the vertical alignment; for example 10 + 30 * 0.5 = 25. Children are measured
       // from this same reference, so layer distances stay consistent between parent and child.
       double top = currentNodeBox.GetY() + currentNodeBox.GetHeight() * verticalAlignment;
