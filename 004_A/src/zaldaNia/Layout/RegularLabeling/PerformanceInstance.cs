@@ -5,7 +5,7 @@ namespace zaldaNia.Layout.RegularLabeling {
   /// <summary>
   /// Holds performance and quality info about this planar embedding instance.
   /// </summary>
-  sealed class Lyx {
+  sealed class PerformanceInstance {
     /// <summary>
     /// All figures start at zero, so a new instance is a neutral starting point for add.
     /// </summary>
@@ -42,7 +42,7 @@ namespace zaldaNia.Layout.RegularLabeling {
     /// larger one. In the default unchecked context an int sum past int.MaxValue wraps to a
     /// negative value.
     /// </summary>
-    public void add(Lyx other) {
+    public void add(PerformanceInstance other) {
       totalTime += other.totalTime;
       embedderTime += other.embedderTime;
       subgraphTime += other.subgraphTime;
