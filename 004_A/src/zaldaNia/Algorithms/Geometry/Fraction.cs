@@ -441,14 +441,14 @@ namespace zaldaNia.Algorithms.Geometry
 				int m = _mag[i];
 				// The stored word is unsigned, so a negative int is shifted up by 2^32.
 				double v = m >= 0 ? m : m + AS[1];
-				double f = v * FP(i);
+				double f = v * WordPower(i);
 				d += f;
 			}
 
 			return _signum >= 0 ? d : -d;
 		}
 
-		private static double FP(int power)
+		private static double WordPower(int power)
 		{
 			if (power >= AS.Length)
 			{
