@@ -22,7 +22,7 @@ namespace zaldaNia.Algorithms.Geometry
 		/// </summary>
 		internal static readonly Fraction ONE;
 
-		static readonly double[] AS;
+		static readonly double[] WordPowers;
 
 		readonly int _signum;
 		/// <summary>
@@ -38,9 +38,9 @@ namespace zaldaNia.Algorithms.Geometry
 		{
 			ZERO = Create(0);
 			ONE = Create(1);
-			AS = new double[20];
-			AS[0] = 1;
-			AS[1] = Math.Pow(2, 32);
+			WordPowers = new double[20];
+			WordPowers[0] = 1;
+			WordPowers[1] = Math.Pow(2, 32);
 		}
 
 		/// <summary>
@@ -440,7 +440,7 @@ namespace zaldaNia.Algorithms.Geometry
 			{
 				int m = _mag[i];
 				// The stored word is unsigned, so a negative int is shifted up by 2^32.
-				double v = m >= 0 ? m : m + AS[1];
+				double v = m >= 0 ? m : m + WordPowers[1];
 				double f = v * WordPower(i);
 				d += f;
 			}
@@ -450,26 +450,26 @@ namespace zaldaNia.Algorithms.Geometry
 
 		private static double WordPower(int power)
 		{
-			if (power >= AS.Length)
+			if (power >= WordPowers.Length)
 			{
 				// Powers beyond the cache are computed each time and not stored.
-				return Math.Pow(AS[1], power);
+				return Math.Pow(WordPowers[1], power);
 			}
 
-			if (AS[power] != 0)
+			if (WordPowers[power] != 0)
 			{
-				return AS[power];
+				return WordPowers[power];
 			}
 
-			if (AS[power - 1] == 0)
+			if (WordPowers[power - 1] == 0)
 			{
-				double x = Math.Pow(AS[1], power);
-				AS[power] = x;
+				double x = Math.Pow(WordPowers[1], power);
+				WordPowers[power] = x;
 				return x;
 			}
 
-			double asn = AS[power - 1] * AS[1];
-			AS[power] = asn;
+			double asn = WordPowers[power - 1] * WordPowers[1];
+			WordPowers[power] = asn;
 			return asn;
 		}
 
