@@ -19,7 +19,7 @@ internal class HierarchyRoot : GroupNodeInfo
   /// Only group nodes that have children become GroupNodeInfo entries. An empty group is treated
   /// like an ordinary node.
   /// </summary>
-  internal HierarchyRoot(GroupHierarchy hierarchy, Layout.LayoutGraph graph, Layout.Hierarchic.ILayoutDataProvider dataProvider) : base(hierarchy, (Algorithms.Node) null)
+  internal HierarchyRoot(GroupHierarchy hierarchy, Layout.LayoutGraph graph, Layout.Hierarchic.ILayoutDataProvider dataProvider) : base(hierarchy, null)
   {
     this.LayoutGraph = graph;
     this.DataProvider = dataProvider;
@@ -34,22 +34,22 @@ internal class HierarchyRoot : GroupNodeInfo
       HashMap itemsById = new HashMap();
       // The root sits at index 0 of ItemRegistry and is mapped from the null node. A count of 1
       // after the loops therefore means no real groups exist.
-      this.ItemRegistry.Add((GroupNodeInfo) this);
-      this.NodeMap.Set((Algorithms.Node) null, (System.Object) this);
+      this.ItemRegistry.Add(this);
+      this.NodeMap.Set(null, this);
       Algorithms.INodeCursor nodeCursor1 = graph.GetNodeCursor();
       while (nodeCursor1.Ok)
       {
         Algorithms.Node node = nodeCursor1.Node;
-        System.Object key1 = dataProvider2.Get((System.Object) node);
+        System.Object key1 = dataProvider2.Get(node);
         if (groupingSupport.IsGroupNode(node) && !groupingSupport.GetChildren(node).IsEmpty())
         {
           GroupNodeInfo groupInfo = new GroupNodeInfo(hierarchy, node);
-          itemsById[key1] = (System.Object) groupInfo;
-          this.ItemRegistry.Add((GroupNodeInfo) groupInfo);
-          this.NodeMap.Set((Algorithms.Node) node, (System.Object) groupInfo);
+          itemsById[key1] = groupInfo;
+          this.ItemRegistry.Add(groupInfo);
+          this.NodeMap.Set(node, groupInfo);
         }
         else
-          itemsById[key1] = (Algorithms.Node) node;
+          itemsById[key1] = node;
         nodeCursor1.Next();
       }
       // This needs a second pass because a parent's GroupNodeInfo must exist before children are
@@ -59,8 +59,8 @@ internal class HierarchyRoot : GroupNodeInfo
       while (nodeCursor2.Ok)
       {
         Algorithms.Node node = nodeCursor2.Node;
-        System.Object key1 = dataProvider2.Get((System.Object) node);
-        System.Object key2 = dataProvider3.Get((System.Object) node);
+        System.Object key1 = dataProvider2.Get(node);
+        System.Object key2 = dataProvider3.Get(node);
         System.Object obj1 = itemsById[key1];
         System.Object obj2 = itemsById[key2];
         GroupNodeInfo parentGroup = obj2 == null ? this : (GroupNodeInfo) obj2;
@@ -102,10 +102,10 @@ internal class HierarchyRoot : GroupNodeInfo
     while (enumerator.IsEnabled())
     {
       GroupNodeInfo parent = (GroupNodeInfo) enumerator.GetValue();
-      parent.FirstLayer = (Layout.Hierarchic.ILayer) null;
-      parent.LastLayer = (Layout.Hierarchic.ILayer) null;
-      parent.FirstNormalLayer = (Layout.Hierarchic.ILayer) null;
-      parent.LastNormalLayer = (Layout.Hierarchic.ILayer) null;
+      parent.FirstLayer = null;
+      parent.LastLayer = null;
+      parent.FirstNormalLayer = null;
+      parent.LastNormalLayer = null;
     }
     for (int index = 0; index < layers.Size(); ++index)
     {
@@ -113,11 +113,11 @@ internal class HierarchyRoot : GroupNodeInfo
       for (Algorithms.ListCell listCell = layer.List.FirstCell; listCell != null; listCell = listCell.Succ())
       {
         Algorithms.Node node = (Algorithms.Node) listCell.Info;
-        if (ignoredNodes == null || !ignoredNodes.GetBool((System.Object) node))
+        if (ignoredNodes == null || !ignoredNodes.GetBool(node))
         {
           // This is a fallback for nodes whose parent group cannot be resolved directly. It looks
           // the group up again through the hierarchy using the node data's group node.
-          GroupNodeInfo parent = this.GetParentGroup((System.Object) node);
+          GroupNodeInfo parent = this.GetParentGroup(node);
           if (parent == null)
           {
             Layout.Hierarchic.INodeData nodeData = this.DataProvider.GetNodeData(node);
@@ -161,11 +161,11 @@ internal class HierarchyRoot : GroupNodeInfo
           if (parent1.FirstLayer.Index == layer && parent1.FirstLayer.Type != Layout.Hierarchic.LayerType.Normal)
           {
             GroupNodeInfo parent2 = this.Hierarchy.GetGroupInfo(nodeData.GroupNode);
-            parent2.GetLayerList(layer).Remove((System.Object) node);
-            parent2.RemoveItem((object) node);
+            parent2.GetLayerList(layer).Remove(node);
+            parent2.RemoveItem(node);
             this.SetGroupNode(node, parent1);
-            parent1.AddItem((object) node);
-            parent1.GetLayerList(layer).Add((System.Object) node);
+            parent1.AddItem(node);
+            parent1.GetLayerList(layer).Add(node);
             if (flag)
               this.ApplySwimlane(nodeData.GroupNode, nodeData);
           }
@@ -193,9 +193,9 @@ internal class HierarchyRoot : GroupNodeInfo
       if (nodeData1.Type == Layout.Hierarchic.NodeDataType.Bend)
       {
         Algorithms.Edge associatedEdge = nodeData1.AssociatedEdge;
-        if (!nodeMap.GetBool((Algorithms.Node) node1) && node1.FirstInEdge.Source == associatedEdge.Source)
+        if (!nodeMap.GetBool(node1) && node1.FirstInEdge.Source == associatedEdge.Source)
         {
-          nodeMap.SetBool((Algorithms.Node) node1, true);
+          nodeMap.SetBool(node1, true);
           while (nodeData1.Type == Layout.Hierarchic.NodeDataType.Bend)
           {
             Algorithms.Node node2 = associatedEdge.Source;
@@ -212,23 +212,23 @@ internal class HierarchyRoot : GroupNodeInfo
               commonGroup = (GroupNodeInfo) ylist1.PopLast();
               ylist2.PopLast();
             }
-            nodeData1.SetNode((Algorithms.Node) commonGroup.GroupNode);
+            nodeData1.SetNode(commonGroup.GroupNode);
             int layer = nodeData1.Layer;
             for (Algorithms.ListCell listCell = ylist1.FirstCell; listCell != null; listCell = listCell.Succ())
             {
               GroupNodeInfo child = (GroupNodeInfo) listCell.Info;
-              if (!busSupport.HasBusFor((Algorithms.Node) child.GroupNode) && child.LastLayer.Index >= layer)
+              if (!busSupport.HasBusFor(child.GroupNode) && child.LastLayer.Index >= layer)
               {
-                nodeData1.SetNode((Algorithms.Node) child.GroupNode);
+                nodeData1.SetNode(child.GroupNode);
                 break;
               }
             }
             for (Algorithms.ListCell listCell = ylist2.FirstCell; listCell != null; listCell = listCell.Succ())
             {
               GroupNodeInfo child = (GroupNodeInfo) listCell.Info;
-              if (!busSupport.HasBusFor((Algorithms.Node) child.GroupNode) && child.FirstLayer.Index <= layer)
+              if (!busSupport.HasBusFor(child.GroupNode) && child.FirstLayer.Index <= layer)
               {
-                nodeData1.SetNode((Algorithms.Node) child.GroupNode);
+                nodeData1.SetNode(child.GroupNode);
                 break;
               }
             }
@@ -246,10 +246,10 @@ internal class HierarchyRoot : GroupNodeInfo
     while (nodeCursor2.Ok)
     {
       Algorithms.Node node = nodeCursor2.Node;
-      Layout.Hierarchic.INodeData nodeData = (Layout.Hierarchic.INodeData) dataProvider.GetNodeData(node);
+      Layout.Hierarchic.INodeData nodeData = dataProvider.GetNodeData(node);
       if (nodeData.Type == Layout.Hierarchic.NodeDataType.Bend)
       {
-        this.GetParentGroup((System.Object) node).AddItem((object) node);
+        this.GetParentGroup(node).AddItem(node);
         if (flag)
           this.ApplySwimlane(nodeData.GroupNode, (INodeDataWriter) (System.Object) nodeData);
       }
@@ -275,17 +275,17 @@ internal class HierarchyRoot : GroupNodeInfo
       nodeData.SetSwimlane(laneDescriptor2);
     if (laneDescriptor1 != null || laneDescriptor2 != null)
       return;
-    nodeData.SetSwimlane((Layout.Hierarchic.SwimlaneDescriptor) null);
+    nodeData.SetSwimlane(null);
   }
 
   private Algorithms.YList GetGroupChain(Algorithms.Node node)
   {
     Algorithms.YList ylist = new Algorithms.YList();
-    GroupNodeInfo group = this.GetEnclosingGroup((System.Object) node);
+    GroupNodeInfo group = this.GetEnclosingGroup(node);
     while (group != null)
     {
-      ylist.Add((System.Object) group);
-      group = this.GetParentGroup((System.Object) group);
+      ylist.Add(group);
+      group = this.GetParentGroup(group);
     }
     return ylist;
   }
@@ -299,9 +299,9 @@ internal class HierarchyRoot : GroupNodeInfo
   {
     if (item is GroupNodeInfo)
     {
-      item = (System.Object) ((GroupNodeInfo) item).GroupNode;
+      item = ((GroupNodeInfo)item).GroupNode;
       if (item == null)
-        return (GroupNodeInfo) null;
+        return null;
     }
     if (item is Algorithms.Node)
     {
@@ -310,10 +310,10 @@ internal class HierarchyRoot : GroupNodeInfo
       Algorithms.Node groupNode = nodeData.GroupNode;
       if (groupNode != null)
       {
-        parent = nodeData.Type == Layout.Hierarchic.NodeDataType.GroupBegin || nodeData.Type == Layout.Hierarchic.NodeDataType.GroupEnd || nodeData.Type == Layout.Hierarchic.NodeDataType.ProxyForEdgeAtGroup ? (System.Object) this.Hierarchy.GetGroupInfo((Algorithms.Node) this.Hierarchy.GetParentGroup(groupNode)) : (System.Object) this.Hierarchy.GetGroupInfo((Algorithms.Node) groupNode);
+        parent = nodeData.Type == Layout.Hierarchic.NodeDataType.GroupBegin || nodeData.Type == Layout.Hierarchic.NodeDataType.GroupEnd || nodeData.Type == Layout.Hierarchic.NodeDataType.ProxyForEdgeAtGroup ? this.Hierarchy.GetGroupInfo(this.Hierarchy.GetParentGroup(groupNode)) : this.Hierarchy.GetGroupInfo(groupNode);
       }
       else
-        parent = (System.Object) this.Hierarchy.GetGroupInfo((Algorithms.Node) null);
+        parent = this.Hierarchy.GetGroupInfo(null);
       if (parent != null)
         return (GroupNodeInfo) parent;
     }
@@ -323,11 +323,11 @@ internal class HierarchyRoot : GroupNodeInfo
   internal virtual Algorithms.YList GetAncestorList(Algorithms.Node node)
   {
     Algorithms.YList ylist = new Algorithms.YList();
-    GroupNodeInfo group = this.GetParentGroup((System.Object) node);
+    GroupNodeInfo group = this.GetParentGroup(node);
     while (group != null)
     {
-      ylist.Add((System.Object) group);
-      group = this.GetParentGroup((System.Object) group);
+      ylist.Add(group);
+      group = this.GetParentGroup(group);
     }
     return ylist;
   }
@@ -345,14 +345,14 @@ internal class HierarchyRoot : GroupNodeInfo
   {
     if (item is GroupNodeInfo)
     {
-      item = (System.Object) ((GroupNodeInfo) item).GroupNode;
+      item = ((GroupNodeInfo)item).GroupNode;
       if (item == null)
-        return (GroupNodeInfo) null;
+        return null;
     }
     if (item is Algorithms.Node)
     {
       Algorithms.Node groupNode = this.DataProvider.GetNodeData((Algorithms.Node) item).GroupNode;
-      GroupNodeInfo parent = (GroupNodeInfo) this.Hierarchy.GetGroupInfo(groupNode);
+      GroupNodeInfo parent = this.Hierarchy.GetGroupInfo(groupNode);
       if (parent != null)
         return parent;
     }
@@ -374,18 +374,18 @@ internal class HierarchyRoot : GroupNodeInfo
     Algorithms.Node target = edge.Target;
     Layout.Hierarchic.INodeData nodeData1 = dataProvider.GetNodeData(source);
     Layout.Hierarchic.INodeData nodeData2 = dataProvider.GetNodeData(target);
-    GroupNodeInfo child = (GroupNodeInfo) null;
+    GroupNodeInfo child = null;
     if (nodeData2.Type == Layout.Hierarchic.NodeDataType.TargetBackLoopProxy)
     {
       Algorithms.Node associatedNode1 = nodeData2.AssociatedNode;
       if (dataProvider.GetNodeData(associatedNode1).Type == Layout.Hierarchic.NodeDataType.ProxyForEdgeAtGroup)
       {
-        GroupNodeInfo parent = this.GetParentGroup((System.Object) associatedNode1);
+        GroupNodeInfo parent = this.GetParentGroup(associatedNode1);
         Algorithms.Node inner = source;
         if (nodeData1.Type == Layout.Hierarchic.NodeDataType.SourceBackLoopProxy)
           inner = nodeData1.AssociatedNode;
         if (this.Hierarchy.IsDescendantOf(inner, parent.GroupNode))
-          child = this.GetParentGroup((System.Object) parent);
+          child = this.GetParentGroup(parent);
       }
     }
     if (child == null && nodeData1.Type == Layout.Hierarchic.NodeDataType.SourceBackLoopProxy)
@@ -393,12 +393,12 @@ internal class HierarchyRoot : GroupNodeInfo
       Algorithms.Node associatedNode2 = nodeData1.AssociatedNode;
       if (dataProvider.GetNodeData(associatedNode2).Type == Layout.Hierarchic.NodeDataType.ProxyForEdgeAtGroup)
       {
-        GroupNodeInfo parent = this.GetParentGroup((System.Object) associatedNode2);
+        GroupNodeInfo parent = this.GetParentGroup(associatedNode2);
         Algorithms.Node inner = target;
         if (nodeData2.Type == Layout.Hierarchic.NodeDataType.TargetBackLoopProxy)
           inner = nodeData2.AssociatedNode;
         if (this.Hierarchy.IsDescendantOf(inner, parent.GroupNode))
-          child = this.GetParentGroup((System.Object) parent);
+          child = this.GetParentGroup(parent);
       }
     }
     if (child != null)
@@ -406,13 +406,13 @@ internal class HierarchyRoot : GroupNodeInfo
       if (nodeData2.Type == Layout.Hierarchic.NodeDataType.TargetBackLoopProxy)
       {
         this.SetGroupNode(target, child);
-        child.AddItem((object) target);
+        child.AddItem(target);
         this.ApplySwimlane(child.GroupNode, (INodeDataWriter) (System.Object) nodeData2);
       }
       if (nodeData1.Type == Layout.Hierarchic.NodeDataType.SourceBackLoopProxy)
       {
         this.SetGroupNode(source, child);
-        child.AddItem((object) source);
+        child.AddItem(source);
         this.ApplySwimlane(child.GroupNode, (INodeDataWriter) (System.Object) nodeData1);
       }
       return true;
@@ -437,14 +437,14 @@ internal class HierarchyRoot : GroupNodeInfo
           Algorithms.Node associatedNode = nodeData2.AssociatedNode;
           Layout.Hierarchic.INodeData nodeData3 = dataProvider.GetNodeData(associatedNode);
           // This is the group that encloses the group of the associated proxy.
-          GroupNodeInfo parent = this.GetParentGroup((System.Object) this.GetParentGroup((System.Object) associatedNode));
+          GroupNodeInfo parent = this.GetParentGroup(this.GetParentGroup(associatedNode));
           if (nodeData3.Type == Layout.Hierarchic.NodeDataType.ProxyForEdgeAtGroup && nodeData1.Type == Layout.Hierarchic.NodeDataType.SourceBackLoopProxy && (nodeData1.Layer >= parent.FirstLayer.Index && nodeData1.Layer <= parent.LastLayer.Index))
           {
             this.SetGroupNode(target, parent);
             this.SetGroupNode(source, parent);
-            parent.AddItem((object) target);
+            parent.AddItem(target);
             this.ApplySwimlane(parent.GroupNode, (INodeDataWriter) (System.Object) nodeData1);
-            parent.AddItem((object) source);
+            parent.AddItem(source);
             this.ApplySwimlane(parent.GroupNode, (INodeDataWriter) (System.Object) nodeData2);
           }
           else
@@ -453,21 +453,21 @@ internal class HierarchyRoot : GroupNodeInfo
             if (nodeData1.Type == Layout.Hierarchic.NodeDataType.SourceBackLoopProxy)
             {
               Algorithms.Node associatedNode1 = nodeData1.AssociatedNode;
-              child = dataProvider.GetNodeData(associatedNode1).Type != Layout.Hierarchic.NodeDataType.ProxyForEdgeAtGroup ? this.GetParentGroup((System.Object) nodeData1.AssociatedNode) : this.GetParentGroup((System.Object) this.GetParentGroup((System.Object) associatedNode1));
+              child = dataProvider.GetNodeData(associatedNode1).Type != Layout.Hierarchic.NodeDataType.ProxyForEdgeAtGroup ? this.GetParentGroup(nodeData1.AssociatedNode) : this.GetParentGroup(this.GetParentGroup(associatedNode1));
               this.SetGroupNode(source, child);
-              child.AddItem((object) source);
+              child.AddItem(source);
               this.ApplySwimlane(child.GroupNode, (INodeDataWriter) (System.Object) nodeData1);
             }
             else
-              child = nodeData1.Type != Layout.Hierarchic.NodeDataType.ProxyForEdgeAtGroup ? this.GetParentGroup((System.Object) source) : this.GetParentGroup((System.Object) this.GetParentGroup((System.Object) source));
+              child = nodeData1.Type != Layout.Hierarchic.NodeDataType.ProxyForEdgeAtGroup ? this.GetParentGroup(source) : this.GetParentGroup(this.GetParentGroup(source));
             int layer = nodeData2.Layer;
             GroupNodeInfo group = child;
             // This climbs outward until a group's range reaches the target proxy's layer, stopping
             // at the root.
             while (group != this && group.LastLayer.Index < layer)
-              group = this.GetParentGroup((System.Object) group);
+              group = this.GetParentGroup(group);
             this.SetGroupNode(target, group);
-            group.AddItem((object) target);
+            group.AddItem(target);
             this.ApplySwimlane(group.GroupNode, (INodeDataWriter) (System.Object) nodeData2);
           }
         }
@@ -475,16 +475,16 @@ internal class HierarchyRoot : GroupNodeInfo
         {
           GroupNodeInfo child;
           if (nodeData2.Type == Layout.Hierarchic.NodeDataType.ProxyForEdgeAtGroup)
-            child = this.GetParentGroup((System.Object) this.GetParentGroup((System.Object) target));
+            child = this.GetParentGroup(this.GetParentGroup(target));
           else
-            child = this.GetParentGroup((System.Object) target);
+            child = this.GetParentGroup(target);
           int layer = nodeData1.Layer;
           GroupNodeInfo group = child;
           // This climbs outward until a group's range starts at or above the source proxy's layer.
           while (group != this && group.FirstLayer.Index > layer)
-            group = this.GetParentGroup((System.Object) group);
+            group = this.GetParentGroup(group);
           this.SetGroupNode(source, group);
-          group.AddItem((object) source);
+          group.AddItem(source);
           this.ApplySwimlane(group.GroupNode, (INodeDataWriter) (System.Object) nodeData1);
         }
       }
@@ -503,33 +503,33 @@ internal class HierarchyRoot : GroupNodeInfo
     while (nodeCursor.Ok)
     {
       Algorithms.Node node = nodeCursor.Node;
-      Layout.Hierarchic.INodeData nodeData = (Layout.Hierarchic.INodeData) dataProvider.GetNodeData(node);
+      Layout.Hierarchic.INodeData nodeData = dataProvider.GetNodeData(node);
       if (nodeData.Type == Layout.Hierarchic.NodeDataType.SameLayerCenterNode)
       {
         Algorithms.Node source = node.FirstInEdge.Source;
         Layout.Hierarchic.INodeData nodeData1 = dataProvider.GetNodeData(source);
         Algorithms.Node target = node.FirstOutEdge.Target;
         Layout.Hierarchic.INodeData nodeData2 = dataProvider.GetNodeData(target);
-        GroupNodeInfo parent = this.GetParentGroup((System.Object) source);
+        GroupNodeInfo parent = this.GetParentGroup(source);
         if (nodeData1.Type == Layout.Hierarchic.NodeDataType.ProxyForEdgeAtGroup && nodeData2.Type == Layout.Hierarchic.NodeDataType.ProxyForEdgeAtGroup)
         {
           if (this.Hierarchy.IsDescendantOf(nodeData1.GroupNode, nodeData2.GroupNode))
-            parent = this.GetParentGroup((System.Object) nodeData2.GroupNode);
+            parent = this.GetParentGroup(nodeData2.GroupNode);
           else if (this.Hierarchy.IsDescendantOf(nodeData2.GroupNode, nodeData1.GroupNode))
-            parent = this.GetParentGroup((System.Object) nodeData1.GroupNode);
+            parent = this.GetParentGroup(nodeData1.GroupNode);
           else if (nodeData2.GroupNode == nodeData1.GroupNode)
-            parent = this.GetParentGroup((System.Object) nodeData1.GroupNode);
+            parent = this.GetParentGroup(nodeData1.GroupNode);
         }
         else if (nodeData1.Type == Layout.Hierarchic.NodeDataType.ProxyForEdgeAtGroup)
-          parent = this.GetParentGroup((System.Object) nodeData1.GroupNode);
+          parent = this.GetParentGroup(nodeData1.GroupNode);
         else if (nodeData2.Type == Layout.Hierarchic.NodeDataType.ProxyForEdgeAtGroup)
-          parent = this.GetParentGroup((System.Object) nodeData2.GroupNode);
+          parent = this.GetParentGroup(nodeData2.GroupNode);
         else if (nodeData1.Type == Layout.Hierarchic.NodeDataType.RecursiveEdgeDummy)
-          parent = nodeData2.Type != Layout.Hierarchic.NodeDataType.Normal ? this.Hierarchy.FindCommonGroup(source, target) : this.GetParentGroup((System.Object) target);
+          parent = nodeData2.Type != Layout.Hierarchic.NodeDataType.Normal ? this.Hierarchy.FindCommonGroup(source, target) : this.GetParentGroup(target);
         else if (nodeData2.Type == Layout.Hierarchic.NodeDataType.RecursiveEdgeDummy)
-          parent = nodeData1.Type != Layout.Hierarchic.NodeDataType.Normal ? this.Hierarchy.FindCommonGroup(source, target) : this.GetParentGroup((System.Object) source);
+          parent = nodeData1.Type != Layout.Hierarchic.NodeDataType.Normal ? this.Hierarchy.FindCommonGroup(source, target) : this.GetParentGroup(source);
         this.SetGroupNode(node, parent);
-        parent.AddItem((object) node);
+        parent.AddItem(node);
         this.ApplySwimlane(parent.GroupNode, (INodeDataWriter) (System.Object) nodeData);
       }
       nodeCursor.Next();
@@ -569,13 +569,13 @@ internal class HierarchyRoot : GroupNodeInfo
     {
       Layout.Hierarchic.INodeData sourceData = this.DataProvider.GetNodeData(node.FirstInEdge.Source);
       if (sourceData.Type == Layout.Hierarchic.NodeDataType.ProxyForEdgeAtGroup)
-        return this.GetParentGroup((System.Object) this.Hierarchy.GetGroupInfo(sourceData.GroupNode));
+        return this.GetParentGroup(this.Hierarchy.GetGroupInfo(sourceData.GroupNode));
     }
     else
     {
       Layout.Hierarchic.INodeData targetData = this.DataProvider.GetNodeData(node.FirstOutEdge.Target);
       if (targetData.Type == Layout.Hierarchic.NodeDataType.ProxyForEdgeAtGroup)
-        return this.GetParentGroup((System.Object) this.Hierarchy.GetGroupInfo(targetData.GroupNode));
+        return this.GetParentGroup(this.Hierarchy.GetGroupInfo(targetData.GroupNode));
     }
     // Neighbours are gathered through chains of group-connector nodes, so only real or other dummy
     // nodes count here.
@@ -586,12 +586,12 @@ internal class HierarchyRoot : GroupNodeInfo
     while (cursor1.Ok)
     {
       Algorithms.Node nodeData = cursor1.Node;
-      GroupNodeInfo parent1 = this.GetParentGroup((System.Object) nodeData);
+      GroupNodeInfo parent1 = this.GetParentGroup(nodeData);
       if (parent1 != null)
       {
-        if (countByParent.ContainsKey((System.Object) parent1))
+        if (countByParent.ContainsKey(parent1))
         {
-          int index2 = (int) countByParent[(System.Object) parent1];
+          int index2 = (int) countByParent[parent1];
           countByParent[(System.Object) parent1] = (System.Object) (index2 + 1);
         }
         else
@@ -605,10 +605,10 @@ internal class HierarchyRoot : GroupNodeInfo
       for (Algorithms.ListCell firstCell = ylist2.FirstCell; firstCell != null; firstCell = firstCell.Succ())
       {
         GroupNodeInfo child = (GroupNodeInfo) firstCell.Info;
-        if (child.LastLayer.Index + index1 >= layerIndex && child.FirstLayer.Index - num <= layerIndex && !visited.Contains((System.Object) child))
+        if (child.LastLayer.Index + index1 >= layerIndex && child.FirstLayer.Index - num <= layerIndex && !visited.Contains(child))
         {
-          ylist1.Add((System.Object) child);
-          visited.TryAdd((System.Object) child);
+          ylist1.Add(child);
+          visited.TryAdd(child);
           depthByGroup[(System.Object) child] = (System.Object) index3;
         }
         --index3;
@@ -624,7 +624,7 @@ internal class HierarchyRoot : GroupNodeInfo
       while (cursor2.Ok)
       {
         GroupNodeInfo current = (GroupNodeInfo) cursor2.Current;
-        if (countByParent.ContainsKey((System.Object) current) && LangSupport.ConvertToInt32((System.IConvertible) countByParent[(System.Object) current]) == nodeList1.Count)
+        if (countByParent.ContainsKey(current) && LangSupport.ConvertToInt32((System.IConvertible) countByParent[current]) == nodeList1.Count)
           return current;
         cursor2.Next();
       }
@@ -638,12 +638,12 @@ internal class HierarchyRoot : GroupNodeInfo
     while (cursor3.Ok)
     {
       Algorithms.Node nodeData = cursor3.Node;
-      GroupNodeInfo parent2 = this.GetParentGroup((System.Object) nodeData);
+      GroupNodeInfo parent2 = this.GetParentGroup(nodeData);
       if (parent2 != null)
       {
-        if (countByParent.ContainsKey((System.Object) parent2))
+        if (countByParent.ContainsKey(parent2))
         {
-          int index4 = (int) countByParent[(System.Object) parent2];
+          int index4 = (int) countByParent[parent2];
           countByParent[(System.Object) parent2] = (System.Object) (index4 + 1);
         }
         else
@@ -659,15 +659,15 @@ internal class HierarchyRoot : GroupNodeInfo
           // Groups seen on both sides are collected separately. When any exist, only they are
           // considered, which favours a group shared by predecessors and successors over one seen
           // on just one side.
-          if (!visited.Contains((System.Object) child))
+          if (!visited.Contains(child))
           {
-            ylist3.Add((System.Object) child);
-            visited.TryAdd((System.Object) child);
-            if (depthByGroup.ContainsKey((System.Object) child))
-              ylist4.Add((System.Object) child);
+            ylist3.Add(child);
+            visited.TryAdd(child);
+            if (depthByGroup.ContainsKey(child))
+              ylist4.Add(child);
             else
             {
-              ylist1.Add((System.Object) child);
+              ylist1.Add(child);
               depthByGroup[(System.Object) child] = (System.Object) index5;
             }
           }
@@ -682,7 +682,7 @@ internal class HierarchyRoot : GroupNodeInfo
       while (cursor2.Ok)
       {
         GroupNodeInfo current = (GroupNodeInfo) cursor2.Current;
-        if (countByParent.ContainsKey((System.Object) current) && LangSupport.ConvertToInt32((System.IConvertible) countByParent[(System.Object) current]) == nodeList2.Count)
+        if (countByParent.ContainsKey(current) && LangSupport.ConvertToInt32((System.IConvertible) countByParent[current]) == nodeList2.Count)
           return current;
         cursor2.Next();
       }
@@ -690,13 +690,13 @@ internal class HierarchyRoot : GroupNodeInfo
     // On ties in depth, the first group in list order is kept, because the comparison is strict.
     Algorithms.YList ylist6 = ylist4.IsEmpty() ? ylist1 : ylist4;
     if (ylist6.IsEmpty())
-      return (GroupNodeInfo) null;
+      return null;
     GroupNodeInfo child1 = (GroupNodeInfo) ylist6.First;
-    int maxDepth = LangSupport.ConvertToInt32((System.IConvertible) depthByGroup[(System.Object) child1]);
+    int maxDepth = LangSupport.ConvertToInt32((System.IConvertible) depthByGroup[child1]);
     for (Algorithms.ICursor cursor2 = ylist6.Cursor(); cursor2.Ok; cursor2.Next())
     {
       GroupNodeInfo current = (GroupNodeInfo) cursor2.Current;
-      int depth = LangSupport.ConvertToInt32((System.IConvertible) depthByGroup[(System.Object) current]);
+      int depth = LangSupport.ConvertToInt32((System.IConvertible) depthByGroup[current]);
       if (maxDepth < depth)
       {
         child1 = current;
@@ -716,18 +716,18 @@ internal class HierarchyRoot : GroupNodeInfo
     Algorithms.NodeList nodeList1 = new Algorithms.NodeList();
     Algorithms.NodeList nodeList2 = new Algorithms.NodeList();
     if (incoming)
-      nodeList2.AddAll((Algorithms.ICursor) node.GetPredecessorCursor());
+      nodeList2.AddAll(node.GetPredecessorCursor());
     else
-      nodeList2.AddAll((Algorithms.ICursor) node.GetSuccessorCursor());
+      nodeList2.AddAll(node.GetSuccessorCursor());
     while (!nodeList2.IsEmpty())
     {
       Algorithms.Node node1 = nodeList2.PopNode();
       if (this.DataProvider.GetNodeData(node1).Type != Layout.Hierarchic.NodeDataType.SourceGroupNode && this.DataProvider.GetNodeData(node1).Type != Layout.Hierarchic.NodeDataType.TargetGroupNode)
-        nodeList1.Add((System.Object) node1);
+        nodeList1.Add(node1);
       else if (incoming)
-        nodeList2.AddAll((Algorithms.ICursor) node1.GetPredecessorCursor());
+        nodeList2.AddAll(node1.GetPredecessorCursor());
       else
-        nodeList2.AddAll((Algorithms.ICursor) node1.GetSuccessorCursor());
+        nodeList2.AddAll(node1.GetSuccessorCursor());
     }
     return nodeList1;
   }
@@ -740,19 +740,19 @@ internal class HierarchyRoot : GroupNodeInfo
       for (Algorithms.ListCell listCell = list.FirstCell; listCell != null; listCell = listCell.Succ())
       {
         Algorithms.Node node = (Algorithms.Node) listCell.Info;
-        Layout.Hierarchic.INodeData nodeData = (Layout.Hierarchic.INodeData) this.DataProvider.GetNodeData(node);
+        Layout.Hierarchic.INodeData nodeData = this.DataProvider.GetNodeData(node);
         if (nodeData.Type == Layout.Hierarchic.NodeDataType.SourceGroupNode)
         {
           GroupNodeInfo group = this.FindGroupForGroupNode(index, node, true);
           ((INodeDataWriter) (System.Object) nodeData).SetNode(group.GroupNode);
-          this.AddItemToGroup((System.Object) node, group);
+          this.AddItemToGroup(node, group);
           this.ApplySwimlane(group.GroupNode, (INodeDataWriter) (System.Object) nodeData);
         }
         else if (nodeData.Type == Layout.Hierarchic.NodeDataType.TargetGroupNode)
         {
           GroupNodeInfo group = this.FindGroupForGroupNode(index, node, false);
           ((INodeDataWriter) (System.Object) nodeData).SetNode(group.GroupNode);
-          this.AddItemToGroup((System.Object) node, group);
+          this.AddItemToGroup(node, group);
           this.ApplySwimlane(group.GroupNode, (INodeDataWriter) (System.Object) nodeData);
         }
       }
@@ -772,10 +772,10 @@ internal class HierarchyRoot : GroupNodeInfo
       for (Algorithms.ListCell listCell = layers.GetLayer(index1).List.FirstCell; listCell != null; listCell = listCell.Succ())
       {
         Algorithms.Node node = (Algorithms.Node) listCell.Info;
-        GroupNodeInfo parent = this.GetParentGroup((System.Object) node);
-        parent.GetLayerList(index1).Add((System.Object) node);
+        GroupNodeInfo parent = this.GetParentGroup(node);
+        parent.GetLayerList(index1).Add(node);
         if (dataProvider.GetNodeData(node).Type == Layout.Hierarchic.NodeDataType.GroupBegin)
-          this.GetParentGroup((System.Object) parent).GetLayerList(index1).Add((System.Object) parent);
+          this.GetParentGroup(parent).GetLayerList(index1).Add(parent);
       }
     }
   }
