@@ -154,12 +154,12 @@ internal class PreRouter
 						Node node = (Node) data;
 						// A group node that encloses the source or target does not count as
 						// crossed, and neither do the end nodes themselves.
-						if (this.configuration.Grouping.IsGroupNode(node) && labelCrossingPenalty3 > 0.0 && !this.enclosingGroupNodes.Contains((object) node))
+						if (this.configuration.Grouping.IsGroupNode(node) && labelCrossingPenalty3 > 0.0 && !this.enclosingGroupNodes.Contains(node))
 							minPenalty = Math.Min(minPenalty, labelCrossingPenalty3);
 						else if (nodeCrossingPenalty > 0.0 && sourceData != (object) node && targetData != (object) node)
 							minPenalty = Math.Min(minPenalty, nodeCrossingPenalty);
 					}
-					else if (labelCrossingPenalty > 0.0 && data is LabelHolder.LabelData && this.endNodeLabels.Contains((object) ((LabelHolder.LabelData) data).GetLabelLayout()))
+					else if (labelCrossingPenalty > 0.0 && data is LabelHolder.LabelData && this.endNodeLabels.Contains(((LabelHolder.LabelData) data).GetLabelLayout()))
 					{
 						minPenalty = Math.Min(minPenalty, labelCrossingPenalty);
 					}
@@ -276,10 +276,10 @@ internal class PreRouter
 				this.ClearCrossingCosts(routingCell);
 				// The temporary root edges make every exit side of a target cell a zero-cost start
 				// of the search. They are removed again below.
-				edgeList.Add((Edge) this.routingGraph.CreateEdge2(this.rootNode, (Node) routingCell.sides[1]));
-				edgeList.Add((Edge) this.routingGraph.CreateEdge2(this.rootNode, (Node) routingCell.sides[5]));
-				edgeList.Add((Edge) this.routingGraph.CreateEdge2(this.rootNode, (Node) routingCell.sides[7]));
-				edgeList.Add((Edge) this.routingGraph.CreateEdge2(this.rootNode, (Node) routingCell.sides[3]));
+				edgeList.Add(this.routingGraph.CreateEdge2(this.rootNode, routingCell.sides[1]));
+				edgeList.Add(this.routingGraph.CreateEdge2(this.rootNode, routingCell.sides[5]));
+				edgeList.Add(this.routingGraph.CreateEdge2(this.rootNode, routingCell.sides[7]));
+				edgeList.Add(this.routingGraph.CreateEdge2(this.rootNode, routingCell.sides[3]));
 				PreRouter.AddPortViolationCosts(routingCell, allowedSides, this.portViolationEdges, portViolationPenalty);
 			}
 			for (int index = 0; index < pathSearchContext.SourceCellCount(); ++index)
@@ -304,8 +304,8 @@ internal class PreRouter
 			for (int index = 0; index < pathSearchContext.SourceCellCount(); ++index)
 				pathSearchContext.GetSourceCell(index).GetRoutingGraphCell().isSourceCell = false;
 			for (int index = 0; index < pathSearchContext.TargetCellCount(); ++index)
-				pathSearchContext.GetTargetCell(index).GetRoutingGraphCell().blockedSides = (bool[]) null;
-			IEdgeCursor edgeCursor2 = (IEdgeCursor) edgeList.Edges();
+				pathSearchContext.GetTargetCell(index).GetRoutingGraphCell().blockedSides = null;
+			IEdgeCursor edgeCursor2 = edgeList.Edges();
 			while (edgeCursor2.Ok)
 			{
 				this.routingGraph.RemoveEdge(edgeCursor2.Edge);
@@ -343,7 +343,7 @@ internal class PreRouter
 		{
 			if (PreRouter.HasSameCrossingPenalties(settings, this.currentPenaltySettings))
 				return;
-			this.groupNodeToCells = (INodeMap)zaldaNia.Algorithms.Util.Maps.CreateHashedNodeMap();
+			this.groupNodeToCells = zaldaNia.Algorithms.Util.Maps.CreateHashedNodeMap();
 			this.labelToCells = new HashMap();
 			IToggleable iterator = this.createdCells.AsObjectCollection();
 			while (iterator.IsEnabled())
@@ -521,8 +521,8 @@ internal class PreRouter
 		{
 			foreach (INodeLabelLayout nodeLabelLayout in this.configuration.Graph.GetNodeLabelLayout(node))
 			{
-				this.endNodeLabels.TryAdd((object)nodeLabelLayout);
-				IList<object> cells = (IList<object>) this.labelToCells[(object) nodeLabelLayout];
+				this.endNodeLabels.TryAdd(nodeLabelLayout);
+				IList<object> cells = (IList<object>) this.labelToCells[nodeLabelLayout];
 				if (cells != null)
 				{
 					IToggleable iterator = CollectionExtensions.AsIterator<object>(cells);
@@ -547,14 +547,14 @@ internal class PreRouter
 
 		private void ClearOutCrossingCosts(PreRouter.RoutingNode routingNode)
 		{
-			IEdgeCursor outEdgeCursor = routingNode.GetOutEdgeCursor((zaldaNia.Algorithms.Edge) null);
+			IEdgeCursor outEdgeCursor = routingNode.GetOutEdgeCursor(null);
 			while (outEdgeCursor.Ok)
 			{
 				PreRouter.RoutingEdge routingEdge = (PreRouter.RoutingEdge) outEdgeCursor.Edge;
 				if (routingEdge.originalCost > 0.0)
 				{
 					routingEdge.currentCost = 0.0;
-					this.resetCrossingEdges.Add((Edge) routingEdge);
+					this.resetCrossingEdges.Add(routingEdge);
 				}
 				outEdgeCursor.Next();
 			}
@@ -571,7 +571,7 @@ internal class PreRouter
 
 		private void SetOutCrossingCosts(PreRouter.RoutingNode routingNode, double cost)
 		{
-			IEdgeCursor outEdgeCursor = routingNode.GetOutEdgeCursor((zaldaNia.Algorithms.Edge) null);
+			IEdgeCursor outEdgeCursor = routingNode.GetOutEdgeCursor(null);
 			while (outEdgeCursor.Ok)
 			{
 				PreRouter.RoutingEdge routingEdge = (PreRouter.RoutingEdge) outEdgeCursor.Edge;
@@ -589,8 +589,8 @@ internal class PreRouter
 				Node node = (Node) iterator.GetValue();
 				if (this.configuration.Graph.GetBoundingBox(node).Contains(bounds))
 				{
-					this.enclosingGroupNodes.TryAdd((object)node);
-					IList<object> cells = (IList<object>) this.groupNodeToCells.Get((object) node);
+					this.enclosingGroupNodes.TryAdd(node);
+					IList<object> cells = (IList<object>) this.groupNodeToCells.Get(node);
 					if (cells != null)
 					{
 						IToggleable cellIterator = CollectionExtensions.AsIterator<object>(cells);
@@ -619,7 +619,7 @@ internal class PreRouter
 				{
 					Node node = (Node)nodeIterator.GetValue();
 					if (grouping.IsGroupNode(node))
-						groupNodes.TryAdd((object)node);
+						groupNodes.TryAdd(node);
 				}
 			}
 			return groupNodes;
@@ -632,14 +632,14 @@ internal class PreRouter
 		/// </summary>
 		private void IgnoreNodeDistance(Node node)
 		{
-			IList<object> cells = (IList<object>) this.distanceNodeToCells.Get((object) node);
+			IList<object> cells = (IList<object>) this.distanceNodeToCells.Get(node);
 			if (cells == null)
 				return;
 			IToggleable iterator = CollectionExtensions.AsIterator<object>(cells);
 			while (iterator.IsEnabled())
 			{
 				PreRouter.RoutingCell routingCell = (PreRouter.RoutingCell)iterator.GetValue();
-				if (!this.ignoredDistanceCells.Contains((object) routingCell))
+				if (!this.ignoredDistanceCells.Contains(routingCell))
 				{
 					HashSet distanceNodes = routingCell.GetNodeToEdgeNodes();
 					bool flag = true;
@@ -661,7 +661,7 @@ internal class PreRouter
 					if (flag)
 					{
 						this.ClearDistanceCosts(routingCell);
-						this.ignoredDistanceCells.TryAdd((object) routingCell);
+						this.ignoredDistanceCells.TryAdd(routingCell);
 					}
 				}
 			}
@@ -678,14 +678,14 @@ internal class PreRouter
 
 		private void ClearOutDistanceCosts(PreRouter.RoutingNode routingNode)
 		{
-			IEdgeCursor outEdgeCursor = routingNode.GetOutEdgeCursor((zaldaNia.Algorithms.Edge) null);
+			IEdgeCursor outEdgeCursor = routingNode.GetOutEdgeCursor(null);
 			while (outEdgeCursor.Ok)
 			{
 				PreRouter.RoutingEdge routingEdge = (PreRouter.RoutingEdge) outEdgeCursor.Edge;
 				if (routingEdge.hasDistancePenalty)
 				{
 					routingEdge.distanceCost = 0.0;
-					this.resetDistanceEdges.Add((Edge) routingEdge);
+					this.resetDistanceEdges.Add(routingEdge);
 				}
 				outEdgeCursor.Next();
 			}
@@ -699,7 +699,7 @@ internal class PreRouter
 			partitionCell.SetRoutingGraphCell(routingCell);
 			this.ComputeCrossingCosts(partitionCell, this.currentPenaltySettings, true);
 			routingCell.CreateEdges(this.routingGraph, this.currentPenaltySettings, this.maximumDistance);
-			this.createdCells.Add((object)partitionCell);
+			this.createdCells.Add(partitionCell);
 			this.UpdateEdgeCrossings(partitionCell, routingCell, this.currentPenaltySettings.EdgeCrossingPenalty);
 			IList<object> distanceNodes = (IList<object>) partitionCell.GetData(PartitionCellKeys.NodesInNodeToEdgeDistanceKey);
 			if (distanceNodes != null && !CollectionExtensions.IsEmptyCollection<object>(distanceNodes))
@@ -712,19 +712,19 @@ internal class PreRouter
 				while (iterator.IsEnabled())
 				{
 					Node node = (Node) iterator.GetValue();
-					IList<object> list = (IList<object>) this.distanceNodeToCells.Get((object) node);
+					IList<object> list = (IList<object>) this.distanceNodeToCells.Get(node);
 					if (list == null)
 					{
-						list = (IList<object>) new ObjectArrayList();
-						this.distanceNodeToCells.Set((object) node, (object) list);
+						list = new ObjectArrayList();
+						this.distanceNodeToCells.Set(node, list);
 					}
-					list.Add((object) routingCell);
+					list.Add(routingCell);
 					if (!this.enclosingGroupNodes.Contains((object) node) && sourceData != (object) node && targetData != (object) node)
 						flag = false;
 				}
 
 				if (flag)
-					this.ignoredDistanceCells.TryAdd((object) routingCell);
+					this.ignoredDistanceCells.TryAdd(routingCell);
 			}
 			return routingCell;
 		}
@@ -751,7 +751,7 @@ internal class PreRouter
 			{
 				EdgeCellInfo edgeCellInfo = (EdgeCellInfo) listCell.Info;
 				sbyte num = (sbyte) edgeCellInfo.Type;
-				if (num == (sbyte) 1 || num == (sbyte) 0)
+				if (num == 1 || num == 0)
 				{
 					if (edgeCellInfo.ExitDirection.Vertical)
 					{
@@ -773,15 +773,15 @@ internal class PreRouter
 
 		private void RegisterLabelCell(PreRouter.RoutingCell routingCell, INodeLabelLayout labelLayout, bool clearForEndNodes)
 		{
-			if (clearForEndNodes && this.endNodeLabels.Contains((object) labelLayout))
+			if (clearForEndNodes && this.endNodeLabels.Contains(labelLayout))
 				this.ClearCrossingCosts(routingCell);
-			IList<object> list = (IList<object>) this.labelToCells[(object) labelLayout];
+			IList<object> list = (IList<object>) this.labelToCells[labelLayout];
 			if (list == null)
 			{
-				list = (IList<object>) new ObjectArrayList();
-				this.labelToCells[(object) labelLayout] = (object) list;
+				list = new ObjectArrayList();
+				this.labelToCells[labelLayout] = list;
 			}
-			list.Add((object) routingCell);
+			list.Add(routingCell);
 		}
 
 		/// <summary>
@@ -797,23 +797,23 @@ internal class PreRouter
 			{
 				Node node = inodeCursor1.Node;
 				Node parent = grouping.GetParent(node);
-				parents.TryAdd((object) parent);
+				parents.TryAdd(parent);
 				inodeCursor1.Next();
 			}
 			INodeCursor inodeCursor2 = groupNodes.Nodes();
 			while (inodeCursor2.Ok)
 			{
 				Node node = inodeCursor2.Node;
-				if (!parents.Contains((object) node))
+				if (!parents.Contains(node))
 				{
-					IList<object> list = (IList<object>) this.groupNodeToCells.Get((object) node);
+					IList<object> list = (IList<object>) this.groupNodeToCells.Get(node);
 					if (list == null)
 					{
-						list = (IList<object>) new ObjectArrayList();
-						this.groupNodeToCells.Set((object) node, (object) list);
+						list = new ObjectArrayList();
+						this.groupNodeToCells.Set(node, list);
 					}
-					list.Add((object) routingCell);
-					if (clearForEndNodes && this.enclosingGroupNodes.Contains((object) node))
+					list.Add(routingCell);
+					if (clearForEndNodes && this.enclosingGroupNodes.Contains(node))
 						this.ClearCrossingCosts(routingCell);
 				}
 				inodeCursor2.Next();
@@ -835,7 +835,7 @@ internal class PreRouter
 				{
 					PortCandidate portCandidate = (PortCandidate)iterator.GetValue();
 					if (portCandidate.Direction == PortDirections.Any)
-						return (bool[]) null;
+						return null;
 					if (portCandidate.IsInDirection(PortDirections.North))
 						flagArray[0] = true;
 					if (portCandidate.IsInDirection(PortDirections.East))
@@ -847,7 +847,7 @@ internal class PreRouter
 				}
 				return flagArray;
 			}
-			return (bool[]) null;
+			return null;
 		}
 
 		private static void AddPortViolationCosts(PreRouter.RoutingCell routingCell, bool[] allowedSides, EdgeList edges, double penalty)
@@ -855,13 +855,13 @@ internal class PreRouter
 			if (allowedSides == null)
 				return;
 			if (!allowedSides[0])
-				PreRouter.AddPortViolationCost(routingCell.sides[1].GetOutEdgeCursor((zaldaNia.Algorithms.Edge) null), edges, penalty);
+				PreRouter.AddPortViolationCost(routingCell.sides[1].GetOutEdgeCursor(null), edges, penalty);
 			if (!allowedSides[1])
-				PreRouter.AddPortViolationCost(routingCell.sides[3].GetOutEdgeCursor((zaldaNia.Algorithms.Edge) null), edges, penalty);
+				PreRouter.AddPortViolationCost(routingCell.sides[3].GetOutEdgeCursor(null), edges, penalty);
 			if (!allowedSides[2])
-				PreRouter.AddPortViolationCost(routingCell.sides[5].GetOutEdgeCursor((zaldaNia.Algorithms.Edge) null), edges, penalty);
+				PreRouter.AddPortViolationCost(routingCell.sides[5].GetOutEdgeCursor(null), edges, penalty);
 			if (!allowedSides[3])
-				PreRouter.AddPortViolationCost(routingCell.sides[7].GetOutEdgeCursor((zaldaNia.Algorithms.Edge) null), edges, penalty);
+				PreRouter.AddPortViolationCost(routingCell.sides[7].GetOutEdgeCursor(null), edges, penalty);
 		}
 
 		/// <summary>
@@ -876,7 +876,7 @@ internal class PreRouter
 				if (routingEdge.marker == 0.0)
 				{
 					routingEdge.marker = penalty;
-					edges.Add((Edge) routingEdge);
+					edges.Add(routingEdge);
 				}
 				edgeCursor.Next();
 			}
@@ -890,7 +890,7 @@ internal class PreRouter
 		{
 			if (this.configuration.EdgeRouter.Rerouting)
 				return;
-			this.pendingPaths.Add((object) path);
+			this.pendingPaths.Add(path);
 		}
 
 		// The names the path search calls these steps by.
@@ -964,14 +964,14 @@ internal class PreRouter
 					if (direction1 != null)
 					{
 						int direction2 = direction1.Mirror.GetDirection();
-						if (edgeCellInfo.EnterInterval.Size > 0.0 || rangesPerSide[direction2].TryAdd((object) edgeCellInfo.EnterInterval.Range))
+						if (edgeCellInfo.EnterInterval.Size > 0.0 || rangesPerSide[direction2].TryAdd(edgeCellInfo.EnterInterval.Range))
 							++numArray[direction2];
 					}
 					Direction exitDirection = edgeCellInfo.ExitDirection;
 					if (exitDirection != null)
 					{
 						int direction2 = exitDirection.GetDirection();
-						if (edgeCellInfo.ExitInterval.Size > 0.0 || rangesPerSide[direction2].TryAdd((object) edgeCellInfo.ExitInterval.Range))
+						if (edgeCellInfo.ExitInterval.Size > 0.0 || rangesPerSide[direction2].TryAdd(edgeCellInfo.ExitInterval.Range))
 							++numArray[direction2];
 					}
 					listCell = listCell.Succ();
@@ -995,7 +995,7 @@ internal class PreRouter
 		/// </summary>
 		private void SetDensityCost(double penalty, PreRouter.RoutingNode routingNode)
 		{
-			IEdgeCursor inEdgeCursor = routingNode.GetInEdgeCursor((zaldaNia.Algorithms.Edge) null);
+			IEdgeCursor inEdgeCursor = routingNode.GetInEdgeCursor(null);
 			while (inEdgeCursor.Ok)
 			{
 				PreRouter.RoutingEdge routingEdge = (PreRouter.RoutingEdge) inEdgeCursor.Edge;
@@ -1115,7 +1115,7 @@ internal class PreRouter
 		{
 			PreRouter.RoutingCell routingCell = routingNode.cell;
 			double num = 0.0;
-			if (routingCell.hasNodeEdgeDistance && !this.ignoredDistanceCells.Contains((object) routingCell))
+			if (routingCell.hasNodeEdgeDistance && !this.ignoredDistanceCells.Contains(routingCell))
 				num += Math.Min(this.currentPenaltySettings.MinimumNodeToEdgeDistancePenalty, this.currentPenaltySettings.MinimumGroupNodeToEdgeDistancePenalty);
 			if (routingCell.HasCrossedNodes() && !routingCell.isVisited)
 				num += routingCell.minCost;
@@ -1144,9 +1144,9 @@ internal class PreRouter
 						this.ClearCrossingCosts(expandedCell);
 					if (routingCell.isVisited)
 						this.ClearCrossingCosts(routingCell);
-					if (this.ignoredDistanceCells.Contains((object) expandedCell))
+					if (this.ignoredDistanceCells.Contains(expandedCell))
 						this.ClearDistanceCosts(expandedCell);
-					if (this.ignoredDistanceCells.Contains((object) routingCell))
+					if (this.ignoredDistanceCells.Contains(routingCell))
 						this.ClearDistanceCosts(routingCell);
 				}
 			}
@@ -1272,7 +1272,7 @@ internal class PreRouter
 			internal virtual HashSet GetNodeToEdgeNodes()
 			{
 				if (this.nodeToEdgeNodes == null)
-					this.nodeToEdgeNodes = new HashSet((ICollection<object>)(IList<object>) this.cell.GetData(PartitionCellKeys.NodesInNodeToEdgeDistanceKey));
+					this.nodeToEdgeNodes = new HashSet((IList<object>) this.cell.GetData(PartitionCellKeys.NodesInNodeToEdgeDistanceKey));
 				return this.nodeToEdgeNodes;
 			}
 
@@ -1346,7 +1346,7 @@ internal class PreRouter
 
 			internal virtual PreRouter.RoutingEdge GetSideEdge(int fromIndex, int toIndex)
 			{
-				return (PreRouter.RoutingEdge)this.sides[fromIndex].GetEdgeTo((Node)this.sides[toIndex]);
+				return (PreRouter.RoutingEdge)this.sides[fromIndex].GetEdgeTo(this.sides[toIndex]);
 			}
 		}
 
@@ -1359,7 +1359,7 @@ internal class PreRouter
 
 			internal virtual PreRouter.RoutingEdge CreateEdge2(Node source, Node target)
 			{
-				return new PreRouter.RoutingEdge(this, source, (Edge)null, target, (Edge)null, GraphElementInsertion.After, GraphElementInsertion.After);
+				return new PreRouter.RoutingEdge(this, source, null, target, null, GraphElementInsertion.After, GraphElementInsertion.After);
 			}
 		}
 
