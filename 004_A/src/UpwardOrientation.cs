@@ -18,16 +18,16 @@ internal class UpwardOrientation : UpwardPlanarizer, IEdgeSource, IEdgeList
     /// </summary>
   public UpwardOrientation()
   {
-    tracker = (EmbeddingTracker) null;
-    edgeCosts = (zaldaNia.Algorithms.IDataProvider) null;
+    tracker = null;
+    edgeCosts = null;
     addedEdges = new zaldaNia.Algorithms.EdgeList();
     // Both options default to true; the setters only take effect on the next Attach.
     this.EnforceSourcesSinks(true);
     this.BreakCycles(true);
     // The default cost provider reports false for every edge, so no edge counts as costly until
     // SetEdgeMap supplies a map.
-    edgeCosts = (zaldaNia.Algorithms.IDataProvider) new UpwardOrientation.FalseBoolProvider();
-    nodeOrderer = (NodeSequencer) new UpwardTopologicalSorter();
+    edgeCosts = new UpwardOrientation.FalseBoolProvider();
+    nodeOrderer = new UpwardTopologicalSorter();
     ((UpwardTopologicalSorter) nodeOrderer).SetEdgeCosts(edgeCosts);
   }
 
@@ -87,7 +87,7 @@ internal class UpwardOrientation : UpwardPlanarizer, IEdgeSource, IEdgeList
     {
       return this.sideEdges.Edges();
     }
-    return (zaldaNia.Algorithms.IEdgeCursor) null;
+    return null;
   }
 
   public virtual void SetEndPoint(EmbeddingTracker tracker)
@@ -99,7 +99,7 @@ internal class UpwardOrientation : UpwardPlanarizer, IEdgeSource, IEdgeList
   {
     // The map must answer GetBool per edge; true raises that edge's cut weight to 1000 (see
     // EdgeWeightAdapter).
-    this.edgeCosts = (zaldaNia.Algorithms.IDataProvider) edgeMap;
+    this.edgeCosts = edgeMap;
   }
 
   public override void Attach(PlanarizedEmbedding embedding)
@@ -112,13 +112,13 @@ internal class UpwardOrientation : UpwardPlanarizer, IEdgeSource, IEdgeList
     {
       // Edge states are read live from the tracker, so later SetSide calls change what the sorter
       // and comparisons see.
-      this.edgeStates = (zaldaNia.Algorithms.IDataProvider) new UpwardOrientation.EdgeStateIntProvider(this);
+      this.edgeStates = new UpwardOrientation.EdgeStateIntProvider(this);
       this.nodeOrderer.Graph = this.graph;
       ((UpwardTopologicalSorter) this.nodeOrderer).SetEdgeWeights(this.edgeStates);
       this.nodeOrderer.UseRandomSelection = this.Randomized;
       ((UpwardTopologicalSorter) this.nodeOrderer).SetEdgeCosts(this.edgeCosts);
       int[] ranks = new int[this.graph.N];
-      EdgeMapBase edgeWeights = (EdgeMapBase) new UpwardOrientation.EdgeWeightAdapter(this);
+      EdgeMapBase edgeWeights = new UpwardOrientation.EdgeWeightAdapter(this);
       MinCutSolver minCut = new MinCutSolver(this.graph, edgeWeights);
       zaldaNia.Algorithms.NodeList nodeList = this.ComputeNodeOrder(ranks, minCut);
       // ComputeNodeOrder fills ranks, which the cut computation and all later steps read.
@@ -209,39 +209,39 @@ internal class UpwardOrientation : UpwardPlanarizer, IEdgeSource, IEdgeList
     {
       zaldaNia.Algorithms.Node node = nodeCursor.Node;
       zaldaNia.Algorithms.EdgeList ordered = new zaldaNia.Algorithms.EdgeList();
-      zaldaNia.Algorithms.Edge firstIncoming = (zaldaNia.Algorithms.Edge) null;
-      zaldaNia.Algorithms.Edge firstOutgoing = (zaldaNia.Algorithms.Edge) null;
+      zaldaNia.Algorithms.Edge firstIncoming = null;
+      zaldaNia.Algorithms.Edge firstOutgoing = null;
       bool flag = false;
-      zaldaNia.Algorithms.EdgeList upList = (zaldaNia.Algorithms.EdgeList) upMap.Get((object) node);
+      zaldaNia.Algorithms.EdgeList upList = (zaldaNia.Algorithms.EdgeList) upMap.Get(node);
       if (upList != null)
       {
         this.ascendingComparer.SetNode(node);
-        upList.Sort((System.Collections.Generic.IComparer<object>) this.ascendingComparer);
+        upList.Sort(this.ascendingComparer);
       }
-      zaldaNia.Algorithms.EdgeList downList = (zaldaNia.Algorithms.EdgeList) downMap.Get((object) node);
+      zaldaNia.Algorithms.EdgeList downList = (zaldaNia.Algorithms.EdgeList) downMap.Get(node);
       if (downList != null)
       {
         this.descendingComparer.SetNode(node);
-        downList.Sort((System.Collections.Generic.IComparer<object>) this.descendingComparer);
+        downList.Sort(this.descendingComparer);
       }
-      zaldaNia.Algorithms.Edge edge2 = (zaldaNia.Algorithms.Edge) incomingEdges.Get((object) node);
+      zaldaNia.Algorithms.Edge edge2 = (zaldaNia.Algorithms.Edge) incomingEdges.Get(node);
       if (edge2 != null)
       {
         if (edge2.Source == node)
         {
-          ordered.Add((object) edge2);
+          ordered.Add(edge2);
         }
         else
         {
           // Edges not starting at this node are replaced by their linked counterpart, so every
           // entry in the order is an out edge of the node.
-          ordered.Add((object) this.host.GetLinkedEdge(edge2));
+          ordered.Add(this.host.GetLinkedEdge(edge2));
         }
-        if (this.edgeStates.GetInt((object) edge2) == 1)
+        if (this.edgeStates.GetInt(edge2) == 1)
         {
           firstIncoming = edge2;
         }
-        else if (this.edgeStates.GetInt((object) edge2) == 2)
+        else if (this.edgeStates.GetInt(edge2) == 2)
         {
           firstIncoming = this.host.GetLinkedEdge(edge2);
         }
@@ -254,11 +254,11 @@ internal class UpwardOrientation : UpwardPlanarizer, IEdgeSource, IEdgeList
           edge2 = edgeCursor.Edge;
           if (edge2.Source == node)
           {
-            ordered.Add((object) edge2);
+            ordered.Add(edge2);
           }
           else
           {
-            ordered.Add((object) this.host.GetLinkedEdge(edge2));
+            ordered.Add(this.host.GetLinkedEdge(edge2));
           }
           // startEdge is taken from the first connected node's first up, outgoing or down edge,
           // and it later selects the outer face.
@@ -266,7 +266,7 @@ internal class UpwardOrientation : UpwardPlanarizer, IEdgeSource, IEdgeList
           {
             this.startEdge = (zaldaNia.Algorithms.Edge) ordered.Last;
           }
-          if (this.edgeStates.GetInt((object) edge2) == 1)
+          if (this.edgeStates.GetInt(edge2) == 1)
           {
             if (node == edge2.Target && firstIncoming == null)
             {
@@ -277,7 +277,7 @@ internal class UpwardOrientation : UpwardPlanarizer, IEdgeSource, IEdgeList
               firstOutgoing = edge2;
             }
           }
-          else if (this.edgeStates.GetInt((object) edge2) == 2)
+          else if (this.edgeStates.GetInt(edge2) == 2)
           {
             if (node == edge2.Source && firstIncoming == null)
             {
@@ -291,21 +291,21 @@ internal class UpwardOrientation : UpwardPlanarizer, IEdgeSource, IEdgeList
           edgeCursor.Next();
         }
       }
-      zaldaNia.Algorithms.Edge edge3 = (zaldaNia.Algorithms.Edge) outgoingEdges.Get((object) node);
+      zaldaNia.Algorithms.Edge edge3 = (zaldaNia.Algorithms.Edge) outgoingEdges.Get(node);
       if (edge3 != null)
       {
         if (edge3.Source == node)
         {
-          ordered.Add((object) edge3);
-          if (this.edgeStates.GetInt((object) edge3) == 1 && firstOutgoing == null)
+          ordered.Add(edge3);
+          if (this.edgeStates.GetInt(edge3) == 1 && firstOutgoing == null)
           {
             firstOutgoing = edge3;
           }
         }
         else
         {
-          ordered.Add((object) this.host.GetLinkedEdge(edge3));
-          if (this.edgeStates.GetInt((object) edge3) == 2 && firstOutgoing == null)
+          ordered.Add(this.host.GetLinkedEdge(edge3));
+          if (this.edgeStates.GetInt(edge3) == 2 && firstOutgoing == null)
           {
             firstOutgoing = this.host.GetLinkedEdge(edge3);
           }
@@ -323,17 +323,17 @@ internal class UpwardOrientation : UpwardPlanarizer, IEdgeSource, IEdgeList
           edge3 = edgeCursor.Edge;
           if (edge3.Source == node)
           {
-            ordered.Add((object) edge3);
+            ordered.Add(edge3);
           }
           else
           {
-            ordered.Add((object) this.host.GetLinkedEdge(edge3));
+            ordered.Add(this.host.GetLinkedEdge(edge3));
           }
           if (node == this.firstConnectedNode && this.startEdge == null)
           {
             this.startEdge = (zaldaNia.Algorithms.Edge) ordered.Last;
           }
-          if (this.edgeStates.GetInt((object) edge3) == 1)
+          if (this.edgeStates.GetInt(edge3) == 1)
           {
             if (firstOutgoing == null && node == edge3.Source)
             {
@@ -347,7 +347,7 @@ internal class UpwardOrientation : UpwardPlanarizer, IEdgeSource, IEdgeList
               flag = true;
             }
           }
-          else if (this.edgeStates.GetInt((object) edge3) == 2)
+          else if (this.edgeStates.GetInt(edge3) == 2)
           {
             if (firstOutgoing == null && node == edge3.Target)
             {
@@ -363,7 +363,7 @@ internal class UpwardOrientation : UpwardPlanarizer, IEdgeSource, IEdgeList
         }
       }
       // The first incoming edge is stored as its linked counterpart; null stays null.
-      this.tracker.SetFirstIncoming(node, firstIncoming == (zaldaNia.Algorithms.Edge) null ? (zaldaNia.Algorithms.Edge) null : this.host.GetLinkedEdge(firstIncoming));
+      this.tracker.SetFirstIncoming(node, firstIncoming == null ? null : this.host.GetLinkedEdge(firstIncoming));
       this.tracker.SetFirstOutgoing(node, firstOutgoing);
       this.edgeOrderComparer.SetOrder(ordered);
       node.SortOutEdges(this.edgeOrderComparer);
@@ -414,15 +414,15 @@ internal class UpwardOrientation : UpwardPlanarizer, IEdgeSource, IEdgeList
       // Adds an edge from the previous node to this one only when this node has no incoming link
       // yet and one of the two is free in the relevant direction. Example: order a,b,c with b
       // lacking a lower neighbour gives a new edge a->b.
-      if (incomingEdges.Get((object) node) == null && (noHigherNeighbour[previous.Index] || noLowerNeighbour[node.Index]))
+      if (incomingEdges.Get(node) == null && (noHigherNeighbour[previous.Index] || noLowerNeighbour[node.Index]))
       {
         zaldaNia.Algorithms.Edge edge = this.graph.CreateEdge(previous, node);
         this.host.MarkAsOriginal(edge);
-        incomingEdges.Set((object) node, (object) edge);
-        outgoingEdges.Set((object) previous, (object) edge);
+        incomingEdges.Set(node, edge);
+        outgoingEdges.Set(previous, edge);
         // The new edge is marked upward (side 1) and recorded so GetEdgeList can return it.
         this.tracker.SetSide(edge, 1);
-        this.addedEdges.Add((object) edge);
+        this.addedEdges.Add(edge);
       }
       nodeCursor.Next();
     }
@@ -469,7 +469,7 @@ internal class UpwardOrientation : UpwardPlanarizer, IEdgeSource, IEdgeList
       // rank-increasing edges and side 2 to the rest.
       if (this.tracker.GetSide(edge) == 0)
       {
-        this.sideEdges.Add((object) edge);
+        this.sideEdges.Add(edge);
         if (ranks[edge.Source.Index] < ranks[edge.Target.Index])
         {
           this.tracker.SetSide(edge, 1);
