@@ -70,7 +70,7 @@ class SegmentPartitioner {
 	  IToggleable edgeIterator = group.edges.GetForwardIterator();
 	  while (edgeIterator.IsEnabled()) {
 		  zaldaNia.Layout.Router.Polyline.EdgeInfo edgeInfo = (zaldaNia.Layout.Router.Polyline.EdgeInfo) edgeIterator.GetValue();
-		  if (nodePairs.TryAdd((object) new SegmentPartitioner.NodePairKey(edgeInfo.Edge))) {
+		  if (nodePairs.TryAdd(new SegmentPartitioner.NodePairKey(edgeInfo.Edge))) {
 			  continue;
 		  }
 		  return true;
@@ -82,7 +82,7 @@ class SegmentPartitioner {
 	  HashSet visitedCells = new HashSet();
 	  ObjectArrayList affectedCells = new ObjectArrayList();
 	  ObjectArrayList nextLevelEdges = new ObjectArrayList();
-	  System.Collections.Generic.IList<object> segmentInfos = (System.Collections.Generic.IList<object>) new ObjectArrayList(5);
+	  System.Collections.Generic.IList<object> segmentInfos = new ObjectArrayList(5);
 	  zaldaNia.Layout.Router.Polyline.SegmentGroup segmentGroup = new zaldaNia.Layout.Router.Polyline.SegmentGroup(group.interval, segmentInfos);
 	  bool distinctNodePairs = !SegmentPartitioner.HasDuplicateNodePairs(group);
 	  IToggleable edgeIterator = group.edges.GetForwardIterator();
@@ -92,7 +92,7 @@ class SegmentPartitioner {
 		  // A single-edge group gets no segment group and never continues to the next level, but
 		  // its cells are still collected below so other groups lose that edge.
 		  if (group.edges.Count > 1) {
-			  segmentInfos.Add((object) segmentInfo);
+			  segmentInfos.Add(segmentInfo);
 			  segmentInfo.SegmentGroup = segmentGroup;
 			  IToggleable cellInfoIterator = CollectionExtensions.AsIterator<object>(edgeInfo.EdgeCellInfos);
 			  while (cellInfoIterator.IsEnabled()) {
@@ -105,14 +105,14 @@ class SegmentPartitioner {
 			  // With duplicate node pairs the edge needs one more remaining segment to go on, so a
 			  // segment count of 4 at level 2 qualifies only when every pair is distinct.
 			  if (edgeInfo.SegmentCount() - 1 > (distinctNodePairs ? this.segmentIndex : this.segmentIndex + 1))
-				  nextLevelEdges.Add((object) edgeInfo);
+				  nextLevelEdges.Add(edgeInfo);
 		  }
-		  IToggleable cellIterator = CollectionExtensions.AsIterator<object>((System.Collections.Generic.IList<object>) edgeToCells[(object) edgeInfo]);
+		  IToggleable cellIterator = CollectionExtensions.AsIterator<object>((System.Collections.Generic.IList<object>) edgeToCells[edgeInfo]);
 		  while (cellIterator.IsEnabled()) {
 			  zaldaNia.Algorithms.ListCell cell = (zaldaNia.Algorithms.ListCell) cellIterator.GetValue();
 			  // The chosen group's own cell is skipped because it has already been unlinked from
 			  // the remaining list.
-			  if (cell.Info != group && visitedCells.TryAdd((object) cell))
+			  if (cell.Info != group && visitedCells.TryAdd(cell))
 				  affectedCells.Add(cell);
 		  }
 	  }
@@ -128,9 +128,9 @@ class SegmentPartitioner {
 	  // A next level is only worth creating with at least two edges, because one edge has nothing
 	  // to share a track with.
 	  if (nextLevelEdges.Count <= 1)
-		  return (SegmentPartitioner) null;
+		  return null;
 	  else
-		  return new SegmentPartitioner((IList<object>) nextLevelEdges, this.segmentIndex + 1, this.routingGrid);
+		  return new SegmentPartitioner(nextLevelEdges, this.segmentIndex + 1, this.routingGrid);
   }
 
   private zaldaNia.Algorithms.YList CreateGroups() {
@@ -142,17 +142,17 @@ class SegmentPartitioner {
 		  zaldaNia.Layout.Router.Polyline.EdgeInfo edgeInfo = (zaldaNia.Layout.Router.Polyline.EdgeInfo) edgeIterator.GetValue();
 		  // The direction is compared by reference, so values are grouped only when they are the
 		  // same object as the first edge's direction.
-		  object direction = (object) edgeInfo.GetSegmentInfo(this.segmentIndex).Direction;
+		  object direction = edgeInfo.GetSegmentInfo(this.segmentIndex).Direction;
 		  if (firstDirection == null)
 			  firstDirection = direction;
 		  if (firstDirection == direction)
-			  sameDirectionEdges.Add((object) edgeInfo);
+			  sameDirectionEdges.Add(edgeInfo);
 		  else
-			  otherDirectionEdges.Add((object) edgeInfo);
+			  otherDirectionEdges.Add(edgeInfo);
 	  }
 	  // Sorting by ascending minimum and then descending maximum puts an enclosing range before
 	  // the ranges inside it that start at the same point.
-	  IComparer<object> comparer = (IComparer<object>) new SegmentPartitioner.IntervalComparer(this);
+	  IComparer<object> comparer = new SegmentPartitioner.IntervalComparer(this);
 	  ListUtilities.SortWithComparer(sameDirectionEdges, comparer);
 	  ListUtilities.SortWithComparer(otherDirectionEdges, comparer);
 	  zaldaNia.Algorithms.YList sameDirectionGroups = this.CreateDirectionGroups(sameDirectionEdges);
@@ -162,7 +162,7 @@ class SegmentPartitioner {
 
   private zaldaNia.Algorithms.YList CreateDirectionGroups(ObjectArrayList sortedEdges) {
 	  zaldaNia.Algorithms.YList groups = new zaldaNia.Algorithms.YList();
-	  SegmentPartitioner.EdgeGroup currentGroup = (SegmentPartitioner.EdgeGroup) null;
+	  SegmentPartitioner.EdgeGroup currentGroup = null;
 	  for (int index = 0; index < sortedEdges.Count; ++index) {
 		  zaldaNia.Layout.Router.Polyline.EdgeInfo edgeInfo = (zaldaNia.Layout.Router.Polyline.EdgeInfo) sortedEdges[index];
 		  // Only neighbouring edges with the same range, within 1E-06, are joined, which is why
@@ -171,7 +171,7 @@ class SegmentPartitioner {
 			  currentGroup.AddEdge(edgeInfo);
 		  else {
 			  currentGroup = new SegmentPartitioner.EdgeGroup(this, edgeInfo);
-			  groups.Add((object) currentGroup);
+			  groups.Add(currentGroup);
 		  }
 	  }
 	  for (zaldaNia.Algorithms.ListCell cell = groups.FirstCell; cell != null; cell = cell.Succ()) {
@@ -205,9 +205,9 @@ class SegmentPartitioner {
 				  if (!flag) {
 					  SegmentPartitioner.EdgeGroup intersectionGroup = new SegmentPartitioner.EdgeGroup(this, group, previousGroup, intersection);
 					  if (nextCell == null)
-						  groups.AddLast((object) intersectionGroup);
+						  groups.AddLast(intersectionGroup);
 					  else
-						  groups.InsertBefore((object) intersectionGroup, nextCell);
+						  groups.InsertBefore(intersectionGroup, nextCell);
 				  }
 			  }
 		  }
@@ -230,7 +230,7 @@ class SegmentPartitioner {
 				  break;
 			  } else if (otherInterval.CoveredBy(sameInterval, 1E-06)) {
 				  otherGroup.AddEdges(sameGroup.edges);
-				  result.Add((object) otherGroup);
+				  result.Add(otherGroup);
 				  break;
 			  } else if (sameInterval.CoveredBy(otherInterval, 1E-06)) {
 				  sameGroup.AddEdges(otherGroup.edges);
@@ -238,13 +238,13 @@ class SegmentPartitioner {
 				  zaldaNia.Layout.Router.Polyline.Interval intersection = zaldaNia.Layout.Router.Polyline.Interval.CalculateIntersection(sameInterval, otherInterval);
 				  // seenIntervals holds every interval that any group has been given, which keeps
 				  // an intersection from being added again.
-				  if (!this.seenIntervals.Contains((object) intersection))
-					  result.Add((object) new SegmentPartitioner.EdgeGroup(this, sameGroup, otherGroup, intersection));
+				  if (!this.seenIntervals.Contains(intersection))
+					  result.Add(new SegmentPartitioner.EdgeGroup(this, sameGroup, otherGroup, intersection));
 			  }
 			  // When the inner loop reaches the first same-direction group without a break, the
 			  // other-direction group is kept as well.
 			  if (cellX2.Pred() == null)
-				  result.Add((object) otherGroup);
+				  result.Add(otherGroup);
 		  }
 	  }
 	  result.Splice(sameDirectionGroups);
@@ -255,7 +255,7 @@ class SegmentPartitioner {
 	  // Ties keep the earlier cell because only a strictly lower cost replaces the current best,
 	  // and an empty list gives null.
 	  double minCost = double.MaxValue;
-	  zaldaNia.Algorithms.ListCell cheapestCell = (zaldaNia.Algorithms.ListCell) null;
+	  zaldaNia.Algorithms.ListCell cheapestCell = null;
 	  for (zaldaNia.Algorithms.ListCell cellX = groups.FirstCell; cellX != null; cellX = cellX.Succ()) {
 		  double cost = ((SegmentPartitioner.EdgeGroup) cellX.Info).Cost();
 		  if (cost < minCost) {
@@ -343,26 +343,26 @@ class SegmentPartitioner {
     internal EdgeGroup(SegmentPartitioner partitioner, zaldaNia.Layout.Router.Polyline.EdgeInfo edgeInfo) {
       this.partitioner = partitioner;
       this.edges = new YList();
-      this.edgeSet = (IObjectSet) new HashSet();
-      this.edges.Add((object) edgeInfo);
-      this.edgeSet.TryAdd((object) edgeInfo);
+      this.edgeSet = new HashSet();
+      this.edges.Add(edgeInfo);
+      this.edgeSet.TryAdd(edgeInfo);
       this.interval = edgeInfo.GetSegmentInfo(partitioner.segmentIndex).LocationRange;
-      partitioner.seenIntervals.TryAdd((object) this.interval);
+      partitioner.seenIntervals.TryAdd(this.interval);
     }
 
     internal EdgeGroup(SegmentPartitioner partitioner, SegmentPartitioner.EdgeGroup first, SegmentPartitioner.EdgeGroup second, zaldaNia.Layout.Router.Polyline.Interval interval) {
       this.partitioner = partitioner;
-      this.edges = new YList((IEnumerable<object>) first.edges);
-      this.edgeSet = (IObjectSet) new HashSet((ICollection<object>) first.edgeSet);
+      this.edges = new YList(first.edges);
+      this.edgeSet = new HashSet(first.edgeSet);
       this.AddEdges(second.edges);
       this.interval = interval;
-      partitioner.seenIntervals.TryAdd((object) this.interval);
+      partitioner.seenIntervals.TryAdd(this.interval);
     }
 
     public virtual void AddEdge(zaldaNia.Layout.Router.Polyline.EdgeInfo edgeInfo) {
-      if (!CollectionExtensions.TryAdd<object>((System.Collections.Generic.ICollection<object>) this.edgeSet, (object) edgeInfo))
+      if (!CollectionExtensions.TryAdd<object>(this.edgeSet, edgeInfo))
         return;
-      this.edges.Add((object) edgeInfo);
+      this.edges.Add(edgeInfo);
     }
 
     public virtual void AddEdges(YList otherEdges) {
@@ -399,9 +399,9 @@ class SegmentPartitioner {
 			// distance from the minimum, 1 from the maximum, and any other value adds nothing.
 			if ((double) range.Size != 0.0) {
 				sbyte alignment = (sbyte) segmentInfo.PreferredAlignment;
-				if (alignment == (sbyte) -1)
+				if (alignment == -1)
 					alignmentPenalty += this.interval.DistanceTo(range.Min) / range.Size;
-				else if (alignment == (sbyte) 1)
+				else if (alignment == 1)
 					alignmentPenalty += this.interval.DistanceTo(range.Max) / range.Size;
 			}
 		}
@@ -415,7 +415,7 @@ class SegmentPartitioner {
       this.edges.RemoveAll(removedEdges);
       if (this.edges.Count == 0)
         return true;
-      CollectionExtensions.RemoveRange<object>((System.Collections.Generic.ICollection<object>) this.edgeSet, (System.Collections.Generic.ICollection<object>) removedEdges);
+      CollectionExtensions.RemoveRange<object>(this.edgeSet, removedEdges);
       this.UpdateCost();
       return false;
     }
