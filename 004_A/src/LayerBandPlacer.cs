@@ -31,16 +31,16 @@ internal class LayerBandPlacer
     Rectangle2D boundingBoxInternal = graph.GetBoundingBoxInternal();
     INodeMap data1 = Maps.CreateHashedNodeMap();
     IEdgeMap data2 = Maps.CreateHashedEdgeMap();
-    ILayoutDataProvider dataProvider = (ILayoutDataProvider) new LayerBandPlacer.LayoutDataProvider(data1, data2);
-    ILayers layers = (ILayers) new LayerBandPlacer.LayerCollection(dataProvider);
+    ILayoutDataProvider dataProvider = new LayerBandPlacer.LayoutDataProvider(data1, data2);
+    ILayers layers = new LayerBandPlacer.LayerCollection(dataProvider);
     INodeCursor nodeCursor1 = graph.GetNodeCursor();
     while (nodeCursor1.Ok)
     {
       Node node = nodeCursor1.Node;
       // -1 marks nodes that no layering pass placed; GetLayerBounds returns null for them.
       this.layerIndexMap.SetInt(nodeCursor1.Node, -1);
-      INodeData nodeData = (INodeData) new LayerBandPlacer.NormalNodeData((NodeLayoutDescriptor) null, (SwimlaneDescriptor) null, (HierarchicLayoutCore.IncrementalHint) null);
-      data1.Set((object) node, (object) nodeData);
+      INodeData nodeData = new LayerBandPlacer.NormalNodeData(null, null, null);
+      data1.Set(node, nodeData);
       nodeCursor1.Next();
     }
     // This provider is read without a null check in both loops below, so the graph must carry an
@@ -56,7 +56,7 @@ internal class LayerBandPlacer
       Node node = nodeCursor2.Node;
       if (grouping.IsGroupNode(node))
         layoutGraphHider.Hide(node);
-      else if (dataProvider1.GetBool((object) node))
+      else if (dataProvider1.GetBool(node))
       {
         nodeList.Add(node);
         layoutGraphHider.Hide(node);
@@ -87,14 +87,14 @@ internal class LayerBandPlacer
       Edge edge = edgeCursor2.Edge;
       // Self-loops are hidden again because unhiding restored them. When a directed-edges provider
       // exists, edges it marks false are also hidden so they do not constrain the layering.
-      if (edge.SelfLoop || dataProvider2 != null && !dataProvider2.GetBool((object) edge))
+      if (edge.SelfLoop || dataProvider2 != null && !dataProvider2.GetBool(edge))
         layoutGraphHider.Hide(edge);
       edgeCursor2.Next();
     }
     // The affected-nodes provider is registered under the incremental key only for this call and
     // removed immediately afterwards.
     graph.AddDataProvider(HierarchicLayoutCore.IncrementalNodesDpKey, dataProvider1);
-    new ConstraintIncrementalLayerer((ILayerer) new WeightedLayerer()).AssignLayers(graph, layers, dataProvider);
+    new ConstraintIncrementalLayerer(new WeightedLayerer()).AssignLayers(graph, layers, dataProvider);
     graph.RemoveDataProvider(HierarchicLayoutCore.IncrementalNodesDpKey);
     this.layerMinY = new double[layers.Size()];
     this.layerMaxY = new double[layers.Size()];
@@ -118,7 +118,7 @@ internal class LayerBandPlacer
         // contribute to the center and the Y range.
         this.layerHeight[index1] = Math.Max(this.layerHeight[index1], graph.GetHeight(node));
         this.layerIndexMap.SetInt(node, index1);
-        if (!dataProvider1.GetBool((object) node))
+        if (!dataProvider1.GetBool(node))
         {
           ++num;
           this.layerCenterY[index1] += graph.GetCenterY(node);
@@ -155,7 +155,7 @@ internal class LayerBandPlacer
   {
     int layerIndex = this.layerIndexMap.GetInt(node);
     if (layerIndex < 0)
-      return (YRectangle) null;
+      return null;
     Rectangle2D rectangle2D = this.GetFixedNodesBounds(graph, node, nodeFilter);
     double upperBound = rectangle2D.MinY;
     double upperCenter = rectangle2D.MinY;
@@ -212,7 +212,7 @@ internal class LayerBandPlacer
     INodeCursor nodeCursor = graph.GetNodeCursor();
     while (nodeCursor.Ok)
     {
-      if (nodeFilter == null || nodeFilter.GetBool((object) nodeCursor.Node))
+      if (nodeFilter == null || nodeFilter.GetBool(nodeCursor.Node))
       {
         INodeLayout layout = graph.GetLayout(nodeCursor.Node);
         minX = Math.Min(minX, layout.X);
@@ -250,7 +250,7 @@ internal class LayerBandPlacer
 
     public virtual object IncrementalHint
     {
-      get => (object) HierarchicLayoutCore.IncrementalHint.DefaultHint;
+      get => HierarchicLayoutCore.IncrementalHint.DefaultHint;
     }
 
     public SwimlaneDescriptor SwimLaneDescriptor => this.laneDescriptor;
@@ -274,7 +274,7 @@ internal class LayerBandPlacer
     /// </summary>
     public virtual int Layer => this.assignedLayer.Index;
 
-    public virtual Node ParentGroupNode => (Node) null;
+    public virtual Node ParentGroupNode => null;
 
     public virtual int Position => this.layerOrder;
 
@@ -282,15 +282,15 @@ internal class LayerBandPlacer
 
     public virtual void SetPosition(int position) => this.layerOrder = position;
 
-    public virtual ILayers GroupLayers => (ILayers) null;
+    public virtual ILayers GroupLayers => null;
 
-    public virtual object GroupId => (object) null;
+    public virtual object GroupId => null;
 
     public virtual Node GroupNode => this.ownerGroupNode;
 
     public virtual void SetGroupNode(Node groupNode) => this.ownerGroupNode = groupNode;
 
-    public virtual ListCell FirstSameLayerEdgeCell => (ListCell) null;
+    public virtual ListCell FirstSameLayerEdgeCell => null;
 
     public virtual ListCell AddSameLayerEdgeCell(Edge edge) => throw new NotSupportedException();
 
@@ -298,7 +298,7 @@ internal class LayerBandPlacer
 
     public virtual int SameLayerEdgeCount() => 0;
 
-    public virtual BorderLine GetNormalizedBorderLine(int side) => (BorderLine) null;
+    public virtual BorderLine GetNormalizedBorderLine(int side) => null;
 
     public virtual BorderLine CreateBorderLine(int side, INodeLayout nodeLayout) => throw new NotSupportedException();
 
@@ -322,17 +322,17 @@ internal class LayerBandPlacer
       this.incrementalHintValue = hint;
     }
 
-    public override object IncrementalHint => (object) this.incrementalHintValue;
+    public override object IncrementalHint => this.incrementalHintValue;
 
     public override zaldaNia.Layout.Hierarchic.NodeDataType Type => zaldaNia.Layout.Hierarchic.NodeDataType.Normal;
 
-    public override ListCell FirstSameLayerEdgeCell => this.sameLayerEdges != null ? this.sameLayerEdges.FirstCell : (ListCell) null;
+    public override ListCell FirstSameLayerEdgeCell => this.sameLayerEdges != null ? this.sameLayerEdges.FirstCell : null;
 
     public override ListCell AddSameLayerEdgeCell(Edge edge)
     {
       if (this.sameLayerEdges == null)
         this.sameLayerEdges = new YList();
-      return this.sameLayerEdges.AddLast((object) edge);
+      return this.sameLayerEdges.AddLast(edge);
     }
 
     /// <summary>
@@ -372,7 +372,7 @@ internal class LayerBandPlacer
       return this.borderLines[side];
     }
 
-    public override BorderLine GetNormalizedBorderLine(int side) => this.borderLines == null ? (BorderLine) null : this.borderLines[side];
+    public override BorderLine GetNormalizedBorderLine(int side) => this.borderLines == null ? null : this.borderLines[side];
   }
 
   private sealed class LayoutDataProvider : ILayoutDataProvider
@@ -386,9 +386,9 @@ internal class LayerBandPlacer
       this.edgeDataMap = edgeMap;
     }
 
-    public IEdgeData GetEdgeData(Edge edge) => (IEdgeData) this.edgeDataMap.Get((object) edge);
+    public IEdgeData GetEdgeData(Edge edge) => (IEdgeData) this.edgeDataMap.Get(edge);
 
-    public INodeData GetNodeData(Node node) => (INodeData) this.nodeDataMap.Get((object) node);
+    public INodeData GetNodeData(Node node) => (INodeData) this.nodeDataMap.Get(node);
   }
 
   private sealed class LayerCollection : ILayers
@@ -399,11 +399,11 @@ internal class LayerBandPlacer
 
     internal LayerCollection(ILayoutDataProvider layoutDataProvider)
     {
-      this.items = (IList<object>) new ObjectArrayList();
+      this.items = new ObjectArrayList();
       this.dataProvider = layoutDataProvider;
     }
 
-    public ILayers CreateInstance() => (ILayers) new LayerBandPlacer.LayerCollection(this.dataProvider);
+    public ILayers CreateInstance() => new LayerBandPlacer.LayerCollection(this.dataProvider);
 
     public ILayer GetLayer(int index) => (ILayer) this.items[index];
 
@@ -415,15 +415,15 @@ internal class LayerBandPlacer
     {
       if (this.items.Count > position)
       {
-        ILayer layer = (ILayer) new LayerBandPlacer.LayerCollection.Layer2(this, (sbyte) type, position);
-        this.items.Insert(position, (object) layer);
+        ILayer layer = new LayerBandPlacer.LayerCollection.Layer2(this, (sbyte)type, position);
+        this.items.Insert(position, layer);
         this.indicesDirty = true;
         return layer;
       }
       if (this.items.Count != position)
         throw new IndexOutOfRangeException();
-      ILayer layer1 = (ILayer) new LayerBandPlacer.LayerCollection.Layer2(this, (sbyte) type, position);
-      this.items.Add((object) layer1);
+      ILayer layer1 = new LayerBandPlacer.LayerCollection.Layer2(this, (sbyte)type, position);
+      this.items.Add(layer1);
       return layer1;
     }
 
@@ -474,7 +474,7 @@ internal class LayerBandPlacer
       public void Add(Node node)
       {
         LayerBandPlacer.ILayeredNodeData nodeData = (LayerBandPlacer.ILayeredNodeData) this.owner.dataProvider.GetNodeData(node);
-        nodeData.SetLayer((ILayer) this);
+        nodeData.SetLayer(this);
         nodeData.SetPosition(this.nodes.Count);
         this.nodes.Add(node);
       }
@@ -494,7 +494,7 @@ internal class LayerBandPlacer
 
       public RowDescriptor Row
       {
-        get => (RowDescriptor) null;
+        get => null;
         set
         {
         }
@@ -518,7 +518,7 @@ internal class LayerBandPlacer
         while (listCell1 != null)
         {
           Node info = (Node) listCell1.Info;
-          firstCell.Info = (object) info;
+          firstCell.Info = info;
           ((LayerBandPlacer.ILayeredNodeData) this.owner.dataProvider.GetNodeData(info)).SetPosition(position);
           ++position;
           listCell1 = listCell1.Succ();
