@@ -285,7 +285,7 @@ internal class RecursiveEdgeStage {
         if (!recursiveEdges.IsEmpty()) {
             // The set gives quick membership tests. Helper edges are added to it later, in
             // CreateDummyEdge.
-            recursiveEdgeSet = new HashSet((ICollection<object>)recursiveEdges);
+            recursiveEdgeSet = new HashSet(recursiveEdges);
         } else {
             recursiveEdgeSet = null;
             recursiveEdges = null;
@@ -360,14 +360,14 @@ internal class RecursiveEdgeStage {
         SwimlaneDescriptor targetLane = targetData.SwimLaneDescriptor;
         Node sourceDummy;
         if (sourceConstraint != null && sourceConstraint.Side == PortSide.North) {
-            sourceDummy = this.CreateDummyNode(edge, provider, factory, sourceLayerItem, sourceParent, (sbyte)0, sourceLane);
+            sourceDummy = this.CreateDummyNode(edge, provider, factory, sourceLayerItem, sourceParent, 0, sourceLane);
             this.CreateDummyEdge(edge, factory, source, sourceDummy, true, false, dummyEdges);
         } else {
             sourceDummy = null;
         }
         Node targetDummy;
         if (targetConstraint != null && targetConstraint.Side == PortSide.South) {
-            targetDummy = this.CreateDummyNode(edge, provider, factory, targetLayerItem, targetParent, (sbyte)1, targetLane);
+            targetDummy = this.CreateDummyNode(edge, provider, factory, targetLayerItem, targetParent, 1, targetLane);
             this.CreateDummyEdge(edge, factory, targetDummy, target, false, true, dummyEdges);
         } else {
             targetDummy = null;
@@ -433,10 +433,10 @@ internal class RecursiveEdgeStage {
             sourceRouteNode = source;
             sourceTurnNode = null;
         } else if (sourceTurns) {
-            sourceTurnNode = this.CreateDummyNode(edge, provider, factory, sourceLayerItem, RecursiveEdgeStage.GetParentGroup(sourceData, grouping), (sbyte)0, sourceData.SwimLaneDescriptor);
-            sourceRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, routeLayer, routeLayerItem, viaTop, true, (sbyte)0, sourceData.SwimLaneDescriptor);
+            sourceTurnNode = this.CreateDummyNode(edge, provider, factory, sourceLayerItem, RecursiveEdgeStage.GetParentGroup(sourceData, grouping), 0, sourceData.SwimLaneDescriptor);
+            sourceRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, routeLayer, routeLayerItem, viaTop, true, 0, sourceData.SwimLaneDescriptor);
         } else {
-            sourceRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, routeLayer, routeLayerItem, viaTop, true, (sbyte)0, sourceData.SwimLaneDescriptor);
+            sourceRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, routeLayer, routeLayerItem, viaTop, true, 0, sourceData.SwimLaneDescriptor);
             sourceTurnNode = null;
         }
         Node targetRouteNode;
@@ -445,10 +445,10 @@ internal class RecursiveEdgeStage {
             targetRouteNode = target;
             targetTurnNode = null;
         } else if (targetTurns) {
-            targetTurnNode = this.CreateDummyNode(edge, provider, factory, targetLayerItem, RecursiveEdgeStage.GetParentGroup(targetData, grouping), (sbyte)1, targetData.SwimLaneDescriptor);
-            targetRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, routeLayer, routeLayerItem, viaTop, false, (sbyte)1, targetData.SwimLaneDescriptor);
+            targetTurnNode = this.CreateDummyNode(edge, provider, factory, targetLayerItem, RecursiveEdgeStage.GetParentGroup(targetData, grouping), 1, targetData.SwimLaneDescriptor);
+            targetRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, routeLayer, routeLayerItem, viaTop, false, 1, targetData.SwimLaneDescriptor);
         } else {
-            targetRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, routeLayer, routeLayerItem, viaTop, false, (sbyte)1, targetData.SwimLaneDescriptor);
+            targetRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, routeLayer, routeLayerItem, viaTop, false, 1, targetData.SwimLaneDescriptor);
             targetTurnNode = null;
         }
         // Both ends were given helpers. They are linked by a same-layer helper edge in the route
@@ -589,15 +589,15 @@ internal class RecursiveEdgeStage {
         // An end nested below the common ancestor with a port that faces away first gets a helper
         // in its own layer. The rest of the route then starts from that helper.
         if (!sourceInAncestor && sourceConstraint != null && sourceConstraint.Side == PortSide.North) {
-            sourceStart = this.CreateDummyNode(edge, provider, factory, sourceLayerItem, sourceParent, (sbyte)0, sourceLane);
-            this.CreateDummyEdgeWithPort(edge, factory, (sbyte)1, source, sourceStart, true, false, false, dummyEdges);
+            sourceStart = this.CreateDummyNode(edge, provider, factory, sourceLayerItem, sourceParent, 0, sourceLane);
+            this.CreateDummyEdgeWithPort(edge, factory, 1, source, sourceStart, true, false, false, dummyEdges);
         } else {
             sourceStart = source;
         }
         Node targetEnd;
         if (!targetInAncestor && targetConstraint != null && targetConstraint.Side == PortSide.South) {
-            targetEnd = this.CreateDummyNode(edge, provider, factory, targetLayerItem, targetParent, (sbyte)1, targetLane);
-            this.CreateDummyEdgeWithPort(edge, factory, (sbyte)2, targetEnd, target, false, true, true, dummyEdges);
+            targetEnd = this.CreateDummyNode(edge, provider, factory, targetLayerItem, targetParent, 1, targetLane);
+            this.CreateDummyEdgeWithPort(edge, factory, 2, targetEnd, target, false, true, true, dummyEdges);
         } else {
             targetEnd = target;
         }
@@ -649,14 +649,14 @@ internal class RecursiveEdgeStage {
         } else if (sourceSide == 2 && targetSide == 1) {
             Node sourceRouteNode;
             if (sourceLayer != maxLayer) {
-                sourceRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, maxLayer, maxLayerItem, false, true, (sbyte)0, sourceLane);
+                sourceRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, maxLayer, maxLayerItem, false, true, 0, sourceLane);
                 this.CreateDummyEdge(edge, factory, sourceStart, sourceRouteNode, sourceStart == source, false, dummyEdges);
             } else {
                 sourceRouteNode = sourceStart;
             }
             Node targetRouteNode;
             if (targetLayer != minLayer) {
-                targetRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, minLayer, minLayerItem, true, false, (sbyte)1, targetLane);
+                targetRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, minLayer, minLayerItem, true, false, 1, targetLane);
                 this.CreateDummyEdge(edge, factory, targetRouteNode, targetEnd, false, targetEnd == target, dummyEdges);
             } else {
                 targetRouteNode = targetEnd;
@@ -672,14 +672,14 @@ internal class RecursiveEdgeStage {
         } else if (sourceSide == 1 && targetSide == 2) {
             Node sourceRouteNode;
             if (sourceLayer != minLayer) {
-                sourceRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, minLayer, minLayerItem, false, true, (sbyte)0, sourceLane);
+                sourceRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, minLayer, minLayerItem, false, true, 0, sourceLane);
                 this.CreateDummyEdge(edge, factory, sourceStart, sourceRouteNode, sourceStart == source, false, dummyEdges);
             } else {
                 sourceRouteNode = sourceStart;
             }
             Node targetRouteNode;
             if (targetLayer != maxLayer) {
-                targetRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, maxLayer, maxLayerItem, true, false, (sbyte)1, targetLane);
+                targetRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, maxLayer, maxLayerItem, true, false, 1, targetLane);
                 this.CreateDummyEdge(edge, factory, targetRouteNode, targetEnd, false, targetEnd == target, dummyEdges);
             } else {
                 targetRouteNode = targetEnd;
@@ -696,14 +696,14 @@ internal class RecursiveEdgeStage {
             sideRouteDirections.SetInt(edge, 1);
             Node sourceRouteNode;
             if (sourceData.Layer != minLayer) {
-                sourceRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, minLayer, minLayerItem, true, true, (sbyte)0, sourceLane);
+                sourceRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, minLayer, minLayerItem, true, true, 0, sourceLane);
                 this.CreateDummyEdge(edge, factory, sourceStart, sourceRouteNode, sourceStart == source, false, dummyEdges);
             } else {
                 sourceRouteNode = sourceStart;
             }
             Node targetRouteNode;
             if (targetData.Layer != minLayer) {
-                targetRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, minLayer, minLayerItem, true, false, (sbyte)1, targetLane);
+                targetRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, minLayer, minLayerItem, true, false, 1, targetLane);
                 this.CreateDummyEdge(edge, factory, targetRouteNode, targetEnd, false, target == targetEnd, dummyEdges);
             } else {
                 targetRouteNode = targetEnd;
@@ -713,7 +713,7 @@ internal class RecursiveEdgeStage {
             if (startIsSource && endIsTarget) {
                 factory.CreateRecursiveSameLayerEdgeData(edge, edgeData, true);
             } else {
-                this.CreateDummyEdgeWithPort(edge, factory, (sbyte)1, sourceRouteNode, targetRouteNode, startIsSource, endIsTarget, !startIsSource, dummyEdges);
+                this.CreateDummyEdgeWithPort(edge, factory, 1, sourceRouteNode, targetRouteNode, startIsSource, endIsTarget, !startIsSource, dummyEdges);
                 hider.Hide(edge);
                 // When one end lies inside the other end's group, the helper beside that group is
                 // recorded with the group, so that sorting keeps it on the correct side. The East
@@ -736,14 +736,14 @@ internal class RecursiveEdgeStage {
             sideRouteDirections.SetInt(edge, 2);
             Node targetRouteNode;
             if (targetData.Layer != maxLayer) {
-                targetRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, maxLayer, maxLayerItem, false, false, (sbyte)1, targetLane);
+                targetRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, maxLayer, maxLayerItem, false, false, 1, targetLane);
                 this.CreateDummyEdge(edge, factory, targetRouteNode, targetEnd, false, target == targetEnd, dummyEdges);
             } else {
                 targetRouteNode = targetEnd;
             }
             Node sourceRouteNode;
             if (sourceData.Layer != maxLayer) {
-                sourceRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, maxLayer, maxLayerItem, false, true, (sbyte)0, sourceLane);
+                sourceRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, maxLayer, maxLayerItem, false, true, 0, sourceLane);
                 this.CreateDummyEdge(edge, factory, sourceStart, sourceRouteNode, source == sourceStart, false, dummyEdges);
             } else {
                 sourceRouteNode = sourceStart;
@@ -753,7 +753,7 @@ internal class RecursiveEdgeStage {
             if (startIsSource && endIsTarget) {
                 factory.CreateRecursiveSameLayerEdgeData(edge, edgeData, false);
             } else {
-                this.CreateDummyEdgeWithPort(edge, factory, (sbyte)2, sourceRouteNode, targetRouteNode, startIsSource, endIsTarget, !startIsSource, dummyEdges);
+                this.CreateDummyEdgeWithPort(edge, factory, 2, sourceRouteNode, targetRouteNode, startIsSource, endIsTarget, !startIsSource, dummyEdges);
                 hider.Hide(edge);
                 if (sourceInTargetGroup && !endIsTarget) {
                     if (targetSide == 4) {
@@ -986,7 +986,7 @@ internal class RecursiveEdgeStage {
         if (laneNode != null) {
             SwimlaneDescriptor lane = provider.GetNodeData(laneNode).SwimLaneDescriptor;
             if (lane != null) {
-                result = new SwimlaneDescriptor((IComparable)lane);
+                result = new SwimlaneDescriptor(lane);
                 result.SetComputedLaneIndex(lane.ComputedLaneIndex);
             }
         }
@@ -1697,7 +1697,7 @@ internal class RecursiveEdgeStage {
             if (descendants.IsEmpty()) {
                 return node;
             } else {
-                YList stack = new YList((IEnumerable<object>)descendants);
+                YList stack = new YList(descendants);
                 int bestLane = leftmost ? int.MaxValue : int.MinValue;
                 Node best = null;
                 while (!stack.IsEmpty()) {
@@ -2184,7 +2184,7 @@ internal class RecursiveEdgeStage {
         if (alternativePaths == null || alternativeBounds == null || dummyNodes == null) {
             return;
         } else {
-            HashSet candidateSet = new HashSet((ICollection<object>)candidates);
+            HashSet candidateSet = new HashSet(candidates);
             HashSet visited = new HashSet();
             INodeCursor cursor = dummyNodes.Nodes();
             while (cursor.Ok) {
@@ -2424,7 +2424,7 @@ internal class RecursiveEdgeStage {
                 cell = cell.Succ();
                 index++;
             }
-            int direction = (int)sideRouteDirections.GetInt(edge);
+            int direction = sideRouteDirections.GetInt(edge);
             // When both are found, only the one matching the side-route direction is kept, unless
             // the order of the segments already decides it.
             if (upperSegment != null && upperIndex <= lowerIndex && direction != 1) {
@@ -2471,7 +2471,7 @@ internal class RecursiveEdgeStage {
         bool hasAny = endCell != null || startCell != null;
         bool hasBoth = endCell != null && startCell != null;
         sbyte effectivePart;
-        int direction = (int)sideRouteDirections.GetInt(edge);
+        int direction = sideRouteDirections.GetInt(edge);
         if (direction == 1 && part == 0 && hasBoth) {
             effectivePart = 2;
         } else if (direction == 2 && part == 1 && hasBoth) {
@@ -2509,9 +2509,9 @@ internal class RecursiveEdgeStage {
                     result.Add(cell.Info);
                 }
             } else if (startCell != null) {
-                result = GetPathSegment(edge, (sbyte)0, path);
+                result = GetPathSegment(edge, 0, path);
             } else {
-                result = GetPathSegment(edge, (sbyte)1, path);
+                result = GetPathSegment(edge, 1, path);
             }
         } else {
             result = path;
