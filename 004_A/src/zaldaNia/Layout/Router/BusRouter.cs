@@ -28,8 +28,8 @@ namespace zaldaNia.Layout.Router
             this.scope = 0;
             this.affectedEdgesDpKey = BusRouter.DefaultAffectedEdgesDpKey;
             this.orthogonalRouter = this.CreateOrthogonalEdgeRouter();
-            this.routingStage = new PatternRouterAdapter((ILayoutAlgorithm)new RegionRoutingStage((ILayoutAlgorithm)new PartitionedEdgeRoutingStage(this.orthogonalRouter)));
-            this.busSegmentRouter = (BusRouterBase)new BusRouterAdapter(this, 100.0, 2);
+            this.routingStage = new PatternRouterAdapter(new RegionRoutingStage(new PartitionedEdgeRoutingStage(this.orthogonalRouter)));
+            this.busSegmentRouter = new BusRouterAdapter(this, 100.0, 2);
             this.backboneLayout = new BackboneSubgraphLayout(this.routingStage);
             this.backboneLayout.SetBendPenalty(150.0);
             this.backboneLayout.SetMinBackboneCount(3);
@@ -55,7 +55,7 @@ namespace zaldaNia.Layout.Router
             router.UseGrid = false;
             router.SetGridOrigin(0, 0);
             router.GridWidth = 10;
-            return (OrthogonalEdgeRouter)router;
+            return router;
         }
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace zaldaNia.Layout.Router
         {
             // Scope 0 affects every edge. Otherwise an edge counts only if the affected-edges
             // provider exists and marks it.
-            return this.scope == (sbyte)0 || affected != null && affected.GetBool(edge);
+            return this.scope == 0 || affected != null && affected.GetBool(edge);
         }
         
         /// <summary>
@@ -139,7 +139,7 @@ namespace zaldaNia.Layout.Router
             zaldaNia.Algorithms.EdgeList movableEdges = new zaldaNia.Algorithms.EdgeList();
             for (int i = 0; i < buses.Length; ++i)
             {
-                movableEdges.AddAll((zaldaNia.Algorithms.ICursor) buses[i].GetMovableEdgeCursor());
+                movableEdges.AddAll(buses[i].GetMovableEdgeCursor());
             }
             
             hider.Hide(movableEdges);
@@ -166,7 +166,7 @@ namespace zaldaNia.Layout.Router
                     {
                         if (bus.GetMovableEdgeCursor().Size > 0)
                         {
-                            simpleEdges.AddAll((zaldaNia.Algorithms.ICursor) bus.GetMovableEdgeCursor());
+                            simpleEdges.AddAll(bus.GetMovableEdgeCursor());
                         }
                     }
                     else
@@ -202,7 +202,7 @@ namespace zaldaNia.Layout.Router
                 return buses;
             }
             
-            System.Collections.Generic.IList<object> result = (System.Collections.Generic.IList<object>) new ObjectArrayList();
+            System.Collections.Generic.IList<object> result = new ObjectArrayList();
             bool split = false;
             for (int i = 0; i < buses.Length; ++i)
             {
@@ -217,7 +217,7 @@ namespace zaldaNia.Layout.Router
                 }
                 else
                 {
-                    result.Add((object) bus);
+                    result.Add(bus);
                 }
             }
             
@@ -244,7 +244,7 @@ namespace zaldaNia.Layout.Router
             {
                 zaldaNia.Algorithms.Edge edge = fixedCursor.Edge;
                 zaldaNia.Algorithms.Node node = connections.CreateNode();
-                nodeToEdge.Set(node, (object) edge);
+                nodeToEdge.Set(node, edge);
                 // Fixed paths are clipped at node bounds with no margin and rounded, so that
                 // touching segments intersect exactly. Two fixed edges only count as connected if
                 // their clipped paths meet.
@@ -252,7 +252,7 @@ namespace zaldaNia.Layout.Router
                 for (int i = 1; i < points.Length; ++i)
                 {
                     zaldaNia.Algorithms.Geometry.LineSegment segment = new zaldaNia.Algorithms.Geometry.LineSegment(points[i - 1], points[i]);
-                    planeSegments.Add((object) new BusRouter.PlaneSegment(segment, node));
+                    planeSegments.Add(new BusRouter.PlaneSegment(segment, node));
                 }
                 
                 fixedCursor.Next();
@@ -260,8 +260,8 @@ namespace zaldaNia.Layout.Router
             
             // Each crossing between segments of different fixed edges adds an edge in connections.
             // The connected components of that graph are the separate pieces of the bus.
-            zaldaNia.Algorithms.Geometry.IntersectionAlgorithm.Intersect(planeSegments, (zaldaNia.Algorithms.Geometry.IntersectionAlgorithm.IIntersectionHandler) new BusRouter.IntersectionHandler(connections));
-            System.Collections.Generic.IList<object> result = (System.Collections.Generic.IList<object>) new ObjectArrayList();
+            zaldaNia.Algorithms.Geometry.IntersectionAlgorithm.Intersect(planeSegments, new BusRouter.IntersectionHandler(connections));
+            System.Collections.Generic.IList<object> result = new ObjectArrayList();
             zaldaNia.Algorithms.NodeList[] components = zaldaNia.Algorithms.GraphConnectivity.ConnectedComponents(connections);
             // A single component means the fixed part is connected, so the bus is kept unchanged.
             if (components.Length > 1)
@@ -273,9 +273,9 @@ namespace zaldaNia.Layout.Router
                     // The first component keeps the original bus id, and every other component
                     // uses its first node as a fresh id. All movable edges stay with the first
                     // component, so those edges are still routed against one backbone.
-                    object busId = componentIndex == 0 ? (object) bus.GetBusId() : (object) component.FirstNode();
+                    object busId = componentIndex == 0 ? bus.GetBusId() : component.FirstNode();
                     OrthogonalRouting.EdgeBus newBus = new OrthogonalRouting.EdgeBus(graph, busId);
-                    result.Add((object) newBus);
+                    result.Add(newBus);
                     zaldaNia.Algorithms.INodeCursor nodeCursor = component.Nodes();
                     while (nodeCursor.Ok)
                     {
@@ -303,7 +303,7 @@ namespace zaldaNia.Layout.Router
             }
             else
             {
-                result.Add((object) bus);
+                result.Add(bus);
             }
             
             connections.DisposeNodeMap(nodeToEdge);
@@ -323,13 +323,13 @@ namespace zaldaNia.Layout.Router
                 // MinimumDistanceToNode.
                 double buffer = this.useFixedEdgeBuffer ? System.Math.Max(0.5 * (double) this.MinimumDistanceToEdge, 2.5) : 0.0;
                 double clipDistance = (double) this.MinimumDistanceToNode + buffer;
-                System.Collections.Generic.IList<object> paths = (System.Collections.Generic.IList<object>) new ObjectArrayList();
+                System.Collections.Generic.IList<object> paths = new ObjectArrayList();
                 zaldaNia.Algorithms.IEdgeCursor fixedCursor = bus.GetFixedEdgeCursor();
                 while (fixedCursor.Ok)
                 {
                     zaldaNia.Algorithms.Edge edge = fixedCursor.Edge;
                     zaldaNia.Algorithms.Geometry.YPoint[] points = LayoutGraphUtilities.ClipEdgePathOnBounds(graph.GetEdgeLayout(edge), graph.GetNodeLayout(edge.Source), graph.GetNodeLayout(edge.Target), clipDistance).ToArray();
-                    paths.Add((object) points);
+                    paths.Add(points);
                     fixedCursor.Next();
                 }
                 
@@ -346,7 +346,7 @@ namespace zaldaNia.Layout.Router
             
             // Fixed edge segments and extracted backbone segments are obstacles when the bus edges
             // are reconnected.
-            System.Collections.Generic.ICollection<object> obstacles = (System.Collections.Generic.ICollection<object>) new zaldaNia.Algorithms.YList();
+            System.Collections.Generic.ICollection<object> obstacles = new zaldaNia.Algorithms.YList();
             
             zaldaNia.Algorithms.NodeList backboneNodes;
             if (hasFixedEdges)
@@ -359,7 +359,7 @@ namespace zaldaNia.Layout.Router
                     zaldaNia.Algorithms.Geometry.YPoint[] points = OrthogonalRouting.RoundPoints(graph.GetPath(edge).ToArray());
                     for (int i = 1; i < points.Length; ++i)
                     {
-                        obstacles.Add((object) new zaldaNia.Algorithms.Geometry.LineSegment(points[i - 1], points[i]));
+                        obstacles.Add(new zaldaNia.Algorithms.Geometry.LineSegment(points[i - 1], points[i]));
                     }
                     
                     fixedCursor.Next();
@@ -369,7 +369,7 @@ namespace zaldaNia.Layout.Router
                 while (segmentIterator.IsEnabled())
                 {
                     DirectedSegment segment = ((BackboneSegment) segmentIterator.GetValue()).GetSegment();
-                    obstacles.Add((object) new zaldaNia.Algorithms.Geometry.LineSegment(new zaldaNia.Algorithms.Geometry.YPoint(segment.StartX(), segment.StartY()), new zaldaNia.Algorithms.Geometry.YPoint(segment.EndX(), segment.EndY())));
+                    obstacles.Add(new zaldaNia.Algorithms.Geometry.LineSegment(new zaldaNia.Algorithms.Geometry.YPoint(segment.StartX(), segment.StartY()), new zaldaNia.Algorithms.Geometry.YPoint(segment.EndX(), segment.EndY())));
                 }
             }
             else
@@ -454,7 +454,7 @@ namespace zaldaNia.Layout.Router
             this.orthogonalRouter.SetAffectedEdgesKey(BusRouter.SimpleRoutingEdgeDpKey);
             // The temporary marker provider tells the orthogonal router which edges to route. It
             // must be removed after use, and the map disposed.
-            graph.AddDataProvider(BusRouter.SimpleRoutingEdgeDpKey, (zaldaNia.Algorithms.IDataProvider) marks);
+            graph.AddDataProvider(BusRouter.SimpleRoutingEdgeDpKey, marks);
             this.routingStage.ApplyLayout(graph);
             graph.RemoveDataProvider(BusRouter.SimpleRoutingEdgeDpKey);
             this.orthogonalRouter.TrySetOption("AllowRigModification", (object)false);
@@ -472,7 +472,7 @@ namespace zaldaNia.Layout.Router
             hider.UnhideEdges(edges);
             this.orthogonalRouter.RoutingScope = zaldaNia.Layout.Router.Scope.RouteAffectedEdges;
             this.orthogonalRouter.SetAffectedEdgesKey(BusRouter.SimpleRoutingEdgeDpKey);
-            graph.AddDataProvider(BusRouter.SimpleRoutingEdgeDpKey, (zaldaNia.Algorithms.IDataProvider) marks);
+            graph.AddDataProvider(BusRouter.SimpleRoutingEdgeDpKey, marks);
             this.routingStage.ApplyLayout(graph);
             graph.RemoveDataProvider(BusRouter.SimpleRoutingEdgeDpKey);
             hider.UnhideAll();
@@ -503,7 +503,7 @@ namespace zaldaNia.Layout.Router
 
         private OrthogonalRouting.EdgeBus[] CreateBuses(LayoutGraph graph)
         {
-            if (this.scope == (sbyte)0)
+            if (this.scope == 0)
             {
                 return OrthogonalRouting.CreateBuses(graph, graph.GetEdgeCursor(), graph.GetDataProvider(BusRouter.EdgeDescriptorDpKey));
             }
@@ -528,7 +528,7 @@ namespace zaldaNia.Layout.Router
             {
                 // Unknown scope values are rejected here as well as in the Scope setter.
                 string s = "Scope is not valid: ";
-                sbyte b = (sbyte)this.scope;
+                sbyte b = this.scope;
                 throw new System.InvalidOperationException(s + b.ToString());
             }
             
@@ -819,7 +819,7 @@ namespace zaldaNia.Layout.Router
                     if (!BusRouter.AlignedEdgeRouter.AreAxisAligned(current, next))
                     {
                         zaldaNia.Algorithms.Geometry.YPoint aligned = BusRouter.AlignedEdgeRouter.CreateCorner(current, next);
-                        path.SetInfo(cell.Succ(), (object) aligned);
+                        path.SetInfo(cell.Succ(), aligned);
                         changed = true;
                     }
                 }
@@ -975,14 +975,14 @@ namespace zaldaNia.Layout.Router
             
             internal virtual void AddPortCandidates(LayoutGraph graph, zaldaNia.Algorithms.Node node, int maxTracks, int directions, PortCandidateSet candidates)
             {
-                System.Collections.Generic.IList<object> edgeSegments = (System.Collections.Generic.IList<object>) new ObjectArrayList();
+                System.Collections.Generic.IList<object> edgeSegments = new ObjectArrayList();
                 zaldaNia.Algorithms.Edge outEdge;
                 for (outEdge = node.FirstOutEdge; outEdge != null; outEdge = outEdge.NextOutEdge)
                 {
                     DirectedSegment outSegment = OrthogonalRouting.CreateAxisSegment(graph.GetPath(outEdge).ToArray(), true);
                     if (outSegment != null)
                     {
-                        edgeSegments.Add((object) OrthogonalRouting.RoundSegment(outSegment));
+                        edgeSegments.Add(OrthogonalRouting.RoundSegment(outSegment));
                     }
                 }
 
@@ -993,7 +993,7 @@ namespace zaldaNia.Layout.Router
                     DirectedSegment inSegment = OrthogonalRouting.CreateAxisSegment(graph.GetPath(inEdge).ToArray(), false);
                     if (inSegment != null)
                     {
-                        edgeSegments.Add((object) OrthogonalRouting.RoundSegment(inSegment));
+                        edgeSegments.Add(OrthogonalRouting.RoundSegment(inSegment));
                     }
                 }
 
