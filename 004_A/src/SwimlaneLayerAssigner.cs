@@ -20,7 +20,7 @@ class SwimlaneLayerAssigner
     public SwimlaneLayerAssigner()
     {
         this.hasSwimlanes = false;
-        this.swimlanes = (SwimlaneDescriptor[])null;
+        this.swimlanes = null;
     }
 
     public virtual void OrderNodesByLane(
@@ -40,7 +40,7 @@ class SwimlaneLayerAssigner
         laneIndices[node.Index] = swimLaneDescriptor == null ? -1 : swimLaneDescriptor.ComputedLaneIndex;
         nodeCursor.Next();
       }
-      Node[] wrkNodes = (Node[])null;
+      Node[] wrkNodes = null;
       this.AssignGroupLanes(layers, dataProvider, laneIndices);
       for (int index1 = 0; index1 < layers.Size(); ++index1)
       {
@@ -94,7 +94,7 @@ class SwimlaneLayerAssigner
           // length and identity.
           for (ListCell firstCell = layer.List.FirstCell; firstCell != null; firstCell = firstCell.Succ())
           {
-            firstCell.Info = (object) wrkNodes[index4];
+            firstCell.Info = wrkNodes[index4];
             ++index4;
           }
           layer.SetNodeOrder(layer.List);
@@ -131,21 +131,21 @@ class SwimlaneLayerAssigner
             lastLane = laneIndices[nodeIndex];
             // Ends still waiting for a right neighbour take this lane as their upper bound. They
             // are then closed, so only the first laned node after an end bounds it.
-            SwimlaneLayerAssigner.LowerUpperBounds(openGroups, (IDictionary<object, object>) ranges, lastLane);
+            SwimlaneLayerAssigner.LowerUpperBounds(openGroups, ranges, lastLane);
             openGroups.Clear();
             if (type == NodeDataType.GroupBegin || type == NodeDataType.GroupEnd)
             {
               lastGroupLane = lastLane;
               // The same applies to group-level bounds, but only a laned group node closes them,
               // so plain nodes between group ends do not tighten the group range.
-              SwimlaneLayerAssigner.LowerGroupUpperBounds(openGroupEnds, (IDictionary<object, object>) ranges, lastGroupLane);
+              SwimlaneLayerAssigner.LowerGroupUpperBounds(openGroupEnds, ranges, lastGroupLane);
               openGroupEnds.Clear();
             }
           }
           else if (type == NodeDataType.GroupBegin || type == NodeDataType.GroupEnd)
           {
             Node groupNode = nodeData.GroupNode;
-            SwimlaneLayerAssigner.GroupLaneRange range = SwimlaneLayerAssigner.GetOrCreateRange(groupNode, (IDictionary<object, object>) ranges);
+            SwimlaneLayerAssigner.GroupLaneRange range = SwimlaneLayerAssigner.GetOrCreateRange(groupNode, ranges);
             range.AddMember(node);
             if (type == NodeDataType.GroupBegin)
             {
@@ -156,8 +156,8 @@ class SwimlaneLayerAssigner
             }
             else
             {
-              openGroups.Add((object) groupNode);
-              openGroupEnds.Add((object) groupNode);
+              openGroups.Add(groupNode);
+              openGroupEnds.Add(groupNode);
             }
           }
         }
@@ -169,11 +169,11 @@ class SwimlaneLayerAssigner
 
     private static SwimlaneLayerAssigner.GroupLaneRange GetOrCreateRange(Node groupNode, IDictionary<object, object> ranges)
     {
-      SwimlaneLayerAssigner.GroupLaneRange obj = (SwimlaneLayerAssigner.GroupLaneRange) ranges[(object) groupNode];
+      SwimlaneLayerAssigner.GroupLaneRange obj = (SwimlaneLayerAssigner.GroupLaneRange) ranges[groupNode];
       if (obj != null)
         return obj;
       SwimlaneLayerAssigner.GroupLaneRange range = new SwimlaneLayerAssigner.GroupLaneRange();
-      ranges[(object) groupNode] = (object) range;
+      ranges[groupNode] = range;
       return range;
     }
 
@@ -182,7 +182,7 @@ class SwimlaneLayerAssigner
       INodeCursor inodeCursor = groups.Nodes();
       while (inodeCursor.Ok)
       {
-        ((SwimlaneLayerAssigner.GroupLaneRange) ranges[(object) inodeCursor.Node]).LowerUpperBound(lane);
+        ((SwimlaneLayerAssigner.GroupLaneRange) ranges[inodeCursor.Node]).LowerUpperBound(lane);
         inodeCursor.Next();
       }
     }
@@ -192,7 +192,7 @@ class SwimlaneLayerAssigner
       INodeCursor inodeCursor = groups.Nodes();
       while (inodeCursor.Ok)
       {
-        ((SwimlaneLayerAssigner.GroupLaneRange) ranges[(object) inodeCursor.Node]).LowerGroupUpperBound(lane);
+        ((SwimlaneLayerAssigner.GroupLaneRange) ranges[inodeCursor.Node]).LowerGroupUpperBound(lane);
         inodeCursor.Next();
       }
     }
@@ -212,7 +212,7 @@ class SwimlaneLayerAssigner
           Node node = (Node) listCell.Info;
           SwimlaneDescriptor swimLaneDescriptor = dataProvider.GetNodeData(node).SwimLaneDescriptor;
           if (swimLaneDescriptor != null)
-            list.Add((object) swimLaneDescriptor);
+            list.Add(swimLaneDescriptor);
         }
       }
       // When no node has a descriptor, hasSwimlanes stays false and lane ordering is skipped.
@@ -228,7 +228,7 @@ class SwimlaneLayerAssigner
       for (int index2 = 1; index2 < list.Count; ++index2)
       {
         SwimlaneDescriptor swimlaneDescriptor2 = (SwimlaneDescriptor) list[index2];
-        if (swimlaneDescriptor2.CompareTo((object) swimlaneDescriptor1) > 0)
+        if (swimlaneDescriptor2.CompareTo(swimlaneDescriptor1) > 0)
         {
           ++index1;
           swimlaneDescriptorArray[index1] = swimlaneDescriptor2;
@@ -239,14 +239,14 @@ class SwimlaneLayerAssigner
       // The working array was sized for every node occurrence, so it is trimmed to the distinct
       // lane count.
       this.swimlanes = new SwimlaneDescriptor[index1 + 1];
-      Array.Copy((Array) swimlaneDescriptorArray, 0, (Array) this.swimlanes, 0, this.swimlanes.Length);
+      Array.Copy(swimlaneDescriptorArray, 0, this.swimlanes, 0, this.swimlanes.Length);
     }
 
     internal virtual SwimlaneDescriptor GetSwimlane(int laneIndex)
     {
       if (this.swimlanes != null && laneIndex >= 0 && laneIndex < this.swimlanes.Length)
         return this.swimlanes[laneIndex];
-      return (SwimlaneDescriptor) null;
+      return null;
     }
 
     /// <summary>
@@ -279,7 +279,7 @@ class SwimlaneLayerAssigner
         }
         return swimlaneProvider;
       }
-      return (IDataProvider) null;
+      return null;
     }
 
     /// <summary>
@@ -351,7 +351,7 @@ class SwimlaneLayerAssigner
       for (int index2 = 0; index2 < sortedNodes.Length; ++index2)
       {
         Node node = sortedNodes[index2];
-        if (index2 > 0 && comparer.Compare((object) sortedNodes[index2 - 1], (object) node) != 0)
+        if (index2 > 0 && comparer.Compare(sortedNodes[index2 - 1], node) != 0)
         {
           ++layerIndex;
           layer1 = layers.Insert(LayerType.Normal, layerIndex);
@@ -376,7 +376,7 @@ class SwimlaneLayerAssigner
       for (int index = 0; index < layerNodes.Length; ++index)
       {
         layerNodes[index] = graph.CreateNode();
-        inodeMap.Set(layerNodes[index], (object) new SwimlaneLayerAssigner.LayerTarget(layers.GetLayer(index)));
+        inodeMap.Set(layerNodes[index], new SwimlaneLayerAssigner.LayerTarget(layers.GetLayer(index)));
         if (index > 0)
           graph.CreateEdge(layerNodes[index - 1], layerNodes[index]);
       }
@@ -393,8 +393,8 @@ class SwimlaneLayerAssigner
       for (int index = 0; index < rowNodes.Length; ++index)
       {
         rowNodes[index] = graph.CreateNode();
-        RowDescriptor rowDescriptor = index < rowDescriptorArray.Length ? rowDescriptorArray[index] : (RowDescriptor) null;
-        inodeMap.Set(rowNodes[index], (object) new SwimlaneLayerAssigner.RowTarget(rowDescriptor));
+        RowDescriptor rowDescriptor = index < rowDescriptorArray.Length ? rowDescriptorArray[index] : null;
+        inodeMap.Set(rowNodes[index], new SwimlaneLayerAssigner.RowTarget(rowDescriptor));
         if (index > 0)
           graph.CreateEdge(rowNodes[index - 1], rowNodes[index]);
       }
@@ -439,13 +439,13 @@ class SwimlaneLayerAssigner
         return;
       GroupingSupport groupingSupport = new GroupingSupport(layoutGraph);
       NodeList hiddenGroups = new NodeList();
-      INodeMap multiRowGroups = (INodeMap) Maps.CreateHashedNodeMap();
+      INodeMap multiRowGroups = Maps.CreateHashedNodeMap();
       NodeList groupNodes = SwimlaneLayerAssigner.GetGroupNodesBottomUp(groupingSupport);
       IDataProvider dataProvider = layoutGraph.GetDataProvider(PartitionGrid.PartitionCellIdDpKey);
       for (INodeCursor inodeCursor = groupNodes.Nodes(); inodeCursor.Ok; inodeCursor.Next())
       {
         Node node = inodeCursor.Node;
-        PartitionCellId commonCell = (PartitionCellId) null;
+        PartitionCellId commonCell = null;
         INodeCursor nodes = groupingSupport.GetChildren(node).Nodes();
         while (nodes.Ok)
         {
@@ -475,17 +475,17 @@ class SwimlaneLayerAssigner
         {
           for (INodeCursor inodeCursor1 = groupingSupport.GetChildren(node).Nodes(); inodeCursor1.Ok; inodeCursor1.Next())
             childrenOfHidden.SetBool(inodeCursor1.Node, true);
-          hiddenGroups.Add((object) node);
+          hiddenGroups.Add(node);
         }
         else
         {
-          cellOverrides.Set(node, (object) commonCell);
+          cellOverrides.Set(node, commonCell);
           for (INodeCursor inodeCursor1 = groupingSupport.GetChildren(node).Nodes(); inodeCursor1.Ok; inodeCursor1.Next())
           {
             Node key = inodeCursor1.Node;
             PartitionCellId childCell = (PartitionCellId) dataProvider.Get(key);
             if (childCell != null && childCell.IsSpanning)
-              cellOverrides.Set(key, (object) partitionGrid.CreateCellId(childCell.Row, childCell.Column));
+              cellOverrides.Set(key, partitionGrid.CreateCellId(childCell.Row, childCell.Column));
           }
         }
       }
@@ -507,7 +507,7 @@ class SwimlaneLayerAssigner
         if (groupingSupport.IsGroupNode(n))
         {
           nodeList1.AddFirst(n);
-          nodeList2.AddAll((ICollection<object>) groupingSupport.GetChildren(n));
+          nodeList2.AddAll(groupingSupport.GetChildren(n));
         }
       }
       return nodeList1;
