@@ -60,7 +60,7 @@ internal class SubComponentLayoutStage : LayoutStageBase {
 			this.graph = graph;
 			this.key = key;
 			this.forNodes = forNodes;
-			previousProvider = (IDataProvider)graph.GetDataProvider(key);
+			previousProvider = graph.GetDataProvider(key);
 			if (previousProvider == null && !createAlways) {
 				inactive = true;
 				return;
@@ -90,7 +90,7 @@ internal class SubComponentLayoutStage : LayoutStageBase {
 				graph.DisposeEdgeMap((IEdgeMap)map);
 			}
 			if (previousProvider != null) {
-				graph.AddDataProvider(key, (IDataProvider)previousProvider);
+				graph.AddDataProvider(key, previousProvider);
 				return;
 			}
 			graph.RemoveDataProvider(key);
@@ -173,10 +173,10 @@ internal class SubComponentLayoutStage : LayoutStageBase {
 			}
 			if (other != null && !(GetType() != other.GetType())) {
 				AnchorKey key = (AnchorKey)other;
-				if (((node != null) ? (!node.Equals((object)key.node)) : (key.node != null))) {
+				if (((node != null) ? (!node.Equals(key.node)) : (key.node != null))) {
 					return false;
 				}
-				if (((id != null) ? (!id.Equals((object)key.id)) : (key.id != null))) {
+				if (((id != null) ? (!id.Equals(key.id)) : (key.id != null))) {
 					return false;
 				}
 				return true;
@@ -406,7 +406,7 @@ internal class SubComponentLayoutStage : LayoutStageBase {
 			IDataProvider previousLayerIds = graph.GetDataProvider(GivenLayersLayerer.LayerIdDpKey);
 			// Layer indices from the layering run are passed as given layer ids, so the main
 			// layout keeps the layers chosen while the groups were collapsed.
-			graph.AddDataProvider(GivenLayersLayerer.LayerIdDpKey, (IDataProvider)layerIndexMap);
+			graph.AddDataProvider(GivenLayersLayerer.LayerIdDpKey, layerIndexMap);
 			bool incremental = hierarchicLayout.LayoutMode == LayoutMode.Incremental;
 			bool recursiveGroupLayering = hierarchicLayout.RecursiveGroupLayering;
 			ILayerer layerer = null;
@@ -637,7 +637,7 @@ internal class SubComponentLayoutStage : LayoutStageBase {
 	private void PrepareInterGroupEdges(LayoutGraph graph, IList<object> interGroupEdges) {
 		bool hasSourceGroupIds = !sourceGroupIdMap.IsInactive() || !sourcePortGroupIdMap.IsInactive();
 		bool hasTargetGroupIds = !targetGroupIdMap.IsInactive() || !targetPortGroupIdMap.IsInactive();
-		IToggleable iterator = CollectionExtensions.AsIterator((ICollection<object>)interGroupEdges);
+		IToggleable iterator = CollectionExtensions.AsIterator(interGroupEdges);
 		while (iterator.IsEnabled()) {
 			InterGroupEdge interGroupEdge = (InterGroupEdge)iterator.GetValue();
 			Edge middleEdge = interGroupEdge.GetMiddleEdge();
@@ -687,7 +687,7 @@ internal class SubComponentLayoutStage : LayoutStageBase {
 	/// it can be turned back into a model parameter later.
 	/// </summary>
 	private static void SaveLabelPlacementsAndRestoreEdges(LayoutGraph graph, IList<object> interGroupEdges, HashMap labelPlacements) {
-		IToggleable iterator = CollectionExtensions.AsIterator((ICollection<object>)interGroupEdges);
+		IToggleable iterator = CollectionExtensions.AsIterator(interGroupEdges);
 		while (iterator.IsEnabled()) {
 			InterGroupEdge interGroupEdge = (InterGroupEdge)iterator.GetValue();
 			Edge edge = interGroupEdge.GetEdge();
@@ -704,7 +704,7 @@ internal class SubComponentLayoutStage : LayoutStageBase {
 	/// incoming connector, all bends, and the target port of the outgoing one.
 	/// </summary>
 	private static void RestoreEdgePaths(LayoutGraph graph, IList<object> interGroupEdges) {
-		IToggleable iterator = CollectionExtensions.AsIterator((ICollection<object>)interGroupEdges);
+		IToggleable iterator = CollectionExtensions.AsIterator(interGroupEdges);
 		while (iterator.IsEnabled()) {
 			InterGroupEdge interGroupEdge = (InterGroupEdge)iterator.GetValue();
 			Edge edge = interGroupEdge.GetEdge();
@@ -736,7 +736,7 @@ internal class SubComponentLayoutStage : LayoutStageBase {
 	/// Placements that are missing here leave the model parameter of that label unchanged.
 	/// </summary>
 	private static void RestoreEdgeLabels(LayoutGraph graph, IList<object> interGroupEdges, IDictionary<object, object> labelPlacements) {
-		IToggleable iterator = CollectionExtensions.AsIterator((ICollection<object>)interGroupEdges);
+		IToggleable iterator = CollectionExtensions.AsIterator(interGroupEdges);
 		while (iterator.IsEnabled()) {
 			Edge edge = ((InterGroupEdge)iterator.GetValue()).GetEdge();
 			foreach (IEdgeLabelLayout item in graph.GetLabelLayout(edge)) {
@@ -836,7 +836,7 @@ internal class SubComponentLayoutStage : LayoutStageBase {
 				YPoint portPoint = ((object)edge.Source == node) ? graph.GetSourcePointAbs(edge) : graph.GetTargetPointAbs(edge);
 				// For left and right sides only the y range grows from the port point, for top and
 				// bottom sides only the x range.
-				if (!Direction.Up.Equals((object)sideNode.Side) && !Direction.Down.Equals((object)sideNode.Side)) {
+				if (!Direction.Up.Equals(sideNode.Side) && !Direction.Down.Equals(sideNode.Side)) {
 					minY = Math.Min(minY, portPoint.Y);
 					maxY = Math.Max(maxY, portPoint.Y);
 				} else {
@@ -884,19 +884,19 @@ internal class SubComponentLayoutStage : LayoutStageBase {
 				Edge edge = edgeCursor.Edge;
 				bool atSource = edge.Source == node;
 				YPoint source = atSource ? graph.GetSourcePointAbs(edge) : graph.GetTargetPointAbs(edge);
-				if (Direction.Up.Equals((object)sideNode.Side)) {
+				if (Direction.Up.Equals(sideNode.Side)) {
 					if (atSource) {
 						graph.SetSourcePointAbs(edge, new YPoint(source.X, minY));
 					} else {
 						graph.SetTargetPointAbs(edge, new YPoint(source.X, minY));
 					}
-				} else if (Direction.Down.Equals((object)sideNode.Side)) {
+				} else if (Direction.Down.Equals(sideNode.Side)) {
 					if (atSource) {
 						graph.SetSourcePointAbs(edge, new YPoint(source.X, maxY));
 					} else {
 						graph.SetTargetPointAbs(edge, new YPoint(source.X, maxY));
 					}
-				} else if (Direction.Left.Equals((object)sideNode.Side)) {
+				} else if (Direction.Left.Equals(sideNode.Side)) {
 					if (atSource) {
 						graph.SetSourcePointAbs(edge, new YPoint(minX, source.Y));
 					} else {
@@ -922,10 +922,10 @@ internal class SubComponentLayoutStage : LayoutStageBase {
 		ObjectArrayList bundles = new ObjectArrayList();
 		for (int i = 0; i < sideNodes.Length; i++) {
 			PortSideNode sideNode = sideNodes[i];
-			if (!CollectionExtensions.IsEmptyCollection((ICollection<object>)sideNode.GetConnections())) {
+			if (!CollectionExtensions.IsEmptyCollection(sideNode.GetConnections())) {
 				HashMap edgesByAnchor = new HashMap();
 				ObjectArrayList anchors = new ObjectArrayList();
-				IToggleable iterator = CollectionExtensions.AsIterator((ICollection<object>)sideNode.GetConnections());
+				IToggleable iterator = CollectionExtensions.AsIterator(sideNode.GetConnections());
 				while (iterator.IsEnabled()) {
 					EdgeReplacement replacement = (EdgeReplacement)iterator.GetValue();
 					Node opposite = replacement.GetReplacementEdge().Opposite(sideNode.Node);
@@ -974,8 +974,8 @@ internal class SubComponentLayoutStage : LayoutStageBase {
 	/// that run the other way.
 	/// </summary>
 	private void RestoreBundledEdges(LayoutGraph graph, IList<object> bundles) {
-		if (bundles != null && !CollectionExtensions.IsEmptyCollection((ICollection<object>)bundles)) {
-			IToggleable iterator = CollectionExtensions.AsIterator((ICollection<object>)bundles);
+		if (bundles != null && !CollectionExtensions.IsEmptyCollection(bundles)) {
+			IToggleable iterator = CollectionExtensions.AsIterator(bundles);
 			while (iterator.IsEnabled()) {
 				EdgeList edgeList = (EdgeList)iterator.GetValue();
 				Edge representative = edgeList.PopEdge();
@@ -989,7 +989,7 @@ internal class SubComponentLayoutStage : LayoutStageBase {
 						graph.SetPath(edge, pathList);
 					} else {
 						if (reversedPath == null) {
-							reversedPath = new YList((IEnumerable<object>)pathList);
+							reversedPath = new YList(pathList);
 							reversedPath.Reverse();
 						}
 						graph.SetPath(edge, reversedPath);
@@ -1029,7 +1029,7 @@ internal class SubComponentLayoutStage : LayoutStageBase {
 		LabelLayoutData[] value = new LabelLayoutData[nodeLabelLayout.Length];
 		for (int i = 0; i < nodeLabelLayout.Length; i++) {
 			YOrientedRectangle placement = nodeLabelLayout[i].LabelModel.GetLabelPlacement(nodeLabelLayout[i].OrientedBox.Size, nodeLayout, nodeLabelLayout[i].ModelParameter);
-			value[i] = new LabelLayoutData(placement.GetMovedInstance(-(nodeLayout.X + nodeLayout.Width * 0.5), -(nodeLayout.Y + nodeLayout.Height * 0.5)), (PreferredPlacementDescriptor)null);
+			value[i] = new LabelLayoutData(placement.GetMovedInstance(-(nodeLayout.X + nodeLayout.Width * 0.5), -(nodeLayout.Y + nodeLayout.Height * 0.5)), null);
 		}
 		nodeLabelLayoutMap.SetValue(node, value);
 	}
@@ -1038,7 +1038,7 @@ internal class SubComponentLayoutStage : LayoutStageBase {
 	/// the minimum segment length only at the end that lies outside the group.
 	/// </summary>
 	private void ConfigureEdgeDescriptors(PortSideNode sideNode, EdgeLayoutDescriptor defaultDescriptor, IEdgeMap edgeDescriptors, int[] routingStyleCounts) {
-		IToggleable iterator = CollectionExtensions.AsIterator((ICollection<object>)sideNode.GetConnections());
+		IToggleable iterator = CollectionExtensions.AsIterator(sideNode.GetConnections());
 		while (iterator.IsEnabled()) {
 			EdgeReplacement replacement = (EdgeReplacement)iterator.GetValue();
 			Edge edge = replacement.GetOriginalEdge();
@@ -1061,7 +1061,7 @@ internal class SubComponentLayoutStage : LayoutStageBase {
 	/// segment is already longer than that minimum.
 	/// </summary>
 	private void RelaxSegmentLengths(LayoutGraph graph, PortSideNode sideNode) {
-		IToggleable iterator = CollectionExtensions.AsIterator((ICollection<object>)sideNode.GetConnections());
+		IToggleable iterator = CollectionExtensions.AsIterator(sideNode.GetConnections());
 		while (iterator.IsEnabled()) {
 			EdgeReplacement replacement = (EdgeReplacement)iterator.GetValue();
 			Edge originalEdge = replacement.GetOriginalEdge();
@@ -1394,7 +1394,7 @@ internal class SubComponentLayoutStage : LayoutStageBase {
 	private PortAssignment GetPortAssignment(Edge edge, bool atSource) {
 		ICollection<object> portCandidates = GetPortCandidates(edge, atSource);
 		if (portCandidates != null) {
-			IToggleable iterator = CollectionExtensions.AsIterator((ICollection<object>)portCandidates);
+			IToggleable iterator = CollectionExtensions.AsIterator(portCandidates);
 			while (iterator.IsEnabled()) {
 				PortCandidate portCandidate = (PortCandidate)iterator.GetValue();
 				if (portCandidate.Direction == PortDirections.Any) {
@@ -1526,13 +1526,13 @@ internal class SubComponentLayoutStage : LayoutStageBase {
 	private void AssignPortConstraints(LayoutGraph graph, InterGroupEdge interGroupEdge, bool atSource, Edge connector, PortAssignment assignment, PortSideNode sideNode) {
 		PortConstraint sideConstraint;
 		PortConstraint oppositeConstraint;
-		if (Direction.Up.Equals((object)sideNode.Side)) {
+		if (Direction.Up.Equals(sideNode.Side)) {
 			sideConstraint = PortConstraint.Create(PortSide.North, true);
 			oppositeConstraint = PortConstraint.Create(PortSide.South, false);
-		} else if (Direction.Right.Equals((object)sideNode.Side)) {
+		} else if (Direction.Right.Equals(sideNode.Side)) {
 			sideConstraint = PortConstraint.Create(PortSide.East, true);
 			oppositeConstraint = PortConstraint.Create(PortSide.West, false);
-		} else if (Direction.Down.Equals((object)sideNode.Side)) {
+		} else if (Direction.Down.Equals(sideNode.Side)) {
 			sideConstraint = PortConstraint.Create(PortSide.South, true);
 			oppositeConstraint = PortConstraint.Create(PortSide.North, false);
 		} else {
@@ -1880,7 +1880,7 @@ internal class SubComponentLayoutStage : LayoutStageBase {
 	/// between the groups and the original edge is hidden.
 	/// </summary>
 	private void InsertDummyNodes(LayoutGraph graph, IList<object> interGroupEdges) {
-		IToggleable iterator = CollectionExtensions.AsIterator((ICollection<object>)interGroupEdges);
+		IToggleable iterator = CollectionExtensions.AsIterator(interGroupEdges);
 		while (iterator.IsEnabled()) {
 			InterGroupEdge interGroupEdge = (InterGroupEdge)iterator.GetValue();
 			Edge originalEdge = interGroupEdge.GetEdge();
