@@ -235,7 +235,7 @@ namespace zaldaNia.Layout.Router.Polyline
 		{
 		    for (int i = 0; i < GetPathSearchExtensions().Count; i++)
 			{
-				((PathSearchExtension) GetPathSearchExtensions()[(int)i]).CleanUp();
+				((PathSearchExtension) GetPathSearchExtensions()[i]).CleanUp();
 			}
 			pathSearchExtensions.Clear();
 			LayoutGraph graph = this.Configuration.Graph;
@@ -465,7 +465,7 @@ namespace zaldaNia.Layout.Router.Polyline
 					edgeLayoutDescriptor.PenaltySettings = penaltySettings2;
 					for (int i = 0; i < edgePathRequestList.Count; i++)
 					{
-						penaltySettings2 = (PenaltySettings)penaltySettingArray[i].CreateCopy();
+						penaltySettings2 = penaltySettingArray[i].CreateCopy();
 						this.DecreasePenaltySettings(penaltySettings2, decreaseFactor, context);
 						((PathRequest)edgePathRequestList[i]).Descriptor.PenaltySettings = penaltySettings2;
 					}
@@ -573,7 +573,7 @@ namespace zaldaNia.Layout.Router.Polyline
 			double costs = 0.0;
 		    for (int i = 0; i < GetPathSearchExtensions().Count; i++)
 			{
-				var pathSearchExtension = (PathSearchExtension) GetPathSearchExtensions()[(int)i];
+				var pathSearchExtension = (PathSearchExtension) GetPathSearchExtensions()[i];
 				costs += pathSearchExtension.CalculateStartEntranceCost(cellEntrance);
 			}
 			return costs;
@@ -583,7 +583,7 @@ namespace zaldaNia.Layout.Router.Polyline
 		{
 		    for (int i = 0; i < this.cellsWithNeighborInfo.Count; i++)
 			{
-				((PartitionCell) this.cellsWithNeighborInfo[(int)i]).SetNeighborInfo(null);
+				((PartitionCell) this.cellsWithNeighborInfo[i]).SetNeighborInfo(null);
 			}
 			cellsWithNeighborInfo.Clear();
 			// The queue is cleared together with the neighbor infos, so leftover entrances do not
@@ -752,12 +752,12 @@ namespace zaldaNia.Layout.Router.Polyline
 					int start = 0;
 					for (int i = 0; i < appendedCounts.Length; i++)
 					{
-						for (int end = start + appendedCounts[(int)i], k = start; k < end; k++)
+						for (int end = start + appendedCounts[i], k = start; k < end; k++)
 						{
-							OrthogonalInterval first = (OrthogonalInterval) intervals[(int)k];
+							OrthogonalInterval first = (OrthogonalInterval) intervals[k];
 							for (int j = end; j < intervalCount; j++)
 							{
-								OrthogonalInterval second = (OrthogonalInterval) intervals[(int)j];
+								OrthogonalInterval second = (OrthogonalInterval) intervals[j];
 								if (!first.CoveredBy(second) && !second.CoveredBy(first))
 								{
 									OrthogonalInterval intersection = OrthogonalInterval.CalculateIntersection(first, second);
@@ -768,7 +768,7 @@ namespace zaldaNia.Layout.Router.Polyline
 								}
 							}
 						}
-						start += appendedCounts[(int)i];
+						start += appendedCounts[i];
 					}
 				}
 			}
@@ -905,13 +905,13 @@ namespace zaldaNia.Layout.Router.Polyline
 			}
 			for (int i = 0; i < enterIntervalList.Count; i++)
 			{
-				OrthogonalInterval interval2 = (OrthogonalInterval) enterIntervalList[(int)i];
+				OrthogonalInterval interval2 = (OrthogonalInterval) enterIntervalList[i];
 				enterIntervals[i] = interval2;
-				lastEdgeCellInfos[(int)i] = new EdgeCellInfo(currentRequest, cell, currentEntrance.EnterInterval, interval2, currentEntrance.EnterDirection, enterDirection, previousEdgeCellInfo);
-				CellEntrance entrance = cellEntranceArray[(int)i];
+				lastEdgeCellInfos[i] = new EdgeCellInfo(currentRequest, cell, currentEntrance.EnterInterval, interval2, currentEntrance.EnterDirection, enterDirection, previousEdgeCellInfo);
+				CellEntrance entrance = cellEntranceArray[i];
 				// double.MaxValue marks intervals with no known entrance to beat. Otherwise
 				// extensions may stop adding costs once the known entrance's margin is used up.
-				maxAllowedCostsBuffer[(int)i] = (entrance != null) ? (entrance.Costs - currentEntrance.Costs) : double.MaxValue;
+				maxAllowedCostsBuffer[i] = (entrance != null) ? (entrance.Costs - currentEntrance.Costs) : double.MaxValue;
 			}
 			if (costsBuffer != null && costsBuffer.Length >= enterIntervals.Length)
 			{
@@ -925,9 +925,9 @@ namespace zaldaNia.Layout.Router.Polyline
 			CalculateCosts(currentEntrance, neighborCell, enterIntervals, lastEdgeCellInfos, context, costsBuffer, maxAllowedCostsBuffer);
 			for (index = 0; index < enterIntervals.Length; index++)
 			{
-				OrthogonalInterval enterInterval = enterIntervals[(int)index];
-				double costsAtNeighbor = currentEntrance.Costs + costsBuffer[(int)index];
-				CellEntrance neighborEntrance = cellEntranceArray[(int)index];
+				OrthogonalInterval enterInterval = enterIntervals[index];
+				double costsAtNeighbor = currentEntrance.Costs + costsBuffer[index];
+				CellEntrance neighborEntrance = cellEntranceArray[index];
 				CellEntrance result;
 				if (neighborEntrance != null)
 				{
@@ -957,7 +957,7 @@ namespace zaldaNia.Layout.Router.Polyline
 				// Costs along a path must not decrease, so negative step costs are clamped to the
 				// current entrance's costs.
 				result.Costs = System.Math.Max(costsAtNeighbor, currentEntrance.Costs);
-				result.PreviousEdgeCellInfo = lastEdgeCellInfos[(int)index];
+				result.PreviousEdgeCellInfo = lastEdgeCellInfos[index];
 				IList<object> coveredEntrances;
 				if (result.IsInQueue())
 				{
@@ -1077,24 +1077,24 @@ namespace zaldaNia.Layout.Router.Polyline
 				// The buffer is cleared per extension because extensions add into it and it is
 				// reused.
 				ArrayUtilities.FillDoubles(extensionCostsBuffer, 0x0);
-				PathSearchExtension pathSearchExtension = (PathSearchExtension) GetPathSearchExtensions()[(int)i];
+				PathSearchExtension pathSearchExtension = (PathSearchExtension) GetPathSearchExtensions()[i];
 				pathSearchExtension.CalculateAllCosts(currentEntrance, enteredCell, enterIntervals, lastEdgeCellInfos, extensionCostsBuffer, maxAllowedCosts);
 				bool allExhausted = true;
 				for (int j = 0; j < enterIntervals.Length; j++)
 				{
-					costs[(int)j] += extensionCostsBuffer[(int)j];
+					costs[j] += extensionCostsBuffer[j];
 					// A margin of double.MaxValue is never reduced, so such an interval keeps the
 					// loop running.
-					if (maxAllowedCosts[(int)j] == double.MaxValue)
+					if (maxAllowedCosts[j] == double.MaxValue)
 					{
 						allExhausted = false;
 					}
 					else
 					{
-						maxAllowedCosts[(int)j] -= extensionCostsBuffer[(int)j];
-						if (maxAllowedCosts[(int)j] <= 0.0)
+						maxAllowedCosts[j] -= extensionCostsBuffer[j];
+						if (maxAllowedCosts[j] <= 0.0)
 						{
-							maxAllowedCosts[(int)j] = 0.0;
+							maxAllowedCosts[j] = 0.0;
 						}
 						else
 						{
@@ -1117,7 +1117,7 @@ namespace zaldaNia.Layout.Router.Polyline
 			PathSearchExtension pathSearchExtension = null;
 			for (int i = 0; i < GetPathSearchExtensions().Count; i++)
 			{
-				pathSearchExtension = (PathSearchExtension) GetPathSearchExtensions()[(int)i];
+				pathSearchExtension = (PathSearchExtension) GetPathSearchExtensions()[i];
 				costs += pathSearchExtension.CalculateHeuristicCosts(entrance);
 			}
 			return costs;
@@ -1184,7 +1184,7 @@ namespace zaldaNia.Layout.Router.Polyline
 					return null;
 				}
 			}
-			return new Path((IList<object>) list, entrance.Costs);
+			return new Path(list, entrance.Costs);
 		}
 
 		internal virtual System.Object GetVisualizationData()
