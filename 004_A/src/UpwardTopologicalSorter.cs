@@ -36,12 +36,12 @@ internal class UpwardTopologicalSorter : FlowCountingBase
       // Touched nodes (incident to a costly flow edge) with no costly outgoing flow edge seed the
       // stack.
       if (this.touchedNodes[node.Index] && this.flowInDegrees2[node.Index] == 0)
-        nodeList.Add((object) node);
+        nodeList.Add(node);
       if (!this.touchedNodes[node.Index])
-        this.pendingNodes.Add((object) node);
+        this.pendingNodes.Add(node);
     }
     for (inodeCursor = !this.UseRandomSelection ? nodeList.Nodes() : this.ShuffleNodes(nodeList.Nodes()); inodeCursor.Ok; inodeCursor.Next())
-      this.sourceStack.Push((object) inodeCursor.Node);
+      this.sourceStack.Push(inodeCursor.Node);
     this.visited = new bool[this.Graph.NodeCount];
     this.processed = new bool[this.Graph.NodeCount];
     // Loops until every node is placed; a node placed twice throws.
@@ -55,20 +55,20 @@ internal class UpwardTopologicalSorter : FlowCountingBase
         // it is pushed again once its count reaches zero.
         if (this.nonFlowCounts[node1.Index] == 0)
         {
-          result.Add((object) node1);
+          result.Add(node1);
           if (this.visited[node1.Index])
             throw new System.Exception("UpwardGT: already seen node " + node1?.ToString());
           this.visited[node1.Index] = true;
-          for (zaldaNia.Algorithms.IEdgeCursor inEdgeCursor = !this.UseRandomSelection ? node1.GetInEdgeCursor((zaldaNia.Algorithms.Edge) null) : this.ShuffleEdges(node1.GetInEdgeCursor((zaldaNia.Algorithms.Edge) null)); inEdgeCursor.Ok; inEdgeCursor.Next())
+          for (zaldaNia.Algorithms.IEdgeCursor inEdgeCursor = !this.UseRandomSelection ? node1.GetInEdgeCursor(null) : this.ShuffleEdges(node1.GetInEdgeCursor(null)); inEdgeCursor.Ok; inEdgeCursor.Next())
           {
             zaldaNia.Algorithms.Edge edge = inEdgeCursor.Edge;
             zaldaNia.Algorithms.Node source;
             // The source of a costly incoming flow edge is pushed once all its costly outgoing flow
             // edges are placed.
-            if (this.edgeCosts.GetBool((object) edge) && this.IsFlowEdge(edge) && --this.flowInDegrees2[edge.Source.Index] == 0)
+            if (this.edgeCosts.GetBool(edge) && this.IsFlowEdge(edge) && --this.flowInDegrees2[edge.Source.Index] == 0)
             {
               source = edge.Source;
-              this.sourceStack.Push((object) source);
+              this.sourceStack.Push(source);
             }
           }
           for (zaldaNia.Algorithms.IEdgeCursor edgeCursor = node1.GetEdgeCursor(); edgeCursor.Ok; edgeCursor.Next())
@@ -80,7 +80,7 @@ internal class UpwardTopologicalSorter : FlowCountingBase
             {
               --this.nonFlowCounts[index];
               if (this.IsReadySource(node2))
-                this.sourceStack.Push((object) node2);
+                this.sourceStack.Push(node2);
             }
             --this.Degrees[index];
           }
@@ -124,12 +124,12 @@ internal class UpwardTopologicalSorter : FlowCountingBase
       zaldaNia.Algorithms.Node node = nodeCursor.Node;
       int num1 = 0;
       int num2 = 0;
-      for (zaldaNia.Algorithms.IEdgeCursor outEdgeCursor = node.GetOutEdgeCursor((zaldaNia.Algorithms.Edge) null); outEdgeCursor.Ok; outEdgeCursor.Next())
+      for (zaldaNia.Algorithms.IEdgeCursor outEdgeCursor = node.GetOutEdgeCursor(null); outEdgeCursor.Ok; outEdgeCursor.Next())
       {
         zaldaNia.Algorithms.Edge edge = outEdgeCursor.Edge;
         if (this.IsFlowEdge(edge))
         {
-          if (this.edgeCosts.GetBool((object) edge))
+          if (this.edgeCosts.GetBool(edge))
           {
             ++num1;
             this.touchedNodes[edge.Source.Index] = true;
@@ -163,7 +163,7 @@ internal class UpwardTopologicalSorter : FlowCountingBase
           result.Clear();
         }
         if (numOpenOutEdges == num)
-          result.Add((object) node);
+          result.Add(node);
       }
     }
   }
@@ -171,12 +171,12 @@ internal class UpwardTopologicalSorter : FlowCountingBase
   public override void EmitNode(ObjectArrayList pending, ObjectArrayList candidates, ObjectArrayList ready, zaldaNia.Algorithms.NodeList result)
   {
     zaldaNia.Algorithms.Node node = this.UseRandomSelection ? this.PickRandomNode(candidates) : (zaldaNia.Algorithms.Node) candidates[0];
-    int index1 = pending.IndexOf((object) node);
+    int index1 = pending.IndexOf(node);
     if (index1 >= 0)
     {
       pending.RemoveAt(index1);
     }
-    result.Add((object) node);
+    result.Add(node);
     this.visited[node.Index] = true;
     ready.Clear();
     for (zaldaNia.Algorithms.IEdgeCursor edgeCursor = node.GetEdgeCursor(); edgeCursor.Ok; edgeCursor.Next())
@@ -191,14 +191,14 @@ internal class UpwardTopologicalSorter : FlowCountingBase
           --this.nonFlowCounts[index2];
           if (this.IsReadySource(other))
           {
-            this.sourceStack.Push((object) other);
+            this.sourceStack.Push(other);
             this.pushedNewSource = true;
           }
         }
         // Only untouched neighbours become ready, since touched nodes are reached through the
         // source stack.
         if (!this.touchedNodes[index2])
-          ready.Add((object) other);
+          ready.Add(other);
       }
       --this.Degrees[index2];
     }
@@ -207,15 +207,15 @@ internal class UpwardTopologicalSorter : FlowCountingBase
   private zaldaNia.Algorithms.IEdgeCursor ShuffleEdges(zaldaNia.Algorithms.IEdgeCursor edgeCursor)
   {
     zaldaNia.Algorithms.Edge[] edgeArray = new zaldaNia.Algorithms.EdgeList(edgeCursor).ToEdgeArray();
-    this.RandomSource.Shuffle((object[]) edgeArray);
-    return (zaldaNia.Algorithms.IEdgeCursor) new zaldaNia.Algorithms.EdgeList(edgeArray).Edges();
+    this.RandomSource.Shuffle(edgeArray);
+    return new zaldaNia.Algorithms.EdgeList(edgeArray).Edges();
   }
 
   private zaldaNia.Algorithms.INodeCursor ShuffleNodes(zaldaNia.Algorithms.INodeCursor nodeCursor)
   {
     zaldaNia.Algorithms.Node[] nodeArray = new zaldaNia.Algorithms.NodeList(nodeCursor).ToNodeArray();
-    this.RandomSource.Shuffle((object[]) nodeArray);
-    return (zaldaNia.Algorithms.INodeCursor) new zaldaNia.Algorithms.NodeList(nodeArray).Nodes();
+    this.RandomSource.Shuffle(nodeArray);
+    return new zaldaNia.Algorithms.NodeList(nodeArray).Nodes();
   }
 
   private bool IsReadySource(zaldaNia.Algorithms.Node node)
@@ -230,7 +230,7 @@ internal class UpwardTopologicalSorter : FlowCountingBase
 
   private bool IsCountedOutEdge(zaldaNia.Algorithms.Node node, zaldaNia.Algorithms.Edge edge)
   {
-    if (!this.edgeCosts.GetBool((object) edge) && this.IsFlowEdge(edge))
+    if (!this.edgeCosts.GetBool(edge) && this.IsFlowEdge(edge))
       return edge.Source == node;
     else
       return false;
@@ -239,7 +239,7 @@ internal class UpwardTopologicalSorter : FlowCountingBase
   private bool IsFlowEdge(zaldaNia.Algorithms.Edge edge)
   {
     // A flow edge is one whose weight is exactly 1.
-    return this.edgeWeights.GetInt((object) edge) == 1;
+    return this.edgeWeights.GetInt(edge) == 1;
   }
 
   public override void Sequence(zaldaNia.Algorithms.NodeList result)
