@@ -32,7 +32,7 @@ internal class PolylineRouterStage : ILayoutRunner
     defaultEdgeLayoutDescriptor.MonotonicPathRestriction = context.IsIncremental() ? MonotonicPathRestriction.Vertical : MonotonicPathRestriction.None;
   }
 
-  public virtual ILayoutAlgorithm CreateAlgorithm() => (ILayoutAlgorithm) this.router;
+  public virtual ILayoutAlgorithm CreateAlgorithm() => this.router;
 
   public virtual void ConfigureWithData(PartialRoutingContext context, IDataProvider routedEdges)
   {
@@ -65,12 +65,12 @@ internal class PolylineRouterStage : ILayoutRunner
       {
         // The wrapper gives the new constraints in data2 priority and falls back to the caller's
         // constraints for other edges.
-        dataProvider7 = (IDataProvider) new DataProviderWrapper((IDataProvider) data2, dataProvider1);
+        dataProvider7 = new DataProviderWrapper(data2, dataProvider1);
         dataProvider8 = dataProvider7;
       }
       else
       {
-        dataProvider7 = (IDataProvider) data2;
+        dataProvider7 = data2;
         dataProvider8 = dataProvider7;
       }
       layoutGraph.AddDataProvider(sourcePortConstraintDpKey, dataProvider8);
@@ -79,12 +79,12 @@ internal class PolylineRouterStage : ILayoutRunner
       IDataProvider dataProvider9;
       if (dataProvider2 != null)
       {
-        dataProvider7 = (IDataProvider) new DataProviderWrapper((IDataProvider) data3, dataProvider2);
+        dataProvider7 = new DataProviderWrapper(data3, dataProvider2);
         dataProvider9 = dataProvider7;
       }
       else
       {
-        dataProvider7 = (IDataProvider) data3;
+        dataProvider7 = data3;
         dataProvider9 = dataProvider7;
       }
       layoutGraph2.AddDataProvider(constraintDpKey, dataProvider9);
@@ -92,34 +92,34 @@ internal class PolylineRouterStage : ILayoutRunner
       while (edgeCursor.Ok)
       {
         zaldaNia.Algorithms.Edge edge = edgeCursor.Edge;
-        bool flag = dataProvider6 == null || dataProvider6.GetBool((object) edge);
+        bool flag = dataProvider6 == null || dataProvider6.GetBool(edge);
         EdgeLayoutDescriptor layoutDescriptor3;
-        if (dataProvider5 != null && dataProvider5.Get((object) edge) != null)
+        if (dataProvider5 != null && dataProvider5.Get(edge) != null)
         {
-          layoutDescriptor3 = ((EdgeLayoutDescriptor) dataProvider5.Get((object) edge)).CreateCopy();
+          layoutDescriptor3 = ((EdgeLayoutDescriptor) dataProvider5.Get(edge)).CreateCopy();
           layoutDescriptor3.MonotonicPathRestriction = flag ? MonotonicPathRestriction.Vertical : MonotonicPathRestriction.None;
         }
         else
           layoutDescriptor3 = flag ? layoutDescriptor1 : layoutDescriptor2;
-        data1.Set((object) edge, (object) layoutDescriptor3);
+        data1.Set(edge, layoutDescriptor3);
         // The vertical gap must fit both minimum segment lengths, plus 5, plus the halos on the
         // facing sides. For example, segments of 10 and 10 with halos 3 and 2 need 30.
         double requiredGap = layoutDescriptor3.MinimumFirstSegmentLength + layoutDescriptor3.MinimumLastSegmentLength + 5.0;
-        NodeHalo halo1 = NodeHalo.GetHalo(graph, (Node) edge.Source);
-        NodeHalo halo2 = NodeHalo.GetHalo(graph, (Node) edge.Target);
-        if (graph.GetCenterY((Node) edge.Source) < graph.GetCenterY((Node) edge.Target))
+        NodeHalo halo1 = NodeHalo.GetHalo(graph, edge.Source);
+        NodeHalo halo2 = NodeHalo.GetHalo(graph, edge.Target);
+        if (graph.GetCenterY(edge.Source) < graph.GetCenterY(edge.Target))
           requiredGap += halo1.bottom + halo2.Top;
         else
           requiredGap += halo1.Top + halo2.bottom;
-        if (routedEdges.GetBool((object) edge) & flag && PolylineRouterStage.GetVerticalGap(edge, graph) >= requiredGap)
+        if (routedEdges.GetBool(edge) & flag && PolylineRouterStage.GetVerticalGap(edge, graph) >= requiredGap)
         {
-          bool south = graph.GetCenterY((Node) edge.Source) < graph.GetCenterY((Node) edge.Target);
+          bool south = graph.GetCenterY(edge.Source) < graph.GetCenterY(edge.Target);
           // Existing strong constraints or free port candidates are left alone; only edges without
           // them get the weak south/north sides.
-          if (!zaldaNia.Layout.Partial.PartialLayout.HasStrongPortConstraint((Edge) edge, dataProvider1) && !zaldaNia.Layout.Partial.PartialLayout.HasFreePortCandidates((Edge) edge, dataProvider3))
-            data2.Set((object) edge, (object) PortConstraint.Create(south ? PortSide.South : PortSide.North, false));
-          if (!zaldaNia.Layout.Partial.PartialLayout.HasStrongPortConstraint((Edge) edge, dataProvider2) && !zaldaNia.Layout.Partial.PartialLayout.HasFreePortCandidates((Edge) edge, dataProvider4))
-            data3.Set((object) edge, (object) PortConstraint.Create(south ? PortSide.North : PortSide.South, false));
+          if (!zaldaNia.Layout.Partial.PartialLayout.HasStrongPortConstraint(edge, dataProvider1) && !zaldaNia.Layout.Partial.PartialLayout.HasFreePortCandidates(edge, dataProvider3))
+            data2.Set(edge, PortConstraint.Create(south ? PortSide.South : PortSide.North, false));
+          if (!zaldaNia.Layout.Partial.PartialLayout.HasStrongPortConstraint(edge, dataProvider2) && !zaldaNia.Layout.Partial.PartialLayout.HasFreePortCandidates(edge, dataProvider4))
+            data3.Set(edge, PortConstraint.Create(south ? PortSide.North : PortSide.South, false));
         }
         edgeCursor.Next();
       }
@@ -148,8 +148,8 @@ internal class PolylineRouterStage : ILayoutRunner
   /// </summary>
   private static double GetVerticalGap(Edge edge, LayoutGraph graph)
   {
-    YRectangle boundingBox1 = graph.GetBoundingBox((Node) edge.Source);
-    YRectangle boundingBox2 = graph.GetBoundingBox((Node) edge.Target);
+    YRectangle boundingBox1 = graph.GetBoundingBox(edge.Source);
+    YRectangle boundingBox2 = graph.GetBoundingBox(edge.Target);
     if (boundingBox1.Y + boundingBox1.Height < boundingBox2.Y)
       return boundingBox2.Y - (boundingBox1.Y + boundingBox1.Height);
     return boundingBox2.Y + boundingBox2.Height < boundingBox1.Y ? boundingBox1.Y - (boundingBox2.Y + boundingBox2.Height) : 0.0;
