@@ -53,8 +53,8 @@ internal class LabelBox
   public virtual void Dispose()
   {
     this.shapeGraph.GetGraph().DisposeNodeMap(this.segmentOfNode);
-    this.graph = (Graph) null;
-    this.segments = (YList) null;
+    this.graph = null;
+    this.segments = null;
   }
 
   public virtual Graph GetConstraintGraph()
@@ -75,7 +75,7 @@ internal class LabelBox
   /// </summary>
   public virtual ShapeSegment GetNodeSegment(Node node)
   {
-    return (ShapeSegment) this.segmentOfNode.Get((object) node);
+    return (ShapeSegment) this.segmentOfNode.Get(node);
   }
 
   /// <summary>
@@ -91,7 +91,7 @@ internal class LabelBox
   /// </summary>
   public virtual ShapeSegment GetSegmentOfConstraintNode(Node node)
   {
-    return (ShapeSegment) this.segmentOfConstraintNode.Get((object) node);
+    return (ShapeSegment) this.segmentOfConstraintNode.Get(node);
   }
 
   /// <summary>
@@ -99,7 +99,7 @@ internal class LabelBox
   /// </summary>
   public virtual double GetMinLength(Edge edge)
   {
-    return this.minLengths.GetDouble((object) edge);
+    return this.minLengths.GetDouble(edge);
   }
 
   /// <summary>
@@ -107,14 +107,14 @@ internal class LabelBox
   /// </summary>
   public virtual int GetWeight(Edge edge)
   {
-    if (this.weights.Get((object) edge) == null)
+    if (this.weights.Get(edge) == null)
       return 0;
-    return this.weights.GetInt((object) edge);
+    return this.weights.GetInt(edge);
   }
 
   private void SetWeight(Edge edge, int weight)
   {
-    this.weights.SetInt((object) edge, weight);
+    this.weights.SetInt(edge, weight);
   }
 
   /// <summary>
@@ -154,7 +154,7 @@ internal class LabelBox
   /// </summary>
   public virtual SeparationConstraint GetSeparationConstraint(ShapeSegment segment)
   {
-    return (SeparationConstraint) this.separationConstraints.Get((object) segment.SourceNode);
+    return (SeparationConstraint) this.separationConstraints.Get(segment.SourceNode);
   }
 
   private void GetDirections(bool forChains, out OrthogonalDirection forward, out OrthogonalDirection backward)
@@ -198,16 +198,16 @@ internal class LabelBox
         continue;
       Node constraintNode = this.graph.CreateNode();
       ShapeSegment segment = new ShapeSegment(constraintNode, count++, kind);
-      this.segments.Add((object) segment);
-      this.segmentOfConstraintNode.Set((object) constraintNode, (object) segment);
-      this.segmentOfNode.Set((object) node, (object) segment);
+      this.segments.Add(segment);
+      this.segmentOfConstraintNode.Set(constraintNode, segment);
+      this.segmentOfNode.Set(node, segment);
       segment.AddNode(node);
       Edge edge = this.FindEdge(node, forward);
       while (edge != null)
       {
         node = edge.Target;
         segment.AddNode(node);
-        this.segmentOfNode.Set((object) node, (object) segment);
+        this.segmentOfNode.Set(node, segment);
         // The extents of a segment are the largest ones over the edges of its chain.
         segment.LeftCost = System.Math.Max(this.shapeGraph.GetSourceIndex(edge), segment.LeftCost);
         segment.RightCost = System.Math.Max(this.shapeGraph.GetTargetIndex(edge), segment.RightCost);
@@ -233,8 +233,8 @@ internal class LabelBox
       edgeCursor.Next();
       if (!this.shapeGraph.HasEdgeTag(edge))
         continue;
-      ShapeSegment source = (ShapeSegment) null;
-      ShapeSegment target = (ShapeSegment) null;
+      ShapeSegment source = null;
+      ShapeSegment target = null;
       OrthogonalDirection direction = this.shapeGraph.GetEdgeDirectionSymbol(edge);
       if (direction.IsSameDirection(forward))
       {
@@ -289,16 +289,16 @@ internal class LabelBox
         // The constraint is stored under both segments, so a segment in several of them keeps
         // only the last one.
         SeparationConstraint constraint = new SeparationConstraint(first, second, (double) connection.SourceIndex());
-        this.separationConstraints.Set((object) first.SourceNode, (object) constraint);
-        this.separationConstraints.Set((object) second.SourceNode, (object) constraint);
+        this.separationConstraints.Set(first.SourceNode, constraint);
+        this.separationConstraints.Set(second.SourceNode, constraint);
       }
     }
   }
 
   private bool GetConnectionSegments(PortConnection connection, OrthogonalDirection forward, OrthogonalDirection backward, out ShapeSegment first, out ShapeSegment second)
   {
-    first = (ShapeSegment) null;
-    second = (ShapeSegment) null;
+    first = null;
+    second = null;
     // Connections whose end nodes are missing (a face without a side) give nothing.
     if (connection.SourceNode() == null || connection.TargetNode() == null)
       return false;
@@ -328,6 +328,6 @@ internal class LabelBox
         return edge;
       outEdges.Next();
     }
-    return (Edge) null;
+    return null;
   }
 }
