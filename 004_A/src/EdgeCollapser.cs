@@ -30,35 +30,35 @@ internal class EdgeCollapser
       {
         zaldaNia.Algorithms.Edge edge1 = edgeCursor.Edge;
         zaldaNia.Algorithms.Node other = edge1.Opposite(node);
-        zaldaNia.Algorithms.Edge edge2 = (zaldaNia.Algorithms.Edge) nodeMap.Get((object) other);
+        zaldaNia.Algorithms.Edge edge2 = (zaldaNia.Algorithms.Edge) nodeMap.Get(other);
         // A node already mapped to this same edge is skipped, so a self-loop is not collapsed
         // against itself.
         if (edge2 != edge1)
         {
           if (edge2 == null)
           {
-            nodeMap.Set((object) other, (object) edge1);
+            nodeMap.Set(other, edge1);
           }
           else
           {
-            if (this.collapsedEdges.Get((object) edge2) == null)
-              this.collapsedEdges.Set((object) edge2, (object) new zaldaNia.Algorithms.EdgeList());
+            if (this.collapsedEdges.Get(edge2) == null)
+              this.collapsedEdges.Set(edge2, new zaldaNia.Algorithms.EdgeList());
             // An upward edge displaces a non-upward representative, and a preferred edge displaces
             // a non-preferred one; the hidden group then moves to the new representative.
-            if (!this.IsUpward(edge2) && this.IsUpward(edge1) || !this.preferredEdges.GetBool((object) edge2) && this.preferredEdges.GetBool((object) edge1))
+            if (!this.IsUpward(edge2) && this.IsUpward(edge1) || !this.preferredEdges.GetBool(edge2) && this.preferredEdges.GetBool(edge1))
             {
-              zaldaNia.Algorithms.EdgeList edgeList = (zaldaNia.Algorithms.EdgeList) this.collapsedEdges.Get((object) edge2);
-              nodeMap.Set((object) other, (object) edge1);
-              this.collapsedEdges.Set((object) edge1, (object) edgeList);
-              this.collapsedEdges.Set((object) edge2, (object) null);
-              edgeList.Add((object) edge2);
-              this.hiddenEdges.Push((object) edge2);
+              zaldaNia.Algorithms.EdgeList edgeList = (zaldaNia.Algorithms.EdgeList) this.collapsedEdges.Get(edge2);
+              nodeMap.Set(other, edge1);
+              this.collapsedEdges.Set(edge1, edgeList);
+              this.collapsedEdges.Set(edge2, null);
+              edgeList.Add(edge2);
+              this.hiddenEdges.Push(edge2);
               this.graph.Hide(edge2);
             }
             else
             {
-              ((zaldaNia.Algorithms.EdgeList) this.collapsedEdges.Get((object) edge2)).Add((object) edge1);
-              this.hiddenEdges.Push((object) edge1);
+              ((zaldaNia.Algorithms.EdgeList) this.collapsedEdges.Get(edge2)).Add(edge1);
+              this.hiddenEdges.Push(edge1);
               this.graph.Hide(edge1);
             }
           }
@@ -69,7 +69,7 @@ internal class EdgeCollapser
       for (zaldaNia.Algorithms.IEdgeCursor edgeCursor = node.GetEdgeCursor(); edgeCursor.Ok; edgeCursor.Next())
       {
         zaldaNia.Algorithms.Node other = edgeCursor.Edge.Opposite(node);
-        nodeMap.Set((object) other, (object) null);
+        nodeMap.Set(other, null);
       }
       nodeCursor.Next();
     }
@@ -82,8 +82,8 @@ internal class EdgeCollapser
   public virtual int GetMultiplicity(zaldaNia.Algorithms.Edge edge)
   {
     int num = 1;
-    if (this.collapsedEdges.Get((object) edge) != null)
-      num += ((zaldaNia.Algorithms.EdgeList) this.collapsedEdges.Get((object) edge)).Count;
+    if (this.collapsedEdges.Get(edge) != null)
+      num += ((zaldaNia.Algorithms.EdgeList) this.collapsedEdges.Get(edge)).Count;
     return num;
   }
 
@@ -102,14 +102,14 @@ internal class EdgeCollapser
     {
       zaldaNia.Algorithms.Edge edge = edgeCursor.Edge;
       if (this.IsUpward(edge))
-        upwardEdges.Add((object) edge);
+        upwardEdges.Add(edge);
       else
-        otherEdges.Add((object) edge);
+        otherEdges.Add(edge);
     }
   }
 
   private bool IsUpward(zaldaNia.Algorithms.Edge edge)
   {
-    return this.edgeStates.GetInt((object) edge) == 1;
+    return this.edgeStates.GetInt(edge) == 1;
   }
 }
