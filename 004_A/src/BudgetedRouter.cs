@@ -22,7 +22,7 @@ internal class BudgetedRouter
 
   public BudgetedRouter(PlanarizedEmbedding embedding, long maxDuration)
   {
-    this.costMap = (IEdgeMap) null;
+    this.costMap = null;
     this.embedding = embedding;
     // Sized from the primal node count. The dual graph can be larger, so FindRoute doubles the
     // arrays until they fit.
@@ -51,13 +51,13 @@ internal class BudgetedRouter
 
   public virtual void RouteEdges(EdgeList edges)
   {
-    DualEmbedding triangulator = new DualEmbedding((PlanarEmbedding) this.embedding, edges);
+    DualEmbedding triangulator = new DualEmbedding(this.embedding, edges);
     triangulator.Prepare();
     IEdgeCursor cursor = edges.Edges();
     while (cursor.Ok)
     {
       Edge edge = cursor.Edge;
-      EdgeList route = this.FindRoute(edge, SideSetting.Maximum, triangulator, (Edge[]) null);
+      EdgeList route = this.FindRoute(edge, SideSetting.Maximum, triangulator, null);
       this.rerouter.RerouteEdge(route, edge);
       cursor.Next();
     }
@@ -68,13 +68,13 @@ internal class BudgetedRouter
   public virtual int CountRoutedEdges(EdgeList edges)
   {
     int num = 0;
-    DualEmbedding triangulator = new DualEmbedding((PlanarEmbedding) this.embedding, edges);
+    DualEmbedding triangulator = new DualEmbedding(this.embedding, edges);
     triangulator.Prepare();
     IEdgeCursor cursor = edges.Edges();
     while (cursor.Ok)
     {
       Edge edge = cursor.Edge;
-      EdgeList route = this.FindRoute(edge, SideSetting.Minimum, triangulator, (Edge[]) null);
+      EdgeList route = this.FindRoute(edge, SideSetting.Minimum, triangulator, null);
       if (route != null)
         num += route.Count;
       cursor.Next();
@@ -86,8 +86,8 @@ internal class BudgetedRouter
 
   public virtual void RouteEdge(Edge edge)
   {
-    DualEmbedding triangulator = new DualEmbedding((PlanarEmbedding) this.embedding);
-    EdgeList route = this.FindRoute(edge, SideSetting.Maximum, triangulator, (Edge[]) null);
+    DualEmbedding triangulator = new DualEmbedding(this.embedding);
+    EdgeList route = this.FindRoute(edge, SideSetting.Maximum, triangulator, null);
     this.rerouter.RerouteEdge(route, edge);
     triangulator.RemoveFlaggedEdges();
   }
@@ -104,7 +104,7 @@ internal class BudgetedRouter
     // leave or enter through any of those faces.
     Node sourceNode = dualGraph.CreateNode();
     Node targetNode = dualGraph.CreateNode();
-    IEdgeCursor outEdgeCursor1 = edge.Source.GetOutEdgeCursor((Edge) null);
+    IEdgeCursor outEdgeCursor1 = edge.Source.GetOutEdgeCursor(null);
     while (outEdgeCursor1.Ok)
     {
       Edge edgeEnd = outEdgeCursor1.Edge;
@@ -112,7 +112,7 @@ internal class BudgetedRouter
       dualGraph.CreateEdge(sourceNode, faceNode);
       outEdgeCursor1.Next();
     }
-    IEdgeCursor outEdgeCursor2 = edge.Target.GetOutEdgeCursor((Edge) null);
+    IEdgeCursor outEdgeCursor2 = edge.Target.GetOutEdgeCursor(null);
     while (outEdgeCursor2.Ok)
     {
       Edge edgeEnd = outEdgeCursor2.Edge;
@@ -164,7 +164,7 @@ internal class BudgetedRouter
     EdgeList path = ShortestPaths.ConstructEdgePath(sourceNode, targetNode, this.predecessors);
     // A distance of int.MaxValue means the target was never reached, so there is no route.
     if (this.distances[targetNode.Index] == int.MaxValue)
-      path = (EdgeList) null;
+      path = null;
     if (path != null)
     {
       // Drops the two artificial links to the temporary end nodes, leaving only face-to-face dual
@@ -202,7 +202,7 @@ internal class BudgetedRouter
   {
     EdgeList edgeList = new EdgeList();
     if (path == null)
-      return (EdgeList) null;
+      return null;
     if (path.IsEmpty())
       return edgeList;
     IEdgeCursor edgeCursor = path.Edges();
@@ -234,7 +234,7 @@ internal class BudgetedRouter
   {
     bool done = false;
     int rounds = 0;
-    DualEmbedding triangulator = new DualEmbedding((PlanarEmbedding) this.embedding);
+    DualEmbedding triangulator = new DualEmbedding(this.embedding);
     triangulator.Prepare();
     while (!done && this.CanContinue(this.embedding.Graph()))
     {
@@ -249,8 +249,8 @@ internal class BudgetedRouter
       if (candidates.Count != 0 && (maxRounds == -1 || rounds < maxRounds))
       {
         ++rounds;
-        candidates.Sort((IComparer<object>) new BudgetedRouter.EdgeDegreeComparer(this));
-        Edge improvable = (Edge) null;
+        candidates.Sort(new BudgetedRouter.EdgeDegreeComparer(this));
+        Edge improvable = null;
         for (IEdgeCursor edgeCursor1 = candidates.Edges(); edgeCursor1.Ok; edgeCursor1.Next())
         {
           Edge candidate = edgeCursor1.Edge;
@@ -296,7 +296,7 @@ internal class BudgetedRouter
           // The old crossings are removed first so the new route is searched without the edge's
           // current path.
           this.RemoveCrossings(improvable);
-          EdgeList newRoute = this.FindRoute(improvable, SideSetting.Maximum, triangulator, (Edge[]) null);
+          EdgeList newRoute = this.FindRoute(improvable, SideSetting.Maximum, triangulator, null);
           this.rerouter.RerouteEdge(newRoute, improvable);
         }
       }
@@ -349,7 +349,7 @@ internal class BudgetedRouter
       this.Entries = new BudgetedRouter.HeapEntry[2 * this.Entries.Length];
     for (int index = 0; index < nodeCount; ++index)
     {
-      pred[index] = (Edge) null;
+      pred[index] = null;
       dist[index] = int.MaxValue;
     }
     int sourceIndex = source.Index;
@@ -458,7 +458,7 @@ internal class BudgetedRouter
       {
         this.capacity += 1024;
         BudgetedRouter.HeapEntry[] grown = new BudgetedRouter.HeapEntry[this.capacity + 2];
-        Array.Copy((Array) this.heap, 0, (Array) grown, 0, this.heap.Length);
+        Array.Copy(this.heap, 0, grown, 0, this.heap.Length);
         this.heap = grown;
       }
       ++this.size;
@@ -482,7 +482,7 @@ internal class BudgetedRouter
     public virtual void Clear()
     {
       for (int index = 1; index <= this.size; ++index)
-        this.heap[index] = (BudgetedRouter.HeapEntry) null;
+        this.heap[index] = null;
       this.size = 0;
     }
 
@@ -530,7 +530,7 @@ internal class BudgetedRouter
     public virtual void Remove(BudgetedRouter.HeapEntry entry)
     {
       BudgetedRouter.HeapEntry last = this.heap[this.size];
-      this.heap[this.size] = (BudgetedRouter.HeapEntry) null;
+      this.heap[this.size] = null;
       --this.size;
       if (entry == last)
         return;
