@@ -53,7 +53,7 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
                 int? key = (int?)this.GetNodeInfo(node).GetLevel();
                 if (dictionary[key] == null)
                 {
-                    dictionary[key] = (object)new ObjectArrayList();
+                    dictionary[key] = new ObjectArrayList();
                 }
                 ((ObjectArrayList)dictionary[key]).Add(node);
             }
@@ -61,8 +61,8 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
             double[] offsets = this.ComputeLevelOffsets(array, dictionary.Keys.Count);
             this.rootNode = graph.CreateNode();
             BundlingLayoutBase.NodeInfo2 rootInfo = new BundlingLayoutBase.NodeInfo2(0);
-            this.NodeInfoMap.Set((object)this.rootNode, (object)rootInfo);
-            this.positionMap.Set((object)this.rootNode, (object)new YPoint(this.center.X, this.center.Y));
+            this.NodeInfoMap.Set(this.rootNode, rootInfo);
+            this.positionMap.Set(this.rootNode, new YPoint(this.center.X, this.center.Y));
 
             // Proxy positions must be in positionMap before BuildTree, because PlaceNode reads
             // them.
@@ -73,7 +73,7 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
                 Node node3 = this.GetNodeInfo(node2).GetOrigin();
                 double centerX = graph.GetCenterX(node3);
                 double centerY = graph.GetCenterY(node3);
-                this.positionMap.Set((object)node2, (object)new YPoint(centerX, centerY));
+                this.positionMap.Set(node2, new YPoint(centerX, centerY));
             }
             // The three trees are built from the same grouping, so the lists they return line up
             // by index. The cross-linking loop below depends on that alignment.
@@ -155,7 +155,7 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
             Node node = nodeCursor.Node;
             if (this.IsFreeNode(node))
             {
-                this.Graph.SetCenter(node, (YPoint)this.positionMap.Get((object)node));
+                this.Graph.SetCenter(node, (YPoint)this.positionMap.Get(node));
             }
             nodeCursor.Next();
         }
@@ -210,10 +210,10 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
                 nodeList2.Add(node2);
                 nodeList.Add(node2);
                 BundlingLayoutBase.NodeInfo2 info = new BundlingLayoutBase.NodeInfo2(0);
-                this.NodeInfoMap.Set((object)node2, (object)info);
+                this.NodeInfoMap.Set(node2, info);
 
-                Node node3 = (Node)null;
-                Node node4 = (Node)null;
+                Node node3 = null;
+                Node node4 = null;
                 int num6 = 0;
                 IToggleable iterator2 = CollectionExtensions.AsIterator<object>(list);
                 while (iterator2.IsEnabled())
@@ -255,16 +255,16 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
     {
         // Each direction passes a different angle value (-3, 3 or 0) to ComputeBisector.
         double angle = (double)((direction == 0) ? -3 : ((direction == 1) ? 3 : 0));
-        YPoint ypoint = (YPoint)this.positionMap.Get((object)first);
+        YPoint ypoint = (YPoint)this.positionMap.Get(first);
         YVector a = new YVector(ypoint.X, ypoint.Y, this.center.X, this.center.Y);
         if (last != null)
         {
 
-            YPoint ypoint2 = (YPoint)this.positionMap.Get((object)last);
+            YPoint ypoint2 = (YPoint)this.positionMap.Get(last);
             YVector b = new YVector(ypoint2.X, ypoint2.Y, this.center.X, this.center.Y);
             YVector yVector = BundlingLayoutBase.ComputeBisector(a, b, angle);
             yVector.Scale(distance);
-            this.positionMap.Set((object)node, (object)new YPoint(this.center.X + yVector.X, this.center.Y + yVector.Y));
+            this.positionMap.Set(node, new YPoint(this.center.X + yVector.X, this.center.Y + yVector.Y));
         }
         else
         {
@@ -272,7 +272,7 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
             // normalised and then scaled to the requested distance.
             a.Norm();
             a.Scale(distance);
-            this.positionMap.Set((object)node, (object)new YPoint(this.center.X + a.X, this.center.Y + a.Y));
+            this.positionMap.Set(node, new YPoint(this.center.X + a.X, this.center.Y + a.Y));
         }
     }
 
@@ -294,7 +294,7 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
                 nodeList.Add(node2);
                 BundlingLayoutBase.NodeInfo2 info = new BundlingLayoutBase.NodeInfo2(0);
                 this.Connect(node2, node, direction);
-                this.NodeInfoMap.Set((object)node2, (object)info);
+                this.NodeInfoMap.Set(node2, info);
 
                 Node node3;
                 // The new node is also joined to the next node in the level. For the last node,
@@ -313,7 +313,7 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
                     }
                     else
                     {
-                        node3 = (Node)null;
+                        node3 = null;
                     }
                 }
                 if (node3 != null)
@@ -385,7 +385,7 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
             node5 = node3;
         }
         NodeList nodeList2 = this.CollectPath(node4, node5, (direction == 0) ? (sbyte)1 : (sbyte)2);
-        HashSet pathSet = new HashSet((ICollection<object>)nodeList);
+        HashSet pathSet = new HashSet(nodeList);
         Node[] array = nodeList2.ToNodeArray();
         // The target's path is appended in reverse, skipping nodes that the source path already
         // contains or whose parent it contains.
@@ -423,7 +423,7 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
             info.SetLevel(levels.GetInt(node));
             info.SetOrigin(node);
             info.SetParent(node);
-            this.NodeInfoMap.Set((object)node2, (object)info);
+            this.NodeInfoMap.Set(node2, info);
             this.GetNodeInfo(node).SetOrigin(node2);
             nodeList.Add(node2);
             nodeCursor.Next();
@@ -508,11 +508,11 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
         {
             Node node = (Node)edge1;
             Node node2 = (Node)edge2;
-            if (this.orderMap.GetInt((object)node) < this.orderMap.GetInt((object)node2))
+            if (this.orderMap.GetInt(node) < this.orderMap.GetInt(node2))
             {
                 return -1;
             }
-            if (this.orderMap.GetInt((object)node) == this.orderMap.GetInt((object)node2))
+            if (this.orderMap.GetInt(node) == this.orderMap.GetInt(node2))
             {
                 return 0;
             }
