@@ -152,7 +152,7 @@ namespace zaldaNia.Layout
             // The previous provider under the orientation key is saved here so that nested
             // orientation stages see their own setting and the outer one is restored at the end.
             IDataProvider dataProvider = graph.GetDataProvider(OrientationLayout.partitionOrientationKey);
-            graph.AddDataProvider(OrientationLayout.partitionOrientationKey, DataProviders.CreateConstantDataProvider((object) this));
+            graph.AddDataProvider(OrientationLayout.partitionOrientationKey, DataProviders.CreateConstantDataProvider(this));
             PartitionGrid partitionGrid = PartitionGrid.GetPartitionGrid(graph);
             // The partition grid is told about the change before any geometry is rotated, and it
             // is finalized only after everything has been turned back.
@@ -167,8 +167,8 @@ namespace zaldaNia.Layout
             if (this.CoreLayout != null)
                 this.ApplyLayoutCore(graph);
             this.CompleteOrientationChange(graph);
-            this.originalDescriptors = (IDataMap) null;
-            this.mirroredDescriptors = (IDataMap) null;
+            this.originalDescriptors = null;
+            this.mirroredDescriptors = null;
             if (partitionGrid != null)
                 partitionGrid.FinalizeOrientationChange(this);
             // Restore the outer provider, or remove the key entirely, so the graph ends up with
@@ -196,16 +196,16 @@ namespace zaldaNia.Layout
             switch ((sbyte) orientation)
             {
                 case 0:
-                    mirrored = ((int) 1 & mirrorMode) != 0;
+                    mirrored = (1 & mirrorMode) != 0;
                     break;
                 case 1:
-                    mirrored = ((int) 8 & mirrorMode) != 0;
+                    mirrored = (8 & mirrorMode) != 0;
                     break;
                 case 2:
-                    mirrored = ((int) 4 & mirrorMode) != 0;
+                    mirrored = (4 & mirrorMode) != 0;
                     break;
                 case 3:
-                    mirrored = ((int) 2 & mirrorMode) != 0;
+                    mirrored = (2 & mirrorMode) != 0;
                     break;
             }
             return mirrored;
@@ -253,7 +253,7 @@ namespace zaldaNia.Layout
             if (dataProvider_ == null)
                 return;
             OrientationLayout.MinimumNodeSizeAdapter adapter = new OrientationLayout.MinimumNodeSizeAdapter(this, dataProvider_);
-            graph.AddDataProvider(GroupingKeys.MinimumNodeSizeDpKey, (IDataProvider) adapter);
+            graph.AddDataProvider(GroupingKeys.MinimumNodeSizeDpKey, adapter);
         }
 
         private void UnwrapMinimumNodeSizes(LayoutGraph graph)
@@ -274,7 +274,7 @@ namespace zaldaNia.Layout
             if (dataProvider_ == null)
                 return;
             OrientationLayout.NodeHaloAdapter adapter = new OrientationLayout.NodeHaloAdapter(this, dataProvider_);
-            graph.AddDataProvider(NodeHalo.NodeHaloDpKey, (IDataProvider) adapter);
+            graph.AddDataProvider(NodeHalo.NodeHaloDpKey, adapter);
         }
 
         private void UnwrapNodeHalos(LayoutGraph graph)
@@ -297,7 +297,7 @@ namespace zaldaNia.Layout
             if (!GroupingSupport.IsGrouped(graph) || dataProvider_ == null)
                 return;
             OrientationLayout.GroupNodeInsetsAdapter adapter = new OrientationLayout.GroupNodeInsetsAdapter(this, dataProvider_);
-            graph.AddDataProvider(GroupingKeys.GroupNodeInsetsDpKey, (IDataProvider) adapter);
+            graph.AddDataProvider(GroupingKeys.GroupNodeInsetsDpKey, adapter);
         }
 
         private void UnwrapGroupNodeInsets(LayoutGraph graph)
@@ -640,31 +640,31 @@ namespace zaldaNia.Layout
                 // it is.
                 sbyte sideOfEdge1 = 0;
                 if (placementDescriptor.IsOnEdge)
-                    sideOfEdge1 |= (sbyte) ((int) 32);
+                    sideOfEdge1 |= 32;
                 if (placementDescriptor.IsLeftOfEdge)
-                    sideOfEdge1 |= (sbyte) ((sbyte) (-128));
+                    sideOfEdge1 |= (sbyte)(-128);
                 if (placementDescriptor.IsRightOfEdge)
-                    sideOfEdge1 |= (sbyte) ((sbyte) 64);
+                    sideOfEdge1 |= (sbyte)64;
                 if ((sbyte) placementDescriptor.SideOfEdge == sideOfEdge1)
                     return;
                 // The original descriptor is remembered per label so the completion pass can
                 // restore it.
-                this.originalDescriptors.Set((object) label, (object) placementDescriptor);
+                this.originalDescriptors.Set(label, placementDescriptor);
                 // The mirrored copy is cached per original descriptor. Labels that share a
                 // descriptor therefore also share one mirrored copy, and no copy is made twice
                 // within a run.
-                PreferredPlacementDescriptor placementDescriptor1 = (PreferredPlacementDescriptor) this.mirroredDescriptors.Get((object) placementDescriptor);
+                PreferredPlacementDescriptor placementDescriptor1 = (PreferredPlacementDescriptor) this.mirroredDescriptors.Get(placementDescriptor);
                 if (placementDescriptor1 == null)
                 {
                     placementDescriptor1 = new PreferredPlacementDescriptor(placementDescriptor);
                     placementDescriptor1.SideOfEdge = (LabelPlacements) sideOfEdge1;
-                    this.mirroredDescriptors.Set((object) placementDescriptor, (object) placementDescriptor1);
+                    this.mirroredDescriptors.Set(placementDescriptor, placementDescriptor1);
                 }
                 label.PreferredPlacementDescriptor = placementDescriptor1;
             }
             else
             {
-                PreferredPlacementDescriptor placementDescriptor = (PreferredPlacementDescriptor) this.originalDescriptors.Get((object) label);
+                PreferredPlacementDescriptor placementDescriptor = (PreferredPlacementDescriptor) this.originalDescriptors.Get(label);
                 // Labels that kept their descriptor during preparation have no entry here and are
                 // left alone.
                 if (placementDescriptor == null)
