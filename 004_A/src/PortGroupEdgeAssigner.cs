@@ -20,7 +20,7 @@ internal class PortGroupEdgeAssigner
   private static bool HasGroupId(Edge edge, IDataProvider groupIdProvider)
   {
     if (groupIdProvider != null)
-      return groupIdProvider.Get((object) edge) != null;
+      return groupIdProvider.Get(edge) != null;
     return false;
   }
 
@@ -32,7 +32,7 @@ internal class PortGroupEdgeAssigner
   {
     if (source)
     {
-      if (candidateSetProvider != null && candidateSetProvider.Get((object) edge.Source) != null)
+      if (candidateSetProvider != null && candidateSetProvider.Get(edge.Source) != null)
         return false;
       IEdgeData edgeData = layoutData.GetEdgeData(edge);
       if (edgeData != null)
@@ -44,7 +44,7 @@ internal class PortGroupEdgeAssigner
       }
       return true;
     }
-    if (candidateSetProvider != null && candidateSetProvider.Get((object) edge.Target) != null)
+    if (candidateSetProvider != null && candidateSetProvider.Get(edge.Target) != null)
       return false;
     IEdgeData targetEdgeData = layoutData.GetEdgeData(edge);
     if (targetEdgeData != null)
@@ -69,7 +69,7 @@ internal class PortGroupEdgeAssigner
       while (nodes.Ok)
       {
         Node node = nodes.Node;
-        layerIndices.SetInt((object) node, index);
+        layerIndices.SetInt(node, index);
         nodes.Next();
       }
     }
@@ -163,12 +163,12 @@ internal class PortGroupEdgeAssigner
               Edge edge = inEdgeCursor.Edge;
               // An edge already in a source group is skipped so it never belongs to both a source
               // and a target group.
-              if (sourceGroups.Get((object) edge) == null && !edge.SelfLoop && (PortGroupEdgeAssigner.IsFreeEnd(edge, layoutData, false, candidateSetProvider) && !PortGroupEdgeAssigner.HasGroupId(edge, targetGroupIdProvider)) && (PortGroupEdgeAssigner.IsBackward(edge, layerIndices) && !PortGroupEdgeAssigner.IsRecursiveEdge(recursiveEdgeStage, edge)))
+              if (sourceGroups.Get(edge) == null && !edge.SelfLoop && (PortGroupEdgeAssigner.IsFreeEnd(edge, layoutData, false, candidateSetProvider) && !PortGroupEdgeAssigner.HasGroupId(edge, targetGroupIdProvider)) && (PortGroupEdgeAssigner.IsBackward(edge, layerIndices) && !PortGroupEdgeAssigner.IsRecursiveEdge(recursiveEdgeStage, edge)))
               {
                 // Group ids include the direction class and node index, so ids never collide
                 // across nodes or classes.
                 object groupId = (object) ("inbackward" + (object) node.Index);
-                targetGroups.Set((object) edge, groupId);
+                targetGroups.Set(edge, groupId);
                 // The key is negated, so adding one lowers the source's remaining ungrouped count
                 // by one, because this edge is no longer available at its source. Example: key -3
                 // becomes -2.
@@ -184,10 +184,10 @@ internal class PortGroupEdgeAssigner
           while (inForwardCursor.Ok)
           {
             Edge edge = inForwardCursor.Edge;
-            if (sourceGroups.Get((object) edge) == null && !edge.SelfLoop && (PortGroupEdgeAssigner.IsFreeEnd(edge, layoutData, false, candidateSetProvider) && !PortGroupEdgeAssigner.HasGroupId(edge, targetGroupIdProvider)) && (!PortGroupEdgeAssigner.IsBackward(edge, layerIndices) && !PortGroupEdgeAssigner.IsRecursiveEdge(recursiveEdgeStage, edge)))
+            if (sourceGroups.Get(edge) == null && !edge.SelfLoop && (PortGroupEdgeAssigner.IsFreeEnd(edge, layoutData, false, candidateSetProvider) && !PortGroupEdgeAssigner.HasGroupId(edge, targetGroupIdProvider)) && (!PortGroupEdgeAssigner.IsBackward(edge, layerIndices) && !PortGroupEdgeAssigner.IsRecursiveEdge(recursiveEdgeStage, edge)))
             {
               object groupId = (object) ("inforward" + (object) inForwardNode.Index);
-              targetGroups.Set((object) edge, groupId);
+              targetGroups.Set(edge, groupId);
               if (outForwardQueue.Contains(edge.Source))
                 outForwardQueue.ChangeKey(edge.Source, outForwardQueue.IndexOf(edge.Source) + 1);
             }
@@ -202,10 +202,10 @@ internal class PortGroupEdgeAssigner
           while (outEdgeCursor.Ok)
           {
             Edge edge = outEdgeCursor.Edge;
-            if (targetGroups.Get((object) edge) == null && !edge.SelfLoop && (PortGroupEdgeAssigner.IsFreeEnd(edge, layoutData, true, candidateSetProvider) && !PortGroupEdgeAssigner.HasGroupId(edge, sourceGroupIdProvider)) && (PortGroupEdgeAssigner.IsBackward(edge, layerIndices) && !PortGroupEdgeAssigner.IsRecursiveEdge(recursiveEdgeStage, edge)))
+            if (targetGroups.Get(edge) == null && !edge.SelfLoop && (PortGroupEdgeAssigner.IsFreeEnd(edge, layoutData, true, candidateSetProvider) && !PortGroupEdgeAssigner.HasGroupId(edge, sourceGroupIdProvider)) && (PortGroupEdgeAssigner.IsBackward(edge, layerIndices) && !PortGroupEdgeAssigner.IsRecursiveEdge(recursiveEdgeStage, edge)))
             {
               object groupId = (object) ("outbackward" + (object) node.Index);
-              sourceGroups.Set((object) edge, groupId);
+              sourceGroups.Set(edge, groupId);
               if (inBackwardQueue.Contains(edge.Target))
                 inBackwardQueue.ChangeKey(edge.Target, inBackwardQueue.IndexOf(edge.Target) + 1);
             }
@@ -218,10 +218,10 @@ internal class PortGroupEdgeAssigner
         while (outForwardCursor.Ok)
         {
           Edge edge = outForwardCursor.Edge;
-          if (targetGroups.Get((object) edge) == null && !edge.SelfLoop && (PortGroupEdgeAssigner.IsFreeEnd(edge, layoutData, true, candidateSetProvider) && !PortGroupEdgeAssigner.HasGroupId(edge, sourceGroupIdProvider)) && (!PortGroupEdgeAssigner.IsBackward(edge, layerIndices) && !PortGroupEdgeAssigner.IsRecursiveEdge(recursiveEdgeStage, edge)))
+          if (targetGroups.Get(edge) == null && !edge.SelfLoop && (PortGroupEdgeAssigner.IsFreeEnd(edge, layoutData, true, candidateSetProvider) && !PortGroupEdgeAssigner.HasGroupId(edge, sourceGroupIdProvider)) && (!PortGroupEdgeAssigner.IsBackward(edge, layerIndices) && !PortGroupEdgeAssigner.IsRecursiveEdge(recursiveEdgeStage, edge)))
           {
             object groupId = (object) ("outforward" + (object) outForwardNode.Index);
-            sourceGroups.Set((object) edge, groupId);
+            sourceGroups.Set(edge, groupId);
             if (inForwardQueue.Contains(edge.Target))
               inForwardQueue.ChangeKey(edge.Target, inForwardQueue.IndexOf(edge.Target) + 1);
           }
@@ -239,8 +239,8 @@ internal class PortGroupEdgeAssigner
       Edge edge = edgeCursor.Edge;
       if (!PortGroupEdgeAssigner.IsRecursiveEdge(recursiveEdgeStage, edge))
       {
-        object sourceGroupId = sourceGroups.Get((object) edge);
-        object targetGroupId = targetGroups.Get((object) edge);
+        object sourceGroupId = sourceGroups.Get(edge);
+        object targetGroupId = targetGroups.Get(edge);
         itemFactory.SetTemporaryEdgeGroups(edge, sourceGroupId, targetGroupId);
       }
       edgeCursor.Next();
@@ -252,7 +252,7 @@ internal class PortGroupEdgeAssigner
       while (sourceCursor.Ok)
       {
         Edge edge = sourceCursor.Edge;
-        dataAcceptor.Set((object) edge, sourceGroups.Get((object) edge));
+        dataAcceptor.Set(edge, sourceGroups.Get(edge));
         sourceCursor.Next();
       }
     }
@@ -263,7 +263,7 @@ internal class PortGroupEdgeAssigner
     while (targetCursor.Ok)
     {
       Edge edge = targetCursor.Edge;
-      targetAcceptor.Set((object) edge, targetGroups.Get((object) edge));
+      targetAcceptor.Set(edge, targetGroups.Get(edge));
       targetCursor.Next();
     }
   }
@@ -279,6 +279,6 @@ internal class PortGroupEdgeAssigner
   {
     // An edge is backward when its source lies in a later layer than its target; edges within one
     // layer count as forward.
-    return layerIndices.GetInt((object) edge.Source) > layerIndices.GetInt((object) edge.Target);
+    return layerIndices.GetInt(edge.Source) > layerIndices.GetInt(edge.Target);
   }
 }
