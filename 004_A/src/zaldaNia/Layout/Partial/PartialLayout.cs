@@ -747,7 +747,7 @@ namespace zaldaNia.Layout.Partial {
                 this.HideGroupEdges(graph, layoutGraphHider);
                 this.HideInterCellEdges(graph, layoutGraphHider);
                 layoutGraphHider.Hide(this.fixedNodes);
-                this.components = ToComponents(zaldaNia.Algorithms.GraphConnectivity.ConnectedComponents((zaldaNia.Algorithms.Graph)graph));
+                this.components = ToComponents(zaldaNia.Algorithms.GraphConnectivity.ConnectedComponents(graph));
                 layoutGraphHider.UnhideAll();
             }
             else if (componentAssignmentStrategy == 2)
@@ -791,7 +791,7 @@ namespace zaldaNia.Layout.Partial {
                     nodeCursor.Next();
                 }
 
-                this.components = ToComponents(GraphConnectivity.ConnectedComponents((zaldaNia.Algorithms.Graph)graph));
+                this.components = ToComponents(GraphConnectivity.ConnectedComponents(graph));
                 IEdgeCursor edgeCursor = helperEdges.Edges();
                 while (edgeCursor.Ok)
                 {
@@ -1017,7 +1017,7 @@ namespace zaldaNia.Layout.Partial {
             {
                 this.PlaceAllComponents(graph, componentInfos, false);
                 this.ResizeGroups(graph);
-                if (!AbortHandler.Check((zaldaNia.Algorithms.Graph)graph) && this.allowMirroring)
+                if (!AbortHandler.Check(graph) && this.allowMirroring)
                 {
                     this.OptimizeMirroring(graph);
                     this.PlaceAllComponents(graph, componentInfos, false);
@@ -1039,7 +1039,7 @@ namespace zaldaNia.Layout.Partial {
                 node = nodeCursor.Node;
                 if (this.partialGroupNodes.GetBool(node))
                 {
-                    groupEdges.AddAll((ICursor) node.GetEdgeCursor());
+                    groupEdges.AddAll(node.GetEdgeCursor());
                 }
 
                 nodeCursor.Next();
@@ -1052,7 +1052,7 @@ namespace zaldaNia.Layout.Partial {
             else
             {
                 EdgeList edgesToRoute = groupEdges;
-                edgesToRoute.AddAll((ICollection<object>)interEdges);
+                edgesToRoute.AddAll(interEdges);
                 RouteInterEdges(graph, edgesToRoute);
             }
 
@@ -1669,7 +1669,7 @@ namespace zaldaNia.Layout.Partial {
 
             PlaceComponentList(graph, componentInfos, fixedNodes, fromSketch, placedNodes, sizedNodes, innerEdges, placedNonGroupNodes);
 
-            if (!AbortHandler.Check((zaldaNia.Algorithms.Graph)graph) && this.orientationKnown && this.optimizeOrientation)
+            if (!AbortHandler.Check(graph) && this.orientationKnown && this.optimizeOrientation)
             {
                 ReplaceMisorientedComponents(graph, fromSketch, placedNodes, sizedNodes, innerEdges, placedNonGroupNodes);
             }
@@ -1875,7 +1875,7 @@ namespace zaldaNia.Layout.Partial {
 
                         if (componentInfos.Length > 1)
                         {
-                            placedList.AddAll((ICollection<object>)component.GetNodes());
+                            placedList.AddAll(component.GetNodes());
                         }
 
                         Node ancestor = grouping.GetParent(component.GetNodes().FirstNode());
@@ -2194,7 +2194,7 @@ namespace zaldaNia.Layout.Partial {
 
                     }
 
-                    YPointPath mirroredPath = new YPointPath((System.Collections.Generic.IList<object>)points);
+                    YPointPath mirroredPath = new YPointPath(points);
                     graph.SetPoints(edge, mirroredPath);
 
                     YPoint sourcePoint = graph.GetSourcePointRel(edge);
@@ -2240,7 +2240,7 @@ namespace zaldaNia.Layout.Partial {
 
                     }
 
-                    YPointPath mirroredPath = new YPointPath((System.Collections.Generic.IList<object>)points);
+                    YPointPath mirroredPath = new YPointPath(points);
                     graph.SetPoints(edge, mirroredPath);
 
                     YPoint sourcePoint = graph.GetSourcePointRel(edge);
@@ -2311,7 +2311,7 @@ namespace zaldaNia.Layout.Partial {
         private static NodeList GetSortedChildren(Node node, GroupingSupport groupingSupport, IDataProvider sortKeys)
         {
             NodeList children = node == groupingSupport.Root ? groupingSupport.GetChildren(groupingSupport.Root) : groupingSupport.GetChildren(node);
-            children.Sort((IComparer<object>)new ReverseLevelComparer(sortKeys));
+            children.Sort(new ReverseLevelComparer(sortKeys));
             return children;
         }
 
@@ -2432,7 +2432,7 @@ namespace zaldaNia.Layout.Partial {
                             constraintGraph.CreateEdge(innerChild, innerAncestor);
                             if (this.partialGroupNodes.GetBool(childFirst) && componentsByParent.Get(childFirst) != null)
                             {
-                                childComponents.AddAll((ICollection<object>)(YList)componentsByParent.Get(childFirst));
+                                childComponents.AddAll((YList)componentsByParent.Get(childFirst));
                             }
                         }
                     }
@@ -2641,7 +2641,7 @@ namespace zaldaNia.Layout.Partial {
       private static NodeList FindNearestMarkedNodes(LayoutGraph graph, NodeGroupInfo component, INodeMap marked)
         {
             NodeList result = new NodeList();
-            NodeList[] layers = zaldaNia.Algorithms.Bfs.GetLayers((zaldaNia.Algorithms.Graph)graph, component.GetNodes());
+            NodeList[] layers = zaldaNia.Algorithms.Bfs.GetLayers(graph, component.GetNodes());
 
             for (int i = 1; i < layers.Length; i++)
             {
@@ -3275,7 +3275,7 @@ namespace zaldaNia.Layout.Partial {
             {
 
                 INodeMap clusterMap = graph.CreateNodeMap();
-                zaldaNia.Algorithms.Groups.EdgeBetweennessClustering(graph, clusterMap, false, 1, graph.NodeCount, (IDataProvider)null);
+                zaldaNia.Algorithms.Groups.EdgeBetweennessClustering(graph, clusterMap, false, 1, graph.NodeCount, null);
                 Node[] array = nodes.ToNodeArray();
                 ArrayUtilities.SortArrayWithComparer(array, Comparers.CreateIntDataComparer(clusterMap));
                 int currentCluster = clusterMap.GetInt(array[0]);
@@ -3424,7 +3424,7 @@ namespace zaldaNia.Layout.Partial {
             private readonly PartialLayout owner;
 
             public PartialOrientationLayout(PartialLayout owner, PartialLayout coreLayout):
-            base ((ILayoutAlgorithm)coreLayout)
+            base (coreLayout)
             {
                 this.owner = owner;
             }
@@ -3578,7 +3578,7 @@ namespace zaldaNia.Layout.Partial {
                 this.queue = new NodeList();
                 this.priorities = Maps.CreateHashedNodeMap();
                 this.orderedConstraintNodes = extraNodes;
-                extraNodes.Sort((IComparer<object>)new TopologicalComparer(constraintGraph));
+                extraNodes.Sort(new TopologicalComparer(constraintGraph));
             }
 
             public virtual bool IsDone()
@@ -3611,7 +3611,7 @@ namespace zaldaNia.Layout.Partial {
                         Node node = nodeCursor.Node;
                         if (node.InDegree == 0)
                         {
-                            this.orderedConstraintNodes.RemoveAt((ICursor)nodeCursor);
+                            this.orderedConstraintNodes.RemoveAt(nodeCursor);
                             this.constraintGraph.RemoveNode(node);
                         }
 
