@@ -648,7 +648,7 @@ namespace zaldaNia.Layout.Multipage
             LayoutGraph graph = context.Graph;
             // The edges restored between the two former connector neighbours are the only edges
             // that get rerouted.
-            HashSet restoredEdges = new HashSet((ICollection<object>) ReconnectConnectorPair(connector1, connector2, graph, true));
+            HashSet restoredEdges = new HashSet(ReconnectConnectorPair(connector1, connector2, graph, true));
             // The page frame is centred on the bounds of the unchanged part, so rerouting keeps
             // the restored edges within one page size of it.
             Algorithms.Geometry.Rectangle2D boundingBox = GetFixedBounds(graph, null, new SetBoolProvider(restoredEdges));
@@ -737,7 +737,7 @@ namespace zaldaNia.Layout.Multipage
                     clusterIds[layoutGraph] = GetCommonId(layoutGraph);
                 }
             }
-            HashSet candidateSet = new HashSet((ICollection<object>) candidates);
+            HashSet candidateSet = new HashSet(candidates);
             bool flag = true;
             // After each successful combine, the candidates are rebuilt and scanning restarts. The
             // loop ends when a full pass combines nothing.
@@ -777,7 +777,7 @@ namespace zaldaNia.Layout.Multipage
                     }
                 }
                 candidates = GetSmallPages(horizontal, maxRelativeSize, pageList);
-                candidateSet = new HashSet((ICollection<object>) candidates);
+                candidateSet = new HashSet(candidates);
             }
         }
 
@@ -789,11 +789,11 @@ namespace zaldaNia.Layout.Multipage
                 Algorithms.Node node = nodeCursor.Node;
                 // Info entries for all elements and labels are cleared, so context lookups no
                 // longer reach a discarded page.
-                layoutContext.SetInfo(nodeCursor.Node, (INodeInfo) null);
+                layoutContext.SetInfo(nodeCursor.Node, null);
                 INodeLabelLayout[] nodeLabelLayout = page.GetNodeLabelLayout(node);
                 for (int i = 0; i < nodeLabelLayout.Length; i++)
                 {
-                    layoutContext.SetInfo(nodeLabelLayout[i], (INodeLabelInfo) null);
+                    layoutContext.SetInfo(nodeLabelLayout[i], null);
                 }
                 nodeCursor.Next();
             }
@@ -801,11 +801,11 @@ namespace zaldaNia.Layout.Multipage
             while (edgeCursor.Ok)
             {
                 Algorithms.Edge edge = edgeCursor.Edge;
-                layoutContext.SetInfo(edge, (IEdgeInfo) null);
+                layoutContext.SetInfo(edge, null);
                 IEdgeLabelLayout[] edgeLabelLayout = page.GetEdgeLabelLayout(edge);
                 for (int j = 0; j < edgeLabelLayout.Length; j++)
                 {
-                    layoutContext.SetInfo(edgeLabelLayout[j], (IEdgeLabelInfo) null);
+                    layoutContext.SetInfo(edgeLabelLayout[j], null);
                 }
                 edgeCursor.Next();
             }
@@ -1584,7 +1584,7 @@ namespace zaldaNia.Layout.Multipage
                     candidates.Add(layoutGraph);
                 }
             }
-            HashSet candidateSet = new HashSet((ICollection<object>) candidates);
+            HashSet candidateSet = new HashSet(candidates);
             while (!candidates.IsEmpty())
             {
                 if (!HasTimeLeft(start, duration))
@@ -2009,7 +2009,7 @@ namespace zaldaNia.Layout.Multipage
         private void MergeConnectedPages(ObjectArrayList pageList, long duration, bool incremental, bool removeFullPages, int pageLimit)
         {
             long start = LangSupport.GetFixedTimeMillis();
-            Algorithms.YList yList = new Algorithms.YList((IEnumerable<object>) pageList);
+            Algorithms.YList yList = new Algorithms.YList(pageList);
             HashMap cells = new HashMap();
             Algorithms.ListCell listCell;
             LayoutGraph page;
@@ -2049,7 +2049,7 @@ namespace zaldaNia.Layout.Multipage
                     }
                     // The smaller page's nodes are the ones moved by the partial layout, so the
                     // larger page keeps its arrangement.
-                    incrementalNodes = new HashSet((ICollection<object>) new Algorithms.NodeList(((layoutGraph.N < layoutGraph2.N) ? layoutGraph : layoutGraph2).GetNodeCursor()));
+                    incrementalNodes = new HashSet(new Algorithms.NodeList(((layoutGraph.N < layoutGraph2.N) ? layoutGraph : layoutGraph2).GetNodeCursor()));
                     Algorithms.EdgeList edgeList = new Algorithms.EdgeList();
                     merged = MergePages(componentPages, incrementalNodes, edgeList, nodeList);
                     RouteInterPageEdges(edgeList, merged, incrementalNodes);
@@ -3381,7 +3381,7 @@ namespace zaldaNia.Layout.Multipage
                 // A two-page group is built from an edge when merging is not degree-based.
                 nodes = new Algorithms.NodeList(edge.Source);
                 nodes.Add(edge.Target);
-                nodeSet = new HashSet((ICollection<object>) nodes);
+                nodeSet = new HashSet(nodes);
             }
 
             internal ConnectorGroup(MultiPageLayout layout, Algorithms.NodeList nodes, HashSet nodeSet, Algorithms.IDataProvider pageProvider)
@@ -3818,7 +3818,7 @@ namespace zaldaNia.Layout.Multipage
             private HashSet trackedNodes;
             private readonly MultiPageLayout layout;
 
-            public LayoutCopyFactory(MultiPageLayout layout, bool updateIds) : this(layout, updateIds, (HashSet) null)
+            public LayoutCopyFactory(MultiPageLayout layout, bool updateIds) : this(layout, updateIds, null)
             {
             }
 
