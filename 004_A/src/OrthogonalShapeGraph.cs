@@ -251,7 +251,7 @@ internal class OrthogonalShapeGraph
     public virtual void SetEdgeShapeChar(Edge e, char c)
     {
         char[] temp0 = new char[]{c};
-        GetEdgeData(e).SetShape(((String) new System.String(temp0)));
+        GetEdgeData(e).SetShape(new System.String(temp0));
     }
     /// <summary> Overwrites the shape with the given shape. </summary>
     public virtual void SetEdgeShapeSymbol(Edge e, OrthogonalDirection s)
@@ -279,11 +279,11 @@ internal class OrthogonalShapeGraph
         // the same path backwards.
         for (int i = s.Length - 1; i >= 0; i--)
         {
-            OrthogonalDirection dir = OrthogonalDirection.FromSymbol(((char) s[i]));
+            OrthogonalDirection dir = OrthogonalDirection.FromSymbol(s[i]);
             dir = dir.Opposite();
             sb.Append(dir.ToString());
         }
-        return ((String) sb.ToString());
+        return sb.ToString();
     }
     /// <summary> Assigns the shapes of all edges face by face, starting at a given edge
     /// with a given direction.
@@ -338,7 +338,7 @@ internal class OrthogonalShapeGraph
             // The direction of the face's entry edge is taken from its linked edge, which was
             // shaped earlier, and flipped, because a linked edge runs the opposite way.
             OrthogonalDirection sPrev = OrthogonalDirection.FromSymbol(
-                ((string)GetEdgeShape(GetDualEdge(eToUpdate)))[0]);
+                GetEdgeShape(GetDualEdge(eToUpdate))[0]);
             sPrev = sPrev.Opposite();
             IEdgeCursor faceEdges = face.GetEdgeCursor();
             while (faceEdges.Edge != eToUpdate)
@@ -486,13 +486,13 @@ internal class OrthogonalShapeGraph
     /// <summary> Returns the direction of a given edge according to its shape.</summary>
     public virtual int GetEdgeDirection(Edge e)
     {
-        return OrthogonalDirection.FromSymbol(((string)GetEdgeShape(e))[0]).GetCode();
+        return OrthogonalDirection.FromSymbol(GetEdgeShape(e)[0]).GetCode();
     }
 
     /// <summary> Returns the direction of a given edge according to its shape.</summary>
     public virtual OrthogonalDirection GetEdgeDirectionSymbol(Edge e)
     {
-        return OrthogonalDirection.FromSymbol(((string)GetEdgeShape(e))[0]);
+        return OrthogonalDirection.FromSymbol(GetEdgeShape(e)[0]);
     }
 
     /// <summary> Returns the tag of a given edge.</summary>
@@ -1047,15 +1047,15 @@ internal class OrthogonalShapeGraph
                         // A simple edge that ends at a bend takes its turn symbol from the edge
                         // that continues past the bend, away from v.
                         if (cur.Length == 1 && this.GetEdgeDirectionSymbol(curr).ToString().Equals(cur) &&
-                            this.IsBend(((Edge)curr).Target))
+                            this.IsBend(curr.Target))
                         {
-                            IEdgeCursor tec = ((Edge)curr).Target.GetOutEdgeCursor(null);
+                            IEdgeCursor tec = curr.Target.GetOutEdgeCursor(null);
                             Edge tse = null;
                             bool found = false;
                             while (tec.Ok)
                             {
                                 tse = tec.Edge;
-                                if (((Edge)tse).Target != v)
+                                if (tse.Target != v)
                                 {
                                     found = true;
                                     break;
@@ -1505,7 +1505,7 @@ internal class OrthogonalShapeGraph
             ec.Next();
         }
         // Each edge and its linked edge each count the bends, so the total is halved.
-        return (int) (r / 2);
+        return r / 2;
     }
 
     /// <summary> Returns a string containing the shapes of all edges.
@@ -1525,7 +1525,7 @@ internal class OrthogonalShapeGraph
             }
             nc.Next();
         }
-        return (String) buf.ToString();
+        return buf.ToString();
     }
 
     /// <summary> Returns a string containing the angles of all edges.
@@ -1540,7 +1540,7 @@ internal class OrthogonalShapeGraph
             buf.Append(cEdge + ": " + this.GetEdgeAngle(cEdge) + "\n");
             fec.Next();
         }
-        return (String) buf.ToString();
+        return buf.ToString();
     }
 
     /// <summary> Returns the data of a given node, creating it if needed.</summary>
