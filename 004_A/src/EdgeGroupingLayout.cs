@@ -132,7 +132,7 @@ internal class EdgeGroupingLayout
         // Edges are grouped per node by the group info of the end that touches this node, so an
         // edge can be in one group at its source and another at its target. A null info is a valid
         // key and forms its own group.
-        for (int i = 0; i < (int)nodeArray.Length; i++)
+        for (int i = 0; i < nodeArray.Length; i++)
         {
             zaldaNia.Algorithms.Node node = nodeArray[i];
             groups.Clear();
@@ -315,7 +315,7 @@ internal class EdgeGroupingLayout
         zaldaNia.Algorithms.IEdgeMap edgeMap = (zaldaNia.Algorithms.IEdgeMap)graph.GetDataProvider(zaldaNia.Layout.LabelLayoutKeys.EdgeLabelLayoutDpKey);
         // edgeArray was taken before any dummy was added, so only original edges are replaced
         // here, never dummy edges.
-        for (int j = 0; j < (int)edgeArray.Length; j++)
+        for (int j = 0; j < edgeArray.Length; j++)
         {
             zaldaNia.Algorithms.Edge edge9 = edgeArray[j];
             EdgeGroupInfo sourceInfo = (EdgeGroupInfo)this.sourceGroupInfos.Get(edge9);
@@ -361,7 +361,7 @@ internal class EdgeGroupingLayout
                         // The source port is set to the dummy's center, because the dummy sits on
                         // the shared bend point.
                         graph.SetSourcePointRel(edge10, zaldaNia.Algorithms.Geometry.YPoint.Origin);
-                        zaldaNia.Algorithms.Geometry.YPointPath yPointPath = new zaldaNia.Algorithms.Geometry.YPointPath((IList<object>)points);
+                        zaldaNia.Algorithms.Geometry.YPointPath yPointPath = new zaldaNia.Algorithms.Geometry.YPointPath(points);
                         graph.SetPoints(edge10, yPointPath.CreateReverse());
                         zaldaNia.Layout.LayoutGraphUtilities.ClipEdgeOnBounds(graph, edge10);
                     }
@@ -388,7 +388,7 @@ internal class EdgeGroupingLayout
                         }
                         graph.SetSourcePointAbs(edge10, graph.GetSourcePointAbs(edge9));
                         graph.SetTargetPointRel(edge10, zaldaNia.Algorithms.Geometry.YPoint.Origin);
-                        graph.SetPoints(edge10, new zaldaNia.Algorithms.Geometry.YPointPath((IList<object>)points));
+                        graph.SetPoints(edge10, new zaldaNia.Algorithms.Geometry.YPointPath(points));
                         zaldaNia.Layout.LayoutGraphUtilities.ClipEdgeOnBounds(graph, edge10);
                     }
                 }
@@ -513,7 +513,7 @@ internal class EdgeGroupingLayout
                 origin = yPoint;
                 count = num;
                 bundle.Clear();
-                bundle.AddAll((ICollection<object>)pointEdges);
+                bundle.AddAll(pointEdges);
             }
             sortedCursor.Next();
         }
@@ -591,7 +591,7 @@ internal class EdgeGroupingLayout
                         {
                             zaldaNia.Algorithms.Geometry.YPoint[] array = graph.GetPoints(contEdge).CreateReverse().ToArray();
                             edgeLayout.SourcePoint = graph.GetEdgeLayout(contEdge).TargetPoint;
-                            for (num = 0; num < (int)array.Length; num++)
+                            for (num = 0; num < array.Length; num++)
                             {
                                 edgeLayout.AddPoint(array[num].X, array[num].Y);
                             }
@@ -601,7 +601,7 @@ internal class EdgeGroupingLayout
                         {
                             edgeLayout.AddPoint(graph.GetCenterX(contEdge.Source), graph.GetCenterY(contEdge.Source));
                             zaldaNia.Algorithms.Geometry.YPoint[] yPointArray = graph.GetPoints(contEdge).ToArray();
-                            for (int i = 0; i < (int)yPointArray.Length; i++)
+                            for (int i = 0; i < yPointArray.Length; i++)
                             {
                                 edgeLayout.AddPoint(yPointArray[i].X, yPointArray[i].Y);
                             }
@@ -617,7 +617,7 @@ internal class EdgeGroupingLayout
                         {
                             edgeLayout.AddPoint(graph.GetCenterX(contEdge.Target), graph.GetCenterY(contEdge.Target));
                         }
-                        for (num = 0; num < (int)array1.Length; num++)
+                        for (num = 0; num < array1.Length; num++)
                         {
                             edgeLayout.AddPoint(array1[num].X, array1[num].Y);
                         }
@@ -631,7 +631,7 @@ internal class EdgeGroupingLayout
                     {
                         edgeLayout.AddPoint(graph.GetCenterX(contEdge.Source), graph.GetCenterY(contEdge.Source));
                     }
-                    for (num = 0; num < (int)array2.Length; num++)
+                    for (num = 0; num < array2.Length; num++)
                     {
                         edgeLayout.AddPoint(array2[num].X, array2[num].Y);
                     }
@@ -642,7 +642,7 @@ internal class EdgeGroupingLayout
             {
                 zaldaNia.Algorithms.Geometry.YPoint[] array3 = graph.GetPoints(contEdge).ToArray();
                 edgeLayout.SourcePoint = graph.GetEdgeLayout(contEdge).SourcePoint;
-                for (num = 0; num < (int)array3.Length; num++)
+                for (num = 0; num < array3.Length; num++)
                 {
                     edgeLayout.AddPoint(array3[num].X, array3[num].Y);
                 }
@@ -903,8 +903,8 @@ internal class EdgeGroupingLayout
         public virtual zaldaNia.Algorithms.EdgeList GetAllEdges()
         {
             zaldaNia.Algorithms.EdgeList edgeLists = new zaldaNia.Algorithms.EdgeList();
-            edgeLists.AddAll((zaldaNia.Algorithms.ICursor)this.GetSourceEdges());
-            edgeLists.AddAll((zaldaNia.Algorithms.ICursor)this.GetTargetEdges());
+            edgeLists.AddAll(this.GetSourceEdges());
+            edgeLists.AddAll(this.GetTargetEdges());
             return edgeLists;
         }
 
