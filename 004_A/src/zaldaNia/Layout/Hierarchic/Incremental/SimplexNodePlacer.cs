@@ -293,7 +293,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 for (INodeCursor cursor = layer.List.Nodes(); cursor.Ok; cursor.Next())
                 {
                     Node node = cursor.Node;
-                    inEdges.AddAll((ICursor)node.GetInEdgeCursor());
+                    inEdges.AddAll(node.GetInEdgeCursor());
                 }
                 Edge[] edges = inEdges.ToEdgeArray();
                 for (int j = 0; j < edges.Length; j++)
@@ -403,11 +403,11 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 ILayer layer = layers.GetLayer(i);
                 double height = GetMinimumLayerHeight(graph, data, layer);
-                height = Math.Max(height, GetLayerHeight(graph, (YList)layer.List, data));
-                y += GetTopExtension(graph, data, i, (YList)layer.List, height, y);
-                PlaceLayerNodes(graph, data, i, (YList)layer.List, height, y);
+                height = Math.Max(height, GetLayerHeight(graph, layer.List, data));
+                y += GetTopExtension(graph, data, i, layer.List, height, y);
+                PlaceLayerNodes(graph, data, i, layer.List, height, y);
                 y += height;
-                y += GetBottomExtension(graph, (YList)layer.List, y);
+                y += GetBottomExtension(graph, layer.List, y);
             }
         }
 
@@ -604,7 +604,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             for (int i = 0; i < layers.Size(); i++)
             {
                 ILayer layer = layers.GetLayer(i);
-                heights[i] = Math.Max(GetMinimumLayerHeight(graph, data, layer), GetLayerHeight(graph, (YList)layer.List, data));
+                heights[i] = Math.Max(GetMinimumLayerHeight(graph, data, layer), GetLayerHeight(graph, layer.List, data));
                 // Layers with nonzero M are never pinned and keep zero insets.
                 if (layer.Type != 0)
                 {
@@ -682,11 +682,11 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 ILayer layer = layers.GetLayer(i);
                 if (fixedNodes[i] == null)
                 {
-                    PlaceLayerNodes(graph, data, i, (YList)layer.List, heights[i], layerY[i]);
+                    PlaceLayerNodes(graph, data, i, layer.List, heights[i], layerY[i]);
                 }
                 else
                 {
-                    PlaceLayerNodesAroundFixed(graph, data, i, fixedNodes[i], (YList)layer.List, heights[i], layerY[i]);
+                    PlaceLayerNodesAroundFixed(graph, data, i, fixedNodes[i], layer.List, heights[i], layerY[i]);
                 }
             }
         }
@@ -1815,7 +1815,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 // straighten was set at 689. Edges in conflictEdges never get a bonus.
                 if (portGroupProvider == null && alignProvider == null && straighten)
                 {
-                    EdgeList straightEdges = FindStraightEdges(layerEdges, (IDataProvider)conflictEdges);
+                    EdgeList straightEdges = FindStraightEdges(layerEdges, conflictEdges);
                     for (IEdgeCursor cursor = straightEdges.Edges(); cursor.Ok; cursor.Next())
                     {
                         Edge edge = cursor.Edge;
@@ -2354,7 +2354,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 Node[] nodes = layer.List.ToNodeArray();
                 // Nodes are visited in solved rank order, not list order, because the shift rules
                 // below only work between consecutive fixed nodes on the axis.
-                ArrayUtilities.SortArrayWithComparer((Array)nodes, new RankComparer(nodeMap, ranks));
+                ArrayUtilities.SortArrayWithComparer(nodes, new RankComparer(nodeMap, ranks));
                 int lastFixed = -1;
                 int lastShift = 0;
                 for (int j = 0; j < nodes.Length; j++)
@@ -2997,7 +2997,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                 segment.K = conflictGraph.CreateNode();
                 nodeToSegment.Set(segment.K, segment);
             }
-            YList sorted = new YList((ICollection<object>)segments);
+            YList sorted = new YList(segments);
             sorted.Sort(new TargetOrderComparer());
             for (ICursor cursor = segments.Cursor(); cursor.Ok; cursor.Next())
             {
