@@ -17,7 +17,7 @@ internal class CopiedGraphMapper : ChangeRecorder
     ILayoutGraphView view = this.Context.LayoutDataView;
     // Returns null when the layouter has no layout data view.
     if (view == null)
-      return (CopiedLayoutGraph) null;
+      return null;
     return (CopiedLayoutGraph) (object) view.GetLayoutGraph();
   }
 
@@ -28,7 +28,7 @@ internal class CopiedGraphMapper : ChangeRecorder
       throw new ArgumentNullException("node", "Node must not be null");
     CopiedLayoutGraph organicGraph = this.GetCopiedGraph();
     if (organicGraph == null)
-      return (Node) null;
+      return null;
     return organicGraph.GetCopiedNode(original);
   }
 
@@ -38,13 +38,13 @@ internal class CopiedGraphMapper : ChangeRecorder
       throw new ArgumentNullException("edge", "Edge must not be null");
     CopiedLayoutGraph organicGraph = this.GetCopiedGraph();
     if (organicGraph == null)
-      return (zaldaNia.Algorithms.Edge) null;
+      return null;
     return organicGraph.GetCopiedEdge(original);
   }
 
   public virtual INodeView GetNodeLayout(Node node)
   {
-    Node copiedNode = this.GetCopiedNode((object) node);
+    Node copiedNode = this.GetCopiedNode(node);
     if (copiedNode != null && copiedNode.Graph != null)
     {
       ILayoutGraphView organicData = this.Context.LayoutDataView;
@@ -55,16 +55,16 @@ internal class CopiedGraphMapper : ChangeRecorder
       }
       catch (NullReferenceException)
       {
-        nodeView = (INodeView) null;
+        nodeView = null;
       }
       return nodeView;
     }
-    return (INodeView) null;
+    return null;
   }
 
   public virtual IEdgeView GetEdgeLayout(zaldaNia.Algorithms.Edge edge)
   {
-    zaldaNia.Algorithms.Edge copiedEdge = this.GetCopiedEdge((object) edge);
+    zaldaNia.Algorithms.Edge copiedEdge = this.GetCopiedEdge(edge);
     if (copiedEdge != null && copiedEdge.Graph != null)
     {
       ILayoutGraphView organicData = this.Context.LayoutDataView;
@@ -75,11 +75,11 @@ internal class CopiedGraphMapper : ChangeRecorder
       }
       catch (NullReferenceException)
       {
-        edgeView = (IEdgeView) null;
+        edgeView = null;
       }
       return edgeView;
     }
-    return (IEdgeView) null;
+    return null;
   }
 
   public override OrganicLayoutState.EdgeData CreateLayerNode(OrganicLayoutState state, object item)
@@ -92,7 +92,7 @@ internal class CopiedGraphMapper : ChangeRecorder
     else
       edge = this.GetCopiedEdge(item);
     if (edge == null)
-      return (OrganicLayoutState.EdgeData) null;
+      return null;
     return state.GetEdgeData(edge);
   }
 
@@ -104,7 +104,7 @@ internal class CopiedGraphMapper : ChangeRecorder
     else
       node = this.GetCopiedNode(item);
     if (node == null)
-      return (OrganicLayoutState.NodeData) null;
+      return null;
     return state.GetNodeData(node);
   }
 }
