@@ -149,7 +149,7 @@ internal class EdgeCostProvider : IResettable, IOffsetProvider {
                     int bestCount = int.MaxValue;
                     // The faces are copied first, because each probe creates and merges faces
                     // while this loop runs.
-                    YList faces = new YList((ICursor)embedding.GetFaceCursor());
+                    YList faces = new YList(embedding.GetFaceCursor());
                     ICursor faceCursor = faces.Cursor();
                     while (faceCursor.Ok) {
                         Face face = (Face)faceCursor.Current;
@@ -382,13 +382,13 @@ internal class EdgeCostProvider : IResettable, IOffsetProvider {
                 double pointX = pathPoint.X;
                 double pointY = pathPoint.Y;
                 HomogeneousPoint point = CreatePoint(pointX, pointY, geometry);
-                if (!point.Equals((object)previous)) {
+                if (!point.Equals(previous)) {
                     points.Add(point);
                 }
                 previous = point;
                 pathCursor.Next();
             }
-            if (!targetCenter.Equals((object)previous)) {
+            if (!targetCenter.Equals(previous)) {
                 points.Add(targetCenter);
             }
             ObjectArrayList edgePieces = new ObjectArrayList(points.Count - 1);
@@ -582,7 +582,7 @@ internal class EdgeCostProvider : IResettable, IOffsetProvider {
             }
             // The face whose point sequence has winding sign 0 is taken as the outer face.
             // Otherwise the first face is used.
-            if (new PointRegionClassifier((HomogeneousPoint[])facePoints.ToArray((System.Array)new HomogeneousPoint[0]), true, geometry).GetWindingSign() == 0) {
+            if (new PointRegionClassifier((HomogeneousPoint[])facePoints.ToArray(new HomogeneousPoint[0]), true, geometry).GetWindingSign() == 0) {
                 planar.OuterFace(face);
                 break;
             }
@@ -854,7 +854,7 @@ internal class EdgeCostProvider : IResettable, IOffsetProvider {
                 EdgeList edges = (EdgeList)entry.Value();
                 if (edges.Count >= 2) {
                     Edge firstEdge = edges.Edges().Edge;
-                    Node node = graph.GetSourcePointAbs(firstEdge).Equals((object)port) ? firstEdge.Source : firstEdge.Target;
+                    Node node = graph.GetSourcePointAbs(firstEdge).Equals(port) ? firstEdge.Source : firstEdge.Target;
                     INodeLayout layout = graph.GetNodeLayout(node);
                     int side = GetSide(layout, port);
                     edges.Sort(new EdgeOrderComparer(this, port, side));
@@ -871,7 +871,7 @@ internal class EdgeCostProvider : IResettable, IOffsetProvider {
                     while (edgeCursor.Ok) {
                         Edge edge = edgeCursor.Edge;
                         int bendIndex = -1;
-                        bool atSource = edge.Source.Equals((object)node);
+                        bool atSource = edge.Source.Equals(node);
                         YPoint endPoint = atSource ? graph.GetSourcePointAbs(edge) : graph.GetTargetPointAbs(edge);
                         YPoint moved = Shift(side, offset, endPoint);
                         int pointCount = graph.GetEdgeLayout(edge).PointCount();
@@ -934,8 +934,8 @@ internal class EdgeCostProvider : IResettable, IOffsetProvider {
         /// the turn at their first bend, then by length.
         /// </summary>
         private int CompareEdges(Edge edge1, Edge edge2, YPoint port, int side) {
-            bool firstAtSource = graph.GetSourcePointAbs(edge1).Equals((object)port);
-            bool secondAtSource = graph.GetSourcePointAbs(edge2).Equals((object)port);
+            bool firstAtSource = graph.GetSourcePointAbs(edge1).Equals(port);
+            bool secondAtSource = graph.GetSourcePointAbs(edge2).Equals(port);
             YPoint[] firstPath = graph.GetPath(edge1).ToArray();
             YPoint[] secondPath = graph.GetPath(edge2).ToArray();
             // The path must hold at least two points, and the point after the port is index 1 at
@@ -1139,7 +1139,7 @@ internal class EdgeCostProvider : IResettable, IOffsetProvider {
             IEdgeCursor edgeCursor = node.GetEdgeCursor();
             while (edgeCursor.Ok) {
                 Edge edge = edgeCursor.Edge;
-                bool atSource = edge.Source.Equals((object)node);
+                bool atSource = edge.Source.Equals(node);
                 YPoint[] path = graph.GetPath(edge).ToArray();
                 YPoint end = atSource ? path[0] : path[path.Length - 1];
                 YPoint next = atSource ? path[1] : path[path.Length - 2];
@@ -1194,7 +1194,7 @@ internal class EdgeCostProvider : IResettable, IOffsetProvider {
         }
         private static int IndexOfCorner(YPoint[] corners, YPoint point) {
             for (int index = 0; index < corners.Length; index++) {
-                if (corners[index].Equals((object)point)) {
+                if (corners[index].Equals(point)) {
                     return index;
                 }
             }
