@@ -221,8 +221,8 @@ namespace zaldaNia.Layout.Tabular
 		  }
 
 		  // save the old row and column for the new cells; use first one always.
-		  RowDescriptor rowDescriptor = (RowDescriptor) grid.GetRow(0);
-		  ColumnDescriptor columnDescriptor = (ColumnDescriptor) grid.GetColumn(0);
+		  RowDescriptor rowDescriptor = grid.GetRow(0);
+		  ColumnDescriptor columnDescriptor = grid.GetColumn(0);
 
 		  // clear for creation of new cells (always with default descriptor)
 		  grid.GetRowsInternal().Clear();
@@ -317,10 +317,10 @@ namespace zaldaNia.Layout.Tabular
 		  double maxCY = double.MinValue;
 		  foreach (PartitionCellId.Cell sp in pp.Cells)
 		  {
-			ColumnDescriptor cd = (ColumnDescriptor) sp.Column;
+			ColumnDescriptor cd = sp.Column;
 			minCX = Math.Min(minCX, cd.ComputedPosition);
 			maxCX = Math.Max(maxCX, cd.ComputedPosition + cd.ComputedWidth);
-			RowDescriptor rd = (RowDescriptor) sp.Row;
+			RowDescriptor rd = sp.Row;
 			minCY = Math.Min(minCY, rd.ComputedPosition);
 			maxCY = Math.Max(maxCY, rd.ComputedPosition + rd.ComputedHeight);
 		  }
@@ -942,8 +942,8 @@ namespace zaldaNia.Layout.Tabular
 	  }
 
 	  // remove cells
-	  RowDescriptor rowDescriptor = (RowDescriptor) partitionGrid.GetRow(0);
-	  ColumnDescriptor columnDescriptor = (ColumnDescriptor) partitionGrid.GetColumn(0);
+	  RowDescriptor rowDescriptor = partitionGrid.GetRow(0);
+	  ColumnDescriptor columnDescriptor = partitionGrid.GetColumn(0);
 
 	  partitionGrid.GetRowsInternal().Clear();
 	  partitionGrid.GetColumnsInternal().Clear();
@@ -1007,19 +1007,19 @@ namespace zaldaNia.Layout.Tabular
 	  for (int cell = 0; cell < cellIds.Length; cell++)
 	  {
 		PartitionCellId pc = cellIds[cell];
-		Node v = (Node) cellNodes[cell];
+		Node v = cellNodes[cell];
 		if (v != null)
 		{
 		  graph.SetLocation(v, gxpos + xOffsets.GetDouble(v), gypos + yOffsets.GetDouble(v));
 		}
-		ColumnDescriptor columnDescriptor = (ColumnDescriptor) pc.Column;
+		ColumnDescriptor columnDescriptor = pc.Column;
 		columnDescriptor.ComputedPosition = gxpos;
 		gxpos += columnDescriptor.ComputedWidth;
 		// Only on the last column is the row's position recorded and its height added, then x
 		// resets for the next row.
 		if (columnDescriptor.Index == columnCount - 1)
 		{
-		  RowDescriptor rowDescriptor = (RowDescriptor) pc.Row;
+		  RowDescriptor rowDescriptor = pc.Row;
 		  rowDescriptor.ComputedPosition = gypos;
 		  gypos += rowDescriptor.ComputedHeight;
 		  gxpos = 0;
