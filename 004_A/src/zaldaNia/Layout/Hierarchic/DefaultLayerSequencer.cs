@@ -209,7 +209,7 @@ namespace zaldaNia.Layout.Hierarchic
             this.sourceRanks = new int[layoutGraph.EdgeCount];
             this.targetSides = new sbyte[layoutGraph.EdgeCount];
             this.targetRanks = new int[layoutGraph.EdgeCount];
-            return EdgeOrderComparers.CreateFromLayers(layoutGraph, layersOfGraph, dataProvider, layerOfNode, positions, this.sourceSides, this.sourceRanks, this.targetSides, this.targetRanks, (sbyte)1, (sbyte)0);
+            return EdgeOrderComparers.CreateFromLayers(layoutGraph, layersOfGraph, dataProvider, layerOfNode, positions, this.sourceSides, this.sourceRanks, this.targetSides, this.targetRanks, 1, 0);
         }
 
         private EdgeOrderComparers PrepareEdgeOrder(LayoutGraph layoutGraph, ILayers layersOfGraph, ILayoutDataProvider dataProvider, int[] positions, int[] layerOfNode)
@@ -231,7 +231,7 @@ namespace zaldaNia.Layout.Hierarchic
             int index = edge.Index;
             // Only edges whose side is left or right (-1 or 1) are mirrored. Neutral and unset
             // sides are left as they are.
-            if (System.Math.Abs(sides[index]) != (sbyte)1)
+            if (System.Math.Abs(sides[index]) != 1)
                 return;
             if (layerOfNode[edge.Target.Index] < 0)
             {
@@ -240,7 +240,7 @@ namespace zaldaNia.Layout.Hierarchic
                 zaldaNia.Algorithms.Edge partner = edge.NextInEdge == null ? edge.PrevInEdge : edge.NextInEdge;
                 // The mirror is applied only if the partner's side is still unset (-2), so a side
                 // that is already assigned is never overwritten.
-                if (otherSides[partner.Index] == (sbyte)-2)
+                if (otherSides[partner.Index] == -2)
                 {
                     otherSides[index] = (sbyte)-(int)sides[index];
                     otherSides[partner.Index] = sides[index];
@@ -259,7 +259,7 @@ namespace zaldaNia.Layout.Hierarchic
                 this.nodeWeights[nodeCursor.Node.Index] = (float)random.NextInt();
                 nodeCursor.Next();
             }
-            graph.SortEdges((System.Collections.Generic.IComparer<object>)new DefaultLayerSequencer.SourceWeightEdgeComparer(this), (System.Collections.Generic.IComparer<object>)new DefaultLayerSequencer.TargetWeightEdgeComparer(this));
+            graph.SortEdges(new DefaultLayerSequencer.SourceWeightEdgeComparer(this), new DefaultLayerSequencer.TargetWeightEdgeComparer(this));
         }
 
         private double CountCrossings(ILayoutDataProvider dataProvider)
@@ -530,7 +530,7 @@ namespace zaldaNia.Layout.Hierarchic
                             // Bit 4 of the result means some pair was swapped. Bit 2 means an
                             // in-edge order changed and bit 1 means an out-edge order changed.
                             changed |= ((int)layerResult & 4) != 0;
-                            result |= (sbyte)layerResult;
+                            result |= layerResult;
                         }
                     }
                     else
@@ -552,7 +552,7 @@ namespace zaldaNia.Layout.Hierarchic
                             this.SortLayerEdges(layer, this.inEdgeSideComparer, this.outEdgeSideComparer);
                             sbyte layerResult = this.TransposeLayer(layer, true, true, positions);
                             changed |= ((int)layerResult & 4) != 0;
-                            result |= (sbyte)layerResult;
+                            result |= layerResult;
                         }
                     }
                     else
@@ -623,7 +623,7 @@ namespace zaldaNia.Layout.Hierarchic
                         }
                         sbyte firstType = (sbyte)firstData.Type;
                         sbyte secondType = (sbyte)this.nodeData[secondIndex].Type;
-                        if (firstType == (sbyte)12 || firstType == (sbyte)13 || (secondType == (sbyte)12 || secondType == (sbyte)13))
+                        if (firstType == 12 || firstType == 13 || (secondType == 12 || secondType == 13))
                         {
                             continue;
                         }
@@ -733,7 +733,7 @@ namespace zaldaNia.Layout.Hierarchic
                         }
                         sbyte firstType = (sbyte)firstData.Type;
                         sbyte secondType = (sbyte)this.nodeData[secondIndex].Type;
-                        if (firstType == (sbyte)12 || firstType == (sbyte)13 || (secondType == (sbyte)12 || secondType == (sbyte)13))
+                        if (firstType == 12 || firstType == 13 || (secondType == 12 || secondType == 13))
                         {
                             continue;
                         }
@@ -1451,7 +1451,7 @@ namespace zaldaNia.Layout.Hierarchic
                             if (laneOfNode == null && nodeOrdering == null)
                             {
                                 for (var nodeIndex = 0; nodeIndex < this.nodeWeights.Length; ++nodeIndex)
-                                    this.nodeWeights[nodeIndex] = (float)random.NextFloat();
+                                    this.nodeWeights[nodeIndex] = random.NextFloat();
                             }
                             else if (this.laneOfNode != null)
                             {
