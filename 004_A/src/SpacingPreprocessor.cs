@@ -21,8 +21,8 @@ internal class SpacingPreprocessor : BoxAssignmentStage
         Edge edge = edgeCursor.Edge;
         if (!this.shapeGraph.IsInserted(edge))
         {
-          Insets insets = insetsProvider == null ? (Insets) null : (Insets) insetsProvider.Get((object) edge);
-          NodeHalo nodeHalo = haloProvider == null ? (NodeHalo) null : (NodeHalo) haloProvider.Get((object) edge);
+          Insets insets = insetsProvider == null ? null : (Insets) insetsProvider.Get(edge);
+          NodeHalo nodeHalo = haloProvider == null ? null : (NodeHalo) haloProvider.Get(edge);
           if (insets != null || nodeHalo != null)
           {
             OrthogonalDirection direction = this.shapeGraph.GetEdgeDirectionSymbol(edge);
@@ -74,10 +74,10 @@ internal class SpacingPreprocessor : BoxAssignmentStage
       while (borderCursor.Ok)
       {
         Edge edge = borderCursor.Edge;
-        Node node = (Node) borderNodeProvider.Get((object) edge);
+        Node node = (Node) borderNodeProvider.Get(edge);
         if (!this.shapeGraph.IsInserted(edge) && node != null)
         {
-          EdgeList edgeList = (EdgeList) borderEdges.Get((object) node);
+          EdgeList edgeList = (EdgeList) borderEdges.Get(node);
           if (edgeList != null)
           {
             edgeList.Add(edge);
@@ -85,8 +85,8 @@ internal class SpacingPreprocessor : BoxAssignmentStage
           else
           {
             EdgeList newEdgeList = new EdgeList(edge);
-            borderEdges.Set((object) node, (object) newEdgeList);
-            groupNodes.Add((object) node);
+            borderEdges.Set(node, newEdgeList);
+            groupNodes.Add(node);
           }
         }
         borderCursor.Next();
@@ -95,8 +95,8 @@ internal class SpacingPreprocessor : BoxAssignmentStage
       while (groupCursor.Ok)
       {
         Node node = groupCursor.Node;
-        EdgeList edgeList = (EdgeList) borderEdges.Get((object) node);
-        YDimension minimumSize = (YDimension) minimumSizeProvider.Get((object) node);
+        EdgeList edgeList = (EdgeList) borderEdges.Get(node);
+        YDimension minimumSize = (YDimension) minimumSizeProvider.Get(node);
         if (minimumSize != null)
         {
           int minimumWidth = LangSupport.TruncateToInt(System.Math.Ceiling(minimumSize.Width / (double) this.GridSpacing));
