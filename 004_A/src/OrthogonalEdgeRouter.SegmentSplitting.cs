@@ -563,7 +563,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
                     var neighbor = (OrthogonalSegment)cursor.Current;
                     // The old end links are copied before they are cleared, so the split pieces
                     // can be relinked to them afterwards.
-                    list = new YList((IEnumerable<object>)neighbor.endSegments);
+                    list = new YList(neighbor.endSegments);
                     neighbor.ReplaceSegment(false, null);
                     neighbor.ClearSegments(false);
                     // For example, with an end at X = 100 and num = 15, the new end is X = 85.
@@ -605,7 +605,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
                 while (cursor2.Ok)
                 {
                     var neighbor2 = (OrthogonalSegment)cursor2.Current;
-                    list = new YList((IEnumerable<object>)neighbor2.endSegments);
+                    list = new YList(neighbor2.endSegments);
                     neighbor2.ReplaceSegment(false, null);
                     neighbor2.ClearSegments(false);
                     var newEnd2 = new YPoint(neighbor2.endPoint.X, neighbor2.endPoint.Y - num);
@@ -649,7 +649,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
                 while (cursor3.Ok)
                 {
                     var neighbor3 = (OrthogonalSegment)cursor3.Current;
-                    list = new YList((IEnumerable<object>)neighbor3.startSegments);
+                    list = new YList(neighbor3.startSegments);
                     neighbor3.ReplaceSegment(true, null);
                     neighbor3.ClearSegments(true);
                     var newStart = new YPoint(neighbor3.startPoint.X + num2, neighbor3.startPoint.Y);
@@ -687,7 +687,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
                 while (cursor4.Ok)
                 {
                     var neighbor4 = (OrthogonalSegment)cursor4.Current;
-                    list = new YList((IEnumerable<object>)neighbor4.startSegments);
+                    list = new YList(neighbor4.startSegments);
                     neighbor4.ReplaceSegment(true, null);
                     neighbor4.ClearSegments(true);
                     var newStart2 = new YPoint(neighbor4.startPoint.X, neighbor4.startPoint.Y + num2);
@@ -776,7 +776,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
         else if (flag3)
         {
             var orthogonal2 = (OrthogonalSegment)segment;
-            list = new YList((IEnumerable<object>)orthogonal2.startSegments);
+            list = new YList(orthogonal2.startSegments);
             orthogonal2.ReplaceSegment(true, null);
             orthogonal2.ClearSegments(true);
             var newStart2 = new YPoint(array[2], array2[0]);
@@ -785,7 +785,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
         else
         {
             var orthogonal3 = (OrthogonalSegment)segment;
-            list = new YList((IEnumerable<object>)orthogonal3.endSegments);
+            list = new YList(orthogonal3.endSegments);
             orthogonal3.ReplaceSegment(false, null);
             orthogonal3.ClearSegments(false);
             var newEnd = new YPoint(array[1], array2[3]);
@@ -910,7 +910,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
         else if (flag3)
         {
             var orthogonal2 = (OrthogonalSegment)segment;
-            list = new YList((IEnumerable<object>)orthogonal2.startSegments);
+            list = new YList(orthogonal2.startSegments);
             orthogonal2.ReplaceSegment(true, null);
             orthogonal2.ClearSegments(true);
             var newStart2 = new YPoint(array[0], array2[2]);
@@ -919,7 +919,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
         else
         {
             var orthogonal3 = (OrthogonalSegment)segment;
-            list = new YList((IEnumerable<object>)orthogonal3.endSegments);
+            list = new YList(orthogonal3.endSegments);
             orthogonal3.ReplaceSegment(false, null);
             orthogonal3.ClearSegments(false);
             var newEnd = new YPoint(array[3], array2[1]);
