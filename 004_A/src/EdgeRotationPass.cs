@@ -23,7 +23,7 @@ internal class EdgeRotationPass : ILabelPlacer
     IBendCursor faceCursor = this.shapeGraph.GetFaceCursor();
     while (faceCursor.Ok)
     {
-      this.RotateUntilStable(this.BuildEdgeSequence((Face) faceCursor.GetBend()));
+      this.RotateUntilStable(this.BuildEdgeSequence(faceCursor.GetBend()));
       faceCursor.Next();
     }
   }
@@ -80,17 +80,17 @@ internal class EdgeRotationPass : ILabelPlacer
         switch (this.shapeGraph.GetEdgeAngle(edge))
         {
           case 1:
-            sequence.Add((object) new LayerEdge(nodeSegments, edgeSegments, (short) 0, this.shapeGraph.GetEdgeDirectionSymbol(edge), 2));
+            sequence.Add(new LayerEdge(nodeSegments, edgeSegments, 0, this.shapeGraph.GetEdgeDirectionSymbol(edge), 2));
             break;
           case 3:
-            sequence.Add((object) new LayerEdge(nodeSegments, edgeSegments, (short) 1, this.shapeGraph.GetEdgeDirectionSymbol(edge), 2));
+            sequence.Add(new LayerEdge(nodeSegments, edgeSegments, 1, this.shapeGraph.GetEdgeDirectionSymbol(edge), 2));
             break;
           // Angle 4 adds two kind-1 entries, the first with swapped lists and a
           // counterclockwise-rotated direction.
           case 4:
             OrthogonalDirection rotatedDirection = this.shapeGraph.GetEdgeDirectionSymbol(edge).RotateCounterclockwise();
-            sequence.Add((object) new LayerEdge(edgeSegments, nodeSegments, (short) 1, rotatedDirection, 2));
-            sequence.Add((object) new LayerEdge(nodeSegments, edgeSegments, (short) 1, this.shapeGraph.GetEdgeDirectionSymbol(edge), 2));
+            sequence.Add(new LayerEdge(edgeSegments, nodeSegments, 1, rotatedDirection, 2));
+            sequence.Add(new LayerEdge(nodeSegments, edgeSegments, 1, this.shapeGraph.GetEdgeDirectionSymbol(edge), 2));
             break;
         }
       }
@@ -116,14 +116,14 @@ internal class EdgeRotationPass : ILabelPlacer
     ListCell thirdLastCell = secondLastCell.Pred();
     LayerEdge thirdLast = (LayerEdge) thirdLastCell.Info;
     LayerEdge fourthLast = (LayerEdge) thirdLastCell.Pred().Info;
-    if ((int) fourthLast.GetKind() != 1 || (int) thirdLast.GetKind() != 0 || (int) secondLast.GetKind() != 0)
+    if (fourthLast.GetKind() != 1 || thirdLast.GetKind() != 0 || secondLast.GetKind() != 0)
       return false;
     sequence.PopLast();
     sequence.PopLast();
     sequence.PopLast();
     sequence.PopLast();
-    sequence.Add((object) new LayerEdge(fourthLast.GetSourceList(), secondLast.GetTargetList(), (short) 0, secondLast.GetDirection(), 2));
-    sequence.Add((object) last);
+    sequence.Add(new LayerEdge(fourthLast.GetSourceList(), secondLast.GetTargetList(), 0, secondLast.GetDirection(), 2));
+    sequence.Add(last);
     SegmentList from = fourthLast.GetSourceList();
     SegmentList to = last.GetTargetList();
     if (fourthLast.GetDirection().IsSameDirection(OrthogonalDirection.Left))
