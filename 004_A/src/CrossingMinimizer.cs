@@ -147,7 +147,7 @@ internal class CrossingMinimizer : ILabelAligner
               // A neighbour that spans the new segment's start layer shields everything beyond it,
               // so the walk stops there.
               if (predecessor.Previous.Layer < startLayer && startLayer < predecessor.Next.Layer)
-                predecessorCell = (ListCell) null;
+                predecessorCell = null;
               else
                 predecessorCell = predecessorCell.Pred();
             }
@@ -171,7 +171,7 @@ internal class CrossingMinimizer : ILabelAligner
                 box.AddConstraint(segment, successor, distance);
               }
               if (successor.Previous.Layer < startLayer && startLayer < successor.Next.Layer)
-                successorCell = (ListCell) null;
+                successorCell = null;
               else
                 successorCell = successorCell.Succ();
             }
@@ -229,11 +229,11 @@ internal class CrossingMinimizer : ILabelAligner
     while (segmentCursor.Ok)
     {
       ShapeSegment segment = (ShapeSegment) segmentCursor.Current;
-      events.Add((object) new CrossingMinimizer.SweepEvent(segment.Previous.Layer, 0, segment));
-      events.Add((object) new CrossingMinimizer.SweepEvent(segment.Next.Layer, 1, segment));
+      events.Add(new CrossingMinimizer.SweepEvent(segment.Previous.Layer, 0, segment));
+      events.Add(new CrossingMinimizer.SweepEvent(segment.Next.Layer, 1, segment));
       segmentCursor.Next();
     }
-    events.Sort((IComparer<object>) new CrossingMinimizer.SweepEventComparer(this));
+    events.Sort(new CrossingMinimizer.SweepEventComparer(this));
     return events;
   }
 
@@ -292,7 +292,7 @@ internal class CrossingMinimizer : ILabelAligner
         case 1:
           return "E: " + (object) this.position + " " + (object) this.segment;
         default:
-          return (string) null;
+          return null;
       }
     }
   }
@@ -353,12 +353,12 @@ internal class CrossingMinimizer : ILabelAligner
           break;
         cell = this.activeEdges.SuccCell(cell);
       }
-      return this.activeEdges.InsertBefore((object) segment, cell);
+      return this.activeEdges.InsertBefore(segment, cell);
     }
 
     public virtual void Remove(ShapeSegment segment)
     {
-      this.activeEdges.Remove((object) segment);
+      this.activeEdges.Remove(segment);
     }
   }
 
