@@ -323,7 +323,7 @@ internal class BendHandler : IEdgeRouter
         }
       }
       BendHandler.NodeCoordinateComparer comparer1 = new BendHandler.NodeCoordinateComparer(map2, false);
-      nodeList2.Sort((IComparer<object>) comparer1);
+      nodeList2.Sort(comparer1);
       INodeCursor nodeCursor2 = nodeList2.Nodes();
       while (nodeCursor2.Ok)
       {
@@ -390,7 +390,7 @@ internal class BendHandler : IEdgeRouter
         }
         nodeCursor2.Next();
       }
-      nodeList1.Sort((IComparer<object>) comparer1);
+      nodeList1.Sort(comparer1);
       INodeCursor nodeCursor3 = nodeList1.Nodes();
       while (nodeCursor3.Ok)
       {
@@ -456,7 +456,7 @@ internal class BendHandler : IEdgeRouter
         nodeCursor3.Next();
       }
       BendHandler.NodeCoordinateComparer comparer2 = new BendHandler.NodeCoordinateComparer(map2, true);
-      nodeList2.Sort((IComparer<object>) comparer2);
+      nodeList2.Sort(comparer2);
       INodeCursor nodeCursor4 = nodeList2.Nodes();
       while (nodeCursor4.Ok)
       {
@@ -519,7 +519,7 @@ internal class BendHandler : IEdgeRouter
         }
         nodeCursor4.Next();
       }
-      nodeList1.Sort((IComparer<object>) comparer2);
+      nodeList1.Sort(comparer2);
       INodeCursor nodeCursor5 = nodeList1.Nodes();
       while (nodeCursor5.Ok)
       {
@@ -896,7 +896,7 @@ internal class BendHandler : IEdgeRouter
   {
     sbyte int8 = (sbyte) descriptor.SideOfEdge;
     Direction direction = this.GetDirection(edge);
-    if (int8 != (sbyte) 32)
+    if (int8 != 32)
     {
       if (direction == Direction.Up && (int) int8 == 64 || direction == Direction.Down && (int) int8 == -128)
         return 3;

@@ -31,10 +31,10 @@ internal class BorderDistanceCalculator : IDrawingDistanceCalculator
 
   public virtual void Dispose(LayoutGraph graph, zaldaNia.Layout.Hierarchic.ILayers layers, ILayoutDataProvider layoutDataProvider)
   {
-    this.leftMinDistanceProvider = (IDataProvider) null;
-    this.rightMinDistanceProvider = (IDataProvider) null;
-    this.leftBorderProvider = (IDataProvider) null;
-    this.rightBorderProvider = (IDataProvider) null;
+    this.leftMinDistanceProvider = null;
+    this.rightMinDistanceProvider = null;
+    this.leftBorderProvider = null;
+    this.rightBorderProvider = null;
     this.active = false;
   }
 
@@ -45,9 +45,9 @@ internal class BorderDistanceCalculator : IDrawingDistanceCalculator
     // The right node's left border plus the left node's right border must fit, yet the gap is at
     // least the larger minimum. Example: borders 5 and 3 with minimums 4 and 10 give max(8, 10) =
     // 10.
-    double rightNodeBorder = this.leftBorderProvider == null || right == null ? 0.0 : this.leftBorderProvider.GetDouble((object) right);
-    double leftNodeBorder = this.rightBorderProvider == null || left == null ? 0.0 : this.rightBorderProvider.GetDouble((object) left);
-    double a = Math.Max(this.leftMinDistanceProvider == null || right == null ? 0.0 : this.leftMinDistanceProvider.GetDouble((object) right), this.rightMinDistanceProvider == null || left == null ? 0.0 : this.rightMinDistanceProvider.GetDouble((object) left));
+    double rightNodeBorder = this.leftBorderProvider == null || right == null ? 0.0 : this.leftBorderProvider.GetDouble(right);
+    double leftNodeBorder = this.rightBorderProvider == null || left == null ? 0.0 : this.rightBorderProvider.GetDouble(left);
+    double a = Math.Max(this.leftMinDistanceProvider == null || right == null ? 0.0 : this.leftMinDistanceProvider.GetDouble(right), this.rightMinDistanceProvider == null || left == null ? 0.0 : this.rightMinDistanceProvider.GetDouble(left));
     return Math.Max(rightNodeBorder + leftNodeBorder, a);
   }
 }

@@ -257,7 +257,7 @@ internal abstract class BundlingLayoutBase : ILayoutAlgorithm
 
 		// The set lets each node of the first chain be tested against the whole second chain
 		// without rescanning it.
-		HashSet bundle2Set = new HashSet((ICollection<object>)bundle2);
+		HashSet bundle2Set = new HashSet(bundle2);
 		// A chain of one node means that node has no link in that direction, so it is itself taken
 		// as the meeting node.
 		if (bundle1.Count == 1)

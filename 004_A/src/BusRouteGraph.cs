@@ -529,7 +529,7 @@ internal class BusRouteGraph {
 		int cellCount = points.Count;
 		YPoint[] pointArray = (YPoint[])points.ToArray(new YPoint[cellCount]);
 		int num2 = 0;
-		for (int i = 0; i < ((int)(cellCount / 2)); i++) {
+		for (int i = 0; i < cellCount / 2; i++) {
 			// A walk that returns over its own steps gives a palindrome; each matching pair from
 			// the outside removes one trailing point, so the path is not traced twice.
 			if (!pointArray[i].Equals(pointArray[(cellCount - i) - 1])) {

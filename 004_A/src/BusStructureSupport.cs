@@ -1672,7 +1672,7 @@ internal class BusStructureSupport
 		if (unaligned != null && !unaligned.IsEmpty())
 		{
 			ObjectArrayList leafLevels = new ObjectArrayList(bus.LevelCount());
-			HashSet unalignedSet = new HashSet((ICollection<object>)unaligned);
+			HashSet unalignedSet = new HashSet(unaligned);
 			for (int i = 0; i < bus.LevelCount(); i++)
 			{
 				zaldaNia.Algorithms.YList leaves = new zaldaNia.Algorithms.YList();
@@ -2421,7 +2421,7 @@ internal class BusStructureSupport
 							Edge inEdge = inCursor.Edge;
 							YList inPath = graph.GetPathList(inEdge);
 							inPath.PopLast();
-							inPath.AddAll((ICollection<object>)backwardBusPath);
+							inPath.AddAll(backwardBusPath);
 							graph.ChangeEdge(inEdge, inEdge.Source, root);
 							graph.SetPath(inEdge, inPath);
 							RestoreLabels(inEdge, labelMap);

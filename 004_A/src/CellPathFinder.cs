@@ -391,7 +391,7 @@ internal class CellPathFinder
 		}
 		ObjectArrayList startCells = new ObjectArrayList();
 		HashSet visited = new HashSet();
-		HashSet endCellSet = new HashSet((ICollection<object>)endCells);
+		HashSet endCellSet = new HashSet(endCells);
 		AddStartEntrances(queue, targetArea, visited, startCells, fromSource);
 		if (startCells.IsEmpty())
 		{

@@ -526,8 +526,8 @@ internal class ChainContractor
       string shape = shapeGraph.GetEdgeShape(edge);
       Node anchorSource = edge.Source;
       Node anchorTarget = edge.Target;
-      bool straight = chainStyle == (sbyte) 1;
-      bool compact = chainStyle == (sbyte) 3;
+      bool straight = chainStyle == 1;
+      bool compact = chainStyle == 3;
       NodeList chainNodes = chain.chainNodes;
       // Zigzag step length is the rounded-up square root of the node count, e.g. 10 nodes give a
       // turn every 4 edges, keeping the drawing roughly square.
@@ -839,8 +839,8 @@ internal class ChainContractor
 
     private void AssignChainShapes(ChainInfo chain, Edge entryEdge, OrthogonalDirection startDirection)
     {
-      bool straight = this.chainStyle == (sbyte) 1;
-      bool compact = this.chainStyle == (sbyte) 3;
+      bool straight = this.chainStyle == 1;
+      bool compact = this.chainStyle == 3;
       Node node = chain.startNode;
       if (this.singleChain)
         chain.chainNodes.Add(chain.startNode);

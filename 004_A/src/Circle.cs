@@ -229,13 +229,13 @@ internal class Circle : IComparable
 			if (point != null)
 			{
 				for (int i = 0; i < point.Length; i++)
-					candidates.Add((object) point[i]);
+					candidates.Add(point[i]);
 			}
 			point = IntersectHorizontal(left.Y + dim.Height);
 			if (point != null)
 			{
 				for (int i = 0; i < point.Length; i++)
-					candidates.Add((object) point[i]);
+					candidates.Add(point[i]);
 			}
 
 			IToggleable pointIter = candidates.AsObjectCollection();
@@ -244,7 +244,7 @@ internal class Circle : IComparable
 				YPoint cand = (YPoint) pointIter.GetValue();
 				// Hits on the horizontal edges count only within the rectangle's x range.
 				if (cand.X >= left.X && cand.X <= left.X + dim.Width)
-					solutions.Add((object) cand);
+					solutions.Add(cand);
 			}
 			candidates = new ObjectArrayList(4); // recycle variable
 
@@ -254,13 +254,13 @@ internal class Circle : IComparable
 			if (point != null)
 			{
 				for (int i = 0; i < point.Length; i++)
-					candidates.Add((object) point[i]);
+					candidates.Add(point[i]);
 			}
 			point = IntersectVertical(left.X + dim.Width);
 			if (point != null)
 			{
 				for (int i = 0; i < point.Length; i++)
-					candidates.Add((object) point[i]);
+					candidates.Add(point[i]);
 			}
 
 			pointIter = candidates.AsObjectCollection();
@@ -269,7 +269,7 @@ internal class Circle : IComparable
 				YPoint cand = (YPoint) pointIter.GetValue();
 				// Hits on the vertical edges count only within the rectangle's y range.
 				if (cand.Y >= left.Y && cand.Y <= left.Y + dim.Height)
-					solutions.Add((object) cand);
+					solutions.Add(cand);
 			}
 			
 			if (solutions.Count == 0)

@@ -12,12 +12,12 @@ internal class CircleRegion : IPathCalculator
 
   public CircleRegion()
   {
-    this.centerPoint = (ISegmentMetrics) new Point3F();
+    this.centerPoint = new Point3F();
   }
 
   public CircleRegion(ISegmentMetrics centerPoint, double thickness, double outerRadius)
   {
-    this.centerPoint = (ISegmentMetrics) new Point3F();
+    this.centerPoint = new Point3F();
     this.thickness = thickness;
     this.outerRadius = outerRadius;
     this.centerPoint = centerPoint;

@@ -49,7 +49,7 @@ internal static class ClosenessCentrality
         {
             zaldaNia.Algorithms.Node node = cursor.Node;
             double sum = 0d;
-            zaldaNia.Algorithms.ShortestPaths.Uniform(graph, node, directed, distances, (zaldaNia.Algorithms.Edge[])null);
+            zaldaNia.Algorithms.ShortestPaths.Uniform(graph, node, directed, distances, null);
             for (int i = 0; i != graph.NodeCount; i++)
             {
                 sum += distances[i];

@@ -24,7 +24,7 @@ internal class CompactionRanker : ILabelAligner
     while (nodeCursor.Ok)
     {
       Node node = nodeCursor.Node;
-      positions.SetDouble((object) node, 0.0);
+      positions.SetDouble(node, 0.0);
       orderedNodes[topologicalOrder[node.Index]] = node;
       nodeCursor.Next();
     }
@@ -32,7 +32,7 @@ internal class CompactionRanker : ILabelAligner
     while (index < orderedNodes.Length)
     {
       Node node = orderedNodes[index];
-      double position = positions.GetDouble((object) node);
+      double position = positions.GetDouble(node);
       box.GetSegmentOfConstraintNode(node).Layer = LangSupport.TruncateToInt(position);
       // A position above 100000 is treated as a cycle of constraints pushing each other, and
       // compaction aborts with an exception.
@@ -45,9 +45,9 @@ internal class CompactionRanker : ILabelAligner
         Node partnerNode = constraint.GetPartner().SourceNode;
         // The partner is raised to position minus distance only when it is lower; jumping back to
         // it then revisits every node after it.
-        if (positions.GetDouble((object) partnerNode) < position - (double) constraint.GetDistance())
+        if (positions.GetDouble(partnerNode) < position - (double) constraint.GetDistance())
         {
-          positions.SetDouble((object) partnerNode, position - (double) constraint.GetDistance());
+          positions.SetDouble(partnerNode, position - (double) constraint.GetDistance());
           index = topologicalOrder[partnerNode.Index];
           continue;
         }
@@ -59,8 +59,8 @@ internal class CompactionRanker : ILabelAligner
         // Each successor is placed at least min-length past this node, for example position 3 plus
         // length 2 gives at least 5.
         double candidate = position + box.GetMinLength(edge);
-        if (candidate > positions.GetDouble((object) edge.Target))
-          positions.SetDouble((object) edge.Target, candidate);
+        if (candidate > positions.GetDouble(edge.Target))
+          positions.SetDouble(edge.Target, candidate);
         outEdgeCursor.Next();
       }
       ++index;
@@ -70,7 +70,7 @@ internal class CompactionRanker : ILabelAligner
 
   public virtual void SetMinimumPosition(LabelBox box, INodeMap positions, Node node, double position)
   {
-    positions.SetDouble((object) node, position);
+    positions.SetDouble(node, position);
     if (position > 100000.0)
       throw new Exception("Compaction did not terminate ...");
   }

@@ -8,12 +8,12 @@ internal class ComponentItem : IIterator
   protected int depth;
 
   public ComponentItem()
-    : this((ComponentItem) null)
+    : this(null)
   {
   }
 
   public ComponentItem(ComponentItem parentItem)
-    : this(parentItem, (YList) null)
+    : this(parentItem, null)
   {
   }
 
@@ -65,7 +65,7 @@ internal class ComponentItem : IIterator
   [SpecialName]
   public virtual IIterator Next2()
   {
-    return (IIterator) this.parent;
+    return this.parent;
   }
 
   /// <summary>The parent item.</summary>
@@ -94,7 +94,7 @@ internal class ComponentItem : IIterator
   {
     if (this.children == null)
       this.children = new YList();
-    this.children.Add((object) child);
+    this.children.Add(child);
   }
 
   public virtual void Detach()
@@ -102,6 +102,6 @@ internal class ComponentItem : IIterator
     // A root has no parent list to leave, so detaching it does nothing.
     if (this.HasNext())
       return;
-    ((ComponentItem) this.Next2()).children.Remove((object) this);
+    ((ComponentItem) this.Next2()).children.Remove(this);
   }
 }

@@ -1264,7 +1264,7 @@ internal class CompositeOrthogonalLayout : zaldaNia.Layout.MultiStageLayout
             }
             // The group counts as directed if any member is directed; one info instance is shared
             // by all members, which the reduction passes rely on.
-            EdgeGroupInfo info = new EdgeGroupInfo(directed ? (short)1 : (short)0, (short)1, directed ? (short)2 : (short)1, !atSource, 1);
+            EdgeGroupInfo info = new EdgeGroupInfo(directed ? (short)1 : (short)0, 1, directed ? (short)2 : (short)1, !atSource, 1);
             for (zaldaNia.Algorithms.IEdgeCursor ec = group.Edges(); ec.Ok; ec.Next())
             {
                 groupInfos.Set(ec.Edge, info);

@@ -55,7 +55,7 @@ internal class ConstrainedLayerer : INodeLayerAssigner, ILayerer
 	/// Creates instance.
 	/// </summary>
 	public ConstrainedLayerer()
-		: this((INodeLayerAssigner)new TopologicalLayerer())
+		: this(new TopologicalLayerer())
 	{
 		((TopologicalLayerer)layerer).RankingPolicy = RankingPolicy.TightTree;
 	}

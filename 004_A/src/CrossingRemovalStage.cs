@@ -197,7 +197,7 @@ internal class CrossingRemovalStage : LayoutStageBase
 
         // The inner path runs from the source border to the target border, so crossings inside the
         // node boxes are ignored.
-        YPointPath path = new YPointPath((IList<object>) innerPoints);
+        YPointPath path = new YPointPath(innerPoints);
         int segmentCount = path.Length() - 1;
         // A self-crossing needs at least four segments, for example segment 1 meeting segment 4.
         if (segmentCount < 4)

@@ -27,7 +27,7 @@ class DirectContentPathSearchExtension : PathSearchExtension {
       bool atSource = request.IsDirectContentAtSource();
       ContentEdgeInfo contentEdgeInfo = request.GetContentEdgeInfo();
       IList<object> groupCells = Configuration.EdgeRouter.Partition.GetCells(contentEdgeInfo.GetAnchorNode());
-      contentCells = new HashSet((ICollection<object>)groupCells);
+      contentCells = new HashSet(groupCells);
       if (atSource) {
         // The group node itself would otherwise be a source or target cell. The edge must instead
         // start from cells bordering the group's content.
@@ -57,7 +57,7 @@ class DirectContentPathSearchExtension : PathSearchExtension {
         }
       }
       else {
-        HashSet visitedCells = new HashSet((ICollection<object>)groupCells);
+        HashSet visitedCells = new HashSet(groupCells);
         for (IEnumerator enumerator2 = groupCells.GetEnumerator(); enumerator2.MoveNext(); ) {
           PartitionCell partitionCell = (PartitionCell)enumerator2.Current;
           for (IEnumerator enumerator3 = partition.GetNeighbors(partitionCell).GetEnumerator(); enumerator3.MoveNext(); ) {
@@ -149,7 +149,7 @@ class DirectContentPathSearchExtension : PathSearchExtension {
           // Descendant sets are cached per group node, because many edges can share one group.
           HashSet sourceDescendants = (HashSet)descendantsCache[source];
           if (sourceDescendants == null) {
-            sourceDescendants = new HashSet((ICollection<object>)groupingSupport.GetDescendants(source));
+            sourceDescendants = new HashSet(groupingSupport.GetDescendants(source));
             descendantsCache[source] = sourceDescendants;
           }
           if (sourceDescendants.Contains(target)) {
@@ -161,7 +161,7 @@ class DirectContentPathSearchExtension : PathSearchExtension {
         if (groupingSupport.IsGroupNode(target) && !HasOutsidePortCandidate(graph, portAssignment, edge, false) && !HasRoutingPointOutside(graph, target, descriptor)) {
           HashSet targetDescendants = (HashSet)descendantsCache[target];
           if (targetDescendants == null) {
-            targetDescendants = new HashSet((ICollection<object>)groupingSupport.GetDescendants(target));
+            targetDescendants = new HashSet(groupingSupport.GetDescendants(target));
             descendantsCache[target] = targetDescendants;
           }
           if (targetDescendants.Contains(source)) {

@@ -107,7 +107,7 @@ internal class EdgeBundlingLayout : ILayoutAlgorithm
         {
             root = Trees.GetRoot(graph);
             EdgeList directedEdges = Trees.DirectTree(graph, root);
-            treeEdges = new HashSet((ICollection<object>) directedEdges);
+            treeEdges = new HashSet(directedEdges);
             return treeEdges;
         }
 
@@ -209,7 +209,7 @@ internal class EdgeBundlingLayout : ILayoutAlgorithm
             }
             NodeList targetPath = CollectPathTo(start, end,
                                        (mode == ModeForward ? ModeLeft : ModeRight));
-            HashSet sourcePath = new HashSet((ICollection<object>) list);
+            HashSet sourcePath = new HashSet(list);
             zaldaNia.Algorithms.Node[] nodeArray = targetPath.ToNodeArray();
             // The target path is appended in reverse, so the resulting list runs from source to
             // target.
@@ -606,7 +606,7 @@ internal class EdgeBundlingLayout : ILayoutAlgorithm
                 list = CollectPath(first, ModeRight);
                 list2 = CollectPath(second, ModeRight);
             }
-            HashSet secondPath = new HashSet((ICollection<object>) list2);
+            HashSet secondPath = new HashSet(list2);
             if (list.Count == 1)
             {
                 node = first;

@@ -1703,7 +1703,7 @@ internal class EdgeLabelPlacer
 				}
 				else
 				{
-					if (ty == (sbyte)0)
+					if (ty == 0)
 					{
 						if (checkX)
 						{

@@ -924,7 +924,7 @@ class EdgeLaneRouter:LayoutStageBase
     EdgeEndComparer endComparer = new EdgeEndComparer(graph, node);
     // The edges are sorted along the side so that the chain of edge nodes follows their order on
     // the node border.
-    edges.Sort((IComparer<object>)endComparer);
+    edges.Sort(endComparer);
     NodeSideSequence sequence = (NodeSideSequence)sideSequences.Get(node);
     sbyte[] sides = new sbyte[] { 1, 2, 8, 4 };
     PortSideBuckets buckets = (PortSideBuckets)nodeInfos.Get(node);
@@ -953,7 +953,7 @@ class EdgeLaneRouter:LayoutStageBase
         break;
     }
     PointDistanceComparer distanceComparer = new PointDistanceComparer(graph.GetLocation(node));
-    sweeps.Sort((IComparer<object>)distanceComparer);
+    sweeps.Sort(distanceComparer);
     PrepareSweeps(sweeps, ascending);
 
     NodeState previous = null;
@@ -1187,7 +1187,7 @@ class EdgeLaneRouter:LayoutStageBase
         EdgeList candidates = new EdgeList();
         OppositeValueComparer valueComparer = new OppositeValueComparer(current, nodeStates);
         EdgeList sorted = new EdgeList(current.GetEdgeCursor());
-        sorted.Sort((IComparer<object>)valueComparer);
+        sorted.Sort(valueComparer);
         bool removable = false;
         bool stop = false;
         ProfileTracker tracker = new ProfileTracker(this);
@@ -2156,7 +2156,7 @@ class EdgeLaneRouter:LayoutStageBase
       processedEdges.SetBool(leafEdge, true);
       processedNodes.SetBool(leaf, true);
       processedNodes.SetBool(partner, true);
-      leaves.RemoveAt((ICursor)leafCursor);
+      leaves.RemoveAt(leafCursor);
       IEdgeCursor edgeCursor = partner.GetEdgeCursor();
 
       while(edgeCursor.Ok)

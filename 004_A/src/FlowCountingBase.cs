@@ -31,7 +31,7 @@ internal class FlowCountingBase : NodeSequencer
     for (zaldaNia.Algorithms.IEdgeCursor edgeCursor = this.Graph.GetEdgeCursor(); edgeCursor.Ok; edgeCursor.Next())
     {
       zaldaNia.Algorithms.Edge edge = edgeCursor.Edge;
-      if (this.edgeWeights.GetInt((object) edge) == 1)
+      if (this.edgeWeights.GetInt(edge) == 1)
         ++this.flowInDegrees[edge.Target.Index];
     }
   }
@@ -53,7 +53,7 @@ internal class FlowCountingBase : NodeSequencer
           result.Clear();
         }
         if (numOpenOutEdges == num)
-          result.Add((object) node);
+          result.Add(node);
       }
     }
   }
@@ -61,10 +61,10 @@ internal class FlowCountingBase : NodeSequencer
   public override void EmitNode(ObjectArrayList pending, ObjectArrayList candidates, ObjectArrayList ready, zaldaNia.Algorithms.NodeList result)
   {
     zaldaNia.Algorithms.Node node = this.UseRandomSelection ? this.PickRandomNode(candidates) : (zaldaNia.Algorithms.Node) candidates[0];
-    int index1 = pending.IndexOf((object) node);
+    int index1 = pending.IndexOf(node);
     if (index1 >= 0)
       pending.RemoveAt(index1);
-    result.Add((object) node);
+    result.Add(node);
     ready.Clear();
     this.Visited[node.Index] = true;
     for (zaldaNia.Algorithms.IEdgeCursor edgeCursor = node.GetEdgeCursor(); edgeCursor.Ok; edgeCursor.Next())
@@ -76,10 +76,10 @@ internal class FlowCountingBase : NodeSequencer
       // once.
       if (!this.Visited[index2])
       {
-        if (this.edgeWeights.GetInt((object) edge) == 1 && edge.Target.Index == index2)
+        if (this.edgeWeights.GetInt(edge) == 1 && edge.Target.Index == index2)
           --this.flowInDegrees[index2];
         --this.Degrees[index2];
-        ready.Add((object) other);
+        ready.Add(other);
       }
     }
   }

@@ -62,7 +62,7 @@ internal class GraphRebuilder
 
 	public virtual Node GetCopyNode(Face face)
 	{
-		return (Node)faceToNode[(object)face];
+		return (Node)faceToNode[face];
 	}
 
 	public virtual Face GetBlockOfNode(Node node)

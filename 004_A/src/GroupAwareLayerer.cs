@@ -557,14 +557,14 @@ internal class GroupAwareLayerer {
 						RowRange.GetRowRange(node, graph);
 					if (rowRange.GetMin() > 0) {
 						object subject = !groupingSupport.IsGroupNode(node)
-							              ? (object)node
+							              ? node
 							              : topNodes.Get(node);
 						Node rowNode = rowNodes[rowRange.GetMin() - 1];
 						collector.AddPredecessorWithDistance(subject, rowNode, 1);
 					}
 					if (rowRange.GetMax() < rowCount - 1) {
 						object subject = !groupingSupport.IsGroupNode(node)
-							              ? (object)node
+							              ? node
 							              : bottomNodes.Get(node);
 						Node rowNode = rowNodes[rowRange.GetMax()];
 						collector.AddSuccessorWithDistance(subject, rowNode, 1);
@@ -608,7 +608,7 @@ internal class GroupAwareLayerer {
 				// constraint lookup below resolves ids.
 				object id = nodeIds.Get(node) != null
 					              ? nodeIds.Get(node)
-					              : (object)node;
+					              : node;
 				nodesById[id] = node;
 				nodeCursor.Next();
 			}
@@ -626,7 +626,7 @@ internal class GroupAwareLayerer {
 		     nodeCursor.Ok; nodeCursor.Next()) {
 			Node node = nodeCursor.Node;
 			object id = nodeIds == null || nodeIds.Get(node) == null
-				              ? (object)node
+				              ? node
 				              : nodeIds.Get(node);
 			YList constraints = (YList)constraintsProvider.Get(id);
 			if (constraints != null) {

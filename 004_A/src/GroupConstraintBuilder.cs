@@ -172,7 +172,7 @@ internal class GroupConstraintBuilder
 			{
 				if (hintType != GroupHintType)
 				{
-					pending.AddAll((ICollection<object>)groupingSupport.GetChildren(node));
+					pending.AddAll(groupingSupport.GetChildren(node));
 					result.Add(node);
 					groupCount++;
 				}
@@ -351,7 +351,7 @@ internal class GroupConstraintBuilder
 			depths.SetInt(node, depths.GetInt(parent) + 1);
 			if (groupingSupport.IsGroupNode(node))
 			{
-				pending.AddAll((ICollection<object>)groupingSupport.GetChildren(node));
+				pending.AddAll(groupingSupport.GetChildren(node));
 			}
 		}
 	}

@@ -1160,7 +1160,7 @@ internal partial class GroupHierarchy
             YRectangle alternativeBounds = (YRectangle)dataProvider.Get(node);
             if (IsGroupNode(node))
             {
-                layoutGraph.SetSize(node, (YDimension)alternativeBounds);
+                layoutGraph.SetSize(node, alternativeBounds);
                 layoutGraph.SetLocation(node, alternativeBounds.Location);
             }
             else
@@ -1198,7 +1198,7 @@ internal partial class GroupHierarchy
                 }
                 else
                 {
-                    layoutGraph.SetSize(node, (YDimension)alternativeBounds);
+                    layoutGraph.SetSize(node, alternativeBounds);
                     layoutGraph.SetLocation(node, alternativeBounds.Location);
                 }
             }
@@ -1281,7 +1281,7 @@ internal partial class GroupHierarchy
             YRectangle bounds = (YRectangle)originalBounds.Get(node);
             if (bounds != null)
             {
-                layoutGraph.SetSize(node, (YDimension)bounds);
+                layoutGraph.SetSize(node, bounds);
                 layoutGraph.SetLocation(node, bounds.OriginX, bounds.OriginY);
             }
             nodeCursor.Next();
@@ -2940,7 +2940,7 @@ internal partial class GroupHierarchy
 
     private int AdjustPositions(GroupNodeInfo groupInfo, int layerIndex, int[] order, int[] minPositions, int[] maxPositions, IComparer<object> comparer, int shift)
     {
-        ObjectArrayList items = new ObjectArrayList((ICollection<object>)groupInfo.GetLayerItems(layerIndex));
+        ObjectArrayList items = new ObjectArrayList(groupInfo.GetLayerItems(layerIndex));
         ListUtilities.SortWithComparer(items, comparer);
         for (int i = 0; i < items.Count; i++)
         {

@@ -858,7 +858,7 @@ internal class GroupSplitEdgeRouter
             int hash = splitId.GetHashCode();
             // Mixes the two hashes with factor 31. Overflow wraps around, since C# arithmetic is
             // unchecked by default.
-            hash = (int)31 * hash + node.GetHashCode();
+            hash = 31 * hash + node.GetHashCode();
             return hash;
         }
     }

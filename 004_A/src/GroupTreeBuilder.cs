@@ -10,7 +10,7 @@ internal class GroupTreeBuilder
 		//create group support
 		zaldaNia.Layout.Grouping.GroupingSupport groupSupport = new zaldaNia.Layout.Grouping.GroupingSupport(graphLayout);
 
-		GroupTree tree = new GroupTree((zaldaNia.Algorithms.Graph) graphLayout);
+		GroupTree tree = new GroupTree(graphLayout);
 		// queue holds graph group nodes and treeStack the tree nodes made for them; both are
 		// pushed together, so each pop yields a matching pair.
 		zaldaNia.Algorithms.YList queue = new zaldaNia.Algorithms.YList();

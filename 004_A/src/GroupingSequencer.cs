@@ -36,7 +36,7 @@ internal class GroupingSequencer : ISequencer {
       INodeCursor nodeCursor = layer.List.Nodes();
       while(nodeCursor.Ok) {
         Node node = nodeCursor.Node;
-        if((((INodeData)layoutDataProvider.GetNodeData(node)).Type).Equals(NodeDataType.Normal)) {
+        if((layoutDataProvider.GetNodeData(node).Type).Equals(NodeDataType.Normal)) {
           IEdgeCursor rootedEdgeCursor = node.GetEdgeCursor();
           while(rootedEdgeCursor.Ok) {
             var group = PortGroupHelper.CreatePortGroupKey(node, rootedEdgeCursor.Edge, layoutDataProvider);

@@ -312,7 +312,7 @@ internal class HashMap : AbstractMap, ICloneable
 		// Self-copy takes the generic path instead.
 		if (map is HashMap && (map as HashMap) != this)
 		{
-			HashMap other = (HashMap)(map as HashMap);
+			HashMap other = map as HashMap;
 			for (int i = 0; i < other.table.Length; i++)
 			{
 				HashMap.Entry source;

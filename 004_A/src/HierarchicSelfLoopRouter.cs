@@ -801,7 +801,7 @@ internal class HierarchicSelfLoopRouter
 								}
 								// The calculator reads the providers added above, together with
 								// the edge infos, through edgeInfos.
-								selfLoopCalculator.CalculateSelfLoops(graph, node, nodeInfo.FirstCell(), sourceConstraints, targetConstraints, borderLines, labelPlacer, gridSnapper, hints, (IDataProvider)edgeInfos);
+								selfLoopCalculator.CalculateSelfLoops(graph, node, nodeInfo.FirstCell(), sourceConstraints, targetConstraints, borderLines, labelPlacer, gridSnapper, hints, edgeInfos);
 								// After routing, every segment and label is merged into the node's
 								// border lines. This records how far the loops reach beyond each
 								// side of the node.

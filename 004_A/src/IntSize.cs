@@ -75,7 +75,7 @@ internal class IntSize : ICloneable
 
     public override bool Equals(object other)
     {
-        if ((object)other == this)
+        if (other == this)
         {
             return true;
         }

@@ -11,7 +11,7 @@ internal class LabelAwareNodePlacer : zaldaNia.Layout.Tree.INodePlacer
   private zaldaNia.Layout.Tree.INodePlacer innerPlacer;
   private bool considerNodeLabels;
   private bool considerEdgeLabels;
-  public LabelAwareNodePlacer(zaldaNia.Layout.Tree.INodePlacer placer, zaldaNia.Algorithms.Node groupNode, zaldaNia.Algorithms.NodeList groupNodes, zaldaNia.Algorithms.INodeMap shapeMap, zaldaNia.Algorithms.INodeMap representativeMap, zaldaNia.Algorithms.Geometry.Insets insets, HashSet excludedNodes) : this(placer, groupNode, groupNodes, shapeMap, representativeMap, insets, false, false, (TreeLayoutNodeGrouper)null, excludedNodes)
+  public LabelAwareNodePlacer(zaldaNia.Layout.Tree.INodePlacer placer, zaldaNia.Algorithms.Node groupNode, zaldaNia.Algorithms.NodeList groupNodes, zaldaNia.Algorithms.INodeMap shapeMap, zaldaNia.Algorithms.INodeMap representativeMap, zaldaNia.Algorithms.Geometry.Insets insets, HashSet excludedNodes) : this(placer, groupNode, groupNodes, shapeMap, representativeMap, insets, false, false, null, excludedNodes)
   {
   }
 
@@ -322,7 +322,7 @@ internal class LabelAwareNodePlacer : zaldaNia.Layout.Tree.INodePlacer
   /// </summary>
   private HashSet CollectSubtreeNodes()
   {
-    HashSet set = new HashSet((System.Collections.Generic.ICollection<object>) this.groupNodes);
+    HashSet set = new HashSet(this.groupNodes);
     if (!this.groupNodes.IsEmpty())
     {
       // Iterates a snapshot array because groupNodes is grown inside the loop; successors added

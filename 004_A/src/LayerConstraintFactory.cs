@@ -28,43 +28,43 @@ internal class LayerConstraintFactory : zaldaNia.Layout.Hierarchic.ILayerConstra
     }
     public virtual zaldaNia.Layout.Hierarchic.ILayerConstraint AddPlaceNodeBelowConstraint(object referenceId, object belowId) {
         CheckNotDisposed();
-        LayerConstraint constraint = new LayerConstraint((sbyte)1, referenceId, 1);
+        LayerConstraint constraint = new LayerConstraint(1, referenceId, 1);
         AddConstraint(belowId, constraint);
         return constraint;
     }
     public virtual zaldaNia.Layout.Hierarchic.ILayerConstraint AddPlaceNodeBelowConstraint(object referenceId, object belowId, int minDistance, int weight = 0) {
         CheckNotDisposed();
-        LayerConstraint constraint = new LayerConstraint((sbyte)1, referenceId, minDistance, weight);
+        LayerConstraint constraint = new LayerConstraint(1, referenceId, minDistance, weight);
         AddConstraint(belowId, constraint);
         return constraint;
     }
     public virtual zaldaNia.Layout.Hierarchic.ILayerConstraint AddPlaceNodeAboveConstraint(object referenceId, object aboveId) {
         CheckNotDisposed();
-        LayerConstraint constraint = new LayerConstraint((sbyte)(-1), referenceId, 1);
+        LayerConstraint constraint = new LayerConstraint(-1, referenceId, 1);
         AddConstraint(aboveId, constraint);
         return constraint;
     }
     public virtual zaldaNia.Layout.Hierarchic.ILayerConstraint AddPlaceNodeAboveConstraint(object referenceId, object aboveId, int minDistance, int weight = 0) {
         CheckNotDisposed();
-        LayerConstraint constraint = new LayerConstraint((sbyte)(-1), referenceId, minDistance, weight);
+        LayerConstraint constraint = new LayerConstraint(-1, referenceId, minDistance, weight);
         AddConstraint(aboveId, constraint);
         return constraint;
     }
     public virtual zaldaNia.Layout.Hierarchic.ILayerConstraint AddPlaceNodeInSameLayerConstraint(object referenceId, object sameLayerId) {
         CheckNotDisposed();
-        LayerConstraint constraint = new LayerConstraint((sbyte)0, referenceId, 0);
+        LayerConstraint constraint = new LayerConstraint(0, referenceId, 0);
         AddConstraint(sameLayerId, constraint);
         return constraint;
     }
     public virtual zaldaNia.Layout.Hierarchic.ILayerConstraint AddPlaceNodeAtTopConstraint(object nodeId) {
         CheckNotDisposed();
-        LayerConstraint constraint = new LayerConstraint((sbyte)2, null, 0);
+        LayerConstraint constraint = new LayerConstraint(2, null, 0);
         AddConstraint(nodeId, constraint);
         return constraint;
     }
     public virtual zaldaNia.Layout.Hierarchic.ILayerConstraint AddPlaceNodeAtBottomConstraint(object nodeId) {
         CheckNotDisposed();
-        LayerConstraint constraint = new LayerConstraint((sbyte)(-2), null, 0);
+        LayerConstraint constraint = new LayerConstraint(-2, null, 0);
         AddConstraint(nodeId, constraint);
         return constraint;
     }

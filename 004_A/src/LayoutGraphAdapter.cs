@@ -555,7 +555,7 @@ internal class LayoutGraphAdapter : DefaultLayoutGraph
 			while (edgeCursor.Ok)
 			{
 				Edge edge = edgeCursor.Edge;
-				EdgeList list = (EdgeList) GetParallelEdges(edge);
+				EdgeList list = GetParallelEdges(edge);
 				if (list.Count > 1)
 				{
 					IEdgeCursor edgeCursor1 = list.Edges();

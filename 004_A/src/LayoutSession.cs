@@ -48,8 +48,8 @@ internal class LayoutSession
       }
       else
       {
-        Edge anchor = (Edge) null;
-        for (IEdgeCursor outEdgeCursor = edge.Source.GetOutEdgeCursor((Edge) null); outEdgeCursor.Ok; outEdgeCursor.Next())
+        Edge anchor = null;
+        for (IEdgeCursor outEdgeCursor = edge.Source.GetOutEdgeCursor(null); outEdgeCursor.Ok; outEdgeCursor.Next())
         {
           if (anchor == null)
             anchor = outEdgeCursor.Edge;

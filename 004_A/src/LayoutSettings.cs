@@ -21,7 +21,7 @@ internal class LayoutSettings : LayoutFeature
         edgeSpacing.TimeModel = WeightedCalculator.SpacingCurve;
         edgeSpacing.Factor = 1d;
         // Attraction has a wider range of 0 to 200 and starts at factor 0.3.
-        attractionValue = new WeightedCalculator((IPathCalculator)CreateAttractionSettings(), WeightedCalculator.DefaultCurve, 0d, 200d);
+        attractionValue = new WeightedCalculator(CreateAttractionSettings(), WeightedCalculator.DefaultCurve, 0d, 200d);
         attractionValue.TimeModel = WeightedCalculator.AttractionCurve;
         attractionValue.Factor = 0.3d;
         // IterationBudget starts at factor 0, so it has no effect until ApplyQuality or a setter

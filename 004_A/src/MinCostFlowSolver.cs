@@ -572,7 +572,7 @@ internal class MinCostFlowSolver
 			// keeps the reduced costs on the path non-negative.
 			for (int j = 0; j < visited.Count; j++)
 			{
-				zaldaNia.Algorithms.Node visitedNode = (zaldaNia.Algorithms.Node)((object)visited[j]);
+				zaldaNia.Algorithms.Node visitedNode = (zaldaNia.Algorithms.Node)visited[j];
 				int index;
 				nodePotentials[index = visitedNode.Index] += distances[index] - pathDistance;
 			}

@@ -46,12 +46,12 @@ internal class NodeCollapser {
             return (zaldaNia.Algorithms.Node)idToNode[groupId];
         }
         zaldaNia.Algorithms.Node groupNode = sequenceGraph.CreateNode();
-        idToNode[groupId] = (object)groupNode;
+        idToNode[groupId] = groupNode;
         if (createdGroupNodes == null) {
             createdGroupNodes = new zaldaNia.Algorithms.NodeList();
         }
         createdGroupNodes.Add(groupNode);
-        nodeToId[(object)groupNode] = groupId;
+        nodeToId[groupNode] = groupId;
         return groupNode;
     }
 
@@ -156,7 +156,7 @@ internal class NodeCollapser {
                     while (hiddenCursor.Ok) {
                         hiddenNode = hiddenCursor.Node;
                         sequenceGraph.Unhide(hiddenNode);
-                        idToNode[hiddenNodeIds[index]] = (object)hiddenNode;
+                        idToNode[hiddenNodeIds[index]] = hiddenNode;
                         hiddenCursor.Next();
                         index++;
                     }
@@ -204,7 +204,7 @@ internal class NodeCollapser {
                 id = idIterator.GetValue();
                 sequenceNode = (zaldaNia.Algorithms.Node)idToNode[id];
                 if (sequenceNode != null) {
-                    nodeToId[(object)sequenceNode] = id;
+                    nodeToId[sequenceNode] = id;
                 }
             }
             IToggleable collapseIterator = CollectionExtensions.AsIterator<object>(ids);
@@ -222,7 +222,7 @@ internal class NodeCollapser {
                     zaldaNia.Algorithms.Node target;
                     while (outEdges.Ok) {
                         outEdge = outEdges.Edge;
-                        targetId = nodeToId[(object)outEdge.Target];
+                        targetId = nodeToId[outEdge.Target];
                         targetGroupId = memberToGroup[targetId];
                         target = targetGroupId == null ? outEdge.Target : GetOrCreateGroupNode(targetGroupId, idToNode, nodeToId);
                         // No edge is added when it would repeat the original edge unchanged, or
@@ -238,7 +238,7 @@ internal class NodeCollapser {
                     zaldaNia.Algorithms.IEdgeCursor inEdges = memberNode.GetInEdgeCursor(null);
                     while (inEdges.Ok) {
                         zaldaNia.Algorithms.Edge inEdge = inEdges.Edge;
-                        object sourceId = nodeToId[(object)inEdge.Source];
+                        object sourceId = nodeToId[inEdge.Source];
                         object sourceGroupId = memberToGroup[sourceId];
                         zaldaNia.Algorithms.Node predecessor = sourceGroupId == null ? inEdge.Source : GetOrCreateGroupNode(sourceGroupId, idToNode, nodeToId);
                         if (inEdge.Source != predecessor || inEdge.Target != source) {

@@ -780,7 +780,7 @@ internal class NodeDataTypes
         /// The type code is passed as a raw number and cast to NodeDataType when read. There is no
         /// layout descriptor and the default incremental hint is used.
         /// </summary>
-        internal BusNodeData(double first, double second, zaldaNia.Algorithms.Edge[] busEdges, SwimlaneDescriptor lane) : base ((sbyte) 11, null, lane, null)
+        internal BusNodeData(double first, double second, zaldaNia.Algorithms.Edge[] busEdges, SwimlaneDescriptor lane) : base (11, null, lane, null)
         {
             edges = busEdges;
             secondOffset = second;

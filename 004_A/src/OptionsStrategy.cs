@@ -15,7 +15,7 @@ internal class OptionsStrategy : IEdgeSource
 
   public OptionsStrategy(IEdgeSource fallback)
   {
-    this.fallback = (IEdgeSource) null;
+    this.fallback = null;
     if (fallback == null)
       throw new ArgumentException("You must specify a handler for non-planar graphs!");
     this.fallback = fallback;

@@ -57,7 +57,7 @@ internal class OrganicLayoutContext
 
   public virtual ILayoutGraphView GetGraphInterface()
   {
-    return (ILayoutGraphView) this.state;
+    return this.state;
   }
 
   internal virtual void SetGraph(OrganicLayoutState value)
@@ -112,10 +112,10 @@ internal class OrganicLayoutContext
 
   internal virtual void ReleaseTimers()
   {
-    this.primaryTimer = (IBatchProcessor) null;
+    this.primaryTimer = null;
     // Only the secondary executor is finished. When both fields share one instance, that instance
     // is finished once.
     this.secondaryTimer.Finish();
-    this.secondaryTimer = (IBatchProcessor) null;
+    this.secondaryTimer = null;
   }
 }

@@ -384,7 +384,7 @@ internal class OrientedTreeLayout : TreeLayoutBase {
 			info.reversedEdges = TreeLayoutBase.GetConnectedEdges(graph, root);
 			// The edges from GetConnectedEdges are handed over as reversed edges, so segment
 			// lengths are read from the far end for them.
-			TreeLayout treeLayout = CreateTreeLayout(graph, root, new HashSet((ICollection<object>)info.reversedEdges));
+			TreeLayout treeLayout = CreateTreeLayout(graph, root, new HashSet(info.reversedEdges));
 			HashMap labelLocations = null;
 			// Label positions are saved up front so the layouts for orientations that are not kept
 			// can restore them, because each run moves the labels.
@@ -584,7 +584,7 @@ internal class OrientedTreeLayout : TreeLayoutBase {
 	private void LayoutWholeTree(LayoutGraph graph, Node root) {
 		originalSelectedRoots = graph.GetDataProvider(TreeLayout.SelectedRootDpKey);
 		graph.AddDataProvider(TreeLayout.SelectedRootDpKey, new SelectedRootNodeProvider(root));
-		HashSet reversedEdges = new HashSet((ICollection<object>)TreeLayoutBase.GetConnectedEdges(graph, root));
+		HashSet reversedEdges = new HashSet(TreeLayoutBase.GetConnectedEdges(graph, root));
 		TreeLayout treeLayout = CreateTreeLayout(graph, root, reversedEdges);
 		// The whole tree cannot use "any orientation", so orientation 0 is used in that case.
 		sbyte orientation = ((TreeOrientation == 4) ? ((sbyte)0) : TreeOrientation);
@@ -694,7 +694,7 @@ internal class OrientedTreeLayout : TreeLayoutBase {
 		if (integratedEdgeLabeling) {
 			((LabelLayoutTranslator)treeLayout.Labeling).AutoFlipping = KeepEdgeDirections;
 		}
-		TreeLayoutStyle style = (TreeLayoutStyle)TreeStyle;
+		TreeLayoutStyle style = TreeStyle;
 		if (style == TreeLayoutStyle.Default) {
 			ConfigureDefaultPlacer(graph, treeLayout, reversedEdges);
 		}

@@ -416,7 +416,7 @@ internal class OrthogonalEdgeDirector : IOwnedItem, IOffsetProvider
                 nodeCursor.Next();
             }
         }
-        return (NodeList[])layers.ToArray((Array)new NodeList[layers.Count]);
+        return (NodeList[])layers.ToArray(new NodeList[layers.Count]);
     }
 
     /// <summary>

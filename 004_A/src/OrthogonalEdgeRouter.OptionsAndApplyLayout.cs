@@ -196,7 +196,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 	{
 		return monotonicRestriction != 0;
 	}
-	public OrthogonalEdgeRouter() : this((zaldaNia.Layout.ILayoutAlgorithm)null)
+	public OrthogonalEdgeRouter() : this(null)
 	{
 	}
 	private double bendCost = 1.5;

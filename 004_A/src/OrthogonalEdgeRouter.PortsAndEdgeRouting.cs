@@ -409,7 +409,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 		{
 			portCandidateSet.RemovePortPoint(listCell, 8);
 		}
-		edgeBends.Set(edge, (object)null);
+		edgeBends.Set(edge, null);
 		NodePortCandidates portCandidateSet2 = GetOrCreateNodePortCandidates(edge.Target);
 		LineSegment lineSegment2 = path.GetLineSegment(path.Length() - 2);
 		ListCell listCell2 = (ListCell)edgeRoutes.Get(edge);
@@ -432,7 +432,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 		{
 			portCandidateSet2.RemovePortPoint(listCell2, 4);
 		}
-		edgeRoutes.Set(edge, (object)null);
+		edgeRoutes.Set(edge, null);
 	}
 
 	private YList RouteEdgeWithRetries(Edge edge, Node sourceGridNode, Node targetGridNode)
@@ -785,7 +785,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 		Node node = (Node)segmentNodeMap.Get(startSegment);
 		distanceComparer.SetNode(node);
 		EdgeList edgeList = new EdgeList(node.GetEdgeCursor());
-		edgeList.Sort((System.Collections.Generic.IComparer<object>)distanceComparer);
+		edgeList.Sort(distanceComparer);
 		int num = 0;
 		IEdgeCursor edges = edgeList.Edges();
 		while (edges.Ok)

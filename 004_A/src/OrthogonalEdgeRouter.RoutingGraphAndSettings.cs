@@ -368,13 +368,13 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 		// These counts give the initial size of the routing graph for the statistics report.
 		bendCount = workingGraph.NodeCount;
 		channelCount = workingGraph.EdgeCount;
-		nodeDataMap = new VersionedIntMap((IDataMap)workingGraph.CreateNodeMap(), 0);
+		nodeDataMap = new VersionedIntMap(workingGraph.CreateNodeMap(), 0);
 		nodeEdgeAfter = workingGraph.CreateNodeMap();
 		edgeOfNodeMap = workingGraph.CreateNodeMap();
-		distanceFromTarget = new VersionedDoubleMap((IDataMap)workingGraph.CreateNodeMap(), 0d);
-		distanceFromSource = new VersionedDoubleMap((IDataMap)workingGraph.CreateNodeMap(), 0d);
-		edgeCostMap = new VersionedDoubleMap((IDataMap)workingGraph.CreateEdgeMap(), 0d);
-		edgeData = new VersionedDoubleMap((IDataMap)workingGraph.CreateEdgeMap(), 0d);
+		distanceFromTarget = new VersionedDoubleMap(workingGraph.CreateNodeMap(), 0d);
+		distanceFromSource = new VersionedDoubleMap(workingGraph.CreateNodeMap(), 0d);
+		edgeCostMap = new VersionedDoubleMap(workingGraph.CreateEdgeMap(), 0d);
+		edgeData = new VersionedDoubleMap(workingGraph.CreateEdgeMap(), 0d);
 		// The dummy owner map and element pool are only created when bends carry a positive cost.
 		if (HasPositiveBendCost()) {
 			dummyOwnerMap = workingGraph.CreateNodeMap();

@@ -21,7 +21,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 		EdgeList edgeList = new EdgeList(segmentNode.GetEdgeCursor());
 		// The sort order matters because both early exits assume neighbours come in the order the
 		// comparer gives. Reordering them would change which segments get cut.
-		edgeList.Sort((IComparer)comparer);
+		edgeList.Sort(comparer);
 		if (segment.IsVertical()) {
 			// "before" means the segment's centre lies above the node's centre. In that case the
 			// limit sits above the node, otherwise below it.

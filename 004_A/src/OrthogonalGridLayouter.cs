@@ -869,7 +869,7 @@ internal class OrthogonalGridLayouter
             Edge reference = cursor.Edge;
             // The backward edge is inserted at a fixed place in to's edge order so the embedding
             // stays planar.
-            backward = RoutedGraph.CreateEdge(to, reference, from, (Edge)null, GraphElementInsertion.Before, GraphElementInsertion.After);
+            backward = RoutedGraph.CreateEdge(to, reference, from, null, GraphElementInsertion.Before, GraphElementInsertion.After);
         }
 
         Output.SetEdgeShape(backward, backwardDirection.ToString());

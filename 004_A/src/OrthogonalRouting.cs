@@ -1592,7 +1592,7 @@ sealed class OrthogonalRouting
         private readonly zaldaNia.Algorithms.Geometry.YPoint opposite;
         private readonly bool horizontal;
         private readonly bool isFixed;
-        internal SweepEvent(zaldaNia.Algorithms.Geometry.YPoint eventPoint, bool isHorizontal) : this(eventPoint, (zaldaNia.Algorithms.Geometry.YPoint)null, 1, isHorizontal, false)
+        internal SweepEvent(zaldaNia.Algorithms.Geometry.YPoint eventPoint, bool isHorizontal) : this(eventPoint, null, 1, isHorizontal, false)
         {
         }
 

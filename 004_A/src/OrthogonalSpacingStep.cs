@@ -3,7 +3,7 @@ internal class OrthogonalSpacingStep : IConfigurable {
 
   public virtual void Apply(LayoutSpacing spacing) {
     // Only the node distance is used here, as the grid spacing; the layer distance is ignored.
-    this.orthogonalLayout.GridSpacing = (int) spacing.NodeDistance();
+    this.orthogonalLayout.GridSpacing = spacing.NodeDistance();
   }
 
   internal OrthogonalSpacingStep(zaldaNia.Layout.Orthogonal.OrthogonalLayout orthogonalLayout) {

@@ -77,7 +77,7 @@ internal class OverlapRemovalContext
     public virtual NodeBox[] GetNodeBoxes()
     {
         NodeBox[] array = new NodeBox[nodeBoxes.Length];
-        Array.Copy((Array)nodeBoxes, 0, (Array)array, 0, nodeBoxes.Length);
+        Array.Copy(nodeBoxes, 0, array, 0, nodeBoxes.Length);
         return array;
     }
 

@@ -17,7 +17,7 @@ internal class PartitionGridLayoutHelper {
         // A recursive group layout with a null core layout, used only for group bounds when a
         // bounds calculator is given. It runs again after nodes have moved so that the group
         // bounds follow their children.
-        zaldaNia.Layout.Grouping.RecursiveGroupLayout groupLayout = new zaldaNia.Layout.Grouping.RecursiveGroupLayout(((zaldaNia.Layout.ILayoutAlgorithm)(null)), groupBoundsCalculator);
+        zaldaNia.Layout.Grouping.RecursiveGroupLayout groupLayout = new zaldaNia.Layout.Grouping.RecursiveGroupLayout(null, groupBoundsCalculator);
         groupLayout.ConsiderEmptyGroups = false;
         if (groupBoundsCalculator != null) {
             groupLayout.ApplyLayout(graph);

@@ -28,7 +28,7 @@ internal static class PathCompactor
       Edge edge = edgeCursor.Edge;
       edgeCursor.Next();
       Edge dualEdge = shapeGraph.GetDualEdge(edge);
-      if (fixedEdges != null && (fixedEdges.GetBool((object) edge) || dualEdge != null && fixedEdges.GetBool((object) dualEdge)))
+      if (fixedEdges != null && (fixedEdges.GetBool(edge) || dualEdge != null && fixedEdges.GetBool(dualEdge)))
         continue;
       string shape = shapeGraph.GetEdgeShape(edge);
       if (shape == null || shape.Length < 3)

@@ -256,7 +256,7 @@ internal class PolylineEdgeLabelPlacer
 						labelNodes.Add(labelNode);
 						// Labels of edges that are not rerouted keep their place and act as fixed
 						// obstacles.
-						graph.SetSize(labelNode, (YDimension) labelBounds);
+						graph.SetSize(labelNode, labelBounds);
 						graph.SetLocation(labelNode, labelBounds.Location);
 					}
 				}

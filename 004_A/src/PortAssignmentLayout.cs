@@ -304,8 +304,8 @@ internal class PortAssignmentLayout : IOwnedItem, IOffsetProvider {
                         // right, yielding -1 or 3.
                         if (num5 == 0.0)
                         {
-                            YVector yVector3 = new YVector(layoutGraph.GetSourcePointRel(array2[0]), (YPoint)null);
-                            YVector yVector4 = new YVector(layoutGraph.GetSourcePointRel(array2[1]), (YPoint)null);
+                            YVector yVector3 = new YVector(layoutGraph.GetSourcePointRel(array2[0]), null);
+                            YVector yVector4 = new YVector(layoutGraph.GetSourcePointRel(array2[1]), null);
                             if (YVector.RightOf(yVector3, yVector4))
                             {
                                 num4 = -1;

@@ -205,7 +205,7 @@ class PortCandidateResolver {
 				preferred = center.X;
 			}
 			YList points = new YList();
-			HashSet groupEdges = new HashSet((System.Collections.Generic.ICollection<object>)edges);
+			HashSet groupEdges = new HashSet(edges);
 			IEdgeCursor edgeCursor = node.GetEdgeCursor();
 			while (edgeCursor.Ok) {
 				Edge edge = edgeCursor.Edge;
@@ -247,7 +247,7 @@ class PortCandidateResolver {
 				preferred = center.Y;
 			}
 			YList points = new YList();
-			HashSet groupEdges = new HashSet((System.Collections.Generic.ICollection<object>)edges);
+			HashSet groupEdges = new HashSet(edges);
 			IEdgeCursor edgeCursor = node.GetEdgeCursor();
 			while (edgeCursor.Ok) {
 				Edge edge = edgeCursor.Edge;

@@ -281,7 +281,7 @@ internal class PortConstraintProvider
         private readonly PortConstraintProvider owner;
 
         public PortSelector(PortConstraintProvider provider)
-            : this(provider, (IToggleable)null)
+            : this(provider, null)
         {
         }
 

@@ -249,7 +249,7 @@ internal class PortPenaltyExtension : PathSearchExtension, IEnterIntervalCalcula
                 double num = enterInterval.Vertical ? yPoint.Y : yPoint.X;
                 if (enterInterval.Range.Contains(num))
                 {
-                    allEnterIntervals.Add((object) new OrthogonalInterval(num, num, enterInterval.Location,
+                    allEnterIntervals.Add(new OrthogonalInterval(num, num, enterInterval.Location,
                         enterInterval.Vertical));
                 }
             }
@@ -346,7 +346,7 @@ internal class PortPenaltyExtension : PathSearchExtension, IEnterIntervalCalcula
                                 cellEntrance.EnterDirection = enterDirection;
                                 cellEntrance.EnterInterval = orthogonalInterval2;
                                 cellEntrance.PreviousEntrance = parent;
-                                allStartEntrances.Add((object) cellEntrance);
+                                allStartEntrances.Add(cellEntrance);
                             }
                         }
                     }

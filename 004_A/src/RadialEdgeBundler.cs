@@ -457,7 +457,7 @@ class RadialEdgeBundler : ILayoutAlgorithm
                     candidatePath = new NodeList();
                 // Only nodes not already on the source half are appended to the target half, so
                 // the path does not run through the common node twice.
-                HashSet presentInCandidatePath = new HashSet((ICollection<object>)candidatePath);
+                HashSet presentInCandidatePath = new HashSet(candidatePath);
                 Node[] reversedFromLCAToTarget = fromLcaToTarget.ToNodeArray();
 
                 //Clean the candidate path to avoid including nodes in the middle of two edges
@@ -496,15 +496,15 @@ class RadialEdgeBundler : ILayoutAlgorithm
         NodeList firstPath, secondPath;
         if (direction == 0)
         {
-            firstPath = CollectPath(first, (sbyte)0);
-            secondPath = CollectPath(second, (sbyte)1);
+            firstPath = CollectPath(first, 0);
+            secondPath = CollectPath(second, 1);
         }
         else
         {
-            firstPath = CollectPath(first, (sbyte)2);
-            secondPath = CollectPath(second, (sbyte)2);
+            firstPath = CollectPath(first, 2);
+            secondPath = CollectPath(second, 2);
         }
-        HashSet presentInTarget = new HashSet((ICollection<object>)secondPath);
+        HashSet presentInTarget = new HashSet(secondPath);
         if (firstPath.Count == 1)
         {
             result = first;

@@ -70,7 +70,7 @@ internal class RadialLayoutAlgorithm : ILayoutAlgorithm
     YList ypointList = new YList();
     // Angle 0 is always the first candidate. Later candidates halve the gaps: pi, then pi/2 and
     // 3pi/2, then the four odd multiples of pi/4, and so on.
-    ypointList.Add((object) this.PointOnCircle(centerX, centerY, circleRadius, 0, 0));
+    ypointList.Add(this.PointOnCircle(centerX, centerY, circleRadius, 0, 0));
     Node[] nodeArray = graph.GetNodeArray();
     // The loop stops once the denominator reaches twice the node count. For 3 nodes the
     // denominators are 1, 2 and 4, which gives 1+1+2+4 = 8 candidates, so there are always at
@@ -80,7 +80,7 @@ internal class RadialLayoutAlgorithm : ILayoutAlgorithm
       for (int index2 = 1; index2 < 2 * index1; index2 += 2)
       {
         YPoint ypoint = this.PointOnCircle(centerX, centerY, circleRadius, index2, index1);
-        ypointList.Add((object) ypoint);
+        ypointList.Add(ypoint);
       }
     }
     return ypointList;
@@ -100,7 +100,7 @@ internal class RadialLayoutAlgorithm : ILayoutAlgorithm
   /// </summary>
   private Node FindBestNode(YPoint position, LayoutGraph graph, Node[] nodes, INodeMap placedMap, double centerX, double centerY)
   {
-    Node node = (Node) null;
+    Node node = null;
     double num = double.MaxValue;
     for (int index = 0; index < nodes.Length; ++index)
     {
@@ -189,8 +189,8 @@ internal class RadialLayoutAlgorithm : ILayoutAlgorithm
         // A candidate places the node it picks; it picks none once no unplaced node is left.
         if (node != null)
         {
-          nodeMap2.Set(node, (object) position);
-          this.placedNodes.Add((object) node);
+          nodeMap2.Set(node, position);
+          this.placedNodes.Add(node);
           if (this.nodeOrderMap != null)
             this.nodeOrderMap.SetBool(node, true);
           ++num1;
@@ -207,7 +207,7 @@ internal class RadialLayoutAlgorithm : ILayoutAlgorithm
       while (nodeCursor.Ok)
       {
         Node node = nodeCursor.Node;
-        YPoint ypoint = (YPoint) nodeMap2.Get((object) node);
+        YPoint ypoint = (YPoint) nodeMap2.Get(node);
         // Nodes without an assigned candidate are left where they were.
         if (ypoint != null)
           graph.SetCenter(node, ypoint);
@@ -215,7 +215,7 @@ internal class RadialLayoutAlgorithm : ILayoutAlgorithm
       }
       // The reference point is the leftmost point of the candidate circle. The comparer orders
       // placed nodes by a sweep around that circle starting from there.
-      this.placedNodes.Sort((IComparer<object>) new RadialLayoutAlgorithm.NodeDistanceComparer(nodeMap2, x - (this.radius + this.nodeSpacing), y));
+      this.placedNodes.Sort(new RadialLayoutAlgorithm.NodeDistanceComparer(nodeMap2, x - (this.radius + this.nodeSpacing), y));
       Node node1 = this.placedNodes.FirstNode();
       INodeCursor nodes = this.placedNodes.Nodes();
       double a = Math.Atan2(graph.GetCenterY(node1) - y, graph.GetCenterX(node1) - x);

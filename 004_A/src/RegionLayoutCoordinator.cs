@@ -23,7 +23,7 @@ internal class RegionLayoutCoordinator : IPathCalculator
   public virtual void SetBaseScale(double value)
   {
     this.scaling.Factor = value;
-    WeightedCalculator calculator = new WeightedCalculator((IPathCalculator) this.scaling, WeightedCalculator.LinearCurve, 0.0, 1000.0);
+    WeightedCalculator calculator = new WeightedCalculator(this.scaling, WeightedCalculator.LinearCurve, 0.0, 1000.0);
     calculator.Factor = 0.1;
     this.activeCalculator = calculator;
   }
@@ -39,7 +39,7 @@ internal class RegionLayoutCoordinator : IPathCalculator
     // requested rectangle.
     this.rectangleRegion.SetBounds(x - num, y - num, width + 2.0 * num, height + 2.0 * num);
     this.rectangleRegion.SetMargin(num);
-    WeightedCalculator calculator = new WeightedCalculator((IPathCalculator) this.rectangleRegion, WeightedCalculator.SquareModel, 0.0, 1.0);
+    WeightedCalculator calculator = new WeightedCalculator(this.rectangleRegion, WeightedCalculator.SquareModel, 0.0, 1.0);
     calculator.Factor = 1.0;
     this.activeCalculator = calculator;
   }
@@ -54,14 +54,14 @@ internal class RegionLayoutCoordinator : IPathCalculator
     // across the band of width num.
     this.circleRegion.SetOuterRadius(radius + num);
     this.circleRegion.SetThickness(num);
-    WeightedCalculator calculator = new WeightedCalculator((IPathCalculator) this.circleRegion, WeightedCalculator.SquareModel, 0.0, 1.0);
+    WeightedCalculator calculator = new WeightedCalculator(this.circleRegion, WeightedCalculator.SquareModel, 0.0, 1.0);
     calculator.Factor = 1.0;
     this.activeCalculator = calculator;
   }
 
   public virtual void ClearRegion()
   {
-    this.activeCalculator = (IPathCalculator) null;
+    this.activeCalculator = null;
   }
 
   public virtual ISegmentMetrics CalculatePath(INodeView nodeView, OrganicLayoutContext context, ILayoutTarget target)
@@ -82,7 +82,7 @@ internal class RegionLayoutCoordinator : IPathCalculator
     // The semi-axes are the half width and half height, each grown by the margin.
     this.elasticForce.IdealLength = width * 0.5 + num;
     this.elasticForce.AspectValue = height * 0.5 + num;
-    WeightedCalculator calculator = new WeightedCalculator((IPathCalculator) this.elasticForce, WeightedCalculator.SquareModel, 0.0, 1.0);
+    WeightedCalculator calculator = new WeightedCalculator(this.elasticForce, WeightedCalculator.SquareModel, 0.0, 1.0);
     calculator.Factor = 1.0;
     this.activeCalculator = calculator;
   }

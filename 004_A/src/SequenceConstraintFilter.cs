@@ -384,7 +384,7 @@ internal class SequenceConstraintFilter:SequenceConstraintKeys, INodeOrdering
 			}
 
 			Node[] orderedNodesInLayer = new Node[l.Count];
-			l.ToArray((Array) orderedNodesInLayer);
+			l.ToArray(orderedNodesInLayer);
 			if (ranks != null)
 			{
 				ArrayUtilities.SortArrayWithComparer(orderedNodesInLayer, new IndexComparer(ranks));
@@ -1842,7 +1842,7 @@ internal class SequenceConstraintFilter:SequenceConstraintKeys, INodeOrdering
 					int outCount = 0;
 					int[] outIndices = new int[k];
 					double[] distances = new double[sequenceGraph.NodeCount];
-					ShortestPaths.Uniform(sequenceGraph, un, true, distances, (Edge[]) null);
+					ShortestPaths.Uniform(sequenceGraph, un, true, distances, null);
 					for (int j = 0; j < k; ++j)
 					{
 						Node vn = orderedOrigNodes[j];

@@ -32,7 +32,7 @@ internal class ShapeSegment
 
   public virtual void AddNode(Node node)
   {
-    this.nodes.Add((object) node);
+    this.nodes.Add(node);
   }
 
   public virtual Node TargetNode
@@ -159,7 +159,7 @@ internal class ShapeSegment
     while (iterator.IsEnabled())
     {
       stringBuilder.Append(separator);
-      stringBuilder.Append((object) iterator.GetValue());
+      stringBuilder.Append(iterator.GetValue());
       separator = "-";
     }
     return stringBuilder.ToString();

@@ -987,7 +987,7 @@ internal class SharedPortPathSearchExtension : PathSearchExtension {
         }
         else {
             routingContext.SetEdgeFlag(hubEdge, false);
-            YList hubPath = new YList((IEnumerable<object>)routePoints);
+            YList hubPath = new YList(routePoints);
             hubPath.Add(graph.GetCenter(hub));
             graph.SetPath(hubEdge, hubPath);
         }
@@ -1241,7 +1241,7 @@ internal class SharedPortPathSearchExtension : PathSearchExtension {
                             // Hub-side source edge: the trunk path (owner to hub) is joined in
                             // front of the member's own path, and the edge is then moved back onto
                             // the owner.
-                            YList joinedPath = new YList((IEnumerable<object>)hubPath);
+                            YList joinedPath = new YList(hubPath);
                             joinedPath.Splice(edgePath);
                             graph.ChangeEdge(edge, owner, edge.Target);
                             graph.SetPath(edge, joinedPath);

@@ -36,7 +36,7 @@ internal class SimplePlacer : ILabelAligner
     while (edgeCursor.Ok)
     {
       Edge edge = edgeCursor.Edge;
-      costs.SetInt((object) edge, LangSupport.TruncateToInt(box.GetMinLength(edge)));
+      costs.SetInt(edge, LangSupport.TruncateToInt(box.GetMinLength(edge)));
       int weight = box.GetWeight(edge);
       supply[edge.Source.Index] -= weight;
       supply[edge.Target.Index] += weight;
@@ -63,28 +63,28 @@ internal class SimplePlacer : ILabelAligner
       if (constraint != null && (object) constraint.OwnerSegment == (object) segment)
       {
         Edge edge = graph.CreateEdge(segment.SourceNode, constraint.PartnerSegment.SourceNode);
-        costs.SetInt((object) edge, LangSupport.TruncateToInt(constraint.GetDistance()));
-        separationEdges.Add((object) edge);
+        costs.SetInt(edge, LangSupport.TruncateToInt(constraint.GetDistance()));
+        separationEdges.Add(edge);
       }
       nodeCursor.Next();
     }
     edgeCursor = graph.GetEdgeCursor();
     while (edgeCursor.Ok)
     {
-      capacities.SetInt((object) edgeCursor.Edge, capacity);
+      capacities.SetInt(edgeCursor.Edge, capacity);
       edgeCursor.Next();
     }
     nodeCursor = graph.GetNodeCursor();
     while (nodeCursor.Ok)
     {
-      supplies.SetInt((object) nodeCursor.Node, supply[nodeCursor.Node.Index]);
+      supplies.SetInt(nodeCursor.Node, supply[nodeCursor.Node.Index]);
       nodeCursor.Next();
     }
-    NetworkFlows.MinCostFlow(graph, (IDataProvider) capacities, (IDataProvider) costs, (IDataProvider) supplies, flows, potentials);
+    NetworkFlows.MinCostFlow(graph, capacities, costs, supplies, flows, potentials);
     nodeCursor = graph.GetNodeCursor();
     while (nodeCursor.Ok)
     {
-      box.GetSegmentOfConstraintNode(nodeCursor.Node).Layer = potentials.GetInt((object) nodeCursor.Node);
+      box.GetSegmentOfConstraintNode(nodeCursor.Node).Layer = potentials.GetInt(nodeCursor.Node);
       nodeCursor.Next();
     }
     IEdgeCursor separationCursor = separationEdges.Edges();

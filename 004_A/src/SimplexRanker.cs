@@ -32,15 +32,15 @@ internal class SimplexRanker : ILabelAligner
     INodeCursor nodeCursor = graph.GetNodeCursor();
     while (nodeCursor.Ok)
     {
-      edgeLists.Set((object) nodeCursor.Node, (object) new EdgeList());
+      edgeLists.Set(nodeCursor.Node, new EdgeList());
       nodeCursor.Next();
     }
     IEdgeCursor edgeCursor = graph.GetEdgeCursor();
     while (edgeCursor.Ok)
     {
       // Minimum lengths are truncated to int.
-      minLengths.SetInt((object) edgeCursor.Edge, LangSupport.TruncateToInt((double) box.GetMinLength(edgeCursor.Edge)));
-      weights.SetInt((object) edgeCursor.Edge, box.GetWeight(edgeCursor.Edge));
+      minLengths.SetInt(edgeCursor.Edge, LangSupport.TruncateToInt((double) box.GetMinLength(edgeCursor.Edge)));
+      weights.SetInt(edgeCursor.Edge, box.GetWeight(edgeCursor.Edge));
       edgeCursor.Next();
     }
     // Compaction runs first only when RunCompaction is false, to give simplex a feasible start.
@@ -50,7 +50,7 @@ internal class SimplexRanker : ILabelAligner
     INodeCursor rankCursor = graph.GetNodeCursor();
     while (rankCursor.Ok)
     {
-      ranks.SetInt((object) rankCursor.Node, box.GetSegmentOfConstraintNode(rankCursor.Node).Layer);
+      ranks.SetInt(rankCursor.Node, box.GetSegmentOfConstraintNode(rankCursor.Node).Layer);
       rankCursor.Next();
     }
     INodeCursor constraintCursor = graph.GetNodeCursor();
@@ -64,15 +64,15 @@ internal class SimplexRanker : ILabelAligner
         Edge edgeTo = node.GetEdgeTo(constraint.PartnerSegment.SourceNode);
         // A weight of 20000 is far above normal weights, so the solver strongly prefers keeping
         // the pair tight.
-        weights.SetInt((object) edgeTo, 20000);
+        weights.SetInt(edgeTo, 20000);
       }
       constraintCursor.Next();
     }
-    RankAssignments.Simplex(graph, ranks, (IDataProvider) weights, (IDataProvider) minLengths, long.MaxValue);
+    RankAssignments.Simplex(graph, ranks, weights, minLengths, long.MaxValue);
     INodeCursor resultCursor = graph.GetNodeCursor();
     while (resultCursor.Ok)
     {
-      box.GetSegmentOfConstraintNode(resultCursor.Node).Layer = ranks.GetInt((object) resultCursor.Node);
+      box.GetSegmentOfConstraintNode(resultCursor.Node).Layer = ranks.GetInt(resultCursor.Node);
       resultCursor.Next();
     }
     graph.DisposeNodeMap(ranks);

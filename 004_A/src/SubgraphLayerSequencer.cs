@@ -12,29 +12,29 @@ internal class SubgraphLayerSequencer : ISequencer
 	internal virtual void Configure(IDictionary<object, object> options)
 	{
 		// Options that are missing or have the wrong type leave the current setting as it is.
-		object weightValue = options[(object)"SubgraphLayerSequencer.weightHeuristic"];
+		object weightValue = options["SubgraphLayerSequencer.weightHeuristic"];
 		if (weightValue is IConvertible)
 		{
 			// The value is narrowed to sbyte and passed through the WeightHeuristic setter. That
 			// setter throws for anything other than Barycenter or Median.
 			WeightHeuristic = (WeightHeuristic)LangSupport.ConvertToSByte((IConvertible)weightValue);
 		}
-		object durationValue = options[(object)"SubgraphLayerSequencer.maximalDuration"];
+		object durationValue = options["SubgraphLayerSequencer.maximalDuration"];
 		if (durationValue is IConvertible)
 		{
 			MaximalDuration = LangSupport.ConvertToInt64((IConvertible)durationValue);
 		}
-		object transpositionValue = options[(object)"SubgraphLayerSequencer.transpositionEnabled"];
+		object transpositionValue = options["SubgraphLayerSequencer.transpositionEnabled"];
 		if (transpositionValue is bool?)
 		{
 			TranspositionEnabled = LangSupport.ConvertToBoolean((IConvertible)(bool?)transpositionValue);
 		}
-		object groupTranspositionValue = options[(object)"SubgraphLayerSequencer.groupTranspositionEnabled"];
+		object groupTranspositionValue = options["SubgraphLayerSequencer.groupTranspositionEnabled"];
 		if (groupTranspositionValue is bool?)
 		{
 			GroupTranspositionEnabled = LangSupport.ConvertToBoolean((IConvertible)(bool?)groupTranspositionValue);
 		}
-		object roundsValue = options[(object)"SubgraphLayerSequencer.randomizationRounds"];
+		object roundsValue = options["SubgraphLayerSequencer.randomizationRounds"];
 		if (roundsValue is IConvertible)
 		{
 			RandomizationRounds = LangSupport.ConvertToInt32((IConvertible)roundsValue);

@@ -4,7 +4,7 @@ internal class SubstructureHelper {
         if (point.X == 0d && point.Y == 0d) {
             return UpVector;
         }
-        return new zaldaNia.Algorithms.Geometry.YVector(point, (zaldaNia.Algorithms.Geometry.YPoint)null);
+        return new zaldaNia.Algorithms.Geometry.YVector(point, null);
     }
 
     internal static zaldaNia.Algorithms.Geometry.YVector VectorBetween(zaldaNia.Algorithms.Geometry.YPoint first, zaldaNia.Algorithms.Geometry.YPoint second) {
@@ -162,7 +162,7 @@ internal class SubstructureHelper {
         double length = layout.PreferredEdgeLength;
         zaldaNia.Algorithms.IDataProvider lengths = graph.GetDataProvider(zaldaNia.Layout.Organic.OrganicLayout.PreferredEdgeLengthDpKey);
         if (lengths != null) {
-            HashSet members = innerEdgesOnly ? new HashSet((System.Collections.Generic.ICollection<object>)nodes) : null;
+            HashSet members = innerEdgesOnly ? new HashSet(nodes) : null;
             for (zaldaNia.Algorithms.INodeCursor nodeCursor = nodes.Nodes(); nodeCursor.Ok; nodeCursor.Next()) {
                 zaldaNia.Algorithms.Node node = nodeCursor.Node;
                 for (zaldaNia.Algorithms.IEdgeCursor edgeCursor = node.GetEdgeCursor(); edgeCursor.Ok; edgeCursor.Next()) {
@@ -274,7 +274,7 @@ internal class SubstructureHelper {
         /// members is never rerouted.
         /// </summary>
         public virtual HashSet CollectNodes() {
-            HashSet members = new HashSet((System.Collections.Generic.ICollection<object>)Nodes);
+            HashSet members = new HashSet(Nodes);
             for (zaldaNia.Algorithms.INodeCursor nodeCursor = Nodes.Nodes(); nodeCursor.Ok; nodeCursor.Next()) {
                 zaldaNia.Algorithms.Node node = nodeCursor.Node;
                 for (zaldaNia.Algorithms.IEdgeCursor edgeCursor = node.GetEdgeCursor(); edgeCursor.Ok; edgeCursor.Next()) {
@@ -375,7 +375,7 @@ internal class SubstructureHelper {
             if (ProxyEdges == null) {
                 return;
             }
-            HashSet members = new HashSet((System.Collections.Generic.ICollection<object>)Nodes);
+            HashSet members = new HashSet(Nodes);
             zaldaNia.Algorithms.Edge firstEdge = ProxyEdges.FirstEdge();
             zaldaNia.Algorithms.Node firstOuter = members.Contains(firstEdge.Source) ? firstEdge.Target : firstEdge.Source;
             zaldaNia.Algorithms.Edge lastEdge = ProxyEdges.LastEdge();
@@ -406,7 +406,7 @@ internal class SubstructureHelper {
         /// </summary>
         public override void ApplyLayout() {
             SubstructureHelper.ArrangeNodesInGrid(Graph, Nodes, spacing);
-            HashSet members = new HashSet((System.Collections.Generic.ICollection<object>)Nodes);
+            HashSet members = new HashSet(Nodes);
             for (zaldaNia.Algorithms.INodeCursor nodeCursor = Nodes.Nodes(); nodeCursor.Ok; nodeCursor.Next()) {
                 for (zaldaNia.Algorithms.IEdgeCursor edgeCursor = nodeCursor.Node.GetOutEdgeCursor(null); edgeCursor.Ok; edgeCursor.Next()) {
                     zaldaNia.Algorithms.Edge edge = edgeCursor.Edge;

@@ -589,7 +589,7 @@ internal class SubtreeOverlapRemover : MultiStageLayout
 				// A node without a parent starts from angle pi.
 				double startAngle = ((parentCenter != null) ? SubtreeOverlapRemover.GetAngle(center, parentCenter) : 3.1415926535897931);
 				EdgeAngleComparer comparer = new EdgeAngleComparer(this, center, startAngle);
-				EdgeList outEdges = new EdgeList(node.GetOutEdgeCursor((Edge)null));
+				EdgeList outEdges = new EdgeList(node.GetOutEdgeCursor(null));
 				outEdges.Sort(comparer);
 				NodeList children = new NodeList();
 				IEdgeCursor cursor = outEdges.Edges();
@@ -1150,7 +1150,7 @@ internal class SubtreeOverlapRemover : MultiStageLayout
 			Node node = nodeCursor.Node;
 			// Node items keep their absolute box; label items keep the box relative to the node
 			// center as their cached box.
-			items.Add(new PlaneItem(this, (object)node, nextId++, (IPlaneObject)graph.GetBoundingBox(node), graph.GetBoundingBox(node), 0));
+			items.Add(new PlaneItem(this, node, nextId++, graph.GetBoundingBox(node), graph.GetBoundingBox(node), 0));
 			YList labelBoxes = GetLabelBoxes(node);
 			if (labelBoxes != null && !labelBoxes.IsEmpty())
 			{
@@ -1160,7 +1160,7 @@ internal class SubtreeOverlapRemover : MultiStageLayout
 				{
 					YRectangle relativeBox = (YRectangle)labelCursor.Current;
 					YRectangle labelBox = new YRectangle(center.X + relativeBox.X, center.Y + relativeBox.Y, relativeBox.Width, relativeBox.Height);
-					items.Add(new PlaneItem(this, (object)node, nextId++, (IPlaneObject)labelBox, relativeBox, 2));
+					items.Add(new PlaneItem(this, node, nextId++, labelBox, relativeBox, 2));
 					labelCursor.Next();
 				}
 			}
@@ -1170,7 +1170,7 @@ internal class SubtreeOverlapRemover : MultiStageLayout
 		while (edgeCursor.Ok)
 		{
 			Edge edge = edgeCursor.Edge;
-			items.Add(new PlaneItem(this, (object)edge, nextId++, (IPlaneObject)GetEdgeSegment(edge), 1));
+			items.Add(new PlaneItem(this, edge, nextId++, GetEdgeSegment(edge), 1));
 			YList offsets = GetMultiEdgeOffsets(edge);
 			if (offsets != null && !offsets.IsEmpty())
 			{
@@ -1179,7 +1179,7 @@ internal class SubtreeOverlapRemover : MultiStageLayout
 				{
 					EdgeOffset offset = (EdgeOffset)offsetCursor.Current;
 					LineSegment segment = offset.GetOffsetSegment(graph);
-					items.Add(new PlaneItem(this, (object)edge, nextId++, (IPlaneObject)segment, 1, offset));
+					items.Add(new PlaneItem(this, edge, nextId++, segment, 1, offset));
 					offsetCursor.Next();
 				}
 			}

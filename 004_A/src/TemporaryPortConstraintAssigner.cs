@@ -19,7 +19,7 @@ internal class TemporaryPortConstraintAssigner
       INodeCursor nodes = layers.GetLayer(index).List.Nodes();
       while (nodes.Ok)
       {
-        layerIndices.SetInt((object) nodes.Node, index);
+        layerIndices.SetInt(nodes.Node, index);
         nodes.Next();
       }
     }
@@ -32,7 +32,7 @@ internal class TemporaryPortConstraintAssigner
       {
         IEdgeData edgeData = layoutData.GetEdgeData(edge);
         // With no directedness provider, every edge is treated as directed forward, with value 1.
-        double directedness = edgeDirectednessProvider == null ? 1.0 : edgeDirectednessProvider.GetDouble((object) edge);
+        double directedness = edgeDirectednessProvider == null ? 1.0 : edgeDirectednessProvider.GetDouble(edge);
         if (!TemporaryPortConstraintAssigner.HasFixedSide(edgeData, true))
           itemFactory.SetTemporaryPortConstraint(edge, true, TemporaryPortConstraintAssigner.CreatePortConstraint(edgeData, true, graph, edge, layoutOrientation, mirrorMask, directedness));
         if (!TemporaryPortConstraintAssigner.HasFixedSide(edgeData, false))
@@ -78,10 +78,10 @@ internal class TemporaryPortConstraintAssigner
   private static PortCandidate GetAnyDirectionCandidate(IEdgeData edgeData, bool source)
   {
     System.Collections.Generic.ICollection<object> objects = source ? edgeData.SourcePortCandidates : edgeData.TargetPortCandidates;
-    PortCandidate portCandidate = objects == null || CollectionExtensions.IsEmptyCollection<object>(objects) ? (PortCandidate) null : (PortCandidate) CollectionExtensions.AsIterator<object>(objects).GetValue();
+    PortCandidate portCandidate = objects == null || CollectionExtensions.IsEmptyCollection<object>(objects) ? null : (PortCandidate) CollectionExtensions.AsIterator<object>(objects).GetValue();
     if (portCandidate != null && portCandidate.Direction == PortDirections.Any)
       return portCandidate;
-    return (PortCandidate) null;
+    return null;
   }
 
   private static bool HasFixedSide(IEdgeData edgeData, bool source)
@@ -103,13 +103,13 @@ internal class TemporaryPortConstraintAssigner
   {
     if (layoutData.GetNodeData(edge.Source).Type != NodeDataType.RecursiveEdgeDummy && layoutData.GetNodeData(edge.Target).Type != NodeDataType.RecursiveEdgeDummy)
     {
-      double directedness = directednessProvider == null ? 1.0 : directednessProvider.GetDouble((object) edge);
+      double directedness = directednessProvider == null ? 1.0 : directednessProvider.GetDouble(edge);
       // Zero directedness means undirected, so the edge is never treated as reversed.
       if (directedness == 0.0)
         return false;
       // Positive delta means the target lies in a later layer. Example: source in layer 4 and
       // target in layer 2 give -2, which is reversed for directedness above zero.
-      int layerDelta = layerIndices.GetInt((object) edge.Target) - layerIndices.GetInt((object) edge.Source);
+      int layerDelta = layerIndices.GetInt(edge.Target) - layerIndices.GetInt(edge.Source);
       if (directedness > 0.0 && layerDelta < 0)
         return true;
       if (directedness < 0.0)

@@ -76,7 +76,7 @@ internal class TreeLayoutContextFactory {
 		while (!nodeList3.IsEmpty()) {
 			Node node = nodeList3.PopNode();
 			nodeList2.Add(node);
-			nodeList3.AddAll((ICursor)node.GetSuccessorCursor());
+			nodeList3.AddAll(node.GetSuccessorCursor());
 		}
 		nodeList2.Reverse();
 		INodeCursor nodeCursor = nodeList2.Nodes();

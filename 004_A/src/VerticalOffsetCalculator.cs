@@ -167,7 +167,7 @@ internal class VerticalOffsetCalculator {
           // Side 0: the group top is placed one spacing below a marked source, minus the target's
           // offset inside the group.
           double position = graph.GetCenterY(edge.Source) + graph.GetHeight(edge.Source) / 2.0 + this.nodeSpacing - nodeMap.GetDouble(edge.Target);
-          offsets[edgeIndex] = new VerticalOffsetCalculator.EdgeOffset(position, (sbyte) 0);
+          offsets[edgeIndex] = new VerticalOffsetCalculator.EdgeOffset(position, 0);
         }
         // If both ends are marked, this later side 1 entry replaces the side 0 one.
         if (markedNodes.GetBool(edge.Target))
@@ -175,7 +175,7 @@ internal class VerticalOffsetCalculator {
           double height = graph.GetHeight(edge.Source);
           // Side 1: the group is placed so that the source ends one spacing above a marked target.
           double position = graph.GetCenterY(edge.Target) - graph.GetHeight(edge.Target) / 2.0 - this.nodeSpacing - height - nodeMap.GetDouble(edge.Source);
-          offsets[edgeIndex] = new VerticalOffsetCalculator.EdgeOffset(position, (sbyte) 1);
+          offsets[edgeIndex] = new VerticalOffsetCalculator.EdgeOffset(position, 1);
         }
       }
       ++edgeIndex;
@@ -197,14 +197,14 @@ internal class VerticalOffsetCalculator {
         double gapAbove = graphHeight;
         for (int j = 0; j < offsets.Length; ++j) {
           if (offsets[j] != null) {
-            if (offsets[j].Position() >= position && offsets[j].Side() == (sbyte) 1) {
+            if (offsets[j].Position() >= position && offsets[j].Side() == 1) {
               double distance = offsets[j].Position() - position;
               if (distance < gapBelow) {
                 gapBelow = distance;
               }
               ++count;
             }
-            if (offsets[j].Position() <= position && offsets[j].Side() == (sbyte) 0) {
+            if (offsets[j].Position() <= position && offsets[j].Side() == 0) {
               double distance = position - offsets[j].Position();
               if (distance < gapAbove) {
                 gapAbove = distance;
