@@ -443,7 +443,7 @@ namespace zaldaNia.Algorithms
             }
         
             // Sort the outgoing edges of each node by the topological order of their targets.
-            graph.SortEdges((IComparer<object>) null, Comparers.CreateIntDataTargetComparer(Maps.CreateIndexNodeMap(order)));
+            graph.SortEdges(null, Comparers.CreateIntDataTargetComparer(Maps.CreateIndexNodeMap(order)));
             return order;
         }
         #endregion

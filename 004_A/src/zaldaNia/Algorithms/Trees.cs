@@ -661,7 +661,7 @@ namespace zaldaNia.Algorithms
 		    	depth[node.Index] = x++;
 		        node = Parent(node, rootedDownward);
 		    }
-		    depth[node.Index] = (int)x;
+		    depth[node.Index] = x;
 
 		    // now process the remaining nodes, starting from the second one
 		    Node ancestor = Parent(nc.Node, rootedDownward);
