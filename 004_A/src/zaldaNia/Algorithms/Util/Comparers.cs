@@ -202,7 +202,7 @@ namespace zaldaNia.Algorithms.Util {
 
         // Both provider values must be non-null and IComparable. The order is defined by the first
         // value's CompareTo.
-        return value1.CompareTo((object) value2);
+        return value1.CompareTo(value2);
       }
     }
     /// <summary>

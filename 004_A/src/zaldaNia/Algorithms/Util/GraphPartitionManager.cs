@@ -230,7 +230,7 @@ namespace zaldaNia.Algorithms.Util
 				var v = nc.Node;
 				for(var ec = v.GetEdgeCursor();ec.Ok;ec.Next())
 				{
-					var e = (Edge)ec.Edge;
+					var e = ec.Edge;
 					var node = e.Opposite(v);
 					var e2 = (Edge)nm.Get(node);
 					if(e2!=e)

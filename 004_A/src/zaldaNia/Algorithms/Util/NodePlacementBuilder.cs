@@ -429,7 +429,7 @@ internal class NodePlacementBuilder {
         }
       }
       else {
-        pending.AddAll((ICursor) node.GetSuccessorCursor());
+        pending.AddAll(node.GetSuccessorCursor());
       }
     }
     return result.ToNodeArray();
