@@ -292,7 +292,7 @@ namespace zaldaNia.Layout
 				nodeCursor = layoutGraph.GetNodeCursor();
 				while (nodeCursor.Ok)
 				{
-					Node node = (Node)nodeCursor.Node;
+					Node node = nodeCursor.Node;
 					object parentObject = parentNodeIdDP.Get(node);
 					if (parentObject != null)
 					{
@@ -827,7 +827,7 @@ namespace zaldaNia.Layout
 					points.Add(new YPoint(p.X + newX, p.Y + newY));
 					pc.Next();
 				}
-				graph.SetPoints(edge, new YPointPath((IList<object>) points));
+				graph.SetPoints(edge, new YPointPath(points));
 				ec.Next();
 			}
 			// Edge labels are stored through a data provider apart from the edge paths, so they

@@ -1033,7 +1033,7 @@ namespace zaldaNia.Layout
 
             private void setOwner(LayoutGraph graph, zaldaNia.Algorithms.Node node, INodeLabelLayout labelLayout) {
                 CopiedLayoutGraph cgraph = (CopiedLayoutGraph) graph;
-                cgraph.NodeLabelOwners[labelLayout] = (object) node;
+                cgraph.NodeLabelOwners[labelLayout] = node;
             }
 
             private bool hasOwner(LayoutGraph graph, INodeLabelLayout labelLayout) {
@@ -1043,7 +1043,7 @@ namespace zaldaNia.Layout
 
             private void setOwner(LayoutGraph graph, zaldaNia.Algorithms.Edge edge, IEdgeLabelLayout labelLayout) {
                 CopiedLayoutGraph cgraph = (CopiedLayoutGraph) graph;
-                cgraph.EdgeLabelOwners[labelLayout] = (object) edge;
+                cgraph.EdgeLabelOwners[labelLayout] = edge;
             }
 
             private bool hasOwner(LayoutGraph graph, IEdgeLabelLayout labelLayout) {

@@ -29,7 +29,7 @@ namespace zaldaNia.Layout
       OrientationLayout layout = GetOrientationLayout(graph);
       if (layout == null)
       {
-        return (sbyte) 0;
+        return 0;
       }
       return (sbyte) layout.Orientation;
     }

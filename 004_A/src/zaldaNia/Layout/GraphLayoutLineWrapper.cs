@@ -731,7 +731,7 @@ namespace zaldaNia.Layout
 					while (columnDelta > 1 || columnDelta < -1)
 					{
 						IList<object> eventList =
-							new ObjectArrayList((ICollection<object>) ArrayUtilities.AsList(events));
+							new ObjectArrayList(ArrayUtilities.AsList(events));
 						Column column;
 						YPoint bendPoint;
 						if (columnDelta > 0)
@@ -831,7 +831,7 @@ namespace zaldaNia.Layout
 						var eventsBefore = openEdges;
 						// The open edge list is copied, so the closed line keeps its own snapshot
 						// of the edges crossing its boundary.
-						openEdges = new YList((IEnumerable<object>) openEdges);
+						openEdges = new YList(openEdges);
 						//event at an interval boundary -> close the line
 						lastX = Math.Max(lastX, lineStart + width);
 						edgeShift = edgeSpace;
@@ -848,7 +848,7 @@ namespace zaldaNia.Layout
 					if (sweepEvent.coordinate > lineStart && sweepEvent.GetExtent() > lineStart + width)
 					{
 						var eventsBefore = openEdges;
-						openEdges = new YList((IEnumerable<object>) openEdges);
+						openEdges = new YList(openEdges);
 						lastX = sweepEvent.coordinate;
 						edgeShift = edgeSpace;
 						lineStart = lastX;
@@ -877,7 +877,7 @@ namespace zaldaNia.Layout
 			{
 				return 0;
 			}
-			var sortedEvents = new YList((IEnumerable<object>) crossingEvents);
+			var sortedEvents = new YList(crossingEvents);
 			sortedEvents.Sort(new CrossingOrderComparer());
 			var lastY = double.MinValue;
 			var count = 0;

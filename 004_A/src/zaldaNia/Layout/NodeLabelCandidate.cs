@@ -16,7 +16,7 @@ namespace zaldaNia.Layout
 		/// <param name="labelBox"> the corner coordinates relative to the bounding box of the node this candidate is supposed to be used for. </param>
 		/// <param name="param"> an arbitrary configuration attribute that can be used for implementation specific purposes. </param>
 		/// <param name="owner"> the <seealso cref="INodeLabelLayout">label information</seealso> this candidate will belong to </param>
-		public NodeLabelCandidate(YOrientedRectangle labelBox, object param, INodeLabelLayout owner, bool @internal = false) : base(labelBox, param, (ILabelLayout)owner, @internal)
+		public NodeLabelCandidate(YOrientedRectangle labelBox, object param, INodeLabelLayout owner, bool @internal = false) : base(labelBox, param, owner, @internal)
 		{
 		}
 
@@ -24,7 +24,7 @@ namespace zaldaNia.Layout
 		/// Same as the rectangle overload, but the box is given by a point and a size; the owner is
 		/// passed on as its base label layout.
 		/// </summary>
-		public NodeLabelCandidate(YPoint ypoint, YDimension size, object param, INodeLabelLayout owner, bool @internal = false) : base(ypoint, size, param, (ILabelLayout)owner, @internal)
+		public NodeLabelCandidate(YPoint ypoint, YDimension size, object param, INodeLabelLayout owner, bool @internal = false) : base(ypoint, size, param, owner, @internal)
 		{
 		}
 	}

@@ -422,7 +422,7 @@ namespace zaldaNia.Layout
 
 		private static YPointPath GetSimplifiedPath(Edge edge, LayoutGraph graph)
 		{
-			return new YPointPath((IList<object>)LayoutGraphUtilities.RemoveCollinearPoints(graph.GetPathList(edge)));
+			return new YPointPath(LayoutGraphUtilities.RemoveCollinearPoints(graph.GetPathList(edge)));
 		}
 
 		private void AdjustEndPoints(EdgeList edges, Edge leadingEdge, Node node, YPoint endPoint, RoutingLine firstLine, RoutingLine secondLine, LayoutGraph graph)

@@ -345,7 +345,7 @@ namespace zaldaNia.Layout
 		/// </summary>
 		public virtual PortDirections GetDirectionForLayoutOrientation(LayoutOrientation layoutOrientation)
 		{
-			switch ((LayoutOrientation)layoutOrientation)
+			switch (layoutOrientation)
 			{
 				case LayoutOrientation.TopToBottom:
 					break;
@@ -369,7 +369,7 @@ namespace zaldaNia.Layout
 		{
 			// The mirror flag for the active orientation flips the sign. For example, offset (5,3)
 			// with LeftToRight gives x = -3 without mirroring and 3 with it.
-			switch ((LayoutOrientation)layoutOrientation)
+			switch (layoutOrientation)
 			{
 				case LayoutOrientation.TopToBottom:
 					break;
@@ -406,7 +406,7 @@ namespace zaldaNia.Layout
 		public virtual double GetYOffsetForLayoutOrientation(LayoutOrientation layoutOrientation, MirrorModes mirrorMask)
 		{
 			// Mirroring never affects y; the result equals the overload without a mirror mask.
-			switch ((LayoutOrientation)layoutOrientation)
+			switch (layoutOrientation)
 			{
 				case LayoutOrientation.TopToBottom:
 					break;
@@ -425,7 +425,7 @@ namespace zaldaNia.Layout
 		/// </summary>
 		public virtual double GetXOffsetForLayoutOrientation(LayoutOrientation layoutOrientation)
 		{
-			switch ((LayoutOrientation)layoutOrientation)
+			switch (layoutOrientation)
 			{
 				case LayoutOrientation.TopToBottom:
 					break;
@@ -444,7 +444,7 @@ namespace zaldaNia.Layout
 		/// </summary>
 		public virtual double GetYOffsetForLayoutOrientation(LayoutOrientation layoutOrientation)
 		{
-			switch ((LayoutOrientation)layoutOrientation)
+			switch (layoutOrientation)
 			{
 				case LayoutOrientation.TopToBottom:
 					break;

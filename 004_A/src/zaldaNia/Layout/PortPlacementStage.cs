@@ -500,7 +500,7 @@ namespace zaldaNia.Layout
 					origPts.RemoveAll(remainings);
 					Point origEndNodeLoc = graph.GetTargetPointAbs(original);
 					AddAllBetweenPoints(origEndPoint, origPts, subPts, origEndNodeLoc, orientation, false);
-					origPts.AddAll((ICollection<object>) subPts);
+					origPts.AddAll(subPts);
 					graph.SetPoints(original, origPts);
 					graph.SetTargetPointAbs(original, subEndPoint);
 				}

@@ -203,7 +203,7 @@ namespace zaldaNia.Layout
             layoutGraph.AddDataProvider(GroupingKeys.GroupDpKey, nodeGroupDp);
             nodeParentIdsDp = new OverlayDataProvider(layoutGraph, GroupingKeys.ParentNodeIdDpKey);
             layoutGraph.AddDataProvider(GroupingKeys.ParentNodeIdDpKey, nodeParentIdsDp);
-            nodeIdsDp = new NodeIdProviderOverride(layoutGraph, (Algorithms.IDataProvider) layoutGraph.GetDataProvider(GroupingKeys.NodeIdDpKey));
+            nodeIdsDp = new NodeIdProviderOverride(layoutGraph, layoutGraph.GetDataProvider(GroupingKeys.NodeIdDpKey));
             layoutGraph.AddDataProvider(GroupingKeys.NodeIdDpKey, nodeIdsDp);
             ComponentData[] descriptors = new ComponentData[componentIds.Count];
             for (int i = 0; i < componentIds.Count; ++i) {
