@@ -588,7 +588,7 @@ namespace zaldaNia.Layout.Circular
 					// Half a slot offset; with four nodes the first one sits at π/4.
 					singleCycleLayout.InitialAngle = Math.PI / layoutGraph.N;
 					if (bundlingEnabled) {
-						singleCycleLayout.NodeSequencer = new SingleCycleLayout.ClusteredNodeSequencer(layoutGraph, (sbyte)1, edgeBundling.BundlingQuality);
+						singleCycleLayout.NodeSequencer = new SingleCycleLayout.ClusteredNodeSequencer(layoutGraph, 1, edgeBundling.BundlingQuality);
 					}
 					singleCycleLayout.SetBundledEdgesEnabled(bundlingEnabled);
 					singleCycleLayout.ApplyLayoutCore(layoutGraph);
@@ -956,7 +956,7 @@ namespace zaldaNia.Layout.Circular
 						bounds = Union(bounds, memberBox);
 						memberCursor.Next();
 					}
-					partitionGraph.SetSize(group, (YDimension)bounds);
+					partitionGraph.SetSize(group, bounds);
 					partitionGraph.SetLocation(group, bounds.Location);
 					double dx = center.X - partitionGraph.GetCenterX(group);
 					double dy = center.Y - partitionGraph.GetCenterY(group);
