@@ -1695,8 +1695,8 @@ namespace zaldaNia.Layout.Genealogy
 						targetPortConstraintMap.Set(outEdgeCursor.Edge, PortConstraint.Create(PortSide.North, true));
 						if (sequenceConstraintFactory != null && firstChild != target)
 						{
-							object firstId = ((nodeIdProvider == null) ? ((object)firstChild) : nodeIdProvider.Get(firstChild));
-							object targetId = ((nodeIdProvider == null) ? ((object)target) : nodeIdProvider.Get(target));
+							object firstId = ((nodeIdProvider == null) ? firstChild : nodeIdProvider.Get(firstChild));
+							object targetId = ((nodeIdProvider == null) ? target : nodeIdProvider.Get(target));
 							// Orders the siblings relative to the first child: a child goes after
 							// it when "policy is 3 or 4" and "child is male" differ, and before it
 							// otherwise.
