@@ -92,7 +92,7 @@ namespace zaldaNia.Layout.Grouping
             {
                 // Only the three known styles are accepted; any other value throws and the stored
                 // style keeps its old value.
-                switch ((InterEdgeRoutingStyle) value)
+                switch (value)
                 {
                     case InterEdgeRoutingStyle.ReRoute:
                     case InterEdgeRoutingStyle.Auto: 
