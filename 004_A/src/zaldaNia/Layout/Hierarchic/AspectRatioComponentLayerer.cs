@@ -263,7 +263,7 @@ namespace zaldaNia.Layout.Hierarchic
 					for (int i = 0; i <= currRank; i++)
 					{
 						// A compacted rank beyond the packed layering takes layer type 0.
-						layers.Insert((LayerType) (i < finalLayers.Size() ? finalLayers.GetLayer(i).Type : 0), i);
+						layers.Insert(i < finalLayers.Size() ? finalLayers.GetLayer(i).Type : 0, i);
 					}
 
 					rankingCursor = ranking.Nodes();

@@ -529,7 +529,7 @@ namespace zaldaNia.Layout.Hierarchic
 					NodeList members = (NodeList)originalNodes.Get(node);
 					if (members != null)
 					{
-						componentNodes[c].AddAll((ICollection<object>)members);
+						componentNodes[c].AddAll(members);
 					}
 					nodeCursor.Next();
 				}
@@ -669,7 +669,7 @@ namespace zaldaNia.Layout.Hierarchic
 				constraintGraph.RemoveNode(dummy);
 				removeCursor.Next();
 			}
-			HashSet locked = new HashSet((ICollection<object>)lockedEdges);
+			HashSet locked = new HashSet(lockedEdges);
 			INodeCursor dummyCursor = edgeDummyNodes.Nodes();
 			while (dummyCursor.Ok)
 			{

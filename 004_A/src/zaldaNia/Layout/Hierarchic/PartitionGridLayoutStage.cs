@@ -873,7 +873,7 @@ public PartitionGridLayoutStage() : base(null)
 								columnDescriptorsInCellSpan.Add(newColumnDescriptor);
 							}
 						}
-						zaldaNia.Layout.Grid.PartitionCellId newCellSpan = newPartitionGrid.CreateCellSpanId((System.Collections.Generic.ICollection<object>) rowDescriptorsInCellSpan, (System.Collections.Generic.ICollection<object>) columnDescriptorsInCellSpan);
+						zaldaNia.Layout.Grid.PartitionCellId newCellSpan = newPartitionGrid.CreateCellSpanId(rowDescriptorsInCellSpan, columnDescriptorsInCellSpan);
 
 						newCellIdMap.Set(node, newCellSpan);
 					}
@@ -965,7 +965,7 @@ public PartitionGridLayoutStage() : base(null)
 								columnDescriptorsInCellSpan.Add(newColumnDescriptor);
 							}
 						}
-						zaldaNia.Layout.Grid.PartitionCellId newCellSpan = newPartitionGrid.CreateCellSpanId((System.Collections.Generic.ICollection<object>) rowDescriptorsInCellSpan, (System.Collections.Generic.ICollection<object>) columnDescriptorsInCellSpan);
+						zaldaNia.Layout.Grid.PartitionCellId newCellSpan = newPartitionGrid.CreateCellSpanId(rowDescriptorsInCellSpan, columnDescriptorsInCellSpan);
 
 						newCellIdMap.Set(node, newCellSpan);
 					}
@@ -1058,7 +1058,7 @@ public PartitionGridLayoutStage() : base(null)
 								columnDescriptorsInCellSpan.Add(newColumnDescriptor);
 							}
 						}
-						zaldaNia.Layout.Grid.PartitionCellId newCellSpan = newPartitionGrid.CreateCellSpanId((System.Collections.Generic.ICollection<object>) rowDescriptorsInCellSpan, (System.Collections.Generic.ICollection<object>) columnDescriptorsInCellSpan);
+						zaldaNia.Layout.Grid.PartitionCellId newCellSpan = newPartitionGrid.CreateCellSpanId(rowDescriptorsInCellSpan, columnDescriptorsInCellSpan);
 
 						newCellIdMap.Set(node, newCellSpan);
 					}
@@ -1148,7 +1148,7 @@ public PartitionGridLayoutStage() : base(null)
 								columnDescriptorsInCellSpan.Add(newColumnDescriptor);
 							}
 						}
-						zaldaNia.Layout.Grid.PartitionCellId newCellSpan = newPartitionGrid.CreateCellSpanId((System.Collections.Generic.ICollection<object>) rowDescriptorsInCellSpan, (System.Collections.Generic.ICollection<object>) columnDescriptorsInCellSpan);
+						zaldaNia.Layout.Grid.PartitionCellId newCellSpan = newPartitionGrid.CreateCellSpanId(rowDescriptorsInCellSpan, columnDescriptorsInCellSpan);
 
 						newCellIdMap.Set(node, newCellSpan);
 					}
