@@ -13,7 +13,7 @@ namespace zaldaNia.Layout.Multipage
         /// The parameterless form yields zero pages and an info manager that answers every lookup
         /// with null.
         /// </summary>
-        internal MultiPageLayoutResult() : this(new ObjectArrayList(0), (IElementInfoManager) new NullElementInfoManager())
+        internal MultiPageLayoutResult() : this(new ObjectArrayList(0), new NullElementInfoManager())
         {
         }
 
