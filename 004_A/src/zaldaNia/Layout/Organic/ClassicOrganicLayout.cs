@@ -822,7 +822,7 @@ namespace zaldaNia.Layout.Organic {
         insetsCalculator.ConsiderNodeLabels = translateNodeLabels;
       }
       IGroupBoundsCalculator wrapper = new GroupBoundsWrapper(calculator);
-      new RecursiveGroupLayout((ILayoutAlgorithm) null, wrapper).ApplyLayout(this.layoutGraph);
+      new RecursiveGroupLayout(null, wrapper).ApplyLayout(this.layoutGraph);
       if (calculator is InsetsGroupBoundsCalculator) {
         ((InsetsGroupBoundsCalculator) calculator).ConsiderNodeLabels = considerNodeLabels;
       }

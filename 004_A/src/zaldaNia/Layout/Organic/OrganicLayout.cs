@@ -1558,7 +1558,7 @@ namespace zaldaNia.Layout.Organic
         {
             get
             {
-                return (Scope)((sbyte)scope);
+                return (Scope)scope;
             }
             set
             {
@@ -1579,7 +1579,7 @@ namespace zaldaNia.Layout.Organic
         {
             get
             {
-                return (ChainSubstructureStyle)((sbyte)chainSubstructureStyle);
+                return (ChainSubstructureStyle)chainSubstructureStyle;
             }
             set
             {
@@ -1600,7 +1600,7 @@ namespace zaldaNia.Layout.Organic
         {
             get
             {
-                return (CycleSubstructureStyle)((sbyte)cycleSubstructureStyle);
+                return (CycleSubstructureStyle)cycleSubstructureStyle;
             }
             set
             {
@@ -1621,7 +1621,7 @@ namespace zaldaNia.Layout.Organic
         {
             get
             {
-                return (ParallelSubstructureStyle)((sbyte)parallelSubstructureStyle);
+                return (ParallelSubstructureStyle)parallelSubstructureStyle;
             }
             set
             {
@@ -1642,7 +1642,7 @@ namespace zaldaNia.Layout.Organic
         {
             get
             {
-                return (StarSubstructureStyle)((sbyte)starSubstructureStyle);
+                return (StarSubstructureStyle)starSubstructureStyle;
             }
             set
             {

@@ -451,7 +451,7 @@ namespace zaldaNia.Layout.Organic
 						}
 						// A null parent is stored as is. This is the case at the root, where the
 						// provider is queried with null.
-						object value = ((dataProvider == null || dataProvider.Get(parent) == null) ? ((object)parent) : dataProvider.Get(parent));
+						object value = ((dataProvider == null || dataProvider.Get(parent) == null) ? parent : dataProvider.Get(parent));
 						nodeMap.Set(node, value);
 					}
 					nodeCursor.Next();
@@ -748,10 +748,10 @@ namespace zaldaNia.Layout.Organic
 						YList rows = new YList();
 						foreach (PartitionCellId.Cell cell in partitionCellId.Cells)
 						{
-							object rowKey = ((!keepAxes) ? (object)cell.Column : cell.Row);
+							object rowKey = ((!keepAxes) ? cell.Column : cell.Row);
 							RowDescriptor row = (RowDescriptor)rowSource[rowKey];
 							rows.Add(row);
-							object columnKey = ((!keepAxes) ? (object)cell.Row : cell.Column);
+							object columnKey = ((!keepAxes) ? cell.Row : cell.Column);
 							ColumnDescriptor column = (ColumnDescriptor)columnSource[columnKey];
 							columns.Add(column);
 						}
@@ -760,9 +760,9 @@ namespace zaldaNia.Layout.Organic
 					}
 					else
 					{
-						object rowKey = ((!keepAxes) ? (object)partitionCellId.Column : partitionCellId.Row);
+						object rowKey = ((!keepAxes) ? partitionCellId.Column : partitionCellId.Row);
 						RowDescriptor row = (RowDescriptor)rowSource[rowKey];
-						object columnKey = ((!keepAxes) ? (object)partitionCellId.Row : partitionCellId.Column);
+						object columnKey = ((!keepAxes) ? partitionCellId.Row : partitionCellId.Column);
 						ColumnDescriptor column = (ColumnDescriptor)columnSource[columnKey];
 						PartitionCellId cellId = orientedGrid.CreateCellId(row, column);
 						newCellIds.Set(node, cellId);

@@ -137,7 +137,7 @@ namespace zaldaNia.Layout.Organic
 		{
 			get
 			{
-				return ((double) minimumNodeDistance);
+				return minimumNodeDistance;
 			}
 			set
 			{
@@ -145,7 +145,7 @@ namespace zaldaNia.Layout.Organic
 				{
 					throw new System.ArgumentException("Minimum node distance must be " + "non-negative");
 				}
-				minimumNodeDistance = (double) value;
+				minimumNodeDistance = value;
 			}
 		}
 		
@@ -265,7 +265,7 @@ namespace zaldaNia.Layout.Organic
 					MirrorVertically();
 					// Reversing the sorted order matches the mirrored coordinates, where top and
 					// bottom have swapped.
-					nodeObjects = (object[])nodes;
+					nodeObjects = nodes;
 					ReverseArray(nodeObjects);
 					SweepVertically();
 					MirrorVertically();
@@ -294,7 +294,7 @@ namespace zaldaNia.Layout.Organic
 				StoreLocations(rectangles, sweptX, sweptY);
 				RestoreLocations(startX, startY, rectangles);
 				MirrorVertically();
-				nodeObjects = (object[])nodes;
+				nodeObjects = nodes;
 				ReverseArray(nodeObjects);
 				SweepVertically();
 				MirrorVertically();
@@ -312,7 +312,7 @@ namespace zaldaNia.Layout.Organic
 				StoreLocations(rectangles, sweptX, sweptY);
 				RestoreLocations(startX, startY, rectangles);
 				MirrorVertically();
-				nodeObjects = (object[])nodes;
+				nodeObjects = nodes;
 				ReverseArray(nodeObjects);
 				SweepVertically();
 				MirrorVertically();
