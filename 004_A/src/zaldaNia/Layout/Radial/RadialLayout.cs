@@ -1066,7 +1066,7 @@ namespace zaldaNia.Layout.Radial
 							// Children with the largest share come first, so capping them at their
 							// change value frees angle that is then spread over the smaller ones
 							// through the recomputed scale.
-							YList sortedChildren = new YList((IEnumerable<object>)treeNode.children);
+							YList sortedChildren = new YList(treeNode.children);
 							sortedChildren.Sort(new SectorSizeComparer());
 							double remainingAngle = treeNode.width;
 							double remainingLength = treeNode.modifier;
@@ -1538,7 +1538,7 @@ namespace zaldaNia.Layout.Radial
 					// source lies farther out.
 					if (sourceInfo.nodeIndex < targetInfo.nodeIndex)
 					{
-						path.AddAll((ICollection<object>)chain);
+						path.AddAll(chain);
 					}
 					else
 					{
