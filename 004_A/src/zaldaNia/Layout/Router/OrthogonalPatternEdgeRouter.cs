@@ -535,7 +535,7 @@ namespace zaldaNia.Layout.Router
 			{
 				// The defaults are copied so the self-loop candidates are not added to the shared
 				// list.
-				candidates = new ObjectArrayList((ICollection<object>)defaultPortCandidates);
+				candidates = new ObjectArrayList(defaultPortCandidates);
 				if (edge.SelfLoop)
 				{
 					CollectionExtensions.TryAddRange<object>(candidates, CreateSelfLoopPortCandidates(graph.GetNodeLayout(atSource ? source : target)));

@@ -2077,7 +2077,7 @@ namespace zaldaNia.Layout.Router
 			/// </summary>
 			private YList CopyProfile(YList profile)
 			{
-				YList copy = new YList((System.Collections.Generic.IEnumerable<object>)profile);
+				YList copy = new YList(profile);
 				for (ListCell listCell = copy.FirstCell; listCell != null; listCell = listCell.Succ())
 				{
 					ProfileEntry entry = (ProfileEntry)listCell.Info;
