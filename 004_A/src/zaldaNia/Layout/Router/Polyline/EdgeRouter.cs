@@ -2186,7 +2186,7 @@ namespace zaldaNia.Layout.Router.Polyline
 				}
 				else
 				{
-					list.AddAll((ICollection<object>) group);
+					list.AddAll(group);
 				}
 			}
 			if (!list.IsEmpty())

@@ -23,7 +23,7 @@ namespace zaldaNia.Layout.Router.Polyline
 		{
 			// Reuses the caller's list if it already is an ObjectArrayList, so later changes
 			// through SetEntrance are visible to the caller and the reverse also holds.
-			this.entrances = (entrances is ObjectArrayList) ? (ObjectArrayList)entrances : new ObjectArrayList((ICollection<object>)entrances);
+			this.entrances = (entrances is ObjectArrayList) ? (ObjectArrayList)entrances : new ObjectArrayList(entrances);
 			this.cost = cost;
 		}
 

@@ -116,13 +116,13 @@ namespace zaldaNia.Layout.Router.Polyline
 	            // Each request rebuilds the list and the set from the request's source. The list
 	            // keeps the order for index access and the set gives fast membership tests; the
 	            // two must always hold the same cells.
-	            sourceCells = new ObjectArrayList((ICollection<object>) configuration.EdgeRouter.Partition.Partition.GetCells(value.Source));
+	            sourceCells = new ObjectArrayList(configuration.EdgeRouter.Partition.Partition.GetCells(value.Source));
 	            sourceCellSet = new HashSet(sourceCells);
 	            // The cached enclosing cell described the previous request's cells, so it is
 	            // dropped here and rebuilt lazily on the next read.
 	            combinedSourceCell = null;
 
-	            targetCells = new ObjectArrayList((ICollection<object>) configuration.EdgeRouter.Partition.Partition.GetCells(value.Target));
+	            targetCells = new ObjectArrayList(configuration.EdgeRouter.Partition.Partition.GetCells(value.Target));
 	            targetCellSet = new HashSet(targetCells);
 	            combinedTargetCell = null;
 

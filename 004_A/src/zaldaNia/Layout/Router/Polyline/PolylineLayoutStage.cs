@@ -371,7 +371,7 @@ namespace zaldaNia.Layout.Router.Polyline
             while (ec.Ok)
             {
 				// GetEdgeInfo returns the infos registered just before this call.
-				EdgeInfo edgeInfo = result.GetEdgeInfo((Edge)ec.Edge);
+				EdgeInfo edgeInfo = result.GetEdgeInfo(ec.Edge);
                 if (edgeInfo != null)
                 {
                     // use their path points to avoid splitting edges for e.g. self-loops
