@@ -65,7 +65,7 @@ namespace zaldaNia.Layout.SeriesParallel
 
 		private IPortAssignment defaultPortAssignment;
 		private IComparer<object> defaultOutEdgeComparer;
-		private sbyte routingStyle = (sbyte)0;
+		private sbyte routingStyle = 0;
 		private double minimumPolylineSegmentLength = 30.0d;
 		private double minimumSlope = 0.25d;
 		private double preferredOctilinearSegmentLength = 10.0d;
@@ -85,7 +85,7 @@ namespace zaldaNia.Layout.SeriesParallel
 		{
 			defaultPortAssignment = new DefaultPortAssignment(PortAssignmentMode.Distributed, 0.5);
 			defaultOutEdgeComparer = new DefaultOutEdgeComparer();
-			routingStyle = (sbyte) 0;
+			routingStyle = 0;
 			// Groups are handled by the layout itself, so the generic hide-groups stage stays off.
 			HideGroupsStageEnabled = !handleGroupsInternally;
 			OrientationLayout orientationLayout = new OrientationLayout();
