@@ -195,7 +195,7 @@ namespace zaldaNia.Layout.Transformer {
 				}
 				// Edge points are rebuilt into a new path, not changed in place, because the point
 				// cursor reads the edge's current path.
-				graph.SetPoints(e, new YPointPath((IList<object>) path));
+				graph.SetPoints(e, new YPointPath(path));
 				edges.Next();
 			}
 		}
@@ -251,7 +251,7 @@ namespace zaldaNia.Layout.Transformer {
 					
 					bends.Next();
 				}
-				graph.SetPoints(e, new YPointPath((IList<object>) path));
+				graph.SetPoints(e, new YPointPath(path));
 				cursorE.Next();
 			}
 		}
@@ -487,7 +487,7 @@ namespace zaldaNia.Layout.Transformer {
 								path.Add(MirrorPointVertically(pc.Point, boundingBox));
 								pc.Next();
 							}
-							graph.SetPoints(edge, new YPointPath((IList<object>) path));
+							graph.SetPoints(edge, new YPointPath(path));
 							ec.Next();
 						}
 						break;
@@ -519,7 +519,7 @@ namespace zaldaNia.Layout.Transformer {
 								path.Add(MirrorPointHorizontally(pc.Point, boundingBox));
 								pc.Next();
 							}
-							graph.SetPoints(edge, new YPointPath((IList<object>) path));
+							graph.SetPoints(edge, new YPointPath(path));
 							ec.Next();
 						}
 						break;
@@ -606,7 +606,7 @@ namespace zaldaNia.Layout.Transformer {
 								bends.Next();
 							}
 				
-							graph.SetPoints(e, new YPointPath((IList<object>) path));
+							graph.SetPoints(e, new YPointPath(path));
 							cursorE.Next();
 						}
 
@@ -703,7 +703,7 @@ namespace zaldaNia.Layout.Transformer {
 			public override void ApplyLayout(LayoutGraph layoutGraph) {
 				base.ApplyLayoutCore(layoutGraph);
 				if (!GroupingSupport.IsFlat(layoutGraph)) {
-					new RecursiveGroupLayout((ILayoutAlgorithm) null).ApplyLayout(layoutGraph);
+					new RecursiveGroupLayout(null).ApplyLayout(layoutGraph);
 				}
 			}
 		}
