@@ -179,8 +179,8 @@ namespace zaldaNia.Layout.Tree
           // change the children of the current specialChild to the new current root
           graph.ChangeEdge(child, currentRoot, child.Target);
           // maintain the correct routing
-          YList points = new YList((IEnumerable<object>) helperBends);
-          points.AddAll((ICollection<object>) graph.GetPointList(child));
+          YList points = new YList(helperBends);
+          points.AddAll(graph.GetPointList(child));
           graph.SetPoints(child, points);
           graph.SetSourcePointRel(child, helperTarget);
         }

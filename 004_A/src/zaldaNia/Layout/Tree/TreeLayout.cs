@@ -278,7 +278,7 @@ namespace zaldaNia.Layout.Tree
 				if (grouping.HasChildren(node))
 				{
 					groups.Add(node);
-					pending.AddAll((ICollection<object>) grouping.GetChildren(node));
+					pending.AddAll(grouping.GetChildren(node));
 				}
 			}
 			// Inner groups come first, so later wrapping and padding process nested groups before
@@ -895,7 +895,7 @@ namespace zaldaNia.Layout.Tree
 				// Depth-first from the root. Each node gets a processor, or null if its placer
 				// creates none.
 				Node node = (Node) pending.PopLast();
-				pending.AddAll((ICursor) node.GetSuccessorCursor());
+				pending.AddAll(node.GetSuccessorCursor());
 				processorMap.Set(node, GetProcessor(node, graph, processorMap));
 			}
 		}
@@ -915,7 +915,7 @@ namespace zaldaNia.Layout.Tree
 				{
 					processor.InitializeProcessor();
 				}
-				pending.AddAll((ICursor) node.GetSuccessorCursor());
+				pending.AddAll(node.GetSuccessorCursor());
 			}
 		}
 
@@ -1428,7 +1428,7 @@ namespace zaldaNia.Layout.Tree
 				// Topological order of the graph with duplicate siblings still hidden; it is taken
 				// after Trees.DirectTree has pointed every visible edge away from the root, so
 				// each visible node gets a rank greater than that of its parent.
-				INodeCursor cursor = NodeOrders.Topological((Graph) layoutGraph).Nodes();
+				INodeCursor cursor = NodeOrders.Topological(layoutGraph).Nodes();
 				while (cursor.Ok)
 				{
 					orderMap.SetInt(cursor.Node, counter++);

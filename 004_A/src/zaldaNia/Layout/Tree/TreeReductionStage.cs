@@ -391,9 +391,9 @@ namespace zaldaNia.Layout.Tree
         {
           // Marks are written to the user's provider only when it accepts data; a read-only
           // provider is left untouched.
-          if ( graph.GetDataProvider( (object) m_edgeSelectionKey ) is IDataAcceptor )
+          if ( graph.GetDataProvider(m_edgeSelectionKey) is IDataAcceptor )
           {
-            acceptor = (IDataAcceptor) graph.GetDataProvider( (object) m_edgeSelectionKey );
+            acceptor = (IDataAcceptor) graph.GetDataProvider(m_edgeSelectionKey);
           }
         }
 
@@ -572,7 +572,7 @@ namespace zaldaNia.Layout.Tree
           // Any provider already registered under the selection key is saved so it can be restored
           // after labeling.
           savedEdgeLabelSelction = graph.GetDataProvider( m_edgeLabelSelectionKey );
-          graph.AddDataProvider( (object) m_edgeLabelSelectionKey, selectedKey );
+          graph.AddDataProvider(m_edgeLabelSelectionKey, selectedKey );
         }
 
         m_edgeLabelingAlgorithm.ApplyLayout( graph );
@@ -584,12 +584,12 @@ namespace zaldaNia.Layout.Tree
           SetLabelPlacements( graph, nonTreeEdgeList, provider );
         }
 
-        graph.RemoveDataProvider( (object) m_edgeLabelSelectionKey );
+        graph.RemoveDataProvider(m_edgeLabelSelectionKey);
 
         // restore explicit edge selection provider
         if ( savedEdgeLabelSelction != null )
         {
-          graph.AddDataProvider( (object) m_edgeLabelSelectionKey, savedEdgeLabelSelction );
+          graph.AddDataProvider(m_edgeLabelSelectionKey, savedEdgeLabelSelction );
         }
       }
     }
