@@ -594,7 +594,7 @@ namespace zaldaNia.Layout.Hierarchic
 					while (nc.Ok)
 					{
 						Node n = nc.Node;
-						if (incrementalHints.Get(n) is IncrementalHint && (sbyte)((IncrementalHint)incrementalHints.Get(n)).HintType() == 0)
+						if (incrementalHints.Get(n) is IncrementalHint && ((IncrementalHint)incrementalHints.Get(n)).HintType() == ScaleSetting.Unset)
 						{
 							idm.Set(n, IncrementalHint.SequenceHint);
 						}
@@ -1533,7 +1533,7 @@ namespace zaldaNia.Layout.Hierarchic
 				return false;
 			}
 			INodeData nodeData = layoutData.GetNodeData(node);
-			return nodeData != null && (sbyte)nodeData.Type == 0 && (((IncrementalHint)nodeData.IncrementalHint).HintType() == ScaleSetting.Bigger || ((IncrementalHint)nodeData.IncrementalHint).HintType() == ScaleSetting.Large);
+			return nodeData != null && nodeData.Type == NodeDataType.Normal && (((IncrementalHint)nodeData.IncrementalHint).HintType() == ScaleSetting.Bigger || ((IncrementalHint)nodeData.IncrementalHint).HintType() == ScaleSetting.Large);
 		}
 
 		private void AssignLayersRecursively(LayoutGraph graph, ILayoutDataProvider layoutData, ILayers layers, IncrementalHintProvider hintProvider, ILayerer incrementalLayerer, INodeMap incrementalNodes, GroupHierarchy groups, BusStructureSupport busSupport)
@@ -2544,7 +2544,7 @@ namespace zaldaNia.Layout.Hierarchic
 				if (deltaLayer != 0)
 				{
 					EdgeLayoutDescriptor elDesc = edgeData.EdgeLayoutDescriptor;
-					if ((sbyte)sourceData.Type == 0 && !HasNodePortCandidateSet(edge.Source))
+					if (sourceData.Type == NodeDataType.Normal && !HasNodePortCandidateSet(edge.Source))
 					{
 					    if (edgeData.SourcePortCandidates == null || optimizer == null)
 					    {
@@ -2564,7 +2564,7 @@ namespace zaldaNia.Layout.Hierarchic
 					        }
 					    }
 					}
-					if ((sbyte)targetData.Type == 0)
+					if (targetData.Type == NodeDataType.Normal)
 					{
 					    if (edgeData.TargetPortCandidates == null || optimizer == null)
 					    {
@@ -2630,10 +2630,10 @@ namespace zaldaNia.Layout.Hierarchic
 				{
 					Node node = (Node)listCell.Info;
 					INodeData nodeData = layoutData.GetNodeData(node);
-					if ((sbyte)nodeData.Type == 0)
+					if (nodeData.Type == NodeDataType.Normal)
 					{
 						IncrementalHint hint = (IncrementalHint)nodeData.IncrementalHint;
-						if ((sbyte)hint.HintType() == 0 || hint.HintType() == ScaleSetting.Minimal)
+						if (hint.HintType() == ScaleSetting.Unset || hint.HintType() == ScaleSetting.Minimal)
 						{
 							if (alternativeBounds == null || alternativeBounds.Get(node) == null)
 							{
@@ -3106,7 +3106,7 @@ namespace zaldaNia.Layout.Hierarchic
 						for (ListCell lc = layer.List.FirstCell; lc != null; lc = lc.Succ())
 						{
 							Node n = (Node) lc.Info;
-							if ((sbyte)layoutData.GetNodeData(n).Type == 0)
+							if (layoutData.GetNodeData(n).Type == NodeDataType.Normal)
 							{
 								if (nodeCollapser != null)
 								{
