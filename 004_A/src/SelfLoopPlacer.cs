@@ -375,7 +375,7 @@ while (iterator.IsEnabled())
 private ObjectArrayList CreateSelfLoopData(zaldaNia.Algorithms.Node node, zaldaNia.Layout.LayoutGraph graph, ILayoutDataProvider layoutData, IItemFactory itemFactory, IEdgeMap dataMap)
 {
 ObjectArrayList selfLoops = new ObjectArrayList();
-if ((sbyte) layoutData.GetNodeData(node).Type != 0)
+if (layoutData.GetNodeData(node).Type != NodeDataType.Normal)
 {
 return selfLoops;
 }
@@ -638,7 +638,7 @@ hider.UnhideAll();
 IEdgeMap sourceRepresentatives = Maps.CreateHashedEdgeMap();
 IEdgeMap targetRepresentatives = Maps.CreateHashedEdgeMap();
 EdgeList groupedEdges = this.MergePortGroupEdges(graph, layoutData, node, sourceRepresentatives, targetRepresentatives);
-if ((sbyte) layoutData.GetNodeData(node).Type == 0 && this.HasPortLabelData(node, layoutData))
+if (layoutData.GetNodeData(node).Type == NodeDataType.Normal && this.HasPortLabelData(node, layoutData))
 {
 // Sorting comes before the self-loop dummies are added, so the dummies' front/back positions from
 // AssignSelfLoopSides are kept.
