@@ -348,7 +348,7 @@ namespace zaldaNia.Layout.Hierarchic {
                                 if (shouldBeNaturalPortGapDisabled(node, layoutDataProvider)) {
                                     // With a grid port assignment other than 0, ports snap to the
                                     // grid, so thickness is not subtracted.
-                                    if (!gridSupport.IsEnabled() || (sbyte)gridSupport.GetPortAssignment(node, graph) == 0) {
+                                    if (!gridSupport.IsEnabled() || gridSupport.GetPortAssignment(node, graph) == PortAssignmentMode.Default) {
                                         double thicknessSum = 0d;
                                         thicknessSum += sumThickness(sideStatus0.Edges(), layoutDataProvider);
                                         thicknessSum += sumThickness(sideStatus1.Edges(), layoutDataProvider);
@@ -384,7 +384,7 @@ namespace zaldaNia.Layout.Hierarchic {
                                     // With grid snapping on, the gaps at the two ends can differ.
                                     // Sides 2 and 3 run the other way, so min and max are swapped
                                     // for them.
-                                    if (gridSupport.IsEnabled() && (sbyte)gridSupport.GetPortAssignment(node, graph) != 0) {
+                                    if (gridSupport.IsEnabled() && gridSupport.GetPortAssignment(node, graph) != PortAssignmentMode.Default) {
                                         NodeLayoutDescriptor nodeLayoutDescriptor = layoutDataProvider.GetNodeData(node).NodeLayoutDescriptor;
                                         if (side != 3 && side != 2) {
                                             minWithBorderDistance = computeMinNPGDistance(graph, node, npg, requestedWidth, side, numPrioCells, nodeLayoutDescriptor);
@@ -651,7 +651,7 @@ namespace zaldaNia.Layout.Hierarchic {
         }
 
         private double computeMinNPGDistance(LayoutGraph graph, Node node, double logicalPortBorderGap, double sideLength, int sideIndex, int portCandidateCount, NodeLayoutDescriptor nodeLayoutDescriptor) {
-            if ((sbyte)gridSupport.GetPortAssignment(node, graph) == 0) {
+            if (gridSupport.GetPortAssignment(node, graph) == PortAssignmentMode.Default) {
                 return logicalPortBorderGap;
             }
             bool horizontal = sideIndex == 0 || sideIndex == 2;
@@ -698,7 +698,7 @@ namespace zaldaNia.Layout.Hierarchic {
         }
 
         private double computeMaxNPGDistance(LayoutGraph graph, Node node, double logicalPortBorderGap, double sideLength, int sideIndex, int portCandidateCount, NodeLayoutDescriptor nodeLayoutDescriptor) {
-            if ((sbyte)gridSupport.GetPortAssignment(node, graph) == 0) {
+            if (gridSupport.GetPortAssignment(node, graph) == PortAssignmentMode.Default) {
                 return logicalPortBorderGap;
             }
             bool horizontal = sideIndex == 0 || sideIndex == 2;
