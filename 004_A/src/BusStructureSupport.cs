@@ -779,7 +779,7 @@ internal class BusStructureSupport
 				if (hintProvider != null)
 				{
 					HierarchicLayoutCore.IncrementalHint hint = (HierarchicLayoutCore.IncrementalHint)hintProvider.Get(node);
-					if (hint != null && (sbyte)hint.HintType() == 0)
+					if (hint != null && hint.HintType() == ScaleSetting.Unset)
 					{
 						bus.unalignedEdges.Add(member);
 					}
