@@ -601,7 +601,7 @@ namespace zaldaNia.Layout.Organic
         {
             IDataProvider inertia = graph.GetDataProvider(NodeInertiaDpKey);
             IDataProvider stress = graph.GetDataProvider(NodeStressDpKey);
-            if ((sbyte)Scope == 0 && (inertia != null || stress != null))
+            if (Scope == Scope.All && (inertia != null || stress != null))
             {
                 INodeCursor nodeCursor = graph.GetNodeCursor();
                 while (nodeCursor.Ok)
