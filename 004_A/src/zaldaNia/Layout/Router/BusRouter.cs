@@ -795,7 +795,7 @@ namespace zaldaNia.Layout.Router
                 while (cursor.Ok)
                 {
                     zaldaNia.Algorithms.Edge edge = cursor.Edge;
-                    if ((sbyte)this.RoutingScope == 0 || affected != null && affected.GetBool(edge))
+                    if (this.RoutingScope == Scope.RouteAllEdges || affected != null && affected.GetBool(edge))
                     {
                         BusRouter.AlignedEdgeRouter.AlignPath(graph, edge);
                     }
