@@ -122,7 +122,7 @@ namespace zaldaNia.Layout
                 // Zero (no mirroring) is allowed. Any other value must have at least one of the
                 // four low bits set, because only those bits are read. Higher bits are stored but
                 // never consulted.
-                if ((int) value != 0 && ((int) 15 & (int) value) == 0)
+                if (value != MirrorModes.None && (15 & (int) value) == 0)
                     throw new System.ArgumentException();
                 mirrorMode = (int) value;
             }
