@@ -379,19 +379,19 @@ namespace zaldaNia.Layout
       // Same mapping as GetLayoutDirection, but driven by explicit orientation and mirror mask
       // rather than the graph's provider.
       Direction mirrored = (!IsOrientationMirrored(orientation, mirrorMask) || !direction.Horizontal) ? direction : direction.Mirror;
-      switch ((sbyte) orientation)
+      switch (orientation)
       {
         
-        case 0: 
+        case LayoutOrientation.TopToBottom: 
           return mirrored;
         
-        case 1: 
+        case LayoutOrientation.LeftToRight: 
           return mirrored.TurnCCW;
         
-        case 2: 
+        case LayoutOrientation.BottomToTop: 
           return mirrored.Mirror;
         
-        case 3: 
+        case LayoutOrientation.RightToLeft: 
           return mirrored.TurnCW;
       }
       return null;
@@ -400,20 +400,20 @@ namespace zaldaNia.Layout
     public static bool IsOrientationMirrored(LayoutOrientation orientation, MirrorModes mirrorMask)
     {
       // Each orientation tests its own bit of the mask: 0 uses 1, 1 uses 8, 2 uses 4 and 3 uses 2.
-      switch ((sbyte) orientation)
+      switch (orientation)
       {
         
-        case 0: 
-          return ((1 & (int)mirrorMask) != 0);
+        case LayoutOrientation.TopToBottom: 
+          return ((MirrorModes.TopToBottom & mirrorMask) != 0);
         
-        case 1: 
-          return ((8 & (int)mirrorMask) != 0);
+        case LayoutOrientation.LeftToRight: 
+          return ((MirrorModes.LeftToRight & mirrorMask) != 0);
         
-        case 2: 
-          return ((4 & (int)mirrorMask) != 0);
+        case LayoutOrientation.BottomToTop: 
+          return ((MirrorModes.BottomToTop & mirrorMask) != 0);
         
-        case 3: 
-          return ((2 & (int)mirrorMask) != 0);
+        case LayoutOrientation.RightToLeft: 
+          return ((MirrorModes.RightToLeft & mirrorMask) != 0);
       }
       return false;
     }
