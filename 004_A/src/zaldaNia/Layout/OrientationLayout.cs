@@ -193,18 +193,18 @@ namespace zaldaNia.Layout
             bool mirrored = false;
             // Each orientation reads its own bit of mirrorMode. An orientation outside 0 to 3 is
             // never mirrored.
-            switch ((sbyte) orientation)
+            switch (orientation)
             {
-                case 0:
+                case LayoutOrientation.TopToBottom:
                     mirrored = (1 & mirrorMode) != 0;
                     break;
-                case 1:
+                case LayoutOrientation.LeftToRight:
                     mirrored = (8 & mirrorMode) != 0;
                     break;
-                case 2:
+                case LayoutOrientation.BottomToTop:
                     mirrored = (4 & mirrorMode) != 0;
                     break;
-                case 3:
+                case LayoutOrientation.RightToLeft:
                     mirrored = (2 & mirrorMode) != 0;
                     break;
             }
