@@ -213,10 +213,10 @@ namespace zaldaNia.Layout.Hierarchic {
                     }
 
                     // only do it for dummies or regular nodes
-                    switch ((sbyte)layoutDataProvider.GetNodeData(node).Type) {
-                        case 0:
-                        case 12:
-                        case 13:
+                    switch (layoutDataProvider.GetNodeData(node).Type) {
+                        case NodeDataType.Normal:
+                        case NodeDataType.GroupBegin:
+                        case NodeDataType.GroupEnd:
                             CollapsedNodeSides cells = new CollapsedNodeSides(node, graph, gridSupport, layoutDataProvider);
 
                             // incoming edges
