@@ -134,16 +134,16 @@ namespace zaldaNia.Layout.Hierarchic
 		/// <n>Checks if the given candidate is in a direction forbidden due to layout orientation. </n>
 		private bool IsInLayoutOrientationForbiddenDirection(PortCandidate portCandidate)
 		{
-			switch ((int) (LayoutOrientation))
+			switch (LayoutOrientation)
 			{
 				
-				case (int) (LayoutOrientation.TopToBottom):
-				case (int) (LayoutOrientation.BottomToTop):  {
+				case LayoutOrientation.TopToBottom:
+				case LayoutOrientation.BottomToTop:  {
 					return portCandidate.IsInDirection(PortDirections.North) || portCandidate.IsInDirection(PortDirections.South);
 				}
 				
-				case (int) (LayoutOrientation.LeftToRight):
-				case (int) (LayoutOrientation.RightToLeft):  {
+				case LayoutOrientation.LeftToRight:
+				case LayoutOrientation.RightToLeft:  {
 					return portCandidate.IsInDirection(PortDirections.West) || portCandidate.IsInDirection(PortDirections.East);
 				}
 				
@@ -259,13 +259,13 @@ namespace zaldaNia.Layout.Hierarchic
 		
 		private static bool IsDirectionFinal(PortCandidate portCandidate)
 		{
-			switch ((int) (portCandidate.Direction))
+			switch (portCandidate.Direction)
 			{
 				
-				case (int) (PortDirections.North):
-				case (int) (PortDirections.South):
-				case (int) (PortDirections.West):
-				case (int) (PortDirections.East):  {
+				case PortDirections.North:
+				case PortDirections.South:
+				case PortDirections.West:
+				case PortDirections.East:  {
 					return true;
 				}
 				
