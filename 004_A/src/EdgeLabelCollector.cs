@@ -99,11 +99,11 @@ internal class EdgeLabelCollector : BendHandler {
 			IToggleable iterator = labels.GetIterator();
 			while (iterator.IsEnabled()) {
 				LabelLayoutData labelLayoutData = (LabelLayoutData)iterator.GetValue();
-				switch ((sbyte)labelLayoutData.PreferredPlacementDescriptor.PlaceAlongEdge) {
-				case 1:
+				switch (labelLayoutData.PreferredPlacementDescriptor.PlaceAlongEdge) {
+				case LabelPlacements.AtSource:
 					sourceLabels.Add(labelLayoutData);
 					break;
-				case 2:
+				case LabelPlacements.AtTarget:
 					targetLabels.Add(labelLayoutData);
 					break;
 				default:
