@@ -621,9 +621,9 @@ namespace zaldaNia.Layout.Hierarchic
                         {
                             continue;
                         }
-                        sbyte firstType = (sbyte)firstData.Type;
-                        sbyte secondType = (sbyte)this.nodeData[secondIndex].Type;
-                        if (firstType == 12 || firstType == 13 || (secondType == 12 || secondType == 13))
+                        NodeDataType firstType = firstData.Type;
+                        NodeDataType secondType = this.nodeData[secondIndex].Type;
+                        if (firstType == NodeDataType.GroupBegin || firstType == NodeDataType.GroupEnd || (secondType == NodeDataType.GroupBegin || secondType == NodeDataType.GroupEnd))
                         {
                             continue;
                         }
@@ -731,9 +731,9 @@ namespace zaldaNia.Layout.Hierarchic
                         {
                             continue;
                         }
-                        sbyte firstType = (sbyte)firstData.Type;
-                        sbyte secondType = (sbyte)this.nodeData[secondIndex].Type;
-                        if (firstType == 12 || firstType == 13 || (secondType == 12 || secondType == 13))
+                        NodeDataType firstType = firstData.Type;
+                        NodeDataType secondType = this.nodeData[secondIndex].Type;
+                        if (firstType == NodeDataType.GroupBegin || firstType == NodeDataType.GroupEnd || (secondType == NodeDataType.GroupBegin || secondType == NodeDataType.GroupEnd))
                         {
                             continue;
                         }
