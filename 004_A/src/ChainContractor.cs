@@ -119,7 +119,7 @@ internal class ChainContractor
     public virtual void FindChains(LayoutGraph graph)
     {
       chains = new ObjectArrayList();
-      if (chainStyle == 0)
+      if (chainStyle == (sbyte) ChainLayoutStyle.None)
         return;
       int minCount = minimumNodeCount;
       if (graph.NodeCount < minCount) {
@@ -268,7 +268,7 @@ internal class ChainContractor
               // minimum cycle length, and it still meets the minimum count after dropping its two
               // end nodes. Those ends become the anchors, e.g. a run of 7 with minimum 4 keeps 5
               // nodes.
-              if ((cycleStyle == 0 || chainNodes.Count < cycleMinLength) && chainNodes.Count - 2 >= minCount)
+              if ((cycleStyle == (sbyte) CycleLayoutStyle.None || chainNodes.Count < cycleMinLength) && chainNodes.Count - 2 >= minCount)
               {
                 firstAnchor = chainNodes.PopNode();
                 firstEnd = chainNodes.FirstNode();
@@ -526,8 +526,8 @@ internal class ChainContractor
       string shape = shapeGraph.GetEdgeShape(edge);
       Node anchorSource = edge.Source;
       Node anchorTarget = edge.Target;
-      bool straight = chainStyle == 1;
-      bool compact = chainStyle == 3;
+      bool straight = chainStyle == (sbyte) ChainLayoutStyle.Straight;
+      bool compact = chainStyle == (sbyte) ChainLayoutStyle.WrappedWithBendsAtTurns;
       NodeList chainNodes = chain.chainNodes;
       // Zigzag step length is the rounded-up square root of the node count, e.g. 10 nodes give a
       // turn every 4 edges, keeping the drawing roughly square.
@@ -839,8 +839,8 @@ internal class ChainContractor
 
     private void AssignChainShapes(ChainInfo chain, Edge entryEdge, OrthogonalDirection startDirection)
     {
-      bool straight = this.chainStyle == 1;
-      bool compact = this.chainStyle == 3;
+      bool straight = this.chainStyle == (sbyte) ChainLayoutStyle.Straight;
+      bool compact = this.chainStyle == (sbyte) ChainLayoutStyle.WrappedWithBendsAtTurns;
       Node node = chain.startNode;
       if (this.singleChain)
         chain.chainNodes.Add(chain.startNode);
