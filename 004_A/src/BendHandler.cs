@@ -334,7 +334,7 @@ internal class BendHandler : IEdgeRouter
           int num1 = (int) labelLayoutData.PreferredPlacementDescriptor.PlaceAlongEdge;
           Edge edge1 = this.EdgeInfo.IsInserted(node.FirstOutEdge) ? node.LastOutEdge : node.FirstOutEdge;
           Edge edge2 = this.EdgeInfo.IsInserted(node.FirstOutEdge) ? node.FirstOutEdge : node.LastOutEdge;
-          if (num1 == 1)
+          if (num1 == (int) LabelPlacements.AtSource)
           {
             if (this.EdgeInfo.GetEdgeShape(edge1).Equals(">"))
             {
@@ -365,7 +365,7 @@ internal class BendHandler : IEdgeRouter
               this.LayoutGraph.SetLocation(node, yrectangle5.Location);
             }
           }
-          else if (num1 == 2 && this.EdgeInfo.GetEdgeShape(edge1).Equals("<"))
+          else if (num1 == (int) LabelPlacements.AtTarget && this.EdgeInfo.GetEdgeShape(edge1).Equals("<"))
           {
             ListCell listCell1 = (ListCell) map1.Get(node);
             YRectangle yrectangle1 = (YRectangle) ylist.RemoveCell(listCell1);
@@ -401,7 +401,7 @@ internal class BendHandler : IEdgeRouter
           int num1 = (int) labelLayoutData.PreferredPlacementDescriptor.PlaceAlongEdge;
           Edge edge1 = this.EdgeInfo.IsInserted(node.FirstOutEdge) ? node.LastOutEdge : node.FirstOutEdge;
           Edge edge2 = this.EdgeInfo.IsInserted(node.FirstOutEdge) ? node.FirstOutEdge : node.LastOutEdge;
-          if (num1 == 1)
+          if (num1 == (int) LabelPlacements.AtSource)
           {
             if (this.EdgeInfo.GetEdgeShape(edge1).Equals("_"))
             {
@@ -428,7 +428,7 @@ internal class BendHandler : IEdgeRouter
               this.LayoutGraph.SetLocation(node, yrectangle5.Location);
             }
           }
-          else if (num1 == 2 && this.EdgeInfo.GetEdgeShape(edge1).Equals("^"))
+          else if (num1 == (int) LabelPlacements.AtTarget && this.EdgeInfo.GetEdgeShape(edge1).Equals("^"))
           {
             ListCell listCell1 = (ListCell) map1.Get(node);
             YRectangle yrectangle1 = (YRectangle) ylist.RemoveCell(listCell1);
@@ -467,7 +467,7 @@ internal class BendHandler : IEdgeRouter
           int num1 = (int) labelLayoutData.PreferredPlacementDescriptor.PlaceAlongEdge;
           Edge edge1 = this.EdgeInfo.IsInserted(node.FirstOutEdge) ? node.LastOutEdge : node.FirstOutEdge;
           Edge edge2 = this.EdgeInfo.IsInserted(node.FirstOutEdge) ? node.FirstOutEdge : node.LastOutEdge;
-          if (num1 == 2)
+          if (num1 == (int) LabelPlacements.AtTarget)
           {
             if (this.EdgeInfo.GetEdgeShape(edge1).Equals(">"))
             {
@@ -494,7 +494,7 @@ internal class BendHandler : IEdgeRouter
               this.LayoutGraph.SetLocation(node, yrectangle5.Location);
             }
           }
-          else if (num1 == 1 && this.EdgeInfo.GetEdgeShape(edge1).Equals("<"))
+          else if (num1 == (int) LabelPlacements.AtSource && this.EdgeInfo.GetEdgeShape(edge1).Equals("<"))
           {
             ListCell listCell1 = (ListCell) map1.Get(node);
             YRectangle yrectangle1 = (YRectangle) ylist.RemoveCell(listCell1);
@@ -530,7 +530,7 @@ internal class BendHandler : IEdgeRouter
           int num1 = (int) labelLayoutData.PreferredPlacementDescriptor.PlaceAlongEdge;
           Edge edge1 = this.EdgeInfo.IsInserted(node.FirstOutEdge) ? node.LastOutEdge : node.FirstOutEdge;
           Edge edge2 = this.EdgeInfo.IsInserted(node.FirstOutEdge) ? node.FirstOutEdge : node.LastOutEdge;
-          if (num1 == 1)
+          if (num1 == (int) LabelPlacements.AtSource)
           {
             if (this.EdgeInfo.GetEdgeShape(edge1).Equals("^"))
             {
@@ -559,7 +559,7 @@ internal class BendHandler : IEdgeRouter
               this.LayoutGraph.SetLocation(node, yrectangle5.Location);
             }
           }
-          else if (num1 == 2 && this.EdgeInfo.GetEdgeShape(edge1).Equals("_"))
+          else if (num1 == (int) LabelPlacements.AtTarget && this.EdgeInfo.GetEdgeShape(edge1).Equals("_"))
           {
             ListCell listCell1 = (ListCell) map1.Get(node);
             YRectangle yrectangle1 = (YRectangle) ylist.RemoveCell(listCell1);
@@ -896,7 +896,7 @@ internal class BendHandler : IEdgeRouter
   {
     sbyte int8 = (sbyte) descriptor.SideOfEdge;
     Direction direction = this.GetDirection(edge);
-    if (int8 != 32)
+    if (int8 != (sbyte) LabelPlacements.OnEdge)
     {
       if (direction == Direction.Up && (int) int8 == 64 || direction == Direction.Down && (int) int8 == -128)
         return 3;
