@@ -1011,7 +1011,7 @@ internal class BusStructureSupport
 			sbyte type = (sbyte)nodeData.Type;
 			// Type values 12, 13, 0 and 18 are compared as sbyte here; the cells between a group
 			// start and its group end are collected as bus members or as the dummy cell.
-			if (bus == null && type == 12)
+			if (bus == null && type == (sbyte) NodeDataType.GroupBegin)
 			{
 				if (HasBusFor(nodeData.GroupNode))
 				{
@@ -1019,7 +1019,7 @@ internal class BusStructureSupport
 					memberCells = new zaldaNia.Algorithms.YList();
 				}
 			}
-			else if (bus != null && type == 13)
+			else if (bus != null && type == (sbyte) NodeDataType.GroupEnd)
 			{
 				ReorderBusNodes(layerNodes, bus, memberCells, dummyCell);
 				bus = null;
@@ -1028,11 +1028,11 @@ internal class BusStructureSupport
 			}
 			else if (bus != null)
 			{
-				if (type == 0)
+				if (type == (sbyte) NodeDataType.Normal)
 				{
 					memberCells.Add(cell);
 				}
-				else if (type == 18)
+				else if (type == (sbyte) NodeDataType.BusStructureDummy)
 				{
 					dummyCell = cell;
 				}
