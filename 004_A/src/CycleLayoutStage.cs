@@ -32,7 +32,7 @@ internal class CycleLayoutStage {
 		cycleGroups = new ObjectArrayList();
 		// Style 0 turns cycle handling off; the list is left empty rather than null, so
 		// EnsureCycles will not recompute.
-		if (cycleStyle == 0) {
+		if (cycleStyle == (sbyte) CycleLayoutStyle.None) {
 			return;
 		}
 
@@ -351,7 +351,7 @@ internal class CycleLayoutStage {
 			sides[side] = sideEdges;
 		}
 
-		bool bendAtCorners = cycleStyle == 2;
+		bool bendAtCorners = cycleStyle == (sbyte) CycleLayoutStyle.CircularWithBendsAtCorners;
 		zaldaNia.Algorithms.Node sourceNode;
 		if (singleCycle) {
 			zaldaNia.Algorithms.Edge firstEdge = edgeList.FirstEdge();
