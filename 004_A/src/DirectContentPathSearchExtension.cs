@@ -223,14 +223,14 @@ class DirectContentPathSearchExtension : PathSearchExtension {
     int direction = (int)portCandidate.Direction;
     YRectangle bounds = obstacle.Bounds;
     switch (direction) {
-      case 1:
-      case 2: {
+      case (int) PortDirections.North:
+      case (int) PortDirections.South: {
         xOffset = portCandidate.XOffset;
-        yOffset = ((direction == 1) ? (-bounds.Height * 0.5d) : (bounds.Height * 0.5d));
+        yOffset = ((direction == (int) PortDirections.North) ? (-bounds.Height * 0.5d) : (bounds.Height * 0.5d));
         break;
       }
 
-      case 8: {
+      case (int) PortDirections.West: {
         xOffset = -bounds.Width * 0.5d;
         yOffset = portCandidate.YOffset;
         break;
