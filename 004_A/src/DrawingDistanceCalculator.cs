@@ -188,7 +188,7 @@ internal class DrawingDistanceCalculator : IDrawingDistanceCalculator
         {
             case 2:
             case 3:
-            case 1:
+            case (sbyte) NodeDataType.Bend:
             case 8:
             case 9:
                 type = (sbyte)second.Type;
@@ -196,7 +196,7 @@ internal class DrawingDistanceCalculator : IDrawingDistanceCalculator
                 {
                     case 2:
                     case 3:
-                    case 1:
+                    case (sbyte) NodeDataType.Bend:
                     case 8:
                     case 9:
                         return true;
