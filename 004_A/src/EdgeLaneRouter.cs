@@ -64,14 +64,14 @@ class EdgeLaneRouter:LayoutStageBase
   public override void ApplyLayout(LayoutGraph graph)
   {
     //check data provider for correctness
-    if(RouteScope == 1)
+    if(RouteScope == (sbyte) Scope.RouteAffectedEdges)
     {
       object key = AffectedEdgesKey;
 
       if(graph.GetDataProvider(key) == null)
         throw new InvalidOperationException("No DataProvider " + key + " registered with graph!");
     }
-    else if(RouteScope == 4)
+    else if(RouteScope == (sbyte) Scope.RouteEdgesAtAffectedNodes)
     {
       object key = AffectedNodesKey;
 
@@ -109,9 +109,9 @@ class EdgeLaneRouter:LayoutStageBase
     ComputePatches();
     BuildPatchGraph();
     RouteEdges();
-    if(RouteScope == 1)
+    if(RouteScope == (sbyte) Scope.RouteAffectedEdges)
       AssignSelectedNodeTracks();
-    else if(RouteScope == 4)
+    else if(RouteScope == (sbyte) Scope.RouteEdgesAtAffectedNodes)
       AssignFlaggedTracks();
     else
       AssignTracks();
