@@ -144,7 +144,7 @@ internal class GridSnapper {
     private static bool NeedsSnapping(zaldaNia.Algorithms.Node node, zaldaNia.Layout.LayoutGraph graph, zaldaNia.Layout.Hierarchic.ILayoutDataProvider dataProvider) {
         sbyte type = (sbyte)dataProvider.GetNodeData(node).Type;
         // Type 4 nodes are always widened. Type 1 nodes are widened only when wider than 1.
-        return type == 4 || type == 1 && graph.GetWidth(node) > 1d;
+        return type == (sbyte) NodeDataType.Label || type == (sbyte) NodeDataType.Bend && graph.GetWidth(node) > 1d;
     }
 
     internal static GridSnapper GetInstance(zaldaNia.Layout.LayoutGraph graph) {
