@@ -1116,7 +1116,7 @@ internal partial class GroupHierarchy
             return true;
         }
         HierarchicLayoutCore.IncrementalHint hint = (HierarchicLayoutCore.IncrementalHint)hintProvider.Get(node);
-        if (hint != null && (hint.Value == 0 || hint.Value == 2))
+        if (hint != null && (hint.Value == (sbyte) ScaleSetting.Unset || hint.Value == (sbyte) ScaleSetting.Small))
         {
             return true;
         }
