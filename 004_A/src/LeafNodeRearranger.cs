@@ -293,7 +293,7 @@ internal class LeafNodeRearranger
 		{
 			zaldaNia.Layout.Hierarchic.HierarchicLayoutCore.IncrementalHint hint = (zaldaNia.Layout.Hierarchic.HierarchicLayoutCore.IncrementalHint)incrementalHints.Get(node);
 			// In an incremental layout, only leaves with a hint whose Value is 0 may be hidden.
-			if (hint == null || hint.Value != 0)
+			if (hint == null || hint.Value != (sbyte) zaldaNia.Layout.Hierarchic.ScaleSetting.Unset)
 			{
 				return false;
 			}
