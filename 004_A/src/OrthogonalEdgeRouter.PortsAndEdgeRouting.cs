@@ -20,7 +20,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 		System.Collections.Generic.ICollection<object> collection = edgeRouteDescriptor.GetObjects(flag);
 		if (collection != null && !CollectionExtensions.IsEmptyCollection(collection))
 		{
-			if (monotonicRestriction == 1 || monotonicRestriction == 3)
+			if (monotonicRestriction == (sbyte) zaldaNia.Layout.Router.MonotonicPathRestriction.Vertical || monotonicRestriction == (sbyte) zaldaNia.Layout.Router.MonotonicPathRestriction.Both)
 			{
 				// True when the other end node lies wholly above this node, so only north ports
 				// move toward it. flag3 is the same test for wholly below, giving south ports. If
@@ -74,7 +74,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 					}
 				}
 			}
-			if (monotonicRestriction == 2 || monotonicRestriction == 3)
+			if (monotonicRestriction == (sbyte) zaldaNia.Layout.Router.MonotonicPathRestriction.Horizontal || monotonicRestriction == (sbyte) zaldaNia.Layout.Router.MonotonicPathRestriction.Both)
 			{
 				// Horizontal counterpart: flag4 means the other node lies wholly to the left (west
 				// ports), and flag5 means wholly to the right (east ports).
@@ -216,13 +216,13 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 				}
 			}
 		}
-		else if (monotonicRestriction == 2)
+		else if (monotonicRestriction == (sbyte) zaldaNia.Layout.Router.MonotonicPathRestriction.Horizontal)
 		{
 			PortSideBuckets portSideBuckets5 = (PortSideBuckets)nodeAdjacencies.Get(node);
 			CreateEdgesToSegments(portSideBuckets5.west, node1, edgeList, null);
 			CreateEdgesToSegments(portSideBuckets5.east, node1, edgeList, null);
 		}
-		else if (monotonicRestriction == 1)
+		else if (monotonicRestriction == (sbyte) zaldaNia.Layout.Router.MonotonicPathRestriction.Vertical)
 		{
 			PortSideBuckets portSideBuckets6 = (PortSideBuckets)nodeAdjacencies.Get(node);
 			CreateEdgesToSegments(portSideBuckets6.north, node1, edgeList, null);
@@ -500,7 +500,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 			// The caller's restriction is saved and restored at the end; the fallbacks change it
 			// only for these retries.
 			sbyte b = monotonicRestriction;
-			if (monotonicRestriction == 3)
+			if (monotonicRestriction == (sbyte) zaldaNia.Layout.Router.MonotonicPathRestriction.Both)
 			{
 				// With restriction 3, the dominant axis is tried first. A larger vertical distance
 				// tries 1 (north/south) before 2 (east/west). After that, the route is tried with
@@ -514,9 +514,9 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 					yList = RouteEdgeWithRetries(edge, sourceGridNode, targetGridNode);
 				}
 			}
-			else if (monotonicRestriction == 1 || monotonicRestriction == 2)
+			else if (monotonicRestriction == (sbyte) zaldaNia.Layout.Router.MonotonicPathRestriction.Vertical || monotonicRestriction == (sbyte) zaldaNia.Layout.Router.MonotonicPathRestriction.Horizontal)
 			{
-				monotonicRestriction = ((monotonicRestriction == 1) ? ((sbyte)2) : ((sbyte)1));
+				monotonicRestriction = ((monotonicRestriction == (sbyte) zaldaNia.Layout.Router.MonotonicPathRestriction.Vertical) ? ((sbyte)2) : ((sbyte)1));
 				yList = RouteEdgeWithRetries(edge, sourceGridNode, targetGridNode);
 			}
 			if (yList == null)
