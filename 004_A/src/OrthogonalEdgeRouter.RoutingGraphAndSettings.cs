@@ -321,7 +321,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 			var segment = (Segment3)cursor.Current;
 			// In any scope other than routing all edges, segments that fail the port check are
 			// unlinked from their neighbours and get no routing graph node.
-			if (edgeMode != 0 && !IsSegmentRoutable(segment)) {
+			if (edgeMode != (sbyte) Scope.RouteAllEdges && !IsSegmentRoutable(segment)) {
 				DetachSegment(segment);
 			} else if (segment.GetStartCoordinate() != segment.GetEndCoordinate()) {
 				Node node = workingGraph.CreateNode();
@@ -337,7 +337,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 		ICursor verticalCursor = verticalPatches.Cursor();
 		while (verticalCursor.Ok) {
 			var segment = (Segment3)verticalCursor.Current;
-			if (edgeMode != 0 && !IsSegmentRoutable(segment)) {
+			if (edgeMode != (sbyte) Scope.RouteAllEdges && !IsSegmentRoutable(segment)) {
 				DetachSegment(segment);
 			} else if (segment.GetStartCoordinate() != segment.GetEndCoordinate()) {
 				Node node = workingGraph.CreateNode();
@@ -605,13 +605,13 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 		text += "Chosen style is ";
 		// Scopes outside these three values add no name to the report.
 		switch (edgeMode) {
-		case 0:
+		case (sbyte) Scope.RouteAllEdges:
 			text += "ROUTE_ALL_EDGES";
 			break;
-		case 1:
+		case (sbyte) Scope.RouteAffectedEdges:
 			text += "ROUTE_SELECTED_EDGES";
 			break;
-		case 4:
+		case (sbyte) Scope.RouteEdgesAtAffectedNodes:
 			text += "ROUTE_EDGES_AT_SELECTED_NODES";
 			break;
 		}
