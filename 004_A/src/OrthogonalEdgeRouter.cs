@@ -508,7 +508,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 		OrthogonalSweepline result;
 		// Edge mode 0 gives the router an empty edge list. Other modes pass on the second split
 		// list, unless unselected edges are ignored.
-		if (this.edgeMode == 0) {
+		if (this.edgeMode == (sbyte) zaldaNia.Layout.Router.Scope.RouteAllEdges) {
 			result = new OrthogonalSweepline(this.layoutGraph, new EdgeList());
 		} else {
 			EdgeList[] splitEdges = this.SplitEdgesByDirection();
