@@ -142,19 +142,19 @@ internal class PortConstraintProvider
         int direction = (int)portCandidate.GetDirectionForLayoutOrientation((LayoutOrientation)layoutOrientation);
         switch (direction)
         {
-            case 64:
+            case (int) PortDirections.LeftInFlow:
                 direction = leftInFlow;
                 break;
-            case 32:
+            case (int) PortDirections.WithTheFlow:
                 direction = againstFlow;
                 break;
-            case 16:
+            case (int) PortDirections.AgainstTheFlow:
                 direction = withFlow;
                 break;
-            case 128:
+            case (int) PortDirections.RightInFlow:
                 direction = rightInFlow;
                 break;
-            case 255:
+            case (int) PortDirections.Any:
                 direction = anyDirection;
                 break;
         }
@@ -162,16 +162,16 @@ internal class PortConstraintProvider
         int num = 0;
         switch (direction)
         {
-            case 1:
+            case (int) PortDirections.North:
                 num = 0;
                 break;
-            case 2:
+            case (int) PortDirections.South:
                 num = 2;
                 break;
-            case 4:
+            case (int) PortDirections.East:
                 num = 1;
                 break;
-            case 8:
+            case (int) PortDirections.West:
                 num = 3;
                 break;
         }
@@ -572,17 +572,17 @@ internal class PortConstraintProvider
                 return num2;
             }
 
-            if (direction == 1)
+            if (direction == (int) PortDirections.North)
             {
                 return Comparers.Compare(portCandidate.XOffset, portCandidate2.XOffset);
             }
 
-            if (direction == 2)
+            if (direction == (int) PortDirections.South)
             {
                 return Comparers.Compare(portCandidate2.XOffset, portCandidate.XOffset);
             }
 
-            if (direction == 4)
+            if (direction == (int) PortDirections.East)
             {
                 return Comparers.Compare(portCandidate.YOffset, portCandidate2.YOffset);
             }
