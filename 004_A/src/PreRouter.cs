@@ -751,7 +751,7 @@ internal class PreRouter
 			{
 				EdgeCellInfo edgeCellInfo = (EdgeCellInfo) listCell.Info;
 				sbyte num = (sbyte) edgeCellInfo.Type;
-				if (num == 1 || num == 0)
+				if (num == (sbyte) RoutingType.StraightBending || num == (sbyte) RoutingType.Straight)
 				{
 					if (edgeCellInfo.ExitDirection.Vertical)
 					{
