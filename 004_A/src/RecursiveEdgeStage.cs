@@ -215,7 +215,7 @@ internal class RecursiveEdgeStage {
                         // 1, two plain siblings, or ends whose port constraints sit off the
                         // blocking side, can be reversed and routed vertically (kind 5). All other
                         // cases take a side route (kind 0).
-                        if (recursiveStyle == 1) {
+                        if (recursiveStyle == (int) RecursiveEdgeStyle.Directed) {
                             if (grouping.GetParent(source) == grouping.GetParent(target)
                                 && (!sourceIsGroup && !RecursiveEdgeStage.IsFolderNode(source, folderNodes) || this.HasConstraintNotAtSide(provider.GetEdgeData(edge), true, 2))
                                 && (!targetIsGroup && !RecursiveEdgeStage.IsFolderNode(target, folderNodes) || this.HasConstraintNotAtSide(provider.GetEdgeData(edge), false, 1))) {
@@ -223,14 +223,14 @@ internal class RecursiveEdgeStage {
                             } else {
                                 edgeStyles.SetInt(edge, 0);
                             }
-                        } else if (recursiveStyle != 2) {
+                        } else if (recursiveStyle != (int) RecursiveEdgeStyle.Undirected) {
                             // Only styles 1 and 2 are handled. Any other nonzero style stops the
                             // layout here.
                             throw new InvalidOperationException("Unknown recursive edge style");
                         } else {
                             edgeStyles.SetInt(edge, 5);
                         }
-                    } else if (recursiveStyle == 2) {
+                    } else if (recursiveStyle == (int) RecursiveEdgeStyle.Undirected) {
                         // Example: sourceMin 2 and sourceMax 6 give a center of 4.0. A source
                         // group that spans layers 1..3 has its last layer (3) below 4.0, so it
                         // counts as upper.
@@ -271,7 +271,7 @@ internal class RecursiveEdgeStage {
                         } else {
                             edgeStyles.SetInt(edge, 3);
                         }
-                    } else if (recursiveStyle != 1) {
+                    } else if (recursiveStyle != (int) RecursiveEdgeStyle.Directed) {
                         throw new InvalidOperationException("Unknown recursive edge style");
                     } else {
                         edgeStyles.SetInt(edge, 0);
@@ -620,7 +620,7 @@ internal class RecursiveEdgeStage {
         // in that layer. Other pairs become same-layer edges or a single direct helper edge.
         if (minLayer == maxLayer) {
             ILayer routeLayerItem = maxLayerItem;
-            if (sourceSide == 2 && targetSide == 1 || sourceSide == 1 && targetSide == 2) {
+            if (sourceSide == (sbyte) PortSide.South && targetSide == (sbyte) PortSide.North || sourceSide == (sbyte) PortSide.North && targetSide == (sbyte) PortSide.South) {
                 Node middle = this.CreateDummyNode(edge, provider, factory, routeLayerItem, commonAncestor, 2, commonLane);
                 bool startIsSource = sourceStart == source;
                 this.CreateDummyEdgeWithPort(edge, factory, sourceSide, sourceStart, middle, startIsSource, false, false, dummyEdges);
@@ -628,10 +628,10 @@ internal class RecursiveEdgeStage {
                 this.CreateDummyEdgeWithPort(edge, factory, targetSide, middle, targetEnd, false, endIsTarget, true, dummyEdges);
                 hider.Hide(edge);
             } else if (source == sourceStart && target == targetEnd) {
-                if (!sourceInAncestor || (sourceIsGroup || sourceIsFolder) && sourceSide == 2) {
+                if (!sourceInAncestor || (sourceIsGroup || sourceIsFolder) && sourceSide == (sbyte) PortSide.South) {
                     factory.CreateRecursiveSameLayerEdgeData(edge, edgeData, false);
                 }
-                if (!targetInAncestor || (targetIsGroup || targetIsFolder) && targetSide == 1) {
+                if (!targetInAncestor || (targetIsGroup || targetIsFolder) && targetSide == (sbyte) PortSide.North) {
                     factory.CreateRecursiveSameLayerEdgeData(edge, edgeData, true);
                 }
             } else {
@@ -646,7 +646,7 @@ internal class RecursiveEdgeStage {
                 }
                 hider.Hide(edge);
             }
-        } else if (sourceSide == 2 && targetSide == 1) {
+        } else if (sourceSide == (sbyte) PortSide.South && targetSide == (sbyte) PortSide.North) {
             Node sourceRouteNode;
             if (sourceLayer != maxLayer) {
                 sourceRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, maxLayer, maxLayerItem, false, true, 0, sourceLane);
@@ -669,7 +669,7 @@ internal class RecursiveEdgeStage {
             this.CreateDummyEdgeWithPort(edge, factory, targetSide, upperMiddle, targetRouteNode, false, endIsTarget, true, dummyEdges);
             this.CreateDummyEdge(edge, factory, lowerMiddle, upperMiddle, false, false, dummyEdges);
             hider.Hide(edge);
-        } else if (sourceSide == 1 && targetSide == 2) {
+        } else if (sourceSide == (sbyte) PortSide.North && targetSide == (sbyte) PortSide.South) {
             Node sourceRouteNode;
             if (sourceLayer != minLayer) {
                 sourceRouteNode = this.CreateDummyNodeAtLayer(edge, provider, factory, grouping, minLayer, minLayerItem, false, true, 0, sourceLane);
@@ -692,7 +692,7 @@ internal class RecursiveEdgeStage {
             this.CreateDummyEdgeWithPort(edge, factory, targetSide, lowerMiddle, targetRouteNode, false, endIsTarget, true, dummyEdges);
             this.CreateDummyEdge(edge, factory, upperMiddle, lowerMiddle, false, false, dummyEdges);
             hider.Hide(edge);
-        } else if (sourceSide != 2) {
+        } else if (sourceSide != (sbyte) PortSide.South) {
             sideRouteDirections.SetInt(edge, 1);
             Node sourceRouteNode;
             if (sourceData.Layer != minLayer) {
@@ -719,20 +719,20 @@ internal class RecursiveEdgeStage {
                 // recorded with the group, so that sorting keeps it on the correct side. The East
                 // map is used for side 4 and the West map for side 8.
                 if (sourceInTargetGroup && !endIsTarget) {
-                    if (targetSide == 4) {
+                    if (targetSide == (sbyte) PortSide.East) {
                         eastGroupMap.Set(targetRouteNode, targetData.GroupNode);
-                    } else if (targetSide == 8) {
+                    } else if (targetSide == (sbyte) PortSide.West) {
                         westGroupMap.Set(targetRouteNode, targetData.GroupNode);
                     }
                 } else if (targetInSourceGroup && !startIsSource) {
-                    if (sourceSide == 4) {
+                    if (sourceSide == (sbyte) PortSide.East) {
                         eastGroupMap.Set(sourceRouteNode, sourceData.GroupNode);
-                    } else if (sourceSide == 8) {
+                    } else if (sourceSide == (sbyte) PortSide.West) {
                         westGroupMap.Set(sourceRouteNode, sourceData.GroupNode);
                     }
                 }
             }
-        } else if (targetSide != 1) {
+        } else if (targetSide != (sbyte) PortSide.North) {
             sideRouteDirections.SetInt(edge, 2);
             Node targetRouteNode;
             if (targetData.Layer != maxLayer) {
@@ -756,15 +756,15 @@ internal class RecursiveEdgeStage {
                 this.CreateDummyEdgeWithPort(edge, factory, 2, sourceRouteNode, targetRouteNode, startIsSource, endIsTarget, !startIsSource, dummyEdges);
                 hider.Hide(edge);
                 if (sourceInTargetGroup && !endIsTarget) {
-                    if (targetSide == 4) {
+                    if (targetSide == (sbyte) PortSide.East) {
                         eastGroupMap.Set(targetRouteNode, targetData.GroupNode);
-                    } else if (targetSide == 8) {
+                    } else if (targetSide == (sbyte) PortSide.West) {
                         westGroupMap.Set(targetRouteNode, targetData.GroupNode);
                     }
                 } else if (targetInSourceGroup && !startIsSource) {
-                    if (sourceSide == 4) {
+                    if (sourceSide == (sbyte) PortSide.East) {
                         eastGroupMap.Set(sourceRouteNode, sourceData.GroupNode);
-                    } else if (sourceSide == 8) {
+                    } else if (sourceSide == (sbyte) PortSide.West) {
                         westGroupMap.Set(sourceRouteNode, sourceData.GroupNode);
                     }
                 }
