@@ -399,9 +399,9 @@ class SegmentPartitioner {
 			// distance from the minimum, 1 from the maximum, and any other value adds nothing.
 			if ((double) range.Size != 0.0) {
 				sbyte alignment = (sbyte) segmentInfo.PreferredAlignment;
-				if (alignment == -1)
+				if (alignment == (sbyte) zaldaNia.Layout.Router.Polyline.Alignment.Min)
 					alignmentPenalty += this.interval.DistanceTo(range.Min) / range.Size;
-				else if (alignment == 1)
+				else if (alignment == (sbyte) zaldaNia.Layout.Router.Polyline.Alignment.Max)
 					alignmentPenalty += this.interval.DistanceTo(range.Max) / range.Size;
 			}
 		}
