@@ -484,7 +484,7 @@ internal class SubgraphLayerSequencer : ISequencer
 				sbyte firstType = (sbyte)nodeDataCache[firstIndex].Type;
 				sbyte secondType = (sbyte)nodeDataCache[secondIndex].Type;
 				// Type values 12 and 13 are never swapped with their neighbour.
-				if (firstType == 12 || firstType == 13 || secondType == 12 || secondType == 13)
+				if (firstType == (sbyte) NodeDataType.GroupBegin || firstType == (sbyte) NodeDataType.GroupEnd || secondType == (sbyte) NodeDataType.GroupBegin || secondType == (sbyte) NodeDataType.GroupEnd)
 				{
 					continue;
 				}
@@ -596,7 +596,7 @@ internal class SubgraphLayerSequencer : ISequencer
 				}
 				sbyte firstType = (sbyte)nodeDataCache[firstIndex].Type;
 				sbyte secondType = (sbyte)nodeDataCache[secondIndex].Type;
-				if (firstType == 12 || firstType == 13 || secondType == 12 || secondType == 13)
+				if (firstType == (sbyte) NodeDataType.GroupBegin || firstType == (sbyte) NodeDataType.GroupEnd || secondType == (sbyte) NodeDataType.GroupBegin || secondType == (sbyte) NodeDataType.GroupEnd)
 				{
 					continue;
 				}
@@ -2190,10 +2190,10 @@ internal class SubgraphLayerSequencer : ISequencer
 			int index = node.Index;
 			switch (weightHeuristic)
 			{
-			case 1:
+			case (sbyte) WeightHeuristic.Median:
 				nodeValues[index] = ComputeMedian(node, count, false, upperCount, nodePositions);
 				break;
-			case 0:
+			case (sbyte) WeightHeuristic.Barycenter:
 				nodeValues[index] = ComputeBarycenter(node, count, false, upperCount, nodePositions);
 				break;
 			}
@@ -2269,10 +2269,10 @@ internal class SubgraphLayerSequencer : ISequencer
 			int index = node.Index;
 			switch (weightHeuristic)
 			{
-			case 1:
+			case (sbyte) WeightHeuristic.Median:
 				nodeValues[index] = ComputeMedian(node, count, true, lowerCount, nodePositions);
 				break;
-			case 0:
+			case (sbyte) WeightHeuristic.Barycenter:
 				nodeValues[index] = ComputeBarycenter(node, count, true, lowerCount, nodePositions);
 				break;
 			}
