@@ -184,7 +184,7 @@ zaldaNia.Algorithms.Node node = nodeCursor.Node;
 // Only type 0 nodes get their labels collected. Types 15 and 16 only send their port labels to the
 // fallback.
 sbyte nodeType = (sbyte) layoutData.GetNodeData(node).Type;
-if (nodeType == 0)
+if (nodeType == (sbyte) NodeDataType.Normal)
 {
 IEdgeCursor outEdgeCursor = node.GetOutEdgeCursor(null);
 while (outEdgeCursor.Ok)
@@ -277,7 +277,7 @@ placement.AddLabel(label);
 inEdgeCursor.Next();
 }
 }
-else if (nodeType == 15 || nodeType == 16)
+else if (nodeType == 15 || nodeType == (sbyte) NodeDataType.ProxyForContentEdgeAtGroup)
 {
 // Without orientation support there is nowhere to send these labels, so they are left untouched.
 if (orientationSupport != null)
@@ -424,7 +424,7 @@ if (!loopRouter.IsIncremental(originalEdge) && (loopType == 4 || loopType == -4)
 sbyte side = (sbyte) loopRouter.GetSourcePortConstraint(originalEdge).Side;
 // Side 1 and sides 8/4 put both dummies into the in-edge list, and side 2 into the out-edge list.
 // This matches the side values given to AssignSidePortConstraints for top, bottom, left and right.
-if (side == 1)
+if (side == (sbyte) PortSide.North)
 {
 if (loopType == -4)
 {
@@ -437,7 +437,7 @@ inEdges.AddLast(secondDummy);
 inEdges.AddFirst(firstDummy);
 }
 }
-else if (side == 2)
+else if (side == (sbyte) PortSide.South)
 {
 if (loopType == -4)
 {
@@ -450,7 +450,7 @@ outEdges.AddFirst(secondDummy);
 outEdges.AddLast(firstDummy);
 }
 }
-else if (side == 8 || side == 4)
+else if (side == (sbyte) PortSide.West || side == (sbyte) PortSide.East)
 {
 if (loopType == -4)
 {
