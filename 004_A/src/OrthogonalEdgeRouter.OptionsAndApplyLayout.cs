@@ -186,15 +186,15 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 	}
 	private bool IsHorizontalRouting()
 	{
-		return monotonicRestriction == 1 || monotonicRestriction == 3;
+		return monotonicRestriction == (sbyte) zaldaNia.Layout.Router.MonotonicPathRestriction.Vertical || monotonicRestriction == (sbyte) zaldaNia.Layout.Router.MonotonicPathRestriction.Both;
 	}
 	private bool IsVerticalRouting()
 	{
-		return monotonicRestriction == 2 || monotonicRestriction == 3;
+		return monotonicRestriction == (sbyte) zaldaNia.Layout.Router.MonotonicPathRestriction.Horizontal || monotonicRestriction == (sbyte) zaldaNia.Layout.Router.MonotonicPathRestriction.Both;
 	}
 	private bool HasRestriction()
 	{
-		return monotonicRestriction != 0;
+		return monotonicRestriction != (sbyte) zaldaNia.Layout.Router.MonotonicPathRestriction.None;
 	}
 	public OrthogonalEdgeRouter() : this(null)
 	{
@@ -389,7 +389,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 	/// </summary>
 	private bool HasAffectedEdges( zaldaNia.Layout.LayoutGraph graph, IDataProvider affectedEdges )
 	{
-		if (edgeMode != 0 && affectedEdges != null)
+		if (edgeMode != (sbyte) zaldaNia.Layout.Router.Scope.RouteAllEdges && affectedEdges != null)
 		{
 			zaldaNia.Algorithms.IEdgeCursor edgeCursor = graph.GetEdgeCursor();
 			while (edgeCursor.Ok)
