@@ -650,12 +650,12 @@ namespace zaldaNia.Layout.Genealogy
 						x = (int)(x + nodeLayout.Width);
 					}
 				}
-				if (layout.alignment != 0)
+				if (layout.alignment != (int) VerticalNodeAlignment.Center)
 				{
 					for (int i = 0; i < rowIndividuals.Count; i++)
 					{
 						INodeLayout nodeLayout = graph.GetNodeLayout(rowIndividuals[i]);
-						if (layout.alignment == 1)
+						if (layout.alignment == (int) VerticalNodeAlignment.Bottom)
 						{
 							// Alignment 1 aligns the bottoms of the individuals. Alignment -1 (the
 							// else branch) aligns their tops, both relative to the shortest node.
@@ -711,7 +711,7 @@ namespace zaldaNia.Layout.Genealogy
 							Edge edge = inEdgeCursor.Edge;
 							IEdgeLayout edgeLayout = graph.GetEdgeLayout(edge);
 							edgeLayout.ClearPoints();
-							if (layout.alignment == 0)
+							if (layout.alignment == (int) VerticalNodeAlignment.Center)
 							{
 								// With centered alignment the edge leaves the parent's center.
 								// Otherwise it leaves at y = 0, the center line of the row, from
@@ -738,11 +738,11 @@ namespace zaldaNia.Layout.Genealogy
 				// rowBottom is the y of the lowest individual bottom relative to the row's center
 				// line. Its value depends on the alignment mode.
 				double rowBottom = maxHeight / 2.0;
-				if (layout.alignment == 1)
+				if (layout.alignment == (int) VerticalNodeAlignment.Bottom)
 				{
 					rowBottom = minHeight / 2.0;
 				}
-				else if (layout.alignment == -1)
+				else if (layout.alignment == (int) VerticalNodeAlignment.Top)
 				{
 					rowBottom = maxHeight - minHeight / 2.0;
 				}
@@ -851,11 +851,11 @@ namespace zaldaNia.Layout.Genealogy
 				Insets rowInsets = (Insets)layout.insetsMap.Get(rowIndividuals[0]);
 				double top = rowInsets.Top;
 				double bottom = rowInsets.bottom;
-				if (rowInsets != null && layout.alignment == 0)
+				if (rowInsets != null && layout.alignment == (int) VerticalNodeAlignment.Center)
 				{
 					top = lowest - rowBottom;
 				}
-				else if (rowInsets != null && layout.alignment == 1)
+				else if (rowInsets != null && layout.alignment == (int) VerticalNodeAlignment.Bottom)
 				{
 					bottom = rowBottom - lowest;
 				}
@@ -1099,13 +1099,13 @@ namespace zaldaNia.Layout.Genealogy
 			// HierarchicLayout in sync.
 			switch (alignment)
 			{
-			case -1:
+			case (int) VerticalNodeAlignment.Top:
 				nodeLayoutDescriptor.LayerAlignment = 0.0;
 				break;
-			case 0:
+			case (int) VerticalNodeAlignment.Center:
 				nodeLayoutDescriptor.LayerAlignment = 0.5;
 				break;
-			case 1:
+			case (int) VerticalNodeAlignment.Bottom:
 				nodeLayoutDescriptor.LayerAlignment = 1.0;
 				break;
 			}
