@@ -444,7 +444,7 @@ namespace zaldaNia.Layout.Hierarchic
 							// Averages, across all incoming edges, the x where each edge path
 							// crosses this layer's center. InDegree must be non-zero or the result
 							// is NaN.
-							case 6:
+							case (byte) NodeDataType.SourceGroupNode:
 							{
 								centerX = 0.0;
 								for (Edge inEdge = node.FirstInEdge; inEdge != null; inEdge = inEdge.NextInEdge)
@@ -469,7 +469,7 @@ namespace zaldaNia.Layout.Hierarchic
 							}
 							// Mirror of the case above for outgoing edges: the window runs from
 							// the previous real layer's bottom to the path end.
-							case 7:
+							case (byte) NodeDataType.TargetGroupNode:
 							{
 								centerX = 0.0;
 								for (Edge outEdge = node.FirstOutEdge; outEdge != null; outEdge = outEdge.NextOutEdge)
@@ -588,7 +588,7 @@ namespace zaldaNia.Layout.Hierarchic
 								graph.SetCenter(node, centerX, yPos);
 								break;
 							}
-							case 10:
+							case (byte) NodeDataType.SameLayerCenterNode:
 							{
 								Edge edge = nodeData.AssociatedEdge;
 								PortConstraint srcPortCons = layoutDataProvider.GetEdgeData(edge)
@@ -662,7 +662,7 @@ namespace zaldaNia.Layout.Hierarchic
 								graph.SetCenter(node, centerX, yPos);
 								break;
 							}
-							case 1:
+							case (byte) NodeDataType.Bend:
 							{
 								Edge bendEdge = nodeData.AssociatedEdge;
 								IEdgeData bendEdgeData = layoutDataProvider.GetEdgeData(bendEdge);
@@ -719,11 +719,11 @@ namespace zaldaNia.Layout.Hierarchic
 												// side and 1 the target side; a single unmatched
 												// bend counts as middle (2).
 												int side = -1;
-												if (sourceType == 17)
+												if (sourceType == (byte) NodeDataType.RecursiveEdgeDummy)
 												{
 													side = ((NodeDataTypes.RecursiveEdgeDummyNodeData) associatedSourceData).GetSide();
 												}
-												else if (targetType == 17)
+												else if (targetType == (byte) NodeDataType.RecursiveEdgeDummy)
 												{
 													side = ((NodeDataTypes.RecursiveEdgeDummyNodeData) associatedTargetData).GetSide();
 												}
@@ -974,7 +974,7 @@ namespace zaldaNia.Layout.Hierarchic
 
 								break;
 							}
-							case 12:
+							case (byte) NodeDataType.GroupBegin:
 							{
 								// Case 12 puts the group connector at the left edge of its group
 								// and case 13 at the right edge.
@@ -984,7 +984,7 @@ namespace zaldaNia.Layout.Hierarchic
 									yPos);
 								break;
 							}
-							case 13:
+							case (byte) NodeDataType.GroupEnd:
 							{
 								GroupNodeInfo groupInfo = groupHierarchy.GetGroupInfo(
 									nodeData.GroupNode);
@@ -993,7 +993,7 @@ namespace zaldaNia.Layout.Hierarchic
 									groupInfo.AlternativeBounds.WidthValue, yPos);
 								break;
 							}
-							case 17:
+							case (byte) NodeDataType.RecursiveEdgeDummy:
 							{
 								Node recursiveNeighbour = null;
 								ListCell firstSameLayerEdgeCell = nodeData.FirstSameLayerEdgeCell;
@@ -1087,7 +1087,7 @@ namespace zaldaNia.Layout.Hierarchic
 
 								break;
 							}
-							case 0:
+							case (byte) NodeDataType.Normal:
 							{
 								// A node with alternative bounds is centered in those bounds, not
 								// at its drawn position.
