@@ -1886,10 +1886,10 @@ namespace zaldaNia.Layout.Hierarchic
                 var index = node.Index;
                 switch (weightHeuristic)
                 {
-                    case 1:
+                    case (sbyte) WeightHeuristic.Median:
                         this.nodeWeights[index] = ComputeMedianWeight(node, layerCount, false, previousCount, nodePosition);
                         break;
-                    case 0:
+                    case (sbyte) WeightHeuristic.Barycenter:
                         this.nodeWeights[index] = ComputeBarycenterWeight(node, layerCount, false, previousCount, nodePosition);
                         break;
                 }
@@ -1953,10 +1953,10 @@ namespace zaldaNia.Layout.Hierarchic
                 var index = node.Index;
                 switch (this.weightHeuristic)
                 {
-                    case 1:
+                    case (sbyte) WeightHeuristic.Median:
                         this.nodeWeights[index] = this.ComputeMedianWeight(node, layerCount, true, nextCount, nodePosition);
                         break;
-                    case 0:
+                    case (sbyte) WeightHeuristic.Barycenter:
                         this.nodeWeights[index] = this.ComputeBarycenterWeight(node, layerCount, true, nextCount, nodePosition);
                         break;
                 }
