@@ -245,7 +245,7 @@ namespace zaldaNia.Layout.Hierarchic
 					HierarchicLayoutCore.IncrementalHint x = (this.hintProvider != null) ? ((HierarchicLayoutCore.IncrementalHint)this.hintProvider.Get(node)) : null;
 					// Nodes that carry alternative group bounds are never hidden, even when their
 					// hint asks for it.
-					if (x != null && ((x.Value == 0) || x.Value == 2) && (dataProvider == null || dataProvider.Get(node) == null))
+					if (x != null && ((x.Value == (sbyte) ScaleSetting.Unset) || x.Value == (sbyte) ScaleSetting.Small) && (dataProvider == null || dataProvider.Get(node) == null))
 					{
 						state.FixedNodes.Add(node);
 					}
@@ -272,7 +272,7 @@ namespace zaldaNia.Layout.Hierarchic
 				{
 					zaldaNia.Algorithms.Edge edge2 = edgeCursor2.Edge;
 					HierarchicLayoutCore.IncrementalHint edgeHint = (HierarchicLayoutCore.IncrementalHint)this.hintProvider.Get(edge2);
-					if (edgeHint != null && edgeHint.Value != 1)
+					if (edgeHint != null && edgeHint.Value != (sbyte) ScaleSetting.Minimal)
 					{
 						state.AttachedEdges.Add(edge2);
 						graph.Hide(edge2);
