@@ -1079,7 +1079,7 @@ namespace zaldaNia.Layout.Hierarchic
 					}
 					side = (sbyte)portConstraint.Side;
 				}
-				if (side == 1 == source)
+				if (side == (sbyte) PortSide.North == source)
 				{
 					return 1;
 				}
