@@ -26,9 +26,9 @@ namespace zaldaNia.Layout.Hierarchic
 			{
 				sbyte b = (sbyte)value;
 				// Only the policy values 18, 34 and 66 are accepted; 66 is also the field default.
-				if (b != 18 && b != 34)
+				if (b != (sbyte) GroupAlignmentPolicy.Top && b != (sbyte) GroupAlignmentPolicy.Bottom)
 				{
-                    if (b != 66)
+                    if (b != (sbyte) GroupAlignmentPolicy.Center)
                     {
                         throw new ArgumentException("Invalid Group alignment policy: " + ((sbyte)value).ToString());
                     }
@@ -535,7 +535,7 @@ namespace zaldaNia.Layout.Hierarchic
 					default:
 						throw new ArgumentException("Unknown strategy: " + ((sbyte)value).ToString());
 				}
-				if (componentArrangementPolicy == 0)
+				if (componentArrangementPolicy == (sbyte) ComponentArrangementPolicy.Compact)
 				{
 					AspectRatioComponentLayerer aspectRatioComponentLayerer = new AspectRatioComponentLayerer(layerer);
 					FromScratchLayerer = aspectRatioComponentLayerer;
@@ -895,7 +895,7 @@ namespace zaldaNia.Layout.Hierarchic
 			string propertyName = "y.layout.hierarchic.incremental.HierarchicLayouter.useAspectRatioLayerer";
 			int arg;
             // Policy 0 selects the aspect-ratio layerer; any other value turns it off.
-            if (componentArrangementPolicy != 0)
+            if (componentArrangementPolicy != (sbyte) ComponentArrangementPolicy.Compact)
             {
                 arg = 0;
             }
