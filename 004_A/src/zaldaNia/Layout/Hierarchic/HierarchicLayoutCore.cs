@@ -1467,19 +1467,19 @@ namespace zaldaNia.Layout.Hierarchic
 							{
 								Node node3 = nodeCursor2.Node;
 								sbyte nodeType = (sbyte)layoutData.GetNodeData(node3).Type;
-								bool isNormal = nodeType == 0;
-								if (!isNormal && nodeType != 1)
+								bool isNormal = nodeType == (sbyte) NodeDataType.Normal;
+								if (!isNormal && nodeType != (sbyte) NodeDataType.Bend)
 								{
 									nodeList.Add(node3);
 								}
 								else
 								{
 									double distance;
-									if (previousType == 0 && nodeType == 0)
+									if (previousType == 0 && nodeType == (sbyte) NodeDataType.Normal)
 									{
 										distance = nodeDistance;
 									}
-									else if (previousType == 1 && nodeType == 1)
+									else if (previousType == 1 && nodeType == (sbyte) NodeDataType.Bend)
 									{
 										distance = edgeDistance;
 									}
@@ -2922,7 +2922,7 @@ namespace zaldaNia.Layout.Hierarchic
 						flag = incrementalMap.GetBool(target);
 						return flag;
 					}
-				case 10:
+				case (sbyte) NodeDataType.SameLayerCenterNode:
 					{
 						if (hints.Get(nodeData.AssociatedEdge) != null)
 						{
@@ -2949,7 +2949,7 @@ namespace zaldaNia.Layout.Hierarchic
 						flag = incrementalMap.GetBool(node2);
 						return flag;
 					}
-				case 1:
+				case (sbyte) NodeDataType.Bend:
 					{
 						Edge associatedEdge3 = nodeData.AssociatedEdge;
 						if (flag = hints.Get(associatedEdge3) != null)
@@ -2970,7 +2970,7 @@ namespace zaldaNia.Layout.Hierarchic
 					return false;
 				}
 			}
-			if (type == 18)
+			if (type == (sbyte) NodeDataType.BusStructureDummy)
 			{
 				return true;
 			}
@@ -3151,11 +3151,11 @@ namespace zaldaNia.Layout.Hierarchic
 						IncrementalHint hint = (IncrementalHint)hints.Get(node);
 						if (hint != null)
 						{
-							if (hint.Value == 0)
+							if (hint.Value == (sbyte) ScaleSetting.Unset)
 							{
 								state.FixedNodes.Add(node);
 							}
-							else if (hint.Value == 1)
+							else if (hint.Value == (sbyte) ScaleSetting.Minimal)
 							{
 								state.ProxyNodes.Add(node);
 							}
@@ -3197,7 +3197,7 @@ namespace zaldaNia.Layout.Hierarchic
 					IncrementalHint edgeHint = (IncrementalHint)hints.Get(edge3);
 					if (!redirectedEdges.GetBool(edge3) && edgeHint != null)
 					{
-						if (edgeHint.Value == 1)
+						if (edgeHint.Value == (sbyte) ScaleSetting.Minimal)
 						{
 							state.HiddenEdges.Add(edge3);
 							graph.Hide(edge3);
@@ -3464,9 +3464,9 @@ namespace zaldaNia.Layout.Hierarchic
 		internal static double GetNodeThickness(Node node, INodeData nodeData, ILayoutDataProvider layoutData)
 		{
 			sbyte type = (sbyte)nodeData.Type;
-			if (type != 6 && type != 7)
+			if (type != (sbyte) NodeDataType.SourceGroupNode && type != (sbyte) NodeDataType.TargetGroupNode)
 			{
-				if (type != 18)
+				if (type != (sbyte) NodeDataType.BusStructureDummy)
 				{
 					if (nodeData.AssociatedEdge == null)
 					{
