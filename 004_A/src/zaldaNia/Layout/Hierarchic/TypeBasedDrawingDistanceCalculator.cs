@@ -130,11 +130,11 @@ namespace zaldaNia.Layout.Hierarchic
 				leftKind = 1;
 				leftLabelDist = TypeBasedDrawingDistanceCalculator.GetNodeOffset(left, nodeData, provider);
 				break;
-			case 1:
+			case (sbyte) NodeDataType.Bend:
 			case 3:
 			case 8:
 			case 9:
-			case 10:
+			case (sbyte) NodeDataType.SameLayerCenterNode:
 				associatedEdge = nodeData.AssociatedEdge;
 				if (leftType == 3)
 				{
@@ -156,16 +156,16 @@ namespace zaldaNia.Layout.Hierarchic
 				leftKind = 1;
 				leftLabelDist = TypeBasedDrawingDistanceCalculator.GetNodeOffset(left, nodeData, provider);
 				break;
-			case 4:
+			case (sbyte) NodeDataType.Label:
 				leftKind = 2;
 				break;
-			case 11:
+			case (sbyte) NodeDataType.DistanceNode:
 				leftKind = 3;
 				break;
-			case 12:
+			case (sbyte) NodeDataType.GroupBegin:
 				leftKind = 4;
 				break;
-			case 13:
+			case (sbyte) NodeDataType.GroupEnd:
 				// The inset comes from the halo of the owning group node, not from this node.
 				leftInset = TypeBasedDrawingDistanceCalculator.GetHalo(provider.GetNodeData(nodeData.GroupNode)).right;
 				leftKind = 5;
@@ -174,7 +174,7 @@ namespace zaldaNia.Layout.Hierarchic
 				leftKind = 6;
 				leftLabelDist = TypeBasedDrawingDistanceCalculator.GetNodeOffset(left, nodeData, provider);
 				break;
-			case 16:
+			case (sbyte) NodeDataType.ProxyForContentEdgeAtGroup:
 				leftKind = 7;
 				leftLabelDist = TypeBasedDrawingDistanceCalculator.GetNodeOffset(left, nodeData, provider);
 				break;
@@ -183,9 +183,9 @@ namespace zaldaNia.Layout.Hierarchic
 				leftInset = TypeBasedDrawingDistanceCalculator.GetHalo(nodeData).right;
 				leftKind = 0;
 				break;
-			case 6:
-			case 7:
-			case 18:
+			case (sbyte) NodeDataType.SourceGroupNode:
+			case (sbyte) NodeDataType.TargetGroupNode:
+			case (sbyte) NodeDataType.BusStructureDummy:
 				leftKind = 1;
 				leftLabelDist = TypeBasedDrawingDistanceCalculator.GetNodeOffset(left, nodeData, provider);
 				break;
@@ -213,11 +213,11 @@ namespace zaldaNia.Layout.Hierarchic
 				rightKind = 1;
 				rightLabelDist = TypeBasedDrawingDistanceCalculator.GetNodeOffset(right, nodeData2, provider);
 				break;
-			case 1:
+			case (sbyte) NodeDataType.Bend:
 			case 3:
 			case 8:
 			case 9:
-			case 10:
+			case (sbyte) NodeDataType.SameLayerCenterNode:
 				associatedEdge2 = nodeData2.AssociatedEdge;
 				if (rightType == 3)
 				{
@@ -237,24 +237,24 @@ namespace zaldaNia.Layout.Hierarchic
 				rightKind = 1;
 				rightLabelDist = TypeBasedDrawingDistanceCalculator.GetNodeOffset(right, nodeData2, provider);
 				break;
-			case 4:
+			case (sbyte) NodeDataType.Label:
 				rightKind = 2;
 				break;
-			case 11:
+			case (sbyte) NodeDataType.DistanceNode:
 				rightKind = 3;
 				break;
-			case 12:
+			case (sbyte) NodeDataType.GroupBegin:
 				rightInset = TypeBasedDrawingDistanceCalculator.GetHalo(provider.GetNodeData(nodeData2.GroupNode)).left;
 				rightKind = 5;
 				break;
-			case 13:
+			case (sbyte) NodeDataType.GroupEnd:
 				rightKind = 4;
 				break;
 			case 15:
 				rightKind = 6;
 				rightLabelDist = TypeBasedDrawingDistanceCalculator.GetNodeOffset(right, nodeData2, provider);
 				break;
-			case 16:
+			case (sbyte) NodeDataType.ProxyForContentEdgeAtGroup:
 				rightKind = 7;
 				rightLabelDist = TypeBasedDrawingDistanceCalculator.GetNodeOffset(right, nodeData2, provider);
 				break;
@@ -262,9 +262,9 @@ namespace zaldaNia.Layout.Hierarchic
 				rightInset = TypeBasedDrawingDistanceCalculator.GetHalo(nodeData2).left;
 				rightKind = 0;
 				break;
-			case 6:
-			case 7:
-			case 18:
+			case (sbyte) NodeDataType.SourceGroupNode:
+			case (sbyte) NodeDataType.TargetGroupNode:
+			case (sbyte) NodeDataType.BusStructureDummy:
 				rightKind = 1;
 				rightLabelDist = TypeBasedDrawingDistanceCalculator.GetNodeOffset(right, nodeData2, provider);
 				break;
