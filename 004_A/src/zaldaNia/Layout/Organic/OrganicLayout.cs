@@ -250,7 +250,7 @@ namespace zaldaNia.Layout.Organic
             originalComponentSpacing = layouter.ComponentSpacing;
             if (smartComponentLayout)
             {
-                if (scope != 0)
+                if (scope != (sbyte) Scope.All)
                 {
                     ComponentArrangementStyles componentArrangementStyles = ComponentArrangementStyles.ModifierAsIs | (nodeOverlapsAllowed ? ComponentArrangementStyles.None : ComponentArrangementStyles.ModifierNoOverlap);
                     layouter.Style = componentArrangementStyles;
@@ -633,7 +633,7 @@ namespace zaldaNia.Layout.Organic
             zaldaNia.Algorithms.IDataProvider affectedNodes = graph.GetDataProvider(OrganicLayout.AffectedNodesDpKey);
             if (affectedNodes != null)
             {
-                if (scope == 0)
+                if (scope == (sbyte) Scope.All)
                 {
                     graph.RemoveDataProvider(OrganicLayout.AffectedNodesDpKey);
                 }
@@ -758,7 +758,7 @@ namespace zaldaNia.Layout.Organic
             if (!nodeOverlapsAllowed)
             {
                 IDataProvider affectedProvider;
-                if (scope != 0 && graph.GetDataProvider(OrganicLayout.AffectedNodesDpKey) != null)
+                if (scope != (sbyte) Scope.All && graph.GetDataProvider(OrganicLayout.AffectedNodesDpKey) != null)
                 {
                     if (scope == 1)
                     {
@@ -783,7 +783,7 @@ namespace zaldaNia.Layout.Organic
                 if (!isFlat)
                 {
                     ILayoutAlgorithm algorithm;
-                    if (!(qualityTimeRatio < 0.7) && scope == 0 && remainingTime > 0)
+                    if (!(qualityTimeRatio < 0.7) && scope == (sbyte) Scope.All && remainingTime > 0)
                     {
                         algorithm = new OrganicRemoveOverlapsStage(null)
                         {
@@ -793,7 +793,7 @@ namespace zaldaNia.Layout.Organic
                     else
                     {
                         ShuffleLayout shuffleLayout = new ShuffleLayout();
-                        if (scope != 0)
+                        if (scope != (sbyte) Scope.All)
                         {
                             shuffleLayout.BarycenterMode = false;
                         }
@@ -814,14 +814,14 @@ namespace zaldaNia.Layout.Organic
                     while (resetCursor.Ok)
                     {
                         Edge edge = resetCursor.Edge;
-                        if (!edge.SelfLoop && (scope == 0 || affectedProvider == null || affectedProvider.GetBool(edge.Source) || affectedProvider.GetBool(edge.Target)))
+                        if (!edge.SelfLoop && (scope == (sbyte) Scope.All || affectedProvider == null || affectedProvider.GetBool(edge.Source) || affectedProvider.GetBool(edge.Target)))
                         {
                             LayoutGraphUtilities.ResetPath(graph, edge, true);
                         }
                         resetCursor.Next();
                     }
                 }
-                else if (qualityTimeRatio >= 0.7 && scope == 0 && remainingTime > 0)
+                else if (qualityTimeRatio >= 0.7 && scope == (sbyte) Scope.All && remainingTime > 0)
                 {
                     new OrganicRemoveOverlapsStage(null)
                         {
@@ -829,7 +829,7 @@ namespace zaldaNia.Layout.Organic
                             MaximumDuration = remainingTime
                         }.ApplyLayout(graph);
                 }
-                else if (scope == 0)
+                else if (scope == (sbyte) Scope.All)
                 {
                     new RemoveOverlapsStage(deterministic ? new RandomSampler(42L) : new RandomSampler(), minimumNodeDistance).ApplyLayout(graph);
                 }
@@ -843,7 +843,7 @@ namespace zaldaNia.Layout.Organic
                                                SimpleMode = false
                                            }, minimumNodeDistance, maximumDuration, scope, startTime).ApplyLayout(graph);
                 }
-                if (scope != 0)
+                if (scope != (sbyte) Scope.All)
                 {
                     graph.RemoveDataProvider(ShuffleLayout.FixedNodeDpKey);
                     graph.RemoveDataProvider(ScopedPartialLayoutStage.ScopeKey);
@@ -906,7 +906,7 @@ namespace zaldaNia.Layout.Organic
         private bool IsPartialLayout(LayoutGraph graph)
         {
             IDataProvider affected = graph.GetDataProvider(OrganicLayout.AffectedNodesDpKey);
-            if (scope != 0 && affected != null)
+            if (scope != (sbyte) Scope.All && affected != null)
             {
                 GroupingSupport groupingSupport = new GroupingSupport(graph);
                 INodeCursor nodeCursor = groupingSupport.GetChildren(groupingSupport.Root).Nodes();
@@ -1143,7 +1143,7 @@ namespace zaldaNia.Layout.Organic
                             zaldaNia.Algorithms.Node node = countCursor.Node;
                             if (groupingSupport.IsGroupNode(node))
                             {
-                                bool inScope = scope == 0 || affected == null || affected.GetBool(node);
+                                bool inScope = scope == (sbyte) Scope.All || affected == null || affected.GetBool(node);
                                 object mode = groupModes == null ? null : groupModes.Get(node);
                                 if (mode == null)
                                 {
@@ -1190,7 +1190,7 @@ namespace zaldaNia.Layout.Organic
                                 zaldaNia.Algorithms.Node node = contentsCursor.Node;
                                 if (groupingSupport.IsGroupNode(node))
                                 {
-                                    if (scope == 0 || affected == null || affected.GetBool(node))
+                                    if (scope == (sbyte) Scope.All || affected == null || affected.GetBool(node))
                                     {
                                         if ((zaldaNia.Layout.Organic.GroupNodeMode.FixContents).Equals(groupModes.Get(node)))
                                         {
@@ -1266,7 +1266,7 @@ namespace zaldaNia.Layout.Organic
             OrganicLayouter coreLayouter = new OrganicLayouter(false);
             coreLayouter.DisableAllStages();
             coreLayouter.UseGroupBounds = multiThreadingAllowed;
-            if (scope != 0)
+            if (scope != (sbyte) Scope.All)
             {
                 coreLayouter.AddPreStage(new NodeMobilityStage(OrganicLayout.AffectedNodesDpKey));
             }
@@ -1354,7 +1354,7 @@ namespace zaldaNia.Layout.Organic
         // 	 
         private MultiLevelForceLayouter CreateInitialPlacer()
         {
-            if (scope != 0)
+            if (scope != (sbyte) Scope.All)
             {
                 return null;
             }
@@ -1605,7 +1605,7 @@ namespace zaldaNia.Layout.Organic
             set
             {
                 sbyte num = (sbyte)value;
-                if (num != 0 && num != 5)
+                if (num != (sbyte) CycleSubstructureStyle.None && num != (sbyte) CycleSubstructureStyle.Circular)
                 {
                     throw new System.ArgumentException("Invalid cycle substructure style: " + ((sbyte) value));
                 }
@@ -1647,7 +1647,7 @@ namespace zaldaNia.Layout.Organic
             set
             {
                 sbyte num = (sbyte)value;
-                if (num != 0 && (num < 3 || num > 5))
+                if (num != (sbyte) StarSubstructureStyle.None && (num < 3 || num > 5))
                 {
                     throw new System.ArgumentException("Invalid star substructure style: " + ((sbyte) value));
                 }
