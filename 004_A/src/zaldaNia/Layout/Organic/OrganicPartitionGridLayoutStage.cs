@@ -270,7 +270,7 @@ namespace zaldaNia.Layout.Organic
 			// Orientation 0 keeps rows as rows and columns as columns; only the column order may
 			// be reversed. When mirrored, the oriented column is reversed, so the original column
 			// begins where the mapped one ends.
-			if (orientation == 0)
+			if (orientation == (sbyte) LayoutOrientation.TopToBottom)
 			{
 				ICursor columnCursor = partitionGrid.GetColumnsInternal().Cursor();
 				while (columnCursor.Ok)
@@ -298,7 +298,7 @@ namespace zaldaNia.Layout.Organic
 					rowCursor.Next();
 				}
 			}
-			else if (orientation == 1)
+			else if (orientation == (sbyte) LayoutOrientation.LeftToRight)
 			{
 				// Orientation 1 swapped the axes: each original column became a row, so its width
 				// comes back from that row's height.
@@ -330,7 +330,7 @@ namespace zaldaNia.Layout.Organic
 					rowCursor.Next();
 				}
 			}
-			else if (orientation == 3)
+			else if (orientation == (sbyte) LayoutOrientation.RightToLeft)
 			{
 				// Orientation 3 swaps the axes and reverses the column order, so every column
 				// position is taken from the far edge of its mapped row.
@@ -360,7 +360,7 @@ namespace zaldaNia.Layout.Organic
 					rowCursor.Next();
 				}
 			}
-			else if (orientation == 2)
+			else if (orientation == (sbyte) LayoutOrientation.BottomToTop)
 			{
 				// Orientation 2 reverses the column order unless mirrored, and always reverses the
 				// row order. The row positions therefore always add the height.
@@ -546,7 +546,7 @@ namespace zaldaNia.Layout.Organic
 			// reads these maps back. When an axis is reversed, an item at index i goes to last -
 			// i. For example, with 4 columns, column 0 maps to 3. The insets on that axis are
 			// swapped so that each side stays on the same physical edge.
-			if (orientation == 0)
+			if (orientation == (sbyte) LayoutOrientation.TopToBottom)
 			{
 				int lastColumn = partitionGrid.GetColumnsInternal().Count - 1;
 				orientedGrid = new PartitionGrid(partitionGrid.GetRowsInternal().Count, partitionGrid.GetColumnsInternal().Count);
@@ -588,7 +588,7 @@ namespace zaldaNia.Layout.Organic
 				}
 				TranslateCellIds(graph, orientedGrid, dataProvider, nodeMap, true);
 			}
-			else if (orientation == 1)
+			else if (orientation == (sbyte) LayoutOrientation.LeftToRight)
 			{
 				// The oriented grid has its dimensions swapped: the original columns become rows,
 				// and the original rows become columns.
@@ -632,7 +632,7 @@ namespace zaldaNia.Layout.Organic
 				}
 				TranslateCellIds(graph, orientedGrid, dataProvider, nodeMap, false);
 			}
-			else if (orientation == 3)
+			else if (orientation == (sbyte) LayoutOrientation.RightToLeft)
 			{
 				orientedGrid = new PartitionGrid(partitionGrid.GetColumnsInternal().Count, partitionGrid.GetRowsInternal().Count);
 				int lastColumn = partitionGrid.GetColumnsInternal().Count - 1;
@@ -675,7 +675,7 @@ namespace zaldaNia.Layout.Organic
 				}
 				TranslateCellIds(graph, orientedGrid, dataProvider, nodeMap, false);
 			}
-			else if (orientation == 2)
+			else if (orientation == (sbyte) LayoutOrientation.BottomToTop)
 			{
 				orientedGrid = new PartitionGrid(partitionGrid.GetRowsInternal().Count, partitionGrid.GetColumnsInternal().Count);
 				int lastColumn = partitionGrid.GetColumnsInternal().Count - 1;
