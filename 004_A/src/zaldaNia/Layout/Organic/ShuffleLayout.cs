@@ -818,11 +818,11 @@ namespace zaldaNia.Layout.Organic
 				{
 					bool splitHorizontally;
 					// Criterion 0 splits along the narrower side of the overlap region.
-					if(owner.overlapCriterion == 0)
+					if(owner.overlapCriterion == (sbyte) HorizontalOverlapCriterion.IntersectionBox)
 					{
 						splitHorizontally = intersection.width2 < intersection.height2;
 					}
-					else if(owner.overlapCriterion == 1)
+					else if(owner.overlapCriterion == (sbyte) HorizontalOverlapCriterion.NodeCenter)
 					{
 						// Criterion 1 compares centre offsets (twice the offset, which keeps
 						// integer math) and splits sideways when the horizontal offset is larger.
