@@ -138,7 +138,7 @@ namespace zaldaNia.Layout
             {
                 // Orientations 1 and 3 swap the x and y axes. For these, node sizes and minimum
                 // sizes have width and height exchanged.
-                return layoutOrientation == 1 || layoutOrientation == 3;
+                return layoutOrientation == (sbyte) LayoutOrientation.LeftToRight || layoutOrientation == (sbyte) LayoutOrientation.RightToLeft;
             }
         }
 
@@ -432,13 +432,13 @@ namespace zaldaNia.Layout
             {
                 switch (layoutOrientation)
                 {
-                    case 0:
+                    case (sbyte) LayoutOrientation.TopToBottom:
                         return new YPoint((double)-point.X, (double)point.Y);
-                    case 1:
+                    case (sbyte) LayoutOrientation.LeftToRight:
                         return new YPoint(point.Y, point.X);
-                    case 2:
+                    case (sbyte) LayoutOrientation.BottomToTop:
                         return new YPoint(point.X, (double)-point.Y);
-                    case 3:
+                    case (sbyte) LayoutOrientation.RightToLeft:
                         return new YPoint((double)-point.Y, (double)-point.X);
                 }
             }
@@ -450,13 +450,13 @@ namespace zaldaNia.Layout
                 // orientation 3 maps (3, 5) to (5, -3).
                 switch (layoutOrientation)
                 {
-                    case 0:
+                    case (sbyte) LayoutOrientation.TopToBottom:
                         return new YPoint(point.X, point.Y);
-                    case 1:
+                    case (sbyte) LayoutOrientation.LeftToRight:
                         return new YPoint((double)-point.Y, point.X);
-                    case 2:
+                    case (sbyte) LayoutOrientation.BottomToTop:
                         return new YPoint((double)-point.X, (double)-point.Y);
-                    case 3:
+                    case (sbyte) LayoutOrientation.RightToLeft:
                         return new YPoint(point.Y, (double)-point.X);
                 }
             }
@@ -474,13 +474,13 @@ namespace zaldaNia.Layout
             {
                 switch (layoutOrientation)
                 {
-                    case 0:
+                    case (sbyte) LayoutOrientation.TopToBottom:
                         return new YPoint((double)-point.X, (double)point.Y);
-                    case 1:
+                    case (sbyte) LayoutOrientation.LeftToRight:
                         return new YPoint(point.Y, point.X);
-                    case 2:
+                    case (sbyte) LayoutOrientation.BottomToTop:
                         return new YPoint(point.X, (double)-point.Y);
-                    case 3:
+                    case (sbyte) LayoutOrientation.RightToLeft:
                         return new YPoint((double)-point.Y, (double)-point.X);
                 }
             }
@@ -490,13 +490,13 @@ namespace zaldaNia.Layout
                 // PrepareTransform. For example, orientation 1 maps (-5, 3) back to (3, 5).
                 switch (layoutOrientation)
                 {
-                    case 0:
+                    case (sbyte) LayoutOrientation.TopToBottom:
                         return new YPoint(point.X, point.Y);
-                    case 1:
+                    case (sbyte) LayoutOrientation.LeftToRight:
                         return new YPoint(point.Y, (double)-point.X);
-                    case 2:
+                    case (sbyte) LayoutOrientation.BottomToTop:
                         return new YPoint((double)-point.X, (double)-point.Y);
-                    case 3:
+                    case (sbyte) LayoutOrientation.RightToLeft:
                         return new YPoint((double)-point.Y, point.X);
                 }
             }
@@ -684,13 +684,13 @@ namespace zaldaNia.Layout
             {
                 switch (layoutOrientation)
                 {
-                    case 0:
+                    case (sbyte) LayoutOrientation.TopToBottom:
                         return new Insets(insets.Top, insets.right, insets.bottom, insets.left);
-                    case 1:
+                    case (sbyte) LayoutOrientation.LeftToRight:
                         return new Insets(insets.left, insets.Top, insets.right, insets.bottom);
-                    case 2:
+                    case (sbyte) LayoutOrientation.BottomToTop:
                         return new Insets(insets.bottom, insets.left, insets.Top, insets.right);
-                    case 3:
+                    case (sbyte) LayoutOrientation.RightToLeft:
                         return new Insets(insets.right, insets.bottom, insets.left, insets.Top);
                 }
             }
@@ -700,11 +700,11 @@ namespace zaldaNia.Layout
                 // returned unchanged.
                 switch (layoutOrientation)
                 {
-                    case 1:
+                    case (sbyte) LayoutOrientation.LeftToRight:
                         return new Insets(insets.left, insets.bottom, insets.right, insets.Top);
-                    case 2:
+                    case (sbyte) LayoutOrientation.BottomToTop:
                         return new Insets(insets.bottom, insets.right, insets.Top, insets.left);
-                    case 3:
+                    case (sbyte) LayoutOrientation.RightToLeft:
                         return new Insets(insets.right, insets.Top, insets.left, insets.bottom);
                 }
             }
@@ -722,13 +722,13 @@ namespace zaldaNia.Layout
             {
                 switch (layoutOrientation)
                 {
-                    case 0:
+                    case (sbyte) LayoutOrientation.TopToBottom:
                         return NodeHalo.Create(halo.Top, halo.right, halo.bottom, halo.left);
-                    case 1:
+                    case (sbyte) LayoutOrientation.LeftToRight:
                         return NodeHalo.Create(halo.left, halo.Top, halo.right, halo.bottom);
-                    case 2:
+                    case (sbyte) LayoutOrientation.BottomToTop:
                         return NodeHalo.Create(halo.bottom, halo.left, halo.Top, halo.right);
-                    case 3:
+                    case (sbyte) LayoutOrientation.RightToLeft:
                         return NodeHalo.Create(halo.right, halo.bottom, halo.left, halo.Top);
                 }
             }
@@ -736,11 +736,11 @@ namespace zaldaNia.Layout
             {
                 switch (layoutOrientation)
                 {
-                    case 1:
+                    case (sbyte) LayoutOrientation.LeftToRight:
                         return NodeHalo.Create(halo.left, halo.bottom, halo.right, halo.Top);
-                    case 2:
+                    case (sbyte) LayoutOrientation.BottomToTop:
                         return NodeHalo.Create(halo.bottom, halo.right, halo.Top, halo.left);
-                    case 3:
+                    case (sbyte) LayoutOrientation.RightToLeft:
                         return NodeHalo.Create(halo.right, halo.Top, halo.left, halo.bottom);
                 }
             }
@@ -757,8 +757,8 @@ namespace zaldaNia.Layout
             // axes there. A new instance is always returned.
             switch (layoutOrientation)
             {
-                case 1:
-                case 3:
+                case (sbyte) LayoutOrientation.LeftToRight:
+                case (sbyte) LayoutOrientation.RightToLeft:
                     return new YDimension(nodeSize.Height, nodeSize.Width);
             }
             return new YDimension(nodeSize.Width, nodeSize.Height);
@@ -862,7 +862,7 @@ namespace zaldaNia.Layout
                     {
                         switch (orientation)
                         {
-                            case 1:
+                            case (sbyte) LayoutOrientation.LeftToRight:
                                 switch (portConstraint.Side)
                                 {
                                     case PortSide.West:
@@ -875,7 +875,7 @@ namespace zaldaNia.Layout
                                         return PortConstraint.Create(PortSide.South, strong);
                                 }
                                 break;
-                            case 3:
+                            case (sbyte) LayoutOrientation.RightToLeft:
                                 switch (portConstraint.Side)
                                 {
                                     case PortSide.West:
@@ -890,7 +890,7 @@ namespace zaldaNia.Layout
                                 break;
                             // When orientation 2 is mirrored, the mapping negates only y, so only
                             // North and South are exchanged.
-                            case 2:
+                            case (sbyte) LayoutOrientation.BottomToTop:
                                 switch (portConstraint.Side)
                                 {
                                     case PortSide.West:
@@ -905,7 +905,7 @@ namespace zaldaNia.Layout
                                 break;
                             // When orientation 0 is mirrored, the mapping negates only x, so only
                             // West and East are exchanged.
-                            case 0:
+                            case (sbyte) LayoutOrientation.TopToBottom:
                                 switch (portConstraint.Side)
                                 {
                                     case PortSide.West:
@@ -925,7 +925,7 @@ namespace zaldaNia.Layout
                         // constraints are returned unchanged.
                         switch (orientation)
                         {
-                            case 1:
+                            case (sbyte) LayoutOrientation.LeftToRight:
                                 switch (portConstraint.Side)
                                 {
                                     case PortSide.West:
@@ -938,7 +938,7 @@ namespace zaldaNia.Layout
                                         return PortConstraint.Create(PortSide.South, strong);
                                 }
                                 break;
-                            case 3:
+                            case (sbyte) LayoutOrientation.RightToLeft:
                                 switch (portConstraint.Side)
                                 {
                                     case PortSide.West:
@@ -951,7 +951,7 @@ namespace zaldaNia.Layout
                                         return PortConstraint.Create(PortSide.North, strong);
                                 }
                                 break;
-                            case 2:
+                            case (sbyte) LayoutOrientation.BottomToTop:
                                 switch (portConstraint.Side)
                                 {
                                     case PortSide.West:
