@@ -665,7 +665,7 @@ namespace zaldaNia.Layout.Orthogonal
                 // The raw stored style values 0 and 1 count as uniform, that is the default value
                 // and whatever Uniform is stored as. Chains, trees, cycles, parallel routes,
                 // labels and box assignment are all gated on this flag.
-                bool doUniformLayout = layoutStyle == 0 || layoutStyle == 1;
+                bool doUniformLayout = layoutStyle == (int) LayoutStyle.Normal || layoutStyle == (int) LayoutStyle.Uniform;
 
                 OrthogonalStageLayout coreLayouter = new OrthogonalStageLayout();
                 coreLayouter.GridSpacing = gridSpacing;
@@ -838,10 +838,10 @@ namespace zaldaNia.Layout.Orthogonal
                     // mode with 3 and adds a post pass.
                     switch (layoutStyle)
                     {
-                        case 1:
+                        case (int) LayoutStyle.Uniform:
                             boxStage.SetMode(1);
                             break;
-                        case 0:
+                        case (int) LayoutStyle.Normal:
                             boxStage.SetMode(0);
                             break;
                     }
@@ -948,7 +948,7 @@ namespace zaldaNia.Layout.Orthogonal
                 // Node label postprocessing runs only when node labels are registered and the
                 // stored style is 0.
                 coreLayouter.PostProcessingEnabled = graph.GetDataProvider(LabelLayoutKeys.NodeLabelLayoutDpKey) != null
-                    && layoutStyle == 0;
+                    && layoutStyle == (int) LayoutStyle.Normal;
 
                 // call layouters and stages
 
