@@ -350,47 +350,47 @@ namespace zaldaNia.Layout.Partial {
         /// </summary>
         private void DetermineOrientation(LayoutGraph graph)
         {
-            if (layoutOrientation == 0) {
+            if (layoutOrientation == (sbyte) LayoutOrientation.TopToBottom) {
                 orientationKnown = true;
                 effectiveOrientation = 0;
                 return;
             }
-            else if (layoutOrientation == 2) {
+            else if (layoutOrientation == (sbyte) LayoutOrientation.BottomToTop) {
                 orientationKnown = true;
                 effectiveOrientation = 2;
                 return;
             }
-            else if (layoutOrientation == 1) {
+            else if (layoutOrientation == (sbyte) LayoutOrientation.LeftToRight) {
                 orientationKnown = true;
                 effectiveOrientation = 1;
                 return;
             }
-            else if (layoutOrientation == 3) {
+            else if (layoutOrientation == (sbyte) LayoutOrientation.RightToLeft) {
                 orientationKnown = true;
                 effectiveOrientation = 3;
                 return;
             }
-            else if (layoutOrientation == 5) {               
+            else if (layoutOrientation == (sbyte) LayoutOrientation.AutoDetect) {               
                 IDataProvider affectedNodes = graph.GetDataProvider(AffectedNodesDpKey);
                 IDataProvider affectedEdges = graph.GetDataProvider(AffectedEdgesDpKey);
                 IDataProvider unaffectedEdges = new UnaffectedEdgeProvider(affectedNodes, affectedEdges);
                 sbyte flowDirection = (sbyte) LayoutGraphUtilities.DetermineEdgeFlowDirection(graph, unaffectedEdges);
-                if (flowDirection == 2) {
+                if (flowDirection == (sbyte) EdgeFlow.BottomToTop) {
                     orientationKnown = true;
                     effectiveOrientation = 2;
                     return;
                 }
-                else if (flowDirection == 1) {
+                else if (flowDirection == (sbyte) EdgeFlow.LeftToRight) {
                     orientationKnown = true;
                     effectiveOrientation = 1;
                     return;
                 }
-                else if (flowDirection == 3) {
+                else if (flowDirection == (sbyte) EdgeFlow.RightToLeft) {
                     orientationKnown = true;
                     effectiveOrientation = 3;
                     return;
                 }
-                else if (flowDirection == 0) {
+                else if (flowDirection == (sbyte) EdgeFlow.TopToBottom) {
                     orientationKnown = true;
                     effectiveOrientation = 0;
                     return;
@@ -574,7 +574,7 @@ namespace zaldaNia.Layout.Partial {
 
         private void InitLayerBands(LayoutGraph graph)
         {
-            if (orientationKnown && componentAssignmentStrategy == 0)
+            if (orientationKnown && componentAssignmentStrategy == (sbyte) ComponentAssignmentStrategy.Single)
             {
                 this.layerBandPlacer = new LayerBandPlacer(minimumNodeDistance);
                 this.layerBandPlacer.AssignLayerBands(graph, this.grouping);
@@ -727,7 +727,7 @@ namespace zaldaNia.Layout.Partial {
       /// </summary>
         private void AssignComponents(LayoutGraph graph)
         {
-            if (componentAssignmentStrategy == 0)
+            if (componentAssignmentStrategy == (sbyte) ComponentAssignmentStrategy.Single)
             {
                 NodeGroupInfo[] componentArray = new NodeGroupInfo[ partialNodes.Count];
                 int index = 0;
@@ -741,7 +741,7 @@ namespace zaldaNia.Layout.Partial {
 
                 this.components = componentArray;
             }
-            else if (componentAssignmentStrategy == 1)
+            else if (componentAssignmentStrategy == (sbyte) ComponentAssignmentStrategy.Connected)
             {
                 LayoutGraphHider layoutGraphHider = new LayoutGraphHider(graph);
                 this.HideGroupEdges(graph, layoutGraphHider);
@@ -750,7 +750,7 @@ namespace zaldaNia.Layout.Partial {
                 this.components = ToComponents(zaldaNia.Algorithms.GraphConnectivity.ConnectedComponents(graph));
                 layoutGraphHider.UnhideAll();
             }
-            else if (componentAssignmentStrategy == 2)
+            else if (componentAssignmentStrategy == (sbyte) ComponentAssignmentStrategy.Clustering)
             {
                 LayoutGraphHider layoutGraphHider = new LayoutGraphHider(graph);
                 this.HideGroupEdges(graph, layoutGraphHider);
@@ -1012,8 +1012,8 @@ namespace zaldaNia.Layout.Partial {
 
         private void PlaceComponents(LayoutGraph graph, NodeGroupInfo[] componentInfos)
         {
-            this.ConfigureNodePlacer(this.subgraphPlacement == 3);
-            if (this.subgraphPlacement == 2)
+            this.ConfigureNodePlacer(this.subgraphPlacement == (sbyte) SubgraphPlacement.FromSketch);
+            if (this.subgraphPlacement == (sbyte) SubgraphPlacement.Barycenter)
             {
                 this.PlaceAllComponents(graph, componentInfos, false);
                 this.ResizeGroups(graph);
@@ -1025,7 +1025,7 @@ namespace zaldaNia.Layout.Partial {
                 }
 
             }
-            else if (this.subgraphPlacement == 3)
+            else if (this.subgraphPlacement == (sbyte) SubgraphPlacement.FromSketch)
             {
                 this.PlaceAllComponents(graph, componentInfos, true);
             }
