@@ -1387,15 +1387,15 @@ namespace zaldaNia.Layout
 				{
 					return directionResult;
 				}
-				if (ef == 1)
+				if (ef == (int) PortDirections.North)
 				{
 					return Comparers.Compare(fromCandidate.XOffset, toCandidate.XOffset);
 				}
-				if (ef == 2)
+				if (ef == (int) PortDirections.South)
 				{
 					return Comparers.Compare(toCandidate.XOffset, fromCandidate.XOffset);
 				}
-				if (ef == 4)
+				if (ef == (int) PortDirections.East)
 				{
 					return Comparers.Compare(fromCandidate.YOffset, toCandidate.YOffset);
 				}
