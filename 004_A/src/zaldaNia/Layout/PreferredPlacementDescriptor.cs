@@ -301,7 +301,7 @@ namespace zaldaNia.Layout
 			// being allowed.
 			sbyte try_place_along_edge = (sbyte) PlaceAlongEdge;
 
-			if (try_place_along_edge == 0)
+			if (try_place_along_edge == (sbyte) LabelPlacements.Anywhere)
 			{
 				try_place_along_edge = AnyPlacementAlongEdge;
 			}
@@ -358,7 +358,7 @@ namespace zaldaNia.Layout
 			// A side of 0 is read the same way, as any side (-32).
 			sbyte result = (sbyte) SideOfEdge;
 
-			if (result == 0)
+			if (result == (sbyte) LabelPlacements.Anywhere)
 			{
 				result = AnySideOfEdge;
 			}
