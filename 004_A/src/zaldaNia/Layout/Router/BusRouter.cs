@@ -115,7 +115,7 @@ namespace zaldaNia.Layout.Router
         {
             // Scope 0 affects every edge. Otherwise an edge counts only if the affected-edges
             // provider exists and marks it.
-            return this.scope == 0 || affected != null && affected.GetBool(edge);
+            return this.scope == (sbyte) Scope.RouteAllEdges || affected != null && affected.GetBool(edge);
         }
         
         /// <summary>
@@ -503,12 +503,12 @@ namespace zaldaNia.Layout.Router
 
         private OrthogonalRouting.EdgeBus[] CreateBuses(LayoutGraph graph)
         {
-            if (this.scope == 0)
+            if (this.scope == (sbyte) Scope.RouteAllEdges)
             {
                 return OrthogonalRouting.CreateBuses(graph, graph.GetEdgeCursor(), graph.GetDataProvider(BusRouter.EdgeDescriptorDpKey));
             }
             zaldaNia.Algorithms.EdgeList selected;
-            if (1 == this.scope)
+            if ((sbyte) Scope.RouteAffectedEdges == this.scope)
             {
                 zaldaNia.Algorithms.IDataProvider affected = graph.GetDataProvider(this.AffectedEdgesDpKey);
                 zaldaNia.Algorithms.EdgeList affectedEdges;
