@@ -46,18 +46,18 @@ namespace zaldaNia.Layout.Router
 
 		private bool IsRestrictedHorizontally()
 		{
-			if (monotonicRestriction != 1)
+			if (monotonicRestriction != (sbyte) MonotonicPathRestriction.Vertical)
 			{
-				return monotonicRestriction == 3;
+				return monotonicRestriction == (sbyte) MonotonicPathRestriction.Both;
 			}
 			return true;
 		}
 
 		private bool IsRestrictedVertically()
 		{
-			if (monotonicRestriction != 2)
+			if (monotonicRestriction != (sbyte) MonotonicPathRestriction.Horizontal)
 			{
-				return monotonicRestriction == 3;
+				return monotonicRestriction == (sbyte) MonotonicPathRestriction.Both;
 			}
 			return true;
 		}
@@ -496,12 +496,12 @@ namespace zaldaNia.Layout.Router
 			}
 			// Only a plain horizontal (1) or vertical (2) restriction sets candidates here; Both
 			// (3) leaves the choice to the defaults and the cost penalty.
-			if (candidates == null && (monotonicRestriction == 2 || monotonicRestriction == 1))
+			if (candidates == null && (monotonicRestriction == (sbyte) MonotonicPathRestriction.Horizontal || monotonicRestriction == (sbyte) MonotonicPathRestriction.Vertical))
 			{
 				candidates = new ObjectArrayList();
 				// When the node boxes overlap in the restricted axis, the list stays empty and
 				// SplitPortCandidates replaces it with the defaults.
-				if (monotonicRestriction == 1 && !OverlapVertically(graph, edge))
+				if (monotonicRestriction == (sbyte) MonotonicPathRestriction.Vertical && !OverlapVertically(graph, edge))
 				{
 					bool targetAbove = graph.GetCenterY(target) < graph.GetCenterY(source);
 					// Both ports face each other: at the source South is chosen when the target is
@@ -516,7 +516,7 @@ namespace zaldaNia.Layout.Router
 						candidates.Add(PortCandidate.CreateCandidate(PortDirections.North));
 					}
 				}
-				else if (monotonicRestriction == 2 && !OverlapHorizontally(graph, edge))
+				else if (monotonicRestriction == (sbyte) MonotonicPathRestriction.Horizontal && !OverlapHorizontally(graph, edge))
 				{
 					bool targetLeft = graph.GetCenterX(source) > graph.GetCenterX(target);
 					// Same rule along the x axis: East at the source when the target is to the
@@ -666,7 +666,7 @@ namespace zaldaNia.Layout.Router
 			double[] transform = new double[4] { 1.0, 0.0, 0.0, 1.0 };
 			switch (sourceDirection)
 			{
-				case 8:
+				case (int) PortDirections.West:
 					transform[0] = 0.0;
 					transform[1] = 1.0;
 					transform[2] = -1.0;
@@ -683,7 +683,7 @@ namespace zaldaNia.Layout.Router
 					// turned source side.
 					targetDirection = RotateDirection(targetDirection, 0);
 					break;
-				case 2:
+				case (int) PortDirections.South:
 					transform[0] = -1.0;
 					transform[1] = 0.0;
 					transform[2] = 0.0;
@@ -697,7 +697,7 @@ namespace zaldaNia.Layout.Router
 				default:
 					rotatedGridOrigin = gridOrigin;
 					break;
-				case 4:
+				case (int) PortDirections.East:
 					transform[0] = 0.0;
 					transform[1] = -1.0;
 					transform[2] = 1.0;
@@ -814,7 +814,7 @@ namespace zaldaNia.Layout.Router
 							double bend = gridRouting ? SnapToGrid(sy + sh + md, true, true) : sy + sh + md;
 							switch (targetDirection)
 							{
-								case 8:
+								case (int) PortDirections.West:
 									// AddUp lowers y and AddDown raises it, so up means away from
 									// the target in this block, where the source lies above it.
 									AddUp(path, startY - sy + md, true);
@@ -831,7 +831,7 @@ namespace zaldaNia.Layout.Router
 									AddUp(path, LastY(path) - endY, false);
 									AddRight(path, endX - LastX(path), false);
 									break;
-								case 1:
+								case (int) PortDirections.North:
 									AddUp(path, startY - sy + md, true);
 									// When the target port lies farther right than the source box
 									// plus the margin, one bend on a line above both nodes is
@@ -857,7 +857,7 @@ namespace zaldaNia.Layout.Router
 									AddLeft(path, LastX(path) - endX, false);
 									AddDown(path, endY - LastY(path), false);
 									break;
-								case 2:
+								case (int) PortDirections.South:
 									AddUp(path, startY - sy + md, true);
 									if (targetRightSpan > sourceRightSpan)
 									{
@@ -871,7 +871,7 @@ namespace zaldaNia.Layout.Router
 									AddLeft(path, LastX(path) - endX, false);
 									AddUp(path, LastY(path) - endY, false);
 									break;
-								case 4:
+								case (int) PortDirections.East:
 									AddUp(path, startY - sy + md, true);
 									AddRight(path, Math.Max(targetRightSpan, sourceRightSpan) + md, true);
 									AddDown(path, endY - LastY(path), false);
@@ -889,7 +889,7 @@ namespace zaldaNia.Layout.Router
 							bool startRightOfTarget = startX > tx + tw;
 							switch (targetDirection)
 							{
-								case 8:
+								case (int) PortDirections.West:
 									if (startLeftOfTarget)
 									{
 										AddUp(path, startY - endY, false);
@@ -901,7 +901,7 @@ namespace zaldaNia.Layout.Router
 									AddUp(path, LastY(path) - endY, false);
 									AddRight(path, endX - LastX(path), false);
 									break;
-								case 1:
+								case (int) PortDirections.North:
 									if (startLeftOfTarget)
 									{
 										AddUp(path, startY - ty + md, true);
@@ -921,7 +921,7 @@ namespace zaldaNia.Layout.Router
 									}
 									AddDown(path, endY - LastY(path), false);
 									break;
-								case 2:
+								case (int) PortDirections.South:
 									{
 										// The x range shared by both boxes; a straight vertical
 										// route needs both ports inside it.
@@ -994,7 +994,7 @@ namespace zaldaNia.Layout.Router
 										}
 										break;
 									}
-								case 4:
+								case (int) PortDirections.East:
 									if (startRightOfTarget)
 									{
 										AddUp(path, startY - endY, false);
@@ -1019,7 +1019,7 @@ namespace zaldaNia.Layout.Router
 							double bend = gridRouting ? SnapToGrid(sx + sw + md, true, true) : sx + sw + md;
 							switch (targetDirection)
 							{
-								case 8:
+								case (int) PortDirections.West:
 									// If the target port sits at least minimumDistance higher than
 									// the source top, the route leaves straight up and turns once
 									// toward the target.
@@ -1042,7 +1042,7 @@ namespace zaldaNia.Layout.Router
 									AddDown(path, endY - LastY(path), false);
 									AddRight(path, endX - LastX(path), false);
 									break;
-								case 1:
+								case (int) PortDirections.North:
 									if (sourceTopSpan > targetTopSpan)
 									{
 										AddUp(path, startY - sy + md, true);
@@ -1054,7 +1054,7 @@ namespace zaldaNia.Layout.Router
 									AddRight(path, endX - startX, false);
 									AddDown(path, endY - LastY(path), false);
 									break;
-								case 2:
+								case (int) PortDirections.South:
 									AddUp(path, startY - sy + md, true);
 									if (HasRoomForBend(gapStart, gapEnd, bend))
 									{
@@ -1078,7 +1078,7 @@ namespace zaldaNia.Layout.Router
 									AddRight(path, endX - LastX(path), false);
 									AddUp(path, LastY(path) - endY, false);
 									break;
-								case 4:
+								case (int) PortDirections.East:
 									if (sourceTopSpan > targetTopSpan)
 									{
 										AddUp(path, startY - sy + md, true);
@@ -1106,7 +1106,7 @@ namespace zaldaNia.Layout.Router
 							double bend = gridRouting ? SnapToGrid(sx - md, false, true) : sx - md;
 							switch (targetDirection)
 							{
-								case 8:
+								case (int) PortDirections.West:
 									if (sourceTopSpan > targetTopSpan)
 									{
 										AddUp(path, startY - sy + md, true);
@@ -1119,7 +1119,7 @@ namespace zaldaNia.Layout.Router
 									AddDown(path, endY - LastY(path), false);
 									AddRight(path, endX - LastX(path), false);
 									break;
-								case 1:
+								case (int) PortDirections.North:
 									if (sourceTopSpan > targetTopSpan)
 									{
 										AddUp(path, startY - sy + md, true);
@@ -1131,7 +1131,7 @@ namespace zaldaNia.Layout.Router
 									AddLeft(path, startX - endX, false);
 									AddDown(path, endY - LastY(path), false);
 									break;
-								case 2:
+								case (int) PortDirections.South:
 									AddUp(path, startY - sy + md, true);
 									if (HasRoomForBend(gapStart, gapEnd, bend))
 									{
@@ -1157,7 +1157,7 @@ namespace zaldaNia.Layout.Router
 										}
 									}
 									break;
-								case 4:
+								case (int) PortDirections.East:
 									if (endSpan >= sourceTopSpan + md)
 									{
 										AddUp(path, endSpan, false);
@@ -1187,7 +1187,7 @@ namespace zaldaNia.Layout.Router
 							double bend = gridRouting ? SnapToGrid(sx + sw + md, true, true) : sx + sw + md;
 							switch (targetDirection)
 							{
-								case 8:
+								case (int) PortDirections.West:
 									AddUp(path, startY - sy + md, true);
 									if (HasRoomForBend(gapStart, gapEnd, bend))
 									{
@@ -1200,12 +1200,12 @@ namespace zaldaNia.Layout.Router
 									AddDown(path, endY - LastY(path), false);
 									AddRight(path, endX - LastX(path), false);
 									break;
-								case 1:
+								case (int) PortDirections.North:
 									AddUp(path, startY - sy + md, true);
 									AddRight(path, endX - startX, false);
 									AddDown(path, endY - LastY(path), false);
 									break;
-								case 2:
+								case (int) PortDirections.South:
 									AddUp(path, startY - sy + md, true);
 									if (HasRoomForBend(gapStart, gapEnd, bend))
 									{
@@ -1221,7 +1221,7 @@ namespace zaldaNia.Layout.Router
 									}
 									AddUp(path, LastY(path) - endY, false);
 									break;
-								case 4:
+								case (int) PortDirections.East:
 									AddUp(path, startY - sy + md, true);
 									AddRight(path, tx + tw - startX + md, true);
 									AddDown(path, endY - LastY(path), false);
@@ -1237,18 +1237,18 @@ namespace zaldaNia.Layout.Router
 							double bend = gridRouting ? SnapToGrid(sx - md, false, true) : sx - md;
 							switch (targetDirection)
 							{
-								case 8:
+								case (int) PortDirections.West:
 									AddUp(path, startY - sy + md, true);
 									AddLeft(path, startX - tx + md, true);
 									AddDown(path, endY - LastY(path), false);
 									AddRight(path, endX - LastX(path), false);
 									break;
-								case 1:
+								case (int) PortDirections.North:
 									AddUp(path, startY - sy + md, true);
 									AddLeft(path, startX - endX, false);
 									AddDown(path, endY - LastY(path), false);
 									break;
-								case 2:
+								case (int) PortDirections.South:
 									AddUp(path, startY - sy + md, true);
 									if (HasRoomForBend(gapStart, gapEnd, bend))
 									{
@@ -1265,7 +1265,7 @@ namespace zaldaNia.Layout.Router
 										AddUp(path, LastY(path) - endY, false);
 									}
 									break;
-								case 4:
+								case (int) PortDirections.East:
 									AddUp(path, startY - sy + md, true);
 									if (HasRoomForBend(gapStart, gapEnd, bend))
 									{
@@ -1290,16 +1290,16 @@ namespace zaldaNia.Layout.Router
 							double bend = gridRouting ? SnapToGrid(sy - md, false, false) : sy - md;
 							switch (targetDirection)
 							{
-								case 8:
+								case (int) PortDirections.West:
 									AddUp(path, startY - endY, false);
 									AddRight(path, endX - startX, false);
 									break;
-								case 1:
+								case (int) PortDirections.North:
 									AddUp(path, startY - ty + md, true);
 									AddRight(path, endX - startX, false);
 									AddDown(path, endY - LastY(path), false);
 									break;
-								case 2:
+								case (int) PortDirections.South:
 									AddUp(path, startY - sy + md, true);
 									if (HasRoomForBend(gapStart, gapEnd, bend))
 									{
@@ -1314,7 +1314,7 @@ namespace zaldaNia.Layout.Router
 										AddUp(path, LastY(path) - endY, false);
 									}
 									break;
-								case 4:
+								case (int) PortDirections.East:
 									AddUp(path, startY - sy + md, true);
 									if (HasRoomForBend(gapStart, gapEnd, bend))
 									{
@@ -1340,7 +1340,7 @@ namespace zaldaNia.Layout.Router
 							double bend = gridRouting ? SnapToGrid(sy - md, false, false) : sy - md;
 							switch (targetDirection)
 							{
-								case 8:
+								case (int) PortDirections.West:
 									AddUp(path, startY - sy + md, true);
 									if (HasRoomForBend(gapStart, gapEnd, bend))
 									{
@@ -1356,12 +1356,12 @@ namespace zaldaNia.Layout.Router
 									}
 									AddRight(path, endX - LastX(path), false);
 									break;
-								case 1:
+								case (int) PortDirections.North:
 									AddUp(path, startY - ty + md, true);
 									AddLeft(path, startX - endX, false);
 									AddDown(path, endY - LastY(path), false);
 									break;
-								case 2:
+								case (int) PortDirections.South:
 									AddUp(path, startY - sy + md, true);
 									if (HasRoomForBend(gapStart, gapEnd, bend))
 									{
@@ -1376,7 +1376,7 @@ namespace zaldaNia.Layout.Router
 										AddUp(path, LastY(path) - endY, false);
 									}
 									break;
-								case 4:
+								case (int) PortDirections.East:
 									AddUp(path, startY - endY, false);
 									AddLeft(path, startX - endX, false);
 									break;
@@ -1393,12 +1393,12 @@ namespace zaldaNia.Layout.Router
 				AddUp(path, startY - sy + loopDistance, true);
 				switch (targetDirection)
 				{
-					case 8:
+					case (int) PortDirections.West:
 						AddLeft(path, startX - sx + loopDistance, true);
 						AddDown(path, endY - LastY(path), false);
 						AddRight(path, endX - LastX(path), false);
 						break;
-					case 1:
+					case (int) PortDirections.North:
 						{
 							double dx = startX - endX;
 							// When the start and end share x, the path is moved to one unit inside
@@ -1415,13 +1415,13 @@ namespace zaldaNia.Layout.Router
 							AddDown(path, endY - LastY(path), false);
 							break;
 						}
-					case 2:
+					case (int) PortDirections.South:
 						AddLeft(path, startX - sx + loopDistance, true);
 						AddDown(path, sy + sh + loopDistance - LastY(path), true);
 						AddRight(path, endX - LastX(path), false);
 						AddUp(path, LastY(path) - endY, false);
 						break;
-					case 4:
+					case (int) PortDirections.East:
 						AddRight(path, sx + sw - startX + loopDistance, true);
 						AddDown(path, endY - LastY(path), false);
 						AddLeft(path, LastX(path) - endX, false);
@@ -1460,7 +1460,7 @@ namespace zaldaNia.Layout.Router
 				return bendCosts + crossingCosts + selfLoopCost + portCandidateCost;
 			}
 			double restrictionPenalty = 0.0;
-			if (monotonicRestriction != 0)
+			if (monotonicRestriction != (sbyte) MonotonicPathRestriction.None)
 			{
 				sbyte monotonicity = GetMonotonicity(path, sourcePortCandidate, targetPortCandidate);
 				if (IsRestrictedHorizontally() && monotonicity != 1 && monotonicity != 3)
