@@ -1367,7 +1367,7 @@ namespace zaldaNia.Layout.Tree
                     {
                         PreferredPlacementDescriptor descriptor = label.PreferredPlacementDescriptor;
                         int placement = (int)descriptor.PlaceAlongEdge;
-                        if (placement == 0)
+                        if (placement == (int) LabelPlacements.Anywhere)
                         {
                             placement = 31;
                         }
