@@ -484,13 +484,13 @@ namespace zaldaNia.Layout.Tree
 				// The bus alignment and minimum bus segment distance are checked only when
 				// edgeRoutingStyle is 1. With the other style they do not force the configurable
 				// layout.
-				if (this.edgeRoutingStyle != 1 || (this.busAlignment == DefaultBusAlignment && !(this.MinimumBusSegmentDistance > 0.0)))
+				if (this.edgeRoutingStyle != (int) EdgeRoutingStyle.Orthogonal || (this.busAlignment == DefaultBusAlignment && !(this.MinimumBusSegmentDistance > 0.0)))
 				{
-					if (this.leafPlacement != 3 && this.leafPlacement != 1 && this.leafPlacement != 2 && this.leafPlacement != 0)
+					if (this.leafPlacement != (sbyte) LeafPlacement.LeavesStackedLeftAndRight && this.leafPlacement != (sbyte) LeafPlacement.LeavesStackedLeft && this.leafPlacement != (sbyte) LeafPlacement.LeavesStackedRight && this.leafPlacement != (sbyte) LeafPlacement.LeavesStacked)
 					{
-						if (this.leafPlacement != 5 || this.enforceGlobalLayering)
+						if (this.leafPlacement != (sbyte) LeafPlacement.SiblingsOnSameLayer || this.enforceGlobalLayering)
 						{
-							if (this.leafPlacement != 4)
+							if (this.leafPlacement != (sbyte) LeafPlacement.AllLeavesOnSameLayer)
 							{
 								// Even with default settings, node halos still force the
 								// configurable layout.
@@ -511,7 +511,7 @@ namespace zaldaNia.Layout.Tree
 			// This holds only when the graph fails the strict tree check but passes the
 			// multi-parent check. It also requires global layering to be off and leaf placement
 			// other than 4.
-			return !this.enforceGlobalLayering && this.leafPlacement != 4 && !TreeLayout.CheckIsTree(graph, this.GroupingSupported, false) && TreeLayout.CheckIsTree(graph, this.GroupingSupported, true);
+			return !this.enforceGlobalLayering && this.leafPlacement != (sbyte) LeafPlacement.AllLeavesOnSameLayer && !TreeLayout.CheckIsTree(graph, this.GroupingSupported, false) && TreeLayout.CheckIsTree(graph, this.GroupingSupported, true);
 		}
 
 		private bool HasNestedGroups(LayoutGraph graph)
@@ -596,17 +596,17 @@ namespace zaldaNia.Layout.Tree
 			int portStyleValue = (int)this.PortStyle;
 			switch (portStyleValue)
 			{
-				case 1:
+				case (int) PortStyle.BorderCenter:
 				{
 					portAssignment = new ClassicTreeLayout.PortOffsetAssignment(0, 0);
 					break;
 				}
-				case 2:
+				case (int) PortStyle.BorderDistributed:
 				{
 					portAssignment = new ClassicTreeLayout.PortOffsetAssignment(0, 1);
 					break;
 				}
-				case 3:
+				case (int) PortStyle.PortConstraintsAware:
 				{
 					// Port style 3 uses the bus-of-leaves assignment. Any style other than 1, 2 or
 					// 3 leaves the port assignment null.
@@ -673,7 +673,7 @@ namespace zaldaNia.Layout.Tree
 
 				switch (placement)
 				{
-					case 5:
+					case (sbyte) LeafPlacement.SiblingsOnSameLayer:
 					{
 						nodePlacerMap.Set(node, basePlacer);
 						comparerMap.Set(node, this.comparer);
@@ -681,7 +681,7 @@ namespace zaldaNia.Layout.Tree
 					}
 					default:
 					{
-						if (placement == 1 || placement == 2 || placement == 3 || placement == 0)
+						if (placement == (sbyte) LeafPlacement.LeavesStackedLeft || placement == (sbyte) LeafPlacement.LeavesStackedRight || placement == (sbyte) LeafPlacement.LeavesStackedLeftAndRight || placement == (sbyte) LeafPlacement.LeavesStacked)
 						{
 							// Stacked placers are used only when every child is a leaf and there
 							// are at least two of them. A count of -1 means a child is not a leaf,
@@ -693,15 +693,15 @@ namespace zaldaNia.Layout.Tree
 							}
 							else
 							{
-								if (placement == 1)
+								if (placement == (sbyte) LeafPlacement.LeavesStackedLeft)
 								{
 									nodePlacerMap.Set(node, leftStackedPlacer);
 								}
-								else if (placement == 2)
+								else if (placement == (sbyte) LeafPlacement.LeavesStackedRight)
 								{
 									nodePlacerMap.Set(node, rightStackedPlacer);
 								}
-								else if (placement == 3)
+								else if (placement == (sbyte) LeafPlacement.LeavesStackedLeftAndRight)
 								{
 									// With exactly two leaves the left/right placer is skipped and
 									// the right-stacked placer is used.
@@ -714,7 +714,7 @@ namespace zaldaNia.Layout.Tree
 										nodePlacerMap.Set(node, rightStackedPlacer);
 									}
 								}
-								else if (placement == 0)
+								else if (placement == (sbyte) LeafPlacement.LeavesStacked)
 								{
 									if (this.CountLeafChildren(node) > 2 && this.IsDominantSibling(node, maxDegreeCache))
 									{
@@ -730,7 +730,7 @@ namespace zaldaNia.Layout.Tree
 								comparerMap.Set(node, null);
 							}
 						}
-						else if (placement == 4)
+						else if (placement == (sbyte) LeafPlacement.AllLeavesOnSameLayer)
 						{
 							nodePlacerMap.Set(node, dendrogramPlacer);
 							comparerMap.Set(node, this.comparer);
@@ -748,14 +748,14 @@ namespace zaldaNia.Layout.Tree
 			}
 			// The placer map is compared by reference to choose port offsets. This pass must
 			// therefore run after every node has its placer and before the placers are replaced.
-			if (2 == portStyleValue || 1 == portStyleValue)
+			if ((int) PortStyle.BorderDistributed == portStyleValue || (int) PortStyle.BorderCenter == portStyleValue)
 			{
 				IPortAssignment oppositeInAssignment = new ClassicTreeLayout.PortOffsetAssignment(2, 0);
 				IPortAssignment sideInAssignment = new ClassicTreeLayout.PortOffsetAssignment(1, 0);
 				IPortAssignment forkInAssignment = new ClassicTreeLayout.PortOffsetAssignment(3, 0);
 				IPortAssignment oppositeOutAssignment = new ClassicTreeLayout.PortOffsetAssignment(0, 2);
 				IPortAssignment forkOutAssignment = new ClassicTreeLayout.PortOffsetAssignment(0, 3);
-				bool distributeOutPorts = 2 == portStyleValue;
+				bool distributeOutPorts = (int) PortStyle.BorderDistributed == portStyleValue;
 				INodeCursor nodeCursor3 = graph.GetNodeCursor();
 				while (nodeCursor3.Ok)
 				{
