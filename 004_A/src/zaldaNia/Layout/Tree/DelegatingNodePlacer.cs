@@ -109,7 +109,7 @@ namespace zaldaNia.Layout.Tree
                 Node child = (Node)primaryNodes[i];
                 RotatedSubtreeShape childSubtreeShape = GetSubtreeShape(child);
                 RotatedSubtreeShape childNodeShape = GetNodeShape(child);
-                if (orientation == 0)
+                if (orientation == (sbyte) SwitchState.Horizontal)
                 {
                     // The subtree is moved so that its node's left edge meets the root's left edge
                     // and its vertical centre matches the root's.
@@ -131,7 +131,7 @@ namespace zaldaNia.Layout.Tree
                 Node child = (Node)secondaryNodes[i];
                 RotatedSubtreeShape childSubtreeShape = GetSubtreeShape(child);
                 RotatedSubtreeShape childNodeShape = GetNodeShape(child);
-                if (orientation == 0)
+                if (orientation == (sbyte) SwitchState.Horizontal)
                 {
                     // Secondary children are aligned by their right edge to the root's right edge.
                     // This mirrors the primary alignment.
