@@ -302,8 +302,7 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 				LabelLayoutData[] array = (LabelLayoutData[])dataProvider2.Get(edge2);
 				if (array != null)
 				{
-					object[] array2 = array;
-					ObjectArrayList labels = ToList(array2);
+					ObjectArrayList labels = ToList(array);
 					// Labels are kept sorted by source, center, target, which the split into first
 					// and last part relies on.
 					ListUtilities.SortWithComparer(labels, new LabelPlacementComparer());
