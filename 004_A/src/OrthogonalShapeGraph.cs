@@ -250,8 +250,7 @@ internal class OrthogonalShapeGraph
     /// <summary> Like SetEdgeShape but for simple shapes. </summary>
     public virtual void SetEdgeShapeChar(Edge e, char c)
     {
-        char[] temp0 = new char[]{c};
-        GetEdgeData(e).SetShape(new System.String(temp0));
+        GetEdgeData(e).SetShape(new System.String(new char[]{c}));
     }
     /// <summary> Overwrites the shape with the given shape. </summary>
     public virtual void SetEdgeShapeSymbol(Edge e, OrthogonalDirection s)
