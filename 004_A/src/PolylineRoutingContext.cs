@@ -322,8 +322,7 @@ internal class PolylineRoutingContext
         YPoint point;
         if (!PolylineRoutingContext.IsMirrored(orientation, mirrorMode))
         {
-            sbyte num = orientation;
-            switch (num)
+            switch (orientation)
             {
                 case 0:
                 {
