@@ -656,8 +656,7 @@ class SwimlaneLayerAssigner
                 dictionary[idProvider.Get(inodeCursor.Node)] = inodeCursor.Node;
             for (INodeCursor inodeCursor = layoutGraph.GetNodeCursor(); inodeCursor.Ok; inodeCursor.Next())
             {
-                object obj = parentIdProvider.Get(inodeCursor.Node);
-                Node key = (Node)dictionary[obj];
+                Node key = (Node)dictionary[parentIdProvider.Get(inodeCursor.Node)];
                 if (key != null)
                 {
                     NodeList nodeList = (NodeList)this.childMap.Get(key);
