@@ -123,8 +123,7 @@ internal class PlanarEmbedder : IGraphFilter {
                 // Entries come off the end of both stacks, so the search is depth-first. queue1
                 // holds (parent, child) pairs and queue2 holds the connecting edge, and these
                 // three removals must stay in step with the three adds.
-                Object obj1 = queue1.RemoveAt(queue1.Count - 1);
-                SearchNode current = (SearchNode)obj1;
+                SearchNode current = (SearchNode)queue1.RemoveAt(queue1.Count - 1);
                 SearchNode parent = (SearchNode)queue1.RemoveAt(queue1.Count - 1);
                 zaldaNia.Algorithms.Edge edge = (zaldaNia.Algorithms.Edge)queue2.RemoveAt(queue2.Count - 1);
 
@@ -251,8 +250,7 @@ internal class PlanarEmbedder : IGraphFilter {
                 queue1.Add(nodes[i]);
             }
             while (!queue1.IsEmpty()) {
-                Object obj2 = queue1.RemoveAt(queue1.Count - 1);
-                SearchNode current = (SearchNode)obj2;
+                SearchNode current = (SearchNode)queue1.RemoveAt(queue1.Count - 1);
                 for (IToggleable mI3 = current.GetOpenLinks().GetForwardIterator(); mI3.IsEnabled();) {
                     MergedEdge openLink = (MergedEdge)mI3.GetValue();
                     openLink.GetSource().GetContractedVertex().AddOutgoingLink(openLink);
@@ -725,8 +723,7 @@ internal class PlanarEmbedder : IGraphFilter {
                 orientation[nodes[i].GetDegree()] = 1;
                 queue.Add(nodes[i]);
                 while (!queue.IsEmpty()) {
-                    Object obj1 = queue.RemoveAt(queue.Count - 1);
-                    SearchNode node = (SearchNode)obj1;
+                    SearchNode node = (SearchNode)queue.RemoveAt(queue.Count - 1);
                     int sign = orientation[node.GetDegree()];
                     if (sign < 0) {
                         node.GetEdges().Swap();
