@@ -166,8 +166,7 @@ namespace zaldaNia.Algorithms {
             for (var enumerator2 = graph.GetNodeCursor(); enumerator2.Ok; enumerator2.Next())
             {
                 var node = enumerator2.Node;
-                var obj2 = copyToOriginalNodes.Get(node);
-                var source = (Node) obj2;
+                var source = (Node) copyToOriginalNodes.Get(node);
                 List<Dart> queue = new List<Dart>();
                 // The list is stored as a read-only wrapper before it is filled. Adding to the
                 // underlying collection afterwards still shows through the stored view.
@@ -193,16 +192,14 @@ namespace zaldaNia.Algorithms {
                 var startsInTail = embedding.IsEdgeFlagged(edge);
                 // For a flagged copy edge the original edge is reached through its linked edge;
                 // startsInTail also records the direction of the dart.
-                var obj2 = copyToOriginalEdges.Get(startsInTail ? embedding.GetLinkedEdge(edge) : edge);
-                var originalEdge = (Edge) obj2;
+                var originalEdge = (Edge) copyToOriginalEdges.Get(startsInTail ? embedding.GetLinkedEdge(edge) : edge);
                 var dart = new Dart(originalEdge, startsInTail, list, edge);
                 edgesToDarts.Set(edge, dart);
                 // The first dart seen for an original edge is stored as the primary one. The
                 // second is paired with it in both directions, so each original edge ends up with
                 // exactly two darts.
                 if (originalEdgesToDart1.Get(originalEdge) != null) {
-                    var obj3 = originalEdgesToDart1.Get(originalEdge);
-                    var dart2 = (Dart) obj3;
+                    var dart2 = (Dart) originalEdgesToDart1.Get(originalEdge);
                     dart2.SetOppositeDart(dart);
                     dart.SetOppositeDart(dart2);
                 } else {
