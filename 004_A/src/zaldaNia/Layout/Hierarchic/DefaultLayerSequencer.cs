@@ -567,8 +567,7 @@ namespace zaldaNia.Layout.Hierarchic
             // A forward scan is followed by a backward scan, and both results are ORed.
             int forwardResult = this.TransposeForward(layer, useInEdges, useOutEdges, positions);
             sbyte backwardResult = this.TransposeBackward(layer, useInEdges, useOutEdges, positions);
-            sbyte result = (sbyte)((uint)(forwardResult | backwardResult));
-            return result;
+            return (sbyte)((uint)(forwardResult | backwardResult));
         }
 
         private sbyte TransposeForward(zaldaNia.Algorithms.YList layer, bool useInEdges, bool useOutEdges, int[] positions)
