@@ -3479,8 +3479,7 @@ namespace zaldaNia.Layout.Partial {
 
             public override int GetHashCode()
             {
-                int num = 31 * (parent != null ? parent.GetHashCode() : 0) + (componentId != null ? componentId.GetHashCode() : 0);
-                return num;
+                return 31 * (parent != null ? parent.GetHashCode() : 0) + (componentId != null ? componentId.GetHashCode() : 0);
             }
 
         }
