@@ -898,13 +898,13 @@ internal class BendHandler : IEdgeRouter
     Direction direction = this.GetDirection(edge);
     if (int8 != (sbyte) LabelPlacements.OnEdge)
     {
-      if (direction == Direction.Up && (int) int8 == 64 || direction == Direction.Down && (int) int8 == -128)
+      if (direction == Direction.Up && int8 == 64 || direction == Direction.Down && int8 == -128)
         return 3;
-      if (direction == Direction.Up && (int) int8 == -128 || direction == Direction.Down && (int) int8 == 64)
+      if (direction == Direction.Up && int8 == -128 || direction == Direction.Down && int8 == 64)
         return 2;
-      if (direction == Direction.Left && (int) int8 == -128 || direction == Direction.Right && (int) int8 == 64)
+      if (direction == Direction.Left && int8 == -128 || direction == Direction.Right && int8 == 64)
         return 0;
-      if (direction == Direction.Left && (int) int8 == 64 || direction == Direction.Right && (int) int8 == -128)
+      if (direction == Direction.Left && int8 == 64 || direction == Direction.Right && int8 == -128)
         return 1;
     }
     return 4;
