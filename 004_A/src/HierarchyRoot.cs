@@ -592,10 +592,10 @@ internal class HierarchyRoot : GroupNodeInfo
         if (countByParent.ContainsKey(parent1))
         {
           int index2 = (int) countByParent[parent1];
-          countByParent[(System.Object) parent1] = (System.Object) (index2 + 1);
+          countByParent[parent1] = (System.Object) (index2 + 1);
         }
         else
-          countByParent[(System.Object) parent1] = (System.Object) 1;
+          countByParent[parent1] = (System.Object) 1;
       }
       Algorithms.YList ylist2 = this.GetAncestorList(nodeData);
       // Depth counts down from the outermost-first list length. The first ancestor, which is the
@@ -609,7 +609,7 @@ internal class HierarchyRoot : GroupNodeInfo
         {
           ylist1.Add(child);
           visited.TryAdd(child);
-          depthByGroup[(System.Object) child] = (System.Object) index3;
+          depthByGroup[child] = (System.Object) index3;
         }
         --index3;
       }
@@ -644,10 +644,10 @@ internal class HierarchyRoot : GroupNodeInfo
         if (countByParent.ContainsKey(parent2))
         {
           int index4 = (int) countByParent[parent2];
-          countByParent[(System.Object) parent2] = (System.Object) (index4 + 1);
+          countByParent[parent2] = (System.Object) (index4 + 1);
         }
         else
-          countByParent[(System.Object) parent2] = (System.Object) 1;
+          countByParent[parent2] = (System.Object) 1;
       }
       Algorithms.YList ylist5 = this.GetAncestorList(nodeData);
       int index5 = ylist5.Count;
@@ -668,7 +668,7 @@ internal class HierarchyRoot : GroupNodeInfo
             else
             {
               ylist1.Add(child);
-              depthByGroup[(System.Object) child] = (System.Object) index5;
+              depthByGroup[child] = (System.Object) index5;
             }
           }
         }
