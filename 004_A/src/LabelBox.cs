@@ -130,12 +130,12 @@ internal class LabelBox
     if (edge == null)
     {
       edge = this.graph.CreateEdge(source, target);
-      this.minLengths.SetDouble((object) edge, (double) distance);
+      this.minLengths.SetDouble(edge, (double) distance);
       this.SetWeight(edge, 0);
       return edge;
     }
-    if (this.minLengths.GetDouble((object) edge) < (double) distance)
-      this.minLengths.SetDouble((object) edge, (double) distance);
+    if (this.minLengths.GetDouble(edge) < (double) distance)
+      this.minLengths.SetDouble(edge, (double) distance);
     return edge;
   }
 
@@ -161,7 +161,7 @@ internal class LabelBox
   {
     // Chains of the horizontal box run along vertical edges, its distances along horizontal ones;
     // the vertical box is the other way round.
-    if ((this.type == (int) Horizontal) == forChains)
+    if ((this.type == Horizontal) == forChains)
     {
       forward = OrthogonalDirection.Down;
       backward = OrthogonalDirection.Up;
@@ -179,7 +179,7 @@ internal class LabelBox
     OrthogonalDirection forward;
     OrthogonalDirection backward;
     this.GetDirections(true, out forward, out backward);
-    short kind = this.type == (int) Horizontal ? ShapeSegment.KindForward : ShapeSegment.KindBackward;
+    short kind = this.type == Horizontal ? ShapeSegment.KindForward : ShapeSegment.KindBackward;
     this.graph = new Graph();
     AbortHandler.CopyHandler(original, this.graph);
     this.segmentOfConstraintNode = this.graph.CreateNodeMap();
