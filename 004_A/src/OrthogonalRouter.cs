@@ -72,7 +72,7 @@ internal class OrthogonalRouter
       Node node = nodeCursor.Node;
       int x = horizontalBox.GetNodeSegment(node).Layer;
       int y = verticalBox.GetNodeSegment(node).Layer;
-      positions.Set((object) node, (object) new YPoint((double) x, (double) y));
+      positions.Set(node, new YPoint((double) x, (double) y));
       nodeCursor.Next();
     }
     // The boxes drop their node maps on the shape graph's graph.
