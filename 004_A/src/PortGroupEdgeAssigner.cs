@@ -167,7 +167,7 @@ internal class PortGroupEdgeAssigner
               {
                 // Group ids include the direction class and node index, so ids never collide
                 // across nodes or classes.
-                object groupId = (object) ("inbackward" + (object) node.Index);
+                object groupId = "inbackward" + (object) node.Index;
                 targetGroups.Set(edge, groupId);
                 // The key is negated, so adding one lowers the source's remaining ungrouped count
                 // by one, because this edge is no longer available at its source. Example: key -3
@@ -186,7 +186,7 @@ internal class PortGroupEdgeAssigner
             Edge edge = inForwardCursor.Edge;
             if (sourceGroups.Get(edge) == null && !edge.SelfLoop && (PortGroupEdgeAssigner.IsFreeEnd(edge, layoutData, false, candidateSetProvider) && !PortGroupEdgeAssigner.HasGroupId(edge, targetGroupIdProvider)) && (!PortGroupEdgeAssigner.IsBackward(edge, layerIndices) && !PortGroupEdgeAssigner.IsRecursiveEdge(recursiveEdgeStage, edge)))
             {
-              object groupId = (object) ("inforward" + (object) inForwardNode.Index);
+              object groupId = "inforward" + (object) inForwardNode.Index;
               targetGroups.Set(edge, groupId);
               if (outForwardQueue.Contains(edge.Source))
                 outForwardQueue.ChangeKey(edge.Source, outForwardQueue.IndexOf(edge.Source) + 1);
@@ -204,7 +204,7 @@ internal class PortGroupEdgeAssigner
             Edge edge = outEdgeCursor.Edge;
             if (targetGroups.Get(edge) == null && !edge.SelfLoop && (PortGroupEdgeAssigner.IsFreeEnd(edge, layoutData, true, candidateSetProvider) && !PortGroupEdgeAssigner.HasGroupId(edge, sourceGroupIdProvider)) && (PortGroupEdgeAssigner.IsBackward(edge, layerIndices) && !PortGroupEdgeAssigner.IsRecursiveEdge(recursiveEdgeStage, edge)))
             {
-              object groupId = (object) ("outbackward" + (object) node.Index);
+              object groupId = "outbackward" + (object) node.Index;
               sourceGroups.Set(edge, groupId);
               if (inBackwardQueue.Contains(edge.Target))
                 inBackwardQueue.ChangeKey(edge.Target, inBackwardQueue.IndexOf(edge.Target) + 1);
@@ -220,7 +220,7 @@ internal class PortGroupEdgeAssigner
           Edge edge = outForwardCursor.Edge;
           if (targetGroups.Get(edge) == null && !edge.SelfLoop && (PortGroupEdgeAssigner.IsFreeEnd(edge, layoutData, true, candidateSetProvider) && !PortGroupEdgeAssigner.HasGroupId(edge, sourceGroupIdProvider)) && (!PortGroupEdgeAssigner.IsBackward(edge, layerIndices) && !PortGroupEdgeAssigner.IsRecursiveEdge(recursiveEdgeStage, edge)))
           {
-            object groupId = (object) ("outforward" + (object) outForwardNode.Index);
+            object groupId = "outforward" + (object) outForwardNode.Index;
             sourceGroups.Set(edge, groupId);
             if (inForwardQueue.Contains(edge.Target))
               inForwardQueue.ChangeKey(edge.Target, inForwardQueue.IndexOf(edge.Target) + 1);
