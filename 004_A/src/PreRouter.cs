@@ -184,7 +184,7 @@ internal class PreRouter
 					while (iterator.IsEnabled())
 					{
 						Node node = (Node) iterator.GetValue();
-						if (!this.enclosingGroupNodes.Contains((object) node) && (object) node != sourceData && (object) node != targetData)
+						if (!this.enclosingGroupNodes.Contains(node) && (object) node != sourceData && (object) node != targetData)
 							return Math.Max(0.0, this.costLimit - distancePenalty);
 					}
 				}
@@ -651,7 +651,7 @@ internal class PreRouter
 						while (nodeIterator.IsEnabled())
 						{
 							Node distanceNode = (Node)nodeIterator.GetValue();
-							if (!this.enclosingGroupNodes.Contains((object) distanceNode) && sourceData != (object) distanceNode && targetData != (object) distanceNode)
+							if (!this.enclosingGroupNodes.Contains(distanceNode) && sourceData != (object) distanceNode && targetData != (object) distanceNode)
 							{
 								flag = false;
 								break;
@@ -719,7 +719,7 @@ internal class PreRouter
 						this.distanceNodeToCells.Set(node, list);
 					}
 					list.Add(routingCell);
-					if (!this.enclosingGroupNodes.Contains((object) node) && sourceData != (object) node && targetData != (object) node)
+					if (!this.enclosingGroupNodes.Contains(node) && sourceData != (object) node && targetData != (object) node)
 						flag = false;
 				}
 
