@@ -78,7 +78,7 @@ internal class ShapeSegment
   {
     get
     {
-      return (int) this.kind == KindBackward;
+      return this.kind == KindBackward;
     }
   }
 
@@ -86,7 +86,7 @@ internal class ShapeSegment
   {
     get
     {
-      return (int) this.kind == KindForward;
+      return this.kind == KindForward;
     }
   }
 
