@@ -349,7 +349,7 @@ namespace zaldaNia.Layout
 				int pos = ((PositionParameter) parameter).GetMask();
 				// Any overlapping bit counts, so a parameter whose mask holds several bits is
 				// valid if any one of them is allowed.
-				return ((DiscreteEdgeLabelPositions) CandidateMask & (DiscreteEdgeLabelPositions)pos) != (DiscreteEdgeLabelPositions)0;
+				return (CandidateMask & (DiscreteEdgeLabelPositions)pos) != (DiscreteEdgeLabelPositions)0;
 			}
 			return false;
 		}
