@@ -146,7 +146,7 @@ namespace zaldaNia.Layout.Hierarchic
             set
             {
                 // Only the values 0 and Median are accepted.
-                if ((int)(sbyte)value != 0 && value != WeightHeuristic.Median)
+                if ((sbyte)value != 0 && value != WeightHeuristic.Median)
                 {
                     throw new System.ArgumentException();
                 }
@@ -379,7 +379,7 @@ namespace zaldaNia.Layout.Hierarchic
                             // An earlier edge counts only if its source lies further right, or if
                             // it leaves its node on a side further right. An unset side (-2)
                             // ignores the side test.
-                            if (this.nodePositions[otherEdge.Source.Index] > position || side != -2 && (int)this.sourceSides[otherEdge.Index] > side)
+                            if (this.nodePositions[otherEdge.Source.Index] > position || side != -2 && this.sourceSides[otherEdge.Index] > side)
                                 cost += this.GetCrossingCost(otherEdge, edge, this.layoutDataProvider);
                         }
                         cost += this.SumCrossingCost(edge, openedEdges) + this.SumCrossingCost(edge, sameLayerEdges);
@@ -455,7 +455,7 @@ namespace zaldaNia.Layout.Hierarchic
                         for (ListCell other = cell.Pred(); other != null; other = other.Pred())
                         {
                             zaldaNia.Algorithms.Edge otherEdge = (zaldaNia.Algorithms.Edge)other.Info;
-                            if (this.nodePositions[otherEdge.Target.Index] > position || side != -2 && (int)this.targetSides[otherEdge.Index] > side)
+                            if (this.nodePositions[otherEdge.Target.Index] > position || side != -2 && this.targetSides[otherEdge.Index] > side)
                                 cost += this.GetCrossingCost(otherEdge, edge, this.layoutDataProvider);
                         }
                         cost += this.SumCrossingCost(edge, openedEdges) + this.SumCrossingCost(edge, sameLayerEdges);
@@ -984,13 +984,13 @@ namespace zaldaNia.Layout.Hierarchic
                                         int secondIndex;
                                         sbyte firstSide = this.sourceSides[firstIndex = firstPartner.Index];
                                         sbyte secondSide = this.sourceSides[secondIndex = secondPartner.Index];
-                                        if ((int)firstSide != -2 && (int)secondSide != -2)
+                                        if (firstSide != -2 && secondSide != -2)
                                         {
-                                            if ((int)firstSide < (int)secondSide)
+                                            if (firstSide < secondSide)
                                             {
                                                 firstBefore = false;
                                             }
-                                            else if ((int)firstSide == (int)secondSide)
+                                            else if (firstSide == secondSide)
                                             {
                                                 int firstRank = this.sourceRanks[firstIndex];
                                                 int secondRank = this.sourceRanks[secondIndex];
@@ -1046,13 +1046,13 @@ namespace zaldaNia.Layout.Hierarchic
                         int secondIndex;
                         sbyte firstSide = this.targetSides[firstIndex = firstEdge.Index];
                         sbyte secondSide = this.targetSides[secondIndex = secondEdge.Index];
-                        if ((int)firstSide != -2 && (int)secondSide != -2)
+                        if (firstSide != -2 && secondSide != -2)
                         {
-                            if ((int)firstSide > (int)secondSide)
+                            if (firstSide > secondSide)
                             {
                                 firstBefore = false;
                             }
-                            else if ((int)firstSide == (int)secondSide)
+                            else if (firstSide == secondSide)
                             {
                                 int firstRank = this.targetRanks[firstIndex];
                                 int secondRank = this.targetRanks[secondIndex];
@@ -1125,13 +1125,13 @@ namespace zaldaNia.Layout.Hierarchic
                                         int secondIndex;
                                         sbyte firstSide = this.targetSides[firstIndex = firstPartner.Index];
                                         sbyte secondSide = this.targetSides[secondIndex = secondPartner.Index];
-                                        if ((int)firstSide != -2 && (int)secondSide != -2)
+                                        if (firstSide != -2 && secondSide != -2)
                                         {
-                                            if ((int)firstSide < (int)secondSide)
+                                            if (firstSide < secondSide)
                                             {
                                                 firstBefore = false;
                                             }
-                                            else if ((int)firstSide == (int)secondSide)
+                                            else if (firstSide == secondSide)
                                             {
                                                 int firstRank = this.targetRanks[firstIndex];
                                                 int secondRank = this.targetRanks[secondIndex];
@@ -1185,13 +1185,13 @@ namespace zaldaNia.Layout.Hierarchic
                         int secondIndex;
                         sbyte firstSide = this.sourceSides[firstIndex = firstEdge.Index];
                         sbyte secondSide = this.sourceSides[secondIndex = secondEdge.Index];
-                        if ((int)firstSide != -2 && (int)secondSide != -2)
+                        if (firstSide != -2 && secondSide != -2)
                         {
-                            if ((int)firstSide > (int)secondSide)
+                            if (firstSide > secondSide)
                             {
                                 firstBefore = false;
                             }
-                            else if ((int)firstSide == (int)secondSide)
+                            else if (firstSide == secondSide)
                             {
                                 int firstRank = this.sourceRanks[firstIndex];
                                 int secondRank = this.sourceRanks[secondIndex];
@@ -1640,7 +1640,7 @@ namespace zaldaNia.Layout.Hierarchic
                         var edgeSide = (object)edge.Source == node ? this.sourceSides[edge.Index] : this.targetSides[edge.Index];
                         if (edgeSide == -1)
                             side = side == 1 ? (sbyte)-3 : (sbyte)-1;
-                        else if ((int)edgeSide == 1)
+                        else if (edgeSide == 1)
                             side = side == -1 ? (sbyte)-3 : (sbyte)1;
                         edgeCursor.Next();
                         continue;
@@ -2021,12 +2021,12 @@ namespace zaldaNia.Layout.Hierarchic
                         {
                             int partnerIndex;
                             var side = this.sourceSides[partnerIndex = partner.Index];
-                            if ((int)side != -1)
+                            if (side != -1)
                             {
                                 // The same-layer side shifts the weight by 0.3 and the rank by
                                 // 0.01 per step. Both stay below 1, so they only order edges that
                                 // share a neighbour position.
-                                if ((int)side == 1)
+                                if (side == 1)
                                     weight += 0.3f;
                             }
                             else
@@ -2042,9 +2042,9 @@ namespace zaldaNia.Layout.Hierarchic
                         {
                             int edgeIndex;
                             var side = this.targetSides[edgeIndex = edge.Index];
-                            if ((int)side != -1)
+                            if (side != -1)
                             {
-                                if ((int)side == 1)
+                                if (side == 1)
                                     weight += 0.3f;
                             }
                             else
@@ -2072,9 +2072,9 @@ namespace zaldaNia.Layout.Hierarchic
                         {
                             int partnerIndex;
                             var side = this.targetSides[partnerIndex = partner.Index];
-                            if ((int)side != -1)
+                            if (side != -1)
                             {
-                                if ((int)side == 1)
+                                if (side == 1)
                                     weight += 0.3f;
                             }
                             else
@@ -2090,9 +2090,9 @@ namespace zaldaNia.Layout.Hierarchic
                         {
                             int edgeIndex;
                             var side = this.sourceSides[edgeIndex = edge.Index];
-                            if ((int)side != -1)
+                            if (side != -1)
                             {
-                                if ((int)side == 1)
+                                if (side == 1)
                                     weight += 0.3f;
                             }
                             else
@@ -2153,9 +2153,9 @@ namespace zaldaNia.Layout.Hierarchic
                             {
                                 int partnerIndex;
                                 var side = this.sourceSides[partnerIndex = partner.Index];
-                                if ((int)side != -1)
+                                if (side != -1)
                                 {
-                                    if ((int)side == 1)
+                                    if (side == 1)
                                         weight += 0.3f;
                                 }
                                 else
@@ -2170,9 +2170,9 @@ namespace zaldaNia.Layout.Hierarchic
                             {
                                 int edgeIndex;
                                 var side = this.targetSides[edgeIndex = edge.Index];
-                                if ((int)side != -1)
+                                if (side != -1)
                                 {
-                                    if ((int)side == 1)
+                                    if (side == 1)
                                         weight += 0.3f;
                                 }
                                 else
@@ -2196,9 +2196,9 @@ namespace zaldaNia.Layout.Hierarchic
                             {
                                 int partnerIndex;
                                 var side = this.targetSides[partnerIndex = partner.Index];
-                                if ((int)side != -1)
+                                if (side != -1)
                                 {
-                                    if ((int)side == 1)
+                                    if (side == 1)
                                         weight += 0.3f;
                                 }
                                 else
@@ -2213,9 +2213,9 @@ namespace zaldaNia.Layout.Hierarchic
                             {
                                 int edgeIndex;
                                 var side = this.sourceSides[edgeIndex = edge.Index];
-                                if ((int)side != -1)
+                                if (side != -1)
                                 {
-                                    if ((int)side == 1)
+                                    if (side == 1)
                                         weight += 0.3f;
                                 }
                                 else
