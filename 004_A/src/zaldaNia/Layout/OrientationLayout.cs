@@ -642,9 +642,9 @@ namespace zaldaNia.Layout
                 if (placementDescriptor.IsOnEdge)
                     sideOfEdge1 |= 32;
                 if (placementDescriptor.IsLeftOfEdge)
-                    sideOfEdge1 |= (sbyte)(-128);
+                    sideOfEdge1 |= -128;
                 if (placementDescriptor.IsRightOfEdge)
-                    sideOfEdge1 |= (sbyte)64;
+                    sideOfEdge1 |= 64;
                 if ((sbyte) placementDescriptor.SideOfEdge == sideOfEdge1)
                     return;
                 // The original descriptor is remembered per label so the completion pass can
