@@ -2994,8 +2994,8 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             for (ICursor cursor = segments.Cursor(); cursor.Ok; cursor.Next())
             {
                 Segment segment = (Segment)cursor.Current;
-                segment.K = conflictGraph.CreateNode();
-                nodeToSegment.Set(segment.K, segment);
+                segment.ConflictNode = conflictGraph.CreateNode();
+                nodeToSegment.Set(segment.ConflictNode, segment);
             }
             YList sorted = new YList(segments);
             sorted.Sort(new TargetOrderComparer());
@@ -3012,7 +3012,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     // sorted is in target order, so only segments with a target no larger than
                     // this one's are compared. Pairs in the other order are found when the roles
                     // swap.
-                    if (other.P > segment.P)
+                    if (other.TargetPosition > segment.TargetPosition)
                     {
                         break;
                     }
@@ -3020,26 +3020,26 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
                     {
                         continue;
                     }
-                    if (conflictGraph.ContainsEdge(other.K, segment.K))
+                    if (conflictGraph.ContainsEdge(other.ConflictNode, segment.ConflictNode))
                     {
                         continue;
                     }
-                    conflictGraph.CreateEdge(segment.K, other.K);
+                    conflictGraph.CreateEdge(segment.ConflictNode, other.ConflictNode);
                 }
             }
             sorted.Sort(new WeightDescendingComparer());
             Segment best = PickBestSegment(sorted);
             while (best != null)
             {
-                selected.SetBool(best.R, true);
-                for (INodeCursor cursor = best.K.GetNeighborCursor(); cursor.Ok; cursor.Next())
+                selected.SetBool(best.Edge, true);
+                for (INodeCursor cursor = best.ConflictNode.GetNeighborCursor(); cursor.Ok; cursor.Next())
                 {
                     Node neighbor = cursor.Node;
                     Segment conflicting = (Segment)nodeToSegment.Get(neighbor);
-                    conflictGraph.RemoveNode(conflicting.K);
-                    conflicting.K = null;
+                    conflictGraph.RemoveNode(conflicting.ConflictNode);
+                    conflicting.ConflictNode = null;
                 }
-                conflictGraph.RemoveNode(best.K);
+                conflictGraph.RemoveNode(best.ConflictNode);
                 best = PickBestSegment(sorted);
             }
         }
@@ -3052,23 +3052,23 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             for (ListCell cell = segments.FirstCell; cell != null; cell = cell.Succ())
             {
                 Segment segment = (Segment)cell.Info;
-                if (segment.K == null)
+                if (segment.ConflictNode == null)
                 {
                     continue;
                 }
                 // The list is sorted by weight, descending, so the scan stops at the first lighter
                 // segment. Only the top weight tier is considered, and removed segments (K null)
                 // are skipped.
-                if (!(segment.L >= bestWeight))
+                if (!(segment.Weight >= bestWeight))
                 {
                     break;
                 }
-                if (segment.K.Degree >= bestDegree)
+                if (segment.ConflictNode.Degree >= bestDegree)
                 {
                     continue;
                 }
-                bestWeight = segment.L;
-                bestDegree = segment.K.Degree;
+                bestWeight = segment.Weight;
+                bestDegree = segment.ConflictNode.Degree;
                 bestCell = cell;
             }
             if (bestCell != null)
@@ -3084,15 +3084,15 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
         /// </summary>
         private static bool SegmentsCross(Segment first, Segment second)
         {
-            if (first.S == second.S || first.P == second.P)
+            if (first.SourcePosition == second.SourcePosition || first.TargetPosition == second.TargetPosition)
             {
                 return true;
             }
-            if (first.S < second.S)
+            if (first.SourcePosition < second.SourcePosition)
             {
-                return first.P > second.P;
+                return first.TargetPosition > second.TargetPosition;
             }
-            return first.P < second.P;
+            return first.TargetPosition < second.TargetPosition;
         }
 
         /// <summary>
@@ -3317,20 +3317,20 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
 
         internal class Segment
         {
-            internal int S;
-            internal int P;
-            internal double L;
-            internal EdgeList T;
-            internal Edge R;
-            internal Node K;
+            internal int SourcePosition;
+            internal int TargetPosition;
+            internal double Weight;
+            internal EdgeList Edges;
+            internal Edge Edge;
+            internal Node ConflictNode;
 
             internal Segment(int sourcePosition, int targetPosition, Edge edge, double weight)
             {
-                S = sourcePosition;
-                P = targetPosition;
-                T = new EdgeList();
-                R = edge;
-                L = weight;
+                SourcePosition = sourcePosition;
+                TargetPosition = targetPosition;
+                Edges = new EdgeList();
+                Edge = edge;
+                Weight = weight;
             }
         }
 
@@ -3344,7 +3344,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 Segment first = (Segment)o1;
                 Segment second = (Segment)o2;
-                return Comparers.CompareInts(first.P, second.P);
+                return Comparers.CompareInts(first.TargetPosition, second.TargetPosition);
             }
         }
 
@@ -3358,7 +3358,7 @@ namespace zaldaNia.Layout.Hierarchic.Incremental
             {
                 Segment first = (Segment)o1;
                 Segment second = (Segment)o2;
-                return Comparers.Compare(second.L, first.L);
+                return Comparers.Compare(second.Weight, first.Weight);
             }
         }
 
