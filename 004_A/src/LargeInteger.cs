@@ -16,7 +16,7 @@ internal class LargeInteger {
         double[] numArray = new double[20];
         numArray[0] = 1.0;
         // Index 1 holds 2^32, the weight of one word; every other power is built from it.
-        numArray[1] = Math.Pow((double) 2.0, (double) 0x20);
+        numArray[1] = Math.Pow(2.0, (double) 0x20);
         wordPowers = numArray;
     }
 
