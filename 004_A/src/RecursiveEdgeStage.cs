@@ -1626,7 +1626,7 @@ internal class RecursiveEdgeStage {
     /// </summary>
     internal virtual double ComputeCrossingCost(YList[] layerLists, int[] positions, ILayoutDataProvider provider) {
         if (dummyNodes != null && dummyNodes.IsEmpty() == false) {
-            double cost = (double)0;
+            double cost = 0.0;
             for (int i = 0; i < layerLists.Length; i++) {
                 YList layerList = layerLists[i];
                 EdgeList openUpper = new EdgeList();
@@ -1683,7 +1683,7 @@ internal class RecursiveEdgeStage {
             }
             return cost;
         }
-        return (double)0;
+        return 0.0;
     }
 
     private static double GetCrossingCost(Edge edge, Edge other, ILayoutDataProvider provider) {
@@ -2438,8 +2438,8 @@ internal class RecursiveEdgeStage {
                 YPoint second = (YPoint)upperSegment.Succ().Info;
                 if (first.Y > top && second.Y > top) {
                     upperShifted = true;
-                    ListCell inserted = path.InsertAfter(new YPoint(first.X, top - (double)1), upperSegment);
-                    path.InsertAfter(new YPoint(second.X, top - (double)1), inserted);
+                    ListCell inserted = path.InsertAfter(new YPoint(first.X, top - 1.0), upperSegment);
+                    path.InsertAfter(new YPoint(second.X, top - 1.0), inserted);
                 }
             }
             if (lowerSegment != null) {
@@ -2447,8 +2447,8 @@ internal class RecursiveEdgeStage {
                 YPoint second = (YPoint)lowerSegment.Info;
                 if (first.Y < bottom && second.Y < bottom) {
                     lowerShifted = true;
-                    ListCell inserted = path.InsertAfter(new YPoint(first.X, bottom + (double)1), lowerSegment.Pred());
-                    path.InsertAfter(new YPoint(second.X, bottom + (double)1), inserted);
+                    ListCell inserted = path.InsertAfter(new YPoint(first.X, bottom + 1.0), lowerSegment.Pred());
+                    path.InsertAfter(new YPoint(second.X, bottom + 1.0), inserted);
                 }
             }
             // After a shift, the new points become the segment cells.
