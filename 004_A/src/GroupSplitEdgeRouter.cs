@@ -38,7 +38,7 @@ internal static class EdgePortHelper
             if (portConstraint.Strong)
             {
                 zaldaNia.Algorithms.Geometry.YPoint point = atSource ? graph.GetEdgeLayout(edge).SourcePoint : graph.GetEdgeLayout(edge).TargetPoint;
-                candidate = zaldaNia.Layout.PortCandidate.CreateCandidate(point.X, point.Y, candidate.Direction, (double)0);
+                candidate = zaldaNia.Layout.PortCandidate.CreateCandidate(point.X, point.Y, candidate.Direction, 0.0);
             }
             if (candidates == null)
             {
@@ -254,7 +254,7 @@ internal class GroupSplitEdgeRouter
                     if (sourcePoint != null)
                     {
                         zaldaNia.Layout.PortDirections sourceDirection = GetPortDirection(source, sourcePoint);
-                        zaldaNia.Layout.PortCandidate sourceCandidate = zaldaNia.Layout.PortCandidate.CreateCandidate(sourcePoint.X, sourcePoint.Y, sourceDirection, (double)0);
+                        zaldaNia.Layout.PortCandidate sourceCandidate = zaldaNia.Layout.PortCandidate.CreateCandidate(sourcePoint.X, sourcePoint.Y, sourceDirection, 0.0);
                         zaldaNia.Algorithms.YList sourceList = new zaldaNia.Algorithms.YList();
                         sourceList.Add(sourceCandidate);
                         sourceCandidates.Set(edge, sourceList);
@@ -272,7 +272,7 @@ internal class GroupSplitEdgeRouter
                     if (targetPoint != null)
                     {
                         zaldaNia.Layout.PortDirections targetDirection = GetPortDirection(target, targetPoint);
-                        zaldaNia.Layout.PortCandidate targetCandidate = zaldaNia.Layout.PortCandidate.CreateCandidate(targetPoint.X, targetPoint.Y, targetDirection, (double)0);
+                        zaldaNia.Layout.PortCandidate targetCandidate = zaldaNia.Layout.PortCandidate.CreateCandidate(targetPoint.X, targetPoint.Y, targetDirection, 0.0);
                         zaldaNia.Algorithms.YList targetList = new zaldaNia.Algorithms.YList();
                         targetList.Add(targetCandidate);
                         targetCandidates.Set(edge, targetList);
@@ -302,8 +302,8 @@ internal class GroupSplitEdgeRouter
     private zaldaNia.Layout.PortDirections GetPortDirection(zaldaNia.Algorithms.Node node, zaldaNia.Algorithms.Geometry.YPoint point)
     {
         zaldaNia.Layout.INodeLayout layout = graph.GetNodeLayout(node);
-        double halfWidth = layout.Width * (double)0.5F;
-        double halfHeight = layout.Height * (double)0.5F;
+        double halfWidth = layout.Width * 0.5;
+        double halfHeight = layout.Height * 0.5;
         double x = point.X;
         double y = point.Y;
         if (System.Math.Abs(y + halfHeight) < Tolerance && System.Math.Abs(x - halfWidth) > Tolerance && System.Math.Abs(x + halfWidth) > Tolerance)
