@@ -1245,8 +1245,8 @@ namespace zaldaNia.Layout.Radial
 		/// </summary>
 		private double NewtonStep(double radius, double halfSector, double factor, double angle)
 		{
-			double remaining = halfSector - angle / (double)2;
-			return angle + (System.Math.Sin(remaining) - radius * factor * angle) / (System.Math.Cos(remaining) / (double)2 + factor * radius);
+			double remaining = halfSector - angle / 2.0;
+			return angle + (System.Math.Sin(remaining) - radius * factor * angle) / (System.Math.Cos(remaining) / 2.0 + factor * radius);
 		}
 
 		private void AssignCoordinates(LayoutGraph graph, LayerSlot[] layers, INodeMap nodeInfos, IEdgeMap edgeInfos)
