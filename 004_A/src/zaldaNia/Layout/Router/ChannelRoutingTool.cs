@@ -44,7 +44,7 @@ namespace zaldaNia.Layout.Router
 		/// Segments shorter than this along the channel get subchannel 0 when IgnoreEpsilonChannel
 		/// is set.
 		/// </summary>
-		double epsilon = (double) 0.5f;
+		double epsilon = 0.5;
 
 		/// <summary>
 		/// Create a routing tool for the given channel.
