@@ -2208,12 +2208,12 @@ internal class SequenceConstraintFilter:SequenceConstraintKeys, INodeOrdering
 
 		internal bool IsSequenceStart()
 		{
-			return 1 == sequenceType;
+			return SequenceConstraintSupport.StartType == sequenceType;
 		}
 
 		internal bool IsSequenceEnd()
 		{
-			return 2 == sequenceType;
+			return SequenceConstraintSupport.EndType == sequenceType;
 		}
 	}
 }
