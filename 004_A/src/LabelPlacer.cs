@@ -111,8 +111,7 @@ internal class LabelPlacer {
 	private bool IsInsideNode(zaldaNia.Algorithms.Node node, zaldaNia.Layout.INodeLabelLayout label) {
 		zaldaNia.Algorithms.Geometry.YRectangle labelBounds = this.GetLabelBounds(label, node);
 		zaldaNia.Layout.INodeLabelLayoutModel model = (label != null) ? label.LabelModel : null;
-		object labelModel = model;
-		return this.graph.GetBoundingBox(node).Contains(labelBounds) && !(labelModel is zaldaNia.Layout.FreeNodeLabelLayoutModel);
+		return this.graph.GetBoundingBox(node).Contains(labelBounds) && !(model is zaldaNia.Layout.FreeNodeLabelLayoutModel);
 	}
 
 	private void CollectItems(zaldaNia.Algorithms.IDataProvider movableProvider) {
