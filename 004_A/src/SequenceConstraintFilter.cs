@@ -311,8 +311,7 @@ internal class SequenceConstraintFilter:SequenceConstraintKeys, INodeOrdering
 
 		bool addedIncrementalHints = graph.GetDataProvider(HierarchicLayoutCore.IncrementalHintsDpKey) != null;
 
-		object[] data = layers;
-		ComputeSequenceConstraints(new ArrayIterator(data), ranks, (addedIncrementalHints ? graph.GetDataProvider(HierarchicLayoutCore.IncrementalNodesDpKey) : null));
+		ComputeSequenceConstraints(new ArrayIterator(layers), ranks, (addedIncrementalHints ? graph.GetDataProvider(HierarchicLayoutCore.IncrementalNodesDpKey) : null));
 
 		return new NodeOrderComparer2(this);
 	}
