@@ -84,8 +84,7 @@ namespace zaldaNia.Algorithms
 					}
 					comparer = new EdgeCostComparer(this);
 					PathNode tree = pathTrees[nodeIndex];
-					object[] items = others;
-					tree.Children = new MinHeap(items, comparer);
+					tree.Children = new MinHeap(others, comparer);
 				}
 				else
 				{
