@@ -1821,8 +1821,7 @@ namespace zaldaNia.Layout.Hierarchic
 				// same order.
 				RandomSampler sampler = new RandomSampler((long)nodeList.Count);
 				nodes = nodeList.ToNodeArray();
-				object[] shuffled = nodes;
-				sampler.Shuffle(shuffled);
+				sampler.Shuffle(nodes);
 				skipped = new bool[graph.NodeCount];
 			}
 
