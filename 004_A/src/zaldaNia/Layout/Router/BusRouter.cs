@@ -528,12 +528,10 @@ namespace zaldaNia.Layout.Router
             {
                 // Unknown scope values are rejected here as well as in the Scope setter.
                 string s = "Scope is not valid: ";
-                sbyte b = this.scope;
-                throw new System.InvalidOperationException(s + b.ToString());
+                throw new System.InvalidOperationException(s + this.scope.ToString());
             }
             
-            zaldaNia.Algorithms.EdgeList edges = selected;
-            return OrthogonalRouting.CreateBuses(graph, edges.Edges(), graph.GetDataProvider(BusRouter.EdgeDescriptorDpKey));
+            return OrthogonalRouting.CreateBuses(graph, selected.Edges(), graph.GetDataProvider(BusRouter.EdgeDescriptorDpKey));
         }
         
         public virtual int GridSpacing
