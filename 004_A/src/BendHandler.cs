@@ -898,13 +898,13 @@ internal class BendHandler : IEdgeRouter
     Direction direction = this.GetDirection(edge);
     if (int8 != (sbyte) LabelPlacements.OnEdge)
     {
-      if (direction == Direction.Up && int8 == 64 || direction == Direction.Down && int8 == -128)
+      if (direction == Direction.Up && int8 == (sbyte) LabelPlacements.LeftOfEdge || direction == Direction.Down && int8 == (sbyte) LabelPlacements.RightOfEdge)
         return 3;
-      if (direction == Direction.Up && int8 == -128 || direction == Direction.Down && int8 == 64)
+      if (direction == Direction.Up && int8 == (sbyte) LabelPlacements.RightOfEdge || direction == Direction.Down && int8 == (sbyte) LabelPlacements.LeftOfEdge)
         return 2;
-      if (direction == Direction.Left && int8 == -128 || direction == Direction.Right && int8 == 64)
+      if (direction == Direction.Left && int8 == (sbyte) LabelPlacements.RightOfEdge || direction == Direction.Right && int8 == (sbyte) LabelPlacements.LeftOfEdge)
         return 0;
-      if (direction == Direction.Left && int8 == 64 || direction == Direction.Right && int8 == -128)
+      if (direction == Direction.Left && int8 == (sbyte) LabelPlacements.LeftOfEdge || direction == Direction.Right && int8 == (sbyte) LabelPlacements.RightOfEdge)
         return 1;
     }
     return 4;
