@@ -186,19 +186,19 @@ internal class DrawingDistanceCalculator : IDrawingDistanceCalculator
         sbyte type = (sbyte)first.Type;
         switch (type)
         {
-            case 2:
-            case 3:
+            case (sbyte) NodeDataType.SideProxy:
+            case (sbyte) NodeDataType.SameLayerSideProxy:
             case (sbyte) NodeDataType.Bend:
-            case 8:
-            case 9:
+            case (sbyte) NodeDataType.SourceBackLoopProxy:
+            case (sbyte) NodeDataType.TargetBackLoopProxy:
                 type = (sbyte)second.Type;
                 switch (type)
                 {
-                    case 2:
-                    case 3:
+                    case (sbyte) NodeDataType.SideProxy:
+                    case (sbyte) NodeDataType.SameLayerSideProxy:
                     case (sbyte) NodeDataType.Bend:
-                    case 8:
-                    case 9:
+                    case (sbyte) NodeDataType.SourceBackLoopProxy:
+                    case (sbyte) NodeDataType.TargetBackLoopProxy:
                         return true;
                     default:
                         return false;
