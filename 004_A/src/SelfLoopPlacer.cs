@@ -277,7 +277,7 @@ placement.AddLabel(label);
 inEdgeCursor.Next();
 }
 }
-else if (nodeType == 15 || nodeType == (sbyte) NodeDataType.ProxyForContentEdgeAtGroup)
+else if (nodeType == (sbyte) NodeDataType.ProxyForEdgeAtGroup || nodeType == (sbyte) NodeDataType.ProxyForContentEdgeAtGroup)
 {
 // Without orientation support there is nowhere to send these labels, so they are left untouched.
 if (orientationSupport != null)
@@ -918,7 +918,7 @@ this.blockedEdges.TryAdd(firstInEdge);
 private bool IsSpecialNodeType(ILayoutDataProvider layoutData, zaldaNia.Algorithms.Node node)
 {
 sbyte nodeType = (sbyte) layoutData.GetNodeData(node).Type;
-return nodeType == 8 || nodeType == 9;
+return nodeType == (sbyte) NodeDataType.SourceBackLoopProxy || nodeType == (sbyte) NodeDataType.TargetBackLoopProxy;
 }
 
 /// <summary>
