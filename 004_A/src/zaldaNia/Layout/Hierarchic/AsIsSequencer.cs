@@ -490,7 +490,7 @@ namespace zaldaNia.Layout.Hierarchic
 								graph.SetCenter(node, centerX, yPos);
 								break;
 							}
-							case 8:
+							case (byte) NodeDataType.SourceBackLoopProxy:
 							{
 								Edge edge = nodeData.AssociatedEdge;
 								IEdgeData edgeData = layoutDataProvider.GetEdgeData(edge);
@@ -541,7 +541,7 @@ namespace zaldaNia.Layout.Hierarchic
 								graph.SetCenter(node, centerX, yPos);
 								break;
 							}
-							case 9:
+							case (byte) NodeDataType.TargetBackLoopProxy:
 							{
 								Edge edge = nodeData.AssociatedEdge;
 								IEdgeData edgeData = layoutDataProvider.GetEdgeData(edge);
@@ -1061,7 +1061,7 @@ namespace zaldaNia.Layout.Hierarchic
 
 								break;
 							}
-							case 15:
+							case (byte) NodeDataType.ProxyForEdgeAtGroup:
 							{
 								// IsFixedSize is false for a growable set, so this check normally
 								// passes.
