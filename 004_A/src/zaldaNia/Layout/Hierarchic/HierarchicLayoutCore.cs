@@ -2878,7 +2878,7 @@ namespace zaldaNia.Layout.Hierarchic
 			{
 				switch (type)
 				{
-				case 8:
+				case (sbyte) NodeDataType.SourceBackLoopProxy:
 					{
 						Node associatedNode = nodeData.AssociatedNode;
 						bool flag4 = !(layoutData.GetNodeData(associatedNode).Type == NodeDataType.ProxyForEdgeAtGroup) && incrementalMap.GetBool(associatedNode);
@@ -2900,7 +2900,7 @@ namespace zaldaNia.Layout.Hierarchic
 						flag = incrementalMap.GetBool(source);
 						return flag;
 					}
-				case 9:
+				case (sbyte) NodeDataType.TargetBackLoopProxy:
 					{
 						Node associatedNode2 = nodeData.AssociatedNode;
 						bool flag5 = !(layoutData.GetNodeData(associatedNode2).Type == NodeDataType.ProxyForEdgeAtGroup) && incrementalMap.GetBool(associatedNode2);
@@ -2974,7 +2974,7 @@ namespace zaldaNia.Layout.Hierarchic
 			{
 				return true;
 			}
-			if (type != 15)
+			if (type != (sbyte) NodeDataType.ProxyForEdgeAtGroup)
 			{
 				return false;
 			}
