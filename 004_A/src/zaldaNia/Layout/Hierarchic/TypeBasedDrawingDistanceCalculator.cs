@@ -109,7 +109,7 @@ namespace zaldaNia.Layout.Hierarchic
 			// right-side match overwrites a left-side one.
 			switch (leftType)
 			{
-			case 2:
+			case (sbyte) NodeDataType.SideProxy:
 				associatedEdge = nodeData.AssociatedEdge;
 				if (nodeData.AssociatedNode == right)
 				{
@@ -131,12 +131,12 @@ namespace zaldaNia.Layout.Hierarchic
 				leftLabelDist = TypeBasedDrawingDistanceCalculator.GetNodeOffset(left, nodeData, provider);
 				break;
 			case (sbyte) NodeDataType.Bend:
-			case 3:
-			case 8:
-			case 9:
+			case (sbyte) NodeDataType.SameLayerSideProxy:
+			case (sbyte) NodeDataType.SourceBackLoopProxy:
+			case (sbyte) NodeDataType.TargetBackLoopProxy:
 			case (sbyte) NodeDataType.SameLayerCenterNode:
 				associatedEdge = nodeData.AssociatedEdge;
-				if (leftType == 3)
+				if (leftType == (sbyte) NodeDataType.SameLayerSideProxy)
 				{
 					EdgeLayoutDescriptor edgeLayoutDescriptor2 = provider.GetEdgeData(associatedEdge).EdgeLayoutDescriptor;
 					if (edgeLayoutDescriptor2 != null && nodeData.AssociatedNode == right)
@@ -170,7 +170,7 @@ namespace zaldaNia.Layout.Hierarchic
 				leftInset = TypeBasedDrawingDistanceCalculator.GetHalo(provider.GetNodeData(nodeData.GroupNode)).right;
 				leftKind = 5;
 				break;
-			case 15:
+			case (sbyte) NodeDataType.ProxyForEdgeAtGroup:
 				leftKind = 6;
 				leftLabelDist = TypeBasedDrawingDistanceCalculator.GetNodeOffset(left, nodeData, provider);
 				break;
@@ -194,7 +194,7 @@ namespace zaldaNia.Layout.Hierarchic
 			zaldaNia.Algorithms.Edge associatedEdge2 = null;
 			switch (rightType)
 			{
-			case 2:
+			case (sbyte) NodeDataType.SideProxy:
 				associatedEdge2 = nodeData2.AssociatedEdge;
 				if (nodeData2.AssociatedNode == left)
 				{
@@ -214,12 +214,12 @@ namespace zaldaNia.Layout.Hierarchic
 				rightLabelDist = TypeBasedDrawingDistanceCalculator.GetNodeOffset(right, nodeData2, provider);
 				break;
 			case (sbyte) NodeDataType.Bend:
-			case 3:
-			case 8:
-			case 9:
+			case (sbyte) NodeDataType.SameLayerSideProxy:
+			case (sbyte) NodeDataType.SourceBackLoopProxy:
+			case (sbyte) NodeDataType.TargetBackLoopProxy:
 			case (sbyte) NodeDataType.SameLayerCenterNode:
 				associatedEdge2 = nodeData2.AssociatedEdge;
-				if (rightType == 3)
+				if (rightType == (sbyte) NodeDataType.SameLayerSideProxy)
 				{
 					EdgeLayoutDescriptor edgeLayoutDescriptor4 = provider.GetEdgeData(associatedEdge2).EdgeLayoutDescriptor;
 					if (edgeLayoutDescriptor4 != null && nodeData2.AssociatedNode == left)
@@ -250,7 +250,7 @@ namespace zaldaNia.Layout.Hierarchic
 			case (sbyte) NodeDataType.GroupEnd:
 				rightKind = 4;
 				break;
-			case 15:
+			case (sbyte) NodeDataType.ProxyForEdgeAtGroup:
 				rightKind = 6;
 				rightLabelDist = TypeBasedDrawingDistanceCalculator.GetNodeOffset(right, nodeData2, provider);
 				break;
