@@ -760,7 +760,7 @@ namespace zaldaNia.Layout.Organic
                 IDataProvider affectedProvider;
                 if (scope != (sbyte) Scope.All && graph.GetDataProvider(OrganicLayout.AffectedNodesDpKey) != null)
                 {
-                    if (scope == 1)
+                    if (scope == (sbyte) Scope.MainlySubset)
                     {
                         INodeMap markedNodes = zaldaNia.Algorithms.Util.Maps.CreateHashedNodeMap();
                         OrganicLayout.MarkAffectedNodes(graph, markedNodes);
