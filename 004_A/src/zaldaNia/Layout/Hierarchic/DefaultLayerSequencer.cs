@@ -145,8 +145,8 @@ namespace zaldaNia.Layout.Hierarchic
             }
             set
             {
-                // Only the values 0 and Median are accepted.
-                if ((sbyte)value != 0 && value != WeightHeuristic.Median)
+                // Only Barycenter (0) and Median are accepted.
+                if (value != WeightHeuristic.Barycenter && value != WeightHeuristic.Median)
                 {
                     throw new System.ArgumentException();
                 }
