@@ -457,7 +457,7 @@ internal class RegionRoutingStage : LayoutStageBase
 /// Routing segment with movable bounds, end costs, linked segments at each end, and an edge
 /// coordinate list kept sorted ascending by coordinate.
 /// </summary>
-internal class OrthogonalSegment : Segment3
+internal class OrthogonalSegment : RoutingPatch
 {
     private int index;
     protected YList edgeCoordinates;
@@ -839,7 +839,7 @@ internal class OrthogonalSegment : Segment3
     }
 }
 
-internal class Segment3
+internal class RoutingPatch
 {
     public YPoint startPoint;
     public YPoint endPoint;
@@ -853,7 +853,7 @@ internal class Segment3
     internal float lowestCoordinate = float.MaxValue;
     internal float highestCoordinate = float.MinValue;
 
-    public Segment3(double x1, double y1, double x2, double y2, bool vertical)
+    public RoutingPatch(double x1, double y1, double x2, double y2, bool vertical)
     {
         this.startPoint = new YPoint(x1, y1);
         this.endPoint = new YPoint(x2, y2);

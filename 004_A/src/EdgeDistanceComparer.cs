@@ -39,8 +39,8 @@ internal class EdgeDistanceComparer : IComparer<object>
   {
     Edge firstEdge = (Edge) edge1;
     Edge secondEdge = (Edge) edge2;
-    Segment3 segment1 = (Segment3) this.segmentProvider.Get(firstEdge.Opposite(this.node));
-    Segment3 segment2 = (Segment3) this.segmentProvider.Get(secondEdge.Opposite(this.node));
+    RoutingPatch segment1 = (RoutingPatch) this.segmentProvider.Get(firstEdge.Opposite(this.node));
+    RoutingPatch segment2 = (RoutingPatch) this.segmentProvider.Get(secondEdge.Opposite(this.node));
     if (segment1 == null && segment2 == null)
       return 0;
     if (segment1 == null)

@@ -197,7 +197,7 @@ class EdgeLaneRouter:LayoutStageBase
 
       while(horizontalCursor.Ok)
       {
-        Segment3 patch = (Segment3)horizontalCursor.Current;
+        RoutingPatch patch = (RoutingPatch)horizontalCursor.Current;
 
         if(patch.GetStartCoordinate() != patch.GetEndCoordinate())
         {
@@ -214,7 +214,7 @@ class EdgeLaneRouter:LayoutStageBase
 
       while(verticalCursor.Ok)
       {
-        Segment3 patch = (Segment3)verticalCursor.Current;
+        RoutingPatch patch = (RoutingPatch)verticalCursor.Current;
 
         if(patch.GetStartCoordinate() != patch.GetEndCoordinate())
         {
@@ -229,7 +229,7 @@ class EdgeLaneRouter:LayoutStageBase
 
           while(neighborCursor.Ok)
           {
-            Segment3 neighbor = (Segment3)neighborCursor.Current;
+            RoutingPatch neighbor = (RoutingPatch)neighborCursor.Current;
 
             if(neighbor.GetStartCoordinate() != neighbor.GetEndCoordinate())
             {
@@ -1475,7 +1475,7 @@ class EdgeLaneRouter:LayoutStageBase
     YList result = new YList();
     ICursor segmentCursor = ((EdgeRouteInfo)edgeInfos.Get(edge)).SegmentCursor;
     segmentCursor.ToFirst();
-    Segment3 patch = (Segment3)lineSegmentMap.Get(segmentCursor.Current);
+    RoutingPatch patch = (RoutingPatch)lineSegmentMap.Get(segmentCursor.Current);
     double width = patch.GetWidth();
     PortSideBuckets buckets = (PortSideBuckets)patchNodes.Get(patch);
     Node firstEnd = null;
@@ -1491,7 +1491,7 @@ class EdgeLaneRouter:LayoutStageBase
 
       while(cursor.Ok)
       {
-        Segment3 other = (Segment3)cursor.Current;
+        RoutingPatch other = (RoutingPatch)cursor.Current;
 
         if(other != patch && other.GetWidth() == width)
         {
@@ -1522,29 +1522,29 @@ class EdgeLaneRouter:LayoutStageBase
     YList result = new YList();
     ICursor segmentCursor = ((EdgeRouteInfo)edgeInfos.Get(edge)).SegmentCursor;
     LineSegment nextSegment;
-    Segment3 patch;
+    RoutingPatch patch;
 
     if(node == edge.Source)
     {
       segmentCursor.ToFirst();
-      patch = (Segment3)lineSegmentMap.Get(segmentCursor.Current);
+      patch = (RoutingPatch)lineSegmentMap.Get(segmentCursor.Current);
       segmentCursor.Next();
       nextSegment = (LineSegment)segmentCursor.Current;
     }
     else
     {
       segmentCursor.ToLast();
-      patch = (Segment3)lineSegmentMap.Get(segmentCursor.Current);
+      patch = (RoutingPatch)lineSegmentMap.Get(segmentCursor.Current);
       segmentCursor.Prev();
       nextSegment = (LineSegment)segmentCursor.Current;
     }
-    Segment3 nextPatch = (Segment3)lineSegmentMap.Get(nextSegment);
+    RoutingPatch nextPatch = (RoutingPatch)lineSegmentMap.Get(nextSegment);
     Node nextNode = (Node)patchToNode.Get(nextPatch);
     ICursor cursor = sweeps.Cursor();
 
     while(cursor.Ok)
     {
-      Segment3 other = (Segment3)cursor.Current;
+      RoutingPatch other = (RoutingPatch)cursor.Current;
 
       if(other != patch)
       {
@@ -1922,7 +1922,7 @@ class EdgeLaneRouter:LayoutStageBase
     return coordinates;
   }
 
-  private YList GetGridCoordinatesFor(Segment3 segment)
+  private YList GetGridCoordinatesFor(RoutingPatch segment)
   {
     return GetGridCoordinates(segment.GetStartCoordinate(), segment.GetEndCoordinate(), segment.IsVertical());
   }

@@ -11,11 +11,11 @@ internal class EdgeRouteInfo
 	/// </summary>
 	internal class PortBinding
 	{
-		public Segment3 owner;
+		public RoutingPatch owner;
 
 		public zaldaNia.Layout.PortCandidate portCandidate;
 
-		public PortBinding(Segment3 owner, zaldaNia.Layout.PortCandidate portCandidate)
+		public PortBinding(RoutingPatch owner, zaldaNia.Layout.PortCandidate portCandidate)
 		{
 			this.owner = owner;
 			this.portCandidate = portCandidate;

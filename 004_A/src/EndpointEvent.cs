@@ -53,7 +53,7 @@ internal class EndpointEvent
     }
 
     /// <summary>
-    /// Both endpoint events and Segment3 items share the same lists, so readers must check each
+    /// Both endpoint events and RoutingPatch items share the same lists, so readers must check each
     /// element's type.
     /// </summary>
     public virtual void AddEndpoint(bool forward, EndpointEvent endpoint)
@@ -66,7 +66,7 @@ internal class EndpointEvent
         this.backwardItems.Add(endpoint);
     }
 
-    public virtual void AddItem(bool forward, Segment3 segment)
+    public virtual void AddItem(bool forward, RoutingPatch segment)
     {
         if (forward)
         {

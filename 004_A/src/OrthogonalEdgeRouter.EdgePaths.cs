@@ -12,7 +12,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
         }
         // Prunes the edges of this node's neighbour graph whose strips no longer overlap its
         // strip. A node with no strip is left alone, and a neighbour with no strip keeps its edge.
-        Segment3 segment = (Segment3)nodeSegments.Get(node);
+        RoutingPatch segment = (RoutingPatch)nodeSegments.Get(node);
         if (segment != null)
         {
             Rectangle2D bounds = new Rectangle2D(segment.startPoint.X, segment.startPoint.Y, segment.endPoint.X - segment.startPoint.X, segment.endPoint.Y - segment.startPoint.Y);
@@ -20,7 +20,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
             while (edgeCursor.Ok)
             {
                 Node opposite = edgeCursor.Edge.Opposite(node);
-                Segment3 neighbor = (Segment3)nodeSegments.Get(opposite);
+                RoutingPatch neighbor = (RoutingPatch)nodeSegments.Get(opposite);
                 // The overlap test is Rectangle2D.Intersects on the two strip rectangles, each
                 // built from its start corner and its end-minus-start size.
                 if (neighbor != null && !bounds.Intersects(neighbor.startPoint.X, neighbor.startPoint.Y, neighbor.endPoint.X - neighbor.startPoint.X, neighbor.endPoint.Y - neighbor.startPoint.Y))
@@ -40,12 +40,12 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
     /// For a horizontal strip it is xCoordinates[0] to xCoordinates[1], between yCoordinates[1] and
     /// yCoordinates[2]. Returns null when that range is empty.
     /// </summary>
-    private Segment3 CreateVerticalSplit(Segment3 segment, double[] xCoordinates, double[] yCoordinates, bool vertical)
+    private RoutingPatch CreateVerticalSplit(RoutingPatch segment, double[] xCoordinates, double[] yCoordinates, bool vertical)
     {
         double[] bounds = new double[4];
         double[] neighborRange = new double[2];
         sbyte direction = 0;
-        Segment3 newSegment = null;
+        RoutingPatch newSegment = null;
         if (vertical)
         {
             bounds[0] = yCoordinates[0];
@@ -86,7 +86,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
             {
                 Edge edge = edgeCursor.Edge;
                 Node neighborNode = edge.Opposite(segmentNode);
-                Segment3 neighborSegment = (Segment3)nodeSegments.Get(neighborNode);
+                RoutingPatch neighborSegment = (RoutingPatch)nodeSegments.Get(neighborNode);
                 if (neighborSegment != null)
                 {
                     if (vertical)
@@ -121,12 +121,12 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
     /// axis, with direction codes 2 (vertical) and 4 (horizontal). It has the same empty-range rule
     /// and the same link copying.
     /// </summary>
-    private Segment3 CreateHorizontalSplit(Segment3 segment, double[] xCoordinates, double[] yCoordinates, bool vertical)
+    private RoutingPatch CreateHorizontalSplit(RoutingPatch segment, double[] xCoordinates, double[] yCoordinates, bool vertical)
     {
         double[] bounds = new double[4];
         double[] neighborRange = new double[2];
         sbyte direction = 0;
-        Segment3 newSegment = null;
+        RoutingPatch newSegment = null;
         if (vertical)
         {
             bounds[2] = yCoordinates[2];
@@ -160,7 +160,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
             {
                 Edge edge = edgeCursor.Edge;
                 Node neighborNode = edge.Opposite(segmentNode);
-                Segment3 neighborSegment = (Segment3)nodeSegments.Get(neighborNode);
+                RoutingPatch neighborSegment = (RoutingPatch)nodeSegments.Get(neighborNode);
                 if (neighborSegment != null)
                 {
                     if (vertical)
@@ -190,7 +190,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
     /// Dispatches on orientation. Both branches split the strip around the stretch from 'from' to
     /// 'to' that the edge just took.
     /// </summary>
-    private void RouteSegmentPoints(Segment3 segment, YPoint from, YPoint to)
+    private void RouteSegmentPoints(RoutingPatch segment, YPoint from, YPoint to)
     {
         if (segment.IsVertical())
         {
@@ -210,8 +210,8 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
     {
         double coordinate = 0.0;
         double neighborCoordinate = 0.0;
-        Segment3 nearest = null;
-        Segment3 first = (Segment3)segments.First;
+        RoutingPatch nearest = null;
+        RoutingPatch first = (RoutingPatch)segments.First;
         bool vertical;
         coordinate = ((!(vertical = first.IsVertical())) ? first.GetCenterX() : first.GetCenterY());
         Node node = (Node)segmentNodeMap.Get(first);
@@ -219,7 +219,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
         INodeCursor neighborCursor = node.GetNeighborCursor();
         while (neighborCursor.Ok)
         {
-            Segment3 neighbor = (Segment3)nodeSegments.Get(neighborCursor.Node);
+            RoutingPatch neighbor = (RoutingPatch)nodeSegments.Get(neighborCursor.Node);
             if (neighbor != null)
             {
                 neighborCoordinate = (vertical ? neighbor.GetCenterY() : neighbor.GetCenterX());
@@ -259,7 +259,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
         YPoint targetCandidate = null;
         if (segments.Count == 1)
         {
-            Segment3 segment = (Segment3)segments.First;
+            RoutingPatch segment = (RoutingPatch)segments.First;
             // dirtyFlag selects which end (true means source) the anchor and grid lookups match in
             // the stored edge coordinates. It must be set before each anchor call.
             dirtyFlag = true;
@@ -301,7 +301,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
             sourceCandidate = null;
             targetCandidate = null;
         }
-        Segment3 current = (Segment3)segments.First;
+        RoutingPatch current = (RoutingPatch)segments.First;
         YPoint sourcePoint;
         if (routeInfo.GetSecondaryFlag(true))
         {
@@ -323,12 +323,12 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
                 sourcePoint = GetSegmentAnchorPoint(edge.Source, current, gapCenter);
             }
         }
-        Segment3 previous = current;
+        RoutingPatch previous = current;
         layoutGraph.SetSourcePointAbs(edge, sourcePoint);
         path.Add(sourcePoint);
         double x = sourcePoint.X;
         double y = sourcePoint.Y;
-        Segment3 last = (Segment3)segments.Last;
+        RoutingPatch last = (RoutingPatch)segments.Last;
         YPoint targetPoint;
         if (routeInfo.GetSecondaryFlag(false))
         {
@@ -354,7 +354,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
         {
             previous = current;
             YPoint previousPoint = point;
-            current = (Segment3)cell.Info;
+            current = (RoutingPatch)cell.Info;
             bool offsetNeeded = IsOffsetNeeded(cell, sourcePoint, targetPoint);
             if (cell.Succ() == null)
             {
@@ -528,7 +528,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
     /// </summary>
     private bool IsOffsetNeeded(ListCell cell, YPoint sourcePoint, YPoint targetPoint)
     {
-        Segment3 segment = (Segment3)cell.Info;
+        RoutingPatch segment = (RoutingPatch)cell.Info;
         bool vertical;
         double thresh = ((!(vertical = segment.IsVertical())) ? segment.GetCenterY() : segment.GetCenterX());
         if (cell.Succ() != null && cell.Pred() != null)
@@ -541,7 +541,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
             }
             else
             {
-                Segment3 previousSegment = (Segment3)previousCell.Info;
+                RoutingPatch previousSegment = (RoutingPatch)previousCell.Info;
                 fromCoordinate = (vertical ? previousSegment.GetCenterX() : previousSegment.GetCenterY());
             }
             ListCell nextCell = cell.Succ().Succ();
@@ -552,7 +552,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
             }
             else
             {
-                Segment3 nextSegment = (Segment3)nextCell.Info;
+                RoutingPatch nextSegment = (RoutingPatch)nextCell.Info;
                 toCoordinate = (vertical ? nextSegment.GetCenterX() : nextSegment.GetCenterY());
             }
             if (fromCoordinate > thresh && toCoordinate > thresh)
@@ -574,12 +574,12 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
     /// </summary>
     internal virtual void UpdateSegmentExtremes(Edge edge, YList segments)
     {
-        Segment3 segment = null;
+        RoutingPatch segment = null;
         YPoint endPoint = null;
         YPoint nextPoint = null;
         if (HasEdgeDataKey(edge.Source))
         {
-            segment = (Segment3)segments.First;
+            segment = (RoutingPatch)segments.First;
             YList pathList = layoutGraph.GetPathList(edge);
             endPoint = (YPoint)pathList[0];
             nextPoint = (YPoint)pathList[1];
@@ -590,7 +590,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
             {
                 return;
             }
-            segment = (Segment3)segments.Last;
+            segment = (RoutingPatch)segments.Last;
             YList pathList = layoutGraph.GetPathList(edge);
             endPoint = (YPoint)pathList[pathList.Count - 1];
             nextPoint = (YPoint)pathList[pathList.Count - 2];
@@ -616,7 +616,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
         return clearance;
     }
 
-    private YPoint ChooseEndpointPoint(Node node, Node oppositeNode, Segment3 segment, YPoint reference)
+    private YPoint ChooseEndpointPoint(Node node, Node oppositeNode, RoutingPatch segment, YPoint reference)
     {
         YPoint point = GetSegmentAnchorPoint(node, segment, reference);
         // With centre alignment, whichever end's anchor is already closer to its own node centre
@@ -679,7 +679,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
     /// the last line strictly before the end. For example, with origin 0, spacing 10 and an end at
     /// 40, the result is 30.
     /// </summary>
-    private double SnapToGridLine(Segment3 segment, bool vertical, bool fromStart)
+    private double SnapToGridLine(RoutingPatch segment, bool vertical, bool fromStart)
     {
         double coordinate;
         if (vertical)
@@ -726,7 +726,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
         return coordinate;
     }
 
-    private double GetNearestGridCoordinate(Segment3 segment)
+    private double GetNearestGridCoordinate(RoutingPatch segment)
     {
         double center = (segment.IsVertical() ? segment.GetCenterX() : segment.GetCenterY());
         return FindNearestGridTrack(segment, center);
@@ -737,7 +737,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
     /// start+clearance is returned. On a tie the earlier track wins. A clearance of 0 would never
     /// advance the loop.
     /// </summary>
-    private double FindNearestGridTrack(Segment3 segment, double target)
+    private double FindNearestGridTrack(RoutingPatch segment, double target)
     {
         YList tracks = new YList();
         double first = (segment.IsVertical() ? segment.startPoint.X : segment.startPoint.Y) + clearance;
@@ -762,13 +762,13 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
         return best;
     }
 
-    private double GetGridLineForSegment(Segment3 segment)
+    private double GetGridLineForSegment(RoutingPatch segment)
     {
         double center = (segment.IsVertical() ? segment.GetCenterX() : segment.GetCenterY());
         return SelectGridLine(segment, center);
     }
 
-    private double SelectGridLine(Segment3 segment, double target)
+    private double SelectGridLine(RoutingPatch segment, double target)
     {
         OrthogonalSegment orthogonal = (OrthogonalSegment)segment;
         YList gridLines = GetGridPositionsFor(segment);
@@ -878,7 +878,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
     /// entry holds it, it moves one grid step toward 'forward'; a step outside the range from the
     /// start to just before the end falls back to the original. Only one step is ever tried.
     /// </summary>
-    private double AdjustGridLineForEdge(double coordinate, Segment3 segment, bool forward)
+    private double AdjustGridLineForEdge(double coordinate, RoutingPatch segment, bool forward)
     {
         double min = segment.GetStartCoordinate();
         double max = segment.GetEndCoordinate();

@@ -341,7 +341,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 
     private sealed class CostComparer : IComparer<object>
     {
-        public CostComparer(OrthogonalEdgeRouter router, Node node0, Node node1, Segment3 segment3)
+        public CostComparer(OrthogonalEdgeRouter router, Node node0, Node node1, RoutingPatch segment3)
         {
             owner = router;
             sourceNode = node0;
@@ -358,8 +358,8 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
         {
             Node opposite0 = ((Edge) edge1).Opposite(sourceNode);
             Node opposite1 = ((Edge) edge2).Opposite(sourceNode);
-            Segment3 impl0 = (Segment3) owner.nodeSegments.Get(opposite0);
-            Segment3 impl1 = (Segment3) owner.nodeSegments.Get(opposite1);
+            RoutingPatch impl0 = (RoutingPatch) owner.nodeSegments.Get(opposite0);
+            RoutingPatch impl1 = (RoutingPatch) owner.nodeSegments.Get(opposite1);
             double double1;
             if (impl0 == null)
             {
@@ -398,7 +398,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 
         private readonly Node targetNode;
 
-        private readonly Segment3 segment;
+        private readonly RoutingPatch segment;
 
         private readonly OrthogonalEdgeRouter owner;
     }

@@ -545,7 +545,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 		ICursor cursor = segments.Cursor();
 		while (cursor.Ok)
 		{
-			((Segment3) cursor.Current).isSelected = true;
+			((RoutingPatch) cursor.Current).isSelected = true;
 			cursor.Next();
 		}
 	}
@@ -799,7 +799,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 			{
 				EdgeDistanceComparer comparer = new EdgeDistanceComparer(layoutGraph.GetCenter(node), nodeSegments);
 				PortSideBuckets buckets = (PortSideBuckets) nodeAdjacencies.Get(node);
-				Segment3 segment = FindLargestRoutingNode(buckets.north);
+				RoutingPatch segment = FindLargestRoutingNode(buckets.north);
 				if (segment != null)
 				{
 					AdjustSegmentsAroundNode(node, segment, comparer, distance);

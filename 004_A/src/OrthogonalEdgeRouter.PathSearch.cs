@@ -93,20 +93,20 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 				}
 				Node node = (Node)sourceQueue.Dequeue();
 				nodeDataMap.SetInt(node, FlagOneNinetyTwo);
-				Segment3 segment = (Segment3)nodeSegments.Get(node);
+				RoutingPatch segment = (RoutingPatch)nodeSegments.Get(node);
 				double verticalLimit = sourceIsBelow ? sourceBottom : sourceTop;
 				// From a vertical segment, the code walks back along the predecessor chain to the
 				// nearest non-vertical segment and uses its coordinate as the limit, instead of
 				// the node bound.
 				if (IsHorizontalRouting() && segment != null && segment.IsVertical())
 				{
-					Segment3 current = segment;
+					RoutingPatch current = segment;
 					Node currentNode = node;
 					while (current != null && current.IsVertical())
 					{
 						Edge chainEdge = (Edge)edgeOfNodeMap.Get(currentNode);
 						currentNode = chainEdge == null ? null : chainEdge.Opposite(currentNode);
-						current = currentNode == null ? null : (Segment3)nodeSegments.Get(currentNode);
+						current = currentNode == null ? null : (RoutingPatch)nodeSegments.Get(currentNode);
 					}
 					if (current != null)
 					{
@@ -116,13 +116,13 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 				double horizontalLimit = sourceIsRight ? sourceRightX : sourceLeft;
 				if (IsVerticalRouting() && segment != null && !segment.IsVertical())
 				{
-					Segment3 current = segment;
+					RoutingPatch current = segment;
 					Node currentNode = node;
 					while (current != null && !current.IsVertical())
 					{
 						Edge chainEdge = (Edge)edgeOfNodeMap.Get(currentNode);
 						currentNode = chainEdge == null ? null : chainEdge.Opposite(currentNode);
-						current = currentNode == null ? null : (Segment3)nodeSegments.Get(currentNode);
+						current = currentNode == null ? null : (RoutingPatch)nodeSegments.Get(currentNode);
 					}
 					if (current != null)
 					{
@@ -151,7 +151,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 					}
 					Node neighbor = adjacent.Opposite(node);
 					int state = nodeDataMap.GetInt(neighbor);
-					Segment3 neighborSegment = (Segment3)nodeSegments.Get(neighbor);
+					RoutingPatch neighborSegment = (RoutingPatch)nodeSegments.Get(neighbor);
 					// Nodes without a segment are always allowed. Under a restriction, a
 					// perpendicular segment is only allowed when routing is restricted in a single
 					// direction.
@@ -274,20 +274,20 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 				}
 				Node node = (Node)targetQueue.Dequeue();
 				nodeDataMap.SetInt(node, FlagOneFortyFour);
-				Segment3 segment = (Segment3)nodeSegments.Get(node);
+				RoutingPatch segment = (RoutingPatch)nodeSegments.Get(node);
 				// This mirrors the source side: limits come from the target bounds and the
 				// successor chain in nodeEdgeAfter, and start and end coordinates are swapped in
 				// the tests.
 				double verticalLimit = sourceIsBelow ? targetTop : targetBottom;
 				if (IsHorizontalRouting() && segment != null && segment.IsVertical())
 				{
-					Segment3 current = segment;
+					RoutingPatch current = segment;
 					Node currentNode = node;
 					while (current != null && current.IsVertical())
 					{
 						Edge chainEdge = (Edge)nodeEdgeAfter.Get(currentNode);
 						currentNode = chainEdge == null ? null : chainEdge.Opposite(currentNode);
-						current = currentNode == null ? null : (Segment3)nodeSegments.Get(currentNode);
+						current = currentNode == null ? null : (RoutingPatch)nodeSegments.Get(currentNode);
 					}
 					if (current != null)
 					{
@@ -297,13 +297,13 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 				double horizontalLimit = sourceIsRight ? targetLeft : targetRightX;
 				if (IsVerticalRouting() && segment != null && !segment.IsVertical())
 				{
-					Segment3 current = segment;
+					RoutingPatch current = segment;
 					Node currentNode = node;
 					while (current != null && !current.IsVertical())
 					{
 						Edge chainEdge = (Edge)nodeEdgeAfter.Get(currentNode);
 						currentNode = chainEdge == null ? null : chainEdge.Opposite(currentNode);
-						current = currentNode == null ? null : (Segment3)nodeSegments.Get(currentNode);
+						current = currentNode == null ? null : (RoutingPatch)nodeSegments.Get(currentNode);
 					}
 					if (current != null)
 					{
@@ -329,7 +329,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 					}
 					Node neighbor = adjacent.Opposite(node);
 					int state = nodeDataMap.GetInt(neighbor);
-					Segment3 neighborSegment = (Segment3)nodeSegments.Get(neighbor);
+					RoutingPatch neighborSegment = (RoutingPatch)nodeSegments.Get(neighbor);
 					bool allowed = !HasRestriction() || neighborSegment == null;
 					if (!allowed && IsHorizontalRouting())
 					{
@@ -447,7 +447,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 	/// strictly ordered in the direction from source to target; no restriction, or a missing
 	/// segment, allows the join.
 	/// </summary>
-	private bool CanExtendPath(Node node, Segment3 segment, Node neighbor, Segment3 neighborSegment, bool fromSource, bool sourceIsBelow, bool sourceIsRight)
+	private bool CanExtendPath(Node node, RoutingPatch segment, Node neighbor, RoutingPatch neighborSegment, bool fromSource, bool sourceIsBelow, bool sourceIsRight)
 	{
 		if (!HasRestriction())
 		{
@@ -460,13 +460,13 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 		if (IsHorizontalRouting())
 		{
 			double limit = double.MaxValue;
-			Segment3 ownSegment = fromSource ? segment : neighborSegment;
+			RoutingPatch ownSegment = fromSource ? segment : neighborSegment;
 			Node ownNode = fromSource ? node : neighbor;
 			while (ownSegment != null && ownSegment.IsVertical())
 			{
 				Edge pathEdge = (Edge)edgeOfNodeMap.Get(ownNode);
 				ownNode = pathEdge == null ? null : pathEdge.Opposite(ownNode);
-				ownSegment = ownNode == null ? null : (Segment3)nodeSegments.Get(ownNode);
+				ownSegment = ownNode == null ? null : (RoutingPatch)nodeSegments.Get(ownNode);
 			}
 			if (ownSegment != null)
 			{
@@ -475,13 +475,13 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 			// MaxValue means no bounding segment was found on this side, and the check is skipped.
 			if (limit != double.MaxValue)
 			{
-				Segment3 otherSegment = fromSource ? neighborSegment : segment;
+				RoutingPatch otherSegment = fromSource ? neighborSegment : segment;
 				Node otherNode = fromSource ? neighbor : node;
 				while (otherSegment != null && otherSegment.IsVertical())
 				{
 					Edge pathEdge = (Edge)nodeEdgeAfter.Get(otherNode);
 					otherNode = pathEdge == null ? null : pathEdge.Opposite(otherNode);
-					otherSegment = otherNode == null ? null : (Segment3)nodeSegments.Get(otherNode);
+					otherSegment = otherNode == null ? null : (RoutingPatch)nodeSegments.Get(otherNode);
 				}
 				if (otherSegment != null && otherSegment != ownSegment)
 				{
@@ -496,13 +496,13 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 		if (IsVerticalRouting())
 		{
 			double limit = double.MaxValue;
-			Segment3 ownSegment = fromSource ? segment : neighborSegment;
+			RoutingPatch ownSegment = fromSource ? segment : neighborSegment;
 			Node ownNode = fromSource ? node : neighbor;
 			while (ownSegment != null && !ownSegment.IsVertical())
 			{
 				Edge pathEdge = (Edge)edgeOfNodeMap.Get(ownNode);
 				ownNode = pathEdge == null ? null : pathEdge.Opposite(ownNode);
-				ownSegment = ownNode == null ? null : (Segment3)nodeSegments.Get(ownNode);
+				ownSegment = ownNode == null ? null : (RoutingPatch)nodeSegments.Get(ownNode);
 			}
 			if (ownSegment != null)
 			{
@@ -510,13 +510,13 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 			}
 			if (limit != double.MaxValue)
 			{
-				Segment3 otherSegment = fromSource ? neighborSegment : segment;
+				RoutingPatch otherSegment = fromSource ? neighborSegment : segment;
 				Node otherNode = fromSource ? neighbor : node;
 				while (otherSegment != null && !otherSegment.IsVertical())
 				{
 					Edge pathEdge = (Edge)nodeEdgeAfter.Get(otherNode);
 					otherNode = pathEdge == null ? null : pathEdge.Opposite(otherNode);
-					otherSegment = otherNode == null ? null : (Segment3)nodeSegments.Get(otherNode);
+					otherSegment = otherNode == null ? null : (RoutingPatch)nodeSegments.Get(otherNode);
 				}
 				if (otherSegment != null && otherSegment != ownSegment)
 				{
@@ -662,7 +662,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 	/// </summary>
 	internal virtual void SplitNodeEdges(Node node, Node predecessor, INodeMap ownerMap, Node source, Node target, IEdgeMap edgeCosts)
 	{
-		Segment3 segment = (Segment3)nodeSegments.Get(node);
+		RoutingPatch segment = (RoutingPatch)nodeSegments.Get(node);
 		// A node that is already split, or a node without a segment, is never split again.
 		if (segment == null || ownerMap.Get(node) != null)
 		{
@@ -686,12 +686,12 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 		for (int i = 0; i < count; i++)
 		{
 			Node opposite = edges[i].Opposite(node);
-			Segment3 oppositeSegment = (Segment3)nodeSegments.Get(opposite);
+			RoutingPatch oppositeSegment = (RoutingPatch)nodeSegments.Get(opposite);
 			bool split;
 			if (!(split = i == count - 1))
 			{
 				Node nextOpposite = edges[i + 1].Opposite(node);
-				Segment3 nextSegment = (Segment3)nodeSegments.Get(nextOpposite);
+				RoutingPatch nextSegment = (RoutingPatch)nodeSegments.Get(nextOpposite);
 				if (nextSegment != null && oppositeSegment != null && nextSegment.GetStartCoordinate() - oppositeSegment.GetEndCoordinate() > MinGapTolerance)
 				{
 					split = true;

@@ -632,7 +632,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 		INodeCursor nodeCursor = workingGraph.GetNodeCursor();
 		while (nodeCursor.Ok)
 		{
-			Segment3 segment = (Segment3)nodeSegments.Get(nodeCursor.Node);
+			RoutingPatch segment = (RoutingPatch)nodeSegments.Get(nodeCursor.Node);
 			if (!segment.IsVertical())
 			{
 				if (segment.startPoint.X < num)
@@ -729,7 +729,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 			nodeCursor.Next();
 		}
 		PortSideBuckets portSideBuckets = (PortSideBuckets)nodeAdjacencies.Get(leftNode);
-		Segment3 segment = FindLargestRoutingNode(portSideBuckets.west);
+		RoutingPatch segment = FindLargestRoutingNode(portSideBuckets.west);
 		if (segment != null)
 		{
 			PropagateSpacing(segment, distanceComparer);
@@ -757,14 +757,14 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 	/// <summary>
 	/// Returns null for an empty list or one whose segments all have width 0 or less.
 	/// </summary>
-	private Segment3 FindLargestRoutingNode(YList segmentList)
+	private RoutingPatch FindLargestRoutingNode(YList segmentList)
 	{
 		double num = 0.0;
-		Segment3 result = null;
+		RoutingPatch result = null;
 		ICursor cursor = segmentList.Cursor();
 		while (cursor.Ok)
 		{
-			Segment3 segment = (Segment3)cursor.Current;
+			RoutingPatch segment = (RoutingPatch)cursor.Current;
 			double num2 = segment.GetWidth();
 			if (num2 > num)
 			{
@@ -780,7 +780,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
 	/// Neighbours are numbered in order of distance, in steps of 2, and an index is only ever
 	/// raised. For example, a neighbour already at 5 that is reached second keeps 5, not 2.
 	/// </summary>
-	private void PropagateSpacing(Segment3 startSegment, EdgeDistanceComparer distanceComparer)
+	private void PropagateSpacing(RoutingPatch startSegment, EdgeDistanceComparer distanceComparer)
 	{
 		Node node = (Node)segmentNodeMap.Get(startSegment);
 		distanceComparer.SetNode(node);

@@ -21,7 +21,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 
 	private static readonly NodeDpKey<bool> NodeSizeCheckedKey = new NodeDpKey<bool>(typeof(OrthogonalEdgeRouter), "OrthogonalEdgeRouterNodeSizeCheckedDpKey");
 
-	private YPoint GetSegmentAnchorPoint(Node node, Segment3 segment, YPoint referencePoint) {
+	private YPoint GetSegmentAnchorPoint(Node node, RoutingPatch segment, YPoint referencePoint) {
 		double x = 0d;
 		double y = 0d;
 		if (segment.IsVertical()) {
@@ -175,7 +175,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 		IEdgeCursor edgeCursor = edges.Edges();
 		while (edgeCursor.Ok) {
 			Edge edge = edgeCursor.Edge;
-			_ = (Segment3)nodeSegments.Get(edge.Opposite(node));
+			_ = (RoutingPatch)nodeSegments.Get(edge.Opposite(node));
 			workingGraph.RemoveEdge(edge);
 			edgeCursor.Next();
 		}
@@ -184,7 +184,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 			IEdgeCursor remainingCursor = node.GetEdgeCursor();
 			while (remainingCursor.Ok) {
 				Edge remaining = remainingCursor.Edge;
-				_ = (Segment3)nodeSegments.Get(remaining.Opposite(node));
+				_ = (RoutingPatch)nodeSegments.Get(remaining.Opposite(node));
 				workingGraph.RemoveEdge(remaining);
 				remainingCursor.Next();
 			}
@@ -208,7 +208,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 		if (isGridRouting) {
 			cursor = segments.Cursor();
 			while (cursor.Ok) {
-				var segment = (Segment3)cursor.Current;
+				var segment = (RoutingPatch)cursor.Current;
 				// With a grid, a segment qualifies only when at least one grid cell lies between
 				// its start and end coordinates.
 				if (segment != null && CountGridCells(segment.GetStartCoordinate(), segment.GetEndCoordinate()) > 0) {
@@ -232,7 +232,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 		double minLength = clearance + 1d;
 		cursor = segments.Cursor();
 		while (cursor.Ok) {
-			var segment = (Segment3)cursor.Current;
+			var segment = (RoutingPatch)cursor.Current;
 			if (segment != null && (segment.GetLength() >= minLength || segment.isSelected)) {
 				Node segmentNode = (Node)segmentNodeMap.Get(segment);
 				Edge edge = workingGraph.CreateEdge(source, segmentNode);
@@ -254,7 +254,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 		// shorter than the edge list.
 		while (edgeCursor.Ok) {
 			Node next = edgeCursor.Edge.Opposite(current);
-			var segment = (Segment3)nodeSegments.Get(next);
+			var segment = (RoutingPatch)nodeSegments.Get(next);
 			if (segment == null) {
 				break;
 			}
@@ -318,7 +318,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 		rigBuildTimer = new ElapsedTimer();
 		ICursor cursor = horizontalPatches.Cursor();
 		while (cursor.Ok) {
-			var segment = (Segment3)cursor.Current;
+			var segment = (RoutingPatch)cursor.Current;
 			// In any scope other than routing all edges, segments that fail the port check are
 			// unlinked from their neighbours and get no routing graph node.
 			if (edgeMode != (sbyte) Scope.RouteAllEdges && !IsSegmentRoutable(segment)) {
@@ -336,7 +336,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 		// are only created when segmentNodeMap already holds a node for the neighbour.
 		ICursor verticalCursor = verticalPatches.Cursor();
 		while (verticalCursor.Ok) {
-			var segment = (Segment3)verticalCursor.Current;
+			var segment = (RoutingPatch)verticalCursor.Current;
 			if (edgeMode != (sbyte) Scope.RouteAllEdges && !IsSegmentRoutable(segment)) {
 				DetachSegment(segment);
 			} else if (segment.GetStartCoordinate() != segment.GetEndCoordinate()) {
@@ -349,7 +349,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 				var bounds = new Rectangle2D(segment.startPoint.X, segment.startPoint.Y, segment.endPoint.X - segment.startPoint.X, segment.endPoint.Y - segment.startPoint.Y);
 				ICursor neighborCursor = ((YList)neighbors.Get(segment)).Cursor();
 				while (neighborCursor.Ok) {
-					var neighbor = (Segment3)neighborCursor.Current;
+					var neighbor = (RoutingPatch)neighborCursor.Current;
 					if (neighbor.GetStartCoordinate() != neighbor.GetEndCoordinate()) {
 						var neighborBounds = new Rectangle2D(neighbor.startPoint.X, neighbor.startPoint.Y, neighbor.endPoint.X - neighbor.startPoint.X, neighbor.endPoint.Y - neighbor.startPoint.Y);
 						if ((Node)segmentNodeMap.Get(neighbor) != null && bounds.Intersects(neighborBounds)) {
@@ -412,7 +412,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 		return nodeMap;
 	}
 
-	private bool IsSegmentRoutable(Segment3 segment) {
+	private bool IsSegmentRoutable(RoutingPatch segment) {
 		bool result = true;
 		if (segment.IsFixed()) {
 			// A fixed segment is routable only when a strong or fixed port of an affected edge
@@ -423,7 +423,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 		return result;
 	}
 
-	private bool HasConflictingPorts(Segment3 segment) {
+	private bool HasConflictingPorts(RoutingPatch segment) {
 		bool result = false;
 		var buckets = (PortSideBuckets)edgeFlags.Get(segment);
 		if (segment.IsVertical()) {
@@ -481,7 +481,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 		return result;
 	}
 
-	private bool HasPortInRange(Node node, Segment3 segment) {
+	private bool HasPortInRange(Node node, RoutingPatch segment) {
 		bool result = false;
 		double start = segment.GetStartCoordinate();
 		double end = segment.GetEndCoordinate();
@@ -567,7 +567,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 		return result;
 	}
 
-	private void DetachSegment(Segment3 segment) {
+	private void DetachSegment(RoutingPatch segment) {
 		var buckets = (PortSideBuckets)edgeFlags.Get(segment);
 		if (segment.IsVertical()) {
 			// The number passed with each bucket is a side code; the distant buckets use ten times

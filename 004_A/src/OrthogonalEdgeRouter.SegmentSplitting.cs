@@ -22,9 +22,9 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
         for (var edgeCursor = edges.Edges(); edgeCursor.Ok; edgeCursor.Next())
         {
             Edge edge = edgeCursor.Edge;
-            // Each edge must lead from hubNode to a node that maps to a Segment3 in nodeSegments,
+            // Each edge must lead from hubNode to a node that maps to a RoutingPatch in nodeSegments,
             // or the cast and the IsVertical call below fail.
-            var segment = (Segment3)nodeSegments.Get(edge.Opposite(hubNode));
+            var segment = (RoutingPatch)nodeSegments.Get(edge.Opposite(hubNode));
             if (segment.IsVertical())
             {
                 // Bucket 0 holds vertical segments above the centre and bucket 1 the rest of the
@@ -51,7 +51,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
             for (var edgeCursor2 = list[i].Edges(); edgeCursor2.Ok; edgeCursor2.Next())
             {
                 Edge edge2 = edgeCursor2.Edge;
-                var candidate = (Segment3)nodeSegments.Get(edge2.Opposite(hubNode));
+                var candidate = (RoutingPatch)nodeSegments.Get(edge2.Opposite(hubNode));
                 if (candidate.IsVertical())
                 {
                     // A vertical segment whose X range (inclusive at both ends) contains the
@@ -124,7 +124,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
             for (var edgeCursor4 = edges.Edges(); edgeCursor4.Ok; edgeCursor4.Next())
             {
                 Edge edge4 = edgeCursor4.Edge;
-                if (((Segment3)nodeSegments.Get(edge4.Opposite(hubNode))).isSelected)
+                if (((RoutingPatch)nodeSegments.Get(edge4.Opposite(hubNode))).isSelected)
                 {
                     if (routedEdge.Target == node)
                         edgeData.SetDouble(edge4, 0.0);
@@ -172,7 +172,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
     /// north, south, east and west, and ten times each code is the distant variant of that side.
     /// Code 3, and any other value not listed, adds nothing.
     /// </summary>
-    private void AddToSegmentList(YList list, Segment3 segment, sbyte side)
+    private void AddToSegmentList(YList list, RoutingPatch segment, sbyte side)
     {
         ICursor cursor = list.Cursor();
         while (cursor.Ok)
@@ -220,7 +220,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
     /// the same for the distant lists. The new buckets share the old list objects rather than
     /// copies of them. A segment without buckets is left untouched.
     /// </summary>
-    private void TransferSegmentLists(Segment3 oldSegment, Segment3 newSegment, sbyte side)
+    private void TransferSegmentLists(RoutingPatch oldSegment, RoutingPatch newSegment, sbyte side)
     {
         var buckets = (PortSideBuckets)edgeFlags.Get(oldSegment);
         if (buckets == null) return;
@@ -263,7 +263,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
     /// overlaps the split's range on open intervals, so ranges that only touch get no edge. Edges
     /// to nodes without a segment are always copied.
     /// </summary>
-    private void CreateSplitNode(Segment3 original, Segment3 split)
+    private void CreateSplitNode(RoutingPatch original, RoutingPatch split)
     {
         Node node = (Node)segmentNodeMap.Get(original);
         Node node2 = workingGraph.CreateNode();
@@ -275,7 +275,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
         {
             Edge edge = edgeCursor.Edge;
             Node node3 = edge.Opposite(node);
-            var segment = (Segment3)nodeSegments.Get(node3);
+            var segment = (RoutingPatch)nodeSegments.Get(node3);
             if (segment != null)
             {
                 if (!(segment.GetCrossStartCoordinate() >= num2) && !(segment.GetCrossEndCoordinate() <= num))
@@ -297,7 +297,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
     /// vertical segment uses north when lowerSide is set and south otherwise. A horizontal segment
     /// uses west when lowerSide is set and east otherwise.
     /// </summary>
-    private void TransferSegmentsToNode(Segment3 oldSegment, Segment3 newSegment, bool vertical, bool lowerSide)
+    private void TransferSegmentsToNode(RoutingPatch oldSegment, RoutingPatch newSegment, bool vertical, bool lowerSide)
     {
         var buckets = (PortSideBuckets)edgeFlags.Get(oldSegment);
         if (buckets == null) return;
@@ -342,7 +342,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
     /// Used for a piece that keeps both long sides of the old segment. North and south are
     /// transferred for a vertical segment, and west and east for a horizontal one.
     /// </summary>
-    private void TransferSegmentListsByDirection(Segment3 oldSegment, Segment3 newSegment, bool vertical)
+    private void TransferSegmentListsByDirection(RoutingPatch oldSegment, RoutingPatch newSegment, bool vertical)
     {
         var buckets = (PortSideBuckets)edgeFlags.Get(oldSegment);
         if (buckets == null) return;
@@ -379,7 +379,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
     /// the new segment. Each port binding owned by the old segment is pointed at the new one, for
     /// both the true and the false point lists.
     /// </summary>
-    private void RedirectSegmentEdges(Segment3 oldSegment, Segment3 newSegment)
+    private void RedirectSegmentEdges(RoutingPatch oldSegment, RoutingPatch newSegment)
     {
         var orthogonal = (OrthogonalSegment)oldSegment;
         if (!orthogonal.HasEdgeCoordinates()) return;
@@ -418,7 +418,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
     /// <summary>
     /// Same as RedirectSegmentEdges, but only entries whose side equals the given side are moved.
     /// </summary>
-    private void RedirectMatchingSegmentEdges(Segment3 oldSegment, Segment3 newSegment, sbyte side)
+    private void RedirectMatchingSegmentEdges(RoutingPatch oldSegment, RoutingPatch newSegment, sbyte side)
     {
         var orthogonal = (OrthogonalSegment)oldSegment;
         if (!orthogonal.HasEdgeCoordinates()) return;
@@ -545,7 +545,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
     /// the facing end and is shortened. The parts of it that stick out past the cross range are
     /// split off and relinked to the neighbour's former links.
     /// </summary>
-    private void ResolveSegmentOverlaps(Segment3 segment)
+    private void ResolveSegmentOverlaps(RoutingPatch segment)
     {
         var orthogonal = (OrthogonalSegment)segment;
         var num = orthogonal.GetStartCoordinate() - orthogonal.GetLowerBound();
@@ -732,7 +732,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
     /// end]. For example, a segment from Y 0 to 100 with an obstacle from Y 40 to 60 and separation
     /// 5 gives the pieces 0..35 and 65..100.
     /// </summary>
-    private void SplitVerticalSegment(Segment3 segment, YPoint start, YPoint end)
+    private void SplitVerticalSegment(RoutingPatch segment, YPoint start, YPoint end)
     {
         if (start.X != end.X)
             throw new ArgumentException("Segment is not vertical.");
@@ -865,7 +865,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase
     /// Horizontal counterpart of SplitVerticalSegment, with the roles of array and array2 swapped.
     /// The gap is half the grid spacing under grid routing and the clearance otherwise.
     /// </summary>
-    private void SplitHorizontalSegment(Segment3 segment, YPoint start, YPoint end)
+    private void SplitHorizontalSegment(RoutingPatch segment, YPoint start, YPoint end)
     {
         if (start.Y != end.Y)
             throw new ArgumentException("Segment is not horizontal.");

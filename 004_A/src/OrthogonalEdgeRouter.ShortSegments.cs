@@ -158,11 +158,11 @@ internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
     /// </summary>
     private double GetMaxNeighborExtent(zaldaNia.Algorithms.Node node) {
         double maxExtent = 0d;
-        bool vertical = ((Segment3)nodeSegments.Get(node)).IsVertical();
+        bool vertical = ((RoutingPatch)nodeSegments.Get(node)).IsVertical();
         double extent;
         for (zaldaNia.Algorithms.Edge outEdge = node.FirstOutEdge; outEdge != null; outEdge = outEdge.NextOutEdge) {
             if (!outEdge.SelfLoop) {
-                Segment3 neighbor = (Segment3)nodeSegments.Get(outEdge.Opposite(node));
+                RoutingPatch neighbor = (RoutingPatch)nodeSegments.Get(outEdge.Opposite(node));
                 if (neighbor != null) {
                     extent = vertical ? neighbor.endPoint.Y - neighbor.startPoint.Y : neighbor.endPoint.X - neighbor.startPoint.X;
                     if (extent > maxExtent) {
@@ -173,7 +173,7 @@ internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
         }
         for (zaldaNia.Algorithms.Edge inEdge = node.FirstInEdge; inEdge != null; inEdge = inEdge.NextInEdge) {
             if (!inEdge.SelfLoop) {
-                Segment3 neighbor = (Segment3)nodeSegments.Get(inEdge.Opposite(node));
+                RoutingPatch neighbor = (RoutingPatch)nodeSegments.Get(inEdge.Opposite(node));
                 if (neighbor != null) {
                     extent = vertical ? neighbor.endPoint.Y - neighbor.startPoint.Y : neighbor.endPoint.X - neighbor.startPoint.X;
                     if (extent > maxExtent) {
@@ -243,12 +243,12 @@ internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
     /// cross-start is closest to the node's coordinate is taken; on equal distance the later one
     /// wins because of the &lt;= test. Returns null if nothing matches.
     /// </summary>
-    private Segment3 FindSegmentAt(zaldaNia.Algorithms.Node node, double coordinate, sbyte side) {
+    private RoutingPatch FindSegmentAt(zaldaNia.Algorithms.Node node, double coordinate, sbyte side) {
         zaldaNia.Algorithms.YList nearSegments, distantSegments;
         double nodeCoordinate, bestDistance;
         bool found = false;
-        Segment3 candidate;
-        Segment3 result = null;
+        RoutingPatch candidate;
+        RoutingPatch result = null;
         PortSideBuckets buckets = (PortSideBuckets)nodeAdjacencies.Get(node);
         nearSegments = null;
         distantSegments = null;
@@ -285,7 +285,7 @@ internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
             if (found) {
                 break;
             }
-            candidate = (Segment3)nearCursor.Current;
+            candidate = (RoutingPatch)nearCursor.Current;
             if (coordinate >= candidate.GetStartCoordinate() && coordinate <= candidate.GetEndCoordinate()) {
                 result = candidate;
                 found = true;
@@ -296,7 +296,7 @@ internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
         if (!found) {
             zaldaNia.Algorithms.ICursor distantCursor = distantSegments.Cursor();
             while (distantCursor.Ok) {
-                candidate = (Segment3)distantCursor.Current;
+                candidate = (RoutingPatch)distantCursor.Current;
                 if (coordinate >= candidate.GetStartCoordinate() && coordinate <= candidate.GetEndCoordinate() && System.Math.Abs(nodeCoordinate - candidate.GetCrossStartCoordinate()) <= bestDistance) {
                     bestDistance = System.Math.Abs(nodeCoordinate - candidate.GetCrossStartCoordinate());
                     result = candidate;
@@ -336,14 +336,14 @@ internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
         }
         return positions;
     }
-    private zaldaNia.Algorithms.YList GetGridPositionsFor(Segment3 segment) {
+    private zaldaNia.Algorithms.YList GetGridPositionsFor(RoutingPatch segment) {
         return GetGridPositions(segment.GetStartCoordinate(), segment.GetEndCoordinate(), segment.IsVertical());
     }
     /// <summary>
     /// Counts the grid positions that already have an edge coordinate within 0.5 of them. A matched
     /// position is removed, so each grid position is counted at most once.
     /// </summary>
-    private int CountCoveredPositions(Segment3 segment) {
+    private int CountCoveredPositions(RoutingPatch segment) {
         int covered = 0;
         OrthogonalSegment orthogonal = (OrthogonalSegment)segment;
         if (orthogonal.HasEdgeCoordinates()) {
@@ -399,11 +399,11 @@ internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
             return false;
         }
         zaldaNia.Algorithms.Node segmentNode;
-        Segment3 segment = (Segment3)segments.First;
+        RoutingPatch segment = (RoutingPatch)segments.First;
         if (segment.isSelected) {
             skipFirst = true;
         }
-        segment = (Segment3)segments.Last;
+        segment = (RoutingPatch)segments.Last;
         if (segment.isSelected) {
             skipLast = true;
         }
@@ -413,7 +413,7 @@ internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
             index = skipFirst ? 1 : 0;
             end = segments.Count - (skipLast ? 1 : 0);
             for (; index < end; index++) {
-                segment = (Segment3)segments.ElementAt(index);
+                segment = (RoutingPatch)segments.ElementAt(index);
                 if (segment != null) {
                     segmentNode = (zaldaNia.Algorithms.Node)segmentNodeMap.Get(segment);
                     // In grid mode, a segment needs at least one grid cell that is not already
@@ -439,7 +439,7 @@ internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
             index = skipFirst ? 1 : 0;
             end = segments.Count - (skipLast ? 1 : 0);
             for (; index < end; index++) {
-                segment = (Segment3)segments.ElementAt(index);
+                segment = (RoutingPatch)segments.ElementAt(index);
                 if (segment != null) {
                     segmentNode = (zaldaNia.Algorithms.Node)segmentNodeMap.Get(segment);
                     if (segment.GetLength() < requiredLength) {
@@ -705,12 +705,12 @@ internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
             return false;
         }
         zaldaNia.Algorithms.Node segmentNode;
-        Segment3 segment;
+        RoutingPatch segment;
         bool allFit = true;
         if (isGridRouting) {
             zaldaNia.Algorithms.ICursor cursor = segments.Cursor();
             while (cursor.Ok) {
-                segment = (Segment3)cursor.Current;
+                segment = (RoutingPatch)cursor.Current;
                 if (segment != null) {
                     segmentNode = (zaldaNia.Algorithms.Node)segmentNodeMap.Get(segment);
                     if (CountGridCells(segment.GetStartCoordinate(), segment.GetEndCoordinate()) < 1) {
@@ -730,7 +730,7 @@ internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
         } else {
             double requiredLength = 2d * clearance;
             for (int index = 0; index < segments.Count; index++) {
-                segment = (Segment3)segments.ElementAt(index);
+                segment = (RoutingPatch)segments.ElementAt(index);
                 if (segment != null) {
                     segmentNode = (zaldaNia.Algorithms.Node)segmentNodeMap.Get(segment);
                     if (segment.GetLength() < requiredLength) {
@@ -769,15 +769,15 @@ internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
     private void MarkConflictingEdges() {
         edgeData.SetDefault(1d);
         zaldaNia.Algorithms.Edge edge;
-        Segment3 sourceSegment, targetSegment;
+        RoutingPatch sourceSegment, targetSegment;
         zaldaNia.Algorithms.IEdgeCursor edgeCursor;
         int targetCells;
         if (isGridRouting) {
             edgeCursor = workingGraph.GetEdgeCursor();
             while (edgeCursor.Ok) {
                 edge = edgeCursor.Edge;
-                sourceSegment = (Segment3)nodeSegments.Get(edge.Source);
-                targetSegment = (Segment3)nodeSegments.Get(edge.Target);
+                sourceSegment = (RoutingPatch)nodeSegments.Get(edge.Source);
+                targetSegment = (RoutingPatch)nodeSegments.Get(edge.Target);
                 int sourceCells = CountGridCells(sourceSegment.GetStartCoordinate(), sourceSegment.GetEndCoordinate());
                 targetCells = CountGridCells(targetSegment.GetStartCoordinate(), targetSegment.GetEndCoordinate());
                 if (sourceCells < 1) {
@@ -799,8 +799,8 @@ internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
         zaldaNia.Algorithms.IEdgeCursor cursor = workingGraph.GetEdgeCursor();
         while (cursor.Ok) {
             edge = cursor.Edge;
-            sourceSegment = (Segment3)nodeSegments.Get(edge.Source);
-            targetSegment = (Segment3)nodeSegments.Get(edge.Target);
+            sourceSegment = (RoutingPatch)nodeSegments.Get(edge.Source);
+            targetSegment = (RoutingPatch)nodeSegments.Get(edge.Target);
             if (sourceSegment.GetLength() < minLength && !sourceSegment.isSelected) {
                 edgeData.SetDouble(edge, ForcedWeight);
                 if (allowMultipleDistances) {
@@ -823,7 +823,7 @@ internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
     private void ResetMarkedNodeEdges() {
         zaldaNia.Algorithms.INodeCursor nodeCursor;
         zaldaNia.Algorithms.Node node;
-        Segment3 segment;
+        RoutingPatch segment;
         zaldaNia.Algorithms.IEdgeCursor edgeCursor;
         zaldaNia.Algorithms.Edge edge;
         if (isGridRouting) {
@@ -831,7 +831,7 @@ internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
             while (nodeCursor.Ok) {
                 node = nodeCursor.Node;
                 if (nodeBends.GetBool(node)) {
-                    segment = (Segment3)nodeSegments.Get(node);
+                    segment = (RoutingPatch)nodeSegments.Get(node);
                     if (CountGridCells(segment.GetStartCoordinate(), segment.GetEndCoordinate()) >= 1) {
                         edgeCursor = node.GetEdgeCursor();
                         while (edgeCursor.Ok) {
@@ -851,7 +851,7 @@ internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
         while (cursor.Ok) {
             zaldaNia.Algorithms.Node current = cursor.Node;
             if (nodeBends.GetBool(current)) {
-                Segment3 currentSegment = (Segment3)nodeSegments.Get(current);
+                RoutingPatch currentSegment = (RoutingPatch)nodeSegments.Get(current);
                 if (!(currentSegment.GetLength() < minLength) || currentSegment.isSelected) {
                     zaldaNia.Algorithms.IEdgeCursor currentEdges = current.GetEdgeCursor();
                     while (currentEdges.Ok) {

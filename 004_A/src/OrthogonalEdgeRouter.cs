@@ -14,7 +14,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 	/// after the first neighbour that straddles the limit. Neighbours nearer than that are cut
 	/// around the node.
 	/// </summary>
-	private void AdjustSegmentsAroundNode(Node node, Segment3 segment, EdgeDistanceComparer comparer, double distance) {
+	private void AdjustSegmentsAroundNode(Node node, RoutingPatch segment, EdgeDistanceComparer comparer, double distance) {
 		abortHandler.Check();
 		Node segmentNode = (Node) segmentNodeMap.Get(segment);
 		comparer.SetNode(segmentNode);
@@ -37,7 +37,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 			bool done = false;
 			for (zaldaNia.Algorithms.IEdgeCursor edgeCursor = edgeList.Edges(); edgeCursor.Ok && !done; edgeCursor.Next()) {
 				Edge edge = edgeCursor.Edge;
-				Segment3 neighbor = (Segment3)this.nodeSegments.Get(edge.Opposite(segmentNode));
+				RoutingPatch neighbor = (RoutingPatch)this.nodeSegments.Get(edge.Opposite(segmentNode));
 				if (neighbor != null) {
 					bool outside;
 					if(before) {
@@ -229,7 +229,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 			
 			for (zaldaNia.Algorithms.IEdgeCursor edgeCursor = edgeList.Edges(); edgeCursor.Ok && !done; edgeCursor.Next()) {
 				Edge edge = edgeCursor.Edge;
-				Segment3 neighbor = (Segment3)this.nodeSegments.Get(edge.Opposite(segmentNode));
+				RoutingPatch neighbor = (RoutingPatch)this.nodeSegments.Get(edge.Opposite(segmentNode));
 				if (neighbor != null) {
 					bool outside;
 					if(before) {
@@ -385,7 +385,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 			}
 		}
 	}
-	private void RemoveSegmentFromList(YList list, Segment3 segment) {
+	private void RemoveSegmentFromList(YList list, RoutingPatch segment) {
 		for (ICursor cursor = list.Cursor(); cursor.Ok; cursor.Next()) {
 			if (cursor.Current == segment) {
 				list.RemoveAt(cursor);
@@ -396,7 +396,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 	/// direction picks the bucket to remove from: 1, 2, 4 and 8 for the near sides, and the same
 	/// codes times ten for the distant ones. Code 3 removes nothing.
 	/// </summary>
-	private void RemoveSegmentFromAssignedLists(YList list, Segment3 segment, sbyte direction) {
+	private void RemoveSegmentFromAssignedLists(YList list, RoutingPatch segment, sbyte direction) {
 		for (ICursor cursor = list.Cursor(); cursor.Ok; cursor.Next()) {
 			PortSideBuckets buckets = (PortSideBuckets)this.nodeAdjacencies.Get((Node)cursor.Current);
 			switch (direction) {
@@ -434,7 +434,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 	/// opposite bucket of every entry listed there. For example, clearing north (1) removes the
 	/// segment from those entries' south (2) and southDistant (20) lists.
 	/// </summary>
-	private void ClearSegmentLists(Segment3 segment, sbyte direction) {
+	private void ClearSegmentLists(RoutingPatch segment, sbyte direction) {
 		PortSideBuckets buckets = (PortSideBuckets)this.edgeFlags.Get(segment);
 		// A segment with no buckets has nothing to clear.
 		if (buckets == null) {
@@ -473,7 +473,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 	/// This gives the copy its own graph node. The node links only to neighbours of the original
 	/// whose range strictly overlaps the copy's cross span.
 	/// </summary>
-	private void CreateSegmentNodeCopy(Segment3 original, Segment3 copy) {
+	private void CreateSegmentNodeCopy(RoutingPatch original, RoutingPatch copy) {
 		double[] range = new double[2];
 		double crossStart = copy.GetCrossStartCoordinate();
 		double crossEnd = copy.GetCrossEndCoordinate();
@@ -484,7 +484,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 		for (zaldaNia.Algorithms.IEdgeCursor edgeCursor = originalNode.GetEdgeCursor(); edgeCursor.Ok; edgeCursor.Next()) {
 			Edge edge = edgeCursor.Edge;
 			Node neighborNode = edge.Opposite(originalNode);
-			Segment3 neighbor = (Segment3)this.nodeSegments.Get(neighborNode);
+			RoutingPatch neighbor = (RoutingPatch)this.nodeSegments.Get(neighborNode);
 			if (neighbor != null) {
 				if (original.IsVertical()) {
 					range[0] = neighbor.startPoint.Y;
@@ -651,7 +651,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 					// The port coordinate is the node's centre plus the candidate's offset. For
 					// example, centre X 50 with XOffset −10 gives 40.
 					double coordinate = this.layoutGraph.GetCenterX(node) + portCandidate.XOffset;
-					Segment3 segment = this.FindSegmentAt(node, coordinate, 1);
+					RoutingPatch segment = this.FindSegmentAt(node, coordinate, 1);
 					if (segment != null) {
 						((OrthogonalSegment)segment).AddEdgeCoordinate(edge, coordinate, 2, isSource);
 						bindings.Add(new EdgeRouteInfo.PortBinding(segment, portCandidate));
@@ -659,7 +659,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 				}
 				if (portCandidate.IsInDirection(PortDirections.South)) {
 					double coordinate = this.layoutGraph.GetCenterX(node) + portCandidate.XOffset;
-					Segment3 segment = this.FindSegmentAt(node, coordinate, 2);
+					RoutingPatch segment = this.FindSegmentAt(node, coordinate, 2);
 					if (segment != null) {
 						((OrthogonalSegment)segment).AddEdgeCoordinate(edge, coordinate, 1, isSource);
 						bindings.Add(new EdgeRouteInfo.PortBinding(segment, portCandidate));
@@ -667,7 +667,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 				}
 				if (portCandidate.IsInDirection(PortDirections.East)) {
 					double coordinate = this.layoutGraph.GetCenterY(node) + portCandidate.YOffset;
-					Segment3 segment = this.FindSegmentAt(node, coordinate, 4);
+					RoutingPatch segment = this.FindSegmentAt(node, coordinate, 4);
 					if (segment != null) {
 						((OrthogonalSegment)segment).AddEdgeCoordinate(edge, coordinate, 8, isSource);
 						bindings.Add(new EdgeRouteInfo.PortBinding(segment, portCandidate));
@@ -675,7 +675,7 @@ internal partial class OrthogonalEdgeRouter : LayoutStageBase {
 				}
 				if (portCandidate.IsInDirection(PortDirections.West)) {
 					double coordinate = this.layoutGraph.GetCenterY(node) + portCandidate.YOffset;
-					Segment3 segment = this.FindSegmentAt(node, coordinate, 8);
+					RoutingPatch segment = this.FindSegmentAt(node, coordinate, 8);
 					if (segment != null) {
 						((OrthogonalSegment)segment).AddEdgeCoordinate(edge, coordinate, 4, isSource);
 						bindings.Add(new EdgeRouteInfo.PortBinding(segment, portCandidate));

@@ -162,15 +162,15 @@ internal class OrthogonalSweepline {
     /// untransposed graph space. The patch type depends on the options: turn patches take priority
     /// over bend tracking.
     /// </summary>
-    private Segment3 CreatePatch(double x, double y, double width, double height) {
-        Segment3 result;
+    private RoutingPatch CreatePatch(double x, double y, double width, double height) {
+        RoutingPatch result;
         if (vertical) {
             if (useTurnPatches) {
                 result = new SegmentSweep(x, y, x + width, y + height, true);
             } else if (trackBends) {
                 result = new OrthogonalSegment(x, y, x + width, y + height, true);
             } else {
-                result = new Segment3(x, y, x + width, y + height, true);
+                result = new RoutingPatch(x, y, x + width, y + height, true);
             }
             verticalPatches.Add(result);
         } else {
@@ -179,7 +179,7 @@ internal class OrthogonalSweepline {
             } else if (trackBends) {
                 result = new OrthogonalSegment(y, x, y + height, x + width, false);
             } else {
-                result = new Segment3(y, x, y + height, x + width, false);
+                result = new RoutingPatch(y, x, y + height, x + width, false);
             }
             horizontalPatches.Add(result);
         }
@@ -444,10 +444,10 @@ internal class OrthogonalSweepline {
     private void InitPatchNeighbors() {
         patchNeighbors = new RouteSegmentDataProvider();
         for (ICursor cursor = horizontalPatches.Cursor(); cursor.Ok; cursor.Next()) {
-            patchNeighbors.SetValue((Segment3)cursor.Current, new YList());
+            patchNeighbors.SetValue((RoutingPatch)cursor.Current, new YList());
         }
         for (ICursor cursor = verticalPatches.Cursor(); cursor.Ok; cursor.Next()) {
-            patchNeighbors.SetValue((Segment3)cursor.Current, new YList());
+            patchNeighbors.SetValue((RoutingPatch)cursor.Current, new YList());
         }
     }
 
@@ -464,7 +464,7 @@ internal class OrthogonalSweepline {
             patches = horizontalPatches;
         }
         for (ICursor cursor = patches.Cursor(); cursor.Ok; cursor.Next()) {
-            Segment3 patch = (Segment3)cursor.Current;
+            RoutingPatch patch = (RoutingPatch)cursor.Current;
             EndpointEvent neighbor = patch.GetFirstNeighbor();
             PortSideBuckets buckets = (PortSideBuckets)eventInfos.Get(neighbor);
             patchNodes.SetValue(patch, buckets);
@@ -494,10 +494,10 @@ internal class OrthogonalSweepline {
     /// </summary>
     private YList CollectPatches(YList sideEvents) {
         YList result = new YList();
-        Segment3 previous = null;
+        RoutingPatch previous = null;
         ICursor cursor = sideEvents.Cursor();
         while (cursor.Ok) {
-            Segment3 patch = (Segment3)((EndpointEvent)cursor.Current).Payload;
+            RoutingPatch patch = (RoutingPatch)((EndpointEvent)cursor.Current).Payload;
             if (!object.ReferenceEquals(patch, previous) && patch != null) {
                 result.Add(patch);
             }
@@ -514,14 +514,14 @@ internal class OrthogonalSweepline {
     private void LinkSegments() {
         if (vertical) {
             for (ICursor cursor = verticalPatches.Cursor(); cursor.Ok; cursor.Next()) {
-                Segment3 patch = (Segment3)cursor.Current;
+                RoutingPatch patch = (RoutingPatch)cursor.Current;
                 for (ICursor segmentCursor = ((OrthogonalSegment)patch).startSegments.Cursor(); segmentCursor.Ok; segmentCursor.Next()) {
                     ((OrthogonalSegment)segmentCursor.Current).AddSegment(false, (OrthogonalSegment)patch);
                 }
             }
         } else {
             for (ICursor cursor = horizontalPatches.Cursor(); cursor.Ok; cursor.Next()) {
-                Segment3 patch = (Segment3)cursor.Current;
+                RoutingPatch patch = (RoutingPatch)cursor.Current;
                 for (ICursor segmentCursor = ((OrthogonalSegment)patch).startSegments.Cursor(); segmentCursor.Ok; segmentCursor.Next()) {
                     ((OrthogonalSegment)segmentCursor.Current).AddSegment(false, (OrthogonalSegment)patch);
                 }
@@ -569,10 +569,10 @@ internal class OrthogonalSweepline {
     internal virtual void FindPatchIntersections() {
         YList boxes = new YList();
         for (ICursor cursor = horizontalPatches.Cursor(); cursor.Ok; cursor.Next()) {
-            boxes.Add(new PatchBox((Segment3)cursor.Current));
+            boxes.Add(new PatchBox((RoutingPatch)cursor.Current));
         }
         for (ICursor cursor = verticalPatches.Cursor(); cursor.Ok; cursor.Next()) {
-            boxes.Add(new PatchBox((Segment3)cursor.Current));
+            boxes.Add(new PatchBox((RoutingPatch)cursor.Current));
         }
         Rectangle2D first = new Rectangle2D();
         Rectangle2D second = new Rectangle2D();
@@ -622,7 +622,7 @@ internal class OrthogonalSweepline {
             double x = freeEvent.Position;
             double y = freeEvent.RangeStart;
             EndpointEvent removed = (EndpointEvent)freeTree.Remove(y, freeEvent);
-            Segment3 patch = CreatePatch(x, y, boundingBox.X + boundingBox.Width - x, freeEvent.RangeEnd - y);
+            RoutingPatch patch = CreatePatch(x, y, boundingBox.X + boundingBox.Width - x, freeEvent.RangeEnd - y);
             removed.Payload = patch;
             freeEvent.Payload = patch;
             patch.SetNeighbors(removed, freeEvent);
@@ -711,7 +711,7 @@ internal class OrthogonalSweepline {
                         // A free interval opened at this same position would make a patch of zero
                         // width, so it is dropped without a patch.
                         if (closeEvent.Position > freeEvent.Position) {
-                            Segment3 patch = CreatePatch(freeEvent.Position, start, closeEvent.Position - freeEvent.Position, end - start);
+                            RoutingPatch patch = CreatePatch(freeEvent.Position, start, closeEvent.Position - freeEvent.Position, end - start);
                             // An interval whose previous payload is an edge is marked fixed on its
                             // patch.
                             if (removed.Payload is Edge) {
@@ -748,7 +748,7 @@ internal class OrthogonalSweepline {
             if (trackBends) {
                 ICursor bendCursor = bendPatches.Cursor();
                 while (bendCursor.Ok) {
-                    fullEvent.AddItem(true, (Segment3)bendCursor.Current);
+                    fullEvent.AddItem(true, (RoutingPatch)bendCursor.Current);
                     bendCursor.Next();
                 }
             }
@@ -774,7 +774,7 @@ internal class OrthogonalSweepline {
                     if (trackBends) {
                         ICursor bendCursor = bendPatches.Cursor();
                         while (bendCursor.Ok) {
-                            gapEvent.AddItem(true, (Segment3)bendCursor.Current);
+                            gapEvent.AddItem(true, (RoutingPatch)bendCursor.Current);
                             bendCursor.Next();
                         }
                     }
@@ -788,7 +788,7 @@ internal class OrthogonalSweepline {
             if (trackBends) {
                 ICursor bendCursor = bendPatches.Cursor();
                 while (bendCursor.Ok) {
-                    lastEvent.AddItem(true, (Segment3)bendCursor.Current);
+                    lastEvent.AddItem(true, (RoutingPatch)bendCursor.Current);
                     bendCursor.Next();
                 }
             }
@@ -832,7 +832,7 @@ internal class OrthogonalSweepline {
                     if (trackBends) {
                         ICursor bendCursor = bendPatches.Cursor();
                         while (bendCursor.Ok) {
-                            gapEvent.AddItem(true, (Segment3)bendCursor.Current);
+                            gapEvent.AddItem(true, (RoutingPatch)bendCursor.Current);
                             bendCursor.Next();
                         }
                     }
@@ -848,7 +848,7 @@ internal class OrthogonalSweepline {
                 if (trackBends) {
                     ICursor bendCursor = bendPatches.Cursor();
                     while (bendCursor.Ok) {
-                        gapEvent.AddItem(true, (Segment3)bendCursor.Current);
+                        gapEvent.AddItem(true, (RoutingPatch)bendCursor.Current);
                         bendCursor.Next();
                     }
                 }
@@ -899,7 +899,7 @@ internal class OrthogonalSweepline {
                     freeTree.Insert(upperBound, above);
                 }
                 if (openEvent.Position > freeEvent.Position) {
-                    Segment3 patch = CreatePatch(freeEvent.Position, start, openEvent.Position - freeEvent.Position, end - start);
+                    RoutingPatch patch = CreatePatch(freeEvent.Position, start, openEvent.Position - freeEvent.Position, end - start);
                     if (removed.Payload is Edge) {
                         patch.MarkFixed();
                     }
@@ -919,14 +919,14 @@ internal class OrthogonalSweepline {
                     if (below != null) {
                         ICursor itemCursor = freeEvent.forwardItems.Cursor();
                         while (itemCursor.Ok) {
-                            below.AddItem(true, (Segment3)itemCursor.Current);
+                            below.AddItem(true, (RoutingPatch)itemCursor.Current);
                             itemCursor.Next();
                         }
                     }
                     if (above != null) {
                         ICursor itemCursor = freeEvent.forwardItems.Cursor();
                         while (itemCursor.Ok) {
-                            above.AddItem(true, (Segment3)itemCursor.Current);
+                            above.AddItem(true, (RoutingPatch)itemCursor.Current);
                             itemCursor.Next();
                         }
                     }
@@ -1281,9 +1281,9 @@ internal class OrthogonalSweepline {
     /// Wraps a patch as a rectangle so the generic intersection algorithm can test it.
     /// </summary>
     internal class PatchBox : YRectangle {
-        internal Segment3 patch;
+        internal RoutingPatch patch;
 
-        internal PatchBox(Segment3 segment)
+        internal PatchBox(RoutingPatch segment)
             : base(segment.startPoint.X, segment.startPoint.Y, segment.endPoint.X - segment.startPoint.X, segment.endPoint.Y - segment.startPoint.Y) {
             patch = segment;
         }

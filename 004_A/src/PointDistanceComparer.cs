@@ -23,8 +23,8 @@ internal class PointDistanceComparer : IComparer<object>
   /// </summary>
   public virtual int Compare(object edge1, object edge2)
   {
-    Segment3 segment1 = (Segment3) edge1;
-    Segment3 segment2 = (Segment3) edge2;
+    RoutingPatch segment1 = (RoutingPatch) edge1;
+    RoutingPatch segment2 = (RoutingPatch) edge2;
     if (segment1 == null && segment2 == null)
       return 0;
     if (segment1 == null)

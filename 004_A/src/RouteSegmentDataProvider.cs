@@ -10,11 +10,11 @@ internal class RouteSegmentDataProvider : DataProviderAdapter
   }
 
   /// <summary>
-  /// Any Segment3 counts as defined. Get returns null for segments that were never set.
+  /// Any RoutingPatch counts as defined. Get returns null for segments that were never set.
   /// </summary>
   public override bool Defined(object dataHolder)
   {
-    if (dataHolder is Segment3)
+    if (dataHolder is RoutingPatch)
       return true;
     return false;
   }
@@ -24,7 +24,7 @@ internal class RouteSegmentDataProvider : DataProviderAdapter
     return this.map[dataHolder];
   }
 
-  public virtual void SetValue(Segment3 segment, object value)
+  public virtual void SetValue(RoutingPatch segment, object value)
   {
     this.map[segment] = value;
   }
