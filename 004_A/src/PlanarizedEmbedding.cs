@@ -1144,9 +1144,9 @@ internal class PlanarizedEmbedding:PlanarEmbedding
 	/// <summary>
 	/// Created on first access, so any node starts in state 0, which is unmarked.
 	/// </summary>
-	protected virtual NodeInfo2 GetNodeInfo(Node node )
+	protected virtual NodeStateInfo GetNodeInfo(Node node )
 	{
-		NodeInfo2 info = (NodeInfo2)this.nodeInfoMap.Get(node); 
+		NodeStateInfo info = (NodeStateInfo)this.nodeInfoMap.Get(node); 
 		if (info == null)
 		{
 			info=this.NewNodeInfo(); 
@@ -1154,9 +1154,9 @@ internal class PlanarizedEmbedding:PlanarEmbedding
 		}
 		return info; 
 	}
-	protected virtual NodeInfo2 NewNodeInfo()
+	protected virtual NodeStateInfo NewNodeInfo()
 	{
-		return new NodeInfo2(); 
+		return new NodeStateInfo(); 
 	}
 	protected virtual EdgeInfo2 GetEdgeInfo(Edge edge )
 	{
@@ -1273,7 +1273,7 @@ internal class PlanarizedEmbedding:PlanarEmbedding
 		}
 	}
 	
-	public class NodeInfo2
+	public class NodeStateInfo
 	{
 		private int state; 
 		internal virtual int GetState()
