@@ -1584,7 +1584,7 @@ internal class OrthogonalShapeGraph
 
     /// <summary> Maps data to edges.
     /// </summary>
-    public class EdgeData:PlanarizedEmbedding.EdgeInfo2
+    public class EdgeData:PlanarizedEmbedding.PlanarizedEdgeData
 	{
 		/// <summary> The angle of the edge.</summary>
 		public virtual int GetAngle()

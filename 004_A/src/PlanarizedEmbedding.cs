@@ -981,7 +981,7 @@ internal class PlanarizedEmbedding:PlanarEmbedding
 	{
 		if (mode == ToggleSetting.Disabled)
 		{
-			if (((EdgeInfo2)this.GetEdgeData(edge)).IsOriginal())
+			if (((PlanarizedEdgeData)this.GetEdgeData(edge)).IsOriginal())
 			{
 				if (this.splitEdgeCells.Get(edge) == null)
 				{
@@ -1158,13 +1158,13 @@ internal class PlanarizedEmbedding:PlanarEmbedding
 	{
 		return new NodeStateInfo(); 
 	}
-	protected virtual EdgeInfo2 GetEdgeInfo(Edge edge )
+	protected virtual PlanarizedEdgeData GetEdgeInfo(Edge edge )
 	{
-		return (EdgeInfo2)this.GetEdgeData(edge); 
+		return (PlanarizedEdgeData)this.GetEdgeData(edge); 
 	}
-	protected virtual EdgeInfo2 NewEdgeInfo()
+	protected virtual PlanarizedEdgeData NewEdgeInfo()
 	{
-		return new EdgeInfo2(); 
+		return new PlanarizedEdgeData(); 
 	}
 	protected override EdgeData CreateEdgeData()
 	{
@@ -1286,7 +1286,7 @@ internal class PlanarizedEmbedding:PlanarEmbedding
 		}
 	}
 	
-	public class EdgeInfo2:EdgeData
+	public class PlanarizedEdgeData:EdgeData
 	{
 		private bool original; 
 		internal virtual bool IsOriginal()
