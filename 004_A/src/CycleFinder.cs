@@ -92,17 +92,17 @@ internal class CycleFinder {
       //initializations
       INodeCursor nc = graph.GetNodeCursor();
       while (nc.Ok) {
-        nodeInfos.Set(nc.Node, new NodeInfo2());
+        nodeInfos.Set(nc.Node, new DfsNodeInfo());
         nc.Next();
       }
       // The target gets number 1 ahead of the search, so the search starting at the source never
       // enters it as a new node and every other node numbers from 2.
-      NodeInfo2 td = (NodeInfo2) nodeInfos.Get(t);
+      DfsNodeInfo td = (DfsNodeInfo) nodeInfos.Get(t);
       td.DfsNumber = 1;
       td.LowPoint = 1;
 
       //depth first numbering starting at the source
-      AnotherNumber(s, (NodeInfo2)nodeInfos.Get(s), 2);
+      AnotherNumber(s, (DfsNodeInfo)nodeInfos.Get(s), 2);
 
       visitedNodes.SetBool(s, true);
       visitedNodes.SetBool(t, true);
@@ -137,8 +137,8 @@ internal class CycleFinder {
                     //stack w and all nodes along the low edges until
                     //a visited node is reached
                      Unstack(w, newSegment, lowEdges);
-                 }else if (((NodeInfo2)nodeInfos.Get(v)).DfsNumber <
-                        ((NodeInfo2)nodeInfos.Get(w)).DfsNumber) {
+                 }else if (((DfsNodeInfo)nodeInfos.Get(v)).DfsNumber <
+                        ((DfsNodeInfo)nodeInfos.Get(w)).DfsNumber) {
                     //stack w and all nodes along the parent edges until
                     //a visited node is reached
                     Unstack(w, newSegment, parentEdges);
@@ -170,7 +170,7 @@ internal class CycleFinder {
     /**
      * depth first enumeration of nodes
      */
-    private int AnotherNumber(Node w, NodeInfo2 pre_w, int depth_first_preorder_num) {
+    private int AnotherNumber(Node w, DfsNodeInfo pre_w, int depth_first_preorder_num) {
       // Low point starts as the node's own number and can only go down, to the smallest number
       // reachable through a subtree plus one back edge.
       pre_w.DfsNumber = depth_first_preorder_num;
@@ -185,7 +185,7 @@ internal class CycleFinder {
         //the adjacent nodes of our node w
         //ignore selfloops because trivial
         if (x != w) {
-            NodeInfo2 data_x = (NodeInfo2)nodeInfos.Get(x);
+            DfsNodeInfo data_x = (DfsNodeInfo)nodeInfos.Get(x);
 
             //if the depth first number is not yet computed
             if (data_x.DfsNumber == 0) {
@@ -231,11 +231,11 @@ internal class CycleFinder {
         }
     }
 
-    internal class NodeInfo2 {
+    internal class DfsNodeInfo {
       internal int DfsNumber;
       internal int LowPoint;
 
-      public NodeInfo2() {
+      public DfsNodeInfo() {
       }
     }
 }
