@@ -50,12 +50,12 @@ internal abstract class BundlingLayoutBase : ILayoutAlgorithm
 	/// <summary>
 	/// Per-node helper class.
 	/// </summary>
-	protected class NodeInfo2
+	protected class BundlingNodeInfo
 	{
 		/// <summary>
 		/// Creates a new node info with the specified degree. </summary>
 		/// <param name="degree"> the degree of the node info </param>
-		public NodeInfo2(int degree)
+		public BundlingNodeInfo(int degree)
 		{
 			this.degree = degree;
 		}
@@ -317,7 +317,7 @@ internal abstract class BundlingLayoutBase : ILayoutAlgorithm
 		{
 			// KindMarked (1) is passed as the degree. Every info created here therefore has degree
 			// 1, and IsFreeNode returns false for it.
-			NodeInfo2 ebu = new NodeInfo2(NodeInfo2.KindMarked);
+			BundlingNodeInfo ebu = new BundlingNodeInfo(BundlingNodeInfo.KindMarked);
 			this.NodeInfoMap.Set(inc.Node, ebu);
 			inc.Next();
 		}
@@ -376,19 +376,19 @@ internal abstract class BundlingLayoutBase : ILayoutAlgorithm
 	}
 
 	/// <summary>
-	/// Returns the <see cref="NodeInfo2"/> stored for a node. </summary>
+	/// Returns the <see cref="BundlingNodeInfo"/> stored for a node. </summary>
 	/// <param name="node">          node, to get the node info for </param>
 	/// <returns> the node's info </returns>
-	protected virtual NodeInfo2 GetNodeInfo(Node node)
+	protected virtual BundlingNodeInfo GetNodeInfo(Node node)
 	{
-	   return (NodeInfo2)this.NodeInfoMap.Get(node);
+	   return (BundlingNodeInfo)this.NodeInfoMap.Get(node);
 	}
 
 	/// <summary>
 	/// Sets the node info for a node. </summary>
 	/// <param name="node">          node, to set the node info for </param>
 	/// <param name="bundle">         the node info </param>
-	protected virtual void SetNodeInfo(Node node, NodeInfo2 bundle)
+	protected virtual void SetNodeInfo(Node node, BundlingNodeInfo bundle)
 	{
 		this.NodeInfoMap.Set(node, bundle);
 	}
@@ -478,7 +478,7 @@ internal abstract class BundlingLayoutBase : ILayoutAlgorithm
 	{
 		// The node must have an info, because a missing one throws here. Any dir other than
 		// Forward or Backward is treated as Both.
-		BundlingLayoutBase.NodeInfo2 bundle = this.GetNodeInfo(node);
+		BundlingLayoutBase.BundlingNodeInfo bundle = this.GetNodeInfo(node);
 		if (dir == Forward)
 		{
 			return bundle.GetSuccessor();

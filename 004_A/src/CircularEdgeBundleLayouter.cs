@@ -60,7 +60,7 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
             double[] array = this.ComputeAverageDistances(dictionary);
             double[] offsets = this.ComputeLevelOffsets(array, dictionary.Keys.Count);
             this.rootNode = graph.CreateNode();
-            BundlingLayoutBase.NodeInfo2 rootInfo = new BundlingLayoutBase.NodeInfo2(0);
+            BundlingLayoutBase.BundlingNodeInfo rootInfo = new BundlingLayoutBase.BundlingNodeInfo(0);
             this.NodeInfoMap.Set(this.rootNode, rootInfo);
             this.positionMap.Set(this.rootNode, new YPoint(this.center.X, this.center.Y));
 
@@ -85,8 +85,8 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
                 Node node4 = (Node)nodeList2[i];
                 Node node5 = (Node)nodeList3[i];
                 Node node6 = (Node)nodeList4[i];
-                BundlingLayoutBase.NodeInfo2 info2 = this.GetNodeInfo(node5);
-                BundlingLayoutBase.NodeInfo2 info3 = this.GetNodeInfo(node4);
+                BundlingLayoutBase.BundlingNodeInfo info2 = this.GetNodeInfo(node5);
+                BundlingLayoutBase.BundlingNodeInfo info3 = this.GetNodeInfo(node4);
                 // Nodes of tree 0 and tree 1 at the same index become each other's parent, and
                 // both take the tree 2 node as anchor.
                 info3.SetParent(node5);
@@ -103,7 +103,7 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
         }
 
         // The root is its own parent and anchor, so walks upward end there.
-        BundlingLayoutBase.NodeInfo2 rootNodeInfo = this.GetNodeInfo(this.rootNode);
+        BundlingLayoutBase.BundlingNodeInfo rootNodeInfo = this.GetNodeInfo(this.rootNode);
         rootNodeInfo.SetParent(this.rootNode);
         rootNodeInfo.SetAnchor(this.rootNode);
         // Helper nodes get their computed centres before routing, since ComputeBendPoints reads
@@ -209,7 +209,7 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
                 Node node2 = this.Graph.CreateNode();
                 nodeList2.Add(node2);
                 nodeList.Add(node2);
-                BundlingLayoutBase.NodeInfo2 info = new BundlingLayoutBase.NodeInfo2(0);
+                BundlingLayoutBase.BundlingNodeInfo info = new BundlingLayoutBase.BundlingNodeInfo(0);
                 this.NodeInfoMap.Set(node2, info);
 
                 Node node3 = null;
@@ -292,7 +292,7 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
                 Node node2 = this.Graph.CreateNode();
                 createdNodes.Add(node2);
                 nodeList.Add(node2);
-                BundlingLayoutBase.NodeInfo2 info = new BundlingLayoutBase.NodeInfo2(0);
+                BundlingLayoutBase.BundlingNodeInfo info = new BundlingLayoutBase.BundlingNodeInfo(0);
                 this.Connect(node2, node, direction);
                 this.NodeInfoMap.Set(node2, info);
 
@@ -337,7 +337,7 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
     /// </summary>
     private void Connect(Node upper, Node lower, sbyte direction)
     {
-        BundlingLayoutBase.NodeInfo2 info = this.GetNodeInfo(lower);
+        BundlingLayoutBase.BundlingNodeInfo info = this.GetNodeInfo(lower);
         if (direction == 0)
         {
             info.SetSuccessor(upper);
@@ -419,7 +419,7 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
         {
             Node node = nodeCursor.Node;
             Node node2 = this.Graph.CreateNode();
-            BundlingLayoutBase.NodeInfo2 info = new BundlingLayoutBase.NodeInfo2(0);
+            BundlingLayoutBase.BundlingNodeInfo info = new BundlingLayoutBase.BundlingNodeInfo(0);
             info.SetLevel(levels.GetInt(node));
             info.SetOrigin(node);
             info.SetParent(node);

@@ -195,7 +195,7 @@ internal class EdgeBundlingRouter : BundlingLayoutBase
 		for (int k = targetNodes.Length - 1; k >= 0; k--)
 		{
 			Node pathNode = targetNodes[k];
-			NodeInfo2 pathInfo = GetNodeInfo(pathNode);
+			BundlingNodeInfo pathInfo = GetNodeInfo(pathNode);
 			if (!pathSet.Contains(pathInfo.GetParent()))
 			{
 				path.Add(pathNode);
@@ -331,7 +331,7 @@ internal class EdgeBundlingRouter : BundlingLayoutBase
 		{
 			double centerX = Graph.GetCenterX(node);
 			double centerY = Graph.GetCenterY(node);
-			NodeInfo2 info = GetNodeInfo(node);
+			BundlingNodeInfo info = GetNodeInfo(node);
 			if (info.GetPartner() != null)
 			{
 				Node first = Graph.CreateNode();
@@ -340,18 +340,18 @@ internal class EdgeBundlingRouter : BundlingLayoutBase
 				helperNodes.Add(first);
 				helperNodes.Add(second);
 				helperNodes.Add(anchor);
-				NodeInfo2 firstInfo = new NodeInfo2(0);
+				BundlingNodeInfo firstInfo = new BundlingNodeInfo(0);
 				firstInfo.SetParent(second);
 				firstInfo.SetAnchor(anchor);
 				firstInfo.SetOrigin(node);
 				// After this, a node's origin points to its helper, while each helper's origin
 				// points back to the node.
 				info.SetOrigin(first);
-				NodeInfo2 secondInfo = new NodeInfo2(0);
+				BundlingNodeInfo secondInfo = new BundlingNodeInfo(0);
 				secondInfo.SetParent(first);
 				secondInfo.SetAnchor(anchor);
 				secondInfo.SetOrigin(node);
-				NodeInfo2 anchorInfo = new NodeInfo2(0);
+				BundlingNodeInfo anchorInfo = new BundlingNodeInfo(0);
 				anchorInfo.SetParent(anchor);
 				anchorInfo.SetAnchor(anchor);
 				anchorInfo.SetOrigin(node);
@@ -368,7 +368,7 @@ internal class EdgeBundlingRouter : BundlingLayoutBase
 				// Only the partnerless node reaches here, so rootNode ends up as its helper.
 				rootNode = Graph.CreateNode();
 				helperNodes.Add(rootNode);
-				NodeInfo2 rootInfo = new NodeInfo2(0);
+				BundlingNodeInfo rootInfo = new BundlingNodeInfo(0);
 				rootInfo.SetParent(rootNode);
 				rootInfo.SetAnchor(rootNode);
 				rootInfo.SetOrigin(node);
@@ -408,16 +408,16 @@ internal class EdgeBundlingRouter : BundlingLayoutBase
 			// helpers.
 			if (!IsFreeNode(node))
 			{
-				NodeInfo2 info = GetNodeInfo(node);
+				BundlingNodeInfo info = GetNodeInfo(node);
 				Node partner = info.GetPartner();
 				if (partner != null)
 				{
 					Node partnerCopy = GetNodeInfo(partner).GetOrigin();
-					NodeInfo2 partnerCopyInfo = GetNodeInfo(partnerCopy);
+					BundlingNodeInfo partnerCopyInfo = GetNodeInfo(partnerCopy);
 					Node partnerParent = partnerCopyInfo.GetParent();
 					Node partnerAnchor = partnerCopyInfo.GetAnchor();
 					Node copy = info.GetOrigin();
-					NodeInfo2 copyInfo = GetNodeInfo(copy);
+					BundlingNodeInfo copyInfo = GetNodeInfo(copy);
 					Node copyParent = copyInfo.GetParent();
 					Node copyAnchor = copyInfo.GetAnchor();
 					copyInfo.SetSuccessor(partnerCopy);
