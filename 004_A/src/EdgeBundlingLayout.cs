@@ -216,8 +216,8 @@ internal class EdgeBundlingLayout : ILayoutAlgorithm
             for (int i = nodeArray.Length - 1; i >= 0; i--)
             {
                 zaldaNia.Algorithms.Node pathNode = nodeArray[i];
-                NodeInfo2 info = GetInfo(pathNode);
-                // This checks whether the set contains the NodeInfo2 object. The set holds nodes,
+                EdgeBundlingNodeInfo info = GetInfo(pathNode);
+                // This checks whether the set contains the EdgeBundlingNodeInfo object. The set holds nodes,
                 // so only the second condition can match.
                 if (!sourcePath.Contains(info) && !sourcePath.Contains(info.GetLeftNode()))
                 {
@@ -238,18 +238,18 @@ internal class EdgeBundlingLayout : ILayoutAlgorithm
             INodeCursor nodeCursor = layoutGraph.GetNodeCursor();
             while (nodeCursor.Ok)
             {
-                NodeInfo2 info = new NodeInfo2(this, NodeInfo2.OriginalKind);
+                EdgeBundlingNodeInfo info = new EdgeBundlingNodeInfo(this, EdgeBundlingNodeInfo.OriginalKind);
                 nodeInfoMap.Set(nodeCursor.Node, info);
                 nodeCursor.Next();
             }
         }
 
-        private NodeInfo2 GetInfo(zaldaNia.Algorithms.Node node)
+        private EdgeBundlingNodeInfo GetInfo(zaldaNia.Algorithms.Node node)
         {
-            return (NodeInfo2) nodeInfoMap.Get(node);
+            return (EdgeBundlingNodeInfo) nodeInfoMap.Get(node);
         }
 
-        private void SetInfo(zaldaNia.Algorithms.Node node, NodeInfo2 info)
+        private void SetInfo(zaldaNia.Algorithms.Node node, EdgeBundlingNodeInfo info)
         {
             nodeInfoMap.Set(node, info);
         }
@@ -483,7 +483,7 @@ internal class EdgeBundlingLayout : ILayoutAlgorithm
             {
                 double centerX = layoutGraph.GetCenterX(node);
                 double centerY = layoutGraph.GetCenterY(node);
-                NodeInfo2 nodeInfo = GetInfo(node);
+                EdgeBundlingNodeInfo nodeInfo = GetInfo(node);
                 if (nodeInfo.GetBundleNode() != null)
                 {
                     zaldaNia.Algorithms.Node leftDummy = layoutGraph.CreateNode();
@@ -492,18 +492,18 @@ internal class EdgeBundlingLayout : ILayoutAlgorithm
                     dummyNodes.Add(leftDummy);
                     dummyNodes.Add(rightDummy);
                     dummyNodes.Add(centerDummy);
-                    NodeInfo2 leftInfo = new NodeInfo2(this, NodeInfo2.DummyKind);
+                    EdgeBundlingNodeInfo leftInfo = new EdgeBundlingNodeInfo(this, EdgeBundlingNodeInfo.DummyKind);
                     leftInfo.SetLeftNode(rightDummy);
                     leftInfo.SetRightNode(centerDummy);
                     leftInfo.SetOwner(node);
                     // The original node now points to its left dummy, and each dummy points back
                     // to the original node through its owner.
                     nodeInfo.SetOwner(leftDummy);
-                    NodeInfo2 rightInfo = new NodeInfo2(this, NodeInfo2.DummyKind);
+                    EdgeBundlingNodeInfo rightInfo = new EdgeBundlingNodeInfo(this, EdgeBundlingNodeInfo.DummyKind);
                     rightInfo.SetLeftNode(leftDummy);
                     rightInfo.SetRightNode(centerDummy);
                     rightInfo.SetOwner(node);
-                    NodeInfo2 centerInfo = new NodeInfo2(this, NodeInfo2.DummyKind);
+                    EdgeBundlingNodeInfo centerInfo = new EdgeBundlingNodeInfo(this, EdgeBundlingNodeInfo.DummyKind);
                     // The center dummy points to itself on both sides, so left and right lookups
                     // there stay on that dummy.
                     centerInfo.SetLeftNode(centerDummy);
@@ -521,7 +521,7 @@ internal class EdgeBundlingLayout : ILayoutAlgorithm
                 {
                     root = layoutGraph.CreateNode();
                     dummyNodes.Add(root);
-                    NodeInfo2 rootInfo = new NodeInfo2(this, NodeInfo2.DummyKind);
+                    EdgeBundlingNodeInfo rootInfo = new EdgeBundlingNodeInfo(this, EdgeBundlingNodeInfo.DummyKind);
                     rootInfo.SetLeftNode(root);
                     rootInfo.SetRightNode(root);
                     rootInfo.SetOwner(node);
@@ -564,7 +564,7 @@ internal class EdgeBundlingLayout : ILayoutAlgorithm
                 zaldaNia.Algorithms.Node node = nodeCursor.Node;
                 if (!IsDummy(node))
                 {
-                    NodeInfo2 nodeInfo = GetInfo(node);
+                    EdgeBundlingNodeInfo nodeInfo = GetInfo(node);
                     zaldaNia.Algorithms.Node parent = nodeInfo.GetBundleNode();
                     if (parent != null)
                     {
@@ -572,7 +572,7 @@ internal class EdgeBundlingLayout : ILayoutAlgorithm
                         zaldaNia.Algorithms.Node parentLeft = GetInfo(parentDummy).GetLeftNode();
                         zaldaNia.Algorithms.Node parentRight = GetInfo(parentDummy).GetRightNode();
                         zaldaNia.Algorithms.Node dummy = nodeInfo.GetOwner();
-                        NodeInfo2 dummyInfo = GetInfo(dummy);
+                        EdgeBundlingNodeInfo dummyInfo = GetInfo(dummy);
                         zaldaNia.Algorithms.Node dummyLeft = dummyInfo.GetLeftNode();
                         zaldaNia.Algorithms.Node dummyRight = dummyInfo.GetRightNode();
                         dummyInfo.SetForwardNode(parentDummy);
@@ -662,7 +662,7 @@ internal class EdgeBundlingLayout : ILayoutAlgorithm
 
         private zaldaNia.Algorithms.Node GetNext(zaldaNia.Algorithms.Node node, sbyte mode)
         {
-            NodeInfo2 info = GetInfo(node);
+            EdgeBundlingNodeInfo info = GetInfo(node);
             if (mode == ModeForward)
             {
                 return info.GetForwardNode();
@@ -790,7 +790,7 @@ internal class EdgeBundlingLayout : ILayoutAlgorithm
             }
         }
 
-        internal class NodeInfo2
+        internal class EdgeBundlingNodeInfo
         {
             /// <summary>
             /// Per-node record. On original nodes it holds the bundle parent and, through the owner
@@ -810,7 +810,7 @@ internal class EdgeBundlingLayout : ILayoutAlgorithm
             private zaldaNia.Algorithms.Node bundleNode;
             private readonly EdgeBundlingLayout layout;
 
-            public NodeInfo2(EdgeBundlingLayout layout, int kind)
+            public EdgeBundlingNodeInfo(EdgeBundlingLayout layout, int kind)
             {
                 this.layout = layout;
                 this.kind = kind;
