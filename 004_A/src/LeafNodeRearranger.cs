@@ -128,7 +128,7 @@ internal class LeafNodeRearranger
 		while (nodeCursor.Ok)
 		{
 			object key = LeafNodeRearranger.GetKey(nodeCursor.Node, nodeIds);
-			this.nodeInfos.Set(key, new LeafNodeRearranger.NodeInfo2());
+			this.nodeInfos.Set(key, new LeafNodeRearranger.NodeLinkInfo());
 			nodeCursor.Next();
 		}
 		if (dataProvider != null)
@@ -154,8 +154,8 @@ internal class LeafNodeRearranger
 							{
 								LayerConstraint constraint = (LayerConstraint)layerConstraint;
 								object subject = constraint.Subject();
-								LeafNodeRearranger.NodeInfo2 info = (LeafNodeRearranger.NodeInfo2)this.nodeInfos.Get(key2);
-								LeafNodeRearranger.NodeInfo2 subjectInfo = (LeafNodeRearranger.NodeInfo2)this.nodeInfos.Get(subject);
+								LeafNodeRearranger.NodeLinkInfo info = (LeafNodeRearranger.NodeLinkInfo)this.nodeInfos.Get(key2);
+								LeafNodeRearranger.NodeLinkInfo subjectInfo = (LeafNodeRearranger.NodeLinkInfo)this.nodeInfos.Get(subject);
 								// Kind 2 and -2 are only recorded graph-wide here and later
 								// reserve the top or bottom layer. Kind 0 links two nodes, and any
 								// other nonzero kind pins the leaf.
@@ -224,14 +224,14 @@ internal class LeafNodeRearranger
 					zaldaNia.Algorithms.Edge edge = edgeCursor.Edge;
 					object key4 = keysByNode[edge.Source];
 					object key5 = keysByNode[edge.Target];
-					LeafNodeRearranger.NodeInfo2 sourceInfo = (LeafNodeRearranger.NodeInfo2)this.nodeInfos.Get(key4);
+					LeafNodeRearranger.NodeLinkInfo sourceInfo = (LeafNodeRearranger.NodeLinkInfo)this.nodeInfos.Get(key4);
 					if (sourceInfo != null)
 					{
 						// Each sequence edge is stored from both ends: the source records an
 						// outgoing key, the target an incoming one.
 						sourceInfo.AddDirectedNode(key5, false);
 					}
-					LeafNodeRearranger.NodeInfo2 targetInfo = (LeafNodeRearranger.NodeInfo2)this.nodeInfos.Get(key5);
+					LeafNodeRearranger.NodeLinkInfo targetInfo = (LeafNodeRearranger.NodeLinkInfo)this.nodeInfos.Get(key5);
 					if (targetInfo != null)
 					{
 						targetInfo.AddDirectedNode(key4, true);
@@ -345,7 +345,7 @@ internal class LeafNodeRearranger
 		if (this.nodeInfos != null)
 		{
 			object key = LeafNodeRearranger.GetKey(node, nodeIds);
-			LeafNodeRearranger.NodeInfo2 info = (LeafNodeRearranger.NodeInfo2)this.nodeInfos.Get(key);
+			LeafNodeRearranger.NodeLinkInfo info = (LeafNodeRearranger.NodeLinkInfo)this.nodeInfos.Get(key);
 			if (info != null)
 			{
 				object neighborKey = LeafNodeRearranger.GetKey(neighbor, nodeIds);
@@ -391,7 +391,7 @@ internal class LeafNodeRearranger
 		if (this.nodeInfos != null)
 		{
 			object key = LeafNodeRearranger.GetKey(node, nodeIds);
-			LeafNodeRearranger.NodeInfo2 info = (LeafNodeRearranger.NodeInfo2)this.nodeInfos.Get(key);
+			LeafNodeRearranger.NodeLinkInfo info = (LeafNodeRearranger.NodeLinkInfo)this.nodeInfos.Get(key);
 			if (info != null)
 			{
 				if (info.isPinned)
@@ -596,7 +596,7 @@ internal class LeafNodeRearranger
 			// leaf therefore stays hidden while its bucket is filled.
 			this.hider.UnhideNode(node, true);
 			zaldaNia.Algorithms.Edge edge = node.GetEdgeCursor().Edge;
-			LeafNodeRearranger.NodeInfo2 info = (this.nodeInfos != null) ? ((LeafNodeRearranger.NodeInfo2)this.nodeInfos.Get(LeafNodeRearranger.GetKey(node, nodeIds))) : null;
+			LeafNodeRearranger.NodeLinkInfo info = (this.nodeInfos != null) ? ((LeafNodeRearranger.NodeLinkInfo)this.nodeInfos.Get(LeafNodeRearranger.GetKey(node, nodeIds))) : null;
 			bool sameLayerCandidate = this.IsSameLayerCandidate(edge);
 			if (this.IsLinkedTo(anchor, nodeIds, info))
 			{
@@ -861,7 +861,7 @@ internal class LeafNodeRearranger
 			}
 		}
 	}
-	private bool IsLinkedTo(zaldaNia.Algorithms.Node anchor, zaldaNia.Algorithms.IDataProvider nodeIds, LeafNodeRearranger.NodeInfo2 info)
+	private bool IsLinkedTo(zaldaNia.Algorithms.Node anchor, zaldaNia.Algorithms.IDataProvider nodeIds, LeafNodeRearranger.NodeLinkInfo info)
 	{
 		if (info != null && info.linkedNodes != null)
 		{
@@ -879,11 +879,11 @@ internal class LeafNodeRearranger
 		}
 		return false;
 	}
-	private bool HasOutgoingTo(zaldaNia.Algorithms.Node anchor, zaldaNia.Algorithms.IDataProvider nodeIds, LeafNodeRearranger.NodeInfo2 info)
+	private bool HasOutgoingTo(zaldaNia.Algorithms.Node anchor, zaldaNia.Algorithms.IDataProvider nodeIds, LeafNodeRearranger.NodeLinkInfo info)
 	{
 		return info != null && info.HasOutgoingNode(LeafNodeRearranger.GetKey(anchor, nodeIds));
 	}
-	private bool HasIncomingFrom(zaldaNia.Algorithms.Node anchor, zaldaNia.Algorithms.IDataProvider nodeIds, LeafNodeRearranger.NodeInfo2 info)
+	private bool HasIncomingFrom(zaldaNia.Algorithms.Node anchor, zaldaNia.Algorithms.IDataProvider nodeIds, LeafNodeRearranger.NodeLinkInfo info)
 	{
 		return info != null && info.HasIncomingNode(LeafNodeRearranger.GetKey(anchor, nodeIds));
 	}
@@ -1233,7 +1233,7 @@ internal class LeafNodeRearranger
 			this.markedNodes.SetBool(node, true);
 		}
 	}
-	private class NodeInfo2
+	private class NodeLinkInfo
 	{
 		internal bool isPinned;
 		internal zaldaNia.Algorithms.YList linkedNodes;
