@@ -64,7 +64,7 @@ namespace zaldaNia.Layout.Multipage
                 // earlier in this lookup.
                 originalNodes[id] = node;
                 var ockNodeID = (clusterIDnodeDataProvider == null) ? null : clusterIDnodeDataProvider.Get(node);
-                SetInfo(node, new MultiPageLayout.NodeInfo2(node, id, groupingSupport.IsGroupNode(node), ockNodeID, this));
+                SetInfo(node, new MultiPageLayout.MultiPageNodeInfo(node, id, groupingSupport.IsGroupNode(node), ockNodeID, this));
                 
                 INodeLabelLayout[] nodeLabels = graph.GetNodeLabelLayout(node);
                 for (int i = 0; i < nodeLabels.Length; i++)

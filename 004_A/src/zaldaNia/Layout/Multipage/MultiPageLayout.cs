@@ -232,7 +232,7 @@ namespace zaldaNia.Layout.Multipage
 
         internal virtual void AdoptNodeInfo(Algorithms.Node node, INodeInfo info)
         {
-            ((NodeInfo2) info).node = node;
+            ((MultiPageNodeInfo) info).node = node;
             layoutContext.SetInfo(node, info);
             layoutContext.SetId(node, info.Id);
         }
@@ -250,7 +250,7 @@ namespace zaldaNia.Layout.Multipage
         internal virtual Algorithms.Node CreateConnectorNode(LayoutGraph graph, Algorithms.EdgeList edges, Algorithms.Node representedNode)
         {
             layoutContext.SetGraph(graph);
-            NodeInfo2 info = (NodeInfo2) layoutContext.GetNodeInfo(representedNode);
+            MultiPageNodeInfo info = (MultiPageNodeInfo) layoutContext.GetNodeInfo(representedNode);
             // A connector or proxy passes on the id of the real node it stands for, so chains of
             // proxies still point at the original.
             object representedId = info.Type == NodeType.Normal ? info.Id : info.representedNodeId;
@@ -258,7 +258,7 @@ namespace zaldaNia.Layout.Multipage
             // The connector group key comes from the first cut edge. Both ends of one cut get
             // equal keys, which LinkConnectors and MergePages rely on.
             EdgeKey key = new EdgeKey(this, edges.FirstEdge());
-            layoutContext.SetInfo(node, new NodeInfo2(node, node, key, representedId, layoutContext));
+            layoutContext.SetInfo(node, new MultiPageNodeInfo(node, node, key, representedId, layoutContext));
             layoutContext.SetId(node, node);
             return node;
         }
@@ -278,16 +278,16 @@ namespace zaldaNia.Layout.Multipage
 
         internal virtual void SetReferencingNodeId(INodeInfo info, object referencingNodeId)
         {
-            ((NodeInfo2) info).referencingNodeId = referencingNodeId;
+            ((MultiPageNodeInfo) info).referencingNodeId = referencingNodeId;
         }
 
         private Algorithms.Node CreateProxyNode(LayoutGraph graph, Algorithms.Node representedNode)
         {
             layoutContext.SetGraph(graph);
-            NodeInfo2 info = (NodeInfo2) layoutContext.GetNodeInfo(representedNode);
+            MultiPageNodeInfo info = (MultiPageNodeInfo) layoutContext.GetNodeInfo(representedNode);
             Algorithms.Node node = ElementFactory.CreateProxyNode(layoutContext, info.representedNodeId);
             object representedId = info.Type == NodeType.Normal ? info.Id : info.representedNodeId;
-            NodeInfo2 proxyInfo = new NodeInfo2(node, node, null, representedId, (sbyte) NodeType.Proxy, info.ProxyData(), layoutContext);
+            MultiPageNodeInfo proxyInfo = new MultiPageNodeInfo(node, node, null, representedId, (sbyte) NodeType.Proxy, info.ProxyData(), layoutContext);
             layoutContext.SetInfo(node, proxyInfo);
             layoutContext.SetId(node, node);
             return node;
@@ -295,9 +295,9 @@ namespace zaldaNia.Layout.Multipage
 
         internal virtual void MarkAsProxy(Algorithms.Node proxy, Algorithms.Node reference)
         {
-            NodeInfo2 info = (NodeInfo2) layoutContext.GetNodeInfo(reference);
+            MultiPageNodeInfo info = (MultiPageNodeInfo) layoutContext.GetNodeInfo(reference);
             object representedId = info.Type == NodeType.Normal ? info.Id : info.representedNodeId;
-            INodeInfo proxyInfo = new NodeInfo2(proxy, proxy, representedId, representedId, (sbyte) NodeType.Proxy, info.ProxyData(), layoutContext);
+            INodeInfo proxyInfo = new MultiPageNodeInfo(proxy, proxy, representedId, representedId, (sbyte) NodeType.Proxy, info.ProxyData(), layoutContext);
             layoutContext.SetInfo(proxy, proxyInfo);
             layoutContext.SetId(proxy, proxy);
         }
@@ -308,7 +308,7 @@ namespace zaldaNia.Layout.Multipage
             // The initial size of 30 is a placeholder. The group's layout gives the real bounds.
             graph.SetSize(node, 30d, 30d);
             object id = layoutContext.GetId(originalGroup);
-            layoutContext.SetInfo(node, new NodeInfo2(node, node, id, layoutContext));
+            layoutContext.SetInfo(node, new MultiPageNodeInfo(node, node, id, layoutContext));
             layoutContext.SetId(node, node);
             return node;
         }
@@ -339,9 +339,9 @@ namespace zaldaNia.Layout.Multipage
             layoutContext.SetGraph(graph);
             object id = layoutContext.GetId(referencingProxy);
             Algorithms.Node node = ElementFactory.CreateProxyReferenceNode(layoutContext, id);
-            layoutContext.SetInfo(node, new NodeInfo2(node, node, id, (sbyte) NodeType.ProxyReference, layoutContext));
+            layoutContext.SetInfo(node, new MultiPageNodeInfo(node, node, id, (sbyte) NodeType.ProxyReference, layoutContext));
             layoutContext.SetId(node, node);
-            ((NodeInfo2) layoutContext.GetNodeInfo(referencingProxy)).referencingNodeId = node;
+            ((MultiPageNodeInfo) layoutContext.GetNodeInfo(referencingProxy)).referencingNodeId = node;
             return node;
         }
 
@@ -473,7 +473,7 @@ namespace zaldaNia.Layout.Multipage
                         Algorithms.INodeCursor nodeCursor = page.GetNodeCursor();
                         while (nodeCursor.Ok)
                         {
-                            NodeInfo2 nodeInfo = (NodeInfo2) layoutContext.GetNodeInfo(nodeCursor.Node);
+                            MultiPageNodeInfo nodeInfo = (MultiPageNodeInfo) layoutContext.GetNodeInfo(nodeCursor.Node);
                             // Ids are pointed at the copied nodes, so lookups resolve to the final
                             // page.
                             layoutContext.SetId(nodeInfo.node, nodeInfo.Id);
@@ -496,7 +496,7 @@ namespace zaldaNia.Layout.Multipage
                         Algorithms.INodeCursor nodeCursor2 = page.GetNodeCursor();
                         while (nodeCursor2.Ok)
                         {
-                            ((NodeInfo2) layoutContext.GetNodeInfo(nodeCursor2.Node)).pageNo = i;
+                            ((MultiPageNodeInfo) layoutContext.GetNodeInfo(nodeCursor2.Node)).pageNo = i;
                             nodeCursor2.Next();
                         }
                     }
@@ -507,7 +507,7 @@ namespace zaldaNia.Layout.Multipage
                     Algorithms.INodeCursor nodeCursor3 = page.GetNodeCursor();
                     while (nodeCursor3.Ok)
                     {
-                        ((NodeInfo2) layoutContext.GetNodeInfo(nodeCursor3.Node)).pageNo = i;
+                        ((MultiPageNodeInfo) layoutContext.GetNodeInfo(nodeCursor3.Node)).pageNo = i;
                         nodeCursor3.Next();
                     }
                 }
@@ -592,7 +592,7 @@ namespace zaldaNia.Layout.Multipage
                 while (nodeCursor.Ok)
                 {
                     Algorithms.Node node = nodeCursor.Node;
-                    NodeInfo2 info = (NodeInfo2) layoutContext.GetNodeInfo(node);
+                    MultiPageNodeInfo info = (MultiPageNodeInfo) layoutContext.GetNodeInfo(node);
                     if (info.Type == NodeType.Connector)
                     {
                         Algorithms.Node pageNode = layoutContext.GetPageNode(info.referencingNodeId);
@@ -989,7 +989,7 @@ namespace zaldaNia.Layout.Multipage
             while (nodeCursor.Ok)
             {
                 Algorithms.Node node = nodeCursor.Node;
-                NodeInfo2 info = (NodeInfo2) layoutContext.GetNodeInfo(node);
+                MultiPageNodeInfo info = (MultiPageNodeInfo) layoutContext.GetNodeInfo(node);
                 Algorithms.Node pageNode = layoutContext.GetPageNode(info.referencingNodeId);
                 if (pageNode != null && (!connectorsOnly || info.Type == NodeType.Connector))
                 {
@@ -1015,7 +1015,7 @@ namespace zaldaNia.Layout.Multipage
             for (Algorithms.INodeCursor nodeCursor = originalGraph.GetNodeCursor(); nodeCursor.Ok; nodeCursor.Next())
             {
                 Algorithms.Node node = nodeCursor.Node;
-                NodeInfo2 info = (NodeInfo2) layoutContext.GetNodeInfo(node);
+                MultiPageNodeInfo info = (MultiPageNodeInfo) layoutContext.GetNodeInfo(node);
                 if (info.Type != NodeType.Group)
                 {
                     LayoutGraph layoutGraph = CopySingleNode(node, copier);
@@ -1045,7 +1045,7 @@ namespace zaldaNia.Layout.Multipage
                         // centre with rank 0. Copies made while splitting it get higher ranks, and
                         // MergePages keeps the lowest one.
                         Algorithms.Node node2 = layoutContext.GetPageNode(info.Id);
-                        ((NodeInfo2) layoutContext.GetNodeInfo(node2)).pageRank = 0;
+                        ((MultiPageNodeInfo) layoutContext.GetNodeInfo(node2)).pageRank = 0;
                         // SeparateNode moves all neighbours and connectors onto a page of their
                         // own behind a proxy, leaving the node alone on this page.
                         Algorithms.Node node3 = SeparateNode(layoutGraph, node2);
@@ -1174,8 +1174,8 @@ namespace zaldaNia.Layout.Multipage
             else
             {
                 node3 = null;
-                NodeInfo2 info = (NodeInfo2) layoutContext.GetNodeInfo(pageNode);
-                ((NodeInfo2) layoutContext.GetNodeInfo(node2)).referencingNodeId = info.Id;
+                MultiPageNodeInfo info = (MultiPageNodeInfo) layoutContext.GetNodeInfo(pageNode);
+                ((MultiPageNodeInfo) layoutContext.GetNodeInfo(node2)).referencingNodeId = info.Id;
             }
             Algorithms.INodeCursor nodeCursor2 = nodeList.Nodes();
             Algorithms.Node node4;
@@ -1233,10 +1233,10 @@ namespace zaldaNia.Layout.Multipage
             Algorithms.NodeList nodeList = new Algorithms.NodeList();
 
             Algorithms.INodeCursor nodeCursor = page.GetNodeCursor();
-            NodeInfo2 info;
+            MultiPageNodeInfo info;
             while (nodeCursor.Ok)
             {
-                info = (NodeInfo2) layoutContext.GetNodeInfo(nodeCursor.Node);
+                info = (MultiPageNodeInfo) layoutContext.GetNodeInfo(nodeCursor.Node);
                 if (info.Type == NodeType.Connector)
                 {
                     nodeList.Add(info.node);
@@ -1256,8 +1256,8 @@ namespace zaldaNia.Layout.Multipage
             else
             {
                 node3 = null;
-                NodeInfo2 info2 = (NodeInfo2) layoutContext.GetNodeInfo(centerNode);
-                ((NodeInfo2) layoutContext.GetNodeInfo(node2)).referencingNodeId = info2.Id;
+                MultiPageNodeInfo info2 = (MultiPageNodeInfo) layoutContext.GetNodeInfo(centerNode);
+                ((MultiPageNodeInfo) layoutContext.GetNodeInfo(node2)).referencingNodeId = info2.Id;
             }
             Algorithms.NodeList[] array = SplitNodes(nodeList);
             // pageNode here is the proxy that stands for the centre, so the first half stays
@@ -1335,10 +1335,10 @@ namespace zaldaNia.Layout.Multipage
             else
             {
                 node3 = null;
-                ((NodeInfo2) layoutContext.GetNodeInfo(node2)).referencingNodeId = pageNodeId;
+                ((MultiPageNodeInfo) layoutContext.GetNodeInfo(node2)).referencingNodeId = pageNodeId;
             }
-            int num = ((NodeInfo2) layoutContext.GetNodeInfo(pageNode)).pageRank;
-            ((NodeInfo2) layoutContext.GetNodeInfo(node2)).pageRank = num + 1;
+            int num = ((MultiPageNodeInfo) layoutContext.GetNodeInfo(pageNode)).pageRank;
+            ((MultiPageNodeInfo) layoutContext.GetNodeInfo(node2)).pageRank = num + 1;
             Algorithms.NodeList[] array = SplitNodes(nodeList);
             array[0].Add(pageNode);
             if (node3 != null)
@@ -1386,7 +1386,7 @@ namespace zaldaNia.Layout.Multipage
                 Algorithms.INodeCursor nodeCursor = ((LayoutGraph) pageList[i]).GetNodeCursor();
                 while (nodeCursor.Ok)
                 {
-                    NodeInfo2 info = (NodeInfo2) layoutContext.GetNodeInfo(nodeCursor.Node);
+                    MultiPageNodeInfo info = (MultiPageNodeInfo) layoutContext.GetNodeInfo(nodeCursor.Node);
                     if (info.Type == NodeType.Connector)
                     {
                         // The first connector seen with a group id is kept. The second one links
@@ -1395,7 +1395,7 @@ namespace zaldaNia.Layout.Multipage
                         Algorithms.Node node2 = (Algorithms.Node) connectorsByGroup[info.connectorGroupId];
                         if (node2 != null)
                         {
-                            NodeInfo2 info2 = (NodeInfo2) layoutContext.GetNodeInfo(node2);
+                            MultiPageNodeInfo info2 = (MultiPageNodeInfo) layoutContext.GetNodeInfo(node2);
                             info2.referencingNodeId = info.Id;
                             info.referencingNodeId = info2.Id;
                         }
@@ -1514,7 +1514,7 @@ namespace zaldaNia.Layout.Multipage
             while (nodeCursor.Ok)
             {
                 Algorithms.Node node = nodeCursor.Node;
-                NodeInfo2 info = (NodeInfo2) layoutContext.GetNodeInfo(node);
+                MultiPageNodeInfo info = (MultiPageNodeInfo) layoutContext.GetNodeInfo(node);
                 // Connector and proxy nodes count their full degree, which is the number of cut
                 // edges they carry.
                 if (info.Type == NodeType.Connector || info.Type == NodeType.Proxy)
@@ -1601,7 +1601,7 @@ namespace zaldaNia.Layout.Multipage
                     Algorithms.INodeCursor nodeCursor = layoutGraph2.GetNodeCursor();
                     while (nodeCursor.Ok)
                     {
-                        NodeInfo2 info = (NodeInfo2) layoutContext.GetNodeInfo(nodeCursor.Node);
+                        MultiPageNodeInfo info = (MultiPageNodeInfo) layoutContext.GetNodeInfo(nodeCursor.Node);
                         if (info.Type == NodeType.Connector)
                         {
                             Algorithms.Node pageNode = layoutContext.GetPageNode(info.referencingNodeId);
@@ -1692,7 +1692,7 @@ namespace zaldaNia.Layout.Multipage
             Algorithms.INodeCursor nodeCursor = graph.GetNodeCursor();
             while (nodeCursor.Ok)
             {
-                NodeInfo2 nodeInfo = (NodeInfo2) layoutContext.GetNodeInfo(nodeCursor.Node);
+                MultiPageNodeInfo nodeInfo = (MultiPageNodeInfo) layoutContext.GetNodeInfo(nodeCursor.Node);
                 layoutContext.SetId(nodeInfo.node, nodeInfo.id);
                 nodeCursor.Next();
             }
@@ -1956,10 +1956,10 @@ namespace zaldaNia.Layout.Multipage
         internal object GetCommonId(LayoutGraph page)
         {
             Algorithms.INodeCursor nodeCursor = page.GetNodeCursor();
-            NodeInfo2 info;
+            MultiPageNodeInfo info;
             while (nodeCursor.Ok)
             {
-                info = (NodeInfo2) layoutContext.GetNodeInfo(nodeCursor.Node);
+                info = (MultiPageNodeInfo) layoutContext.GetNodeInfo(nodeCursor.Node);
                 // The first normal or proxy node with proxy data decides the page's cluster.
                 if ((info.Type == NodeType.Normal || info.Type == NodeType.Proxy) && info.ProxyData() != null)
                 {
@@ -2251,7 +2251,7 @@ namespace zaldaNia.Layout.Multipage
             for (int i = 0; i < nodeArray.Length; i++)
             {
                 Algorithms.Node node = nodeArray[i];
-                NodeInfo2 info = (NodeInfo2) layoutContext.GetNodeInfo(node);
+                MultiPageNodeInfo info = (MultiPageNodeInfo) layoutContext.GetNodeInfo(node);
                 // Every node is recorded by its info id, so a proxy's referencingNodeId can later
                 // be resolved to a node inside the merged page.
                 proxiesMap[info.Id] = node;
@@ -2297,12 +2297,12 @@ namespace zaldaNia.Layout.Multipage
                 // the default int.MaxValue rank only when it is not a split centre.
                 if (nodeList.Count >= 2)
                 {
-                    NodeInfo2 minLevelProxyInfo = (NodeInfo2) layoutContext.GetNodeInfo(nodeList.FirstNode());
+                    MultiPageNodeInfo minLevelProxyInfo = (MultiPageNodeInfo) layoutContext.GetNodeInfo(nodeList.FirstNode());
                     Algorithms.INodeCursor nodeCursor = nodeList.Nodes();
                     while (nodeCursor.Ok)
                     {
                         Algorithms.Node node3 = nodeCursor.Node;
-                        NodeInfo2 info3 = (NodeInfo2) layoutContext.GetNodeInfo(node3);
+                        MultiPageNodeInfo info3 = (MultiPageNodeInfo) layoutContext.GetNodeInfo(node3);
                         if (info3.pageRank < minLevelProxyInfo.pageRank)
                         {
                             minLevelProxyInfo = info3;
@@ -2349,7 +2349,7 @@ namespace zaldaNia.Layout.Multipage
                                 edgeCursor2.Next();
                             }
                             merged.RemoveNode(node5);
-                            NodeInfo2 info4 = (NodeInfo2) layoutContext.GetNodeInfo(node5);
+                            MultiPageNodeInfo info4 = (MultiPageNodeInfo) layoutContext.GetNodeInfo(node5);
                             // When proxy reference nodes are disabled, a proxy's referencingNodeId
                             // is a normal node id, not a reference node, so nothing is removed for
                             // it.
@@ -2387,7 +2387,7 @@ namespace zaldaNia.Layout.Multipage
             while (nodeCursor.Ok)
             {
                 Algorithms.Node node = nodeCursor.Node;
-                if (((NodeInfo2) layoutContext.GetNodeInfo(node)).Type == NodeType.Group)
+                if (((MultiPageNodeInfo) layoutContext.GetNodeInfo(node)).Type == NodeType.Group)
                 {
                     hider.Hide(node);
                 }
@@ -2418,7 +2418,7 @@ namespace zaldaNia.Layout.Multipage
             while (!nodeList.IsEmpty())
             {
                 Algorithms.Node node = nodeList.PopNode();
-                NodeInfo2 info = (NodeInfo2) layoutContext.GetNodeInfo(node);
+                MultiPageNodeInfo info = (MultiPageNodeInfo) layoutContext.GetNodeInfo(node);
                 // In OriginalNodesOnly mode, connectors, proxies and reference nodes stay outside
                 // groups, and only normal nodes and group nodes are nested.
                 if (groupingMode == (sbyte) zaldaNia.Layout.Multipage.GroupingMode.AllNodes || info.Type == NodeType.Normal || info.Type == NodeType.Group)
@@ -2502,7 +2502,7 @@ namespace zaldaNia.Layout.Multipage
                 Algorithms.INodeCursor nodeCursor = target.GetNodeCursor();
                 while (nodeCursor.Ok)
                 {
-                    NodeInfo2 info = (NodeInfo2) layoutContext.GetNodeInfo(nodeCursor.Node);
+                    MultiPageNodeInfo info = (MultiPageNodeInfo) layoutContext.GetNodeInfo(nodeCursor.Node);
                     targetNodesById[info.Id] = info.node;
                     nodeCursor.Next();
                 }
@@ -2576,7 +2576,7 @@ namespace zaldaNia.Layout.Multipage
             Algorithms.INodeCursor nodeCursor2 = page.GetNodeCursor();
             while (nodeCursor2.Ok)
             {
-                NodeInfo2 info = (NodeInfo2) layoutContext.GetNodeInfo(nodeCursor2.Node);
+                MultiPageNodeInfo info = (MultiPageNodeInfo) layoutContext.GetNodeInfo(nodeCursor2.Node);
                 Algorithms.Node originalNode = layoutContext.GetOriginalNode(info.Id);
                 if (originalNode != null)
                 {
@@ -2636,7 +2636,7 @@ namespace zaldaNia.Layout.Multipage
                 // Counts are keyed by the graph of the referenced node, so each neighbouring page
                 // gets the sum over all links to it.
                 Algorithms.Node node = nodeCursor.Node;
-                NodeInfo2 info = (NodeInfo2) layoutContext.GetNodeInfo(node);
+                MultiPageNodeInfo info = (MultiPageNodeInfo) layoutContext.GetNodeInfo(node);
                 Algorithms.Node pageNode = layoutContext.GetPageNode(info.referencingNodeId);
                 if (pageNode != null)
                 {
@@ -3129,7 +3129,7 @@ namespace zaldaNia.Layout.Multipage
             }
         }
 
-        internal class NodeInfo2 : INodeInfo
+        internal class MultiPageNodeInfo : INodeInfo
         {
             private sbyte nodeType;
             internal Algorithms.Node node;
@@ -3146,7 +3146,7 @@ namespace zaldaNia.Layout.Multipage
             internal int pageNo = -1;
             internal int pageRank = int.MaxValue;
 
-            internal NodeInfo2(Algorithms.Node node, object id, object referencingNodeId, sbyte nodeType,
+            internal MultiPageNodeInfo(Algorithms.Node node, object id, object referencingNodeId, sbyte nodeType,
                                LayoutContext context)
             {
                 this.referencingNodeId = null;
@@ -3160,7 +3160,7 @@ namespace zaldaNia.Layout.Multipage
                 this.context = context;
             }
 
-            internal NodeInfo2(Algorithms.Node node, object id, object referencingNodeId, object representedNodeId, sbyte nodeType,
+            internal MultiPageNodeInfo(Algorithms.Node node, object id, object referencingNodeId, object representedNodeId, sbyte nodeType,
                                object proxyData, LayoutContext context)
             {
                 this.referencingNodeId = null;
@@ -3176,7 +3176,7 @@ namespace zaldaNia.Layout.Multipage
                 this.context = context;
             }
 
-            internal NodeInfo2(Algorithms.Node node, object id, object connectorGroupId, object representedNodeId,
+            internal MultiPageNodeInfo(Algorithms.Node node, object id, object connectorGroupId, object representedNodeId,
                                LayoutContext context)
             {
                 referencingNodeId = null;
@@ -3191,7 +3191,7 @@ namespace zaldaNia.Layout.Multipage
                 this.context = context;
             }
 
-            internal NodeInfo2(Algorithms.Node node, object id, bool isGroup, object proxyData,
+            internal MultiPageNodeInfo(Algorithms.Node node, object id, bool isGroup, object proxyData,
                                LayoutContext context)
             {
                 referencingNodeId = null;
@@ -3212,7 +3212,7 @@ namespace zaldaNia.Layout.Multipage
                 nodeType = (sbyte) NodeType.Normal;
             }
 
-            internal NodeInfo2(Algorithms.Node node, object id, object representedNodeId, LayoutContext context)
+            internal MultiPageNodeInfo(Algorithms.Node node, object id, object representedNodeId, LayoutContext context)
             {
                 referencingNodeId = null;
                 this.representedNodeId = null;
@@ -3225,13 +3225,13 @@ namespace zaldaNia.Layout.Multipage
                 this.context = context;
             }
 
-            internal NodeInfo2(Algorithms.Node node, INodeInfo nodeInfo)
+            internal MultiPageNodeInfo(Algorithms.Node node, INodeInfo nodeInfo)
             {
                 referencingNodeId = null;
                 representedNodeId = null;
                 connectorGroupId = null;
                 proxyData = null;
-                NodeInfo2 other = (NodeInfo2) nodeInfo;
+                MultiPageNodeInfo other = (MultiPageNodeInfo) nodeInfo;
                 this.node = node;
                 id = other.id;
                 proxyData = other.proxyData;
@@ -3841,7 +3841,7 @@ namespace zaldaNia.Layout.Multipage
                 INodeInfo nodeInfo = layout.layoutContext.GetNodeInfo(node);
                 // The copy gets its own info object, so later changes such as pageNo do not affect
                 // the source page.
-                layout.layoutContext.SetInfo(copy, new NodeInfo2(copy, nodeInfo));
+                layout.layoutContext.SetInfo(copy, new MultiPageNodeInfo(copy, nodeInfo));
                 // Ids are moved to the copy only when asked, so copies made for trial layouts do
                 // not take over the page-node lookup.
                 if (updateIds)
