@@ -91,7 +91,7 @@ namespace zaldaNia.Layout.Multipage
                 object edgeId = edgeDataProvider.Get(edge);
                 originalEdges[edgeId] = edge;
                 // Every original edge starts with type 0 in its info.
-                SetInfo(edge, new MultiPageLayout.EdgeInfo2(edge, edgeId, 0, this));
+                SetInfo(edge, new MultiPageLayout.MultiPageEdgeInfo(edge, edgeId, 0, this));
                 IEdgeLabelLayout[] edgeLabels = graph.GetEdgeLabelLayout(edge);
                 for (int i = 0; i < edgeLabels.Length; i++)
                 {

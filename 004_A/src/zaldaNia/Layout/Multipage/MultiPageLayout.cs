@@ -242,7 +242,7 @@ namespace zaldaNia.Layout.Multipage
             layoutContext.SetGraph(graph);
             object id = layoutContext.GetEdgeInfo(origEdge).Id;
             Algorithms.Edge edge = ElementFactory.CreateConnectorEdge(layoutContext, connector, other, id, atTarget);
-            layoutContext.SetInfo(edge, new EdgeInfo2(edge, edge, id, layoutContext));
+            layoutContext.SetInfo(edge, new MultiPageEdgeInfo(edge, edge, id, layoutContext));
             layoutContext.SetId(edge, edge);
             return edge;
         }
@@ -318,7 +318,7 @@ namespace zaldaNia.Layout.Multipage
             layoutContext.SetGraph(graph);
             object id = layoutContext.GetId(referencingProxy);
             Algorithms.Edge edge = ElementFactory.CreateProxyReferenceEdge(layoutContext, proxyRef, other, id);
-            layoutContext.SetInfo(edge, new EdgeInfo2(edge, edge, (sbyte) EdgeType.ProxyReference, layoutContext));
+            layoutContext.SetInfo(edge, new MultiPageEdgeInfo(edge, edge, (sbyte) EdgeType.ProxyReference, layoutContext));
             layoutContext.SetId(edge, edge);
             return edge;
         }
@@ -329,7 +329,7 @@ namespace zaldaNia.Layout.Multipage
             IEdgeInfo edgeInfo = layoutContext.GetEdgeInfo(origEdge);
             object id = layoutContext.GetId(referencedNode);
             Algorithms.Edge edge = ElementFactory.CreateProxyEdge(layoutContext, proxy, other, edgeInfo.Id, id);
-            layoutContext.SetInfo(edge, new EdgeInfo2(edge, edgeInfo));
+            layoutContext.SetInfo(edge, new MultiPageEdgeInfo(edge, edgeInfo));
             layoutContext.SetId(edge, edge);
             return edge;
         }
@@ -485,7 +485,7 @@ namespace zaldaNia.Layout.Multipage
                         Algorithms.IEdgeCursor edgeCursor = page.GetEdgeCursor();
                         while (edgeCursor.Ok)
                         {
-                            EdgeInfo2 edgeInfo = (EdgeInfo2) layoutContext.GetEdgeInfo(edgeCursor.Edge);
+                            MultiPageEdgeInfo edgeInfo = (MultiPageEdgeInfo) layoutContext.GetEdgeInfo(edgeCursor.Edge);
                             layoutContext.SetId(edgeInfo.edge, edgeInfo.Id);
                             edgeCursor.Next();
                         }
@@ -515,7 +515,7 @@ namespace zaldaNia.Layout.Multipage
                 while (edgeCursor2.Ok)
                 {
                     Algorithms.Edge edge = edgeCursor2.Edge;
-                    EdgeInfo2 edgeInfo2 = (EdgeInfo2) layoutContext.GetEdgeInfo(edge);
+                    MultiPageEdgeInfo edgeInfo2 = (MultiPageEdgeInfo) layoutContext.GetEdgeInfo(edge);
                     INodeInfo sourceInfo = layoutContext.GetNodeInfo(edge.Source);
                     INodeInfo targetInfo = layoutContext.GetNodeInfo(edge.Target);
                     // Edges touching a proxy become proxy edges unless they already are connector
@@ -636,7 +636,7 @@ namespace zaldaNia.Layout.Multipage
             Algorithms.IEdgeCursor edgeCursor = node.GetEdgeCursor();
             while (edgeCursor.Ok)
             {
-                EdgeInfo2 edgeInfo = (EdgeInfo2) layoutContext.GetEdgeInfo(edgeCursor.Edge);
+                MultiPageEdgeInfo edgeInfo = (MultiPageEdgeInfo) layoutContext.GetEdgeInfo(edgeCursor.Edge);
                 yList.Add(edgeInfo.representedEdgeId);
                 edgeCursor.Next();
             }
@@ -1699,7 +1699,7 @@ namespace zaldaNia.Layout.Multipage
             Algorithms.IEdgeCursor edgeCursor = graph.GetEdgeCursor();
             while (edgeCursor.Ok)
             {
-                EdgeInfo2 edgeInfo = (EdgeInfo2) layoutContext.GetEdgeInfo(edgeCursor.Edge);
+                MultiPageEdgeInfo edgeInfo = (MultiPageEdgeInfo) layoutContext.GetEdgeInfo(edgeCursor.Edge);
                 layoutContext.SetId(edgeInfo.edge, edgeInfo.Id);
                 edgeCursor.Next();
             }
@@ -2184,7 +2184,7 @@ namespace zaldaNia.Layout.Multipage
             Algorithms.IEdgeCursor edgeCursor = connector1.GetEdgeCursor();
             while (edgeCursor.Ok)
             {
-                EdgeInfo2 edgeInfo = (EdgeInfo2) layoutContext.GetEdgeInfo(edgeCursor.Edge);
+                MultiPageEdgeInfo edgeInfo = (MultiPageEdgeInfo) layoutContext.GetEdgeInfo(edgeCursor.Edge);
                 edgesById[edgeInfo.representedEdgeId] = edgeInfo.edge;
                 edgeCursor.Next();
             }
@@ -2196,8 +2196,8 @@ namespace zaldaNia.Layout.Multipage
                 // The direction of the original edge is kept. If the edge ended at connector2, the
                 // restored edge runs from connector2's neighbour to connector1's neighbour.
                 Algorithms.Edge edge2 = (edge.Target == connector2) ? graph.CreateEdge(node2, node) : graph.CreateEdge(node, node2);
-                object representedEdgeId = ((EdgeInfo2) layoutContext.GetEdgeInfo(edge)).representedEdgeId;
-                layoutContext.SetInfo(edge2, new EdgeInfo2(edge2, representedEdgeId, (sbyte) EdgeType.Normal, layoutContext));
+                object representedEdgeId = ((MultiPageEdgeInfo) layoutContext.GetEdgeInfo(edge)).representedEdgeId;
+                layoutContext.SetInfo(edge2, new MultiPageEdgeInfo(edge2, representedEdgeId, (sbyte) EdgeType.Normal, layoutContext));
                 if (updateIds)
                 {
                     layoutContext.SetId(edge2, representedEdgeId);
@@ -3074,7 +3074,7 @@ namespace zaldaNia.Layout.Multipage
             }
         }
 
-        internal class EdgeInfo2 : IEdgeInfo
+        internal class MultiPageEdgeInfo : IEdgeInfo
         {
             internal Algorithms.Edge edge;
             private object id;
@@ -3082,7 +3082,7 @@ namespace zaldaNia.Layout.Multipage
             internal sbyte edgeType;
             private LayoutContext context;
 
-            internal EdgeInfo2(Algorithms.Edge edge, object id, sbyte edgeType, LayoutContext context)
+            internal MultiPageEdgeInfo(Algorithms.Edge edge, object id, sbyte edgeType, LayoutContext context)
             {
                 representedEdgeId = null;
                 this.edge = edge;
@@ -3091,7 +3091,7 @@ namespace zaldaNia.Layout.Multipage
                 this.context = context;
             }
 
-            internal EdgeInfo2(Algorithms.Edge edge, object id, object representedEdgeId, LayoutContext context)
+            internal MultiPageEdgeInfo(Algorithms.Edge edge, object id, object representedEdgeId, LayoutContext context)
             {
                 this.representedEdgeId = null;
                 this.edge = edge;
@@ -3102,10 +3102,10 @@ namespace zaldaNia.Layout.Multipage
                 edgeType = (sbyte) EdgeType.Connector;
             }
 
-            internal EdgeInfo2(Algorithms.Edge edge, IEdgeInfo edgeInfo)
+            internal MultiPageEdgeInfo(Algorithms.Edge edge, IEdgeInfo edgeInfo)
             {
                 representedEdgeId = null;
-                EdgeInfo2 other = (EdgeInfo2) edgeInfo;
+                MultiPageEdgeInfo other = (MultiPageEdgeInfo) edgeInfo;
                 this.edge = edge;
                 id = other.id;
                 edgeType = other.edgeType;
@@ -3872,7 +3872,7 @@ namespace zaldaNia.Layout.Multipage
             {
                 Algorithms.Edge copy = base.CopyEdge(targetGraph, source, target, edge);
                 IEdgeInfo edgeInfo = layout.layoutContext.GetEdgeInfo(edge);
-                layout.layoutContext.SetInfo(copy, new EdgeInfo2(copy, edgeInfo));
+                layout.layoutContext.SetInfo(copy, new MultiPageEdgeInfo(copy, edgeInfo));
                 if (updateIds)
                 {
                     layout.layoutContext.SetId(copy, edgeInfo.Id);
