@@ -43,9 +43,9 @@ namespace zaldaNia.Layout.Organic {
     private double maxTemperature;
     private int pass;
     private LayoutGraph layoutGraph;
-    private NodeInfo2[] nodeInfos;
+    private ForceNodeInfo[] nodeInfos;
     private int nodeCount;
-    private NodeInfo2[] movableNodes;
+    private ForceNodeInfo[] movableNodes;
     internal RandomSampler random;
     private long maximumDuration = 30000;
     private double iterationFactor = 3;
@@ -521,7 +521,7 @@ namespace zaldaNia.Layout.Organic {
     /// spacing and radius depend on the new position, so they are updated last.
     /// </summary>
     private void ApplyWorkerResult(bool grouped, ForceWorker worker) {
-      NodeInfo2 info = worker.GetNode();
+      ForceNodeInfo info = worker.GetNode();
       this.totalHeat += info.TemperatureChange;
       this.totalSquaredHeat += info.TemperatureSquaredChange;
       this.MoveNode(info, info.Impulse, worker.GetLength());
@@ -692,7 +692,7 @@ namespace zaldaNia.Layout.Organic {
       INodeCursor nodeCursor2 = this.grouping.GetDescendants(this.grouping.Root).Nodes();
       while (nodeCursor2.Ok) {
         Node node = nodeCursor2.Node;
-        NodeInfo2 info = this.nodeInfos[node.Index];
+        ForceNodeInfo info = this.nodeInfos[node.Index];
         if (this.grouping.IsGroupNode(node)) {
           // Members of a fixed group store offsets relative to the group's center. They are
           // handled only once, so nested fixed groups keep offsets relative to the outermost
@@ -707,7 +707,7 @@ namespace zaldaNia.Layout.Organic {
             if (!handled[node.Index]) {
               for (ListCell listCell = descendants.FirstCell; listCell!=null; listCell = listCell.Succ()) {
                 Node descendant = (Node) listCell.Info;
-                NodeInfo2 descendantInfo = this.nodeInfos[descendant.Index];
+                ForceNodeInfo descendantInfo = this.nodeInfos[descendant.Index];
                 descendantInfo.GroupParent = info;
                 handled[descendant.Index] = true;
                 descendantInfo.X = graph.GetCenterX(descendant) - graph.GetCenterX(node);
@@ -752,7 +752,7 @@ namespace zaldaNia.Layout.Organic {
       for (ListCell listCell = children.FirstCell; listCell!=null; listCell = listCell.Succ()) {
         Node node = (Node) listCell.Info;
         double radius;
-        NodeInfo2 info = this.nodeInfos[node.Index];
+        ForceNodeInfo info = this.nodeInfos[node.Index];
         // Fixed groups and empty group nodes count with their own radius; only non-empty,
         // non-fixed groups recurse.
         if (groupingSupport.IsGroupNode(node) && !groupingSupport.GetChildren(node).IsEmpty() && info.NodeKind != NodeKindFixedGroup) {
@@ -846,7 +846,7 @@ namespace zaldaNia.Layout.Organic {
         this.timer = new ElapsedTimer();
         this.nodeCount = graph.NodeCount;
         this.squaredEdgeLength = Square(this.preferredEdgeLength);
-        this.nodeInfos = new NodeInfo2[this.nodeCount];
+        this.nodeInfos = new ForceNodeInfo[this.nodeCount];
         // Example: 1000 nodes give 1 + 100 = 101 moves between time checks; larger graphs are
         // checked more often per node.
         this.checkInterval = 1 + 100000 / this.nodeCount;
@@ -954,15 +954,15 @@ namespace zaldaNia.Layout.Organic {
         }
         // The array is filled from the end by decrementing movableCount. A count left above zero
         // means the counting and filling passes disagree, which the check below reports.
-        this.movableNodes = new NodeInfo2[movableCount];
+        this.movableNodes = new ForceNodeInfo[movableCount];
         INodeCursor nodeCursor3 = graph.GetNodeCursor();
         while (nodeCursor3.Ok) {
           Node node3 = nodeCursor3.Node;
-          NodeInfo2 info;
+          ForceNodeInfo info;
           switch ((Scope) this.scope) {
             case Scope.MainSubset:
               if (affected.GetBool(node3)) {
-                info = new NodeInfo2(node3, temperature, true, this.preferredEdgeLength, this.nodeCount, this.random, graph, this.initialPlacement);
+                info = new ForceNodeInfo(node3, temperature, true, this.preferredEdgeLength, this.nodeCount, this.random, graph, this.initialPlacement);
                 if (this.fixedGroupOwners != null && (this.fixedGroupOwners[node3.Index])>= 0) {
                   info.Temperature = 0.0;
                 }
@@ -973,7 +973,7 @@ namespace zaldaNia.Layout.Organic {
               else {
                 // The starting temperature shrinks with the layer distance. Example: layer 2
                 // starts at a quarter of the temperature.
-                info = new NodeInfo2(node3, temperature/(layers[node3.Index] + 2), false, this.preferredEdgeLength, this.nodeCount, this.random, graph, this.initialPlacement);
+                info = new ForceNodeInfo(node3, temperature/(layers[node3.Index] + 2), false, this.preferredEdgeLength, this.nodeCount, this.random, graph, this.initialPlacement);
                 info.LayerDepth=layers[node3.Index];
                 if (this.fixedGroupOwners!=null && this.fixedGroupOwners[node3.Index]>=0) {
                   info.Temperature = 0.0;
@@ -988,7 +988,7 @@ namespace zaldaNia.Layout.Organic {
               break;
             case Scope.Subset:
               if (affected.GetBool(node3)) {
-                info = new NodeInfo2(node3, temperature, true, this.preferredEdgeLength, this.nodeCount, this.random, graph, this.initialPlacement);
+                info = new ForceNodeInfo(node3, temperature, true, this.preferredEdgeLength, this.nodeCount, this.random, graph, this.initialPlacement);
                 if (this.fixedGroupOwners != null && (this.fixedGroupOwners[node3.Index])>= 0) {
                   info.Temperature = 0.0;
                 }
@@ -997,11 +997,11 @@ namespace zaldaNia.Layout.Organic {
                 }
               }
               else {
-                info = new NodeInfo2(node3, 0, false, this.preferredEdgeLength, this.nodeCount, this.random, graph, this.initialPlacement);
+                info = new ForceNodeInfo(node3, 0, false, this.preferredEdgeLength, this.nodeCount, this.random, graph, this.initialPlacement);
               }
               break;
             default:
-              info = new NodeInfo2(node3, temperature, true, this.preferredEdgeLength, this.nodeCount, this.random, graph, this.initialPlacement);
+              info = new ForceNodeInfo(node3, temperature, true, this.preferredEdgeLength, this.nodeCount, this.random, graph, this.initialPlacement);
               if (this.fixedGroupOwners != null && (this.fixedGroupOwners[node3.Index])>= 0) {
                 info.Temperature = 0.0;
                 info.Z = 0.0;
@@ -1015,7 +1015,7 @@ namespace zaldaNia.Layout.Organic {
           nodeCursor3.Next();
         }
         for (int k = 0; k<this.movableNodes.Length; k++) {
-          NodeInfo2 movable = this.movableNodes[k];
+          ForceNodeInfo movable = this.movableNodes[k];
           this.totalHeat += movable.Temperature;
           this.totalSquaredHeat += Square(movable.Temperature);
           this.barycenterSum.X += movable.X;
@@ -1102,7 +1102,7 @@ namespace zaldaNia.Layout.Organic {
     private void ShuffleMovableNodes() {
       for (int i = this.movableNodes.Length - 1; i>0; i--) {
         int j = this.random.Next(i + 1);
-        NodeInfo2 swap = this.movableNodes[j];
+        ForceNodeInfo swap = this.movableNodes[j];
         this.movableNodes[j] = this.movableNodes[i];
         this.movableNodes[i] = swap;
       }
@@ -1117,7 +1117,7 @@ namespace zaldaNia.Layout.Organic {
     /// visited so that repulsion skips it; an edge's repulsion term is already folded in here.
     /// </summary>
     internal void AccumulateEdgeForces(
-        NodeInfo2 info, 
+        ForceNodeInfo info, 
         Vector3 force, 
         bool[] visited) {
       int index = info.Node.Index;
@@ -1141,9 +1141,9 @@ namespace zaldaNia.Layout.Organic {
       if (info.NodeKind==NodeKindFixedGroup) {
         for(ListCell listCell = this.grouping.GetEdgesGoingIn(info.Node).FirstCell; listCell!=null; listCell=listCell.Succ()) {
           Edge edge = (Edge) listCell.Info;
-          NodeInfo2 source = this.nodeInfos[edge.Source.Index];
+          ForceNodeInfo source = this.nodeInfos[edge.Source.Index];
           int targetIndex = edge.Target.Index;
-          NodeInfo2 target = this.nodeInfos[targetIndex];
+          ForceNodeInfo target = this.nodeInfos[targetIndex];
           visited[targetIndex] = true;
           double dx;
           double dy;
@@ -1177,9 +1177,9 @@ namespace zaldaNia.Layout.Organic {
         }
         for(ListCell listCell2 = this.grouping.GetEdgesGoingOut(info.Node).FirstCell; listCell2!=null; listCell2=listCell2.Succ()) {
           Edge edge2 = (Edge) listCell2.Info;
-          NodeInfo2 target = this.nodeInfos[edge2.Target.Index];
+          ForceNodeInfo target = this.nodeInfos[edge2.Target.Index];
           int sourceIndex = edge2.Source.Index;
-          NodeInfo2 source = this.nodeInfos[sourceIndex];
+          ForceNodeInfo source = this.nodeInfos[sourceIndex];
           visited[sourceIndex] = true;
           double dx;
           double dy;
@@ -1214,12 +1214,12 @@ namespace zaldaNia.Layout.Organic {
       }
       for(Edge inEdge = info.Node.FirstInEdge; inEdge!=null; inEdge=inEdge.NextInEdge) {
         int otherIndex = inEdge.Source.Index;
-        NodeInfo2 other = this.nodeInfos[otherIndex];
+        ForceNodeInfo other = this.nodeInfos[otherIndex];
         visited[otherIndex] = true;
         double dx;
         double dy;
         double dz;
-        NodeInfo2 otherParent = other.GroupParent;
+        ForceNodeInfo otherParent = other.GroupParent;
         if (otherParent!=null && otherParent.NodeKind==NodeKindFixedGroup) {
           dx = otherParent.X + other.X - info.X;
           dy = otherParent.Y + other.Y - info.Y;
@@ -1313,12 +1313,12 @@ namespace zaldaNia.Layout.Organic {
       }
       for(Edge outEdge = info.Node.FirstOutEdge; outEdge!=null; outEdge=outEdge.NextOutEdge) {
         int otherIndex = outEdge.Target.Index;
-        NodeInfo2 other = this.nodeInfos[otherIndex];
+        ForceNodeInfo other = this.nodeInfos[otherIndex];
         visited[otherIndex] = true;
         double dx;
         double dy;
         double dz;
-        NodeInfo2 otherParent = other.GroupParent;
+        ForceNodeInfo otherParent = other.GroupParent;
         if (otherParent!=null && otherParent.NodeKind==NodeKindFixedGroup) {
           dx = otherParent.X + other.X - info.X;
           dy = otherParent.Y + other.Y - info.Y;
@@ -1420,12 +1420,12 @@ namespace zaldaNia.Layout.Organic {
     /// Applies repulsion to one node. For a fixed group, each member is also repelled at its
     /// absolute position.
     /// </summary>
-    internal void AccumulateGroupForces(NodeInfo2 info, Vector3 force, bool[] visited, Vector3 position) {
-      NodeInfo2 group = info;
+    internal void AccumulateGroupForces(ForceNodeInfo info, Vector3 force, bool[] visited, Vector3 position) {
+      ForceNodeInfo group = info;
       if (group!=null && group.NodeKind==NodeKindFixedGroup) {
         for(ListCell listCell = group.GroupMembers.FirstCell; listCell!=null; listCell=listCell.Succ()) {
           int index = ((Node) listCell.Info).Index;
-          NodeInfo2 member = this.nodeInfos[index];
+          ForceNodeInfo member = this.nodeInfos[index];
           position.X = member.X + group.X;
           position.Y = member.Y + group.Y;
           position.Z = member.Z + group.Z;
@@ -1440,7 +1440,7 @@ namespace zaldaNia.Layout.Organic {
     }
     
     private void AccumulateRepulsion(
-        NodeInfo2 info, 
+        ForceNodeInfo info, 
         Vector3 position, 
         Vector3 force, 
         bool[] visited) {
@@ -1449,8 +1449,8 @@ namespace zaldaNia.Layout.Organic {
       double forceZ = 0;
       for(int i = this.nodeCount - 1; i >= 0; i--) {
         if (!(visited[i])) {
-          NodeInfo2 other = this.nodeInfos[i];
-          NodeInfo2 otherParent = other.GroupParent;
+          ForceNodeInfo other = this.nodeInfos[i];
+          ForceNodeInfo otherParent = other.GroupParent;
           double dx;
           double dy;
           double dz;
@@ -1513,7 +1513,7 @@ namespace zaldaNia.Layout.Organic {
     /// Same as AccumulateEdgeForces, but uses global factors; edges add attraction only, while
     /// repulsion comes from the node loop.
     /// </summary>
-    internal void AccumulateEdgeForcesSimple(int exponent, NodeInfo2 info, Vector3 force, bool[] visited) {
+    internal void AccumulateEdgeForcesSimple(int exponent, ForceNodeInfo info, Vector3 force, bool[] visited) {
       double forceX = 0;
       double forceY = 0;
       double forceZ = 0;
@@ -1531,9 +1531,9 @@ namespace zaldaNia.Layout.Organic {
       if (info.NodeKind==NodeKindFixedGroup) {
         for(ListCell listCell = this.grouping.GetEdgesGoingIn(info.Node).FirstCell; listCell!=null; listCell=listCell.Succ()) {
           Edge edge = (Edge) listCell.Info;
-          NodeInfo2 source = this.nodeInfos[edge.Source.Index];
+          ForceNodeInfo source = this.nodeInfos[edge.Source.Index];
           int targetIndex = edge.Target.Index;
-          NodeInfo2 target = this.nodeInfos[targetIndex];
+          ForceNodeInfo target = this.nodeInfos[targetIndex];
           visited[targetIndex] = true;
           double dx;
           double dy;
@@ -1567,9 +1567,9 @@ namespace zaldaNia.Layout.Organic {
         }
         for(ListCell listCell2 = this.grouping.GetEdgesGoingOut(info.Node).FirstCell; listCell2!=null; listCell2=listCell2.Succ()) {
           Edge edge2 = (Edge) listCell2.Info;
-          NodeInfo2 target = this.nodeInfos[edge2.Target.Index];
+          ForceNodeInfo target = this.nodeInfos[edge2.Target.Index];
           int sourceIndex = edge2.Source.Index;
-          NodeInfo2 source = this.nodeInfos[sourceIndex];
+          ForceNodeInfo source = this.nodeInfos[sourceIndex];
           visited[sourceIndex] = true;
           double dx;
           double dy;
@@ -1607,11 +1607,11 @@ namespace zaldaNia.Layout.Organic {
       for(Edge inEdge = info.Node.FirstInEdge; inEdge!=null; inEdge=inEdge.NextInEdge) {
         int edgeIndex = inEdge.Index;
         int otherIndex = inEdge.Source.Index;
-        NodeInfo2 other = this.nodeInfos[otherIndex];
+        ForceNodeInfo other = this.nodeInfos[otherIndex];
         double dx;
         double dy;
         double dz;
-        NodeInfo2 otherParent = other.GroupParent;
+        ForceNodeInfo otherParent = other.GroupParent;
         if (otherParent!=null && otherParent.NodeKind==NodeKindFixedGroup) {
           dx = otherParent.X + other.X - info.X;
           dy = otherParent.Y + other.Y - info.Y;
@@ -1694,11 +1694,11 @@ namespace zaldaNia.Layout.Organic {
       for(Edge outEdge = info.Node.FirstOutEdge; outEdge!=null; outEdge=outEdge.NextOutEdge) {
         int edgeIndex = outEdge.Index;
         int otherIndex = outEdge.Target.Index;
-        NodeInfo2 other = this.nodeInfos[otherIndex];
+        ForceNodeInfo other = this.nodeInfos[otherIndex];
         double dx;
         double dy;
         double dz;
-        NodeInfo2 otherParent = other.GroupParent;
+        ForceNodeInfo otherParent = other.GroupParent;
         if (otherParent!=null && otherParent.NodeKind==NodeKindFixedGroup) {
           dx = otherParent.X + other.X - info.X;
           dy = otherParent.Y + other.Y - info.Y;
@@ -1787,15 +1787,15 @@ namespace zaldaNia.Layout.Organic {
 
     internal void AccumulateGroupForcesSimple(
         int exponent, 
-        NodeInfo2 info,
+        ForceNodeInfo info,
         Vector3 force, 
         bool[] visited, 
         Vector3 position) {
-      NodeInfo2 group = info;
+      ForceNodeInfo group = info;
       if (group!=null && group.NodeKind==NodeKindFixedGroup) {
         for(ListCell listCell = group.GroupMembers.FirstCell; listCell!=null; listCell=listCell.Succ()) {
           int index = ((Node) listCell.Info).Index;
-          NodeInfo2 member = this.nodeInfos[index];
+          ForceNodeInfo member = this.nodeInfos[index];
           position.X = member.X + group.X;
           position.Y = member.Y + group.Y;
           position.Z = member.Z + group.Z;
@@ -1811,7 +1811,7 @@ namespace zaldaNia.Layout.Organic {
    
     private void AccumulateRepulsionSimple(
         int exponent, 
-        NodeInfo2 info, 
+        ForceNodeInfo info, 
         Vector3 position,
         Vector3 force, 
         bool[] visited) {
@@ -1823,11 +1823,11 @@ namespace zaldaNia.Layout.Organic {
         // With no grouping, every node repels, including the node itself; the zero-distance check
         // drops it.
         if (!hasEdgeTypes || !visited[i]) {
-          NodeInfo2 other = this.nodeInfos[i];
+          ForceNodeInfo other = this.nodeInfos[i];
           double dx;
           double dy;
           double dz;
-          NodeInfo2 otherParent = other.GroupParent;
+          ForceNodeInfo otherParent = other.GroupParent;
           if (otherParent!=null && otherParent.NodeKind==NodeKindFixedGroup) {
             if (otherParent == info || otherParent == info.GroupParent) {
               continue;
@@ -1899,14 +1899,14 @@ namespace zaldaNia.Layout.Organic {
     #endregion 
     #region gravitation methods
 
-    internal void ApplyZCentering(NodeInfo2 info, Vector3 force) {
+    internal void ApplyZCentering(ForceNodeInfo info, Vector3 force) {
       double dz = this.barycenterSum.Z/movableNodes.Length - info.Z;
       // When the layout is 2D, Z is pulled toward the mean Z. This flattens the third dimension
       // that the nodes use to escape local minima.
       force.Z += (dz*this.movableNodes.Length)/this.totalSquaredHeat;
     }
 
-    internal void ApplyCenterGravity(NodeInfo2 info, Vector3 force) {
+    internal void ApplyCenterGravity(ForceNodeInfo info, Vector3 force) {
       if (this.gravityStrength!=0.0) {
         double dx = this.barycenterSum.X/movableNodes.Length - info.X;
         double dy = this.barycenterSum.Y/movableNodes.Length - info.Y;
@@ -1923,7 +1923,7 @@ namespace zaldaNia.Layout.Organic {
     /// This sets the force rather than adding to it, so it must run first, right after the impulse
     /// is reset.
     /// </summary>
-    internal void ApplyRandomJitter(NodeInfo2 info, Vector3 force, RandomSampler sampler) {
+    internal void ApplyRandomJitter(ForceNodeInfo info, Vector3 force, RandomSampler sampler) {
       double range = Epsilon*(info.Temperature + 2);
       if (range>0) {
         force.X = sampler.NextDoubleInRange(-range, range);
@@ -1938,7 +1938,7 @@ namespace zaldaNia.Layout.Organic {
     /// Eases the radius toward the target, by 1/10 when growing and 1/4 when shrinking. A band of
     /// 10 units around the target avoids oscillation.
     /// </summary>
-    private void AdjustGroupRadius(NodeInfo2 info) {
+    private void AdjustGroupRadius(ForceNodeInfo info) {
       if (info.GroupRadius==0.0) {
         return;
       }
@@ -1955,13 +1955,13 @@ namespace zaldaNia.Layout.Organic {
         }
       }
     }
-    private void UpdateGroupSpacing(NodeInfo2 info) {
-      NodeInfo2 group = info.GroupParent;
+    private void UpdateGroupSpacing(ForceNodeInfo info) {
+      ForceNodeInfo group = info.GroupParent;
       if (group!=null && group.NodeKind==NodeKindGroup) {
         YList members = group.GroupMembers;
         double spacing = this.preferredEdgeLength + 1.0;
         for(ListCell listCell = members.FirstCell; listCell!=null; listCell=listCell.Succ()) {
-          NodeInfo2 member = this.nodeInfos[((Node) listCell.Info).Index];
+          ForceNodeInfo member = this.nodeInfos[((Node) listCell.Info).Index];
           double dx = group.X - member.X;
           double dy = group.Y - member.Y;
           double dz = group.Z - member.Z;
@@ -1982,7 +1982,7 @@ namespace zaldaNia.Layout.Organic {
     /// The change values let the caller update totalHeat incrementally.
     /// </summary>
     internal virtual void UpdateHeat(
-        NodeInfo2 vInfo, 
+        ForceNodeInfo vInfo, 
         Vector3 impulse, 
         double length) {
       vInfo.TemperatureChange = 0.0;
@@ -2020,7 +2020,7 @@ namespace zaldaNia.Layout.Organic {
     /// The node moves exactly Temperature units along the impulse direction. The barycenter sum is
     /// updated incrementally to match.
     /// </summary>
-    internal virtual void MoveNode(NodeInfo2 vInfo, Vector3 impulse, double length) {
+    internal virtual void MoveNode(ForceNodeInfo vInfo, Vector3 impulse, double length) {
       if (length>0.0) {
         double scale = vInfo.Temperature/length;
         double dx = impulse.X*scale;
@@ -2053,8 +2053,8 @@ namespace zaldaNia.Layout.Organic {
       if (this.grouping != null) {
         for (ListCell listCell = this.grouping.GetDescendants(this.grouping.Root).FirstCell; listCell != null; listCell = listCell.Succ())
         {
-          NodeInfo2 info = this.nodeInfos[((Node) listCell.Info).Index];
-          NodeInfo2 parent = info.GroupParent;
+          ForceNodeInfo info = this.nodeInfos[((Node) listCell.Info).Index];
+          ForceNodeInfo parent = info.GroupParent;
           // Members of fixed groups turn their relative offsets into absolute positions before
           // being written out.
           if (parent != null && parent.NodeKind==NodeKindFixedGroup) {
@@ -2067,7 +2067,7 @@ namespace zaldaNia.Layout.Organic {
       IDataProvider dataProvider = this.layoutGraph.GetDataProvider(OrganicLayout.ZCoordinateDpKey);
       IDataAcceptor dataAcceptor = dataProvider is IDataAcceptor ? (IDataAcceptor) dataProvider : null;
       for (int i = this.nodeInfos.Length - 1; i >= 0; i--) {
-        NodeInfo2 info = this.nodeInfos[i];
+        ForceNodeInfo info = this.nodeInfos[i];
         this.layoutGraph.SetCenter(info.Node, info.X, info.Y);
         if (dataAcceptor != null) {
           dataAcceptor.SetDouble(info.Node, info.Z);
@@ -2107,9 +2107,9 @@ namespace zaldaNia.Layout.Organic {
 
     #endregion
 
-    #region Nested type: NodeInfo2
+    #region Nested type: ForceNodeInfo
 
-    internal class NodeInfo2 {
+    internal class ForceNodeInfo {
       #region Internal state of individual nodes
 
       public readonly Node Node;
@@ -2128,7 +2128,7 @@ namespace zaldaNia.Layout.Organic {
       public readonly bool IsMovable;
       public int LayerDepth;
       public sbyte NodeKind;
-      public NodeInfo2 GroupParent;
+      public ForceNodeInfo GroupParent;
       public double SpacingDistance;
       public double GroupRadius;
       public YList GroupMembers;
@@ -2137,7 +2137,7 @@ namespace zaldaNia.Layout.Organic {
       public double TemperatureChange;
       public double TemperatureSquaredChange;
 
-      internal NodeInfo2(
+      internal ForceNodeInfo(
         Node node, 
         double temperature,
         bool isMovable, 
@@ -2189,13 +2189,13 @@ namespace zaldaNia.Layout.Organic {
     #region Nested type: ForceWorker
 
     private class ForceWorker : IExecutable {
-      private NodeInfo2 node;
+      private ForceNodeInfo node;
       private Vector3 scratch;
       private double length;
       private int seed;
       private readonly ClassicOrganicLayout layout;
 
-      public ForceWorker(ClassicOrganicLayout layout, NodeInfo2 node) {
+      public ForceWorker(ClassicOrganicLayout layout, ForceNodeInfo node) {
         this.layout = layout;
         this.scratch = new Vector3();
         this.node = node;
@@ -2204,12 +2204,12 @@ namespace zaldaNia.Layout.Organic {
         this.seed = layout.random.NextInt();
       }
 
-      public virtual void SetNode(NodeInfo2 node) {
+      public virtual void SetNode(ForceNodeInfo node) {
         this.node = node;
       }
 
       [SpecialName]
-      public virtual NodeInfo2 GetNode() {
+      public virtual ForceNodeInfo GetNode() {
         return this.node;
       }
 
