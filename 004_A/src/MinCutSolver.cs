@@ -9,7 +9,7 @@ internal class MinCutSolver
 	{
         private DescendingOrderComparer descendingComparer;
         private AscendingOrderComparer ascendingComparer;
-        private NodeOrderComparer2 nodeOrderComparer;
+        private OrderArrayComparer nodeOrderComparer;
 	
         private Graph graph;
         private ObjectArrayList[] cutLists;
@@ -58,7 +58,7 @@ internal class MinCutSolver
             this.orderedNodes = new Node[graph.NodeCount + 1];
             this.descendingComparer = new DescendingOrderComparer();
             this.ascendingComparer = new AscendingOrderComparer();
-            this.nodeOrderComparer = new NodeOrderComparer2();
+            this.nodeOrderComparer = new OrderArrayComparer();
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -509,7 +509,7 @@ internal class MinCutSolver
             }
         }
 
-        internal class NodeOrderComparer2 : IComparer<object>
+        internal class OrderArrayComparer : IComparer<object>
         {
             private int[] order;
 
@@ -525,7 +525,7 @@ internal class MinCutSolver
                 int secondOrder = this.order[((Node)node2).Index];
                 return zaldaNia.Algorithms.Util.Comparers.CompareInts(firstOrder, secondOrder);
             }
-            public NodeOrderComparer2()
+            public OrderArrayComparer()
             {
             }
         }
