@@ -386,7 +386,7 @@ internal class EdgeSpacingArranger
     {
         // Stable order is not needed. Nodes with equal rank cannot occur, because rankToNode
         // shares one node per rank.
-        nodes.Sort(new NodeOrderComparer2(ranks));
+        nodes.Sort(new NodeRankMapComparer(ranks));
         IEdgeMap minLengths = (IEdgeMap)graph.GetDataProvider(MinEdgeLengthDpKey);
         IEdgeMap weights = (IEdgeMap)graph.GetDataProvider(EdgeWeightDpKey);
         Node previous = null;
@@ -428,11 +428,11 @@ internal class EdgeSpacingArranger
         this.tempPoint = new Point2D();
     }
 
-    private sealed class NodeOrderComparer2 : IComparer<object>
+    private sealed class NodeRankMapComparer : IComparer<object>
     {
         private readonly INodeMap ranks;
 
-        public NodeOrderComparer2(INodeMap ranks)
+        public NodeRankMapComparer(INodeMap ranks)
         {
             this.ranks = ranks;
         }
