@@ -189,7 +189,7 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
         for (int i = 0; i < count; i++)
         {
             ObjectArrayList levelList = (ObjectArrayList)levelLists[i];
-            ListUtilities.SortWithComparer(levelList, new NodeOrderComparer2(nodeMap));
+            ListUtilities.SortWithComparer(levelList, new NodeLevelComparer(nodeMap));
             double num = array[i];
             // 2π / 5. A level is split into one group for every started fifth of the circle it
             // covers.
@@ -495,11 +495,11 @@ internal class CircularEdgeBundleLayouter : BundlingLayoutBase
         return result;
     }
 
-    private sealed class NodeOrderComparer2 : System.Collections.Generic.IComparer<object>
+    private sealed class NodeLevelComparer : System.Collections.Generic.IComparer<object>
     {
         private readonly INodeMap orderMap;
 
-        public NodeOrderComparer2(INodeMap orderMap)
+        public NodeLevelComparer(INodeMap orderMap)
         {
             this.orderMap = orderMap;
         }
