@@ -401,12 +401,12 @@ internal class SubtreeOverlapRemover : MultiStageLayout
 			return new LineSegment(YPoint.Add(sourceCenter, sourceOffset), YPoint.Add(targetCenter, targetOffset));
 		}
 	}
-	internal class NodeOrderComparer2 : IComparer<object>, IOrderedComparer
+	internal class DeepestFirstComparer : IComparer<object>, IOrderedComparer
 	{
 		internal INodeMap depthMap;
 		internal INodeMap sizeMap;
 		internal INodeMap indexMap;
-		public NodeOrderComparer2(INodeMap depthMap, INodeMap sizeMap, INodeMap indexMap)
+		public DeepestFirstComparer(INodeMap depthMap, INodeMap sizeMap, INodeMap indexMap)
 		{
 			this.depthMap = depthMap;
 			this.sizeMap = sizeMap;
@@ -541,7 +541,7 @@ internal class SubtreeOverlapRemover : MultiStageLayout
 		// Deeper nodes sort first, so leaves and lower subtrees are pulled in before their
 		// ancestors move. Within one depth, a node whose subtree value is smaller by more than 100
 		// goes first, then the angular round from AssignAngularOrder decides.
-		nodes.Sort(new NodeOrderComparer2(layerMap, areaMap, orderMap));
+		nodes.Sort(new DeepestFirstComparer(layerMap, areaMap, orderMap));
 		YList items = CreatePlaneItems();
 		INodeMap centerMap = tree.CreateNodeMap();
 		INodeCursor nodeCursor = nodes.Nodes();
