@@ -313,7 +313,7 @@ internal class SequenceConstraintFilter:SequenceConstraintKeys, INodeOrdering
 
 		ComputeSequenceConstraints(new ArrayIterator(layers), ranks, (addedIncrementalHints ? graph.GetDataProvider(HierarchicLayoutCore.IncrementalNodesDpKey) : null));
 
-		return new NodeOrderComparer2(this);
+		return new SequencePositionComparer(this);
 	}
 
 	/// <summary>
@@ -598,11 +598,11 @@ internal class SequenceConstraintFilter:SequenceConstraintKeys, INodeOrdering
 	/// Same ordering as LayerOrderComparer, handed out by CreateComparer after the topological
 	/// order was recomputed from the ranked layers.
 	/// </summary>
-	private sealed class NodeOrderComparer2:IComparer<object>
+	private sealed class SequencePositionComparer:IComparer<object>
 	{
 		private readonly SequenceConstraintFilter parent;
 
-		public NodeOrderComparer2(SequenceConstraintFilter parent)
+		public SequencePositionComparer(SequenceConstraintFilter parent)
 		{
 			this.parent = parent;
 		}
