@@ -16,10 +16,10 @@ internal class NetworkSimplexRanker
 	private int[] lowlims; // Lowest postorder index in the current tree subgraph.
 	private int[] depths; // Depths of the nodes in the tree.
 	private Edge[] parentEdges; // Spanning tree edges.
-	private EdgeList2[] children; // Children of the nodes in the tree.
+	private LinkedEdgeList[] children; // Children of the nodes in the tree.
 	private EdgeNode nextTreeEdge; // Tree edge where the next search starts.
 	private bool[] isTree; // Tells if an edge belongs to the spanning tree.
-	private EdgeList2 treeList; // All tree edges.
+	private LinkedEdgeList treeList; // All tree edges.
 	private int[] cutvalues; // Cut values of the tree edges (low part).
 	private int[] cutvalueHighs; // High part of the cut values if the weights may overflow.
 	private int nodeCount;
@@ -210,7 +210,7 @@ internal class NetworkSimplexRanker
 		parentEdges = new Edge[nodeCount];
 		cutvalues = new int[edgeCount];
 		cutvalueHighs = weightSumOverflows() ? new int[edgeCount] : null;
-		treeList = new EdgeList2();
+		treeList = new LinkedEdgeList();
 		// if no initial root is defined, we'll take the first node we encounter
 		if (initialRoot == null)
 		{
@@ -231,10 +231,10 @@ internal class NetworkSimplexRanker
 			treeEntries[index] = new EdgeNode(index, e);
 			ec.Next();
 		}
-		children = new EdgeList2[nodeCount];
+		children = new LinkedEdgeList[nodeCount];
 		for (j = 0; j < children.Length; j++)
 		{
-			children[j] = new EdgeList2();
+			children[j] = new LinkedEdgeList();
 		}
 		isTree = new bool[edgeCount];
 		// edges marked by hasFixedElements form the spanning tree
@@ -562,7 +562,7 @@ internal class NetworkSimplexRanker
 		int[] shifts = rankShifts;
 		shifts[currentNodeIndex] = 0;
 		int[] minLengths = widths;
-		EdgeList2[] childLists = children;
+		LinkedEdgeList[] childLists = children;
 		int[] ranking = layers;
 		Edge[] parentEdge = parentEdges;
 		int[] flag = flags;
@@ -1206,7 +1206,7 @@ internal class NetworkSimplexRanker
 	/// <summary>
 	/// Doubly linked list of edge entries.
 	/// </summary>
-	internal sealed class EdgeList2
+	internal sealed class LinkedEdgeList
 	{
 		public EdgeNode First;
 
