@@ -29,7 +29,7 @@ internal class PartitionGridLayoutHelper {
             grouping.Dispose();
             return;
         }
-        PartitionGridLayoutHelper.LayoutContext2 context = new PartitionGridLayoutHelper.LayoutContext2(graph, grouping, model);
+        PartitionGridLayoutHelper.PartitionGridContext context = new PartitionGridLayoutHelper.PartitionGridContext(graph, grouping, model);
         // First attempt: every node stays where it is, and minimum sizes and insets are hard. If
         // that succeeds, no node is moved.
         if (PartitionGridLayoutHelper.TryAlignTracks(context, null, true, false, null)) {
@@ -77,7 +77,7 @@ internal class PartitionGridLayoutHelper {
     /// largest cell content plus insets. For example, column sizes 50, 80, 30 give positions 0, 50,
     /// 130.
     /// </summary>
-    private static void AssignTrackSizes(PartitionGridLayoutHelper.LayoutContext2 context, zaldaNia.Algorithms.YList cells) {
+    private static void AssignTrackSizes(PartitionGridLayoutHelper.PartitionGridContext context, zaldaNia.Algorithms.YList cells) {
         PartitionGridLayoutHelper.PartitionGridModel model = context.Model();
         PartitionGridLayoutHelper.IGridTrack[] columns = model.Columns();
         PartitionGridLayoutHelper.IGridTrack[] rows = model.Rows();
@@ -132,7 +132,7 @@ internal class PartitionGridLayoutHelper {
     /// Solves columns and rows independently. An axis that already passes the check is left as is.
     /// True only if both axes end aligned.
     /// </summary>
-    private static bool TryAlignTracks(PartitionGridLayoutHelper.LayoutContext2 context, zaldaNia.Algorithms.IDataProvider nodeFilter, bool strict, bool keepCurrentSize, zaldaNia.Algorithms.IDataProvider nodeSizes) {
+    private static bool TryAlignTracks(PartitionGridLayoutHelper.PartitionGridContext context, zaldaNia.Algorithms.IDataProvider nodeFilter, bool strict, bool keepCurrentSize, zaldaNia.Algorithms.IDataProvider nodeSizes) {
         zaldaNia.Layout.LayoutGraph graph = context.Graph();
         PartitionGridLayoutHelper.PartitionGridModel model = context.Model();
         bool columnsDone;
@@ -332,7 +332,7 @@ internal class PartitionGridLayoutHelper {
     /// or inside the whole grid if it has no cell id. A node larger than the target on an axis is
     /// centered on that axis instead.
     /// </summary>
-    private static void MoveNodesIntoCells(PartitionGridLayoutHelper.LayoutContext2 context, zaldaNia.Algorithms.IDataProvider nodeFilter, zaldaNia.Algorithms.IDataProvider nodeSizes) {
+    private static void MoveNodesIntoCells(PartitionGridLayoutHelper.PartitionGridContext context, zaldaNia.Algorithms.IDataProvider nodeFilter, zaldaNia.Algorithms.IDataProvider nodeSizes) {
         zaldaNia.Layout.LayoutGraph graph = context.Graph();
         zaldaNia.Layout.Grouping.GroupingSupport grouping = context.Grouping();
         PartitionGridLayoutHelper.PartitionGridModel model = context.Model();
@@ -395,7 +395,7 @@ internal class PartitionGridLayoutHelper {
     /// Groups all nodes, group nodes included, by cell, in the order the graph first meets each
     /// cell. CellKey equality makes nodes with equal column and row share one entry.
     /// </summary>
-    private static zaldaNia.Algorithms.YList GroupNodesByCell(PartitionGridLayoutHelper.LayoutContext2 context) {
+    private static zaldaNia.Algorithms.YList GroupNodesByCell(PartitionGridLayoutHelper.PartitionGridContext context) {
         PartitionGridLayoutHelper.PartitionGridModel model = context.Model();
         zaldaNia.Layout.LayoutGraph graph = context.Graph();
         zaldaNia.Algorithms.YList result = new zaldaNia.Algorithms.YList();
@@ -437,7 +437,7 @@ internal class PartitionGridLayoutHelper {
         }
     }
     
-    private class LayoutContext2 {
+    private class PartitionGridContext {
         
         private readonly zaldaNia.Layout.LayoutGraph graph;
         
@@ -445,7 +445,7 @@ internal class PartitionGridLayoutHelper {
         
         private readonly zaldaNia.Layout.Grouping.GroupingSupport grouping;
         
-        internal LayoutContext2(zaldaNia.Layout.LayoutGraph graph, zaldaNia.Layout.Grouping.GroupingSupport grouping, PartitionGridLayoutHelper.PartitionGridModel model) {
+        internal PartitionGridContext(zaldaNia.Layout.LayoutGraph graph, zaldaNia.Layout.Grouping.GroupingSupport grouping, PartitionGridLayoutHelper.PartitionGridModel model) {
             this.graph = graph;
             this.model = model;
             this.grouping = grouping;
@@ -470,11 +470,11 @@ internal class PartitionGridLayoutHelper {
     /// </summary>
     private class ColumnBoundsProvider : PartitionGridLayoutHelper.INodeExtentProvider {
         
-        private readonly PartitionGridLayoutHelper.LayoutContext2 context;
+        private readonly PartitionGridLayoutHelper.PartitionGridContext context;
         
         private readonly zaldaNia.Algorithms.IDataProvider nodeSizes;
         
-        internal ColumnBoundsProvider(PartitionGridLayoutHelper.LayoutContext2 context, zaldaNia.Algorithms.IDataProvider nodeSizes) {
+        internal ColumnBoundsProvider(PartitionGridLayoutHelper.PartitionGridContext context, zaldaNia.Algorithms.IDataProvider nodeSizes) {
             this.context = context;
             this.nodeSizes = nodeSizes;
         }
@@ -505,11 +505,11 @@ internal class PartitionGridLayoutHelper {
     /// </summary>
     private class RowBoundsProvider : PartitionGridLayoutHelper.INodeExtentProvider {
         
-        private readonly PartitionGridLayoutHelper.LayoutContext2 context;
+        private readonly PartitionGridLayoutHelper.PartitionGridContext context;
         
         private readonly zaldaNia.Algorithms.IDataProvider nodeSizes;
         
-        internal RowBoundsProvider(PartitionGridLayoutHelper.LayoutContext2 context, zaldaNia.Algorithms.IDataProvider nodeSizes) {
+        internal RowBoundsProvider(PartitionGridLayoutHelper.PartitionGridContext context, zaldaNia.Algorithms.IDataProvider nodeSizes) {
             this.context = context;
             this.nodeSizes = nodeSizes;
         }
