@@ -14,7 +14,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	/// <summary>
 	/// Pointer to the root of the tree 
 	/// </summary>
-	internal Node2 root;
+	internal RedBlackNode root;
 
 	private IComparer<object> _comparator;
 
@@ -72,7 +72,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 
 	#region rotations
 
-	public virtual void RotateLeft(Node2 node)
+	public virtual void RotateLeft(RedBlackNode node)
 	{
 		if (node == null)
 		{
@@ -80,7 +80,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 		}
 		// The left child is lifted into node's place and node becomes its right child. Nothing
 		// happens when node or its left child is null.
-		Node2 aux = LeftOf(node);
+		RedBlackNode aux = LeftOf(node);
 		if (aux == null)
 		{
 			return;
@@ -111,7 +111,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 		node.SetParent(aux);
 	}
 
-	public virtual void RotateRight(Node2 node)
+	public virtual void RotateRight(RedBlackNode node)
 	{
 		if (node == null)
 		{
@@ -119,7 +119,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 		}
 		// The right child is lifted into node's place and node becomes its left child. Nothing
 		// happens when node or its right child is null.
-		Node2 aux = RightOf(node);
+		RedBlackNode aux = RightOf(node);
 		if (aux == null)
 		{
 			return;
@@ -153,7 +153,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	/// Insert the supplied node into the Tree. The node is placed, then the 
 	/// red-black properties of the tree are restored.
 	/// </summary>
-	private void addNodeDirectly(Node2 node)
+	private void addNodeDirectly(RedBlackNode node)
 	{
 		// A first node is made root without the insertion fix-up, so it keeps the color it was
 		// created with.
@@ -171,10 +171,10 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	/// <summary>
 	/// Inserts a non-root node into the tree.
 	/// </summary>
-	private void addNode(Node2 node)
+	private void addNode(RedBlackNode node)
 	{
-		Node2 previous = null;
-		Node2 temp = root;
+		RedBlackNode previous = null;
+		RedBlackNode temp = root;
 		// Keys that compare equal go to the right, so sort order among equal keys follows
 		// insertion order. Put looks the key up first, so the map never reaches this with a
 		// duplicate key.
@@ -215,21 +215,21 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	/// Removes the given node and rebalances the tree. Returns the node that was
 	/// actually unlinked from the tree.
 	/// </summary>
-	private Node2 removeNodeDirectly(Node2 node)
+	private RedBlackNode removeNodeDirectly(RedBlackNode node)
 	{
 		if ((LeftOf(node) != null) && (RightOf(node) != null))
 		{
 			// A node with two children is not unlinked itself. Its in-order successor's key and
 			// value are copied into it and the successor is unlinked instead. Any outside
 			// reference to the original node therefore sees the successor's entry afterwards.
-			Node2 next = findNextNode(node);
+			RedBlackNode next = findNextNode(node);
 			node.SetKey(next.Key());
 			node.SetValue(next.Value());
 			node = next;
 		}
 
 		// After the swap, node has at most one child, which is spliced into node's place.
-		Node2 node2 = (LeftOf(node) != null ? LeftOf(node) : RightOf(node));
+		RedBlackNode node2 = (LeftOf(node) != null ? LeftOf(node) : RightOf(node));
 		if (node2 != null)
 		{
 			node2.SetParent(parentOf(node));
@@ -284,7 +284,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 		return node;
 	}
 
-	private void fixAfterDeletion(Node2 node)
+	private void fixAfterDeletion(RedBlackNode node)
 	{
 		// The loop ends when the extra black reaches the root. A branch that sets node to root
 		// finishes the pass.
@@ -292,7 +292,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 		{
 			if (node == LeftOf(parentOf(node)))
 			{
-				Node2 sibling = RightOf(parentOf(node));
+				RedBlackNode sibling = RightOf(parentOf(node));
 				if (isRed(sibling))
 				{
 					setBlack(sibling);
@@ -324,7 +324,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 			}
 			else
 			{
-				Node2 sibling = LeftOf(parentOf(node));
+				RedBlackNode sibling = LeftOf(parentOf(node));
 
 				if (isRed(sibling))
 				{
@@ -364,22 +364,22 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 
 	#region color helper functions
 
-	internal static Node2 LeftOf(Node2 node)
+	internal static RedBlackNode LeftOf(RedBlackNode node)
 	{
 		return (node == null) ? null : node.GetLeft();
 	}
 
-	internal static Node2 RightOf(Node2 node)
+	internal static RedBlackNode RightOf(RedBlackNode node)
 	{
 		return (node == null) ? null : node.GetRight();
 	}
 
-	private static Node2 parentOf(Node2 node)
+	private static RedBlackNode parentOf(RedBlackNode node)
 	{
 		return (node == null) ? null : node.GetParent();
 	}
 
-	private static bool isRed(Node2 node)
+	private static bool isRed(RedBlackNode node)
 	{
 		return node != null && node.IsRed();
 	}
@@ -387,12 +387,12 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	/// <summary>
 	/// A null link counts as black, as the fix-ups need.
 	/// </summary>
-	private static bool isBlack(Node2 node)
+	private static bool isBlack(RedBlackNode node)
 	{
 		return node == null || node.IsBlack();
 	}
 
-	public virtual void SetColor(Node2 node, bool red)
+	public virtual void SetColor(RedBlackNode node, bool red)
 	{
 		if (red)
 		{
@@ -402,7 +402,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 		setBlack(node);
 	}
 
-	private static void setBlack(Node2 node)
+	private static void setBlack(RedBlackNode node)
 	{
 		if (node != null)
 		{
@@ -410,7 +410,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 		}
 	}
 
-	private static void setRed(Node2 node)
+	private static void setRed(RedBlackNode node)
 	{
 		if (node != null)
 		{
@@ -422,14 +422,14 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	/// <summary>
 	/// Returns the node that follows the given node in sort order, or null if there is none.
 	/// </summary>
-	private static Node2 findNextNode(Node2 node)
+	private static RedBlackNode findNextNode(RedBlackNode node)
 	{
-		Node2 right = node.GetRight();
+		RedBlackNode right = node.GetRight();
 		if (right != null)
 		{
 			return getFirstNode(right);
 		}
-		Node2 parent = node.GetParent();
+		RedBlackNode parent = node.GetParent();
 		// Climbs while coming up from a right child. The first ancestor reached from a left child
 		// is the successor, and null means node was the last.
 		while (parent != null && node == parent.GetRight())
@@ -443,7 +443,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	/// <summary>
 	/// Returns the last sorted node in the subtree of the given node.
 	/// </summary>
-	private static Node2 getLastNode(Node2 node)
+	private static RedBlackNode getLastNode(RedBlackNode node)
 	{
 		// traverse tree until we have all the way to the right
 		while (RightOf(node) != null)
@@ -455,7 +455,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	/// <summary>
 	/// Returns the first sorted node in the subtree of the given node.
 	/// </summary>
-	private static Node2 getFirstNode(Node2 node)
+	private static RedBlackNode getFirstNode(RedBlackNode node)
 	{
 		// traverse tree until we have all the way to the left
 		while (LeftOf(node) != null)
@@ -469,7 +469,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	/// <summary>
 	/// Compares two nodes by their keys.
 	/// </summary>
-	private int Compare(Node2 nodeOne, Node2 nodeTwo)
+	private int Compare(RedBlackNode nodeOne, RedBlackNode nodeTwo)
 	{
 		return Compare(nodeOne.Key(), nodeTwo.Key());
 	}
@@ -481,10 +481,10 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	{
 		// Node arguments are compared by their keys, so nodes and plain keys can share the same
 		// ordering logic.
-		if (keyOne is Node2 && keyTwo is Node2)
+		if (keyOne is RedBlackNode && keyTwo is RedBlackNode)
 		{
-			Node2 nodeOne = (Node2)keyOne;
-			Node2 nodeTwo = (Node2)keyTwo;
+			RedBlackNode nodeOne = (RedBlackNode)keyOne;
+			RedBlackNode nodeTwo = (RedBlackNode)keyTwo;
 			return Compare(nodeOne, nodeTwo);
 		}
 		if (_comparator != null)
@@ -497,7 +497,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	}
 	#endregion
 
-	private void fixAfterInsertion(Node2 node)
+	private void fixAfterInsertion(RedBlackNode node)
 	{
 		// A new node starts red, so black heights stay unchanged and only a red-red violation with
 		// its parent can arise.
@@ -507,7 +507,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 		{
 			if (parentOf(node) == LeftOf(parentOf(parentOf(node))))
 			{
-				Node2 aux = RightOf(parentOf(parentOf(node)));
+				RedBlackNode aux = RightOf(parentOf(parentOf(node)));
 				if (isRed(aux))
 				{
 					setBlack(parentOf(node));
@@ -531,7 +531,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 			}
 			else
 			{
-				Node2 aux = LeftOf(parentOf(parentOf(node)));
+				RedBlackNode aux = LeftOf(parentOf(parentOf(node)));
 				if (isRed(aux))
 				{
 					setBlack(parentOf(node));
@@ -588,7 +588,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	/// </summary>
 	public override bool ContainsValue(object value)
 	{
-		Node2 node = root;
+		RedBlackNode node = root;
 		if (node == null)
 		{
 			return false;
@@ -599,14 +599,14 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 		workList.Add(node);
 		while (!workList.IsEmpty())
 		{
-			Node2 actualNode = (Node2)workList.RemoveAt(workList.Count - 1);
+			RedBlackNode actualNode = (RedBlackNode)workList.RemoveAt(workList.Count - 1);
 			// The reference check comes first so a null value matches a null stored value without
 			// calling Equals on null.
 			if (actualNode.Value() == value || (value != null && value.Equals(actualNode.Value())))
 			{
 				return true;
 			}
-			Node2 workNode = actualNode.GetLeft();
+			RedBlackNode workNode = actualNode.GetLeft();
 			if (workNode != null)
 			{
 				workList.Add(workNode);
@@ -627,7 +627,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	/// </summary>
 	public override object GetValue(object key)
 	{
-		Node2 node = FindNode(key);
+		RedBlackNode node = FindNode(key);
 		if (node == null)
 		{
 			return null;
@@ -636,9 +636,9 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 		return node.Value();
 	}
 
-	internal Node2 FindNode(object key)
+	internal RedBlackNode FindNode(object key)
 	{
-		Node2 p = root;
+		RedBlackNode p = root;
 		while (p != null)
 		{
 			int cmp = Compare(key, p.Key());
@@ -672,7 +672,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	/// </summary>
 	public virtual object FirstKey()
 	{
-		Node2 node = getFirstNode(root);
+		RedBlackNode node = getFirstNode(root);
 		if (node != null)
 		{
 			return node.Key();
@@ -685,7 +685,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	/// </summary>
 	public virtual object LastKey()
 	{
-		Node2 node = root;
+		RedBlackNode node = root;
 		node = getLastNode(node);
 		if (node != null)
 		{
@@ -702,7 +702,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	{
 		// Looking the key up first means an existing key only has its value replaced. The tree
 		// shape and count stay as they are.
-		Node2 node = FindNode(key);
+		RedBlackNode node = FindNode(key);
 
 		if (node != null)
 		{
@@ -711,7 +711,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 			return returnValue;
 		}
 		// The new node is red with no links. Its parent is set during placement.
-		addNodeDirectly(new Node2(key, value, null, null, null, true));
+		addNodeDirectly(new RedBlackNode(key, value, null, null, null, true));
 		count++;
 		return null;
 	}
@@ -722,7 +722,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	/// </summary>
 	public override object RemoveKey(object key)
 	{
-		Node2 node = FindNode(key);
+		RedBlackNode node = FindNode(key);
 		if (node != null)
 		{
 			object v = node.Value();
@@ -735,9 +735,9 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	/// <summary>
 	/// Removes the supplied node from the tree and returns the node that was unlinked.
 	/// </summary>
-	internal object RemoveNode(Node2 node)
+	internal object RemoveNode(RedBlackNode node)
 	{
-		Node2 oldNode = removeNodeDirectly(node);
+		RedBlackNode oldNode = removeNodeDirectly(node);
 		// The count always drops by exactly one, because callers pass a node that is in the tree.
 		count--;
 		return oldNode;
@@ -838,20 +838,20 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	/// <summary>
 	/// A node of the tree, holding a key, a value, its color and its links.
 	/// </summary>
-	public class Node2 : IKeyValuePair
+	public class RedBlackNode : IKeyValuePair
 	{
 		private object key;
 		private object value;
-		private Node2 parent;
-		private Node2 left;
-		private Node2 right;
+		private RedBlackNode parent;
+		private RedBlackNode left;
+		private RedBlackNode right;
 		private bool red;
 
 		/// <summary>
 		/// Creates a node with the given key, value, parent, left child, right
 		/// child and color.
 		/// </summary>
-		public Node2(object key, object value, Node2 parent, Node2 left, Node2 right, bool red)
+		public RedBlackNode(object key, object value, RedBlackNode parent, RedBlackNode left, RedBlackNode right, bool red)
 		{
 			this.key = key;
 			this.value = value;
@@ -866,34 +866,34 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 			this.red = red;
 		}
 
-		public virtual Node2 GetParent()
+		public virtual RedBlackNode GetParent()
 		{
 			return parent;
 		}
 
-		public virtual void SetParent(Node2 parent)
+		public virtual void SetParent(RedBlackNode parent)
 		{
 			this.parent = parent;
 		}
 
-		public virtual Node2 GetLeft()
+		public virtual RedBlackNode GetLeft()
 		{
 			return left;
 		}
 
-		public virtual void SetLeft(Node2 left)
+		public virtual void SetLeft(RedBlackNode left)
 		{
 			this.left = left;
 			if (left != null)
 				left.SetParent(this);
 		}
 
-		public virtual Node2 GetRight()
+		public virtual RedBlackNode GetRight()
 		{
 			return right;
 		}
 
-		public virtual void SetRight(Node2 right)
+		public virtual void SetRight(RedBlackNode right)
 		{
 			this.right = right;
 			if (right != null)
@@ -1044,11 +1044,11 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 	private class NodeIterator : IToggleable
 	{
 		private bool removed;
-		private Node2 current;
+		private RedBlackNode current;
 		private IList<object> pending;
 		private readonly RedBlackTreeMap map;
 
-		internal NodeIterator(RedBlackTreeMap map, Node2 first)
+		internal NodeIterator(RedBlackTreeMap map, RedBlackNode first)
 		{
 			this.map = map;
 			pending = new ObjectArrayList();
@@ -1059,10 +1059,10 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 		/// An iterative in-order walk. Each visited node is inserted at the front of pending, so
 		/// the smallest key ends up last. For example, keys 1, 2 and 3 give pending [3, 2, 1].
 		/// </summary>
-		private void collect(Node2 first)
+		private void collect(RedBlackNode first)
 		{
 			IList<object> stack = new ObjectArrayList();
-			Node2 node = first;
+			RedBlackNode node = first;
 			while (!CollectionExtensions.IsEmptyCollection<object>(stack) || node != null)
 			{
 				if (node != null)
@@ -1072,7 +1072,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 				}
 				else
 				{
-					node = (Node2)CollectionExtensions.TakeAt<object>(stack, stack.Count - 1);
+					node = (RedBlackNode)CollectionExtensions.TakeAt<object>(stack, stack.Count - 1);
 					// The list is a snapshot taken when the iterator is built. Later changes to
 					// the tree are not reflected in it.
 					pending.Insert(0, node);
@@ -1098,7 +1098,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 				throw new InvalidOperationException();
 			}
 			// Taking from the end of pending yields nodes in ascending key order.
-			current = (Node2)CollectionExtensions.TakeAt<object>(pending, pending.Count - 1);
+			current = (RedBlackNode)CollectionExtensions.TakeAt<object>(pending, pending.Count - 1);
 			return current;
 		}
 
@@ -1110,7 +1110,7 @@ internal class RedBlackTreeMap : AbstractMap, ICloneable
 			}
 			// Removes the last node returned by GetValue. After a two-child removal the successor's
 			// entry moved into another node, so the live node for the key is removed.
-			Node2 node = map.FindNode(current.Key());
+			RedBlackNode node = map.FindNode(current.Key());
 			map.RemoveNode(node != null ? node : current);
 			removed = true;
 		}
