@@ -141,7 +141,7 @@ namespace zaldaNia.Layout.Hierarchic
 			else
 			{
 				// assign the single layers
-				ComponentLayout2[] compInfos = new ComponentLayout2[componentCount];
+				LayeredComponent[] compInfos = new LayeredComponent[componentCount];
 
 				var cursor = graph.GetNodeCursor();
 				while(cursor.Ok)
@@ -152,7 +152,7 @@ namespace zaldaNia.Layout.Hierarchic
 					// the first node met and later nodes are appended.
 					if (compInfos[compID] == null)
 					{
-						compInfos[compID] = new ComponentLayout2(this, node, compID);
+						compInfos[compID] = new LayeredComponent(this, node, compID);
 					}
 					else
 					{
@@ -167,7 +167,7 @@ namespace zaldaNia.Layout.Hierarchic
 				GraphPartitionManager manager = new GraphPartitionManager(graph, componentIDMap);
 				for (int id = 0; id < componentCount; id++)
 				{
-					ComponentLayout2 ci = compInfos[id];
+					LayeredComponent ci = compInfos[id];
 
 					// display the component
 					manager.DisplayPartition(ci.GetIndex());
@@ -187,7 +187,7 @@ namespace zaldaNia.Layout.Hierarchic
 				ILayers finalLayers = isTree ? layers.CreateInstance() : layers;
 				for (int id = 0; id < componentCount; id++)
 				{
-					ComponentLayout2 ci = compInfos[id];
+					LayeredComponent ci = compInfos[id];
 					assigner.Pack(ci, finalLayers);
 				}
 
@@ -328,11 +328,11 @@ namespace zaldaNia.Layout.Hierarchic
 		/// Components that span several groups are attached nowhere and keep the rank they got from
 		/// packing.
 		/// </summary>
-		private void AddCompInfo(ComponentLayout2[] compInfos, GroupingSupport groupingSupport, GroupLayout rootInfo, INodeMap innerTreeNode2Info)
+		private void AddCompInfo(LayeredComponent[] compInfos, GroupingSupport groupingSupport, GroupLayout rootInfo, INodeMap innerTreeNode2Info)
 		{
 			for (int i = 0; i < compInfos.Length; i++)
 			{
-				ComponentLayout2 compInfo = compInfos[i];
+				LayeredComponent compInfo = compInfos[i];
 				NodeList layoutedNodes = compInfo.GetNodes();
 				Node parentLayoutNode = groupingSupport.GetParent(layoutedNodes.FirstNode());
 				var nodeListInSameGroup = true;
@@ -428,7 +428,7 @@ namespace zaldaNia.Layout.Hierarchic
 			/// <summary>Adds a new component to the node.</summary>
 			/// <param name="compInfo">the component to add.
 			/// </param>
-			public virtual void  AddComponent(ComponentLayout2 compInfo)
+			public virtual void  AddComponent(LayeredComponent compInfo)
 			{
 				components.Add(compInfo);
 			}
@@ -544,7 +544,7 @@ namespace zaldaNia.Layout.Hierarchic
 				ICursor cmpCursor = components.Cursor();
 				while (cmpCursor.Ok)
 				{
-					INodeCursor nodes = ((ComponentLayout2) cmpCursor.Current).GetNodes().Nodes();
+					INodeCursor nodes = ((LayeredComponent) cmpCursor.Current).GetNodes().Nodes();
 					while (nodes.Ok)
 					{
 						Node node = nodes.Node;
@@ -575,7 +575,7 @@ namespace zaldaNia.Layout.Hierarchic
 					ICursor cmpCursor = components.Cursor();
 					while (cmpCursor.Ok)
 					{
-						ComponentLayout2 cmpInfo = (ComponentLayout2) cmpCursor.Current;
+						LayeredComponent cmpInfo = (LayeredComponent) cmpCursor.Current;
 
 						int bestDepth = 0;
 						double bestRatio = 0;
@@ -634,7 +634,7 @@ namespace zaldaNia.Layout.Hierarchic
 			/// <param name="ranksToAddTo">the number of ranks below the minimum to add the
 			/// component to.
 			/// </param>
-			private void  AssignComponentInfo(ComponentLayout2 component, int ranksToAddTo, INodeMap resultMap)
+			private void  AssignComponentInfo(LayeredComponent component, int ranksToAddTo, INodeMap resultMap)
 			{
 				int rankSpan = maxCompDepth - minCompDepth;
 
@@ -686,7 +686,7 @@ namespace zaldaNia.Layout.Hierarchic
 			/// </param>
 			/// <returns> the new dimension of the tree with the added component.
 			/// </returns>
-			private YDimension AssignedComponentSizes(ComponentLayout2 component, int ranksToAddTo)
+			private YDimension AssignedComponentSizes(LayeredComponent component, int ranksToAddTo)
 			{
 				// Computes the same growth as AssignComponentInfo but changes no state. It returns
 				// null when a rank would fall past treeDims.
@@ -721,7 +721,7 @@ namespace zaldaNia.Layout.Hierarchic
 			}
 		}
 		
-		private class ComponentLayout2
+		private class LayeredComponent
 		{
 			private NodeList nodeList;
 			private object index;
@@ -733,7 +733,7 @@ namespace zaldaNia.Layout.Hierarchic
 			private readonly AspectRatioComponentLayerer enclosingInstance;
 			private bool needsSizeRecalc = true;
 
-			public ComponentLayout2(AspectRatioComponentLayerer enclosingInstance, Node node, int index)
+			public LayeredComponent(AspectRatioComponentLayerer enclosingInstance, Node node, int index)
 			{
 				this.enclosingInstance = enclosingInstance;
 				nodeList = new NodeList(node);
@@ -839,8 +839,8 @@ namespace zaldaNia.Layout.Hierarchic
 
 			public virtual int Compare(object edge1, object edge2)
 			{
-				ComponentLayout2 cs1 = (ComponentLayout2) edge1;
-				ComponentLayout2 cs2 = (ComponentLayout2) edge2;
+				LayeredComponent cs1 = (LayeredComponent) edge1;
+				LayeredComponent cs2 = (LayeredComponent) edge2;
 
 				double oldRatioSum = cs2.GetAspectMetric();
 				double newRatioSum = cs1.GetAspectMetric();
@@ -875,7 +875,7 @@ namespace zaldaNia.Layout.Hierarchic
 				return new YDimension(maxHeight, width);
 			}
 
-			public virtual void Pack(ComponentLayout2 ci, ILayers target)
+			public virtual void Pack(LayeredComponent ci, ILayers target)
 			{
 				ILayers source = ci.GetLayers();
 				if (source.Size() == 0)
