@@ -42,7 +42,7 @@ namespace zaldaNia.Layout.Router
 			}
 		}
 
-		internal class Obstacle2
+		internal class CircularObstacle
 		{
 			public double CenterX;
 
@@ -62,7 +62,7 @@ namespace zaldaNia.Layout.Router
 
 			public int NodeIndex;
 
-			public Obstacle2(int nodeIndex, double centerX, double centerY, double radius, double weight)
+			public CircularObstacle(int nodeIndex, double centerX, double centerY, double radius, double weight)
 			{
 				CenterX = centerX;
 				CenterY = centerY;
@@ -629,10 +629,10 @@ namespace zaldaNia.Layout.Router
 			for (int i = 0; i < obstacles.Count; i++)
 			{
 				abortHandler.Check();
-				Obstacle2 obstacle = (Obstacle2)obstacles[i];
+				CircularObstacle obstacle = (CircularObstacle)obstacles[i];
 				for (int j = i + 1; j < obstacles.Count; j++)
 				{
-					Obstacle2 other = (Obstacle2)obstacles[j];
+					CircularObstacle other = (CircularObstacle)obstacles[j];
 					double num = YPoint.Distance(obstacle.CenterX, obstacle.CenterY, other.CenterX, other.CenterY);
 					// Obstacles whose circles come within 3 of each other are both scaled by
 					// distance/(sum+3); each keeps its smallest scale over all pairs.
@@ -654,12 +654,12 @@ namespace zaldaNia.Layout.Router
 			// Radius is the half diagonal plus distance, so the circle encloses the whole node
 			// rectangle.
 			double num = Math.Sqrt(width * width + height * height) * 0.5 + distance;
-			Obstacle2 obstacle = new Obstacle2(nodeIndex, x + width / 2.0, y + height / 2.0, num, 2.0);
+			CircularObstacle obstacle = new CircularObstacle(nodeIndex, x + width / 2.0, y + height / 2.0, num, 2.0);
 			obstacles.Add(obstacle);
 			InsertIntoGrid(obstacle);
 		}
 
-		private void InsertIntoGrid(Obstacle2 obstacle)
+		private void InsertIntoGrid(CircularObstacle obstacle)
 		{
 			// An obstacle is listed in every cell its bounding square touches, clamped to the
 			// grid.
@@ -701,7 +701,7 @@ namespace zaldaNia.Layout.Router
 					ObjectArrayList cell = array[j];
 					for (int num8 = cell.Count - 1; num8 >= 0; num8--)
 					{
-						Obstacle2 obstacle = (Obstacle2)cell[num8];
+						CircularObstacle obstacle = (CircularObstacle)cell[num8];
 						if (obstacle.VisitStamp == visitStamp)
 						{
 							continue;
@@ -1077,7 +1077,7 @@ namespace zaldaNia.Layout.Router
 						ObjectArrayList cell = array[j];
 						for (int k = cell.Count - 1; k >= 0; k--)
 						{
-							Obstacle2 obstacle = (Obstacle2)cell[k];
+							CircularObstacle obstacle = (CircularObstacle)cell[k];
 							if (obstacle.VisitStamp == visitStamp)
 							{
 								continue;
