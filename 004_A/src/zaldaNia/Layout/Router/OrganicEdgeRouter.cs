@@ -74,7 +74,7 @@ namespace zaldaNia.Layout.Router
 			}
 		}
 
-		internal class Bend2
+		internal class MovingBend
 		{
 			public double StepLength;
 
@@ -104,7 +104,7 @@ namespace zaldaNia.Layout.Router
 
 			public double Bias;
 
-			public Bend2(double x, double y)
+			public MovingBend(double x, double y)
 			{
 				Reset();
 				X = x;
@@ -789,7 +789,7 @@ namespace zaldaNia.Layout.Router
 			minimumDistance = distance * 64.0;
 			SetDistanceParameters(minimumDistance);
 			stepSquareSum = 0.0;
-			Bend2 bend = CreateBend(yPoint.X, yPoint.Y);
+			MovingBend bend = CreateBend(yPoint.X, yPoint.Y);
 			bend.Cell = bends.AddLast(bend);
 			if (edgeLayout.PointCount() > 0)
 			{
@@ -820,8 +820,8 @@ namespace zaldaNia.Layout.Router
 				ListCell lastCell = bends.LastCell;
 				for (ListCell listCell = bends.FirstCell; listCell != lastCell; listCell = listCell.Succ())
 				{
-					Bend2 current = (Bend2)listCell.Info;
-					Bend2 next = (Bend2)listCell.Succ().Info;
+					MovingBend current = (MovingBend)listCell.Info;
+					MovingBend next = (MovingBend)listCell.Succ().Info;
 					if (flag = IntersectsObstacle(current.X, current.Y, next.X, next.Y, sourceIndex, targetIndex))
 					{
 						break;
@@ -878,7 +878,7 @@ namespace zaldaNia.Layout.Router
 						if (bends.Count > 2)
 						{
 							ListCell lastCell2 = bends.LastCell;
-							Bend2 first = (Bend2)bends.FirstCell.Info;
+							MovingBend first = (MovingBend)bends.FirstCell.Info;
 							// The first bend gets no repulsion of its own from ComputeRepulsion,
 							// but the second bend's call adds to it, so it is zeroed here first.
 							first.Bias = 0.0;
@@ -886,18 +886,18 @@ namespace zaldaNia.Layout.Router
 							first.ForceX = 0.0;
 							for (ListCell listCell2 = bends.FirstCell.Succ(); listCell2 != null; listCell2 = listCell2.Succ())
 							{
-								Bend2 current = (Bend2)listCell2.Info;
+								MovingBend current = (MovingBend)listCell2.Info;
 								ComputeRepulsion(current);
 							}
 							for (ListCell listCell3 = bends.FirstCell.Succ(); listCell3 != lastCell2; listCell3 = listCell3.Succ())
 							{
-								Bend2 current = (Bend2)listCell3.Info;
+								MovingBend current = (MovingBend)listCell3.Info;
 								double length = ComputeForce(current, force);
 								UpdateStep(current, force, length);
 							}
 							for (ListCell listCell4 = bends.FirstCell.Succ(); listCell4 != lastCell2; listCell4 = listCell4.Succ())
 							{
-								Bend2 current = (Bend2)listCell4.Info;
+								MovingBend current = (MovingBend)listCell4.Info;
 								MoveBend(current);
 							}
 						}
@@ -916,7 +916,7 @@ namespace zaldaNia.Layout.Router
 				ListCell listCell5 = bends.FirstCell.Succ();
 				while (listCell5 != lastCell3)
 				{
-					bend = (Bend2)listCell5.Info;
+					bend = (MovingBend)listCell5.Info;
 					edgeLayout.AddPoint(bend.X, bend.Y);
 					listCell5 = listCell5.Succ();
 				}
@@ -933,17 +933,17 @@ namespace zaldaNia.Layout.Router
 				return;
 			}
 			ListCell cell = bends.FirstCell;
-			Bend2 first = (Bend2)cell.Info;
+			MovingBend first = (MovingBend)cell.Info;
 			double x1 = first.X;
 			double y1 = first.Y;
 			cell = cell.Succ();
-			Bend2 second = (Bend2)cell.Info;
+			MovingBend second = (MovingBend)cell.Info;
 			double x2 = second.X;
 			double y2 = second.Y;
 			cell = cell.Succ();
 			while (cell != null)
 			{
-				Bend2 third = (Bend2)cell.Info;
+				MovingBend third = (MovingBend)cell.Info;
 				double a = x2 - x1;
 				double b = y2 - y1;
 				double x3 = third.X;
@@ -959,7 +959,7 @@ namespace zaldaNia.Layout.Router
 				if (a3 * a3 + a4 * a4 < num)
 				{
 					// The dropped bend goes back into the pool for reuse.
-					ReleaseBend((Bend2)bends.RemoveCell(cell.Pred()));
+					ReleaseBend((MovingBend)bends.RemoveCell(cell.Pred()));
 					x2 = x3;
 					y2 = y3;
 				}
@@ -974,20 +974,20 @@ namespace zaldaNia.Layout.Router
 			}
 		}
 
-		private Bend2 CreateBend(double x, double y)
+		private MovingBend CreateBend(double x, double y)
 		{
 			if (bendPool.Count > 0)
 			{
-				Bend2 bend = (Bend2)bendPool.Pop();
+				MovingBend bend = (MovingBend)bendPool.Pop();
 				bend.Reset();
 				bend.X = x;
 				bend.Y = y;
 				return bend;
 			}
-			return new Bend2(x, y);
+			return new MovingBend(x, y);
 		}
 
-		private void ReleaseBend(Bend2 bend)
+		private void ReleaseBend(MovingBend bend)
 		{
 			bendPool.Push(bend);
 		}
@@ -1002,7 +1002,7 @@ namespace zaldaNia.Layout.Router
 			ListCell lastCell = bends.LastCell;
 			for (ListCell cell = bends.FirstCell.Succ(); cell != lastCell; cell = cell.Succ())
 			{
-				Bend2 bend = (Bend2)cell.Info;
+				MovingBend bend = (MovingBend)cell.Info;
 				bend.Reset();
 				bend.StepLength = step;
 			}
@@ -1016,12 +1016,12 @@ namespace zaldaNia.Layout.Router
 			ListCell listCell = bends.FirstCell.Succ();
 			while (listCell != null)
 			{
-				SubdivideSegment((Bend2)listCell.Pred().Info, (Bend2)listCell.Info, distance);
+				SubdivideSegment((MovingBend)listCell.Pred().Info, (MovingBend)listCell.Info, distance);
 				listCell = listCell.Succ();
 			}
 		}
 
-		private void SubdivideSegment(Bend2 start, Bend2 end, double distance)
+		private void SubdivideSegment(MovingBend start, MovingBend end, double distance)
 		{
 			double num = end.X - start.X;
 			double num2 = end.Y - start.Y;
@@ -1037,7 +1037,7 @@ namespace zaldaNia.Layout.Router
 				double num8 = start.Y + num6;
 				for (int i = 0; i < num4; i++)
 				{
-					Bend2 bend = CreateBend(num7, num8);
+					MovingBend bend = CreateBend(num7, num8);
 					bend.Cell = bends.InsertBefore(bend, end.Cell);
 					num7 += num5;
 					num8 += num6;
@@ -1045,12 +1045,12 @@ namespace zaldaNia.Layout.Router
 			}
 		}
 
-		private void ComputeRepulsion(Bend2 bend)
+		private void ComputeRepulsion(MovingBend bend)
 		{
 			// A new stamp per segment makes each obstacle count once, even when it is listed in
 			// several grid cells.
 			visitStamp++;
-			Bend2 previous = (Bend2)bend.Cell.Pred().Info;
+			MovingBend previous = (MovingBend)bend.Cell.Pred().Info;
 			double forceX = 0.0;
 			double forceY = 0.0;
 			double dx = bend.X - previous.X;
@@ -1202,9 +1202,9 @@ namespace zaldaNia.Layout.Router
 			bend.ForceY = forceY;
 		}
 
-		private double ComputeForce(Bend2 bend, Force force)
+		private double ComputeForce(MovingBend bend, Force force)
 		{
-			Bend2 previous = (Bend2)bend.Cell.Pred().Info;
+			MovingBend previous = (MovingBend)bend.Cell.Pred().Info;
 			double d;
 			double num = (d = previous.X - bend.X);
 			double d2;
@@ -1212,7 +1212,7 @@ namespace zaldaNia.Layout.Router
 			double num3 = 3.0;
 			d *= num3;
 			d2 *= num3;
-			Bend2 next = (Bend2)bend.Cell.Succ().Info;
+			MovingBend next = (MovingBend)bend.Cell.Succ().Info;
 			double num4 = next.X - bend.X;
 			double num5 = next.Y - bend.Y;
 			double num6 = 3.0;
@@ -1227,7 +1227,7 @@ namespace zaldaNia.Layout.Router
 			return Math.Sqrt(d * d + d2 * d2);
 		}
 
-		private void UpdateStep(Bend2 bend, Force force, double length)
+		private void UpdateStep(MovingBend bend, Force force, double length)
 		{
 			if (length > 1E-05)
 			{
@@ -1265,7 +1265,7 @@ namespace zaldaNia.Layout.Router
 			}
 		}
 
-		private void MoveBend(Bend2 bend)
+		private void MoveBend(MovingBend bend)
 		{
 			if (bend.Length > 0.0)
 			{
