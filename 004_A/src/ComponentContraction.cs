@@ -53,10 +53,10 @@ internal class ComponentContraction : IValueSource, IIteratorSource {
 			GroupTreeNode targetItem = this.componentMap.GetItem(edgeCursor.Edge.Target);
 			// Both ends must share a group; CreateRepresentativeEdges must have run first or this
 			// throws.
-			if (sourceItem.Next2() != targetItem.Next2()) {
+			if (sourceItem.GetParentItem() != targetItem.GetParentItem()) {
 				throw new System.Exception("Replace edges by their representatives!");
 			}
-			((GroupEdgeSet)this.componentFamily.GetValue((ComponentItem)sourceItem.Next2())).AddEdge(edge);
+			((GroupEdgeSet)this.componentFamily.GetValue((ComponentItem)sourceItem.GetParentItem())).AddEdge(edge);
 			edgeCursor.Next();
 		}
 	}

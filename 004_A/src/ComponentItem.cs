@@ -63,7 +63,7 @@ internal class ComponentItem : IIterator
   }
 
   [SpecialName]
-  public virtual IIterator Next2()
+  public virtual IIterator GetParentItem()
   {
     return this.parent;
   }
@@ -102,6 +102,6 @@ internal class ComponentItem : IIterator
     // A root has no parent list to leave, so detaching it does nothing.
     if (this.HasNext())
       return;
-    ((ComponentItem) this.Next2()).children.Remove(this);
+    ((ComponentItem) this.GetParentItem()).children.Remove(this);
   }
 }

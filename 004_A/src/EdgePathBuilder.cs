@@ -75,13 +75,13 @@ public virtual EdgeList BuildEdgePath(Edge edge)
 			while (targetGroup.GetIndex() > sourceGroup.GetIndex())
 			{
 				pending.Push(targetGroup);
-				targetGroup = (GroupTreeNode)targetGroup.Next2();
+				targetGroup = (GroupTreeNode)targetGroup.GetParentItem();
 			}
 			Edge previousEdge = null;
 			Edge lastDescending = null;
 			while (!TreeUtil.IsSameParent(sourceGroup, targetGroup))
 			{
-				GroupTreeNode parentGroup = (GroupTreeNode)sourceGroup.Next2();
+				GroupTreeNode parentGroup = (GroupTreeNode)sourceGroup.GetParentItem();
 				Edge upEdge = graph.CreateEdge(sourceGroup.GetNode(), parentGroup.GetNode());
 				context.CreateMirror(upEdge);
 				ListCell listCell = edgeList.AddLast(upEdge);
@@ -96,7 +96,7 @@ public virtual EdgeList BuildEdgePath(Edge edge)
 				if (sourceGroup.GetIndex() == targetGroup.GetIndex())
 				{
 					pending.Push(targetGroup);
-					targetGroup = (GroupTreeNode)targetGroup.Next2();
+					targetGroup = (GroupTreeNode)targetGroup.GetParentItem();
 				}
 				previousEdge = upEdge;
 				sourceGroup = parentGroup;

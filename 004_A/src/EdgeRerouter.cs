@@ -284,9 +284,9 @@ private Edge RouteThroughSplit(Edge pathEdge)
 	GroupTreeNode firstGroup = nodeGroups.GetItem(firstNode);
 	GroupTreeNode secondGroup = nodeGroups.GetItem(secondNode);
 	bool swapped = false;
-	// Normalizes the pair so that firstGroup is the child when one group is the parent (Next2) of
+	// Normalizes the pair so that firstGroup is the child when one group is the parent (GetParentItem) of
 	// the other.
-	if (secondGroup == firstGroup.Next2())
+	if (secondGroup == firstGroup.GetParentItem())
 	{
 		swapped = true;
 		Node tempNode = firstNode;
@@ -301,7 +301,7 @@ private Edge RouteThroughSplit(Edge pathEdge)
 	}
 	// Parent/child case: the split node becomes a child of firstGroup, and the new edges join an
 	// existing partner chain.
-	if (firstGroup == secondGroup.Next2())
+	if (firstGroup == secondGroup.GetParentItem())
 	{
 		splitNode = graph.CreateNode();
 		context.SetNodeOpen(splitNode);
@@ -370,7 +370,7 @@ private Edge RouteThroughSplit(Edge pathEdge)
 	{
 		splitNode = graph.CreateNode();
 		context.SetNodeOpen(splitNode);
-		GroupTreeNode parentGroup = (GroupTreeNode)firstGroup.Next2();
+		GroupTreeNode parentGroup = (GroupTreeNode)firstGroup.GetParentItem();
 		GroupTreeNode splitGroup = nodeGroups.AddChild(parentGroup, splitNode);
 		parentGroup.AddChildNode(splitGroup);
 		if (!context.IsMirrored(counterpart))

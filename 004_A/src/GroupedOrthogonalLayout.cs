@@ -499,7 +499,7 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 				// zero-sized helper node added to the source item's parent.
 				if (commonAncestor == sourceItem)
 				{
-					GroupTreeNode parentItem = (GroupTreeNode)sourceItem.Next2();
+					GroupTreeNode parentItem = (GroupTreeNode)sourceItem.GetParentItem();
 					Node node = layoutGraph.CreateNode();
 					layoutGraph.SetSize(node, 0.0, 0.0);
 					GroupTreeNode dummyItem = hierarchy.AddChild(parentItem, node);
@@ -518,7 +518,7 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 				}
 				else if (commonAncestor == targetItem)
 				{
-					GroupTreeNode parentItem2 = (GroupTreeNode)targetItem.Next2();
+					GroupTreeNode parentItem2 = (GroupTreeNode)targetItem.GetParentItem();
 					Node node2 = layoutGraph.CreateNode();
 					layoutGraph.SetSize(node2, 0.0, 0.0);
 					GroupTreeNode dummyItem2 = hierarchy.AddChild(parentItem2, node2);

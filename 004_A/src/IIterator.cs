@@ -22,7 +22,7 @@ internal interface IIterator
     /// <summary>
     /// Returns the parent of this item, or <c>null</c> for the root.
     /// </summary>
-    IIterator Next2();
+    IIterator GetParentItem();
 
     /// <summary>
     /// Returns <c>true</c> if this item has no children.

@@ -54,10 +54,10 @@ internal abstract class MappedTreeItem : IIterator
 
 	///
 	/// Returns the mapped parent.
-	public virtual IIterator Next2()
+	public virtual IIterator GetParentItem()
 	{
 		// The parent is mapped back through the data map so callers stay among the mapped items.
-		ComponentItem p = (ComponentItem) treeNode.Next2();
+		ComponentItem p = (ComponentItem) treeNode.GetParentItem();
 		// A root's null parent is handed to the data map as a key.
 		return (IIterator) dataMap.GetValue(p);
 	}

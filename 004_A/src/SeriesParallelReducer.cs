@@ -85,9 +85,9 @@ internal class SeriesParallelReducer
       zaldaNia.Algorithms.Node target = edge.Target;
       ComponentItem sourceItem = groupTree.GetItem(source);
       ComponentItem targetItem = groupTree.GetItem(target);
-      // When the source's group item is the target item's Next2, the edge is a secondary edge at
+      // When the source's group item is the target item's GetParentItem, the edge is a secondary edge at
       // the source and a primary edge at the target.
-      if (sourceItem == targetItem.Next2())
+      if (sourceItem == targetItem.GetParentItem())
       {
         context.RemoveSecondaryEdge(source, edge);
         context.RemovePrimaryEdge(target, counterpart);
@@ -101,7 +101,7 @@ internal class SeriesParallelReducer
           return;
         }
       }
-      else if (targetItem == sourceItem.Next2())
+      else if (targetItem == sourceItem.GetParentItem())
       {
         context.RemoveSecondaryEdge(target, counterpart);
         context.RemovePrimaryEdge(source, edge);
@@ -115,7 +115,7 @@ internal class SeriesParallelReducer
       }
       else
       {
-        // Neither endpoint is the other's Next2, so both ends hold the edges as primary edges.
+        // Neither endpoint is the other's GetParentItem, so both ends hold the edges as primary edges.
         context.RemovePrimaryEdge(target, counterpart);
         context.RemovePrimaryEdge(source, edge);
         graph.RemoveEdge(edge);
@@ -224,14 +224,14 @@ internal class SeriesParallelReducer
         zaldaNia.Algorithms.Node target = mergedEdge.Target;
         ComponentItem sourceItem = groupTree.GetItem(source);
         ComponentItem targetItem = groupTree.GetItem(target);
-        // The merged edge is registered as primary or secondary at each end by the same Next2 rule
+        // The merged edge is registered as primary or secondary at each end by the same GetParentItem rule
         // used in ReduceEdge.
-        if (targetItem == sourceItem.Next2())
+        if (targetItem == sourceItem.GetParentItem())
         {
           context.ReplacePrimaryEdge(source, firstEdge, mergedEdge);
           context.ReplaceSecondaryEdge(target, secondReverse, mergedReverse);
         }
-        else if (sourceItem == targetItem.Next2())
+        else if (sourceItem == targetItem.GetParentItem())
         {
           context.ReplaceSecondaryEdge(source, firstEdge, mergedEdge);
           context.ReplacePrimaryEdge(target, secondReverse, mergedReverse);

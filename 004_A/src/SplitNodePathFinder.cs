@@ -172,11 +172,11 @@ internal class SplitNodePathFinder : GraphRebuilder
       IIterator sourceItem = NodeGroups.GetItem(source), targetItem = NodeGroups.GetItem(target), commonParent = TreeUtil.GetCommonParent(sourceItem, targetItem);
       // Ancestors on the source side get forward copies and ancestors on the target side get
       // backward copies, so crossings are directed from source toward target.
-      for (sourceItem = sourceItem.Next2();sourceItem != commonParent;sourceItem = sourceItem.Next2())
+      for (sourceItem = sourceItem.GetParentItem();sourceItem != commonParent;sourceItem = sourceItem.GetParentItem())
       {
         AddIncidentEdges(((GroupTreeNode) sourceItem).GetNode(), ForwardCopy);
       }
-      for (targetItem = targetItem.Next2();targetItem != commonParent;targetItem = targetItem.Next2())
+      for (targetItem = targetItem.GetParentItem();targetItem != commonParent;targetItem = targetItem.GetParentItem())
       {
         AddIncidentEdges(((GroupTreeNode) targetItem).GetNode(), BackwardCopy);
       }

@@ -14,7 +14,7 @@ internal class TreeUtil
 		// HasNext is true only at the root, so this climbs parents until it reaches it.
 		while (!root.HasNext())
 		{
-			root = root.Next2();
+			root = root.GetParentItem();
 		}
 		return root;
 	}
@@ -26,7 +26,7 @@ internal class TreeUtil
 		// A root has no parent, so two roots never count as siblings.
 		if (!x.HasNext() && !y.HasNext())
 		{
-			if (x.Next2() == y.Next2())
+			if (x.GetParentItem() == y.GetParentItem())
 			{
 				return true;
 			}
@@ -57,17 +57,17 @@ internal class TreeUtil
 			// depth.
 			while (oldX.GetIndex() > oldY.GetIndex())
 			{		// reduce node with greater depth
-				oldX = oldX.Next2();
+				oldX = oldX.GetParentItem();
 			}
 			while (oldX.GetIndex() < oldY.GetIndex())
 			{
-				oldY = oldY.Next2();
+				oldY = oldY.GetParentItem();
 			}
 			// Once at equal depth, both climb together until they share a parent.
 			while (!IsSameParent(oldX, oldY))
 			{		// now both are at the same level and they can be peeked at once
-				oldX = oldX.Next2();
-				oldY = oldY.Next2();
+				oldX = oldX.GetParentItem();
+				oldY = oldY.GetParentItem();
 			}
 		}
 		else
@@ -84,7 +84,7 @@ internal class TreeUtil
 	{
 		// Both results have the same parent, which is the common ancestor.
 		IIterator[] ancestors = GetPathToCommonAncestor(x, y);
-		return ancestors[0].Next2();
+		return ancestors[0].GetParentItem();
 	}
 	
 	///
@@ -99,7 +99,7 @@ internal class TreeUtil
 			IIterator j = y;
 			while (i.GetIndex() > j.GetIndex())
 			{
-				i = i.Next2();
+				i = i.GetParentItem();
 			}
 			// Here i has climbed to j's depth; equality means y is an ancestor of x or the same
 			// node.
@@ -109,7 +109,7 @@ internal class TreeUtil
 			}
 			while (i.GetIndex() < j.GetIndex())
 			{
-				j = j.Next2();
+				j = j.GetParentItem();
 			}
 			// Equality here means x is an ancestor of y; otherwise null is returned.
 			if (i == j)
