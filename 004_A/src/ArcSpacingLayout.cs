@@ -37,7 +37,7 @@ class ArcSpacingLayout: BendPlacerBase {
 
 	protected override void AddIntermediatePoints(YList bendList, RadialLayout.PolarCoordinate start, RadialLayout.PolarCoordinate end, bool startRadial, bool endRadial) {
 		var angleBefore = start.IsAngleBefore(end);
-		var deltaRadius = end.Radius2 - start.Radius2;
+		var deltaRadius = end.Radius - start.Radius;
 		var deltaAngle = RadialLayout.PolarCoordinate.NormalizeAngleDelta(start.Angle, end.Angle, angleBefore);
 		// Endpoints at almost the same angle need no bends; the straight segment already follows
 		// the radius.
@@ -46,7 +46,7 @@ class ArcSpacingLayout: BendPlacerBase {
 		}
 		// Approximate path length: radial distance plus the arc at the mean radius, e.g. radii 100
 		// to 200 over 0.5 rad gives 100 + 150*0.5 = 175.
-		var arcLength = Math.Abs(deltaRadius) + (start.Radius2 + deltaRadius / 2.0) * Math.Abs(deltaAngle);
+		var arcLength = Math.Abs(deltaRadius) + (start.Radius + deltaRadius / 2.0) * Math.Abs(deltaAngle);
 		// At least one bend is placed even when the arc is shorter than BendSpacing.
 		var pointCount = Math.Max(1, LangSupport.TruncateToInt(Math.Floor(arcLength / this.BendSpacing)));
 		var progress = 0.0;
@@ -84,7 +84,7 @@ class ArcSpacingLayout: BendPlacerBase {
 				} else if (deltaAngle == 0.0) {
 					linearWeight = 1.0;
 				} else {
-					var scaledArc = (start.Radius2 + deltaRadius / 2.0) * deltaAngle;
+					var scaledArc = (start.Radius + deltaRadius / 2.0) * deltaAngle;
 					// Ratio of radial change to arc length, scaled by curveFactor, capped at 1 so
 					// the blend stays between linear and sinusoidal.
 					linearWeight = Math.Min(1.0, Math.Abs(deltaRadius / scaledArc * this.curveFactor * Math.PI / deltaAngle));
@@ -109,7 +109,7 @@ class ArcSpacingLayout: BendPlacerBase {
 				radiusFactor = straight;
 				angleFactor = curved;
 			}
-			var radius = start.Radius2 + radiusFactor * deltaRadius;
+			var radius = start.Radius + radiusFactor * deltaRadius;
 			var angle = start.Angle + angleFactor * deltaAngle;
 			bendList.Add(RadialLayout.PolarCoordinate.ToCartesian(radius, angle));
 		}
@@ -129,7 +129,7 @@ class ArcSpacingLayout: BendPlacerBase {
 				radiusFactor = straight;
 				angleFactor = curved;
 			}
-			var radius = end.Radius2 - radiusFactor * deltaRadius;
+			var radius = end.Radius - radiusFactor * deltaRadius;
 			var angle = end.Angle - angleFactor * deltaAngle;
 			bendList.Add(RadialLayout.PolarCoordinate.ToCartesian(radius, angle));
 		}

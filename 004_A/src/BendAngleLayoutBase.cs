@@ -165,7 +165,7 @@ internal abstract class BendAngleLayoutBase : IItemFilter
 		{
 			ListCell firstCell = points.FirstCell;
 			double firstAngle = ((PolarCoordinate)firstCell.Info).Angle;
-			double firstRadius = ((PolarCoordinate)firstCell.Info).Radius2;
+			double firstRadius = ((PolarCoordinate)firstCell.Info).Radius;
 			ListCell middleCell = firstCell.Succ();
 			double centerAngle = ((PolarCoordinate)middleCell.Info).Angle;
 			if (firstRadius == 0.0)

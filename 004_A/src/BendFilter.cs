@@ -24,7 +24,7 @@ internal class BendFilter : BendAngleLayoutBase
 		for (int i = 0; i < candidates.Count - 2; i++)
 		{
 			PolarCoordinate point = (PolarCoordinate)iterator.GetValue();
-			result.Add(PolarCoordinate.ToCartesian(point.Radius2, point.Angle));
+			result.Add(PolarCoordinate.ToCartesian(point.Radius, point.Angle));
 		}
 		this.RemoveCollinearPoints(result);
 		return result;

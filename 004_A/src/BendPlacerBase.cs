@@ -24,23 +24,23 @@ internal abstract class BendPlacerBase : BendAngleLayoutBase
 				bool wasRising = true;
 				if (beforePrevious != null)
 				{
-					wasRising = (beforePrevious.Radius2 < previous.Radius2);
+					wasRising = (beforePrevious.Radius < previous.Radius);
 				}
-				bool rising = previous.Radius2 < current.Radius2;
+				bool rising = previous.Radius < current.Radius;
 				bool turnsNext = false;
 				if (cell.Succ() != null)
 				{
 					PolarCoordinate next = (PolarCoordinate)cell.Succ().Info;
-					bool nextRising = current.Radius2 < next.Radius2;
+					bool nextRising = current.Radius < next.Radius;
 					turnsNext = (rising != nextRising);
 				}
 				// With restrictToInnerBends, segments touching the centre (radius 0) get no
 				// points, so the edge runs straight to the centre.
-				if (!base.restrictToInnerBends || (previous.Radius2 != 0.0 && current.Radius2 != 0.0))
+				if (!base.restrictToInnerBends || (previous.Radius != 0.0 && current.Radius != 0.0))
 				{
 					if (beforePrevious != null)
 					{
-						result.Add(PolarCoordinate.ToCartesian(previous.Radius2, previous.Angle));
+						result.Add(PolarCoordinate.ToCartesian(previous.Radius, previous.Angle));
 					}
 					this.AddIntermediatePoints(result, previous, current, wasRising != rising, turnsNext);
 				}

@@ -1971,12 +1971,12 @@ namespace zaldaNia.Layout.Radial
 
 		internal class PolarCoordinate
 		{
-			internal double Radius2;
+			internal double Radius;
 			internal double Angle;
 
 			internal PolarCoordinate(double radius, double angle)
 			{
-				this.Radius2 = radius;
+				this.Radius = radius;
 				this.Angle = angle;
 			}
 
@@ -2026,7 +2026,7 @@ namespace zaldaNia.Layout.Radial
 
 			internal static RadialLayout.PolarCoordinate MidpointPolar(RadialLayout.PolarCoordinate first, RadialLayout.PolarCoordinate second, bool positive)
 			{
-				double radius = (first.Radius2 + second.Radius2) / 2.0;
+				double radius = (first.Radius + second.Radius) / 2.0;
 				double delta = RadialLayout.PolarCoordinate.NormalizeAngleDelta(first.Angle, second.Angle, positive);
 				double angle = RadialLayout.PolarCoordinate.NormalizeAngle(first.Angle + delta / 2.0);
 				return new RadialLayout.PolarCoordinate(radius, angle);
