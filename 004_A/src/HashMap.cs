@@ -111,7 +111,7 @@ internal class HashMap : AbstractMap, ICloneable
 			hash = 0;
 			for (HashMap.Entry entry = this.table[0]; entry != null; entry = entry.Next)
 			{
-				if (entry.Hash == 0 && entry.Key2 == key)
+				if (entry.Hash == 0 && entry.EntryKey == key)
 				{
 					return true;
 				}
@@ -123,7 +123,7 @@ internal class HashMap : AbstractMap, ICloneable
 			int index = this.IndexFor(hash);
 			for (HashMap.Entry entry = this.table[index]; entry != null; entry = entry.Next)
 			{
-				if (entry.Hash == hash && (entry.Key2 == key || key.Equals(entry.Key2)))
+				if (entry.Hash == hash && (entry.EntryKey == key || key.Equals(entry.EntryKey)))
 				{
 					return true;
 				}
@@ -139,8 +139,8 @@ internal class HashMap : AbstractMap, ICloneable
 		{
 			for (HashMap.Entry entry = entries[i]; entry != null; entry = entry.Next)
 			{
-				if ((value == null) ? (entry.Value2 == null) : 
-					(entry.Value2 == value || value.Equals(entry.Value2)))
+				if ((value == null) ? (entry.EntryValue == null) : 
+					(entry.EntryValue == value || value.Equals(entry.EntryValue)))
 				{
 					return true;
 				}
@@ -154,7 +154,7 @@ internal class HashMap : AbstractMap, ICloneable
 		HashMap.Entry entry = this.GetEntry(key);
 		if (entry != null)
 		{
-			return entry.Value2;
+			return entry.EntryValue;
 		}
 		return null;
 	}
@@ -172,7 +172,7 @@ internal class HashMap : AbstractMap, ICloneable
 			HashMap.Entry entry;
 			for (entry = entries[0]; entry != null; entry = entry.Next)
 			{
-				if (entry.Key2 == null)
+				if (entry.EntryKey == null)
 				{
 					return entry;
 				}
@@ -184,7 +184,7 @@ internal class HashMap : AbstractMap, ICloneable
 			HashMap.Entry entry;
 			for (entry = entries[hash & entries.Length - 1]; entry != null; entry = entry.Next)
 			{
-				if (entry.Hash == hash && (entry.Key2 == key || key.Equals(entry.Key2)))
+				if (entry.Hash == hash && (entry.EntryKey == key || key.Equals(entry.EntryKey)))
 				{
 					return entry;
 				}
@@ -214,10 +214,10 @@ internal class HashMap : AbstractMap, ICloneable
 		// open iterators remain valid.
 		for (HashMap.Entry entry = first; entry != null; entry = entry.Next)
 		{
-			if (entry.Hash == hash && (entry.Key2 == key || (key != null && key.Equals(entry.Key2))))
+			if (entry.Hash == hash && (entry.EntryKey == key || (key != null && key.Equals(entry.EntryKey))))
 			{
-				object oldValue = entry.Value2;
-				entry.Value2 = value;
+				object oldValue = entry.EntryValue;
+				entry.EntryValue = value;
 				return oldValue;
 			}
 		}
@@ -275,8 +275,8 @@ internal class HashMap : AbstractMap, ICloneable
 		HashMap.Entry entry;
 		for (entry = this.table[index]; entry != null; entry = entry.Next)
 		{
-			if (entry.Hash == hash && ((key == null) ? (entry.Key2 == null) : 
-				(key == entry.Key2 || key.Equals(entry.Key2))))
+			if (entry.Hash == hash && ((key == null) ? (entry.EntryKey == null) : 
+				(key == entry.EntryKey || key.Equals(entry.EntryKey))))
 			{
 				break;
 			}
@@ -298,7 +298,7 @@ internal class HashMap : AbstractMap, ICloneable
 		}
 		this.size--;
 		this.ModCount++;
-		return entry.Value2;
+		return entry.EntryValue;
 	}
 
 	public override void PutAll(IDictionary<object,  object> map)
@@ -318,8 +318,8 @@ internal class HashMap : AbstractMap, ICloneable
 				HashMap.Entry source;
 				for (source = other.table[i]; source != null; source = source.Next)
 				{
-					object key = source.Key2;
-					object value = source.Value2;
+					object key = source.EntryKey;
+					object value = source.EntryValue;
 					int hash = source.Hash;
 					int index;
 					if (key == null)
@@ -335,9 +335,9 @@ internal class HashMap : AbstractMap, ICloneable
 					HashMap.Entry target;
 					for (target = this.table[index]; target != null; target = target.Next)
 					{
-						if (target.Hash == hash && (target.Key2 == key || (key != null && key.Equals(target.Key2))))
+						if (target.Hash == hash && (target.EntryKey == key || (key != null && key.Equals(target.EntryKey))))
 						{
-							target.Value2 = value;
+							target.EntryValue = value;
 							break;
 						}
 					}
@@ -401,7 +401,7 @@ internal class HashMap : AbstractMap, ICloneable
 				HashMap.Entry entry;
 				for (entry = entries[i]; entry != null; entry = entry.Next)
 				{
-					HashMap.Entry copy = new HashMap.Entry(this, entry.Hash, entry.Key2, entry.Value2, null);
+					HashMap.Entry copy = new HashMap.Entry(this, entry.Hash, entry.EntryKey, entry.EntryValue, null);
 					if (previous == null)
 					{
 						clone.table[i] = copy;
@@ -429,9 +429,9 @@ internal class HashMap : AbstractMap, ICloneable
 	{
 		internal readonly int Hash;
 
-		internal readonly object Key2;
+		internal readonly object EntryKey;
 
-		internal object Value2;
+		internal object EntryValue;
 
 		internal HashMap.Entry Next;
 		private readonly HashMap map;
@@ -442,19 +442,19 @@ internal class HashMap : AbstractMap, ICloneable
 		{
 			this.map = map;
 			this.Hash = hash;
-			this.Key2 = key;
-			this.Value2 = value;
+			this.EntryKey = key;
+			this.EntryValue = value;
 			this.Next = next;
 		}
 
 		public virtual object Key()
 		{
-			return this.Key2;
+			return this.EntryKey;
 		}
 
 		public virtual object Value()
 		{
-			return this.Value2;
+			return this.EntryValue;
 		}
 
 		/// <summary>
@@ -471,13 +471,13 @@ internal class HashMap : AbstractMap, ICloneable
 			{
 				IKeyValuePair pair = (IKeyValuePair)other;
 				object key = pair.Key();
-				return (key == this.Key2 || (key != null && key.Equals(this.Key2))) && (pair.Value() == this.Value2 || (this.Value2 != null && this.Value2.Equals(pair.Value())));
+				return (key == this.EntryKey || (key != null && key.Equals(this.EntryKey))) && (pair.Value() == this.EntryValue || (this.EntryValue != null && this.EntryValue.Equals(pair.Value())));
 			}
 			return false;
 		}
 		public override int GetHashCode()
 		{
-			return ((this.Key2 == null) ? 0 : this.Key2.GetHashCode()) ^ ((this.Value2 == null) ? 0 : this.Value2.GetHashCode());
+			return ((this.EntryKey == null) ? 0 : this.EntryKey.GetHashCode()) ^ ((this.EntryValue == null) ? 0 : this.EntryValue.GetHashCode());
 		}
 	}
 
@@ -497,7 +497,7 @@ internal class HashMap : AbstractMap, ICloneable
 				if (entry != null)
 				{
 					object value = pair.Value();
-					object current = entry.Value2;
+					object current = entry.EntryValue;
 					return current == value || (current != null && current.Equals(value));
 				}
 			}
