@@ -50,7 +50,7 @@ internal class PreRouter
 		{
 			createdCells = new ObjectArrayList();
 			routingGraph = new PreRouter.RoutingGraph();
-			rootNode = routingGraph.CreateNode2();
+			rootNode = routingGraph.CreateRoutingNode();
 			groupNodeToCells = zaldaNia.Algorithms.Util.Maps.CreateHashedNodeMap();
 			distanceNodeToCells = zaldaNia.Algorithms.Util.Maps.CreateHashedNodeMap();
 			labelToCells = new HashMap();
@@ -276,10 +276,10 @@ internal class PreRouter
 				this.ClearCrossingCosts(routingCell);
 				// The temporary root edges make every exit side of a target cell a zero-cost start
 				// of the search. They are removed again below.
-				edgeList.Add(this.routingGraph.CreateEdge2(this.rootNode, routingCell.sides[1]));
-				edgeList.Add(this.routingGraph.CreateEdge2(this.rootNode, routingCell.sides[5]));
-				edgeList.Add(this.routingGraph.CreateEdge2(this.rootNode, routingCell.sides[7]));
-				edgeList.Add(this.routingGraph.CreateEdge2(this.rootNode, routingCell.sides[3]));
+				edgeList.Add(this.routingGraph.CreateRoutingEdge(this.rootNode, routingCell.sides[1]));
+				edgeList.Add(this.routingGraph.CreateRoutingEdge(this.rootNode, routingCell.sides[5]));
+				edgeList.Add(this.routingGraph.CreateRoutingEdge(this.rootNode, routingCell.sides[7]));
+				edgeList.Add(this.routingGraph.CreateRoutingEdge(this.rootNode, routingCell.sides[3]));
 				PreRouter.AddPortViolationCosts(routingCell, allowedSides, this.portViolationEdges, portViolationPenalty);
 			}
 			for (int index = 0; index < pathSearchContext.SourceCellCount(); ++index)
@@ -1154,7 +1154,7 @@ internal class PreRouter
 
 		private PreRouter.RoutingEdge CreateConnection(PreRouter.RoutingCell fromCell, int fromSide, PreRouter.RoutingCell toCell, int toSide)
 		{
-			PreRouter.RoutingEdge routingEdge = this.routingGraph.CreateEdge2(fromCell.sides[fromSide], toCell.sides[toSide]);
+			PreRouter.RoutingEdge routingEdge = this.routingGraph.CreateRoutingEdge(fromCell.sides[fromSide], toCell.sides[toSide]);
 			// The distance cost is charged only when leaving a cell near nodes for a cell that is
 			// not near the same set of nodes, so staying beside one node is charged once.
 			if (fromCell.hasNodeEdgeDistance && !PreRouter.HaveSameDistanceNodes(fromCell, toCell))
@@ -1261,7 +1261,7 @@ internal class PreRouter
 				this.cell = partitionCell;
 				this.sides = new PreRouter.RoutingNode[8];
 				for (int index = 0; index < this.sides.Length; ++index)
-					this.sides[index] = graph.CreateNode2();
+					this.sides[index] = graph.CreateRoutingNode();
 			}
 
 			internal virtual bool HasCrossedNodes()
@@ -1290,56 +1290,56 @@ internal class PreRouter
 				// maximumDistance 500 and a length penalty of 2 gives 50 / 500 * 2 = 0.2.
 				double verticalLengthCost = this.cell.Height / maximumDistance * edgeLengthPenalty;
 				double horizontalLengthCost = this.cell.Width / maximumDistance * edgeLengthPenalty;
-				PreRouter.RoutingEdge turn1 = graph.CreateEdge2(this.sides[0], this.sides[7]);
+				PreRouter.RoutingEdge turn1 = graph.CreateRoutingEdge(this.sides[0], this.sides[7]);
 				// edgeKind holds the number of bends, so UpdateBendCosts can rebuild baseCost as
 				// edgeKind times the penalty.
 				turn1.edgeKind = 1;
 				turn1.baseCost = bendPenalty;
-				PreRouter.RoutingEdge turn2 = graph.CreateEdge2(this.sides[0], this.sides[3]);
+				PreRouter.RoutingEdge turn2 = graph.CreateRoutingEdge(this.sides[0], this.sides[3]);
 				turn2.edgeKind = 1;
 				turn2.baseCost = bendPenalty;
-				PreRouter.RoutingEdge turn3 = graph.CreateEdge2(this.sides[4], this.sides[7]);
+				PreRouter.RoutingEdge turn3 = graph.CreateRoutingEdge(this.sides[4], this.sides[7]);
 				turn3.edgeKind = 1;
 				turn3.baseCost = bendPenalty;
-				PreRouter.RoutingEdge turn4 = graph.CreateEdge2(this.sides[4], this.sides[3]);
+				PreRouter.RoutingEdge turn4 = graph.CreateRoutingEdge(this.sides[4], this.sides[3]);
 				turn4.edgeKind = 1;
 				turn4.baseCost = bendPenalty;
-				PreRouter.RoutingEdge turn5 = graph.CreateEdge2(this.sides[6], this.sides[5]);
+				PreRouter.RoutingEdge turn5 = graph.CreateRoutingEdge(this.sides[6], this.sides[5]);
 				turn5.edgeKind = 1;
 				turn5.baseCost = bendPenalty;
-				PreRouter.RoutingEdge turn6 = graph.CreateEdge2(this.sides[6], this.sides[1]);
+				PreRouter.RoutingEdge turn6 = graph.CreateRoutingEdge(this.sides[6], this.sides[1]);
 				turn6.edgeKind = 1;
 				turn6.baseCost = bendPenalty;
-				PreRouter.RoutingEdge turn7 = graph.CreateEdge2(this.sides[2], this.sides[5]);
+				PreRouter.RoutingEdge turn7 = graph.CreateRoutingEdge(this.sides[2], this.sides[5]);
 				turn7.edgeKind = 1;
 				turn7.baseCost = bendPenalty;
-				PreRouter.RoutingEdge turn8 = graph.CreateEdge2(this.sides[2], this.sides[1]);
+				PreRouter.RoutingEdge turn8 = graph.CreateRoutingEdge(this.sides[2], this.sides[1]);
 				turn8.edgeKind = 1;
 				turn8.baseCost = bendPenalty;
-				PreRouter.RoutingEdge uTurn1 = graph.CreateEdge2(this.sides[0], this.sides[1]);
+				PreRouter.RoutingEdge uTurn1 = graph.CreateRoutingEdge(this.sides[0], this.sides[1]);
 				uTurn1.edgeKind = 2;
 				uTurn1.baseCost = 2.0 * bendPenalty;
-				PreRouter.RoutingEdge uTurn2 = graph.CreateEdge2(this.sides[4], this.sides[5]);
+				PreRouter.RoutingEdge uTurn2 = graph.CreateRoutingEdge(this.sides[4], this.sides[5]);
 				uTurn2.edgeKind = 2;
 				uTurn2.baseCost = 2.0 * bendPenalty;
-				PreRouter.RoutingEdge uTurn3 = graph.CreateEdge2(this.sides[6], this.sides[7]);
+				PreRouter.RoutingEdge uTurn3 = graph.CreateRoutingEdge(this.sides[6], this.sides[7]);
 				uTurn3.edgeKind = 2;
 				uTurn3.baseCost = 2.0 * bendPenalty;
-				PreRouter.RoutingEdge uTurn4 = graph.CreateEdge2(this.sides[2], this.sides[3]);
+				PreRouter.RoutingEdge uTurn4 = graph.CreateRoutingEdge(this.sides[2], this.sides[3]);
 				uTurn4.edgeKind = 2;
 				uTurn4.baseCost = 2.0 * bendPenalty;
-				PreRouter.RoutingEdge straight1 = graph.CreateEdge2(this.sides[4], this.sides[1]);
+				PreRouter.RoutingEdge straight1 = graph.CreateRoutingEdge(this.sides[4], this.sides[1]);
 				// isFixed marks the straight edges, the only ones that carry length cost.
 				// UpdateLengthCosts relies on it.
 				straight1.isFixed = true;
 				straight1.lengthCost = verticalLengthCost;
-				PreRouter.RoutingEdge straight2 = graph.CreateEdge2(this.sides[6], this.sides[3]);
+				PreRouter.RoutingEdge straight2 = graph.CreateRoutingEdge(this.sides[6], this.sides[3]);
 				straight2.isFixed = true;
 				straight2.lengthCost = horizontalLengthCost;
-				PreRouter.RoutingEdge straight3 = graph.CreateEdge2(this.sides[2], this.sides[7]);
+				PreRouter.RoutingEdge straight3 = graph.CreateRoutingEdge(this.sides[2], this.sides[7]);
 				straight3.isFixed = true;
 				straight3.lengthCost = horizontalLengthCost;
-				PreRouter.RoutingEdge straight4 = graph.CreateEdge2(this.sides[0], this.sides[5]);
+				PreRouter.RoutingEdge straight4 = graph.CreateRoutingEdge(this.sides[0], this.sides[5]);
 				straight4.isFixed = true;
 				straight4.lengthCost = verticalLengthCost;
 			}
@@ -1352,12 +1352,12 @@ internal class PreRouter
 
 		internal class RoutingGraph : zaldaNia.Algorithms.Graph
 		{
-			internal virtual PreRouter.RoutingNode CreateNode2()
+			internal virtual PreRouter.RoutingNode CreateRoutingNode()
 			{
 				return new PreRouter.RoutingNode(this);
 			}
 
-			internal virtual PreRouter.RoutingEdge CreateEdge2(Node source, Node target)
+			internal virtual PreRouter.RoutingEdge CreateRoutingEdge(Node source, Node target)
 			{
 				return new PreRouter.RoutingEdge(this, source, null, target, null, GraphElementInsertion.After, GraphElementInsertion.After);
 			}
