@@ -288,7 +288,7 @@ namespace zaldaNia.Layout.Tree
 					childShape.MoveY(nodeTop - top);
 					if (eastProfile == null)
 					{
-						eastProfile = childShape.GetBorderLine(RotatableNodePlacerBase.ApproachResult.East2);
+						eastProfile = childShape.GetBorderLine(RotatableNodePlacerBase.ApproachResult.East);
 						childShape.MoveX(-childShape.GetMinX());
 					}
 					else

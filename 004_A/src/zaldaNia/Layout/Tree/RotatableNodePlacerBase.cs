@@ -183,19 +183,19 @@ namespace zaldaNia.Layout.Tree
 			ApproachResult side;
 			if (constraint.AtNorth)
 			{
-				side = ApproachResult.North2;
+				side = ApproachResult.North;
 			}
 			else if (constraint.AtEast)
 			{
-				side = ApproachResult.East2;
+				side = ApproachResult.East;
 			}
 			else if (constraint.AtSouth)
 			{
-				side = ApproachResult.South2;
+				side = ApproachResult.South;
 			}
 			else if (constraint.AtWest)
 			{
-				side = ApproachResult.West2;
+				side = ApproachResult.West;
 			}
 			else
 			{
@@ -474,8 +474,8 @@ namespace zaldaNia.Layout.Tree
 		}
 
 		/// <summary>
-		/// A two-dimensional vector: a move, a point or one of the four directions North2 (0,-1),
-		/// East2 (1,0), South2 (0,1) and West2 (-1,0); None2 is the zero vector. The directions are
+		/// A two-dimensional vector: a move, a point or one of the four directions North (0,-1),
+		/// East (1,0), South (0,1) and West (-1,0); None is the zero vector. The directions are
 		/// indexed 0 to 3 in that order, like the border lines of a subtree shape.
 		/// </summary>
 		public sealed class ApproachResult
@@ -490,15 +490,15 @@ namespace zaldaNia.Layout.Tree
 				this.y = y;
 			}
 
-			public static readonly ApproachResult North2 = new ApproachResult(0d, -1d);
+			public static readonly ApproachResult North = new ApproachResult(0d, -1d);
 
-			public static readonly ApproachResult East2 = new ApproachResult(1d, 0d);
+			public static readonly ApproachResult East = new ApproachResult(1d, 0d);
 
-			public static readonly ApproachResult South2 = new ApproachResult(0d, 1d);
+			public static readonly ApproachResult South = new ApproachResult(0d, 1d);
 
-			public static readonly ApproachResult West2 = new ApproachResult(-1d, 0d);
+			public static readonly ApproachResult West = new ApproachResult(-1d, 0d);
 
-			public static readonly ApproachResult None2 = new ApproachResult(0d, 0d);
+			public static readonly ApproachResult None = new ApproachResult(0d, 0d);
 
 			/// <summary>
 			/// Returns the shared instance for the zero vector and the four directions.
@@ -507,23 +507,23 @@ namespace zaldaNia.Layout.Tree
 			{
 				if (x == 0d && y == 0d)
 				{
-					return None2;
+					return None;
 				}
 				if (x == 0d && y == -1d)
 				{
-					return North2;
+					return North;
 				}
 				if (x == 1d && y == 0d)
 				{
-					return East2;
+					return East;
 				}
 				if (x == 0d && y == 1d)
 				{
-					return South2;
+					return South;
 				}
 				if (x == -1d && y == 0d)
 				{
-					return West2;
+					return West;
 				}
 				return new ApproachResult(x, y);
 			}
@@ -541,13 +541,13 @@ namespace zaldaNia.Layout.Tree
 				switch (direction)
 				{
 					case 0:
-						return North2;
+						return North;
 					case 1:
-						return East2;
+						return East;
 					case 2:
-						return South2;
+						return South;
 					case 3:
-						return West2;
+						return West;
 					default:
 						throw new ArgumentException("Invalid direction " + direction);
 				}
@@ -564,19 +564,19 @@ namespace zaldaNia.Layout.Tree
 
 			public int GetDirectionIndex()
 			{
-				if (Equals(North2))
+				if (Equals(North))
 				{
 					return 0;
 				}
-				if (Equals(East2))
+				if (Equals(East))
 				{
 					return 1;
 				}
-				if (Equals(South2))
+				if (Equals(South))
 				{
 					return 2;
 				}
-				if (Equals(West2))
+				if (Equals(West))
 				{
 					return 3;
 				}

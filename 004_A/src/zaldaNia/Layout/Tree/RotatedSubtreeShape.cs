@@ -223,17 +223,17 @@ namespace zaldaNia.Layout.Tree
 
         internal virtual RotatableNodePlacerBase.ApproachResult ApproachSouth(BorderLine border, double spacing)
         {
-            return PerformApproach(RotatableNodePlacerBase.ApproachResult.South2, border, spacing, false);
+            return PerformApproach(RotatableNodePlacerBase.ApproachResult.South, border, spacing, false);
         }
 
         internal virtual RotatableNodePlacerBase.ApproachResult ApproachEast(BorderLine border, double spacing)
         {
-            return PerformApproach(RotatableNodePlacerBase.ApproachResult.East2, border, spacing, false);
+            return PerformApproach(RotatableNodePlacerBase.ApproachResult.East, border, spacing, false);
         }
 
         internal virtual RotatableNodePlacerBase.ApproachResult ApproachWest(BorderLine border, double spacing)
         {
-            return PerformApproach(RotatableNodePlacerBase.ApproachResult.West2, border, spacing, false);
+            return PerformApproach(RotatableNodePlacerBase.ApproachResult.West, border, spacing, false);
         }
 
         internal virtual RotatableNodePlacerBase.ApproachResult ApproachNorth(BorderLine border, double spacing)
@@ -243,17 +243,17 @@ namespace zaldaNia.Layout.Tree
 
         internal virtual RotatableNodePlacerBase.ApproachResult ApproachSouth(BorderLine border)
         {
-            return PerformApproach(RotatableNodePlacerBase.ApproachResult.South2, border, 0, false);
+            return PerformApproach(RotatableNodePlacerBase.ApproachResult.South, border, 0, false);
         }
 
         internal virtual RotatableNodePlacerBase.ApproachResult ApproachEast(BorderLine border)
         {
-            return PerformApproach(RotatableNodePlacerBase.ApproachResult.East2, border, 0, false);
+            return PerformApproach(RotatableNodePlacerBase.ApproachResult.East, border, 0, false);
         }
 
         internal virtual RotatableNodePlacerBase.ApproachResult ApproachWest(BorderLine border)
         {
-            return PerformApproach(RotatableNodePlacerBase.ApproachResult.West2, border, 0, false);
+            return PerformApproach(RotatableNodePlacerBase.ApproachResult.West, border, 0, false);
         }
 
         internal virtual RotatableNodePlacerBase.ApproachResult ApproachNorth(BorderLine border)
@@ -263,7 +263,7 @@ namespace zaldaNia.Layout.Tree
 
         internal virtual RotatableNodePlacerBase.ApproachResult ApproachNorth(BorderLine border, double spacing, bool onlyPositive)
         {
-            return PerformApproach(RotatableNodePlacerBase.ApproachResult.North2, border, spacing, onlyPositive);
+            return PerformApproach(RotatableNodePlacerBase.ApproachResult.North, border, spacing, onlyPositive);
         }
 
         private RotatableNodePlacerBase.ApproachResult PerformApproach(RotatableNodePlacerBase.ApproachResult direction, BorderLine borderLine, double spacing, bool onlyPositive)
@@ -281,7 +281,7 @@ namespace zaldaNia.Layout.Tree
             // With onlyPositive a shape already closer than the requested gap is left in place
             // instead of being pushed back.
             if (onlyPositive && distance < 0)
-                return RotatableNodePlacerBase.ApproachResult.None2;
+                return RotatableNodePlacerBase.ApproachResult.None;
             // The direction is scaled by the distance, so the returned vector is exactly the move
             // applied; for example North with distance 5 moves by 5 in the north direction.
             return direction.Times(distance);
@@ -322,15 +322,15 @@ namespace zaldaNia.Layout.Tree
         /// </summary>
         internal virtual BorderLine GetBorderLine(RotatableNodePlacerBase.ApproachResult direction)
         {
-            if (direction.Equals(RotatableNodePlacerBase.ApproachResult.North2))
+            if (direction.Equals(RotatableNodePlacerBase.ApproachResult.North))
             {
                 return GetBorderLine(0);
             }
-            if (direction.Equals(RotatableNodePlacerBase.ApproachResult.East2))
+            if (direction.Equals(RotatableNodePlacerBase.ApproachResult.East))
             {
                 return GetBorderLine(1);
             }
-            if (direction.Equals(RotatableNodePlacerBase.ApproachResult.South2))
+            if (direction.Equals(RotatableNodePlacerBase.ApproachResult.South))
             {
                 return GetBorderLine(2);
             }
@@ -339,22 +339,22 @@ namespace zaldaNia.Layout.Tree
 
         internal virtual BorderLine MergeToEast(BorderLine borderLine)
         {
-            return PerformMerge(RotatableNodePlacerBase.ApproachResult.East2, borderLine);
+            return PerformMerge(RotatableNodePlacerBase.ApproachResult.East, borderLine);
         }
 
         internal virtual BorderLine MergeToSouth(BorderLine borderLine)
         {
-            return PerformMerge(RotatableNodePlacerBase.ApproachResult.South2, borderLine);
+            return PerformMerge(RotatableNodePlacerBase.ApproachResult.South, borderLine);
         }
 
         internal virtual BorderLine MergeToWest(BorderLine borderLine)
         {
-            return PerformMerge(RotatableNodePlacerBase.ApproachResult.West2, borderLine);
+            return PerformMerge(RotatableNodePlacerBase.ApproachResult.West, borderLine);
         }
 
         internal virtual BorderLine MergeToNorth(BorderLine borderLine)
         {
-            return PerformMerge(RotatableNodePlacerBase.ApproachResult.North2, borderLine);
+            return PerformMerge(RotatableNodePlacerBase.ApproachResult.North, borderLine);
         }
 
         private BorderLine PerformMerge(RotatableNodePlacerBase.ApproachResult modelDirection, BorderLine borderLine)
@@ -373,22 +373,22 @@ namespace zaldaNia.Layout.Tree
 
         internal virtual void MergeWithEast(BorderLine borderLine)
         {
-            PerformMergeWith(RotatableNodePlacerBase.ApproachResult.East2, borderLine);
+            PerformMergeWith(RotatableNodePlacerBase.ApproachResult.East, borderLine);
         }
 
         internal virtual void MergeWithSouth(BorderLine borderLine)
         {
-            PerformMergeWith(RotatableNodePlacerBase.ApproachResult.South2, borderLine);
+            PerformMergeWith(RotatableNodePlacerBase.ApproachResult.South, borderLine);
         }
 
         internal virtual void MergeWithWest(BorderLine borderLine)
         {
-            PerformMergeWith(RotatableNodePlacerBase.ApproachResult.West2, borderLine);
+            PerformMergeWith(RotatableNodePlacerBase.ApproachResult.West, borderLine);
         }
 
         internal virtual void MergeWithNorth(BorderLine borderLine)
         {
-            PerformMergeWith(RotatableNodePlacerBase.ApproachResult.North2, borderLine);
+            PerformMergeWith(RotatableNodePlacerBase.ApproachResult.North, borderLine);
         }
 
         private void PerformMergeWith(RotatableNodePlacerBase.ApproachResult modelDirection, BorderLine borderLine)
@@ -645,13 +645,13 @@ namespace zaldaNia.Layout.Tree
                     // The west border is cut at the connector down to the connector's x, so the
                     // previous children's east profile only blocks the part beside the child and
                     // not the edge coming down into it.
-                    childShape.GetBorderLine(RotatableNodePlacerBase.ApproachResult.West2).SetMinValue(0, childConnectorY, childShape.GetConnectorX());
+                    childShape.GetBorderLine(RotatableNodePlacerBase.ApproachResult.West).SetMinValue(0, childConnectorY, childShape.GetConnectorX());
     
                     if (busLine == null)
                     {
                         // The first child's east border becomes the accumulated profile that every
                         // later child is pushed against.
-                        busLine = childShape.GetBorderLine(RotatableNodePlacerBase.ApproachResult.East2);
+                        busLine = childShape.GetBorderLine(RotatableNodePlacerBase.ApproachResult.East);
                     }
                     // A copy is grown by the spacing so the accumulated profile keeps its real
                     // extent while children keep a gap.
