@@ -271,7 +271,7 @@ internal abstract class RoutingBoundCollection {
         /// <summary>
         /// Appending twice would duplicate the bend points on the edge, so a second call throws.
         /// </summary>
-        internal virtual void AppendTargetPoints2() {
+        internal virtual void AppendTargetPointsToEdge() {
             if (targetPointsAppended) {
                 throw new System.InvalidOperationException("TargetPoints already have beend appended");
             }
@@ -290,7 +290,7 @@ internal abstract class RoutingBoundCollection {
         /// </summary>
         public virtual void FinishEdgeRouting() {
             AddAnchorTarget();
-            AppendTargetPoints2();
+            AppendTargetPointsToEdge();
             SubtreeShape.UpdateConnectorShape();
             SubtreeShape.UpdateOriginalShape();
         }

@@ -161,7 +161,7 @@ namespace zaldaNia.Layout.Tree
           //route edges and configure
           router.AddMaxYTarget(1);
           router.AddMinXTarget(0);
-          router.AppendTargetPoints2();
+          router.AppendTargetPointsToEdge();
 
           lastLeftShape = subtree;
 
@@ -193,7 +193,7 @@ namespace zaldaNia.Layout.Tree
           //route edges and configure
           router.AddMaxYTarget(1);
           router.AddMinXTarget(0);
-          router.AppendTargetPoints2();
+          router.AppendTargetPointsToEdge();
 
           firstQuarterShape = subtree;
 
@@ -240,7 +240,7 @@ namespace zaldaNia.Layout.Tree
           //route edges and configure
           router.AddMinYTarget(1);
           router.AddMinXTarget(0);
-          router.AppendTargetPoints2();
+          router.AppendTargetPointsToEdge();
 
           fourthQuarterShape = subtree;
 
@@ -272,7 +272,7 @@ namespace zaldaNia.Layout.Tree
           //route edges and configure
           router.AddMinYTarget(1);
           router.AddMinXTarget(0);
-          router.AppendTargetPoints2();
+          router.AppendTargetPointsToEdge();
 
           thirdQuarterShape = subtree;
 

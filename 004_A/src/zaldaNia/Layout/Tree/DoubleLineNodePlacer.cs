@@ -98,7 +98,7 @@ namespace zaldaNia.Layout.Tree
 			// create and place the edge
 			RoutingBoundCollection.EdgeRoutingBounds firstEdgeRouter = CreateChildEdgeRouter(child, childShape);
 			firstEdgeRouter.AddMinYTarget(0);
-			firstEdgeRouter.AppendTargetPoints2();
+			firstEdgeRouter.AppendTargetPointsToEdge();
 
 			// minX and maxX collect every child connector x so the shared outgoing connector line
 			// can span all of them.
@@ -179,7 +179,7 @@ namespace zaldaNia.Layout.Tree
 					rightShape.ApproachWest(col1RightLine, spacing / 2.0);
 					RoutingBoundCollection.EdgeRoutingBounds nodeEdgeRouter = CreateChildEdgeRouter(rightmost, rightShape);
 					nodeEdgeRouter.AddMinYTarget(0);
-					nodeEdgeRouter.AppendTargetPoints2();
+					nodeEdgeRouter.AppendTargetPointsToEdge();
 					minX = System.Math.Min( minX, rightShape.GetConnectorX());
 					maxX = System.Math.Max( maxX, rightShape.GetConnectorX());
 
@@ -195,7 +195,7 @@ namespace zaldaNia.Layout.Tree
 				// place node edge left and place the edge
 				RoutingBoundCollection.EdgeRoutingBounds leftEdgeRouter = CreateChildEdgeRouter(right, leftShape);
 				leftEdgeRouter.AddMinYTarget(0);
-				leftEdgeRouter.AppendTargetPoints2();
+				leftEdgeRouter.AppendTargetPointsToEdge();
 
 				minX = System.Math.Min(minX, leftShape.GetConnectorX());
 				maxX = System.Math.Max(maxX, leftShape.GetConnectorX());

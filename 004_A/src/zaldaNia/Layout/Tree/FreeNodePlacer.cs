@@ -61,7 +61,7 @@ namespace zaldaNia.Layout.Tree
 				// Here the connector shape is updated before the target points are appended.
 				// DoubleLineNodePlacer does these two steps in the opposite order.
 				childSubtreeShape.UpdateConnectorShape();
-				router.AppendTargetPoints2();
+				router.AppendTargetPointsToEdge();
 
 				//next child
 				childEdgeCursor.Next();

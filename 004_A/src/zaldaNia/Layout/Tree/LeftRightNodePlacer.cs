@@ -375,7 +375,7 @@ namespace zaldaNia.Layout.Tree
 					childShape.MoveNorth(minSpace);
 					RoutingBoundCollection.EdgeRoutingBounds childRouter = CreateChildEdgeRouter(edg,childShape);
 					childShape.UpdateConnectorShape();
-					childRouter.AppendTargetPoints2();
+					childRouter.AppendTargetPointsToEdge();
 				}
 				else if (right && !placeAllToTheRight)
 				{
@@ -393,7 +393,7 @@ namespace zaldaNia.Layout.Tree
 					BorderLine southCorridorGrown = westCorridor.CreateCopy(false,false);
 					southCorridorGrown.Grow(horizontalDistance, horizontalDistance, true);
 					childShape.ApproachNorth(southCorridorGrown, furthestDistance);
-					childRouter.AppendTargetPoints2();
+					childRouter.AppendTargetPointsToEdge();
 					// A right child is merged into the west corridor, which the next right child
 					// approaches from below, so right children stack.
 					childShape.MergeToSouth(westCorridor);
@@ -416,7 +416,7 @@ namespace zaldaNia.Layout.Tree
 					BorderLine northCorridorGrown = eastCorridor.CreateCopy(false,false);
 					northCorridorGrown.Grow(horizontalDistance, horizontalDistance, true);
 					childShape.ApproachNorth(northCorridorGrown , furthestDistance);
-					childRouter.AppendTargetPoints2();
+					childRouter.AppendTargetPointsToEdge();
 					// Left children stack against the east corridor, which mirrors the right-hand
 					// branch.
 					childShape.MergeToSouth(eastCorridor);
