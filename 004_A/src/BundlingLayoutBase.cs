@@ -600,10 +600,10 @@ internal abstract class BundlingLayoutBase : ILayoutAlgorithm
 
 		// Now find the last point that is at least distance away
 		IObjectBuffer pointIt2 = points.GetListIterator(points.Count);
-		YPoint lastPoint = (YPoint)pointIt2.Peek2();
+		YPoint lastPoint = (YPoint)pointIt2.Previous();
 		while (pointIt2.IsReadOnly())
 		{
-			YPoint yp = (YPoint)pointIt2.Peek2();
+			YPoint yp = (YPoint)pointIt2.Previous();
 			if (lastPoint.DistanceTo(yp) < distance)
 			{
 				pointIt2.Toggle();

@@ -457,10 +457,10 @@ internal class EdgeBundlingLayout : ILayoutAlgorithm
             if (points.Count >= 3)
             {
                 IObjectBuffer reverseIterator = points.GetListIterator(points.Count);
-                for (YPoint last = (YPoint) reverseIterator.Peek2();
+                for (YPoint last = (YPoint) reverseIterator.Previous();
                      reverseIterator.IsReadOnly();) 
                 {
-                    YPoint previous = (YPoint) reverseIterator.Peek2();
+                    YPoint previous = (YPoint) reverseIterator.Previous();
                     if (!(last.DistanceTo(previous) < minDistance))
                     {
                         return;

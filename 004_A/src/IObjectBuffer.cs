@@ -2,7 +2,7 @@
 /// An iterator over a list that moves in both directions and can change the list where it stands.
 /// </summary>
 /// <remarks>
-/// Forward it is an <see cref="IToggleable"/>; <see cref="IsReadOnly"/> and <see cref="Peek2"/>
+/// Forward it is an <see cref="IToggleable"/>; <see cref="IsReadOnly"/> and <see cref="Previous"/>
 /// are the same pair backward. <see cref="IToggleable.Toggle"/> removes the element that either
 /// direction returned last.
 /// </remarks>
@@ -16,7 +16,7 @@ internal interface IObjectBuffer : IToggleable
     /// <summary>
     /// Returns the element before the iterator's position and moves back past it.
     /// </summary>
-    object Peek2();
+    object Previous();
 
     /// <summary>
     /// Returns the index of the element that <see cref="IToggleable.GetValue"/> would return.
@@ -24,18 +24,18 @@ internal interface IObjectBuffer : IToggleable
     int Capacity();
 
     /// <summary>
-    /// Returns the index of the element that <see cref="Peek2"/> would return.
+    /// Returns the index of the element that <see cref="Previous"/> would return.
     /// </summary>
     int Length();
 
     /// <summary>
     /// Replaces the element returned last with the given item.
     /// </summary>
-    void Insert2(object item);
+    void Replace(object item);
 
     /// <summary>
     /// Inserts the item at the iterator's position, before the element that
     /// <see cref="IToggleable.GetValue"/> would return.
     /// </summary>
-    void Add3(object item);
+    void Add(object item);
 }

@@ -463,7 +463,7 @@ internal class ObjectArrayList : AbstractList, ICloneable
             return list.elements[lastReturned];
         }
 
-        public object Peek2()
+        public object Previous()
         {
             CheckForComodification();
             if (cursor <= 0)
@@ -484,7 +484,7 @@ internal class ObjectArrayList : AbstractList, ICloneable
             return cursor - 1;
         }
 
-        public void Insert2(object item)
+        public void Replace(object item)
         {
             if (lastReturned < 0)
             {
@@ -494,7 +494,7 @@ internal class ObjectArrayList : AbstractList, ICloneable
             list.elements[lastReturned] = item;
         }
 
-        public void Add3(object item)
+        public void Add(object item)
         {
             CheckForComodification();
             list.Insert(cursor++, item);

@@ -392,10 +392,10 @@ class RadialEdgeBundler : ILayoutAlgorithm
         }
         //Remove points from end
         IObjectBuffer icursorCleanEndPoints = points.GetListIterator(points.Count);
-        YPoint endInitialPoint = (YPoint)icursorCleanEndPoints.Peek2();
+        YPoint endInitialPoint = (YPoint)icursorCleanEndPoints.Previous();
         while (icursorCleanEndPoints.IsReadOnly())
         {
-            YPoint yPoint2 = (YPoint)icursorCleanEndPoints.Peek2();
+            YPoint yPoint2 = (YPoint)icursorCleanEndPoints.Previous();
             if (endInitialPoint.DistanceTo(yPoint2) < minDistance)
             {
                 icursorCleanEndPoints.Toggle();

@@ -792,14 +792,14 @@ namespace zaldaNia.Algorithms {
                     throw new CustomException();
                 }
             }
-            public void Insert2(object item) {
+            public void Replace(object item) {
                 CheckForComodification();
                 if (lastReturned == null) {
                     throw new System.InvalidOperationException();
                 }
                 lastReturned.Info = item;
             }
-            public void Add3(object item) {
+            public void Add(object item) {
                 CheckForComodification();
                 if (next != null) {
                     owner.InsertBefore(item, next);
@@ -829,7 +829,7 @@ namespace zaldaNia.Algorithms {
                 CheckForComodification();
                 return index - 1;
             }
-            public object Peek2() {
+            public object Previous() {
                 CheckForComodification();
                 if (next != null) {
                     if (next.predecessor != null) {
