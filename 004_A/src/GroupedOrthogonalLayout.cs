@@ -390,8 +390,8 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 		GroupFlattener groupFlattener = new GroupFlattener(layoutContext, originalEdges);
 		stageLayout.Preprocessor = groupFlattener;
 		EdgePriorityStage priorityStage = new EdgePriorityStage();
-		priorityStage.UseDegreeThreshold2(straighten);
-		priorityStage.ApplyPostProcessing2(optimizeLabels);
+		priorityStage.SetUseDegreeThreshold(straighten);
+		priorityStage.SetApplyPostProcessing(optimizeLabels);
 		priorityStage.Hierarchy = hierarchy;
 		priorityStage.LayoutContext = layoutContext;
 		stageLayout.SecondaryRouter = priorityStage;

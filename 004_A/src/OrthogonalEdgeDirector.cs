@@ -73,25 +73,25 @@ internal class OrthogonalEdgeDirector : IOwnedItem, IOffsetProvider
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual bool AdjustDegreeOneNodes2()
+    public virtual bool GetAdjustDegreeOneNodes()
     {
         return adjustDegreeOneNodes;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual void AdjustDegreeOneNodes2(bool value)
+    public virtual void SetAdjustDegreeOneNodes(bool value)
     {
         adjustDegreeOneNodes = value;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual bool CompactionEnabled2()
+    public virtual bool IsCompactionEnabled()
     {
         return compactionEnabled;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual void CompactionEnabled2(bool value)
+    public virtual void SetCompactionEnabled(bool value)
     {
         compactionEnabled = value;
     }
@@ -104,25 +104,25 @@ internal class OrthogonalEdgeDirector : IOwnedItem, IOffsetProvider
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual bool UseDegreeThreshold2()
+    public virtual bool GetUseDegreeThreshold()
     {
         return UseDegreeThreshold;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual void UseDegreeThreshold2(bool value)
+    public virtual void SetUseDegreeThreshold(bool value)
     {
         UseDegreeThreshold = value;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual bool ApplyPostProcessing2()
+    public virtual bool GetApplyPostProcessing()
     {
         return applyPostProcessing;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual void ApplyPostProcessing2(bool value)
+    public virtual void SetApplyPostProcessing(bool value)
     {
         applyPostProcessing = value;
     }
@@ -179,7 +179,7 @@ internal class OrthogonalEdgeDirector : IOwnedItem, IOffsetProvider
         IEdgeMap shapeMap = graph.CreateEdgeMap();
         RunRoutingPass(shapeMap);
         RoutingState.AssignShapes(shapeMap, graph.GetEdgeCursor().Edge, OrthogonalDirection.Up);
-        if (CompactionEnabled2() && IsWithinTimeLimit(graph))
+        if (IsCompactionEnabled() && IsWithinTimeLimit(graph))
         {
             PathCompactor.Compact(RoutingState);
         }

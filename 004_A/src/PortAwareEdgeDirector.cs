@@ -46,7 +46,7 @@ internal class PortAwareEdgeDirector : OrthogonalEdgeDirector
 
   public virtual void set_IsCompact(bool value)
   {
-    CompactionEnabled2(value);
+    SetCompactionEnabled(value);
   }
 
   /// <summary>The min-cost-flow solver of the chains; without one the director's own is kept.</summary>
@@ -111,7 +111,7 @@ internal class PortAwareEdgeDirector : OrthogonalEdgeDirector
     IEdgeMap shapes = graph.CreateEdgeMap();
     RunRoutingPass(shapes);
     RoutingState.AssignShapes(shapes, graph.GetEdgeCursor().Edge, OrthogonalDirection.Up);
-    if (CompactionEnabled2() && IsWithinTimeLimit(graph))
+    if (IsCompactionEnabled() && IsWithinTimeLimit(graph))
     {
       PathCompactor.Compact(RoutingState);
     }

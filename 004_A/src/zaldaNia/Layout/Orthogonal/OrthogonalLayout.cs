@@ -814,9 +814,9 @@ namespace zaldaNia.Layout.Orthogonal
                         director.EdgeWeighting(compactionStage);
                         // With no parallel edge router, the director receives null as its edge
                         // weighting.
-                        director.AdjustDegreeOneNodes2(uniformPortAssignment);
-                        director.ApplyPostProcessing2(optimizeBends);
-                        director.CompactionEnabled2(reduceEdgeLength);
+                        director.SetAdjustDegreeOneNodes(uniformPortAssignment);
+                        director.SetApplyPostProcessing(optimizeBends);
+                        director.SetCompactionEnabled(reduceEdgeLength);
                         secondaryRouter = director;
                     }
                 }
