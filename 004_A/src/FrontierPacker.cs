@@ -531,13 +531,13 @@ internal class FrontierPacker
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public virtual double LowerBound2()
+	public virtual double GetBottomLevel()
 	{
 		return lowerBound;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void LowerBound2(double value)
+	public virtual void SetBottomLevel(double value)
 	{
 		lowerBound = value;
 	}
@@ -747,49 +747,49 @@ internal class FrontierPacker
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public virtual long RankIterationLimit2()
+	public virtual long GetRankIterationLimit()
 	{
 		return rankIterationLimit;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void RankIterationLimit2(long value)
+	public virtual void SetRankIterationLimit(long value)
 	{
 		rankIterationLimit = value;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public virtual int MaxEdgeCount2()
+	public virtual int GetMaxEdgeCount()
 	{
 		return maxEdgeCount;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void MaxEdgeCount2(int value)
+	public virtual void SetMaxEdgeCount(int value)
 	{
 		maxEdgeCount = value;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public virtual int MaxComponentSize2()
+	public virtual int GetMaxComponentSize()
 	{
 		return maxComponentSize;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void MaxComponentSize2(int value)
+	public virtual void SetMaxComponentSize(int value)
 	{
 		maxComponentSize = value;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public virtual int MaxCandidateEdges2()
+	public virtual int GetMaxCandidateEdges()
 	{
 		return maxCandidateEdges;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void MaxCandidateEdges2(int value)
+	public virtual void SetMaxCandidateEdges(int value)
 	{
 		maxCandidateEdges = value;
 	}
@@ -3394,25 +3394,25 @@ internal class FrontierPacker
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public virtual bool HideSmallLabels2()
+	public virtual bool GetHideSmallLabels()
 	{
 		return hideSmallLabels;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void HideSmallLabels2(bool value)
+	public virtual void SetHideSmallLabels(bool value)
 	{
 		hideSmallLabels = value;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public virtual double SmallLabelThreshold2()
+	public virtual double GetSmallLabelThreshold()
 	{
 		return smallLabelThreshold;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void SmallLabelThreshold2(double value)
+	public virtual void SetSmallLabelThreshold(double value)
 	{
 		smallLabelThreshold = value;
 	}

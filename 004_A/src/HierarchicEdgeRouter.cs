@@ -891,40 +891,40 @@ internal class HierarchicEdgeRouter : ILayeringStage {
 		// The time budget is split evenly over the layers for the rank iteration limit. A budget
 		// below 10 disables the searches whose limits are set to 0 below.
 		long layerTimeLimit = ((timeLimit != long.MaxValue) ? (timeLimit / layers.Size()) : long.MaxValue);
-		packer.RankIterationLimit2(layerTimeLimit);
+		packer.SetRankIterationLimit(layerTimeLimit);
 		if (timeLimit < 10)
 		{
-			packer.MaxEdgeCount2(0);
-			packer.MaxComponentSize2(0);
-			packer.MaxCandidateEdges2(0);
+			packer.SetMaxEdgeCount(0);
+			packer.SetMaxComponentSize(0);
+			packer.SetMaxCandidateEdges(0);
 		}
 		else
 		{
-			packer.MaxEdgeCount2(int.MaxValue);
-			packer.MaxComponentSize2(int.MaxValue);
-			packer.MaxCandidateEdges2(int.MaxValue);
+			packer.SetMaxEdgeCount(int.MaxValue);
+			packer.SetMaxComponentSize(int.MaxValue);
+			packer.SetMaxCandidateEdges(int.MaxValue);
 		}
 		if (settings != null)
 		{
 			object value = settings["ChannelRouter.maximalConstraintSimplexDuration"];
 			if (value is IConvertible)
 			{
-				packer.RankIterationLimit2(LangSupport.ConvertToInt64((IConvertible)value));
+				packer.SetRankIterationLimit(LangSupport.ConvertToInt64((IConvertible)value));
 			}
 			value = settings["ChannelRouter.segmentMisgraphEdgeLimit"];
 			if (value is IConvertible)
 			{
-				packer.MaxEdgeCount2(LangSupport.ConvertToInt32((IConvertible)value));
+				packer.SetMaxEdgeCount(LangSupport.ConvertToInt32((IConvertible)value));
 			}
 			value = settings["ChannelRouter.maxConstraintsCount"];
 			if (value is IConvertible)
 			{
-				packer.MaxCandidateEdges2(LangSupport.ConvertToInt32((IConvertible)value));
+				packer.SetMaxCandidateEdges(LangSupport.ConvertToInt32((IConvertible)value));
 			}
 			value = settings["ChannelRouter.segmentMisGraphLimit"];
 			if (value is IConvertible)
 			{
-				packer.MaxComponentSize2(LangSupport.ConvertToInt32((IConvertible)value));
+				packer.SetMaxComponentSize(LangSupport.ConvertToInt32((IConvertible)value));
 			}
 		}
 		// Maps every edge that a distance node stands for to that node, so border computations can
@@ -1041,9 +1041,9 @@ internal class HierarchicEdgeRouter : ILayeringStage {
 			// fixed, smaller search limits instead of unlimited ones.
 			if (LangSupport.GetFixedTimeMillis() - startTime > timeLimit)
 			{
-				packer.MaxEdgeCount2(100);
-				packer.MaxComponentSize2(20);
-				packer.MaxCandidateEdges2(500);
+				packer.SetMaxEdgeCount(100);
+				packer.SetMaxComponentSize(20);
+				packer.SetMaxCandidateEdges(500);
 			}
 			sameLayerEdgeHandler.SetSameLayerBorderValues(graph, packer, layer, layoutDataProvider, false, offset);
 			groupHierarchy.ReserveGroupSpace(packer, layer, false, offset);

@@ -631,8 +631,8 @@ class SameLayerEdgeHandler
 		// of this node pair.
 		FrontierPacker sameLayerCoordinateAssignment = new FrontierPacker(myCoordinateAssignment);
 		double maxReservedSpace = 0;
-		sameLayerCoordinateAssignment.LowerBound2(0);
-		sameLayerCoordinateAssignment.HideSmallLabels2(true);
+		sameLayerCoordinateAssignment.SetBottomLevel(0);
+		sameLayerCoordinateAssignment.SetHideSmallLabels(true);
 		// A NaN fallback marks edges the packer could not place, and those are skipped when the
 		// bends are built below.
 		sameLayerCoordinateAssignment.FallbackValue(Double.NaN);
