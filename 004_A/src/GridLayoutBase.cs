@@ -22,9 +22,9 @@ abstract class GridLayoutBase : IGraphNetwork
 
 	protected double ItemHeight;
 
-	protected double BottomMargin2;
+	protected double BottomPadding;
 
-	protected double RightMargin2;
+	protected double RightPadding;
 
 	private double nextY;
 
@@ -70,7 +70,7 @@ abstract class GridLayoutBase : IGraphNetwork
 		{
 			return OriginY;
 		}
-		return OriginY + ItemHeight + (double)(count - 1) * Spacing + BottomMargin2;
+		return OriginY + ItemHeight + (double)(count - 1) * Spacing + BottomPadding;
 	}
 
 	[SpecialName]
@@ -81,7 +81,7 @@ abstract class GridLayoutBase : IGraphNetwork
 		{
 			return OriginX;
 		}
-		return OriginX + ItemWidth + (double)(count - 1) * ColumnPitch + RightMargin2;
+		return OriginX + ItemWidth + (double)(count - 1) * ColumnPitch + RightPadding;
 	}
 
 	/// <summary>
@@ -136,14 +136,14 @@ abstract class GridLayoutBase : IGraphNetwork
 	public virtual void BottomMargin(double value)
 	{
 		// Sets the spacing and the bottom margin together.
-		Spacing = BottomMargin2 = value;
+		Spacing = BottomPadding = value;
 		Recalculate();
 	}
 
 	[SpecialName]
 	public virtual void TopMargin(double value)
 	{
-		BottomMargin2 = value;
+		BottomPadding = value;
 		Recalculate();
 	}
 
@@ -158,14 +158,14 @@ abstract class GridLayoutBase : IGraphNetwork
 	public virtual void MaxY(double value)
 	{
 		// Sets the column pitch and the right margin together.
-		ColumnPitch = RightMargin2 = value;
+		ColumnPitch = RightPadding = value;
 		Recalculate();
 	}
 
 	[SpecialName]
 	public virtual void MaxX(double value)
 	{
-		RightMargin2 = value;
+		RightPadding = value;
 		Recalculate();
 	}
 

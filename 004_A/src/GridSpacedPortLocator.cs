@@ -46,8 +46,8 @@ internal class GridSpacedPortLocator : NodePortLocator {
         if (NodeCount() < 1) {
             return OriginY;
         }
-        // Same extent as Stiffness, with BottomMargin2 added below it.
-        return OriginY + ItemHeight + (spacing - 1d) * Spacing + BottomMargin2;
+        // Same extent as Stiffness, with BottomPadding added below it.
+        return OriginY + ItemHeight + (spacing - 1d) * Spacing + BottomPadding;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
