@@ -107,7 +107,7 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 
 	private long stepLimit = long.MaxValue;
 
-	public virtual long StepLimit2
+	public virtual long StepLimit
 	{
 		get
 		{
@@ -119,7 +119,7 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 		}
 	}
 
-	public virtual bool PreserveBends2
+	public virtual bool PreserveBends
 	{
 		get
 		{
@@ -131,7 +131,7 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 		}
 	}
 
-	public virtual bool CompactEdges2
+	public virtual bool CompactEdges
 	{
 		get
 		{
@@ -143,7 +143,7 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 		}
 	}
 
-	public virtual bool OptimizeEdgeLabels2
+	public virtual bool OptimizeEdgeLabels
 	{
 		get
 		{
@@ -155,7 +155,7 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 		}
 	}
 
-	public virtual bool PreferStraightEdges2
+	public virtual bool PreferStraightEdges
 	{
 		get
 		{
@@ -187,7 +187,7 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 		}
 	}
 
-	public virtual int MaximumIterations2
+	public virtual int MaximumIterations
 	{
 		get
 		{
@@ -199,7 +199,7 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 		}
 	}
 
-	public virtual int SearchDepth2
+	public virtual int SearchDepth
 	{
 		get
 		{
@@ -211,7 +211,7 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 		}
 	}
 
-	public virtual bool CompactComponents2
+	public virtual bool CompactComponents
 	{
 		get
 		{
@@ -223,7 +223,7 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 		}
 	}
 
-	public virtual bool BalanceSegments2
+	public virtual bool BalanceSegments
 	{
 		get
 		{
@@ -243,7 +243,7 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 		ComponentLayout = new IsolatedGroupComponentLayout(null);
 		ComponentLayoutEnabled = true;
 		edgeLayoutDescriptor = new EdgeLayoutDescriptor();
-		MaximumIterations2 = 25;
+		MaximumIterations = 25;
 	}
 
 	public override void ApplyLayoutCore(LayoutGraph _graph)
@@ -251,8 +251,8 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 		layoutGraph = _graph;
 		// These four copies can be switched off together for a tight step limit without touching
 		// the configured values.
-		bool placeLabels = CompactComponents2;
-		bool reroute = BalanceSegments2;
+		bool placeLabels = CompactComponents;
+		bool reroute = BalanceSegments;
 		bool optimizeLabels = optimizeEdgeLabels;
 		bool straighten = preferStraightEdges;
 		// A step limit of zero, or below 10000 with more than 1000 edges, turns off the optional
@@ -357,7 +357,7 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 		}
 		EdgeRedirector.RedirectEdges(layoutContext, edgeMap2, edgeMap);
 		OrthogonalParallelEdgeRouter parallelRouter;
-		if (CompactEdges2)
+		if (CompactEdges)
 		{
 			parallelRouter = new OrthogonalParallelEdgeRouter();
 		}
@@ -377,7 +377,7 @@ internal class GroupedOrthogonalLayout: MultiStageLayout
 		stageLayout.GridSpacing = maximumIterations;
 		stageLayout.DefaultEdgeDescriptor = edgeLayoutDescriptor;
 		stageLayout.ComponentLayoutEnabled = false;
-		stageLayout.ParallelEdgeMerging = PreserveBends2;
+		stageLayout.ParallelEdgeMerging = PreserveBends;
 		stageLayout.LabelContext = layoutContext;
 		stageLayout.TimeLimit = stepLimit;
 		OrthogonalEdgeSplitter edgeSplitter = new OrthogonalEdgeSplitter(layoutContext, originalEdges);

@@ -51,18 +51,18 @@ internal class OrthogonalLayoutPipeline : zaldaNia.Layout.MultiStageLayout {
     }
     public virtual bool EdgeLengthReduction {
         get {
-            return coreLayout.OptimizeEdgeLabels2;
+            return coreLayout.OptimizeEdgeLabels;
         }
         set {
-            coreLayout.OptimizeEdgeLabels2 = value;
+            coreLayout.OptimizeEdgeLabels = value;
         }
     }
     public virtual bool OptimizePerceivedBends {
         get {
-            return coreLayout.PreferStraightEdges2;
+            return coreLayout.PreferStraightEdges;
         }
         set {
-            coreLayout.PreferStraightEdges2 = value;
+            coreLayout.PreferStraightEdges = value;
         }
     }
     protected virtual zaldaNia.Layout.Orthogonal.EdgeLayoutDescriptor CreateEdgeDescriptor() {
@@ -164,21 +164,21 @@ internal class OrthogonalLayoutPipeline : zaldaNia.Layout.MultiStageLayout {
             if (value < 0d || !(value <= 1d)) {
                 throw new System.ArgumentException("Illegal value for quality value: " + value.ToString());
             }
-            coreLayout.BalanceSegments2 = value >= 0.5;
-            coreLayout.CompactComponents2 = value >= 0.2;
+            coreLayout.BalanceSegments = value >= 0.5;
+            coreLayout.CompactComponents = value >= 0.2;
             quality = value;
         }
     }
     public virtual int GridSpacing {
         get {
-            return coreLayout.MaximumIterations2;
+            return coreLayout.MaximumIterations;
         }
         set {
             // Spacing must be at least 1.
             if (value < 1) {
                 throw new System.ArgumentException("Illegal value for grid size: " + value.ToString());
             }
-            coreLayout.MaximumIterations2 = value;
+            coreLayout.MaximumIterations = value;
         }
     }
     public override zaldaNia.Layout.ILayoutStage ComponentLayout {
@@ -216,11 +216,11 @@ internal class OrthogonalLayoutPipeline : zaldaNia.Layout.MultiStageLayout {
         }
         // The inner layout is configured just before each run, so changes made after construction
         // take effect.
-        coreLayout.StepLimit2 = maximumDuration;
+        coreLayout.StepLimit = maximumDuration;
         coreLayout.EdgeLayoutDescriptor = EdgeDescriptor;
         coreLayout.ComponentLayout = ComponentLayout;
-        coreLayout.PreserveBends2 = AlignDegreeOneNodes;
-        coreLayout.CompactEdges2 = PreferParallelRoutes;
+        coreLayout.PreserveBends = AlignDegreeOneNodes;
+        coreLayout.CompactEdges = PreferParallelRoutes;
         coreLayout.ApplyLayoutCore(graph);
     }
     public override void ApplyLayout(zaldaNia.Layout.LayoutGraph graph) {
