@@ -65,7 +65,7 @@ internal class SeriesParallelEdgeLabelPlacer {
     }
     private void  calculateGridForChainEnds(EdgeGroupBounds grid, IDataProvider providerPredicate, SeriesParallelContext context)
     {
-        Edge edge = ((SeriesParallelLayout.EdgeMarker) nodeInfo.Get(node)).GetEdge2();
+        Edge edge = ((SeriesParallelLayout.EdgeMarker) nodeInfo.Get(node)).GetEdge();
 
         IDictionary<object, object> leftLabels = new HashMap();
         IList<object> labelsToMove = new ObjectArrayList();
@@ -115,7 +115,7 @@ internal class SeriesParallelEdgeLabelPlacer {
                 // held by that marker rather than from the edge drawn here.
                 if (nodeInfos.Get(otherNode) is SeriesParallelLayout.EdgeMarker) 
                 {
-                    edge = ((SeriesParallelLayout.EdgeMarker) nodeInfos.Get(otherNode)).GetEdge2();
+                    edge = ((SeriesParallelLayout.EdgeMarker) nodeInfos.Get(otherNode)).GetEdge();
                 }
                 LabelLayoutData[] edgeLabels = (LabelLayoutData[]) providerPredicate.Get(edge);
                 if (edgeLabels != null) 

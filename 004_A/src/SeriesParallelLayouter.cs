@@ -158,7 +158,7 @@ internal class SeriesParallelLayouter : SeriesParallelRouter
 				SeriesParallelLayout.EdgeMarker marker = context.NodeInfoMap().Get(edge.Target) as SeriesParallelLayout.EdgeMarker;
 				if (marker != null)
 				{
-					edge = marker.GetEdge2();
+					edge = marker.GetEdge();
 				}
 				int index;
 				if (order.TryGetValue(edge, out index))

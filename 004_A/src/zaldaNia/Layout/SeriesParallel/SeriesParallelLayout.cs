@@ -466,7 +466,7 @@ namespace zaldaNia.Layout.SeriesParallel
 				object info = context.NodeInfoMap().Get(markerNode);
 				if (info is SeriesParallelLayout.EdgeMarker)
 				{
-					Edge originalEdge = ((SeriesParallelLayout.EdgeMarker) info).GetEdge2();
+					Edge originalEdge = ((SeriesParallelLayout.EdgeMarker) info).GetEdge();
 					IEdgeLayout originalLayout = graph.GetEdgeLayout(originalEdge);
 					IEdgeLayout inLayout = graph.GetEdgeLayout(markerNode.FirstInEdge);
 					originalLayout.SourcePoint = inLayout.SourcePoint;
@@ -1061,7 +1061,7 @@ namespace zaldaNia.Layout.SeriesParallel
 				this.edge = edge;
 			}
 
-			public virtual Edge GetEdge2()
+			public virtual Edge GetEdge()
 			{
 				return edge;
 			}
