@@ -511,9 +511,9 @@ namespace zaldaNia.Layout
 			YPoint[] p2 = { new YPoint((p1[1].X - p1[0].X) * 2, (p1[1].Y - p1[0].Y) * 2),
 				new YPoint((p1[2].X - p1[1].X) * 2, (p1[2].Y - p1[1].Y) * 2)};
 
-			YPoint qt1 = Eval3(p1, param);
-			YPoint qt2 = Eval3(p2, param);
-			YPoint q = Eval3(bezier, param);
+			YPoint qt1 = EvaluateBezier(p1, param);
+			YPoint qt2 = EvaluateBezier(p2, param);
+			YPoint q = EvaluateBezier(bezier, param);
 			// Here num is (Q - P)·Q' and den is the derivative of that expression, giving one
 			// Newton step on the closest-point condition.
 			double num = (q.X - point.X) * qt1.X + (q.Y - point.Y) * qt1.Y;
@@ -546,7 +546,7 @@ namespace zaldaNia.Layout
 			double md = 0;
 			for (int i = st + 1; i < ed; i++) 
 			{
-				double dist = YPoint.Distance(Eval3(bezCurve, ts[i - st]), points[i]);
+				double dist = YPoint.Distance(EvaluateBezier(bezCurve, ts[i - st]), points[i]);
 				// Uses >= so that with equal errors the later index wins.
 				if (dist >= md) 
 				{
@@ -563,7 +563,7 @@ namespace zaldaNia.Layout
 		* Bernstein:<p/>
 		* <code>Q(t) = (1 - t) ^ 3 P0 + 3t (1 - t) ^ 2 P1 + 3 t ^ 2 (1 - t)P2 + t ^ 3 P3</code>
 		*/
-		private static YPoint Eval3(YPoint[] bez, double t) 
+		private static YPoint EvaluateBezier(YPoint[] bez, double t) 
 		{
 			int degree = bez.Length - 1;
 			// The shared static arrays hold four entries, so any curve of degree 3 or less gets a
