@@ -11,7 +11,7 @@ class NodeSequencer
     protected bool useRandomSelection;
     protected int[] Degrees;
     protected bool[] Visited;
-    protected ObjectArrayList Nodes3;
+    protected ObjectArrayList Remaining;
     protected ObjectArrayList Ready;
     protected ObjectArrayList Candidates;
     protected RandomSampler RandomSource;
@@ -32,7 +32,7 @@ class NodeSequencer
             graph = value;
             Degrees = new int[value.NodeCount];
             Visited = new bool[value.NodeCount];
-            Nodes3 = new ObjectArrayList(value.NodeCount);
+            Remaining = new ObjectArrayList(value.NodeCount);
             Ready = new ObjectArrayList(value.NodeCount);
             Candidates = new ObjectArrayList(value.NodeCount);
             RandomSource = new RandomSampler(RandomSeed);
@@ -60,35 +60,35 @@ class NodeSequencer
     {
         this.CountDegrees();
         order.Clear();
-        this.Nodes3.Clear();
+        this.Remaining.Clear();
         INodeCursor nodeCursor = this.graph.GetNodeCursor();
         while (nodeCursor.Ok)
         {
-            this.Nodes3.Add(nodeCursor.Node);
+            this.Remaining.Add(nodeCursor.Node);
             nodeCursor.Next();
         }
-        if (this.Nodes3.IsEmpty())
+        if (this.Remaining.IsEmpty())
         {
             return;
         }
-        this.CollectMinimumDegree(this.Nodes3, this.Candidates);
+        this.CollectMinimumDegree(this.Remaining, this.Candidates);
         if (this.Candidates.IsEmpty())
         {
             throw new System.Exception("Graph consists only of directed circles");
         }
-        this.EmitNode(this.Nodes3, this.Candidates, this.Ready, order);
-        while (!this.Nodes3.IsEmpty())
+        this.EmitNode(this.Remaining, this.Candidates, this.Ready, order);
+        while (!this.Remaining.IsEmpty())
         {
             this.CollectMinimumDegree(this.Ready, this.Candidates);
             if (this.Candidates.IsEmpty())
             {
-                this.CollectMinimumDegree(this.Nodes3, this.Candidates);
+                this.CollectMinimumDegree(this.Remaining, this.Candidates);
             }
             if (this.Candidates.IsEmpty())
             {
                 throw new System.Exception("Graph contains a directed circle");
             }
-            this.EmitNode(this.Nodes3, this.Candidates, this.Ready, order);
+            this.EmitNode(this.Remaining, this.Candidates, this.Ready, order);
         }
     }
 
