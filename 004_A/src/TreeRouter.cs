@@ -28,7 +28,7 @@ internal class TreeRouter : TreeLayoutBase
 
 		internal NodeList Nodes;
 
-		internal EdgeList Edges2;
+		internal EdgeList Edges;
 
 		internal IObjectSet ReversedEdges;
 
@@ -40,7 +40,7 @@ internal class TreeRouter : TreeLayoutBase
 		{
 			Root = root;
 			Nodes = nodes;
-			Edges2 = edges;
+			Edges = edges;
 		}
 	}
 
@@ -165,7 +165,7 @@ internal class TreeRouter : TreeLayoutBase
 				SubtreeInfo subtree = CollectSubtree(node);
 				subtrees.Add(subtree);
 				layoutGraphHider.HideAll();
-				LayoutGraphHider.UnhideSubgraph(graph, subtree.Edges2.Edges());
+				LayoutGraphHider.UnhideSubgraph(graph, subtree.Edges.Edges());
 				// The root's connected edges are recorded in ReversedEdges for this subtree.
 				subtree.ReversedEdges = new HashSet(GetConnectedEdges(graph, subtree.Root));
 				CollectBranchEdges(subtree);
@@ -362,7 +362,7 @@ internal class TreeRouter : TreeLayoutBase
 			if (bridgeNode == null && !straightFlags[0] && shapeGraph.GetEdgeAngle(edge) == 4)
 			{
 				IObjectSet reversedEdges = subtree.ReversedEdges;
-				IEdgeCursor edgeCursor2 = subtree.Edges2.Edges();
+				IEdgeCursor edgeCursor2 = subtree.Edges.Edges();
 				while (edgeCursor2.Ok)
 				{
 					zaldaNia.Algorithms.Edge edge3 = edgeCursor2.Edge;
@@ -434,7 +434,7 @@ internal class TreeRouter : TreeLayoutBase
 		IDataProvider dataProvider = graph.GetDataProvider(OrthogonalLayout.EdgeLayoutDescriptorDpKey);
 		IEdgeMap edgeLayouts = EdgeWeights;
 		zaldaNia.Algorithms.Edge edge = null;
-		IEdgeCursor edgeCursor = subtree.Edges2.Edges();
+		IEdgeCursor edgeCursor = subtree.Edges.Edges();
 		while (edgeCursor.Ok)
 		{
 			zaldaNia.Algorithms.Edge edge2 = edgeCursor.Edge;
@@ -474,7 +474,7 @@ internal class TreeRouter : TreeLayoutBase
 		levels.SetInt(root, 1);
 		zaldaNia.Algorithms.Node previousNode = null;
 		subtree.CreatedNodes = new NodeList();
-		HashSet treeEdges = new HashSet(subtree.Edges2);
+		HashSet treeEdges = new HashSet(subtree.Edges);
 		NodeList nodeList = new NodeList(root);
 		ObjectArrayList siblingPairs = new ObjectArrayList();
 		OrthogonalDirection direction = DirectionFromOrientation(orientation);
@@ -724,7 +724,7 @@ internal class TreeRouter : TreeLayoutBase
 		INodeMap levels = graph.CreateNodeMap();
 		levels.SetInt(root, 1);
 		subtree.CreatedNodes = new NodeList();
-		HashSet treeEdges = new HashSet(subtree.Edges2);
+		HashSet treeEdges = new HashSet(subtree.Edges);
 		IObjectSet reversedEdges = subtree.ReversedEdges;
 		NodeList nodeList = new NodeList(root);
 		while (!nodeList.IsEmpty())
@@ -1032,7 +1032,7 @@ internal class TreeRouter : TreeLayoutBase
 		IToggleable iterator = CollectionExtensions.AsIterator(list);
 		while (iterator.IsEnabled())
 		{
-			IEdgeCursor edgeCursor2 = ((SubtreeInfo)iterator.GetValue()).Edges2.Edges();
+			IEdgeCursor edgeCursor2 = ((SubtreeInfo)iterator.GetValue()).Edges.Edges();
 			while (edgeCursor2.Ok)
 			{
 				dataAcceptor.SetBool(edgeCursor2.Edge, true);
