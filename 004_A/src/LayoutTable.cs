@@ -90,7 +90,7 @@ internal class LayoutTable : ILayoutProvider
 	/// example, a node at 1.5,2.2 with size 3x4 gives x 1, y 2, width 4, height 5, because 4.5
 	/// rounds up to 5 and 6.2 rounds up to 7.
 	/// </summary>
-	internal virtual IntRectangle GetBounds2()
+	internal virtual IntRectangle GetIntBounds()
 	{
 		double minX = System.Double.MaxValue;
 		double minY = System.Double.MaxValue;
@@ -140,7 +140,7 @@ internal class LayoutTable : ILayoutProvider
 
 	zaldaNia.Algorithms.Geometry.Rectangle2D ILayoutProvider.GetBounds()
 	{
-		return GetBounds2();
+		return GetIntBounds();
 	}
 
 	public LayoutTable()
