@@ -544,7 +544,7 @@ internal class PartialGridNodePlacer
 		}
 
 		[method: SpecialName]
-		public virtual YRectangle BoundingBox2()
+		public virtual YRectangle GetBoundingBox()
 		{
 			// With no items this returns a rectangle of negative size, running from MaxValue to
 			// MinValue.
@@ -1466,7 +1466,7 @@ internal class PartialGridNodePlacer
 	/// </summary>
 	private void AlignToSegments(NodeGroup group, PlacementCandidate candidate)
 	{
-		YRectangle bounds = group.BoundingBox2();
+		YRectangle bounds = group.GetBoundingBox();
 		YPoint center = new YPoint(bounds.OriginX + 0.5 * bounds.WidthValue, bounds.OriginY + 0.5 * bounds.HeightValue);
 		if (candidate.Segments.IsEmpty())
 		{
@@ -1494,7 +1494,7 @@ internal class PartialGridNodePlacer
 		{
 			YRectangle region = regionFinder.Region;
 			YPoint regionCenter = new YPoint(region.OriginX + 0.5 * region.WidthValue, region.OriginY + 0.5 * region.HeightValue);
-			YRectangle bounds = group.BoundingBox2();
+			YRectangle bounds = group.GetBoundingBox();
 			YPoint groupCenter = new YPoint(bounds.OriginX + 0.5 * bounds.WidthValue, bounds.OriginY + 0.5 * bounds.HeightValue);
 			// A group wider or taller than the region is centred on that axis. Otherwise it is
 			// pushed just far enough to lie inside.
@@ -1545,7 +1545,7 @@ internal class PartialGridNodePlacer
 			NodeGroup other = (NodeGroup)cursor.Current;
 			if (other != group)
 			{
-				YRectangle otherBounds = other.BoundingBox2();
+				YRectangle otherBounds = other.GetBoundingBox();
 				minX = Math.Min(minX, otherBounds.OriginX);
 				minY = Math.Min(minY, otherBounds.OriginY);
 				maxX = Math.Max(maxX, otherBounds.OriginX + otherBounds.WidthValue);
@@ -1553,7 +1553,7 @@ internal class PartialGridNodePlacer
 			}
 			cursor.Next();
 		}
-		YRectangle bounds = group.BoundingBox2();
+		YRectangle bounds = group.GetBoundingBox();
 		double totalWidth = maxX - minX + bounds.WidthValue;
 		double totalHeight = maxY - minY + bounds.HeightValue;
 		// MaxGridExtent is floor(sqrt(int.MaxValue)) = 46340. A layout spanning 463400 units
@@ -1576,7 +1576,7 @@ internal class PartialGridNodePlacer
 
 	private PlacementCandidate PlaceOnSegments(NodeGroup group, RegionFinder regionFinder, IOrderedObjectSet boundary, bool horizontalOnly)
 	{
-		YRectangle bounds = group.BoundingBox2();
+		YRectangle bounds = group.GetBoundingBox();
 		double previousCellSize = cellSize;
 		if (adaptiveCellSize)
 		{
@@ -1709,7 +1709,7 @@ internal class PartialGridNodePlacer
 	private bool PlaceGroup(NodeGroup group, RegionFinder regionFinder)
 	{
 		double previousCellSize = cellSize;
-		YRectangle bounds = group.BoundingBox2();
+		YRectangle bounds = group.GetBoundingBox();
 		if (adaptiveCellSize)
 		{
 			cellSize = LangSupport.TruncateToInt(Math.Ceiling(Math.Sqrt((bounds.Height + (double)(2 * nodeMargin)) * (bounds.Width + (double)(2 * nodeMargin)) / 150.0)));
