@@ -65,7 +65,7 @@ internal class PartitionGridLayoutHelper {
             while (cursor.Ok) {
                 PartitionGridLayoutHelper.GridCellNodes cellNodes = ((PartitionGridLayoutHelper.GridCellNodes)(cursor.Current));
                 zaldaNia.Algorithms.Geometry.YPoint center = PartitionGridLayoutHelper.GetCellCenter(cellNodes);
-                zaldaNia.Layout.LayoutGraphUtilities.MoveSubgraph(graph, cellNodes.Nodes2().Nodes(), (center.X - cellNodes.CenterX()), (center.Y - cellNodes.CenterY()));
+                zaldaNia.Layout.LayoutGraphUtilities.MoveSubgraph(graph, cellNodes.Nodes().Nodes(), (center.X - cellNodes.CenterX()), (center.Y - cellNodes.CenterY()));
                 cursor.Next();
             }
         }
@@ -1018,7 +1018,7 @@ internal class PartitionGridLayoutHelper {
             return cell;
         }
         
-        public virtual zaldaNia.Algorithms.NodeList Nodes2() {
+        public virtual zaldaNia.Algorithms.NodeList Nodes() {
             return nodes;
         }
         
