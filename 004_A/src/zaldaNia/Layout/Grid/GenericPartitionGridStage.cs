@@ -667,7 +667,7 @@ namespace zaldaNia.Layout.Grid
                 PartitionUnit unit = (PartitionUnit) iterator.Next();
                 object representative = unit.Representative();
                 representatives[index++] = representative;
-                INodeCursor unitCursor = unit.Nodes4().Nodes();
+                INodeCursor unitCursor = unit.Nodes().Nodes();
                 while (unitCursor.Ok)
                 {
                     partitionMap.Set(unitCursor.Node, representative);
@@ -776,7 +776,7 @@ namespace zaldaNia.Layout.Grid
                         }
                         else
                         {
-                            target.MergeNodes(unit.Nodes4());
+                            target.MergeNodes(unit.Nodes());
                             merged = true;
                         }
                     }
@@ -1171,7 +1171,7 @@ namespace zaldaNia.Layout.Grid
             private int minColumn = 0x7fffffff;
             private int maxColumn = -2147483647;
 
-            internal CellSpanRange(GenericPartitionGridStage.PartitionUnit unit, IDataProvider cellIdProvider) : this(unit.Nodes4().Nodes(), cellIdProvider)
+            internal CellSpanRange(GenericPartitionGridStage.PartitionUnit unit, IDataProvider cellIdProvider) : this(unit.Nodes().Nodes(), cellIdProvider)
             {
             }
 
@@ -1260,7 +1260,7 @@ namespace zaldaNia.Layout.Grid
                 return this.representative;
             }
 
-            public virtual NodeList Nodes4()
+            public virtual NodeList Nodes()
             {
                 return this.nodes;
             }
