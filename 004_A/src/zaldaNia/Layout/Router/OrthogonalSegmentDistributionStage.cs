@@ -812,7 +812,7 @@ namespace zaldaNia.Layout.Router
 			if (gridRouting)
 			{
 				compactor.SetGridPitch(gridSpacing);
-				compactor.SetGridOrigin2(originalOrientationPass ? gridOriginX : gridOriginY);
+				compactor.SetGridOrigin(originalOrientationPass ? gridOriginX : gridOriginY);
 			}
 			double pitch = gridSpacing;
 			int distanceIterations = 0;
@@ -1611,7 +1611,7 @@ namespace zaldaNia.Layout.Router
 				return gridOrigin;
 			}
 
-			public virtual void SetGridOrigin2(double origin)
+			public virtual void SetGridOrigin(double origin)
 			{
 				gridOrigin = origin;
 			}
