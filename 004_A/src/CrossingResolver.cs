@@ -609,7 +609,7 @@ class CrossingResolver
         public DescendingSegmentComparer(CrossingResolver resolver)
         {
             owner = resolver;
-            InnerComparer = owner.geometry.SegmentComparer2();
+            InnerComparer = owner.geometry.GetSegmentComparer();
         }
     }
 
@@ -632,7 +632,7 @@ class CrossingResolver
         public AscendingSegmentComparer(CrossingResolver resolver)
         {
             owner = resolver;
-            InnerComparer = owner.geometry.SegmentComparer2();
+            InnerComparer = owner.geometry.GetSegmentComparer();
         }
     }
 

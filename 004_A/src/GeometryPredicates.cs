@@ -40,7 +40,7 @@ internal class GeometryPredicates : IPointGeometry
         return point.GetYApprox() / point.GetWApprox();
     }
 
-    public virtual IComparer<object> SegmentComparer2()
+    public virtual IComparer<object> GetSegmentComparer()
     {
         return segmentComparer;
     }

@@ -53,5 +53,5 @@ internal interface IPointGeometry
     IComparer<object> DistanceComparer();
 
     /// <summary>Returns the comparer of segments along a sweep line.</summary>
-    IComparer<object> SegmentComparer2();
+    IComparer<object> GetSegmentComparer();
 }
