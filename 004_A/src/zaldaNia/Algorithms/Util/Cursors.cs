@@ -406,7 +406,7 @@ namespace zaldaNia.Algorithms.Util
 
             #endregion
 
-            public virtual void CyclicNext2()
+            public virtual void CyclicNext()
             {
                 Next();
                 if (!Ok)
@@ -415,7 +415,7 @@ namespace zaldaNia.Algorithms.Util
                 }
             }
 
-            public virtual void CyclicPrev2()
+            public virtual void CyclicPrev()
             {
                 Prev();
                 if (!Ok)
