@@ -244,7 +244,7 @@ internal class LayerAssigner : INodeLayerAssigner
 			}
 		}
 
-		public virtual ListCell AddSameLayerEdge2(Edge edge)
+		public virtual ListCell AddSameLayerEdge(Edge edge)
 		{
 			throw new NotSupportedException();
 		}
@@ -324,7 +324,7 @@ internal class LayerAssigner : INodeLayerAssigner
 			}
 		}
 
-		public override ListCell AddSameLayerEdge2(Edge edge)
+		public override ListCell AddSameLayerEdge(Edge edge)
 		{
 			if (sameLayerEdges == null)
 			{
@@ -335,7 +335,7 @@ internal class LayerAssigner : INodeLayerAssigner
 
 		public override void RemoveSameLayerEdge(ListCell cell)
 		{
-			// Only valid after AddSameLayerEdge2 has created the list and returned this cell.
+			// Only valid after AddSameLayerEdge has created the list and returned this cell.
 			sameLayerEdges.RemoveCell(cell);
 		}
 
@@ -643,7 +643,7 @@ internal class LayerAssigner : INodeLayerAssigner
 
 		void SetSwimLaneDescriptor(SwimlaneDescriptor swimlaneDescriptor);
 
-		ListCell AddSameLayerEdge2(Edge edge);
+		ListCell AddSameLayerEdge(Edge edge);
 
 		void RemoveSameLayerEdge(ListCell cell);
 	}
