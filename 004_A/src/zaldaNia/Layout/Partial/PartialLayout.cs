@@ -2510,7 +2510,7 @@ namespace zaldaNia.Layout.Partial {
             for (int i = 0; i < subgraphcomponentCount; i++)
             {
                 Node node = this.components[i].GetNodes().FirstNode();
-                queue.Add4(node, sortKeys.GetInt(node));
+                queue.Add(node, sortKeys.GetInt(node));
             }
 
             HashSet handled = new HashSet();
@@ -3590,7 +3590,7 @@ namespace zaldaNia.Layout.Partial {
                 return this.queue.Contains(node);
             }
 
-            public virtual void Add4(Node node, int priority)
+            public virtual void Add(Node node, int priority)
             {
                 this.queue.Add(node);
                 this.priorities.SetInt(node, priority);
@@ -3682,7 +3682,7 @@ namespace zaldaNia.Layout.Partial {
                 this.Clear();
             }
 
-            void IPlacementQueue.Assign(Node node, int key) => this.Add4(node, key);
+            void IPlacementQueue.Assign(Node node, int key) => this.Add(node, key);
             void IPlacementQueue.Push(Node node, int key) => this.SetPriority(node, key);
             bool IPlacementQueue.IsReady() => this.IsDone();
             Node IPlacementQueue.Pop() => this.PopNext();
