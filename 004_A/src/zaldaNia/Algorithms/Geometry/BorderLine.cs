@@ -1527,7 +1527,7 @@ namespace zaldaNia.Algorithms.Geometry
 		private class SweepEvent : System.IComparable
 		{
 			internal const sbyte Start = 0;
-			internal const sbyte End2 = 1;
+			internal const sbyte End = 1;
 			internal readonly double position;
 			private readonly sbyte type;
 			internal readonly BoundValue bound;
