@@ -976,9 +976,9 @@ namespace zaldaNia.Layout.Router
 		/// </summary>
 		private class NodeSideSegment : SweepEvent
 		{
-			internal const sbyte WestSide2 = 0;
+			internal const sbyte RightSide = 0;
 
-			internal const sbyte EastSide2 = 1;
+			internal const sbyte LeftSide = 1;
 
 			private Node node;
 
