@@ -172,7 +172,7 @@ internal class EdgeShapeAssigner : IOwnedItem, IOffsetProvider
         INodeMap iNodeMap = this.LayoutGraph.CreateNodeMap();
         groupBuilder.CalculateEdgeGroups(iNodeMap);
         PortAwareEdgeDirector stage = new PortAwareEdgeDirector();
-        stage.set_IsCompact(this.isCompact);
+        stage.SetCompactionEnabled(this.isCompact);
         stage.SetOwner(this.Graph);
         stage.set_WeightMap(weightMap);
         stage.set_GroupNodeMap(iNodeMap);

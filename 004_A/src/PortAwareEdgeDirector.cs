@@ -44,11 +44,6 @@ internal class PortAwareEdgeDirector : OrthogonalEdgeDirector
     get { return (LayoutGraph) graph; }
   }
 
-  public virtual void set_IsCompact(bool value)
-  {
-    SetCompactionEnabled(value);
-  }
-
   /// <summary>The min-cost-flow solver of the chains; without one the director's own is kept.</summary>
   public virtual void set_Settings(IEdgeLayoutAlgorithm value)
   {
