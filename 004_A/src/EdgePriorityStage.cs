@@ -53,7 +53,7 @@ internal class EdgePriorityStage: PortAwareEdgeDirector
 			edgeMap2.SetBool(edge2, true);
 			edgeCursor2.Next();
 		}
-		set_WeightMap(edgeMap);
+		SetWeightMap(edgeMap);
 		// Group edges are flagged under this key only while the base stage runs, and the key is
 		// removed right after.
 		LayoutGraph.AddDataProvider(PathCompactor.FixedPathsDpKey, edgeMap2);

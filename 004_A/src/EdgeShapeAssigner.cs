@@ -174,14 +174,14 @@ internal class EdgeShapeAssigner : IOwnedItem, IOffsetProvider
         PortAwareEdgeDirector stage = new PortAwareEdgeDirector();
         stage.SetCompactionEnabled(this.isCompact);
         stage.SetOwner(this.Graph);
-        stage.set_WeightMap(weightMap);
-        stage.set_GroupNodeMap(iNodeMap);
-        stage.set_FlexibleEdgeMap(flexibleMap);
-        stage.set_KeepOrientation(this.KeepOrientation);
-        stage.set_Settings(this.settings);
+        stage.SetWeightMap(weightMap);
+        stage.SetGroupNodeMap(iNodeMap);
+        stage.SetFlexibleEdgeMap(flexibleMap);
+        stage.SetKeepOrientation(this.KeepOrientation);
+        stage.SetSettings(this.settings);
         stage.SetOffset(this.timeLimit);
         IEdgeMap iEdgeMap = this.LayoutGraph.CreateEdgeMap();
-        stage.set_ResultMap(iEdgeMap);
+        stage.SetResultMap(iEdgeMap);
         stage.Detach();
         // The anchor for AssignShapes is the first fixed edge whose shape is exactly "^". If no
         // such edge exists, the first edge of the graph is used.

@@ -134,13 +134,13 @@ internal class PortAssignmentLayout : IOwnedItem, IOffsetProvider {
         }
         PortAwareEdgeDirector stage = new PortAwareEdgeDirector();
         stage.SetOwner(this.model);
-        stage.set_GroupNodeMap(inodeMap);
+        stage.SetGroupNodeMap(inodeMap);
         stage.SetOffset(this.maxLength);
-        stage.set_FlexibleEdgeMap(iedgeMap2);
-        stage.set_WeightMap(iedgeMap3);
-        stage.set_KeepOrientation(flag);
+        stage.SetFlexibleEdgeMap(iedgeMap2);
+        stage.SetWeightMap(iedgeMap3);
+        stage.SetKeepOrientation(flag);
         IEdgeMap iedgeMap4 = this.graph.CreateEdgeMap();
-        stage.set_ResultMap(iedgeMap4);
+        stage.SetResultMap(iedgeMap4);
         // The stage fills iedgeMap4 with shapes that ChooseOrientation then rotates, so this must
         // run before it.
         stage.Detach();

@@ -45,7 +45,7 @@ internal class PortAwareEdgeDirector : OrthogonalEdgeDirector
   }
 
   /// <summary>The min-cost-flow solver of the chains; without one the director's own is kept.</summary>
-  public virtual void set_Settings(IEdgeLayoutAlgorithm value)
+  public virtual void SetSettings(IEdgeLayoutAlgorithm value)
   {
     if (value != null)
     {
@@ -53,28 +53,28 @@ internal class PortAwareEdgeDirector : OrthogonalEdgeDirector
     }
   }
 
-  public virtual void set_WeightMap(IEdgeMap value)
+  public virtual void SetWeightMap(IEdgeMap value)
   {
     weightMap = value;
   }
 
-  public virtual void set_GroupNodeMap(INodeMap value)
+  public virtual void SetGroupNodeMap(INodeMap value)
   {
     groupNodeMap = value;
   }
 
-  public virtual void set_FlexibleEdgeMap(IEdgeMap value)
+  public virtual void SetFlexibleEdgeMap(IEdgeMap value)
   {
     flexibleEdgeMap = value;
   }
 
-  public virtual void set_KeepOrientation(bool value)
+  public virtual void SetKeepOrientation(bool value)
   {
     keepOrientation = value;
   }
 
   /// <summary>The map that receives one shape string per edge.</summary>
-  public virtual void set_ResultMap(IEdgeMap value)
+  public virtual void SetResultMap(IEdgeMap value)
   {
     resultMap = value;
   }
