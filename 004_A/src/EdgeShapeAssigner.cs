@@ -59,7 +59,7 @@ internal class EdgeShapeAssigner : IOwnedItem, IOffsetProvider
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual long get_TimeLimit()
+    public virtual long GetTimeLimit()
     {
         return this.timeLimit;
     }
@@ -71,19 +71,19 @@ internal class EdgeShapeAssigner : IOwnedItem, IOffsetProvider
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_Orientation(OrthogonalDirection value)
+    public virtual void SetOrientation(OrthogonalDirection value)
     {
         this.orientation = value;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual bool get_IsCompact()
+    public virtual bool IsCompact()
     {
         return this.isCompact;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_IsCompact(bool value)
+    public virtual void SetCompact(bool value)
     {
         this.isCompact = value;
     }
@@ -96,19 +96,19 @@ internal class EdgeShapeAssigner : IOwnedItem, IOffsetProvider
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_EdgeClassifier(EmbeddingTracker value)
+    public virtual void SetEdgeClassifier(EmbeddingTracker value)
     {
         this.edgeClassifier = value;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_GroupEdgeMap(IEdgeMap value)
+    public virtual void SetGroupEdgeMap(IEdgeMap value)
     {
         this.groupEdgeMap = value;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_NodeFlagMap(INodeMap value)
+    public virtual void SetNodeFlagMap(INodeMap value)
     {
         this.nodeFlagMap = value;
     }
@@ -120,37 +120,37 @@ internal class EdgeShapeAssigner : IOwnedItem, IOffsetProvider
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_DataProvider(IDataProvider value)
+    public virtual void SetDataProvider(IDataProvider value)
     {
         this.DataProvider = value;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_ExcludedEdgeMap(IEdgeMap value)
+    public virtual void SetExcludedEdgeMap(IEdgeMap value)
     {
         this.excludedEdgeMap = value;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_MarkedEdgeMap(IEdgeMap value)
+    public virtual void SetMarkedEdgeMap(IEdgeMap value)
     {
         this.markedEdgeMap = value;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_KeepOrientation(bool value)
+    public virtual void SetKeepOrientation(bool value)
     {
         this.KeepOrientation = value;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual IEdgeLayoutAlgorithm get_Settings()
+    public virtual IEdgeLayoutAlgorithm GetSettings()
     {
         return this.settings;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual void set_Settings(IEdgeLayoutAlgorithm value)
+    public virtual void SetSettings(IEdgeLayoutAlgorithm value)
     {
         this.settings = value;
     }

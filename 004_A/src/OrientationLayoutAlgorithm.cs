@@ -426,15 +426,15 @@ using OrientationLayout=zaldaNia.Layout.OrientationLayout;
 				edgeLayouter.SetIterationLimit(maxPasses);
 				orderer = edgeLayouter;
 				var shapeAssigner = new EdgeShapeAssigner();
-				shapeAssigner.set_KeepOrientation(forceOrthogonal);
-				shapeAssigner.set_EdgeClassifier(tracker);
-				shapeAssigner.set_GroupEdgeMap(oldCoord2Attribute);
-				shapeAssigner.set_IsCompact(adjustPorts);
-				shapeAssigner.set_DataProvider(edgeMap2);
-				shapeAssigner.set_NodeFlagMap(groupNodeMap);
-				shapeAssigner.set_ExcludedEdgeMap(oldCoord1Attribute);
-				shapeAssigner.set_MarkedEdgeMap(grouping.GetDummyEdgeFlags());
-				shapeAssigner.set_Settings(costModel);
+				shapeAssigner.SetKeepOrientation(forceOrthogonal);
+				shapeAssigner.SetEdgeClassifier(tracker);
+				shapeAssigner.SetGroupEdgeMap(oldCoord2Attribute);
+				shapeAssigner.SetCompact(adjustPorts);
+				shapeAssigner.SetDataProvider(edgeMap2);
+				shapeAssigner.SetNodeFlagMap(groupNodeMap);
+				shapeAssigner.SetExcludedEdgeMap(oldCoord1Attribute);
+				shapeAssigner.SetMarkedEdgeMap(grouping.GetDummyEdgeFlags());
+				shapeAssigner.SetSettings(costModel);
 				shaper = shapeAssigner;
 			}
 
