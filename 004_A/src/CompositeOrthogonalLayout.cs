@@ -424,7 +424,7 @@ internal class CompositeOrthogonalLayout : zaldaNia.Layout.MultiStageLayout
         zaldaNia.Layout.OrientationLayout userOrientation = (zaldaNia.Layout.OrientationLayout)OrientationLayout;
         zaldaNia.Layout.OrientationLayout combinedOrientation = CombineOrientationLayouts(innerOrientation, userOrientation);
         OrientationLayoutAlgorithm algorithm = new OrientationLayoutAlgorithm(combinedOrientation);
-        algorithm.set_TimeLimit(maximumDuration);
+        algorithm.SetTimeLimit(maximumDuration);
 
         // Every edge gets its own copy of its descriptor, so the segment-length swaps during
         // reversal and later stages never alter the caller's descriptors or the shared default.
@@ -463,7 +463,7 @@ internal class CompositeOrthogonalLayout : zaldaNia.Layout.MultiStageLayout
                 }
             }
         }
-        algorithm.set_PortConstraints(edgeRouter);
+        algorithm.SetPortConstraints(edgeRouter);
 
         ChainContractor chainContractor = null;
         if (!disableAdvancedStages && ChainStyle != zaldaNia.Layout.Orthogonal.ChainLayoutStyle.None)
@@ -575,28 +575,28 @@ internal class CompositeOrthogonalLayout : zaldaNia.Layout.MultiStageLayout
         graph.AddDataProvider(EdgeGroupInfo.SourceGroupDpKey, sourceGroups);
         graph.AddDataProvider(EdgeGroupInfo.TargetGroupDpKey, targetGroups);
 
-        algorithm.set_EdgeDescriptor(DefaultEdgeLayout);
-        algorithm.set_PreserveLabels(ForceEdgeRouting);
+        algorithm.SetEdgeDescriptor(DefaultEdgeLayout);
+        algorithm.SetPreserveLabels(ForceEdgeRouting);
         // Compaction and routing of every edge are switched on only when label layout data is
         // present for nodes or edges respectively.
-        algorithm.set_CompactEdges(graph.GetDataProvider(zaldaNia.Layout.LabelLayoutKeys.NodeLabelLayoutDpKey) != null);
-        algorithm.set_RouteAllEdges(graph.GetDataProvider(zaldaNia.Layout.LabelLayoutKeys.EdgeLabelLayoutDpKey) != null);
-        algorithm.set_RightPadding(0);
+        algorithm.SetCompactEdges(graph.GetDataProvider(zaldaNia.Layout.LabelLayoutKeys.NodeLabelLayoutDpKey) != null);
+        algorithm.SetRouteAllEdges(graph.GetDataProvider(zaldaNia.Layout.LabelLayoutKeys.EdgeLabelLayoutDpKey) != null);
+        algorithm.SetRightPadding(0);
         if (preferFast)
         {
-            algorithm.set_GroupMode(2);
+            algorithm.SetGroupMode(2);
         }
         else
         {
-            algorithm.set_GroupMode(3);
+            algorithm.SetGroupMode(3);
         }
-        algorithm.set_AdjustPorts(adjustPorts);
-        algorithm.set_AllowBends(true);
-        algorithm.set_UseEdgeGroups(DisableAdvancedStages);
-        algorithm.set_GridSpacing(GridSize);
-        algorithm.set_Preprocessor(treeLayout);
-        algorithm.set_Compactor(chainContractor);
-        algorithm.set_NodePlacer(cycleStage);
+        algorithm.SetAdjustPorts(adjustPorts);
+        algorithm.SetAllowBends(true);
+        algorithm.SetUseEdgeGroups(DisableAdvancedStages);
+        algorithm.SetGridSpacing(GridSize);
+        algorithm.SetPreprocessor(treeLayout);
+        algorithm.SetCompactor(chainContractor);
+        algorithm.SetNodePlacer(cycleStage);
 
         // These stages restore their hidden elements before the core runs, so the core sees the
         // full graph with the substructure information already recorded.

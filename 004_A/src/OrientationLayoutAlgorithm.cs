@@ -76,259 +76,259 @@ using OrientationLayout=zaldaNia.Layout.OrientationLayout;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual long get_TimeLimit()
+		public virtual long GetTimeLimit()
 		{
 			return timeLimit;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_TimeLimit(long value)
+		public virtual void SetTimeLimit(long value)
 		{
 			timeLimit = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual zaldaNia.Layout.Orthogonal.EdgeLayoutDescriptor get_EdgeDescriptor()
+		public virtual zaldaNia.Layout.Orthogonal.EdgeLayoutDescriptor GetEdgeDescriptor()
 		{
 			return edgeDescriptor;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_EdgeDescriptor(zaldaNia.Layout.Orthogonal.EdgeLayoutDescriptor value)
+		public virtual void SetEdgeDescriptor(zaldaNia.Layout.Orthogonal.EdgeLayoutDescriptor value)
 		{
 			edgeDescriptor = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual bool get_RouteAllEdges()
+		public virtual bool GetRouteAllEdges()
 		{
 			return routeAllEdges;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_RouteAllEdges(bool value)
+		public virtual void SetRouteAllEdges(bool value)
 		{
 			routeAllEdges = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual bool get_CompactEdges()
+		public virtual bool GetCompactEdges()
 		{
 			return compactEdges;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_CompactEdges(bool value)
+		public virtual void SetCompactEdges(bool value)
 		{
 			compactEdges = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual bool get_PreserveLabels()
+		public virtual bool GetPreserveLabels()
 		{
 			return preserveLabels;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_PreserveLabels(bool value)
+		public virtual void SetPreserveLabels(bool value)
 		{
 			preserveLabels = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual bool get_AdjustPorts()
+		public virtual bool GetAdjustPorts()
 		{
 			return adjustPorts;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_AdjustPorts(bool value)
+		public virtual void SetAdjustPorts(bool value)
 		{
 			adjustPorts = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual int get_GridSpacing()
+		public virtual int GetGridSpacing()
 		{
 			return gridSpacing;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_GridSpacing(int value)
+		public virtual void SetGridSpacing(int value)
 		{
 			gridSpacing = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual bool get_UseEdgeGroups()
+		public virtual bool GetUseEdgeGroups()
 		{
 			return useEdgeGroups;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_UseEdgeGroups(bool value)
+		public virtual void SetUseEdgeGroups(bool value)
 		{
 			useEdgeGroups = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual short get_HorizontalSpacing()
+		public virtual short GetHorizontalSpacing()
 		{
 			return horizontalSpacing;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_HorizontalSpacing(short value)
+		public virtual void SetHorizontalSpacing(short value)
 		{
 			horizontalSpacing = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual short get_LeftPadding()
+		public virtual short GetLeftPadding()
 		{
 			return leftPadding;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_LeftPadding(short value)
+		public virtual void SetLeftPadding(short value)
 		{
 			leftPadding = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual short get_VerticalSpacing()
+		public virtual short GetVerticalSpacing()
 		{
 			return verticalSpacing;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_VerticalSpacing(short value)
+		public virtual void SetVerticalSpacing(short value)
 		{
 			verticalSpacing = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual short get_RightPadding()
+		public virtual short GetRightPadding()
 		{
 			return rightPadding;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_RightPadding(short value)
+		public virtual void SetRightPadding(short value)
 		{
 			rightPadding = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual short get_GroupMode()
+		public virtual short GetGroupMode()
 		{
 			return groupMode;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_GroupMode(short value)
+		public virtual void SetGroupMode(short value)
 		{
 			groupMode = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual bool get_AllowBends()
+		public virtual bool GetAllowBends()
 		{
 			return allowBends;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_AllowBends(bool value)
+		public virtual void SetAllowBends(bool value)
 		{
 			allowBends = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual int get_MaxPasses()
+		public virtual int GetMaxPasses()
 		{
 			return maxPasses;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_MaxPasses(int value)
+		public virtual void SetMaxPasses(int value)
 		{
 			maxPasses = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual IEdgeLayoutAlgorithm get_CostModel()
+		public virtual IEdgeLayoutAlgorithm GetCostModel()
 		{
 			return costModel;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_CostModel(IEdgeLayoutAlgorithm value)
+		public virtual void SetCostModel(IEdgeLayoutAlgorithm value)
 		{
 			costModel = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_CheckConsistency(bool value)
+		public virtual void SetCheckConsistency(bool value)
 		{
 			checkConsistency = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_PostProcess(bool value)
+		public virtual void SetPostProcess(bool value)
 		{
 			postProcess = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_ForceOrthogonal(bool value)
+		public virtual void SetForceOrthogonal(bool value)
 		{
 			forceOrthogonal = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual TreeLayoutBase get_Preprocessor()
+		public virtual TreeLayoutBase GetPreprocessor()
 		{
 			return preprocessor;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_Preprocessor(TreeLayoutBase value)
+		public virtual void SetPreprocessor(TreeLayoutBase value)
 		{
 			preprocessor = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual ChainContractor get_Compactor()
+		public virtual ChainContractor GetCompactor()
 		{
 			return compactor;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_Compactor(ChainContractor value)
+		public virtual void SetCompactor(ChainContractor value)
 		{
 			compactor = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual CycleLayoutStage get_NodePlacer()
+		public virtual CycleLayoutStage GetNodePlacer()
 		{
 			return nodePlacer;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_NodePlacer(CycleLayoutStage value)
+		public virtual void SetNodePlacer(CycleLayoutStage value)
 		{
 			nodePlacer = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual OrthogonalParallelEdgeRouter get_PortConstraints()
+		public virtual OrthogonalParallelEdgeRouter GetPortConstraints()
 		{
 			return portConstraints;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void set_PortConstraints(OrthogonalParallelEdgeRouter value)
+		public virtual void SetPortConstraints(OrthogonalParallelEdgeRouter value)
 		{
 			portConstraints = value;
 		}
@@ -378,7 +378,7 @@ using OrientationLayout=zaldaNia.Layout.OrientationLayout;
 			var stage = new OrthogonalStageLayout();
 
 			stage.GridSpacing = gridSpacing;
-			stage.ParallelEdgeMerging = get_PreserveLabels();
+			stage.ParallelEdgeMerging = GetPreserveLabels();
 			stage.DefaultEdgeDescriptor = edgeDescriptor;
 			stage.PathRefiner = portConstraints;
 			stage.TreeLayouter = preprocessor;
@@ -440,7 +440,7 @@ using OrientationLayout=zaldaNia.Layout.OrientationLayout;
 
 			var router = new BoxAssignmentStage();
 
-			router.SetCount(get_GridSpacing());
+			router.SetCount(GetGridSpacing());
 			router.SetMode(leftPadding);
 			router.SetCompactionLevel(rightPadding);
 			router.SetOptimizationLevel(groupMode);
