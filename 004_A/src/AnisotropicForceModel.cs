@@ -49,10 +49,10 @@ internal class AnisotropicForceModel : IMetric
     {
         var history = GetHistory(nodeView);
         history.Push(nodeView.GetParentTarget());
-        var cosine = history.get_Cosine();
+        var cosine = history.GetCosine();
         // The same sign for the saved and current cosine uses the "positive" weights; a sign
         // change uses the "negative" weights. A zero cosine counts as the same sign.
-        if (history.get_SavedCosine() * cosine >= 0d)
+        if (history.GetPreviousCosine() * cosine >= 0d)
         {
             if (cosine > 0d)
             {
@@ -88,19 +88,19 @@ internal class AnisotropicForceModel : IMetric
         private double previousCosine;
 
         [System.Runtime.CompilerServices.SpecialName]
-        public virtual double get_PreviousCosine()
+        public virtual double GetPreviousCosine()
         {
             return previousCosine;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public virtual ISegmentMetrics get_PreviousVector()
+        public virtual ISegmentMetrics GetPreviousVector()
         {
             return previousVector;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public virtual ISegmentMetrics get_CurrentVector()
+        public virtual ISegmentMetrics GetCurrentVector()
         {
             return currentVector;
         }
@@ -138,15 +138,9 @@ internal class AnisotropicForceModel : IMetric
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public virtual double get_Cosine()
+        public virtual double GetCosine()
         {
             return cosine;
-        }
-
-        [System.Runtime.CompilerServices.SpecialName]
-        public virtual double get_SavedCosine()
-        {
-            return previousCosine;
         }
 
         public ForceHistory()
