@@ -31,7 +31,7 @@ internal class DegreeReducer : IItemCollection {
 	}
 
 	[SpecialName]
-	public virtual void set_Mode(short value) {
+	public virtual void SetMode(short value) {
 		mode = value;
 	}
 

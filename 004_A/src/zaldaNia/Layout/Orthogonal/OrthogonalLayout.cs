@@ -902,11 +902,11 @@ namespace zaldaNia.Layout.Orthogonal
                     DegreeReducer reducer = new DegreeReducer();
                     if (LayoutStyle == LayoutStyle.Mixed)
                     {
-                        reducer.set_Mode(1);
+                        reducer.SetMode(DegreeReducer.CenterMode);
                     }
                     else
                     {
-                        reducer.set_Mode(0);
+                        reducer.SetMode(DegreeReducer.BoundingBoxMode);
                     }
                     preprocessor = reducer;
                 }
