@@ -14,11 +14,6 @@ internal class DrawingDistanceCalculator : IDrawingDistanceCalculator
     {
     }
 
-    public virtual void set_DrawingDistance(double value)
-    {
-        DrawingDistance = value;
-    }
-
     public virtual void Initialize(LayoutGraph graph, ILayers layers, ILayoutDataProvider dataProvider)
     {
         // One slot per node index; every node in a layer is later reset to -1 before any gap is
