@@ -46,19 +46,6 @@ class SketchBalloonLayout : BalloonLayout {
 	}
 
 	/// <summary>
-	/// Used for sketch support, i.e., to produce a layout similar to the
-	/// original drawing. Sets a specific start angle for the root node.
-	/// </summary>
-	/// <param name="value"/>
-	internal virtual void set_StartWedge(double value) {
-		StartWedge = value;
-	}
-
-	internal virtual double get_StartWedge() {
-		return StartWedge;
-	}
-	
-	/// <summary>
 	/// Needed for sketch-support. This method must be called before the layout algorithm is started.
 	/// It sets the edge angle map that specifies the angle each edge target should occupy
 	/// and the map of saved distances.
@@ -368,6 +355,10 @@ class SketchBalloonLayout : BalloonLayout {
 			&& EdgeAngles.Get(node.FirstOutEdge) != null;
 	}
 	
+	/// <summary>
+	/// Used for sketch support, i.e., to produce a layout similar to the
+	/// original drawing. Sets a specific start angle for the root node.
+	/// </summary>
 	internal double StartWedge = 90;
 
 	private sealed class EdgeAngleComparer : IComparer<object>

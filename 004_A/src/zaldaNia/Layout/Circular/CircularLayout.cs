@@ -97,10 +97,10 @@ namespace zaldaNia.Layout.Circular
 
 		public virtual int MaximumDeviationAngle {
 			get {
-				return LangSupport.TruncateToInt(balloonLayout.get_StartWedge());
+				return LangSupport.TruncateToInt(balloonLayout.StartWedge);
 			}
 			set {
-				balloonLayout.set_StartWedge(value);
+				balloonLayout.StartWedge = value;
 			}
 		}
 
