@@ -20,7 +20,7 @@ internal class EdgeWeightAssigner : ILayerAssigner
             var edge = edgeCursor.Edge;
             var edgeData = (OrganicLayoutState.EdgeData)state.GetEdgeView(edge);
             // Only these two exact values are replaced; any other value already set is kept.
-            if (edgeData.GetSourceX() == 0d || edgeData.GetSourceX() == 50d)
+            if (edgeData.GetPreferredLength() == 0d || edgeData.GetPreferredLength() == 50d)
             {
                 var value = layouter.NodeDistance;
                 if (lengthProvider != null)

@@ -10,7 +10,7 @@ internal interface IEdgeView
     /// <summary>
     /// Returns the preferred length of the edge.
     /// </summary>
-    double GetSourceX();
+    double GetPreferredLength();
 }
 
 /// <summary>
@@ -20,11 +20,11 @@ internal static class EdgeViewExtensions
 {
     public static double Length(this IEdgeView view)
     {
-        return view.GetSourceX();
+        return view.GetPreferredLength();
     }
 
     public static double GetLength(this IEdgeView view)
     {
-        return view.GetSourceX();
+        return view.GetPreferredLength();
     }
 }

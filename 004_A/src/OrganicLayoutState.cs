@@ -433,7 +433,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 			targetData = this.owner.GetNodeData(edge.Target);
 		}
 
-		public virtual double GetSourceX()
+		public virtual double GetPreferredLength()
 		{
 			return preferredLength;
 		}
