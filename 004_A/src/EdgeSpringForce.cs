@@ -23,7 +23,7 @@ internal class EdgeSpringForce : IPathCalculator {
       // Self-loops contribute nothing.
       if (other != node) {
         INodeView otherView = context.GetGraphInterface().GetNodeView(other);
-        double length = context.GetGraphInterface().GetEdgeView(edge).GetLength();
+        double length = context.GetGraphInterface().GetEdgeView(edge).GetPreferredLength();
         ISegmentMetrics otherPosition = otherView.GetTarget();
         double dx = otherPosition.Minimum()-position.Minimum();
         double dy = otherPosition.Maximum()-position.Maximum();

@@ -480,7 +480,7 @@ internal class GroupAwareStyle : ScaledLayoutBase {
                 if (opposite != node) {
                     ILayoutGraphView graphView = context.GetGraphInterface();
                     INodeView otherView = graphView.GetNodeView(opposite);
-                    double length = graphView.GetEdgeView(edge).Length();
+                    double length = graphView.GetEdgeView(edge).GetPreferredLength();
                     int edgeExponent = exponent;
                     INodeView otherParent = otherView.GetNextView();
                     double dx, dy, dz, distance, factor;

@@ -13,18 +13,3 @@ internal interface IEdgeView
     double GetPreferredLength();
 }
 
-/// <summary>
-/// The edge view's preferred length under the names that some callers use.
-/// </summary>
-internal static class EdgeViewExtensions
-{
-    public static double Length(this IEdgeView view)
-    {
-        return view.GetPreferredLength();
-    }
-
-    public static double GetLength(this IEdgeView view)
-    {
-        return view.GetPreferredLength();
-    }
-}

@@ -2214,7 +2214,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 					INodeView oppositeView = graphView.GetNodeView(opposite);
 					if (!PartitionGridStage.IsAncestorOf(view, oppositeView) && !PartitionGridStage.IsAncestorOf(oppositeView, view))
 					{
-						double length = graphView.GetEdgeView(edge).GetLength();
+						double length = graphView.GetEdgeView(edge).GetPreferredLength();
 						int activeExponent = this.exponent;
 						double cellDistance = this.ComputeCellDistance(view, oppositeView);
 						if (cellDistance > 0.0)
