@@ -366,7 +366,7 @@ internal abstract class ChangeRecorder : object, IGraphBuilder
 					OrganicLayoutState.EdgeData data = CreateLayerNode(state, edge);
 					if (data != null)
 					{
-						data.SetWeight(LangSupport.ConvertToDouble((IConvertible)(double?)entry.Value()));
+						data.SetPreferredLength(LangSupport.ConvertToDouble((IConvertible)(double?)entry.Value()));
 					}
 				}
 				edgeWeights.Clear();

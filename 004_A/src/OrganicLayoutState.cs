@@ -438,8 +438,6 @@ internal class OrganicLayoutState : ILayoutGraphView
 			return preferredLength;
 		}
 
-		public virtual void SetWeight(double length) => SetPreferredLength(length);
-
 		public virtual void SetPreferredLength(double length)
 		{
 			preferredLength = length;
