@@ -443,7 +443,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 			preferredLength = length;
 		}
 
-		public virtual double GetSourceY()
+		public virtual double GetPreferredCenterDistance()
 		{
 			// Sum of both endpoint radii and the preferred length; with radii 15 and 10 and length
 			// 50 it is 75.
