@@ -35,7 +35,7 @@ internal class AnisotropicForceModel : IMetric
 
     public virtual double Evaluate(INodeView nodeView, OrganicLayoutContext context)
     {
-        if (nodeView.GetMinX() == 1d)
+        if (nodeView.GetEnergy() == 1d)
         {
             return 0d;
         }

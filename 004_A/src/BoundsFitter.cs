@@ -24,7 +24,7 @@ internal class BoundsFitter : ILayerAssigner
         for (INodeCursor nodeCursor = layoutGraph.GetNodeCursor(); nodeCursor.Ok; nodeCursor.Next())
         {
             Node node = nodeCursor.Node;
-            if (state.GetNodeData(node).GetMinX() == 1.0)
+            if (state.GetNodeData(node).GetEnergy() == 1.0)
             {
                 nodeList.Add(node);
             }

@@ -65,7 +65,7 @@ internal interface INodeView
     void ResetForce();
 
     /// <summary>Returns the node's energy.</summary>
-    double GetMinX();
+    double GetEnergy();
 
     void SetEnergy(double value);
 

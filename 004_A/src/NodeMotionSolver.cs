@@ -90,7 +90,7 @@ internal class NodeMotionSolver : LayoutStage
                     OrganicLayoutState.NodeData data = state.GetNodeData(nodes[j]);
                     // Nodes with GetMinX() == 1.0 are not solved. Their force is reset and only
                     // their metric is refreshed.
-                    if (data.GetMinX() == 1.0)
+                    if (data.GetEnergy() == 1.0)
                     {
                         data.ResetForce();
                         data.SetMetric(metric.Evaluate(data, context));
@@ -122,7 +122,7 @@ internal class NodeMotionSolver : LayoutStage
         for (int k = 0; k < nodes.Length; k++)
         {
             OrganicLayoutState.NodeData data3 = state.GetNodeData(nodes[k]);
-            if (data3.GetMinX() == 1.0)
+            if (data3.GetEnergy() == 1.0)
             {
                 data3.ResetForce();
                 data3.SetMetric(metric.Evaluate(data3, context));
@@ -135,7 +135,7 @@ internal class NodeMotionSolver : LayoutStage
         for (int l = 0; l < nodes.Length; l++)
         {
             OrganicLayoutState.NodeData data4 = state.GetNodeData(nodes[l]);
-            if (data4.GetMinX() != 1.0)
+            if (data4.GetEnergy() != 1.0)
             {
                 MoveNode(data4, context);
                 // Each moved node is reordered alone. Because Swap can pull in later indices, a

@@ -26,7 +26,7 @@ internal class NodeOverlapRemover : ILayerAssigner
         while (nodeCursor.Ok)
         {
             var node = nodeCursor.Node;
-            if (state.GetNodeData(node).GetMinX() == 1d)
+            if (state.GetNodeData(node).GetEnergy() == 1d)
             {
                 hiddenNodes.Add(node);
             }

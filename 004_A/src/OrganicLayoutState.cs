@@ -173,8 +173,8 @@ internal class OrganicLayoutState : ILayoutGraphView
 				nodeDataMap.Set(node, data);
 				isNew = true;
 			}
-			// A node counts as active while the value from GetMinX is below 1.
-			if (data.GetMinX() < 1d)
+			// A node counts as active while the value from GetEnergy is below 1.
+			if (data.GetEnergy() < 1d)
 			{
 				activeNodeCount++;
 			}
@@ -212,7 +212,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 			NodeData data = (NodeData) nodeDataMap.Get(node);
 			// A node without data counts as active and contributes DefaultWeight, so the counts
 			// match what RefreshNodes would give once data exists.
-			if (data == null || data.GetMinX() < 1d)
+			if (data == null || data.GetEnergy() < 1d)
 			{
 				activeNodeCount++;
 			}
@@ -768,7 +768,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 			return node;
 		}
 
-		public virtual double GetMinX()
+		public virtual double GetEnergy()
 		{
 			return energy;
 		}

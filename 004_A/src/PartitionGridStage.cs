@@ -86,7 +86,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 	internal static bool IsPinned(INodeView view)
 	{
 		// A node counts as pinned exactly when GetMinX returns 1.0.
-		return view.GetMinX() == 1.0;
+		return view.GetEnergy() == 1.0;
 	}
 
 	internal static bool IsSpanNode(INodeView view)
