@@ -125,7 +125,7 @@ internal class GroupAwareStyle : ScaledLayoutBase {
                     ISegmentMetrics position = view.GetTarget();
                     ILayoutGraphView graphView = context.GetGraphInterface();
                     // Zero is replaced by 0.001 below so the division stays finite.
-                    double radius = view.GetMinY();
+                    double radius = view.GetRadius();
                     for (zaldaNia.Algorithms.ListCell cell = support.GetChildren(node).FirstCell; cell != null; cell = cell.Succ()) {
                         zaldaNia.Algorithms.Node child = (zaldaNia.Algorithms.Node)cell.Info;
                         ISegmentMetrics childPosition = graphView.GetNodeView(child).GetTarget();
@@ -192,7 +192,7 @@ internal class GroupAwareStyle : ScaledLayoutBase {
                                 double x = childView.GetX();
                                 double y = childView.GetY();
                                 double z = childView.GetWidth();
-                                double childRadius = childView.GetMinY();
+                                double childRadius = childView.GetRadius();
                                 minX = System.Math.Min(minX, x - childRadius);
                                 maxX = System.Math.Max(maxX, x + childRadius);
                                 minY = System.Math.Min(minY, y - childRadius);
@@ -206,7 +206,7 @@ internal class GroupAwareStyle : ScaledLayoutBase {
                             radius = System.Math.Max(radius, (maxZ - minZ) / 2d);
                             // No group radius ever goes below 50.
                             radius = System.Math.Max(50d, radius);
-                            data.SetRadius(data.GetMinY() * 0.4 + radius * 0.6);
+                            data.SetRadius(data.GetRadius() * 0.4 + radius * 0.6);
                         }
                     }
                 }
@@ -268,13 +268,13 @@ internal class GroupAwareStyle : ScaledLayoutBase {
                         for (childCell = children.FirstCell; childCell != null; childCell = childCell.Succ()) {
                             child = (zaldaNia.Algorithms.Node)childCell.Info;
                             INodeView childView = state.GetNodeView(child);
-                            childSize = childView.GetMinY();
+                            childSize = childView.GetRadius();
                             // Counts each child's size squared three times.
                             squaredSum += childSize * childSize * 3d;
                             x = childView.GetX();
                             y = childView.GetY();
                             z = childView.GetWidth();
-                            childRadius = childView.GetMinY();
+                            childRadius = childView.GetRadius();
                             minX = System.Math.Min(minX, x - childRadius);
                             maxX = System.Math.Max(maxX, x + childRadius);
                             minY = System.Math.Min(minY, y - childRadius);
@@ -343,8 +343,8 @@ internal class GroupAwareStyle : ScaledLayoutBase {
                     }
                     // When GetMinY is larger than GetMaxX the pull is made stronger by the square
                     // root of their ratio. For example, a ratio of 4 doubles it.
-                    if (parent.GetMinY() > parent.GetMaxX()) {
-                        factor *= System.Math.Sqrt(parent.GetMinY() / parent.GetMaxX());
+                    if (parent.GetRadius() > parent.GetMaxX()) {
+                        factor *= System.Math.Sqrt(parent.GetRadius() / parent.GetMaxX());
                     }
                     target.SetPosition(dx * factor, dy * factor, dz * factor);
                 }
@@ -372,7 +372,7 @@ internal class GroupAwareStyle : ScaledLayoutBase {
             zaldaNia.Algorithms.Node node = view.GetNode();
             ISegmentMetrics position = view.GetTarget();
             ILayoutGraphView graphView = context.GetGraphInterface();
-            double radius = view.GetMinY();
+            double radius = view.GetRadius();
             zaldaNia.Algorithms.INodeCursor cursor = graphView.GetLayoutGraph().GetNodeCursor();
             while (cursor.Ok) {
                 zaldaNia.Algorithms.Node other = cursor.Node;
@@ -405,7 +405,7 @@ internal class GroupAwareStyle : ScaledLayoutBase {
                             dz = position.Threshold() - otherPosition.Threshold();
                             distance = System.Math.Sqrt(dx * dx + dy * dy + dz * dz);
                             if (distance != 0d) {
-                                otherRadius = otherView.GetMinY();
+                                otherRadius = otherView.GetRadius();
                                 // The gap is clamped to 0.001, so overlapping nodes get a very
                                 // large but finite push.
                                 gap = System.Math.Max(distance - (radius + otherRadius), 0.001);

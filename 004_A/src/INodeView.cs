@@ -70,7 +70,7 @@ internal interface INodeView
     void SetEnergy(double value);
 
     /// <summary>Returns the radius of the circle around the node.</summary>
-    double GetMinY();
+    double GetRadius();
 
     void SetRadius(double value);
 

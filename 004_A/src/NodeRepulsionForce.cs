@@ -17,7 +17,7 @@ internal class NodeRepulsionForce : IPathCalculator {
     ILayoutGraphView graphView = context.GetGraphInterface();
     // The node's radius is subtracted from the distance, so that repulsion acts on the gap between
     // node borders.
-    double radius = nodeView.GetMinY();
+    double radius = nodeView.GetRadius();
     INodeCursor nodeCursor = graphView.GetLayoutGraph().GetNodeCursor();
     while (nodeCursor.Ok) {
       Node other = nodeCursor.Node;
@@ -33,7 +33,7 @@ internal class NodeRepulsionForce : IPathCalculator {
           // Coincident nodes are skipped, because there is no direction and the formula would
           // divide by zero.
           if (distance != 0.0) {
-            double otherRadius = otherView.GetMinY();
+            double otherRadius = otherView.GetRadius();
             // Overlapping nodes give a negative gap. The clamp to 0.001 keeps the force large but
             // finite.
             double gap = Math.Max(distance-(radius+otherRadius), 0.001);

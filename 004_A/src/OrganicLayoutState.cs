@@ -447,7 +447,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 		{
 			// Sum of both endpoint radii and the preferred length; with radii 15 and 10 and length
 			// 50 it is 75.
-			return sourceData.GetMinY() + targetData.GetMinY() + preferredLength;
+			return sourceData.GetRadius() + targetData.GetRadius() + preferredLength;
 		}
 
 		public virtual Edge GetEdge()
@@ -778,7 +778,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 			energy = value;
 		}
 
-		public virtual double GetMinY()
+		public virtual double GetRadius()
 		{
 			return radius;
 		}
@@ -822,7 +822,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 
 		// The names the stages call these members by: a node's stress is its weight (GetTop), its
 		// parent view is the next view, a group node is marked fixed.
-		public virtual double GetPadding() => GetMinY();
+		public virtual double GetPadding() => GetRadius();
 		public virtual void SetStress(double value) => SetTop(value);
 		public virtual void SetMetric(double value) => SetTop(value);
 		public virtual void SetWidth(double value) => SetTop(value);

@@ -76,7 +76,7 @@ internal class RepulsiveForceStep : IPathCalculator
                     if (node != edge.Target)
                     {
                         var edgeValue = view.GetEdgeView(edge).GetPreferredLength();
-                        var reach = nodeSize + nodeView.GetMinY();
+                        var reach = nodeSize + nodeView.GetRadius();
                         // Example: reach 30 and edge value 40 give a weight of 50.
                         var weight = System.Math.Sqrt(reach * reach + edgeValue * edgeValue);
                         var targetPosition = view.GetNodeView(edge.Target).GetTarget();
