@@ -79,9 +79,6 @@ internal interface INodeView
 
     void SetMass(double value);
 
-    /// <summary>Returns the room the node takes around its center: the radius of its circle.</summary>
-    double GetPadding();
-
     /// <summary>Returns the node's width (the first size component).</summary>
     double GetLeft();
 

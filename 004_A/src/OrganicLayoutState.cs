@@ -822,7 +822,6 @@ internal class OrganicLayoutState : ILayoutGraphView
 
 		// The names the stages call these members by: a node's stress is its weight (GetTop), its
 		// parent view is the next view, a group node is marked fixed.
-		public virtual double GetPadding() => GetRadius();
 		public virtual void SetStress(double value) => SetTop(value);
 		public virtual void SetMetric(double value) => SetTop(value);
 		public virtual void SetWidth(double value) => SetTop(value);

@@ -464,7 +464,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 							Edge lowerEdge = constraintGraph.CreateEdge(lowerNode, spanNode);
 							// A pinned node inside this span's lower list must lie at least the
 							// trailing inset plus its padding before the span line.
-							int lowerLength = LangSupport.TruncateToInt(Math.Ceiling(span.GetTrailingInset() + lowerView.GetPadding()));
+							int lowerLength = LangSupport.TruncateToInt(Math.Ceiling(span.GetTrailingInset() + lowerView.GetRadius()));
 							lengthMap.SetInt(lowerEdge, lowerLength);
 						}
 						lowerCursor.Next();
@@ -479,7 +479,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 							Edge upperEdge = constraintGraph.CreateEdge(spanNode, upperNode);
 							// The span line must lie at least the leading inset plus the node's
 							// padding before a pinned node that starts in this span.
-							int upperLength = LangSupport.TruncateToInt(Math.Ceiling(span.GetLeadingInset() + upperView.GetPadding()));
+							int upperLength = LangSupport.TruncateToInt(Math.Ceiling(span.GetLeadingInset() + upperView.GetRadius()));
 							lengthMap.SetInt(upperEdge, upperLength);
 						}
 						upperCursor.Next();
@@ -620,32 +620,32 @@ internal class PartitionGridStage : ScaledLayoutBase
 						// A node that pokes out past the left line is moved inside by its padding,
 						// but never past the cell centre. A narrow cell therefore centres the node
 						// instead of pushing it out the other side.
-						if (left > data.GetX() - data.GetPadding())
+						if (left > data.GetX() - data.GetRadius())
 						{
-							double x = Math.Min(centerX, left + data.GetPadding());
+							double x = Math.Min(centerX, left + data.GetRadius());
 							data.SetX(x);
 						}
 						else
 						{
-							if (right < data.GetX() + data.GetPadding())
+							if (right < data.GetX() + data.GetRadius())
 							{
-								double x = Math.Max(centerX, right - data.GetPadding());
+								double x = Math.Max(centerX, right - data.GetRadius());
 								data.SetX(x);
 							}
 						}
 						double top = bounds.GetStartRow().GetPosition() + bounds.GetStartRow().GetLeadingInset();
 						double bottom = bounds.GetEndRow().GetPosition() - bounds.GetEndRow().GetTrailingInset();
 						double centerY = (bottom + top) / 2.0;
-						if (top > data.GetY() - data.GetPadding())
+						if (top > data.GetY() - data.GetRadius())
 						{
-							double y = Math.Min(centerY, top + data.GetPadding());
+							double y = Math.Min(centerY, top + data.GetRadius());
 							data.SetY(y);
 						}
 						else
 						{
-							if (bottom < data.GetY() + data.GetPadding())
+							if (bottom < data.GetY() + data.GetRadius())
 							{
-								double y = Math.Max(centerY, bottom - data.GetPadding());
+								double y = Math.Max(centerY, bottom - data.GetRadius());
 								data.SetY(y);
 							}
 						}
@@ -1220,7 +1220,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 						while (lowerCursor.Ok)
 						{
 							INodeView lowerView = (INodeView)lowerCursor.Current;
-							force += this.ComputeForce(y, lowerView.GetY(), lowerView.GetPadding(), trailingInset, false);
+							force += this.ComputeForce(y, lowerView.GetY(), lowerView.GetRadius(), trailingInset, false);
 							lowerCursor.Next();
 						}
 						double leadingInset = rowSpan.GetLeadingInset() + 0.0;
@@ -1228,7 +1228,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 						while (upperCursor.Ok)
 						{
 							INodeView upperView = (INodeView)upperCursor.Current;
-							force += this.ComputeForce(y, upperView.GetY(), upperView.GetPadding(), leadingInset, true);
+							force += this.ComputeForce(y, upperView.GetY(), upperView.GetRadius(), leadingInset, true);
 							upperCursor.Next();
 						}
 						target.SetPosition(0.0, force, 0.0);
@@ -1242,7 +1242,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 						while (lowerCursor.Ok)
 						{
 							INodeView lowerView = (INodeView)lowerCursor.Current;
-							force += this.ComputeForce(x, lowerView.GetX(), lowerView.GetPadding(), trailingInset, false);
+							force += this.ComputeForce(x, lowerView.GetX(), lowerView.GetRadius(), trailingInset, false);
 							lowerCursor.Next();
 						}
 						double leadingInset = columnSpan.GetLeadingInset() + 0.0;
@@ -1250,7 +1250,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 						while (upperCursor.Ok)
 						{
 							INodeView upperView = (INodeView)upperCursor.Current;
-							force += this.ComputeForce(x, upperView.GetX(), upperView.GetPadding(), leadingInset, true);
+							force += this.ComputeForce(x, upperView.GetX(), upperView.GetRadius(), leadingInset, true);
 							upperCursor.Next();
 						}
 						target.SetPosition(force, 0.0, 0.0);
@@ -1261,14 +1261,14 @@ internal class PartitionGridStage : ScaledLayoutBase
 						// once.
 						double forceX = 0.0;
 						PartitionGridStage.GridLayoutState.ColumnSpan startColumn = this.state.GetNodeBounds(view).GetStartColumn();
-						forceX += this.ComputeForce(x, startColumn.GetPosition(), view.GetPadding(), startColumn.GetLeadingInset() + 0.0, false);
+						forceX += this.ComputeForce(x, startColumn.GetPosition(), view.GetRadius(), startColumn.GetLeadingInset() + 0.0, false);
 						PartitionGridStage.GridLayoutState.ColumnSpan endColumn = this.state.GetNodeBounds(view).GetEndColumn();
-						forceX += this.ComputeForce(x, endColumn.GetPosition(), view.GetPadding(), endColumn.GetTrailingInset() + 0.0, true);
+						forceX += this.ComputeForce(x, endColumn.GetPosition(), view.GetRadius(), endColumn.GetTrailingInset() + 0.0, true);
 						double forceY = 0.0;
 						PartitionGridStage.GridLayoutState.RowSpan startRow = this.state.GetNodeBounds(view).GetStartRow();
-						forceY += this.ComputeForce(y, startRow.GetPosition(), view.GetPadding(), startRow.GetLeadingInset() + 0.0, false);
+						forceY += this.ComputeForce(y, startRow.GetPosition(), view.GetRadius(), startRow.GetLeadingInset() + 0.0, false);
 						PartitionGridStage.GridLayoutState.RowSpan endRow = this.state.GetNodeBounds(view).GetEndRow();
-						forceY += this.ComputeForce(y, endRow.GetPosition(), view.GetPadding(), endRow.GetTrailingInset() + 0.0, true);
+						forceY += this.ComputeForce(y, endRow.GetPosition(), view.GetRadius(), endRow.GetTrailingInset() + 0.0, true);
 						target.SetPosition(forceX, forceY, 0.0);
 					}
 					return target;
@@ -1367,7 +1367,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 					// minimum track size in GetColumnSize and GetRowSize.
 					if (!cellId.IsSpanning)
 					{
-						this.state.maxPadding = Math.Max(this.state.maxPadding, node.GetPadding());
+						this.state.maxPadding = Math.Max(this.state.maxPadding, node.GetRadius());
 					}
 				}
 				else
@@ -1720,7 +1720,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 				{
 					ISegmentMetrics groupPosition = view.GetTarget();
 					ILayoutGraphView graphView = context.GetGraphInterface();
-					double radius = view.GetPadding();
+					double radius = view.GetRadius();
 					ListCell cell = this.model.groupingSupport.GetChildren(node).FirstCell;
 					while (cell != null)
 					{
@@ -1803,7 +1803,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 								double x = childView.GetX();
 								double y = childView.GetY();
 								double z = childView.GetWidth();
-								double radius = childView.GetPadding();
+								double radius = childView.GetRadius();
 								minX = Math.Min(minX, x - radius);
 								maxX = Math.Max(maxX, x + radius);
 								minY = Math.Min(minY, y - radius);
@@ -1823,7 +1823,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 							extent = Math.Max(50.0, extent);
 							// The radius is a 60/40 blend of the children's extent and the current
 							// padding, so the group size moves gradually between iterations.
-							groupData.SetRadius(groupData.GetPadding() * 0.4 + extent * 0.6);
+							groupData.SetRadius(groupData.GetRadius() * 0.4 + extent * 0.6);
 						}
 					}
 				}
@@ -1889,12 +1889,12 @@ internal class PartitionGridStage : ScaledLayoutBase
 						{
 							Node child = (Node)childCell.Info;
 							INodeView childView = layoutState.GetNodeView(child);
-							double childRadius = childView.GetPadding();
+							double childRadius = childView.GetRadius();
 							squaredRadiusSum += childRadius * childRadius * 3.0;
 							double x = childView.GetX();
 							double y = childView.GetY();
 							double z = childView.GetWidth();
-							double radius = childView.GetPadding();
+							double radius = childView.GetRadius();
 							minX = Math.Min(minX, x - radius);
 							maxX = Math.Max(maxX, x + radius);
 							minY = Math.Min(minY, y - radius);
@@ -1982,11 +1982,11 @@ internal class PartitionGridStage : ScaledLayoutBase
 						}
 						break;
 					}
-					if (parent.GetPadding() > parent.GetMaxX())
+					if (parent.GetRadius() > parent.GetMaxX())
 					{
 						// Parents whose padding exceeds GetMaxX pull harder by the square root of
 						// the ratio, for example twice as hard when the ratio is 4.
-						factor *= Math.Sqrt(parent.GetPadding() / parent.GetMaxX());
+						factor *= Math.Sqrt(parent.GetRadius() / parent.GetMaxX());
 					}
 					target.SetPosition(dx * factor, dy * factor, dz * factor);
 				}
@@ -2021,7 +2021,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 			Node node = view.GetNode();
 			ISegmentMetrics position = view.GetTarget();
 			ILayoutGraphView graphView = context.GetGraphInterface();
-			double radius = view.GetPadding();
+			double radius = view.GetRadius();
 			INodeCursor nodeCursor = graphView.GetLayoutGraph().GetNodeCursor();
 			while (nodeCursor.Ok)
 			{
@@ -2040,7 +2040,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 							double distance = Math.Sqrt(dx * dx + dy * dy + dz * dz);
 							if (distance != 0.0)
 							{
-								double otherRadius = otherView.GetPadding();
+								double otherRadius = otherView.GetRadius();
 								// The gap between the two node radii is floored at 0.001, so
 								// overlapping nodes get a very large push rather than a division
 								// by zero.
