@@ -318,11 +318,11 @@ internal class GroupAwareStyle : ScaledLayoutBase {
                     double dy = parentPosition.Maximum() - position.Maximum();
                     double dz = parentPosition.Threshold() - position.Threshold();
                     double distance = System.Math.Sqrt(dx * dx + dy * dy + dz * dz);
-                    double stretch = distance - parent.GetMaxX() * 0.5;
+                    double stretch = distance - parent.GetMass() * 0.5;
                     if (stretch < 0.001) {
                         return target;
                     }
-                    double rest = parent.GetMaxX() * 0.5;
+                    double rest = parent.GetMass() * 0.5;
                     // Fixed at 1, so the factor is stretch / (rest × distance). For example, rest
                     // 50 and distance 150 give 100 / 7500.
                     int exponent = 1;
@@ -343,8 +343,8 @@ internal class GroupAwareStyle : ScaledLayoutBase {
                     }
                     // When GetMinY is larger than GetMaxX the pull is made stronger by the square
                     // root of their ratio. For example, a ratio of 4 doubles it.
-                    if (parent.GetRadius() > parent.GetMaxX()) {
-                        factor *= System.Math.Sqrt(parent.GetRadius() / parent.GetMaxX());
+                    if (parent.GetRadius() > parent.GetMass()) {
+                        factor *= System.Math.Sqrt(parent.GetRadius() / parent.GetMass());
                     }
                     target.SetPosition(dx * factor, dy * factor, dz * factor);
                 }

@@ -75,7 +75,7 @@ internal interface INodeView
     void SetRadius(double value);
 
     /// <summary>Returns the node's mass.</summary>
-    double GetMaxX();
+    double GetMass();
 
     void SetMass(double value);
 

@@ -788,7 +788,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 			radius = value;
 		}
 
-		public virtual double GetMaxX()
+		public virtual double GetMass()
 		{
 			return mass;
 		}

@@ -1955,12 +1955,12 @@ internal class PartitionGridStage : ScaledLayoutBase
 					double dz = parentPosition.Threshold() - position.Threshold();
 					// A child is pulled toward its parent only when it lies further out than half
 					// of the parent's GetMaxX value. The force grows with that overshoot.
-					double overshoot = Math.Sqrt(dx * dx + dy * dy + dz * dz) - parent.GetMaxX() * 0.5;
+					double overshoot = Math.Sqrt(dx * dx + dy * dy + dz * dz) - parent.GetMass() * 0.5;
 					if (overshoot < 0.001)
 					{
 						return target;
 					}
-					double halfSize = parent.GetMaxX() * 0.5;
+					double halfSize = parent.GetMass() * 0.5;
 					if (halfSize == 0.0)
 					{
 						halfSize = 0.001;
@@ -1982,11 +1982,11 @@ internal class PartitionGridStage : ScaledLayoutBase
 						}
 						break;
 					}
-					if (parent.GetRadius() > parent.GetMaxX())
+					if (parent.GetRadius() > parent.GetMass())
 					{
 						// Parents whose padding exceeds GetMaxX pull harder by the square root of
 						// the ratio, for example twice as hard when the ratio is 4.
-						factor *= Math.Sqrt(parent.GetRadius() / parent.GetMaxX());
+						factor *= Math.Sqrt(parent.GetRadius() / parent.GetMass());
 					}
 					target.SetPosition(dx * factor, dy * factor, dz * factor);
 				}
