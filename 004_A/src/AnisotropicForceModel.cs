@@ -48,7 +48,7 @@ internal class AnisotropicForceModel : IMetric
     internal virtual double ComputeAnisotropicForce(INodeView nodeView)
     {
         var history = GetHistory(nodeView);
-        history.Push(nodeView.GetParentTarget());
+        history.Push(nodeView.GetForce());
         var cosine = history.GetCosine();
         // The same sign for the saved and current cosine uses the "positive" weights; a sign
         // change uses the "negative" weights. A zero cosine counts as the same sign.

@@ -56,7 +56,7 @@ internal interface INodeView
     double GetTop();
 
     /// <summary>Returns the force summed up on the node in the current step.</summary>
-    ISegmentMetrics GetParentTarget();
+    ISegmentMetrics GetForce();
 
     /// <summary>Adds the given vector to the node's force.</summary>
     void AddForce(ISegmentMetrics value);

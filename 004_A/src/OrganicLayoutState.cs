@@ -743,7 +743,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 			force.Reset();
 		}
 
-		public virtual ISegmentMetrics GetParentTarget()
+		public virtual ISegmentMetrics GetForce()
 		{
 			return force;
 		}

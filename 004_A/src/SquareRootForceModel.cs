@@ -46,7 +46,7 @@ internal class SquareRootForceModel : ILayerHandler
         {
             return;
         }
-        ISegmentMetrics direction = nodeData.GetParentTarget();
+        ISegmentMetrics direction = nodeData.GetForce();
         if (direction.IsEmpty())
         {
             return;
