@@ -191,7 +191,7 @@ internal class GroupAwareStyle : ScaledLayoutBase {
                                 INodeView childView = state.GetNodeView(child);
                                 double x = childView.GetX();
                                 double y = childView.GetY();
-                                double z = childView.GetWidth();
+                                double z = childView.GetZ();
                                 double childRadius = childView.GetRadius();
                                 minX = System.Math.Min(minX, x - childRadius);
                                 maxX = System.Math.Max(maxX, x + childRadius);
@@ -273,7 +273,7 @@ internal class GroupAwareStyle : ScaledLayoutBase {
                             squaredSum += childSize * childSize * 3d;
                             x = childView.GetX();
                             y = childView.GetY();
-                            z = childView.GetWidth();
+                            z = childView.GetZ();
                             childRadius = childView.GetRadius();
                             minX = System.Math.Min(minX, x - childRadius);
                             maxX = System.Math.Max(maxX, x + childRadius);

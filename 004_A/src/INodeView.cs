@@ -43,7 +43,7 @@ internal interface INodeView
     double GetY();
 
     /// <summary>Returns the z coordinate of the node's center.</summary>
-    double GetWidth();
+    double GetZ();
 
     void SetX(double x);
 

@@ -341,7 +341,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 			layout.SetLocation(data.GetX() - layout.Width / 2d, data.GetY() - layout.Height / 2d);
 			if (zAcceptor != null)
 			{
-				zAcceptor.SetDouble(node, data.GetWidth());
+				zAcceptor.SetDouble(node, data.GetZ());
 			}
 			nc.Next();
 		}
@@ -703,7 +703,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 			return position.Maximum();
 		}
 
-		public virtual double GetWidth()
+		public virtual double GetZ()
 		{
 			return position.Threshold();
 		}

@@ -1802,7 +1802,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 								INodeView childView = layoutState.GetNodeView(child);
 								double x = childView.GetX();
 								double y = childView.GetY();
-								double z = childView.GetWidth();
+								double z = childView.GetZ();
 								double radius = childView.GetRadius();
 								minX = Math.Min(minX, x - radius);
 								maxX = Math.Max(maxX, x + radius);
@@ -1893,7 +1893,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 							squaredRadiusSum += childRadius * childRadius * 3.0;
 							double x = childView.GetX();
 							double y = childView.GetY();
-							double z = childView.GetWidth();
+							double z = childView.GetZ();
 							double radius = childView.GetRadius();
 							minX = Math.Min(minX, x - radius);
 							maxX = Math.Max(maxX, x + radius);
