@@ -86,11 +86,11 @@ internal interface INodeView
     double GetMaxY();
 
     /// <summary>Returns the right border of the node's box.</summary>
-    double GetRank();
+    double GetRight();
 
     /// <summary>Returns the top border of the node's box.</summary>
     double GetWeight();
 
     /// <summary>Returns the bottom border of the node's box.</summary>
-    double GetDepth();
+    double GetBottom();
 }

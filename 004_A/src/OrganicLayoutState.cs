@@ -805,7 +805,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 			return GetX() - width / 2d;
 		}
 
-		public virtual double GetRank()
+		public virtual double GetRight()
 		{
 			return GetX() + width / 2d;
 		}
@@ -815,7 +815,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 			return GetY() - height / 2d;
 		}
 
-		public virtual double GetDepth()
+		public virtual double GetBottom()
 		{
 			return GetY() + height / 2d;
 		}

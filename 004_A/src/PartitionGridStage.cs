@@ -1552,7 +1552,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 					// A pinned node caps how far left the line after it may go: its GetRank value
 					// plus the trailing inset becomes the lower bound. GetClampedPosition and
 					// IsWithinBounds use this bound.
-					this.lowerBound = Math.Max(this.lowerBound, view.GetRank() + this.GetTrailingInset());
+					this.lowerBound = Math.Max(this.lowerBound, view.GetRight() + this.GetTrailingInset());
 				}
 				this.lowerConstraints.Add(view);
 			}
@@ -1613,7 +1613,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 			{
 				if (PartitionGridStage.IsPinned(view))
 				{
-					this.lowerBound = Math.Max(this.lowerBound, view.GetDepth() + this.GetTrailingInset());
+					this.lowerBound = Math.Max(this.lowerBound, view.GetBottom() + this.GetTrailingInset());
 				}
 				this.lowerConstraints.Add(view);
 			}
