@@ -48,7 +48,7 @@ internal class BoundsFitter : ILayerAssigner
                 data = state.GetNodeData(nodeCursor.Node);
                 // If any node is wider or taller than the target rectangle, fitting is abandoned
                 // and nothing moves.
-                if (data.GetLeft() > bounds.Width || !(data.GetHeight() <= bounds.Height))
+                if (data.GetWidth() > bounds.Width || !(data.GetHeight() <= bounds.Height))
                 {
                     return;
                 }
@@ -67,7 +67,7 @@ internal class BoundsFitter : ILayerAssigner
                 data = state.GetNodeData(nodeCursor2.Node);
                 double num5 = System.Math.Abs(currentBounds.CenterX - data.GetX());
                 double num6 = System.Math.Abs(currentBounds.CenterY - data.GetY());
-                double num7 = num - data.GetLeft() / 2.0;
+                double num7 = num - data.GetWidth() / 2.0;
                 double num8 = num2 - data.GetHeight() / 2.0;
                 // The scale is the allowed half-extent divided by the node's offset from the
                 // centre. For a half-width of 100, a node width of 20 and an offset of 180, it

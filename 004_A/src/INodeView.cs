@@ -80,7 +80,7 @@ internal interface INodeView
     void SetMass(double value);
 
     /// <summary>Returns the node's width (the first size component).</summary>
-    double GetLeft();
+    double GetWidth();
 
     /// <summary>Returns the left border of the node's box.</summary>
     double GetMaxY();

@@ -47,7 +47,7 @@ internal class NodeOverlapRemover : ILayerAssigner
         while (nodeCursor.Ok)
         {
             var nodeView = state.GetNodeView(nodeCursor.Node);
-            var halfWidth = nodeView.GetLeft() * 0.5d;
+            var halfWidth = nodeView.GetWidth() * 0.5d;
             var x = nodeView.GetX();
             var halfHeight = nodeView.GetHeight() * 0.5d;
             var y = nodeView.GetY();

@@ -713,7 +713,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 			return height;
 		}
 
-		public virtual double GetLeft()
+		public virtual double GetWidth()
 		{
 			return width;
 		}
