@@ -83,7 +83,7 @@ internal interface INodeView
     double GetWidth();
 
     /// <summary>Returns the left border of the node's box.</summary>
-    double GetMaxY();
+    double GetLeft();
 
     /// <summary>Returns the right border of the node's box.</summary>
     double GetRight();

@@ -798,7 +798,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 			mass = value;
 		}
 
-		public virtual double GetMaxY()
+		public virtual double GetLeft()
 		{
 			// Left edge of the node box around its center; GetRank, GetWeight and GetDepth give
 			// the other edges.

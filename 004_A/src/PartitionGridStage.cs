@@ -496,7 +496,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 				if (!GraphConnectivity.IsConnected(constraintGraph))
 				{
 					INodeView first = (INodeView)pinnedNodes.First;
-					this.PlaceSpansSequentially(graph, vertical, vertical ? first.GetWeight() : first.GetMaxY());
+					this.PlaceSpansSequentially(graph, vertical, vertical ? first.GetWeight() : first.GetLeft());
 					return;
 				}
 				IEdgeMap weightMap = Maps.CreateHashedEdgeMap();
@@ -1563,7 +1563,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 				{
 					// A pinned node that starts in this span caps the line from above, at its
 					// GetMaxY value minus the leading inset.
-					this.upperBound = Math.Min(this.upperBound, view.GetMaxY() - this.GetLeadingInset());
+					this.upperBound = Math.Min(this.upperBound, view.GetLeft() - this.GetLeadingInset());
 				}
 				this.upperConstraints.Add(view);
 			}
