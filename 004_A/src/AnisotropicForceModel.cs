@@ -40,7 +40,7 @@ internal class AnisotropicForceModel : IMetric
             return 0d;
         }
         var force = ComputeAnisotropicForce(nodeView);
-        var value = nodeView.GetTop() + force;
+        var value = nodeView.GetWeight() + force;
         // The result is clamped to the range 0 to 1.
         return System.Math.Max(0d, System.Math.Min(value, 1d));
     }

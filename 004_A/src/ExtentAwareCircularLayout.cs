@@ -1262,7 +1262,7 @@ internal class ExtentAwareCircularLayout : SingleCycleLayout
 				//Skip SC-Nodes
 				if (!layout.excludeMap.GetBool(node))
 				{
-					double nw = (state.GetNodeView(node).GetTop() * normfactor);
+					double nw = (state.GetNodeView(node).GetWeight() * normfactor);
 					maxNeigh += layout.coreCandMap.GetDouble(node) * nw;
 				}
 				nc.Next();

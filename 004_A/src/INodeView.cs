@@ -53,7 +53,7 @@ internal interface INodeView
     double GetHeight();
 
     /// <summary>Returns the node's weight.</summary>
-    double GetTop();
+    double GetWeight();
 
     /// <summary>Returns the force summed up on the node in the current step.</summary>
     ISegmentMetrics GetForce();
@@ -89,7 +89,7 @@ internal interface INodeView
     double GetRight();
 
     /// <summary>Returns the top border of the node's box.</summary>
-    double GetWeight();
+    double GetTop();
 
     /// <summary>Returns the bottom border of the node's box.</summary>
     double GetBottom();

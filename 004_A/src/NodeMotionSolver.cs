@@ -156,7 +156,7 @@ internal class NodeMotionSolver : LayoutStage
             int num2 = end - start + 1;
             for (int i = start; i <= end; i++)
             {
-                if (view.GetNodeView(nodes[i]).GetTop() > padding * (2.0 - ratio))
+                if (view.GetNodeView(nodes[i]).GetWeight() > padding * (2.0 - ratio))
                 {
                     Swap(i, (i + num2) % nodes.Length);
                 }

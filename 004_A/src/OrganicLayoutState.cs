@@ -178,7 +178,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 			{
 				activeNodeCount++;
 			}
-			double weight = data.GetTop();
+			double weight = data.GetWeight();
 			weightSum += weight;
 			weightSquareSum += weight * weight;
 			ISegmentMetrics position = data.GetTarget();
@@ -216,7 +216,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 			{
 				activeNodeCount++;
 			}
-			double weight = data == null ? DefaultWeight : data.GetTop();
+			double weight = data == null ? DefaultWeight : data.GetWeight();
 			weightSum += weight;
 			weightSquareSum += weight * weight;
 			nc.Next();
@@ -718,7 +718,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 			return width;
 		}
 
-		public virtual double GetTop()
+		public virtual double GetWeight()
 		{
 			return weight;
 		}
@@ -810,7 +810,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 			return GetX() + width / 2d;
 		}
 
-		public virtual double GetWeight()
+		public virtual double GetTop()
 		{
 			return GetY() - height / 2d;
 		}

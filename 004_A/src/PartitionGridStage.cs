@@ -496,7 +496,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 				if (!GraphConnectivity.IsConnected(constraintGraph))
 				{
 					INodeView first = (INodeView)pinnedNodes.First;
-					this.PlaceSpansSequentially(graph, vertical, vertical ? first.GetWeight() : first.GetLeft());
+					this.PlaceSpansSequentially(graph, vertical, vertical ? first.GetTop() : first.GetLeft());
 					return;
 				}
 				IEdgeMap weightMap = Maps.CreateHashedEdgeMap();
@@ -1622,7 +1622,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 			{
 				if (PartitionGridStage.IsPinned(view))
 				{
-					this.upperBound = Math.Min(this.upperBound, view.GetWeight() - this.GetLeadingInset());
+					this.upperBound = Math.Min(this.upperBound, view.GetTop() - this.GetLeadingInset());
 				}
 				this.upperConstraints.Add(view);
 			}

@@ -32,7 +32,7 @@ internal class SquareRootForceModel : ILayerHandler
     {
         // A zero top value gives no push, so the method returns early before the square root is
         // taken.
-        if (nodeData.GetTop() == 0d)
+        if (nodeData.GetWeight() == 0d)
         {
             return;
         }
@@ -41,7 +41,7 @@ internal class SquareRootForceModel : ILayerHandler
         {
             return;
         }
-        var root = System.Math.Sqrt(nodeData.GetTop());
+        var root = System.Math.Sqrt(nodeData.GetWeight());
         if (root == 0d)
         {
             return;

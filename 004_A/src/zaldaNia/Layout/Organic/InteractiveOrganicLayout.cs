@@ -411,7 +411,7 @@ namespace zaldaNia.Layout.Organic {
       if (nodeView == null) {
         return 0.0;
       }
-      return nodeView.GetTop();
+      return nodeView.GetWeight();
     }
 
     /// <summary>
