@@ -723,7 +723,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 			return weight;
 		}
 
-		public virtual void SetTop(double newWeight)
+		public virtual void SetWeight(double newWeight)
 		{
 			// The owner's sums are adjusted before the field changes so the old weight can be
 			// subtracted.
@@ -822,9 +822,9 @@ internal class OrganicLayoutState : ILayoutGraphView
 
 		// The names the stages call these members by: a node's stress is its weight (GetTop), its
 		// parent view is the next view, a group node is marked fixed.
-		public virtual void SetStress(double value) => SetTop(value);
-		public virtual void SetMetric(double value) => SetTop(value);
-		public virtual void SetWidth(double value) => SetTop(value);
+		public virtual void SetStress(double value) => SetWeight(value);
+		public virtual void SetMetric(double value) => SetWeight(value);
+		public virtual void SetWidth(double value) => SetWeight(value);
 		public virtual void SetRank(double value) => SetMass(value);
 		public virtual void SetGroupNode(bool isGroupNode) => SetFixed(isGroupNode);
 		public virtual void SetParentView(INodeView view) => SetNextView(view);
