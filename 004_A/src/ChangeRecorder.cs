@@ -247,7 +247,7 @@ internal abstract class ChangeRecorder : object, IGraphBuilder
 					// cleared.
 					if (data != null)
 					{
-						data.SetWidth(LangSupport.ConvertToDouble((IConvertible)(double?)entry.Value()));
+						data.SetWeight(LangSupport.ConvertToDouble((IConvertible)(double?)entry.Value()));
 					}
 				}
 				nodeWidths.Clear();
@@ -323,7 +323,7 @@ internal abstract class ChangeRecorder : object, IGraphBuilder
 					OrganicLayoutState.NodeData data = CreateLayerEdge(state, (Node)entry.Key());
 					if (data != null)
 					{
-						data.SetRank(LangSupport.ConvertToDouble((IConvertible)(double?)entry.Value()));
+						data.SetMass(LangSupport.ConvertToDouble((IConvertible)(double?)entry.Value()));
 					}
 				}
 				nodeRanks.Clear();

@@ -239,11 +239,11 @@ internal class GroupAwareStyle : ScaledLayoutBase {
                     node = cursor.Node;
                     data = state.GetNodeData(node);
                     if (support.IsGroupNode(node)) {
-                        data.SetGroupNode(true);
+                        data.SetFixed(true);
                     }
                     // Top-level nodes get no parent view, so the parent spring skips them.
                     if (support.GetParent(node) != support.Root) {
-                        data.SetParentView(state.GetNodeView(support.GetParent(node)));
+                        data.SetNextView(state.GetNodeView(support.GetParent(node)));
                     }
                     cursor.Next();
                 }

@@ -24,12 +24,12 @@ internal class GroupFlagsFeature : LayoutFeature
 					OrganicLayoutState.NodeData data = state.GetNodeData(node);
 					if (groupingSupport.IsGroupNode(node) && groupingSupport.GetChildren(node).Count > 0)
 					{
-						data.SetGroupNode(true);
+						data.SetFixed(true);
 					}
 					// Top-level nodes get no parent view.
 					if ((object)groupingSupport.GetParent(node) != (object)groupingSupport.Root)
 					{
-						data.SetParentView(state.GetNodeView(groupingSupport.GetParent(node)));
+						data.SetNextView(state.GetNodeView(groupingSupport.GetParent(node)));
 					}
 					nodeCursor.Next();
 				}

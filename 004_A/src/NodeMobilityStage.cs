@@ -35,7 +35,7 @@ internal class NodeMobilityStage : ILayerAssigner
 				{
 					OrganicLayoutState.NodeData data = state.GetNodeData(node);
 					data.SetEnergy(1.0);
-					data.SetStress(0.0);
+					data.SetWeight(0.0);
 					mobileCount--;
 				}
 				else if (hasWeights)
@@ -44,7 +44,7 @@ internal class NodeMobilityStage : ILayerAssigner
 					double inertia = ((inertiaProvider != null) ? System.Math.Max(0.0, inertiaProvider.GetDouble(node)) : 0.0);
 					data.SetEnergy(inertia);
 					double stress = ((stressProvider != null) ? System.Math.Min(1.0, System.Math.Max(0.0, stressProvider.GetDouble(node))) : 1.0);
-					data.SetStress(stress);
+					data.SetWeight(stress);
 				}
 				nodeCursor.Next();
 			}

@@ -93,7 +93,7 @@ internal class NodeMotionSolver : LayoutStage
                     if (data.GetEnergy() == 1.0)
                     {
                         data.ResetForce();
-                        data.SetMetric(metric.Evaluate(data, context));
+                        data.SetWeight(metric.Evaluate(data, context));
                     }
                     else
                     {
@@ -125,7 +125,7 @@ internal class NodeMotionSolver : LayoutStage
             if (data3.GetEnergy() == 1.0)
             {
                 data3.ResetForce();
-                data3.SetMetric(metric.Evaluate(data3, context));
+                data3.SetWeight(metric.Evaluate(data3, context));
             }
             else
             {
@@ -205,7 +205,7 @@ internal class NodeMotionSolver : LayoutStage
 
     private void MoveNode(OrganicLayoutState.NodeData node, OrganicLayoutContext context)
     {
-        node.SetMetric(metric.Evaluate(node, context));
+        node.SetWeight(metric.Evaluate(node, context));
         target.Reset();
         handler.Apply(node, context, target);
     }

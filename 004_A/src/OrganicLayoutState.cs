@@ -800,7 +800,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 
 		public virtual double GetLeft()
 		{
-			// Left edge of the node box around its center; GetRank, GetWeight and GetDepth give
+			// Left edge of the node box around its center; GetRight, GetTop and GetBottom give
 			// the other edges.
 			return GetX() - width / 2d;
 		}
@@ -819,17 +819,6 @@ internal class OrganicLayoutState : ILayoutGraphView
 		{
 			return GetY() + height / 2d;
 		}
-
-		// The names the stages call these members by: a node's stress is its weight (GetTop), its
-		// parent view is the next view, a group node is marked fixed.
-		public virtual void SetStress(double value) => SetWeight(value);
-		public virtual void SetMetric(double value) => SetWeight(value);
-		public virtual void SetWidth(double value) => SetWeight(value);
-		public virtual void SetRank(double value) => SetMass(value);
-		public virtual void SetGroupNode(bool isGroupNode) => SetFixed(isGroupNode);
-		public virtual void SetParentView(INodeView view) => SetNextView(view);
-		public virtual void MarkCollapsed() => Collapse();
-		public virtual void MarkLocked() => Lock();
 
 		/// <summary>
 		/// Takes the node out of the layout: other nodes no longer repel it (IsSelected).

@@ -879,7 +879,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 					OrganicLayoutState.NodeData columnData = layoutState.GetNodeData(this.columnNodes[i]);
 					// Column span nodes are marked collapsed and row span nodes are marked locked.
 					// The force models and IsSpanNode recognise span nodes by these two flags.
-					columnData.MarkCollapsed();
+					columnData.Collapse();
 					PartitionGridStage.GridLayoutState.ColumnSpan columnSpan = new PartitionGridStage.GridLayoutState.ColumnSpan(columnData, i, this.state.GetColumnDescriptor(i - 1), this.state.GetColumnDescriptor(i));
 					this.state.columnSpans[i] = columnSpan;
 					this.state.boundsMap[columnData] = new PartitionGridStage.GridLayoutState.GridItemBounds(this.state, columnData, columnSpan, columnSpan);
@@ -888,7 +888,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 				for (int j = 0; j < this.rowNodes.Length; j++)
 				{
 					OrganicLayoutState.NodeData rowData = layoutState.GetNodeData(this.rowNodes[j]);
-					rowData.MarkLocked();
+					rowData.Lock();
 					PartitionGridStage.GridLayoutState.RowSpan rowSpan = new PartitionGridStage.GridLayoutState.RowSpan(rowData, j, this.state.GetRowDescriptor(j - 1), this.state.GetRowDescriptor(j));
 					this.state.rowSpans[j] = rowSpan;
 					this.state.boundsMap[rowData] = new PartitionGridStage.GridLayoutState.GridItemBounds(this.state, rowData, rowSpan, rowSpan);
@@ -1858,12 +1858,12 @@ internal class PartitionGridStage : ScaledLayoutBase
 					OrganicLayoutState.NodeData data = layoutState.GetNodeData(node);
 					if (this.model.groupingSupport.IsGroupNode(node))
 					{
-						data.SetGroupNode(true);
+						data.SetFixed(true);
 					}
 					// Only nodes below a real group get a parent view. Top-level nodes keep none.
 					if (this.model.groupingSupport.GetParent(node) != this.model.groupingSupport.Root)
 					{
-						data.SetParentView(layoutState.GetNodeView(this.model.groupingSupport.GetParent(node)));
+						data.SetNextView(layoutState.GetNodeView(this.model.groupingSupport.GetParent(node)));
 					}
 					nodeCursor.Next();
 				}
