@@ -142,7 +142,7 @@ class CrossingResolver
     public virtual void SweepAll(IPointGeometry pointGeometry, ICollection<object> segments)
     {
         geometry = pointGeometry;
-        RedBlackTreeMap events = new RedBlackTreeMap(pointGeometry.XComparer());
+        RedBlackTreeMap events = new RedBlackTreeMap(pointGeometry.GetLexicographicComparer());
         SweepStatus status = new SweepStatus(this);
         InitializeSweep(segments, events, status);
         SweepEntry[] bounds = new SweepEntry[2];
@@ -227,7 +227,7 @@ class CrossingResolver
     private void InitializeSweep(ICollection<object> segments, RedBlackTreeMap events, SweepStatus status)
     {
         int index = 0;
-        IComparer<object> xComparer = geometry.XComparer();
+        IComparer<object> xComparer = geometry.GetLexicographicComparer();
         double bound = 1.0;
         IToggleable iterator = CollectionExtensions.AsIterator<object>(segments);
         while (iterator.IsEnabled())
@@ -323,12 +323,12 @@ class CrossingResolver
             return;
         }
         // Crossings at or behind the sweep point were already handled or are the current point.
-        if (geometry.XComparer().Compare(sweepPoint, crossing) < 0)
+        if (geometry.GetLexicographicComparer().Compare(sweepPoint, crossing) < 0)
         {
             bool beforeFirstEnd = false;
             while (first != null)
             {
-                if (geometry.XComparer().Compare(crossing, first.EndPoint) < 0)
+                if (geometry.GetLexicographicComparer().Compare(crossing, first.EndPoint) < 0)
                 {
                     beforeFirstEnd = true;
                     break;
@@ -338,7 +338,7 @@ class CrossingResolver
             bool beforeSecondEnd = false;
             while (second != null)
             {
-                if (geometry.XComparer().Compare(crossing, second.EndPoint) < 0)
+                if (geometry.GetLexicographicComparer().Compare(crossing, second.EndPoint) < 0)
                 {
                     beforeSecondEnd = true;
                     break;

@@ -45,22 +45,21 @@ internal class GeometryPredicates : IPointGeometry
         return segmentComparer;
     }
 
-    public virtual IComparer<object> XComparer()
+    public virtual IComparer<object> GetLexicographicComparer()
     {
         return lexicographicComparer;
     }
 
     /// <summary>
-    /// The getters hand out comparers whose names differ from the getter names;
-    /// PointRegionClassifier relies on exactly this pairing, so swapping them changes its bounding
-    /// checks.
+    /// PointRegionClassifier sorts by x with this comparer and by y with GetYComparer, so swapping
+    /// them changes its bounding checks.
     /// </summary>
-    public virtual IComparer<object> YComparer()
+    public virtual IComparer<object> GetXComparer()
     {
         return xCoordinateComparer;
     }
 
-    public virtual IComparer<object> DistanceComparer()
+    public virtual IComparer<object> GetYComparer()
     {
         return yCoordinateComparer;
     }

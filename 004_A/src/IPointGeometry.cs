@@ -44,13 +44,13 @@ internal interface IPointGeometry
     bool ContainsPoint(HomogeneousPoint[] polygon, HomogeneousPoint point);
 
     /// <summary>Returns the lexicographic comparer of points.</summary>
-    IComparer<object> XComparer();
+    IComparer<object> GetLexicographicComparer();
 
     /// <summary>Returns the comparer of points by their x coordinate.</summary>
-    IComparer<object> YComparer();
+    IComparer<object> GetXComparer();
 
     /// <summary>Returns the comparer of points by their y coordinate.</summary>
-    IComparer<object> DistanceComparer();
+    IComparer<object> GetYComparer();
 
     /// <summary>Returns the comparer of segments along a sweep line.</summary>
     IComparer<object> GetSegmentComparer();

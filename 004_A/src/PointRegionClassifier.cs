@@ -44,8 +44,8 @@ internal class PointRegionClassifier
         this.segments = new SegmentPair[count];
         // Bounding points are tracked with the getter pairing shown in GeometryPredicates; they
         // are not guaranteed to be the x and y extremes.
-        IComparer<object> primaryComparer = this.geometry.YComparer();
-        IComparer<object> secondaryComparer = this.geometry.DistanceComparer();
+        IComparer<object> primaryComparer = this.geometry.GetXComparer();
+        IComparer<object> secondaryComparer = this.geometry.GetYComparer();
         // Index 0 is read first, so an empty polygon throws here.
         this.minPrimary = polygon[0];
         this.maxPrimary = polygon[0];
@@ -91,8 +91,8 @@ internal class PointRegionClassifier
     /// </summary>
     public virtual int RegionOf(HomogeneousPoint point)
     {
-        IComparer<object> comparer = this.geometry.YComparer();
-        IComparer<object> secondaryComparer = this.geometry.DistanceComparer();
+        IComparer<object> comparer = this.geometry.GetXComparer();
+        IComparer<object> secondaryComparer = this.geometry.GetYComparer();
         int num = comparer.Compare(point, this.minPrimary);
         int num2 = comparer.Compare(point, this.maxPrimary);
         int num3 = secondaryComparer.Compare(point, this.minSecondary);
@@ -106,7 +106,7 @@ internal class PointRegionClassifier
                     return 0;
                 }
             }
-            IComparer<object> primaryComparer = this.geometry.YComparer();
+            IComparer<object> primaryComparer = this.geometry.GetXComparer();
             int crossings = 0;
             for (int j = 0; j < this.segments.Length; j++)
             {
@@ -197,7 +197,7 @@ internal class PointRegionClassifier
         int count = polygon.Length;
         HomogeneousPoint lowest = polygon[0];
         int i = 0;
-        IComparer<object> comparer = this.geometry.XComparer();
+        IComparer<object> comparer = this.geometry.GetLexicographicComparer();
         for (int j = 1; j < count; j++)
         {
             HomogeneousPoint candidate = polygon[j];

@@ -18,7 +18,7 @@ internal class SegmentPair
         this.geometry = geometry;
         // minPoint and maxPoint are the endpoints ordered by XComparer, used for range tests along
         // a collinear line.
-        if (this.geometry.XComparer().Compare(this.source, this.target) < 0)
+        if (this.geometry.GetLexicographicComparer().Compare(this.source, this.target) < 0)
         {
             this.minPoint = this.source;
             this.maxPoint = this.target;
@@ -70,7 +70,7 @@ internal class SegmentPair
         {
             return false;
         }
-        IComparer<object> comparer = this.geometry.XComparer();
+        IComparer<object> comparer = this.geometry.GetLexicographicComparer();
         // Collinearity is already established, so a range check along one ordering is enough.
         return comparer.Compare(this.minPoint, point) <= 0 && comparer.Compare(point, this.maxPoint) <= 0;
     }
