@@ -79,7 +79,7 @@ internal class ConvergenceCriteria : ILayerTester
     double num1 = 1.0 - this.thresholdA;
     // Padding progress is scaled to the range above threshold A. For example, with A = 0.05, a
     // padding of 0.525 gives num2 = 0.5 and a progress of 0.5.
-    double num2 = (context.GetGraphInterface().GetPadding() - this.thresholdA) / num1;
+    double num2 = (context.GetGraphInterface().GetAverageWeight() - this.thresholdA) / num1;
     double num3 = 1.0 - num2;
     double num4 = 0.0;
     if (this.maxIterations > 0 && this.maxIterations < int.MaxValue)
@@ -101,6 +101,6 @@ internal class ConvergenceCriteria : ILayerTester
   {
     // The run is done with fewer than 2 nodes, when time or iterations run out, or when both
     // measures fall below their thresholds.
-    return context.GetGraphInterface().GetLayoutGraph().N < 2 || ((ThrottledOrganicLayout) (object) context.GetLayoutData()).ElapsedSinceLastTimestamp() > this.maxTicks || context.GetIterationCount() >= this.maxIterations || (context.GetGraphInterface().GetPadding() < this.thresholdA && context.GetGraphInterface().GetSpacing() < this.thresholdB);
+    return context.GetGraphInterface().GetLayoutGraph().N < 2 || ((ThrottledOrganicLayout) (object) context.GetLayoutData()).ElapsedSinceLastTimestamp() > this.maxTicks || context.GetIterationCount() >= this.maxIterations || (context.GetGraphInterface().GetAverageWeight() < this.thresholdA && context.GetGraphInterface().GetWeightDeviation() < this.thresholdB);
   }
 }

@@ -102,11 +102,11 @@ internal class ConvergenceCriterion : ILayerTester
         var nodeRange = 1.0d - nodeToleranceValue;
         ILayoutGraphView view = context.GetGraphInterface();
         // Example: padding 0.5 and node tolerance 0.03 give 0.5 / 0.97, about 0.515.
-        var nodeProgress = (1.0d - view.GetPadding()) / nodeRange;
+        var nodeProgress = (1.0d - view.GetAverageWeight()) / nodeRange;
         var combinedRange = 1.0d - (nodeToleranceValue + edgeToleranceValue);
-        var combinedProgress = (1.0d - (view.GetPadding() + view.GetSpacing())) / combinedRange;
+        var combinedProgress = (1.0d - (view.GetAverageWeight() + view.GetWeightDeviation())) / combinedRange;
         var edgeRange = 1.0d - edgeToleranceValue;
-        var edgeProgress = (1.0d - view.GetSpacing()) / edgeRange;
+        var edgeProgress = (1.0d - view.GetWeightDeviation()) / edgeRange;
         // The three progress terms are weighted 0.4, 0.5 and 0.1, and the sum is then squared.
         var weighted = nodeProgress * 0.4d + combinedProgress * 0.5d + edgeProgress * 0.1d;
         var squared = weighted * weighted;
@@ -142,6 +142,6 @@ internal class ConvergenceCriterion : ILayerTester
     {
         // Graphs with fewer than two nodes are done at once; otherwise the limits or both
         // tolerances end the run.
-        return context.GetGraphInterface().GetLayoutGraph().N < 2 || context.GetElapsedTicks() > maxOperations || context.GetIterationCount() >= maxSteps || context.GetGraphInterface().GetPadding() < nodeToleranceValue && context.GetGraphInterface().GetSpacing() < edgeToleranceValue;
+        return context.GetGraphInterface().GetLayoutGraph().N < 2 || context.GetElapsedTicks() > maxOperations || context.GetIterationCount() >= maxSteps || context.GetGraphInterface().GetAverageWeight() < nodeToleranceValue && context.GetGraphInterface().GetWeightDeviation() < edgeToleranceValue;
     }
 }

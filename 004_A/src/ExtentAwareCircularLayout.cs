@@ -1254,7 +1254,7 @@ internal class ExtentAwareCircularLayout : SingleCycleLayout
 			}
 
 			double maxNeigh = 0.0;
-			double normfactor = 1.0 / state.GetPadding();
+			double normfactor = 1.0 / state.GetAverageWeight();
 			INodeCursor nc = graph.GetNodeCursor();
 			while (nc.Ok)
 			{

@@ -20,17 +20,17 @@ internal interface ILayoutGraphView
     IEdgeView GetEdgeView(Edge edge);
 
     /// <summary>Returns the average node weight.</summary>
-    double GetPadding();
+    double GetAverageWeight();
 
     /// <summary>Returns the standard deviation of the node weights.</summary>
-    double GetSpacing();
+    double GetWeightDeviation();
 
     /// <summary>Returns the mean position of the nodes.</summary>
-    ISegmentMetrics GetRootTarget();
+    ISegmentMetrics GetMeanPosition();
 
     /// <summary>Returns the standard deviation of the nodes' x coordinates.</summary>
-    double GetMaxY();
+    double GetXDeviation();
 
     /// <summary>Returns the standard deviation of the nodes' y coordinates.</summary>
-    double GetWidth();
+    double GetYDeviation();
 }

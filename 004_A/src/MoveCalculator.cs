@@ -7,7 +7,7 @@ internal class MoveCalculator : IPathCalculator
 	{
 		// The result holds the difference between the layout's mean position and this node's
 		// position; the passed vector is filled and returned.
-		context.GetGraphInterface().GetRootTarget().Combine(view.GetTarget(), result);
+		context.GetGraphInterface().GetMeanPosition().Combine(view.GetTarget(), result);
 		return result;
 	}
 

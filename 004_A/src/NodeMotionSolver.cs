@@ -148,7 +148,7 @@ internal class NodeMotionSolver : LayoutStage
     private void ReorderNodes(int start, int end, OrganicLayoutContext context)
     {
         ILayoutGraphView view = context.GetGraphInterface();
-        double padding = view.GetPadding();
+        double padding = view.GetAverageWeight();
         if (incremental)
         {
             // In incremental mode, nodes above the threshold are swapped one batch length forward,

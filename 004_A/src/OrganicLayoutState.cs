@@ -237,22 +237,22 @@ internal class OrganicLayoutState : ILayoutGraphView
 	/// <summary>
 	/// Standard deviation of node weights, taken over graph.N and the running sum and square sum.
 	/// </summary>
-	public virtual double GetSpacing()
+	public virtual double GetWeightDeviation()
 	{
 		return MathHelper.StandardDeviation(graph.N, weightSum, weightSquareSum);
 	}
 
-	public virtual double GetMaxY()
+	public virtual double GetXDeviation()
 	{
 		return MathHelper.StandardDeviation(graph.N, positionSum.Minimum(), positionSquareSum.Minimum());
 	}
 
-	public virtual double GetWidth()
+	public virtual double GetYDeviation()
 	{
 		return MathHelper.StandardDeviation(graph.N, positionSum.Maximum(), positionSquareSum.Maximum());
 	}
 
-	public virtual double GetHeight()
+	public virtual double GetZDeviation()
 	{
 		return MathHelper.StandardDeviation(graph.N, positionSum.Threshold(), positionSquareSum.Threshold());
 	}
@@ -268,15 +268,15 @@ internal class OrganicLayoutState : ILayoutGraphView
 	/// The shared rootTarget is overwritten on each call, so callers must not keep the returned
 	/// instance across calls.
 	/// </summary>
-	public virtual ISegmentMetrics GetRootTarget()
+	public virtual ISegmentMetrics GetMeanPosition()
 	{
-		rootTarget.SetDepth(GetMinX());
-		rootTarget.SetWidth(GetMinY());
-		rootTarget.SetHeight(GetMaxX());
+		rootTarget.SetDepth(GetMeanX());
+		rootTarget.SetWidth(GetMeanY());
+		rootTarget.SetHeight(GetMeanZ());
 		return rootTarget;
 	}
 
-	public virtual double GetMinX()
+	public virtual double GetMeanX()
 	{
 		// An empty graph yields 0 instead of dividing by zero.
 		if (nodeCount <= 0)
@@ -287,7 +287,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 		return positionSum.Minimum() / nodeCount;
 	}
 
-	public virtual double GetMinY()
+	public virtual double GetMeanY()
 	{
 		if (nodeCount <= 0)
 		{
@@ -296,7 +296,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 		return positionSum.Maximum() / nodeCount;
 	}
 
-	public virtual double GetMaxX()
+	public virtual double GetMeanZ()
 	{
 		if (nodeCount <= 0)
 		{
@@ -357,7 +357,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 		return graph;
 	}
 
-	public virtual double GetPadding()
+	public virtual double GetAverageWeight()
 	{
 		return averageWeight;
 	}
@@ -371,8 +371,8 @@ internal class OrganicLayoutState : ILayoutGraphView
 	{
 		// Ratio of the spread in the second coordinate to that in the first; a zero spread in the
 		// first gives infinity or NaN.
-		double height = GetWidth() * 2d;
-		double width = GetMaxY() * 2d;
+		double height = GetYDeviation() * 2d;
+		double width = GetXDeviation() * 2d;
 		return height / width;
 	}
 

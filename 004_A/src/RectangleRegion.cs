@@ -222,8 +222,8 @@ internal class RectangleRegion : IPathCalculator, ILayerAssigner
   /// </summary>
   public virtual void AssignLayer(OrganicLayoutContext context, OrganicLayoutState state)
   {
-    double num1 = this.centerX - state.GetMinX();
-    double num2 = this.centerY - state.GetMinY();
+    double num1 = this.centerX - state.GetMeanX();
+    double num2 = this.centerY - state.GetMeanY();
     INodeCursor nodeCursor = state.GetLayoutGraph().GetNodeCursor();
     while (nodeCursor.Ok)
     {

@@ -27,7 +27,7 @@ internal class ScalingStrategy : object, IPathCalculator
 		// A NaN, infinite or near-zero scale leaves the target unchanged.
 		if (!double.IsNaN(scale) && !double.IsInfinity(scale) && scale >= 1E-07)
 		{
-			metrics.Combine(layoutContext.GetGraphInterface().GetRootTarget(), target);
+			metrics.Combine(layoutContext.GetGraphInterface().GetMeanPosition(), target);
 			// The minimum is scaled up by the factor and the maximum is divided by it.
 			target.SetPosition(target.Minimum() * scale - target.Minimum(), target.Maximum() / scale - target.Maximum(), 0.0);
 			return target;
@@ -53,8 +53,8 @@ internal class ScalingStrategy : object, IPathCalculator
 	/// </summary>
 	internal virtual double ComputeScale(OrganicLayoutContext layoutContext)
 	{
-		double maxY = layoutContext.GetGraphInterface().GetMaxY();
-		double width = layoutContext.GetGraphInterface().GetWidth();
+		double maxY = layoutContext.GetGraphInterface().GetXDeviation();
+		double width = layoutContext.GetGraphInterface().GetYDeviation();
 		double ratio = maxY / width;
 		return Math.Sqrt(factor / ratio);
 	}
