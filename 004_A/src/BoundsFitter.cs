@@ -4,7 +4,7 @@ using zaldaNia.Algorithms.Util;
 using zaldaNia.Layout;
 
 /// <summary>
-/// Hides nodes whose GetMinX() is 1.0, fits the rest into the given rectangle, then restores the
+/// Hides nodes whose GetEnergy() is 1.0, fits the rest into the given rectangle, then restores the
 /// hidden nodes.
 /// </summary>
 internal class BoundsFitter : ILayerAssigner

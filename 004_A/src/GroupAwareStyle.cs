@@ -305,7 +305,7 @@ internal class GroupAwareStyle : ScaledLayoutBase {
             private readonly GroupAwareStyle.GroupingContext owner;
         }
         /// <summary>
-        /// Pulls a node toward its parent group once it is farther than half the parent's GetMaxX
+        /// Pulls a node toward its parent group once it is farther than half the parent's GetMass
         /// value. Inside that distance no force is added.
         /// </summary>
         internal sealed class ParentSpringForce : IPathCalculator {
@@ -341,7 +341,7 @@ internal class GroupAwareStyle : ScaledLayoutBase {
                         factor = MathHelper.Power(stretch / rest, exponent) / distance;
                         break;
                     }
-                    // When GetMinY is larger than GetMaxX the pull is made stronger by the square
+                    // When GetRadius is larger than GetMass the pull is made stronger by the square
                     // root of their ratio. For example, a ratio of 4 doubles it.
                     if (parent.GetRadius() > parent.GetMass()) {
                         factor *= System.Math.Sqrt(parent.GetRadius() / parent.GetMass());

@@ -88,7 +88,7 @@ internal class NodeMotionSolver : LayoutStage
                 for (int j = i; j <= num; j++)
                 {
                     OrganicLayoutState.NodeData data = state.GetNodeData(nodes[j]);
-                    // Nodes with GetMinX() == 1.0 are not solved. Their force is reset and only
+                    // Nodes with GetEnergy() == 1.0 are not solved. Their force is reset and only
                     // their metric is refreshed.
                     if (data.GetEnergy() == 1.0)
                     {

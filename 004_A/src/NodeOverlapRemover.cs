@@ -1,6 +1,6 @@
 /// <summary>
 /// Shrinks the layout toward the centre of an ellipse until node corners fit inside it, ignoring
-/// nodes whose MinX is 1.
+/// nodes whose energy is 1.
 /// </summary>
 internal class NodeOverlapRemover : ILayerAssigner
 {

@@ -85,7 +85,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 
 	internal static bool IsPinned(INodeView view)
 	{
-		// A node counts as pinned exactly when GetMinX returns 1.0.
+		// A node counts as pinned exactly when GetEnergy returns 1.0.
 		return view.GetEnergy() == 1.0;
 	}
 
@@ -1549,7 +1549,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 			{
 				if (PartitionGridStage.IsPinned(view))
 				{
-					// A pinned node caps how far left the line after it may go: its GetRank value
+					// A pinned node caps how far left the line after it may go: its GetRight value
 					// plus the trailing inset becomes the lower bound. GetClampedPosition and
 					// IsWithinBounds use this bound.
 					this.lowerBound = Math.Max(this.lowerBound, view.GetRight() + this.GetTrailingInset());
@@ -1562,7 +1562,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 				if (PartitionGridStage.IsPinned(view))
 				{
 					// A pinned node that starts in this span caps the line from above, at its
-					// GetMaxY value minus the leading inset.
+					// GetLeft value minus the leading inset.
 					this.upperBound = Math.Min(this.upperBound, view.GetLeft() - this.GetLeadingInset());
 				}
 				this.upperConstraints.Add(view);
@@ -1954,7 +1954,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 					double dy = parentPosition.Maximum() - position.Maximum();
 					double dz = parentPosition.Threshold() - position.Threshold();
 					// A child is pulled toward its parent only when it lies further out than half
-					// of the parent's GetMaxX value. The force grows with that overshoot.
+					// of the parent's GetMass value. The force grows with that overshoot.
 					double overshoot = Math.Sqrt(dx * dx + dy * dy + dz * dz) - parent.GetMass() * 0.5;
 					if (overshoot < 0.001)
 					{
@@ -1984,7 +1984,7 @@ internal class PartitionGridStage : ScaledLayoutBase
 					}
 					if (parent.GetRadius() > parent.GetMass())
 					{
-						// Parents whose padding exceeds GetMaxX pull harder by the square root of
+						// Parents whose GetRadius exceeds GetMass pull harder by the square root of
 						// the ratio, for example twice as hard when the ratio is 4.
 						factor *= Math.Sqrt(parent.GetRadius() / parent.GetMass());
 					}

@@ -42,8 +42,7 @@ internal class PointRegionClassifier
         int count = polygon.Length;
         this.points = new HomogeneousPoint[count];
         this.segments = new SegmentPair[count];
-        // Bounding points are tracked with the getter pairing shown in GeometryPredicates; they
-        // are not guaranteed to be the x and y extremes.
+        // Bounding points are the x and y extremes, tracked with GetXComparer and GetYComparer.
         IComparer<object> primaryComparer = this.geometry.GetXComparer();
         IComparer<object> secondaryComparer = this.geometry.GetYComparer();
         // Index 0 is read first, so an empty polygon throws here.
@@ -189,7 +188,7 @@ internal class PointRegionClassifier
     }
 
     /// <summary>
-    /// Picks the extreme point under XComparer, then finds the turn at it using the previous point
+    /// Picks the extreme point under GetLexicographicComparer, then finds the turn at it using the previous point
     /// and the following ones, skipping collinear points.
     /// </summary>
     protected virtual int ComputeWindingSign(HomogeneousPoint[] polygon)

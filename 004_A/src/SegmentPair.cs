@@ -16,7 +16,7 @@ internal class SegmentPair
         this.xNumerator = this.target.GetXExact().Subtract(this.source.GetWExact()).Intersect(this.source.GetXExact().Subtract(this.target.GetWExact()));
         this.yNumerator = this.target.GetYExact().Subtract(this.source.GetWExact()).Intersect(this.source.GetYExact().Subtract(this.target.GetWExact()));
         this.geometry = geometry;
-        // minPoint and maxPoint are the endpoints ordered by XComparer, used for range tests along
+        // minPoint and maxPoint are the endpoints ordered by GetLexicographicComparer, used for range tests along
         // a collinear line.
         if (this.geometry.GetLexicographicComparer().Compare(this.source, this.target) < 0)
         {

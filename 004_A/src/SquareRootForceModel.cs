@@ -36,7 +36,7 @@ internal class SquareRootForceModel : ILayerHandler
         {
             return;
         }
-        // Nodes whose MinX is 1 are skipped; the weight factor (1 - MinX) would be zero for them.
+        // Nodes whose energy is 1 are skipped; the weight factor (1 - energy) would be zero for them.
         if (nodeData.GetEnergy() == 1d)
         {
             return;
@@ -53,7 +53,7 @@ internal class SquareRootForceModel : ILayerHandler
         }
         target.SetPosition(direction.Minimum(), direction.Maximum(), direction.Threshold());
         target.Clear();
-        // Example: top 4, MinX 0.5, strength 100 gives (1 - 0.5) * 2 * 100 = 100.
+        // Example: weight 4, energy 0.5, strength 100 gives (1 - 0.5) * 2 * 100 = 100.
         target.SetWeight((1d - nodeData.GetEnergy()) * root * strength);
         nodeData.OffsetPosition(target);
     }
