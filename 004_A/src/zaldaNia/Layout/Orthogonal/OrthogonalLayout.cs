@@ -912,16 +912,16 @@ namespace zaldaNia.Layout.Orthogonal
                 }
                 else if (LayoutStyle == LayoutStyle.FixedBox || LayoutStyle == LayoutStyle.FixedMixed)
                 {
-                    FixedSizeDegreeReducer router = new FixedSizeDegreeReducer();
+                    FixedSizeDegreeReducer reducer = new FixedSizeDegreeReducer();
                     if (LayoutStyle == LayoutStyle.FixedMixed)
                     {
-                        router.SetMode(2);
+                        reducer.SetMode(FixedSizeDegreeReducer.ModeNodeBoxes);
                     }
                     else
                     {
-                        router.SetMode(3);
+                        reducer.SetMode(FixedSizeDegreeReducer.ModeEdgePaths);
                     }
-                    preprocessor = router;
+                    preprocessor = reducer;
                 }
 
                 // apply all stages
