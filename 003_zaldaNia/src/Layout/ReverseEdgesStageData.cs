@@ -122,8 +122,7 @@ namespace zaldaNia.Layout
 			LayoutData.SetupItemMapping<IEdge>(adapter, layout, ReverseEdgesStage.AffectedEdgesDpKey, affectedEdges);
 			LayoutData.SetupItemMapping<IEdge, PortConstraint>(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
 			LayoutData.SetupItemMapping<IEdge, PortConstraint>(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
-			// The group id keys are cast to EdgeDpKey<object> so they match the object-typed
-			// mapping passed with them.
+			// The group id keys are EdgeDpKey<object>, matching the object-typed mapping passed with them.
 			LayoutData.SetupItemMapping<IEdge, object>(adapter, layout, PortConstraintKeys.SourceGroupIdDpKey, sourceGroupIds);
 			LayoutData.SetupItemMapping<IEdge, object>(adapter, layout, PortConstraintKeys.TargetGroupIdDpKey, targetGroupIds);
 		}

@@ -88,8 +88,6 @@ namespace zaldaNia.Layout.Circular
 			// Circle ids use a call that takes no layout argument, the same form used for the
 			// abort handler.
 			LayoutData.SetupProvider(adapter, CircularLayout.CircleIdDpKey, circleIds);
-			// The cast to a node key of object matches the key's type to the object-valued
-			// mapping.
 			LayoutData.SetupItemMapping(adapter, layout, CircularLayout.CustomGroupsDpKey, customGroups);
 			LayoutData.SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, nodeHalos);
 			LayoutData.SetupItemMapping(adapter, layout, EdgeBundling.EdgeBundleDescriptorDpKey, edgeBundleDescriptors);

@@ -331,8 +331,7 @@ namespace zaldaNia.Layout.Tree
 			SetupItemMapping(adapter, layout, TreeLayout.PortAssignmentDpKey, portAssignments);
 			SetupItemMapping(adapter, layout, TreeLayout.SelectedRootDpKey, treeRoot, adapter.AdaptedGraph.Nodes);
 			// The layout compares edges of the copied graph, but user comparisons expect original
-			// edges, so each edge is mapped back through GetOriginalEdge first; the cast of the
-			// key fixes its value type to IComparer of object.
+			// edges, so each edge is mapped back through GetOriginalEdge first.
 			SetupComparerMapping<INode, IEdge>(adapter, layout, TreeLayout.OutEdgeComparerDpKey, outEdgeComparers, x => (IEdge)layoutGraph.GetOriginalEdge(x as Edge));
 			SetupItemMapping(adapter, layout, NodeHalo.NodeHaloDpKey, nodeHalos);
 			SetupItemMapping(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
