@@ -17,7 +17,7 @@ internal class EdgeCostProvider : IResettable, IOffsetProvider {
             return timeLimit;
         }
     }
-    public virtual void SetOffset(long offset) {
+    public virtual void SetTimeLimit(long offset) {
         timeLimit = offset;
     }
     public virtual void SetTarget(PlanarizedEmbedding target) {
@@ -206,7 +206,7 @@ internal class EdgeCostProvider : IResettable, IOffsetProvider {
             editor.Compact(removedEdgeList);
         } else {
             PlanarSolver solver = new PlanarSolver();
-            solver.SetOffset(timeLimit);
+            solver.SetTimeLimit(timeLimit);
             IEdgeCursor removedCursor = removedEdgeList.Edges();
             while (removedCursor.Ok) {
                 graph.Unhide(removedCursor.Edge);
@@ -799,7 +799,7 @@ internal class EdgeCostProvider : IResettable, IOffsetProvider {
         return geometry.CreatePoint(x, y);
     }
     /// <summary>
-    /// This is long.MaxValue, so unless SetOffset is called the budget never runs out, and
+    /// This is long.MaxValue, so unless SetTimeLimit is called the budget never runs out, and
     /// subtracting elapsed time cannot overflow.
     /// </summary>
     private long timeLimit = 9223372036854775807L;

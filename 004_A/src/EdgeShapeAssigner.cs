@@ -65,7 +65,7 @@ internal class EdgeShapeAssigner : IOwnedItem, IOffsetProvider
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual void SetOffset(long value)
+    public virtual void SetTimeLimit(long value)
     {
         this.timeLimit = value;
     }
@@ -179,7 +179,7 @@ internal class EdgeShapeAssigner : IOwnedItem, IOffsetProvider
         stage.SetFlexibleEdgeMap(flexibleMap);
         stage.SetKeepOrientation(this.KeepOrientation);
         stage.SetSettings(this.settings);
-        stage.SetOffset(this.timeLimit);
+        stage.SetTimeLimit(this.timeLimit);
         IEdgeMap iEdgeMap = this.LayoutGraph.CreateEdgeMap();
         stage.SetResultMap(iEdgeMap);
         stage.Detach();

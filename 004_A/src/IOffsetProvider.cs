@@ -6,5 +6,5 @@ internal interface IOffsetProvider
     /// <summary>
     /// Sets the time, in milliseconds, that the step may take.
     /// </summary>
-    void SetOffset(long value);
+    void SetTimeLimit(long value);
 }

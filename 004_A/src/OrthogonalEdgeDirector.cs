@@ -67,7 +67,7 @@ internal class OrthogonalEdgeDirector : IOwnedItem, IOffsetProvider
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual void SetOffset(long value)
+    public virtual void SetTimeLimit(long value)
     {
         timeLimit = value;
     }

@@ -12,7 +12,7 @@ internal class OrthogonalEdgeLayouter : IResettable, IOffsetProvider, IStartable
         return timeLimit;
     }
 
-    public virtual void SetOffset(long offset)
+    public virtual void SetTimeLimit(long offset)
     {
         this.timeLimit = offset;
     }

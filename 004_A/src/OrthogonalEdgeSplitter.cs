@@ -52,7 +52,7 @@ internal class OrthogonalEdgeSplitter : IResettable, IOffsetProvider {
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void SetOffset(long offset) {
+	public virtual void SetTimeLimit(long offset) {
 		this.timeLimit = offset;
 	}
 

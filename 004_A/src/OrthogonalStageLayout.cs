@@ -426,7 +426,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
                     long timeToFinish = timeLimit == long.MaxValue
                         ? long.MaxValue
                         : LangSupport.TruncateToLong(timeLimit * 0.3);
-                    ((IOffsetProvider) this.primaryRouter).SetOffset(timeToFinish);
+                    ((IOffsetProvider) this.primaryRouter).SetTimeLimit(timeToFinish);
                 }
 
                 primaryRouter.Start();
@@ -484,7 +484,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
                     ? long.MaxValue
                     : LangSupport.TruncateToLong(Math.Max(remaining * 0.5,
                         Math.Floor(timeLimit * 0.4)));
-                ((IOffsetProvider) this.secondaryRouter).SetOffset(timeToFinish);
+                ((IOffsetProvider) this.secondaryRouter).SetTimeLimit(timeToFinish);
             }
 
             secondaryRouter.Detach();
@@ -665,7 +665,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
             long timeToFinish = timeLimit == long.MaxValue
                 ? long.MaxValue
                 : LangSupport.TruncateToLong(Math.Max(remaining, Math.Floor(timeLimit * 0.3)));
-            ((IOffsetProvider) this.tertiaryRouter).SetOffset(timeToFinish);
+            ((IOffsetProvider) this.tertiaryRouter).SetTimeLimit(timeToFinish);
         }
 
         tertiaryRouter.SetCount(this.gridSpacing);

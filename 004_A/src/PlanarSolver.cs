@@ -38,7 +38,7 @@ internal class PlanarSolver : IResettable, IOffsetProvider {
     }
 
     [SpecialName]
-    public virtual void SetOffset(long value) {
+    public virtual void SetTimeLimit(long value) {
         timeLimit = value;
     }
 

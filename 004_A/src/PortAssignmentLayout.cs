@@ -51,7 +51,7 @@ internal class PortAssignmentLayout : IOwnedItem, IOffsetProvider {
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public virtual void SetOffset(long value)
+    public virtual void SetTimeLimit(long value)
     {
         this.maxLength = value;
     }
@@ -135,7 +135,7 @@ internal class PortAssignmentLayout : IOwnedItem, IOffsetProvider {
         PortAwareEdgeDirector stage = new PortAwareEdgeDirector();
         stage.SetOwner(this.model);
         stage.SetGroupNodeMap(inodeMap);
-        stage.SetOffset(this.maxLength);
+        stage.SetTimeLimit(this.maxLength);
         stage.SetFlexibleEdgeMap(iedgeMap2);
         stage.SetWeightMap(iedgeMap3);
         stage.SetKeepOrientation(flag);
