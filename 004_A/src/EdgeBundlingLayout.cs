@@ -458,7 +458,7 @@ internal class EdgeBundlingLayout : ILayoutAlgorithm
             {
                 IObjectBuffer reverseIterator = points.GetListIterator(points.Count);
                 for (YPoint last = (YPoint) reverseIterator.Previous();
-                     reverseIterator.IsReadOnly();) 
+                     reverseIterator.HasPrevious();) 
                 {
                     YPoint previous = (YPoint) reverseIterator.Previous();
                     if (!(last.DistanceTo(previous) < minDistance))

@@ -2,7 +2,7 @@
 /// An iterator over a list that moves in both directions and can change the list where it stands.
 /// </summary>
 /// <remarks>
-/// Forward it is an <see cref="IToggleable"/>; <see cref="IsReadOnly"/> and <see cref="Previous"/>
+/// Forward it is an <see cref="IToggleable"/>; <see cref="HasPrevious"/> and <see cref="Previous"/>
 /// are the same pair backward. <see cref="IToggleable.Toggle"/> removes the element that either
 /// direction returned last.
 /// </remarks>
@@ -11,7 +11,7 @@ internal interface IObjectBuffer : IToggleable
     /// <summary>
     /// Returns <c>true</c> if an element precedes the iterator's position.
     /// </summary>
-    bool IsReadOnly();
+    bool HasPrevious();
 
     /// <summary>
     /// Returns the element before the iterator's position and moves back past it.
@@ -21,12 +21,12 @@ internal interface IObjectBuffer : IToggleable
     /// <summary>
     /// Returns the index of the element that <see cref="IToggleable.GetValue"/> would return.
     /// </summary>
-    int Capacity();
+    int NextIndex();
 
     /// <summary>
     /// Returns the index of the element that <see cref="Previous"/> would return.
     /// </summary>
-    int Length();
+    int PreviousIndex();
 
     /// <summary>
     /// Replaces the element returned last with the given item.

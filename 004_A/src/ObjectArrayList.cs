@@ -447,7 +447,7 @@ internal class ObjectArrayList : AbstractList, ICloneable
             return cursor < list.size;
         }
 
-        public bool IsReadOnly()
+        public bool HasPrevious()
         {
             return cursor > 0;
         }
@@ -474,12 +474,12 @@ internal class ObjectArrayList : AbstractList, ICloneable
             return list.elements[lastReturned];
         }
 
-        public int Capacity()
+        public int NextIndex()
         {
             return cursor;
         }
 
-        public int Length()
+        public int PreviousIndex()
         {
             return cursor - 1;
         }

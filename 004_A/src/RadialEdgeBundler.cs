@@ -393,7 +393,7 @@ class RadialEdgeBundler : ILayoutAlgorithm
         //Remove points from end
         IObjectBuffer icursorCleanEndPoints = points.GetListIterator(points.Count);
         YPoint endInitialPoint = (YPoint)icursorCleanEndPoints.Previous();
-        while (icursorCleanEndPoints.IsReadOnly())
+        while (icursorCleanEndPoints.HasPrevious())
         {
             YPoint yPoint2 = (YPoint)icursorCleanEndPoints.Previous();
             if (endInitialPoint.DistanceTo(yPoint2) < minDistance)

@@ -825,7 +825,7 @@ namespace zaldaNia.Algorithms {
                 lastReturned = null;
                 expectedModCount = owner.modCount;
             }
-            public int Length() {
+            public int PreviousIndex() {
                 CheckForComodification();
                 return index - 1;
             }
@@ -848,7 +848,7 @@ namespace zaldaNia.Algorithms {
                 index--;
                 return next.info;
             }
-            public int Capacity() {
+            public int NextIndex() {
                 CheckForComodification();
                 return index;
             }
@@ -863,7 +863,7 @@ namespace zaldaNia.Algorithms {
                 next = next.Succ();
                 return value;
             }
-            public bool IsReadOnly() {
+            public bool HasPrevious() {
                 CheckForComodification();
                 if (next == null && owner.tail != null) {
                     return true;
