@@ -17,8 +17,8 @@ internal class EdgeCostProvider : IResettable, IOffsetProvider {
             return timeLimit;
         }
     }
-    public virtual void SetTimeLimit(long offset) {
-        timeLimit = offset;
+    public virtual void SetTimeLimit(long value) {
+        timeLimit = value;
     }
     public virtual void SetTarget(PlanarizedEmbedding target) {
         embedding = target;

@@ -12,9 +12,9 @@ internal class OrthogonalEdgeLayouter : IResettable, IOffsetProvider, IStartable
         return timeLimit;
     }
 
-    public virtual void SetTimeLimit(long offset)
+    public virtual void SetTimeLimit(long value)
     {
-        this.timeLimit = offset;
+        this.timeLimit = value;
     }
 
     public virtual void SetTarget(PlanarizedEmbedding embedding)

@@ -52,8 +52,8 @@ internal class OrthogonalEdgeSplitter : IResettable, IOffsetProvider {
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void SetTimeLimit(long offset) {
-		this.timeLimit = offset;
+	public virtual void SetTimeLimit(long value) {
+		this.timeLimit = value;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
