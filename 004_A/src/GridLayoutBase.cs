@@ -38,7 +38,7 @@ abstract class GridLayoutBase : IGraphNetwork
 	}
 
 	[SpecialName]
-	public virtual double Stiffness()
+	public virtual double ExtentY()
 	{
 		int count = NodeCount();
 		if (count < 1)
@@ -51,14 +51,14 @@ abstract class GridLayoutBase : IGraphNetwork
 	}
 
 	[SpecialName]
-	public virtual double Radius()
+	public virtual double ExtentX()
 	{
 		int count = NodeCount();
 		if (count < 1)
 		{
 			return OriginX;
 		}
-		// This uses ColumnPitch, like Tension.
+		// This uses ColumnPitch, like PaddedExtentX.
 		return OriginX + ItemWidth + (double)(count - 1) * ColumnPitch;
 	}
 
@@ -74,7 +74,7 @@ abstract class GridLayoutBase : IGraphNetwork
 	}
 
 	[SpecialName]
-	public virtual double Tension()
+	public virtual double PaddedExtentX()
 	{
 		int count = NodeCount();
 		if (count < 1)
@@ -112,14 +112,14 @@ abstract class GridLayoutBase : IGraphNetwork
 	}
 
 	[SpecialName]
-	public virtual void RightMargin(double value)
+	public virtual void SetItemHeight(double value)
 	{
 		ItemHeight = value;
 		Recalculate();
 	}
 
 	[SpecialName]
-	public virtual void MinY(double value)
+	public virtual void SetItemWidth(double value)
 	{
 		ItemWidth = value;
 		Recalculate();
@@ -141,21 +141,21 @@ abstract class GridLayoutBase : IGraphNetwork
 	}
 
 	[SpecialName]
-	public virtual void TopMargin(double value)
+	public virtual void SetBottomPadding(double value)
 	{
 		BottomPadding = value;
 		Recalculate();
 	}
 
 	[SpecialName]
-	public virtual void MinX(double value)
+	public virtual void SetOriginX(double value)
 	{
 		OriginX = value;
 		Recalculate();
 	}
 
 	[SpecialName]
-	public virtual void MaxY(double value)
+	public virtual void SetColumnPitchAndRightPadding(double value)
 	{
 		// Sets the column pitch and the right margin together.
 		ColumnPitch = RightPadding = value;
@@ -163,7 +163,7 @@ abstract class GridLayoutBase : IGraphNetwork
 	}
 
 	[SpecialName]
-	public virtual void MaxX(double value)
+	public virtual void SetRightPadding(double value)
 	{
 		RightPadding = value;
 		Recalculate();

@@ -32,7 +32,7 @@ internal class GridSpacedPortLocator : NodePortLocator {
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public override double Stiffness() {
+    public override double ExtentY() {
         if (NodeCount() < 1) {
             return OriginY;
         }
@@ -46,7 +46,7 @@ internal class GridSpacedPortLocator : NodePortLocator {
         if (NodeCount() < 1) {
             return OriginY;
         }
-        // Same extent as Stiffness, with BottomPadding added below it.
+        // Same extent as ExtentY, with BottomPadding added below it.
         return OriginY + ItemHeight + (spacing - 1d) * Spacing + BottomPadding;
     }
 

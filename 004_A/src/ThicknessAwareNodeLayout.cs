@@ -29,11 +29,11 @@ internal class ThicknessAwareNodeLayout : NodePortLocator
 		}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public override double Stiffness()
+	public override double ExtentY()
 		{
 		// Counts every edge's full thickness except half of the last one, because only its centre
 		// line needs room below the previous edges.
-		return base.Stiffness() + this.SumThickness(this.Edges(), this.layoutDataProvider) - this.GetThickness(this.Edges().LastEdge(), this.layoutDataProvider) * 0.5;
+		return base.ExtentY() + this.SumThickness(this.Edges(), this.layoutDataProvider) - this.GetThickness(this.Edges().LastEdge(), this.layoutDataProvider) * 0.5;
 		}
 
 	[System.Runtime.CompilerServices.SpecialName]
