@@ -108,12 +108,12 @@ internal class AnisotropicForceModel : IMetric
         [System.Runtime.CompilerServices.SpecialName]
         public virtual void Push(ISegmentMetrics vector)
         {
-            previousVector.SetDepth(currentVector.Minimum());
-            previousVector.SetWidth(currentVector.Maximum());
-            previousVector.SetHeight(currentVector.Threshold());
-            currentVector.SetDepth(vector.Minimum());
-            currentVector.SetWidth(vector.Maximum());
-            currentVector.SetHeight(vector.Threshold());
+            previousVector.SetX(currentVector.X());
+            previousVector.SetY(currentVector.Y());
+            previousVector.SetZ(currentVector.Z());
+            currentVector.SetX(vector.X());
+            currentVector.SetY(vector.Y());
+            currentVector.SetZ(vector.Z());
             UpdateCosine();
         }
 
@@ -130,7 +130,7 @@ internal class AnisotropicForceModel : IMetric
             {
                 if (previousLength != 0d)
                 {
-                    cosine = (currentVector.Minimum() * previousVector.Minimum() + currentVector.Maximum() * previousVector.Maximum() + currentVector.Threshold() * previousVector.Threshold()) / (currentLength * previousLength);
+                    cosine = (currentVector.X() * previousVector.X() + currentVector.Y() * previousVector.Y() + currentVector.Z() * previousVector.Z()) / (currentLength * previousLength);
                     return;
                 }
             }

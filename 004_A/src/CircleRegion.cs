@@ -56,8 +56,8 @@ internal class CircleRegion : IPathCalculator
   public virtual ISegmentMetrics CalculatePath(INodeView nodeView, OrganicLayoutContext context, ILayoutTarget target)
   {
     ISegmentMetrics position = nodeView.GetTarget();
-    double num1 = this.centerPoint.Minimum() - position.Minimum();
-    double num2 = this.centerPoint.Maximum() - position.Maximum();
+    double num1 = this.centerPoint.X() - position.X();
+    double num2 = this.centerPoint.Y() - position.Y();
     double num3 = Math.Sqrt(num1 * num1 + num2 * num2);
     double num4 = this.outerRadius - this.thickness;
     // Requiring a positive inner radius and a distance at least that large keeps num3 above zero
@@ -68,9 +68,9 @@ internal class CircleRegion : IPathCalculator
       // The force vector points from the node toward the center.
       double num6 = num1 / num3 * num5;
       double num7 = num2 / num3 * num5;
-      target.SetDepth(num6);
-      target.SetWidth(num7);
-      target.SetHeight(0.0);
+      target.SetX(num6);
+      target.SetY(num7);
+      target.SetZ(0.0);
       return target;
     }
     return target;

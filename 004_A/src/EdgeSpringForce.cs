@@ -25,9 +25,9 @@ internal class EdgeSpringForce : IPathCalculator {
         INodeView otherView = context.GetGraphInterface().GetNodeView(other);
         double length = context.GetGraphInterface().GetEdgeView(edge).GetPreferredLength();
         ISegmentMetrics otherPosition = otherView.GetTarget();
-        double dx = otherPosition.Minimum()-position.Minimum();
-        double dy = otherPosition.Maximum()-position.Maximum();
-        double dz = otherPosition.Threshold()-position.Threshold();
+        double dx = otherPosition.X()-position.X();
+        double dy = otherPosition.Y()-position.Y();
+        double dz = otherPosition.Z()-position.Z();
         double distance = Math.Sqrt(dx * dx + dy * dy + dz * dz);
         // Nearly coincident endpoints, closer than 0.001, are skipped to avoid dividing by a tiny
         // distance.

@@ -80,8 +80,8 @@ internal class ElasticEdgeForce : IPathCalculator
         var position = nodeView.GetTarget();
         // A zero ideal length or aspect value makes this division produce infinity, zero or NaN.
         var aspect = aspectValue / idealLength;
-        var dx = anchorPoint.Minimum() - position.Minimum();
-        var dy = anchorPoint.Maximum() - position.Maximum();
+        var dx = anchorPoint.X() - position.X();
+        var dy = anchorPoint.Y() - position.Y();
         dy /= aspect;
         var distance = System.Math.Sqrt(dx * dx + dy * dy);
         var slack = idealLength - strength;
@@ -94,9 +94,9 @@ internal class ElasticEdgeForce : IPathCalculator
             var forceX = dx / distance * factor;
             var forceY = dy / distance * factor;
             forceY *= aspect;
-            target.SetDepth(forceX);
-            target.SetWidth(forceY);
-            target.SetHeight(0d);
+            target.SetX(forceX);
+            target.SetY(forceY);
+            target.SetZ(0d);
             return target;
         }
         return target;

@@ -129,9 +129,9 @@ internal class GroupAwareStyle : ScaledLayoutBase {
                     for (zaldaNia.Algorithms.ListCell cell = support.GetChildren(node).FirstCell; cell != null; cell = cell.Succ()) {
                         zaldaNia.Algorithms.Node child = (zaldaNia.Algorithms.Node)cell.Info;
                         ISegmentMetrics childPosition = graphView.GetNodeView(child).GetTarget();
-                        double dx = childPosition.Minimum() - position.Minimum();
-                        double dy = childPosition.Maximum() - position.Maximum();
-                        double dz = childPosition.Threshold() - position.Threshold();
+                        double dx = childPosition.X() - position.X();
+                        double dy = childPosition.Y() - position.Y();
+                        double dz = childPosition.Z() - position.Z();
                         double distance = System.Math.Sqrt(dx * dx + dy * dy + dz * dz);
                         // Children closer than 0.001 add nothing, because their direction is
                         // undefined.
@@ -314,9 +314,9 @@ internal class GroupAwareStyle : ScaledLayoutBase {
                 if (parent != null && !parent.IsSelected()) {
                     ISegmentMetrics position = view.GetTarget();
                     ISegmentMetrics parentPosition = parent.GetTarget();
-                    double dx = parentPosition.Minimum() - position.Minimum();
-                    double dy = parentPosition.Maximum() - position.Maximum();
-                    double dz = parentPosition.Threshold() - position.Threshold();
+                    double dx = parentPosition.X() - position.X();
+                    double dy = parentPosition.Y() - position.Y();
+                    double dz = parentPosition.Z() - position.Z();
                     double distance = System.Math.Sqrt(dx * dx + dy * dy + dz * dz);
                     double stretch = distance - parent.GetMass() * 0.5;
                     if (stretch < 0.001) {
@@ -400,9 +400,9 @@ internal class GroupAwareStyle : ScaledLayoutBase {
                         }
                         if (!nested) {
                             otherPosition = otherView.GetTarget();
-                            dx = position.Minimum() - otherPosition.Minimum();
-                            dy = position.Maximum() - otherPosition.Maximum();
-                            dz = position.Threshold() - otherPosition.Threshold();
+                            dx = position.X() - otherPosition.X();
+                            dy = position.Y() - otherPosition.Y();
+                            dz = position.Z() - otherPosition.Z();
                             distance = System.Math.Sqrt(dx * dx + dy * dy + dz * dz);
                             if (distance != 0d) {
                                 otherRadius = otherView.GetRadius();
@@ -499,9 +499,9 @@ internal class GroupAwareStyle : ScaledLayoutBase {
                     }
                     if (!nested) {
                         ISegmentMetrics otherPosition = otherView.GetTarget();
-                        dx = otherPosition.Minimum() - position.Minimum();
-                        dy = otherPosition.Maximum() - position.Maximum();
-                        dz = otherPosition.Threshold() - position.Threshold();
+                        dx = otherPosition.X() - position.X();
+                        dy = otherPosition.Y() - position.Y();
+                        dz = otherPosition.Z() - position.Z();
                         distance = System.Math.Sqrt(dx * dx + dy * dy + dz * dz);
                         if (!(distance < 0.001)) {
                             if (length == 0d) {

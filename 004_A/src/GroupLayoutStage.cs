@@ -363,8 +363,8 @@ internal class GroupLayoutStage : ILayerAssigner
 				double innerWidth = width - 2.0 * cornerRadius;
 				double innerHeight = height - 2.0 * cornerRadius;
 				// Offset of the node from the box center.
-				double dx = position.Minimum() - centerX;
-				double dy = position.Maximum() - centerY;
+				double dx = position.X() - centerX;
+				double dy = position.Y() - centerY;
 				if (!(Math.Abs(dx) > width / 2.0) && Math.Abs(dy) <= height / 2.0)
 				{
 					// Inside the straight core, away from every rounded corner.

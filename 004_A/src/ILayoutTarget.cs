@@ -1,8 +1,8 @@
 /// <summary>
 /// A writable three-dimensional vector of a force-directed layout, used to sum up forces and to
-/// hand results back without allocating. <see cref="SetDepth"/>, <see cref="SetWidth"/> and
-/// <see cref="SetHeight"/> set the components that <see cref="ISegmentMetrics.Minimum"/>,
-/// <see cref="ISegmentMetrics.Maximum"/> and <see cref="ISegmentMetrics.Threshold"/> read.
+/// hand results back without allocating. <see cref="SetX"/>, <see cref="SetY"/> and
+/// <see cref="SetZ"/> set the components that <see cref="ISegmentMetrics.X"/>,
+/// <see cref="ISegmentMetrics.Y"/> and <see cref="ISegmentMetrics.Z"/> read.
 /// </summary>
 internal interface ILayoutTarget : ISegmentMetrics
 {
@@ -19,17 +19,17 @@ internal interface ILayoutTarget : ISegmentMetrics
     /// <summary>
     /// Sets the x component.
     /// </summary>
-    void SetDepth(double value);
+    void SetX(double value);
 
     /// <summary>
     /// Sets the y component.
     /// </summary>
-    void SetWidth(double value);
+    void SetY(double value);
 
     /// <summary>
     /// Sets the z component.
     /// </summary>
-    void SetHeight(double value);
+    void SetZ(double value);
 
     /// <summary>
     /// Sets all three components.

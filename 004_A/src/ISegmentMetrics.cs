@@ -1,6 +1,6 @@
 /// <summary>
 /// A read-only three-dimensional vector of a force-directed layout, such as a node's position or
-/// a force: <see cref="Minimum"/>, <see cref="Maximum"/> and <see cref="Threshold"/> are its x, y
+/// a force: <see cref="X"/>, <see cref="Y"/> and <see cref="Z"/> are its x, y
 /// and z components.
 /// </summary>
 /// <remarks>
@@ -11,17 +11,17 @@ internal interface ISegmentMetrics
     /// <summary>
     /// Returns the x component.
     /// </summary>
-    double Minimum();
+    double X();
 
     /// <summary>
     /// Returns the y component.
     /// </summary>
-    double Maximum();
+    double Y();
 
     /// <summary>
     /// Returns the z component.
     /// </summary>
-    double Threshold();
+    double Z();
 
     /// <summary>
     /// Returns <c>true</c> if all three components are exactly 0.

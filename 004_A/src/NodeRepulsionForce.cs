@@ -26,9 +26,9 @@ internal class NodeRepulsionForce : IPathCalculator {
         // Selected nodes exert no repulsion on others.
         if (!otherView.IsSelected()) {
           ISegmentMetrics otherPosition = otherView.GetTarget();
-          double dx = position.Minimum()-otherPosition.Minimum();
-          double dy = position.Maximum()-otherPosition.Maximum();
-          double dz = position.Threshold()-otherPosition.Threshold();
+          double dx = position.X()-otherPosition.X();
+          double dy = position.Y()-otherPosition.Y();
+          double dz = position.Z()-otherPosition.Z();
           double distance = Math.Sqrt(dx*dx+dy*dy+dz*dz);
           // Coincident nodes are skipped, because there is no direction and the formula would
           // divide by zero.

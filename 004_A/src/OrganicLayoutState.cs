@@ -187,12 +187,12 @@ internal class OrganicLayoutState : ILayoutGraphView
 				// SetParent accumulates the position into the sum; the square sums are added per
 				// axis by hand below.
 				positionSum.SetParent(position);
-				double x = position.Minimum();
-				positionSquareSum.SetDepth(positionSquareSum.Minimum() + x * x);
-				double y = position.Maximum();
-				positionSquareSum.SetWidth(positionSquareSum.Maximum() + y * y);
-				double z = position.Threshold();
-				positionSquareSum.SetHeight(positionSquareSum.Threshold() + z * z);
+				double x = position.X();
+				positionSquareSum.SetX(positionSquareSum.X() + x * x);
+				double y = position.Y();
+				positionSquareSum.SetY(positionSquareSum.Y() + y * y);
+				double z = position.Z();
+				positionSquareSum.SetZ(positionSquareSum.Z() + z * z);
 			}
 			nc.Next();
 		}
@@ -244,17 +244,17 @@ internal class OrganicLayoutState : ILayoutGraphView
 
 	public virtual double GetXDeviation()
 	{
-		return MathHelper.StandardDeviation(graph.N, positionSum.Minimum(), positionSquareSum.Minimum());
+		return MathHelper.StandardDeviation(graph.N, positionSum.X(), positionSquareSum.X());
 	}
 
 	public virtual double GetYDeviation()
 	{
-		return MathHelper.StandardDeviation(graph.N, positionSum.Maximum(), positionSquareSum.Maximum());
+		return MathHelper.StandardDeviation(graph.N, positionSum.Y(), positionSquareSum.Y());
 	}
 
 	public virtual double GetZDeviation()
 	{
-		return MathHelper.StandardDeviation(graph.N, positionSum.Threshold(), positionSquareSum.Threshold());
+		return MathHelper.StandardDeviation(graph.N, positionSum.Z(), positionSquareSum.Z());
 	}
 
 	internal void UpdateAverageEnergy()
@@ -270,9 +270,9 @@ internal class OrganicLayoutState : ILayoutGraphView
 	/// </summary>
 	public virtual ISegmentMetrics GetMeanPosition()
 	{
-		rootTarget.SetDepth(GetMeanX());
-		rootTarget.SetWidth(GetMeanY());
-		rootTarget.SetHeight(GetMeanZ());
+		rootTarget.SetX(GetMeanX());
+		rootTarget.SetY(GetMeanY());
+		rootTarget.SetZ(GetMeanZ());
 		return rootTarget;
 	}
 
@@ -284,7 +284,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 			return 0d;
 		}
 		// Mean of the first position coordinate; with sum 300 over 3 nodes it is 100.
-		return positionSum.Minimum() / nodeCount;
+		return positionSum.X() / nodeCount;
 	}
 
 	public virtual double GetMeanY()
@@ -293,7 +293,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 		{
 			return 0d;
 		}
-		return positionSum.Maximum() / nodeCount;
+		return positionSum.Y() / nodeCount;
 	}
 
 	public virtual double GetMeanZ()
@@ -302,7 +302,7 @@ internal class OrganicLayoutState : ILayoutGraphView
 		{
 			return 0d;
 		}
-		return positionSum.Threshold() / nodeCount;
+		return positionSum.Z() / nodeCount;
 	}
 
 	public virtual INodeView GetNodeView(Node node)
@@ -627,35 +627,35 @@ internal class OrganicLayoutState : ILayoutGraphView
 		{
 			// Shifts the owner's sums by the change instead of recomputing them, so every
 			// coordinate write must go through these helpers.
-			owner.positionSum.SetDepth(owner.positionSum.Minimum() - oldValue + newValue);
-			owner.positionSquareSum.SetDepth(owner.positionSquareSum.Minimum() + (newValue * newValue - oldValue * oldValue));
+			owner.positionSum.SetX(owner.positionSum.X() - oldValue + newValue);
+			owner.positionSquareSum.SetX(owner.positionSquareSum.X() + (newValue * newValue - oldValue * oldValue));
 		}
 
 		private void UpdateSumY(double oldValue, double newValue)
 		{
-			owner.positionSum.SetWidth(owner.positionSum.Maximum() - oldValue + newValue);
-			owner.positionSquareSum.SetWidth(owner.positionSquareSum.Maximum() + (newValue * newValue - oldValue * oldValue));
+			owner.positionSum.SetY(owner.positionSum.Y() - oldValue + newValue);
+			owner.positionSquareSum.SetY(owner.positionSquareSum.Y() + (newValue * newValue - oldValue * oldValue));
 		}
 
 		private void UpdateSumZ(double oldValue, double newValue)
 		{
-			owner.positionSum.SetHeight(owner.positionSum.Threshold() - oldValue + newValue);
-			owner.positionSquareSum.SetHeight(owner.positionSquareSum.Threshold() + (newValue * newValue - oldValue * oldValue));
+			owner.positionSum.SetZ(owner.positionSum.Z() - oldValue + newValue);
+			owner.positionSquareSum.SetZ(owner.positionSquareSum.Z() + (newValue * newValue - oldValue * oldValue));
 		}
 
 		public virtual void SetPosition(double x, double y, double z)
 		{
 			// Old values are read first so listeners receive both old and new coordinates.
-			double oldX = position.Minimum();
-			double oldY = position.Maximum();
-			double oldZ = position.Threshold();
+			double oldX = position.X();
+			double oldY = position.Y();
+			double oldZ = position.Z();
 			// Each sum update reads the old coordinate before it is overwritten on the next line.
-			UpdateSumX(position.Minimum(), x);
-			position.SetDepth(x);
-			UpdateSumY(position.Maximum(), y);
-			position.SetWidth(y);
-			UpdateSumZ(position.Threshold(), z);
-			position.SetHeight(z);
+			UpdateSumX(position.X(), x);
+			position.SetX(x);
+			UpdateSumY(position.Y(), y);
+			position.SetY(y);
+			UpdateSumZ(position.Z(), z);
+			position.SetZ(z);
 			owner.FireNodeMoved(this, oldX, oldY, oldZ, x, y, z);
 		}
 
@@ -666,46 +666,46 @@ internal class OrganicLayoutState : ILayoutGraphView
 
 		public virtual void SetTarget(ISegmentMetrics target)
 		{
-			SetPosition(target.Minimum(), target.Maximum(), target.Threshold());
+			SetPosition(target.X(), target.Y(), target.Z());
 		}
 
 		public virtual void SetX(double x)
 		{
-			double oldX = position.Minimum();
-			UpdateSumX(position.Minimum(), x);
-			position.SetDepth(x);
-			owner.FireNodeMoved(this, oldX, position.Maximum(), position.Threshold(), x, position.Maximum(), position.Threshold());
+			double oldX = position.X();
+			UpdateSumX(position.X(), x);
+			position.SetX(x);
+			owner.FireNodeMoved(this, oldX, position.Y(), position.Z(), x, position.Y(), position.Z());
 		}
 
 		public virtual void SetY(double y)
 		{
-			double oldY = position.Maximum();
-			UpdateSumY(position.Maximum(), y);
-			position.SetWidth(y);
-			owner.FireNodeMoved(this, position.Minimum(), oldY, position.Threshold(), position.Minimum(), y, position.Threshold());
+			double oldY = position.Y();
+			UpdateSumY(position.Y(), y);
+			position.SetY(y);
+			owner.FireNodeMoved(this, position.X(), oldY, position.Z(), position.X(), y, position.Z());
 		}
 
 		public virtual void SetZ(double z)
 		{
-			double oldZ = position.Threshold();
-			UpdateSumZ(position.Threshold(), z);
-			position.SetHeight(z);
-			owner.FireNodeMoved(this, position.Minimum(), position.Maximum(), oldZ, position.Minimum(), position.Maximum(), z);
+			double oldZ = position.Z();
+			UpdateSumZ(position.Z(), z);
+			position.SetZ(z);
+			owner.FireNodeMoved(this, position.X(), position.Y(), oldZ, position.X(), position.Y(), z);
 		}
 
 		public virtual double GetX()
 		{
-			return position.Minimum();
+			return position.X();
 		}
 
 		public virtual double GetY()
 		{
-			return position.Maximum();
+			return position.Y();
 		}
 
 		public virtual double GetZ()
 		{
-			return position.Threshold();
+			return position.Z();
 		}
 
 		public virtual double GetHeight()
@@ -755,12 +755,12 @@ internal class OrganicLayoutState : ILayoutGraphView
 
 		public virtual void OffsetPosition(ISegmentMetrics offset)
 		{
-			SetPosition(offset.Minimum() + position.Minimum(), offset.Maximum() + position.Maximum(), offset.Threshold() + position.Threshold());
+			SetPosition(offset.X() + position.X(), offset.Y() + position.Y(), offset.Z() + position.Z());
 		}
 
 		public virtual void MoveTo(ISegmentMetrics target)
 		{
-			SetPosition(target.Minimum(), target.Maximum(), target.Threshold());
+			SetPosition(target.X(), target.Y(), target.Z());
 		}
 
 		public virtual Node GetNode()

@@ -1726,9 +1726,9 @@ internal class PartitionGridStage : ScaledLayoutBase
 					{
 						Node child = (Node)cell.Info;
 						ISegmentMetrics childPosition = graphView.GetNodeView(child).GetTarget();
-						double dx = childPosition.Minimum() - groupPosition.Minimum();
-						double dy = childPosition.Maximum() - groupPosition.Maximum();
-						double dz = childPosition.Threshold() - groupPosition.Threshold();
+						double dx = childPosition.X() - groupPosition.X();
+						double dy = childPosition.Y() - groupPosition.Y();
+						double dz = childPosition.Z() - groupPosition.Z();
 						double distance = Math.Sqrt(dx * dx + dy * dy + dz * dz);
 						// A child at the group's exact position adds no force, which avoids
 						// dividing by zero.
@@ -1950,9 +1950,9 @@ internal class PartitionGridStage : ScaledLayoutBase
 				{
 					ISegmentMetrics position = view.GetTarget();
 					ISegmentMetrics parentPosition = parent.GetTarget();
-					double dx = parentPosition.Minimum() - position.Minimum();
-					double dy = parentPosition.Maximum() - position.Maximum();
-					double dz = parentPosition.Threshold() - position.Threshold();
+					double dx = parentPosition.X() - position.X();
+					double dy = parentPosition.Y() - position.Y();
+					double dz = parentPosition.Z() - position.Z();
 					// A child is pulled toward its parent only when it lies further out than half
 					// of the parent's GetMass value. The force grows with that overshoot.
 					double overshoot = Math.Sqrt(dx * dx + dy * dy + dz * dz) - parent.GetMass() * 0.5;
@@ -2034,9 +2034,9 @@ internal class PartitionGridStage : ScaledLayoutBase
 						if (!PartitionGridStage.IsAncestorOf(view, otherView) && !PartitionGridStage.IsAncestorOf(otherView, view))
 						{
 							ISegmentMetrics otherPosition = otherView.GetTarget();
-							double dx = position.Minimum() - otherPosition.Minimum();
-							double dy = position.Maximum() - otherPosition.Maximum();
-							double dz = position.Threshold() - otherPosition.Threshold();
+							double dx = position.X() - otherPosition.X();
+							double dy = position.Y() - otherPosition.Y();
+							double dz = position.Z() - otherPosition.Z();
 							double distance = Math.Sqrt(dx * dx + dy * dy + dz * dz);
 							if (distance != 0.0)
 							{
@@ -2238,9 +2238,9 @@ internal class PartitionGridStage : ScaledLayoutBase
 						if (activeExponent != 0)
 						{
 							ISegmentMetrics oppositePosition = oppositeView.GetTarget();
-							double dx = oppositePosition.Minimum() - position.Minimum();
-							double dy = oppositePosition.Maximum() - position.Maximum();
-							double dz = oppositePosition.Threshold() - position.Threshold();
+							double dx = oppositePosition.X() - position.X();
+							double dy = oppositePosition.Y() - position.Y();
+							double dz = oppositePosition.Z() - position.Z();
 							double distance = Math.Sqrt(dx * dx + dy * dy + dz * dz);
 							if (!(distance < 0.001))
 							{

@@ -2,7 +2,7 @@ using System;
 
 /// <summary>
 /// Mutable 3D vector used both as a force accumulator and as a read-only operand. The interface
-/// accessors map Minimum to x, Maximum to y and Threshold to z throughout.
+/// accessors map X to x, Y to y and Z to z throughout.
 /// </summary>
 internal sealed class Point3F : ILayoutTarget, ISegmentMetrics
 {
@@ -17,15 +17,15 @@ internal sealed class Point3F : ILayoutTarget, ISegmentMetrics
     /// <summary>
     /// Copies the three components of another vector. It does not keep a reference to it.
     /// </summary>
-    public Point3F(ISegmentMetrics other) : this(other.Minimum(), other.Maximum(), other.Threshold())
+    public Point3F(ISegmentMetrics other) : this(other.X(), other.Y(), other.Z())
     {
     }
 
     public Point3F(double x, double y, double z)
     {
-        SetDepth(x);
-        SetWidth(y);
-        SetHeight(z);
+        SetX(x);
+        SetY(y);
+        SetZ(z);
     }
 
     public void Reset()
@@ -46,9 +46,9 @@ internal sealed class Point3F : ILayoutTarget, ISegmentMetrics
     /// </summary>
     public ILayoutTarget Combine(ISegmentMetrics other, ILayoutTarget result)
     {
-        result.SetDepth(x - other.Minimum());
-        result.SetWidth(y - other.Maximum());
-        result.SetHeight(z - other.Threshold());
+        result.SetX(x - other.X());
+        result.SetY(y - other.Y());
+        result.SetZ(z - other.Z());
         return result;
     }
 
@@ -58,7 +58,7 @@ internal sealed class Point3F : ILayoutTarget, ISegmentMetrics
     /// </summary>
     public double Angle(ISegmentMetrics other)
     {
-        return Math.Sqrt((x - other.Minimum()) * (x - other.Minimum()) + (y - other.Maximum()) * (y - other.Maximum()) + (z - other.Threshold()) * (z - other.Threshold()));
+        return Math.Sqrt((x - other.X()) * (x - other.X()) + (y - other.Y()) * (y - other.Y()) + (z - other.Z()) * (z - other.Z()));
     }
 
     /// <summary>
@@ -66,7 +66,7 @@ internal sealed class Point3F : ILayoutTarget, ISegmentMetrics
     /// </summary>
     public double Span(ISegmentMetrics other)
     {
-        return (x - other.Minimum()) * (x - other.Minimum()) + (y - other.Maximum()) * (y - other.Maximum()) + (z - other.Threshold()) * (z - other.Threshold());
+        return (x - other.X()) * (x - other.X()) + (y - other.Y()) * (y - other.Y()) + (z - other.Z()) * (z - other.Z());
     }
 
     /// <summary>
@@ -78,9 +78,9 @@ internal sealed class Point3F : ILayoutTarget, ISegmentMetrics
         {
             return;
         }
-        x += other.Minimum();
-        y += other.Maximum();
-        z += other.Threshold();
+        x += other.X();
+        y += other.Y();
+        z += other.Z();
     }
 
     public void SetBounds(double dx, double dy, double dz)
@@ -95,9 +95,9 @@ internal sealed class Point3F : ILayoutTarget, ISegmentMetrics
     /// </summary>
     public void SetParentWithOffset(ISegmentMetrics other, double factor)
     {
-        x += other.Minimum() * factor;
-        y += other.Maximum() * factor;
-        z += other.Threshold() * factor;
+        x += other.X() * factor;
+        y += other.Y() * factor;
+        z += other.Z() * factor;
     }
 
     /// <summary>
@@ -105,7 +105,7 @@ internal sealed class Point3F : ILayoutTarget, ISegmentMetrics
     /// </summary>
     public double Distance(ISegmentMetrics other)
     {
-        return x * other.Minimum() + y * other.Maximum() + z * other.Threshold();
+        return x * other.X() + y * other.Y() + z * other.Z();
     }
 
     public void SetWeight(double factor)
@@ -141,41 +141,41 @@ internal sealed class Point3F : ILayoutTarget, ISegmentMetrics
         z *= num2;
     }
 
-    public double Minimum()
+    public double X()
     {
         return x;
     }
 
-    public void SetDepth(double value)
+    public void SetX(double value)
     {
         x = value;
     }
 
-    public double Maximum()
+    public double Y()
     {
         return y;
     }
 
-    public void SetWidth(double value)
+    public void SetY(double value)
     {
         y = value;
     }
 
-    public double Threshold()
+    public double Z()
     {
         return z;
     }
 
-    public void SetHeight(double value)
+    public void SetZ(double value)
     {
         z = value;
     }
 
     public void SetPosition(double x, double y, double z)
     {
-        SetDepth(x);
-        SetWidth(y);
-        SetHeight(z);
+        SetX(x);
+        SetY(y);
+        SetZ(z);
     }
 
     public override string ToString()
@@ -187,27 +187,27 @@ internal sealed class Point3F : ILayoutTarget, ISegmentMetrics
     {
         // Each component must differ by at most 1e-05. The comparisons short-circuit on the first
         // miss.
-        if (Math.Abs(other.Minimum() - x) > 1e-05)
+        if (Math.Abs(other.X() - x) > 1e-05)
         {
             return false;
         }
-        if (Math.Abs(other.Maximum() - y) > 1e-05)
+        if (Math.Abs(other.Y() - y) > 1e-05)
         {
             return false;
         }
-        return Math.Abs(other.Threshold() - z) <= 1e-05;
+        return Math.Abs(other.Z() - z) <= 1e-05;
     }
 
     public static bool AreNear(ISegmentMetrics first, ISegmentMetrics second)
     {
-        if (Math.Abs(second.Minimum() - first.Minimum()) > 1e-05)
+        if (Math.Abs(second.X() - first.X()) > 1e-05)
         {
             return false;
         }
-        if (Math.Abs(second.Maximum() - first.Maximum()) > 1e-05)
+        if (Math.Abs(second.Y() - first.Y()) > 1e-05)
         {
             return false;
         }
-        return Math.Abs(second.Threshold() - first.Threshold()) <= 1e-05;
+        return Math.Abs(second.Z() - first.Z()) <= 1e-05;
     }
 }

@@ -113,32 +113,32 @@ internal class RectangleRegion : IPathCalculator, ILayerAssigner
     // These are the half-extents of the inner area, the bounds minus the margin on each side.
     double num1 = (this.sizeX - 2.0 * this.margin) / 2.0;
     double num2 = (this.sizeY - 2.0 * this.margin) / 2.0;
-    double num3 = this.centerX - position.Minimum();
-    double num4 = this.centerY - position.Maximum();
+    double num3 = this.centerX - position.X();
+    double num4 = this.centerY - position.Y();
     // A node past the inner area on both axes is handled as a corner case. The signs of the corner
     // force are then flipped to match the quadrant.
     if (-num3 > num1 && -num4 > num2)
     {
-      this.ComputeCornerForce(position.Minimum() - (this.centerX + num1), position.Maximum() - (this.centerY + num2), target);
+      this.ComputeCornerForce(position.X() - (this.centerX + num1), position.Y() - (this.centerY + num2), target);
       return target;
     }
     if (num3 > num1 && -num4 > num2)
     {
-      this.ComputeCornerForce(-position.Minimum() + (this.centerX - num1), position.Maximum() - (this.centerY + num2), target);
-      target.SetDepth(-target.Minimum());
+      this.ComputeCornerForce(-position.X() + (this.centerX - num1), position.Y() - (this.centerY + num2), target);
+      target.SetX(-target.X());
       return target;
     }
     if (num3 > num1 && num4 > num2)
     {
-      this.ComputeCornerForce(-position.Minimum() + (this.centerX - num1), -position.Maximum() + (this.centerY - num2), target);
-      target.SetDepth(-target.Minimum());
-      target.SetWidth(-target.Maximum());
+      this.ComputeCornerForce(-position.X() + (this.centerX - num1), -position.Y() + (this.centerY - num2), target);
+      target.SetX(-target.X());
+      target.SetY(-target.Y());
       return target;
     }
     if (-num3 > num1 && num4 > num2)
     {
-      this.ComputeCornerForce(position.Minimum() - (this.centerX + num1), -position.Maximum() + (this.centerY - num2), target);
-      target.SetWidth(-target.Maximum());
+      this.ComputeCornerForce(position.X() - (this.centerX + num1), -position.Y() + (this.centerY - num2), target);
+      target.SetY(-target.Y());
       return target;
     }
     if (num3 > 0.0)
@@ -147,37 +147,37 @@ internal class RectangleRegion : IPathCalculator, ILayerAssigner
       {
         // On a single axis, the force is the overshoot divided by the margin. For example,
         // overshooting by 25 with a margin of 50 gives 0.5.
-        target.SetDepth((num3 - num1) / this.margin);
+        target.SetX((num3 - num1) / this.margin);
         return target;
       }
-      target.SetDepth(0.0);
+      target.SetX(0.0);
     }
     else
     {
       if (-num3 > num1)
       {
-        target.SetDepth((num3 + num1) / this.margin);
+        target.SetX((num3 + num1) / this.margin);
         return target;
       }
-      target.SetDepth(0.0);
+      target.SetX(0.0);
     }
     if (num4 > 0.0)
     {
       if (num4 > num2)
       {
-        target.SetWidth((num4 - num2) / this.margin);
+        target.SetY((num4 - num2) / this.margin);
         return target;
       }
-      target.SetWidth(0.0);
+      target.SetY(0.0);
     }
     else
     {
       if (-num4 <= num2)
       {
-        target.SetWidth(0.0);
+        target.SetY(0.0);
         return target;
       }
-      target.SetWidth((num4 + num2) / this.margin);
+      target.SetY((num4 + num2) / this.margin);
       return target;
     }
     return target;
@@ -212,8 +212,8 @@ internal class RectangleRegion : IPathCalculator, ILayerAssigner
       num1 = (num4 - dx) * num5;
       num2 = (num4 - dy) * num5;
     }
-    target.SetDepth(num1);
-    target.SetWidth(num2);
+    target.SetX(num1);
+    target.SetY(num2);
   }
 
   /// <summary>

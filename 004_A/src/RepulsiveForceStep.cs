@@ -40,9 +40,9 @@ internal class RepulsiveForceStep : IPathCalculator
         var node = nodeView.GetNode();
         var view = context.GetGraphInterface();
         var position = nodeView.GetTarget();
-        var x = position.Minimum();
-        var y = position.Maximum();
-        var z = position.Threshold();
+        var x = position.X();
+        var y = position.Y();
+        var z = position.Z();
         // The bounding box spans five node sizes on each side of the node, in x and y only.
         var range = nodeSize * 5d;
         var boxX = x - range;
@@ -60,9 +60,9 @@ internal class RepulsiveForceStep : IPathCalculator
             if (other != node && other.FirstOutEdge != null)
             {
                 var sourcePosition = view.GetNodeView(other).GetTarget();
-                var sourceX = sourcePosition.Minimum();
-                var sourceY = sourcePosition.Maximum();
-                var sourceZ = sourcePosition.Threshold();
+                var sourceX = sourcePosition.X();
+                var sourceY = sourcePosition.Y();
+                var sourceZ = sourcePosition.Z();
                 var dx = x - sourceX;
                 var dy = y - sourceY;
                 var dz = z - sourceZ;
@@ -82,11 +82,11 @@ internal class RepulsiveForceStep : IPathCalculator
                         var targetPosition = view.GetNodeView(edge.Target).GetTarget();
                         // With the bounding box on, edges whose 2D segment misses the box are
                         // ignored; z is not tested.
-                        if (!(useBoundingBox && !zaldaNia.Algorithms.Geometry.LineSegment.BoxIntersectsSegment(boxX, boxY, boxX + boxSize, boxY + boxSize, sourceX, sourceY, targetPosition.Minimum(), targetPosition.Maximum())))
+                        if (!(useBoundingBox && !zaldaNia.Algorithms.Geometry.LineSegment.BoxIntersectsSegment(boxX, boxY, boxX + boxSize, boxY + boxSize, sourceX, sourceY, targetPosition.X(), targetPosition.Y())))
                         {
-                            var edgeX = targetPosition.Minimum() - sourceX;
-                            var edgeY = targetPosition.Maximum() - sourceY;
-                            var edgeZ = targetPosition.Threshold() - sourceZ;
+                            var edgeX = targetPosition.X() - sourceX;
+                            var edgeY = targetPosition.Y() - sourceY;
+                            var edgeZ = targetPosition.Z() - sourceZ;
                             var edgeLength = System.Math.Sqrt(edgeX * edgeX + edgeY * edgeY + edgeZ * edgeZ);
                             // Edges shorter than 0.001 are skipped to avoid dividing by a
                             // near-zero length.

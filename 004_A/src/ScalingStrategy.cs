@@ -29,7 +29,7 @@ internal class ScalingStrategy : object, IPathCalculator
 		{
 			metrics.Combine(layoutContext.GetGraphInterface().GetMeanPosition(), target);
 			// The minimum is scaled up by the factor and the maximum is divided by it.
-			target.SetPosition(target.Minimum() * scale - target.Minimum(), target.Maximum() / scale - target.Maximum(), 0.0);
+			target.SetPosition(target.X() * scale - target.X(), target.Y() / scale - target.Y(), 0.0);
 			return target;
 		}
 		return target;

@@ -21,7 +21,7 @@ internal class Sensitivity : IPathCalculator
     {
         ISegmentMetrics metrics = nodeView.GetTarget();
         // The height is negative, e.g. threshold 10 with progress 0.5 and exponent 2 gives -2.5.
-        target.SetHeight(-metrics.Threshold() * MathHelper.Power(context.GetProgress(), exponent));
+        target.SetZ(-metrics.Z() * MathHelper.Power(context.GetProgress(), exponent));
         return target;
     }
 

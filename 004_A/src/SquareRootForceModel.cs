@@ -51,7 +51,7 @@ internal class SquareRootForceModel : ILayerHandler
         {
             return;
         }
-        target.SetPosition(direction.Minimum(), direction.Maximum(), direction.Threshold());
+        target.SetPosition(direction.X(), direction.Y(), direction.Z());
         target.Clear();
         // Example: weight 4, energy 0.5, strength 100 gives (1 - 0.5) * 2 * 100 = 100.
         target.SetWeight((1d - nodeData.GetEnergy()) * root * strength);

@@ -289,7 +289,7 @@ internal class ThrottledOrganicLayout : OrganicLayouter {
             return center;
         }
         position = view.GetTarget();
-        return new zaldaNia.Algorithms.Geometry.YPoint(position.Minimum(), position.Maximum());
+        return new zaldaNia.Algorithms.Geometry.YPoint(position.X(), position.Y());
     }
     public virtual zaldaNia.Layout.Organic.InteractiveOrganicLayout.ISingleThreadContext CreateSingleThreadContext(zaldaNia.Layout.LayoutGraph graph) {
         ThrottledOrganicLayout.SingleThreadContext context = new ThrottledOrganicLayout.SingleThreadContext(this, graph);

@@ -180,9 +180,9 @@ internal class WeightedCalculator : IPathCalculator
             return;
         }
         double num3 = num2 * factor / num;
-        target.SetDepth(target.Minimum() * num3);
-        target.SetWidth(target.Maximum() * num3);
-        target.SetHeight(target.Threshold() * num3);
+        target.SetX(target.X() * num3);
+        target.SetY(target.Y() * num3);
+        target.SetZ(target.Z() * num3);
     }
 
     internal virtual double MapToCurve(double distance)
