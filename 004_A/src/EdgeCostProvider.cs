@@ -7,7 +7,7 @@ using zaldaNia.Layout;
 /// This class hides selected nodes and removed edges, builds the embedding from the drawn geometry,
 /// and reinserts the hidden nodes into the cheapest faces. Start does nothing without a target.
 /// </summary>
-internal class EdgeCostProvider : IResettable, IOffsetProvider {
+internal class EdgeCostProvider : IResettable, ITimeLimitedStep {
     private PlanarizedEmbedding embedding;
     private bool keepPorts;
     private IEdgeMap removedEdges;

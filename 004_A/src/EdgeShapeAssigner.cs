@@ -3,7 +3,7 @@ using System.Text;
 using zaldaNia.Algorithms;
 using zaldaNia.Layout;
 
-internal class EdgeShapeAssigner : IOwnedItem, IOffsetProvider
+internal class EdgeShapeAssigner : IOwnedItem, ITimeLimitedStep
 {
     public const int SpecialEdgeWeight = 700;
 

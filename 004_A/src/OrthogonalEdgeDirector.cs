@@ -4,7 +4,7 @@ using System.Text;
 using zaldaNia.Algorithms;
 using zaldaNia.Algorithms.Util;
 
-internal class OrthogonalEdgeDirector : IOwnedItem, IOffsetProvider
+internal class OrthogonalEdgeDirector : IOwnedItem, ITimeLimitedStep
 {
     protected Graph graph;
 

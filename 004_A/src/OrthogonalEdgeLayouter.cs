@@ -5,7 +5,7 @@ using Comparers = zaldaNia.Algorithms.Util.Comparers;
 using Maps = zaldaNia.Algorithms.Util.Maps;
 using Trees = zaldaNia.Algorithms.Trees;
 
-internal class OrthogonalEdgeLayouter : IResettable, IOffsetProvider, IStartable
+internal class OrthogonalEdgeLayouter : IResettable, ITimeLimitedStep, IStartable
 {
     public virtual long GetTimeLimitTicks()
     {

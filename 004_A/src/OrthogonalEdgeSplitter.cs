@@ -3,7 +3,7 @@ using zaldaNia.Algorithms;
 using zaldaNia.Layout;
 using zaldaNia.Layout.Orthogonal;
 
-internal class OrthogonalEdgeSplitter : IResettable, IOffsetProvider {
+internal class OrthogonalEdgeSplitter : IResettable, ITimeLimitedStep {
 	private zaldaNia.Algorithms.Graph graph;
 
 	private GroupTree groupTree;

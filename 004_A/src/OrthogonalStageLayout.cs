@@ -418,7 +418,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
             primaryRouter.SetTarget(embedding);
             if (graph.EdgeCount != 0)
             {
-                if (primaryRouter is IOffsetProvider)
+                if (primaryRouter is ITimeLimitedStep)
                 {
                     // The primary router gets 30% of the time limit. With a limit of 10000 ms it
                     // gets 3000 ms. An unlimited budget stays long.MaxValue so the multiplication
@@ -426,7 +426,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
                     long timeToFinish = timeLimit == long.MaxValue
                         ? long.MaxValue
                         : LangSupport.TruncateToLong(timeLimit * 0.3);
-                    ((IOffsetProvider) this.primaryRouter).SetTimeLimit(timeToFinish);
+                    ((ITimeLimitedStep) this.primaryRouter).SetTimeLimit(timeToFinish);
                 }
 
                 primaryRouter.Start();
@@ -471,7 +471,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
             // removed right after. It is still read by MergeParallelPaths to skip edge groups that
             // the router fixed.
             graph.AddDataProvider(FixedEdgeKeys.FixedEdgesKey, iSolved);
-            if (secondaryRouter is IOffsetProvider)
+            if (secondaryRouter is ITimeLimitedStep)
             {
                 long time = LangSupport.GetFixedTimeMillis();
                 long elapsed = time - startTime;
@@ -484,7 +484,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
                     ? long.MaxValue
                     : LangSupport.TruncateToLong(Math.Max(remaining * 0.5,
                         Math.Floor(timeLimit * 0.4)));
-                ((IOffsetProvider) this.secondaryRouter).SetTimeLimit(timeToFinish);
+                ((ITimeLimitedStep) this.secondaryRouter).SetTimeLimit(timeToFinish);
             }
 
             secondaryRouter.Detach();
@@ -655,7 +655,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
         handler.Check();
 
         zaldaNia.Layout.LayoutGraphUtilities.ResetPaths(graph, true);
-        if (tertiaryRouter is IOffsetProvider)
+        if (tertiaryRouter is ITimeLimitedStep)
         {
             long time = LangSupport.GetFixedTimeMillis();
             long elapsed = time - startTime;
@@ -665,7 +665,7 @@ internal class OrthogonalStageLayout : zaldaNia.Layout.MultiStageLayout
             long timeToFinish = timeLimit == long.MaxValue
                 ? long.MaxValue
                 : LangSupport.TruncateToLong(Math.Max(remaining, Math.Floor(timeLimit * 0.3)));
-            ((IOffsetProvider) this.tertiaryRouter).SetTimeLimit(timeToFinish);
+            ((ITimeLimitedStep) this.tertiaryRouter).SetTimeLimit(timeToFinish);
         }
 
         tertiaryRouter.SetCount(this.gridSpacing);

@@ -6,7 +6,7 @@ using zaldaNia.Algorithms;
 /// Builds a planar embedding of the graph within timeLimit milliseconds, measured from the start of
 /// Start.
 /// </summary>
-internal class PlanarSolver : IResettable, IOffsetProvider {
+internal class PlanarSolver : IResettable, ITimeLimitedStep {
     private PlanarizedEmbedding embedding;
 
     private bool useHeuristic;

@@ -7,7 +7,7 @@ using zaldaNia.Layout;
 /// Groups each node's outgoing edges into port segments, runs a nested stage on them, then picks
 /// the one of four orientations whose edge directions best match the drawn angles.
 /// </summary>
-internal class PortAssignmentLayout : IOwnedItem, IOffsetProvider {
+internal class PortAssignmentLayout : IOwnedItem, ITimeLimitedStep {
     /// <summary>
     /// Default filter that excludes no edge.
     /// </summary>

@@ -1,7 +1,7 @@
 /// <summary>
 /// A step of a layout that can be given a time limit.
 /// </summary>
-internal interface IOffsetProvider
+internal interface ITimeLimitedStep
 {
     /// <summary>
     /// Sets the time, in milliseconds, that the step may take.
