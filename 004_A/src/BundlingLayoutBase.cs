@@ -599,7 +599,7 @@ internal abstract class BundlingLayoutBase : ILayoutAlgorithm
 		}
 
 		// Now find the last point that is at least distance away
-		IObjectBuffer pointIt2 = points.GetListIterator(points.Count);
+		IListIterator pointIt2 = points.GetListIterator(points.Count);
 		YPoint lastPoint = (YPoint)pointIt2.Previous();
 		while (pointIt2.HasPrevious())
 		{

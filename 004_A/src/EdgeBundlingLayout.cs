@@ -456,7 +456,7 @@ internal class EdgeBundlingLayout : ILayoutAlgorithm
             }
             if (points.Count >= 3)
             {
-                IObjectBuffer reverseIterator = points.GetListIterator(points.Count);
+                IListIterator reverseIterator = points.GetListIterator(points.Count);
                 for (YPoint last = (YPoint) reverseIterator.Previous();
                      reverseIterator.HasPrevious();) 
                 {

@@ -407,7 +407,7 @@ internal class ObjectArrayList : AbstractList, ICloneable
     /// Returns an iterator that starts before the element at <paramref name="index"/> and can walk
     /// both ways; <c>GetListIterator(Count)</c> starts behind the last element.
     /// </summary>
-    public virtual IObjectBuffer GetListIterator(int index)
+    public virtual IListIterator GetListIterator(int index)
     {
         if (index < 0 || index > size)
         {
@@ -420,7 +420,7 @@ internal class ObjectArrayList : AbstractList, ICloneable
     /// Walks the list by index in both directions. A change of the list other than through this
     /// iterator makes its next call throw.
     /// </summary>
-    private sealed class ListIterator : IObjectBuffer
+    private sealed class ListIterator : IListIterator
     {
         private readonly ObjectArrayList list;
         private int cursor;

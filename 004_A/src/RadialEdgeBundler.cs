@@ -391,7 +391,7 @@ class RadialEdgeBundler : ILayoutAlgorithm
             return;
         }
         //Remove points from end
-        IObjectBuffer icursorCleanEndPoints = points.GetListIterator(points.Count);
+        IListIterator icursorCleanEndPoints = points.GetListIterator(points.Count);
         YPoint endInitialPoint = (YPoint)icursorCleanEndPoints.Previous();
         while (icursorCleanEndPoints.HasPrevious())
         {

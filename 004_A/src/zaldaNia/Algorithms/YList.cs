@@ -409,7 +409,7 @@ namespace zaldaNia.Algorithms {
         internal IToggleable GetIterator() {
             return GetForwardIterator();
         }
-        internal IObjectBuffer GetListIterator() {
+        internal IListIterator GetListIterator() {
             return new ListIterator(this, 0, head);
         }
         public bool Contains(object item) {
@@ -607,7 +607,7 @@ namespace zaldaNia.Algorithms {
         internal object RemoveCellAt(int index) {
             return RemoveCell(GetCell(index));
         }
-        internal IObjectBuffer GetListIteratorAt(int index) {
+        internal IListIterator GetListIteratorAt(int index) {
             if (index == count) {
                 if (index == 0) {
                     return new ListIterator(this, 0, null);
@@ -775,7 +775,7 @@ namespace zaldaNia.Algorithms {
                 return value;
             }
         }
-        internal sealed class ListIterator : IToggleable, IObjectBuffer {
+        internal sealed class ListIterator : IToggleable, IListIterator {
             internal readonly YList owner;
             private int index;
             private int expectedModCount;

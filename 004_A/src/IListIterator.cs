@@ -6,7 +6,7 @@
 /// are the same pair backward. <see cref="IToggleable.Toggle"/> removes the element that either
 /// direction returned last.
 /// </remarks>
-internal interface IObjectBuffer : IToggleable
+internal interface IListIterator : IToggleable
 {
     /// <summary>
     /// Returns <c>true</c> if an element precedes the iterator's position.
