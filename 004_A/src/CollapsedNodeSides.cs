@@ -105,15 +105,15 @@ internal class CollapsedNodeSides : IEdgeStore
 	public virtual int GetIndex(int side)
 	{
 		int num = (4 + side & 3) * 3;
-		// Sum of the node counts of all three sets on the side; with side 1 this reads indices 3,
+		// Sum of the edge counts of all three sets on the side; with side 1 this reads indices 3,
 		// 4 and 5.
-		return networks[num++].NodeCount() + networks[num++].NodeCount() + networks[num++].NodeCount();
+		return networks[num++].EdgeCount() + networks[num++].EdgeCount() + networks[num++].EdgeCount();
 	}
 	public virtual double GetScale(int side)
 	{
 		int num = (4 + side & 3) * 3;
 		// Largest cost among the side's three sets.
-		return Math.Max(networks[num].Cost(), Math.Max(networks[num + 1].Cost(), networks[num + 2].Cost()));
+		return Math.Max(networks[num].NextSlotX(), Math.Max(networks[num + 1].NextSlotX(), networks[num + 2].NextSlotX()));
 	}
 	public virtual EdgeList Edges()
 	{

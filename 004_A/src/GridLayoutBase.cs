@@ -40,7 +40,7 @@ abstract class GridLayoutBase : IGraphNetwork
 	[SpecialName]
 	public virtual double ExtentY()
 	{
-		int count = NodeCount();
+		int count = EdgeCount();
 		if (count < 1)
 		{
 			return OriginY;
@@ -53,7 +53,7 @@ abstract class GridLayoutBase : IGraphNetwork
 	[SpecialName]
 	public virtual double ExtentX()
 	{
-		int count = NodeCount();
+		int count = EdgeCount();
 		if (count < 1)
 		{
 			return OriginX;
@@ -63,9 +63,9 @@ abstract class GridLayoutBase : IGraphNetwork
 	}
 
 	[SpecialName]
-	public virtual double Damping()
+	public virtual double PaddedExtentY()
 	{
-		int count = NodeCount();
+		int count = EdgeCount();
 		if (count < 1)
 		{
 			return OriginY;
@@ -76,7 +76,7 @@ abstract class GridLayoutBase : IGraphNetwork
 	[SpecialName]
 	public virtual double PaddedExtentX()
 	{
-		int count = NodeCount();
+		int count = EdgeCount();
 		if (count < 1)
 		{
 			return OriginX;
@@ -97,14 +97,14 @@ abstract class GridLayoutBase : IGraphNetwork
 	/// <summary>
 	/// Returns the current y slot and advances by Spacing; each call consumes one slot.
 	/// </summary>
-	public virtual double Weight()
+	public virtual double NextSlotY()
 	{
 		double result = nextY;
 		nextY += Spacing;
 		return result;
 	}
 
-	public virtual double Cost()
+	public virtual double NextSlotX()
 	{
 		double result = nextX;
 		nextX += ColumnPitch;
@@ -126,14 +126,14 @@ abstract class GridLayoutBase : IGraphNetwork
 	}
 
 	[SpecialName]
-	public virtual void LeftMargin(double value)
+	public virtual void SetOriginY(double value)
 	{
 		OriginY = value;
 		Recalculate();
 	}
 
 	[SpecialName]
-	public virtual void BottomMargin(double value)
+	public virtual void SetSpacingAndBottomPadding(double value)
 	{
 		// Sets the spacing and the bottom margin together.
 		Spacing = BottomPadding = value;
@@ -174,7 +174,7 @@ abstract class GridLayoutBase : IGraphNetwork
 		Edges().AddLast(edge);
 	}
 
-	public virtual int NodeCount()
+	public virtual int EdgeCount()
 	{
 		if (edges == null)
 		{
@@ -198,10 +198,9 @@ abstract class GridLayoutBase : IGraphNetwork
 		return new YPoint(Interpolate(first, second), Extrapolate(first, second));
 	}
 
-	public virtual void RemoveEdge(Edge edge)
+	public virtual void PrependEdge(Edge edge)
 	{
-		// Inserts at the front of the list, so the edge is added rather than removed and the count
-		// grows.
+		// Inserts at the front of the list.
 		Edges().AddFirst(edge);
 	}
 

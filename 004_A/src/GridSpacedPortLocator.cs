@@ -6,26 +6,26 @@ internal class GridSpacedPortLocator : NodePortLocator {
     private int assignedCount;
 
     /// <summary>
-    /// Starts at -1 so the first call to Weight always fetches a base weight.
+    /// Starts at -1 so the first call to NextSlotY always fetches a base weight.
     /// </summary>
     private int remainingRepeats = -1;
 
     public GridSpacedPortLocator(zaldaNia.Layout.INodeLayout nodeLayout, int sideIndex, bool mirrored) : base(nodeLayout, sideIndex, mirrored) {
     }
 
-    public override double Weight() {
-        // Repeats apply only while NodeCount exceeds spacing. Otherwise every call fetches a fresh
+    public override double NextSlotY() {
+        // Repeats apply only while EdgeCount exceeds spacing. Otherwise every call fetches a fresh
         // base weight.
-        if (!(NodeCount() <= spacing) && remainingRepeats > 0) {
+        if (!(EdgeCount() <= spacing) && remainingRepeats > 0) {
             remainingRepeats--;
         } else {
-            currentWeight = base.Weight();
+            currentWeight = base.NextSlotY();
             assignedCount++;
             // Each base weight is repeated for a run of calls before the next one is fetched.
-            // Example: NodeCount 7, spacing 3 gives fullRows = floor(7/3) - 1 = 1, and the first 7
+            // Example: EdgeCount 7, spacing 3 gives fullRows = floor(7/3) - 1 = 1, and the first 7
             // % 3 = 1 weights get one extra repeat.
-            int fullRows = LangSupport.TruncateToInt(System.Math.Floor(NodeCount() / spacing) - 1d);
-            int extraRow = assignedCount - 1 < NodeCount() % spacing ? 1 : 0;
+            int fullRows = LangSupport.TruncateToInt(System.Math.Floor(EdgeCount() / spacing) - 1d);
+            int extraRow = assignedCount - 1 < EdgeCount() % spacing ? 1 : 0;
             remainingRepeats = fullRows + extraRow;
         }
         return currentWeight;
@@ -33,7 +33,7 @@ internal class GridSpacedPortLocator : NodePortLocator {
 
     [System.Runtime.CompilerServices.SpecialName]
     public override double ExtentY() {
-        if (NodeCount() < 1) {
+        if (EdgeCount() < 1) {
             return OriginY;
         }
         // Height of spacing stacked items: one ItemHeight plus (spacing - 1) gaps. With no nodes
@@ -42,8 +42,8 @@ internal class GridSpacedPortLocator : NodePortLocator {
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public override double Damping() {
-        if (NodeCount() < 1) {
+    public override double PaddedExtentY() {
+        if (EdgeCount() < 1) {
             return OriginY;
         }
         // Same extent as ExtentY, with BottomPadding added below it.

@@ -628,7 +628,7 @@ internal class HierarchicSelfLoopRouter
 												IGraphNetwork network = nodeInfo.GetTargetNetwork(sourceSide);
 												// The port is the network's projected point, taken
 												// at the network's full weight.
-												sourcePort = network.ProjectPoint(network.Weight(), 0.0);
+												sourcePort = network.ProjectPoint(network.NextSlotY(), 0.0);
 												break;
 											}
 											case -3:
@@ -636,7 +636,7 @@ internal class HierarchicSelfLoopRouter
 											case 3:
 											{
 												IGraphNetwork network = nodeInfo.GetNetwork(sourceSide);
-												sourcePort = network.ProjectPoint(network.Weight(), 0.0);
+												sourcePort = network.ProjectPoint(network.NextSlotY(), 0.0);
 												break;
 											}
 											case -4:
@@ -644,7 +644,7 @@ internal class HierarchicSelfLoopRouter
 											case 4:
 											{
 												IGraphNetwork network = nodeInfo.GetLayerNetwork(sourceSide);
-												sourcePort = network.ProjectPoint(network.Weight(), 0.0);
+												sourcePort = network.ProjectPoint(network.NextSlotY(), 0.0);
 												break;
 											}
 											}
@@ -722,7 +722,7 @@ internal class HierarchicSelfLoopRouter
 											case 2:
 											{
 												IGraphNetwork network = nodeInfo.GetNetwork(targetSide);
-												targetPort = network.ProjectPoint(network.Weight(), 0.0);
+												targetPort = network.ProjectPoint(network.NextSlotY(), 0.0);
 												break;
 											}
 											case -3:
@@ -730,7 +730,7 @@ internal class HierarchicSelfLoopRouter
 											case 3:
 											{
 												IGraphNetwork network = nodeInfo.GetTargetNetwork(targetSide);
-												targetPort = network.ProjectPoint(network.Weight(), 0.0);
+												targetPort = network.ProjectPoint(network.NextSlotY(), 0.0);
 												break;
 											}
 											case -4:
@@ -738,7 +738,7 @@ internal class HierarchicSelfLoopRouter
 											case 4:
 											{
 												IGraphNetwork network = nodeInfo.GetLayerNetwork(targetSide);
-												targetPort = network.ProjectPoint(network.Weight(), 0.0);
+												targetPort = network.ProjectPoint(network.NextSlotY(), 0.0);
 												break;
 											}
 											}

@@ -3,39 +3,39 @@ using zaldaNia.Algorithms.Geometry;
 
 /// <summary>
 /// Evenly spaced slots along one side of a node (GridLayoutBase and its port locators): edges are
-/// added, then each call of Weight or Cost hands out the next slot.
+/// added, then each call of NextSlotY or NextSlotX hands out the next slot.
 /// </summary>
 public interface IGraphNetwork
 {
   void AddEdge(Edge edge);
 
-  void RemoveEdge(Edge edge);
+  void PrependEdge(Edge edge);
 
   /// <summary>
   /// The number of edges added.
   /// </summary>
-  int NodeCount();
+  int EdgeCount();
 
   EdgeList Edges();
 
   /// <summary>
   /// The next y slot; each call consumes one.
   /// </summary>
-  double Weight();
+  double NextSlotY();
 
   /// <summary>
   /// The next x slot; each call consumes one.
   /// </summary>
-  double Cost();
+  double NextSlotX();
 
   /// <summary>
   /// The extent of all slots plus the bottom margin.
   /// </summary>
-  double Damping();
+  double PaddedExtentY();
 
-  void LeftMargin(double value);
+  void SetOriginY(double value);
 
-  void BottomMargin(double value);
+  void SetSpacingAndBottomPadding(double value);
 
   /// <summary>
   /// The point of the slot coordinates in the node's frame.

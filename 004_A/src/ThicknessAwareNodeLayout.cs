@@ -14,7 +14,7 @@ internal class ThicknessAwareNodeLayout : NodePortLocator
 		this.layoutDataProvider = layoutDataProvider;
 		}
 
-	public override double Weight()
+	public override double NextSlotY()
 		{
 		double result = this.currentPosition;
 		if (this.currentCell != null)
@@ -37,9 +37,9 @@ internal class ThicknessAwareNodeLayout : NodePortLocator
 		}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public override double Damping()
+	public override double PaddedExtentY()
 		{
-		return base.Damping() + this.SumThickness(this.Edges(), this.layoutDataProvider);
+		return base.PaddedExtentY() + this.SumThickness(this.Edges(), this.layoutDataProvider);
 		}
 
 	private double SumThickness(EdgeList edges, ILayoutDataProvider dataProvider)

@@ -258,7 +258,7 @@ namespace zaldaNia.Layout.Hierarchic {
                                             targetConstraints[edge.Index] = 1;
                                         } else if (portConstraint.AtWest) {
                                             if (!portConstraint.Strong) {
-                                                inWest.RemoveEdge(edge);
+                                                inWest.PrependEdge(edge);
                                             }
                                             targetConstraints[edge.Index] = -1;
                                         }
@@ -303,13 +303,13 @@ namespace zaldaNia.Layout.Hierarchic {
                                             sourceConstraints[edge.Index] = 1;
                                         } else if (portConstraint.AtWest) {
                                             if (!portConstraint.Strong) {
-                                                outWest.RemoveEdge(edge);
+                                                outWest.PrependEdge(edge);
                                             }
                                             sourceConstraints[edge.Index] = -1;
                                         }
                                     } else {
                                         if (portConstraint == null || !portConstraint.Strong) {
-                                            outCenter.RemoveEdge(edge);
+                                            outCenter.PrependEdge(edge);
                                         }
                                         sourceConstraints[edge.Index] = 0;
                                     }
@@ -330,7 +330,7 @@ namespace zaldaNia.Layout.Hierarchic {
                                 // numPrioCells counts every port candidate on this side, the
                                 // self-loop cells included, and it is the divisor for the gap and
                                 // spacing computations.
-                                int numPrioCells = sideStatus0.NodeCount() + sideStatus1.NodeCount() + sideStatus2.NodeCount();
+                                int numPrioCells = sideStatus0.EdgeCount() + sideStatus1.EdgeCount() + sideStatus2.EdgeCount();
 
                                 IGraphNetwork additionalCell0 = null;
                                 IGraphNetwork additionalCell1 = null;
@@ -340,8 +340,8 @@ namespace zaldaNia.Layout.Hierarchic {
                                     additionalCell0 = selfLoopCells.GetNetwork(side);
                                     additionalCell1 = selfLoopCells.GetLayerNetwork(side);
                                     additionalCell2 = selfLoopCells.GetTargetNetwork(side);
-                                    numPrioCells += additionalCell0.NodeCount() + additionalCell1.NodeCount() +
-                                                      additionalCell2.NodeCount();
+                                    numPrioCells += additionalCell0.EdgeCount() + additionalCell1.EdgeCount() +
+                                                      additionalCell2.EdgeCount();
                                 }
 
                                 // thick edges take up space on the side unless they do not fit
@@ -400,9 +400,9 @@ namespace zaldaNia.Layout.Hierarchic {
                                     // each side gets one uniform step.
                                     double avgBorderDistance = (minWithBorderDistance + maxWithBorderDistance) * 0.5;
                                     double defaultDistanceIncrement = GetPortDistanceDelta(graph, layoutDataProvider, node, side, requestedWidth, numPrioCells, avgBorderDistance);
-                                    sideStatus0.BottomMargin(defaultDistanceIncrement);
-                                    sideStatus1.BottomMargin(defaultDistanceIncrement);
-                                    sideStatus2.BottomMargin(defaultDistanceIncrement);
+                                    sideStatus0.SetSpacingAndBottomPadding(defaultDistanceIncrement);
+                                    sideStatus1.SetSpacingAndBottomPadding(defaultDistanceIncrement);
+                                    sideStatus2.SetSpacingAndBottomPadding(defaultDistanceIncrement);
 
                                     // divid acceptable ports by number of additional requested ports
                                     if (sideStatus0 is GridSpacedPortLocator) {
@@ -412,9 +412,9 @@ namespace zaldaNia.Layout.Hierarchic {
                                         // 100, gaps 10 and 10, grid 20 gives floor(80 / 20 + 1) =
                                         // 5.
                                         double availableSpace = avgBorderDistance != requestedWidth * 0.5 ? System.Math.Floor((requestedWidth - minWithBorderDistance - maxWithBorderDistance) / gridSupport.GetGridSize() + 1.0) : 1.0;
-                                        ((GridSpacedPortLocator)sideStatus0).SetSpacing(System.Math.Ceiling((double)sideStatus0.NodeCount() / (double)numPrioCells * availableSpace));
-                                        ((GridSpacedPortLocator)sideStatus1).SetSpacing(System.Math.Ceiling((double)sideStatus1.NodeCount() / (double)numPrioCells * availableSpace));
-                                        ((GridSpacedPortLocator)sideStatus2).SetSpacing(System.Math.Ceiling((double)sideStatus2.NodeCount() / (double)numPrioCells * availableSpace));
+                                        ((GridSpacedPortLocator)sideStatus0).SetSpacing(System.Math.Ceiling((double)sideStatus0.EdgeCount() / (double)numPrioCells * availableSpace));
+                                        ((GridSpacedPortLocator)sideStatus1).SetSpacing(System.Math.Ceiling((double)sideStatus1.EdgeCount() / (double)numPrioCells * availableSpace));
+                                        ((GridSpacedPortLocator)sideStatus2).SetSpacing(System.Math.Ceiling((double)sideStatus2.EdgeCount() / (double)numPrioCells * availableSpace));
                                         if (selfLoopCells != null) {
                                             // When there is at least one slot per candidate, each
                                             // self-loop cell gets as many slots as it has
@@ -422,44 +422,44 @@ namespace zaldaNia.Layout.Hierarchic {
                                             // share, rounded down.
                                             if (availableSpace >= numPrioCells) {
                                                 // base case -< each cell at least gets one port candidate
-                                                ((GridSpacedPortLocator)additionalCell0).SetSpacing(System.Math.Max(0, additionalCell0.NodeCount()));
-                                                ((GridSpacedPortLocator)additionalCell1).SetSpacing(System.Math.Max(0, additionalCell1.NodeCount()));
-                                                ((GridSpacedPortLocator)additionalCell2).SetSpacing(System.Math.Max(0, additionalCell2.NodeCount()));
+                                                ((GridSpacedPortLocator)additionalCell0).SetSpacing(System.Math.Max(0, additionalCell0.EdgeCount()));
+                                                ((GridSpacedPortLocator)additionalCell1).SetSpacing(System.Math.Max(0, additionalCell1.EdgeCount()));
+                                                ((GridSpacedPortLocator)additionalCell2).SetSpacing(System.Math.Max(0, additionalCell2.EdgeCount()));
                                             } else {
-                                                ((GridSpacedPortLocator)additionalCell0).SetSpacing(System.Math.Floor((double)additionalCell0.NodeCount() / (double)numPrioCells * availableSpace));
-                                                ((GridSpacedPortLocator)additionalCell1).SetSpacing(System.Math.Floor((double)additionalCell1.NodeCount() / (double)numPrioCells * availableSpace));
-                                                ((GridSpacedPortLocator)additionalCell2).SetSpacing(System.Math.Floor((double)additionalCell2.NodeCount() / (double)numPrioCells * availableSpace));
+                                                ((GridSpacedPortLocator)additionalCell0).SetSpacing(System.Math.Floor((double)additionalCell0.EdgeCount() / (double)numPrioCells * availableSpace));
+                                                ((GridSpacedPortLocator)additionalCell1).SetSpacing(System.Math.Floor((double)additionalCell1.EdgeCount() / (double)numPrioCells * availableSpace));
+                                                ((GridSpacedPortLocator)additionalCell2).SetSpacing(System.Math.Floor((double)additionalCell2.EdgeCount() / (double)numPrioCells * availableSpace));
                                             }
                                         }
                                     }
 
                                     // Margins are chained along the side: self-loop cell 0, then
                                     // self-loop cell 1, then cell 0. Each cell starts where the
-                                    // previous one's Damping value ends, so the order of these
+                                    // previous one's PaddedExtentY value ends, so the order of these
                                     // calls matters.
                                     if (selfLoopCells != null) {
-                                        additionalCell0.BottomMargin(defaultDistanceIncrement);
-                                        additionalCell0.LeftMargin(minWithBorderDistance);
-                                        additionalCell1.BottomMargin(defaultDistanceIncrement);
-                                        additionalCell1.LeftMargin(additionalCell0.Damping());
-                                        sideStatus0.LeftMargin(additionalCell1.Damping());
+                                        additionalCell0.SetSpacingAndBottomPadding(defaultDistanceIncrement);
+                                        additionalCell0.SetOriginY(minWithBorderDistance);
+                                        additionalCell1.SetSpacingAndBottomPadding(defaultDistanceIncrement);
+                                        additionalCell1.SetOriginY(additionalCell0.PaddedExtentY());
+                                        sideStatus0.SetOriginY(additionalCell1.PaddedExtentY());
 
-                                        additionalCell2.BottomMargin(defaultDistanceIncrement);
+                                        additionalCell2.SetSpacingAndBottomPadding(defaultDistanceIncrement);
                                         // Cell 2 is measured from the other end of the side:
                                         // self-loop cell 2 first, then cell 2 after it.
-                                        additionalCell2.LeftMargin(maxWithBorderDistance);
-                                        sideStatus2.LeftMargin(additionalCell2.Damping());
+                                        additionalCell2.SetOriginY(maxWithBorderDistance);
+                                        sideStatus2.SetOriginY(additionalCell2.PaddedExtentY());
 
                                     } else {
-                                        sideStatus0.LeftMargin(minWithBorderDistance);
-                                        sideStatus2.LeftMargin(maxWithBorderDistance);
+                                        sideStatus0.SetOriginY(minWithBorderDistance);
+                                        sideStatus2.SetOriginY(maxWithBorderDistance);
                                     }
 
                                     // Cell 0 must be placed before cell 1's margin is taken from
-                                    // cell 0's Damping value.
+                                    // cell 0's PaddedExtentY value.
                                     placeEdges(graph, sideStatus0, node);
 
-                                    sideStatus1.LeftMargin(sideStatus0.Damping());
+                                    sideStatus1.SetOriginY(sideStatus0.PaddedExtentY());
 
                                     placeEdges(graph, sideStatus1, node);
 
@@ -813,12 +813,12 @@ namespace zaldaNia.Layout.Hierarchic {
         }
 
         private static void placeEdges(LayoutGraph graph, IGraphNetwork network, Node node) {
-            if (network.NodeCount() > 0) {
+            if (network.EdgeCount() > 0) {
                 for (var listCell = network.Edges().FirstCell; listCell != null; listCell = listCell.Succ()) {
                     Edge edge = (Edge)listCell.Info;
                     // weight and offset do not change inside the loop, so every edge in the cell
                     // gets the same point from PointAt.
-                    double weight = network.Weight();
+                    double weight = network.NextSlotY();
                     double offset = 0.0;
                     if (edge.Source == node) {
                         graph.SetSourcePointRel(edge, network.PointAt(weight, offset));
