@@ -112,7 +112,7 @@ internal class CollapsedNodeSides : IEdgeStore
 	public virtual double GetScale(int side)
 	{
 		int num = (4 + side & 3) * 3;
-		// Largest cost among the side's three sets.
+		// Largest next x slot among the side's three sets.
 		return Math.Max(networks[num].NextSlotX(), Math.Max(networks[num + 1].NextSlotX(), networks[num + 2].NextSlotX()));
 	}
 	public virtual EdgeList Edges()
