@@ -125,11 +125,16 @@ namespace Algorithms.Tests
 		{
 			var graph = new DefaultGraph();
 			INode[] cycle = Cycle(graph, 6, 0);
+			var data = new CircularLayoutData();
+			IMapper<INode, int> circleIds = data.CircleIds;
 
-			LayoutGraphAdapter.ApplyLayout(graph, new CircularLayout(), new CircularLayoutData());
+			LayoutGraphAdapter.ApplyLayout(graph, new CircularLayout(), data);
 
 			AssertNoOverlaps(graph);
 			AssertOnOneCircle(cycle);
+			// the mapper read before any was set gets the circle ids
+			Assert.Equal(cycle.Length, ((DictionaryMapper<INode, int>)circleIds).Entries.Count());
+			Assert.Single(cycle.Select(n => circleIds[n]).Distinct());
 		}
 
 		[Fact]

@@ -19,11 +19,9 @@ namespace zaldaNia.Layout.Circular
 		[NotNull]
 		public IMapper<INode, int> CircleIds
 		{
-			// Unlike the other members this getter never creates a mapper, so it returns null
-			// until a value is set despite the not-null marking.
 			get
 			{
-				return circleIds;
+				return circleIds ?? (circleIds = new DictionaryMapper<INode, int>());
 			}
 			set
 			{
