@@ -661,6 +661,10 @@ namespace Algorithms.Tests
 			Assert.False(PathCrosses(cd, a.Layout.ToRectD()) || PathCrosses(cd, b.Layout.ToRectD()));
 			// the edge that is not affected keeps its slanted path
 			Assert.Equal(new[] { new PointD(-60, 150) }, ac.Bends.Select(p => new PointD(p.Location.X, p.Location.Y)).ToArray());
+
+			// a cancel through the data's abort handler stops the router
+			data.AbortHandler.Cancel();
+			Assert.Throws<AlgorithmAbortedException>(() => LayoutGraphAdapter.ApplyLayout(graph, new ChannelEdgeRouter(), data));
 		}
 		[Fact]
 		public void BusRouterGivesEachBusItsOwnBackboneAndLeavesEdgesOutsideTheScope()

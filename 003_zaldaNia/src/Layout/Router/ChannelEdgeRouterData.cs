@@ -50,8 +50,6 @@ namespace zaldaNia.Layout.Router {
 		/// </remarks>
 		[CanBeNull]
 		public AbortHandler AbortHandler {
-			// The getter creates a handler when none exists, yet Apply below never registers it,
-			// so this handler does not reach the router through this data.
 			get { return abortHandler ?? (abortHandler = new AbortHandler()); }
 			set { abortHandler = value; }
 		}
@@ -131,13 +129,13 @@ namespace zaldaNia.Layout.Router {
 		//! <param name="layout">the algorithm that will be executed later</param>
 		//! <param name="layoutGraph">the graph instance to be laid out</param>
 		protected internal override void Apply(LayoutGraphAdapter adapter, ILayoutAlgorithm layout, CopiedLayoutGraph layoutGraph) {
-			// Only affected edges, port constraints and port candidates are handed over; fields
-			// that were never touched go through as null.
+			// Fields that were never touched go through as null.
 			SetupItemMapping(adapter, layout, ChannelEdgeRouter.AffectedEdgesDpKey, affectedEdges);
 			SetupItemMapping(adapter, layout, PortConstraintKeys.SourcePortConstraintDpKey, sourcePortConstraints);
 			SetupItemMapping(adapter, layout, PortConstraintKeys.TargetPortConstraintDpKey, targetPortConstraints);
 			SetupItemMapping(adapter, layout, PortCandidate.SourcePortCandidateCollectionDpKey, sourcePortCandidates);
 			SetupItemMapping(adapter, layout, PortCandidate.TargetPortCandidateCollectionDpKey, targetPortCandidates);
+			SetupConstant(adapter, AbortHandler.AbortHandlerDpKey, abortHandler);
 		}
 	}
 }
