@@ -1132,14 +1132,14 @@ namespace A
 				if (top.Start < bottom.Start)
 				{
 					double topLevel = top.Level + (bottom.Start - top.Start) * top.Slope;
-					Segment before = (Segment)lower.R().K;
+					Segment before = (Segment)(lower.R() ?? lower).K;
 					double bottomLevel = System.Math.Min(bottom.Level, before.Level + (bottom.Start - before.Start) * before.Slope);
 					gap = -(bottomLevel + bottom.HalfWidth) - (topLevel + top.HalfWidth);
 				}
 				else
 				{
 					double bottomLevel = bottom.Level + (top.Start - bottom.Start) * bottom.Slope;
-					Segment before = (Segment)upper.R().K;
+					Segment before = (Segment)(upper.R() ?? upper).K;
 					double topLevel = System.Math.Max(top.Level, before.Level + (top.Start - before.Start) * before.Slope);
 					gap = -(bottomLevel + bottom.HalfWidth) - (topLevel + top.HalfWidth);
 				}
