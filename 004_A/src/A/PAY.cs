@@ -1092,16 +1092,16 @@ namespace A
 				if (l1.x < l2.x)
 				{
 					double y = l1.y + (l2.x - l1.x) * l1.slope;
-					Segment before = (Segment) pos2.H().O;
+					Segment before = (Segment) (pos2.H() ?? pos2).O;
 					// The upper y at this x is the lesser of the segment's own y and the previous
-					// segment extended by its slope. pos2 must have a predecessor here.
+					// segment extended by its slope. A first segment stands in for its own predecessor.
 					double y2 = Math.Min(l2.y, before.y + (l2.x - before.x) * before.slope);
 					gapExtent = -(y2 + l2.extent) - (y + l1.extent);
 				}
 				else
 				{
 					double y = l2.y + (l1.x - l2.x) * l2.slope;
-					Segment before = (Segment) pos1.H().O;
+					Segment before = (Segment) (pos1.H() ?? pos1).O;
 					double y2 = Math.Max(l1.y, before.y + (l1.x - before.x) * before.slope);
 					gapExtent = -(y + l2.extent) - (y2 + l1.extent);
 				}
