@@ -1649,13 +1649,13 @@ internal class FrontierPacker
 			if (bottom.start < top.start)
 			{
 				double bottomLevel = bottom.level + (top.start - bottom.start) * bottom.slope;
-				FrontierSegment previousTop = (FrontierSegment)topCell.Pred().Info;
+				FrontierSegment previousTop = (FrontierSegment)(topCell.Pred() ?? topCell).Info;
 				distance = -(Math.Min(top.level, previousTop.level + (top.start - previousTop.start) * previousTop.slope) + top.width) - (bottomLevel + bottom.width);
 			}
 			else
 			{
 				double topLevel = top.level + (bottom.start - top.start) * top.slope;
-				FrontierSegment previousBottom = (FrontierSegment)bottomCell.Pred().Info;
+				FrontierSegment previousBottom = (FrontierSegment)(bottomCell.Pred() ?? bottomCell).Info;
 				double bottomLevel = Math.Max(bottom.level, previousBottom.level + (bottom.start - previousBottom.start) * previousBottom.slope);
 				distance = -(topLevel + top.width) - (bottomLevel + bottom.width);
 			}
