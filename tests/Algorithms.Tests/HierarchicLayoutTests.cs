@@ -87,6 +87,14 @@ namespace Algorithms.Tests
 				AssertOrthogonal(edge);
 			}
 			AssertNoOverlaps(graph);
+
+			// the edge router's sketch mode scales the channels between the layers
+			var sketch = new HierarchicLayout { OrthogonalRouting = true };
+			sketch.HierarchicLayoutCore.SetAlgorithmProperty("DefaultEdgeRouter.fromSketchMode", true);
+			Run(graph, null, sketch);
+
+			Assert.All(edges, edge => Assert.True(CenterY((INode)edge.SourcePort.Owner) < CenterY((INode)edge.TargetPort.Owner)));
+			AssertNoOverlaps(graph);
 		}
 
 		[Fact]
