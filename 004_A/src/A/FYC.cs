@@ -5,8 +5,8 @@ namespace A
 	
 	
 	/// <summary>
-	/// Subtree outline kept in a transformed frame. KE re-derives the shape from modificationMatrix
-	/// and originalShape, so call it after moving children.
+	/// Subtree outline kept in a transformed frame. KE writes the working shape back into the
+	/// original outline through the matrix, so call it after moving children.
 	/// </summary>
 	public class FYC
 	{
@@ -30,8 +30,8 @@ namespace A
 			}
 			modificationMatrix = matrix;
 			originalShape = original;
-			// The working shape is built from the original through the matrix, and the original is
-			// kept so later KE calls can rebuild from it.
+			// The working shape is a copy of the original taken through the inverse matrix, and the
+			// original is kept so later KE calls can write the working shape back into it.
 			shape = matrix.IE(original.G());
 		}
 		
@@ -138,7 +138,8 @@ namespace A
 		
 		internal virtual void  BE(FYC other)
 		{
-			// Merging a child re-applies the matrix to both this shape and the child.
+			// The child's working shape is merged into this one, then both write their working
+			// shapes back into their originals.
 			shape.NE(other.shape);
 			KE();
 			other.KE();
