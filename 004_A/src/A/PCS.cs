@@ -21,7 +21,7 @@ namespace A {
 			xn.I(edge);
 		}
 		/// <summary>
-		/// Edges are put back before nodes. In P the nodes are hidden first and the edges after.
+		/// Edges are hidden before nodes. P puts the nodes back first and the edges after.
 		/// </summary>
 		internal virtual void S(zaldaNia.jalsaTro.Algorithms.Graph graph) {
 			YBE edgeCursor = xn.DS();
