@@ -585,8 +585,8 @@ namespace A
 					dfs.SE = true;
 					dfs.NE(graph, start);
 				}
-				// Reversing the post order is not enough for the bottom-up rule below, so the
-				// order must keep every child before its parent.
+				// The collector puts each finished node in front of the list, so reversing it
+				// puts every child before its parent, as the bottom-up rule below needs.
 				nodes.WE();
 				for (REE cursor = nodes.OS(); cursor.O; cursor.G())
 				{
