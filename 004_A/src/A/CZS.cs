@@ -75,10 +75,10 @@ namespace A
                 throw new System.ArgumentException("z is NaN");
             }
             base.W(node, x, y);
-            // The z sums are cast back to integers after each update, so fractional parts are
-            // truncated every time.
-            sumZ = (int)(sumZ - z);
-            sumSquaredZ = (long)(sumSquaredZ - z * z);
+            // Like x and y, z is converted to an integer before it enters the sums, so removing
+            // with the same z undoes the addition exactly.
+            sumZ -= MAC.S(z);
+            sumSquaredZ -= MAC.S(z) * MAC.S(z);
         }
 
         public virtual void S(KSE node, double x, double y, double z)
@@ -97,8 +97,8 @@ namespace A
             }
             base.G(node, x, y);
             // As with removal, the same z must be passed when the node is later removed.
-            sumZ = (int)(sumZ + z);
-            sumSquaredZ = (long)(sumSquaredZ + z * z);
+            sumZ += MAC.S(z);
+            sumSquaredZ += MAC.S(z) * MAC.S(z);
         }
 
         /// <summary> 
