@@ -26,9 +26,9 @@ namespace A {
         throw new System.ArgumentException("z is NaN");
       }
       base.L(node,x,y);
-      // z goes into the totals unrounded, unlike x and y, and the result is cut to int.
-      sumZ=(int)(sumZ-z);
-      sumSquaresZ=(long)(sumSquaresZ-z*z);
+      // z is rounded before it goes into the totals, like x and y.
+      sumZ-=AQT.S(z);
+      sumSquaresZ-=(long)AQT.S(z)*AQT.S(z);
     }
     public virtual void S(VMG node,double x,double y,double z) {
       if(double.IsNaN(x)){
@@ -41,8 +41,8 @@ namespace A {
         throw new System.ArgumentException("z is NaN");
       }
       base.R(node,x,y);
-      sumZ=(int)(sumZ+z);
-      sumSquaresZ=(long)(sumSquaresZ+z*z);
+      sumZ+=AQT.S(z);
+      sumSquaresZ+=(long)AQT.S(z)*AQT.S(z);
     }
     /// <summary>
     /// Blocked so every addition keeps the z totals in step with the x and y totals.
