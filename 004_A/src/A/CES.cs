@@ -411,7 +411,7 @@ namespace A
 				OBS qpU = q.L();
 				OBS qpV = q.R();
 
-				// Segments with a zero first component go before all others. Two such segments
+				// Segments with a zero first component go after all others. Two such segments
 				// compare equal.
 				bool ptZero = pqU.Q() == 0;
 				bool qqZero = qpU.Q() == 0;
