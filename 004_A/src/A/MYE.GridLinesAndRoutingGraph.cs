@@ -656,11 +656,11 @@ namespace A
                         {
                             if (OP)
                             {
-                                second = T(segment);
+                                second = S(segment, SE.OC(node));
                             }
                             else
                             {
-                                second = S(segment, SE.OC(node));
+                                second = T(segment);
                             }
                         }
                         else
