@@ -148,7 +148,7 @@ namespace A
 			for (int i = 0; i < labels.Length; i++)
 			{
 				RQE label = OGE.S(labels[i], copy, context);
-				TY position = labels[i].K;
+				TY position = new TY(labels[i].K);
 				// The label position is moved to the centre of the copy's box before the model
 				// picks a parameter for it.
 				position.ES(box.R + box.F * 0.5, box.K + box.V * 0.5);
@@ -161,13 +161,13 @@ namespace A
 		}
 		
 		/// <summary>
-		/// The new label takes the original's position, parameter and model, and carries over its
+		/// The new label takes a copy of the original's position, its parameter and model, and carries over its
 		/// info when there is any.
 		/// </summary>
 		internal static RQE S(RQE original, KSE owner, TWE context)
 		{
 			PJE label = new PJE();
-			label.K = original.K;
+			label.K = new TY(original.K);
 			label.F = original.F;
 			label.V = original.V;
 			LWE info = context.J(original);
