@@ -636,7 +636,7 @@ namespace A
                     {
                         if (OP)
                         {
-                            second = T(segment);
+                            second = S(segment, SE.OC(node));
                         }
                         else
                         {
