@@ -341,8 +341,8 @@ namespace A
             DTR.R(startTime);
             BXR weightMap = graph.IR(BUR.AL);
             YXR hiddenNodes = new YXR();
-            // Node weights are given, so cycle-causing nodes are worked out on a copy. Their
-            // originals are hidden from the real graph before layering and shown again after it.
+            // Weights are given, so the cycle-causing edges are worked out on a copy. Their
+            // originals are reversed in the real graph before layering and reversed back after it.
             if (weightMap != null)
             {
                 LGR copy = new LGR(graph);
@@ -350,7 +350,7 @@ namespace A
                 PXR cursor = removedNodes.ZA();
                 while (cursor.Q)
                 {
-                    // The copy's node is mapped back to the node of the real graph, because hiding
+                    // The copy's edge is mapped back to the edge of the real graph, because reversing
                     // has to happen on the graph being laid out.
                     OXR original = (OXR)copy.MU(cursor.UR);
                     graph.PR(original);
@@ -569,14 +569,14 @@ namespace A
                 {
                     this.R(graph, (BXR)hints, layerer, layers, layoutData, fixedLayerer, incrementalNodes, groupingSupport, (PTR)context);
                 }
-                // Nodes hidden for cycle removal come back only after layering, so layering never
-                // saw them.
+                // Edges reversed for cycle removal are reversed back only after layering, so
+                // layering saw them reversed.
                 if (weightMap != null)
                 {
                     PXR restore = hiddenNodes.ZA();
                     while (restore.Q)
                     {
-                        graph.QR(restore.UR);
+                        graph.PR(restore.UR);
                         restore.P();
                     }
                 }
