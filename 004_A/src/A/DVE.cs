@@ -311,7 +311,7 @@ namespace A
 			OBE weightData = S.RE(OPE.EC);
 			UBE hiddenEdges = new UBE();
 			// Cycle breaking runs on a copy so the input graph keeps all its edges. The matching
-			// original edges are hidden only until layering is done and are unhidden afterwards.
+			// original edges are reversed only until layering is done and are reversed back afterwards.
 			if (weightData != null)
 			{
 				CQE graphCopy = new CQE(S);
@@ -516,13 +516,13 @@ namespace A
 				{
 					this.S(S, (OBE)groupInfo, tempLayering, layers, layoutData, secondaryLayering, incrementalNodes, groupingSupport, (YVE)context);
 				}
-				// The edges hidden for cycle breaking are unhidden before the layers are
-				// finalised, so every original edge takes part in the later steps.
+				// The edges reversed for cycle breaking are reversed back before the layers are
+				// finalised, so every original edge has its own direction in the later steps.
 				if (weightData != null)
 				{
 					for (YBE hiddenCursor = hiddenEdges.DS(); hiddenCursor.O; hiddenCursor.G())
 					{
-						S.JE(hiddenCursor.PE);
+						S.UE(hiddenCursor.PE);
 					}
 				}
 				this.P(S, layers);
