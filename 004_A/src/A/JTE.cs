@@ -143,8 +143,10 @@ namespace A {
 									while (candidate != null
 											&& !(sourceData.U.Equals(originalData.U) && targetData.U.Equals(originalData.W))) {
 										candidate = candidate.CE;
-										original = layoutData.L(candidate).Q;
-										originalData = layoutData.L(original);
+										if (candidate != null) {
+											original = layoutData.L(candidate).Q;
+											originalData = layoutData.L(original);
+										}
 									}
 									if (candidate == null) {
 										candidate = edge.G.AE;
