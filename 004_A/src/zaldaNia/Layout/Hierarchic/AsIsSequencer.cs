@@ -815,9 +815,12 @@ namespace zaldaNia.Layout.Hierarchic
 												}
 
 												candidate = candidate.NextInEdge;
-												interconnectedEdge = layoutDataProvider.GetEdgeData(candidate)
-													.AssociatedEdge;
-												candidateData = layoutDataProvider.GetEdgeData(interconnectedEdge);
+												if (candidate != null)
+												{
+													interconnectedEdge = layoutDataProvider.GetEdgeData(candidate)
+														.AssociatedEdge;
+													candidateData = layoutDataProvider.GetEdgeData(interconnectedEdge);
+												}
 											}
 
 											if (candidate == null)
