@@ -350,8 +350,8 @@ namespace A
                 PXR cursor = removedNodes.ZA();
                 while (cursor.Q)
                 {
-                    // The copy's edge is mapped back to the edge of the real graph, because reversing
-                    // has to happen on the graph being laid out.
+                    // The copy's edge is mapped back to the edge of the real graph, because
+                    // reversing has to happen on the graph being laid out.
                     OXR original = (OXR)copy.MU(cursor.UR);
                     graph.PR(original);
                     hiddenNodes.K((object)original);

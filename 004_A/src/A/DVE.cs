@@ -311,7 +311,8 @@ namespace A
 			OBE weightData = S.RE(OPE.EC);
 			UBE hiddenEdges = new UBE();
 			// Cycle breaking runs on a copy so the input graph keeps all its edges. The matching
-			// original edges are reversed only until layering is done and are reversed back afterwards.
+			// original edges are reversed only until layering is done and are reversed back
+			// afterwards.
 			if (weightData != null)
 			{
 				CQE graphCopy = new CQE(S);

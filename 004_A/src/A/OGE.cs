@@ -161,8 +161,8 @@ namespace A
 		}
 		
 		/// <summary>
-		/// The new label takes a copy of the original's position, its parameter and model, and carries over its
-		/// info when there is any.
+		/// The new label takes a copy of the original's position, its parameter and model, and
+		/// carries over its info when there is any.
 		/// </summary>
 		internal static RQE S(RQE original, KSE owner, TWE context)
 		{

@@ -1094,7 +1094,8 @@ namespace A
 					double y = l1.y + (l2.x - l1.x) * l1.slope;
 					Segment before = (Segment) (pos2.H() ?? pos2).O;
 					// The upper y at this x is the lesser of the segment's own y and the previous
-					// segment extended by its slope. A first segment stands in for its own predecessor.
+					// segment extended by its slope. A first segment stands in for its own
+					// predecessor.
 					double y2 = Math.Min(l2.y, before.y + (l2.x - before.x) * before.slope);
 					gapExtent = -(y2 + l2.extent) - (y + l1.extent);
 				}
