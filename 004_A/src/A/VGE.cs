@@ -892,7 +892,7 @@ namespace A {
 								return -1;
 							}
 							case WestSideKind: {
-								return 1;
+								return -1;
 							}
 							case EastSideKind: {
 								return 0;
@@ -909,7 +909,7 @@ namespace A {
 								return 0;
 							}
 							case EastSideKind: {
-								return -1;
+								return 1;
 							}
 						}
 						return 0;
