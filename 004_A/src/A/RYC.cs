@@ -5,7 +5,7 @@ namespace A
 {
 	
 	/// <summary>
-	/// Orders child edges by the value under the NODE_ORDER key. Comparable values sort before
+	/// Orders child edges by the value under the NODE_ORDER key. Comparable values sort after
 	/// non-comparable ones. Without the key, or when neither value is comparable, every pair
 	/// compares equal.
 	/// </summary>
