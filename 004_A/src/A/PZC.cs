@@ -1148,9 +1148,8 @@ namespace A {
 							}
 							busGraph.NC(last);
 							busGraph.OC(node);
-							// The node's position is read before removal elsewhere would make it
-							// unavailable; the point must leave the map so later lookups create a
-							// fresh node.
+							// A removed node keeps its position, so it is read after removal; the
+							// point must leave the map so later lookups create a fresh node.
 							nodesByPoint.W(SZC.G(busGraph.XM(node)));
 						}
 					}
