@@ -667,6 +667,27 @@ namespace Algorithms.Tests
 			Assert.Throws<AlgorithmAbortedException>(() => LayoutGraphAdapter.ApplyLayout(graph, new ChannelEdgeRouter(), data));
 		}
 		[Fact]
+		public void OrthogonalSegmentDistributionStageKeepsSegmentsOnANodesRightBorderOutsideTheNode()
+		{
+			// two segments run down a's right border, where b's left border also lies
+			var graph = new DefaultGraph();
+			INode p = graph.CreateNode(new RectD(-100, 75, 10, 10));
+			INode q = graph.CreateNode(new RectD(-100, 175, 10, 10));
+			INode a = graph.CreateNode(new RectD(0, 100, 30, 60));
+			graph.CreateNode(new RectD(30, 0, 30, 30));
+			IEdge[] edges = { graph.CreateEdge(p, q), graph.CreateEdge(p, q) };
+			foreach (IEdge e in edges)
+			{
+				graph.AddBend(e, new PointD(30, 80), 0);
+				graph.AddBend(e, new PointD(30, 180), 1);
+			}
+
+			LayoutGraphAdapter.ApplyLayout(graph, new OrthogonalSegmentDistributionStage());
+
+			Assert.All(edges, e => Assert.False(PathCrosses(e, a.Layout.ToRectD())));
+		}
+
+		[Fact]
 		public void BusRouterGivesEachBusItsOwnBackboneAndLeavesEdgesOutsideTheScope()
 		{
 			var graph = new DefaultGraph();

@@ -1073,9 +1073,10 @@ namespace zaldaNia.Layout.Router
             }
 
             /// <summary>
-            /// At equal x a west side sorts before segments and an east side after them. A segment
-            /// on a node's left border is therefore handled after the node's west side has closed
-            /// the previous column, and one on its right border before the east side is applied.
+            /// At equal x an east side sorts before segments and a west side after them, so east
+            /// sides also sort before west sides. A segment on a node's right border is therefore
+            /// handled after the node's east side is applied, and one on its left border before the
+            /// west side closes the column.
             /// </summary>
             public virtual int CompareTo(object target)
 			{
@@ -1111,7 +1112,7 @@ namespace zaldaNia.Layout.Router
 					case EastSide:
 						return 0;
 					case WestSide:
-						return 1;
+						return -1;
 					}
 				case WestSide:
 					switch (other.GetEventType())
@@ -1121,7 +1122,7 @@ namespace zaldaNia.Layout.Router
 					case Segment:
 						return 1;
 					case EastSide:
-						return -1;
+						return 1;
 					case WestSide:
 						return 0;
 					}
