@@ -865,7 +865,8 @@ namespace A
 		}
 		
 		/// <summary>
-		/// Returns whether the routing style of the edge is of kind 1 or 2.
+		/// Returns whether the routing style of the edge is of kind 1 (octilinear), for which every
+		/// step is slanted and not only those at marked bends.
 		/// </summary>
 		private static bool UsesSmoothStyle(ABE edge, GVE layoutData)
 		{
@@ -874,7 +875,7 @@ namespace A
 			JAE style = layoutData.L(edge).Z.G;
 			
 			sbyte kind = (sbyte) style.F;
-			return kind == 1 || kind == 2;
+			return kind == 1;
 		}
 		
 		
