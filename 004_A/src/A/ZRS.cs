@@ -621,10 +621,8 @@ namespace A
                                 depths.D(group, (object) depth);
                             }
                         }
-                        // This decrement only runs for groups inside the layer window, unlike in
-                        // the first loop, so these depths can differ from the ones above.
-                        depth--;
                     }
+                    depth--;
                 }
             }
             if (!upward)
