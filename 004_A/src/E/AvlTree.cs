@@ -319,16 +319,13 @@ namespace E
         //-- void remove(Object value)
         public override void aU(object value)
         {
-            // Removes the matching node if one exists.
+            // Removes the matching node if one exists. The count is lowered only then.
             var node = this.aT(value);
             if (node != null)
             {
                 this.RemoveNode(node);
+                bqd--;
             }
-
-            // The count is lowered even when no node matched, so removing an absent value makes
-            // the count smaller than the real size.
-            bqd--;
         }
 
         //-- void removeNode(node)
