@@ -329,8 +329,8 @@ namespace k
 		}
 
 		/// <summary>
-		/// The count is decremented even when rp finds no node, so removing an absent value makes
-		/// the count too small.
+		/// The count is decremented only when rp finds a node; removing an absent value changes
+		/// nothing.
 		/// </summary>
 		public override void rL(object A_0)
 		{
@@ -338,8 +338,8 @@ namespace k
 			if (cNN != null)
 			{
 				this.RemoveNode(cNN);
+				this.k--;
 			}
-			this.k--;
 		}
 
 		/// <summary>
