@@ -215,11 +215,15 @@ namespace k
 			this.statistics = new cPV();
 			MD totalTimer = new MD();
 			this.LogMapCounts(m);
-			// An empty graph gets only a single J call at the origin and skips every phase and all
-			// statistics, and the statistics object keeps no timing.
+			// A graph without edges gets only a single J call at the origin for its first node, a
+			// graph without nodes none; both skip every phase and all statistics, and the
+			// statistics object keeps no timing.
 			if (m.T == 0)
 			{
-				m.J(m.Rs().A, 0.0, 0.0);
+				if (m.y > 0)
+				{
+					m.J(m.Rs().A, 0.0, 0.0);
+				}
 				return;
 			}
 			Mz originalEdges = new Mz(m.Rl());
