@@ -22,8 +22,9 @@ namespace k
             return System.Math.Abs(point.ay - this.h.d(X));
         }
         /// <summary>
-        /// Tests along the axis with the larger gap. For example, first (0,0) and second (1,5)
-        /// differ more in az, so third passes when third.az &lt;= 5.
+        /// Tests along the axis the first segment does not run along, the one with the smaller gap.
+        /// For example, first (0,0) and second (1,5) differ more in az, so third passes when
+        /// third.ay &lt;= 1.
         /// </summary>
         private bool s(cF first, cF second, cF third)
         {
