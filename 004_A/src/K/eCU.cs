@@ -262,7 +262,8 @@ namespace K
       this.bzg.MQ(bm1, Uh.K<object>((object) ecv1, 'Ǽ', 408));
       this.bzg.MQ(bm1, weight);
       this.bzg.MQ(bm1, cost);
-      // The reverse arc is put in front of target's first edge when target has one. The forward
+      // The reverse arc is put in front of target's second edge, so right after its first; with
+      // only one edge the reference is null and the arc is appended, the same spot. The forward
       // and reverse arcs are linked through MQ(bm1, bm).
       Ba pending = target.Fa();
       BM bm;
