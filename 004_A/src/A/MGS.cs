@@ -258,10 +258,14 @@ namespace A
 			DebugOutput(graph);
 			QX abortHandler = QX.EE(graph);
 
-			// An empty graph only gets a bounding box at the origin and skips every stage.
+			// A graph without edges only gets its first node at the origin, a graph without nodes
+			// nothing, and both skip every stage.
 			if (graph.SS == 0)
 			{
-				graph.LN(graph.IS().RE, 0.0, 0.0);
+				if (graph.BS > 0)
+				{
+					graph.LN(graph.IS().RE, 0.0, 0.0);
+				}
 				return;
 			}
 
