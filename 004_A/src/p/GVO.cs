@@ -392,11 +392,14 @@ namespace p
 			this.runtimeInfo = new Gfy();
 			GM totalTimer = new GM();
 			this.F(n);
-			// An empty graph is moved to the origin and nothing else runs, so the layering phases
-			// never see zero nodes.
+			// A graph without edges only has its first node moved to the origin, a graph without
+			// nodes nothing, and nothing else runs, so the layering phases never see zero edges.
 			if (n.q == 0)
 			{
-				n.n(n.Ug().h, 0d, 0d);
+				if (n.l > 0)
+				{
+					n.n(n.Ug().h, 0d, 0d);
+				}
 				return;
 			}
 			Wf edges = new Wf(n.Ue());
