@@ -25,8 +25,9 @@ Kwp helperGraph ) { KYu original = ( KYu ) helperGraph . o ( ) ; Kz source = ori
 public override void YV ( sv m ) { sY . I ( this , 1 ,
 "---->> Starting Layout algorithm:" ) ; statistics = new KwK ( ) ; Ko o = new Ko ( ) ;
 LogMapCounts ( m ) ;
-// An empty graph only gets its bounding box set to the origin, and no phase runs.
-if ( m . M == 0 ) { m . l ( m . S ( ) . I , 0d , 0d ) ; return ; }
+// A graph without edges only gets its first node set to the origin, one without nodes nothing,
+// and no phase runs.
+if ( m . M == 0 ) { if ( ( ( zaldaNia . jalsaTro . Algorithms . Graph ) m ) . J > 0 ) m . l ( m . S ( ) . I , 0d , 0d ) ; return ; }
 se edges = new se ( m . A ( ) ) ;
 KYu layoutGraph = usePresetGraph ? presetGraph : new KYu ( m ) ;
 KfK marker = new KfK ( ) ;
