@@ -340,7 +340,7 @@ namespace b
 			}
 		}
 		/// <summary>
-		/// The count drops even when no node is found for the value.
+		/// The count drops only when a node is found for the value.
 		/// </summary>
 		public override void kO(object value)
 		{
@@ -348,8 +348,8 @@ namespace b
 			if (node != null)
 			{
 				this.Fh(node);
+				this.bqz--;
 			}
-			this.bqz--;
 		}
 		/// <summary>
 		/// Removes a node. A node with two children swaps contents with the leftmost node of its
