@@ -335,8 +335,8 @@ namespace i
 		}
 
 		/// <summary>
-		/// The count is decremented even when the item is absent, so removing a missing item makes
-		/// the count drift below the real size.
+		/// The count is decremented only when the item is found; removing a missing item changes
+		/// nothing.
 		/// </summary>
 		public override void nT(object item)
 		{
@@ -344,8 +344,8 @@ namespace i
 			if (node != null)
 			{
 				this.RemoveNode(node);
+				base.h--;
 			}
-			base.h--;
 		}
 
 		internal void RemoveNode(LLc node)
