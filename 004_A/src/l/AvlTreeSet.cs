@@ -285,15 +285,14 @@ internal sealed class AvlTreeSet : Fuq {
     }
 
     /// <summary>
-    /// The count x drops even when the value is not found, so removing a value that is absent
-    /// leaves the count one too low.
+    /// The count x drops only when the value is found; removing an absent value changes nothing.
     /// </summary>
     public override void DD(object value) {
         Fur node = this.Do(value);
         if (node != null) {
             this.RemoveNode(node);
+            base.x--;
         }
-        base.x--;
     }
 
     /// <summary>
