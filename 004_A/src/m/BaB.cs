@@ -289,8 +289,8 @@ sealed class BaB : M.zz {
     M.Baa node = this.Xk(item);
     if (node != null) {
       this.O(node);
+      this.bvb--;
     }
-    this.bvb--;
   }
   
   // Do the node removal, rebalance if needed.
