@@ -213,13 +213,12 @@ namespace m {
                 }
             }
         } public override void QV(object value) {
-            // bpk is decremented even when the value is not found, so a remove of an absent value
-            // makes the count drift.
+            // bpk is decremented only when the value is found.
             eex node = QK(value);
             if (node != null) {
                 XX(node);
+                bpk--;
             }
-            bpk--;
         } internal void XX(eex node) {
             eex parent = node.S;
             if (node.O != null || node.x != null) {
