@@ -283,17 +283,15 @@ namespace n {
         }
 
         /// <summary>
-        /// Removes the node holding _value if one exists. The count is decremented even when no
-        /// node is found.
+        /// Removes the node holding _value if one exists. The count is decremented only then.
         /// </summary>
         public override void Fj(object _value) {
             FGc node = FZ(_value);
 
             if (node != null) {
                 Hv(node);
+                v--;
             }
-
-            v--;
         }
 
         /// <summary>
