@@ -334,7 +334,7 @@ namespace p
         }
 
         /// <summary>
-        /// Removes item if present. O is decremented even when no node matched.
+        /// Removes item if present. O is decremented only when a node matched.
         /// </summary>
         public override void WW(object item)
         {
@@ -342,8 +342,8 @@ namespace p
             if (node != null)
             {
                 this.R(node);
+                O--;
             }
-            O--;
         }
 
         /// <summary>
