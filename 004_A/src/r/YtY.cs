@@ -288,13 +288,11 @@ namespace r {
             }
         }
         /// <summary>
-        /// The count is decremented even when no node matches the item, so removing an absent item
-        /// makes the count disagree with the tree.
+        /// The count is decremented only when a node matches the item.
         /// </summary>
         public override void nJ(object item) {
             YtL node = this.nM(item);
-            if (node != null) this.qG(node);
-            v--;
+            if (node != null) { this.qG(node); v--; }
         }
         /// <summary>
         /// A node with a single child can only have a leaf below it under the AVL rule. The child's
