@@ -340,8 +340,7 @@ namespace t
 		}
 
 		/// <summary>
-		/// The count drops even when the value was not found, so removing an absent value makes the
-		/// size wrong.
+		/// The count drops only when the value was found; removing an absent value changes nothing.
 		/// </summary>
 		public override void On(object value)
 		{
@@ -349,8 +348,8 @@ namespace t
 			if (node != null)
 			{
 				aa(node);
+				bsk--;
 			}
-			bsk--;
 		}
 
 		/// <summary>
