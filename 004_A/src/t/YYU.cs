@@ -268,16 +268,16 @@ namespace T
 			}
 		}
 		/// <summary>
-		/// The count is decremented even when the value is absent, so removing a missing value
-		/// leaves the count one too low.
+		/// The count is decremented only when the value is found; removing a missing value changes
+		/// nothing.
 		/// </summary>
 		public override void vv(System.Object value)
 		{
 			YYq node = vN(value);
 			if (node != null) {
 				V(node);
+				t--;
 			}
-			t--;
 		}
 		/// <summary>
 		/// Nodes with one child copy that child's value up and drop the child, because AVL balance
