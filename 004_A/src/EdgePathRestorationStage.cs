@@ -59,8 +59,9 @@ internal class EdgePathRestorationStage : LayoutStageBase
                     {
                         AddIfNotEmpty(point2DA, point2DB, record, list);
                         // num + 1 is the number of the segment that starts at the new A in the
-                        // shortened path. Later indexes stay valid because the record is made
-                        // after the earlier removals.
+                        // original path, as num counts the removed points too. This index holds
+                        // because the records are restored in order, so the bends of the earlier
+                        // records are back in place when this one is restored.
                         record = new BendDistanceRecord(edge, num + 1);
                         point2DA = point2DB;
                         point2DB = point2DC;
