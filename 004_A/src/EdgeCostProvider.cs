@@ -994,7 +994,7 @@ internal class EdgeCostProvider : IResettable, ITimeLimitedStep {
             return zaldaNia.Algorithms.Util.Comparers.Compare(slope1, slope2);
         }
         private static int CompareVerticalSide(int side, double dx1, double dy1, double dx2, double dy2) {
-            int sign = side == 4 ? 1 : -1;
+            int sign = side == 4 ? -1 : 1;
             if (dx1 == 0d && dx2 == 0d) {
                 if (!(dy1 * dy2 >= 0d)) {
                     return (dy1 < 0d ? -1 : 1) * sign;
