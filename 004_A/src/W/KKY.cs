@@ -454,7 +454,7 @@ namespace W {
             private static int CompareSideSlopes(int side, double firstDx, double firstDy, double secondDx, double secondDy) {
                 // Left and right sides order vertical segments in opposite directions, which flips
                 // the sign.
-                int sign = side == 4 ? 1 : -1;
+                int sign = side == 4 ? -1 : 1;
                 if (firstDx == 0d && secondDx == 0d) {
                     if (firstDy * secondDy >= 0d) {
                         return 0;
