@@ -1336,19 +1336,18 @@ namespace A
 				int sign;
 				if (side == SideMinX)
 				{
-					sign = 1;
+					sign = - 1;
 				}
 				else
 				{
-					sign = - 1;
+					sign = 1;
 				}
 				
 				// both are vertical
 				if ((x1 == 0) && (x2 == 0))
 				{
 					// Two vertical neighbours on the same side of the point compare equal.
-					// Opposite directions are ordered by the sign of y1, reversed except on side
-					// MinX.
+					// Opposite directions are ordered by the sign of y1, reversed on side MinX.
 					if (y1 * y2 >= 0)
 					{
 						return 0;
