@@ -666,6 +666,7 @@ namespace Algorithms.Tests
 			data.AbortHandler.Cancel();
 			Assert.Throws<AlgorithmAbortedException>(() => LayoutGraphAdapter.ApplyLayout(graph, new ChannelEdgeRouter(), data));
 		}
+
 		[Fact]
 		public void OrthogonalSegmentDistributionStageKeepsSegmentsOnANodesRightBorderOutsideTheNode()
 		{
