@@ -261,6 +261,49 @@ namespace Algorithms.Tests
 			Assert.NotEqual(Side(path[0]), Side(path[path.Count - 1]));
 		}
 
+		/// <summary>
+		/// A source walled in left, right and below, whose candidates are North and then East, with
+		/// its target below. The North candidate leads away from the target, so a vertically
+		/// monotonic route may pass above the source; only the last candidate was tested, the side
+		/// above stayed closed, and with the fallback off the edge was left running through the
+		/// wall below.
+		/// </summary>
+		[Fact]
+		public void OrthogonalEdgeRouterLeavesByTheCandidateThatFacesAway()
+		{
+			var graph = new DefaultLayoutGraph();
+			Node Box(double x, double y, double w, double h)
+			{
+				Node node = graph.CreateNode();
+				graph.SetSize(node, w, h);
+				graph.SetLocation(node, x, y);
+				return node;
+			}
+			Node source = Box(0, 0, 40, 40);
+			var walls = new[] { new RectD(-50, -20, 30, 90), new RectD(60, -20, 30, 90), new RectD(-50, 60, 140, 30) };
+			foreach (RectD wall in walls)
+			{
+				Box(wall.X, wall.Y, wall.Width, wall.Height);
+			}
+			Edge edge = graph.CreateEdge(source, Box(0, 200, 40, 40));
+			IEdgeMap candidates = graph.CreateEdgeMap();
+			candidates.Set(edge, new List<PortCandidate> { PortCandidate.CreateCandidate(PortDirections.North), PortCandidate.CreateCandidate(PortDirections.East) });
+			graph.AddDataProvider(PortCandidate.SourcePortCandidateCollectionDpKey, candidates);
+			var router = new OrthogonalEdgeRouter();
+			router.SetMonotonicRestriction(zaldaNia.Layout.Router.MonotonicPathRestriction.Vertical);
+			router.SetPreserveOrder(true);
+
+			router.ApplyLayout(graph);
+
+			var path = graph.GetPathList(edge).ToArray().Cast<zaldaNia.Algorithms.Geometry.YPoint>().ToList();
+			for (int i = 0; i + 1 < path.Count; i++)
+			{
+				double left = System.Math.Min(path[i].X, path[i + 1].X), right = System.Math.Max(path[i].X, path[i + 1].X);
+				double top = System.Math.Min(path[i].Y, path[i + 1].Y), bottom = System.Math.Max(path[i].Y, path[i + 1].Y);
+				Assert.DoesNotContain(walls, w => left < w.X + w.Width && right > w.X && top < w.Y + w.Height && bottom > w.Y);
+			}
+		}
+
 		[Fact]
 		public void SegmentSweepMovesAnIntervalPastAnotherIntervalOfItsEdge()
 		{
