@@ -18,18 +18,18 @@ namespace A {
             EHE item = (EHE)cursor.Z();
             if (atSource) {
               if (firstAxis) {
-                result = !reversed ? item.D(MME.T) || item.D(MME.P) || item.D(MME.L) : item.D(MME.S) || item.D(MME.P) || item.D(MME.L);
+                result &= !reversed ? item.D(MME.T) || item.D(MME.P) || item.D(MME.L) : item.D(MME.S) || item.D(MME.P) || item.D(MME.L);
               }
               else {
-                result = !reversed ? item.D(MME.P) || item.D(MME.S) || item.D(MME.T) : item.D(MME.L) || item.D(MME.S) || item.D(MME.T);
+                result &= !reversed ? item.D(MME.P) || item.D(MME.S) || item.D(MME.T) : item.D(MME.L) || item.D(MME.S) || item.D(MME.T);
               }
             }
             else {
               if (firstAxis) {
-                result = !reversed ? item.D(MME.S) || item.D(MME.P) || item.D(MME.L) : item.D(MME.T) || item.D(MME.P) || item.D(MME.L);
+                result &= !reversed ? item.D(MME.S) || item.D(MME.P) || item.D(MME.L) : item.D(MME.T) || item.D(MME.P) || item.D(MME.L);
               }
               else {
-                result = !reversed ? item.D(MME.L) || item.D(MME.S) || item.D(MME.T) : item.D(MME.P) || item.D(MME.S) || item.D(MME.T);
+                result &= !reversed ? item.D(MME.L) || item.D(MME.S) || item.D(MME.T) : item.D(MME.P) || item.D(MME.S) || item.D(MME.T);
               }
             }
           }
