@@ -15,36 +15,36 @@ namespace A {
 				if (atSource) {
 					if (horizontal) {
 						if (greater) {
-							result = item.F(MAU.T) || item.F(MAU.U) || item.F(MAU.O);
+							result &= item.F(MAU.T) || item.F(MAU.U) || item.F(MAU.O);
 						}
 						else {
-							result = item.F(MAU.Q) || item.F(MAU.U) || item.F(MAU.O);
+							result &= item.F(MAU.Q) || item.F(MAU.U) || item.F(MAU.O);
 						}
 					}
 					else {
 						if (greater) {
-							result = item.F(MAU.O) || item.F(MAU.T) || item.F(MAU.Q);
+							result &= item.F(MAU.O) || item.F(MAU.T) || item.F(MAU.Q);
 						}
 						else {
-							result = item.F(MAU.U) || item.F(MAU.T) || item.F(MAU.Q);
+							result &= item.F(MAU.U) || item.F(MAU.T) || item.F(MAU.Q);
 						}
 					}
 				}
 				else {
 					if (horizontal) {
 						if (greater) {
-							result = item.F(MAU.Q) || item.F(MAU.U) || item.F(MAU.O);
+							result &= item.F(MAU.Q) || item.F(MAU.U) || item.F(MAU.O);
 						}
 						else {
-							result = item.F(MAU.T) || item.F(MAU.U) || item.F(MAU.O);
+							result &= item.F(MAU.T) || item.F(MAU.U) || item.F(MAU.O);
 						}
 					}
 					else {
 						if (greater) {
-							result = item.F(MAU.U) || item.F(MAU.T) || item.F(MAU.Q);
+							result &= item.F(MAU.U) || item.F(MAU.T) || item.F(MAU.Q);
 						}
 						else {
-							result = item.F(MAU.O) || item.F(MAU.T) || item.F(MAU.Q);
+							result &= item.F(MAU.O) || item.F(MAU.T) || item.F(MAU.Q);
 						}
 					}
 				}
