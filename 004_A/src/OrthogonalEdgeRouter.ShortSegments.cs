@@ -1,8 +1,9 @@
 internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
     /// <summary>
     /// Picks the affected edges with the most crossings for rerouting. A crossing is charged only
-    /// to the edge whose route info has the higher Index, so edges with equal Index never count
-    /// against each other. Returns an empty list when no affected edge has a crossing.
+    /// to the edge whose route info has the lower Index, the one routed first, so edges with equal
+    /// Index never count against each other. Returns an empty list when no affected edge has a
+    /// crossing.
     /// </summary>
     internal virtual zaldaNia.Algorithms.EdgeList SelectEdgesToReroute() {
         int[] crossingCounts = new int[layoutGraph.E];
@@ -123,7 +124,7 @@ internal partial class OrthogonalEdgeRouter : zaldaNia.Layout.LayoutStageBase {
                     }
                     if (minX < x && maxX > x) {
                         int horizontalIndex = ((EdgeRouteInfo)edgeInfoMap.Get(horizontal.edge)).Index;
-                        // Only the edge with the larger route index is charged. When both indices
+                        // Only the edge with the smaller route index is charged. When both indices
                         // are equal, nothing is counted.
                         if (verticalIndex > horizontalIndex) {
                             crossingCounts[horizontal.edge.Index]++;
