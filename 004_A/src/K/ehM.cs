@@ -73,8 +73,8 @@ return ehv.y(this);
 public void y()
 {
 By cursor=((Bk)nodeMap.rN()).M();
-// The cursor advances only when a node's S is null, so this loop ends only once every node in the
-// map has a null S.
+// Drops from the map every node whose S is null: g() returns the next node and advances, and c()
+// removes the node just returned.
 while(cursor.T)
 {
 BW node=(BW)cursor.g();
