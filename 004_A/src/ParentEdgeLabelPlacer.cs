@@ -38,7 +38,7 @@ class ParentEdgeLabelPlacer
 			return ;
 		}
 		
-		// A negative side means "derive from the port constraint": West gives 3, East 2, South 1,
+		// A negative side means "derive from the port constraint": West gives 3, East 1, South 2,
 		// and anything else, including no constraint, gives 0.
 		if (side < 0)
 		{
@@ -51,9 +51,9 @@ class ParentEdgeLabelPlacer
 			if (pc.Side == zaldaNia.Layout.PortSide.West)
 				side = 3;
 			else if (pc.Side == zaldaNia.Layout.PortSide.East)
-				side = 2;
-			else if (pc.Side == zaldaNia.Layout.PortSide.South)
 				side = 1;
+			else if (pc.Side == zaldaNia.Layout.PortSide.South)
+				side = 2;
 			else
 				side = 0;
 		}
@@ -277,9 +277,9 @@ class ParentEdgeLabelPlacer
 			if (pc.Side == zaldaNia.Layout.PortSide.West)
 				side = 3;
 			else if (pc.Side == zaldaNia.Layout.PortSide.East)
-				side = 2;
-			else if (pc.Side == zaldaNia.Layout.PortSide.South)
 				side = 1;
+			else if (pc.Side == zaldaNia.Layout.PortSide.South)
+				side = 2;
 			else
 				side = 0;
 		}
@@ -591,9 +591,9 @@ class ParentEdgeLabelPlacer
     /// </summary>
     private const int NORTH = 0;
 
-    private const int SOUTH = 1;
+    private const int SOUTH = 2;
 
-    private const int EAST = 2;
+    private const int EAST = 1;
 
     private const int WEST = 3;
 

@@ -253,6 +253,25 @@ namespace Algorithms.Tests
 		}
 
 		[Fact]
+		public void IntegratedEdgeLabelingPutsTheLabelOfAnEdgeIntoAnEastPortBesideTheChild()
+		{
+			// a free placer sets no connector side, so the label's side comes from the east port constraint
+			var graph = new DefaultGraph();
+			INode root = graph.CreateNode(new RectD(0, 0, 30, 30));
+			INode child = graph.CreateNode(new RectD(100, 100, 30, 30));
+			IEdge edge = graph.CreateEdge(root, child);
+			ILabel label = graph.AddLabel(edge, "label", new SizeD(40, 12));
+			var data = new TreeLayoutData();
+			data.NodePlacers.Mapper[root] = new FreeNodePlacer();
+			data.TargetPortConstraints.Mapper[edge] = PortConstraint.Create(PortSide.East, true);
+
+			LayoutGraphAdapter.ApplyLayout(graph, new TreeLayout { IntegratedEdgeLabeling = true }, data);
+
+			RectD l = label.GetLayout().GetBounds();
+			Assert.True(l.X >= child.Layout.X + child.Layout.Width, "label " + l + ", child " + child.Layout);
+		}
+
+		[Fact]
 		public void DefaultNodePlacerVerticalPlacementsStackTheChildrenDownwardsBesideTheRoot()
 		{
 			// r -> a, b, c, d stacked to the right, then to the left of r
