@@ -51,8 +51,8 @@ namespace W
 		}
 
 		/// <summary>
-		/// Without a cost map every edge costs 1 through a temporary map that is released after
-		/// setup.
+		/// The bend strings go to the map set by a(sp); without one they go to a temporary map that
+		/// is handed to F and released after setup.
 		/// </summary>
 		public override void Xk()
 		{
