@@ -230,6 +230,14 @@ namespace b
 				// and out-edges, so the bounds below still have edges to work with.
 				if ((inEdges == null || inEdges.C == 0) && (outEdges == null || outEdges.C == 0))
 				{
+					if (inEdges == null)
+					{
+						inEdges = new RU();
+					}
+					if (outEdges == null)
+					{
+						outEdges = new RU();
+					}
 					inEdges.x((Yk)groupNode.yK());
 					outEdges.x((Yk)groupNode.yI());
 				}
