@@ -84,6 +84,12 @@ namespace A {
                 // When the node has no incoming and no outgoing edges, its first in edge and first
                 // out edge are added to these lists.
                 if ((incoming == null || incoming.Count == 0) && (outgoing == null || outgoing.Count == 0)) {
+                    if (incoming == null) {
+                        incoming = new SV();
+                    }
+                    if (outgoing == null) {
+                        outgoing = new SV();
+                    }
                     incoming.W((UH)node.EK());
                     outgoing.W((UH)node.WK());
                 }
