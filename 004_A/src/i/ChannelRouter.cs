@@ -106,6 +106,14 @@ namespace i
                 NY edgesBelow = analyzer.uL(node);
                 if ((edgesAbove == null || edgesAbove.B == 0) && (edgesBelow == null || edgesBelow.B == 0))
                 {
+                    if (edgesAbove == null)
+                    {
+                        edgesAbove = new NY();
+                    }
+                    if (edgesBelow == null)
+                    {
+                        edgesBelow = new NY();
+                    }
                     edgesAbove.h((LY)node.pM());
                     edgesBelow.h((LY)node.pp());
                 }
