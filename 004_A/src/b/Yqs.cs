@@ -37,9 +37,9 @@ namespace b {
         this.coreLayouter.bL(graph);
         return;
       } else {
-        // Hides every edge that fp yields, counts the components that are left, and then unhides
-        // those same edges. If that leaves one full component, the graph is treated as a single
-        // piece.
+        // Reverses every edge that fp yields (kH), collects the trees of the reversed graph, and
+        // then reverses the same edges back. If that gives one tree of all nodes, the graph is
+        // treated as a single piece.
         Rq hiddenEdges = graph.fp();
         while (hiddenEdges.h) {
           graph.kH(hiddenEdges.S);
