@@ -238,8 +238,8 @@ namespace d
           nodeXValues.Tb();
         }
 
-        // Centers are applied after the X values and before the Y values, so a separately queued X
-        // or Y for the same node overrides that coordinate of a queued center.
+        // Centers are applied after the X values and before the Y values, so a queued center
+        // overrides a separately queued X for the same node, and a queued Y overrides its Y.
         if (!nodeCenters.P)
         {
           var iterator = nodeCenters.TY().T();
