@@ -60,23 +60,23 @@ internal class RectangleRegion : IPathCalculator, ILayerAssigner
     this.strength = value;
   }
 
-  public virtual double GetRegionWidth()
+  public virtual double GetRegionHeight()
   {
     return this.sizeY;
   }
 
-  public virtual void SetRegionWidth(double value)
+  public virtual void SetRegionHeight(double value)
   {
     this.sizeY = value;
     this.centerY = this.top + value / 2.0;
   }
 
-  public virtual double GetRegionHeight()
+  public virtual double GetRegionWidth()
   {
     return this.sizeX;
   }
 
-  public virtual void SetRegionHeight(double value)
+  public virtual void SetRegionWidth(double value)
   {
     this.sizeX = value;
     this.centerX = this.left + value / 2.0;
