@@ -102,8 +102,9 @@ internal class SpacingPreprocessor : BoxAssignmentStage
           int minimumWidth = LangSupport.TruncateToInt(System.Math.Ceiling(minimumSize.Width / (double) this.GridSpacing));
           int minimumHeight = LangSupport.TruncateToInt(System.Math.Ceiling(minimumSize.Height / (double) this.GridSpacing));
           SpacingPreprocessor.CornerNodes corners = this.FindCorners(edgeList);
-          // Both shapes run between the south-east and north-west corners, one for the width going
-          // right and one for the height going down.
+          // Both shapes run from the corner whose border edges leave right and down (southEastNode,
+          // named for those directions) to the one whose edges leave left and up, one for the width
+          // going right and one for the height going down.
           this.shapeGraph.AddShape(new PortConnection(corners.southEastNode, corners.northWestNode, minimumWidth, 1, OrthogonalDirection.Right));
           this.shapeGraph.AddShape(new PortConnection(corners.southEastNode, corners.northWestNode, minimumHeight, 1, OrthogonalDirection.Down));
         }
