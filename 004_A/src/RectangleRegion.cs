@@ -217,8 +217,8 @@ internal class RectangleRegion : IPathCalculator, ILayerAssigner
   }
 
   /// <summary>
-  /// Translates all nodes by the same offset, so the state's minimum corner lands on the region
-  /// center.
+  /// Translates all nodes by the same offset, so the mean of the nodes' positions lands on the
+  /// region center.
   /// </summary>
   public virtual void AssignLayer(OrganicLayoutContext context, OrganicLayoutState state)
   {
