@@ -23,8 +23,8 @@ namespace   l
          sQ(inputGraph);
 
          DQ.b(0, "  Create reversed edges ...");
-         // Every edge is handed to the container before S() runs. The final d call then uses the
-         // cursor's first edge.
+         // Every edge is handed to the container, from the last back to the first, before S()
+         // runs. The final d call then uses the cursor's last edge, where the loop began.
          Di ec = inputGraph.EC();
          ((ng)ec).T();
          while (ec.r) 
