@@ -9,8 +9,8 @@ namespace i {
         }
 
         /// <summary>
-        /// transformedShape is the shape turned through the inverse of the matrix. shape itself is
-        /// kept untouched so that xL can rebuild the copy.
+        /// transformedShape is the shape turned through the inverse of the matrix. shape itself
+        /// changes only when xL writes the copy back into it through the matrix.
         /// </summary>
         internal Leh(LeS.YnX a, kU.YEi b) {
             if (b == null) {
@@ -96,8 +96,8 @@ namespace i {
         }
 
         /// <summary>
-        /// Merges other's shape into this transformed copy, then rebuilds both copies from their
-        /// originals. After the rebuild, only what U changed in the shared original shapes remains.
+        /// Merges other's shape into this transformed copy, then writes both copies back into their
+        /// originals through xL, so the original shapes show the merged and moved state.
         /// </summary>
         internal virtual void Ok(Leh other) {
             transformedShape.U(other.transformedShape);
@@ -299,8 +299,8 @@ namespace i {
         }
 
         /// <summary>
-        /// Each Ok call rebuilds this shape through xL, so the result after the loop depends on set
-        /// order only through what U leaves in the original shapes.
+        /// Each Ok call merges one shape of the set into this copy and writes this copy and that
+        /// shape's copy back into their originals through xL.
         /// </summary>
         internal virtual void Ok(BN set) {
             BB portIter = ((BO)set).V();
