@@ -28,39 +28,39 @@ namespace m
 		}
 
 		/// <summary>
-		/// Edges are removed after the dirty nodes and reinserted before them in DoDirtyInsert.
+		/// Edges are removed before the dirty nodes and reinserted after them in DoDirtyInsert.
 		/// </summary>
 		internal void DoDirtyRemove(Graph graph)
 		{
-			WB db = this.dirty_.r();
-			while(db.Q)
-			{
-				graph.Py(db.f);
-				db.L();
-			}
-
 			Wm om = this.order_.m();
 			while(om.Q)
 			{
 				graph.Py(om.M);
 				om.L();
 			}
+
+			WB db = this.dirty_.r();
+			while(db.Q)
+			{
+				graph.Py(db.f);
+				db.L();
+			}
 		}
 
 		internal void DoDirtyInsert(Graph graph) 
 		{
-			Wm om = this.order_.m();
-			while(om.Q)
-			{
-				graph.PB(om.M);
-				om.L();
-			}
-			
 			WB db = this.dirty_.r();
 			while(db.Q)
 			{
 				graph.PB(db.f);
 				db.L();
+			}
+			
+			Wm om = this.order_.m();
+			while(om.Q)
+			{
+				graph.PB(om.M);
+				om.L();
 			}
 		}
 
