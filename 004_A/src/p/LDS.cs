@@ -48,9 +48,9 @@ namespace p
 		}
 		
 		/// <summary>
-		/// Per-edge costs are always ready before the base step runs: the supplied map if there is
-		/// one, else a temporary map filled from LDT.cde and freed right after. bendCellEdges is
-		/// created first and freed last because G and n both read it.
+		/// The bend strings the base step writes go to the map set by a(nT) if there is one, else
+		/// to a temporary map that is handed to U.A once filled and freed right after; edge costs
+		/// come from cdv. bendCellEdges is created first and freed last because G and n both read it.
 		/// </summary>
 		public override void cZ()
 		{
