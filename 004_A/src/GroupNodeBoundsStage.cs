@@ -55,8 +55,9 @@ internal class GroupNodeBoundsStage : LayoutStageBase
 				else
 				{
 					parent = grouping.GetParent(node);
-					// Every non-group node is assigned to its nearest fixed ancestor group, or to
-					// the root when none exists.
+					// Every node but a fixed group is assigned to its nearest fixed ancestor group,
+					// or to the root when none exists. Fixed groups get no entry, so no partition
+					// shows them and they keep their bounds.
 					while (parent != grouping.Root && !fixedGroups.GetBool(parent))
 					{
 						parent = grouping.GetParent(parent);
